@@ -1,0 +1,7 @@
+namespace Peldatro.Intercom.Forms
+{
+    /// <summary>
+    /// Passes the form so a single handler can serve several forms.
+    /// </summary>
+    public delegate void FormMinimizedHandler(IntercomForm form);
+}

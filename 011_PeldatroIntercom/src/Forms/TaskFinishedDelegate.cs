@@ -1,0 +1,4 @@
+namespace Peldatro.Intercom.Forms
+{
+    public delegate void TaskFinishedDelegate();
+}

@@ -1,0 +1,45 @@
+using System;
+
+namespace Peldatro.mDNS
+{
+    public class mDnsCameraInfo
+    {
+        private String presentationURL = "";
+        private int port = 0;
+        private String uniqueDeviceName = "";
+
+        public mDnsCameraInfo(String presentationURL, String uniqueDeviceName)
+        {
+            this.uniqueDeviceName = uniqueDeviceName;
+            this.presentationURL = presentationURL;
+        }
+
+        public String IPAddress
+        {
+            get { return presentationURL; }
+            set { presentationURL = value; }
+        }
+
+        public int Port
+        {
+            get { return port; }
+            set { port = value; }
+        }
+
+        /// <summary>
+        /// Серийный номер камеры - всегда 12 сиволов s/n или mac (для камер PELDATRO)
+        /// </summary>
+        public String SerialNumber
+        {
+            get {
+                String tmp = uniqueDeviceName.Replace(":", "").Replace("-", "");
+                return tmp.Length > 12 ? tmp.Substring(tmp.Length - 12, 12) : tmp;
+            }
+        }
+
+        public String UniqueDeviceName
+        {
+            get { return uniqueDeviceName; }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Peldatro.CameraStream;
+
+namespace Peldatro.VideoCamRecord.FrameBuffer
+{
+    /// <summary>
+    /// Интерфейс получателя кадра для фрейм буфера
+    /// </summary>
+    public interface IDestinationFrameBuffer
+    {
+        /// <summary>
+        /// Receiving side of the buffer: frames come in here, and RemoveAllFrames clears the queue.
+        /// </summary>
+        void AddFrame(BaseFrame frame);
+
+        void RemoveAllFrames();
+    }
+}

@@ -1,0 +1,13 @@
+using Peldatro.CameraStream;
+
+namespace Peldatro.VideoCamRecord
+{
+    /// <summary>
+    /// Start is called before NeedSkipFrame; a true result drops that frame.
+    /// </summary>
+    public interface IFrameSkiper
+    {
+        void Start();
+        bool NeedSkipFrame(BaseFrame frame);
+    }
+}

@@ -1,0 +1,22 @@
+using Peldatro.ApplicationLog;
+using Peldatro.Camera;
+
+namespace Peldatro.VideoCamRecord {
+    /// <summary>
+    /// Logs that recording was stopped by the two-way audio alarm. The entry is typed
+    /// INFORMATION_MOVING, matching the start entry.
+    /// </summary>
+    public class RecordStoppedByDuplexAudioOn : Event {
+        public RecordStoppedByDuplexAudioOn(IAMCamera camera)
+            : base(LogEventMessages.RecordStoppedByDuplexAudioOn_Message, EventType.INFORMATION_MOVING, "") {
+            Param = camera;
+        }
+        /// <summary>
+        /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
+        /// </summary>
+        public RecordStoppedByDuplexAudioOn(CamInfoForEvent param)
+            : base(LogEventMessages.RecordStoppedByDuplexAudioOn_Message, EventType.INFORMATION_MOVING, "") {
+            Param = param;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using Peldatro.CameraStream;
+
+namespace Peldatro.VideoCamRecord.ReusableFramePool
+{
+    /// <summary>
+    /// Hands out frames for reuse; SetVacantFrame returns a frame to the pool.
+    /// </summary>
+    public interface IReusableFramePool : IDisposable
+    {
+        BaseFrame GetVacantFrame(BaseFrame target);
+
+        void SetVacantFrame(BaseFrame reuse);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peldatro.VideoCamRecord.TaskIO
+{
+    /// <summary>
+    /// A single disk task that Run carries out.
+    /// </summary>
+    public interface ITaskAction
+    {
+        void Run();
+    }
+}

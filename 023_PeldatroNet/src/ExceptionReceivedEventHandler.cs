@@ -1,0 +1,4 @@
+namespace Peldatro.Net
+{
+    public delegate void ExceptionReceivedEventHandler(object sender, ExceptionReceivedEventArgs args);
+}

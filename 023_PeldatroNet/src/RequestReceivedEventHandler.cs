@@ -1,0 +1,6 @@
+using Peldatro.ExceptionWrapper;
+
+namespace Peldatro.Net
+{
+    public delegate void RequestReceivedEventHandler<T>(object sender, RequestReceivedEventArgs<T> args);
+}

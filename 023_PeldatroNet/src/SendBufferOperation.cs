@@ -1,0 +1,8 @@
+namespace Peldatro.Net
+{
+    public enum SendBufferOperation
+    {
+        Fill,
+        Free
+    }
+}

@@ -1,0 +1,34 @@
+using Peldatro.DifferentPublishExceptions;
+using System;
+using System.Net;
+using System.Runtime.Serialization;
+
+namespace Peldatro.Net
+{
+    [Serializable]
+    public class SendMessageToSocketException : DifferentPublishException
+    {
+        #region Конструкторы
+
+        /// <param name="serverEndPoint">Конечная точка подключения сервера.</param>
+        public SendMessageToSocketException(IPEndPoint serverEndPoint)
+            : base(string.Format(ErrorMessages.SendMessageToSocketException, serverEndPoint.Address, serverEndPoint.Port))
+        {
+            publishVariant = PublishVariants.FilePublish;
+        }
+
+        /// <param name="serverEndPoint">Конечная точка подключения сервера.</param>
+        /// <param name="inner">Внутреннее исключение.</param>
+        public SendMessageToSocketException(IPEndPoint serverEndPoint, Exception inner)
+            : base(string.Format(ErrorMessages.SendMessageToSocketException, serverEndPoint.Address, serverEndPoint.Port), inner)
+        {
+            publishVariant = PublishVariants.FilePublish;
+        }
+
+        protected SendMessageToSocketException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        #endregion
+    }
+}

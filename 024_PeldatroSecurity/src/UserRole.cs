@@ -1,0 +1,8 @@
+namespace Peldatro.Security
+{
+    public enum UserRole
+    {
+        Administrator,
+        Operator
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peldatro.SMSeries.Requests
+{
+	public enum SettingsGroup
+	{
+		All,
+		System,
+		Network,
+		Users,
+	}
+}

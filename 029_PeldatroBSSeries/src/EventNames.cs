@@ -1,0 +1,6 @@
+using Peldatro.Core;
+
+namespace Peldatro.BSSeries
+{
+    public delegate void MotionDetectorSignalGetHandler(object sender, object signal);
+}

@@ -1,0 +1,18 @@
+using Peldatro.Logs;
+using PELDATRO;
+using OEMResources;
+
+namespace Peldatro.BSSeries
+{
+    enum PTZCommandType
+    {
+        StartMoveCommand,
+        StopMoveCommand,
+        ZoomFocusCommand,
+        SpeedChangeCommand,
+        LampCommand,
+        BrushCommand,
+        SetParamsCommand,
+        None
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+
+public static class GeneralExtensions
+{
+    public static bool In<T>(this T item, params T[] items)
+    {
+        return items.Contains(item);
+    }
+    public static bool ContainsAny(this string str, params string[] substrs)
+    {
+        return substrs.Any(i => str.Contains(i));
+    }
+    public static string ReplaceFirst(this string str, string oldValue, string newValue)
+    {
+        int index = str.IndexOf(oldValue);
+        if (index < 0)
+            return str;
+        return str.Substring(0, index) + newValue + str.Substring(index + oldValue.Length);
+    }
+    public static string ReplaceIgnoreCase(this string original, string pattern, string replacement)
+    {
+        int count = 0, position0, position1 = 0;
+        position0 = count;
+        position1 = count;
+        string upperString = original.ToLower();
+        string upperPattern = pattern.ToLower();
+        int inc = (original.Length / pattern.Length) * (replacement.Length - pattern.Length);
+        char[] chars = new char[original.Length + Math.Max(0, inc)];
+        while ((position0 = upperString.IndexOf(upperPattern, position1)) != -1)
+        {
+            for (int i = position1; i < position0; ++i)
+                chars[count++] = original[i];
+            for (int i = 0; i < replacement.Length; ++i)
+                chars[count++] = replacement[i];
+            position1 = position0 + pattern.Length;
+        }
+        if (position1 == 0)
+            return original;
+        for (int i = position1; i < original.Length; ++i)
+            chars[count++] = original[i];
+        return new string(chars, 0, count);
+    }
+    public static TimeSpan ClearMilliseconds(this TimeSpan ts)
+    {
+        return new TimeSpan(ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
+    }
+}

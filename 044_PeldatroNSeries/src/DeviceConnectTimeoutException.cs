@@ -1,0 +1,16 @@
+using Peldatro.DifferentPublishExceptions;
+using Peldatro.NSeries;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using System;
+
+namespace Peldatro.NSeries
+{
+    /// <summary>
+    /// Exception thrown after a timeout response from the camera
+    /// </summary>
+    [Serializable()]
+    public class DeviceConnectTimeoutException : DifferentPublishException
+    {
+        protected DeviceConnectTimeoutException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+    }
+}

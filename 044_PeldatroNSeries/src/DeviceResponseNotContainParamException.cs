@@ -1,0 +1,16 @@
+using Peldatro.DifferentPublishExceptions;
+using Peldatro.NSeries;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using System;
+
+namespace Peldatro.NSeries
+{
+    /// <summary>
+    ///The exception is thrown when the camera response does not contain the requested parameter
+    /// </summary>
+    [Serializable()]
+    public class DeviceResponseNotContainParamException : DifferentPublishException
+    {
+        protected DeviceResponseNotContainParamException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+using Peldatro.DifferentPublishExceptions;
+
+namespace Peldatro.FFmpegWrapper
+{
+    [Serializable]
+    public class PrepareAudioPipeInitException : DifferentPublishException
+    {
+        public PrepareAudioPipeInitException()
+            : base(ErrorMessages.PrepareAudioPipeInitException) => publishVariant = PublishVariants.PublishOnce;
+        public PrepareAudioPipeInitException(Exception inner)
+            : base(ErrorMessages.PrepareAudioPipeInitException, inner) => publishVariant = PublishVariants.PublishOnce;
+        protected PrepareAudioPipeInitException(SerializationInfo info, StreamingContext context)
+            : base(info, context) { }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.Serialization;
+
+using Peldatro.DifferentPublishExceptions;
+
+namespace Peldatro.FFmpegWrapper
+{
+    [Serializable]
+    public class PrepareVideoPipeException : DifferentPublishException
+    {
+        public PrepareVideoPipeException()
+            : base(ErrorMessages.PrepareVideoPipeException) => publishVariant = PublishVariants.PublishOnce;
+        public PrepareVideoPipeException(Exception inner)
+            : base(ErrorMessages.PrepareVideoPipeException, inner) => publishVariant = PublishVariants.PublishOnce;
+        protected PrepareVideoPipeException(SerializationInfo info, StreamingContext context)
+            : base(info, context) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.Serialization;
+
+using Peldatro.DifferentPublishExceptions;
+
+namespace Peldatro.FFmpegWrapper
+{
+    [Serializable]
+    public class RtpPacketizerFramePreparingException : DifferentPublishException 
+    {
+        public RtpPacketizerFramePreparingException(Exception inner)
+            : base(ErrorMessages.RtpPacketizerFramePreparingException, inner) => publishVariant = PublishVariants.PublishOnce;
+        protected RtpPacketizerFramePreparingException(SerializationInfo info, StreamingContext context)
+            : base(info, context) { }
+    }
+}

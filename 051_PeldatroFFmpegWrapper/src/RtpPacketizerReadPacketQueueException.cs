@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.Serialization;
+
+using Peldatro.DifferentPublishExceptions;
+
+namespace Peldatro.FFmpegWrapper
+{
+    [Serializable]
+    public class RtpPacketizerReadPacketQueueException : DifferentPublishException
+    {
+        public RtpPacketizerReadPacketQueueException(string clientIp, int clientPort, Exception inner)
+            : base(string.Format(ErrorMessages.RtpPacketizerReadPacketQueueException, clientIp, clientPort), inner)
+        {
+            publishVariant = PublishVariants.PublishOnce;
+        }
+        protected RtpPacketizerReadPacketQueueException(SerializationInfo info, StreamingContext context)
+            : base(info, context) { }
+    }
+}

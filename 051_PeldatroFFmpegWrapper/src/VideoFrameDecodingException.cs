@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.Serialization;
+
+using Peldatro.DifferentPublishExceptions;
+using FFmpeg57;
+
+namespace Peldatro.FFmpegWrapper
+{
+    [Serializable]
+    public class VideoFrameDecodingException : DifferentPublishException
+    {
+        public VideoFrameDecodingException(int beforeSize, Exception inner = default)
+                    : base(string.Format(ErrorMessages.VideoFrameDecodingException, beforeSize), inner)
+        {
+            publishVariant = PublishVariants.PublishOnce;
+        }
+        public VideoFrameDecodingException(int beforeSize, int afterSize, Exception inner = default)
+            : base(string.Format(ErrorMessages.VideoFrameDecodingExceptionEx, beforeSize, afterSize), inner)
+        {
+            publishVariant = PublishVariants.PublishOnce;
+        }
+        protected VideoFrameDecodingException(SerializationInfo info, StreamingContext context)
+                    : base(info, context) { }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+
+namespace Peldatro.BDSeries
+{
+    class B89X3218WasherOptions
+    {
+        public B89X3218WasherEnabled Enabled { get; set; }
+        public int WasherOnDelay { get; set; }
+        public int WiperOnDelay { get; set; }
+        public int WashingDuration { get; set; }
+
+        public B89X3218WasherOptions(B89X3218WasherEnabled enabled, int washerOnDelay, int wiperOnDelay, int washingDuration)
+        {
+            Enabled = enabled;
+            WasherOnDelay = washerOnDelay;
+            WiperOnDelay = wiperOnDelay;
+            WashingDuration = washingDuration;
+        }
+
+        public static B89X3218WasherOptions Parse(Hashtable table)
+        {
+            B89X3218WasherEnabled en;
+            int x, x1, x2;
+
+            var key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWasherEnabled.ToLower();
+            if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), out en)))
+                return null;
+
+            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWasherOnDelay.ToLower();
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x)))
+                return null;
+
+            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWiperOnDelay;
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x1)))
+                return null;
+
+            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWashingDuration;
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x2)))
+                return null;
+
+            return new B89X3218WasherOptions(en, x, x1, x2);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Peldatro
+{
+    public interface ISafeDisposable : IDisposable
+    {
+        bool IsDisposed { get; }
+        object DisposeLockObject { get; }
+    }
+}

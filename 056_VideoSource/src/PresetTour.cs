@@ -1,0 +1,9 @@
+namespace VideoSource {
+    /// <summary>
+    /// Chooses between a single preset and a tour.
+    /// </summary>
+    public  enum PresetTour {
+        preset = 0,
+        tour = 1
+    }
+}

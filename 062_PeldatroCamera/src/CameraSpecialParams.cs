@@ -1,0 +1,53 @@
+using System;
+using Peldatro.DevComponents.DotNetBar.Controls;
+using System.Windows.Forms;
+using VideoSource;
+
+namespace Peldatro.Camera
+{
+    [Serializable]
+    public class CameraSpecialParams : ICloneable
+    {
+        public string OutPinsCloseHotKey { get; set; } = String.Empty;
+        public int OutPinsCloseTimeout { get; set; } = 10;
+        public VideoStreamDisplayState StreamDisplayState { get; set; } = VideoStreamDisplayState.FULL;
+        public ImageCrop IsImageCropEnabled { get; set; } = ImageCrop.OFF;
+
+        public void CopyValues(CameraSpecialParams param)
+        {
+            this.OutPinsCloseHotKey = param.OutPinsCloseHotKey;
+            this.OutPinsCloseTimeout = param.OutPinsCloseTimeout;
+            this.StreamDisplayState = param.StreamDisplayState;
+            this.IsImageCropEnabled = param.IsImageCropEnabled;
+        }
+
+        public Object Clone()
+        {
+            var camethod = new CameraSpecialParams();
+            camethod.OutPinsCloseHotKey = OutPinsCloseHotKey;
+            camethod.OutPinsCloseTimeout = OutPinsCloseTimeout;
+            camethod.StreamDisplayState = StreamDisplayState;
+            camethod.IsImageCropEnabled = IsImageCropEnabled;
+
+            return camethod;
+        }
+    }
+
+    public class ProgramDelayParam
+    {
+        /// <summary>
+        /// Полученный sender события
+        /// </summary>
+        public object Sender { get; set; }
+
+        /// <summary>
+        /// Данные события
+        /// </summary>
+        public AlarmStatusChangedArgs Args { get; set; }
+
+        /// <summary>
+        /// 0based id детектора в камере
+        /// </summary>
+        public int numMotionDetector = 0;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Peldatro.Camera
+{
+    public class CmnOptions
+    {
+        public int AdaptersCount { get; set; }
+
+        public CmnAdapterModel AdaptersModel { get; set; }
+    }
+}

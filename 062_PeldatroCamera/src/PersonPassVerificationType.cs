@@ -1,0 +1,36 @@
+using System;
+
+namespace Peldatro.Camera
+{
+	/// <summary>
+	/// Тип авторизации
+	/// </summary>
+	[Flags]
+	public enum PersonPassVerificationType
+	{
+        /// <summary>
+        /// Тип не определён
+        /// </summary>
+        Undefined = 0,
+        /// <summary>
+        /// Лицо
+        /// </summary>
+        Face = 0x01,
+        /// <summary>
+        /// Карта
+        /// </summary>
+        Card = 0x02,
+        /// <summary>
+        /// QR
+        /// </summary>
+        QR = 0x04,
+        /// <summary>
+        /// Маска
+        /// </summary>	
+        Mask = 0x100,
+        /// <summary>
+        /// Температура
+        /// </summary>
+        Temperature = 0x200,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Вызывается после смены плеера
+    /// </summary>
+    public delegate void PlayerTypeChangedHandler(IAMCamera sender);
+}

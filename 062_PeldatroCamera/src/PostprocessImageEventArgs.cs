@@ -1,0 +1,7 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Вызывается при загрузке очередного изображения в постобработке
+    /// </summary>
+    public delegate void PostprocessImageHandler(object sender, Peldatro.Player.PostprocessImageEventArgs args);
+}

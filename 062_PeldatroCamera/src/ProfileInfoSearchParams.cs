@@ -1,0 +1,153 @@
+using System;
+using System.Text;
+using Peldatro.AudioVideoFormats;
+
+namespace Peldatro.Camera
+{
+    [Serializable]
+    public class ProfileInfoSearchParams
+    {
+		public String ProfileKey { get; set; }
+
+		public class PriorityFields
+		{
+		    public ushort ProfileKey { get; set; }
+            public ushort VideoFormat { get; set; }
+            public ushort Resolution { get; set; }
+
+			public PriorityFields()
+			{
+                Resolution = 100;
+                VideoFormat = 200;
+                //ушло вниз, высший приоритет :: после возможности переключения между последним профилем (EPTZ) и
+                // выбранным профилем (по профиль кей) в интерфейсе пользователя!
+                ProfileKey = 400;
+			}
+
+		    #region Diff/Comparing methods and props
+
+			public static bool operator == (PriorityFields left, PriorityFields right)
+			{
+                if (Object.Equals(left, null) || Object.Equals(right, null))
+                    return Object.Equals(left, right);
+
+                return left.Equals(right);
+			}
+
+			public static bool operator !=(PriorityFields left, PriorityFields right)
+			{
+                return !(left == right);
+			}
+
+            public override int GetHashCode()
+            {
+                return ProfileKey.GetHashCode() ^
+                    VideoFormat.GetHashCode() ^
+                    Resolution.GetHashCode();
+            }
+
+            public override bool Equals(object obj)
+            {
+                return !Object.Equals(obj, null) && ((obj.GetHashCode() == GetHashCode()));
+            }
+
+			#endregion
+		}
+
+		/// <summary>
+		/// Формат сжатия видео
+		/// </summary>
+		public StreamFormat VideoFormat { get; set; }
+
+        /// <summary>
+        /// Разрешение восстанавливаемых файлов
+        /// </summary>
+        public VideoResolution Resolution { get; set; }
+
+		public PriorityFields Priority { get; protected set; }
+
+		public ProfileInfoSearchParams()
+		{
+			VideoFormat = StreamFormat.Unknown;
+			Priority = new PriorityFields();
+		}
+
+		#region Diff/Comparing methods and props
+
+		public static bool operator ==(ProfileInfoSearchParams left, ProfileInfoSearchParams right)
+		{
+            if (Object.Equals(left, null) || Object.Equals(right, null))
+                return Object.Equals(left, right);
+
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(ProfileInfoSearchParams left, ProfileInfoSearchParams right)
+		{
+            return !(left == right);
+		}
+
+		public virtual uint GetSumPriorityFields()
+		{
+            ushort x = 0;
+			if (VideoFormat != StreamFormat.Unknown)
+				x += Priority.VideoFormat;
+
+			if (Resolution != null)
+				x += Priority.Resolution;
+
+		    return x;
+		}
+
+        public override int GetHashCode()
+        {
+            int hashCode = 0;
+
+            if (ProfileKey != null)
+                hashCode ^= ProfileKey.GetHashCode();
+
+            hashCode ^= VideoFormat.GetHashCode();
+
+            if (Resolution != null)
+                hashCode ^= Resolution.GetHashCode();
+
+            if (Priority != null)
+                hashCode ^= Priority.GetHashCode();
+
+            return hashCode;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return !Object.Equals(obj, null) && ((obj.GetHashCode() == GetHashCode()));
+        }
+
+		#endregion
+
+
+        #region Info funcs
+
+        public virtual string GetDetailedInformation()
+        {
+            var propertyFormat = "  {0}: {1}" + Environment.NewLine;
+            
+            var sb = new StringBuilder(50);
+            sb.AppendLine(Environment.NewLine + "{");
+            if (ProfileKey != null)
+                sb.AppendFormat(propertyFormat, Messages.ProfileKey, ProfileKey);
+
+            if (VideoFormat != StreamFormat.Unknown)
+                sb.AppendFormat(propertyFormat, Messages.VideoFormat, VideoFormat.ToString());
+
+            if (Resolution != null)
+                sb.AppendFormat(propertyFormat, Messages.Resolution, Resolution.Representation);
+
+            sb.Append("}");
+
+            return sb.ToString();
+
+        }
+
+        #endregion
+	}
+}

@@ -1,0 +1,4 @@
+namespace Peldatro.Camera
+{
+	public delegate void SaveSettingsFinishCallBack();
+}

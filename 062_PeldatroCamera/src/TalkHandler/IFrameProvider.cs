@@ -1,0 +1,9 @@
+using System;
+
+namespace Peldatro.Camera.TalkHandler
+{
+    public interface IFrameProvider : IDisposable
+    {
+        event EventHandler<FrameProvidedArgs> FrameProvided;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Вызывается при остановке ptz-обхода
+    /// </summary>
+    public delegate void TourStopedHandler(IAMCamera sender);
+}

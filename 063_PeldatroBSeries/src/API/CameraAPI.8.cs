@@ -1,0 +1,774 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Timers;
+using Peldatro.AlarmListeners;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.BSeries.Support;
+using Peldatro.Camera;
+using Peldatro.Camera.DirectAccess;
+using Peldatro.Camera.DirectAccess.BitStreamSignalState;
+using Peldatro.Camera.Methods;
+using Peldatro.Camera.Settings;
+using Peldatro.Camera.Settings.SettingsDeserialize;
+using Peldatro.Camera.Settings.SettingsSet;
+using Peldatro.Camera.TalkHandler;
+using Peldatro.Camera.Video;
+using Peldatro.Camera.Video.Profiles;
+using Peldatro.Camera.Video.Resolutions;
+using Peldatro.Core;
+using Peldatro.NetworkDeviceInfo;
+using Peldatro.Player;
+using Peldatro.WebSourceView;
+using iMotionDetection;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using VideoSource;
+
+namespace Peldatro.BSeries.API
+{
+    public partial class CameraAPI :
+        BSeriesBaseCamera,
+        IAPITransmittedParameters
+    {
+        #region Members
+        #region Service Members
+        [NonSerialized]
+        protected readonly object audioLockObject = new object();
+
+        [NonSerialized]
+        private readonly object cameraSourceDiscLockObj = new object();
+
+        Regex datetimeTemplate = new Regex(
+            @"^(?<month>\d{1,2})\s(?<day>\d{1,2})\,\s(?<year>\d{4})\s*(?<hour>\d{1,2}):(?<minutes>\d{1,2}):(?<seconds>\d{1,2})*\s(?<ntp>\d{2})*\s(?<server>[\w'.']{1,})",
+            RegexOptions.Compiled);
+        #endregion
+        #endregion
+
+
+        #region Additional Methods
+        public override Peldatro.Player.IAMPlayer GetVideoPlayer()
+        {
+            GroundPlayer result = null;
+            try
+            {
+                DateTime startMoment = DateTime.Now;
+                while (VideoStreamState == CameraStream.StreamState.STREAM_STATE_CONNECTING
+                    || VideoStreamState == CameraStream.StreamState.STREAM_STATE_PAUSED)
+                {
+                    Thread.Sleep(100);
+                    var delta = DateTime.Now - startMoment;
+                    if (delta.TotalSeconds > 10)
+                    {
+                        break;
+                    }
+                }
+
+                if (VideoStreamState == CameraStream.StreamState.STREAM_STATE_CONNECTING)
+                {
+                    throw new UnknownStreamParamException(_conString);
+                }
+
+                RefreshAvailableProfiles();
+                var opt = ((BSeriesProfile)profiles.Current).ProfileOptions;
+
+                var titleSource = IsHardwareTitleUsing ? null : specificParams.textOverlay;
+                UpdateStreamInfo(opt);
+
+                result = new GroundPlayer(_conString, streamInfo,
+                    IsAudioOn || IsTalkOn,
+                    (SpecialParams.IsImageCropEnabled & ImageCropModes.Enabled) == ImageCropModes.Enabled,
+                    titleSource);
+                if ((_FirmwareVersion != null) && (_FirmwareVersion < BCamModels.FirmwareVersion3Gen))
+                {
+                    result.IsActualResolutionVariable = true;
+                }
+            }
+            catch (ThreadAbortException)
+            {
+            }
+            catch (VideoPlayerInitException ex)
+            {
+                throw ex;
+            }
+            catch (Exception ex)
+            {
+                throw new VideoPlayerInitException(_conString, ex);
+            }
+            return result;
+        }
+
+        public override Peldatro.Camera.IAMRecorder GetRecorder()
+        {
+            bool _hasIntercom = _camModel.In("B1710");
+            return new RecorderAPI(this, true, isAudioEnabled, _hasIntercom);
+        }
+
+        public override IAMDefaultConnectOptions GetDefaultConnectOptions()
+        {
+            var def_str = new ConString();
+            def_str.ip = "192.168.0.99";
+            def_str.port = (ushort)(BCamModels.IsSMSeries(CamModel) ? 80 : 5000);
+            def_str.HttpPort = (ushort)80;
+            def_str.RtspPort = 554;
+            def_str.login = "admin";
+            def_str.password = "admin";
+
+            var conOpts = new DefaultConnectOptions();
+            ((IAMDefaultConnectOptions)conOpts).DefaultConString = def_str;
+
+            return conOpts;
+        }
+
+        public override void SetDefaultParameter(bool saveNetworkSettings = false, bool waitForAvialability = true)
+        {
+            CheckSecurityLevel(sl => sl == Camera.UserSecurityLevelType.SecurityLevel1_Administrator_full_privileges, true);
+            HttpWebRequest webRequest = null;
+            CameraResponse response = null;
+            try
+            {
+                var fac = saveNetworkSettings ? "factorydefault_cgi" : "hardfactorydefault_cgi";
+                webRequest = HttpSource.GetWebRequest($"http://{_conString.HttpHost}/cgi-bin/{fac}?user={_conString.login}&pwd={_conString.password}",
+                    _conString, NetworkTimeouts, true, true);
+                response = new CameraResponse(webRequest, null, 0, true);
+                if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
+                {
+                    throw new SetDefaultCameraParameterException(_conString);
+                }
+
+                var defCreds = GetDefaultConnectOptions().DefaultConString;
+                if (saveNetworkSettings)
+                {
+                    _conString = (ConString)_conString.Clone();
+                    _conString.login = defCreds.login;
+                    _conString.password = defCreds.password;
+                }
+                else if (!CamSupportFunctions.DHCPOnByDefault)
+                {
+                    _conString = defCreds;
+                }
+
+                networkSettings.infoFilled = false;
+                networkSettings.networkFilled = saveNetworkSettings;
+
+                if (waitForAvialability)
+                {
+                    if (status == ConStatus.CONNECTED || status == ConStatus.ERROR_OCCURED)
+                    {
+                        _needReboot = true;
+                        DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
+                        _needReboot = false;
+                    }
+                }
+                else if (status == ConStatus.CONNECTED || status == ConStatus.ERROR_OCCURED)
+                    Disconnect();
+            }
+            catch (ThreadAbortException)
+            {
+                //skip
+            }
+            catch (Exception ex)
+            {
+                if (webRequest != null) webRequest.Abort(response);
+                throw new SetDefaultCameraParameterException(_conString, ex);
+            }
+        }
+
+        public override HHERR_CODE Connect(ConString connectingParams)
+        {
+            if (connectingParams == null || string.IsNullOrEmpty(connectingParams.ip))
+            {
+                status = ConStatus.ERROR_CONN;
+                throw new ArgumentNullException(nameof(connectingParams));
+            }
+            if (status == ConStatus.CONNECTED && _conString.Equals(connectingParams))
+            {
+                return HHERR_CODE.S_OK;
+            }
+            if (status == ConStatus.BUSY)
+            {
+                _needConnectFl = true;
+                isReconnecting = true;
+                return HHERR_CODE.S_FALSE;
+            }
+            else
+                status = isReconnecting ? ConStatus.RECONNECTING : ConStatus.CONNECTING;
+            
+            isReconnecting = false;
+
+            conString = connectingParams;
+            Thread.Sleep(500 * (int)_conString.channel);
+
+            try
+            {
+                if (!IsAccessibleCamera(true))
+                {
+                    _needConnectFl = true;
+                    status = ConStatus.ERROR_CONN;
+                    return HHERR_CODE.E_CONNECT_CAM;
+                }
+                var sysOpts = (BSeriesSystemOptions)GetSysConfig();
+                isIntermediateFirmware = IsIntermediateFirmware(sysOpts);
+                if (!isIntermediateFirmware)
+                {
+                    isNeedDeviceTypeChange = IsDeviceTypeChange(sysOpts);
+                    if (isNeedDeviceTypeChange)
+                    {
+                        if (PerformDeviceTypeChange(sysOpts))
+                        {
+                            status = ConStatus.CONNECTED;
+                            return HHERR_CODE.S_OK;
+                        }
+                        else
+                        {
+                            status = ConStatus.ERROR_CONN;
+                            return HHERR_CODE.S_FALSE;
+                        }
+                    }
+                }
+                FillCamInfo();
+                if (_conString.channel > channelNum)
+                {
+                    status = ConStatus.ERROR_CONN;
+                    return HHERR_CODE.WRONG_CHANNEL;
+                }
+                AlarmConnect();
+                base.Connect(_conString);
+                status = ConStatus.CONNECTED;
+            }
+            catch (ThreadAbortException)
+            {
+                return HHERR_CODE.S_FALSE;
+            }
+            catch (Exception ex)
+            {
+                _needConnectFl = true;
+                status = ConStatus.ERROR_CONN;
+                throw new CameraConnectionException(_conString.ip, _conString.login, ex);
+            }
+
+            awaitReconnectEvent.Set();
+            _needReconnect = false;
+            _needReboot = false;
+            _needConnectFl = false;
+            return HHERR_CODE.S_OK;
+        }
+
+        public override HHERR_CODE Disconnect() 
+        {
+            if (_status == ConStatus.DISCONNECTED) return HHERR_CODE.S_OK;
+
+            int errorCode = 0;
+            try
+            {
+                base.Disconnect();
+                if (isAudioEnabled)
+                {
+                    StopAudio();
+                }
+                if (isTalkEnabled)
+                {
+                    StopOutAudio();
+                }
+            }
+            catch (ThreadAbortException)
+            {
+                //skip
+            }
+            catch
+            {
+                ++errorCode;
+            }
+
+            try
+            {
+                cameraSourceDelete();
+            }
+            catch (ThreadAbortException)
+            {
+                //skip
+            }
+            catch
+            {
+                errorCode += 2;
+            }
+
+            try
+            {
+                AlarmDisconnect();
+            }
+            catch (ThreadAbortException)
+            {
+                //skip
+            }
+            catch
+            {
+                errorCode += 4;
+            }
+
+            if (!_needReboot)
+            {
+                try
+                {
+                    securityLevel = Camera.UserSecurityLevelType.Unknown;
+                    status = ConStatus.DISCONNECTED;
+                }
+                catch (ThreadAbortException)
+                {
+                    //skip
+                }
+                catch
+                {
+                    errorCode += 16;
+                }
+
+            }
+            profiles = null;
+            _ptzCtrl = null;
+
+            if (errorCode != 0)
+                throw new CamDisconnectException(_conString, new Exception("Error code: " + errorCode.ToString()));
+            return HHERR_CODE.S_OK;
+        }
+
+        public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
+        {
+            if (status == ConStatus.BUSY) return;
+
+            var isClosingConnection = (status == ConStatus.CONNECTED);
+            HttpWebRequest webRequest = null;
+            CameraResponse response = null;
+            if (sendRequestToDevice)
+            {
+                try
+                {
+                    webRequest = HttpSource.GetWebRequest($"http://{_conString.HttpHost}/cgi-bin/{"restart_cgi"}?user={_conString.login}&pwd={_conString.password}",
+                        _conString, NetworkTimeouts, true, true);
+                    response = new CameraResponse(webRequest, null, 0, true);
+                }
+                catch (ThreadAbortException)
+                {
+                    //skip
+                }
+                catch (Exception ex)
+                {
+                    if (webRequest != null) webRequest.Abort(response);
+                    throw new CameraRebootException(_conString, ex);
+                }
+            }
+            isReconnecting = (isClosingConnection && waitForAvialability);
+            if (isReconnecting)
+            {
+                DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
+            }
+            else if (isClosingConnection)
+            {
+                Disconnect();
+            }
+        }
+
+        protected override IIOControllerManager CreateIOControllerManagerImpl()
+        {
+            if (!Capabilities.IOControllerManagerSupported) return null;
+            return new IOControllerManagerCgi(this);
+        }
+
+        public override object Clone()
+        {
+            var res = new CameraAPI(this);
+            return res;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposed) return;
+            base.Dispose(disposing);
+
+            if (!disposed)
+            {
+                if (fileUploadProgressTimer != null)
+                {
+                    fileUploadProgressTimer.Stop();
+                    fileUploadProgressTimer.Dispose();
+                    fileUploadProgressTimer = null;
+                }
+
+                if (cameraSource != null)
+                {
+                    try
+                    {
+                        cameraSource.CameraStreamStateChanged -= CameraStreamStateChanged;
+                        cameraSource.NewFrame -= newFrameReceived;
+
+                        cameraSource.SignalToStop();
+                        cameraSource.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                        //skip
+                    }
+                    finally
+                    {
+                        cameraSource = null;
+                    }
+                }
+                if (talkHandler != null)
+                {
+                    talkHandler.AsyncError -= talkHandler_AsyncError;
+                    talkHandler.RawFrameReceived -= talkHandler_RawFrameReceived;
+                    talkHandler.Dispose();
+                    talkHandler = null;
+                }
+
+                _ptzCtrl = null;
+
+                disposed = true;
+            }
+        }
+        #endregion
+
+        #region Constructors
+        public CameraAPI(string camModel = null)
+            : base(camModel)
+        {
+        }
+
+        protected CameraAPI(BSeriesBaseCamera value)
+            : base(value)
+        {
+        }
+
+        public CameraAPI(ConString connectionString)
+            : base(connectionString)
+        {
+        }
+
+        public CameraAPI(DeviceInfo deviceInfo, uint channel)
+            : base(deviceInfo, channel)
+        {
+        }
+
+        public CameraAPI(ConString connectionString, uint channelNum, DVS_MACHINE_TYPE deviceType, CameraNetworkSettings networkSettings, int deviceID)
+            : base(connectionString, channelNum, deviceType, networkSettings, deviceID)
+        {
+        }
+
+#pragma warning disable CS3009 // Отсутствует CLS-совместимость
+        public CameraAPI(SerializationInfo info, StreamingContext context)
+#pragma warning restore CS3009 // Отсутствует CLS-совместимость
+            : base(info, context)
+        {
+        }
+        #endregion
+    }
+
+    [Serializable]
+    public class DeviceDK103M : CameraAPI
+    {
+        #region Constants
+        private const int multiUserMaxTalkDurationMs = 90000;
+        #endregion
+
+        #region Fields
+        private bool _isMultiUserMode = false;
+
+        [NonSerialized]
+        private System.Timers.Timer _multiUserTalkModeTimeoutTimer;
+        #endregion
+
+        #region Properties
+        public bool IsMultiUserMode
+        {
+            get { return _isMultiUserMode; }
+            set
+            {
+                _isMultiUserMode = value;
+            }
+        }
+        #endregion
+
+        #region Methods
+        protected override IIOControllerManager CreateIOControllerManagerImpl()
+        {
+            if (!Capabilities.IOControllerManagerSupported) return null;
+            return new IOControllerManagerDK103M(this);
+        }
+
+        public override HHERR_CODE Connect(ConString connectingParams)
+        {
+            _isMultiUserMode = false;
+            return base.Connect(connectingParams);
+        }
+
+        protected override BaseAlarmListener GetInputAlarmListener(InputDetectorProtocol protocol, PinOptions sensorConfig, bool allowMerging = true)
+        {
+            return base.GetInputAlarmListener(protocol, sensorConfig, false);
+        }
+
+        protected override void AlarmOnOff(object sender, AlarmStatusChangedArgs args)
+        {
+            if (args.AlarmType == AlarmType.IntercomCall)
+            {
+                _isMultiUserMode = args.AlarmIndex != 0;
+            }
+            base.AlarmOnOff(sender, args);
+        }
+
+        public override int StartOutAudio(IFrameProviderFactory frameProviderFactory = null)
+        {
+            var res = base.StartOutAudio(frameProviderFactory);
+
+            if (_isMultiUserMode)
+            {
+                if (_multiUserTalkModeTimeoutTimer == null)
+                {
+                    _multiUserTalkModeTimeoutTimer = new System.Timers.Timer(multiUserMaxTalkDurationMs);
+                    _multiUserTalkModeTimeoutTimer.AutoReset = false;
+                    _multiUserTalkModeTimeoutTimer.Elapsed += multiUserTalkModeTimeoutTimer_Elapsed;
+                }
+
+                _multiUserTalkModeTimeoutTimer.Stop();
+                _multiUserTalkModeTimeoutTimer.Start();
+            }
+
+            return res;
+        }
+
+        public override int StopOutAudio()
+        {
+            if (((IOControllerManagerDK103M)IOControllerManager).IsClosingMultidoorOutputContact)
+            {
+                return 0;
+            }
+
+            if (_multiUserTalkModeTimeoutTimer != null)
+            {
+                _multiUserTalkModeTimeoutTimer.Stop();
+            }
+
+            bool wasInAudio = isAudioEnabled;
+            var res = base.StopOutAudio();
+            isAudioEnabled = wasInAudio;
+            return res;
+        }
+
+        public int StartOutAudioSilent()
+        {
+            lock (audioLockObject)
+            {
+                if (status != ConStatus.CONNECTED) return -1;
+                RegulateAudioOnState();
+                if (_needReboot || status == ConStatus.BUSY) return 0;
+
+                if (talkHandler == null)
+                {
+                    talkHandler = new TalkHandlerSDK(conString);
+                    talkHandler.SetFrameProviderFactory(new EmptyFrameProviderFactory());
+                    talkHandler.AsyncError += talkHandler_AsyncError;
+                }
+
+                talkHandler.Start(streamInfo);
+                isTalkEnabled = true;
+                return 0;
+            }
+        }
+
+        private void multiUserTalkModeTimeoutTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            try
+            {
+                if (_multiUserTalkModeTimeoutTimer != null)
+                {
+                    _multiUserTalkModeTimeoutTimer.Stop();
+                }
+                OnAsyncCallException(this, new ExceptionDescription("multiUserTalkModeTimeoutTimer_Elapsed",
+                    new TalkTimedOutException(conString, multiUserMaxTalkDurationMs)));
+            }
+            catch (Exception ex)
+            {
+                ExceptionManager.Publish(new TalkStopByTimeoutException(conString, multiUserMaxTalkDurationMs, ex));
+            }
+        }
+
+        private void talkHandler_AsyncError(object sender, TalkHandlerErrorEventArgs e)
+        {
+            OnAsyncCallException(this, new ExceptionDescription("talkHandler_AsyncError",
+                new TalkProcessException(conString, e.Error)));
+        }
+
+        public override object Clone()
+        {
+            var res = new DeviceDK103M(this);
+            return res;
+        }
+        #endregion
+
+        #region Constructors
+        public DeviceDK103M(ConString connectionString)
+            : base(connectionString)
+        {
+        }
+
+        protected DeviceDK103M(BSeriesBaseCamera value)
+            : base(value)
+        {
+        }
+
+        public DeviceDK103M(DeviceInfo deviceInfo, uint channel)
+            : base(deviceInfo, channel)
+        {
+        }
+
+        public DeviceDK103M(ConString connectionString, uint channelNum, DVS_MACHINE_TYPE deviceType, CameraNetworkSettings networkSettings, int deviceID)
+            : base(connectionString, channelNum, deviceType, networkSettings, deviceID)
+        {
+        }
+
+#pragma warning disable CS3009 // Отсутствует CLS-совместимость
+        public DeviceDK103M(SerializationInfo info, StreamingContext context)
+#pragma warning restore CS3009 // Отсутствует CLS-совместимость
+            : base(info, context)
+        {
+        }
+        #endregion
+
+        #region IDisposable overriden
+        protected override void Dispose(bool disposing)
+        {
+            if (_multiUserTalkModeTimeoutTimer != null)
+            {
+                try
+                {
+                    _multiUserTalkModeTimeoutTimer.Stop();
+                    _multiUserTalkModeTimeoutTimer.Dispose();
+                }
+                catch
+                {
+                    //skip
+                }
+
+                _multiUserTalkModeTimeoutTimer = null;
+            }
+
+            base.Dispose(disposing);
+        }
+        #endregion
+    }
+
+    [Serializable]
+    public class DeviceDKS : CameraAPI
+    {
+
+        public override IAMSysOptions GetSysConfig()
+        {
+            //Determining firmware version and general device info
+            var result = (BSeriesSystemOptions)base.GetSysConfig();
+
+            //Determining MC version
+            string intercomFirmwareVersion = "";
+            try
+            {
+                var intercom_cgi_request = new IntercomCgiRequest(_conString, NetworkTimeouts);
+                intercomFirmwareVersion = intercom_cgi_request.GetMCFirmwareVersion();
+            }
+            catch (Exception ex)
+            {
+                ExceptionManager.Publish(new CameraParamsReceptionException(_conString, "GetSysConfig",
+                    ex, "", DifferentPublishExceptions.PublishVariants.OnlyToMonitoring));
+            }
+            if (!string.IsNullOrEmpty(intercomFirmwareVersion))
+            {
+                result.ControllerFirmwareVersion = intercomFirmwareVersion;
+            }
+            return result;
+        }
+
+        public override PinOptions GetSensorConfig()
+        {
+            var result = base.GetSensorConfig();
+            result.EnabledAll = true;
+            return result;
+        }
+
+        private static string mcFirmwareFileExt = ".fm";
+        private static string mainFirmwareFilesExt = ".udx";
+
+
+        public override void UpdateFirmware(string fullPath, CancellationTokenSource cancelSource = null, bool checkFirmware = true)
+        {
+            TimeSpan backupRebootInterval = _rebootInterval;
+            if ((Path.GetExtension(fullPath) == mainFirmwareFilesExt && Path.GetFileNameWithoutExtension(fullPath).ToLower().Contains("part2")) ||
+                Path.GetExtension(fullPath) == mcFirmwareFileExt)
+            {
+                _rebootInterval = TimeSpan.FromSeconds(80);
+            }
+            try
+            {
+                base.UpdateFirmware(fullPath, cancelSource, true);
+            }
+            finally
+            {
+                _rebootInterval = backupRebootInterval;
+            }
+        }
+
+        public override void UploadFile(FileInfo fileInfo,
+            CancellationTokenSource cancelSource = null,
+            string requestStr = null)
+        {
+            if (fileInfo.Extension == mcFirmwareFileExt)
+            {
+                if (string.IsNullOrEmpty(requestStr))
+                {
+                    requestStr = $"http://{_conString.HttpHost}/cgi-bin/{"intercom_cgi"}?action={"upgrade"}";
+                }
+                base.UploadFile(fileInfo, cancelSource, requestStr);
+            }
+            else base.UploadFile(fileInfo, cancelSource, requestStr);
+        }
+
+        public override CheckFirmwareStates CheckFirmwareModel(string fullPath)
+        {
+            var result = base.CheckFirmwareModel(fullPath);
+            return result;
+        }
+
+        public override object Clone()
+        {
+            var res = new DeviceDKS(this);
+            return res;
+        }
+
+        #region Constructors
+        public DeviceDKS(ConString connectionString)
+            : base(connectionString)
+        {
+        }
+
+        protected DeviceDKS(BSeriesBaseCamera value)
+            : base(value)
+        {
+        }
+
+        public DeviceDKS(DeviceInfo deviceInfo, uint channel)
+            : base(deviceInfo, channel)
+        {
+        }
+
+        public DeviceDKS(ConString connectionString, uint channelNum, DVS_MACHINE_TYPE deviceType, CameraNetworkSettings networkSettings, int deviceID)
+            : base(connectionString, channelNum, deviceType, networkSettings, deviceID)
+        {
+        }
+#pragma warning disable CS3009 // Отсутствует CLS-совместимость
+        public DeviceDKS(SerializationInfo info, StreamingContext context)
+#pragma warning restore CS3009 // Отсутствует CLS-совместимость 
+            : base(info, context)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using VideoSource;
+
+namespace Peldatro.BSeries.API
+{
+    public interface IAPITransmittedParameters : ITransmittedParameters
+    {
+        INetworkTimeoutAggregator NetworkTimeouts { get; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+
+using log4net;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using Peldatro.Camera;
+using Peldatro.AlarmListeners.BSeries;
+using Peldatro.AlarmListeners;
+
+namespace Peldatro.BSeries
+{
+  public class BSeriesHighTemperatureDetectorAlarm : FaceDetectorAlarm
+  {
+    public BSeriesHighTemperatureDetectorAlarm(AlarmType alarmType, IAMCamera camera, Microsoft.Extensions.Logging.ILogger logger) : base(alarmType, camera, logger) { }
+
+    protected override Type GetAlarmListenerType()
+    {
+      if (!Camera.Capabilities.Alarms.HighTemperatureDetectorSupported) return null;
+      return typeof(AlarmListenerTFR);
+    }
+
+    protected override BaseAlarmListener CreateAlarmListenerImpl()
+    {
+      if (!Camera.Capabilities.Alarms.HighTemperatureDetectorSupported) return null;
+      return new AlarmListenerTFR(Camera.conString, AlarmType.HighTemperatureDetector);
+    }
+  }
+}

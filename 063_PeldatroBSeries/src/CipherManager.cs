@@ -1,0 +1,114 @@
+using Peldatro.Camera;
+using Peldatro.Camera.Settings;
+using Peldatro.BSeries.API;
+using System.Collections.Generic;
+using System.Threading;
+using System;
+
+namespace Peldatro.BSeries
+{
+    class CipherManager : BaseSettingsManager, ICipherManager
+    {
+        public CipherManager(IAMCamera camera) : base(camera)
+        {
+        }
+
+        public void SetCipher(CipherSettings set, int index, CancellationToken cancelToken = default(CancellationToken))
+        {
+            var request = new CipherCgiRequest(camera.conString, camera.NetworkTimeouts);
+
+            try
+            {
+                request.SetCipherAsync(set, index, cancelToken).Wait();
+            }
+            catch (AggregateException ex) when (ex.CheckInnerException(e => e is CameraParamsSetException))
+            {
+                // some devices reject posting a cipher when a cipher already exists at that index
+
+                bool retried = false;
+                try
+                {
+                    if (request.ListCipherAsync(cancelToken).Result.ContainsKey(index))
+                    {
+                        request.DeleteCipherAsync(index, cancelToken).Wait();
+                        request.SetCipherAsync(set, index, cancelToken).Wait();
+                        retried = true;
+                    }
+                }
+                catch
+                {
+                }
+
+                if (!retried)
+                {
+                    if (ex.InnerExceptions.Count > 1)
+                    {
+                        throw;
+                    }
+                    throw ex.InnerException;
+                }
+            }
+            catch (AggregateException ex)
+            {
+                if (ex.InnerExceptions.Count > 1)
+                {
+                    throw;
+                }
+                throw ex.InnerException;
+            }
+        }
+
+        public Dictionary<int, CipherSettings> ListCiphers(CancellationToken cancelToken = default(CancellationToken))
+        {
+            var request = new CipherCgiRequest(camera.conString, camera.NetworkTimeouts);
+
+            try
+            {
+                return request.ListCipherAsync(cancelToken).Result;
+            }
+            catch (AggregateException ex)
+            {
+                if (ex.InnerExceptions.Count > 1)
+                {
+                    throw;
+                }
+                throw ex.InnerException;
+            }
+        }
+
+        public void DeleteCipher(int index, CancellationToken cancelToken = default(CancellationToken))
+        {
+            var request = new CipherCgiRequest(camera.conString, camera.NetworkTimeouts);
+
+            try
+            {
+                request.DeleteCipherAsync(index, cancelToken).Wait();
+            }
+            catch (AggregateException ex)
+            {
+                if (ex.InnerExceptions.Count > 1)
+                {
+                    throw;
+                }
+                throw ex.InnerException;
+            }
+        }
+
+        public int GetKeyStringLength(CipherType type)
+        {
+            switch (type)
+            {
+                case CipherType.KeyboardCode:
+                    return 12;
+                case CipherType.Hash:
+                case CipherType.Md5:
+                    return 32;
+                case CipherType.Uid:
+                default:
+                    break;
+            }
+
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Peldatro.BSeries
+{
+    internal enum DeviceType
+    {
+        CameraSDK,
+        CameraAPI,
+        CameraZenroRel,
+        DeviceDK103M,
+        DeviceDKS,
+        DeviceTFR
+    }
+}

@@ -1,0 +1,4 @@
+namespace Peldatro.BSeries
+{
+    public delegate void DeviceTypeChangeEventHandler(object sender, DeviceTypeChangeEventArgs e);
+}

@@ -1,0 +1,12 @@
+using Peldatro.Resources;
+
+namespace Peldatro.BSeries
+{
+    public enum EncoderMode
+    {
+        [Name("Refl_Quality")]
+        Quality,
+        [Name("Refl_Speed")]
+        Speed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Peldatro.BSeries.SDK
+{
+    internal enum ScheduleTypes
+    {
+        RecordSchedule,
+        TimerVideoSchedule,
+        TimerSnapSchedule
+    }
+}

@@ -1,0 +1,8 @@
+namespace Peldatro.BSeries
+{
+    public enum StreamType
+    {
+        Main,
+        Alternative
+    }
+}

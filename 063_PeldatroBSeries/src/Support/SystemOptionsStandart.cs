@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
+
+namespace Peldatro.BSeries.Support
+{
+    public sealed class SystemOptionsStandart
+    {
+        public int TVSystemDefault { get; private set; }
+        public NET_PROTOCOL_TYPE TransportProtocolTypeDefault { get; private set; }
+
+        public string TVSystemAvailable { get; private set; }
+        public List<NET_PROTOCOL_TYPE> TransportProtocolTypeAvailable { get; private set; }
+
+        public bool TVSystemSupported { get; private set; }
+
+        private void SetDefaultValue(int tvSystem)
+        {
+            TVSystemDefault = tvSystem;
+        }
+
+        private void SetAvailableValue(string tvSystem)
+        {
+            TVSystemAvailable = tvSystem;
+        }
+
+        private void SetSupportedValue(bool tvSystem)
+        {
+            TVSystemSupported = tvSystem;
+        }
+
+
+        public static SystemOptionsStandart Distribute(String camModel, BSeriesFirmwareVersion firmwareVersion = null)
+        {
+            SystemOptionsStandart systemOptionsStandart = new SystemOptionsStandart();
+            systemOptionsStandart.TransportProtocolTypeAvailable = new List<NET_PROTOCOL_TYPE>();
+            if (!string.IsNullOrEmpty(camModel) && camModel.In(BCamModels.B1012, BCamModels.B1014, BCamModels.B1018))
+            {
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(
+                    NET_PROTOCOL_TYPE.HTTP);
+            }
+            else
+            {
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.HTTP);
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.TCP);
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.UDP);
+            }
+            if ((BCamModels.IsB1210Series(camModel) || BCamModels.IsB1510Series(camModel) || BCamModels.IsB1710Series(camModel)) && (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_1_6_18) ||
+                (BCamModels.IsB2520Series(camModel) || BCamModels.IsB2530Series(camModel) || (BCamModels.IsB2710Series(camModel) && (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_0_4_17)) || BCamModels.Is5350Series(camModel) || camModel == BCamModels.B57_30RW || camModel == BCamModels.DP303M || camModel == BCamModels.B4230RVZ || camModel == BCamModels.B4230RCVZ || camModel == BCamModels.DSN06PS || camModel == BCamModels.B2230_LP || camModel == BCamModels.S06N || camModel == BCamModels.DS07P_LP || camModel == BCamModels.BV2720RZKE || camModel == BCamModels.BVA1306MPA))
+            {
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(
+                    NET_PROTOCOL_TYPE.RTSP);
+            }
+            systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.HTTP;
+
+            switch (camModel)
+            {
+                case BCamModels.B1011:
+                case BCamModels.B1012:
+                case BCamModels.B1014:
+                case BCamModels.B101P:
+                case BCamModels.B102S:
+                case BCamModels.B10xx:
+                case BCamModels.B130:
+                case BCamModels.B2230:
+                case BCamModels.B2230_LP:
+                case BCamModels.B2230RVZ:
+                case BCamModels.B2250:
+                case BCamModels.B23510Z20:
+                case BCamModels.B4230:
+                case BCamModels.B55_3:
+                case BCamModels.B55_3H:
+                case BCamModels.B55_5H:
+                case BCamModels.B5650:
+                case BCamModels.B9xx:
+                case BCamModels.DS03MP:
+                case BCamModels.DK103P:
+                case BCamModels.B85_20H:
+                case BCamModels.B85_20H2:
+                case BCamModels.B85_54_x_IP2:
+                case BCamModels.B96_30H:
+                    if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_1_4_18)
+                    {
+                        systemOptionsStandart.SetSupportedValue(false);
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
+                    }
+                    else
+                    {
+                        systemOptionsStandart.SetSupportedValue(true);
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    }
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+                case BCamModels.B4230RVZ:
+                case BCamModels.B4230RCVZ:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+                case BCamModels.DK103M:
+                    if (firmwareVersion != null && firmwareVersion.Platform == 17)
+                    {
+                        systemOptionsStandart.SetSupportedValue(true);
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    }
+                    else if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_1_4_18)
+                    {
+                        systemOptionsStandart.SetSupportedValue(false);
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
+                    }
+			        else
+			        {
+				        systemOptionsStandart.SetSupportedValue(true);
+				        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+			        }
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+                case BCamModels.B57_30RW:
+                case BCamModels.NK54140R2:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+
+                case BCamModels.B850102S:
+                case BCamModels.B89L2_5230Z40:
+                case BCamModels.DKS15100:
+                case BCamModels.DKS15120:
+                case BCamModels.DKS15121:
+                case BCamModels.DKS15374:
+                case BCamModels.DKS1510x_rev22:
+                case BCamModels.DKS1512x_rev22:
+                case BCamModels.DKS1510x_rev221:
+                case BCamModels.DKS1512x_rev221:
+                case BCamModels.DKS1510x_rev321:
+                case BCamModels.DKS1512x_rev321:
+                case BCamModels.DKS15374rev43:
+                case BCamModels.DKS15103rev52701:
+                case BCamModels.DKS15123rev52701:
+                case BCamModels.DKS15123rev52703:
+                case BCamModels.DKS15133rev52701:
+                case BCamModels.DKS15133rev52703:
+                case BCamModels.DKS15103Erev52901:
+                case BCamModels.DKS15123Erev52901:
+                case BCamModels.DKS15123Erev52903:
+                case BCamModels.DKS15133Erev52901:
+                case BCamModels.DKS15133Erev52903:
+                case BCamModels.DKS15103rev53101:
+                case BCamModels.DKS15123rev53101:
+                case BCamModels.DKS15123rev53102:
+                case BCamModels.DKS15133rev53101:
+                case BCamModels.DKS15133rev53102:
+                case BCamModels.DKS15103Erev53301:
+                case BCamModels.DKS15123Erev53301:
+                case BCamModels.DKS15123Erev53302:
+                case BCamModels.DKS15133Erev53301:
+                case BCamModels.DKS15133Erev53302:
+                case BCamModels.DKS15103rev53701:
+                case BCamModels.DKS15123rev53701:
+                case BCamModels.DKS15123rev53702:
+                case BCamModels.DKS15133rev53701:
+                case BCamModels.DKS15133rev53702:
+                case BCamModels.DKS15103Erev53901:
+                case BCamModels.DKS15123Erev53901:
+                case BCamModels.DKS15123Erev53902:
+                case BCamModels.DKS15133Erev53901:
+                case BCamModels.DKS15133Erev53902:
+                case BCamModels.DKS15105rev55685:
+                case BCamModels.DKS15125rev55685:
+                case BCamModels.DKS15125rev55682:
+                case BCamModels.DKS15135rev55685:
+                case BCamModels.DKS15135rev55682:
+                case BCamModels.DKS20210rev541:
+                case BCamModels.DKS20210rev5410:
+                case BCamModels.DKS20210Erev5430:
+                case BCamModels.DKS20210rev5470:
+                case BCamModels.DKS20210Erev5490:
+                case BCamModels.DKS20210WIGrev54110:
+                case BCamModels.DKS20211rev54384:
+                case BCamModels.DKS20211rev54684:
+                case BCamModels.DKS20211rev56684:
+                case BCamModels.DKS85012xRev11:
+                case BCamModels.DKS85010xRev22:
+                case BCamModels.DKS85010xRev23:
+                case BCamModels.DKS85012xRev23:
+                case BCamModels.DKS85010xRev231:
+                case BCamModels.DKS85012xRev231:
+                case BCamModels.DKS850130Rev321:
+                case BCamModels.DKS850230Rev321:
+                case BCamModels.DKS850430Rev42:
+                case BCamModels.DKS850330Rev43:
+                case BCamModels.DKS850430Rev43:
+                case BCamModels.DKS910990Rev52:
+                case BCamModels.DKS978968Rev52821:
+                case BCamModels.DKS15198Rev53312:
+                case BCamModels.DKS961981_rev5_3_7_0_2:
+                case BCamModels.DKS977957_rev5_2_3_9_3:
+                case BCamModels.DKS977957_rev5_5_3_9_2:
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+                case BCamModels.DKS15104rev52681:
+                case BCamModels.DKS15124rev52681:
+                case BCamModels.DKS15124rev52683:
+                case BCamModels.DKS15134rev52681:
+                case BCamModels.DKS15134rev52683:
+                case BCamModels.DKS850330rev42:
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    break;
+                case BCamModels.AD103IPP:
+                case BCamModels.AD209IP:
+                case BCamModels.ADDI06P_3L:
+                case BCamModels.DS05MP:
+                case BCamModels.DS06:
+                case BCamModels.DS06M:
+                case BCamModels.DSN23215P:
+                case BCamModels.DSN23215PS:
+                case BCamModels.S03M:
+                case BCamModels.S06A:
+                case BCamModels.S06P:
+                case BCamModels.S06M:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
+                    break;
+                case BCamModels.S06N:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
+                    break;
+                case BCamModels.DSN06PS:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
+                    break;
+                case BCamModels.BVA1306MPA:
+                case BCamModels.DP303M:
+                case BCamModels.DS85006MP:
+                case BCamModels.DS07P_LP:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
+                    break;
+                case BCamModels.DS06APLUS:
+                    systemOptionsStandart.SetSupportedValue(true);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    if (firmwareVersion != null && firmwareVersion.Platform == 25)
+                    {
+                        if (firmwareVersion >= new BSeriesFirmwareVersion("3.1.0.0.1.25"))
+                        {
+                            systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                            systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
+                        }
+                        else
+                        {
+                            systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                            systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
+                        }
+                    }
+                    else
+                    {
+                        systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                        systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
+                    }
+                    break;
+
+                default:
+                    systemOptionsStandart.SetSupportedValue(false);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    break;
+            }
+
+            return systemOptionsStandart;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peldatro.BSeries.ZenroRel
+{
+    public enum ScheduleTypesZenroRel
+    {
+        RecordPermanentSend = 0,
+        RecordMotionSend = 1,
+        RecordInputSend = 2,
+        RecordPirSend = 4
+    }
+}

@@ -1,0 +1,7 @@
+namespace Peldatro.ApplicationEnviroment
+{
+    /// <summary>
+    /// The hotkey is passed as text rather than a ShorticutKeys value.
+    /// </summary>
+    public delegate bool UserShortcutPressedHandler( string hotkey );
+}

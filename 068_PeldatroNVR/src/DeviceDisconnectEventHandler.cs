@@ -1,0 +1,4 @@
+namespace Peldatro.NVR
+{
+    public delegate void DeviceDisconnectEventHandler(object sender, DeviceDisconnectEventArgs args);
+}

@@ -1,0 +1,7 @@
+namespace Peldatro.CamManager
+{
+    /// <summary>
+    /// Called when network scan is finished
+    /// </summary>
+    public delegate void SearchEnded();
+}

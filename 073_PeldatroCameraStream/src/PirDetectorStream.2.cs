@@ -1,0 +1,5 @@
+namespace Peldatro.CameraStream
+{
+    public delegate void PirDetectorPacketReceivedHandler(object sender, PirDetectorPacketReceivedArgs args);
+
+}

@@ -1,0 +1,15 @@
+namespace Peldatro.CameraStream
+{
+    /// <summary>
+    /// Состояние потока
+    /// </summary>
+    public enum StreamState
+    {
+        Starting = 0,
+        Started = 1,
+        Stopped = 2,
+        Undefined = 3,
+        Changed = 4,
+        NoData = 5
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.Serialization;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+
+namespace Peldatro
+{
+    [Serializable]
+    public class HexRepresentationToByteException : BaseApplicationException
+    {
+        /// <summary>
+        /// Input text is put into the message so the failing string is visible in logs.
+        /// </summary>
+        public HexRepresentationToByteException(string represenatation)
+            : base(String.Format(ErrorMessages.HexRepresentationToByteException, represenatation))
+        {
+        }
+
+        /// <summary>
+        /// Used when parsing fails; the inner exception keeps the conversion error.
+        /// </summary>
+        public HexRepresentationToByteException(string represenatation, Exception inner)
+            : base(String.Format(ErrorMessages.HexRepresentationToByteException, represenatation), inner)
+        {
+        }
+
+        /// <summary>
+        /// Serialization constructor required by the Serializable attribute.
+        /// </summary>
+        protected HexRepresentationToByteException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }    
+    }
+}

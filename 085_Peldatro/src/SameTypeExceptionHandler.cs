@@ -1,0 +1,104 @@
+using System;
+using System.Reflection;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using log4net;
+
+namespace Peldatro
+{
+    /// <summary>
+    /// Обработчик ошибок одного типа.
+    /// </summary>
+    public class SameTypeExceptionHandler
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        private Func<Exception, Exception> createFirstEceptionFunction;
+        private Func<string, int, string> createLogMessageFunction;
+        private Exception collectedException;
+        private int collectedExceptionTotal;
+
+        /// <summary>
+        /// Конструктор с параметрами.
+        /// </summary>
+        /// <param name="createFirstEceptionFunction">Функция, возвращающая тип исключения для отправки в ExceptionManager,
+        /// при первом улавливании исключения.</param>
+        /// <param name="createLogMessageFunction">Функция, возвращающая текст для записи в лог, при последующих перехватах
+        /// исключений, одного типа.</param>
+        public SameTypeExceptionHandler(Func<Exception, Exception> createFirstEceptionFunction, Func<string, int, string> createLogMessageFunction)
+        {
+            this.createFirstEceptionFunction = createFirstEceptionFunction;
+            this.createLogMessageFunction = createLogMessageFunction;
+        }
+
+        /// <summary>
+        /// Выполняет обработку ошибки.
+        /// </summary>
+        public void HandleException(Exception exception)
+        {
+            // A new series starts on the first exception or when the type changes; an exception of
+            // the same type only increments the repeat counter.
+            if (collectedException == null || (collectedException != null && exception.GetType() != collectedException.GetType()))
+            {
+                // Reset logs the repeats of the previous type before that type is replaced.
+                // Example: three IOExceptions followed by a TimeoutException publish the first
+                // IOException, log a count of 2, then publish the TimeoutException.
+                Reset();
+
+                if (createFirstEceptionFunction != null)
+                {
+                    Exception publicException = createFirstEceptionFunction.Invoke(exception);
+                    if (publicException != null)
+                    {
+                        try
+                        {
+                            // Failures of the publisher are swallowed so that reporting an error
+                            // cannot raise a new one inside error handling.
+                            ExceptionManager.Publish(publicException);
+                        }
+                        catch
+                        {
+
+                        }
+                    }
+
+                }
+                // The first exception is stored even when nothing was published, so later
+                // same-type ones are still counted.
+                collectedException = exception;
+            }
+            else
+            {
+                collectedExceptionTotal++;
+            }
+        }
+
+        /// <summary>
+        /// Записывает в лог сведения о повторных исключениях данного типа
+        /// и сбрасывает накопленное состояние.
+        /// </summary>
+        public void Reset()
+        {
+            // Nothing is logged if only the first exception occurred: the count excludes it, so 0
+            // means no repeats.
+            if (collectedException != null && collectedExceptionTotal > 0 && createLogMessageFunction != null)
+            {
+                string logMessage = createLogMessageFunction.Invoke(collectedException.Message, collectedExceptionTotal);
+                if (!string.IsNullOrEmpty(logMessage))
+                {
+                    try
+                    {
+                        // Logging failures are ignored; the state is cleared below either way.
+                        log.Warn(logMessage);
+                    }
+                    catch
+                    {
+
+                    }
+                }
+            }
+
+            collectedException = null;
+            collectedExceptionTotal = 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Peldatro.RTP
+{
+	public interface IRtpParticipant
+	{
+		event EventHandler<SendPacketToClientErrorEventArgs> SendPacketToClientError;
+	}
+}

@@ -1,0 +1,4 @@
+namespace Peldatro.RTP
+{
+    public delegate bool NewRTPPacketHandler(RTPPacket packet);
+}

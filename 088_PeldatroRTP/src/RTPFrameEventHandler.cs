@@ -1,0 +1,4 @@
+namespace Peldatro.RTP
+{
+	public delegate void RTPFrameEventHandler(object sender, RTPFrame frame);
+}

@@ -1,0 +1,4 @@
+namespace Peldatro.RTP
+{
+	public delegate void RtpFrameReceiveDelegate(object sender, RtpFrameReceiveEventArgs args);
+}
