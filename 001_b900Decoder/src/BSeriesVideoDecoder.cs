@@ -442,14 +442,14 @@ namespace b900Decoder
                 switch (frameExtVHead.szFrameInfo.nVideoEncodeType)
                 {
                     case (uint)ENCODE_VIDEO_TYPE.MJPEG_CMP:
-                        this.nativeVideoFormat = StreamFormat.SF_MJPEG;
+                        this.nativeVideoFormat = StreamFormat.MJPEG;
                         break;
                     case (uint)ENCODE_VIDEO_TYPE.H264_CMP:
-                        this.nativeVideoFormat = StreamFormat.SF_H264;                        
+                        this.nativeVideoFormat = StreamFormat.H264;                        
                         break;
                     case (uint)ENCODE_VIDEO_TYPE.JPEG_CMP:
 
-                        this.nativeVideoFormat = StreamFormat.DVR_JPEG;
+                        this.nativeVideoFormat = StreamFormat.MJPEG;
                         break;
 
                     case (uint)ENCODE_VIDEO_TYPE.NORMAL_CMP_CBR:
@@ -457,10 +457,10 @@ namespace b900Decoder
                         this.nativeVideoFormat = StreamFormat.SF_YUV;
                         break;
                     case (uint)ENCODE_VIDEO_TYPE.MPEG4_CMP:
-                        this.nativeVideoFormat = StreamFormat.DVR_MPEG4;
+                        this.nativeVideoFormat = StreamFormat.MPEG4;
                         break;
                     default:
-                        this.nativeVideoFormat = StreamFormat.DVR_MPEG4;
+                        this.nativeVideoFormat = StreamFormat.MPEG4;
                         break;
                 }
             }

@@ -44,7 +44,7 @@ namespace b900Decoder
             }
         }
 
-        public override VideoSource.VideoResolution OverlayResolution
+        public override Peldatro.AudioVideoFormats.VideoResolution OverlayResolution
         {
             get
             {
@@ -56,7 +56,7 @@ namespace b900Decoder
         }
 
         public VideoDecoder(
-            VideoSource.StreamFormat videoFormat,
+            Peldatro.AudioVideoFormats.StreamFormat videoFormat,
             int width,
             int height,
             CommonPixelFormat dstPixelFormat)
@@ -90,7 +90,7 @@ namespace b900Decoder
                 // whatever was already built.
                 switch (videoFormat)
                 {
-                    case VideoSource.StreamFormat.H265:
+                    case Peldatro.AudioVideoFormats.StreamFormat.H265:
                         decoder = new VideoCodecs.H265Decoder(width, height);
                         break;
                     default:
@@ -98,7 +98,7 @@ namespace b900Decoder
                 }
 
                 сolorSpaceConverter = new ColorSpaceConverter(
-                            new VideoSource.VideoResolution(width, height),
+                            new Peldatro.AudioVideoFormats.VideoResolution(width, height),
                             CapturedPixelFormat.ToFFmpeg52PixelFormat(),
                             dstPixelFormat.ToFFmpeg52PixelFormat());
             }
@@ -138,9 +138,9 @@ namespace b900Decoder
                 this.dstPixelFormat = dstPixFormat;
 
                 сolorSpaceConverter.InitSwsScale(
-                            new VideoSource.VideoResolution(dstWidth, dstHeight),
+                            new Peldatro.AudioVideoFormats.VideoResolution(dstWidth, dstHeight),
                             dstPixFormat.ToFFmpeg52PixelFormat(),
-                            new VideoSource.VideoResolution(displayedAreaSize.Width, displayedAreaSize.Height),
+                            new Peldatro.AudioVideoFormats.VideoResolution(displayedAreaSize.Width, displayedAreaSize.Height),
                             CapturedPixelFormat.ToFFmpeg52PixelFormat());
             }
         }

@@ -68,7 +68,7 @@ namespace b900Player
         public b900Player()
         {
             _playerId = InitPlayerSDK.Instance.GetPlayerID();
-            _status = PlayerStatus.Closed;
+            _status = PlayerStatus.Stop;
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace b900Player
         public b900Player(IAMVideoOptions opt, StreamInfo streamInfo)
         {
             _playerId = InitPlayerSDK.Instance.GetPlayerID();
-            _status = PlayerStatus.Closed;
+            _status = PlayerStatus.Stop;
         }
         #endregion
 
@@ -106,7 +106,7 @@ namespace b900Player
         /// </summary>
         public override void Start()
         {
-            _status = PlayerStatus.Playing;
+            _status = PlayerStatus.Play;
         }
 
         /// <summary>
@@ -157,9 +157,9 @@ namespace b900Player
             try
             {
                 // Frames arriving while paused are dropped without reaching the decoder.
-                if (_status == PlayerStatus.Paused)
+                if (_status == PlayerStatus.Pause)
                     return;
-                _status = PlayerStatus.Playing;
+                _status = PlayerStatus.Play;
                 var frame = (b900Frame)frameData;
 
                 // Reads the frame header straight from the unmanaged buffer; ContentPtr must point
@@ -191,9 +191,9 @@ namespace b900Player
             try
             {
                 // From Closed, Pause only records the Paused state and makes no native call.
-                if (_status == PlayerStatus.Closed || (_status == PlayerStatus.Paused))
+                if (_status == PlayerStatus.Stop || (_status == PlayerStatus.Pause))
                 {
-                    _status = PlayerStatus.Paused;
+                    _status = PlayerStatus.Pause;
                     return;
                 }
                 if (_channelOpened)
@@ -203,7 +203,7 @@ namespace b900Player
                     _channelOpened = false;
                 }
 
-                _status = PlayerStatus.Paused;
+                _status = PlayerStatus.Pause;
             }
             catch (AccessViolationException e)
             {
@@ -226,7 +226,7 @@ namespace b900Player
             {
                 // Before init, or while already playing, only a redraw is requested and the state
                 // is left as it is.
-                if ((_status == PlayerStatus.Playing) || !_isInit)
+                if ((_status == PlayerStatus.Play) || !_isInit)
                 {
                     ExecPlayer.HH5PLAYER_UpDateImage((ushort)_playerId);
                     return;
@@ -241,7 +241,7 @@ namespace b900Player
                     _channelOpened = true;
                 }
                 ExecPlayer.HH5PLAYER_UpDateImage((ushort)_playerId);
-                _status = PlayerStatus.Playing;
+                _status = PlayerStatus.Play;
             }
             catch (AccessViolationException e)
             {
@@ -259,7 +259,7 @@ namespace b900Player
 
         public override void Stop()
         {
-            _status = PlayerStatus.Closed;
+            _status = PlayerStatus.Stop;
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace b900Player
                     }
                 }
                 rc = ExecPlayer.HH5PLAYER_SetDisplayhWnd((ushort)_playerId, handle);
-                _status = PlayerStatus.Playing;
+                _status = PlayerStatus.Play;
                 if (!_channelOpened)
                 {
                     rc = ExecPlayer.HH5PLAYER_OpenStream((ushort)_playerId);
@@ -356,7 +356,7 @@ namespace b900Player
                     out dataOfImagePtr,
                     out length);
 
-                if (result == HHERR_CODE.HHERR_NONE && length > 0)
+                if (result == HHERR_CODE.HHERR_NOERROR && length > 0)
                 { 
                     var dataOfImage = new byte[length];
                     // The native buffer is copied into managed memory before decoding; this method

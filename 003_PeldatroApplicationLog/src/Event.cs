@@ -3,36 +3,6 @@ using System;
 namespace Peldatro.ApplicationLog
 {
 	/// <summary>
-	/// Kinds of application event; the order fixes each member's numeric value, so new members
-	/// belong before Empty only if stored numbers need not match.
-	/// </summary>
-	public enum EventType
-	{
-		CamVideoLoss,
-		CamConnection,
-		CamNetworkErr,
-		System,
-		CamMotionAlarm,
-		CamSensorAlarm,
-		CallButton,
-		CamAudioMotionAlarm,
-		UserAction,
-		TestEvent,
-    All,
-    CamAuth,
-    GroupFirmwareUpdateStart,
-    GroupFirmwareUpdateFinish,
-    CamFirmwareUpdateStart,
-    CamFirmwareUpdateFinish,
-    TemplateLoadingStart,
-    TemplateLoadingFinish,
-    CamResetSettings,
-    CamReboot,
-    SettingsEvent,
-    ZenrorelCheckConnection,
-		Empty
-	}
-	/// <summary>
 	/// Handler signature used to pass an application event to listeners.
 	/// </summary>
 	public delegate void AppEvent( IAMAppEvent Event );

@@ -56,7 +56,7 @@ namespace Peldatro.ApplicationLog
                 {
                     if (LogLog.IsDebugEnabled)
                     {
-                        LogLog.Debug(ClassName + ": " + MethodInfo.GetCurrentMethod().Name + "(\"" + fileName + "\")");
+                        LogLog.Debug(typeof(ExRollingFileAppender), ClassName + ": " + MethodInfo.GetCurrentMethod().Name + "(\"" + fileName + "\")");
                     }
 
                     var fileList = new List<FileInfo>();
@@ -78,7 +78,7 @@ namespace Peldatro.ApplicationLog
                     {
                         foreach (var file in fileList)
                         {
-                            LogLog.Debug(ClassName + ": Found file [" + file.FullName + "]");
+                            LogLog.Debug(typeof(ExRollingFileAppender), ClassName + ": Found file [" + file.FullName + "]");
                         }
                     }
 
@@ -97,7 +97,7 @@ namespace Peldatro.ApplicationLog
 
                             if (LogLog.IsDebugEnabled)
                             {
-                                LogLog.Debug(ClassName + ": Deleted file [" + file.FullName + "]");
+                                LogLog.Debug(typeof(ExRollingFileAppender), ClassName + ": Deleted file [" + file.FullName + "]");
                             }
                         }
                         catch (Exception ex)

@@ -95,7 +95,7 @@ namespace Peldatro.BSeries.CamSettings
                 local_ip = Marshal.StringToHGlobalAnsi(localIP);
                 HHERR_CODE ret = wrapperNetClient.HHNET_Startup(hNotifyWnd, nCommandID, 0, false, false, local_ip);
                 // Unlike the other Startup overload, this one throws on any error code.
-                if (ret != HHERR_CODE.HHNETERR_NOERROR)
+                if (ret != HHERR_CODE.HHERR_NOERROR)
                 {                    
                     throw new SDKFunctionCallException("HHNET_Startup", "", ret.ToString());
                 }
@@ -795,7 +795,7 @@ namespace Peldatro.BSeries.CamSettings
         [HandleProcessCorruptedStateExceptions]
         public static HHERR_CODE HHNET_SetServerConfig(IntPtr hServer, HHCMD_NET nConfigCommand, object config, int chNum)
         {
-            HHERR_CODE ret = HHERR_CODE.HHNETERR_NOERROR;
+            HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
             try
             {
                 // сетка через раз возвращает CorruptedStateException при операциях с SDK
@@ -1069,13 +1069,13 @@ namespace Peldatro.BSeries.CamSettings
 
                         // Success ends the retry loop. On a failure, the switch runs again and
                         // re-marshals config into a fresh buffer.
-                        if (ret == HHERR_CODE.HHNETERR_NOERROR) break;
-                        if (ret == HHERR_CODE.HHNETERR_WAITREPSON) Thread.Sleep(200);
+                        if (ret == HHERR_CODE.HHERR_NOERROR) break;
+                        if (ret == HHERR_CODE.hherr_code_needpolling) Thread.Sleep(200);
                     }
 
                     // The retries are used up, so the last error code becomes an exception instead
                     // of a return value.
-                    if (ret != HHERR_CODE.HHNETERR_NOERROR)
+                    if (ret != HHERR_CODE.HHERR_NOERROR)
                     {
                         throw new SDKFunctionCallException("HHNET_SetServerConfig", "", ret.ToString());
                     }
@@ -1135,7 +1135,7 @@ namespace Peldatro.BSeries.CamSettings
                     ret = wrapperNetClient.HHNET_TalkRequsest(server_ip, wServerPort, device_name, user_name, user_password, callback, pContext, out hTalk,
                         hNotifyWindow);
 
-                    if (ret == HHERR_CODE.HHNETERR_NOERROR)
+                    if (ret == HHERR_CODE.HHERR_NOERROR)
                     {
                         break;
                     }
@@ -1157,7 +1157,7 @@ namespace Peldatro.BSeries.CamSettings
 
                 // After the tries run out, the method throws, with the server IP and the code in
                 // the message.
-                if (ret != HHERR_CODE.HHNETERR_NOERROR)
+                if (ret != HHERR_CODE.HHERR_NOERROR)
                 {
                     throw new SDKFunctionCallException("HHNET_TalkRequsest", pServerIP, "code: " + ret.ToString());
                 }
@@ -1500,7 +1500,7 @@ namespace Peldatro.BSeries.CamSettings
                 ret = HHNET_TellFile(hFile, out readFileTime);
                 IntPtr readBuffer = Marshal.AllocHGlobal((int)(size * count));
 
-                if (ret == HHERR_CODE.HHNETERR_NOERROR)
+                if (ret == HHERR_CODE.HHERR_NOERROR)
                 {
                     // count and size are passed to the SDK in that order.
                     ret = wrapperNetClient.HHNET_ReadFile(hFile, count, size, readBuffer, out actureRead);
@@ -1521,7 +1521,7 @@ namespace Peldatro.BSeries.CamSettings
                     buffer = new byte[actureRead];
                 }
 
-                if (ret == HHERR_CODE.HHNETERR_NOERROR)
+                if (ret == HHERR_CODE.HHERR_NOERROR)
                 {
                     // The file pointer is moved to the start position plus the requested length,
                     // regardless of how many bytes actually came back. Example: a start of 1000
@@ -1534,7 +1534,7 @@ namespace Peldatro.BSeries.CamSettings
                     return ret;
                 }
 
-                if (ret != HHERR_CODE.HHNETERR_NOERROR)
+                if (ret != HHERR_CODE.HHERR_NOERROR)
                 {
                     buffer = null;
                     return ret;
@@ -1555,7 +1555,7 @@ namespace Peldatro.BSeries.CamSettings
                 buffer = null;
                 // If the failure happened after a successful step, it maps to CONNECTFAIL.
                 // Otherwise the last SDK error code is kept.
-                return ret == HHERR_CODE.HHNETERR_NOERROR ? HHERR_CODE.HHNETERR_CONNECTFAIL : ret;
+                return ret == HHERR_CODE.HHERR_NOERROR ? HHERR_CODE.HHNETERR_CONNECTFAIL : ret;
             }
         }
 
@@ -1594,7 +1594,7 @@ namespace Peldatro.BSeries.CamSettings
         /// <returns></returns>
         public static HHERR_CODE HHNET_ReadFirstFrame(IntPtr hFile, IntPtr readBuffer, out byte[] readData, ref long position, int filesize)
         {
-            HHERR_CODE ret = HHERR_CODE.HHNETERR_PARAM;
+            HHERR_CODE ret = HHERR_CODE.ERR_SDK_PARAM;
             long filepos = position;
 
             readData = null;
@@ -1637,7 +1637,7 @@ namespace Peldatro.BSeries.CamSettings
         /// <returns></returns>
         public static HHERR_CODE HHNET_ReadNextFrame(IntPtr hFile, IntPtr readBuffer, out byte[] readData, ref long position, int filesize)
         {
-            HHERR_CODE ret = HHERR_CODE.HHNETERR_PARAM;
+            HHERR_CODE ret = HHERR_CODE.ERR_SDK_PARAM;
             long filepos = position;
 
             readData = null;

@@ -114,7 +114,7 @@ namespace Peldatro.DirectDraw
         /// Создает объект вывода видеоизображения с помощью Direct3D.
         /// </summary>
         /// <param name="resolution">Разрешение выводимого видеоизображения</param>
-        public Direct3DDisplay(VideoSource.VideoResolution resolution)
+        public Direct3DDisplay(Peldatro.AudioVideoFormats.VideoResolution resolution)
             : base(resolution)
         {
             // IDs start at 0 and never repeat within a process. The log file below is named after
@@ -999,7 +999,7 @@ namespace Peldatro.DirectDraw
 
             for (int i = 0; i < resolution.Height; i++)
             {
-                VideoSource.ToolsClass.memcpy((int)curent_dst_ptr, (int)curent_src_ptr, src_stride);
+                VideoSource.ToolsClass.memcpy((IntPtr)curent_dst_ptr, (IntPtr)curent_src_ptr, src_stride);
                 curent_src_ptr += src_stride;
                 curent_dst_ptr += dst_stride;
             }

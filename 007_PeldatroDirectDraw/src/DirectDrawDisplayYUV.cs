@@ -34,7 +34,7 @@ namespace Peldatro.DirectDraw
 			pixelFormat = new PixelFormat();
 
 			pixelFormat.Yuv = true;
-			pixelFormat.FourCC = ToolsClass.MmioStringToFOURCC("YV12", 0);
+			pixelFormat.FourCC = AudioVideoFormats.FourCC.MmioStringToFOURCC("YV12", 0);
 			pixelFormat.FourCcIsValid = true;
 			pixelFormat.YuvBitCount = 12;
 		}

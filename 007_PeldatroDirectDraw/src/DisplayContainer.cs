@@ -396,7 +396,7 @@ namespace Peldatro.DirectDraw
                         {
                             break;
                         }
-                        ToolsClass.memcpy((int)dsti, (int)srci + offset, srcRect.Width * BytePerPixel);
+                        ToolsClass.memcpy((IntPtr)dsti, (IntPtr)(srci + offset), srcRect.Width * BytePerPixel);
                         srci += src_stride;
                         dsti += dst_stride;
                     }

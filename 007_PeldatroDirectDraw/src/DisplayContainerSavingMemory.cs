@@ -81,7 +81,7 @@ namespace Peldatro.DirectDraw
                     }
 
                     // Pointers are cast to int, so this only works in a 32-bit process.
-                    ToolsClass.memcpy((int)dst_row, (int)(src_row + srcRect.X * BytePerPixel), lineSizeForCopy);
+                    ToolsClass.memcpy((IntPtr)dst_row, (IntPtr)(src_row + srcRect.X * BytePerPixel), lineSizeForCopy);
                     src_row += src_stride;
                     dst_row += lineSizeForCopy;
 

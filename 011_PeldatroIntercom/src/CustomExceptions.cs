@@ -377,7 +377,7 @@ namespace Peldatro.Intercom
         /// A null wave format selects the message for audio content being absent; otherwise the
         /// read-failure message is used, with the same place, stream format and byte count.
         /// </summary>
-        public ReadAudioFileException(String place, WaveFormatEx waveFormat, VideoSource.StreamFormat streamFormat, Int64 totalBytes)
+        public ReadAudioFileException(String place, WaveFormatEx waveFormat, Peldatro.AudioVideoFormats.StreamFormat streamFormat, Int64 totalBytes)
             : base(
                 (waveFormat == null) ?
                     String.Format(
@@ -396,7 +396,7 @@ namespace Peldatro.Intercom
             this.publishVariant = PublishVariants.ManualPublish;
         }
 
-        public ReadAudioFileException(String place, WaveFormatEx waveFormat, VideoSource.StreamFormat streamFormat, Int64 totalBytes, Exception inner)
+        public ReadAudioFileException(String place, WaveFormatEx waveFormat, Peldatro.AudioVideoFormats.StreamFormat streamFormat, Int64 totalBytes, Exception inner)
             : base(
                 (waveFormat == null) ?
                     String.Format(

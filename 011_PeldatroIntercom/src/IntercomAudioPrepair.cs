@@ -119,7 +119,7 @@ namespace Peldatro.Intercom
 
             // Any one mismatch is enough: a codec other than PCMU, a different channel count,
             // sample width or rate, or a size at or over MaxUploadSize.
-            if (stream.AudioFormat != VideoSource.StreamFormat.SF_PCMU ||
+            if (stream.AudioFormat != Peldatro.AudioVideoFormats.StreamFormat.PCMU ||
                 stream.WaveFormat.nChannels != desiredChannels ||
                 stream.WaveFormat.wBitsPerSample != desiredBitsPerSample ||
                 stream.WaveFormat.nSamplesPerSec != desiredSamplesPerSec ||
@@ -265,14 +265,14 @@ namespace Peldatro.Intercom
                 inFrame = stream.GetFrameBlank();
                 // The first frame is read before the pipe is built, so MP4 codec extra data can be
                 // passed to the decoder in the input stream info.
-                getNextFrame = stream.GetFirstFrame(inFrame, FrameType.FRAME_TYPE_MEDIA);
+                getNextFrame = stream.GetFirstFrame(inFrame, FrameType.Audio);
                 if (inFrame is MP4Frame)
                 {
                     _inStreamInfo.AudioCodecExtraData = inFrame.AudioCodecExtraData;
                 }
                 // desired format
                 _outStreamInfo = new StreamInfo();
-                _outStreamInfo.AudioFormat = VideoSource.StreamFormat.SF_PCMU;
+                _outStreamInfo.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMU;
                 _outStreamInfo.AudioBitrate = (uint)(desiredBitsPerSample * desiredSamplesPerSec);
                 _outStreamInfo.AudioBitsPerSample = desiredBitsPerSample;
                 _outStreamInfo.AudioChannels = desiredChannels;
@@ -312,7 +312,7 @@ namespace Peldatro.Intercom
                             // negative array size.
                             outputFrame.Content = new byte[length > 0 ? length : 0];
                             Buffer.BlockCopy(preparedFrame, start, outputFrame.Content, 0, outputFrame.Content.Length);
-                            outputFrame.Type = FrameType.FRAME_TYPE_MEDIA;
+                            outputFrame.Type = FrameType.Audio;
                             outputFrame.FrameTime = inFrame.FrameTime;
                             outputFrame.TimeStamp = inFrame.TimeStamp;
                             _outAudioFrames.Add(outputFrame);
@@ -321,7 +321,7 @@ namespace Peldatro.Intercom
 
                     }
                     // goto next frame
-                    getNextFrame = stream.GetNextFrame(inFrame, FrameType.FRAME_TYPE_MEDIA);
+                    getNextFrame = stream.GetNextFrame(inFrame, FrameType.Audio);
                 }
                 // format-conversion-summary
                 CreateFormatConversionInfo();

@@ -59,7 +59,7 @@ namespace Peldatro.Intercom
         static void Main(string[] args)
         {
             BaseFrame.IsForcedGarbageCollectionDisabled = true;
-            Items.OemVersion = VersionItems.Peldatro_Ints;
+            Items.OemVersion = VersionItems.PeldatroIntercom;
             //----------------------------------//
             // Global preparations
             //----------------------------------//

@@ -382,7 +382,7 @@ namespace Peldatro.MotionDetection
         /// <summary>
         /// Gets or sets value of ResolutionBased.
         /// </summary>
-        public VideoSource.VideoResolution ResolutionBased { get; set; }
+        public Peldatro.AudioVideoFormats.VideoResolution ResolutionBased { get; set; }
 
         #endregion
 
@@ -476,7 +476,7 @@ namespace Peldatro.MotionDetection
             // A null resolution stays null in the copy; otherwise the copy gets its own instance.
             if (this.ResolutionBased != null)
             {
-                newConfig.ResolutionBased = (VideoSource.VideoResolution)this.ResolutionBased.Clone();
+                newConfig.ResolutionBased = (Peldatro.AudioVideoFormats.VideoResolution)this.ResolutionBased.Clone();
             }
 
             return newConfig;

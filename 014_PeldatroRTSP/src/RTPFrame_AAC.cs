@@ -114,7 +114,7 @@ namespace Peldatro.RTSP
             }
             catch (Exception ex)
             {
-                frameError.Add(new FrameDepacketizationException(connParams, VideoSource.StreamFormat.AudioAAC, timestamp, ex));
+                frameError.Add(new FrameDepacketizationException(connParams, Peldatro.AudioVideoFormats.StreamFormat.AAC, timestamp, ex));
             }
             finally
             {

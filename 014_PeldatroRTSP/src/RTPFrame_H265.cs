@@ -132,7 +132,7 @@ namespace Peldatro.RTSP
             }
             catch (Exception ex)
             {
-                frameError.Add(new FrameDepacketizationException(connParams, VideoSource.StreamFormat.H265, timestamp, ex));
+                frameError.Add(new FrameDepacketizationException(connParams, Peldatro.AudioVideoFormats.StreamFormat.H265, timestamp, ex));
             }
             finally
             {

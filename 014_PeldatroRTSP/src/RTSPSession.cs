@@ -234,12 +234,12 @@ namespace Peldatro.RTSP
         /// <summary>
         /// Формат видеопотока, полученный контроллером, с которым ведется работа
         /// </summary>
-        public VideoSource.StreamFormat VideoFormat
+        public Peldatro.AudioVideoFormats.StreamFormat VideoFormat
         {
             get 
             {
                 if (videoMedia == null)
-                    return VideoSource.StreamFormat.None;
+                    return Peldatro.AudioVideoFormats.StreamFormat.NONE;
                 return  videoMedia.Format;
             }
         }
@@ -324,12 +324,12 @@ namespace Peldatro.RTSP
         /// <summary>
         /// Формат аудиопотока, полученный контроллером, с которым ведется работа
         /// </summary>
-        public VideoSource.StreamFormat AudioFormat
+        public Peldatro.AudioVideoFormats.StreamFormat AudioFormat
         {
             get 
             {
                 if (audioMedia == null)
-                    return VideoSource.StreamFormat.None;
+                    return Peldatro.AudioVideoFormats.StreamFormat.NONE;
                 return audioMedia.Format;
             }
         }
@@ -481,7 +481,7 @@ namespace Peldatro.RTSP
         /// <summary>
         /// Разрешение видеопотока
         /// </summary>
-        public VideoSource.VideoResolution Resolution
+        public Peldatro.AudioVideoFormats.VideoResolution Resolution
         {
             get
             {

@@ -987,7 +987,7 @@ namespace Peldatro.RTSP
 
             // MJPEG frames are reassembled with a much smaller limit of pending frames (10 instead
             // of 100) before queues are cleared.
-            if (this.sessionVideoFormat == StreamFormat.MJPEG_STREAM)
+            if (this.sessionVideoFormat == StreamFormat.MJPEG)
             {
                 this.videoPoolMaxFrameCount = 10;
             }
@@ -1074,7 +1074,7 @@ namespace Peldatro.RTSP
                         }
                     }
                 }
-                else if (this.transportProtocolType == NET_PROTOCOL_TYPE.NET_RTP_TCP_AND_SERVER)
+                else if (this.transportProtocolType == NET_PROTOCOL_TYPE.TCP)
                 {
                     if (this.rtpVideoSession == null)
                     {
@@ -1356,7 +1356,7 @@ namespace Peldatro.RTSP
                 }
                 // Raised outside the queue lock so that handlers cannot block consumers of the
                 // queue.
-                this.OnRtpFrameReceive(videoFrame, FrameType.FRAME_TYPE_VIDEO);
+                this.OnRtpFrameReceive(videoFrame, FrameType.Video);
 
                 videoFrame = this.InternalGetCompleteVideoFrame();
             }
@@ -1387,13 +1387,13 @@ namespace Peldatro.RTSP
                     {
                         switch (this.sessionVideoFormat)
                         {
-                            case StreamFormat.VIDEO_H264:
+                            case StreamFormat.H264:
                                 frame = new RTPFrame_H264(this.conString, this.sps_nal_unit_content, this.pps_nal_unit_content);
                                 break;
-                            case StreamFormat.VIDEO_H265:
+                            case StreamFormat.H265:
                                 frame = new RTPFrame_H265(this.conString, this.sprop_max_don_diff);
                                 break;
-                            case StreamFormat.MJPEG_STREAM:
+                            case StreamFormat.MJPEG:
                                 frame = new RTPFrame_JPEG(this.conString);
                                 (frame as RTPFrame_JPEG).Jpeg_Header = this.jpeg_header;
                                 break;
@@ -1417,7 +1417,7 @@ namespace Peldatro.RTSP
 
             // A reused MJPEG frame gets the current header too, because the pool returns frames
             // whose content has been cleared.
-            if (frame != null && this.sessionVideoFormat == StreamFormat.MJPEG_STREAM)
+            if (frame != null && this.sessionVideoFormat == StreamFormat.MJPEG)
             {
                 (frame as RTPFrame_JPEG).Jpeg_Header = this.jpeg_header;
             }
@@ -1703,7 +1703,7 @@ namespace Peldatro.RTSP
                     Monitor.Exit(this.completeAudioQueue);
                 }
             }
-            this.OnRtpFrameReceive(frame, FrameType.FRAME_TYPE_AUDIO);
+            this.OnRtpFrameReceive(frame, FrameType.Audio);
             if(this.audioIncomeSemaphore != null)
             {
                 // One Release per queued frame lets a consumer wait once per frame; ClearQueues
@@ -1745,19 +1745,19 @@ namespace Peldatro.RTSP
                 {
                     switch (this.sessionAudioFormat)
                     {
-                        case StreamFormat.AUDIO_AAC:
+                        case StreamFormat.AAC:
                             {
                                 audioFrame = new RTPFrame_AAC(this.conString, this.sessionAudioMode);
                                 break;
                             }
-                        case StreamFormat.AUDIO_G726:
+                        case StreamFormat.G726:
                             {
                                 // The bitrate is read through the property so that it is fetched
                                 // lazily from the session when still zero.
                                 audioFrame = new RTPFrame_G726(this.conString, AudioBitrate);
                                 break;
                             }
-                        case StreamFormat.AUDIO_AMR:
+                        case StreamFormat.AMR:
                             {
                                 audioFrame = new RTPFrame_AMR(this.conString, this.AudioFormatSpecificParameters);
                                 break;

@@ -249,15 +249,15 @@ namespace Peldatro.RTSP
 
                         // Indices are recomputed from the start of the buffer each pass, because
                         // leftover data was moved to offset zero.
-                        startIndex = ToolsClass.Find(receiveBuffer, rtpDelimiter, 0, receivedBufferLength);
+                        startIndex = CollectionExtensions.Find(receiveBuffer, rtpDelimiter, 0, receivedBufferLength);
 
-                        int rtspMarkerIndex = ToolsClass.Find(receiveBuffer, rtspMarker, 0, receivedBufferLength);
+                        int rtspMarkerIndex = CollectionExtensions.Find(receiveBuffer, rtspMarker, 0, receivedBufferLength);
 
                         // Control text found before the first '$' is handled first; a '$' inside
                         // that text is not taken for a packet.
                         if ((rtspMarkerIndex > -1) && (rtspMarkerIndex < startIndex))
                         {
-                            int rtspEndMarkerIndex = ToolsClass.Find(receiveBuffer, rtspEndMarker, rtspMarkerIndex + rtspMarker.Length, receivedBufferLength - rtspMarkerIndex - rtspMarker.Length);
+                            int rtspEndMarkerIndex = CollectionExtensions.Find(receiveBuffer, rtspEndMarker, rtspMarkerIndex + rtspMarker.Length, receivedBufferLength - rtspMarkerIndex - rtspMarker.Length);
 
                             // No complete "\r\n\r\n" yet: wait for more data. The packet loop is
                             // skipped for this pass too.
@@ -295,7 +295,7 @@ namespace Peldatro.RTSP
                                         ExceptionManager.Publish(new TcpRtpPacketHeaderException(rtpServer, chunkId, chunkLen));
                                     }
                                     processedStartIndex = itemDataStart;
-                                    startIndex = ToolsClass.Find(receiveBuffer, rtpDelimiter, itemDataStart, receivedBufferLength - itemDataStart);
+                                    startIndex = CollectionExtensions.Find(receiveBuffer, rtpDelimiter, itemDataStart, receivedBufferLength - itemDataStart);
                                 }
                                 else
                                 {
@@ -351,7 +351,7 @@ namespace Peldatro.RTSP
 
                                         itemDataStart += chunkLen;
                                         processedStartIndex = itemDataStart;
-                                        startIndex = ToolsClass.Find(receiveBuffer, rtpDelimiter, itemDataStart, receivedBufferLength - itemDataStart);
+                                        startIndex = CollectionExtensions.Find(receiveBuffer, rtpDelimiter, itemDataStart, receivedBufferLength - itemDataStart);
                                     }
                                     else
                                     {

@@ -140,7 +140,7 @@ namespace Peldatro.UPnP
                 || (modelNumbers == null && (isOnlyOur == false || device.ManufacturerURL == ourManufacturerURL)))
           {
               UPnPDeviceInfo camera = new UPnPDeviceInfo(device.Description, device.FriendlyName, device.ManufacturerName, device.ManufacturerURL, device.ModelName, device.ModelNumber, device.ModelURL, device.PresentationURL, device.SerialNumber, device.UniqueDeviceName);
-              camera.Series = CamType.Ethernet;
+              camera.Series = CamType.Unknown;
               if (cameras != null)
                   cameras.Add(camera);
               // Handler failures leave as CallbackExecException. One already of that type is

@@ -224,8 +224,8 @@ namespace Peldatro.VideoCamRecord {
 								// talkback tasks, or for the main stream of an intercom.
 								item.Recorder.IsAudioInEnabled = deviceManager.Device.IsAudioOn;
 								item.Recorder.IsAudioOutEnabled
-									= item.RecordType == VideoSource.RecordType.OnlyTalkback
-										|| (item.RecordType == VideoSource.RecordType.OnlyMainStream
+									= item.RecordType == VideoSource.RecordType.DuplexAudioOn
+										|| (item.RecordType == VideoSource.RecordType.Input
 											&& deviceManager.Device.IsIntercom);
 								item.RecordManager.StartWork();
 							} catch (Exception ex) {
@@ -367,7 +367,7 @@ namespace Peldatro.VideoCamRecord {
 			// Swaps the two bytes of every 16-bit sample in place, so the caller's frame content
 			// is changed. Bytes 0x12 0x34 become 0x34 0x12. With an odd length the last byte is
 			// left as is.
-			if (frame.Type == FrameType.Audio && frame.EncodingType == VideoSource.StreamFormat.PCM) {
+			if (frame.Type == FrameType.Audio && frame.EncodingType == Peldatro.AudioVideoFormats.StreamFormat.PCM) {
 				//На случай прокачивания старых устройств, у которых натсройки меняются без рестарта. Т.е. при перезагрузке они все равно 16 бит
 				int intCount = frame.Content.Length / 2;
 				for (int i = 0; i < intCount; i++) {

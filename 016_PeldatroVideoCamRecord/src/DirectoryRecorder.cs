@@ -446,7 +446,7 @@ namespace Peldatro.VideoCamRecord
       /// <returns>Да/нет</returns>
       protected bool IsFormedGOPInPostbuffer(BaseFrame frame)
       {
-         return frame != null && IsPostbufferFilled(frame.FrameTime) && frame.Type == FrameType.I;
+         return frame != null && IsPostbufferFilled(frame.FrameTime) && frame.Type == FrameType.VideoI;
       }
 
       /// <summary>
@@ -520,7 +520,7 @@ namespace Peldatro.VideoCamRecord
          // Example: FileLength 5 min and a key frame every 2 s give files of 5 min to about 5 min
          // 2 s. After a write or close error the file is closed on the next frame of any type.
          return fileStatus == FileStatus.ClosingError || 
-            IsCurrentFileFull(frame.FrameTime) && frame.Type == FrameType.I;
+            IsCurrentFileFull(frame.FrameTime) && frame.Type == FrameType.VideoI;
       }
 
       /// <summary>

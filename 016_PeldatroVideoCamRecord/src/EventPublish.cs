@@ -48,13 +48,13 @@ namespace Peldatro.VideoCamRecord
                 case RecordType.Permanent:
                     retEvent = new PermanentRecordSropped(cameraInfo);
                     break;
-                case RecordType.Motion:
+                case RecordType.VideoMotionDetected:
                     retEvent = new RecordStoppedByMotion(cameraInfo);
                     break;
                 case RecordType.Schedule:
                     retEvent = new RecordStoppedBySchedule(cameraInfo);
                     break;
-                case RecordType.Sensor:
+                case RecordType.Input:
                     // A sensor trigger on an intercom device is logged as an intercom button
                     // event; other devices get the plain sensor event.
                     if (device.IsIntercom)
@@ -91,13 +91,13 @@ namespace Peldatro.VideoCamRecord
                 case RecordType.Permanent:
                     retEvent = new PermanentRecordStarted(cameraInfo);
                     break;
-                case RecordType.Motion:
+                case RecordType.VideoMotionDetected:
                     retEvent = new RecordStartedByMotion(cameraInfo);
                     break;
                 case RecordType.Schedule:
                     retEvent = new RecordStartedBySchedule(cameraInfo);
                     break;
-                case RecordType.Sensor:
+                case RecordType.Input:
                     if (device.IsIntercom)
                     {
                         retEvent = new RecordStartedByIntercomButton(cameraInfo);

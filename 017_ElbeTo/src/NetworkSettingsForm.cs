@@ -44,7 +44,7 @@ namespace ElbeTo
 						}
 						else
 						{
-							curTabPage = CreateTabPage(tabControl.TabPages[0], deviceInfo.MainNetworkInterfaceType == ConnectionType.LAN);
+							curTabPage = CreateTabPage(tabControl.TabPages[0], deviceInfo.MainNetworkInterfaceType == ConnectionType.Ethernet);
 						}
 
 						curTabPage.Text = deviceInfo.MainNetworkInterfaceType.ToString();
@@ -95,7 +95,7 @@ namespace ElbeTo
 						{
 							ip = deviceInfo.IPAddress,
 							port = (ushort)deviceInfo.DataPort
-						}, ex, Peldatro.DifferentPublishExceptions.PublishVariants.SendToLog);
+						}, ex, Peldatro.DifferentPublishExceptions.PublishVariants.Log);
 					}
 				}
 			}

@@ -51,9 +51,9 @@ namespace ElbeTo
                             break;
                         }
 
-                    case ConStatus.Disconnect:
-                    case ConStatus.AuthFail:
-                    case ConStatus.RebootFail:
+                    case ConStatus.Disconnected:
+                    case ConStatus.ConnectionError:
+                    case ConStatus.Rebooting:
                         {
                             deviceConnectEvent.Reset();
                             break;
@@ -100,7 +100,7 @@ namespace ElbeTo
                 }
 
                 // Always true here, since status was just checked to be Connected.
-                if (device.status != ConStatus.AuthFail)
+                if (device.status != ConStatus.ConnectionError)
                 {
                     operationState?.Invoke(Messages.Msg_DeviceRebooting);
 

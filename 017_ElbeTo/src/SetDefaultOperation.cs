@@ -42,12 +42,12 @@ namespace ElbeTo
         }
         switch ((ConStatus)status)
         {
-          case ConStatus.Set:
+          case ConStatus.Connected:
             deviceConnectEvent.Set();
             break;
-          case ConStatus.Disconnect:
-          case ConStatus.Reset:
-          case ConStatus.TryVideoSourceID:
+          case ConStatus.Disconnected:
+          case ConStatus.Reconnect:
+          case ConStatus.Connecting:
             deviceConnectEvent.Reset();
             break;
           default:
@@ -70,7 +70,7 @@ namespace ElbeTo
         {
           log.DebugFormat(LogMessages.Log_SetDeviceDefaultSettings, device.conString.ip, MACAddress.MacAddressToString(device.MacAddress, ":"));
         }
-        if (ConStatus.Set != device.status)
+        if (ConStatus.Connected != device.status)
         {
           if (null != operationState)
           {
@@ -82,7 +82,7 @@ namespace ElbeTo
           deviceConnectEvent.Wait(operationWaitCancelToken);
         }
 
-        if (ConStatus.Set != device.status)
+        if (ConStatus.Connected != device.status)
         {
           if (null != operationState)
           {

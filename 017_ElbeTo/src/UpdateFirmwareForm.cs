@@ -46,7 +46,7 @@ namespace ElbeTo {
             var deviceInfoList = deviceNode.GetDeviceInfo(false, true);
 
             foreach (DeviceInfo deviceInfo in deviceInfoList) {
-                if (deviceInfo.MainNetworkInterfaceType == ConnectionType.Lan) {
+                if (deviceInfo.MainNetworkInterfaceType == ConnectionType.Ethernet) {
                     // LAN addresses go to the front, so index 0, which Load selects, is a LAN
                     // address whenever one exists.
                     cbIPAddress.Items.Insert(0, deviceInfo.IPAddress);
@@ -194,7 +194,7 @@ namespace ElbeTo {
             deviceConStatus = (ConStatus)status;                
 
             switch ((ConStatus)status) {
-                case ConStatus.CONNECTED:
+                case ConStatus.Connected:
 
                 errorMessageText = "";
 
@@ -340,7 +340,7 @@ namespace ElbeTo {
 
                 messageText = "";
 
-                if (device.status == ConStatus.CONNECTED) {
+                if (device.status == ConStatus.Connected) {
                     isFirmwareUpgradeInProgress = true;
                     syncContext.Send(x => SetControlsEnabled(), null);
 
@@ -372,7 +372,7 @@ namespace ElbeTo {
                         // deviceConnectEvent is also set by device_AsyncCallException. Waking up
                         // therefore does not mean connected, and the status has to be checked
                         // after every Wait.
-                        if (deviceConStatus != ConStatus.CONNECTED) {
+                        if (deviceConStatus != ConStatus.Connected) {
                             messageText = Messages.Msg_FirmwareUpgradeFailure;
                             return;
                         }
@@ -382,7 +382,7 @@ namespace ElbeTo {
                         if (cbIpHold.Checked) {
                             // SetDefaultSettings swallows its own errors, so the connection is
                             // checked again before the network settings are pushed back.
-                            if (deviceConStatus != ConStatus.CONNECTED) {
+                            if (deviceConStatus != ConStatus.Connected) {
                                 messageText = Messages.Msg_FirmwareUpgradeFailure;
                                 return;
                             }
@@ -392,7 +392,7 @@ namespace ElbeTo {
                     }
 
                     if (!updateFirmwareWaitCancelToken.IsCancellationRequested) {
-                        if (deviceConStatus == ConStatus.CONNECTED) {
+                        if (deviceConStatus == ConStatus.Connected) {
                             messageText = Messages.Msg_FirmwareUpgradeSuccess;
                         } else {
                             // If the camera did not come back on its old connection, for example
@@ -631,14 +631,14 @@ namespace ElbeTo {
             // cancelled.
             deviceConnectEvent.Wait(updateFirmwareWaitCancelToken);
 
-            if (deviceConStatus != ConStatus.CONNECTED) {
+            if (deviceConStatus != ConStatus.Connected) {
                 messageText = Messages.Msg_FirmwareUpgradeFailure;
                 return false;
             }
 
             SetDefaultSettings();
 
-            if (deviceConStatus != ConStatus.CONNECTED) {
+            if (deviceConStatus != ConStatus.Connected) {
                 messageText = Messages.Msg_FirmwareUpgradeFailure;
                 return false;
             }
@@ -662,7 +662,7 @@ namespace ElbeTo {
 
         private void btFirmwareFileAdd_Click(object sender, EventArgs e) {
             try {
-                if (device != null && device.status == ConStatus.CONNECTED) {
+                if (device != null && device.status == ConStatus.Connected) {
                     FirmwareFileType[] firmwareFileTypes = device.GetFirmwareFileTypes();
 
                     if (firmwareFileTypes == null || firmwareFileTypes.Length == 0) {
@@ -904,9 +904,9 @@ namespace ElbeTo {
             // Address selection is offered only when there is more than one address.
             cbIPAddress.Enabled = cbIPAddress.Items.Count > 1;
             btAuthenticationCheck.Enabled = !isAuthenticationChecked;
-            btFirmwareFileAdd.Enabled = !isFirmwareUpgradeInProgress && device != null && device.status == ConStatus.CONNECTED;
+            btFirmwareFileAdd.Enabled = !isFirmwareUpgradeInProgress && device != null && device.status == ConStatus.Connected;
             btFirmwareFileRemove.Enabled = btFirmwareFileAdd.Enabled && dgvFirmwareFiles.Rows.Count > 0;
-            btStart.Enabled = !isFirmwareUpgradeInProgress && device != null && device.status == ConStatus.CONNECTED && dgvFirmwareFiles.Rows.Count > 0
+            btStart.Enabled = !isFirmwareUpgradeInProgress && device != null && device.status == ConStatus.Connected && dgvFirmwareFiles.Rows.Count > 0
                 && !string.IsNullOrWhiteSpace(tbLogin.Text) && !string.IsNullOrWhiteSpace(tbPassword.Text) && dgvFirmwareFiles.Rows.Count > 0;
             cbIpHold.Enabled = !isFirmwareUpgradeInProgress && isDefaultNetworkSettingsSupported.HasValue && isDefaultNetworkSettingsSupported.Value;
             // Only the upload locks exit and the file list. Later stages leave them enabled, and
@@ -981,7 +981,7 @@ namespace ElbeTo {
 
         private SynchronizationContext syncContext;
 
-        private ConStatus deviceConStatus = ConStatus.NONE;
+        private ConStatus deviceConStatus = ConStatus.Undefined;
 
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -217,5 +217,17 @@ namespace Peldatro.OpenVpnManagement {
                 return ResourceManager.GetString("TerminatedNotificationLineMissingException", resourceCulture);
             }
         }
+        
+        internal static string OpenVpnConnectorException {
+            get {
+                return ResourceManager.GetString("OpenVpnConnectorException", resourceCulture);
+            }
+        }
+        
+        internal static string OpenVpnManagerCreateException {
+            get {
+                return ResourceManager.GetString("OpenVpnManagerCreateException", resourceCulture);
+            }
+        }
     }
 }

@@ -1,15 +1,9 @@
-using Peldatro.Core;
-using Peldatro.Core.LoopWork;
-using Peldatro.ExceptionHandling;
-using Peldatro.ExceptionHandling.DifferentPublish;
 using log4net;
 using Microsoft.Win32;
 using System;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
 using System.Security.Permissions;
-using Peldatro.Core.Dispose;
-using Peldatro.Core.LoopWork.AsyncLoopWork;
 
 namespace Peldatro.OpenVpnManagement
 {

@@ -31,7 +31,7 @@ namespace RenveBex.Common
 				string errorMessage = string.Empty;
 
 				// Only iPhone cameras sending AAC audio are rejected here.
-				if (cameraType == CamType.iPhone && audioStreamFormat == StreamFormat.ACC)
+				if (cameraType == CamType.NSeries && audioStreamFormat == StreamFormat.AAC)
 				{
 					errorMessage = string.Format(Messages.TalkModeIsNotSupported, "AAC");
 				}

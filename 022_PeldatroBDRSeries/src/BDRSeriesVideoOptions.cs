@@ -40,7 +40,7 @@ namespace Peldatro.BDRSeries
         {
             get
             {
-                return NET_PROTOCOL_TYPE.TCPIP;
+                return NET_PROTOCOL_TYPE.TCP;
             }
         }
 

@@ -14,7 +14,6 @@ using VideoSource;
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.Core;
-using Peldatro.Dispose;
 using Peldatro.ExceptionHandling;
 using Peldatro.NVR;
 using Peldatro.RecordFileStreamBase;
@@ -246,9 +245,9 @@ namespace Peldatro.BDRSeries
                             throw new DeviceConnectTimeoutException(ConString);
 
                         break;
-                    case ConStatus.Disconnecting:
+                    case ConStatus.VideoLost:
                     case ConStatus.Connected:
-                    case ConStatus.Visitors_Limit_Exceeded:
+                    case ConStatus.Error:
                         return;
                     default:
                         break;
@@ -262,7 +261,7 @@ namespace Peldatro.BDRSeries
                         // without throwing; callers have to read Socket_Error.
                         if (!ConString.IsHostAccessible(ConString.ip, NetworkTimeouts.PingTimeout, true))
                         {
-                            ConnectionStatus = ConStatus.Socket_Error;
+                            ConnectionStatus = ConStatus.ConnectionError;
                             return;
                         }
                     }
@@ -293,7 +292,7 @@ namespace Peldatro.BDRSeries
                 {
                     // Marks the socket error and rethrows, so callers see both the status and the
                     // exception.
-                    ConnectionStatus = ConStatus.Socket_Error;
+                    ConnectionStatus = ConStatus.ConnectionError;
                     throw;
                 }
             }

@@ -295,9 +295,9 @@ namespace Peldatro.BDRSeries
                 {
                     case ConStatus.Connecting:
                     case ConStatus.ConnectionError:
-                    case ConStatus.Searching:
-                    case ConStatus.ConnectPending:
-                    case ConStatus.RemoteDeviceOffline:
+                    case ConStatus.Reconnect:
+                    case ConStatus.Rebooting:
+                    case ConStatus.Disconnected:
                         return result;
                 }
                 ChannelInfo activeChannel = null;
@@ -546,7 +546,7 @@ namespace Peldatro.BDRSeries
         #region Конструкторы
         public Device()
         {
-            _type = CamType.BRVideoSource;
+            _type = CamType.NVR;
             _rebootInterval = new TimeSpan(0, 0, 60);
         }
 
@@ -597,14 +597,14 @@ namespace Peldatro.BDRSeries
         #region Реализация методов интерфейса IAMDevice
         public override HHERR_CODE Connect(ConString conString)
         {
-            if (_status == ConStatus.ConnectPending)
+            if (_status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
-                return HHERR_CODE.HHERR_ERROR;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
 
             if (_status == ConStatus.Connected)
-                return HHERR_CODE.RES_SUCCESS;
+                return HHERR_CODE.HHERR_NOERROR;
             
             securityLevel = UserSecurityLevelType.NotDefined;
             this.conString = (ConString)conString.Clone();
@@ -612,12 +612,12 @@ namespace Peldatro.BDRSeries
             HHERR_CODE result = base.Connect(conString);
             status = ConStatus.Connecting;
 
-            if (result == HHERR_CODE.RES_SUCCESS)
+            if (result == HHERR_CODE.HHERR_NOERROR)
             {
                 try
                 {
                     if (nvrDeviceContext == null)
-                        result = HHERR_CODE.HHERR_ERROR;
+                        result = HHERR_CODE.HHNET_COM_ERROR;
                     else
                     {
                         if (nvrDeviceContext.NetworkSettings.conString != null)
@@ -633,7 +633,7 @@ namespace Peldatro.BDRSeries
                     }
                     
 
-                    if (result == HHERR_CODE.RES_SUCCESS)
+                    if (result == HHERR_CODE.HHERR_NOERROR)
                     {
                         if (log.IsDebugEnabled)
                             log.DebugFormat("Выполнено успешное подключение: ip={0}, port={1}, channel={2}", this.conString.ip,
@@ -721,7 +721,7 @@ namespace Peldatro.BDRSeries
             {
                 nvrDeviceContext.FillDeviceInfo();
 
-                return HHERR_CODE.RES_SUCCESS;
+                return HHERR_CODE.HHERR_NOERROR;
             }
             catch (ThreadAbortException)
             {
@@ -772,7 +772,7 @@ namespace Peldatro.BDRSeries
 
         public override HHERR_CODE GetVideoStream()
         {
-            HHERR_CODE result = HHERR_CODE.RES_SUCCESS;
+            HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             Boolean lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
 
             try
@@ -786,12 +786,12 @@ namespace Peldatro.BDRSeries
                 if (streamSource != null)
                     return result;
 
-                if (videoOptions.TransportProtocolType == NET_PROTOCOL_TYPE.ENT_UNKNOW)
+                if (videoOptions.TransportProtocolType == NET_PROTOCOL_TYPE.RTSP_AUTO)
                     videoOptions.TransportProtocolType = videoOptions.DefaultTransportProtocolType;
 
                 streamSource = new RTSPSource(CurrentProfile.Uri, this._conString, StreamInfo);
 
-                if (StreamInfo.VideoFormat == StreamFormat.Unknown)
+                if (StreamInfo.VideoFormat == StreamFormat.NONE)
                     throw new UnknownStreamVideoFormatException(_conString);
 
                 streamSource.NewFrame               += StreamSource_NewFrame;
@@ -837,7 +837,7 @@ namespace Peldatro.BDRSeries
         public override IAMPlayer GetVideoPlayer()
         {
             if (_status != ConStatus.Connected)
-                if (Connect() != HHERR_CODE.RES_SUCCESS)
+                if (Connect() != HHERR_CODE.HHERR_NOERROR)
                     throw new NotConnectedCameraUsedException();
 
             IAMPlayer result = null;
@@ -861,7 +861,7 @@ namespace Peldatro.BDRSeries
                 result = new GroundPlayer(_conString,
                     StreamInfo,
                     IsAudioOn || IsTalkOn,
-                    SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Version1),
+                    SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Crop),
                     null,
                     true,
                     true);
@@ -992,7 +992,7 @@ namespace Peldatro.BDRSeries
 
         public override HHERR_CODE SetDateTime(DateTime dt)
         {
-            HHERR_CODE res = HHERR_CODE.RES_SUCCESS;
+            HHERR_CODE res = HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -1135,7 +1135,7 @@ namespace Peldatro.BDRSeries
             finally 
             {
                 StreamInfo.VideoFormat          = 
-                StreamInfo.AudioFormat          = StreamFormat.Unknown;
+                StreamInfo.AudioFormat          = StreamFormat.NONE;
                 StreamInfo.Resolution           = new VideoResolution();
                 StreamInfo.VideoBitrate         =
                 StreamInfo.AudioBitrate         = 0;
@@ -1183,7 +1183,7 @@ namespace Peldatro.BDRSeries
                 }
             }
 
-            return HHERR_CODE.RES_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override void SetDefaultParameter(Boolean saveNetworkSettings = false, Boolean waitForAvialability = true)
@@ -1296,7 +1296,7 @@ namespace Peldatro.BDRSeries
 
         public override HHERR_CODE SetUserConfig(List<UserOptions> opt)
         {
-            return HHERR_CODE.RES_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override List<FrameStream> GetFrameStreams(TimeSpanBound interval, out DataTable descriptor, Boolean snapshot)
@@ -1337,7 +1337,7 @@ namespace Peldatro.BDRSeries
                 {
                     lock (pictureBuffer)
                     {
-                        if (frame.Type == FrameType.I_FRAME)
+                        if (frame.Type == FrameType.VideoI)
                             if (pictureBuffer.Count > 0)
                                 pictureBuffer.Clear();
 
@@ -1403,7 +1403,7 @@ namespace Peldatro.BDRSeries
             if (state == StreamState.Opening && (!isSourceDisconnected))
             {
                 Note.CameraStatusChangeNote = note;
-                base.status = ConStatus.Reconnecting;
+                base.status = ConStatus.Reconnect;
 
                 Thread reopenThread = new Thread(ReopenStreamSource)
                 {

@@ -245,7 +245,7 @@ namespace Peldatro.BDRSeries
 
                     // A malformed entry is skipped alone by the inner catch, and the remaining
                     // files are still added.
-                    AddDescriptorRow(descriptor, channel, streamName, startTime, startTime.AddSeconds(Convert.ToInt32(fileDescription[1])), RecordType.STREAM);
+                    AddDescriptorRow(descriptor, channel, streamName, startTime, startTime.AddSeconds(Convert.ToInt32(fileDescription[1])), RecordType.ServerRequest);
                 }
                 catch { }
         }

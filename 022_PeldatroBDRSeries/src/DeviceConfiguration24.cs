@@ -422,7 +422,7 @@ namespace Peldatro.BDRSeries
 					var name = $"frameStreammBDR_{channel}";
 					foreach (var bound in recordBounds)
 					{
-						AddDescriptorRow(descriptor, channel, name, bound, RecordType.FrameStream);
+						AddDescriptorRow(descriptor, channel, name, bound, RecordType.ServerRequest);
 					}
 					frameStreams = new List<FrameStream> { new FrameStreamBDR(name, nvrDeviceContext, channel, 
 						recordBounds) };

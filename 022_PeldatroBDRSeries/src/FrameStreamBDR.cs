@@ -135,7 +135,7 @@ namespace Peldatro.BDRSeries
                 var streamInfo = new StreamInfo()
                 {
                     RtspPort = nvrDeviceContext.RtspPort,
-                    TransportProtocolType = NET_PROTOCOL_TYPE.TCPIP,
+                    TransportProtocolType = NET_PROTOCOL_TYPE.TCP,
                 };
 
                 rtspSource = new RTSPSource(string.Format("CH{0}MPB", Channel), nvrDeviceContext.ConString, streamInfo);
@@ -305,8 +305,8 @@ namespace Peldatro.BDRSeries
                 {
                     switch (direct)
                     {
-                        case PositionSeekType.AfterHighBound:
-                        case PositionSeekType.Exactly:
+                        case PositionSeekType.After:
+                        case PositionSeekType.KeyFrame:
                             seekTime = firstFrameTime;
                             break;
 
@@ -331,7 +331,7 @@ namespace Peldatro.BDRSeries
                         // index in the full queue, which includes audio and predicted frames.
                         foreach (var c in receivedFrames
                             .Select((f, i) => new { Frame = f, Index = i })
-                            .Where(c => c.Frame.Type == FrameType.IntraFrame)
+                            .Where(c => c.Frame.Type == FrameType.VideoI)
                             .OrderBy(c => c.Frame.FrameTime))
                         {
                             if (c.Frame.FrameTime == seekTime)
@@ -339,7 +339,7 @@ namespace Peldatro.BDRSeries
                                 position = c.Index;
                                 break;
                             }
-                            else if(c.Frame.FrameTime < seekTime && direct == PositionSeekType.BeforeLowBound)
+                            else if(c.Frame.FrameTime < seekTime && direct == PositionSeekType.Previous)
                             {
                                 position = c.Index;
                                 break;
@@ -348,12 +348,12 @@ namespace Peldatro.BDRSeries
                             {
                                 switch(direct)
                                 {
-                                    case PositionSeekType.BeforeLowBound:
+                                    case PositionSeekType.Previous:
                                         break;
-                                    case PositionSeekType.AfterHighBound:
+                                    case PositionSeekType.After:
                                         position = c.Index;
                                         break;
-                                    case PositionSeekType.Exactly:
+                                    case PositionSeekType.KeyFrame:
                                         //Ищем ближайший интрафрейм
                                         if (prevDt == DateTime.MinValue)
                                             position = c.Index;
@@ -440,7 +440,7 @@ namespace Peldatro.BDRSeries
             return result;
         }
 
-        public override bool GetNextFrame(RawFrame frame, FrameType type = FrameType.AllKnow)
+        public override bool GetNextFrame(RawFrame frame, FrameType type = FrameType.Unknown)
         {
             bool result = false;
             RawFrame nextFrame = null;
@@ -456,9 +456,9 @@ namespace Peldatro.BDRSeries
                     receivedFrames.RemoveFirst();
                 }
 
-                if (type == FrameType.AllKnow ||
+                if (type == FrameType.Unknown ||
                     nextFrame.Type == type ||
-                    (type == FrameType.IntraOrPredictFrame && nextFrame.IsVideo))
+                    (type == FrameType.Video && nextFrame.IsVideo))
                 {
                     break;
                 }
@@ -530,8 +530,8 @@ namespace Peldatro.BDRSeries
                 {
                     switch (frame.Type)
                     {
-                        case FrameType.IntraFrame:
-                        case FrameType.PredictFrame:
+                        case FrameType.VideoI:
+                        case FrameType.VideoP:
                             firstIntraFrameReceived.Set();
                             break;
 

@@ -187,15 +187,15 @@ namespace Peldatro.BDRSeries
 
                 #region попытки подключения к устройству
                 if (
-                       congSt == ConStatus.Parameters_failedOpenVideo   // В результате ошибки не совпадения аутентификации или таймаута попытки подключений установились ошибкой
-                    || congSt == ConStatus.Parameters_endToOpen         // В результате закрытия видеопотока вручную попытки подключений установились ошибкой
-                    || congSt == ConStatus.From_Dispose                 // Устанавливается в деструкторе объекта навсегда                    
+                       congSt == ConStatus.ConnectionError   // В результате ошибки не совпадения аутентификации или таймаута попытки подключений установились ошибкой
+                    || congSt == ConStatus.Disconnected         // В результате закрытия видеопотока вручную попытки подключений установились ошибкой
+                    || congSt == ConStatus.Kill                 // Устанавливается в деструкторе объекта навсегда                    
                 )
                     return false;
 
                 nvrDeviceContext.Connect();
 
-                if (nvrDeviceContext.ConnectionStatus != ConStatus.OK)
+                if (nvrDeviceContext.ConnectionStatus != ConStatus.Connected)
                     return false;
                 #endregion попытки подключения к устройству
 
@@ -289,12 +289,12 @@ namespace Peldatro.BDRSeries
         #endregion конвертация даты и времени
 
         #region добавленияе элемента в коллекцию записей БВ
-        protected void AddDescriptorRow(DataTable descriptor, int channel, string fileName, TimeSpanBound bound, RecordType recordType= RecordType.server)
+        protected void AddDescriptorRow(DataTable descriptor, int channel, string fileName, TimeSpanBound bound, RecordType recordType= RecordType.ServerRequest)
         {
             AddDescriptorRow(descriptor, channel, fileName, bound.lowBound, bound.highBound, recordType);
         }
 
-        protected void AddDescriptorRow(DataTable descriptor, int channel, string fileName, DateTime timetag, DateTime closeTimetag, RecordType recordType = RecordType.server)  
+        protected void AddDescriptorRow(DataTable descriptor, int channel, string fileName, DateTime timetag, DateTime closeTimetag, RecordType recordType = RecordType.ServerRequest)  
         {
             DataRow newRow = descriptor.NewRow();
 

@@ -74,14 +74,14 @@ namespace Peldatro.BDRSeries
                     device.FillCamInfo();
 
                 // Настройки отображения видеопотока
-                gbVideoStreamSettings.Enabled = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.CanBeChanged);
+                gbVideoStreamSettings.Enabled = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Enable);
                 // Only the flags decide the choice. If neither AlwaysDisplay nor NotDisplay is
                 // set, both stay unchecked and OK saves AlwaysDisplay.
-                rbVideoAlwaysDisplay.Checked = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.AlwaysDisplay);
-                rbVideoNotDisplay.Checked = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.NotDisplay);
+                rbVideoAlwaysDisplay.Checked = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Stretch);
+                rbVideoNotDisplay.Checked = device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Resize);
 
                 // Настройки масштабирования
-                gbScaleSettings.Enabled = device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.CanBeChanged);
+                gbScaleSettings.Enabled = device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.ImageCropSupported);
                 // If neither Crop nor Field is set, both stay unchecked and OK saves Field.
                 rbCrop.Checked = device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Crop);
                 rbField.Checked = device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Field);
@@ -115,7 +115,7 @@ namespace Peldatro.BDRSeries
         {
             try
             {
-                device.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoStreamDisplayState.NotDisplay : VideoStreamDisplayState.AlwaysDisplay;
+                device.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoStreamDisplayState.Resize : VideoStreamDisplayState.Stretch;
                 device.SpecialParams.IsImageCropEnabled = rbCrop.Checked ? ImageCrop.Crop : ImageCrop.Field;
 
                 options.TransportProtocolType = rbRtspTcp.Checked ? NET_PROTOCOL_TYPE.TCP : NET_PROTOCOL_TYPE.UDP;

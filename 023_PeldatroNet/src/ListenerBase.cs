@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace Peldatro.Net
 {
-    public class ListenerBase : Core.CheckDisposable
+    public class ListenerBase : CheckDisposable
     {
         static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using Peldatro.Net.PortListening;
 
 namespace Peldatro.Net {
 

@@ -1,4 +1,3 @@
-using Peldatro.ExceptionWrapper;
 
 namespace Peldatro.Net
 {

@@ -310,7 +310,7 @@ namespace Peldatro.Net
         /// <!--SRS(Service1.srs):SubsectionOfRequirements_BeginRead-->
         /// </summary>
         public void StartAsyncRead<T>(bool withError = false) where T: IBufferObject, new() {
-            if ( CheckDisposed( false ) || IsConnectionLost )
+            if ( this.CheckDisposed( false ) || IsConnectionLost )
             {
                 return;
             }

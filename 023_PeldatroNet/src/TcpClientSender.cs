@@ -3,11 +3,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using VS = VideoSource;
 
 namespace Peldatro.Net
 {
-    public class TcpClientSender : CheckDisposable, VS.IClientSender
+    public class TcpClientSender : CheckDisposable, IClientSender
     {
         private readonly NetworkStream stream;
         private readonly EndPoint clientEndPoint;
@@ -75,7 +74,7 @@ namespace Peldatro.Net
             }
         }
 
-        public void Send<T>(T value) where T : Peldatro.Core.IBufferObject
+        public void Send<T>(T value) where T : IBufferObject
         {
             this.CheckDisposed(true);
             byte[] buffer = ValueToByteArray<T>(value);
@@ -126,14 +125,14 @@ namespace Peldatro.Net
             }
         }
 
-        public async Task SendAsync<T>(T value, CancellationToken cancelToken = default) where T : Peldatro.Core.IBufferObject
+        public async Task SendAsync<T>(T value, CancellationToken cancelToken = default) where T : IBufferObject
         {
             this.CheckDisposed(true);
             byte[] buffer = ValueToByteArray<T>(value);
             await SendFromBufferAsync(buffer, -1, cancelToken).ConfigureAwait(false);
         }
 
-        private byte[] ValueToByteArray<T>(T value) where T: Peldatro.Core.IBufferObject
+        private byte[] ValueToByteArray<T>(T value) where T: IBufferObject
         {
             if (value == null)
                 throw new ArgumentNullException(nameof(value));

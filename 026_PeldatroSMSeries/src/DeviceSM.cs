@@ -30,8 +30,8 @@ namespace Peldatro.SMSeries
         #region Constructors
         public DeviceSM() : base()
         {
-            _type = CamType.Speedy;
-            networkSettings.CameraSeries = CamType.Speedy;
+            _type = CamType.SM_Series;
+            networkSettings.CameraSeries = CamType.SM_Series;
             _rebootInterval = new TimeSpan(0, 0, 35);
         }
 
@@ -90,22 +90,22 @@ namespace Peldatro.SMSeries
         {
             if (connectingParams == null || string.IsNullOrEmpty(connectingParams.ip))
             {
-                status = ConStatus.NOTCONNECT;
+                status = ConStatus.ConnectionError;
                 throw new ArgumentNullException("connectingParams");
             }
-            else if (status == ConStatus.CONNECT && _conString.Equals(connectingParams))
+            else if (status == ConStatus.Connected && _conString.Equals(connectingParams))
             {
-                return HHERR_CODE.CONNECT_OK;
+                return HHERR_CODE.HHERR_NOERROR;
             }
-            else if (status == ConStatus.RECONNECTING)
+            else if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return HHERR_CODE.CONNECT;
+                return HHERR_CODE.hherr_code_needpolling;
             }
             else
             {
-                status = isReconnecting ? ConStatus.RECONNECTING : ConStatus.CONNECTING;
+                status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
                 isReconnecting = false;
                 conString = connectingParams;
             }
@@ -114,33 +114,33 @@ namespace Peldatro.SMSeries
                 if (!IsAccessibleCamera(true))
                 {
                     _needConnectFl = true;
-                    status = ConStatus.NOTCONNECT;
-                    return HHERR_CODE.ERR_DEVICE_IO;
+                    status = ConStatus.ConnectionError;
+                    return HHERR_CODE.HHNET_COM_ERROR;
                 }
                 FillCamInfo();
                 AlarmConnect();
                 base.Connect(_conString);
-                status = ConStatus.CONNECT;
+                status = ConStatus.Connected;
             }
             catch (ThreadAbortException) { throw; }
             catch (Exception caughtErr)
             {
                 _needConnectFl = true;
-                status = ConStatus.NOTCONNECT;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(_conString.ip, _conString.login, caughtErr);
             }
             awaitReconnectEvent.Set();
             _needReconnect = false;
             _needReboot = false;
             _needConnectFl = false;
-            return HHERR_CODE.CONNECT_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override HHERR_CODE Disconnect()
         {
-            if (_status == ConStatus.DISCONNECTED)
+            if (_status == ConStatus.Disconnected)
             {
-                return HHERR_CODE.CONNECT_OK;
+                return HHERR_CODE.HHERR_NOERROR;
             }
             int failures = 0;
             try { base.Disconnect(); if (isAudioEnabled) StopAudio(); if (isTalkEnabled) StopOutAudio(); }
@@ -151,7 +151,7 @@ namespace Peldatro.SMSeries
             catch { failures += 4; }
             if (!_needReboot)
             {
-                try { securityLevel = 0; status = ConStatus.DISCONNECTED; }
+                try { securityLevel = 0; status = ConStatus.Disconnected; }
                 catch (ThreadAbortException) { }
                 catch { failures += 16; }
             }
@@ -161,7 +161,7 @@ namespace Peldatro.SMSeries
                 throw new CamDisconnectException(_conString, new Exception("Error code: " + failures));
             }
 
-            return HHERR_CODE.CONNECT_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
         #region Device Info
@@ -460,7 +460,7 @@ namespace Peldatro.SMSeries
                 {
                     if (usersNeedSet)
                     {
-                        usersNeedSet = SetUserConfig(usersOptions) != HHERR_CODE.DEV_OK;
+                        usersNeedSet = SetUserConfig(usersOptions) != HHERR_CODE.HHERR_NOERROR;
                     }
                 }
                 catch
@@ -489,7 +489,7 @@ namespace Peldatro.SMSeries
                 OnTemplateLoadingFinished(this, true);
                 OnFileUploadFinished(this, templateName, true);
             }
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 
@@ -712,7 +712,7 @@ namespace Peldatro.SMSeries
         }
         public override HHERR_CODE SetUserConfig(List<UserOptions> opt)
         {
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override UserSecurityLevelType GetUserSecurityLevel()
@@ -774,13 +774,13 @@ namespace Peldatro.SMSeries
         }
         public override HHERR_CODE SetVideoConfig(IAMVideoOptions opt)
         {
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
         #region Overlays Methods
         public override HHERR_CODE SetOSDConfig(IAMTextOverlay opt)
         {
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         public override IAMTextOverlay GetOSDConfig()
         {
@@ -788,7 +788,7 @@ namespace Peldatro.SMSeries
         }
         public override HHERR_CODE SetDateTime(DateTime dt)
         {
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
 
         }
         #endregion
@@ -798,7 +798,7 @@ namespace Peldatro.SMSeries
         }
         public override HHERR_CODE GetVideoStream()
         {
-            return HHERR_CODE.DEV_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 
@@ -853,13 +853,13 @@ namespace Peldatro.SMSeries
                     RestoreNetworkSettings(networkOptions);
                 }
             }
-            if (waitForAvialability && (status == ConStatus.CONNECT || status == ConStatus.DISCONNECTING))
+            if (waitForAvialability && (status == ConStatus.Connected || status == ConStatus.Reconnect))
             {
                 _needReboot = true;
                 DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
                 _needReboot = false;
             }
-            else if (status == ConStatus.CONNECT || status == ConStatus.DISCONNECTING)
+            else if (status == ConStatus.Connected || status == ConStatus.Reconnect)
             {
                 Disconnect();
             }

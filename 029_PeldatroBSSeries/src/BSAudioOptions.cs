@@ -17,11 +17,11 @@ namespace Peldatro.BSSeries
                 {
                     return "G.726";
                 }
-                else if (this.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.G711A)
+                else if (this.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.PCMA)
                 {
                     return "G.711A";
                 }
-                else if (this.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.G711U)
+                else if (this.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.PCMU)
                 {
                     return "G.711U";
                 }
@@ -42,11 +42,11 @@ namespace Peldatro.BSSeries
                 }
                 else if (value == "G.711A")
                 {
-                    this.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.G711A;
+                    this.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMA;
                 }
                 else if (value == "G.711U")
                 {
-                    this.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.G711U;
+                    this.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMU;
                 }
             }
         }
@@ -65,12 +65,12 @@ namespace Peldatro.BSSeries
                         return;
                     }
                 }
-                this.Source = AudioSource.None;
+                this.Source = AudioSource.Unknown;
             }
         }
         public new string[] AvailableSourses
         {
-            get { return new string[] { AudioSource.Device.GetName(), AudioSource.External.GetName() }; }
+            get { return new string[] { AudioSource.Microphone.GetName(), AudioSource.LineIn.GetName() }; }
         }
         public new string[] AvailableFormats
         {

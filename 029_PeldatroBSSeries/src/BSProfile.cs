@@ -53,8 +53,8 @@ namespace Peldatro.BSSeries
 
             if (values.Contains((object)key))
             {
-                if (values[(object)key].ToString() == StreamFormat.JPEG.ToString())
-                    this.ProfileOptions.VideoFormat = StreamFormat.JPEG;
+                if (values[(object)key].ToString() == "JPEG")
+                    this.ProfileOptions.VideoFormat = StreamFormat.MJPEG;
                 else if (values[(object)key].ToString() == "H.264")
                     this.ProfileOptions.VideoFormat = StreamFormat.H264;
             }

@@ -282,7 +282,7 @@ namespace Peldatro.BSSeries
 			set { backLight = value; }
 		}
 
-		private TVSystem tvSystem = TVSystem.System_50HZ;
+		private TVSystem tvSystem = TVSystem.PAL;
 
         public TVSystem TVSystem
 		{
@@ -300,7 +300,7 @@ namespace Peldatro.BSSeries
         {
             get
             {
-                return NET_PROTOCOL_TYPE.UDP_Transport;
+                return NET_PROTOCOL_TYPE.UDP;
             }
         }
 

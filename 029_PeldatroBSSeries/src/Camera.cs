@@ -196,7 +196,7 @@ namespace Peldatro.BSSeries
 
         public Camera(string camModel = null)
         {
-            _type = CamType.BS;
+            _type = CamType.BSSeries;
             NetworkSettings.CameraSeries = _type;
             if (!string.IsNullOrEmpty(camModel))
             {
@@ -331,23 +331,23 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE Connect(VideoSource.ConString connectingParams)
         {
-            if (_status == VideoSource.ConStatus.Busy)
+            if (_status == VideoSource.ConStatus.Rebooting)
             {
                 _needConnectFl = true;
-                return VideoSource.HHERR_CODE.STATUS_FAIL;
+                return VideoSource.HHERR_CODE.HHNET_COM_ERROR;
             }
 
             if (_status == VideoSource.ConStatus.Connected)
-                return VideoSource.HHERR_CODE.STATUS_OK;
+                return VideoSource.HHERR_CODE.HHERR_NOERROR;
 
             if (connectingParams.ip == null)
             {
                 ExceptionManager.Publish(new CameraParamsReceptionException(conString, "ip addres", ""));
-                return VideoSource.HHERR_CODE.API_NOT_SUPPORTED;
+                return VideoSource.HHERR_CODE.ERR_NOT_IMPL;
             }
             conString = connectingParams;
 
-            status = isReconnecting ? VideoSource.ConStatus.Reconnecting : VideoSource.ConStatus.Connecting;
+            status = isReconnecting ? VideoSource.ConStatus.Reconnect : VideoSource.ConStatus.Connecting;
 
             NetworkSettings.infoFilled = NetworkSettings.networkFilled = false;
             Thread.Sleep(500 * (int) conString.channel);
@@ -356,15 +356,15 @@ namespace Peldatro.BSSeries
                 if (!IsAccessibleCamera(true))
                 {
                     _needConnectFl = true;
-                    status = VideoSource.ConStatus.NotConnected;
-                    return VideoSource.HHERR_CODE.API_NOT_FOUND;
+                    status = VideoSource.ConStatus.ConnectionError;
+                    return VideoSource.HHERR_CODE.HHNETERR_CONNECTFAIL;
                 }
 
                 FillCamInfo();
                 if (conString.channel > ChannelNum)
                 {
-                    status = VideoSource.ConStatus.NotConnected;
-                    return VideoSource.HHERR_CODE.CONNECTION_BROKEN;
+                    status = VideoSource.ConStatus.ConnectionError;
+                    return VideoSource.HHERR_CODE.HHNETERR_CONNECTFAIL;
                 }
 
                 if (lastStreamType != StreamFormat.NONE && lastStreamType != curVideoOptions.VideoFormat)
@@ -405,7 +405,7 @@ namespace Peldatro.BSSeries
             catch (CameraParamsReceptionException ex)
             {
                 Note.CameraStatusChangeNote = ex.Message;
-                status = VideoSource.ConStatus.NotConnected;
+                status = VideoSource.ConStatus.ConnectionError;
 
                 if (ex.Message.Contains("SecurityLevel") && ex.InnerException.Message.Contains("Auth"))
                     throw new CameraConnectParamsInvalidException(conString, ex);
@@ -414,14 +414,14 @@ namespace Peldatro.BSSeries
             catch (Exception exc)
             {
                 Note.CameraStatusChangeNote = exc.Message;
-                status = VideoSource.ConStatus.NotConnected;
+                status = VideoSource.ConStatus.ConnectionError;
                 throw new CameraConnectionException(connectingParams.ip, connectingParams.login, exc);
             }
 
             NeedReboot = false;
             awaitReconnectEvent.Set();
 
-            return VideoSource.HHERR_CODE.STATUS_OK;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
 
         #region camera settings imitation
@@ -572,7 +572,7 @@ namespace Peldatro.BSSeries
 
             #endregion
 
-            return VideoSource.HHERR_CODE.STATUS_OK;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
 
         private void CameraSourceDisconnect()
@@ -596,14 +596,14 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE GetVideoStream()
         {
-            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.STATUS_OK;
+            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
             bool lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
             try
             {
                 if (cameraSource != null)
-                    return VideoSource.HHERR_CODE.STATUS_OK;
+                    return VideoSource.HHERR_CODE.HHERR_NOERROR;
 
-                if (curVideoOptions.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.SPECIAL)
+                if (curVideoOptions.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.RTSP_AUTO)
                     curVideoOptions.TransportProtocolType = curVideoOptions.DefaultTransportProtocolType;
 
                 cameraSource = StreamSourceFactory.GetInstance().GetSource(String.Format("av{0}_{1}", _conString.channel, _conString.ProfileKey), _conString, curVideoOptions.StreamInfo);
@@ -648,7 +648,7 @@ namespace Peldatro.BSSeries
             }
             catch (Exception exc)
             {
-                status = VideoSource.ConStatus.Broken;
+                status = VideoSource.ConStatus.Error;
                 if (cameraSource != null)
                 {
                     cameraSource.Dispose();
@@ -718,7 +718,7 @@ namespace Peldatro.BSSeries
                 {
                     lock (pictureBuffer)
                     {
-                        if (frame.Type == FrameType.Key && pictureBuffer.Count > 0)
+                        if (frame.Type == FrameType.VideoI && pictureBuffer.Count > 0)
                             pictureBuffer.Clear();
 
                         var copyFrame = new byte[frame.Length];
@@ -842,7 +842,7 @@ namespace Peldatro.BSSeries
             {
                 throw new CameraParamsSetException(conString, "image Settings", exc);
             }
-            return VideoSource.HHERR_CODE.STATUS_OK;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
 
         public override VideoSource.IAMNetworkOptions GetNetworkConfig()
@@ -1161,7 +1161,7 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE SetUserConfig(List<VideoSource.UserOptions> opt)
         {
-            return VideoSource.HHERR_CODE.STATUS_OK;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
 
 
@@ -1233,7 +1233,7 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE SetOSDConfig(VideoSource.IAMTextOverlay options)
         {
-            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.STATUS_OK;
+            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
 
             curTextOverlay = (VideoSource.TextOverlay)options.Clone();
 
@@ -1258,7 +1258,7 @@ namespace Peldatro.BSSeries
         public override VideoSource.HHERR_CODE SetVideoConfig(VideoSource.IAMVideoOptions opt)
         {
             BSSeriesVideoOptions videoOptions = (BSSeriesVideoOptions)opt;
-            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.STATUS_OK;
+            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
 
             if (cameraTypeSpecificParameters == null)
                 cameraTypeSpecificParameters = new CameraTypeSpecificParameters();
@@ -1304,7 +1304,7 @@ namespace Peldatro.BSSeries
             if (securityLevel < UserSecurityLevelType.CameraSettings)
                 throw new PermissionRestrictionException(conString, securityLevel);
 
-            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.STATUS_OK;
+            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
 
             if (numberOfInputs != 0)
             {
@@ -1320,7 +1320,7 @@ namespace Peldatro.BSSeries
                     );
 
                     if (cameraResponse.ResponseCode != HttpStatusCode.OK)
-                        ret = VideoSource.HHERR_CODE.STATUS_FAIL;
+                        ret = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 }
                 catch (ThreadAbortException)
                 {
@@ -1328,7 +1328,7 @@ namespace Peldatro.BSSeries
                 catch (Exception exc)
                 {
                     ExceptionManager.Publish(new CameraParamsSetException(conString, "InputParams", exc));
-                    ret = VideoSource.HHERR_CODE.STATUS_FAIL;
+                    ret = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 }
             }
 
@@ -1339,7 +1339,7 @@ namespace Peldatro.BSSeries
         {
             try
             {
-                _type = CamType.BS;
+                _type = CamType.BSSeries;
                 _camModel = BS1114;
                 securityLevel = GetUserSecurityLevel();
                 ExtractVideoConfig();
@@ -1376,7 +1376,7 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE SetDateTime(DateTime dt)
         {
-            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.STATUS_OK;
+            VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
             var ipAddPort = string.Empty;
             var changedSettings = string.Empty;
 
@@ -1396,11 +1396,11 @@ namespace Peldatro.BSSeries
             }
             catch (ThreadAbortException)
             {
-                ret = VideoSource.HHERR_CODE.STATUS_FAIL;
+                ret = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception exc)
             {
-                ret = VideoSource.HHERR_CODE.STATUS_FAIL;
+                ret = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 throw new CameraParamsSetException(conString, "DateTime", exc);
             }
 
@@ -1484,7 +1484,7 @@ namespace Peldatro.BSSeries
             if (state == StreamState.ConnectionBroken)
             {
                 Note.CameraStatusChangeNote = note;
-                status = VideoSource.ConStatus.ConnectionLost;
+                status = VideoSource.ConStatus.Reconnect;
                 isReconnecting = true;
                 new Thread(KillCameraSourceMethod) { Name = "Source kill thread for camera " + _conString.ip, IsBackground = true }
                     .Start();
@@ -1511,7 +1511,7 @@ namespace Peldatro.BSSeries
                     else
                         ExceptionManager.Publish(new CameraStreamFatalException(conString, cameraSourceEx));
 
-                    status = VideoSource.ConStatus.Broken;
+                    status = VideoSource.ConStatus.Error;
                 }
                 else
                 {
@@ -1977,9 +1977,9 @@ namespace Peldatro.BSSeries
             {
                 string strSource = cameraResponse.BodyLines[propName].ToString();
                 if (strSource == "Line")
-                    audioOption.Source = VideoSource.AudioSource.LINE;
+                    audioOption.Source = VideoSource.AudioSource.LineIn;
                 else if (strSource == "Mic")
-                    audioOption.Source = VideoSource.AudioSource.MICROPHONE;
+                    audioOption.Source = VideoSource.AudioSource.Microphone;
             }
 
             audioOption.AudioMode = "get";
@@ -2343,7 +2343,7 @@ namespace Peldatro.BSSeries
                 CameraResponse cameraResponse = new CameraResponse(request);
                 rightConfig = new VideoSource.PTZProtocolConfig();
                 VideoSource.PortConfiguration curConfig = new VideoSource.PortConfiguration();
-                curConfig.Type = VideoSource.PortType.COM;
+                curConfig.Type = VideoSource.PortType.RS232;
 
                 rightConfig.AllowProtocolName.Add("pelco-d");
                 curConfig.ProtocolName = "pelco-d";
@@ -2380,14 +2380,14 @@ namespace Peldatro.BSSeries
                         (VideoSource.CheckType)
                         Enum.Parse(typeof (VideoSource.CheckType), cameraResponse.BodyLines["checktype1"].ToString());
 
-                curConfig.AllowFlowControl.Add(VideoSource.FlowControl.None);
+                curConfig.AllowFlowControl.Add(VideoSource.FlowControl.NONE);
                 curConfig.AllowFlowControl.Add(VideoSource.FlowControl.SoftFlowControl);
                 curConfig.AllowFlowControl.Add(VideoSource.FlowControl.HardFlowControl);
 
                 if (cameraResponse.BodyLines.Contains("flowctrl1"))
                 {
-                    if (cameraResponse.BodyLines["flowctrl1"].ToString() == VideoSource.FlowControl.None.ToString())
-                        curConfig.FlowCtrl = VideoSource.FlowControl.None;
+                    if (cameraResponse.BodyLines["flowctrl1"].ToString() == VideoSource.FlowControl.NONE.ToString())
+                        curConfig.FlowCtrl = VideoSource.FlowControl.NONE;
                     else
                         if (cameraResponse.BodyLines["flowctrl1"].ToString() == VideoSource.FlowControl.SoftFlowControl.ToString())
                         curConfig.FlowCtrl = VideoSource.FlowControl.SoftFlowControl;
@@ -2416,7 +2416,7 @@ namespace Peldatro.BSSeries
 
         public override VideoSource.HHERR_CODE SetPTZProtocolConfig(VideoSource.PTZProtocolConfig newConfig)
         {
-            VideoSource.HHERR_CODE retStatus = VideoSource.HHERR_CODE.STATUS_FAIL;
+            VideoSource.HHERR_CODE retStatus = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
 
             if (ptzCtrl == null ||
                 securityLevel < UserSecurityLevelType.CameraSettings)
@@ -2436,7 +2436,7 @@ namespace Peldatro.BSSeries
                 CameraResponse cameraResponse = new CameraResponse(request);
 
                 if (cameraResponse.ResponseCode == HttpStatusCode.OK)
-                    retStatus = VideoSource.HHERR_CODE.STATUS_OK;
+                    retStatus = VideoSource.HHERR_CODE.HHERR_NOERROR;
             }
             catch (ThreadAbortException exc)
             {
@@ -2503,7 +2503,7 @@ namespace Peldatro.BSSeries
                     if (isInputDetectionAlarmOn)
                         if (_ActionOnPTZEvent.GoToIfAlarmNum != null)
                         {
-                            if (_ActionOnPTZEvent.GoToIfAlarmType == PresetTour.GoTo)
+                            if (_ActionOnPTZEvent.GoToIfAlarmType == PresetTour.preset)
                             {
                                 if (ptzCtrl != null)
                                 {

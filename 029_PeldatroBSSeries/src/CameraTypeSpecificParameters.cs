@@ -1,7 +1,7 @@
 /*
  * Holds per-camera transport, detector-delay and overlay settings, which are copied through Clone
  * and read back through a serialization binder. The binder maps the serialized name
- * VideoSource.StreamFormat onto the currently referenced StreamFormat type, whatever assembly the
+ * Peldatro.AudioVideoFormats.StreamFormat onto the currently referenced StreamFormat type, whatever assembly the
  * data names.
  */
 using System;
@@ -19,7 +19,7 @@ namespace Peldatro.BSSeries
 		// Будет ли использован RTSP
 		public bool isRTSPUsed = false;
 		// Формат потока
-		public StreamFormat videoFormat = StreamFormat.DefaultFormat;
+		public StreamFormat videoFormat = StreamFormat.NONE;
 		// Задержка ложного срабатывания детекторе движения
 		public uint motionAlarmDelay = 0;
 		// Задержка ложного срабатывания детекторе датчика

@@ -88,7 +88,7 @@ namespace Peldatro.BSSeries
                     // fields be read.
                     try
                     {
-                        this.MACAddress = ToolsClass.ByteToHexRepresentation(jbnvServerMsgData.jbServerPack.bMac);
+                        this.MACAddress = ByteController.ByteToHexRepresentation(jbnvServerMsgData.jbServerPack.bMac);
                     }
                     catch
                     {

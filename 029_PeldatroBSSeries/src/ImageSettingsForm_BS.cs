@@ -188,7 +188,7 @@ namespace Peldatro.BSSeries
 				catch (Exception inner)
 				{
 					base.Close();
-					throw new CameraParamsReceptionException(camera.conString, "ImageSettings", inner, "", PublishVariants.MsgBox);
+					throw new CameraParamsReceptionException(camera.conString, "ImageSettings", inner, "", PublishVariants.ShowMessageBox);
 				}
 				if (currentImageSettings != null && initImageSettings != null)
 				{

@@ -24,7 +24,7 @@ namespace Peldatro.BSSeries
 		protected override void SpecificInitWrittenFile(WrittenFile writtenFile)
 		{
 			// When the camera is disconnected, the parameters are re-read from StreamInfo.
-			if (camera.status == VideoSource.ConStatus.Disconnect)
+			if (camera.status == VideoSource.ConStatus.Disconnected)
 				audioVideoParameters = camera.StreamInfo.GetStreamParameters();
 
 			isAudioEnabled = camera.IsAudioEnabled;

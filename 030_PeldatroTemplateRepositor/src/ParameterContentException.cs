@@ -15,16 +15,16 @@ namespace Peldatro.TemplateRepositor
             : base(String.Format(ErrorMessages.ParameterContentException, name))
         {
             // Every constructor, including deserialization, sets the event-log publish variant.
-            publishVariant = PublishVariants.ToEventLog;
+            publishVariant = PublishVariants.WriteExceptionEventLog;
         }
         public ParameterContentException(string name, Exception inner)
             : base(String.Format(ErrorMessages.ParameterContentException, name), inner)
         {
-            publishVariant = PublishVariants.ToEventLog;
+            publishVariant = PublishVariants.WriteExceptionEventLog;
         }
         protected ParameterContentException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
-            publishVariant = PublishVariants.ToEventLog;
+            publishVariant = PublishVariants.WriteExceptionEventLog;
         }
     }
 }

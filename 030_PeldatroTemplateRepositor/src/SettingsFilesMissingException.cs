@@ -16,12 +16,12 @@ namespace Peldatro.TemplateRepositor
             : base(String.Format(ErrorMessages.SettingsFilesMissingException, model, firmware))
         {
             // Published to the event log rather than the default target of the base exception.
-            publishVariant = PublishVariants.ToEventLog;
+            publishVariant = PublishVariants.WriteExceptionEventLog;
         }
         public SettingsFilesMissingException(string model, string firmware, Exception inner)
             : base(String.Format(ErrorMessages.SettingsFilesMissingException, model, firmware), inner)
         {
-            publishVariant = PublishVariants.ToEventLog;
+            publishVariant = PublishVariants.WriteExceptionEventLog;
         }
         protected SettingsFilesMissingException(SerializationInfo info, StreamingContext context) : base(info, context)
         {

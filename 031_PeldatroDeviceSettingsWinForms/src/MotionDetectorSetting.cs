@@ -37,7 +37,7 @@ namespace Peldatro.DeviceSettings.WinForms
             Cursor.Current = Cursors.WaitCursor;
 
             #region Unconnected device
-            if (camera.status == ConStatus.ConStatus_None) {
+            if (camera.status == ConStatus.Undefined) {
                 try {
                     HHERR_CODE code = camera.Connect();
                     if (code == HHERR_CODE.HHERR_NOERROR) {
@@ -59,7 +59,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
             // Status is rechecked because a connect call may return without the camera reaching
             // the connected state yet.
-            if (camera.status == ConStatus.ConStatus_Connected) {
+            if (camera.status == ConStatus.Connected) {
                 if (IsMaxResolution(camera)) {
                     CreateConfigForm(camera, beforeCameraStatus);
                 }
@@ -138,7 +138,7 @@ namespace Peldatro.DeviceSettings.WinForms
                 }
             }
             finally {
-                if (beforeCameraStatus == ConStatus.ConStatus_None) {
+                if (beforeCameraStatus == ConStatus.Undefined) {
                     camera.Disconnect();
                 }
             }

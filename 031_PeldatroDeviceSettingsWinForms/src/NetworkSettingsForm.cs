@@ -276,7 +276,7 @@ namespace Peldatro.DeviceSettings.WinForms
 					this.Enabled = true;
 
 					//отключаемся от камеры
-					if (cam.status != ConStatus.ConnectionLost)
+					if (cam.status != ConStatus.Reconnect)
 					{
 						cam.Disconnect();
 					}
@@ -325,7 +325,7 @@ namespace Peldatro.DeviceSettings.WinForms
 					iptbIP.Text = cam.NetworkSettings.conString.ip;
 					// For B-series, the data port comes from the connection string, and a web port
 					// of 0 is shown as an empty box.
-					if (cam.NetworkSettings.CameraSeries == CamType.B)
+					if (cam.NetworkSettings.CameraSeries == CamType.BSeries)
 					{
 						tbData.Text = cam.NetworkSettings.conString.port.ToString();
 						if (cam.NetworkSettings.WebPort != 0)
@@ -349,7 +349,7 @@ namespace Peldatro.DeviceSettings.WinForms
 						tbMAC.Text = ToolsClass.ByteToStr(cam.NetworkSettings.MACAddress);
 					}
 					tbModel.Text = cam.NetworkSettings.CameraModel;
-					if (cam.NetworkSettings.CameraSeries == CamType.N)
+					if (cam.NetworkSettings.CameraSeries == CamType.NSeries)
 					{
 						tbModel.ReadOnly = true;
 					}

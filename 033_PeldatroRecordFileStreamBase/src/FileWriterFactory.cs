@@ -9,7 +9,6 @@ using System.Threading;
 using log4net;
 
 using Peldatro.ExceptionHandling;
-using Peldatro.TypeLoader;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

@@ -569,7 +569,7 @@ namespace Peldatro.RecordFileStreamBase
         {
             if (IsDisposed) return -1;
 
-            return GetNearIntraPosition(wantedDateTime, PositionSeekType.ClosestBackward);
+            return GetNearIntraPosition(wantedDateTime, PositionSeekType.Previous);
         }
 
         public virtual Int64 GetNearIntraPosition(DateTime wantedDateTime, PositionSeekType type)
@@ -607,13 +607,13 @@ namespace Peldatro.RecordFileStreamBase
         public virtual bool GetFirstVideoFrame(RawFrame frame)
         {
             if (IsDisposed) return false;
-            return GetFirstFrame(frame, FrameType.VideoFrame);
+            return GetFirstFrame(frame, FrameType.Video);
         }
 
         public virtual bool GetFirstIntraFrame(RawFrame frame)
         {
             if (IsDisposed) return false;
-            var hasGotFirstIntraFrame = GetFirstFrame(frame, FrameType.VideoFrameIntra);
+            var hasGotFirstIntraFrame = GetFirstFrame(frame, FrameType.VideoI);
 
             if (hasGotFirstIntraFrame)
             {
@@ -626,7 +626,7 @@ namespace Peldatro.RecordFileStreamBase
         public virtual bool GetNextVideoFrame(RawFrame frame)
         {
             if (IsDisposed) return false;
-            return GetNextFrame(frame, FrameType.VideoFrame);
+            return GetNextFrame(frame, FrameType.Video);
         }
 
         public virtual bool GetNextFrame(RawFrame frame)

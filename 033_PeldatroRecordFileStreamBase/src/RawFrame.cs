@@ -29,7 +29,7 @@ namespace Peldatro.RecordFileStreamBase {
         protected String ip = "";
         protected int channel;
         protected String deviceName = "";
-        protected CommonPixelFormat pixelFormat = CommonPixelFormat.NONE;
+        protected CommonPixelFormat pixelFormat = CommonPixelFormat.UNKNOWN;
         protected System.Drawing.Imaging.PixelFormat netPixelFormat = System.Drawing.Imaging.PixelFormat.Undefined;
         protected byte[] videoCodecExtraData = null;
         protected byte[] audioCodecExtraData = null;
@@ -46,7 +46,7 @@ namespace Peldatro.RecordFileStreamBase {
                     case FrameType.VideoP:
                     case FrameType.VideoB:
                     case FrameType.VideoS:
-                    case FrameType.VideoJ:
+                    case FrameType.JPEG:
                         return true;
                     default:
                         return false;
@@ -61,7 +61,6 @@ namespace Peldatro.RecordFileStreamBase {
                 switch (Type)
                 {
                     case FrameType.Audio:
-                    case FrameType.AudioA:
                         return true;
                     default:
                         return false;
@@ -152,18 +151,18 @@ namespace Peldatro.RecordFileStreamBase {
         {
             get
             {
-                if (pixelFormat != CommonPixelFormat.NONE)
+                if (pixelFormat != CommonPixelFormat.UNKNOWN)
                     return pixelFormat;
                 switch (this.netPixelFormat)
                 {
                     case System.Drawing.Imaging.PixelFormat.Format32bppRgb:
                     case System.Drawing.Imaging.PixelFormat.Format32bppPArgb:
                     case System.Drawing.Imaging.PixelFormat.Format32bppArgb:
-                        return CommonPixelFormat.AV_PIX_FMT_RGB32;
+                        return CommonPixelFormat.BGRA32;
                     case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
-                        return CommonPixelFormat.AV_PIX_FMT_RGB24;
+                        return CommonPixelFormat.RGB24;
                     default:
-                        return CommonPixelFormat.NONE;
+                        return CommonPixelFormat.UNKNOWN;
                 }
             }
         }

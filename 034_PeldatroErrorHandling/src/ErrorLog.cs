@@ -9,8 +9,6 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
-using Peldatro.ZabbixHealth;
-using BeCore.Settings;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Peldatro.ApplicationEnviroment;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Peldatro;
 using Peldatro.ErrorHandling;
-using PELDATRO.BugReporter;
 using Microsoft.Win32;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

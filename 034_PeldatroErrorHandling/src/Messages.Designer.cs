@@ -216,6 +216,15 @@ namespace Peldatro.ErrorHandling
         }
         
         /// <summary>
+        ///   Looks up a localized string like Send report...
+        /// </summary>
+        internal static string SendReport {
+            get {
+                return ResourceManager.GetString("SendReport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Обработка ошибки завершена успешно.
         /// </summary>
         internal static string Success {

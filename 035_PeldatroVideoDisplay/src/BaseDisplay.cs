@@ -375,11 +375,11 @@ namespace Peldatro.VideoDisplay
           {
           return CalculatePictureScaleWithCrop(resolution, width, height);
           }
-        case VideoSource.ImageCrop.NotCrop:
+        case VideoSource.ImageCrop.Field:
           {
           return CalculatePictureScaleWithoutCrop(resolution, width, height);
           }
-        case VideoSource.ImageCrop.Inscribed:
+        case VideoSource.ImageCrop.FULL_FRAME:
           {
           return CalculatePictureScaleInscribed(resolution, width, height);
           }

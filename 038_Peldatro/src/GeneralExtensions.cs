@@ -45,4 +45,14 @@ public static class GeneralExtensions
     {
         return new TimeSpan(ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
     }
+    /// <summary>
+    /// True when the exception itself or one of its inner exceptions matches.
+    /// </summary>
+    public static bool CheckInnerException(this Exception exception, Func<Exception, bool> predicate)
+    {
+        for (Exception ex = exception; ex != null; ex = ex.InnerException)
+            if (predicate(ex))
+                return true;
+        return false;
+    }
 }

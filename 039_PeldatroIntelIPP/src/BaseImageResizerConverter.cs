@@ -1,5 +1,4 @@
 using log4net;
-using Peldatro.Dispose;
 using Peldatro.Core;
 using Peldatro.AudioVideoFormats;
 

@@ -165,7 +165,7 @@ namespace Peldatro.IntelIPP
                             dstImage.Ptr[0] = IntelIPPImage.Malloc(size, 4, out dstImage.Stride[0]);
                             break;
 
-                        case CommonPixelFormat.I_420:        
+                        case CommonPixelFormat.YUV420P:        
                             // The full-resolution luma plane uses one byte per pixel.
                             dstImage.Ptr[0] = IntelIPPImage.Malloc(size, 1, out dstImage.Stride[0]);
                             // In 4:2:0 both chroma planes are halved in each direction, rounding
@@ -175,7 +175,7 @@ namespace Peldatro.IntelIPP
                             dstImage.Ptr[2] = IntelIPPImage.Malloc(new Size((size.Width + 1) / 2, (size.Height + 1) / 2), 1, out dstImage.Stride[2]);
                             break;
 
-                        case CommonPixelFormat.I_422:        
+                        case CommonPixelFormat.YUV422P:        
                             dstImage.Ptr[0] = IntelIPPImage.Malloc(size, 1, out dstImage.Stride[0]);
                             // In 4:2:2 the chroma is halved only horizontally, with the width
                             // rounded up. For example, 641x480 gives 321x480 chroma planes.
@@ -374,7 +374,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_420:
+                        case CommonPixelFormat.YUV420P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 // The packed source becomes three destination planes. The whole
@@ -387,7 +387,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_422:
+                        case CommonPixelFormat.YUV422P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 IppStatus status = IntelIPPWrapper.ippiBGRToYCbCr422_8u_C3P3R(src.Ptr[0], src.Stride[0], dst.Ptr, dst.Stride, size);
@@ -467,7 +467,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_420:
+                        case CommonPixelFormat.YUV420P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 IppStatus status = IntelIPPWrapper.ippiRGBToYCbCr420_8u_C3P3R(src.Ptr[0], src.Stride[0], dst.Ptr, dst.Stride, size);
@@ -477,7 +477,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_422:
+                        case CommonPixelFormat.YUV422P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 IppStatus status = IntelIPPWrapper.ippiRGBToYCbCr422_8u_C3P3R(src.Ptr[0], src.Stride[0], dst.Ptr, dst.Stride, size);
@@ -761,7 +761,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_420:
+                        case CommonPixelFormat.YUV420P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 // The AC4 variant reads four-byte pixels and ignores the alpha
@@ -773,7 +773,7 @@ namespace Peldatro.IntelIPP
                                 return dst;
                             };
 
-                        case CommonPixelFormat.I_422:
+                        case CommonPixelFormat.YUV422P:
                             return (PlanarImage src, PlanarImage dst, IppiSize size) =>
                             {
                                 IppStatus status = IntelIPPWrapper.ippiBGRToYCbCr422_8u_AC4P3R(src.Ptr[0], src.Stride[0], dst.Ptr, dst.Stride, size);
@@ -788,7 +788,7 @@ namespace Peldatro.IntelIPP
                 #endregion
 
                 #region I_420
-                case CommonPixelFormat.I_420:
+                case CommonPixelFormat.YUV420P:
                     switch (dstPixelFormat)
                     {
                         case CommonPixelFormat.RGB24:
@@ -840,7 +840,7 @@ namespace Peldatro.IntelIPP
                 #endregion
 
                 #region I_422
-                case CommonPixelFormat.I_422:
+                case CommonPixelFormat.YUV422P:
                     switch (dstPixelFormat)
                     {
                         case CommonPixelFormat.RGB24:

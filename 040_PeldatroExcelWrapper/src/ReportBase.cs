@@ -45,6 +45,19 @@ namespace Peldatro.ExcelWrapper
         SlantDashDot
     }
 
+    /// <summary>
+    /// Describes which border of the cell range to set.
+    /// </summary>
+    public enum BordersIndexEnum
+    {
+        DiagonalDown,
+        DiagonalUp,
+        EdgeBottom,
+        EdgeLeft,
+        EdgeRight,
+        EdgeTop
+    }
+
     public abstract class ReportBase : IDisposable
     {
         protected bool readOnly = false;

@@ -99,7 +99,7 @@ namespace Peldatro.RecordFileStream
             this.WaveFormat = waveFormatEx;
             switch (format)
             {
-                case StreamFormat.MPEG4_Audio:
+                case StreamFormat.AAC:
                     this.mediaSampleDescriptionExtension = new SampleDescriptionEsds();
                     break;
             }

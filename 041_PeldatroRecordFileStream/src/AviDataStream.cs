@@ -19,7 +19,7 @@ namespace Peldatro.RecordFileStream
         public Avi.AVISTREAMINFO StreamInfo { get; private set; }
         public int CurrentPosition { get; set; }
         public DateTime CurrentTime { get; set; }
-        public virtual StreamFormat Format { get { return StreamFormat.UNKNOWN; } }
+        public virtual StreamFormat Format { get { return StreamFormat.NONE; } }
         public short StreamId { get; private set; }
 
         public byte[] ExtraData { get; protected set; }
@@ -71,7 +71,7 @@ namespace Peldatro.RecordFileStream
                 else if (StreamInfo.fccHandler == FrameStreamAVI.FOURCC_H264)
                     return StreamFormat.H264;
                 else if (StreamInfo.fccHandler == FrameStreamAVI.FOURCC_XVID)
-                    return StreamFormat.XVID;
+                    return StreamFormat.MPEG4;
                 else if (StreamInfo.fccHandler == FrameStreamAVI.FOURCC_MJPG || StreamInfo.fccHandler == FrameStreamAVI.FOURCC_JPEG)
                     return StreamFormat.MJPEG;
                 else if (StreamInfo.fccHandler == FrameStreamAVI.FOURCC_WMV1)
@@ -79,7 +79,7 @@ namespace Peldatro.RecordFileStream
                 else if (StreamInfo.fccHandler == FrameStreamAVI.FOURCC_WVC1)
                     return StreamFormat.WVC1;
                 else
-                    return StreamFormat.UNKNOWN;
+                    return StreamFormat.NONE;
             }
         }
 
@@ -131,7 +131,7 @@ namespace Peldatro.RecordFileStream
             get
             {
                 if (WaveFormat == null)
-                    return StreamFormat.UNKNOWN;
+                    return StreamFormat.NONE;
                 else if (WaveFormat.wFormatTag == DirectShowConstants.AUDIO_G726_FORMATTAG)
                     return StreamFormat.G726;
                 else if (WaveFormat.wFormatTag == DirectShowConstants.AUDIO_ALAW_FORMATTAG)
@@ -147,7 +147,7 @@ namespace Peldatro.RecordFileStream
                 else if (WaveFormat.wFormatTag == 353)
                     return StreamFormat.IMAADPCM;
                 else
-                    return StreamFormat.UNKNOWN;
+                    return StreamFormat.NONE;
             }
         }
 

@@ -20,7 +20,7 @@ namespace Peldatro.RecordFileStream
         public int InitialFrames { get; set; }
         public int Streams { get; set; }
         public int SuggestedBufferSize { get; set; }
-        public VideoSource.VideoResolution Resolution { get; set; }
+        public Peldatro.AudioVideoFormats.VideoResolution Resolution { get; set; }
         public int[] Reserver = new int[4];
 
         public AvihCHUNK() : base("avih", "", 0)
@@ -56,7 +56,7 @@ namespace Peldatro.RecordFileStream
             pos += 4;
             SuggestedBufferSize = BitConverter.ToInt32(buffer, pos);
             pos += 4;
-            Resolution = new VideoSource.VideoResolution(BitConverter.ToInt32(buffer, pos), BitConverter.ToInt32(buffer, pos + 4));
+            Resolution = new Peldatro.AudioVideoFormats.VideoResolution(BitConverter.ToInt32(buffer, pos), BitConverter.ToInt32(buffer, pos + 4));
             pos += 8;
             for (int i = 0; i < Reserver.Length; i++)
             {

@@ -112,7 +112,7 @@ namespace Peldatro.RecordFileStream
                 this.frameTime = frameTime;
                 // The pixel format is always reported as BGR_24P, whatever the bitmap's real
                 // format; NetPixelFormat keeps the real one.
-                pixelFormat = CommonPixelFormat.BGR_24P;
+                pixelFormat = CommonPixelFormat.BGR24;
 
                 fileFullName = frameStream.FileFullName;
                 ip = frameStream.IP;

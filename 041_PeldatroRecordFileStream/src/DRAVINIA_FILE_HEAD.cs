@@ -190,11 +190,11 @@ namespace Peldatro.RecordFileStream
                             waveFormatEx.nBlockAlign = (short)((Math.Ceiling(waveFormatEx.wBitsPerSample / 8d) * waveFormatEx.nChannels));
                             // Only the three G.711/G.726 formats set a format tag; any other audio
                             // format leaves wFormatTag at its default.
-                            if (head.Format == StreamFormat.G711_ALAW)
+                            if (head.Format == StreamFormat.PCMA)
                                 waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_ALAW_FORMATTAG;
-                            else if (head.Format == StreamFormat.G711_ULAW)
+                            else if (head.Format == StreamFormat.PCMU)
                                 waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_ULAW_FORMATTAG;
-                            else if (head.Format == StreamFormat.G726_32000)
+                            else if (head.Format == StreamFormat.G726)
                                 waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_G726_FORMATTAG;
                         }
                     }

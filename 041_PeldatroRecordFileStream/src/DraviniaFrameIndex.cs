@@ -95,7 +95,7 @@ namespace Peldatro.RecordFileStream
                 {
                     foreach (DraviniaFrameIndexItem item in this.items)
                     {
-                        if (item.FrameType == FrameType.IntraFrame)
+                        if (item.FrameType == FrameType.VideoI)
                         {
                             if (firstIntraFrameTime != item.Time)
                             {
@@ -217,21 +217,21 @@ namespace Peldatro.RecordFileStream
             {
                 // With no exact match, Preceding takes the earlier neighbour unless there is none;
                 // Following and Nearest take the later one, which may be past the end.
-                k = ((seekType == PositionSeekType.Preceding) && (i != -1)) ? i : j;
+                k = ((seekType == PositionSeekType.Previous) && (i != -1)) ? i : j;
             }
             // If the chosen item is not an I-frame, move to an I-frame: back for Preceding,
             // forward for Following, and both ways for Nearest.
-            if ((k > -1) && (k < items.Count) && (items[k].FrameType != FrameType.IntraFrame))
+            if ((k > -1) && (k < items.Count) && (items[k].FrameType != FrameType.VideoI))
             {
                 int n = -1, m = items.Count;
                 if (k > 0)
                 {
-                    if ((seekType == PositionSeekType.Preceding) || (seekType == PositionSeekType.Nearest))
+                    if ((seekType == PositionSeekType.Previous) || (seekType == PositionSeekType.KeyFrame))
                     {
                         n = k - 1;
                         for (; n > -1; n--)
                         {
-                            if (items[n].FrameType == FrameType.IntraFrame)
+                            if (items[n].FrameType == FrameType.VideoI)
                             {
                                 break;
                             }
@@ -240,12 +240,12 @@ namespace Peldatro.RecordFileStream
                 }
                 if (k < items.Count - 1)
                 {
-                    if ((seekType == PositionSeekType.Following) || (seekType == PositionSeekType.Nearest))
+                    if ((seekType == PositionSeekType.After) || (seekType == PositionSeekType.KeyFrame))
                     {
                         m = k + 1;
                         for (; m < items.Count; m++)
                         {
-                            if (items[m].FrameType == FrameType.IntraFrame)
+                            if (items[m].FrameType == FrameType.VideoI)
                             {
                                 break;
                             }

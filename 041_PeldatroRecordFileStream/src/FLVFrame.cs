@@ -29,7 +29,7 @@ namespace Peldatro.RecordFileStream
         /// of its Annex B start code.
         /// </summary>
         static int h264NalSizeFieldLength = 4;
-        static byte[] avcVideoPacketHead = FLVFrame.CreateAVCVideoPacketHead(FrameType.VideoIFrame);
+        static byte[] avcVideoPacketHead = FLVFrame.CreateAVCVideoPacketHead(FrameType.VideoI);
 
         /// <summary>
         /// Тип данных
@@ -40,7 +40,7 @@ namespace Peldatro.RecordFileStream
             {
                 // A type set explicitly, such as the AAC sequence header, wins over the value
                 // derived from the tag.
-                if (type == FrameType.Undefined)
+                if (type == FrameType.Unknown)
                 {
                     if (tag != null)
                     {
@@ -51,12 +51,12 @@ namespace Peldatro.RecordFileStream
                             // Frame type 1 in the high nibble is a key frame, and every other
                             // value is reported as a P frame.
                             if (tag_data >> 4 != 1)
-                                return FrameType.VideoPFrame;
-                            return FrameType.VideoIFrame;
+                                return FrameType.VideoP;
+                            return FrameType.VideoI;
                         }
                     }
 
-                    return FrameType.Undefined;
+                    return FrameType.Unknown;
                 }
                 return type;
             }
@@ -237,10 +237,10 @@ namespace Peldatro.RecordFileStream
         {
             if (format == StreamFormat.H264 ||
                 format == StreamFormat.AVCPacket ||
-                format == StreamFormat.Undefined ||
+                format == StreamFormat.NONE ||
                 format == StreamFormat.AVC ||
                 format == StreamFormat.AAC ||
-                format == StreamFormat.Pcm ||
+                format == StreamFormat.PCM ||
                 format == StreamFormat.MP3)
             {
                 if (tag == null)
@@ -251,7 +251,7 @@ namespace Peldatro.RecordFileStream
                 FLVTagTypes t =
                     format == StreamFormat.H264 ||
                     format == StreamFormat.AVC ?
-                    FLVTagTypes.Video : StreamFormat.Undefined == format ?
+                    FLVTagTypes.Video : StreamFormat.NONE == format ?
                     FLVTagTypes.ScriptData : FLVTagTypes.Audio;
 
                 int head_offset = 0;
@@ -277,7 +277,7 @@ namespace Peldatro.RecordFileStream
                         // Codec config data (VideoCFrame) is copied as it is after the 4-byte AVC
                         // packet head, and other frames are converted from Annex B to
                         // length-prefixed NAL units.
-                        if (frameType == FrameType.VideoCFrame)
+                        if (frameType == FrameType.VideoHead)
                         {
                             length = contentLength + (buff != null ? buff.Length : 0);
 
@@ -429,10 +429,10 @@ namespace Peldatro.RecordFileStream
 
             // Cleared so that Type is derived from the tag and the new tag data byte rather than
             // from a stale explicit type.
-            type = FrameType.Undefined;
+            type = FrameType.Unknown;
 
-            audioFormat = Type == FrameType.Audio ? FrameStreamFLV.GetFormatByFLVAudioCodec(tag_data >> 4) : StreamFormat.Undefined;
-            videoFormat = IsVideo ? FrameStreamFLV.GetFormatByFLVVideoCodec(tag_data & 0xF) : StreamFormat.Undefined;
+            audioFormat = Type == FrameType.Audio ? FrameStreamFLV.GetFormatByFLVAudioCodec(tag_data >> 4) : StreamFormat.NONE;
+            videoFormat = IsVideo ? FrameStreamFLV.GetFormatByFLVVideoCodec(tag_data & 0xF) : StreamFormat.NONE;
 
             if (frameTime != DateTime.MinValue)
                 this.frameTime = frameTime;
@@ -495,7 +495,7 @@ namespace Peldatro.RecordFileStream
 
                     // AAC packet type 0 is the AudioSpecificConfig sequence header, and any other
                     // value is raw audio.
-                    type = aac_packet_type == 0 ? FrameType.AudioAACSequenceHeader : FrameType.Audio;
+                    type = aac_packet_type == 0 ? FrameType.AUDIO_EXTRA_DATA : FrameType.Audio;
 
                     length = Frame_Length;
 
@@ -531,7 +531,7 @@ namespace Peldatro.RecordFileStream
             {
                 case StreamFormat.H264:
                 case StreamFormat.AVC:
-                    tag_data = (byte)((byte)(frameType == FrameType.VideoIFrame || frameType == FrameType.VideoCFrame ? 1 : 2) << 4 | FrameStreamFLV.GetFLVVideoCodecByFormat(format));
+                    tag_data = (byte)((byte)(frameType == FrameType.VideoI || frameType == FrameType.VideoHead ? 1 : 2) << 4 | FrameStreamFLV.GetFLVVideoCodecByFormat(format));
                     break;
 
                 case StreamFormat.AVCPacket:
@@ -545,7 +545,7 @@ namespace Peldatro.RecordFileStream
                     break;
 
                 case StreamFormat.MP3:
-                case StreamFormat.Pcm:
+                case StreamFormat.PCM:
                     // MP3 and PCM are written as 5.5 kHz, 16-bit and mono.
                     tag_data = (byte)((byte)FrameStreamFLV.GetFLVAudioCodecByFormat(format) << 4 | 0x0 | 2 | 0);
                     break;
@@ -560,12 +560,12 @@ namespace Peldatro.RecordFileStream
         {
             // AVC packet type 0 marks a sequence header and 1 a NAL unit, followed by a 3-byte
             // composition time of zero.
-            return new byte[4] { (byte)(frameType == FrameType.VideoCFrame ? 0 : 1), 0, 0, 0 };
+            return new byte[4] { (byte)(frameType == FrameType.VideoHead ? 0 : 1), 0, 0, 0 };
         }
 
         private static byte[] CreateAACPacketHead(FrameType frameType)
         {
-            return new byte[1] { (byte)(frameType == FrameType.AudioAACSequenceHeader ? 0 : 1) };
+            return new byte[1] { (byte)(frameType == FrameType.AUDIO_EXTRA_DATA ? 0 : 1) };
         }
 
         public override void CopyTo(RawFrame destFrame)

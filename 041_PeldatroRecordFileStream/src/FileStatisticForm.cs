@@ -178,14 +178,14 @@ namespace Peldatro.RecordFileStream
                         fillFramesCancelToken.ThrowIfCancellationRequested();
                         switch (item.type)
                         {
-                            case FrameType.PFRAME:
-                            case FrameType.BFRAME:
+                            case FrameType.VideoP:
+                            case FrameType.VideoB:
                                 ++numInGopGroup;
                                 break;
-                            case FrameType.IFRAME:
+                            case FrameType.VideoI:
                                 numInGopGroup = 1;
                                 break;
-                            case FrameType.AUDIO:
+                            case FrameType.Audio:
                                 if (!audioSerNumInStreams.ContainsKey(item.streamId))
                                 {
                                     audioSerNumInStreams[item.streamId] = 0;
@@ -200,8 +200,8 @@ namespace Peldatro.RecordFileStream
                         {
                             dgvFrames.Rows.Add(new object[]
                             {
-                                (seqNumber++).ToString(), item.type != FrameType.AUDIO? videoFramesTotal : audioSerNumInStreams[item.streamId],
-                                item.type.ToString(), item.type != FrameType.AUDIO? numInGopGroup.ToString() : "", item.frameTime.ToString("dd.MM.yyyy HH:mm:ss.fff"),
+                                (seqNumber++).ToString(), item.type != FrameType.Audio? videoFramesTotal : audioSerNumInStreams[item.streamId],
+                                item.type.ToString(), item.type != FrameType.Audio? numInGopGroup.ToString() : "", item.frameTime.ToString("dd.MM.yyyy HH:mm:ss.fff"),
                                 item.streamPosition, item.size, item.streamId, null, Messages.NotDone
                             });
                             pbFillFramesCollection.Value = seqNumber;
@@ -210,12 +210,12 @@ namespace Peldatro.RecordFileStream
                         // Example: the first video frame shows 0 and the second shows 1.
                         switch (item.type)
                         {
-                            case FrameType.IFRAME:
-                            case FrameType.PFRAME:
-                            case FrameType.BFRAME:
+                            case FrameType.VideoI:
+                            case FrameType.VideoP:
+                            case FrameType.VideoB:
                                 ++videoFramesTotal;
                                 break;
-                            case FrameType.AUDIO:
+                            case FrameType.Audio:
                                 ++audioFramesTotal;
                                 ++audioSerNumInStreams[item.streamId];
                                 break;
@@ -267,7 +267,7 @@ namespace Peldatro.RecordFileStream
                         if (frameStream.VideoFormat != StreamFormat.NONE && frameStream.VideoFrameWidth > 0 && frameStream.VideoFrameHeight > 0)
                         {
                             videoDecoder = new FFmpegWrapper.VideoDecoder57(frameStream.VideoFormat, frameStream.VideoFrameWidth, frameStream.VideoFrameHeight,
-                                AudioVideoFormats.CommonPixelFormat.AV_PIX_FMT_BGR24, frameStream.VideoCodecExtraData);
+                                AudioVideoFormats.CommonPixelFormat.BGR24, frameStream.VideoCodecExtraData);
                         }
                         if (frameStream.AudioFormat != StreamFormat.NONE && frameStream.WaveFormat != null)
                         {
@@ -342,13 +342,13 @@ namespace Peldatro.RecordFileStream
                                     }
                                     switch (item.type)
                                     {
-                                        case FrameType.IFRAME:
-                                        case FrameType.PFRAME:
+                                        case FrameType.VideoI:
+                                        case FrameType.VideoP:
                                             // The counter is parsed back from the label text, so
                                             // the label must start with an integer.
                                             lbVideoDecodeErrorTotal.Text = (Convert.ToInt32(lbVideoDecodeErrorTotal.Text) + 1).ToString();
                                             break;
-                                        case FrameType.AUDIO:
+                                        case FrameType.Audio:
                                             lbAudioDecodeErrorTotal.Text = (Convert.ToInt32(lbAudioDecodeErrorTotal.Text) + 1).ToString();
                                             break;
                                         default:
@@ -409,7 +409,7 @@ namespace Peldatro.RecordFileStream
         {
             switch (frame.Type)
             {
-                case FrameType.AUDIO:
+                case FrameType.Audio:
                     if (audioDecoder != null)
                     {
                         DecodeAudio(audioDecoder, frame);
@@ -427,8 +427,8 @@ namespace Peldatro.RecordFileStream
                         }, null);
                     }
                     break;
-                case FrameType.IFRAME:
-                case FrameType.PFRAME:
+                case FrameType.VideoI:
+                case FrameType.VideoP:
                     if (videoDecoder != null)
                     {
                         System.Drawing.Bitmap bitmap = null;
@@ -437,8 +437,8 @@ namespace Peldatro.RecordFileStream
                             bitmap = DecodeVideo(videoDecoder, frame);
                             // An I-frame gets up to three decode attempts in total, and a P-frame
                             // gets one. A null result after that becomes a decoding error.
-                            if (bitmap == null && frame.Type == FrameType.IFRAME) bitmap = DecodeVideo(videoDecoder, frame);
-                            if (bitmap == null && frame.Type == FrameType.IFRAME) bitmap = DecodeVideo(videoDecoder, frame);
+                            if (bitmap == null && frame.Type == FrameType.VideoI) bitmap = DecodeVideo(videoDecoder, frame);
+                            if (bitmap == null && frame.Type == FrameType.VideoI) bitmap = DecodeVideo(videoDecoder, frame);
                             if (bitmap == null)
                             {
                                 throw new Exception(ErrorMessages.NoDecodingResultException);
@@ -488,8 +488,8 @@ namespace Peldatro.RecordFileStream
         /// </summary>
         private Bitmap DecodeVideo(FFmpegWrapper.IVideoDecoder videoDecoder, RecordFileStreamBase.RawFrame frame)
         {
-            return frame.IsPtrContent ? videoDecoder.DecodeFrame(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.IFRAME) :
-                videoDecoder.DecodeFrame(frame.Content, frame.Frame_Length, frame.Type == FrameType.IFRAME);
+            return frame.IsPtrContent ? videoDecoder.DecodeFrame(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.VideoI) :
+                videoDecoder.DecodeFrame(frame.Content, frame.Frame_Length, frame.Type == FrameType.VideoI);
         }
 
         /// <summary>

@@ -209,7 +209,7 @@ namespace Peldatro.RecordFileStream
             }
         }
 
-        public virtual VideoSource.VideoResolution Resolution
+        public virtual Peldatro.AudioVideoFormats.VideoResolution Resolution
         {
             get
             {
@@ -217,7 +217,7 @@ namespace Peldatro.RecordFileStream
                 // so the lazily made resolution is 0 x 0 unless a reader set it first.
                 if (videoResolution == null)
                 {
-                    videoResolution = new VideoSource.VideoResolution(VideoFrameWidth, VideoFrameHeight);
+                    videoResolution = new Peldatro.AudioVideoFormats.VideoResolution(VideoFrameWidth, VideoFrameHeight);
                 }
                 return videoResolution;
             }
@@ -247,7 +247,7 @@ namespace Peldatro.RecordFileStream
             }
         }
 
-        public virtual VideoSource.StreamFormat VideoFormat
+        public virtual Peldatro.AudioVideoFormats.StreamFormat VideoFormat
         {
             get
             {
@@ -255,7 +255,7 @@ namespace Peldatro.RecordFileStream
             }
         }
 
-        public virtual VideoSource.StreamFormat AudioFormat
+        public virtual Peldatro.AudioVideoFormats.StreamFormat AudioFormat
         {
             get
             {
@@ -616,10 +616,10 @@ namespace Peldatro.RecordFileStream
         protected volatile bool isOpen;
         protected FileInfo fileInfo;
 
-        protected VideoSource.VideoResolution videoResolution;
+        protected Peldatro.AudioVideoFormats.VideoResolution videoResolution;
         protected int videoFramerate;
-        protected VideoSource.StreamFormat videoFormat;
-        protected VideoSource.StreamFormat audioFormat;
+        protected Peldatro.AudioVideoFormats.StreamFormat videoFormat;
+        protected Peldatro.AudioVideoFormats.StreamFormat audioFormat;
         protected WaveFormatEx waveFormatEx;
         protected long duration;
         protected StreamStatistic streamStatistic;
@@ -717,7 +717,7 @@ namespace Peldatro.RecordFileStream
                 }
             }
 
-            return GetNearIntraPosition(wantedDateTime, VideoSource.PositionSeekType.AfterDesiredFrame);
+            return GetNearIntraPosition(wantedDateTime, VideoSource.PositionSeekType.After);
         }
 
         public virtual long GetNearIntraPosition(DateTime wantedDateTime, VideoSource.PositionSeekType type)
@@ -777,7 +777,7 @@ namespace Peldatro.RecordFileStream
                     return false;
                 }
             }
-            return GetFirstFrame(frame, FrameType.VideoFrame);
+            return GetFirstFrame(frame, FrameType.Video);
         }
 
         public virtual bool GetFirstIntraFrame(RawFrame frame)
@@ -790,9 +790,9 @@ namespace Peldatro.RecordFileStream
                 }
             }
             bool isOk = false;
-            // VideoInterFrame is the type passed to find the first intra frame; the event is
+            // The first intra frame is looked up by type; the event is
             // raised only when a frame was read.
-            isOk = GetFirstFrame(frame, FrameType.VideoInterFrame);
+            isOk = GetFirstFrame(frame, FrameType.VideoI);
             if (isOk)
             {
                 OnGotFirstIntraFrame();
@@ -809,7 +809,7 @@ namespace Peldatro.RecordFileStream
                     return false;
                 }
             }
-            return GetNextFrame(frame, FrameType.VideoFrame);
+            return GetNextFrame(frame, FrameType.Video);
         }
 
         public virtual bool GetNextFrame(RawFrame frame)
@@ -1085,9 +1085,9 @@ namespace Peldatro.RecordFileStream
                     }
                     if (IsOpen)
                     {
-                        if (videoFormat == VideoSource.StreamFormat.H264 ||
-                            videoFormat == VideoSource.StreamFormat.MJPEG ||
-                            videoFormat == VideoSource.StreamFormat.MPEG4)
+                        if (videoFormat == Peldatro.AudioVideoFormats.StreamFormat.H264 ||
+                            videoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG ||
+                            videoFormat == Peldatro.AudioVideoFormats.StreamFormat.MPEG4)
                         {
                             DateTime startCheckTime = DateTime.Now;
                             string changedParameters = "";
@@ -1112,12 +1112,12 @@ namespace Peldatro.RecordFileStream
                                     // MPEG4; MJPEG frames match neither and keep their settings.
                                     if (h264SeqParameter != null)
                                     {
-                                        if (videoFormat != VideoSource.StreamFormat.H264)
+                                        if (videoFormat != Peldatro.AudioVideoFormats.StreamFormat.H264)
                                         {
-                                            changedParameters += (string.IsNullOrEmpty(changedParameters) ? "" : ", ") + string.Format("format video: {0} -> {1}", videoFormat, VideoSource.StreamFormat.H264);
-                                            videoFormat = VideoSource.StreamFormat.H264;
+                                            changedParameters += (string.IsNullOrEmpty(changedParameters) ? "" : ", ") + string.Format("format video: {0} -> {1}", videoFormat, Peldatro.AudioVideoFormats.StreamFormat.H264);
+                                            videoFormat = Peldatro.AudioVideoFormats.StreamFormat.H264;
                                         }
-                                        VideoSource.VideoResolution videoResolution = h264SeqParameter.Resolution;
+                                        Peldatro.AudioVideoFormats.VideoResolution videoResolution = h264SeqParameter.Resolution;
                                         // != here is a reference compare unless VideoResolution
                                         // overloads it. Representation is read from the old value,
                                         // so a null old resolution throws and the check fails with
@@ -1133,12 +1133,12 @@ namespace Peldatro.RecordFileStream
                                         MPEG4StreamParameter mpeg4StreamParameter = BaseVideoDecoder.GetMPEG4StreamParameters(content);
                                         if (mpeg4StreamParameter != null && mpeg4StreamParameter.Resolution != null)
                                         {
-                                            if (videoFormat != VideoSource.StreamFormat.MPEG4)
+                                            if (videoFormat != Peldatro.AudioVideoFormats.StreamFormat.MPEG4)
                                             {
                                                 changedParameters += (string.IsNullOrEmpty(changedParameters) ? ""
                                                     : ", ") + string.Format("format video: {0} -> {1}", videoFormat,
-                                                        VideoSource.StreamFormat.MPEG4);
-                                                videoFormat = VideoSource.StreamFormat.MPEG4;
+                                                        Peldatro.AudioVideoFormats.StreamFormat.MPEG4);
+                                                videoFormat = Peldatro.AudioVideoFormats.StreamFormat.MPEG4;
                                             }
                                             if (this.videoResolution != mpeg4StreamParameter.Resolution)
                                             {
@@ -1147,7 +1147,7 @@ namespace Peldatro.RecordFileStream
                                                         this.videoResolution.Representation,
                                                         mpeg4StreamParameter.Resolution.Representation);
                                                 this.videoResolution =
-                                                    (VideoSource.VideoResolution)mpeg4StreamParameter.Resolution.Clone();
+                                                    (Peldatro.AudioVideoFormats.VideoResolution)mpeg4StreamParameter.Resolution.Clone();
                                             }
                                         }
                                     }

@@ -70,7 +70,7 @@ namespace Peldatro.RecordFileStream
 					}
 					writer = new Writer(dstFileName);
 					writer.AddVideoStream(streamInfo.Resolution.Width, streamInfo.Resolution.Height, streamInfo.VideoFormat.ToFOURCC(), (int)streamInfo.Fps);
-					if (streamInfo.AudioFormat != StreamFormat.undefined)
+					if (streamInfo.AudioFormat != StreamFormat.NONE)
 					{
 						writer.AddAudioStream(streamInfo.GetWaveFormat(), null);
 					}
@@ -82,10 +82,10 @@ namespace Peldatro.RecordFileStream
 						while (true)
 						{
 							int frameOffset;
-							var frameLength = GetNextFrameFromRepairFile(srcFs, FrameType.undefined, ref srcOffset, ref frameBuffer, out frameId, out frameOffset);
+							var frameLength = GetNextFrameFromRepairFile(srcFs, FrameType.Unknown, ref srcOffset, ref frameBuffer, out frameId, out frameOffset);
 							if (frameLength <= 0) { break; }
 
-							var frameType = FrameType.undefined;
+							var frameType = FrameType.Unknown;
 							try
 							{
 								switch (frameId.Substring(2, 2))
@@ -107,7 +107,7 @@ namespace Peldatro.RecordFileStream
 							catch (System.Threading.ThreadAbortException) { break; }
 							catch (Exception ex) { ExceptionManagement.ExceptionManager.Publish(ex); }
 
-							if (frameType == FrameType.videoMpeg4I || frameType == FrameType.videoMpeg4P)
+							if (frameType == FrameType.VideoI || frameType == FrameType.VideoP)
 							{
 								if (callback != null)
 								{
@@ -154,25 +154,25 @@ namespace Peldatro.RecordFileStream
 		}
 		/// <summary>
 		/// Only frames recognised as key or delta frames are written. Unrecognised video data is
-		/// dropped, and the caller sees FrameType.undefined.
+		/// dropped, and the caller sees FrameType.Unknown.
 		/// </summary>
 		private static FrameType WriteVideoFrameToRepairFile(IFileWriter aviWriter, StreamFormat videoFormat, byte[] frameBuffer, int frameLength)
 		{
-			var frameType = FrameType.undefined;
+			var frameType = FrameType.Unknown;
 			switch (videoFormat)
 			{
-				case StreamFormat.mpeg4: frameType = BaseFrame.GetMpeg4FrameType(frameBuffer, frameLength); break;
-				case StreamFormat.h264: frameType = BaseFrame.GetH264FrameType(frameBuffer, frameLength); break;
+				case StreamFormat.MPEG4: frameType = AudioVideoFormats.MPEG4.MPEG4Core.GetFrameType(frameBuffer, frameLength); break;
+				case StreamFormat.H264: frameType = AudioVideoFormats.H264.H264Core.GetFrameType(frameBuffer, frameLength); break;
 			}
-			if (frameType == FrameType.undefined)
+			if (frameType == FrameType.Unknown)
 			{
 				// A frame of exactly the minimum size limit cannot be classified from its content
 				// but is kept as a delta frame.
-				if (frameLength == StreamStatistic.MinimumVideoFrameSizeLimit) { frameType = FrameType.videoMpeg4P; }
+				if (frameLength == StreamStatistic.MinimumVideoFrameSizeLimit) { frameType = FrameType.VideoP; }
 			}
 
-			if (frameType == FrameType.videoMpeg4I || frameType == FrameType.videoMpeg4P)
-				aviWriter.WriteVideoFrame(frameBuffer, frameLength, 0, frameType == FrameType.videoMpeg4I, 0, null);
+			if (frameType == FrameType.VideoI || frameType == FrameType.VideoP)
+				aviWriter.WriteVideoFrame(frameBuffer, frameLength, 0, frameType == FrameType.VideoI, 0, null);
 
 			return frameType;
 		}
@@ -180,7 +180,7 @@ namespace Peldatro.RecordFileStream
 		{
 			aviWriter.WriteAudioFrame(frameBuffer, frameLength, 0, 0, 0, null);
 
-			return FrameType.audio;
+			return FrameType.Audio;
 		}
 		private static void GetMetaDataFromRepairFile(string fileName, StreamInfo streamInfo)
 		{
@@ -215,21 +215,21 @@ namespace Peldatro.RecordFileStream
 			string frameId = "";
 
 			// iterate by file frames
-			var t = FrameType.undefined;
+			var t = FrameType.Unknown;
 			while (true)
 			{
-				var frameLength = GetNextFrameFromRepairFile(stream, FrameType.videoMpeg4I_H264I, ref streamOffset, ref frameBuffer, out frameId, out frameOffset);
+				var frameLength = GetNextFrameFromRepairFile(stream, FrameType.Video, ref streamOffset, ref frameBuffer, out frameId, out frameOffset);
 				if (frameLength <= 0) { break; }
 
 				// explore the file to fill of missing header information
-				if (streamInfo.VideoFormat == StreamFormat.undefined || streamInfo.Resolution == null || streamInfo.Resolution.IsEmpty || streamInfo.Fps == 0)
+				if (streamInfo.VideoFormat == StreamFormat.NONE || streamInfo.Resolution == null || streamInfo.Resolution.IsEmpty || streamInfo.Fps == 0)
 				{
 					var h264Par = H264Core.GetH264SeqParameter(frameBuffer);
 					// Dimensions of 10000 or more are rejected as a false parse of non-H.264 data.
 					// The MPEG-4 parser is then tried instead.
 					if (h264Par != null && h264Par.Resolution != null && h264Par.Resolution.Width < 10000 && h264Par.Resolution.Height < 10000)
 					{
-						streamInfo.VideoFormat = StreamFormat.h264;
+						streamInfo.VideoFormat = StreamFormat.H264;
 						streamInfo.Resolution = (VideoResolution)h264Par.Resolution.Clone();
 						// The H.264 parameters yield no frame rate here, so 15 fps is assumed only
 						// when the header gave none.
@@ -240,7 +240,7 @@ namespace Peldatro.RecordFileStream
 						var mpeg4Par = BaseVideoDecoder.GetMPEG4StreamParameters(frameBuffer);
 						if (mpeg4Par != null && mpeg4Par.Resolution != null && mpeg4Par.Resolution.Width < 10000 && mpeg4Par.Resolution.Height < 10000)
 						{
-							streamInfo.VideoFormat = StreamFormat.mpeg4;
+							streamInfo.VideoFormat = StreamFormat.MPEG4;
 							streamInfo.Resolution = (VideoResolution)mpeg4Par.Resolution.Clone();
 							if (streamInfo.Fps == 0) { streamInfo.Fps = mpeg4Par.Fps; }
 						}
@@ -248,22 +248,22 @@ namespace Peldatro.RecordFileStream
 				}
 				switch (streamInfo.VideoFormat)
 				{
-					case StreamFormat.mpeg4: t = BaseFrame.GetMpeg4FrameType(frameBuffer, frameBuffer.Length); break;
-					case StreamFormat.h264: t = BaseFrame.GetH264FrameType(frameBuffer, frameBuffer.Length); break;
+					case StreamFormat.MPEG4: t = AudioVideoFormats.MPEG4.MPEG4Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
+					case StreamFormat.H264: t = AudioVideoFormats.H264.H264Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
 				}
-				if (t == FrameType.videoMpeg4I) { break; }
+				if (t == FrameType.VideoI) { break; }
 			}
-			if (t != FrameType.videoMpeg4I) { return -1; }
+			if (t != FrameType.VideoI) { return -1; }
 
 			// With no audio format in the header, the first audio chunk found after the key frame
 			// switches audio on with fixed parameters: 8-bit mono A-law at 8000 Hz.
-			if (streamInfo.AudioFormat == StreamFormat.undefined)
+			if (streamInfo.AudioFormat == StreamFormat.NONE)
 			{
 				int frameOffsetA = 0;
-				var audioLength = GetNextFrameFromRepairFile(stream, FrameType.audio, ref streamOffset, ref frameBuffer, out frameId, out frameOffsetA);
+				var audioLength = GetNextFrameFromRepairFile(stream, FrameType.Audio, ref streamOffset, ref frameBuffer, out frameId, out frameOffsetA);
 				if (audioLength > 0)
 				{
-					streamInfo.AudioFormat = StreamFormat.pcmA;
+					streamInfo.AudioFormat = StreamFormat.PCMA;
 					streamInfo.AudioBitsPerSample = 8;
 					streamInfo.AudioChannels = 1;
 					streamInfo.AudioSamplesPerSec = 8000;
@@ -333,7 +333,7 @@ namespace Peldatro.RecordFileStream
 							if (id.Substring(2, 2) == "dc" || id.Substring(2, 2) == "db")
 							{
 								streamOffset += length;
-								if (requiredFrameType == FrameType.videoMpeg4I_H264I || requiredFrameType == FrameType.undefined)
+								if (requiredFrameType == FrameType.Video || requiredFrameType == FrameType.Unknown)
 								{
 									// The buffer is reused across calls and only grows, so its
 									// Length can exceed the frame. Callers must use the returned
@@ -349,7 +349,7 @@ namespace Peldatro.RecordFileStream
 							else
 							{
 								streamOffset += length;
-								if (requiredFrameType == FrameType.audio || requiredFrameType == FrameType.undefined)
+								if (requiredFrameType == FrameType.Audio || requiredFrameType == FrameType.Unknown)
 								{
 									if (frameBuffer == null || frameBuffer.Length < length) { frameBuffer = new byte[length]; }
 									if (stream.Read(frameBuffer, 0, length) == length) { return length; }
@@ -476,7 +476,7 @@ namespace Peldatro.RecordFileStream
 				}
 				catch (System.Threading.ThreadAbortException) { throw; }
 				catch (FileOpeningException) { throw; }
-				catch (Exception ex) { throw new FileOpeningException(this.FileFullName, PublishVariants.dontPublish, ex); }
+				catch (Exception ex) { throw new FileOpeningException(this.FileFullName, PublishVariants.NotPublish, ex); }
 				finally { OperationStatistic.AnalizeMetadataDuration = OperationStatistic.AnalizeMetadataDuration.Add(DateTime.Now - tmpStartTime); }
 
 				// read stream properties
@@ -603,12 +603,12 @@ namespace Peldatro.RecordFileStream
 
 				// Сброс чтения (И АУДИО и ВИДЕО ТОЖЕ)
 
-				if (frameType == FrameType.undefined || frameType == FrameType.videoMpeg4I_H264I || frameType == FrameType.videoMpeg4I)
+				if (frameType == FrameType.Unknown || frameType == FrameType.Video || frameType == FrameType.VideoI)
 				{
 					if (this.videoStream != null) { this.videoStream.InitCurrentPosition(); }
 				}
 
-				if (frameType == FrameType.undefined || frameType == FrameType.audio)
+				if (frameType == FrameType.Unknown || frameType == FrameType.Audio)
 				{
 					if (this.audioStreams != null)
 					{
@@ -636,11 +636,11 @@ namespace Peldatro.RecordFileStream
 
 				// Ищем фрейм с наименьшим временем в любом из потоков видео и аудио
 				var streamTypeForReading = type;
-				if (streamTypeForReading == FrameType.undefined)
+				if (streamTypeForReading == FrameType.Unknown)
 				{
 					if (this.audioStreams == null)
 					{
-						if (this.videoStream != null) { streamTypeForReading = FrameType.videoMpeg4I_H264I; } // Видео
+						if (this.videoStream != null) { streamTypeForReading = FrameType.Video; } // Видео
 					}
 					else
 					{
@@ -651,15 +651,15 @@ namespace Peldatro.RecordFileStream
 						}
 						if (this.videoStream != null)
 						{
-							streamTypeForReading = audiosFrameTime < this.videoStream.CurrentTime ? FrameType.audio : FrameType.videoMpeg4I_H264I;
+							streamTypeForReading = audiosFrameTime < this.videoStream.CurrentTime ? FrameType.Audio : FrameType.Video;
 						}
 					}
 				}
-				if (streamTypeForReading == FrameType.audio)
+				if (streamTypeForReading == FrameType.Audio)
 				{
 					if (this.audioStreams == null) { return false; }
 				}
-				if (streamTypeForReading == FrameType.videoMpeg4I_H264I)
+				if (streamTypeForReading == FrameType.Video)
 				{
 					if (this.videoStream == null || this.videoStream.Width == 0 || this.videoStream.Height == 0) { return false; }
 				}
@@ -667,13 +667,13 @@ namespace Peldatro.RecordFileStream
 				var mediaFrame = frame as AVIFrame;
 
 				// Чтение видеопотока
-				if (streamTypeForReading == FrameType.videoMpeg4I_H264I || streamTypeForReading == FrameType.videoMpeg4I) { result = ReadFrame(mediaFrame, this.videoStream); }
+				if (streamTypeForReading == FrameType.Video || streamTypeForReading == FrameType.VideoI) { result = ReadFrame(mediaFrame, this.videoStream); }
 
 				// Чтение аудиопотоков
-				if (!result && type != FrameType.videoMpeg4I_H264I && streamTypeForReading != FrameType.videoMpeg4I) { result = ReadAudioFrame(mediaFrame); }
+				if (!result && type != FrameType.Video && streamTypeForReading != FrameType.VideoI) { result = ReadAudioFrame(mediaFrame); }
 
 				// Чтение видеопотока из-за того, что все аудио потоки закончились
-				if (!result && streamTypeForReading == FrameType.audio && type != FrameType.audio)
+				if (!result && streamTypeForReading == FrameType.Audio && type != FrameType.Audio)
 				{
 					result = ReadFrame(mediaFrame, this.videoStream);
 				}
@@ -716,7 +716,7 @@ namespace Peldatro.RecordFileStream
 				if (0 < samplesPerFrame)
 				{
 					frame.Content = buffer;
-					frame.Fill(length, isVideoFrames ? (frame.Type = isStreamKeyFrame ? FrameType.videoMpeg4I : FrameType.videoMpeg4P) : FrameType.audio, dataStream.CurrentTime, this, dataStream.CurrentFramePosition);
+					frame.Fill(length, isVideoFrames ? (frame.Type = isStreamKeyFrame ? FrameType.VideoI : FrameType.VideoP) : FrameType.Audio, dataStream.CurrentTime, this, dataStream.CurrentFramePosition);
 					result = true;
 				}
 
@@ -734,7 +734,7 @@ namespace Peldatro.RecordFileStream
 					{
 						samplesPerFrame = dataStream.GetSamplesPerFrame(compensationAudioFrame, compensationAudioFrame.Length);
 						frame.Fill(compensationAudioFrame, this, dataStream.CurrentFramePosition,
-							FrameType.audio, dataStream.CurrentTime, -1 /*emulate InternalPeriod*/, 0);
+							FrameType.Audio, dataStream.CurrentTime, -1 /*emulate InternalPeriod*/, 0);
 						result = true;
 					}
 				}
@@ -854,7 +854,7 @@ namespace Peldatro.RecordFileStream
 						var totalReadSamplesPerAudioStreams = new Dictionary<int, int>(); // streamId, totalReadSamples
 						foreach (var item in this.frameStatistic)
 						{
-							if (item.type == FrameType.audio)
+							if (item.type == FrameType.Audio)
 							{
 								if (this.audioStreams != null)
 								{
@@ -897,7 +897,7 @@ namespace Peldatro.RecordFileStream
 								for (int i = 0; i < audioStream.CompensatingAudioFramesTotal; i++)
 								{
 									var frameTime = audioStream.SamplesToTime(totalReadSamplesPerAudioStreams[audioStream.StreamSequenceNumber]);
-									this.frameStatistic.Add(new FrameStatisticItem(FrameType.audio, frameTime, streamPosition, audioStream.FrameSize, (short)audioStream.StreamSequenceNumber, this.fileInfo.Name));
+									this.frameStatistic.Add(new FrameStatisticItem(FrameType.Audio, frameTime, streamPosition, audioStream.FrameSize, (short)audioStream.StreamSequenceNumber, this.fileInfo.Name));
 									var samplesPerFrame = audioStream.GetSamplesPerFrame(null, audioStream.FrameSize);
 									if (0 == samplesPerFrame)
 									{

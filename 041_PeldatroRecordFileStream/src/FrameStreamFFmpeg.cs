@@ -47,12 +47,12 @@ namespace Peldatro.RecordFileStream
             /// (100) and flags 1. When no type is given, flag bit 1 marks a key frame, so the entry
             /// becomes an I-frame and otherwise a P-frame.
             /// </summary>
-            public unsafe FrameIndexEntry(AVIndexEntry* index_entry, FrameType frameType = FrameType.None)
+            public unsafe FrameIndexEntry(AVIndexEntry* index_entry, FrameType frameType = FrameType.Unknown)
                 : this((*index_entry).pos, (*index_entry).flags_size >> 2, (*index_entry).timestamp, frameType)
             {
                 flags = (*index_entry).flags_size & 3;
-                if (frameType == FrameType.None)
-                    type = (flags & 1) == 1 ? FrameType.VideoFrameI : FrameType.VideoFrameP;
+                if (frameType == FrameType.Unknown)
+                    type = (flags & 1) == 1 ? FrameType.VideoI : FrameType.VideoP;
 
             }
         }
@@ -356,7 +356,7 @@ namespace Peldatro.RecordFileStream
                             firstFramePosition = keyFrame.pos;
 
                         videoFrameIndex.Add(keyFrame);
-                        if (keyFrame.type == FrameType.VideoFrameI)
+                        if (keyFrame.type == FrameType.VideoI)
                             keyFrameIndex.Add(keyFrame);
                         
                         index_entry++;
@@ -442,14 +442,14 @@ namespace Peldatro.RecordFileStream
 
                     switch (type)
                     {
-                        case PositionSeekType.AtThePrevious:
+                        case PositionSeekType.Previous:
                             if (keyFrameIndex.Count > 1)
                                 seekPosition = keyFrameIndex[keyFrameIndex.Count - 2].timestamp;
                             else
                                 seekPosition = -1;
                             break;
 
-                        case PositionSeekType.AtTheNearest:
+                        case PositionSeekType.KeyFrame:
                             // Takes the second-to-last key frame only when it is strictly closer
                             // to the target than the last one. On equal distance the later frame
                             // is kept.
@@ -486,7 +486,7 @@ namespace Peldatro.RecordFileStream
                 // AtThePrevious returns the key frame before the target, and any other type
                 // returns the one after it. The earlier range check ensures r stays within the
                 // list, but when the target lies before the first key frame l is -1.
-                return keyFrameIndex[type == PositionSeekType.AtThePrevious ? l : r].timestamp;
+                return keyFrameIndex[type == PositionSeekType.Previous ? l : r].timestamp;
             }
         }
 
@@ -513,7 +513,7 @@ namespace Peldatro.RecordFileStream
                     return false;
 
                 if (
-                    (type == FrameType.None
+                    (type == FrameType.Unknown
                         || type == FrameType.Audio)
                     &&
                     (audioStreamId != Int32.MinValue && FFmpeg57.av_seek_frame(
@@ -536,8 +536,8 @@ namespace Peldatro.RecordFileStream
             switch (type)
             {
                 case FrameType.Video:
-                case FrameType.VideoFrameI:
-                case FrameType.VideoFrameP:
+                case FrameType.VideoI:
+                case FrameType.VideoP:
                     if (videoStreamId == Int32.MinValue) return false;
                     streamIndex = videoStreamId;
                     break;
@@ -556,7 +556,7 @@ namespace Peldatro.RecordFileStream
                 if (IsDisposed)
                     return false;
 
-                FrameType tempFrameType = FrameType.None;
+                FrameType tempFrameType = FrameType.Unknown;
                 DateTime tempTimestamp = DateTime.MinValue;
                 bool success = false;
                 long timestamp = -1;
@@ -736,7 +736,7 @@ namespace Peldatro.RecordFileStream
                                 long dts = packet->dts < 0 ? packet->pts : packet->dts;
                                 if ((packet->flags & 1) == 1) /* is key */
                                 {
-                                    RegFramePosition(FrameType.VideoFrameI, dts, packet->pos, packet->size);
+                                    RegFramePosition(FrameType.VideoI, dts, packet->pos, packet->size);
 
                                     res = packet->dts;
 
@@ -834,7 +834,7 @@ namespace Peldatro.RecordFileStream
                 {
                     if (!IsDisposed)
                     {
-                        FrameType frameType = FrameType.None;
+                        FrameType frameType = FrameType.Unknown;
                         DateTime frameTime = DateTime.MinValue;
 
                         long saveVideoPosition = -1;
@@ -949,7 +949,7 @@ namespace Peldatro.RecordFileStream
             ref DateTime frameTime, ref long timestamp)
         {
             timestamp = packet->dts < 0 ? packet->pts : packet->dts;
-            frameType = FrameType.None;
+            frameType = FrameType.Unknown;
             frameTime = DateTime.MinValue;
 
             if (packet->stream_index == audioStreamId)
@@ -960,7 +960,7 @@ namespace Peldatro.RecordFileStream
             }
             else
             {
-                frameType = (packet->flags & 1) == 1 ? FrameType.VideoFrameI : FrameType.VideoFrameP;
+                frameType = (packet->flags & 1) == 1 ? FrameType.VideoI : FrameType.VideoP;
                 // Packets that fall inside the container index get their time through their
                 // indexed position, keeping it consistent with the index. Only packets past the
                 // last index entry register new key frames.
@@ -970,8 +970,8 @@ namespace Peldatro.RecordFileStream
                     return;
                 }
                 else
-                    if (frameType == FrameType.VideoFrameI)
-                    RegFramePosition(FrameType.VideoFrameI, timestamp, packet->pos, packet->size);
+                    if (frameType == FrameType.VideoI)
+                    RegFramePosition(FrameType.VideoI, timestamp, packet->pos, packet->size);
                 frameTime = GetVideoTimeByTimestamp(timestamp);
             }
         }

@@ -235,7 +235,7 @@ namespace Peldatro.RecordFileStream
 
 					FLVFrame frame = new FLVFrame();
 
-					if (GetFirstFrame(frame, FrameType.NONE))
+					if (GetFirstFrame(frame, FrameType.Unknown))
 					{
 						if (frame.Length > 0)
 						{
@@ -271,7 +271,7 @@ namespace Peldatro.RecordFileStream
 
 					if (fileHead.IsAudioPresent)
 					{
-						if (GetFirstFrame(frame, FrameType.AUDIO) && frame.Type == FrameType.AUDIO_EXTRA_DATA)
+						if (GetFirstFrame(frame, FrameType.Audio) && frame.Type == FrameType.AUDIO_EXTRA_DATA)
 						{
 							audioCodecExtraData = new byte[frame.Length];
 							Buffer.BlockCopy(frame.Content, 0, audioCodecExtraData, 0, frame.Length);
@@ -346,7 +346,7 @@ namespace Peldatro.RecordFileStream
 
 				foreach (FrameStatisticItem desc in frameDescriptors)
 				{
-					if (desc.type == FrameType.VIDEO_INTRA)
+					if (desc.type == FrameType.VideoI)
 					{
 						if (firstVideoFrameTime != DateTime.MinValue)
 						{
@@ -382,7 +382,7 @@ namespace Peldatro.RecordFileStream
 
 				byte[] extraData = vd.ToByteArray();
 				videoExtraFrameTag = new FLVFrame();
-				videoExtraFrameTag.Fill(0, 0, FrameType.VIDEO_EXTRA_DATA, streamInfo.VideoFormat, 0, 0, extraData, DateTime.MinValue, 8, extraData.Length - 8);
+				videoExtraFrameTag.Fill(0, 0, FrameType.VideoHead, streamInfo.VideoFormat, 0, 0, extraData, DateTime.MinValue, 8, extraData.Length - 8);
 			}
 
 			FLVFrame audioExtraFrameTag = null;
@@ -399,7 +399,7 @@ namespace Peldatro.RecordFileStream
 			{
 				using (FLVFrame metaDataTag = new FLVFrame())
 				{
-					metaDataTag.Fill(0, 0, FrameType.NONE, StreamFormat.NONE, 0, 0, metaDataTagBytes, DateTime.Now);
+					metaDataTag.Fill(0, 0, FrameType.Unknown, StreamFormat.NONE, 0, 0, metaDataTagBytes, DateTime.Now);
 
 					if (fileSize != 0 || filepositions.Count > 0)
 					{
@@ -416,7 +416,7 @@ namespace Peldatro.RecordFileStream
 							parameters["filesize"] = (double)(fileSize + totalLengthHeadTags);
 						}
 						metaDataTagBytes = CreateMetaDataTag(parameters);
-						metaDataTag.Fill(0, 0, FrameType.NONE, StreamFormat.NONE, 0, 0, metaDataTagBytes, DateTime.Now);
+						metaDataTag.Fill(0, 0, FrameType.Unknown, StreamFormat.NONE, 0, 0, metaDataTagBytes, DateTime.Now);
 					}
 
 					int beginPosition = fileContent.Length;
@@ -804,7 +804,7 @@ namespace Peldatro.RecordFileStream
 
                         flvFrame.FillHead(new FLV_FRAME_HEAD((FLV_FRAME_HEAD_STORED)Marshal.PtrToStructure(frameHead_ptr, typeof(FLV_FRAME_HEAD_STORED))), this, current_stream_position);
 
-                        if (type == FrameType.NONE || type == frame.Type || (type == FrameType.VIDEO && frame.IsVideo))
+                        if (type == FrameType.Unknown || type == frame.Type || (type == FrameType.Video && frame.IsVideo))
                         {
                             //Считываем данные
                             if (stream.Position + flvFrame.Data_Size > stream.Length)
@@ -950,10 +950,10 @@ namespace Peldatro.RecordFileStream
 		{
 			switch ((FLV_VIDEO_CODEC_ID)flvVideoCodecId)
 			{
-				case FLV_VIDEO_CODEC_ID.H263: return StreamFormat.FLV_H263;
+				case FLV_VIDEO_CODEC_ID.H263: return StreamFormat.FLV1;
 				case FLV_VIDEO_CODEC_ID.SCREEN: return StreamFormat.FLV_SCREEN_VIDEO;
-				case FLV_VIDEO_CODEC_ID.VP6: return StreamFormat.FLV_VP6;
-				case FLV_VIDEO_CODEC_ID.VP6A: return StreamFormat.FLV_VP6;
+				case FLV_VIDEO_CODEC_ID.VP6: return StreamFormat.VP6F;
+				case FLV_VIDEO_CODEC_ID.VP6A: return StreamFormat.VP6F;
 				case FLV_VIDEO_CODEC_ID.H264: return StreamFormat.MPEG4;
 
 				default: return StreamFormat.NONE;
@@ -969,9 +969,9 @@ namespace Peldatro.RecordFileStream
 		{
 			switch (format)
 			{
-				case StreamFormat.FLV_H263: return (int)FLV_VIDEO_CODEC_ID.H263;
+				case StreamFormat.FLV1: return (int)FLV_VIDEO_CODEC_ID.H263;
 				case StreamFormat.FLV_SCREEN_VIDEO: return (int)FLV_VIDEO_CODEC_ID.SCREEN;
-				case StreamFormat.FLV_VP6: return (int)FLV_VIDEO_CODEC_ID.VP6;
+				case StreamFormat.VP6F: return (int)FLV_VIDEO_CODEC_ID.VP6;
 				case StreamFormat.MPEG4: return (int)FLV_VIDEO_CODEC_ID.H264;
 			}
 
@@ -1084,7 +1084,7 @@ namespace Peldatro.RecordFileStream
 							RegFramePosition(tempCommonFrame.Type, tempCommonFrame.FrameTime, streamPositionTemp);
 						}
 
-						if (tempCommonFrame.Type == FrameType.VIDEO_INTRA && timeReturn >= wantedTime)
+						if (tempCommonFrame.Type == FrameType.VideoI && timeReturn >= wantedTime)
 						{
 							lastIntraVideoFrameTime = timeReturn;
 							break;
@@ -1119,7 +1119,7 @@ namespace Peldatro.RecordFileStream
 		/// <param name="position">Позиция кадра</param>
 		private void RegFramePosition(FrameType type, DateTime frameTime, long position)
 		{
-			if (type == FrameType.VIDEO_INTRA && !intraVideoFramesPositions.ContainsKey(frameTime))
+			if (type == FrameType.VideoI && !intraVideoFramesPositions.ContainsKey(frameTime))
 			{
 				intraVideoFramesPositions.Add(frameTime, position);
 			}

@@ -740,9 +740,9 @@ namespace Peldatro.RecordFileStream
 				}
 				// When nothing at or after the wanted time has a key frame, the search falls back
 				// to the previous key frame in the first segment.
-				if (result == -1 && type != PositionSeekType.Prev)
+				if (result == -1 && type != PositionSeekType.Previous)
 				{
-					result = frameStreamsTs[0].FrameStream.GetNearIntraPosition(wantedTime, PositionSeekType.Prev);
+					result = frameStreamsTs[0].FrameStream.GetNearIntraPosition(wantedTime, PositionSeekType.Previous);
 				}
 			}
 			return result;

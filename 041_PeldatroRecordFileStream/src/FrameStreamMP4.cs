@@ -75,7 +75,7 @@ namespace Peldatro.RecordFileStream
             {
                 if (streamMetaData == null)
                 {
-                    return StreamFormat.None;
+                    return StreamFormat.NONE;
                 }
                 return streamMetaData.VideoFormat;
             }
@@ -86,7 +86,7 @@ namespace Peldatro.RecordFileStream
             {
                 if (streamMetaData == null)
                 {
-                    return StreamFormat.None;
+                    return StreamFormat.NONE;
                 }
                 return streamMetaData.AudioFormat;
             }
@@ -233,7 +233,7 @@ namespace Peldatro.RecordFileStream
                 foreach (FrameStatisticItem item in frameDescriptors)
                 {
                     // пропускаем кадры до первого опорного
-                    if (frameTable.Count == 0 && item.type != FrameType.I)
+                    if (frameTable.Count == 0 && item.type != FrameType.VideoI)
                         continue;
                     // аудиокадры до первого видеокадра пропускаем
                     if (item.type == FrameType.Audio && item.streamPosition < frameTable.First().Key)
@@ -460,7 +460,7 @@ namespace Peldatro.RecordFileStream
                 {
                     switch (type)
                     {
-                        case FrameType.None:
+                        case FrameType.Unknown:
                             if (audioTrack != null)
                             {
                                 DateTime lastVideoFrameTime = firstFrameTime.AddMilliseconds(videoTrack.NextFrameTimestamp);
@@ -479,9 +479,9 @@ namespace Peldatro.RecordFileStream
                                 _type = FrameType.Video;
                             }
                             break;
-                        case FrameType.I:
-                        case FrameType.P:
-                        case FrameType.B:
+                        case FrameType.VideoI:
+                        case FrameType.VideoP:
+                        case FrameType.VideoB:
                             _type = FrameType.Video;
                             break;
                         default:
@@ -642,7 +642,7 @@ namespace Peldatro.RecordFileStream
                 {
                     if (currentFrameNumber == -1)
                     {
-                        return FrameType.None;
+                        return FrameType.Unknown;
                     }
                     return frameTable[currentFrameNumber].type;
                 }

@@ -76,7 +76,7 @@ namespace Peldatro.RecordFileStream
 
 						using (var frame = GetEmptyFrame())
 						{
-							if (frame is MP6Frame && this.GetFirstFrame(frame, FrameType.AudioFrame))
+							if (frame is MP6Frame && this.GetFirstFrame(frame, FrameType.Audio))
 							{
 								this.extAudioFrameHead = (frame as MP6Frame).ExtAudioFrameHead;
 
@@ -130,7 +130,7 @@ namespace Peldatro.RecordFileStream
 				{
 					switch (NativeAudioFormat)
 					{
-						case VideoSource.StreamFormat.HHAV_STREAM_EXT_G711_ULAW: //G.711 ulaw
+						case Peldatro.AudioVideoFormats.StreamFormat.PCMU: //G.711 ulaw
 							return 30;
 
 						default:
@@ -239,33 +239,33 @@ namespace Peldatro.RecordFileStream
 			}
 		}
 
-		public override VideoSource.StreamFormat VideoFormat
+		public override Peldatro.AudioVideoFormats.StreamFormat VideoFormat
 		{
-			get { return VideoSource.StreamFormat.HHAV_STREAM_MP6; }
+			get { return Peldatro.AudioVideoFormats.StreamFormat.HHAV_STREAM_MP6; }
 		}
 
-		public VideoSource.StreamFormat NativeVideoFormat
+		public Peldatro.AudioVideoFormats.StreamFormat NativeVideoFormat
 		{
 			get
 			{
-				if (this.fileHead == null) return VideoSource.StreamFormat.HHAV_STREAM_HEAD;
+				if (this.fileHead == null) return Peldatro.AudioVideoFormats.StreamFormat.NONE;
 				if (extVideoFrameHead.CheckExtFlag())
 				{
 					switch (extVideoFrameHead.szFrameInfo.nVideoEncodeType)
 					{
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_NONE:
-							return VideoSource.StreamFormat.HHAV_STREAM_HEAD;
+							return Peldatro.AudioVideoFormats.StreamFormat.NONE;
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_MJPEG:
-							return VideoSource.StreamFormat.HHAV_STREAM_MJPEG;
+							return Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_H264:
-							return VideoSource.StreamFormat.HHAV_STREAM_H264;
+							return Peldatro.AudioVideoFormats.StreamFormat.H264;
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_H265:
-							return VideoSource.StreamFormat.HHAV_STREAM_H265;
+							return Peldatro.AudioVideoFormats.StreamFormat.H265;
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_PNG:
 						case (int)ENCODE_VIDEO_TYPE.ENCODE_JPEG:
-							return VideoSource.StreamFormat.HHAV_STREAM_IFRAME;
+							return Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
 						default:
-							return VideoSource.StreamFormat.HHAV_STREAM_MP6;
+							return Peldatro.AudioVideoFormats.StreamFormat.HHAV_STREAM_MP6;
 					}
 				}
 				else
@@ -274,42 +274,42 @@ namespace Peldatro.RecordFileStream
 					// others as H.264.
 					if (this.fileHead.majorVideoType >= 0x10 && this.fileHead.majorVideoType <= 0x1E) //BCIF, D1, HD1, NCIF
 					{
-						return VideoSource.StreamFormat.HHAV_STREAM_MJPEG;
+						return Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
 					}
 					else
 					{
-						return VideoSource.StreamFormat.HHAV_STREAM_H264;
+						return Peldatro.AudioVideoFormats.StreamFormat.H264;
 					}
 				}
 			}
 		}
 
-		public override VideoSource.StreamFormat AudioFormat
+		public override Peldatro.AudioVideoFormats.StreamFormat AudioFormat
 		{
-			get { return VideoSource.StreamFormat.HHAV_STREAM_MP6; }
+			get { return Peldatro.AudioVideoFormats.StreamFormat.HHAV_STREAM_MP6; }
 		}
 
-		public VideoSource.StreamFormat NativeAudioFormat
+		public Peldatro.AudioVideoFormats.StreamFormat NativeAudioFormat
 		{
 			get
 			{
-				if (this.fileHead == null) return VideoSource.StreamFormat.HHAV_STREAM_HEAD;
+				if (this.fileHead == null) return Peldatro.AudioVideoFormats.StreamFormat.NONE;
 				if (ExtAudioFrameHead.CheckExtFlag())
 				{
 					switch ((HH_AUDIO_ENCODER)ExtAudioFrameHead.szFrameInfo.nAudioEncodeType)
 					{
 						case HH_AUDIO_ENCODER.HHAV_AUDIO_ENC_NONE:
-							return VideoSource.StreamFormat.HHAV_STREAM_HEAD;
+							return Peldatro.AudioVideoFormats.StreamFormat.NONE;
 						case HH_AUDIO_ENCODER.HHAV_AUDIO_ENC_ADPCM:
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_ADPCM;
+							return Peldatro.AudioVideoFormats.StreamFormat.ADPCM;
 						case HH_AUDIO_ENCODER.HHAV_AUDIO_ENC_G722_1:  ///< 语音编码类型(windows mediasdk 有对应的支持类型)为G722
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_AUDIO_G722;
+							return Peldatro.AudioVideoFormats.StreamFormat.G7221;
 						case HH_AUDIO_ENCODER.HHAV_AUDIO_ENC_G711_U:  ///< 语音编码类型(windows mediasdk 有对应的支持类型)为G711u
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_G711_ULAW;
+							return Peldatro.AudioVideoFormats.StreamFormat.PCMU;
 						case HH_AUDIO_ENCODER.HHAV_AUDIO_ENC_PCM:
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_AUDIO_PCM;
+							return Peldatro.AudioVideoFormats.StreamFormat.PCM;
 						default:
-							return VideoSource.StreamFormat.HHAV_STREAM_MP6;
+							return Peldatro.AudioVideoFormats.StreamFormat.HHAV_STREAM_MP6;
 					}
 				}
 				else
@@ -319,13 +319,13 @@ namespace Peldatro.RecordFileStream
 					switch ((ENCODE_VIDEO_TYPE)(fileHead.majorAudioType << 8 | fileHead.minorAudioType))
 					{
 						case ENCODE_VIDEO_TYPE.ENCODE_HUAQUANPCM:
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_G711_ULAW;
+							return Peldatro.AudioVideoFormats.StreamFormat.PCMU;
 						case ENCODE_VIDEO_TYPE.ENCODE_G721:
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_ADPCM;
+							return Peldatro.AudioVideoFormats.StreamFormat.ADPCM;
 						case ENCODE_VIDEO_TYPE.ENCODE_G726:
-							return VideoSource.StreamFormat.HHAV_STREAM_EXT_G711_ULAW;
+							return Peldatro.AudioVideoFormats.StreamFormat.PCMU;
 						default:
-							return VideoSource.StreamFormat.HHAV_STREAM_HEAD;
+							return Peldatro.AudioVideoFormats.StreamFormat.NONE;
 					}
 				}
 			}
@@ -379,7 +379,7 @@ namespace Peldatro.RecordFileStream
 					{
 						try
 						{
-							if (GetFirstFrame(frame, FrameType.AudioFrame))
+							if (GetFirstFrame(frame, FrameType.Audio))
 							{
 								waveFormatEx = frame.WaveFormat;
 							}
@@ -624,11 +624,11 @@ namespace Peldatro.RecordFileStream
 				{
 					var streamPosition = this.StreamPosition;
 
-					if (GetFirstFrame(frame, FrameType.None))
+					if (GetFirstFrame(frame, FrameType.Unknown))
 					{
 						while (counter++ < 100)
 						{
-							if (frame.Type == FrameType.AudioFrame)
+							if (frame.Type == FrameType.Audio)
 							{
 								if (startTime == DateTime.MinValue)
 								{
@@ -716,7 +716,7 @@ namespace Peldatro.RecordFileStream
 								{
 									var ts1 = frame.frameHead.nTimestamp;
 
-									if (GetNextFrame(frame, FrameType.VideoFrame)
+									if (GetNextFrame(frame, FrameType.Video)
 										&& (frame.frameHead.nTimestamp - ts1) > 0
 										&& (frame.frameHead.nTimestamp - ts1) < fixedVideoFramerate)
 									{
@@ -814,7 +814,7 @@ namespace Peldatro.RecordFileStream
 
 						// A request for VideoFrame also matches any frame where IsVideo is true,
 						// including intra frames.
-						if (type == FrameType.None || type == frame.Type || (type == FrameType.VideoFrame && frame.IsVideo))
+						if (type == FrameType.Unknown || type == frame.Type || (type == FrameType.Video && frame.IsVideo))
 						{
 							if (mp6Frame.frameHead.nByteNum > frame_length)
 							{
@@ -827,7 +827,7 @@ namespace Peldatro.RecordFileStream
 
 							mp6Frame.Fill(frame_content);
 
-							if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.AudioFrame)
+							if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.Audio)
 							{
 								firstAudioFrameTimestamp = mp6Frame.frameHead.nTimestamp;
 								this.ExtAudioFrameHead = mp6Frame.ExtAudioFrameHead;
@@ -843,7 +843,7 @@ namespace Peldatro.RecordFileStream
 							return true;
 						}
 
-						if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.AudioFrame)
+						if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.Audio)
 						{
 							firstAudioFrameTimestamp = mp6Frame.frameHead.nTimestamp;
 							this.ExtAudioFrameHead = mp6Frame.ExtAudioFrameHead;
@@ -881,7 +881,7 @@ namespace Peldatro.RecordFileStream
 
 				if (lastIntraVideoFrameTime != DateTime.MinValue)
 				{
-					if (type == PositionSeekType.BACKWARD && lastIntraVideoFrameTime > wantedTime && intraVideoFramesPositions.Count > 1)
+					if (type == PositionSeekType.Previous && lastIntraVideoFrameTime > wantedTime && intraVideoFramesPositions.Count > 1)
 					{
 						foreach (var intraTime in intraVideoFramesPositions.Keys)
 						{
@@ -905,16 +905,16 @@ namespace Peldatro.RecordFileStream
 					{
 						switch (type)
 						{
-							case PositionSeekType.NEAREST:
+							case PositionSeekType.KeyFrame:
 								if (time == DateTime.MinValue || (wantedTime - time).TotalMilliseconds > (intraTime - wantedTime).TotalMilliseconds)
 								{
 									time = intraTime;
 								}
 								break;
-							case PositionSeekType.FORWARD:
+							case PositionSeekType.After:
 								time = intraTime;
 								break;
-							case PositionSeekType.BACKWARD:
+							case PositionSeekType.Previous:
 								if (time != DateTime.MinValue)
 								{
 									break;
@@ -946,7 +946,7 @@ namespace Peldatro.RecordFileStream
 
 			// Returns -1 when no key frame fits, or when a forward seek would land before the
 			// wanted time.
-			if (time == DateTime.MinValue || (type == PositionSeekType.FORWARD && time < wantedTime))
+			if (time == DateTime.MinValue || (type == PositionSeekType.After && time < wantedTime))
 				return -1;
 
 			return intraVideoFramesPositions[time];
@@ -1008,7 +1008,7 @@ namespace Peldatro.RecordFileStream
 						if (frame.frameHead.nByteNum < 1 || stream.Position + frame.frameHead.nByteNum > stream.Length)
 							break;
 
-						if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.AudioFrame)
+						if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.Audio)
 						{
 							firstAudioFrameTimestamp = frame.frameHead.nTimestamp;
 							this.ExtAudioFrameHead = frame.ExtAudioFrameHead;
@@ -1025,7 +1025,7 @@ namespace Peldatro.RecordFileStream
 							maxTime = frameTime;
 						}
 
-						if (frame.Type == FrameType.IntraVideoFrame && frameTime >= wantedTime)
+						if (frame.Type == FrameType.VideoI && frameTime >= wantedTime)
 						{
 							lastIntraVideoFrameTime = frameTime;
 							break;
@@ -1061,7 +1061,7 @@ namespace Peldatro.RecordFileStream
 		protected void RegFramePosition(FrameType type, DateTime timestamp, Int64 position)
 		{
 			// The first position seen for a timestamp is kept; duplicates are ignored.
-			if (type == FrameType.IntraVideoFrame && !intraVideoFramesPositions.ContainsKey(timestamp))
+			if (type == FrameType.VideoI && !intraVideoFramesPositions.ContainsKey(timestamp))
 			{
 				intraVideoFramesPositions.Add(timestamp, position);
 			}
@@ -1113,7 +1113,7 @@ namespace Peldatro.RecordFileStream
 
 							frame.FillHead(frame_content, this, fileStreamPosition, readed);
 
-							if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.AudioFrame)
+							if (firstAudioFrameTimestamp == 0 && frame.Type == FrameType.Audio)
 							{
 								firstAudioFrameTimestamp = frame.frameHead.nTimestamp;
 								this.ExtAudioFrameHead = frame.ExtAudioFrameHead;

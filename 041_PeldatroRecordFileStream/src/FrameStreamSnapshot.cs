@@ -200,7 +200,7 @@ namespace Peldatro.RecordFileStream
                 {
                     if (time >= wantedTime)
                     {
-                        if (type == PositionSeekType.ClosestTime)
+                        if (type == PositionSeekType.KeyFrame)
                         {
                             if (foundTime != DateTime.MinValue || (time - wantedTime).TotalSeconds > 1)
                                 break;
@@ -213,7 +213,7 @@ namespace Peldatro.RecordFileStream
                         foundTime = time;
                 }
 
-                if (foundTime == DateTime.MinValue || (type == PositionSeekType.PriorReferenceTime && foundTime < wantedTime))
+                if (foundTime == DateTime.MinValue || (type == PositionSeekType.Previous && foundTime < wantedTime))
                     return -1;
 
                 return foundTime.ToBinary();
@@ -241,7 +241,7 @@ namespace Peldatro.RecordFileStream
         public override bool GetNextFrame(RawFrame frame, FrameType type)
         {
             // Only picture frame types are served, and only into a BmpFrame.
-            if (type != FrameType.VIDEO_INTRA && type != FrameType.VIDEO && type != FrameType.JPEG)
+            if (type != FrameType.VideoI && type != FrameType.Video && type != FrameType.JPEG)
                 return false;
 
             BmpFrame bmpFrame = frame as BmpFrame;

@@ -285,12 +285,12 @@ namespace Peldatro.RecordFileStream
         {
             switch (frameType)
             {
-                case FrameType.FrameTypeAudio:
+                case FrameType.Audio:
                     CalculateAudioFrameDuration(frame);
                     break;
-                case FrameType.FrameTypeVideo:
-                case FrameType.FrameTypeVideoP:
-                case FrameType.FrameTypeVideoI:
+                case FrameType.Video:
+                case FrameType.VideoP:
+                case FrameType.VideoI:
                     CalculateVideoFrameDuration(frame);
                     break;
                 default:
@@ -362,7 +362,7 @@ namespace Peldatro.RecordFileStream
         {
             try
             {
-                if (frame.AudioFormat == StreamFormat.StreamFormatNoAudio)
+                if (frame.AudioFormat == StreamFormat.NONE)
                 {
                     try { log.WarnFormat("В потоке {0} не определён формат аудио (источник {1}).", streamName, Path.GetFileName(frame.FileFullName)); }
                     catch { }

@@ -93,7 +93,7 @@ namespace Peldatro.RecordFileStream
         /// <param name="fileName">Имя файла, в котором выполняется поиск. Если пустое, то поиск в общем плейлисте.</param>
         /// <param name="seekType">Режим поиска. Результат поиска - время фрейма, на котором остановился поиск.</param>
         /// <returns>Фрейм (видео, аудио) с указанной позиции</returns>
-        RawFrame GetNearIntraFrame(DateTime desiredTime, PositionSeekType seekType = PositionSeekType.CUR, string fileName = "");
+        RawFrame GetNearIntraFrame(DateTime desiredTime, PositionSeekType seekType = PositionSeekType.KeyFrame, string fileName = "");
         /// <summary>
         /// Получить долю I-кадров, приходящихся на видеопоток
         /// </summary>

@@ -45,8 +45,8 @@ namespace Peldatro.RecordFileStream
 				foreach (FrameStatisticItem fsFrame in frameStatistic)
 				{
 					this.IndexEntries.Add(new AVIINDEXENTRY(
-						fsFrame.type == FrameType.audio ? "01wb" : "00dc",
-						fsFrame.type == FrameType.key || fsFrame.type == FrameType.audio ? 16 : 0,
+						fsFrame.type == FrameType.Audio ? "01wb" : "00dc",
+						fsFrame.type == FrameType.VideoI || fsFrame.type == FrameType.Audio ? 16 : 0,
 						itemsOffset,
 						fsFrame.size));
 
@@ -152,7 +152,7 @@ namespace Peldatro.RecordFileStream
 				foreach (AVIINDEXENTRY indexEntry in IndexEntries)
 				{					
 					frameStatistic.Add(new FrameStatisticItem(
-						indexEntry.id.Substring(2, 2) == "wb" ? FrameType.audio : (indexEntry.flags & 16) == 16 || videoFormat == StreamFormat.MJPEG ? FrameType.key : FrameType.videoWithoutFrameInformation,
+						indexEntry.id.Substring(2, 2) == "wb" ? FrameType.Audio : (indexEntry.flags & 16) == 16 || videoFormat == StreamFormat.MJPEG ? FrameType.VideoI : FrameType.VideoP,
 						DateTime.MinValue,
 						indexEntry.chunkOffset + offsetAdjustment,
 						indexEntry.chunkLength,
@@ -172,7 +172,7 @@ namespace Peldatro.RecordFileStream
 	public class DataCHUNK : CHUNK
 	{
 		public DataCHUNK(FrameType frameType, int frameLength)
-			: base(frameType == FrameType.audio ? "01wb" : "00dc", "")
+			: base(frameType == FrameType.Audio ? "01wb" : "00dc", "")
 		{
 			this.contentSize = frameLength;
 			this.Size += contentSize;
@@ -339,7 +339,7 @@ namespace Peldatro.RecordFileStream
 						Int32 length = stdIndex.dwSize & int.MaxValue;
 						bool isKey = (stdIndex.dwSize & 0x80000000) != 0x80000000;
 
-						FrameType frameType = !isVideo ? FrameType.audio : isKey ? FrameType.key : FrameType.videoWithoutFrameInformation;
+						FrameType frameType = !isVideo ? FrameType.Audio : isKey ? FrameType.VideoI : FrameType.VideoP;
 
 						frameStatistic.Add(new FrameStatisticItem(frameType, System.DateTime.MinValue, (Int32)(this.qwBaseOffset + stdIndex.dwOffset), length, streamId, this.FileName));
 					}

@@ -85,7 +85,7 @@ namespace Peldatro.RecordFileStream
             int trackId = 0;
             DateTime currentTime = DateTime.Now;//当前时间
 
-            if (avParams.videoFormat != Peldatro.AudioVideoFormats.StreamFormat.None)
+            if (avParams.videoFormat != Peldatro.AudioVideoFormats.StreamFormat.NONE)
             {
                 
                 videoTrackAtom = new MP4TrakAtom(++trackId, avParams.videoFormat);
@@ -107,7 +107,7 @@ namespace Peldatro.RecordFileStream
             }
             // An audio track is built only when its duration is positive, so silent recordings get
             // no audio trak.
-            if (avParams.audioFormat != Peldatro.AudioVideoFormats.StreamFormat.None && audioDuration > 0)
+            if (avParams.audioFormat != Peldatro.AudioVideoFormats.StreamFormat.NONE && audioDuration > 0)
             {
                 WaveFormatEx waveFormatEx = avParams.WaveFormat;
 

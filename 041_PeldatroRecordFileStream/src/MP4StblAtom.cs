@@ -140,8 +140,8 @@ namespace Peldatro.RecordFileStream
       size += stcoAtom.Size;
 
       // sync sample table
-      if (format == StreamFormat.MPEG4_VIDEO ||
-          format == StreamFormat.H264_VIDEO)
+      if (format == StreamFormat.MPEG4 ||
+          format == StreamFormat.H264)
       {
         stssAtom = new MP4StssAtom();
         AddChild(stssAtom);
@@ -266,7 +266,7 @@ namespace Peldatro.RecordFileStream
         int current_frame = 0;
         int chunk_number = 0;
         int first_sample_number = 0;
-        FrameType curr_frame_type = FrameType.NONE;
+        FrameType curr_frame_type = FrameType.Unknown;
 
 
         for (int i = 0; i < sttsAtom.TimeToSampleTable.Count; i++)

@@ -176,7 +176,7 @@ namespace Peldatro.RecordFileStream
         }
 
         public List<FrameTableRow> FrameTableLoad() {
-            return mdiaAtom != null && (IsVideo || IsAudio) ? mdiaAtom.FrameTableLoad(TimeScale, IsVideo ? FrameType.VideoType : FrameType.AudioType) : null;
+            return mdiaAtom != null && (IsVideo || IsAudio) ? mdiaAtom.FrameTableLoad(TimeScale, IsVideo ? FrameType.Video : FrameType.Audio) : null;
         }
 
         public void FrameTableSet(List<FrameTableRow> frameTableRow, int offset) {
@@ -184,7 +184,7 @@ namespace Peldatro.RecordFileStream
                 // The size is adjusted as in DecoderSpecificInfo, because the frame table changes
                 // mdia's size.
                 size -= mdiaAtom.Size;
-                mdiaAtom.FrameTableSet(frameTableRow, IsVideo ? FrameType.VideoType : FrameType.AudioType, offset);
+                mdiaAtom.FrameTableSet(frameTableRow, IsVideo ? FrameType.Video : FrameType.Audio, offset);
                 size += mdiaAtom.Size;
             }
         }

@@ -142,13 +142,13 @@ namespace Peldatro.RecordFileStream
             }
         }
         private bool IsStandardVideoFrame { get { return false; } }
-        public override VideoSource.StreamFormat VideoFormat
+        public override Peldatro.AudioVideoFormats.StreamFormat VideoFormat
         {
             get
             {
                     if (IsStandardVideoFrame)
                     {
-                        return StreamFormat.H264_I_Frame;
+                        return StreamFormat.H264;
                     }
                     else
                     {

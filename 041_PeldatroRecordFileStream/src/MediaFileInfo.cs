@@ -48,7 +48,7 @@ namespace Peldatro.RecordFileStream
         /// <param name="timetag">Время начала записи.</param>
         /// <param name="closeTimetag">Время окончания записи.</param>
         /// <param name="recordType">Тип записи.</param>
-        public RecordFileInfo(string name, DateTime timetag, DateTime closeTimetag, RecordType recordType = RecordType.OSD)
+        public RecordFileInfo(string name, DateTime timetag, DateTime closeTimetag, RecordType recordType = RecordType.Permanent)
         {
             Name = name;
             Timetag = timetag;
@@ -460,7 +460,7 @@ namespace Peldatro.RecordFileStream
                     DateTime retVal = f.Timetag;
 
                     // With TIME_BEFORE, files that start after the requested time are ignored.
-                    if (seekType == PositionSeekType.TIME_BEFORE && desiredTime < retVal)
+                    if (seekType == PositionSeekType.Previous && desiredTime < retVal)
                     {
                         continue;
                     }
@@ -485,7 +485,7 @@ namespace Peldatro.RecordFileStream
                     }
 
                     // With TIME_AFTER, files that close before the requested time are ignored.
-                    if (seekType == PositionSeekType.TIME_AFTER && retVal2 < desiredTime)
+                    if (seekType == PositionSeekType.After && retVal2 < desiredTime)
                     {
                         continue;
                     }

@@ -84,7 +84,7 @@ namespace Peldatro.RecordFileStream
 					case StreamFormat.H264:
 						bufferLength = 100;
 						break;
-					case StreamFormat.Mpeg4:
+					case StreamFormat.MPEG4:
 						bufferLength = 32;
 						break;
 					default:
@@ -103,28 +103,28 @@ namespace Peldatro.RecordFileStream
 						break;//"ix00" "chunkMinIx" = 1635021432
 
 					chunkLength = BitConverter.ToInt32(buffer, sizeBytesOffset);
-					FrameType chunkType = FrameType.none;
+					FrameType chunkType = FrameType.Unknown;
 					if (chunkId.Substring(2, 2) == "wb")
 					{	//Audio Frame
-						chunkType = FrameType.audio;
+						chunkType = FrameType.Audio;
 					}
 					else
 					{   //Video Frame
-						if (videoFormat == StreamFormat.Mpeg4)
+						if (videoFormat == StreamFormat.MPEG4)
 						{
-							chunkType = BaseFrame.GetMpeg4FrameType(buffer, buffer.Length);
-							if (chunkType == FrameType.none && chunkLength == StreamStatistic.MinimumVideoFrameSizeLimit)
-								chunkType = FrameType.videoWithoutFrameInformation;
+							chunkType = AudioVideoFormats.MPEG4.MPEG4Core.GetFrameType(buffer, buffer.Length);
+							if (chunkType == FrameType.Unknown && chunkLength == StreamStatistic.MinimumVideoFrameSizeLimit)
+								chunkType = FrameType.VideoP;
 						}
 						else if (videoFormat == StreamFormat.H264)
 						{
-							chunkType = BaseFrame.GetH264FrameType(buffer, buffer.Length);
+							chunkType = AudioVideoFormats.H264.H264Core.GetFrameType(buffer, buffer.Length);
 						}
 					}
 
-					if (chunkType != FrameType.none)
+					if (chunkType != FrameType.Unknown)
 					{
-						chunkOffset = chunkType == FrameType.key || chunkType == FrameType.audio ? 16 : 0;
+						chunkOffset = chunkType == FrameType.VideoI || chunkType == FrameType.Audio ? 16 : 0;
 						IndexEntries.Add(new AVIINDEXENTRY(chunkId, chunkOffset, offset, chunkLength));
 					}
 
@@ -151,7 +151,7 @@ namespace Peldatro.RecordFileStream
 				foreach (AVIINDEXENTRY indexEntry in IndexEntries)
 				{
 					frameStatistic.Add(new FrameStatisticItem(
-						indexEntry.id.Substring(2, 2) == "wb" ? FrameType.audio : (indexEntry.flags & 16) == 16 ? FrameType.key : FrameType.videoWithoutFrameInformation,
+						indexEntry.id.Substring(2, 2) == "wb" ? FrameType.Audio : (indexEntry.flags & 16) == 16 ? FrameType.VideoI : FrameType.VideoP,
 						DateTime.MinValue,
 						indexEntry.chunkOffset + moviOffset,
 						indexEntry.chunkLength,

@@ -290,7 +290,7 @@ namespace Peldatro.RecordFileStream
 
                 // The pointers are truncated to 32 bits here, so this path assumes a 32-bit
                 // process.
-                ToolsClass.memcpy((int)contentPtr, (int)content_ptr, content_length);
+                ToolsClass.memcpy(contentPtr, content_ptr, content_length);
                 isByteArrValid = false;
 
                 if (full_length > content_length)
@@ -332,12 +332,12 @@ namespace Peldatro.RecordFileStream
             int new_start_index, start_index;
             if (bufferLength > 0)
             {
-                new_start_index = ToolsClass.Find(buffer, h264NextNalStartCode, 0, bufferLength);
+                new_start_index = CollectionExtensions.Find(buffer, h264NextNalStartCode, 0, bufferLength);
                 int len = 0;
                 while (new_start_index != -1)
                 {
                     start_index = new_start_index + h264NextNalStartCode.Length;
-                    new_start_index = ToolsClass.Find(buffer, h264NextNalStartCode, start_index, bufferLength - start_index);
+                    new_start_index = CollectionExtensions.Find(buffer, h264NextNalStartCode, start_index, bufferLength - start_index);
                     // A NAL ends at the next start code, or at bufferLength for the last one. For
                     // example, start codes at 0 and 20 with a 4-byte code give a first NAL of 20 -
                     // 4 = 16 bytes.
@@ -560,7 +560,7 @@ namespace Peldatro.RecordFileStream
                     // Unmanaged data is preferred when contentPtr is set, even if the managed
                     // array was filled after it. When neither is set, nothing is copied.
                     if (contentPtr != IntPtr.Zero)
-                        ToolsClass.memcpy(destFrame.contentPtr.ToInt32(), contentPtr.ToInt32(), length);
+                        ToolsClass.memcpy(destFrame.contentPtr, contentPtr, length);
                     else if (content != null)
                         Marshal.Copy(content, 0, destFrame.contentPtr, length);
                     destFrame.isByteArrValid = false;

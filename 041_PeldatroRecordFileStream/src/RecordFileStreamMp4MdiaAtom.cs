@@ -296,7 +296,7 @@ namespace Peldatro.RecordFileStream
         {
             get
             {
-                return minfAtom != null ? minfAtom.Format : AudioVideoFormats.StreamFormat.UNKNOWN;
+                return minfAtom != null ? minfAtom.Format : AudioVideoFormats.StreamFormat.NONE;
             }
             set
             {
@@ -721,13 +721,13 @@ namespace Peldatro.RecordFileStream
         {
             switch (format)
             {
-                case StreamFormat.JPEG:
+                case StreamFormat.MJPEG:
                 case StreamFormat.H264:
                     component_subtype = Encoding.Default.GetBytes("vide");
                     component_name = "VideoHandler";
                     break;
-                case StreamFormat.G711A:
-                case StreamFormat.G711U:
+                case StreamFormat.PCMA:
+                case StreamFormat.PCMU:
                 case StreamFormat.G726:
                 case StreamFormat.AAC:
                     component_subtype = Encoding.Default.GetBytes("soun");
@@ -808,7 +808,7 @@ namespace Peldatro.RecordFileStream
 		{
 			get
 			{
-				return stblAtom != null ? stblAtom.Format : StreamFormat.UNKNOWN;
+				return stblAtom != null ? stblAtom.Format : StreamFormat.NONE;
 			}
 			set
 			{

@@ -169,7 +169,7 @@ namespace Peldatro.RecordFileStream
                 if ((stat.size & 1) == (1))
                     maxBitrate++;
 
-                if (stat.type == FrameType.AudioFrame)
+                if (stat.type == FrameType.Audio)
                 {
                     audioFramesTotal++;
                     // The audio buffer size is taken from the last audio frame seen, and the audio

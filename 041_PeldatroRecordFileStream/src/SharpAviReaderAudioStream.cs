@@ -59,8 +59,8 @@ namespace Peldatro.RecordFileStream
 
             // A uLaw position is checked against Duration in milliseconds; other formats are
             // checked against the header length in samples.
-            if ((Format == StreamFormat.uLaw && SamplesToMilliseconds(currentSamples) <= Duration)
-              || (Format != StreamFormat.uLaw && currentSamples > -1 && currentSamples <= AviChunk.Length))
+            if ((Format == StreamFormat.PCMU && SamplesToMilliseconds(currentSamples) <= Duration)
+              || (Format != StreamFormat.PCMU && currentSamples > -1 && currentSamples <= AviChunk.Length))
 
             {
               SetCurrentPositionBySample(currentSamples);
@@ -73,7 +73,7 @@ namespace Peldatro.RecordFileStream
                 currentIndexEntryNumber = -1;
                 switch (Format)
                 {
-                  case StreamFormat.uLaw:
+                  case StreamFormat.PCMU:
                     currentTime = SamplesToTime(currentSamples);
                     break;
                   default:
@@ -136,7 +136,7 @@ namespace Peldatro.RecordFileStream
 
     protected override void RepairHeaders()
     {
-      if (Format == StreamFormat.uLaw) return;
+      if (Format == StreamFormat.PCMU) return;
       // Expected byte rate is bytes per sample times rate times channels, e.g. 16 bits, 8000 Hz, 2
       // channels gives 32000.
       int correctAvgBytesPerSec = (int) (WaveFormat.wBitsPerSample/8.0*WaveFormat.nSamplesPerSec * WaveFormat.nChannels);
@@ -264,7 +264,7 @@ namespace Peldatro.RecordFileStream
     {
       switch (Format)
       {
-        case StreamFormat.ALaw:
+        case StreamFormat.PCMA:
           // For ALaw the count is divided by the byte rate, not the sample rate.
           return AviChunk == null || AviChunk.WaveFormatEx == null || AviChunk.WaveFormatEx.nAvgBytesPerSec == 0
                    ? 0

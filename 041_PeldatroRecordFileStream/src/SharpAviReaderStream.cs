@@ -24,7 +24,7 @@ namespace Peldatro.RecordFileStream
 			{
 				if (AviChunk == null)
 				{
-					return StreamFormat.Format_Unknown;
+					return StreamFormat.NONE;
 				}
 				return AviChunk.Format;
 			}

@@ -81,9 +81,9 @@ namespace Peldatro.RecordFileStream
             // The first keyframe past the wanted time ends the search; the last keyframe seen
             // before it is the previous candidate.
             if (sampleTime > wantedTime)
-              return direct == PositionSeekType.PrevMandatory
+              return direct == PositionSeekType.Previous
                          ? prevKeyRealTime != DateTime.MinValue ? prevKeyPos + aviReader.DataChunkCorrectionOffset : -1
-                         : direct == PositionSeekType.NextMandatory
+                         : direct == PositionSeekType.After
                              ? aviReader.IndexEntries[sampleNumber].chunkOffset + aviReader.DataChunkCorrectionOffset
                                : 
                                (wantedTime - prevKeyRealTime < sampleTime - wantedTime ? prevKeyPos : aviReader.IndexEntries[sampleNumber].chunkOffset) + aviReader.DataChunkCorrectionOffset;
@@ -100,9 +100,9 @@ namespace Peldatro.RecordFileStream
 
         // No keyframe lies after the wanted time: the previous-keyframe modes fall back to the
         // last keyframe, and every other mode returns -1.
-        return direct == PositionSeekType.PrevMandatory || direct == PositionSeekType.PrevNext
+        return direct == PositionSeekType.Previous || direct == PositionSeekType.KeyFrame
                   ? prevKeyRealTime != DateTime.MinValue ? prevKeyPos + aviReader.DataChunkCorrectionOffset : -1
-                  : direct == PositionSeekType.NextMandatory
+                  : direct == PositionSeekType.After
                   ? -1
                   : -1;
 

@@ -541,13 +541,13 @@ namespace Peldatro.RecordFileStream
 
 		    if (Files != null)
 		    {
-		        frame = GetNearIntraFrame(Files.LowTimeBound, PositionSeekType.Accurately);
+		        frame = GetNearIntraFrame(Files.LowTimeBound, PositionSeekType.KeyFrame);
 		    }
 
 		    return frame;
 		}
 
-        public RawFrame GetNearIntraFrame(DateTime desiredTime, PositionSeekType seekType = PositionSeekType.Accurately, string fileName = "")
+        public RawFrame GetNearIntraFrame(DateTime desiredTime, PositionSeekType seekType = PositionSeekType.KeyFrame, string fileName = "")
         {
             if (IsDisposed)
             {
@@ -627,12 +627,12 @@ namespace Peldatro.RecordFileStream
                                 // step to later ones. Corrupted files are skipped either way.
                                 switch (seekType)
                                 {
-                                    case PositionSeekType.Forward:
+                                    case PositionSeekType.After:
                                         fileName = GetPreviousFileName(fileName, out ft);
                                         break;
 
-                                    case PositionSeekType.Backward:
-                                    case PositionSeekType.Accurately:
+                                    case PositionSeekType.Previous:
+                                    case PositionSeekType.KeyFrame:
                                         fileName = GetNextFileName(fileName, out ft);
                                         break;
                                 }
@@ -652,7 +652,7 @@ namespace Peldatro.RecordFileStream
                         }
                         else if (!string.IsNullOrWhiteSpace(prevFileName) && curFrameStream.FileFullName != prevFileName)
                         {
-                            OnChangeFrameStream(prevFileName, curFrameStream.FileFullName, FrameType.I, frame);
+                            OnChangeFrameStream(prevFileName, curFrameStream.FileFullName, FrameType.VideoI, frame);
                         }
                     }
                 }
@@ -885,7 +885,7 @@ namespace Peldatro.RecordFileStream
                 throw new ObjectDisposedException(MethodBase.GetCurrentMethod().Name);
             }
 
-            RawFrame frame = GetNearIntraFrame(wantedFrameTime, PositionSeekType.Forward);
+            RawFrame frame = GetNearIntraFrame(wantedFrameTime, PositionSeekType.After);
 
             if (frame != null)
             {
@@ -899,7 +899,7 @@ namespace Peldatro.RecordFileStream
                     {
                         var streamPosition = frame.StreamPosition;
                         
-                        if (frame.Type != FrameType.I && frame.FrameTime <= wantedFrameTime)
+                        if (frame.Type != FrameType.VideoI && frame.FrameTime <= wantedFrameTime)
                         {
                             frames.Add((RawFrame)frame.Clone());
                         }
@@ -1563,7 +1563,7 @@ namespace Peldatro.RecordFileStream
         
         public FrameDescriptorCollection<FrameStatisticItem> GetFrameStatistic()
         {
-            return GetFrameStatistic(FrameType.Unsupported);
+            return GetFrameStatistic(FrameType.Unknown);
         }
 
         public FrameDescriptorCollection<FrameStatisticItem> GetFrameStatistic(FrameType frameType)
@@ -1663,13 +1663,13 @@ namespace Peldatro.RecordFileStream
 
                             // Unsupported means all frame types are kept. Video keeps I, P and B
                             // frames. Any other type keeps only that exact type.
-                            if (frameType != FrameType.Unsupported)
+                            if (frameType != FrameType.Unknown)
                             {
                                 if (frameType == FrameType.Video)
                                 {
-                                    frameStat.Remove(item => item.type != FrameType.I &&
-                                                             item.type != FrameType.P &&
-                                                             item.type != FrameType.B);
+                                    frameStat.Remove(item => item.type != FrameType.VideoI &&
+                                                             item.type != FrameType.VideoP &&
+                                                             item.type != FrameType.VideoB);
                                 }
                                 else
                                 {
@@ -1714,11 +1714,11 @@ namespace Peldatro.RecordFileStream
                             // audio item is found at or after it, so leading audio keeps a
                             // non-negative offset.
                             var key = frameStat[0].streamPosition;
-                            if (fs.AudioFormat != StreamFormat.None)
+                            if (fs.AudioFormat != StreamFormat.NONE)
                             {
                                 foreach (var item in frameStat)
                                 {
-                                    if (item.type == FrameType.A)
+                                    if (item.type == FrameType.Audio)
                                     {
                                         if (key <= item.streamPosition)
                                         {
@@ -2095,7 +2095,7 @@ namespace Peldatro.RecordFileStream
             // milliseconds.
             var files = new List<RecordFileInfo>()
             {
-                new RecordFileInfo(frameStream.FileFullName, fileRegistrationTime, fileRegistrationTime.AddMilliseconds(frameStream.Duration), RecordType.Continuos)
+                new RecordFileInfo(frameStream.FileFullName, fileRegistrationTime, fileRegistrationTime.AddMilliseconds(frameStream.Duration), RecordType.Permanent)
             };
 
             LoadFileList(files, new List<IFrameStream>() { frameStream }, -1);
@@ -2154,7 +2154,7 @@ namespace Peldatro.RecordFileStream
                 if (files != null)
                 {
                     DateTime ft;
-                    var fileName = files.GetFullFileNameOnTime(desiredTime, PositionSeekType.Accurately, out ft);
+                    var fileName = files.GetFullFileNameOnTime(desiredTime, PositionSeekType.KeyFrame, out ft);
 
                     if (!string.IsNullOrEmpty(fileName))
                     {

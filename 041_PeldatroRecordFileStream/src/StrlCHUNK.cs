@@ -176,7 +176,7 @@ namespace Peldatro.RecordFileStream
                     if (Handler == AudioVideoFormats.Formats.FOURCC_XVID)
                         return StreamFormat.MPEG4;
                     if (Handler == AudioVideoFormats.Formats.FOURCC_MJPG || Handler == AudioVideoFormats.Formats.FOURCC_JPEG)
-                        return StreamFormat.JPEG;
+                        return StreamFormat.MJPEG;
                     return 0;
                 }
                 else if (IsAudio)
@@ -184,17 +184,17 @@ namespace Peldatro.RecordFileStream
                     // Assumes an audio strf with a WaveFormatEx exists. Without one, this
                     // dereferences null.
                     if (WaveFormatEx.wFormatTag == DirectShowConstants.AUDIO_ULAW_FORMATTAG)
-                        return StreamFormat.ULAW;
+                        return StreamFormat.PCMU;
                     if (WaveFormatEx.wFormatTag == DirectShowConstants.AUDIO_ALAW_FORMATTAG)
-                        return StreamFormat.ALAW;
+                        return StreamFormat.PCMA;
                     if (WaveFormatEx.wFormatTag == DirectShowConstants.AUDIO_AAC_FORMATTAG)
                         return StreamFormat.AAC;
                     if (WaveFormatEx.wFormatTag == DirectShowConstants.AUDIO_G726_FORMATTAG)
                         return StreamFormat.G726;
                     if (WaveFormatEx.wFormatTag == DirectShowConstants.AUDIO_MP3_FORMATTAG)
-                        return StreamFormat.MPEG3;
+                        return StreamFormat.MP3;
                     if (WaveFormatEx.wFormatTag == 1)
-                        return StreamFormat.G711;
+                        return StreamFormat.PCM;
                     return 0;
                 }
                 else

@@ -102,10 +102,10 @@ namespace Peldatro.RecordFileStream
             // size covers only the fixed fields.
             switch (format)
             {
-                case StreamFormat.MPEG4_Video:
+                case StreamFormat.MPEG4:
                     this.mediaSampleDescriptionExtension = new SampleDescriptionEsds();
                     break;
-                case StreamFormat.H264_Video:
+                case StreamFormat.H264:
                     this.mediaSampleDescriptionExtension = new VideoSampleDescriptionAvcC();
                     break;
             }

@@ -271,7 +271,7 @@ namespace Peldatro.RecordFileStream
                     this.videoFramerate = fileHead.VideoFrameRate;//Заполняется всегда
                     if (fileHead.Resolution != null)
                     {
-                        this.videoResolution = (VideoSource.VideoResolution)fileHead.Resolution.Clone();
+                        this.videoResolution = (Peldatro.AudioVideoFormats.VideoResolution)fileHead.Resolution.Clone();
                     }
                     this.audioFormat = fileHead.AudioFormat;//Заполняется только при наличии звука
                     this.waveFormatEx = fileHead.WaveFormat;//Заполняется только при наличии звука
@@ -360,7 +360,7 @@ namespace Peldatro.RecordFileStream
             {
                 foreach (DraviniaFrameIndexItem item in draviniaFrameIndex)
                 {
-                    if (item.FrameType == FrameType.I_FRAME)
+                    if (item.FrameType == FrameType.VideoI)
                     {
                         return GetFrame(item.Position, frame);
                     }
@@ -462,9 +462,9 @@ namespace Peldatro.RecordFileStream
                 currentFramePosition = 0;
                 while (currentFramePosition < draviniaFrameIndex.Count - 1)
                 {
-                    if ((type == FrameType.UNKNOW) ||
-                        ((type == FrameType.AUDIO) && (draviniaFrameIndex[currentFramePosition].FrameType == FrameType.AUDIO)) ||
-                        ((type == FrameType.VIDEO) && (draviniaFrameIndex[currentFramePosition].FrameType != FrameType.AUDIO)))
+                    if ((type == FrameType.Unknown) ||
+                        ((type == FrameType.Audio) && (draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio)) ||
+                        ((type == FrameType.Video) && (draviniaFrameIndex[currentFramePosition].FrameType != FrameType.Audio)))
                     {
                         streamPosition = draviniaFrameIndex[currentFramePosition].Position;
                         break;
@@ -508,7 +508,7 @@ namespace Peldatro.RecordFileStream
                             currentFramePosition++;
                         }
 
-                        return ReadFrame((DRAVINIAFrame)frame, FrameType.UNKNOW);
+                        return ReadFrame((DRAVINIAFrame)frame, FrameType.Unknown);
                     }
                 }
                 else
@@ -641,9 +641,9 @@ namespace Peldatro.RecordFileStream
 
                     //Данный кадр будет возвращен
                     if (
-                            (type == FrameType.UNKNOW) || 
+                            (type == FrameType.Unknown) || 
                             (type == frame.Type) || 
-                            ((type == FrameType.VIDEO) && frame.IsVideo)
+                            ((type == FrameType.Video) && frame.IsVideo)
                         )
                     {
                         if (frame.frameHead.storeHead.title_data_length > 0)
@@ -761,7 +761,7 @@ namespace Peldatro.RecordFileStream
 
                         timestamp = frameHead.Timestamp;
 
-                        if ((frameHead.Type == FrameType.I_FRAME) && (frameHead.Timestamp > wantedTime))
+                        if ((frameHead.Type == FrameType.VideoI) && (frameHead.Timestamp > wantedTime))
                         {
                             lastIntraVideoFrameTime = frameHead.Timestamp;
 
@@ -793,7 +793,7 @@ namespace Peldatro.RecordFileStream
 
         private void RegFramePosition(FrameType type, DateTime timestamp, long position)
         {
-            if ((type == FrameType.I_FRAME) && (!intraVideoFramesPositions.ContainsKey(timestamp)))
+            if ((type == FrameType.VideoI) && (!intraVideoFramesPositions.ContainsKey(timestamp)))
             {
                 intraVideoFramesPositions.Add(timestamp, position);
             }
@@ -918,9 +918,9 @@ namespace Peldatro.RecordFileStream
                         while (currentFramePosition < draviniaFrameIndex.Count - 1)
                         {
                             currentFramePosition++;
-                            if ((type == FrameType.UNKNOW) ||
-                                ((type == FrameType.AUDIO) && (draviniaFrameIndex[currentFramePosition].FrameType == FrameType.AUDIO)) ||
-                                ((type == FrameType.VIDEO) && (draviniaFrameIndex[currentFramePosition].FrameType != FrameType.AUDIO)))
+                            if ((type == FrameType.Unknown) ||
+                                ((type == FrameType.Audio) && (draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio)) ||
+                                ((type == FrameType.Video) && (draviniaFrameIndex[currentFramePosition].FrameType != FrameType.Audio)))
                             {
                                 break;
                             }
@@ -1022,7 +1022,7 @@ namespace Peldatro.RecordFileStream
             {
                 if (frameHead == null)
                 {
-                    return FrameType.UNKNOW;
+                    return FrameType.Unknown;
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace Peldatro.CamSearch
             }
 
             // IPV devices are refused before the model is checked.
-            if (deviceInfo.Series == CamType.IPV)
+            if (deviceInfo.Series == CamType.ATSeries)
             {
                 return false;
             }

@@ -134,7 +134,7 @@ namespace Peldatro.CamSearch
                     continue;
                 }
 
-                if (device.status == ConStatus.Conected)
+                if (device.status == ConStatus.Connected)
                 {
                     isConnected = true;
                     break;

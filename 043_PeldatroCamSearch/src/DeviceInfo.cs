@@ -25,7 +25,7 @@ namespace Peldatro.CamSearch
         public int MulticastPort = 0;
         public int DeviceID = 0;
         public int ChannelNum = 1;
-        CamType series = CamType.Undefined;
+        CamType series = CamType.Unknown;
         public DVS_MACHINE_TYPE? DeviceType = null;
         public DateTime LastDetectionTime = DateTime.Now;
 
@@ -39,7 +39,7 @@ namespace Peldatro.CamSearch
                 {
                     return "";
                 }
-                return ToolsClass.MacAddressToString(MacAddress, ":").ToUpper();
+                return Peldatro.Core.HexConvert.ByteArrayToString(MacAddress, ":").ToUpper();
             }
         }
         public CamType Series
@@ -47,13 +47,13 @@ namespace Peldatro.CamSearch
             get
             {
                 // A value set through the setter wins over the model-name rule.
-                if (series != CamType.Undefined)
+                if (series != CamType.Unknown)
                 {
                     return series;
                 }
                 if( string.IsNullOrWhiteSpace( Model ) )
                 {
-                	return CamType.Undefined;
+                	return CamType.Unknown;
                 }
                 // A model shorter than two characters that is not blank makes Substring(0, 2)
                 // throw, even when it starts with N or B.
@@ -75,7 +75,7 @@ namespace Peldatro.CamSearch
                 {
                     return CamType.BSeries;
                 }
-                return CamType.Undefined;
+                return CamType.Unknown;
             }
             set
             {

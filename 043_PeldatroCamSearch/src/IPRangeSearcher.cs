@@ -364,7 +364,7 @@ namespace Peldatro.CamSearch
                         {
                             if (!line.Contains("<p>") && line.Contains("root.brand.prodshortname"))
                             {
-                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.TFR, tempConString);
+                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BDSeries, tempConString);
                                 break;
                             }
                         }
@@ -412,7 +412,7 @@ namespace Peldatro.CamSearch
                                   line.IndexOf(
                                     string.Format("root.general.userid.{0}", tempConString2.login.ToLower())) == 0)
                                 {
-                                    camera = CamManager.CamManager.CreateCam(VideoSource.CamType.N_7_R5minus_B2minus, tempConString2);
+                                    camera = CamManager.CamManager.CreateCam(VideoSource.CamType.NSeries, tempConString2);
                                     break;
                                 }
                             }
@@ -524,7 +524,7 @@ namespace Peldatro.CamSearch
 
                             if (validLinesCount == 5)
                             {
-                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BS, tempConString4);
+                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSSeries, tempConString4);
                             }
                         }
                     }
@@ -566,7 +566,7 @@ namespace Peldatro.CamSearch
                         if (response.ResponseCode == HttpStatusCode.OK &&
                             response.BodyLinesStr.ToLower().Contains("system_deviceinformation_vender = 'peldatro'"))
                         {
-                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.SVPIW, tempConString5);
+                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.Peldatro_SV_SERIES, tempConString5);
                         }
                     }
                     catch (ThreadAbortException)
@@ -598,7 +598,7 @@ namespace Peldatro.CamSearch
 
                         if (BSeries.TFR.TFRQualifier.TryGetDeviceType(tempConString6, ref deviceModel))
                         {
-                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.B, tempConString6, deviceModel);
+                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tempConString6, deviceModel);
                         }
                     }
                     catch (ThreadAbortException)
@@ -631,7 +631,7 @@ namespace Peldatro.CamSearch
                             log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString7.HttpHost, "B");//попытка идентификации устройства {0} как {1} серии
                         }
 
-                        camera = CamManager.CamManager.CreateCam(VideoSource.CamType.B, tempConString7);
+                        camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tempConString7);
                     }
                     catch (ThreadAbortException)
                     {

@@ -255,7 +255,7 @@ namespace Peldatro.CamSearch
                         Name = upnpDeviceInfo.Name,
                         MacAddress = upnpDeviceInfo.MacAddress != null ? (byte[])upnpDeviceInfo.MacAddress.Clone() : null,
                     };
-                    deviceInfo.NetworkInterfaces[deviceInfo.MainNetworkInterfaceIndex].Type = ConnectionType.VPNConnection;
+                    deviceInfo.NetworkInterfaces[deviceInfo.MainNetworkInterfaceIndex].Type = ConnectionType.Vpn;
 
                     // When the device reports its own address as different from the VPN address,
                     // that LAN address is added as a second, Ethernet, interface.
@@ -290,7 +290,7 @@ namespace Peldatro.CamSearch
             if (deviceInfo != null && !String.IsNullOrEmpty(deviceInfo.Model))
             {
                 deviceInfo.Series = Peldatro.CamManager.CamManager.GetCamTypeByModel(deviceInfo.Model);
-                if (deviceInfo.Series == VideoSource.CamType.NotAvailable)
+                if (deviceInfo.Series == VideoSource.CamType.Unknown)
                 {
                     MarkDeviceAsDefective(clientInfo);
 
@@ -299,7 +299,7 @@ namespace Peldatro.CamSearch
                 }
             }
 
-            return ((deviceInfo != null) && (deviceInfo.Series != VideoSource.CamType.NotAvailable)) ? deviceInfo : null;
+            return ((deviceInfo != null) && (deviceInfo.Series != VideoSource.CamType.Unknown)) ? deviceInfo : null;
         }
 
         /// <summary>

@@ -352,7 +352,7 @@ namespace Peldatro.CamSearch
         public bool IsMultiChannel(DeviceInfo device)
         {
             // An NVR counts as multichannel even when ChannelTotal is 0 or 1.
-            return (device.ChannelTotal > 1) || (device.Series == CamType.nvr);
+            return (device.ChannelTotal > 1) || (device.Series == CamType.NVR);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace Peldatro.CamSearch
             List<DeviceInfo> result = new List<DeviceInfo>();
 
             // NVR processing
-            if (source.Series == CamType.nvr)
+            if (source.Series == CamType.NVR)
             {
                 // When throwException is false, a failure returns an empty list, and nothing is
                 // added to FoundDevices.

@@ -38,17 +38,17 @@ namespace Peldatro.NSeries
                     else if (audioEncoding.Contains("amr"))
                         curVideoOptions.AudioFormat = StreamFormat.AMR;
                     else if (audioEncoding.Contains("off"))
-                        curVideoOptions.AudioFormat = StreamFormat.None;
+                        curVideoOptions.AudioFormat = StreamFormat.NONE;
                     else if (audioEncoding.Contains("g711"))
                         curVideoOptions.AudioFormat = StreamFormat.PCMU; //Assume
                 }
-                else if (curVideoOptions.AudioFormat == StreamFormat.None)
+                else if (curVideoOptions.AudioFormat == StreamFormat.NONE)
                     curVideoOptions.AudioFormat = StreamFormat.PCMU;
 
                 if (response.BodyLines.ContainsKey("root.streamprofile.i0.audio.enabled"))
                     curVideoOptions.AudioOn = ((string)response.BodyLines["root.streamprofile.i0.audio.enabled"] == "on");
                 else
-                    curVideoOptions.AudioOn = (curVideoOptions.AudioFormat != StreamFormat.None);
+                    curVideoOptions.AudioOn = (curVideoOptions.AudioFormat != StreamFormat.NONE);
 
                 if (response.BodyLines.ContainsKey("root.audio.audiosource.a0.audiocodecbitrate"))
                     videoOptions.AudioBitrate = (string)response.BodyLines["root.audio.audiosource.a0.audiocodecbitrate"];

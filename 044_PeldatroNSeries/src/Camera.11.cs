@@ -199,7 +199,7 @@ namespace Peldatro.NSeries
         public override HHERR_CODE SetVideoConfig(IAMVideoOptions opt)
         {
             NSeriesVideoOptions options = (NSeriesVideoOptions)opt;
-            HHERR_CODE rc = HHERR_CODE.ERROR_NONE;
+            HHERR_CODE rc = HHERR_CODE.HHERR_NOERROR;
             bool bAudioChanged = false;
             bool bAudioFormatChanged = false;
 
@@ -305,7 +305,7 @@ namespace Peldatro.NSeries
             catch (Exception e)
             {
                 ExceptionManager.Publish(new CameraParamsSetException(conString, "VideoParams", e));
-                rc = HHERR_CODE.ERROR_CONTROL_SET_PARAM_ERROR;
+                rc = HHERR_CODE.NOT_EXIST;
             }
             finally
             {

@@ -188,10 +188,10 @@ namespace Peldatro.NSeries
 			{
 				switch (changed.AudioFormat)
 				{
-				case StreamFormat.G711U:
+				case StreamFormat.PCMU:
 					stringBuilder.AppendFormat("&Audio.AudioSource.A0.AudioEncoding={0}", "g.711_u-law");
 					break;
-				case StreamFormat.G711A:
+				case StreamFormat.PCMA:
 					stringBuilder.AppendFormat("&Audio.AudioSource.A0.AudioEncoding={0}", "g.711_a-law");
 					break;
 				case StreamFormat.AMR:
@@ -424,11 +424,11 @@ namespace Peldatro.NSeries
 					if (changed.AudioFormat != this.curVideoOptions.AudioFormat)
 					{
 						StreamFormat audioFormat = changed.AudioFormat;
-						if (audioFormat != StreamFormat.G711A && audioFormat != StreamFormat.G711U)
+						if (audioFormat != StreamFormat.PCMA && audioFormat != StreamFormat.PCMU)
 						{
 							if (audioFormat != StreamFormat.AMR)
 							{
-								if (audioFormat == StreamFormat.None)
+								if (audioFormat == StreamFormat.NONE)
 								{
 									str += "&Audio.AudioSource.A0.AudioEncoding=Off";
 								}
@@ -440,7 +440,7 @@ namespace Peldatro.NSeries
 						}
 						else
 						{
-							str = str + "&Audio.AudioSource.A0.AudioEncoding=" + ((changed.AudioFormat == StreamFormat.G711U) ? "g.711%20u-law" : ((changed.AudioFormat == StreamFormat.G711A) ? "g.711%20a-law" : ""));
+							str = str + "&Audio.AudioSource.A0.AudioEncoding=" + ((changed.AudioFormat == StreamFormat.PCMU) ? "g.711%20u-law" : ((changed.AudioFormat == StreamFormat.PCMA) ? "g.711%20a-law" : ""));
 						}
 					}
 				}

@@ -16,7 +16,6 @@ using Peldatro.Net.Primitives;
 using Peldatro.MotionDetection;
 using Peldatro.WebSourceView;
 using Peldatro;
-using Peldatro.Dispose;
 
 namespace Peldatro.NSeries
 {
@@ -237,7 +236,7 @@ namespace Peldatro.NSeries
 
         public override VideoSource.HHERR_CODE SetDateTime(DateTime dt)
         {
-            VideoSource.HHERR_CODE result = HHERR_CODE.OK;
+            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             HttpWebRequest httpWebRequest = null;
             try
             {
@@ -250,7 +249,7 @@ namespace Peldatro.NSeries
                 if (httpWebRequest != null)
                     httpWebRequest.Abort();
                 ExceptionManager.Publish(new CameraParamsSetException(this.conString, "DateTime", e));
-                result = VideoSource.HHERR_CODE.FAILED;
+                result = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
             }
 
             return result;
@@ -561,9 +560,9 @@ namespace Peldatro.NSeries
                         {
                             string parity = (string)response.BodyLines["root.serial.ser" + i + ".parity"];
                             pc.Check = (VideoSource.CheckType)Enum.Parse(typeof(VideoSource.CheckType), parity);
-                            pc.AllowCheck.Add(VideoSource.CheckType.CHK_EVEN);
-                            pc.AllowCheck.Add(VideoSource.CheckType.CHK_ODD);
-                            pc.AllowCheck.Add(VideoSource.CheckType.CHK_NONE);
+                            pc.AllowCheck.Add(VideoSource.CheckType.EVEN);
+                            pc.AllowCheck.Add(VideoSource.CheckType.ODD);
+                            pc.AllowCheck.Add(VideoSource.CheckType.NONE);
                         }
                         pc.FlowCtrl = VideoSource.FlowControl.NONE;
                         pc.AllowFlowControl.Add(VideoSource.FlowControl.NONE);
@@ -608,7 +607,7 @@ namespace Peldatro.NSeries
         public override VideoSource.HHERR_CODE SetPTZProtocolConfig(VideoSource.PTZProtocolConfig info)
         {
             HttpWebRequest httpWebRequest = null;
-            VideoSource.HHERR_CODE result = HHERR_CODE.OK;
+            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             try
             {
                 string queryParams = "";
@@ -663,7 +662,7 @@ namespace Peldatro.NSeries
             catch (ThreadAbortException) { }
             catch (Exception)
             {
-                result = HHERR_CODE.DEVICE_ERROR;
+                result = HHERR_CODE.HHNET_COM_ERROR;
             }
             finally
             {
@@ -689,7 +688,7 @@ namespace Peldatro.NSeries
 
         public override VideoSource.HHERR_CODE UploadPTZProtocol(string path)
         {
-            return HHERR_CODE.OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 

@@ -543,7 +543,7 @@ namespace Peldatro.NSeries
             }
             HttpWebRequest request = null;
             CameraResponse response = null;
-            HHERR_CODE result = HHERR_CODE.HHERR_UNKNOWN;
+            HHERR_CODE result = HHERR_CODE.HHNET_COM_ERROR;
             if (options.Pins?.Count != 0)
             {
                 try
@@ -563,7 +563,7 @@ namespace Peldatro.NSeries
                     response = new CameraResponse(request, null, NSeriesConstant.RequestLifetime, true, null, default(CancellationToken));
                     if (response.ResponseCode != HttpStatusCode.OK)
                     {
-                        result = HHERR_CODE.HHERR_EFFECT_BY_OTHER;
+                        result = HHERR_CODE.NOT_EXIST;
                     }
                     else
                     {
@@ -572,7 +572,7 @@ namespace Peldatro.NSeries
                 }
                 catch (ThreadAbortException)
                 {
-                    result = HHERR_CODE.HHERR_EFFECT_BY_OTHER;
+                    result = HHERR_CODE.NOT_EXIST;
                 }
                 catch (Exception ex)
                 {

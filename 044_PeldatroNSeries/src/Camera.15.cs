@@ -91,7 +91,7 @@ namespace Peldatro.NSeries
                 try
                 {
                     Note.CameraStatusChangeNote = note;
-                    status = ConStatus.CS_CONNECTION_AUTO_REQUESTING_NO_INFO;
+                    status = ConStatus.Reconnect;
                     isReconnecting = true;
                     var th=new Thread(ResetCameraSourceMethod) { IsBackground = true, Name = "kill camera source (" + conString.ip + ")" };
                     th.Start();
@@ -132,7 +132,7 @@ namespace Peldatro.NSeries
                         OnAsyncCallException(this, new ExceptionDescription("KillCameraSourceMethod", new CameraStreamFatalException(_conString, calleeException)));
                     else
                         ExceptionManager.Publish(new CameraStreamFatalException(_conString, calleeException));
-                    status = ConStatus.CS_CONNECTION_AUTO_REQUESTING_ERROR;
+                    status = ConStatus.Error;
                 }
                 else
                 {
@@ -391,7 +391,7 @@ namespace Peldatro.NSeries
                     var req = new CameraResponse(request, conString);
                     if (IsCDModel)
                     {
-                        if (status == ConStatus.CS_CONNECTION_SUCCESS)
+                        if (status == ConStatus.Connected)
                         {
                             NeedReconnect = true;
                             Disconnect();
@@ -462,7 +462,7 @@ namespace Peldatro.NSeries
         /// <returns></returns>
         public override Player.IAMPlayer GetVideoPlayer()
         {
-            if (_status != ConStatus.CS_CONNECTION_SUCCESS && Connect() != HHERR_CODE.ESUCCESSS)
+            if (_status != ConStatus.Connected && Connect() != HHERR_CODE.HHERR_NOERROR)
             {
                 throw new NotConnectedCameraUsedException();
             }

@@ -26,13 +26,13 @@ namespace Peldatro.NSeries
         {
             // configurable video format from config
             if (this.cameraTypeSpecificParameters != null &&
-                this.cameraTypeSpecificParameters.videoFormat != StreamFormat.Undefined)
+                this.cameraTypeSpecificParameters.videoFormat != StreamFormat.NONE)
             {
                 this.curVideoOptions.VideoFormat = this.cameraTypeSpecificParameters.videoFormat;
             }
 
             // default by camera
-            if (this.curVideoOptions.VideoFormat == StreamFormat.Undefined)
+            if (this.curVideoOptions.VideoFormat == StreamFormat.NONE)
             {
                 this.curVideoOptions.VideoFormat = StreamFormat.H264;
                 if (this.IsH264NotSupported)
@@ -362,9 +362,9 @@ namespace Peldatro.NSeries
             {
                 switch (status)
                 {
-                    case ConStatus.Blocked:
+                    case ConStatus.Reconnect:
                         return HHERR_CODE.HHERR_NOACCESSRIGHTS;
-                    case ConStatus.StreamReceivingError:
+                    case ConStatus.Error:
                         status = ConStatus.Connected;
                         break;// запрос обработан, код ошибки в переменной err
                 }
@@ -378,7 +378,7 @@ namespace Peldatro.NSeries
                     throw new GetVideoStreamFromUnconnectedDeviceException(this.conString);
                 }
 
-                if (this.Protocol == NET_PROTOCOL_TYPE.NET_PROTOCOL_RTSP)
+                if (this.Protocol == NET_PROTOCOL_TYPE.RTSP_AUTO)
                 {
                     Protocol = curVideoOptions.DefaultTransportProtocolType;
                 }
@@ -426,9 +426,9 @@ namespace Peldatro.NSeries
                     }
                 }
 
-                if (this.cameraSource.StreamInfo.VideoFormat != Peldatro.AudioVideoFormats.StreamFormat.Undefined)
+                if (this.cameraSource.StreamInfo.VideoFormat != Peldatro.AudioVideoFormats.StreamFormat.NONE)
                     this.curVideoOptions.VideoFormat = this.cameraSource.StreamInfo.VideoFormat;
-                if (this.cameraSource.StreamInfo.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.Undefined)
+                if (this.cameraSource.StreamInfo.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.NONE)
                     throw new Peldatro.WebSourceView.UnknownStreamVideoFormatException(this._conString);
 
                 if (isRTSPUsed)
@@ -466,7 +466,7 @@ namespace Peldatro.NSeries
             }
             catch (Exception exc)
             {
-                this.status = ConStatus.StreamReceivingError;
+                this.status = ConStatus.Error;
                 if (this.cameraSource != null)
                 {
                     try
@@ -566,7 +566,7 @@ namespace Peldatro.NSeries
                     lock (pictureBuffer)
                     {
                         //Чистка буфера кадров в соответствии с порядком передачи данных (обработка отставания)
-                        if (frame.Type == FrameType.I_Frame)
+                        if (frame.Type == FrameType.VideoI)
                         {
                             if (pictureBuffer.Count > 0)
                                 pictureBuffer.Clear();

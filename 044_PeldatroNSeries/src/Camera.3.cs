@@ -25,7 +25,7 @@ namespace Peldatro.NSeries
             awaitReconnectEvent.Reset();
             Exception exceptionResult = null;
             int iteration = 0;
-            VideoSource.HHERR_CODE retCode = VideoSource.HHERR_CODE.HHERR_GENERIC;
+            VideoSource.HHERR_CODE retCode = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
 
             Dictionary<string, List<SettingsItemDescription>> groups = new Dictionary<string, List<SettingsItemDescription>>();
 
@@ -374,13 +374,13 @@ namespace Peldatro.NSeries
             }
             catch (Exception ex)
             {
-                retCode = VideoSource.HHERR_CODE.HHERR_GENERIC;
+                retCode = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 throw ex;
             }
             int prog = 30;
             OnTemplateLoadingInProgress(this, prog);
             OnFileUploadInProgress(this, templateName, prog);
-            while (((iteration++) <= 3) && (retCode == VideoSource.HHERR_CODE.HHERR_GENERIC))
+            while (((iteration++) <= 3) && (retCode == VideoSource.HHERR_CODE.HHNET_COM_ERROR))
             {
                 try
                 {
@@ -598,14 +598,14 @@ namespace Peldatro.NSeries
                                                     videoOptions.BLC = t.Check;
                                                     break;
                                                 case "AudioFormat":
-                                                    if (t.values[t.selvalIndex] == StreamFormat.G711U.ToString())
-                                                        videoOptions.AudioFormat = StreamFormat.G711U;
-                                                    else if (t.values[t.selvalIndex] == StreamFormat.G711A.ToString())
-                                                        videoOptions.AudioFormat = StreamFormat.G711A;
+                                                    if (t.values[t.selvalIndex] == "G711U")
+                                                        videoOptions.AudioFormat = StreamFormat.PCMU;
+                                                    else if (t.values[t.selvalIndex] == "G711A")
+                                                        videoOptions.AudioFormat = StreamFormat.PCMA;
                                                     else if (t.values[t.selvalIndex] == StreamFormat.G726.ToString())
                                                         videoOptions.AudioFormat = StreamFormat.G726;
                                                     else
-                                                        videoOptions.AudioFormat = StreamFormat.none;
+                                                        videoOptions.AudioFormat = StreamFormat.NONE;
                                                     break;
                                                 case "AudioOn":
                                                     videoOptions.AudioOn = t.Check;
@@ -1771,7 +1771,7 @@ namespace Peldatro.NSeries
                             ConString varConStr = (ConString)conString.Clone();
                             awaitReconnectEvent.Reset();
                             retCode = SetWifiConfig(wifiOptions, true);
-                            if(retCode == HHERR_CODE.HHERR_NONE)
+                            if(retCode == HHERR_CODE.HHERR_NOERROR)
                             {
                                 ConString tempConStr = (ConString)conString.Clone();
                                 conString = varConStr;
@@ -1812,7 +1812,7 @@ namespace Peldatro.NSeries
                             ConString varConStr = (ConString)conString.Clone();
                             awaitReconnectEvent.Reset();
                             retCode = SetLanConfig(lanConfig, true);
-                            if (retCode == HHERR_CODE.HHERR_NONE)
+                            if (retCode == HHERR_CODE.HHERR_NOERROR)
                             {
                                 ConString tempConStr = (ConString)conString.Clone();
                                 conString = varConStr;
@@ -1871,7 +1871,7 @@ namespace Peldatro.NSeries
                 catch (Exception ex)
                 {
                     exceptionResult = ex;
-                    retCode = VideoSource.HHERR_CODE.HHERR_GENERIC;
+                    retCode = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 }
             }
 
@@ -1881,7 +1881,7 @@ namespace Peldatro.NSeries
                 {
                     if (t.name == "VideoFormat")
                     {
-                        StreamFormat streamFormat = StreamFormat.none;
+                        StreamFormat streamFormat = StreamFormat.NONE;
                         if (t.values[t.selvalIndex] == "H.264")
                         {
                             streamFormat = StreamFormat.H264;

@@ -299,7 +299,7 @@ namespace Peldatro.NSeries
                     descr.type = SettingsItemTypes.StringListItem;
                     if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.H264)
                         descr.selvalIndex = 0;
-                    if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.JPEG)
+                    if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG)
                         descr.selvalIndex = 1;
                     if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MPEG4)
                         descr.selvalIndex = 2;

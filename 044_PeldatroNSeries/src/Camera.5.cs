@@ -871,7 +871,7 @@ namespace Peldatro.NSeries
             {
                Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(new Peldatro.Camera.CameraParamsSetException(conString, "NetworkParams", ex));
             }
-            result = VideoSource.HHERR_CODE.HHERR_BADVALUE;
+            result = VideoSource.HHERR_CODE.ERR_SDK_PARAM;
          }
          return result;
       }

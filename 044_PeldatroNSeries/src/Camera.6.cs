@@ -333,7 +333,7 @@ namespace Peldatro.NSeries
                 ExceptionManager.Publish(new CameraParamsSetException(
                     this.conString,
                     "WifiParams", ex));
-                hherr = HHERR_CODE.HHERR_NOT_ALL;
+                hherr = HHERR_CODE.HHNET_COM_ERROR;
             }
             finally
             {
@@ -491,7 +491,7 @@ namespace Peldatro.NSeries
                 ExceptionManager.Publish(new CameraParamsSetException(
                     conString,
                     "UPNPParams", ex));
-                hherr = HHERR_CODE.HHERR_NOT_ALL;
+                hherr = HHERR_CODE.HHNET_COM_ERROR;
             }
             finally
             {

@@ -188,11 +188,11 @@ namespace Peldatro.NSeries
                 throw new Peldatro.Camera.PermissionRestrictionException(_conString, securityLevel);
             #endregion
 
-            VideoSource.HHERR_CODE rcode = VideoSource.HHERR_CODE.ERR_NONE;
+            VideoSource.HHERR_CODE rcode = VideoSource.HHERR_CODE.HHERR_NOERROR;
             System.Net.HttpWebRequest webRequest = null;
             try
             {
-                if (IsCDModel) return VideoSource.HHERR_CODE.ERR_SYSFUNC_FAIL;
+                if (IsCDModel) return VideoSource.HHERR_CODE.HHNET_COM_ERROR;
                 //
                 webRequest = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + conString.ip + (conString.port <= 0 || conString.port == 80 ? "" : ":" + conString.port) +
                     "/cgi-bin/admin/param?action=update&FtpClient.Enabled=" + (options.FTPOn ? "on" : "off") +
@@ -235,7 +235,7 @@ namespace Peldatro.NSeries
             catch (System.Exception ex)
             {
                 Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(new Peldatro.Camera.CameraParamsSetException(conString, "FTPParams", ex));
-                rcode = VideoSource.HHERR_CODE.ERR_SYSFUNC_FAIL;
+                rcode = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
             }
             finally { if (webRequest != null) webRequest.Abort(); webRequest = null; }
             return rcode;
@@ -351,7 +351,7 @@ namespace Peldatro.NSeries
                 throw new Peldatro.Camera.PermissionRestrictionException(_conString, securityLevel);
             #endregion
 
-            VideoSource.HHERR_CODE rcode = VideoSource.HHERR_CODE.ERR_NONE;
+            VideoSource.HHERR_CODE rcode = VideoSource.HHERR_CODE.HHERR_NOERROR;
             System.Net.HttpWebRequest webRequest = null;
             try
             {
@@ -390,7 +390,7 @@ namespace Peldatro.NSeries
             catch (System.Exception ex)
             {
                 Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(new Peldatro.Camera.CameraParamsSetException(conString, "RTPParams", ex));
-                rcode = VideoSource.HHERR_CODE.ERR_SYSFUNC_FAIL;
+                rcode = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
             }
             finally { if (webRequest != null) webRequest.Abort(); webRequest = null; }
             return rcode;

@@ -147,7 +147,7 @@ namespace Peldatro.NSeries
 			if( securityLevel < UserSecurityLevelType.Operator )
 				throw new PermissionRestrictionException( _conString, securityLevel );
 
-			HHERR_CODE ret_val = HHERR_CODE.All_Right;
+			HHERR_CODE ret_val = HHERR_CODE.HHERR_NOERROR;
 
 			HttpWebRequest request = null;
 
@@ -169,7 +169,7 @@ namespace Peldatro.NSeries
 			catch(Exception ex)
 			{
 				ExceptionManager.Publish( new CameraParamsSetException( conString, "OSDParams", ex ) );
-				ret_val = HHERR_CODE.General_Parameters_not_set;
+				ret_val = HHERR_CODE.ERR_SDK_PARAM;
 			}
 			finally
 			{

@@ -35,7 +35,7 @@ namespace Peldatro.NSeries
             if (securityLevel < UserSecurityLevelType.Full)
                 throw new PermissionRestrictionException(_conString, securityLevel);
             
-            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERR;
+            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             HttpWebRequest requestDur = null;
             CameraResponse responseObj = null;
             string str = string.Empty;
@@ -336,7 +336,7 @@ namespace Peldatro.NSeries
                     requestDur.Abort();
                 if (!(e is ThreadAbortException))
                     ExceptionManager.Publish(new CameraParamsSetException(conString, "NetworkStorageParams", e));
-                result = HHERR_CODE.INTERNAL_ERR;
+                result = HHERR_CODE.HHNET_COM_ERROR;
             }
 
             return result;
@@ -422,7 +422,7 @@ namespace Peldatro.NSeries
             if (securityLevel < UserSecurityLevelType.Full)
                 throw new PermissionRestrictionException(_conString, securityLevel);
             
-            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERR;
+            VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             HttpWebRequest request = null;
             try
             {
@@ -460,7 +460,7 @@ namespace Peldatro.NSeries
                 if(!(e is ThreadAbortException))
                    ExceptionManager.Publish(new CameraParamsSetException(conString, "MemoryCardParams", e));
 
-                result = HHERR_CODE.INTERNAL_ERR;
+                result = HHERR_CODE.HHNET_COM_ERROR;
             }
 
             return result;

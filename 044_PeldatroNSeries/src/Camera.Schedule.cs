@@ -412,7 +412,7 @@ namespace Peldatro.NSeries
         private HHERR_CODE SetSchedule(CamSchedule options, ScheduleTypes type)
         {
             if (IsN37210Group && type != ScheduleTypes.RecordAlarmSend && type != ScheduleTypes.RecordRecordSend)
-                return HHERR_CODE.HHERR_OK;
+                return HHERR_CODE.HHERR_NOERROR;
 
             if (securityLevel == default(UserSecurityLevelType))
                 securityLevel = GetUserSecurityLevel();
@@ -515,7 +515,7 @@ namespace Peldatro.NSeries
                     }
 
                     if (recordAlarmSendServerIndex == -1)
-                        return HHERR_CODE.HHERR_OK;
+                        return HHERR_CODE.HHERR_NOERROR;
 
                     for (int i = 0; i < eventListMaxCount; i++)
                     {
@@ -547,7 +547,7 @@ namespace Peldatro.NSeries
                         }
 
                         if (createNewScheduleIndex == -1)
-                            return HHERR_CODE.HHERR_OK;
+                            return HHERR_CODE.HHERR_NOERROR;
 
                         scheduleOption = schedulePrifix + 0;
                         createNewScheduleUrl = "http://" + conString.ip +
@@ -613,7 +613,7 @@ namespace Peldatro.NSeries
                     }
 
                     if (recordAlarmSendServerIndex == -1)
-                        return HHERR_CODE.HHERR_OK;
+                        return HHERR_CODE.HHERR_NOERROR;
 
                     for (int i = 0; i < eventScheduledMaxCount; i++)
                     {
@@ -645,7 +645,7 @@ namespace Peldatro.NSeries
                         }
 
                         if (createNewScheduleIndex == -1)
-                            return HHERR_CODE.HHERR_OK;
+                            return HHERR_CODE.HHERR_NOERROR;
 
                         scheduleOption = schedulePrifix + 0;
                         createNewScheduleUrl = "http://" + conString.ip +
@@ -661,7 +661,7 @@ namespace Peldatro.NSeries
                 }
             }
 
-            HHERR_CODE res = HHERR_CODE.HHERR_OK;
+            HHERR_CODE res = HHERR_CODE.HHERR_NOERROR;
             string request = "";
             try
             {
@@ -697,7 +697,7 @@ namespace Peldatro.NSeries
             catch (Exception ex)
             {
                 ExceptionManager.Publish(new CameraParamsSetException(conString, scheduleOption + "ScheduleParams", ex));
-                res = HHERR_CODE.HHERR_FAILURE;
+                res = HHERR_CODE.HHNET_COM_ERROR;
             }
 
             return res;

@@ -703,7 +703,7 @@ namespace Peldatro.NSeries
       }
       set
       {
-        if (Camera.log.IsDebugEnabled && value == ConStatus.CST_DISCONNECTED)
+        if (Camera.log.IsDebugEnabled && value == ConStatus.Disconnected)
           Camera.log.Debug((object) this.GenMLog(string.Format(Messages.Log_ChangeDeviceStatus, (object) this.status, (object) value, (object) Environment.StackTrace)));
         base.status = value;
       }
@@ -711,7 +711,7 @@ namespace Peldatro.NSeries
 
     public Camera()
     {
-      this._type = CamType.CT_CAM_NS;
+      this._type = CamType.NSeries;
       this._rebootInterval = TimeSpan.FromSeconds(20.0);
       this._connectInterval = TimeSpan.FromSeconds(90.0);
     }
@@ -813,17 +813,17 @@ namespace Peldatro.NSeries
     {
       
       this.securityLevel = UserSecurityLevelType.ALL;
-      VideoSource.HHERR_CODE hheErrCode = VideoSource.HHERR_CODE.HHERR_BASE;
+      VideoSource.HHERR_CODE hheErrCode = VideoSource.HHERR_CODE.HHERR_NOERROR;
       switch (this._status)
       {
-        case ConStatus.CST_CONNECTED:
+        case ConStatus.Connected:
           this.awaitReconnectEvent.Set();
-          return VideoSource.HHERR_CODE.HHERR_BASE;
-        case ConStatus.CST_DISPOSED:
+          return VideoSource.HHERR_CODE.HHERR_NOERROR;
+        case ConStatus.Kill:
           this.awaitReconnectEvent.Set();
           Camera.log.Error((object) string.Format(Messages.Log_AttemptConnectDisposedObject, (object) (connectingParams != (ConString) null ? string.Format("{0}:{1}", (object) connectingParams.ip, (object) connectingParams.port) : ""), (object) this.type));
           return VideoSource.HHERR_CODE.HHERR_DISPOSEDOBJECT;
-        case ConStatus.CST_DISCONNECTING:
+        case ConStatus.Rebooting:
           this._needConnectFl = true;
           return VideoSource.HHERR_CODE.HHERR_DISPOSEDOBJECT;
         default:
@@ -831,11 +831,11 @@ namespace Peldatro.NSeries
           if (connectingParams.ip == null)
           {
             ExceptionManager.Publish((Exception) new CameraParamsReceptionException(connectingParams, "ip addres", ""));
-            return VideoSource.HHERR_CODE.HHERR_CAM_INITPARAM;
+            return VideoSource.HHERR_CODE.ERR_SDK_PARAM;
           }
           this.sysOptions = (SysOptions) null;
           this.conString = connectingParams;
-          this.status = this.isReconnecting ? ConStatus.CST_RECONNECTING : ConStatus.CST_CONNECTING;
+          this.status = this.isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
           this.NetworkSettings.infoFilled = this.NetworkSettings.networkFilled = false;
           this.invalidateLAN = this.invalidateWifi = true;
           str = string.Empty;
@@ -844,8 +844,8 @@ namespace Peldatro.NSeries
             if (!this.IsAccessibleCamera(true))
             {
               this._needConnectFl = true;
-              this.status = ConStatus.CST_CONNECT_FAILED;
-              return VideoSource.HHERR_CODE.HHERR_NOCAMERA;
+              this.status = ConStatus.ConnectionError;
+              return VideoSource.HHERR_CODE.HHNETERR_CONNECTFAIL;
             }
             str = this._camModel;
             this._camModel = string.Empty;
@@ -863,7 +863,7 @@ namespace Peldatro.NSeries
             this.Note.CameraStatusChangeNote = ex.Message;
             if (string.IsNullOrEmpty(this._camModel))
               this._camModel = str;
-            this.status = ConStatus.CST_CONNECT_FAILED;
+            this.status = ConStatus.ConnectionError;
             for (Exception inner = ex; inner != null; inner = inner.InnerException)
             {
               if (inner is CameraUnauthorizedResponseException)
@@ -887,10 +887,10 @@ namespace Peldatro.NSeries
             }
             this.ExtractVideoConfig(source, this.curVideoOptions);
             StreamFormat audioFormat = this.curVideoOptions.AudioFormat;
-            if (audioFormat != StreamFormat.None && (uint) (audioFormat - 4) > 1U)
+            if (audioFormat != StreamFormat.NONE && (uint) (audioFormat - 4) > 1U)
             {
               NSeriesVideoOptions nseriesVideoOptions = (NSeriesVideoOptions) this.curVideoOptions.Clone();
-              nseriesVideoOptions.AudioFormat = StreamFormat.u_law;
+              nseriesVideoOptions.AudioFormat = StreamFormat.PCMU;
               this.SetVideoConfig((VideoSource.IAMVideoOptions) nseriesVideoOptions);
             }
             if (this.cameraTypeSpecificParameters != null)
@@ -906,7 +906,7 @@ namespace Peldatro.NSeries
             this.FillCamInfo(source);
             if (!Camera.IsNSeriesModel(this.CamModel))
               throw new UnknownManufacturerException(this.conString);
-            if (this.lastStreamType != StreamFormat.None && this.lastStreamType != this.curVideoOptions.VideoFormat)
+            if (this.lastStreamType != StreamFormat.NONE && this.lastStreamType != this.curVideoOptions.VideoFormat)
               this.OnPlayerTypeChanged((IAMCamera) this);
             this.lastStreamType = this.curVideoOptions.VideoFormat;
             this.NetworkSettings.conString.ip = this.conString.ip;
@@ -915,7 +915,7 @@ namespace Peldatro.NSeries
             this.NetworkSettings.conString.password = this.conString.password;
             this.NetworkSettings.conString.ProfileKey = this.conString.ProfileKey;
             this.NeedReconnect = false;
-            this.status = ConStatus.CST_CONNECTED;
+            this.status = ConStatus.Connected;
             base.Connect(connectingParams);
           }
           catch (ThreadAbortException ex)
@@ -928,7 +928,7 @@ namespace Peldatro.NSeries
           }
           catch (Exception ex)
           {
-            this.status = ConStatus.CST_CONNECT_FAILED;
+            this.status = ConStatus.ConnectionError;
             throw new CameraConnectionException(connectingParams.ip, connectingParams.login, ex);
           }
           this.AlarmConnect();
@@ -987,7 +987,7 @@ namespace Peldatro.NSeries
       string props = "&group=General.System&group=General.Network.RTSP&group=General.Network.eth0.MACAddress&group=General.Network.Wireless.MACAddress&group=General.Network.eth0.IPAddress&group=General.Network.Wireless.IPAddress&group=Image.I0.MPEG4.PCount&group=Image.I0.MPEG4.Resolution&group=Image.I0.MPEG4.FPS&group=Image.I0.MPEG4.RateControl&group=Image.I0.MJPEG.Resolution&group=Image.I0.MJPEG.FPS&group=Image.I0.MJPEG.RateControl.TargetBitrate&group=Image.I0.MJPEG.RateControl.Mode&group=ImageSource.I0.Sensor&group=ImageSource.I0.IR.Type&group=Properties.Image.Resolution&group=Properties.Image.Format&group=Properties.Firmware&group=Layout.DefaultVideoFormat&group=Image.I0.OSD.Alias&group=Image.I0.Appearance&group=General.UserID&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Motion&group=Audio.AudioSource.A0.AudioEncoding";
       CameraResponse paramsResponse = this.GetParamsResponse(props);
       string empty = string.Empty;
-      if (this.cameraTypeSpecificParameters != null && this.cameraTypeSpecificParameters.videoFormat != StreamFormat.None)
+      if (this.cameraTypeSpecificParameters != null && this.cameraTypeSpecificParameters.videoFormat != StreamFormat.NONE)
         this.curVideoOptions.VideoFormat = this.cameraTypeSpecificParameters.videoFormat;
       else if (paramsResponse.BodyLines.ContainsKey((object) "root.layout.defaultvideoformat"))
       {
@@ -997,7 +997,7 @@ namespace Peldatro.NSeries
         else if (str == "mjpeg")
           this.curVideoOptions.VideoFormat = StreamFormat.MJPEG;
       }
-      if (this.curVideoOptions.VideoFormat == StreamFormat.None)
+      if (this.curVideoOptions.VideoFormat == StreamFormat.NONE)
         throw new CameraParamsReceptionException(this._conString, "videoformat", "");
       if (paramsResponse.BodyLines.ContainsKey((object) "root.general.system.httpviewerport"))
         this.curVideoOptions.MPEGPort = Convert.ToUInt16(paramsResponse.BodyLines[(object) "root.general.system.httpviewerport"]);

@@ -30,7 +30,7 @@ namespace Peldatro.NSeries
         /// </summary>
         public List<bool> EnableProfiles = new List<bool>();
         public bool isRTSPUsed = true;
-        public NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.NET_PROTOCOL_SRV_TCP_ONLY;
+        public NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.TCP;
         public INetworkTimeoutAggregator networkTimeouts = NetworkTimeoutAggregator.MaximumDefault;
         public int sensorAlarmDelay;
 

@@ -32,7 +32,7 @@ namespace Peldatro.NSeries
         /// <summary>
         /// Инициализирует новый экземпляр класса <see cref="DeviceFinder"/>.
         /// </summary>
-        public DeviceFinder() : base(CamType.N_SERIES) { }
+        public DeviceFinder() : base(CamType.NSeries) { }
 
         /// <inheritdoc/>
         protected override async Task DoFindAsync(CancellationToken cancelToken)
@@ -59,7 +59,7 @@ namespace Peldatro.NSeries
             if (!cancelToken.IsCancellationRequested)
             {
                 UPnPDeviceInfo deviceInfo = new UPnPDeviceInfo(device.ModelDescription, device.FriendlyName, device.Manufacturer, device.ManufacturerURL, device.ModelName, device.ModelNumber, device.ModelURL != null ? device.ModelURL.ToString(): "", device.PresentationURL, device.SerialNumber, device.UniqueDeviceName);
-                deviceInfo.Series = CamType.N_SERIES;
+                deviceInfo.Series = CamType.NSeries;
                 deviceInfo.Model = Camera.GetMarketingModel(deviceInfo.Model);
 
                 ProcessDeviceFound(new DeviceFoundEventArgs(deviceInfo, cancelToken));

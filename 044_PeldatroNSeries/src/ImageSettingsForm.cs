@@ -48,7 +48,7 @@ namespace Peldatro.NSeries
 
         private void ImageSettingsMegapixelForm_Load(object sender, EventArgs e)
         {
-            if ((this.camera != null) && (this.camera.status == VideoSource.ConStatus.Active))
+            if ((this.camera != null) && (this.camera.status == VideoSource.ConStatus.Connected))
             {
                 try
                 {

@@ -151,13 +151,13 @@ namespace Peldatro.NSeries
 								}
 								else if (searchPatternLengthCount == 0)
 								{
-									found = ToolsClass.Find(buffer, ascii.GetBytes(searchPattern), pos, total);
+									found = CollectionExtensions.Find(buffer, ascii.GetBytes(searchPattern), pos, total);
 									if (found != -1)
 									{
 										// offset is the header length from the content type
 										// through the blank line; below 4 means the blank line has
 										// not arrived yet.
-										int offset = ToolsClass.Find(buffer, ascii.GetBytes("\r\n\r\n"), found + 1, total - found) + 4 - found;
+										int offset = CollectionExtensions.Find(buffer, ascii.GetBytes("\r\n\r\n"), found + 1, total - found) + 4 - found;
 										if (offset < 4)
 										{
 											continue;
@@ -194,7 +194,7 @@ namespace Peldatro.NSeries
 									msg.alarmStatus.minute = (byte)(nowTime.Minute);
 									msg.alarmStatus.second = (byte)(nowTime.Second);
 
-									detectionOffset = ToolsClass.Find(buffer, searchPatternLength, pos, total - pos);
+									detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, pos, total - pos);
 									while (detectionOffset != -1)
 									{
 										// A boundary at pos opens a part; the part runs to the
@@ -202,7 +202,7 @@ namespace Peldatro.NSeries
 										// buffer.
 										if (detectionOffset == pos)
 										{
-											detectionOffset = ToolsClass.Find(buffer, searchPatternLength, pos + searchPatternLengthCount + 1, total - pos);
+											detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, pos + searchPatternLengthCount + 1, total - pos);
 											if (detectionOffset <= 0)
 											{
 												break;
@@ -228,7 +228,7 @@ namespace Peldatro.NSeries
 										Array.Copy(buffer, pos, buffer, 0, ((total - pos) + 1));
 										total -= pos;
 										pos = 0;
-										detectionOffset = ToolsClass.Find(buffer, searchPatternLength, pos, total - pos);
+										detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, pos, total - pos);
 									}
 								}
 							}

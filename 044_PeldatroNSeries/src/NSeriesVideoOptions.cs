@@ -394,7 +394,7 @@ namespace Peldatro.NSeries
                 {
                     return this.FrameRate_MJPEG;
                 }
-                if (VideoFormat == StreamFormat._3gpp)  
+                if (VideoFormat == StreamFormat.G3PP)  
                 {
                     return this.FrameRate_G3PP;
                 }
@@ -414,7 +414,7 @@ namespace Peldatro.NSeries
                 {
                     this.FrameRate_MJPEG = value;
                 }
-                if (VideoFormat == StreamFormat._3gpp)  
+                if (VideoFormat == StreamFormat.G3PP)  
                 {
                     this.FrameRate_G3PP = value;
                 }   

@@ -287,12 +287,12 @@ namespace Peldatro.NSeries
             if ((long)securityLevel < 2047L)
                 throw new PermissionRestrictionException(this._conString, securityLevel);
 
-            VideoSource.HHERR_CODE ec = VideoSource.HHERR_CODE.NOERROR;
+            VideoSource.HHERR_CODE ec = VideoSource.HHERR_CODE.HHERR_NOERROR;
             HttpWebRequest request = null;
             try
             {
                 if (IsCDModel)
-                    return HHERR_CODE.FAILED;
+                    return HHERR_CODE.HHNET_COM_ERROR;
             
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update"
                     + "&SMTP.Enabled=" + (options.MailEnabled ? "on" : "off")
@@ -361,7 +361,7 @@ namespace Peldatro.NSeries
             catch (Exception ex)
             {
                 ExceptionManager.Publish(new CameraParamsSetException(conString, "MailParams", ex));
-                ec = HHERR_CODE.FAILED;
+                ec = HHERR_CODE.HHNET_COM_ERROR;
             }
             finally
             {
@@ -505,7 +505,7 @@ namespace Peldatro.NSeries
             if ((long)securityLevel < 2047L)
                 throw new PermissionRestrictionException(this._conString, securityLevel);
 
-            VideoSource.HHERR_CODE ec = VideoSource.HHERR_CODE.NOERROR;
+            VideoSource.HHERR_CODE ec = VideoSource.HHERR_CODE.HHERR_NOERROR;
             HttpWebRequest request = null;
 
             try
@@ -569,7 +569,7 @@ namespace Peldatro.NSeries
                 if (request != null)
                     request.Abort();
                 ExceptionManager.Publish(new CameraParamsSetException(conString, "TimeParams", ex));
-                ec = HHERR_CODE.FAILED;
+                ec = HHERR_CODE.HHNET_COM_ERROR;
             }
             return ec;
         }

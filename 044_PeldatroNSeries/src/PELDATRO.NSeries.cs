@@ -143,7 +143,7 @@ namespace Peldatro.NSeries
       }
 
 
-      HHERR_CODE res = HHERR_CODE.HHERR_SUCCESS;
+      HHERR_CODE res = HHERR_CODE.HHERR_NOERROR;
       HttpWebRequest req = null;
       try
       {
@@ -168,7 +168,7 @@ namespace Peldatro.NSeries
       catch (Exception ex)
       {
         ExceptionManager.Publish(new CameraParamsSetException(conString, "NotifyParams", ex));
-        res = HHERR_CODE.HHERR_FAILURE;
+        res = HHERR_CODE.HHNET_COM_ERROR;
       }
       finally
       {
@@ -199,7 +199,7 @@ namespace Peldatro.NSeries
 
     public override int StartOutAudio(IFrameProviderFactory frameProviderFactory = null)
     {
-      if (status == ConStatus.Connect && talkHandler == null)
+      if (status == ConStatus.Connected && talkHandler == null)
       {
         try
         {
@@ -405,7 +405,7 @@ namespace Peldatro.NSeries
         throw new PermissionRestrictionException(_conString, securityLevel);
       }
 
-      HHERR_CODE res = HHERR_CODE.HHERR_SUCCESS;
+      HHERR_CODE res = HHERR_CODE.HHERR_NOERROR;
       HttpWebRequest req = null;
       try
       {
@@ -437,7 +437,7 @@ namespace Peldatro.NSeries
       catch (Exception ex)
       {
         ExceptionManager.Publish(new CameraParamsSetException(conString, "UserParams", ex));
-        res = HHERR_CODE.HHERR_FAILURE;
+        res = HHERR_CODE.HHNET_COM_ERROR;
       }
       finally
       {
@@ -534,9 +534,9 @@ namespace Peldatro.NSeries
               throw new DeviceConnectTimeoutException(conString);
             }
             break;
-          case ConStatus.Connect:
+          case ConStatus.Connected:
             break;
-          case ConStatus.Reconnect_delay:
+          case ConStatus.VideoLost:
             break;
           default:
             Connect(conString);

@@ -20,7 +20,7 @@ namespace Peldatro.NSeries
 
         protected override void SpecificInitWrittenFile(WrittenFile writtenFile)
         {
-            if (this.camera.status == ConStatus.Start_request)
+            if (this.camera.status == ConStatus.Connected)
                 this.audioVideoParameters = streamInfo.GetStreamParameters();
             this.isAudioEnabled = this.camera.IsAudioEnabled;
             

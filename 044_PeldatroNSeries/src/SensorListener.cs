@@ -82,12 +82,12 @@ namespace Peldatro.NSeries
 						if (searchPatternLengthCount == 0)
 						{
 							ASCIIEncoding ascii = new ASCIIEncoding();
-							found = ToolsClass.Find(buffer, ascii.GetBytes(searchPattern), pos, total);
+							found = CollectionExtensions.Find(buffer, ascii.GetBytes(searchPattern), pos, total);
 							if (found != -1)
 							{
 								// offset is the header length from the content type through
 								// CRLFCRLF; below 4 means the header end is still missing.
-								int offset = (ToolsClass.Find(buffer, new byte[] { Convert.ToByte('\r'), Convert.ToByte('\n'), Convert.ToByte('\r'), Convert.ToByte('\n') }, found + 1, total - found) + 4) - found;
+								int offset = (CollectionExtensions.Find(buffer, new byte[] { Convert.ToByte('\r'), Convert.ToByte('\n'), Convert.ToByte('\r'), Convert.ToByte('\n') }, found + 1, total - found) + 4) - found;
 								if (offset < 4)
 								{
 									continue;
@@ -121,12 +121,12 @@ namespace Peldatro.NSeries
 							msg.alarmStatus.minute = (byte)nowTime.Minute;
 							msg.alarmStatus.second = (byte)nowTime.Second;
 
-							detectionOffset = ToolsClass.Find(buffer, searchPatternLength, pos, total - pos);
+							detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, pos, total - pos);
 							while (detectionOffset != -1)
 							{
 								if (detectionOffset == pos)
 								{
-									detectionOffset = ToolsClass.Find(buffer, searchPatternLength, (pos + searchPatternLengthCount) + 1, total - pos);
+									detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, (pos + searchPatternLengthCount) + 1, total - pos);
 									if (detectionOffset <= 0)
 									{
 										break;
@@ -182,7 +182,7 @@ namespace Peldatro.NSeries
 								Array.Copy(buffer, pos, buffer, 0, ((total - pos) + 1));
 								total -= pos;
 								pos = 0;
-								detectionOffset = ToolsClass.Find(buffer, searchPatternLength, pos, total - pos);
+								detectionOffset = CollectionExtensions.Find(buffer, searchPatternLength, pos, total - pos);
 							}
 						}
 					}

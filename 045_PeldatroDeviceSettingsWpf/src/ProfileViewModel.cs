@@ -75,7 +75,7 @@ namespace Peldatro.DeviceSettings.Wpf
             }
         }
 
-        public bool IsMJPEG { get { return VideoCodec == Peldatro.AudioVideoFormats.StreamFormat.Mjpeg; } }
+        public bool IsMJPEG { get { return VideoCodec == Peldatro.AudioVideoFormats.StreamFormat.MJPEG; } }
 
         public List<VideoResolution> AvailableResolutions { get; private set; }
         public VideoResolution Resolution

@@ -60,7 +60,7 @@ namespace Peldatro.DeviceSettings.Wpf
                     p1.AvailableResolutions = new List<VideoResolution> { new VideoResolution("2048x1536"), new VideoResolution("1920x1080"), new VideoResolution("1280x1024"),
 new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResolution("800x600") };
                     p1.Resolution = new VideoResolution(1920, 1080);
-                    p1.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.HEVC, StreamFormat.MJPEG };
+                    p1.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.H265, StreamFormat.MJPEG };
                     p1.VideoFormat = StreamFormat.H264;
                     // Frame rate 60 with maximum 60 shows the top of the range.
                     p1.FrameRate = 60;
@@ -80,7 +80,7 @@ new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResol
                     p2.AvailableResolutions = new List<VideoResolution> { new VideoResolution("2048x1536"), new VideoResolution("1920x1080"), new VideoResolution("1280x1024"),
 new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResolution("800x600") };
                     p2.Resolution = new VideoResolution(800, 600);
-                    p2.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.HEVC, StreamFormat.MJPEG };
+                    p2.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.H265, StreamFormat.MJPEG };
                     p2.VideoFormat = StreamFormat.MJPEG;
                     // Frame rate 60 is above the maximum of 30 here, so the sample shows how the
                     // view handles a value outside its limit.
@@ -100,7 +100,7 @@ new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResol
                     p3.AvailableResolutions = new List<VideoResolution> { new VideoResolution("2048x1536"), new VideoResolution("1920x1080"), new VideoResolution("1280x1024"),
 new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResolution("800x600") };
                     p3.Resolution = new VideoResolution(1024, 768);
-                    p3.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.HEVC, StreamFormat.MJPEG };
+                    p3.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.H265, StreamFormat.MJPEG };
                     p3.VideoFormat = StreamFormat.H264;
                     p3.FrameRate = 60;
                     p3.MaxFramerate = 60;
@@ -121,7 +121,7 @@ new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResol
                     p4.AvailableResolutions = new List<VideoResolution> { new VideoResolution("2048x1536"), new VideoResolution("1920x1080"), new VideoResolution("1280x1024"),
 new VideoResolution("1280x720"), new VideoResolution("1024x768"), new VideoResolution("800x600") };
                     p4.Resolution = new VideoResolution(1920, 1080);
-                    p4.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.HEVC, StreamFormat.MJPEG };
+                    p4.AvailableStreamFormats = new List<StreamFormat> { StreamFormat.H264, StreamFormat.H265, StreamFormat.MJPEG };
                     p4.VideoFormat = StreamFormat.MJPEG;
                     p4.FrameRate = 60;
                     p4.MaxFramerate = 60;

@@ -104,22 +104,22 @@ namespace ControlInterface
             {
                 switch ((RecordType)item)
                 {
-                    case RecordType.Continuously:
+                    case RecordType.Permanent:
                         isSupported = true;
                         break;
-                    case RecordType.Motion:
+                    case RecordType.VideoMotionDetected:
                         isSupported = Device.IsMotionDetectorSupport;
                         break;
-                    case RecordType.Sensor:
+                    case RecordType.Input:
                         isSupported = Device.IsIntercom || Device.IsSensorSupport;
                         break;
                     case RecordType.Sensor_Motion:
                         isSupported = (Device.IsIntercom || Device.IsSensorSupport) && Device.IsMotionDetectorSupport;
                         break;
-                    case RecordType.IntercomeAudioSignal:
-                        isSupported = Device.IsOutAudioSupported && (Device.type != CamType.ipDoorPhone);
+                    case RecordType.DuplexAudioOn:
+                        isSupported = Device.IsOutAudioSupported && (Device.type != CamType.SM_Series);
                         break;
-                    case RecordType.Invitation:
+                    case RecordType.AudioDetector:
                         isSupported = Device.IsAudioSupported;
                         break;
                     case RecordType.AdvancedMotionDetector:

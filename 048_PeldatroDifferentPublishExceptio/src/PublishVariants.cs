@@ -27,6 +27,20 @@ namespace Peldatro.DifferentPublishExceptions
     Print,
 
     //! только показ/обмен
-    Show					     
+    Show,
+
+    //! Variants that the exceptions of the other libraries set; publishers read the name
+    AddToILogger, AllExceptType, AloneWithInner, Any, Anyway, BD, Both, CONSOLE_SHOW_CONTROLLED,
+    ConsoleInfo, Critical, DebugReleaseError, Default, DisplayError, DisplayMessage, ERFullDebugText,
+    Email, ErrorMessage, Exception, FailureAudit, Fatal, FilePublish, FinishTask, Global, GuiAndLogPublish,
+    HelpLinkAndUserMessageOtherwiseLogMessageAndShowErrorDialog, IgnoreSendData, Internal, LOCAL_LOG,
+    Log, LogAndMessage, LogError, LogWarn, LogYes, ManualPublish, Max, Message, NoOut, None, NotPublish,
+    ONLINE_IAM_LOG, OnlyDebug, OnlyExceptions, OnlyFile, OnlyGUIOrConsole, OnlyLocal, OnlyLogError,
+    OnlyPublish, OnlyPublishDePersonam, OnlyTechnical, OnlyToLog, OnlyToMonitoring, OperationNotSupported,
+    Original, Peer, Popup, ProgramBlocking, Publish, PublishAndThrow, PublishFrmEvent, PublishOnlyToServer,
+    PublishToLogging, Runtime, RussA, SendInfo, SendJSONException, SendMdd, ShowMessageBox, ShowOnlyFirstExceptionAfterTime,
+    Silently, SoundCardAsyncPublish, Suppress, Switch, Warning, Web, WriteExceptionEventLog, WriteMessage,
+    alert, deleteAll, fromErrorHandler, noReset, notExcMessageWindow, onlyOnce, onlyToConsole, publishAll,
+    rethrow, user_mode
   }	
 }

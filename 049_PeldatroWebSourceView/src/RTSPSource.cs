@@ -209,7 +209,7 @@ namespace Peldatro.WebSourceView
                 throw new RtspSourceCreateException(connectingParams, rtspPort, source, e);
             }
 
-            if (rtspStream.AudioFormat != StreamFormat.UNKNOWN)
+            if (rtspStream.AudioFormat != StreamFormat.NONE)
             {
                 streamInfo.AudioFormat = rtspStream.AudioFormat;
             }
@@ -229,7 +229,7 @@ namespace Peldatro.WebSourceView
             {
                 streamInfo.AudioBitrate = (uint)rtspStream.AudioBitrate;
             }
-            if (rtspStream.VideoFormat != StreamFormat.UNKNOWN)
+            if (rtspStream.VideoFormat != StreamFormat.NONE)
             {
                 streamInfo.VideoFormat = rtspStream.VideoFormat;
             }
@@ -303,7 +303,7 @@ namespace Peldatro.WebSourceView
                 base.Start();
 
                 // The audio worker starts only when the stream reports an audio format.
-                if (rtspStream.AudioFormat != StreamFormat.UNKNOWN)
+                if (rtspStream.AudioFormat != StreamFormat.NONE)
                 {
                     #region запуск потока аудио
                     Thread audioWorker = new Thread(AudioWorkerThread);
@@ -635,14 +635,14 @@ namespace Peldatro.WebSourceView
                                 }
 
                                 // если тип кадра не был закэширован
-                                if (frame.Type == FrameType.UNKNOWN)
+                                if (frame.Type == FrameType.Unknown)
                                 {
                                     // установка типа кадра
                                     SetVideoFrameType(frame);
                                 }
 
                                 // Случай ошибки определения типа кадра из параметров SDP
-                                if (frame.Type == FrameType.UNKNOWN)
+                                if (frame.Type == FrameType.Unknown)
                                 {// не отправляем его
                                     // Frames whose type cannot be found are never sent; they are
                                     // only counted for the warning below.
@@ -656,7 +656,7 @@ namespace Peldatro.WebSourceView
                                     log.WarnFormat(Messages.Log_UnknownTypeVideoFrame, connectingParams.ip, unknownTypeVideoFramesTotal);
                                     unknownTypeVideoFramesTotal = 0;
                                 }
-                                if (frame.Type == FrameType.H264_INTRA_FRAME)
+                                if (frame.Type == FrameType.VideoI)
                                 {
                                     if (isRtspStatisticAccumulation && RtspStreamStatistic != null)
                                         RtspStreamStatistic.FixedIntraVideoFrame(lostFrameSequenceNumber);
@@ -743,7 +743,7 @@ namespace Peldatro.WebSourceView
                                 }
                             }
                             else if (isStreamStartedMessageSended && (lastDeletedTimeStamp == 0 ||
-                                (frame.Type == FrameType.H264_INTRA_FRAME && frame.TimeStamp >= lastDeletedTimeStamp)))
+                                (frame.Type == FrameType.VideoI && frame.TimeStamp >= lastDeletedTimeStamp)))
                             {
                                 // Only the first intra frame after a gap takes this branch; it
                                 // clears the gap marker so later frames pass on the
@@ -778,8 +778,8 @@ namespace Peldatro.WebSourceView
                                 // frame and every JPEG frame, so a change of camera settings
                                 // mid-stream is noticed.
                                 if ((frame.VideoFormat.In(new StreamFormat[] { StreamFormat.H264, StreamFormat.H265 })
-                                   && frame.Type == FrameType.H264_INTRA_FRAME) 
-                                    || frame.VideoFormat == StreamFormat.JPEG)
+                                   && frame.Type == FrameType.VideoI) 
+                                    || frame.VideoFormat == StreamFormat.MJPEG)
                                 {
                                     resolution = GetVideoResolutionFromFrame(frame, true);
                                 }
@@ -872,7 +872,7 @@ namespace Peldatro.WebSourceView
         /// </summary>
         protected void SetVideoFrameType(StreamFrame frame)
         {
-            if (frame.Type == FrameType.UNKNOWN && streamInfo.VideoFormat == StreamFormat.H265)
+            if (frame.Type == FrameType.Unknown && streamInfo.VideoFormat == StreamFormat.H265)
             {
                 if (H265PicParameterSet == null || H265SeqParameterSet == null)
                 {
@@ -957,7 +957,7 @@ namespace Peldatro.WebSourceView
 
                             break;
 
-                        case StreamFormat.JPEG:
+                        case StreamFormat.MJPEG:
                             {
                                 VideoResolution resolution = JPEGCore.GetResolution(videoFrame.Content);
                                 if (resolution != null && resolution.Width > 0)
@@ -1103,7 +1103,7 @@ namespace Peldatro.WebSourceView
             // the event on.
             if (IsDisposed) return;
             // в зависимости от типа кадра - сигнализируем о его получении в буфер session
-            if (args.FrameType == FrameType.AUDIO)
+            if (args.FrameType == FrameType.Audio)
             {
                 audioFrameReceiptEvent?.Set();
             }

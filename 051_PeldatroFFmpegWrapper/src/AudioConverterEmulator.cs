@@ -61,7 +61,7 @@ namespace Peldatro.FFmpegWrapper
 
             switch (this.inAudioFormat)
             {
-                case StreamFormat.Pcm16:
+                case StreamFormat.PCM:
                 case StreamFormat.G722:
                     inDataSize = encodedSamplesCount << 1;
                     break;

@@ -24,7 +24,7 @@ namespace Peldatro.FFmpegWrapper
     {
       get
       {
-        if (codecContextPtr == IntPtr.Zero) return StreamFormat.Unknown;
+        if (codecContextPtr == IntPtr.Zero) return StreamFormat.NONE;
         return codecContext.codec_id.ToStreamFormat();
       }
     }

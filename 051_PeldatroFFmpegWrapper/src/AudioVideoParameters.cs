@@ -100,7 +100,7 @@ namespace Peldatro.FFmpegWrapper
             this.audioChannels = audioChannels;
             this.audioSamplesPerSec = audioSamplesPerSec;
             this.audioBitrate = audioBitrate;
-            this.audioFormatTag = AudioFormatTag.Unknown;
+            this.audioFormatTag = AudioFormatTag.WAVE_FORMAT_UNKNOWN;
             this.audioBitsPerSample = 0;
             this.audioCodecExtraData = null;
             this.audioSamplesPerFrame = 0;
@@ -127,7 +127,7 @@ namespace Peldatro.FFmpegWrapper
             }
             else
             {
-                this.audioFormatTag = AudioFormatTag.Unknown;
+                this.audioFormatTag = AudioFormatTag.WAVE_FORMAT_UNKNOWN;
                 this.audioChannels = this.audioSamplesPerSec = this.audioBitsPerSample = 0;
             }
             this.audioBitrate = audioBitrate;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
-using Peldatro.Dispose;
 using ConnectionSettings;
 using FFmpeg57;
 using VideoSource;

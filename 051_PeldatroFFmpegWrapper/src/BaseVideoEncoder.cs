@@ -1,5 +1,4 @@
 using Peldatro.AudioVideoFormats;
-using Peldatro.Dispose;
 using System;
 
 

@@ -10,7 +10,7 @@ namespace Peldatro.FFmpegWrapper
 
         public static IAudioEncoder CreateAudioEncoder(AudioEncoderParams encParams)
         {
-            if (encParams.Format == StreamFormat.G726_40 && encParams.Bitrate == 40000)
+            if (encParams.Format == StreamFormat.G726 && encParams.Bitrate == 40000)
             {
                 return new HiG726Encoder(encParams.Format, encParams.Bitrate, false);
             }

@@ -9,14 +9,14 @@ namespace Peldatro.FFmpegWrapper
         public static CommonPixelFormat ToCommonPixelFormat(this AVPixelFormat format) =>
             format switch
             {
-                AVPixelFormat.AV_PIX_FMT_YUV420P  => CommonPixelFormat.YUV420,
-                AVPixelFormat.AV_PIX_FMT_YUVJ420P => CommonPixelFormat.YUV420,
-                AVPixelFormat.AV_PIX_FMT_YUVJ422P => CommonPixelFormat.YUV422,
+                AVPixelFormat.AV_PIX_FMT_YUV420P  => CommonPixelFormat.YUV420P,
+                AVPixelFormat.AV_PIX_FMT_YUVJ420P => CommonPixelFormat.YUV420P,
+                AVPixelFormat.AV_PIX_FMT_YUVJ422P => CommonPixelFormat.YUV422P,
 
                 AVPixelFormat.AV_PIX_FMT_BGR24 => CommonPixelFormat.BGR24,
                 AVPixelFormat.AV_PIX_FMT_RGB24 => CommonPixelFormat.RGB24,
-                AVPixelFormat.AV_PIX_FMT_RGBA  => CommonPixelFormat.RGB32,
-                AVPixelFormat.AV_PIX_FMT_BGRA  => CommonPixelFormat.BGR32,
+                AVPixelFormat.AV_PIX_FMT_RGBA  => CommonPixelFormat.RGBA32,
+                AVPixelFormat.AV_PIX_FMT_BGRA  => CommonPixelFormat.BGRA32,
                 AVPixelFormat.AV_PIX_FMT_ARGB  => CommonPixelFormat.ARGB32,
                 
                 _ => CommonPixelFormat.UNKNOWN
@@ -25,13 +25,13 @@ namespace Peldatro.FFmpegWrapper
         public static AVPixelFormat ToFFmpeg57PixelFormat(this CommonPixelFormat format) =>
             format switch
             {
-                CommonPixelFormat.YUV420 => AVPixelFormat.AV_PIX_FMT_YUV420P,
-                CommonPixelFormat.YUV422 => AVPixelFormat.AV_PIX_FMT_YUVJ422P,
+                CommonPixelFormat.YUV420P => AVPixelFormat.AV_PIX_FMT_YUV420P,
+                CommonPixelFormat.YUV422P => AVPixelFormat.AV_PIX_FMT_YUVJ422P,
                 
                 CommonPixelFormat.BGR24  => AVPixelFormat.AV_PIX_FMT_BGR24,
                 CommonPixelFormat.RGB24  => AVPixelFormat.AV_PIX_FMT_RGB24,
-                CommonPixelFormat.RGB32  => AVPixelFormat.AV_PIX_FMT_RGBA,
-                CommonPixelFormat.BGR32  => AVPixelFormat.AV_PIX_FMT_BGRA,
+                CommonPixelFormat.RGBA32  => AVPixelFormat.AV_PIX_FMT_RGBA,
+                CommonPixelFormat.BGRA32  => AVPixelFormat.AV_PIX_FMT_BGRA,
                 CommonPixelFormat.ARGB32 => AVPixelFormat.AV_PIX_FMT_ARGB,
 
                 _ => AVPixelFormat.AV_PIX_FMT_NONE
@@ -52,10 +52,10 @@ namespace Peldatro.FFmpegWrapper
                 StreamFormat.MP3        => AVCodecID.AV_CODEC_ID_MP3,
                 StreamFormat.MPEG2      => AVCodecID.AV_CODEC_ID_MPEG2VIDEO,
                 StreamFormat.MPEG4      => AVCodecID.AV_CODEC_ID_MPEG4,
-                StreamFormat.PCM_ALAW   => AVCodecID.AV_CODEC_ID_PCM_ALAW,
-                StreamFormat.PCM_MULAW  => AVCodecID.AV_CODEC_ID_PCM_MULAW,
+                StreamFormat.PCMA   => AVCodecID.AV_CODEC_ID_PCM_ALAW,
+                StreamFormat.PCMU  => AVCodecID.AV_CODEC_ID_PCM_MULAW,
                 StreamFormat.PCM_S16BE  => AVCodecID.AV_CODEC_ID_PCM_S16BE,
-                StreamFormat.PCM_S16LE  => AVCodecID.AV_CODEC_ID_FIRST_AUDIO,
+                StreamFormat.PCM  => AVCodecID.AV_CODEC_ID_FIRST_AUDIO,
                 StreamFormat.VP6        => AVCodecID.AV_CODEC_ID_VP6,
                 StreamFormat.VP6F       => AVCodecID.AV_CODEC_ID_VP6F,
                 StreamFormat.WMAV1      => AVCodecID.AV_CODEC_ID_WMAV1,
@@ -80,19 +80,19 @@ namespace Peldatro.FFmpegWrapper
                 AVCodecID.AV_CODEC_ID_MP3        => StreamFormat.MP3,
                 AVCodecID.AV_CODEC_ID_MPEG2VIDEO => StreamFormat.MPEG2,
                 AVCodecID.AV_CODEC_ID_MPEG4      => StreamFormat.MPEG4,
-                AVCodecID.AV_CODEC_ID_PCM_ALAW   => StreamFormat.PCM_ALAW ,
-                AVCodecID.AV_CODEC_ID_PCM_MULAW  => StreamFormat.PCM_MULAW ,
+                AVCodecID.AV_CODEC_ID_PCM_ALAW   => StreamFormat.PCMA ,
+                AVCodecID.AV_CODEC_ID_PCM_MULAW  => StreamFormat.PCMU ,
                 AVCodecID.AV_CODEC_ID_VP6        => StreamFormat.VP6,
                 AVCodecID.AV_CODEC_ID_VP6F       => StreamFormat.VP6F ,
                 AVCodecID.AV_CODEC_ID_PCM_S16BE  => StreamFormat.PCM_S16BE,
-                AVCodecID.AV_CODEC_ID_FIRST_AUDIO => StreamFormat.PCM_S16LE,
+                AVCodecID.AV_CODEC_ID_FIRST_AUDIO => StreamFormat.PCM,
                 AVCodecID.AV_CODEC_ID_AMR_NB     => StreamFormat.AMR,
                 AVCodecID.AV_CODEC_ID_WMAV1      => StreamFormat.WMAV1,
                 AVCodecID.AV_CODEC_ID_WMAV2      => StreamFormat.WMAV2,
                 AVCodecID.AV_CODEC_ID_WMV1       => StreamFormat.WMV1,
                 AVCodecID.AV_CODEC_ID_VC1        => StreamFormat.WMV2,
                 AVCodecID.AV_CODEC_ID_ADPCM_G722 => StreamFormat.G722,
-                _                                => StreamFormat.UNKNOWN,
+                _                                => StreamFormat.NONE,
             };
         
         public static AVSampleFormat ToFFmpeg57AVSampleFormat(this CommonSampleFormat format) =>
@@ -100,7 +100,7 @@ namespace Peldatro.FFmpegWrapper
             {
              
                 CommonSampleFormat.U8       =>   AVSampleFormat.AV_SAMPLE_FMT_U8 , 
-                CommonSampleFormat.S16      =>   AVSampleFormat.AV_SAMPLE_FMT_S16, 
+                CommonSampleFormat.AV_SAMPLE_FMT_S16      =>   AVSampleFormat.AV_SAMPLE_FMT_S16, 
                 CommonSampleFormat.S32      =>   AVSampleFormat.AV_SAMPLE_FMT_S32, 
                 CommonSampleFormat.S64      =>   AVSampleFormat.AV_SAMPLE_FMT_S64, 
                 CommonSampleFormat.FLT      =>   AVSampleFormat.AV_SAMPLE_FMT_FLT, 
@@ -119,7 +119,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 AVSampleFormat.AV_SAMPLE_FMT_U8      =>     CommonSampleFormat.U8     , 
 
-                AVSampleFormat.AV_SAMPLE_FMT_S16     =>     CommonSampleFormat.S16    , 
+                AVSampleFormat.AV_SAMPLE_FMT_S16     =>     CommonSampleFormat.AV_SAMPLE_FMT_S16    , 
 
                 AVSampleFormat.AV_SAMPLE_FMT_S32     =>     CommonSampleFormat.S32    , 
 

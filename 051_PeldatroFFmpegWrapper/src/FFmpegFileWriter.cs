@@ -279,9 +279,9 @@ namespace Peldatro.FFmpegWrapper
                     FFmpeg57.AVFrame* decodedFrame = null;
 
                     if (frame.ContentPtr != IntPtr.Zero)
-                        decodedFrame = videoDecoder.DecodeToAVFrame(frame.ContentPtr, frame.Length, frame.Type == FrameType.KeyVideoFrame);
+                        decodedFrame = videoDecoder.DecodeToAVFrame(frame.ContentPtr, frame.Length, frame.Type == FrameType.VideoI);
                     else
-                        decodedFrame = videoDecoder.DecodeToAVFrame(frame.Content, frame.Length, frame.Type == FrameType.KeyVideoFrame);
+                        decodedFrame = videoDecoder.DecodeToAVFrame(frame.Content, frame.Length, frame.Type == FrameType.VideoI);
 
                     if (decodedFrame != null)
                         pData = videoEncoder.EncodeFrame(decodedFrame->DataAsIntPtrArray, decodedFrame->LinesizeAsArray, out dataSize, out isKeyFrame);
@@ -303,7 +303,7 @@ namespace Peldatro.FFmpegWrapper
                             Marshal.Copy(frame.Content, 0, pData, dataSize);     // копируем данные управляемого массива в неуправляемую память
                         }
 
-                        isKeyFrame = frame.Type == FrameType.KeyVideoFrame;
+                        isKeyFrame = frame.Type == FrameType.VideoI;
                         pVideoPkt->dts = (long)frame.TimeStamp;
                         pVideoPkt->pts = pVideoPkt->dts + 1;
                     }

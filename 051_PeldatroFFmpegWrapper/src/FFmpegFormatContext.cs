@@ -166,7 +166,7 @@ namespace Peldatro.FFmpegWrapper
 
                 if(VideoCodecId != AVCodecID.AV_CODEC_ID_NONE)
                 {
-                    if(audioVideoParameters.videoFormat != AudioVideoFormats.StreamFormat.VIDEO_NONE)
+                    if(audioVideoParameters.videoFormat != AudioVideoFormats.StreamFormat.NONE)
                     {
                         AddVideoStream();
                     }
@@ -178,7 +178,7 @@ namespace Peldatro.FFmpegWrapper
 
                 if (AudioCodecId != AVCodecID.AV_CODEC_ID_NONE)
                 {
-                    if (audioVideoParameters.audioFormat != AudioVideoFormats.StreamFormat.AUDIO_NONE)
+                    if (audioVideoParameters.audioFormat != AudioVideoFormats.StreamFormat.NONE)
                     {
                         AddAudioStream();
                     }

@@ -46,7 +46,7 @@ namespace Peldatro.FFmpegWrapper
         /// <summary>
         /// Битность сэмпла входного контента.
         /// </summary>
-        public override CommonSampleFormat SrcSampleFormat => CommonSampleFormat.Sample16Bit;
+        public override CommonSampleFormat SrcSampleFormat => CommonSampleFormat.AV_SAMPLE_FMT_S16;
 
         /// <summary>
         /// Необходимо ли сохранять служебные байты (вроде заголовков) после энкодинга.

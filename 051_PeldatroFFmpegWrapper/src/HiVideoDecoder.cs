@@ -53,7 +53,7 @@ namespace Peldatro.FFmpegWrapper
 				{
 					throw new ArgumentInvalidException("height");
 				}
-				if (dstPixelFormat == CommonPixelFormat.Unsupported)
+				if (dstPixelFormat == CommonPixelFormat.UNKNOWN)
 				{
 					throw new ArgumentInvalidException("dstPixelFormat");
 				}
@@ -79,7 +79,7 @@ namespace Peldatro.FFmpegWrapper
 				}
 
 				this.imageResizerAndConverter = new IntelIPPImageResizerAndConverter();
-				this.imageResizerAndConverter.Init(this.DisplayedAreaSize, this.DisplayedAreaSize, this.CapturedPixelFormat, dstPixelFormat, IntelIPPImageResizerInterpolation.Nn, (1 / 3f), (1 / 3f), 2);
+				this.imageResizerAndConverter.Init(this.DisplayedAreaSize, this.DisplayedAreaSize, this.CapturedPixelFormat, dstPixelFormat, IntelIPPImageResizerInterpolation.Nearest, (1 / 3f), (1 / 3f), 2);
 
 				if (log.IsDebugEnabled)
 				{
@@ -116,7 +116,7 @@ namespace Peldatro.FFmpegWrapper
 				this.DstWidth = dstWidth;
 				this.DstHeight = dstHeight;
 				this.dstPixelFormat = dstPixFormat;
-				this.imageResizerAndConverter.Init(displayedAreaSize, new Size(dstWidth, dstHeight), this.CapturedPixelFormat, dstPixFormat, IntelIPPImageResizerInterpolation.Nn, (1 / 3f), (1 / 3f), 2);
+				this.imageResizerAndConverter.Init(displayedAreaSize, new Size(dstWidth, dstHeight), this.CapturedPixelFormat, dstPixFormat, IntelIPPImageResizerInterpolation.Nearest, (1 / 3f), (1 / 3f), 2);
 
 				if (log.IsDebugEnabled)
 				{

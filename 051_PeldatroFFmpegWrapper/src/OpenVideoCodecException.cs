@@ -11,7 +11,7 @@ namespace Peldatro.FFmpegWrapper
     public class OpenVideoCodecException : DifferentPublishException
     {
         public OpenVideoCodecException(AVCodecID videoCodecId, int width, int height, Exception inner)
-            : base(string.Format(ErrorMessages.OpenVideoCodecException, videoCodecId, width, height), inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.OpenVideoCodecException, videoCodecId, width, height), inner) => publishVariant = PublishVariants.onlyOnce;
         protected OpenVideoCodecException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

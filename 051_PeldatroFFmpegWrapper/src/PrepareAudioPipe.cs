@@ -309,7 +309,7 @@ namespace Peldatro.FFmpegWrapper
 
                         // Bytes per encoder frame: 1024 samples of 16-bit stereo give 1024*16/8*2
                         // = 4096. For M_JPEG a fixed 2048 bytes is used.
-                        int neededFrameSize = (encoder.DstFormat == StreamFormat.M_JPEG) ? 2048 :
+                        int neededFrameSize = (encoder.DstFormat == StreamFormat.MJPEG) ? 2048 :
                                               (EncoderSamplesPerFrame * EncoderBitsPerSample / 8 * encoder.Channels);
 
                         // Drains only whole frames. If the queue holds less than one, the loop

@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PrepareAudioPipeException : DifferentPublishException
     {
         public PrepareAudioPipeException()
-            : base(ErrorMessages.PrepareAudioPipeException) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareAudioPipeException) => publishVariant = PublishVariants.onlyOnce;
         public PrepareAudioPipeException(Exception inner)
-            : base(ErrorMessages.PrepareAudioPipeException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareAudioPipeException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected PrepareAudioPipeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

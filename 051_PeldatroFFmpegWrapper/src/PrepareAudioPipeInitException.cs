@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PrepareAudioPipeInitException : DifferentPublishException
     {
         public PrepareAudioPipeInitException()
-            : base(ErrorMessages.PrepareAudioPipeInitException) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareAudioPipeInitException) => publishVariant = PublishVariants.onlyOnce;
         public PrepareAudioPipeInitException(Exception inner)
-            : base(ErrorMessages.PrepareAudioPipeInitException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareAudioPipeInitException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected PrepareAudioPipeInitException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

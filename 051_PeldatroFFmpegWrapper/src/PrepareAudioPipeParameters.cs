@@ -67,10 +67,10 @@ namespace Peldatro.FFmpegWrapper
                 this.inStreamInfo = inStreamInfo;
                 this.outStreamInfo = outStreamInfo;
                 inStreamFormat = inStreamInfo.AudioFormat;
-                if (inStreamFormat == StreamFormat.UNKNOWN)
+                if (inStreamFormat == StreamFormat.NONE)
                     throw new UnknownAudioFormatException(inStreamInfo.AudioFormat.ToString());
                 outStreamFormat = outStreamInfo.AudioFormat;
-                if (outStreamFormat == StreamFormat.UNKNOWN)
+                if (outStreamFormat == StreamFormat.NONE)
                     throw new UnknownAudioFormatException(outStreamInfo.AudioFormat.ToString());
                 inChannels = inStreamInfo.AudioChannels;
                 inSamplesPerSec = inStreamInfo.AudioSamplesPerSec;

@@ -143,7 +143,7 @@ namespace Peldatro.FFmpegWrapper
                         log.DebugFormat(Messages.Log_VideoDecoderCreated, pipeParameters.PipeName, Environment.NewLine,
                             pipeParameters.inStreamFormat, pipeParameters.inResolution.Representation);
                     decoder = new VideoDecoder57(pipeParameters.inStreamFormat, pipeParameters.inResolution.Width, pipeParameters.inResolution.Height,
-                        AudioVideoFormats.CommonPixelFormat.AV_PIX_FMT_YUV420P,
+                        AudioVideoFormats.CommonPixelFormat.YUV420P,
                         pipeParameters.inStreamInfo.VideoCodecExtraData);
                     isResolutionResized = pipeParameters.inResolution != pipeParameters.outResolution;
                     if (isResolutionResized)
@@ -162,7 +162,7 @@ namespace Peldatro.FFmpegWrapper
                             pipeParameters.gopGroupSize, pipeParameters.outStreamInfo.VideoBitrate);
                     encoder = new VideoEncoder57(pipeParameters.outStreamFormat, pipeParameters.outResolution, (int)pipeParameters.outFramerate,
                        pipeParameters.gopGroupSize, pipeParameters.isCodecGlobalHeaderUsed, (int)pipeParameters.outStreamInfo.VideoBitrate,
-                        AudioVideoFormats.CommonPixelFormat.AV_PIX_FMT_YUV420P);
+                        AudioVideoFormats.CommonPixelFormat.YUV420P);
                 }
                 catch (Exception exception)
                 {
@@ -441,7 +441,7 @@ namespace Peldatro.FFmpegWrapper
                 {
                     encoder = new VideoEncoder57(pipeParameters.outStreamFormat, pipeParameters.outResolution, (int)pipeParameters.outFramerate,
                        pipeParameters.gopGroupSize, pipeParameters.isCodecGlobalHeaderUsed, (int)pipeParameters.outStreamInfo.VideoBitrate,
-                        AudioVideoFormats.CommonPixelFormat.AV_PIX_FMT_YUV420P);
+                        AudioVideoFormats.CommonPixelFormat.YUV420P);
                 }
                 catch (ThreadAbortException)
                 {
@@ -531,7 +531,7 @@ namespace Peldatro.FFmpegWrapper
                             encoder?.Dispose();
                             encoder = new VideoEncoder57(newPipeParameters.outStreamFormat, newPipeParameters.outResolution, (int)newPipeParameters.outFramerate,
                                 newPipeParameters.gopGroupSize, newPipeParameters.isCodecGlobalHeaderUsed, (int)newPipeParameters.outStreamInfo.VideoBitrate,
-                                AudioVideoFormats.CommonPixelFormat.AV_PIX_FMT_YUV420P);
+                                AudioVideoFormats.CommonPixelFormat.YUV420P);
                         }
                         catch (Exception exception)
                         {

@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PrepareVideoPipeDisposeException : DifferentPublishException
     {
         public PrepareVideoPipeDisposeException(string resource)
-            : base(string.Format(ErrorMessages.PrepareVideoPipeDisposeException, resource)) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.PrepareVideoPipeDisposeException, resource)) => publishVariant = PublishVariants.onlyOnce;
         public PrepareVideoPipeDisposeException(string resource, Exception inner)
-            : base(string.Format(ErrorMessages.PrepareVideoPipeDisposeException, resource), inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.PrepareVideoPipeDisposeException, resource), inner) => publishVariant = PublishVariants.onlyOnce;
         protected PrepareVideoPipeDisposeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PrepareVideoPipeException : DifferentPublishException
     {
         public PrepareVideoPipeException()
-            : base(ErrorMessages.PrepareVideoPipeException) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareVideoPipeException) => publishVariant = PublishVariants.onlyOnce;
         public PrepareVideoPipeException(Exception inner)
-            : base(ErrorMessages.PrepareVideoPipeException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareVideoPipeException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected PrepareVideoPipeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

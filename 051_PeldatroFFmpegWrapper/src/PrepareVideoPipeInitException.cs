@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PrepareVideoPipeInitException : DifferentPublishException
     {
         public PrepareVideoPipeInitException()
-            : base(ErrorMessages.PrepareVideoPipeInitException) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareVideoPipeInitException) => publishVariant = PublishVariants.onlyOnce;
         public PrepareVideoPipeInitException(Exception inner)
-            : base(ErrorMessages.PrepareVideoPipeInitException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PrepareVideoPipeInitException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected PrepareVideoPipeInitException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -81,10 +81,10 @@ namespace Peldatro.FFmpegWrapper
             this.inStreamInfo = inStreamInfo;
             this.outStreamInfo = outSreamInfo;
             inStreamFormat = inStreamInfo.VideoFormat;
-            if (inStreamFormat == StreamFormat.UNKNOWN)
+            if (inStreamFormat == StreamFormat.NONE)
                 throw new UnknownVideoFormatException(inStreamInfo.VideoFormat.ToString());
             outStreamFormat = outSreamInfo.VideoFormat;
-            if (outStreamFormat == StreamFormat.UNKNOWN)
+            if (outStreamFormat == StreamFormat.NONE)
                 throw new UnknownVideoFormatException(outSreamInfo.VideoFormat.ToString());
             inResolution = (VideoResolution)inStreamInfo.Resolution.Clone();
             outResolution = (VideoResolution)outSreamInfo.Resolution.Clone();

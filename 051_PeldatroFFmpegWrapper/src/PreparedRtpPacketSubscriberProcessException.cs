@@ -9,9 +9,9 @@ namespace Peldatro.FFmpegWrapper
     public class PreparedRtpPacketSubscriberProcessException : DifferentPublishException 
     {
         public PreparedRtpPacketSubscriberProcessException()
-            : base(ErrorMessages.PreparedRtpPacketSubscriberProcessException) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PreparedRtpPacketSubscriberProcessException) => publishVariant = PublishVariants.onlyOnce;
         public PreparedRtpPacketSubscriberProcessException(Exception inner)
-            : base(ErrorMessages.PreparedRtpPacketSubscriberProcessException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.PreparedRtpPacketSubscriberProcessException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected PreparedRtpPacketSubscriberProcessException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

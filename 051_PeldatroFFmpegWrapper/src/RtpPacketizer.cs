@@ -3,7 +3,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
-using Peldatro.Dispose;
 using Peldatro.ExceptionHandling;
 using FFmpeg57;
 using log4net;
@@ -18,7 +17,7 @@ namespace Peldatro.FFmpegWrapper
 
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        private readonly NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.NET_PROTOCOL_TCP;
+        private readonly NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.TCP;
         private readonly string clientIP = "";
         private readonly int clientPort;
         private readonly int rtpPacketMaxSize;
@@ -163,7 +162,7 @@ namespace Peldatro.FFmpegWrapper
 
                 fixed (byte* numRef = frameContent)
                 {
-                    this.PacketizeFrame((IntPtr) numRef, frameContent.Length, frameType == FrameType.I_FRAME, pts);
+                    this.PacketizeFrame((IntPtr) numRef, frameContent.Length, frameType == FrameType.VideoI, pts);
                 }
             }
             catch (ThreadAbortException)

@@ -17,7 +17,7 @@ namespace Peldatro.FFmpegWrapper
         /// <param name="subcomponent">Subcomponent identifier for which an error occurred</param>
         /// <param name="inner">Inner systems exception</param>
         public RtpPacketizerDisposeException(string subcomponent, Exception inner)
-            : base(string.Format(ErrorMessages.RtpPacketizerDisposeException, subcomponent), inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.RtpPacketizerDisposeException, subcomponent), inner) => publishVariant = PublishVariants.onlyOnce;
         protected RtpPacketizerDisposeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -9,7 +9,7 @@ namespace Peldatro.FFmpegWrapper
     public class RtpPacketizerFramePreparingException : DifferentPublishException 
     {
         public RtpPacketizerFramePreparingException(Exception inner)
-            : base(ErrorMessages.RtpPacketizerFramePreparingException, inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(ErrorMessages.RtpPacketizerFramePreparingException, inner) => publishVariant = PublishVariants.onlyOnce;
         protected RtpPacketizerFramePreparingException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -11,7 +11,7 @@ namespace Peldatro.FFmpegWrapper
         public RtpPacketizerReadPacketQueueException(string clientIp, int clientPort, Exception inner)
             : base(string.Format(ErrorMessages.RtpPacketizerReadPacketQueueException, clientIp, clientPort), inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         protected RtpPacketizerReadPacketQueueException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }

@@ -13,7 +13,7 @@ namespace Peldatro.FFmpegWrapper
             : base(
                   string.Format(
                       ErrorMessages.RtpPacketizerSendPacketException, clientIp, clientPort),
-                  inner) => publishVariant = PublishVariants.PublishOnce;
+                  inner) => publishVariant = PublishVariants.onlyOnce;
         protected RtpPacketizerSendPacketException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -11,7 +11,7 @@ namespace Peldatro.FFmpegWrapper
         public SimulateAudioResamplingException(Exception inner)
             : base(ErrorMessages.SimulateAudioResamplingException, inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         protected SimulateAudioResamplingException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }

@@ -17,7 +17,7 @@ namespace Peldatro.FFmpegWrapper
         /// <param name="fileName">Target file name</param>
         /// <param name="function">Function name</param>
         public TargetFileCloseException(string fileName, string function) 
-            : base(string.Format(ErrorMessages.TargetFileCloseException, fileName, function)) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.TargetFileCloseException, fileName, function)) => publishVariant = PublishVariants.onlyOnce;
         /// <summary>
         /// A constructor for throwing an exception with an inner exception of a subsystem
         /// </summary>
@@ -25,7 +25,7 @@ namespace Peldatro.FFmpegWrapper
         /// <param name="function">Function name</param>
         /// <param name="inner">Inner exception of subsystems</param>
         public TargetFileCloseException(string fileName, string function, Exception inner)
-            : base(string.Format(ErrorMessages.TargetFileCloseException, fileName, function), inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.TargetFileCloseException, fileName, function), inner) => publishVariant = PublishVariants.onlyOnce;
         protected TargetFileCloseException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -18,7 +18,7 @@ namespace Peldatro.FFmpegWrapper
         public TargetFileOpenException(string fileName)
                     : base(string.Format(ErrorMessages.TargetFileOpenException, fileName))
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         /// <summary>
         /// A constructor that does require an inner exception
@@ -28,7 +28,7 @@ namespace Peldatro.FFmpegWrapper
         public TargetFileOpenException(string fileName, Exception inner)
             : base(string.Format(ErrorMessages.TargetFileOpenException, fileName), inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         protected TargetFileOpenException(SerializationInfo info, StreamingContext context)
                     : base(info, context) { }

@@ -33,7 +33,7 @@ namespace Peldatro.FFmpegWrapper
             get { return dstPixelFormat.ToCommonPixelFormat(); }
         }
 
-        public override VideoSource.VideoResolution OverlayResolution
+        public override Peldatro.AudioVideoFormats.VideoResolution OverlayResolution
         {
             get
             {
@@ -418,7 +418,7 @@ namespace Peldatro.FFmpegWrapper
                     }
 
                     if (dstPixelFormat == FFmpeg56.AVPixelFormat.AV_PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
-                        throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new VideoSource.VideoResolution(SrcWidth, SrcHeight), dstPixelFormat.ToString(), new VideoSource.VideoResolution(dstWidth, dstHeight));
+                        throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(SrcWidth, SrcHeight), dstPixelFormat.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(dstWidth, dstHeight));
                     #endregion условия инициализации
 
                     dstPixelFormat = dstPixFormat;
@@ -482,7 +482,7 @@ namespace Peldatro.FFmpegWrapper
             }
             catch (Exception ex)
             {
-                throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new VideoSource.VideoResolution(SrcWidth, SrcHeight), dstPixelFormat.ToString(), new VideoSource.VideoResolution(dstWidth, dstHeight), ex);
+                throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(SrcWidth, SrcHeight), dstPixelFormat.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(dstWidth, dstHeight), ex);
             }
         }
 

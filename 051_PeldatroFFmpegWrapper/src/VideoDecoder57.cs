@@ -181,7 +181,7 @@ namespace Peldatro.FFmpegWrapper
 		{
 			try
 			{
-				if (dstPixelFormat == CommonPixelFormat.None)
+				if (dstPixelFormat == CommonPixelFormat.UNKNOWN)
 					throw new UnrecognizedPixelFormatException(dstPixelFormat.ToString());
 
 				SrcStreamFormat = srcFormat;
@@ -201,7 +201,7 @@ namespace Peldatro.FFmpegWrapper
 		/// <param name="width">Ширина исходного видеопотока</param>
 		/// <param name="height">Высота исходного видеопотока</param>
 		/// <param name="convertToRgb">fals => on output YUV420, true => on outpyut RGB</param>
-		public VideoDecoder57(StreamFormat srcFormat, int width, int height, bool convertToRgb) : this(srcFormat, width, height, convertToRgb ? CommonPixelFormat.RGB8 : CommonPixelFormat.YUV420) 
+		public VideoDecoder57(StreamFormat srcFormat, int width, int height, bool convertToRgb) : this(srcFormat, width, height, convertToRgb ? CommonPixelFormat.RGB8 : CommonPixelFormat.YUV420P) 
 		{
 		}
 
@@ -460,7 +460,7 @@ namespace Peldatro.FFmpegWrapper
 								data[2] = data[2] + (DisplayedAreaLocation.Y / 2) * lineSize[2] + DisplayedAreaLocation.X / 2;
 							}
 
-							if (DstPixelFormat != CommonPixelFormat.YUV420)
+							if (DstPixelFormat != CommonPixelFormat.YUV420P)
 							{
 								FillCapturedFrame(data, lineSize);
 								tmpDecodedData = capturedFrame;
@@ -475,7 +475,7 @@ namespace Peldatro.FFmpegWrapper
 							dstImage = imageResizerAndConverter.ResizeAndConvert(new PlanarImage(tmpDecodedData, lineSize));
 							
 							//здесь выполняется FillCapturedFrame(IntPtr[] ptr, int[] lineSize)
-							if (DstPixelFormat == CommonPixelFormat.YUV420)
+							if (DstPixelFormat == CommonPixelFormat.YUV420P)
 							{
 								FillCapturedFrame(dstImage.Ptr, dstImage.Stride);
 							}

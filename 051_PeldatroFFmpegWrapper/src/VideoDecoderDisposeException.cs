@@ -18,7 +18,7 @@ namespace Peldatro.FFmpegWrapper
         public VideoDecoderDisposeException(string resource)
             : base(string.Format(ErrorMessages.VideoDecoderDisposeException, resource))
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         /// <summary>
         /// Конструктор с внутренним исключением
@@ -28,7 +28,7 @@ namespace Peldatro.FFmpegWrapper
         public VideoDecoderDisposeException(string resource, Exception inner)
             : base(string.Format(ErrorMessages.VideoDecoderDisposeException, resource), inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         protected VideoDecoderDisposeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }

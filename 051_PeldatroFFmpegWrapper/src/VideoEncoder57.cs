@@ -34,7 +34,7 @@ namespace Peldatro.FFmpegWrapper
 
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public unsafe VideoEncoder57(StreamFormat dstFormat, VideoResolution resolution, int framerate = 25, int gopSize = 12, bool isCodecGlobalHeaderUsed = false, int bitrate = 6000000, CommonPixelFormat srcPixelFormat = CommonPixelFormat.I420)
+        public unsafe VideoEncoder57(StreamFormat dstFormat, VideoResolution resolution, int framerate = 25, int gopSize = 12, bool isCodecGlobalHeaderUsed = false, int bitrate = 6000000, CommonPixelFormat srcPixelFormat = CommonPixelFormat.YUV420P)
         {
             try
             {

@@ -16,14 +16,14 @@ namespace Peldatro.FFmpegWrapper
         /// </summary>
         /// <param name="resource">Наименование ресурса</param>
         public VideoEncoderDisposeException(string resource)
-                    : base(string.Format(ErrorMessages.VideoEncoderDisposeException, resource)) => publishVariant = PublishVariants.PublishOnce;
+                    : base(string.Format(ErrorMessages.VideoEncoderDisposeException, resource)) => publishVariant = PublishVariants.onlyOnce;
         /// <summary>
         /// Конструктор с внутренним исключением
         /// </summary>
         /// <param name="resource">Наименование ресурса</param>
         /// <param name="inner">Исключение подсистем</param>
         public VideoEncoderDisposeException(string resource, Exception inner)
-            : base(string.Format(ErrorMessages.VideoEncoderDisposeException, resource), inner) => publishVariant = PublishVariants.PublishOnce;
+            : base(string.Format(ErrorMessages.VideoEncoderDisposeException, resource), inner) => publishVariant = PublishVariants.onlyOnce;
         protected VideoEncoderDisposeException(SerializationInfo info, StreamingContext context)
             : base(info, context) { }
     }

@@ -12,12 +12,12 @@ namespace Peldatro.FFmpegWrapper
         public VideoFrameDecodingException(int beforeSize, Exception inner = default)
                     : base(string.Format(ErrorMessages.VideoFrameDecodingException, beforeSize), inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         public VideoFrameDecodingException(int beforeSize, int afterSize, Exception inner = default)
             : base(string.Format(ErrorMessages.VideoFrameDecodingExceptionEx, beforeSize, afterSize), inner)
         {
-            publishVariant = PublishVariants.PublishOnce;
+            publishVariant = PublishVariants.onlyOnce;
         }
         protected VideoFrameDecodingException(SerializationInfo info, StreamingContext context)
                     : base(info, context) { }

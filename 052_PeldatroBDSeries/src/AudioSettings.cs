@@ -134,12 +134,12 @@ namespace Peldatro.BDSeries
             switch (format)
             {
                 default:
-                case StreamFormat.None:
+                case StreamFormat.NONE:
                     break;
-                case StreamFormat.G711a:
+                case StreamFormat.PCMA:
                     cbAudioFormat.SelectedItem = "G.711 (alaw)";
                     break;
-                case StreamFormat.G711u:
+                case StreamFormat.PCMU:
                     cbAudioFormat.SelectedItem = "G.711 (ulaw)";
                     break;
                 case StreamFormat.PCM:
@@ -166,15 +166,15 @@ namespace Peldatro.BDSeries
         }
         public StreamFormat GetAudioAudioFormat()
         {
-            StreamFormat streamFormat = StreamFormat.None;
+            StreamFormat streamFormat = StreamFormat.NONE;
             string str = cbAudioFormat.SelectedItem.ToString();
             if (str.Contains("ulaw"))
             {
-                streamFormat = StreamFormat.G711u;
+                streamFormat = StreamFormat.PCMU;
             }
             else if (str.Contains("alaw"))
             {
-                streamFormat = StreamFormat.G711a;
+                streamFormat = StreamFormat.PCMA;
             }
             else if (str.Contains("G.726"))
             {

@@ -12,7 +12,7 @@ namespace Peldatro.BDSeries
     public abstract class BDBaseSettingsRangeUpdater : ISettingsRangeUpdater
     {
         public const int mjpegLimit = 2040;
-        protected Peldatro.AudioVideoFormats.TVSystem tvSystem = Peldatro.AudioVideoFormats.TVSystem.None;
+        protected Peldatro.AudioVideoFormats.TVSystem tvSystem = Peldatro.AudioVideoFormats.TVSystem.NONE;
         protected int maxBitrate;
         protected int? totalBitrateLimit = null;
         protected readonly string deviceModel;

@@ -290,7 +290,7 @@ namespace Peldatro.BDSeries
                 {
                     deviceInfo = new NVR.NVRSearchInfo
                     {
-                        Series = CamType.NRRecorder,
+                        Series = CamType.BDSeries,
                         IPAddress = receiveParts[4],
                         MacAddress = MACAddress.StringToMacAddress(receiveParts[9]),
                     };

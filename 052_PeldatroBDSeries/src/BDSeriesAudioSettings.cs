@@ -620,15 +620,15 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
     {
         switch (streamFormat)
         {
-            case Peldatro.AudioVideoFormats.StreamFormat.ULaw:
+            case Peldatro.AudioVideoFormats.StreamFormat.PCMU:
                 return "ulaw";
-            case Peldatro.AudioVideoFormats.StreamFormat.ALaw:
+            case Peldatro.AudioVideoFormats.StreamFormat.PCMA:
                 return "alaw";
-            case Peldatro.AudioVideoFormats.StreamFormat.L16:
+            case Peldatro.AudioVideoFormats.StreamFormat.PCM_S16BE:
                 return "L16_";
             case Peldatro.AudioVideoFormats.StreamFormat.MPEG4:
                 return "aac_";
-            case Peldatro.AudioVideoFormats.StreamFormat.None:
+            case Peldatro.AudioVideoFormats.StreamFormat.NONE:
                 return string.Empty;
             default:
                 return null;
@@ -644,7 +644,7 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
 
         if (value.Contains("L16"))
         {
-            return Peldatro.AudioVideoFormats.StreamFormat.L16;
+            return Peldatro.AudioVideoFormats.StreamFormat.PCM_S16BE;
         }
 
         if (value.Contains("aac"))
@@ -655,11 +655,11 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
         switch (value)
         {
             case "ulaw":
-                return Peldatro.AudioVideoFormats.StreamFormat.ULaw;
+                return Peldatro.AudioVideoFormats.StreamFormat.PCMU;
             case "alaw":
-                return Peldatro.AudioVideoFormats.StreamFormat.ALaw;
+                return Peldatro.AudioVideoFormats.StreamFormat.PCMA;
             default:
-                return Peldatro.AudioVideoFormats.StreamFormat.None;
+                return Peldatro.AudioVideoFormats.StreamFormat.NONE;
         }
     }
     #endregion private methods

@@ -41,7 +41,7 @@ namespace Peldatro.BDSeries
                 // The lists are rebuilt only when the TV system is known and both the model and
                 // the firmware strings are non-empty. Otherwise both caches are set to null, so
                 // while the three values are being filled in one by one, the getters return null.
-                if (tvSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+                if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
                 {
                     // Resolutions are filled before frame rates. FillAvailibleFPS does not read
                     // the resolution cache, but it does call MaxFrameRate, which depends on
@@ -61,7 +61,7 @@ namespace Peldatro.BDSeries
                 fwVersion = value;
                 // This uses the same rule as the CamModel and TVSystem setters. Setting any one of
                 // the three after the other two are known refreshes both caches.
-                if (tvSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+                if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
                 {
                     FillAvailibleResolutions();
                     FillAvailibleFPS();
@@ -337,7 +337,7 @@ namespace Peldatro.BDSeries
 		private bool backLight = false;
 		public bool BLC { get { return backLight; } set { backLight = value; } }
 
-        private TVSystem tvSystem = TVSystem.Unknown;
+        private TVSystem tvSystem = TVSystem.NONE;
         public TVSystem TVSystem
         {
             get { return tvSystem; }
@@ -346,7 +346,7 @@ namespace Peldatro.BDSeries
                 tvSystem = value;
                 // The TVSystem_NSX setter also calls this, so the extended value is already stored
                 // when the refill reads it.
-                if (TVSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+                if (TVSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
                 {
                     FillAvailibleResolutions(); FillAvailibleFPS();
                 }
@@ -539,7 +539,7 @@ namespace Peldatro.BDSeries
                 // This runs only after the model, firmware, TV system, ResolutionParam and
                 // IsBD137Support3m are all in place, since the tables read every one of them.
                 // Unlike the setters, this check accepts empty strings.
-                if (storage.camModel != null && storage.fwVersion != null && storage.tvSystem != TVSystem.Unknown)
+                if (storage.camModel != null && storage.fwVersion != null && storage.tvSystem != TVSystem.NONE)
                 {
                     storage.FillAvailibleResolutions();
                 }
@@ -1331,7 +1331,7 @@ namespace Peldatro.BDSeries
                 return availibleResolutions;
             }
 
-            if (tvSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+            if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
             {
                 FillAvailibleResolutions();
             }
@@ -1491,7 +1491,7 @@ namespace Peldatro.BDSeries
                 return availibleFPS;
             }
 
-            if (tvSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+            if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
             {
                 FillAvailibleFPS();
             }
@@ -1516,7 +1516,7 @@ namespace Peldatro.BDSeries
         /// </summary>
         private void CalcMaxFPS(VideoResolution resolution)
         {
-            if (tvSystem != TVSystem.Unknown && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
+            if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
             {
                 if (TVSystem_NSX != TVSystem_NSX.other)
                 {

@@ -765,7 +765,7 @@ namespace Peldatro.BDSeries
 		/// <summary>
 		/// f.e. PAL
 		/// </summary>
-		private TVSystem tvSystem = TVSystem.Unknown;
+		private TVSystem tvSystem = TVSystem.NONE;
 		
 		/// <summary>
 		/// TV System

@@ -98,7 +98,7 @@ namespace Peldatro.BDSeries
         /// Отправка камере настроек ntp(время/синхронизация).
         /// </summary>
         public HHERR_CODE SetTimeConfig(TimeOptions options) {
-            HHERR_CODE ret = HHERR_CODE.OK;
+            HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
             try {
                 if (options.SyncSource == "PC") {
                     SetDateTime(options.SysTime);
@@ -273,7 +273,7 @@ namespace Peldatro.BDSeries
         /// Отправка камере настроек сети UPNP
         /// </summary>
         public HHERR_CODE SetUPNPConfig(UPNPOptions options) {
-            HHERR_CODE ret = HHERR_CODE.OK;
+            HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
             try {
                 HttpSource.GetCameraResponse("/cgi-bin/admin/param.cgi?action=update"
                                                 + "&Network.UPnP.FriendlyName=" + options.FriendlyName

@@ -818,7 +818,7 @@ namespace Peldatro.BDSeries
                 throw new CameraParamsSetException(conString, "SetEventConfig", tEx);
             }
 
-            return HHERR_CODE.SDK_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public IAMSysOptions GetSysConfig(bool flag)

@@ -139,7 +139,7 @@ namespace Peldatro.BDSeries
 		{
             if (securityLevel < SecurityLevel.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
-			HHERR_CODE err = HHERR_CODE.NoError;
+			HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
             string request = "";
 			try
 			{
@@ -180,7 +180,7 @@ namespace Peldatro.BDSeries
 			catch (Exception ex)
 			{
 				ExceptionManager.Publish(new CameraParamsSetException(conString, "ScheduleParams", ex));
-				err = HHERR_CODE.IOCTRL_ERROR;
+				err = HHERR_CODE.HHNET_COM_ERROR;
 			}
 			return err;
 		}
@@ -262,7 +262,7 @@ namespace Peldatro.BDSeries
                 throw new CameraParamsSetException(conString, "SetOSDConfig", e);
             }
 
-            return HHERR_CODE.NoError;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override IAMTextOverlay GetOSDConfig()
@@ -271,7 +271,7 @@ namespace Peldatro.BDSeries
         }
         public override HHERR_CODE SetOSDConfig(IAMTextOverlay options)
         {
-            HHERR_CODE err = HHERR_CODE.NoError;
+            HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
             curTextOverlay = (TextOverlay)((ICloneable)options).Clone();
 
             cameraTypeSpecificParameters.DateOSD = Convert.ToByte(curTextOverlay.IsVisibleDate);
@@ -365,7 +365,7 @@ namespace Peldatro.BDSeries
             if (securityLevel < SecurityLevel.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 
-            HHERR_CODE err = HHERR_CODE.NoError;
+            HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
 
             if (options.Pins.Count == 0)
                 return err;
@@ -405,7 +405,7 @@ namespace Peldatro.BDSeries
             catch (Exception ex)
             {
                 ExceptionManager.Publish(new CameraParamsSetException(conString, "SetInputOptions", ex));
-                err = HHERR_CODE.IOCTRL_ERROR;
+                err = HHERR_CODE.HHNET_COM_ERROR;
             }
             return err;
         }
@@ -522,7 +522,7 @@ namespace Peldatro.BDSeries
                 }
             }
             else
-                return HHERR_CODE.NoError;
+                return HHERR_CODE.HHERR_NOERROR;
 		}
 
         private void FillCamInfo(CameraResponse response)
@@ -630,7 +630,7 @@ namespace Peldatro.BDSeries
 
         public override HHERR_CODE SetDateTime(DateTime dt)
         {
-            HHERR_CODE err = HHERR_CODE.NoError;
+            HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
 
             HttpWebRequest request = null;
             try
@@ -656,7 +656,7 @@ namespace Peldatro.BDSeries
             {
                 if (request != null)
                     request.Abort();
-                err = HHERR_CODE.IOCTRL_ERROR;
+                err = HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception ex)
             {

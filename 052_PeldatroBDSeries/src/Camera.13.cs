@@ -530,10 +530,10 @@ namespace Peldatro.BDSeries
                     recordType = RecordType.Permanent;
                     break;
                 case "M":
-                    recordType = RecordType.Motion;
+                    recordType = RecordType.VideoMotionDetected;
                     break;
                 default:
-                    recordType = RecordType.Tamper;
+                    recordType = RecordType.MotionTamper;
                     break;
             }
 

@@ -77,11 +77,11 @@ namespace Peldatro.BDSeries
 						key0 += "_" + (curJpegCount + 1);
 					}
 
-					if (currentVideoStreamEnum == StreamFormat.JPEG)
+					if (currentVideoStreamEnum == StreamFormat.MJPEG)
 					{
 						profileIndex = resolutionNames.Count() - 1;
 					}
-					else if (currentVideoStreamEnum == StreamFormat.MPEG)
+					else if (currentVideoStreamEnum == StreamFormat.MPEG4)
 					{
 						profileIndex = resolutionNames.Count() - 2;
 					}
@@ -168,7 +168,7 @@ namespace Peldatro.BDSeries
 				
 					bdProfile.VideoFormat = currentVideoStreamEnum;
 					bdProfile.TVFormat = detectedTvSystem; 
-					bdProfile.Uri = currentVideoStreamEnum == StreamFormat.JPEG ? "jpeg" : key0;
+					bdProfile.Uri = currentVideoStreamEnum == StreamFormat.MJPEG ? "jpeg" : key0;
 
 					if (resolutionNames[i] != "disable")
 					{
@@ -185,7 +185,7 @@ namespace Peldatro.BDSeries
 						tempProfiles.Insert(curJpegCount, bdProfile);
 						streamList.Insert(curJpegCount, bdProfile);
 					}
-					else if (currentVideoStreamEnum == StreamFormat.MPEG)
+					else if (currentVideoStreamEnum == StreamFormat.MPEG4)
 					{
 						tempProfiles.Insert(tempProfiles.Count == 1 ? 0 : tempProfiles.Count - 2, bdProfile);
 						streamList.Insert(streamList.Count == 1 ? 0 : streamList.Count - 2, bdProfile);
@@ -393,7 +393,7 @@ namespace Peldatro.BDSeries
 						requestSb.Append("&Image.I0.Appearance.Stream.S" + i + ".VideoKeyFrameInterval=" + newProfile.VideoKeyFrameInterval);
 						
 					
-					if (newProfile.VideoFormat == StreamFormat.JPEG)
+					if (newProfile.VideoFormat == StreamFormat.MJPEG)
 					{
 						if (newProfile.MjpegQFactor != oldProfile.MjpegQFactor)
 							requestSb.Append("&Image.I0.Appearance.Stream.S" + i + ".Qfactor=" + newProfile.MjpegQFactor);
@@ -417,7 +417,7 @@ namespace Peldatro.BDSeries
 
 			for (int i = 0; i < Profiles.Count; i++)
 			{
-				if (Profiles[i].IsEnable != Profiles.EditingProfiles[i].IsEnable || (Profiles[i] as BDProfileInfo).Resolution.Representation != (Profiles.EditingProfiles[i] as BDProfileInfo).Resolution.Representation || status == ConStatus.needReconnect)
+				if (Profiles[i].IsEnable != Profiles.EditingProfiles[i].IsEnable || (Profiles[i] as BDProfileInfo).Resolution.Representation != (Profiles.EditingProfiles[i] as BDProfileInfo).Resolution.Representation || status == ConStatus.Rebooting)
 				{
 					isResolutionFound = true;
 				}
@@ -426,9 +426,9 @@ namespace Peldatro.BDSeries
 			if (isResolutionFound)
 			{
 				int count = 0;
-				if (AvailableStreamFormats.Contains(StreamFormat.JPEG))
+				if (AvailableStreamFormats.Contains(StreamFormat.MJPEG))
 				{
-					var jpegProile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.JPEG).FirstOrDefault();
+					var jpegProile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MJPEG).FirstOrDefault();
 					if (jpegProile != null)
 					{
 						resultRequestSb.Append(CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)jpegProile.Resolution), jpegProile.MaxFramerate));
@@ -439,9 +439,9 @@ namespace Peldatro.BDSeries
 						resultRequestSb.Append("disable");
 					}
 				}
-				if (AvailableStreamFormats.Contains(StreamFormat.MPEG))
+				if (AvailableStreamFormats.Contains(StreamFormat.MPEG4))
 				{
-					var mpegProfile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MPEG).FirstOrDefault();
+					var mpegProfile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MPEG4).FirstOrDefault();
 					if (mpegProfile != null)
 					{
 						resultRequestSb.Append("," + CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)mpegProfile.Resolution), mpegProfile.MaxFramerate));
@@ -477,7 +477,7 @@ namespace Peldatro.BDSeries
 			int iH264 = 0;
 			string param_H264_ = "";
 		
-			foreach (var p in Profiles.EditingProfiles.Where(p => !p.IsEnable && p.VideoFormat != StreamFormat.JPEG))
+			foreach (var p in Profiles.EditingProfiles.Where(p => !p.IsEnable && p.VideoFormat != StreamFormat.MJPEG))
 			{
 				var newP = p as BDProfileInfo;
 				var oldP = Profiles.First(prf => newP.ProfileKey == prf.ProfileKey) as BDProfileInfo;
@@ -494,7 +494,7 @@ namespace Peldatro.BDSeries
 				var newProfile = p as BDProfileInfo;
 				var oldProfile = Profiles.First(prf => newProfile.ProfileKey == prf.ProfileKey) as BDProfileInfo;
 				
-				if (newProfile.VideoFormat == StreamFormat.JPEG)
+				if (newProfile.VideoFormat == StreamFormat.MJPEG)
 				{
 					// FRAMESKIP
 					if (newProfile.FrameSkip != oldProfile.FrameSkip)
@@ -508,7 +508,7 @@ namespace Peldatro.BDSeries
 					if (newProfile.FrameRate != oldProfile.FrameRate && !IsBadMultiStreamDescriptions)
 						resultRequestSb.Append("&Framerate.Mjpeg=" + newProfile.FrameRate.ToString().Replace(',', '.'));
 				}
-				else if (newProfile.VideoFormat == StreamFormat.MPEG)
+				else if (newProfile.VideoFormat == StreamFormat.MPEG4)
 				{
 					// RATE CONTROL
 					if (newProfile.RateControl != oldProfile.RateControl)

@@ -390,7 +390,7 @@ namespace Peldatro.BDSeries
 
     public class DeviceFinder : Peldatro.Camera.DeviceSearch.ManagedDeviceFinder
 	{
-	    public DeviceFinder() : base(CamType.Rostov)
+	    public DeviceFinder() : base(CamType.BDSeries)
 	    {}
 
 	    protected override IEnumerable<Peldatro.Camera.DeviceSearch.ISearchRequest> GetSearchRequests()

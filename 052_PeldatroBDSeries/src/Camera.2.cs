@@ -1299,7 +1299,7 @@ namespace Peldatro.BDSeries
 
 						// Если мы сохранили IP, тогда ждём, пока камера восстановится
 						// Дополнительно, необходимо переподключиться и оставить параметры подключения, чтобы получить задержку восстановления работы
-						if (err == HHERR_CODE.hherr_code_success)
+						if (err == HHERR_CODE.HHERR_NOERROR)
 						{
 							var csbuf = (ConString)conString.Clone();
 							conString = cs;

@@ -453,7 +453,7 @@ namespace Peldatro.BDSeries
 
                         if (cs.BDAudioSettings.BitrateValue == 64000)
                         {
-                            if (cs.BDAudioSettings.AudioFormat == StreamFormat.ALaw)
+                            if (cs.BDAudioSettings.AudioFormat == StreamFormat.PCMA)
                             {
                                 desc.selvalIndex = 5;
                             }

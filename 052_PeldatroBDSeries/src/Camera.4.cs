@@ -652,7 +652,7 @@ namespace Peldatro.BDSeries
                 var inputListener = IsInputAlarmListenerNeeded;
                 base.MotionDetectorAlarm += value;
 
-                if (!motionListener && !inputListener && this.status == ConStatus.Offline)
+                if (!motionListener && !inputListener && this.status == ConStatus.Disconnected)
                 {
                     this.AlarmConnect();
                 }
@@ -678,7 +678,7 @@ namespace Peldatro.BDSeries
                 var inputListener = IsInputAlarmListenerNeeded;
                 base.InputAlarm += value;
 
-                if (!motionListener && !inputListener && this.status == ConStatus.Offline)
+                if (!motionListener && !inputListener && this.status == ConStatus.Disconnected)
                 {
                     this.AlarmConnect();
                 }

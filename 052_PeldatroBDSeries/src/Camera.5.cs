@@ -47,19 +47,19 @@ namespace Peldatro.BDSeries
 		{
 			if (_status == ConStatus.Rebooting) {
 				_needConnectFl = true; //before Reboot
-				return HHERR_CODE.ERROR;
+				return HHERR_CODE.HHNET_COM_ERROR;
 			}
 			if (_status == ConStatus.Connected)
-				return HHERR_CODE.NO_ERROR;
+				return HHERR_CODE.HHERR_NOERROR;
 			if (connectingParams.ip == null)
 			{
 				ExceptionManager.Publish(new CameraParamsReceptionException(_conString, "ip addres", ""));
-				return HHERR_CODE.ERROR_CONNECT;
+				return HHERR_CODE.HHNETERR_CONNECTFAIL;
 			}
 			sysOptions = null;
-			var errorCode = HHERR_CODE.NO_ERROR;
+			var errorCode = HHERR_CODE.HHERR_NOERROR;
 			conString = connectingParams;
-			status = isReconnecting ? ConStatus.Reconnecting : ConStatus.Connecting;
+			status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
 			NetworkSettings.networkFilled = NetworkSettings.infoFilled = false;
 
 			#region Определяем и запоминаем параметры изображения

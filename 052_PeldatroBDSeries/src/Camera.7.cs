@@ -42,7 +42,7 @@ namespace Peldatro.BDSeries
                 StopOutAudio();
             }
 
-            if (status != ConStatus.Connceted || !RegulateAudioOnState(true))
+            if (status != ConStatus.Connected || !RegulateAudioOnState(true))
             {
                 return -1;
             }
@@ -278,7 +278,7 @@ namespace Peldatro.BDSeries
                     }
                 }
             }
-            return HHERR_CODE.CE_2_RESULT_TRUE;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         private string GetUserLevelStringFromInt(int level)
@@ -410,7 +410,7 @@ namespace Peldatro.BDSeries
             {
                 throw new CameraParamsSetException(conString, nameof(SetRTPConfig), e);
             }
-            return HHERR_CODE.CE_2_RESULT_TRUE;
+            return HHERR_CODE.HHERR_NOERROR;
         }
     }
 }

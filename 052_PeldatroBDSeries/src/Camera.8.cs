@@ -433,13 +433,13 @@ namespace Peldatro.BDSeries
             }
             catch (System.Threading.ThreadAbortException)
             {
-                return VideoSource.HHERR_CODE.NO_ERRORS;
+                return VideoSource.HHERR_CODE.HHERR_NOERROR;
             }
             catch (Exception ex)
             {
                 throw new Peldatro.Camera.CameraParamsSetException(this.conString, "SetMailConfig", ex);
             }
-            return VideoSource.HHERR_CODE.NO_ERRORS;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
     }

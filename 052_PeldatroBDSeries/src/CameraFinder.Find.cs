@@ -391,7 +391,7 @@ namespace Peldatro.BDSeries
             Byte[] decodedBuffer = Convert.FromBase64String(Encoding.Default.GetString(receiveBuffer));
 
             #region Header
-            int headerPos = ToolsClass.Find(decodedBuffer, header, 0, header.Length);
+            int headerPos = CollectionExtensions.Find(decodedBuffer, header, 0, header.Length);
             if (headerPos > -1)
             {
                 Byte[] responceBody = DecodeSearchResponseBody(decodedBuffer, headerPos);

@@ -20,7 +20,7 @@ namespace Peldatro.BDSeries
             {
                 // Slot layout depends on MPEG4 support: with it, JPEG, MPEG4, secondary MPEG4,
                 // H264 use slots 0 to 3; without it, every slot after JPEG shifts down by one.
-                if (format == StreamFormat.JPEG)
+                if (format == StreamFormat.MJPEG)
                 {
                     return values[0];
                 } else if (format == StreamFormat.MPEG4) {
@@ -40,7 +40,7 @@ namespace Peldatro.BDSeries
             }
             set
             {
-                if (format == StreamFormat.JPEG)
+                if (format == StreamFormat.MJPEG)
                 {
                     values[0] = value;
                 }

@@ -13,7 +13,7 @@ namespace Peldatro.BDSeries
     [Serializable]
     public class CameraTypeSpecificParameters : ICloneable, ISerializable, ICameraTypeSpecificParameters
     {
-        public StreamFormat videoFormat = StreamFormat.Unknown;
+        public StreamFormat videoFormat = StreamFormat.NONE;
 
         public byte DateOSD;
 
@@ -58,7 +58,7 @@ namespace Peldatro.BDSeries
 
         public bool isRTSPUsed = true;
 
-        public NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.RTSP_HTTP;
+        public NET_PROTOCOL_TYPE transportProtocolType = NET_PROTOCOL_TYPE.TCP;
 
         public INetworkTimeoutAggregator networkTimeouts = NetworkTimeoutAggregator.MaximumDefault;
 

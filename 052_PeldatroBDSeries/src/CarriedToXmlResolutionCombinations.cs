@@ -80,7 +80,7 @@ namespace Peldatro.BDSeries
                             (key.IfAnotherMjpeg.HasValue && key.IfAnotherMjpeg == hasMjpeg || !key.IfAnotherMjpeg.HasValue) &&
                             (isEPtz ? key.FishEyeCorrection == lensCorrection : true) &&
                             (resolutions.Count > 0 && key.Resolutions != null ? key.Resolutions.SequenceEqual(resolutions) : true) &&
-                            (key.Codec == StreamFormat.Undefined || key.Codec == profile.VideoFormat));
+                            (key.Codec == StreamFormat.NONE || key.Codec == profile.VideoFormat));
 
                     if (MultyStreamDescriptions.ContainsKey(description))
                     {

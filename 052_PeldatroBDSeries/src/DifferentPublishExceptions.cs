@@ -34,13 +34,13 @@ namespace Peldatro.BDSeries
         {
             // Marks this error as publish-only, so it is published without further escalation; the
             // inner-error constructor below must set the same value.
-            publishVariant = DifferentPublishExceptions.PublishVariants.PUBLISH_ONLY;
+            publishVariant = DifferentPublishExceptions.PublishVariants.OnlyPublish;
         }
 
         public FiledFillMasegeException(Exception inner)
             : base(ErrorMessages.FiledFillMasegeException, inner)
         {
-            publishVariant = DifferentPublishExceptions.PublishVariants.PUBLISH_ONLY;
+            publishVariant = DifferentPublishExceptions.PublishVariants.OnlyPublish;
         }
 
         protected FiledFillMasegeException(

@@ -49,7 +49,7 @@ namespace Peldatro.BDSeries
 
             //Инициализация декодера и преобразователя пикселей
 
-            CommonPixelFormat outputPixelFormat = CommonPixelFormat.AV_PIX_FMT_BGRA;
+            CommonPixelFormat outputPixelFormat = CommonPixelFormat.BGRA32;
 
             videoDecoder = new VideoDecoder57(streamInfo.VideoFormat, streamInfo.Resolution.Width, streamInfo.Resolution.Height, outputPixelFormat, streamInfo.VideoCodecExtraData);
 
@@ -257,7 +257,7 @@ namespace Peldatro.BDSeries
                             continue;
                         }
 
-                        if (decodedFrame.Content == null || decodedFrame.Content.Length == 0 || (!keyFrameRecived && decodedFrame.Type != FrameType.I_FRAME))
+                        if (decodedFrame.Content == null || decodedFrame.Content.Length == 0 || (!keyFrameRecived && decodedFrame.Type != FrameType.VideoI))
                         {
                             // Если пришел буфер нулевой длины, или дошли до кадра P без кадра I
                             continue;
@@ -272,7 +272,7 @@ namespace Peldatro.BDSeries
                         if (isGeneralStop || decodedFrame == null)
                             break;
                         // Пробуем декодировать кадр
-                        decodedFramePtr = videoDecoder.DecodeFrameToPtr(decodedFrame.Content, decodedFrame.Content.Length, decodedFrame.Type == FrameType.I_FRAME, ref decodedFrameSize);
+                        decodedFramePtr = videoDecoder.DecodeFrameToPtr(decodedFrame.Content, decodedFrame.Content.Length, decodedFrame.Type == FrameType.VideoI, ref decodedFrameSize);
 
                         // Если получили изображение - отправляем в очередь на вывод
                         if (decodedFramePtr != IntPtr.Zero && !isGeneralStop)
@@ -346,7 +346,7 @@ namespace Peldatro.BDSeries
                     else
                     {
                         frame = framesToDecodeCopy.Peek();
-                        if (frame.Type == FrameType.I_FRAME) break;
+                        if (frame.Type == FrameType.VideoI) break;
                         framesToDecodeCopy.Dequeue();
                     }
 

@@ -378,7 +378,7 @@ namespace Peldatro.BDSeries
             {
                 if (EPTZOn)
                 {
-                    if (frame.Type == FrameType.AUDIO_FRAME)
+                    if (frame.Type == FrameType.Audio)
                     {
                         this.OnFrameReady(frame);
                         return true;

@@ -83,7 +83,7 @@ namespace Peldatro.BDSeries
     private void ImageSettingsForm_Load( Object sender, EventArgs e )
     {
       // хватает IAMCamera, тк методы интерфейса, нужные форме не перегружаются в дочернем классе
-      if( camera != null && camera.status == VideoSource.ConStatus.Running )
+      if( camera != null && camera.status == VideoSource.ConStatus.Connected )
       {
         try
         {

@@ -110,7 +110,7 @@ namespace Peldatro.BDSeries
                 {
                     Parallel.ForEach(elementList, (device) =>
                     {
-                        if (device != cam && device.status != ConStatus.GET_VIDEO)
+                        if (device != cam && device.status != ConStatus.Disconnected)
                             device.ReconnectVideoStream(new TimeSpan(0, 0, 30));
                     });
                     jointOperationRunning = false;

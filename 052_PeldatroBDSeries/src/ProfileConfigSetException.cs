@@ -15,13 +15,13 @@ namespace Peldatro.BDSeries
 		public ProfileConfigSetException(ConString connParams)
 			: base(String.Format(ErrorMessages.ProfileConfigSetException, connParams.Host))
 		{
-			base.publishVariant = PublishVariants.Local;
+			base.publishVariant = PublishVariants.OnlyLocal;
 		}
 
 		public ProfileConfigSetException(ConString connParams, Exception inner)
 			: base(String.Format(ErrorMessages.ProfileConfigSetException, connParams.Host), inner)
 		{
-			base.publishVariant = PublishVariants.Local;
+			base.publishVariant = PublishVariants.OnlyLocal;
 		}
 
 		/// <summary>

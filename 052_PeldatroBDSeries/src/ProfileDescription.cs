@@ -20,7 +20,7 @@ namespace Peldatro.BDSeries
         {
             Index = index;
             IfAnotherMjpeg = ifMjpeg;
-            Codec = StreamFormat.Undefined;
+            Codec = StreamFormat.NONE;
             FishEyeCorrection = FisheyeCorrection.Off;
             Resolutions = new List<BDSeriesVideoResolutionFps>();
         }
@@ -46,7 +46,7 @@ namespace Peldatro.BDSeries
             {
                 hash ^= Resolutions.GetHashCode();
             }
-            if (Codec != StreamFormat.Undefined)
+            if (Codec != StreamFormat.NONE)
             {
                 hash ^= Codec.GetHashCode();
             }
@@ -79,7 +79,7 @@ namespace Peldatro.BDSeries
             {
                 result |= Resolutions.SequenceEqual(other.Resolutions);
             }
-            if (this.Codec != StreamFormat.Undefined && other.Codec != StreamFormat.Undefined)
+            if (this.Codec != StreamFormat.NONE && other.Codec != StreamFormat.NONE)
             {
                 result |= this.Codec == other.Codec;
             }

@@ -16,7 +16,7 @@ namespace Peldatro.BDSeries
         {
             base.RTCPSendEnabled = true;
             base.RTCPSendInterval = BDSeriesConstant.rtcpSendInterval;
-            if (streamInfo.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.NET_PROTOCOL_TYPE_RTSP_TCP)
+            if (streamInfo.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.TCP)
                 base.GetParameterSendInterval = base.RTCPSendInterval;
         }
     }

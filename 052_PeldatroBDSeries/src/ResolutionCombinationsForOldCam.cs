@@ -82,7 +82,7 @@ namespace Peldatro.BDSeries
 		{
 			get
 			{
-				return this.tvSystem == TVSystem.Ntsc ? 1 : 0;
+				return this.tvSystem == TVSystem.NTSC ? 1 : 0;
 			}
 		}
 

@@ -4,9 +4,9 @@ namespace Peldatro.BDSeries
 {
     public static class TVSystem_NSX_ExtensionMethods
     {
-        public static VideoSource.TVSystem GetSystem(this TVSystem_NSX system_nsx)
+        public static Peldatro.AudioVideoFormats.TVSystem GetSystem(this TVSystem_NSX system_nsx)
         {
-            var res = VideoSource.TVSystem.PAL;
+            var res = Peldatro.AudioVideoFormats.TVSystem.PAL;
             // Only the text before the first underscore is parsed, case-sensitively, as a TVSystem
             // name.
             var s = system_nsx.AsString().Split(new[] { '_' })[0];

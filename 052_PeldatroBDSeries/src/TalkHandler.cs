@@ -59,7 +59,7 @@ namespace Peldatro.BDSeries
       
       private int samplesSize = 1024;
       private AudioEncoder audioEncoder;
-      private StreamFormat outAudioFormat = StreamFormat.PCM_MULAW;
+      private StreamFormat outAudioFormat = StreamFormat.PCMU;
       
       public StreamFormat OutAudioFormat
       {
@@ -116,7 +116,7 @@ namespace Peldatro.BDSeries
             // For A-law and mu-law, each output byte comes from one 16-bit PCM sample, so the
             // capture block is twice the frame length, e.g. 160 bytes of frame need 320 bytes of
             // PCM.
-            if (camera.StreamInfo.AudioFormat == VideoSource.StreamFormat.PCM_ALAW || camera.StreamInfo.AudioFormat == VideoSource.StreamFormat.PCM_MULAW)
+            if (camera.StreamInfo.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.PCMA || camera.StreamInfo.AudioFormat == Peldatro.AudioVideoFormats.StreamFormat.PCMU)
             {
                samplesSize = camera.StreamInfo.AudioFrameLength * 2;   
             }

@@ -53,12 +53,11 @@ namespace Peldatro.BDSeries
                 case AudioVideoFormats.StreamFormat.PCM:
                     return deviceFrameLength;
 
-                case AudioVideoFormats.StreamFormat.G711_PCM_MULAW:
-                case AudioVideoFormats.StreamFormat.G711_PCM_ALAW:
+                case AudioVideoFormats.StreamFormat.PCMU:
+                case AudioVideoFormats.StreamFormat.PCMA:
                     return deviceFrameLength * 2; // because of x2 encoding
 
                 case AudioVideoFormats.StreamFormat.G726:
-                case AudioVideoFormats.StreamFormat.G726_16:
                     if (outputParameters.audioBitrate == 40 * 1000)
                     {
                         return BD_G726_40Kbps;
@@ -68,7 +67,7 @@ namespace Peldatro.BDSeries
                         return deviceFrameLength * 16 / outputParameters.audioBitsPerSample;
                     }
 
-                case AudioVideoFormats.StreamFormat.AAC_LC_MP4_FF:
+                case AudioVideoFormats.StreamFormat.AAC:
                     return BD_AAC_SAMPLES_PER_PACKET;
                 default:
                     return base.GetProcessingFrameLength();
@@ -100,11 +99,11 @@ namespace Peldatro.BDSeries
                             return;
                         }
                     }
-                    else if (outputParameters.audioFormat == AudioVideoFormats.StreamFormat.AAC_LC_MP4_FF)
+                    else if (outputParameters.audioFormat == AudioVideoFormats.StreamFormat.AAC)
                     {
                         AudioVideoFormats.AAC.ADTSHeader adtsHeader = new AudioVideoFormats.AAC.ADTSHeader(new AudioVideoFormats.AAC.AACCore.AudioSpecificConfig()
                         {
-                            AudioObjectType = AudioVideoFormats.Audio.MPEG_4_AudioObjectType.AAC_Low_Complexity,
+                            AudioObjectType = AudioVideoFormats.Audio.MPEG_4_AudioObjectType.AAC_LC,
                             SamplingFrequency = audioEncoder.SampleRate,
                             ChannelConfiguration = (short)audioEncoder.Channels
                         });

@@ -111,9 +111,9 @@ namespace Peldatro.BDSeries
                 // button's state changes. That handler fills cbVideoResolution, the bitrate and
                 // the frame rates from availibleResolutions, which is why that dictionary is
                 // loaded on the line above.
-                if (options.VideoFormat == StreamFormat.h264)
+                if (options.VideoFormat == StreamFormat.H264)
                     rbH264.Checked = true;
-                else if (options.VideoFormat == StreamFormat.mpeg4)
+                else if (options.VideoFormat == StreamFormat.MPEG4)
                     rbMPEG4.Checked = true;
                 else
                     rbMJpeg.Checked = true;
@@ -986,7 +986,7 @@ namespace Peldatro.BDSeries
 
                 // The display radio buttons reflect the DisplayAlwaysInMpeg4 flag. btOk_Click
                 // writes this state onto camera.SpecialParams, not into options.
-                if ((camera.SpecialParams.StreamDisplayState & VideoSource.VideoStreamDisplayState.DisplayAlwaysInMpeg4) == VideoSource.VideoStreamDisplayState.DisplayAlwaysInMpeg4)
+                if ((camera.SpecialParams.StreamDisplayState & VideoSource.VideoStreamDisplayState.Stretch) == VideoSource.VideoStreamDisplayState.Stretch)
                 {
                     rbVideoAlwaysDisplay.Checked = true;
                 }
@@ -997,7 +997,7 @@ namespace Peldatro.BDSeries
                 // chosen mode comes from the CropEnabled flag.
                 gbScaleSettings.Enabled = (camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.ImageCropSupported) == VideoSource.ImageCrop.ImageCropSupported;
                         
-                if ((camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.CropEnabled) == VideoSource.ImageCrop.CropEnabled)
+                if ((camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.Crop) == VideoSource.ImageCrop.Crop)
                     this.rbCrop.Checked = true;
                 else
                     this.rbField.Checked = true;
@@ -1121,15 +1121,15 @@ namespace Peldatro.BDSeries
                 #region качество видеопотока
                 if (rbMJpeg.Checked)
                 {
-                    options.VideoFormat = StreamFormat.mjpeg;
+                    options.VideoFormat = StreamFormat.MJPEG;
                 }
                 else if (rbMPEG4.Checked)
                 {
-                    options.VideoFormat = StreamFormat.mpeg4;
+                    options.VideoFormat = StreamFormat.MPEG4;
                 }
                 else if (rbH264.Checked)
                 {
-                    options.VideoFormat = StreamFormat.h264;
+                    options.VideoFormat = StreamFormat.H264;
                 }
 
                 options.AudioFormat = this.audioSettings.GetAudioAudioFormat();
@@ -1148,16 +1148,16 @@ namespace Peldatro.BDSeries
                     // rate itself is stored. Otherwise the rate is stored as a frame skip. MPEG-4
                     // always uses a frame skip.
                     int frameSkip = options.GetSkipFrameByFrameRate(options.FrameRate,camera.CamModel);
-                    if (options.VideoFormat == StreamFormat.h264)
+                    if (options.VideoFormat == StreamFormat.H264)
                     {
                         if (options.FrameRate_h264_1 != 0)
                             options.FrameRate_h264_1 = options.FrameRate;
                         else
                         options.FrameSkip_H264 = frameSkip;
                     }
-                    else if (options.VideoFormat == StreamFormat.mpeg4)
+                    else if (options.VideoFormat == StreamFormat.MPEG4)
                         options.FrameSkip_MPEG4 = frameSkip;
-                    else if (options.VideoFormat == StreamFormat.mjpeg)
+                    else if (options.VideoFormat == StreamFormat.MJPEG)
                     {
                         if (options.FrameRate_mjpeg != 0)
                             options.FrameRate_mjpeg = options.FrameRate;
@@ -1221,13 +1221,13 @@ namespace Peldatro.BDSeries
                 }
                 options.BLC = checkBoxBLC.Checked;
                 if (rbVideoNotDisplay.Checked)
-                    camera.SpecialParams.StreamDisplayState = VideoStreamDisplayState.DisplayAlwaysInMjpeg;
+                    camera.SpecialParams.StreamDisplayState = VideoStreamDisplayState.Resize;
                 else
-                    camera.SpecialParams.StreamDisplayState = VideoStreamDisplayState.DisplayAlwaysInMpeg4;
+                    camera.SpecialParams.StreamDisplayState = VideoStreamDisplayState.Stretch;
                 if (rbCrop.Checked)
-                    camera.SpecialParams.IsImageCropEnabled = ImageCrop.CropEnabled;
+                    camera.SpecialParams.IsImageCropEnabled = ImageCrop.Crop;
                 else
-                    camera.SpecialParams.IsImageCropEnabled = ImageCrop.DownscaleEnabled;
+                    camera.SpecialParams.IsImageCropEnabled = ImageCrop.Field;
 
                 string name = cbResolutionRotation.SelectedItem.ToString();
                 if (name == PortraitModeState.Disabled.GetName())

@@ -44,7 +44,7 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return profileSettings1.NewAvailableProfiles.Any(p => p.IsEnable && p.VideoFormat == VideoSource.StreamFormat.MJPEG);
+                return profileSettings1.NewAvailableProfiles.Any(p => p.IsEnable && p.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Peldatro.BDSeries
                 }
 
                 autoIrisMinSpeedMappingTable = new MappingTable();
-                if( options.TVSystem == VideoSource.TVSystem.PAL )
+                if( options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL )
                 {
                     autoIrisMinSpeedMappingTable.Add( (double)1, (double)1, "1/25" );
                     autoIrisMinSpeedMappingTable.Add( (double)2, (double)2, "1/12" );
@@ -119,7 +119,7 @@ namespace Peldatro.BDSeries
                     autoIrisMinSpeedMappingTable.Add( (double)8, (double)4, "1/3" );
                     autoIrisMinSpeedMappingTable.Add( (double)25, (double)5, "1/1.5" );
                 }
-                else if( options.TVSystem == VideoSource.TVSystem.NTSC )
+                else if( options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.NTSC )
                 {
                     autoIrisMinSpeedMappingTable.Add( (double)1, (double)1, "1/30" );
                     autoIrisMinSpeedMappingTable.Add( (double)2, (double)2, "1/15" );
@@ -135,7 +135,7 @@ namespace Peldatro.BDSeries
                 trackExposAutoIrisMinSpeed.Value = autoIrisMinSpeedMappingTable.Count - 1;
 
                 autoShutMinSpeedMappingTable = new MappingTable();
-                if( options.TVSystem == VideoSource.TVSystem.PAL )
+                if( options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL )
                 {
                     autoShutMinSpeedMappingTable.Add( (double)425, (double)1, "1/425" );
                     autoShutMinSpeedMappingTable.Add( (double)300, (double)2, "1/300" );
@@ -177,7 +177,7 @@ namespace Peldatro.BDSeries
                 trackExposAutoShutMinSpeed.Value = autoShutMinSpeedMappingTable.Count - 1;
 
                 shutPriorityMappingTable = new MappingTable();
-                if( options.TVSystem == VideoSource.TVSystem.PAL )
+                if( options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL )
                 {
                     shutPriorityMappingTable.Add( (double)1, (double)1, "1/425" );
                     shutPriorityMappingTable.Add( (double)2, (double)2, "1/300" );
@@ -207,7 +207,7 @@ namespace Peldatro.BDSeries
                 trackExposShutPriority.Value = shutPriorityMappingTable.Count;
 
                 fixShutMappingTable = new MappingTable();
-                if( options.TVSystem == VideoSource.TVSystem.PAL )
+                if( options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL )
                 {
                     fixShutMappingTable.Add( (double)1, (double)1, "1/10000" );
                     fixShutMappingTable.Add( (double)2, (double)2, "1/3500" );
@@ -481,7 +481,7 @@ namespace Peldatro.BDSeries
                     gbVideoStreamSettings.Enabled = false;
                 }
 
-                if( ( camera.SpecialParams.StreamDisplayState & VideoSource.VideoStreamDisplayState.AlwaysDispplay ) == VideoSource.VideoStreamDisplayState.AlwaysDispplay )
+                if( ( camera.SpecialParams.StreamDisplayState & VideoSource.VideoStreamDisplayState.Stretch ) == VideoSource.VideoStreamDisplayState.Stretch )
                 {
                     rbVideoAlwaysDisplay.Checked = true;
                 }
@@ -490,7 +490,7 @@ namespace Peldatro.BDSeries
                     rbVideoNotDisplay.Checked = true;
                 }
 
-                this.gbScaleSettings.Enabled = ( camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.Enable ) == VideoSource.ImageCrop.Enable;
+                this.gbScaleSettings.Enabled = ( camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.ImageCropSupported ) == VideoSource.ImageCrop.ImageCropSupported;
 
                 if( ( camera.SpecialParams.IsImageCropEnabled & VideoSource.ImageCrop.Crop ) == VideoSource.ImageCrop.Crop )
                 {
@@ -667,7 +667,7 @@ namespace Peldatro.BDSeries
 
                 options.BLC = checkBoxBLC.Checked;
 
-                this.camera.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoSource.VideoStreamDisplayState.CanNotDisplay : VideoSource.VideoStreamDisplayState.AlwaysDispplay;
+                this.camera.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoSource.VideoStreamDisplayState.Resize : VideoSource.VideoStreamDisplayState.Stretch;
                 this.camera.SpecialParams.IsImageCropEnabled = rbCrop.Checked ? VideoSource.ImageCrop.Crop : VideoSource.ImageCrop.Field;
 
                 // With HTTP checked, neither RTSP radio is, so RTSP is turned off and
@@ -699,12 +699,12 @@ namespace Peldatro.BDSeries
         /// </summary>
         private void btDefaultVideoSettings_Click( object sender, EventArgs e )
         {
-            if ( options.ResolutionRepresentation_H264 != VideoSource.VideoResolution.UndefinedRepresentation )
+            if ( options.ResolutionRepresentation_H264 != Peldatro.AudioVideoFormats.VideoResolution.UndefinedRepresentation )
             {
                 options.ResolutionRepresentation_H264 = "1280x720";
             }
 
-            if ( options.ResolutionRepresentation_MJPEG != VideoSource.VideoResolution.UndefinedRepresentation )
+            if ( options.ResolutionRepresentation_MJPEG != Peldatro.AudioVideoFormats.VideoResolution.UndefinedRepresentation )
             {
                 options.ResolutionRepresentation_MJPEG = "1280x720";
             }

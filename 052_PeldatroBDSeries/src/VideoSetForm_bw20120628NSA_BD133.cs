@@ -166,7 +166,7 @@ namespace Peldatro.BDSeries
 
                 // The shutter speeds depend on the TV system. PAL and NTSC share camera values
                 // 21..5 but use different labels.
-                if (options.TVSystem == VideoSource.TVSystem.PAL)
+                if (options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL)
                 {
                     // In every shutter-priority table, value = 22 - position. For example,
                     // position 6 is saved as "shutterpriority16".
@@ -326,7 +326,7 @@ namespace Peldatro.BDSeries
 
                 manualShutterMappingTable = new MappingTable();
 
-                if (options.TVSystem == VideoSource.TVSystem.PAL)
+                if (options.TVSystem == Peldatro.AudioVideoFormats.TVSystem.PAL)
                 {
                     manualShutterMappingTable.Add(21, 1, "1/10000");
                     manualShutterMappingTable.Add(20, 2, "1/6000");
@@ -709,14 +709,14 @@ namespace Peldatro.BDSeries
                 // The display radios can only be changed when the camera reports the
                 // ChangeDisplayState flag. The flag is tested with a bit mask because
                 // StreamDisplayState can combine several flags.
-                if(((int)camera.SpecialParams.StreamDisplayState & (int)VideoSource.VideoStreamDisplayState.ChangeDisplayState) != (int)VideoSource.VideoStreamDisplayState.ChangeDisplayState)
+                if(((int)camera.SpecialParams.StreamDisplayState & (int)VideoSource.VideoStreamDisplayState.Enable) != (int)VideoSource.VideoStreamDisplayState.Enable)
                 {
                     gbVideoStreamSettings.Enabled = false;
                 }
 
                 #endregion
 
-                if( ((int)camera.SpecialParams.StreamDisplayState & (int)VideoSource.VideoStreamDisplayState.AlwaysDisplayVideo) == (int)VideoSource.VideoStreamDisplayState.AlwaysDisplayVideo )
+                if( ((int)camera.SpecialParams.StreamDisplayState & (int)VideoSource.VideoStreamDisplayState.Stretch) == (int)VideoSource.VideoStreamDisplayState.Stretch )
                 {
                     rbVideoAlwaysDisplay.Checked = true;
                 }
@@ -727,9 +727,9 @@ namespace Peldatro.BDSeries
 
                 // Cropping can only be edited when the EnableChangeCropping bit is set. The On bit
                 // alone decides which radio is shown.
-                gbScaleSettings.Enabled = ((int)camera.SpecialParams.IsImageCropEnabled & (int)VideoSource.ImageCrop.EnableChangeCropping) == (int)VideoSource.ImageCrop.EnableChangeCropping;
+                gbScaleSettings.Enabled = ((int)camera.SpecialParams.IsImageCropEnabled & (int)VideoSource.ImageCrop.ImageCropSupported) == (int)VideoSource.ImageCrop.ImageCropSupported;
 
-                if (((int)camera.SpecialParams.IsImageCropEnabled & (int)VideoSource.ImageCrop.On) == (int)VideoSource.ImageCrop.On)
+                if (((int)camera.SpecialParams.IsImageCropEnabled & (int)VideoSource.ImageCrop.Crop) == (int)VideoSource.ImageCrop.Crop)
                 {
                     rbCrop.Checked = true;
                 }
@@ -888,8 +888,8 @@ namespace Peldatro.BDSeries
 
                 options.BLC = checkBoxBLC.Checked;
                 // This replaces the whole flags value with a single state.
-                camera.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoSource.VideoStreamDisplayState.NotDisplayVideo : VideoSource.VideoStreamDisplayState.AlwaysDisplayVideo;
-                camera.SpecialParams.IsImageCropEnabled = rbCrop.Checked ? VideoSource.ImageCrop.On : VideoSource.ImageCrop.Off;
+                camera.SpecialParams.StreamDisplayState = rbVideoNotDisplay.Checked ? VideoSource.VideoStreamDisplayState.Resize : VideoSource.VideoStreamDisplayState.Stretch;
+                camera.SpecialParams.IsImageCropEnabled = rbCrop.Checked ? VideoSource.ImageCrop.Crop : VideoSource.ImageCrop.Field;
 
                 #endregion
 

@@ -53,7 +53,7 @@ namespace Peldatro.SDP
                 SDPAttribute rtpmap = null;
                 // The rtpmap is parsed only while the format is unknown. Later reads return the
                 // cached format without refreshing the bitrate or the sample rate.
-                if (this.mediaFormat == StreamFormat.UNKNOWN)
+                if (this.mediaFormat == StreamFormat.NONE)
                 {
                     rtpmap = this.sdpMedia.FindAttribute("rtpmap");
                     if (rtpmap != null && rtpmap.Value.Length > 0)
@@ -81,7 +81,7 @@ namespace Peldatro.SDP
                                         this.bitRate = 64000;
                                         break;
                                     case "L16":
-                                        this.mediaFormat = StreamFormat.L16;
+                                        this.mediaFormat = StreamFormat.PCM_S16BE;
                                         this.channels = 1;
                                         break;
                                     case "AMR":
@@ -173,7 +173,7 @@ namespace Peldatro.SDP
                 }
 
                 /// can the media format be detected by the payload-type
-                if (this.mediaFormat == StreamFormat.UNKNOWN)
+                if (this.mediaFormat == StreamFormat.NONE)
                 {
                     // This throws when the media format is not numeric. Payload types 0 and 8 are
                     // the static PCMU and PCMA assignments.
@@ -261,7 +261,7 @@ namespace Peldatro.SDP
             {
                 // Reading Format here is what triggers the parse that fills config. The config is
                 // null for formats other than MPEG4-GENERIC.
-                if (this.config == null && Format == StreamFormat.UNKNOWN)
+                if (this.config == null && Format == StreamFormat.NONE)
                 {
                     return null;
                 }

@@ -239,7 +239,7 @@ namespace Peldatro.SDP
             {
                 // The default of 0 is only applied through H.264 parsing. For other formats this
                 // returns -1.
-                if ( ( packetizationMode == -1 ) && ( this.Format == StreamFormat.H264PktNALU ) )
+                if ( ( packetizationMode == -1 ) && ( this.Format == StreamFormat.H264 ) )
                 {
                     this.ParseH264ExParameters();
                 }
@@ -256,7 +256,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( !h264SpropParameterWasParsed ) && 
-					( this.Format == StreamFormat.H264PktNALU ) )
+					( this.Format == StreamFormat.H264 ) )
 				{
 					this.ParseH264ExParameters();
 				}
@@ -271,7 +271,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( !h264SpropParameterWasParsed ) && 
-					( this.Format == StreamFormat.H264PktNALU ) )
+					( this.Format == StreamFormat.H264 ) )
 				{
 					this.ParseH264ExParameters();
 				}
@@ -287,7 +287,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( sprop_vps_content == null ) && 
-					( this.Format == StreamFormat.H265PktFU ) )
+					( this.Format == StreamFormat.H265 ) )
 				{
 					this.ParseH265ExParameters();
 				}
@@ -302,7 +302,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( sprop_sps_content == null ) && 
-					( this.Format == StreamFormat.H265PktFU ) )
+					( this.Format == StreamFormat.H265 ) )
 				{
 					this.ParseH265ExParameters();
 				}
@@ -317,7 +317,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( sprop_pps_content == null ) && 
-					( this.Format == StreamFormat.H265PktFU ) )
+					( this.Format == StreamFormat.H265 ) )
 				{
 					this.ParseH265ExParameters();
 				}
@@ -332,7 +332,7 @@ namespace Peldatro.SDP
 			get
 			{
 				if ( ( sprop_max_don_diff == -1 ) && 
-					( this.Format == StreamFormat.H265PktFU ) )
+					( this.Format == StreamFormat.H265 ) )
 				{
 					this.ParseH265ExParameters();
 				}
@@ -358,7 +358,7 @@ namespace Peldatro.SDP
 				{
 					switch ( this.Format )
 					{
-						case StreamFormat.H264PktNALU:
+						case StreamFormat.H264:
 						{
 							// The flag is only set by CreateH264ExtraData, so a null result (no
 							// SPS and no PPS) is computed once and then stays null on later reads
@@ -369,7 +369,7 @@ namespace Peldatro.SDP
 							}
 							break;
 						}
-						case StreamFormat.H265PktFU:
+						case StreamFormat.H265:
 						{
 							// Config is always null on this path, because the outer check at 339
 							// already requires it, so this inner test never skips the build.

@@ -56,11 +56,11 @@ namespace VideoSource
     /// </summary>
     public AudioOptions()
     {
-      source = AudioSource.none;
+      source = AudioSource.Unknown;
       audioOn = false;
       samplingFreq = 8000;
       canSamplingFreqSet = false;
-      audioFormat = StreamFormat.Unknown;
+      audioFormat = StreamFormat.NONE;
     }
 
     public virtual object Clone()

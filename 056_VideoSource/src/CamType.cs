@@ -26,7 +26,7 @@ namespace VideoSource
         /// <summary>
         /// No Peldatro camera or not connected.
         /// </summary>
-        None = 3,
+        Unknown = 3,
 
         /// <summary>
         /// DS/BS series camera type.
@@ -42,7 +42,7 @@ namespace VideoSource
         /// <summary>
         /// Sv series camera type.
         /// </summary>
-        SVSeries = 6,
+        Peldatro_SV_SERIES = 6,
 
 
         /// <summary>
@@ -54,7 +54,13 @@ namespace VideoSource
         /// <summary>
         /// SM series camera type.
         /// </summary>
-        SMSeries = 8
+        SM_Series = 8,
+
+
+        /// <summary>
+        /// RK series camera type.
+        /// </summary>
+        RKSeries = 9
     }
     #endregion
 }

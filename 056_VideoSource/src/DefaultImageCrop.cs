@@ -7,6 +7,6 @@ namespace VideoSource
     /// </summary>
     public class DefaultImageCrop
     {
-        public const ImageCrop v = ImageCrop.ScaleWithCrop;
+        public const ImageCrop v = ImageCrop.Crop;
     }
 }

@@ -12,86 +12,86 @@ namespace VideoSource
         {
             switch (type)
             {
-                case EventType.CamConnectionEventType:
+                case EventType.CamConnection:
                     return EventTypeStr.CamConnectionEventType;
-                case EventType.DeviceAddRemoveEventType:
+                case EventType.DeviceAddRemove:
                     return EventTypeStr.DeviceAddRemoveEventType;
-                case EventType.ChangeSettingsEventType:
+                case EventType.ChangeSettings:
                     return EventTypeStr.ChangeSettingsEventType;
-                case EventType.CamMotionAlarmEventType:
+                case EventType.CamMotionAlarm:
                     return EventTypeStr.CamMotionAlarmEventType;
-                case EventType.CamSensorAlarmEventType:
+                case EventType.CamSensorAlarm:
                     return EventTypeStr.CamSensorAlarmEventType;
-                case EventType.CamAdvancedMotionAlarmEventType:
+                case EventType.CamAdvancedMotionAlarm:
                     return EventTypeStr.CamAdvancedMotionAlarmEventType;
-                case EventType.CamRegionEntranceAlarmEventType:
+                case EventType.CamRegionEntranceAlarm:
                     return EventTypeStr.CamRegionEntranceAlarmEventType;
-                case EventType.CamRegionExitAlarmEventType:
+                case EventType.CamRegionExitAlarm:
                     return EventTypeStr.CamRegionExitAlarmEventType;
-                case EventType.CamTamperAlarmEventType:
+                case EventType.CamTamperAlarm:
                     return EventTypeStr.CamTamperAlarmEventType;
-                case EventType.CamLineCrossingAlarmEventType:
+                case EventType.CamLineCrossingAlarm:
                     return EventTypeStr.CamLineCrossingAlarmEventType;
-                case EventType.CamLoiteringAlarmEventType:
+                case EventType.CamLoiteringAlarm:
                     return EventTypeStr.CamLoiteringAlarmEventType;
-                case EventType.CamHumanAlarmEventType:
+                case EventType.CamHumanAlarm:
                     return EventTypeStr.CamHumanAlarmEventType;
-                case EventType.CamPeopleCountingEventType:
+                case EventType.CamPeopleCounting:
                     return EventTypeStr.CamPeopleCountingEventType;
-                case EventType.CamPeopleCountingInAlarmEventType:
+                case EventType.CamPeopleCountingInAlarm:
                     return EventTypeStr.CamPeopleCountingInAlarmEventType;
-                case EventType.CamPeopleCountingOutAlarmEventType:
+                case EventType.CamPeopleCountingOutAlarm:
                     return EventTypeStr.CamPeopleCountingOutAlarmEventType;
-                case EventType.CamPeopleCountingSumAlarmEventType:
+                case EventType.CamPeopleCountingSumAlarm:
                     return EventTypeStr.CamPeopleCountingSumAlarmEventType;
-                case EventType.CamPeopleCountingCapacityAlarmEventType:
+                case EventType.CamPeopleCountingCapacityAlarm:
                     return EventTypeStr.CamPeopleCountingCapacityAlarmEventType;
-                case EventType.CamFaceDetectorEventType:
+                case EventType.CamFaceAlarm:
                     return EventTypeStr.CamFaceDetectorEventType;
-                case EventType.CamNoFaceMaskDetectorEventType:
+                case EventType.CamNoFaceMaskAlarm:
                     return EventTypeStr.CamNoFaceMaskDetectorEventType;
-                case EventType.CamHighTemperatureDetectorEventType:
+                case EventType.CamHighTemperatureAlarm:
                     return EventTypeStr.CamHighTemperatureDetectorEventType;
-                case EventType.CallButtonAlarmEventType:
+                case EventType.CallButton:
                     return EventTypeStr.CallButtonAlarmEventType;
-                case EventType.CamVideoLossAlarmEventType:
+                case EventType.CamVideoLoss:
                     return EventTypeStr.CamVideoLossAlarmEventType;
-                case EventType.CamNetworkErrAlarmEventType:
+                case EventType.CamNetworkErr:
                     return EventTypeStr.CamNetworkErrAlarmEventType;
-                case EventType.SystemEventType:
+                case EventType.System:
                     return EventTypeStr.SystemEventType;
-                case EventType.UserActionEventType:
+                case EventType.UserAction:
                     return EventTypeStr.UserActionEventType;
-                case EventType.TestEventType:
+                case EventType.TestEvent:
                     return EventTypeStr.TestEventType;
-                case EventType.CamAuthEventName:
+                case EventType.CamAuth:
                     return EventTypeStr.CamAuthEventName;
-                case EventType.GroupFirmwareUpdateStartEventName:
+                case EventType.GroupFirmwareUpdateStart:
                     return EventTypeStr.GroupFirmwareUpdateStartEventName;
-                case EventType.GroupFirmwareUpdateFinishEventName:
+                case EventType.GroupFirmwareUpdateFinish:
                     return EventTypeStr.GroupFirmwareUpdateFinishEventName;
-                case EventType.CamFirmwareUpdateStartEventName:
+                case EventType.CamFirmwareUpdateStart:
                     return EventTypeStr.CamFirmwareUpdateStartEventName;
-                case EventType.CamFirmwareUpdateFinishEventName:
+                case EventType.CamFirmwareUpdateFinish:
                     return EventTypeStr.CamFirmwareUpdateFinishEventName;
-                case EventType.TemplateLoadingStartEventName:
+                case EventType.TemplateLoadingStart:
                     return EventTypeStr.TemplateLoadingStartEventName;
-                case EventType.TemplateLoadingFinishEventName:
+                case EventType.TemplateLoadingFinish:
                     return EventTypeStr.TemplateLoadingFinishEventName;
-                case EventType.CamResetSettingsEventName:
+                case EventType.CamResetSettings:
                     return EventTypeStr.CamResetSettingsEventName;
-                case EventType.CamRebootEventName:
+                case EventType.CamReboot:
                     return EventTypeStr.CamRebootEventName;
-                case EventType.SettingsEventType:
+                case EventType.SettingsEvent:
                     return EventTypeStr.SettingsEventType;
-                case EventType.AllEventType:
+                case EventType.All:
                     return EventTypeStr.AllEventType;
                 case EventType.ZenrorelCheckConnection:
                     return EventTypeStr.ZenrorelCheckConnection;
-                case EventType.AudioMotionAlarmEventType:
+                case EventType.CamAudioMotionAlarm:
                     return EventTypeStr.AudioMotionAlarmEventType;
                 default:
-                    // Any type not listed here, including UndefinedEventType, gives an empty
+                    // Any type not listed here, including Empty, gives an empty
                     // string.
                     return "";
             }
@@ -112,7 +112,7 @@ namespace VideoSource
             }
 
             // This is also returned for null or unknown text.
-            return EventType.UndefinedEventType;
+            return EventType.Empty;
         }
     }
 }

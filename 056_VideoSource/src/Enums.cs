@@ -34,17 +34,17 @@ namespace VideoSource
         /// No sources.
         /// </summary>
         [Browsable(false)]
-        [Name("None")] none = 0,
+        [Name("None")] Unknown = 0,
 
         /// <summary>
         /// Microphone source.
         /// </summary>
-        [Name("Mic")] mic,
+        [Name("Mic")] Microphone,
 
         /// <summary>
         /// Line in source.
         /// </summary>
-        [Name("LineIn")] linein
+        [Name("LineIn")] LineIn
     } ;
 
     #endregion
@@ -67,23 +67,28 @@ namespace VideoSource
 
         [Name("Disconnected")] Disconnected,
 
-        [Name("ConnectionErr")] ConnectionErr,
+        [Name("ConnectionErr")] ConnectionError,
 
         [Name("Reconnect")] Reconnect,
 
-        [Name("CamDisposed")] CamDisposed,
+        [Name("CamDisposed")] Kill,
 
-        [Name("CamRebooting")] CamRebooting,
+        [Name("CamRebooting")] Rebooting,
 
-        [Name("GetVideoStreamErr")] GetVideoStreamErr,
+        [Name("GetVideoStreamErr")] Error,
 
         [Name("Maintenance")] Maintenance,
 
-        [Name("None")] None,
+        [Name("None")] Undefined,
 
         [Name("NoDevice")] NoDevice,
 
-        [Name("StreamNotFound")] StreamNotFound
+        [Name("StreamNotFound")] No_StreamON,
+
+        /// <summary>
+        /// The camera asked for digest authentication; connecting is not retried.
+        /// </summary>
+        DigestAuthenticationRequired
     }
 
     #region hhplaysdk
@@ -94,17 +99,17 @@ namespace VideoSource
     /// </summary>
     public enum HHERR_CODE
     {
-        HHERR_SUCCESS = 0,
-        HHERR_FAILURE = 1,
-        HHERR_REFUSE_REQ = 2,
+        HHERR_NOERROR = 0,
+        HHNET_COM_ERROR = 1,
+        HHERR_NOACCESSRIGHTS = 2,
         HHERR_USER_FULL = 3,
         HHERR_PREVIEW_FULL = 4,
         HHERR_TASK_FULL = 5,
-        HHERR_CHANNEL_NOT_EXIST = 6,
+        WRONG_CHANNEL = 6,
         HHERR_DEVICE_NAME = 7,
-        HHERR_IS_TALKING = 8,
+        HHNETERR_TALK_OTHER_TALK_EXIST = 8,
         HHERR_QUEUE_FAILUE = 9,
-        HHERR_USER_PASSWORD = 10,
+        HHERR_SDK_ERR_VERIFYNOPASS = 10,
         HHERR_SHARE_SOCKET = 11,
         HHERR_RELAY_NOT_OPEN = 12,
         HHERR_RELAY_MULTI_PORT = 13,
@@ -113,24 +118,24 @@ namespace VideoSource
         HHERR_AUTO_LINK_FAILURE = 16,
         HHERR_NOT_LOGON = 17,
         HHERR_IS_SETTING = 18,
-        HHERR_COMMAND_FAILURE = 19,
+        NOT_EXIST = 19,
         HHERR_RESTRICT_ID = 20,
-        HHERR_INVALID_PARAMETER = 100,
+        ERR_SDK_PARAM = 100,
         HHERR_LOGON_FAILURE = 101,
         HHERR_TIME_OUT = 102,
-        HHERR_SOCKET_ERR = 103,
+        HHERR_SocketWriteErr = 103,
         HHERR_NOT_LINKSERVER = 104,
         HHERR_BUFFER_EXTCEED_LIMIT = 105,
         HHERR_LOW_PRIORITY = 106,
         HHERR_BUFFER_SMALL = 107,
-        HHERR_IS_BUSY = 108,
+        hherr_code_needpolling = 108,
         HHERR_UPDATE_FILE = 109,
         HHERR_UPDATE_UNMATCH = 110,
         HHERR_PORT_INUSE = 111,
         HHERR_RELAY_DEVICE_EXIST = 112,
         HHERR_CONNECT_REFUSED = 113,
-        HHERR_PROT_NOT_SURPPORT = 114,
-        HHERR_FILE_OPEN_ERR = 115,
+        ERR_NOT_IMPL = 114,
+        HHSDK_ERR_MEMORY_CAN_NOT_FOUND = 115,
         HHERR_FILE_SEEK_ERR = 116,
         HHERR_FILE_WRITE_ERR = 117,
         HHERR_FILE_READ_ERR = 118,
@@ -138,25 +143,14 @@ namespace VideoSource
         /// <summary>
         /// Codes from 996 to 999 are separate from the SDK's codes below 200.
         /// </summary>
-        HHERR_DISCONNECT = 996,
+        ERROR_NOT_INITILIZATION = 996,
 
-        HHERR_UNDER_CENTRAL_CONNECTION_FAILED = 997,
-        HHERR_CONNECTION_FAILED = 998,
-        HHERR_ABNORMAL = 999,
+        HHNETERR_OPEN_SUBCENTERFAIL = 997,
+        HHNETERR_CONNECTFAIL = 998,
+        HHERR_DISPOSEDOBJECT = 999,
     };
     #endregion
 
-    #region Enum NET_PROTOCOL_TYPE
-    /// <summary>
-    /// The members are numbered 0, 1 and 2 by position, so their order must not change.
-    /// </summary>
-    public enum NET_PROTOCOL_TYPE
-    {
-        PROTOCOL_TCP,
-        PROTOCOL_UDP,
-        PROTOCOL_RELAY
-    };
-    #endregion
 
     #region Enum ExternalEventType
     /// <summary>
@@ -204,13 +198,13 @@ namespace VideoSource
         /// <summary>
         /// Hot key was pressed.
         /// </summary>
-        HotKeyPressed = 0x0040,
+        PinOut = 0x0040,
 
         /// <summary>
         /// Audio and door events use the next bits, up to 0x0400, which leaves room in the short
         /// type.
         /// </summary>
-        AudioFrameCaptured = 0x0080,
+        AUDIO_RECORD = 0x0080,
 
         AudioDetectorTriggeringOn = 0x0100,
 
@@ -226,9 +220,9 @@ namespace VideoSource
     /// </summary>
     public enum FlowControl
     {
-        None = 0,
-        Hardware,
-        Software
+        NONE = 0,
+        HardFlowControl,
+        SoftFlowControl
     } 
     #endregion
 
@@ -238,11 +232,11 @@ namespace VideoSource
     /// </summary>
     public enum CheckType
     {
-        None = 0,
-        Odd,
-        Even,
-        Mark,
-        Space
+        NONE = 0,
+        ODD,
+        EVEN,
+        MARK,
+        SPACE
     } 
     #endregion
 
@@ -255,18 +249,8 @@ namespace VideoSource
     /// </summary>
     public enum DeviceNameDisplayFormat
     {
-        IpPort = 0,
-        NameOnly = 1,
-        IpPortName = 2
-    }
-
-    /// <summary>
-    /// These have no Name attributes, so GetName falls back to the member names.
-    /// </summary>
-    public enum RateControl
-    {
-        CBR,
-        VBR,
-        CQP
+        IpOnly = 0,
+        DeviceNameOnly = 1,
+        DeviceWithIpAndName = 2
     }
 }

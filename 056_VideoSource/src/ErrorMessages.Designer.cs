@@ -529,6 +529,48 @@ namespace VideoSource
                     return ResourceManager.GetString("WrongIPAddressException", resourceCulture);
                 }
             }
+            
+            internal static string AccessibilityCheckException {
+                get {
+                    return ResourceManager.GetString("AccessibilityCheckException", resourceCulture);
+                }
+            }
+            
+            internal static string AccessibilityCheckTimeoutException {
+                get {
+                    return ResourceManager.GetString("AccessibilityCheckTimeoutException", resourceCulture);
+                }
+            }
+            
+            internal static string NotEnoughBufferDataException {
+                get {
+                    return ResourceManager.GetString("NotEnoughBufferDataException", resourceCulture);
+                }
+            }
+            
+            internal static string GetInterfaceIndexError {
+                get {
+                    return ResourceManager.GetString("GetInterfaceIndexError", resourceCulture);
+                }
+            }
+            
+            internal static string InvalidParametersFolderException {
+                get {
+                    return ResourceManager.GetString("InvalidParametersFolderException", resourceCulture);
+                }
+            }
+            
+            internal static string ConnectSharedFolderException {
+                get {
+                    return ResourceManager.GetString("ConnectSharedFolderException", resourceCulture);
+                }
+            }
+            
+            internal static string DisconnectSharedFolderException {
+                get {
+                    return ResourceManager.GetString("DisconnectSharedFolderException", resourceCulture);
+                }
+            }
         }
 #pragma warning restore 1591
 

@@ -5,8 +5,8 @@ namespace VideoSource
     /// </summary>
     public enum JoystickConnectionState
     {
-        Unconnected,                                    //Не подключен
-        Connected,                                      //Подключен, не инициализирован
-        Processed                                       //Подключен, инициализирован
+        Disconnected,                                    //Не подключен
+        Working,                                      //Подключен, не инициализирован
+        Connected                                       //Подключен, инициализирован
     }
 }

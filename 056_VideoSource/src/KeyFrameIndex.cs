@@ -143,8 +143,8 @@ namespace VideoSource
 
                 if (oKeyFrameInfo.frameTime > time)
                 {
-                    if (seekType == PositionSeekType.Left) return keyFrameMin;
-                    if (seekType == PositionSeekType.Right) return oKeyFrameInfo;
+                    if (seekType == PositionSeekType.Previous) return keyFrameMin;
+                    if (seekType == PositionSeekType.After) return oKeyFrameInfo;
 
                     // No earlier frame exists, so the later frame is returned even for the nearest
                     // search.

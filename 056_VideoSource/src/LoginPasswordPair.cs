@@ -1,5 +1,4 @@
 namespace VideoSource {
-  using PELDATRO;
   using Peldatro.Core;
 
   /// <summary>

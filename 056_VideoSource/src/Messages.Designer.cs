@@ -658,5 +658,23 @@ namespace VideoSource {
                 return ResourceManager.GetString("WrongSizeMACAddress", resourceCulture);
             }
         }
+        
+        public static string MSG_PromptForWindowsCredentialsCaptionText {
+            get {
+                return ResourceManager.GetString("MSG_PromptForWindowsCredentialsCaptionText", resourceCulture);
+            }
+        }
+        
+        public static string MSG_PromptForWindowsCredentialsMessageText {
+            get {
+                return ResourceManager.GetString("MSG_PromptForWindowsCredentialsMessageText", resourceCulture);
+            }
+        }
+        
+        public static string MSG_PromptForCredentialsText {
+            get {
+                return ResourceManager.GetString("MSG_PromptForCredentialsText", resourceCulture);
+            }
+        }
     }
 }

@@ -5,8 +5,8 @@ namespace VideoSource
     /// </summary>
     public enum MinimizeModConnectionParam
     {
-        KeepAllConnections = 0,
-        CloseMediaStream = 1,
-        CloseAllConnections = 2,
+        Nothing = 0,
+        CloseVideoStream = 1,
+        Disconnect = 2,
     }
 }

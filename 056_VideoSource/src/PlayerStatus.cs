@@ -1,10 +1,14 @@
 namespace VideoSource {
     /// <summary>
-    /// Started is 0, so a zeroed status reads as started rather than stopped.
+    /// Play is 0, so a zeroed status reads as playing rather than stopped.
     /// </summary>
     public enum PlayerStatus {
-        Player_Stoped = 1,
-        Player_Started = 0,
-        Player_Paused = 2
+        Stop = 1,
+        Play = 0,
+        Pause = 2,
+        /// <summary>
+        /// The player was disposed and cannot be started again.
+        /// </summary>
+        Disposed = 3
     }
 }

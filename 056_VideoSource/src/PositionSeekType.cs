@@ -1,10 +1,10 @@
 namespace VideoSource {
     /// <summary>
-    /// Left and Right seek relative to the current position; Absolute seeks to a fixed point.
+    /// Previous and After seek relative to the current position; KeyFrame seeks to a fixed point.
     /// </summary>
     public enum PositionSeekType {
-        Left = 0,
-        Right = 1,
-        Absolute = 2
+        Previous = 0,
+        After = 1,
+        KeyFrame = 2
     }
 }

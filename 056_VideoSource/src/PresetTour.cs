@@ -4,6 +4,10 @@ namespace VideoSource {
     /// </summary>
     public  enum PresetTour {
         preset = 0,
-        tour = 1
+        tour = 1,
+        /// <summary>
+        /// No preset or tour is used.
+        /// </summary>
+        NULL = 2
     }
 }

@@ -1,4 +1,3 @@
-using Peldatro.Device.BusinessLogic;
 
 namespace VideoSource {
     /// <summary>

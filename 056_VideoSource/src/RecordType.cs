@@ -1,4 +1,3 @@
-using Peldatro.Device.BusinessLogic;
 
 namespace VideoSource
 {
@@ -11,7 +10,7 @@ namespace VideoSource
         Permanent = 0,
 
         [Name("Refl_MotionDetector")]
-        MotionDetector = 1,
+        VideoMotionDetected = 1,
 
         [Name("Refl_Schedule")]
         Schedule = 2,
@@ -20,13 +19,13 @@ namespace VideoSource
         /// The second name is the text used in the intercom variant.
         /// </summary>
         [Name("Refl_Sensor", "Refl_Sensor_Intercom")]
-        Sensor = 3,
+        Input = 3,
 
         /// <summary>
         /// The second name is the text used in the intercom variant.
         /// </summary>
         [Name("Refl_MotionDetectorAndSensor", "Refl_MotionDetectorAndSensor_Intercom")]
-        MotionDetectorAndSensor = 4,
+        Sensor_Motion = 4,
 
         [Name("Refl_DuplexAudioOn")]
         DuplexAudioOn = 5,
@@ -35,51 +34,51 @@ namespace VideoSource
         AudioDetector = 6,
 
         [Name("Refl_PIR")]
-        PIR = 7,
+        PIRMotionDetected = 7,
 
         /// <summary>
         /// Carries no Name attribute, unlike every other member, so it has no display text.
         /// </summary>
-        Undefined = 10,
+        ServerRequest = 10,
 
         [Name("Refl_AdvancedMotionDetector")]
         AdvancedMotionDetector = 11,
 
         [Name("Refl_RegionEntranceDetector")]
-        RegionEntranceDetector = 12,
+        RegionEntrace = 12,
 
         [Name("Refl_RegionExitDetector")]
-        RegionExitDetector = 13,
+        RegionExit = 13,
 
         [Name("Refl_TamperDetector")]
-        TamperDetector = 14,
+        MotionTamper = 14,
 
         [Name("Refl_LineCrossingDetector")]
-        LineCrossingDetector = 15,
+        LineCrossing = 15,
 
         [Name("Refl_LoiteringDetector")]
-        LoiteringDetector = 16,
+        Loitering = 16,
 
         [Name("Refl_HumanDetector")]
-        HumanDetector = 17,
+        Human = 17,
 
         [Name("Refl_PeopleCountingInDetector")]
-        PeopleCountingInDetector = 18,
+        PeopleCountingIn = 18,
 
         [Name("Refl_PeopleCountingOutDetector")]
-        PeopleCountingOutDetector = 19,
+        PeopleCountingOut = 19,
 
         [Name("Refl_PeopleCountingSumDetector")]
-        PeopleCountingSumDetector = 20,
+        PeopleCountingSum = 20,
 
         [Name("Refl_PeopleCountingCapacityDetector")]
-        PeopleCountingCapacityDetector = 21,
+        PeopleCountingCapacity = 21,
 
         [Name("Refl_FaceDetector")]
-        FaceDetector = 22,
+        Face = 22,
 
         [Name("Refl_NoFaceMaskDetector")]
-        NoFaceMaskDetector = 23,
+        NoFaceMask = 23,
 
         [Name("Refl_HighTemperatureDetector")]
         HighTemperatureDetector = 24

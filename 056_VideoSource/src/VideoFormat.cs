@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Peldatro.Device.BusinessLogic;
 
 namespace VideoSource
 {

@@ -1,5 +1,4 @@
 using System;
-using Peldatro.Device.BusinessLogic;
 
 namespace VideoSource
 {
@@ -12,13 +11,13 @@ namespace VideoSource
         None = 0x0000,
         //Всегда отображать
         [Name("Refl_DisplayAllways")]
-        DisplayAllways = 0x0001,
+        Stretch = 0x0001,
         //Отображать по умолчанию
         //то есть так, как на камере настроено или захочет настроить пользователь
         [Name("Refl_ByCamSettings")]
-        ByCamSettings = 0x0002,
+        Enable = 0x0002,
         //Не отображать
         [Name("Refl_DontDisplay")]
-        DontDisplay = 0x0004
+        Resize = 0x0004
     }
 }

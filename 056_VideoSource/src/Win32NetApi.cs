@@ -392,7 +392,7 @@ namespace VideoSource
                 {
                     // A failed unpack throws after userName and password were cleared, so the
                     // caller sees an exception instead of a false result.
-                    Marshal.ThrowExceptionForHR(ToolsClass.HRESULT_FROM_WIN32(Marshal.GetLastWin32Error()));
+                    Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
                 }
             }
             return result;
@@ -486,9 +486,9 @@ namespace VideoSource
                 throw new ArgumentException("ipAddress");
             }
 
-            // A null MAC, or one that ToolsClass formats as an empty string, is rejected before
+            // A null MAC, or one that HexConvert formats as an empty string, is rejected before
             // the table is touched.
-            if (macAddress == null || ToolsClass.MacAddressToString(macAddress) == "")
+            if (macAddress == null || Peldatro.Core.HexConvert.ByteArrayToString(macAddress, "-") == "")
             {
                 throw new ArgumentException("macAddress");
             }
@@ -505,7 +505,7 @@ namespace VideoSource
             if (log != null && log.IsDebugEnabled)
             {
                 log.DebugFormat("Для IP-адреса {0} в ARP-таблице устанавливается MAC-адрес {1} (индекс сетевого интерфейса {2}), код возврата {3}.",
-                    ipAddress,ToolsClass.MacAddressToString(macAddress),interfaceIndex,rc);
+                    ipAddress,Peldatro.Core.HexConvert.ByteArrayToString(macAddress, "-"),interfaceIndex,rc);
             }
 
             return rc == 0; //0:操作成功
@@ -532,7 +532,7 @@ namespace VideoSource
                 // is true, and that also rules out redirecting the output.
                 process.StartInfo.Verb = "runas";//以管理员权限运行
                 process.StartInfo.Arguments = string.Format(@"interface ip set neighbors {0} {1} {2}", interfaceIndex,
-                    ipAddress, ToolsClass.MacAddressToString(macAddress));
+                    ipAddress, Peldatro.Core.HexConvert.ByteArrayToString(macAddress, "-"));
                 process.Start();
                 // The call blocks until netsh exits, so the exit code is the result of this one
                 // command.

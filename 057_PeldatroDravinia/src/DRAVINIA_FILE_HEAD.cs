@@ -99,7 +99,7 @@ namespace Peldatro.Dravinia
                     }
                 }
 
-                return StreamFormat.UNKNOWN;
+                return StreamFormat.NONE;
             }
         }
         public int VideoFrameRate
@@ -131,7 +131,7 @@ namespace Peldatro.Dravinia
                     }
                 }
 
-                return StreamFormat.UNKNOWN;
+                return StreamFormat.NONE;
             }
         }
         public int VideoEncodeType

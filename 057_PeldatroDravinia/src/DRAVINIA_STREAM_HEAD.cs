@@ -22,7 +22,7 @@ namespace Peldatro.Dravinia
                 // StreamFormat name, e.g. "BS_7" gives EncodeType 7 and Format UNKNOWN.
                 if (format.Substring(0, 3) == "BS_")
                 {
-                    return StreamFormat.UNKNOWN;
+                    return StreamFormat.NONE;
                 }
 
                 // Enum.Parse throws if the name matches no StreamFormat member.

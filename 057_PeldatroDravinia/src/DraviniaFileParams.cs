@@ -61,7 +61,7 @@ namespace Peldatro.Dravinia
         {
             framesIndex.AddFrameInfo(frameType, position, frameTime, frameLength, streamId);
 
-            if (frameType == FrameType.AudioData)
+            if (frameType == FrameType.Audio)
             {
                 AudioFramesTotalCount++;
                 AudioFramesTotalLength += frameLength;
@@ -81,7 +81,7 @@ namespace Peldatro.Dravinia
                 }
                 LastVideoFrameTime = frameTime;
 
-                if (frameType == FrameType.I)
+                if (frameType == FrameType.VideoI)
                 {
                     GopGroupSize = Math.Max(GopGroupSize, curGopGroup);
                     curGopGroup = 0;

@@ -349,7 +349,7 @@ namespace Peldatro.Dravinia
 
                 // frameTime must have a value; a null one throws InvalidOperationException, which
                 // is wrapped like any other error.
-                WriteFrame(FrameType.AudioData, frameTime.Value, framePtr, frameLength, (short)streamId);
+                WriteFrame(FrameType.Audio, frameTime.Value, framePtr, frameLength, (short)streamId);
             }
             catch (Exception ex)
             {
@@ -375,7 +375,7 @@ namespace Peldatro.Dravinia
 
                 CheckAudioStream(streamId);
 
-                WriteFrame(FrameType.AudioData, frameTime.Value, frameData, frameLength, startIndex, (short)streamId);
+                WriteFrame(FrameType.Audio, frameTime.Value, frameData, frameLength, startIndex, (short)streamId);
             }
             catch (Exception ex)
             {
@@ -423,7 +423,7 @@ namespace Peldatro.Dravinia
 
                 CheckVideoStream();
 
-                WriteFrame(isKeyFrame ? FrameType.I : FrameType.P, frameTime.Value, framePtr, frameLength);
+                WriteFrame(isKeyFrame ? FrameType.VideoI : FrameType.VideoP, frameTime.Value, framePtr, frameLength);
             }
             catch (Exception ex)
             {
@@ -449,7 +449,7 @@ namespace Peldatro.Dravinia
 
                 CheckVideoStream();
 
-                WriteFrame(isKeyFrame ? FrameType.I : FrameType.P, frameTime.Value, frameData, frameLength, startIndex);
+                WriteFrame(isKeyFrame ? FrameType.VideoI : FrameType.VideoP, frameTime.Value, frameData, frameLength, startIndex);
             }
             catch (Exception ex)
             {

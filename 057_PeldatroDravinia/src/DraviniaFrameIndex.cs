@@ -84,7 +84,7 @@ namespace Peldatro.Dravinia
                 {
                     foreach (var item in items)
                     {
-                        if (item.FrameType == FrameType.FT_INTRA)
+                        if (item.FrameType == FrameType.VideoI)
                         {
                             // Example: a first intra frame stored at 10:00:05 against a wanted
                             // 10:00:00 gives a correction of -5 s, applied to every item.
@@ -217,24 +217,24 @@ namespace Peldatro.Dravinia
                 // Without an exact match, PrecedingFrame takes the last earlier item and other
                 // seek types take the first later one; lastIndex can equal Count when the wanted
                 // time is past the end.
-                middleIndex = (seekType == VideoSource.PositionSeekType.PrecedingFrame && firstIndex != -1) ? firstIndex : lastIndex;
+                middleIndex = (seekType == VideoSource.PositionSeekType.Previous && firstIndex != -1) ? firstIndex : lastIndex;
             }
             // binary searching end
 
-            if (middleIndex > -1 && middleIndex < items.Count && items[middleIndex].FrameType != FrameType.FT_INTRA)
+            if (middleIndex > -1 && middleIndex < items.Count && items[middleIndex].FrameType != FrameType.VideoI)
             {
                 int previousIntraFrameIndex = -1;
                 int nextIntraFrameIndex = items.Count;
 
                 if (middleIndex > 0)
                 {
-                    if (seekType == VideoSource.PositionSeekType.PrecedingFrame || seekType == VideoSource.PositionSeekType.ClosestFrame)
+                    if (seekType == VideoSource.PositionSeekType.Previous || seekType == VideoSource.PositionSeekType.KeyFrame)
                     {
                         // search for previous FT_INTRA
                         previousIntraFrameIndex = middleIndex - 1;
                         for (; previousIntraFrameIndex > -1; --previousIntraFrameIndex)
                         {
-                            if (items[previousIntraFrameIndex].FrameType == FrameType.FT_INTRA)
+                            if (items[previousIntraFrameIndex].FrameType == FrameType.VideoI)
                             {
                                 break;
                             }
@@ -244,13 +244,13 @@ namespace Peldatro.Dravinia
 
                 if (middleIndex < (items.Count - 1))
                 {
-                    if (seekType == VideoSource.PositionSeekType.FollowingFrame || seekType == VideoSource.PositionSeekType.ClosestFrame)
+                    if (seekType == VideoSource.PositionSeekType.After || seekType == VideoSource.PositionSeekType.KeyFrame)
                     {
                         // search for next FT_INTRA
                         nextIntraFrameIndex = middleIndex + 1;
                         for (; nextIntraFrameIndex < items.Count; ++nextIntraFrameIndex)
                         {
-                            if (items[nextIntraFrameIndex].FrameType == FrameType.FT_INTRA)
+                            if (items[nextIntraFrameIndex].FrameType == FrameType.VideoI)
                             {
                                 break;
                             }
@@ -374,12 +374,12 @@ namespace Peldatro.Dravinia
 
             if (x.Time == y.Time)
             {
-                if (x.FrameType == FrameType.FT_AUDIO && y.FrameType != FrameType.FT_AUDIO)
+                if (x.FrameType == FrameType.Audio && y.FrameType != FrameType.Audio)
                 {
                     return 1;
                 }
 
-                if (x.FrameType != FrameType.FT_AUDIO && y.FrameType == FrameType.FT_AUDIO)
+                if (x.FrameType != FrameType.Audio && y.FrameType == FrameType.Audio)
                 {
                     return -1;
                 }

@@ -203,16 +203,16 @@ namespace Peldatro.ViewManager
               // and Shutdowned are treated as still connected.
               if ((ParentView.Connection.Status == ConStatus.Connected)
                   || (ParentView.Connection.Status == ConStatus.Connecting)
-                  || (ParentView.Connection.Status == ConStatus.Error)
-                  || (ParentView.Connection.Status == ConStatus.ReConnecting)
-                  || (ParentView.Connection.Status == ConStatus.Shutdowned))
+                  || (ParentView.Connection.Status == ConStatus.ConnectionError)
+                  || (ParentView.Connection.Status == ConStatus.Reconnect)
+                  || (ParentView.Connection.Status == ConStatus.VideoLost))
               {
                   this.menuConnect.Visible = false;
                   this.menuDisconnect.Visible = true;
               }
               // A status listed in neither group leaves Connect and Disconnect hidden from the
               // reset above.
-              if ((ParentView.Connection.Status == ConStatus.ConnectionAbort)
+              if ((ParentView.Connection.Status == ConStatus.Undefined)
                   || (ParentView.Connection.Status == ConStatus.Disconnected))
               {
                   this.menuConnect.Visible = true;

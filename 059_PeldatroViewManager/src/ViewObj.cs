@@ -280,7 +280,7 @@ namespace Peldatro.ViewManager
           // window and restarted from pause or stop each time.
           if (this.player != null)
           {
-            if (this.connection != null && this.connection.Status == ConStatus.Success)
+            if (this.connection != null && this.connection.Status == ConStatus.Connected)
               this.ConnectToPlayer();
 
             if (this.player.Status == PlayerStatus.Pause)
@@ -326,10 +326,10 @@ namespace Peldatro.ViewManager
               // The stream is only requested when it is absent, a preview has been obtained, and
               // the user did not disconnect the camera manually. If not connected, it connects
               // with a 30 s timeout.
-              if (this.connection.Camera.VideoStreamState != StreamState.Have && this.connection.Camera.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.PreviewHasGotten)
+              if (this.connection.Camera.VideoStreamState != StreamState.Have && this.connection.Camera.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Stretch)
                   && !this.connection.Camera.UserDisconnectedFlag)
               {
-                if (this.connection.Status != ConStatus.Success)
+                if (this.connection.Status != ConStatus.Connected)
                   this.connection.ConnectWithVideoStream(new TimeSpan(0, 0, 30));
                 else
                   this.connection.Camera.GetVideoStream();
@@ -764,7 +764,7 @@ namespace Peldatro.ViewManager
 
         // Connects automatically with a 30 s timeout unless a stream already exists, the status is
         // NotConnect or Reboot, or the user disconnected.
-        if (connection.Camera.VideoStreamState != StreamState.Have && connection.Status.In(ConStatus.NotConnect, ConStatus.Reboot) == false && !this.connection.Camera.UserDisconnectedFlag)
+        if (connection.Camera.VideoStreamState != StreamState.Have && connection.Status.In(ConStatus.Connecting, ConStatus.Rebooting) == false && !this.connection.Camera.UserDisconnectedFlag)
           this.connection.ConnectWithVideoStream(new TimeSpan(0, 0, 30));
       }
 
@@ -901,15 +901,15 @@ namespace Peldatro.ViewManager
         // The switch uses the camera's own status, not the status argument passed in.
         switch (sender.Camera.status)
         {
-          case ConStatus.UnknownServer:
+          case ConStatus.Disconnected:
             this.visualControl.statusText = statusText.CamDisconnected;
             break;
-          case ConStatus.Success:
+          case ConStatus.Connected:
             connectionErrorCounter = 0;
             this.visualControl.statusText = statusText.None;
             this.visualControl.BottomStatusText = statusText.None;
             break;
-          case ConStatus.NotConnect:
+          case ConStatus.Connecting:
             this.visualControl.statusText = statusText.Connecting;
             // A single 5 s timer is started while connecting, to reset the error count once errors
             // have been quiet for 10 s.
@@ -927,17 +927,17 @@ namespace Peldatro.ViewManager
               this.lastConnectionErrorCounterChangedTime = DateTime.Now;
             }
             break;
-          case ConStatus.Playing:
+          case ConStatus.VideoLost:
             if (this.Player != null && this.visualControl.Visible)
               this.player.Visible = false;
             this.visualControl.statusText = statusText.VideoLost;
             break;
-          case ConStatus.GetVideoStreamError:
+          case ConStatus.Error:
             if (this.Player != null)
               this.player.Visible = false;
             this.visualControl.statusText = statusText.GetVideoStreamErr;
             break;
-          case ConStatus.Error:
+          case ConStatus.ConnectionError:
             // The error text is set only on the first error of a series, and the counter keeps
             // growing.
             if (connectionErrorCounter == 0)
@@ -945,7 +945,7 @@ namespace Peldatro.ViewManager
             connectionErrorCounter++;
             this.lastConnectionErrorCounterChangedTime = DateTime.Now;
             break;
-          case ConStatus.WrongPassword:
+          case ConStatus.Undefined:
             this.visualControl.statusText = statusText.None;
             break;
           case ConStatus.Reconnect:
@@ -956,7 +956,7 @@ namespace Peldatro.ViewManager
               this.lastConnectionErrorCounterChangedTime = DateTime.Now;
             }
             break;
-          case ConStatus.Reboot:
+          case ConStatus.Rebooting:
             this.visualControl.statusText = statusText.Reboot;
             break;
           case ConStatus.NoDevice:

@@ -272,7 +272,7 @@ namespace Peldatro.Camera
         #endregion IsMaxResolution
 
         #region VideoFormat
-        protected virtual Peldatro.AudioVideoFormats.StreamFormat VideoFormat { get { return Peldatro.AudioVideoFormats.StreamFormat.Unknown; } }
+        protected virtual Peldatro.AudioVideoFormats.StreamFormat VideoFormat { get { return Peldatro.AudioVideoFormats.StreamFormat.NONE; } }
         #endregion VideoFormat
 
         #region CameraTitle
@@ -1026,7 +1026,7 @@ namespace Peldatro.Camera
             this.oldConString = (ConString)conString.Clone();
 
             CheckAndRaisedAlarmStatus();
-            return HHERR_CODE.NO_ERR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public virtual HHERR_CODE Disconnect()
@@ -1094,7 +1094,7 @@ namespace Peldatro.Camera
             this.isMotionDetectionAlarmOn = false;
             this.isInputDetectionAlarmOn = false;
             this.isAudioDetectionAlarmOn = false;
-            return HHERR_CODE.NO_ERR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         protected virtual void CameraStreamStateChanged(StreamState state, string note)
         {
@@ -1122,7 +1122,7 @@ namespace Peldatro.Camera
             {
                 this.capabilities = this.GetCapabilities();
             }
-            return HHERR_CODE.NO_ERR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         protected virtual Capabilities GetCapabilities()
@@ -1247,7 +1247,7 @@ namespace Peldatro.Camera
             try
             {
                 this.awaitReconnectEvent.Reset();
-                if (this.status != ConStatus.ConnectWaitingForAvialability)
+                if (this.status != ConStatus.Rebooting)
                 {
                     this._needConnectFl = (this.status == ConStatus.Connected);
                     if (this._needConnectFl)
@@ -1255,7 +1255,7 @@ namespace Peldatro.Camera
                         this._needGetVideoStreamFl = (this.videoStreamState == StreamState.Created);
                         this.Disconnect();
                     }
-                    this.status = VideoSource.ConStatus.ConnectWaitingForAvialability;
+                    this.status = VideoSource.ConStatus.Rebooting;
                 }
                 lock (this.rebootInfoLock)
                 {
@@ -1393,7 +1393,7 @@ namespace Peldatro.Camera
 
             this.Disconnect();
 
-            this.status = ConStatus.Reconnecting;
+            this.status = ConStatus.Reconnect;
 
             delay = this.ChangeReconnectDelayIfNeed(delay);
             Thread.Sleep(delay);
@@ -1509,7 +1509,7 @@ namespace Peldatro.Camera
         #endregion PostprocessImage
         public virtual bool IsNeedCloseVideoStream()
         {
-            return (this._FrameRecived == null || this._FrameRecived.GetInvocationList().Count() == 0) && this.specialParams.StreamDisplayState.HasFlag(VideoSource.VideoStreamDisplayState.VisibleUserRectangle);
+            return (this._FrameRecived == null || this._FrameRecived.GetInvocationList().Count() == 0) && this.specialParams.StreamDisplayState.HasFlag(VideoSource.VideoStreamDisplayState.Resize);
         }
 
         protected AsyncCallExceptionHandler asyncCallException = null;
@@ -1695,7 +1695,7 @@ namespace Peldatro.Camera
                 this.NeedReboot = this.NeedReconnect = false;
             }
 
-            if (this.status == ConStatus.ConnectWaitingForAvialability && (this.ChannelNum > 1 || this.isEPTZSupported) && args.AffectedChannels != null)
+            if (this.status == ConStatus.Rebooting && (this.ChannelNum > 1 || this.isEPTZSupported) && args.AffectedChannels != null)
             {
                 foreach (IAMCamera channel in args.AffectedChannels)
                 {
@@ -2195,7 +2195,7 @@ namespace Peldatro.Camera
                 this.specialParams = (CameraSpecialParams)binFormatter.Deserialize(stream);
                 if (this.specialParams.IsImageCropEnabled == ImageCrop.Unknown)
                 {
-                    this.specialParams.IsImageCropEnabled = ImageCrop.On;
+                    this.specialParams.IsImageCropEnabled = ImageCrop.Crop;
                 }
             }
             catch (ThreadAbortException) { /*ignore*/ }
@@ -2236,7 +2236,7 @@ namespace Peldatro.Camera
             try
             {
                 if (!this.isPictureCapturingOn ||
-                    this.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.Unknown ||
+                    this.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.NONE ||
                     this.status != ConStatus.Connected)
                 {
                     return null;
@@ -2254,7 +2254,7 @@ namespace Peldatro.Camera
                     {
                         throw new CameraParamsReceptionException(this._conString, "video resolution", "");
                     }
-                    if (this.VideoFormat.In(Peldatro.AudioVideoFormats.StreamFormat.Avc, Peldatro.AudioVideoFormats.StreamFormat.Mpeg4))
+                    if (this.VideoFormat.In(Peldatro.AudioVideoFormats.StreamFormat.H264, Peldatro.AudioVideoFormats.StreamFormat.MPEG4))
                     {
                         this.videoDecoder = new Peldatro.FFmpegWrapper.VideoDecoder57(this.VideoFormat, resolution.Width, resolution.Height, true);
                     }
@@ -2419,7 +2419,7 @@ namespace Peldatro.Camera
                         DateTime frameTimeFound = DateTime.MinValue;
                         foreach (var searchingFrame in this.preBuffer.Values)
                         {
-                            if (searchingFrame.Type == Peldatro.AudioVideoFormats.FrameType.KeyVideo)
+                            if (searchingFrame.Type == Peldatro.AudioVideoFormats.FrameType.VideoI)
                             {
                                 frameTimeFound = searchingFrame.FrameTime;
                             }
@@ -2552,7 +2552,7 @@ namespace Peldatro.Camera
                                 }
                                 this.lastCheckedFrame = frame.FrameTime;    //ok to remove
 
-                                if (frame.Type == Peldatro.AudioVideoFormats.FrameType.KeyVideo)
+                                if (frame.Type == Peldatro.AudioVideoFormats.FrameType.VideoI)
                                 {
                                     int toDel = this.preBuffer.IndexOfKey(frame.FrameTime);
                                     for (int i = 0; i < toDel; i++)
@@ -2709,7 +2709,7 @@ namespace Peldatro.Camera
                     switch (frame.Type)
                     {
                         case Peldatro.AudioVideoFormats.FrameType.Video: this.framesA++; break;
-                        case Peldatro.AudioVideoFormats.FrameType.KeyVideo:
+                        case Peldatro.AudioVideoFormats.FrameType.VideoI:
                             this.framesI++;
                             this.gopInBuf++;
                             this.lastGop = this.gopLen;
@@ -2721,7 +2721,7 @@ namespace Peldatro.Camera
 
                     if (this.gopLen > this.maxGopLen) this.maxGopLen = this.gopLen;
                     this.inBuf = this.preBuffer.Count;
-                    if (frame.Type == Peldatro.AudioVideoFormats.FrameType.KeyVideo)
+                    if (frame.Type == Peldatro.AudioVideoFormats.FrameType.VideoI)
                     {
                         this.cleansStarted++;
                         if (this.awaitPreBufferCleaningEvent != null) this.awaitPreBufferCleaningEvent.Set();
@@ -3888,7 +3888,7 @@ namespace Peldatro.Camera
 
                         switch (this.status)
                         {
-                            case ConStatus.ConnectWaitingForAvialability:
+                            case ConStatus.Rebooting:
                                 Thread.Sleep(10);
                                 continue;
 
@@ -3898,17 +3898,17 @@ namespace Peldatro.Camera
                             case ConStatus.Connected:
                             case ConStatus.DigestAuthenticationRequired:
                                 connected = true;
-                                code = HHERR_CODE.NO_ERR;
+                                code = HHERR_CODE.HHERR_NOERROR;
                                 break;
 
                             default:
                                 connected = false;
                                 code = this.Connect();
-                                connected = code == HHERR_CODE.NO_ERR;
+                                connected = code == HHERR_CODE.HHERR_NOERROR;
                                 break;
                         }
 
-                        if ((code == HHERR_CODE.NO_ERR) && (this.connectAdditionalFunction.HasFlag(ConnectAdditionalFunction.VideoStream)) && (this.videoStreamState != StreamState.Created) && (this.status != ConStatus.Kill))
+                        if ((code == HHERR_CODE.HHERR_NOERROR) && (this.connectAdditionalFunction.HasFlag(ConnectAdditionalFunction.VideoStream)) && (this.videoStreamState != StreamState.Created) && (this.status != ConStatus.Kill))
                         {
                             connected = false;
                             this.GetVideoStream();
@@ -3922,7 +3922,7 @@ namespace Peldatro.Camera
 
                         if (this.finishConnectTime != DateTime.MaxValue)
                         {
-                            if (this.status == ConStatus.AuthenticationRequired)
+                            if (this.status == ConStatus.DigestAuthenticationRequired)
                             {
                                 connected = true;
                                 break; // !EndlessCircle 
@@ -4644,7 +4644,7 @@ namespace Peldatro.Camera
                 string arg = String.Empty;
                 if (this.conString != null)
                 {
-                    string host = this.type == VideoSource.CamType.IPCamera ? this.conString.HttpHost : this.conString.Host;
+                    string host = this.type == VideoSource.CamType.BSeries ? this.conString.HttpHost : this.conString.Host;
                     arg = "http://" + host + "/";
                 }
                 System.Diagnostics.Process.Start("IExplore.exe", arg);
@@ -4673,7 +4673,7 @@ namespace Peldatro.Camera
                 return imageData;
             }
 
-            VideoResolution imageResolution = Peldatro.AudioVideoFormats.Video.GetResolution(Peldatro.AudioVideoFormats.StreamFormat.Mjpeg, imageData);
+            VideoResolution imageResolution = Peldatro.AudioVideoFormats.Video.GetResolution(Peldatro.AudioVideoFormats.StreamFormat.MJPEG, imageData);
             if (imageResolution == null)
             {
                 throw new CameraResponseException(this.conString, " imageResolution == null (" + Encoding.Default.GetString(imageData).Replace('\0', ' ').Trim() + ")");
@@ -4684,7 +4684,7 @@ namespace Peldatro.Camera
                 return imageData;
             }
 
-            using (Peldatro.FFmpegWrapper.VideoDecoder57 decoder = new Peldatro.FFmpegWrapper.VideoDecoder57(Peldatro.AudioVideoFormats.StreamFormat.Mjpeg, imageResolution.Width, imageResolution.Height, true))
+            using (Peldatro.FFmpegWrapper.VideoDecoder57 decoder = new Peldatro.FFmpegWrapper.VideoDecoder57(Peldatro.AudioVideoFormats.StreamFormat.MJPEG, imageResolution.Width, imageResolution.Height, true))
             {
                 if (resolution != null && resolution != imageResolution)
                 {

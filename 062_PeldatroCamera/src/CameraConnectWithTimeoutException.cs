@@ -14,7 +14,7 @@ namespace Peldatro.Camera
 
 		public CameraConnectWithTimeoutException(VideoSource.ConString connParams, Exception inner) : base(String.Format(ErrorMessages.CameraConnectWithTimeoutException, connParams.ip), inner)
 		{
-			publishVariant = PublishVariants.nonPublish;
+			publishVariant = PublishVariants.NotPublish;
 		}
 
 		protected CameraConnectWithTimeoutException(SerializationInfo info, StreamingContext context) : base(info, context)

@@ -13,7 +13,7 @@ namespace Peldatro.Camera
 		{
 		}
 
-		public CameraParamsReceptionException(ConString connParams, string paramNames, Exception inner, string uri = "", PublishVariants pubVariant = PublishVariants.nonPublish) : base(string.Format(ErrorMessages.CameraParamsReceptionException, paramNames, connParams.ip, uri), inner)
+		public CameraParamsReceptionException(ConString connParams, string paramNames, Exception inner, string uri = "", PublishVariants pubVariant = PublishVariants.NotPublish) : base(string.Format(ErrorMessages.CameraParamsReceptionException, paramNames, connParams.ip, uri), inner)
 		{
 			publishVariant = pubVariant;
 		}

@@ -10,8 +10,8 @@ namespace Peldatro.Camera
     {
         public string OutPinsCloseHotKey { get; set; } = String.Empty;
         public int OutPinsCloseTimeout { get; set; } = 10;
-        public VideoStreamDisplayState StreamDisplayState { get; set; } = VideoStreamDisplayState.FULL;
-        public ImageCrop IsImageCropEnabled { get; set; } = ImageCrop.OFF;
+        public VideoStreamDisplayState StreamDisplayState { get; set; } = VideoStreamDisplayState.Stretch;
+        public ImageCrop IsImageCropEnabled { get; set; } = ImageCrop.Unknown;
 
         public void CopyValues(CameraSpecialParams param)
         {

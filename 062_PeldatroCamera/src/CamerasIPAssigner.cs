@@ -335,7 +335,7 @@ namespace Peldatro.Camera
                 // The event is reset before the new config is sent, so a reconnect caused by the
                 // change is not missed.
                 cam.AwaitReconnectEvent.Reset();
-                succeed = cam.SetNetworkConfig(cfg) == HHERR_CODE.ERR_OK;
+                succeed = cam.SetNetworkConfig(cfg) == HHERR_CODE.HHERR_NOERROR;
                 if (succeed)
                 {
                     if (cam.NeedReboot)
@@ -370,7 +370,7 @@ namespace Peldatro.Camera
                     IAMNetworkOptions cfg = cam.GetNetworkConfig();
                     cfg.IP = ip.ToString();
                     cam.AwaitReconnectEvent.Reset();
-                    succeed = cam.SetNetworkConfig(cfg) == HHERR_CODE.ERR_OK;
+                    succeed = cam.SetNetworkConfig(cfg) == HHERR_CODE.HHERR_NOERROR;
                     if (succeed)
                     {
                         if (cam.NeedReboot)
@@ -383,7 +383,7 @@ namespace Peldatro.Camera
             }
             catch (Exception ex)
             {
-                throw new AssignIPsException(cam.conString.ip, ToolsClass.MacAddressToString(cam.MacAddress), ex);
+                throw new AssignIPsException(cam.conString.ip, Peldatro.Core.HexConvert.ByteArrayToString(cam.MacAddress, "-"), ex);
             }
             return succeed;
         }
@@ -402,7 +402,7 @@ namespace Peldatro.Camera
             bool succeed = cam.status == ConStatus.Connected;
             if (!succeed)
             {
-                Win32NetApi.Add2ARPTableCommon(cam.conString.ip, cam.MacAddress);
+                Win32NetApi.Add2ARPTable(cam.conString.ip, cam.MacAddress);
 
                 const int SleepyTimePeriod = 500;//ms
                 Thread.Sleep(SleepyTimePeriod);
@@ -432,7 +432,7 @@ namespace Peldatro.Camera
             {
                 // The new address is mapped to the MAC so it can be reached before the normal
                 // address resolution finds it.
-                Win32NetApi.Add2ARPTableCommon(cam.NetworkSettings.conString.ip, cam.MacAddress);
+                Win32NetApi.Add2ARPTable(cam.NetworkSettings.conString.ip, cam.MacAddress);
                 // The wait is up to three minutes and can be cancelled. Connect is called only if
                 // the event fired and the camera is still not connected.
                 if (cam.AwaitReconnectEvent.Wait(3 * 60 * 1000, cancelToken) && cam.status != ConStatus.Connected)
@@ -442,7 +442,7 @@ namespace Peldatro.Camera
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new AssignIPsException(cam.conString.ip, ToolsClass.MacAddressToString(cam.MacAddress), ex));
+                ExceptionManager.Publish(new AssignIPsException(cam.conString.ip, Peldatro.Core.HexConvert.ByteArrayToString(cam.MacAddress, "-"), ex));
             }
             finally
             {
@@ -450,7 +450,7 @@ namespace Peldatro.Camera
                 AssignState state = cam.status == ConStatus.Connected ? AssignState.Successfully : AssignState.Error;
                 OnProgressChanged(state, cam, cam.conString.ip);
                 // A camera in TalkConnect state is left connected.
-                if (cam.status != ConStatus.TalkConnect) cam.Disconnect();
+                if (cam.status != ConStatus.Rebooting) cam.Disconnect();
             }
         }
 
@@ -459,7 +459,7 @@ namespace Peldatro.Camera
             bool succeed = false;
             try
             {
-                Win32NetApi.Add2ARPTableCommon(cam.NetworkSettings.conString.ip, cam.MacAddress);
+                Win32NetApi.Add2ARPTable(cam.NetworkSettings.conString.ip, cam.MacAddress);
                 if (cam.AwaitReconnectEvent.Wait(2 * 60 * 1000) && cam.status != ConStatus.Connected)
                 {
                     cam.Connect();
@@ -467,12 +467,12 @@ namespace Peldatro.Camera
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new AssignIPsException(cam.conString.ip, ToolsClass.MacAddressToString(cam.MacAddress), ex));
+                ExceptionManager.Publish(new AssignIPsException(cam.conString.ip, Peldatro.Core.HexConvert.ByteArrayToString(cam.MacAddress, "-"), ex));
             }
             finally
             {
                 succeed = cam.status == ConStatus.Connected;
-                if (cam.status != ConStatus.TalkConnect)
+                if (cam.status != ConStatus.Rebooting)
                 {
                     if (disconnect) cam.Disconnect();
                 }

@@ -119,9 +119,9 @@ namespace Peldatro.Camera
 
             switch (displayFormat)
             {
-                case DeviceNameDisplayFormat.OnlyNameOfChannel:
+                case DeviceNameDisplayFormat.DeviceNameOnly:
                     return channelName;
-                case DeviceNameDisplayFormat.AdressAndNameOfChannel:
+                case DeviceNameDisplayFormat.DeviceWithIpAndName:
                     return string.Format("{0} ({1})", deviceKey, channelName);
             }
             

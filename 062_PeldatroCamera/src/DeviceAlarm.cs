@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Logging;
-using Peldatro.EventInvoker;
 
 
 namespace Peldatro.Camera

@@ -48,7 +48,7 @@ namespace Peldatro.Camera
         {
             frameIndex.AddFrameInfo(type, position, timeStamp, frameLength,streamNum);
             // Only RecordAudioMulaw counts as audio; every other frame type is counted as video.
-            if (type == FrameType.RecordAudioMulaw)
+            if (type == FrameType.Audio)
             {
                 audioFramesTotalCount++;
                 audioFramesTotalLength += frameLength;
@@ -60,7 +60,7 @@ namespace Peldatro.Camera
                 videoFramesTotalLength += frameLength;
                 lastVideoFrameTime = timeStamp;
 
-                if (type == FrameType.RecordVideoIntra)
+                if (type == FrameType.VideoI)
                 {
                     // A group is only measured when the next keyframe closes it, so the group
                     // still open at the end is never counted in GopGroupSize.

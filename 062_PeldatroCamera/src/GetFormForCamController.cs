@@ -39,7 +39,7 @@ namespace Peldatro.Camera
         public void ShowLoadingForm(Form owner, CancellationToken token = default)
         {
             window = new WaitWindow(
-                camera.status == VideoSource.ConStatus.Disconnect
+                camera.status == VideoSource.ConStatus.Disconnected
                     ? Peldatro.PresentationExtensions.Properties.Messages.DeviceSavingSettings
                     : Peldatro.PresentationExtensions.Properties.Messages.DeviceIsConnecting,
                 null,
@@ -58,7 +58,7 @@ namespace Peldatro.Camera
                     {
                         token.ThrowIfCancellationRequested();
 
-                        if (camera.status.In(VideoSource.ConStatus.Disconnect, VideoSource.ConStatus.AuthError))
+                        if (camera.status.In(VideoSource.ConStatus.Disconnected, VideoSource.ConStatus.ConnectionError))
                         {
                             if (TryGetDeviceSettingsForm(out exception))
                             {

@@ -117,7 +117,7 @@ namespace Peldatro.Camera
 
         private void ImageSettingsForm_Load(object sender, EventArgs e)
         {
-            if (camera != null && camera.status == ConStatus.NORMAL)
+            if (camera != null && camera.status == ConStatus.Connected)
             {
                 #region Получаем параметры изображения
                 try

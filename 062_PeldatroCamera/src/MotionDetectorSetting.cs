@@ -38,16 +38,16 @@ namespace Peldatro.Camera
             Cursor.Current = Cursors.WaitCursor;
             // Connecting here also starts the video stream. A failure is published and the dialog
             // is not shown.
-            if (camera.status == ConStatus.Disconnect)
+            if (camera.status == ConStatus.Disconnected)
             {
                 try
                 {
                     HHERR_CODE err = camera.Connect();
-                    if (err == HHERR_CODE.SUCCESS)
+                    if (err == HHERR_CODE.HHERR_NOERROR)
                     {
                         camera.GetVideoStream();
                     }
-                    if (err != HHERR_CODE.SUCCESS)
+                    if (err != HHERR_CODE.HHERR_NOERROR)
                     {
                         ExceptionManager.Publish(new MotionDetectorConfigException(camera.conString));
                         return;
@@ -60,7 +60,7 @@ namespace Peldatro.Camera
                 }
             }
 
-            if (camera.status == ConStatus.CONNECT)
+            if (camera.status == ConStatus.Connected)
             {
                 if (!IsMaxResolution(camera))
                 {
@@ -158,7 +158,7 @@ namespace Peldatro.Camera
             {
                 // Restores the camera to offline only if this call connected it, so a camera that
                 // was already online stays connected.
-                if (beforeCameraStatus == ConStatus.Disconnect)
+                if (beforeCameraStatus == ConStatus.Disconnected)
                 {
                     camera.Disconnect();
                 }

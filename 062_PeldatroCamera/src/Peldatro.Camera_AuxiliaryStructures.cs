@@ -79,10 +79,10 @@ namespace Peldatro.Camera
         public RemoteFileOpeningTimeoutException(string cameraIP, string fileName, HHERR_CODE err)
             : base(string.Format(ErrorMessages.RemoteFileOpeningTimeoutException, cameraIP, fileName, err.ToString()))
         {
-            // Only this exception type switches its publish variant to DontPublish, so a remote
+            // Only this exception type switches its publish variant to NotPublish, so a remote
             // file that fails to open in time is not published like other errors. The other
             // exceptions here keep the base class setting.
-            this.publishVariant = PublishVariants.DontPublish;
+            this.publishVariant = PublishVariants.NotPublish;
         }
 
         /// <summary>Create object</summary>
@@ -96,7 +96,7 @@ namespace Peldatro.Camera
         {
             // Must match the constructor without an inner error, so the publish behaviour does not
             // depend on whether an inner exception was passed.
-            this.publishVariant = PublishVariants.DontPublish;
+            this.publishVariant = PublishVariants.NotPublish;
         }
 
         /// <summary>

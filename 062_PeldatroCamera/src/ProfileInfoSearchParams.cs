@@ -68,7 +68,7 @@ namespace Peldatro.Camera
 
 		public ProfileInfoSearchParams()
 		{
-			VideoFormat = StreamFormat.Unknown;
+			VideoFormat = StreamFormat.NONE;
 			Priority = new PriorityFields();
 		}
 
@@ -90,7 +90,7 @@ namespace Peldatro.Camera
 		public virtual uint GetSumPriorityFields()
 		{
             ushort x = 0;
-			if (VideoFormat != StreamFormat.Unknown)
+			if (VideoFormat != StreamFormat.NONE)
 				x += Priority.VideoFormat;
 
 			if (Resolution != null)
@@ -136,7 +136,7 @@ namespace Peldatro.Camera
             if (ProfileKey != null)
                 sb.AppendFormat(propertyFormat, Messages.ProfileKey, ProfileKey);
 
-            if (VideoFormat != StreamFormat.Unknown)
+            if (VideoFormat != StreamFormat.NONE)
                 sb.AppendFormat(propertyFormat, Messages.VideoFormat, VideoFormat.ToString());
 
             if (Resolution != null)

@@ -808,14 +808,14 @@ namespace Peldatro.Camera
                 var fileParams = ((DraviniaFileParams)writtenFile.fileParams);
                 if (fileParams != null)
                 {
-                    if (type == FrameType.DraviniaCommonVideoIFrame ||
-                        type == FrameType.DraviniaCompressedVideoIFrame ||
-                        type == FrameType.DraviniaCommonVideoPFrame ||
-                        type == FrameType.DraviniaCompressedVideoPFrame)
+                    if (type == FrameType.VideoI ||
+                        type == FrameType.VideoI ||
+                        type == FrameType.VideoP ||
+                        type == FrameType.VideoP)
                     {
                         videoFramesTotal++;
                     }
-                    else if (type == FrameType.DraviniaCommonAudioFrame)
+                    else if (type == FrameType.Audio)
                     {
                         audioFramesTotal++;
                     }
@@ -826,10 +826,10 @@ namespace Peldatro.Camera
             }
             catch (Exception ex)
             {
-                if (type == FrameType.DraviniaCommonVideoIFrame ||
-                        type == FrameType.DraviniaCompressedVideoIFrame ||
-                        type == FrameType.DraviniaCommonVideoPFrame ||
-                        type == FrameType.DraviniaCompressedVideoPFrame)
+                if (type == FrameType.VideoI ||
+                        type == FrameType.VideoI ||
+                        type == FrameType.VideoP ||
+                        type == FrameType.VideoP)
                 {
                     videoFramesBad++;
                 }

@@ -970,7 +970,7 @@ namespace Peldatro.Camera
                     if (camera.ActionOnPTZEvent.GoToIfAlarmNum == tour.NUMT)
                     {
                         camera.ActionOnPTZEvent.GoToIfAlarmNum = 0;
-                        camera.ActionOnPTZEvent.GoToIfAlarmType = VideoSource.PresetTour.None;
+                        camera.ActionOnPTZEvent.GoToIfAlarmType = VideoSource.PresetTour.NULL;
                     }
                     // The cascading foreign key also deletes every PresetTour entry of this tour,
                     // and through them their view rows.

@@ -24,7 +24,7 @@ namespace Peldatro.Camera
 				Peldatro.AudioVideoFormats.StreamFormat streamFormat = camera.StreamInfo.AudioFormat;
 				CamType type = camera.type;
 				string errorMessage = string.Empty;
-				if (type == CamType.K3 && streamFormat == Peldatro.AudioVideoFormats.StreamFormat.AAC)
+				if (type == CamType.NSeries && streamFormat == Peldatro.AudioVideoFormats.StreamFormat.AAC)
 				{
 					errorMessage = string.Format(Messages.TalkModeIsNotSupported, "AAC");
 				}

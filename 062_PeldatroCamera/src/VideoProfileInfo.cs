@@ -421,7 +421,7 @@ namespace Peldatro.Camera
       if ((_profileKey != null) && (_profileKey == ProfileKey))
         _result += _prorityFields.ProfileKey;
 
-      if ((_videoFormat != StreamFormat.None) && (_videoFormat == VideoFormat))
+      if ((_videoFormat != StreamFormat.NONE) && (_videoFormat == VideoFormat))
         _result += _prorityFields.VideoFormat;
 
       if (_resolution != null && _resolution.Equals(this.Resolution))

@@ -67,7 +67,7 @@ namespace Peldatro.BSeries
                 // такие модели, при отправке им неподдерживаемого формата (AAC), сначала меняют формат напрямую через
                 // HHCMD_SET_AUDIO_CONFIG (при этом возвращая Internal Server Error), а потому выставляют PCMA (или уже было выбрано)
                 // и хотя параметр вернулся как неуспешный, по факту он успешен
-                if (settings.AudioFormat != StreamFormat.aac || !audioFormatChanged)
+                if (settings.AudioFormat != StreamFormat.AAC || !audioFormatChanged)
                 {
                     throw ex;
                 }
@@ -101,7 +101,7 @@ namespace Peldatro.BSeries
                 // такие модели, при отправке им неподдерживаемого формата (AAC), сначала меняют формат напрямую через
                 // HHCMD_SET_AUDIO_CONFIG (при этом возвращая Internal Server Error), а потому выставляют PCMA (или уже было выбрано)
                 // и хотя параметр вернулся как неуспешный, по факту он успешен
-                if (settings.AudioFormat != StreamFormat.aac || !audioFormatChanged)
+                if (settings.AudioFormat != StreamFormat.AAC || !audioFormatChanged)
                 {
                     throw ex;
                 }
@@ -118,19 +118,19 @@ namespace Peldatro.BSeries
             switch (config.Type)
             {
                 case 1:
-                    audioSettings.AudioFormat = StreamFormat.mp3;
+                    audioSettings.AudioFormat = StreamFormat.MP3;
                     break;
                 case 3:
-                    audioSettings.AudioFormat = StreamFormat.alaw;
+                    audioSettings.AudioFormat = StreamFormat.PCMA;
                     break;
                 case 7:
-                    audioSettings.AudioFormat = StreamFormat.g726;
+                    audioSettings.AudioFormat = StreamFormat.G726;
                     break;
                 case 8:
-                    audioSettings.AudioFormat = StreamFormat.aac;
+                    audioSettings.AudioFormat = StreamFormat.AAC;
                     break;
                 default:
-                    audioSettings.AudioFormat = StreamFormat.ulaw;
+                    audioSettings.AudioFormat = StreamFormat.PCMU;
                     break;
             }
 
@@ -171,13 +171,13 @@ namespace Peldatro.BSeries
         {
             switch (streamFormat)
             {
-                case StreamFormat.mp3:
+                case StreamFormat.MP3:
                     return 0x01;
-                case StreamFormat.alaw:
+                case StreamFormat.PCMA:
                     return 0x03;
-                case StreamFormat.g726:
+                case StreamFormat.G726:
                     return 0x07;
-                case StreamFormat.aac:
+                case StreamFormat.AAC:
                     return 0x08;
                 default:
                     return 0x00;

@@ -1623,7 +1623,7 @@ namespace Peldatro.BSeries
 			param = "standard";
 			if (response.Contains(param))
 			{
-				TVSystem parsedTvSystem = TVSystem.MAX;
+				TVSystem parsedTvSystem = TVSystem.NONE;
 				Enum.TryParse(response[param].ToString(), true, out parsedTvSystem);
 				systemOptions.SysStandart = parsedTvSystem;
 			}

@@ -126,10 +126,10 @@ namespace Peldatro.BSeries
                 switch (inpStr)
                 {
                     case "Line":
-                        result.Source = AudioSource.Line;
+                        result.Source = AudioSource.LineIn;
                         break;
                     case "Mic":
-                        result.Source = AudioSource.Mic;
+                        result.Source = AudioSource.Microphone;
                         break;
                     default:
                         result.Source = AudioSource.Unknown;
@@ -161,11 +161,11 @@ namespace Peldatro.BSeries
             }
             result.CanSamplingFreqSet = true;
 
-            if (result.AudioFormat.In(StreamFormat.G_711A, StreamFormat.G_711L))
+            if (result.AudioFormat.In(StreamFormat.PCMA, StreamFormat.PCMU))
             {
                 result.AudioBitrate = (uint)(result.SamplingFreq * 8);
             }
-            else if (result.AudioFormat == StreamFormat.G_726)
+            else if (result.AudioFormat == StreamFormat.G726)
             {
                 result.AudioBitrate = (uint)(result.SamplingFreq * 2);
             }
@@ -226,12 +226,12 @@ namespace Peldatro.BSeries
             {
                 switch (Source)
                 {
-                    case AudioSource.Mic:
+                    case AudioSource.Microphone:
                         {
                             requestStr += string.Format("&AudioInput={0}", "Mic");
                             break;
                         }
-                    case AudioSource.Line:
+                    case AudioSource.LineIn:
                         {
                             requestStr += string.Format("&AudioInput={0}", "Line");
                             break;
@@ -310,16 +310,16 @@ namespace Peldatro.BSeries
                     return StreamFormat.AAC;
 
                 case "G.726":
-                    return StreamFormat.G_726;
+                    return StreamFormat.G726;
 
                 case "G.711A":
-                    return StreamFormat.G_711A;
+                    return StreamFormat.PCMA;
 
                 case "G.711U":
-                    return StreamFormat.G_711L;
+                    return StreamFormat.PCMU;
 
                 default:
-                    return StreamFormat.UNKNOWN;
+                    return StreamFormat.NONE;
             }
         }
 
@@ -335,13 +335,13 @@ namespace Peldatro.BSeries
                 case StreamFormat.AAC:
                     return "AAC";
 
-                case StreamFormat.G_726:
+                case StreamFormat.G726:
                     return "G.726";
 
-                case StreamFormat.G_711A:
+                case StreamFormat.PCMA:
                     return "G.711A";
 
-                case StreamFormat.G_711L:
+                case StreamFormat.PCMU:
                     return "G.711U";
 
                 default:

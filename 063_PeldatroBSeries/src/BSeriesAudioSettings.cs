@@ -222,7 +222,7 @@ namespace Peldatro.BSeries
                 this.SampleRate.Range.Add(size8000);
                 ((StringOption)this.SampleRate).Value = size8000.Option;
             }
-            else if (this.AudioFormat == StreamFormat.AACLC && this.audioOptionsStandart.SamplingFreqAvailable.Split(';').Contains(size32000.Option))
+            else if (this.AudioFormat == StreamFormat.AAC && this.audioOptionsStandart.SamplingFreqAvailable.Split(';').Contains(size32000.Option))
             {
                 this.SampleRate.Range.Add(size32000);
                 ((StringOption)this.SampleRate).Value = size32000.Option;

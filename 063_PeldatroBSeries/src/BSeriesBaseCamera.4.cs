@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Peldatro.BSeries.NetworkSettings;
 using Peldatro.BSeries.Support;
-using Peldatro.ByteController;
 using Peldatro.Camera;
 using Peldatro.Camera.TalkHandler;
 using Peldatro.CameraStream;
@@ -126,7 +125,7 @@ namespace Peldatro.BSeries
         {
             audioBitsPerSample = 16,
             audioChannels = Math.Max(StreamInfo.AudioChannels, 1),// иногда в потоке может содержаться информация о том, что аудио записывается с 0-ю каналами, а на самом деле оно есть, по этому приходится выставлять последствия захвата если в потоке нет информации об аудиоканалах, чтобы потом корректно читать полученый файл
-            audioFormatTag = AudioVideoFormats.AudioFormatTag.PCM,
+            audioFormatTag = AudioVideoFormats.AudioFormatTag.WAVE_FORMAT_PCM,
             audioSamplesPerSec = StreamInfo.AudioSamplesPerSec
         };
 	}
@@ -165,13 +164,13 @@ namespace Peldatro.BSeries
 	    if (value == null)
 	        throw new ArgumentNullException();
 
-	    var response = HHERR_CODE.NOERR;
+	    var response = HHERR_CODE.HHERR_NOERROR;
 		try
 		{
             if (IsHardwareTitleUsing)
             {
                 response = SetOSDConfigHardware(value);
-                if (response == HHERR_CODE.NOERR)
+                if (response == HHERR_CODE.HHERR_NOERROR)
                 {
                     SetOSDConfigSoftware(value);
                 }
@@ -179,20 +178,20 @@ namespace Peldatro.BSeries
             else
             {
                 response = SetOSDConfigSoftware(value);
-                if (response == HHERR_CODE.NOERR)
+                if (response == HHERR_CODE.HHERR_NOERROR)
                 {
                     SetOSDConfigHardware(new TextOverlay());
                 }
             }
 
-            if (response == HHERR_CODE.NOERR)
+            if (response == HHERR_CODE.HHERR_NOERROR)
             {
                 cameraTitle = value.Title;
             }
 		}
 		catch (ThreadAbortException)
 		{ //прерывание (остановка потока, которфый управляет данной операцией)
-            response = HHERR_CODE.CONNECTERR;
+            response = HHERR_CODE.HHNETERR_CONNECTFAIL;
 		}
 		catch (Exception ex)
 		{
@@ -203,7 +202,7 @@ namespace Peldatro.BSeries
 	}
     protected virtual HHERR_CODE SetOSDConfigHardware(IAMTextOverlay value)
     {
-        return HHERR_CODE.NOERR;
+        return HHERR_CODE.HHERR_NOERROR;
     }
     protected virtual HHERR_CODE SetOSDConfigSoftware(IAMTextOverlay value)
     {
@@ -217,7 +216,7 @@ namespace Peldatro.BSeries
         textOverlay.Title = value.Title;
         textOverlay.Color = value.Color;
 
-        return HHERR_CODE.NOERR;
+        return HHERR_CODE.HHERR_NOERROR;
     }
 
 	public override bool CheckTitle(string title, ref string allowRule, ref string restrictedChar)

@@ -541,7 +541,7 @@ namespace Peldatro.BSeries
         {
             DateCgiRequest request = new DateCgiRequest(conString, networkTimeouts, CamSupportFunctions.HttpAuthenticationProtocol);
             request.SetDateTime(dt);
-            return HHERR_CODE.DS_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         protected virtual void SendDateTimeSettingsToDevice(BSettingsContainer settings)
@@ -612,7 +612,7 @@ namespace Peldatro.BSeries
 
             GetUserOptionsManager()?.SetUserOptions(value);
 
-            return HHERR_CODE.DS_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 
@@ -650,7 +650,7 @@ namespace Peldatro.BSeries
 
         protected UserSecurityLevelType GetUserSecurityLevelInternal()
         {
-            if (status == ConStatus.Offline)
+            if (status == ConStatus.Disconnected)
                 return securityLevel;
 
             IUserOptionsManager userOptionsManager = GetUserOptionsManager();

@@ -247,7 +247,7 @@ namespace Peldatro.BSeries
         public override HHERR_CODE ConfigureSensor(IntPtr parent)
         {
             CheckSecurityLevel(sl => sl == UserSecurityLevelType.Control, true);
-            HHERR_CODE size = HHERR_CODE.ERROR;
+            HHERR_CODE size = HHERR_CODE.HHNET_COM_ERROR;
 
             try
             {
@@ -597,7 +597,7 @@ namespace Peldatro.BSeries
             }
             catch (ThreadAbortException)
             {
-                return HHERR_CODE.ERROR;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception ex)
             {
@@ -630,7 +630,7 @@ namespace Peldatro.BSeries
             }
             catch (ThreadAbortException)
             {
-                return HHERR_CODE.ERROR;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception ex)
             {

@@ -156,10 +156,10 @@ namespace Peldatro.BSeries
                 capabilities.Maintenance.ExportSettingsSupported = this.CamSupportFunctions.DeviceSettingsExportProtocol != DeviceSettingsExportProtocol.NONE;
                 capabilities.Maintenance.ImportSettingsSupported = this.CamSupportFunctions.DeviceSettingsImportProtocol != DeviceSettingsImportProtocol.NONE;
                 List<NET_PROTOCOL_TYPE> tsps_res = Peldatro.BSeries.Support.SystemOptionsStandart.Distribute(this.CamModel, (this.FirmwareVersion as BSeriesFirmwareVersion)).TransportProtocolTypeAvailable;
-                capabilities.MediaReceivingProtocols.RtspTcpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.RTSP_TCP);
-                capabilities.MediaReceivingProtocols.RtspUdpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.RTSP_UDP);
-                capabilities.MediaReceivingProtocols.RtspAutoSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.RTSP_Auto);
-                capabilities.MediaReceivingProtocols.RtspMulticastSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.RTSP_Multicast);
+                capabilities.MediaReceivingProtocols.RtspTcpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.TCP);
+                capabilities.MediaReceivingProtocols.RtspUdpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.UDP);
+                capabilities.MediaReceivingProtocols.RtspAutoSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.RTSP_AUTO);
+                capabilities.MediaReceivingProtocols.RtspMulticastSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.MULTICAST);
                 capabilities.Network.RtspSettingsSupported = this.CamSupportFunctions.RTSPConfigProtocol.In(RTSPConfigProtocol.CGI, RTSPConfigProtocol.TFR);
                 return capabilities;
 
@@ -292,9 +292,9 @@ namespace Peldatro.BSeries
             maxValueParamImageOptions = 100;
             this._camModel = String.Empty;
             this._CamID = 0;
-            this._type = CamType.CT_DVS;
+            this._type = CamType.BSeries;
             this._deviceGroup = Messages.Camera_GroupName;
-            this._protocol = NET_PROTOCOL_TYPE.NPT_JSON;
+            this._protocol = NET_PROTOCOL_TYPE.RTSP_AUTO;
             _rebootInterval = new TimeSpan(0, 0, 30);
             this.specificParams = new CameraTypeSpecificParametersNew();
             this.closeOutputContactProcessing = new Dictionary<OutputContactProgram, Tuple<DateTime, CancellationTokenSource>>();

@@ -589,7 +589,7 @@ namespace Peldatro.BSeries
     /// 
     protected virtual void RegulateTransportProtocolType(string deviceModel)
     {
-      if(_protocol == VideoSource.NET_PROTOCOL_TYPE.VS_NET_PROTOCOL_UDP)
+      if(_protocol == VideoSource.NET_PROTOCOL_TYPE.RTSP_AUTO)
       {
         var sysOpts = BSeries.Support.SystemOptionsStandart.Distribute(deviceModel, FirmwareVersion as BSeriesFirmwareVersion);
 
@@ -753,15 +753,15 @@ namespace Peldatro.BSeries
           {
             // все G. идут фреймами по 20мс
             // ADPCM_A фреймов 20мс нет, но пакетизация идёт по 20 мс, поэтому тоже даём 320
-            case StreamFormat.ASF_G711A_FORMAT:
-            case StreamFormat.ASF_G711U_FORMAT:
-            case StreamFormat.ASF_G726ADPCM_FORMAT:
+            case StreamFormat.PCMA:
+            case StreamFormat.PCMU:
+            case StreamFormat.G726:
             {
               streamInfo.AudioFrameLength = 320;
               break;
             }
 
-            case StreamFormat.ASF_ADPCM_FORMAT:
+            case StreamFormat.ADPCM:
             {
               streamInfo.AudioFrameLength = 80;
 
@@ -830,14 +830,14 @@ namespace Peldatro.BSeries
     protected VideoSource.NET_PROTOCOL_TYPE GetTransportProtocolTypeForStreamInfo()
     {
 
-      VideoSource.NET_PROTOCOL_TYPE protocolForStreamInfo = VideoSource.NET_PROTOCOL_TYPE.VS_NET_PROTOCOL_DEFAULT;
+      VideoSource.NET_PROTOCOL_TYPE protocolForStreamInfo = VideoSource.NET_PROTOCOL_TYPE.TCP;
 
-      if(_protocol == VideoSource.NET_PROTOCOL_TYPE.VS_NET_PROTOCOL_UDP)
+      if(_protocol == VideoSource.NET_PROTOCOL_TYPE.RTSP_AUTO)
       {
         var sysOpts = BSeries.Support.SystemOptionsStandart.Distribute(_camModel, FirmwareVersion as BSeriesFirmwareVersion);
-        if(ConString.IsIPLocal(_conString.ip) && sysOpts.TransportProtocolTypeAvailable.Contains(VideoSource.NET_PROTOCOL_TYPE.VS_NET_PROTOCOL_RTSP))
+        if(ConString.IsIPLocal(_conString.ip) && sysOpts.TransportProtocolTypeAvailable.Contains(VideoSource.NET_PROTOCOL_TYPE.UDP))
         {
-          protocolForStreamInfo = VideoSource.NET_PROTOCOL_TYPE.VS_NET_PROTOCOL_RTSP;
+          protocolForStreamInfo = VideoSource.NET_PROTOCOL_TYPE.UDP;
         }
       }
       else

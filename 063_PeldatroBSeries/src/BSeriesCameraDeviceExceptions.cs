@@ -93,14 +93,14 @@ namespace Peldatro.BSeries
         public LogoffException(VideoSource.ConString conStr) : base(String.Format(
             ErrorMessages.LogoffException, conStr.ip))
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         public LogoffException(VideoSource.ConString conStr,
             Exception inner) : base(String.Format(
             ErrorMessages.LogoffException, conStr.ip), inner)
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         protected LogoffException(SerializationInfo info, StreamingContext context) : base(info, context)
@@ -114,14 +114,14 @@ namespace Peldatro.BSeries
         public OutAudioDecodeException(VideoSource.ConString conStr) : base(String.Format(
             ErrorMessages.OutAudioDecodeException, conStr.ip))
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         public OutAudioDecodeException(VideoSource.ConString conStr,
             Exception inner) : base(String.Format(
             ErrorMessages.OutAudioDecodeException, conStr.ip), inner)
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         protected OutAudioDecodeException(SerializationInfo info, StreamingContext context) : base(info, context)
@@ -135,14 +135,14 @@ namespace Peldatro.BSeries
         public OutAudioDecoderCreateException(VideoSource.ConString conStr) : base(String.Format(
             ErrorMessages.OutAudioDecoderCreateException, conStr.ip))
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         public OutAudioDecoderCreateException(VideoSource.ConString conStr,
             Exception inner) : base(String.Format(
             ErrorMessages.OutAudioDecoderCreateException, conStr.ip), inner)
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         protected OutAudioDecoderCreateException(SerializationInfo info, StreamingContext context) : base(info, context)

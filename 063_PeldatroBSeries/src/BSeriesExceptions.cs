@@ -70,7 +70,7 @@ namespace Peldatro.BSeries
         public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage) : 
             base(String.Format(ErrorMessages.SDKFunctionCallException, functionName, cameraIP, errorMessage))
         {
-            this.publishVariant = DifferentPublishExceptions.PublishVariants.toLog;
+            this.publishVariant = DifferentPublishExceptions.PublishVariants.Log;
         }
 
         public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage, DifferentPublishExceptions.PublishVariants pVariant) :
@@ -79,7 +79,7 @@ namespace Peldatro.BSeries
             this.publishVariant = pVariant;
         }
 
-        public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage, Exception inner, DifferentPublishExceptions.PublishVariants pVariant = DifferentPublishExceptions.PublishVariants.toLog) : 
+        public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage, Exception inner, DifferentPublishExceptions.PublishVariants pVariant = DifferentPublishExceptions.PublishVariants.Log) : 
             base(String.Format(ErrorMessages.SDKFunctionCallException, functionName, cameraIP, errorMessage), inner)
         {
             this.publishVariant = pVariant;

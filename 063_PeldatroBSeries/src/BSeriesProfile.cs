@@ -208,7 +208,7 @@ namespace Peldatro.BSeries
                 str.AppendFormat(itemPattern, Camera.Messages.ProfileName, this.Name);
             }
 
-            if (profileOptions.VideoFormat != StreamFormat.Unknown)
+            if (profileOptions.VideoFormat != StreamFormat.NONE)
             {
                 str.AppendFormat(itemPattern, Camera.Messages.VideoFormat, profileOptions.VideoFormat.ToString());
             }

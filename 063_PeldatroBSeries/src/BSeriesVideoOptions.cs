@@ -98,7 +98,7 @@ namespace Peldatro.BSeries
     {
       videoFormat = StreamFormat.H264;
       resolution = new VideoResolution();
-      rateControl = RateControl.Conditional;
+      rateControl = RateControl.VBR;
     }
 
     public BSeriesVideoOptions(StreamFormat videoFormat, VideoResolution resolution,

@@ -88,13 +88,13 @@ namespace Peldatro.BSeries
         public ErrorOfRequestCreationException(string request, ConString connection) :
             base(string.Format(ErrorMessages.ErrorOfRequestCreationException, request, connection.ip))
         {
-            publishVariant = PublishVariants.UserMessageBox;
+            publishVariant = PublishVariants.ShowMessageBox;
         }
 
         public ErrorOfRequestCreationException(string request, ConString connection, Exception inner) :
             base(string.Format(ErrorMessages.ErrorOfRequestCreationException, request, connection.ip), inner)
         {
-            publishVariant = PublishVariants.UserMessageBox;
+            publishVariant = PublishVariants.ShowMessageBox;
         }
         protected ErrorOfRequestCreationException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }

@@ -73,7 +73,7 @@ namespace Peldatro.BSeries
             {
                 if (extAudioFrameHead.CheckExtFlag())
                 {
-                    if (AudioFormat == StreamFormat.AAC_LC)
+                    if (AudioFormat == StreamFormat.AAC)
                         return 30;
                     return 25;
                 }
@@ -174,7 +174,7 @@ namespace Peldatro.BSeries
             get
             {
                 if (fileHead == null)
-                    return StreamFormat.None;
+                    return StreamFormat.NONE;
                 if (extVideoFrameHead.CheckExtFlag())
                     return extVideoFrameHead.szFrameInfo.nVideoEncodeType.ToStreamFormat();
                 return ((ENCODE_VIDEO_TYPE)fileHead.majorVideoType).ToStreamFormatForVideo();
@@ -185,7 +185,7 @@ namespace Peldatro.BSeries
             get
             {
                 if (fileHead == null)
-                    return StreamFormat.None;
+                    return StreamFormat.NONE;
                 if (ExtAudioFrameHead.CheckExtFlag())
                     return ExtAudioFrameHead.szFrameInfo.nAudioEncodeType.ToStreamFormat();
                 return ((ENCODE_VIDEO_TYPE)((int)(fileHead.majorAudioType << 8) | fileHead.minorAudioType)).ToStreamFormatForAudio();
@@ -228,7 +228,7 @@ namespace Peldatro.BSeries
                     {
                         try
                         {
-                            if (GetFirstFrame(frame, FrameType.audio))
+                            if (GetFirstFrame(frame, FrameType.Audio))
                             {
                                 waveFormatEx = frame.WaveFormat;
                             }
@@ -331,7 +331,7 @@ namespace Peldatro.BSeries
                                 firstVideoFrameTimestamp = frame.frameHead.nTimestamp;
                                 ExtVideoFrameHead = frame.ExtVideoFrameHead;
 
-                                if (GetFirstFrame(frame, FrameType.audio))
+                                if (GetFirstFrame(frame, FrameType.Audio))
                                 {
                                     firstAudioFrameTimestamp = frame.frameHead.nTimestamp;
                                     ExtAudioFrameHead = frame.ExtAudioFrameHead;
@@ -388,11 +388,11 @@ namespace Peldatro.BSeries
                 lock (stream)
                 {
                     long streamPosition = StreamPosition;
-                    if (GetFirstFrame(frame, FrameType.all))
+                    if (GetFirstFrame(frame, FrameType.Unknown))
                     {
                         while (index++ < 100)
                         {
-                            if (frame.Type == FrameType.audio)
+                            if (frame.Type == FrameType.Audio)
                             {
                                 if (firstAudioFrameTime == DateTime.MinValue)
                                     firstAudioFrameTime = frame.FrameTime;
@@ -453,7 +453,7 @@ namespace Peldatro.BSeries
                             if (GetFirstVideoFrame(frame))
                             {
                                 uint firstVideoFrameTimestamp = frame.frameHead.nTimestamp;
-                                if (GetNextFrame(frame, FrameType.video))
+                                if (GetNextFrame(frame, FrameType.Video))
                                 {
                                     // определить количество кадров в секунду
 
@@ -539,7 +539,7 @@ namespace Peldatro.BSeries
                         av_frame.FillHead(frame_content, this, position, len);
                         if (av_frame.frameHead.zeroFlag != 0 || av_frame.frameHead.oneFlag != 1 || av_frame.frameHead.nByteNum < 1)
                             return false;
-                        if (type == FrameType.all || type == frame.Type || type == FrameType.video && frame.IsVideo)
+                        if (type == FrameType.Unknown || type == frame.Type || type == FrameType.Video && frame.IsVideo)
                         {
                             if (av_frame.frameHead.nByteNum > frame_length)
                             {
@@ -602,13 +602,13 @@ namespace Peldatro.BSeries
                     {
                         switch (type)
                         {
-                            case VideoSource.PositionSeekType.Round:
+                            case VideoSource.PositionSeekType.KeyFrame:
                                 if (nearIntraVideoFrameTime == DateTime.MinValue || (wantedTime - nearIntraVideoFrameTime).TotalMilliseconds > (intraTime - wantedTime).TotalMilliseconds)
                                 {
                                     nearIntraVideoFrameTime = intraTime;
                                 }
                                 break;
-                            case VideoSource.PositionSeekType.Next:
+                            case VideoSource.PositionSeekType.After:
                                 nearIntraVideoFrameTime = intraTime;
                                 break;
                             case VideoSource.PositionSeekType.Previous:
@@ -625,7 +625,7 @@ namespace Peldatro.BSeries
             }
             if (IsDisposed)
                 return -1;
-            return nearIntraVideoFrameTime != DateTime.MinValue && !(type == VideoSource.PositionSeekType.Next && nearIntraVideoFrameTime < wantedTime) ? intraVideoFramesPositions[nearIntraVideoFrameTime] : -1;
+            return nearIntraVideoFrameTime != DateTime.MinValue && !(type == VideoSource.PositionSeekType.After && nearIntraVideoFrameTime < wantedTime) ? intraVideoFramesPositions[nearIntraVideoFrameTime] : -1;
         }
         /// <summary>
         /// позиционирует на фрейм соотв-го времени
@@ -674,7 +674,7 @@ namespace Peldatro.BSeries
                             if (framesLastTime == DateTime.MinValue || time > framesLastTime)
                                 framesLastTime = time;
 
-                            if (frame.Type == FrameType.iFrame && time >= wantedTime)
+                            if (frame.Type == FrameType.VideoI && time >= wantedTime)
                             {
                                 lastIntraVideoFrameTime = time;
                                 break;
@@ -704,7 +704,7 @@ namespace Peldatro.BSeries
         /// <param name="timestamp"></param>
         protected void RegFramePosition(FrameType type, DateTime timestamp, long position)
         {
-            if (type == FrameType.iFrame && !intraVideoFramesPositions.ContainsKey(timestamp))
+            if (type == FrameType.VideoI && !intraVideoFramesPositions.ContainsKey(timestamp))
             {
                 intraVideoFramesPositions.Add(timestamp, position);
             }

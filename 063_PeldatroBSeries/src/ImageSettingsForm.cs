@@ -235,7 +235,7 @@ namespace Peldatro.BSeries
 
 		private void ImageSettingsForm_Load(object sender, System.EventArgs e)
 		{
-			if ((camera != null) && (camera.status == VideoSource.ConStatus.AUTHORIZED))
+			if ((camera != null) && (camera.status == VideoSource.ConStatus.Connected))
 			{
 				try
 				{

@@ -39,7 +39,7 @@ namespace Peldatro.BSeries {
 		}
 		public override DateTime FrameTime {
 			get {
-				if( Type == FrameType.AudioFrame ) {
+				if( Type == FrameType.Audio ) {
 					if( extAudioFrameHead.CheckExtFlag() ) {
 						return firstFrameTime.AddMilliseconds( (TimeStamp - firstAudioFrameTimestamp) );
 					} else {
@@ -77,19 +77,19 @@ namespace Peldatro.BSeries {
 						waveFmt.nChannels = (short) extAudioFrameHead.szFrameInfo.nAudioChannels;
 						switch( extAudioFrameHead.szFrameInfo.nAudioEncodeType ) {
 							case HH_AUDIO_ENCODER.HH_AENC_G711A:
-								waveFmt.wFormatTag = AudioFormatTag.ALAW;
+								waveFmt.wFormatTag = AudioFormatTag.WAVE_FORMAT_ALAW;
 								waveFmt.wBitsPerSample = 8;
 								break;
 							case HH_AUDIO_ENCODER.HH_AENC_G711U:
-								waveFmt.wFormatTag = AudioFormatTag.MULAW;
+								waveFmt.wFormatTag = AudioFormatTag.WAVE_FORMAT_MULAW;
 								waveFmt.wBitsPerSample = 8;
 								break;
 							case HH_AUDIO_ENCODER.HH_AENC_AAC:
-								waveFmt.wFormatTag = AudioFormatTag.AAC;
+								waveFmt.wFormatTag = AudioFormatTag.WAVE_FORMAT_AAC;
 								waveFmt.nChannels = 2;
 								break;
 							default:
-								waveFmt.wFormatTag = AudioFormatTag.ADPCM;
+								waveFmt.wFormatTag = AudioFormatTag.WAVE_FORMAT_ADPCM;
 								waveFmt.wBitsPerSample = 2;
 								break;
 						}
@@ -97,7 +97,7 @@ namespace Peldatro.BSeries {
 						waveFmt.nSamplesPerSec = 8000;
 						waveFmt.nChannels = 1;
 						waveFmt.wBitsPerSample = 2;
-						waveFmt.wFormatTag = AudioFormatTag.ADPCM;
+						waveFmt.wFormatTag = AudioFormatTag.WAVE_FORMAT_ADPCM;
 					}
 					waveFmt.nAvgBytesPerSec = waveFmt.nSamplesPerSec * (int) waveFmt.wBitsPerSample / 8 * waveFmt.nChannels;
 					waveFmt.nBlockAlign = (short) (System.Math.Ceiling( (float) waveFmt.wBitsPerSample / 8 ) * waveFmt.nChannels);

@@ -33,11 +33,10 @@ namespace Peldatro.BSeries
         {
             switch (outputParameters.audioFormat)
             {
-                case StreamFormat.G711_ALAW:
-                case StreamFormat.G711_MULAW:
+                case StreamFormat.PCMA:
+                case StreamFormat.PCMU:
                     return deviceFrameLength * 2;
                 case StreamFormat.G726:
-                case StreamFormat.G726_AAL2:
                     return 640 * (outputParameters.audioSamplesPerSec / 8000);
                 default:
                     return base.GetProcessingFrameLength();

@@ -15,7 +15,7 @@ namespace Peldatro.FilePlayerEx
 		/// <summary>
 		/// Типы отображения Device Name, GUID
 		/// </summary>
-		public const DeviceNameDisplayFormat defTypeCameraListVeiw			= DeviceNameDisplayFormat.NameOnly;
+		public const DeviceNameDisplayFormat defTypeCameraListVeiw			= DeviceNameDisplayFormat.DeviceNameOnly;
 		/// <summary>
 		/// Holds every simple setting under its storage key; the constructor seeds all keys so the
 		/// getters find a value before Read loads anything from storage.

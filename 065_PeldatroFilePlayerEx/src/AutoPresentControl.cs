@@ -18,7 +18,7 @@ namespace Peldatro.FilePlayerEx
         public VideoSource.TimeSpanBound presentBounds = new VideoSource.TimeSpanBound(DateTime.MinValue, DateTime.MaxValue);
         public VideoSource.TimeSpanBound demandPresentBounds;
         public bool stop = false;
-        public VideoSource.PositionSeekType seekType = VideoSource.PositionSeekType.Any;
+        public VideoSource.PositionSeekType seekType = VideoSource.PositionSeekType.KeyFrame;
         public bool demandPresenterReset = false;
     }
 }

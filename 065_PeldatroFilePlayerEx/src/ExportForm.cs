@@ -14,7 +14,6 @@ using Peldatro.RecordFileStream;
 using Peldatro.RecordFileStreamBase;
 using OEMResources;
 using System.Globalization;
-using Peldatro.Dispose;
 
 namespace Peldatro.FilePlayerEx
 {
@@ -295,7 +294,7 @@ namespace Peldatro.FilePlayerEx
             // intra frame at 10:00:05 is tried at :00, :02 and :04, then found at :06.
             while (frames[0] == null)
             {
-                frames[0] = (RawFrame)sourceStream.GetNearIntraFrame(begTimeScale.CurrentAbsoluteTime, PositionSeekType.MAX)?.Clone();
+                frames[0] = (RawFrame)sourceStream.GetNearIntraFrame(begTimeScale.CurrentAbsoluteTime, PositionSeekType.Previous)?.Clone();
 
                 if (token.IsCancellationRequested)
                 {
@@ -387,7 +386,7 @@ namespace Peldatro.FilePlayerEx
             // so the end finger only ever moves earlier.
             while (frames[0] == null)
             {
-                frames[0] = (RawFrame)sourceStream.GetNearIntraFrame(endTimeScale.CurrentAbsoluteTime, PositionSeekType.MAX)?.Clone();
+                frames[0] = (RawFrame)sourceStream.GetNearIntraFrame(endTimeScale.CurrentAbsoluteTime, PositionSeekType.Previous)?.Clone();
 
                 if (token.IsCancellationRequested)
                 {

@@ -187,7 +187,7 @@ namespace Peldatro.FilePlayerEx
             // decodable. If there is none, the nearest one after it is used.
             frame = SourceStream.GetNearIntraFrame(timeSpanBound.lowBound);
             if (frame == null)
-                frame = SourceStream.GetNearIntraFrame(timeSpanBound.lowBound, PositionSeekType.Right);
+                frame = SourceStream.GetNearIntraFrame(timeSpanBound.lowBound, PositionSeekType.After);
 
             // Left at default when there is no frame; that path only sets isNoData.
             var aviParameters = frame != null
@@ -384,10 +384,10 @@ namespace Peldatro.FilePlayerEx
 
                             if (frame.Frame_Ptr != IntPtr.Zero)
                                 recorder.WriteVideoFrame(frame.Frame_Ptr, frame.Frame_Length,
-                                    frame.Type == FrameType.Intra, 0, frame.FrameTime);
+                                    frame.Type == FrameType.VideoI, 0, frame.FrameTime);
                             else
                                 recorder.WriteVideoFrame(frame.Content, frame.Frame_Length, 0,
-                                    frame.Type == FrameType.Intra, 0, frame.FrameTime);
+                                    frame.Type == FrameType.VideoI, 0, frame.FrameTime);
                         }
                         else if (frame.Type == FrameType.Audio)
                         {
@@ -493,7 +493,7 @@ namespace Peldatro.FilePlayerEx
                         // A new part is started only on an intra frame, so every part opens with a
                         // decodable key frame. When frame is null the size check returns false, so
                         // frame.Type is never read.
-                        if (IsCurrentFileSizeLimitReached(frame) && frame.Type == FrameType.Intra)
+                        if (IsCurrentFileSizeLimitReached(frame) && frame.Type == FrameType.VideoI)
                             CreateNewRecorder(aviParameters);
                     }
 

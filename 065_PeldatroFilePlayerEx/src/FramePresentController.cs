@@ -223,7 +223,7 @@ namespace Peldatro.FilePlayerEx
                         {
                             // Frame stepping always pauses active playback first, so the
                             // auto-present thread does not draw over the stepped frame.
-                            if (PlayerStatus == PlayerStatus.Active)
+                            if (PlayerStatus == PlayerStatus.Play)
                                 Pause();
 
                             if ((int)operation.detail == 1)
@@ -238,7 +238,7 @@ namespace Peldatro.FilePlayerEx
                             // runs without the queue lock.
                             while (operationsQueue.Count > 0 && operationsQueue.Peek().type == OperationType.SetPresentTimeWithPaint)
                                 operation = operationsQueue.Dequeue();
-                            SetPresentTimeWithPaint((DateTime)operation.detail, PositionSeekType.Nearest);
+                            SetPresentTimeWithPaint((DateTime)operation.detail, PositionSeekType.KeyFrame);
                         }
                         else if (operation.type == OperationType.SwitchPlayerModeMessageSend)
                         {
@@ -289,7 +289,7 @@ namespace Peldatro.FilePlayerEx
             SetDemandPresentTime(time, bounds, reset, seekType);
             // When the player is not active, the auto-present thread will not report the seek, so
             // completion is raised here with MaxValue meaning no frame time yet.
-            if (PlayerStatus != PlayerStatus.Active)
+            if (PlayerStatus != PlayerStatus.Play)
                 OnSetTimeComplete(this, new SetTimeCompleteEventArgs(time, DateTime.MaxValue));
         }
 
@@ -322,10 +322,10 @@ namespace Peldatro.FilePlayerEx
             // players leave the seek to the auto-present thread.
             switch (PlayerStatus)
             {
-                case PlayerStatus.Inactive:
+                case PlayerStatus.Pause:
                     OnSetTimeComplete(this, new SetTimeCompleteEventArgs(time, DateTime.MaxValue));
                     break;
-                case PlayerStatus.Stopped:
+                case PlayerStatus.Stop:
                     Present(true);
                     break;
             }
@@ -627,7 +627,7 @@ namespace Peldatro.FilePlayerEx
                                     {
                                         lock (sourceStream)
                                         {
-                                            presentFrame = sourceStream.GetNearIntraFrame(autoPresentControl.presentBounds.lowBound, PositionSeekType.Nearest);
+                                            presentFrame = sourceStream.GetNearIntraFrame(autoPresentControl.presentBounds.lowBound, PositionSeekType.KeyFrame);
                                         }
                                     }
                                 }
@@ -677,11 +677,11 @@ namespace Peldatro.FilePlayerEx
                                         break;
                                 }
 
-                                if (framePresenter.Status == PlayerStatus.Active)
+                                if (framePresenter.Status == PlayerStatus.Play)
                                     Present(presentFrame);
                                 // The frame is kept while waiting or stopped so it can be drawn
                                 // later. Otherwise it is consumed.
-                                if (ControllerPlayMode != PlayerMode.Waiting && framePresenter.Status != PlayerStatus.Stopped)
+                                if (ControllerPlayMode != PlayerMode.Waiting && framePresenter.Status != PlayerStatus.Stop)
                                     presentFrame = null;
                             }
                             else
@@ -1199,7 +1199,7 @@ namespace Peldatro.FilePlayerEx
                 PlayerStatus playerState = this.PlayerStatus;
                 try
                 {
-                    if (playerState == PlayerStatus.Active)
+                    if (playerState == PlayerStatus.Play)
                         Pause();
                     ExportForm form = new ExportForm(sourceStream, timeBound, IsOsdOn);
                     form.ShowDialog();
@@ -1216,7 +1216,7 @@ namespace Peldatro.FilePlayerEx
                 {
                     // Playback resumes after the modal export dialog only if it was active before,
                     // even when the export failed.
-                    if (playerState == PlayerStatus.Active)
+                    if (playerState == PlayerStatus.Play)
                         Start();
                 }
             }

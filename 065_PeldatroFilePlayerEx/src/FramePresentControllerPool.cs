@@ -588,7 +588,7 @@ namespace Peldatro.FilePlayerEx
 				}
 				
 				#endregion Создание и инициализация контроллера
-				this.pool[playerId].Controller.SetPresentTime(this.poolContext.currentTime, false , PositionSeekType.FromPositionToPrevFrame);
+				this.pool[playerId].Controller.SetPresentTime(this.poolContext.currentTime, false , PositionSeekType.Previous);
 			}
 			catch (System.Threading.ThreadAbortException ThreadAbort)
 			{
@@ -752,7 +752,7 @@ namespace Peldatro.FilePlayerEx
 
                             if (isResetTime || this.pool[playerId].Controller.PresentTime == System.DateTime.MinValue)
                             {
-                                this.pool[playerId].Controller.SetPresentTime(this.poolContext.currentTime, true, PositionSeekType.FromPositionToPrevFrame);
+                                this.pool[playerId].Controller.SetPresentTime(this.poolContext.currentTime, true, PositionSeekType.Previous);
                             }
                             else
                             {
@@ -954,7 +954,7 @@ namespace Peldatro.FilePlayerEx
 							if (controllerDescription.Controller != null)
 							{
 								controllerDescription.SetTimeCompleteTime = System.DateTime.MinValue;
-								controllerDescription.Controller.SetPresentTime(presentTime, true, PositionSeekType.FromPositionToPrevFrame);
+								controllerDescription.Controller.SetPresentTime(presentTime, true, PositionSeekType.Previous);
 							}
 						}
 						catch (System.Threading.ThreadAbortException) {}
@@ -1061,7 +1061,7 @@ namespace Peldatro.FilePlayerEx
 			{
 				if (((bool) this.isDisposed))
 				{
-					return VideoSource.PlayerStatus.Stopped;
+					return VideoSource.PlayerStatus.Stop;
 				}
 				if (!this.poolAccessible.WaitOne(1000, false))
 				{

@@ -921,7 +921,7 @@ namespace Peldatro.FilePlayerEx
 			    {
 				    Size newVideoPictureSize = BaseDisplay.CalculateBasePictureSize(videoConverterDescriptor.Resolution, width, height, IsImageCropEnabled);
 				    IntelIPPImageResizerAndConverter converter = videoConverters[videoConverterDescriptor];
-				    converter.Init(converter.SrcSize, newVideoPictureSize, converter.SrcPixelFormat, converter.DstPixelFormat, IntelIPPImageResizerInterpolation.IPPI_INTER_LINEAR, 0.33333334f, 0.33333334f);
+				    converter.Init(converter.SrcSize, newVideoPictureSize, converter.SrcPixelFormat, converter.DstPixelFormat, IntelIPPImageResizerInterpolation.Linear, 0.33333334f, 0.33333334f);
 			    }
             }
 	    }
@@ -979,9 +979,9 @@ namespace Peldatro.FilePlayerEx
                             int droppedFrameCount = 0;
                             lock (incomingVideoQueue)
 					        {
-						        bool keyIncremented = CheckGopSize(encodedFrame.Type == FrameType.Key);
+						        bool keyIncremented = CheckGopSize(encodedFrame.Type == FrameType.VideoI);
 					
-						        if(encodedFrame.Type == FrameType.Key)
+						        if(encodedFrame.Type == FrameType.VideoI)
 						        {
 							        // When a key frame arrives, pending raw frames are discarded
 							        // because they are no longer needed to decode from the new
@@ -991,7 +991,7 @@ namespace Peldatro.FilePlayerEx
 							        // not wake for a frame that is gone.
 							        while(incomingVideoQueue.Count > 0)
 							        {
-								        if(incomingVideoQueue.Peek().Type == FrameType.None && 3 < incomingVideoQueue.Count)
+								        if(incomingVideoQueue.Peek().Type == FrameType.Unknown && 3 < incomingVideoQueue.Count)
 								        {
 									        break;
 								        }
@@ -1540,7 +1540,7 @@ namespace Peldatro.FilePlayerEx
 				}
 			}
 
-            if(frame.VideoFormat != StreamFormat.None)
+            if(frame.VideoFormat != StreamFormat.NONE)
             {
 				lock (videoDecoders)
 				{
@@ -1573,14 +1573,14 @@ namespace Peldatro.FilePlayerEx
 								}
 
 								if (frame.Frame_Ptr != IntPtr.Zero)
-									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.Key, ref decodedFrameSize);
+									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.VideoI, ref decodedFrameSize);
 								else
-									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.Content, frame.Frame_Length, frame.Type == FrameType.Key, ref decodedFrameSize);
+									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.Content, frame.Frame_Length, frame.Type == FrameType.VideoI, ref decodedFrameSize);
 							}
 
 							// A frame of type None goes to the decoder to keep its state, but it
 							// never produces a picture for display.
-							if (frame.Type == FrameType.None)
+							if (frame.Type == FrameType.Unknown)
 							{
 								return false;
 							}
@@ -1636,7 +1636,7 @@ namespace Peldatro.FilePlayerEx
 								{
 									// An extraordinary key frame longer than 1 byte gets one more
 									// attempt.
-									if (frame.Length > 1 && frame.Type == FrameType.Key && frame.isExtraordinary) //1 байт присутствует для слабокомпресированных фреймов
+									if (frame.Length > 1 && frame.Type == FrameType.VideoI && frame.isExtraordinary) //1 байт присутствует для слабокомпресированных фреймов
 									{
 									    continue;
 									}
@@ -1726,7 +1726,7 @@ namespace Peldatro.FilePlayerEx
 	    private bool DecodeAudioFrame(RawFrame encodedFrame, DecodedFrame decodedFrame)
 	    {
 		    int decodedFrameSize = 0;
-		    if(encodedFrame.AudioFormat != StreamFormat.None)
+		    if(encodedFrame.AudioFormat != StreamFormat.NONE)
 		    {
 			    IAudioDecoder audioDecoder = GetAudioDecoder(encodedFrame.WaveFormat, encodedFrame.AudioEncodeType, encodedFrame.AudioFormat, encodedFrame.AudioBitrate, encodedFrame.AudioCodecExtraData);
 				lastAudioFrame.fileName = encodedFrame.FileFullName;
@@ -2317,7 +2317,7 @@ namespace Peldatro.FilePlayerEx
                         resizerConverter = new IntelIPPImageResizerAndConverter();
                     // The converter is re-initialised on every call, because control size and
                     // source format can change between calls.
-                    resizerConverter.Init((Size)capturedVideoFrame.srcResolution, (Size)dstResolution, capturedVideoFrame.pixelFormat, CommonPixelFormat.BGR, IntelIPPImageResizerInterpolation.IPPI_INTER_LINEAR, 0.33333334f, 0.33333334f);
+                    resizerConverter.Init((Size)capturedVideoFrame.srcResolution, (Size)dstResolution, capturedVideoFrame.pixelFormat, CommonPixelFormat.BGR24, IntelIPPImageResizerInterpolation.Linear, 0.33333334f, 0.33333334f);
                     PlanarImage capturedPlanarImage = new PlanarImage(capturedVideoFrame.Content_Ptr, capturedVideoFrame.Content_Linesize);
                     IntPtr bgrImage = resizerConverter.ResizeAndConvert(capturedPlanarImage).Ptr[0];
 
@@ -2763,12 +2763,12 @@ namespace Peldatro.FilePlayerEx
 
 		    VideoConverterDescriptor descriptor = new VideoConverterDescriptor((VideoResolution)resolution.Clone(), srcPixelFormat);
 		    IntelIPPImageResizerAndConverter converter = new IntelIPPImageResizerAndConverter();
-            converter.Init((Size)descriptor.Resolution, (Size)descriptor.Resolution, srcPixelFormat, RGBDisplay.GetDisplayPixelFormat(videoAdapter), IntelIPPImageResizerInterpolation.IPPI_INTER_LINEAR, 0.33333334f, 0.33333334f);
+            converter.Init((Size)descriptor.Resolution, (Size)descriptor.Resolution, srcPixelFormat, RGBDisplay.GetDisplayPixelFormat(videoAdapter), IntelIPPImageResizerInterpolation.Linear, 0.33333334f, 0.33333334f);
 
             if (parentControl != null)
             {
                 Size pictureSize = BaseDisplay.CalculateBasePictureSize(resolution, parentControl.ClientSize.Width, parentControl.ClientSize.Height, IsImageCropEnabled);
-                converter.Init(converter.SrcSize, pictureSize, converter.SrcPixelFormat, converter.DstPixelFormat, IntelIPPImageResizerInterpolation.IPPI_INTER_LINEAR, 0.33333334f, 0.33333334f);
+                converter.Init(converter.SrcSize, pictureSize, converter.SrcPixelFormat, converter.DstPixelFormat, IntelIPPImageResizerInterpolation.Linear, 0.33333334f, 0.33333334f);
             }
 
             videoConverters.Add(descriptor, converter);
@@ -2878,7 +2878,7 @@ namespace Peldatro.FilePlayerEx
                     {
                         if (resizerConverter == null)
                             resizerConverter = new IntelIPPImageResizerAndConverter();
-                        resizerConverter.Init((Size)capturedVideoFrame.srcResolution, (Size)capturedVideoFrame.OverlayResolution, capturedVideoFrame.pixelFormat, CommonPixelFormat.BGR, IntelIPPImageResizerInterpolation.IPPI_INTER_LINEAR, 0.33333334f, 0.33333334f);
+                        resizerConverter.Init((Size)capturedVideoFrame.srcResolution, (Size)capturedVideoFrame.OverlayResolution, capturedVideoFrame.pixelFormat, CommonPixelFormat.BGR24, IntelIPPImageResizerInterpolation.Linear, 0.33333334f, 0.33333334f);
                         var outFrame = resizerConverter.ResizeAndConvert(new PlanarImage(capturedVideoFrame.Content_Ptr, capturedVideoFrame.Content_Linesize));
                         IntPtr bgrImage = outFrame.Ptr[0];
                         if (bgrImage != IntPtr.Zero)

@@ -392,27 +392,27 @@ namespace Peldatro.FilePlayerEx
 
       // Legend colours. Types not listed keep the default label colour. Manual shares the schedule
       // colour and Event shares the sensor colour.
-      recordTypeColor.Add(RecordType.Manual, lbScheduleRecType.BackColor);
-      recordTypeColor.Add(RecordType.Sensor, lbSensorRecType.BackColor);
-      recordTypeColor.Add(RecordType.MotionDetection, lbMotionDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.Permanent, lbScheduleRecType.BackColor);
+      recordTypeColor.Add(RecordType.Input, lbSensorRecType.BackColor);
+      recordTypeColor.Add(RecordType.VideoMotionDetected, lbMotionDetectorRecType.BackColor);
       recordTypeColor.Add(RecordType.Schedule, lbScheduleRecType.BackColor);
-      recordTypeColor.Add(RecordType.Event, lbSensorRecType.BackColor);
-      recordTypeColor.Add(RecordType.SensorAndMotionDetection, lbSensorAndDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AudioDetection, lbAudioDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmIn, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmOut, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmInEvent, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmOutEvent, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.Alarm, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmEvent, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmAndMotionDetection, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AudioDetectionHigh, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.DigitalInput, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.DigitalInputEvent, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.Io, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.IoEvent, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.IoHigh, lbOtherDetectorRecType.BackColor);
-      recordTypeColor.Add(RecordType.AlarmInHigh, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.PIRMotionDetected, lbSensorRecType.BackColor);
+      recordTypeColor.Add(RecordType.Sensor_Motion, lbSensorAndDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.AudioDetector, lbAudioDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.AdvancedMotionDetector, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.RegionEntrace, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.RegionExit, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.MotionTamper, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.LineCrossing, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.Loitering, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.Human, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.PeopleCountingIn, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.PeopleCountingOut, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.PeopleCountingSum, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.PeopleCountingCapacity, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.Face, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.NoFaceMask, lbOtherDetectorRecType.BackColor);
+      recordTypeColor.Add(RecordType.HighTemperatureDetector, lbOtherDetectorRecType.BackColor);
 
       ////filling lists of time label
       foreach (Control control in panGridMonth.Controls)
@@ -1228,7 +1228,7 @@ namespace Peldatro.FilePlayerEx
     {
       TimeIntervalLabel lb = (TimeIntervalLabel)sender;
       DateTime selectTime = (DateTime)lb.CurrentTime;
-      this.SelectDateTime(selectTime, PositionSeekType.Seek);
+      this.SelectDateTime(selectTime, PositionSeekType.KeyFrame);
     }
 
     /// <summary>
@@ -1688,7 +1688,7 @@ namespace Peldatro.FilePlayerEx
         && currentTime != this.framePresentController.PresentTime)
       {
         this.framePresentController.SetPresentTimeWithPaint(currentTime,
-          PositionSeekType.FramePosition);
+          PositionSeekType.KeyFrame);
       }
     }
 
@@ -2019,7 +2019,7 @@ namespace Peldatro.FilePlayerEx
     /// </summary>
     private void monoVideoPanel_Paint(object sender, PaintEventArgs e)
     {
-      if (this.framePresentController.PlayerStatus == VideoSource.PlayerStatus.Paused)
+      if (this.framePresentController.PlayerStatus == VideoSource.PlayerStatus.Pause)
       {
         PresentCurrent(0);
       }

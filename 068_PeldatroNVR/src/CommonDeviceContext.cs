@@ -172,7 +172,7 @@ namespace Peldatro.NVR
 				}
 			}
 		}
-		private ConStatus connectionStatus = ConStatus.KS_NotConnect;
+		private ConStatus connectionStatus = ConStatus.Undefined;
 
 		/// <summary>
 		/// Количество каналов устройства.
@@ -232,7 +232,7 @@ namespace Peldatro.NVR
 		{
 			SyncObject = new object();
 
-			ConnectionStatus = ConStatus.KS_NotConnectToTheHost;
+			ConnectionStatus = ConStatus.ConnectionError;
 
 			NetworkSettings = new NVRNetworkSettings { conString = (ConString)conString.Clone() };
 			SysOptions = new SysOptions();
@@ -256,8 +256,8 @@ namespace Peldatro.NVR
 
 				if (newConString != NetworkSettings.conString)
 				{
-					if (ConnectionStatus == ConStatus.KS_ConnectSuccess || ConnectionStatus == ConStatus.KS_Reconnection
-						|| ConnectionStatus == ConStatus.Connecting || ConnectionStatus == ConStatus.KS_ConnectToTheHost)
+					if (ConnectionStatus == ConStatus.Connected || ConnectionStatus == ConStatus.Reconnect
+						|| ConnectionStatus == ConStatus.Connecting || ConnectionStatus == ConStatus.VideoLost)
 						Disconnect();
 					NVRProvider.ResetChannelConnectParams(NetworkSettings.conString, newConString);
 
@@ -349,7 +349,7 @@ namespace Peldatro.NVR
 		public virtual void Disconnect(int channel = -1)
 		{
 			OnDeviceDisconnect(channel);
-			ConnectionStatus = ConStatus.KS_NotConnectToTheHost;
+			ConnectionStatus = ConStatus.ConnectionError;
 			if (NetworkSettings != null)
 			{
 				NetworkSettings.infoFilled = false;

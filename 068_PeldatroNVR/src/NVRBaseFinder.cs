@@ -12,7 +12,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Core.Network;
 using Peldatro.Net;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.TypeLoader;
 
 namespace Peldatro.NVR
 {

@@ -22,7 +22,7 @@ namespace Peldatro.NVR
 		#region Constructors
 		public NVRSearchInfo()
 		{
-			Series = CamType.DVR;
+			Series = CamType.NVR;
 		}
 		#endregion
 

@@ -1,5 +1,3 @@
-using VideoSource;
-
 namespace Peldatro.AudioVideoFormats
 {
    /// <summary>
@@ -17,17 +15,18 @@ namespace Peldatro.AudioVideoFormats
       public const int AUDIO_MP3_FORMATTAG  = 0x55;
       public const int AUDIO_AAC_FORMATTAG  = 0xFF;
 
-      public static int FOURCC_XVID = ToolsClass.MmioStringToFOURCC("XVID", 0);
-      public static int FOURCC_H264 = ToolsClass.MmioStringToFOURCC("H264", 0);
+      public static int FOURCC_XVID = FourCC.MmioStringToFOURCC("XVID", 0);
+      public static int FOURCC_H264 = FourCC.MmioStringToFOURCC("H264", 0);
       /// <summary>
       /// The field is named H265 but the code built is from "HEVC", so streams must be matched on
       /// that string.
       /// </summary>
-      public static int FOURCC_H265 = ToolsClass.MmioStringToFOURCC("HEVC", 0);
-      public static int FOURCC_MJPG = ToolsClass.MmioStringToFOURCC("MJPG", 0);
-      public static int FOURCC_JPEG = ToolsClass.MmioStringToFOURCC("JPEG", 0);
-      public static int FOURCC_WMV1 = ToolsClass.MmioStringToFOURCC("WMV1", 0);
-      public static int FOURCC_WVC1 = ToolsClass.MmioStringToFOURCC("WVC1", 0);
-      public static int FOURCC_H263 = ToolsClass.MmioStringToFOURCC("H263", 0);
+      public static int FOURCC_H265 = FourCC.MmioStringToFOURCC("HEVC", 0);
+      public static int FOURCC_FMP4 = FourCC.MmioStringToFOURCC("FMP4", 0);
+      public static int FOURCC_MJPG = FourCC.MmioStringToFOURCC("MJPG", 0);
+      public static int FOURCC_JPEG = FourCC.MmioStringToFOURCC("JPEG", 0);
+      public static int FOURCC_WMV1 = FourCC.MmioStringToFOURCC("WMV1", 0);
+      public static int FOURCC_WVC1 = FourCC.MmioStringToFOURCC("WVC1", 0);
+      public static int FOURCC_H263 = FourCC.MmioStringToFOURCC("H263", 0);
    }
 }

@@ -45,7 +45,7 @@ namespace Peldatro.Player
         /// </summary>
         protected Control parentControl;
         protected IntPtr parentWindowHandle = IntPtr.Zero;
-        protected PlayerStatus _status = PlayerStatus.Stopped;
+        protected PlayerStatus _status = PlayerStatus.Stop;
         
         protected uint pictureOffsetRight;
         protected uint pictureOffsetBottom;
@@ -281,12 +281,12 @@ namespace Peldatro.Player
 				if ((bool)isDisposed)
 					return;
 			}
-			_status = PlayerStatus.Playing;
+			_status = PlayerStatus.Play;
 		}
 
 		public virtual void Stop()
 		{
-            _status = PlayerStatus.Stopped;
+            _status = PlayerStatus.Stop;
 		}
 
         public virtual void Pause()
@@ -296,7 +296,7 @@ namespace Peldatro.Player
 				if ((bool)isDisposed)
 					return;
 			}
-			_status = PlayerStatus.Paused;
+			_status = PlayerStatus.Pause;
 		}
 
         public virtual void Resume()
@@ -366,7 +366,7 @@ namespace Peldatro.Player
 					throw new ParentControlInvokeException(handle == IntPtr.Zero ? "disconnect" : "connect", ex);
 				}
 			}
-			return HHERR_CODE.HHERR_CODE_SUCCESS;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 
 		protected virtual void SetPlayWndInvoke(IntPtr handle)
@@ -767,7 +767,7 @@ namespace Peldatro.Player
 			// Teardown order is stop playback, detach from the window, notify PlayerEndDisposing
 			// subscribers, then free the title helper. Subscribers therefore see the player
 			// stopped and detached.
-			if (_status != PlayerStatus.Stopped)
+			if (_status != PlayerStatus.Stop)
 			{
 				Stop();
 			}

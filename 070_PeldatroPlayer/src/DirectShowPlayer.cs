@@ -459,20 +459,20 @@ namespace Peldatro.Player
             if (frame.IsAudio)
                 frameType = "A";
             else
-                if (frame.Type == FrameType.I)
+                if (frame.Type == FrameType.VideoI)
                     frameType = "I";
                 else
-                    if (frame.Type == FrameType.P)
+                    if (frame.Type == FrameType.VideoP)
                         frameType = "P";
                     else
-                        if (frame.Type == FrameType.B)
+                        if (frame.Type == FrameType.VideoB)
                             frameType = "B";
                         else
-                            if (frame.Type == FrameType.S)
+                            if (frame.Type == FrameType.VideoS)
                                 frameType = "S";
 
             #region Put frame into the queue
-            if (frame.Type == FrameType.I)
+            if (frame.Type == FrameType.VideoI)
                 isIFrameRecieved = true;
             if (!isIFrameRecieved)
                 return;
@@ -482,7 +482,7 @@ namespace Peldatro.Player
             {
                 ClearFrameQueue();
 
-                if (!isIFrameRecieved && frame.Type != FrameType.I)
+                if (!isIFrameRecieved && frame.Type != FrameType.VideoI)
                     return;
 
                 isIFrameRecieved = true;
@@ -575,7 +575,7 @@ namespace Peldatro.Player
             graphWindowConnected = false;
 
             commandEvent.Set();
-            return HHERR_CODE.HHERR_NO;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Peldatro.Player
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         
-        private ImageCrop imageMode = ImageCrop.ACTIVE_FRAME;
+        private ImageCrop imageMode = ImageCrop.Crop;
         private SizeF defaultScale;
         private bool isResetVideoDecoderNeed;
         protected Size prevParentControlSize = new Size(0, 0);
@@ -155,7 +155,7 @@ namespace Peldatro.Player
                 if (value != base.IsImageCropEnabled)
                 {
                     isImageCropEnabled = value;
-                    ImageMode = value ? ImageCrop.ACTIVE_FRAME : ImageCrop.WHOLE_FRAME;
+                    ImageMode = value ? ImageCrop.Crop : ImageCrop.Field;
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace Peldatro.Player
                 if (value != imageMode)
                 {
                     imageMode = value;
-                    isImageCropEnabled = value == ImageCrop.ACTIVE_FRAME;
+                    isImageCropEnabled = value == ImageCrop.Crop;
                     if (parentControl != null)
                     {
                         try
@@ -285,7 +285,7 @@ namespace Peldatro.Player
                         // The resizer takes its source size from SetSrcSizeForResizer when one was
                         // given, otherwise from the stream resolution.
                         imageResizerAndConverter.Init(srcSizeForResizer.IsEmpty ? (Size)resolution : srcSizeForResizer, dstSize,
-                            CommonPixelFormat.RGBA, CommonPixelFormat.RGBA, IntelIPPImageResizerInterpolation.LINEAR, (float)(1.0 / 3.0),
+                            CommonPixelFormat.RGBA32, CommonPixelFormat.RGBA32, IntelIPPImageResizerInterpolation.Linear, (float)(1.0 / 3.0),
                             (float)(1.0 / 3.0), 2);
                     }
                 }
@@ -693,7 +693,7 @@ namespace Peldatro.Player
             {
                 playerId = conParams.ip + ":ch" + conParams.channel;
                 this.imageMode = imageMode;
-                isImageCropEnabled = imageMode == ImageCrop.ACTIVE_FRAME;
+                isImageCropEnabled = imageMode == ImageCrop.Crop;
                 this.conParams = (ConString)conParams.Clone();
                 if (streamInfo == null || streamInfo.Resolution == null)
                 {
@@ -765,7 +765,7 @@ namespace Peldatro.Player
         public GroundPlayer(ConString conParams, StreamInfo streamInfo, bool isAudioOn, bool IsImageCropEnabled = false,
             IAMTextOverlay textOverlay = null, bool isDecoderNeed = true, bool isScrollMouseEventNeed = true, 
             bool isGopGroupSizeControlled = false)
-            : this(conParams, streamInfo, isAudioOn, IsImageCropEnabled ? ImageCrop.ACTIVE_FRAME : ImageCrop.WHOLE_FRAME,
+            : this(conParams, streamInfo, isAudioOn, IsImageCropEnabled ? ImageCrop.Crop : ImageCrop.Field,
                   textOverlay, isDecoderNeed, isScrollMouseEventNeed, isGopGroupSizeControlled)
         {
         }
@@ -1102,7 +1102,7 @@ namespace Peldatro.Player
                 return;
             }
 
-            if (_status != PlayerStatus.TIME_ADVANCE)
+            if (_status != PlayerStatus.Play)
             {
                 return;
             }
@@ -1116,11 +1116,11 @@ namespace Peldatro.Player
             // Learns a reference GOP length and frame duration from the stream; neither value
             // changes once it is set. gopGroupCalculator[0] counts the frames of the current
             // group, and [1] and [2] hold the two groups before it.
-            if (frame.VideoFormat == StreamFormat.H264_BFRAME || frame.Type == FrameType.VIDEOI || frame.Type == FrameType.VIDEOP)
+            if (frame.VideoFormat == StreamFormat.H264_BFRAME || frame.Type == FrameType.VideoI || frame.Type == FrameType.VideoP)
             {
                 if (referenceGopGroupSize == 0)
                 {
-                    if (frame.Type == FrameType.VIDEOI)
+                    if (frame.Type == FrameType.VideoI)
                     {
                         // At a key frame, [0] holds the group just finished. Three equal non-zero
                         // counts, e.g. 25, 25, 25, become the reference. Otherwise the history
@@ -1182,7 +1182,7 @@ namespace Peldatro.Player
                 }
             }
 
-            bool isSkippableFrameType = frame.Type != FrameType.VIDEOI && frame.Type != FrameType.INFO &&
+            bool isSkippableFrameType = frame.Type != FrameType.VideoI && frame.Type != FrameType.VideoHead &&
                 frame.Type != FrameType.ONLYREFERENCEDVIDEOB;
             bool isSkippableFrameFormat = frame.VideoFormat != StreamFormat.H264_BFRAME;
             if (videoDecoder != null)
@@ -1198,7 +1198,7 @@ namespace Peldatro.Player
                 isIncomingQueueEmptyAfterClear = false;
             }
 
-            if (frame.IsVideo  || frame.Type == FrameType.INFO || frame.Type == FrameType.ONLYREFERENCEDVIDEOB)
+            if (frame.IsVideo  || frame.Type == FrameType.VideoHead || frame.Type == FrameType.ONLYREFERENCEDVIDEOB)
             {
                 // The event works as a try-lock shared with Start. If it is not free within 40 ms
                 // the video frame is dropped. Audio waits only 5 ms below.
@@ -1342,7 +1342,7 @@ namespace Peldatro.Player
 
                         // INFO frames are neither counted as removed nor recycled. The last one
                         // seen is put back at the tail after the loop.
-                        if (removableVideoFrame.Type != FrameType.INFO)
+                        if (removableVideoFrame.Type != FrameType.VideoHead)
                         {
                             SetVacantIncomingVideoFrame(removableVideoFrame);
                             removedFrames++;
@@ -1357,7 +1357,7 @@ namespace Peldatro.Player
                         // below adds one back for the re-queued INFO frame.
                         incomingVideoSemaphore.WaitOne(0, false);
 
-                        if (removableVideoFrame.Type == FrameType.VIDEOI && removedFrames >= removableFrameCount)
+                        if (removableVideoFrame.Type == FrameType.VideoI && removedFrames >= removableFrameCount)
                         {
                             break;
                         }
@@ -1520,7 +1520,7 @@ namespace Peldatro.Player
                         // new resolution an HI264 decoder is rebuilt; any other decoder is only
                         // reset. Either way the decoder restarts, so a pending reset request is
                         // cleared.
-                        if (incomingVideoFrame != null && incomingVideoFrame.Type == FrameType.INFO)
+                        if (incomingVideoFrame != null && incomingVideoFrame.Type == FrameType.VideoHead)
                         {
                             bool isResolutionChanged = resolution != streamInfo.Resolution;
                             lock (videoDecoderLock)
@@ -1568,12 +1568,12 @@ namespace Peldatro.Player
                             // Until a key frame has been seen since the last clear, non-key frames
                             // keep frameSize 0 and are not decoded. ONLYREFERENCEDVIDEOB frames
                             // pass regardless.
-                            if (isIntraFrameReceived || incomingVideoFrame.Type == FrameType.VIDEOI ||
+                            if (isIntraFrameReceived || incomingVideoFrame.Type == FrameType.VideoI ||
                                 incomingVideoFrame.Type == FrameType.ONLYREFERENCEDVIDEOB)
                             {
                                 FrameType frameType = incomingVideoFrame.Type;
                                 frameSize = incomingVideoFrame.Length;
-                                if (frameType == FrameType.VIDEOI)
+                                if (frameType == FrameType.VideoI)
                                 {
                                     isIntraFrameReceived = true;
                                 }
@@ -1591,7 +1591,7 @@ namespace Peldatro.Player
                                     // the last key frame, that key frame included.
                                     if (isGopGroupSizeControlled && referenceGopGroupSize > 0 && referenceVideoFrameDuration > 0)
                                     {
-                                        if (incomingVideoFrame.Type == FrameType.VIDEOI)
+                                        if (incomingVideoFrame.Type == FrameType.VideoI)
                                         {
                                             // A key frame that ends a group shorter than the
                                             // reference, e.g. 20 frames against 25, requests a
@@ -1632,7 +1632,7 @@ namespace Peldatro.Player
                                     // and clears the request before it is decoded.
                                     if (isResetVideoDecoderNeed)
                                     {
-                                        if (incomingVideoFrame.Type == FrameType.VIDEOI)
+                                        if (incomingVideoFrame.Type == FrameType.VideoI)
                                         {
                                             if (videoDecoder != null)
                                             {
@@ -1655,7 +1655,7 @@ namespace Peldatro.Player
                                     if (videoDecoder != null)
                                     {
                                         framePtr = videoDecoder.DecodeFrameToPtr(incomingVideoFrame.ContentPtr,
-                                            frameSize, incomingVideoFrame.Type == FrameType.VIDEOI, ref lenDec);
+                                            frameSize, incomingVideoFrame.Type == FrameType.VideoI, ref lenDec);
                                     }
                                 }
 

@@ -87,8 +87,8 @@ namespace Peldatro.Player
     /// </summary>
     /// <param name="handle">(WPF) описатель (handle) окна родительской формы</param>
     /// <returns>
-    /// <para>- <see cref="HHERR_CODE.HHE_OK"/> — Успешное выполнение</para>
-    /// <para>-<see cref="HHERR_CODE.HHE_CMD_INVALID_PARAM"/> — Неверный параметр</para>
+    /// <para>- <see cref="HHERR_CODE.HHERR_NOERROR"/> — Успешное выполнение</para>
+    /// <para>-<see cref="HHERR_CODE.ERR_SDK_PARAM"/> — Неверный параметр</para>
     /// </returns>
     HHERR_CODE SetPlayWnd(IntPtr handle);
 

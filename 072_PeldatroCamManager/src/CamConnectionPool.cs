@@ -354,7 +354,7 @@ namespace Peldatro.CamManager
                 OnDisconnectStateChanged(true);
                 foreach (CamConnection con in connectionList)
                 {
-                    if (con.Status != ConStatus.disconnected)
+                    if (con.Status != ConStatus.Disconnected)
                     {
                         try
                         {
@@ -947,7 +947,7 @@ namespace Peldatro.CamManager
                 {
                     if (con.Camera.ActionOnPTZEvent == null)
                         con.Camera.ActionOnPTZEvent = new PTZAction();
-                    con.Camera.ActionOnPTZEvent.GoToIfAlarmType = (info["GoToIfAlarmType"] == DBNull.Value || ((string)info["GoToIfAlarmType"]) == "") ? PresetTour.Non : (PresetTour)Enum.Parse(typeof(PresetTour), (string)info["GoToIfAlarmType"]);
+                    con.Camera.ActionOnPTZEvent.GoToIfAlarmType = (info["GoToIfAlarmType"] == DBNull.Value || ((string)info["GoToIfAlarmType"]) == "") ? PresetTour.NULL : (PresetTour)Enum.Parse(typeof(PresetTour), (string)info["GoToIfAlarmType"]);
                 }
                 if (info.Table.Columns.Contains("PauseIfTourStoped"))
                 {

@@ -24,13 +24,13 @@ namespace Peldatro.CamManager
 
         public static VideoSource.CamType GetCamTypeByModel(string model)
         {
-            VideoSource.CamType res = VideoSource.CamType.Unknow;
-            if (Peldatro.BDSeries.Camera.IsBDSeriesModel(model)) res = VideoSource.CamType.BSeriesBD;
+            VideoSource.CamType res = VideoSource.CamType.Unknown;
+            if (Peldatro.BDSeries.Camera.IsBDSeriesModel(model)) res = VideoSource.CamType.BDSeries;
             else if (BCamModels.IsBSeriesModel(model)) res = VideoSource.CamType.BSeries;
             else if (Peldatro.NSeries.Camera.IsNSeriesModel(model)) res = VideoSource.CamType.NSeries;
             else if (Peldatro.NVR.NVRProvider.IsNVRModel(model)) res = VideoSource.CamType.NVR;
             else if (Peldatro.BSSeries.Camera.IsBSSeriesModel(model)) res = VideoSource.CamType.BSSeries;
-            else if (Peldatro.SVSeries.Camera.IsSVSeriesModel(model)) res = VideoSource.CamType.SVSeries;
+            else if (Peldatro.SVSeries.Camera.IsSVSeriesModel(model)) res = VideoSource.CamType.Peldatro_SV_SERIES;
             return res;
         }
 
@@ -47,7 +47,7 @@ namespace Peldatro.CamManager
                     res = new NSeries.Camera(camModel);
                     res.conString = conString;
                     break;
-                case VideoSource.CamType.BSeriesBD:
+                case VideoSource.CamType.BDSeries:
                     res = new BDSeries.Camera(camModel);
                     res.conString = conString;
                     if (UseEptzJointElementCacheForBD && res.isEPTZSupported &&
@@ -65,7 +65,7 @@ namespace Peldatro.CamManager
                     res.conString = conString;
                     res.CamModel = camModel;
                     break;
-                case VideoSource.CamType.SVSeries:
+                case VideoSource.CamType.Peldatro_SV_SERIES:
                     res = new Peldatro.SVSeries.Camera(camModel);
                     res.conString = conString;
                     break;
@@ -82,7 +82,7 @@ namespace Peldatro.CamManager
                         }
                     }
                     break;
-                case VideoSource.CamType.SMSeries:
+                case VideoSource.CamType.SM_Series:
                     res = CreateDeviceFromAssembly("Peldatro.SMSeries.DeviceSM", conString, camModel);
                     break;
                 case VideoSource.CamType.RKSeries:
@@ -112,7 +112,7 @@ namespace Peldatro.CamManager
                         res = cam = new NSeries.Camera(deviceInfo);
                         return cam;
                     }
-                case VideoSource.CamType.BSeriesBD:
+                case VideoSource.CamType.BDSeries:
                     {
                         BDSeries.Camera cam;
                         res = cam = new BDSeries.Camera(deviceInfo);
@@ -130,13 +130,13 @@ namespace Peldatro.CamManager
                         res = cam = Peldatro.NVR.NVRProvider.CreateNvr(deviceInfo);
                         return cam;
                     }
-                case VideoSource.CamType.SVSeries:
+                case VideoSource.CamType.Peldatro_SV_SERIES:
                     {
                         Peldatro.SVSeries.Camera cam;
                         res = cam = new Peldatro.SVSeries.Camera(deviceInfo);
                         return cam;
                     }
-                case VideoSource.CamType.SMSeries:
+                case VideoSource.CamType.SM_Series:
                     return CreateDeviceFromAssembly("Peldatro.SMSeries.DeviceSM", deviceInfo);
                 case VideoSource.CamType.RKSeries:
                     return CreateDeviceFromAssembly("Peldatro.RKSeries.DeviceRK", deviceInfo);

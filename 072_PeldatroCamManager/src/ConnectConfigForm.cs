@@ -79,9 +79,9 @@ namespace Peldatro.CamManager
 			// the IP/URL visibility to the box's current state.
 			cbEnterURL_CheckedChanged(this.cbEnterURL, null);
 
-      if (this.camera.type == CamType.ONLINE_B900 ||
-        this.camera.type == CamType.ONLINE_BD_1 ||
-        this.camera.type == CamType.ONLINE_SD_20)
+      if (this.camera.type == CamType.NSeries ||
+        this.camera.type == CamType.BDSeries ||
+        this.camera.type == CamType.BSSeries)
 			{
         this.tbDataPort.Enabled = false;
         this.tbWebPort.Enabled = false;
@@ -91,25 +91,25 @@ namespace Peldatro.CamManager
         // multicast and DDNS settings.
         this.tabCNetConfig.TabPages.RemoveAt(1);
         this.gbProtocol.Enabled = false;
-        if (this.camera.status == ConStatus.ONLINE)
+        if (this.camera.status == ConStatus.Connected)
         {
           // N13100 and N13100W are excluded from the detector port; the same test guards the load
           // in InitFormComponents.
-          if ((this.camera.type == CamType.ONLINE_B900 && this.camera.CamModel != "N13100" && camera.CamModel != "N13100W") ||
-            this.camera.type == CamType.ONLINE_BD_1)
+          if ((this.camera.type == CamType.NSeries && this.camera.CamModel != "N13100" && camera.CamModel != "N13100W") ||
+            this.camera.type == CamType.BDSeries)
           {
-            if (this.camera.type == CamType.ONLINE_B900 && ((Peldatro.NSeries.Camera)camera).cameraTypeSpecificParameters != null)
+            if (this.camera.type == CamType.NSeries && ((Peldatro.NSeries.Camera)camera).cameraTypeSpecificParameters != null)
             {
               gbDetector.Enabled = true;
             }
-            if (this.camera.type == CamType.ONLINE_BD_1 && ((Peldatro.BDSeries.Camera)camera).cameraTypeSpecificParameters != null)
+            if (this.camera.type == CamType.BDSeries && ((Peldatro.BDSeries.Camera)camera).cameraTypeSpecificParameters != null)
             {
               gbDetector.Enabled = true;
             }
           }
         }
       }
-      if (this.camera.type == CamType.ONLINE_SD_20)
+      if (this.camera.type == CamType.BSSeries)
       {
         this.gbNetworkAdvance.Enabled = false;
         this.tbDeviceName.Enabled = false;
@@ -163,7 +163,7 @@ namespace Peldatro.CamManager
         }
 
 				// The data port is loaded and saved only for ONLINE_B1000.
-				if (camera.type == CamType.ONLINE_B1000)
+				if (camera.type == CamType.BSeries)
 				{
 					this.tbDataPort.Text = opt.Port.ToString();
 				}
@@ -176,14 +176,14 @@ namespace Peldatro.CamManager
         this.tbDeviceName.Enabled = false;
 			}
 
-      if (camera.type == CamType.ONLINE_B900 && camera.CamModel != "N13100" && camera.CamModel != "N13100W" ||
-        this.camera.type == CamType.ONLINE_BD_1)
+      if (camera.type == CamType.NSeries && camera.CamModel != "N13100" && camera.CamModel != "N13100W" ||
+        this.camera.type == CamType.BDSeries)
       {
-        if (camera.type == CamType.ONLINE_B900 && ((Peldatro.NSeries.Camera)camera).cameraTypeSpecificParameters != null)
+        if (camera.type == CamType.NSeries && ((Peldatro.NSeries.Camera)camera).cameraTypeSpecificParameters != null)
         {          
           this.tbDetectorPort.Text = ((Peldatro.NSeries.Camera)camera).cameraTypeSpecificParameters.detectorPort.ToString();
         }
-        if (camera.type == CamType.ONLINE_BD_1 && ((Peldatro.BDSeries.Camera)camera).cameraTypeSpecificParameters != null)
+        if (camera.type == CamType.BDSeries && ((Peldatro.BDSeries.Camera)camera).cameraTypeSpecificParameters != null)
         {         
           this.tbDetectorPort.Text = ((Peldatro.BDSeries.Camera)camera).cameraTypeSpecificParameters.detectorPort.ToString();
         }
@@ -301,7 +301,7 @@ namespace Peldatro.CamManager
 
 					opt.IP = this.ipDeviceIp.Text;
 
-					if (camera.type == CamType.ONLINE_B1000)
+					if (camera.type == CamType.BSeries)
 					{
 						failed = testInt(tbDataPort.Text, out port);
 						if (failed)

@@ -56,7 +56,7 @@ public class CamConnection
             {
                 return camera.status;
             }
-            return ConStatus.Unknown;
+            return ConStatus.Undefined;
         }
     }
 
@@ -269,7 +269,7 @@ public class CamConnection
                         Param = CreateCamInfo(device)
                     });
                     break;
-                case ConStatus.Reconnecting:
+                case ConStatus.Reconnect:
                     AppEvents.OnAppEvent(new Event(EventMessage.CamReconnect, EventType.Error, EventName.CamReconnect)
                     {
                         Param = CreateCamInfo(device)
@@ -281,7 +281,7 @@ public class CamConnection
                         Param = CreateCamInfo(device)
                     });
                     break;
-                case ConStatus.VideoStreamError:
+                case ConStatus.Error:
                     AppEvents.OnAppEvent(new Event(AppendStatusNote(EventMessage.GetVideoStreamErr, device), EventType.Error, EventName.CamConnectionErr)
                     {
                         Param = CreateCamInfo(device)

@@ -13,7 +13,6 @@ using VideoSource;
 using System.Timers;
 using Peldatro.DeviceStreamReceptionInterface;
 using System.Net.NetworkInformation;
-using Peldatro.Dispose;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.StreamInterface;
 
@@ -72,7 +71,7 @@ namespace Peldatro.CameraStream
         /// <summary>
         /// Тип устройства
         /// </summary>
-        protected CamType deviceType = CamType.NoNVR;
+        protected CamType deviceType = CamType.Unknown;
 
         /// <summary>
         /// Событие остановки потока

@@ -159,7 +159,7 @@ namespace Peldatro.CameraStream
 
         /// <summary> Тип камеры. Необходим службе, обеспечивающей приём потоков, для правильной трактовки проприетарных служебных сообщений.
         /// </summary>
-        protected CamType camType = CamType.Undef;
+        protected CamType camType = CamType.Unknown;
 
         /// <summary> Строка подключения к камере, возможно, не задана.
         /// </summary>
@@ -825,16 +825,16 @@ namespace Peldatro.CameraStream
                 {
                     switch (frame.Type)
                     {
-                        case FrameType.VIDEO_I:
-                        case FrameType.VIDEO_P:
-                        case FrameType.VIDEO_B:
+                        case FrameType.VideoI:
+                        case FrameType.VideoP:
+                        case FrameType.VideoB:
                         case FrameType.JPEG:
                             this.streamInfo.VideoFrameCount++;
                             this.streamInfo.ByteCount += (uint)frame.Length;
                             break;
-                        case FrameType.AUDIO:
+                        case FrameType.Audio:
                             this.streamInfo.AudioFrameCount++;
-                            this.streamInfo.AudioFrameLength = (uint)frame.Length;
+                            this.streamInfo.AudioFrameLength = frame.Length;
                             break;
                     }
                 }

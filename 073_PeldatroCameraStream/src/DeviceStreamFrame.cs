@@ -225,9 +225,9 @@ namespace Peldatro.CameraStream
         {
             get
             {
-                return type == Peldatro.AudioVideoFormats.FrameType.VideoIFrame ||
-                type == Peldatro.AudioVideoFormats.FrameType.VideoPFrame ||
-                type == Peldatro.AudioVideoFormats.FrameType.VideoBFrame ||
+                return type == Peldatro.AudioVideoFormats.FrameType.VideoI ||
+                type == Peldatro.AudioVideoFormats.FrameType.VideoP ||
+                type == Peldatro.AudioVideoFormats.FrameType.VideoB ||
                 type == Peldatro.AudioVideoFormats.FrameType.VideoRAWIFrame ||
                 type == Peldatro.AudioVideoFormats.FrameType.VideoRAWPFrame;
             }

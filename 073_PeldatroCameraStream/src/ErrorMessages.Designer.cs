@@ -230,6 +230,18 @@ namespace Peldatro.CameraStream {
             }
         }
         
+        internal static string MotionDetectorPacketParseException {
+            get {
+                return ResourceManager.GetString("MotionDetectorPacketParseException", resourceCulture);
+            }
+        }
+        
+        internal static string MotionDetectorStreamCreatingException {
+            get {
+                return ResourceManager.GetString("MotionDetectorStreamCreatingException", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Не удалость сериализовать объект для передачи в виде массива - {0}..
         /// </summary>

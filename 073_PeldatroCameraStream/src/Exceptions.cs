@@ -62,6 +62,8 @@ namespace Peldatro.CameraStream
     [Serializable]
     public class DeviceStreamConnectionException : BaseApplicationException
     {
+        public DeviceStreamConnectionException(ConString connParams, Exception inner) : base(string.Format(ErrorMessages.DeviceStreamConnectionException, connParams != null ? connParams.ip : ""), inner) { }
+
         #region ISerializable Members
 
         /// <summary>

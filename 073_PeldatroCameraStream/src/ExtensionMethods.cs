@@ -1,5 +1,6 @@
 namespace Peldatro.CameraStream
 {
+    using Peldatro.AudioVideoFormats;
     using VideoSource;
 
     public static class ExtensionMethods
@@ -11,12 +12,12 @@ namespace Peldatro.CameraStream
         {
             switch (format)
             {
-                case StreamFormat.MPEG4: return ToolsClass.MmioStringToFOURCC("H263", 0);
-                case StreamFormat.H264: return ToolsClass.MmioStringToFOURCC("H264", 0);
-                case StreamFormat.MJPEG: return ToolsClass.MmioStringToFOURCC("JPEG", 0);
-                case StreamFormat.DIVX: return ToolsClass.MmioStringToFOURCC("XVID", 0);
-                case StreamFormat.WMV1: return ToolsClass.MmioStringToFOURCC("WMV1", 0);
-                case StreamFormat.MP43: return ToolsClass.MmioStringToFOURCC("WVC1", 0);
+                case StreamFormat.H263: return AudioVideoFormats.FourCC.MmioStringToFOURCC("H263", 0);
+                case StreamFormat.H264: return AudioVideoFormats.FourCC.MmioStringToFOURCC("H264", 0);
+                case StreamFormat.MJPEG: return AudioVideoFormats.FourCC.MmioStringToFOURCC("JPEG", 0);
+                case StreamFormat.MPEG4: return AudioVideoFormats.FourCC.MmioStringToFOURCC("XVID", 0);
+                case StreamFormat.WMV1: return AudioVideoFormats.FourCC.MmioStringToFOURCC("WMV1", 0);
+                case StreamFormat.WVC1: return AudioVideoFormats.FourCC.MmioStringToFOURCC("WVC1", 0);
                 default: return -1;
             }
         }

@@ -1,4 +1,5 @@
 using Peldatro.AudioVideoFormats;
+using VideoSource;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,12 +89,12 @@ namespace Peldatro.CameraStream
 
             switch (format)
             {
-                case StreamFormat.MJpeg:
+                case StreamFormat.MJPEG:
                     RegisterIntraFrame(frameLength);
                     break;
                 case StreamFormat.H264:
-                case StreamFormat.MPeg4:
-                case StreamFormat.Heve:
+                case StreamFormat.MPEG4:
+                case StreamFormat.H265:
                     RegisterIntraAndPredictedFrame(type, frameLength);
                     break;
                 default:
@@ -116,7 +117,7 @@ namespace Peldatro.CameraStream
         /// <exception cref="ArgumentException"/>
         private void CheckChangedFormat(StreamFormat format)
         {
-            if (_format == StreamFormat.Undefined)
+            if (_format == StreamFormat.NONE)
             {
                 _format = format;
 
@@ -152,7 +153,7 @@ namespace Peldatro.CameraStream
         /// <param name="length">Длина фрейма.</param>
         private void RegisterIntraAndPredictedFrame(FrameType type, uint length)
         {
-            if (type == FrameType.I)
+            if (type == FrameType.VideoI)
             {
                 if (_currentGopGovSize > 0)
                     AddSizeToQueue(_currentGopGovSize);

@@ -1,4 +1,5 @@
 using Peldatro.DeviceStreamReceptionInterface;
+using VideoSource;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
@@ -19,11 +20,11 @@ namespace Peldatro.CameraStream
         static ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Тип устройства. Всегда возвращает <see cref="DeviceStreamType.PirDetector"/>
+        /// Тип устройства. Всегда возвращает <see cref="DeviceStreamType.PirDetection"/>
         /// </summary>
         public override DeviceStreamType DetectorType
         {
-            get { return DeviceStreamType.PirDetector; }
+            get { return DeviceStreamType.PirDetection; }
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Peldatro.CameraStream
 		{ 
 			get
 			{
-				if (IsVideo && VideoFormat != StreamFormat.SUNRISE_NONE)
+				if (IsVideo && VideoFormat != StreamFormat.NONE)
 				{
 					if (VideoFormat == StreamFormat.SUNRISE_AVC_PSEUDOMJPEG)
 						return type;
@@ -34,7 +34,7 @@ namespace Peldatro.CameraStream
 					return Peldatro.AudioVideoFormats.Video.GetFrameType(VideoFormat, content, length);
 				}
 				else if (IsAudio)
-					return FrameType.AUDIO;
+					return FrameType.Audio;
 				return type;
 			} 
 			set { base.Type = value; } 
@@ -61,7 +61,7 @@ namespace Peldatro.CameraStream
 		public StreamFrame()
 			: base()
 		{
-			VideoFormat = StreamFormat.SUNRISE_NONE;
+			VideoFormat = StreamFormat.NONE;
 		}
 
 		/// <summary>
@@ -318,7 +318,7 @@ namespace Peldatro.CameraStream
 		{
 			this.length = this.frameLength = 0;
 			this.frameType = "";
-			this.type = FrameType.NONE;
+			this.type = FrameType.Unknown;
 		}
 
 		#region --------------------- Методы копирования и освобождения ---------------------

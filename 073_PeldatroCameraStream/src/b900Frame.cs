@@ -2,6 +2,7 @@ namespace Peldatro.CameraStream
 {
     using System;
     using System.Collections.Generic;
+    using Peldatro.AudioVideoFormats;
     using VideoSource;
     using System.Runtime.InteropServices;
 
@@ -35,8 +36,8 @@ namespace Peldatro.CameraStream
                 switch (this.streamFlag)
                 {
                     case 0x0D: return FrameType.Audio;
-                    case 0x0E: return FrameType.Video_I;
-                    case 0x0B: return FrameType.Video_P;
+                    case 0x0E: return FrameType.VideoI;
+                    case 0x0B: return FrameType.VideoP;
                     default: return FrameType.Unknown;
                 }
             }
@@ -57,9 +58,7 @@ namespace Peldatro.CameraStream
                     int size = Marshal.SizeOf(typeof(HHAV_INFO));
                     if (trg.pHHAV_INFO == IntPtr.Zero)
                         trg.pHHAV_INFO = Marshal.AllocHGlobal(size);
-                    // ToInt32 truncates pointers above 4 GB, so this copy relies on a 32-bit
-                    // process.
-                    ToolsClass.memcpy(trg.pHHAV_INFO.ToInt32(), this.pHHAV_INFO.ToInt32(), size);
+                    ToolsClass.memcpy(trg.pHHAV_INFO, this.pHHAV_INFO, size);
                 }
                 trg.streamFlag = this.streamFlag;
                 trg.videoType = this.videoType;

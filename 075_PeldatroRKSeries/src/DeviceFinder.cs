@@ -5,7 +5,7 @@ namespace Peldatro.RKSeries
 {
     public class DeviceFinder : ManagedDeviceFinder
     {
-        public DeviceFinder() : base(VideoSource.CamType.ERK) { }
+        public DeviceFinder() : base(VideoSource.CamType.RKSeries) { }
 
         protected override IEnumerable<ISearchRequest> GetSearchRequests()
         {

@@ -125,21 +125,21 @@ namespace Peldatro.RKSeries
         {
             if (connectingParams == null || string.IsNullOrEmpty(connectingParams.ip))
             {
-                status = ConStatus.Error;
+                status = ConStatus.ConnectionError;
                 throw new ArgumentNullException(nameof(connectingParams));
             }
 
-            if (status == ConStatus.Ok && _conString.Equals(connectingParams))
+            if (status == ConStatus.Connected && _conString.Equals(connectingParams))
                 return ErrorCodes.CAM_SUCCESS;
 
-            if (status == ConStatus.Pending)
+            if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
                 return ErrorCodes.CAM_SUCCESS_NOTCONNECTED;
             }
 
-            status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connect;
+            status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
             isReconnecting = false;
             conString = connectingParams;
 
@@ -148,14 +148,14 @@ namespace Peldatro.RKSeries
                 if (!IsAccessibleCamera(true))
                 {
                     _needConnectFl = true;
-                    status = ConStatus.Error;
+                    status = ConStatus.ConnectionError;
                     return ErrorCodes.CAM_ERR_INVALID_REQUEST;
                 }
                 FillCamInfo();
 
                 base.Connect(_conString);
 
-                status = ConStatus.Ok;
+                status = ConStatus.Connected;
             }
             catch (ThreadAbortException)
             {
@@ -164,7 +164,7 @@ namespace Peldatro.RKSeries
             catch (Exception ex)
             {
                 _needConnectFl = true;
-                status = ConStatus.Error;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(_conString.ip, _conString.login, ex);
             }
 
@@ -182,7 +182,7 @@ namespace Peldatro.RKSeries
         /// </summary>
         public override HHERR_CODE Disconnect()
         {
-            if (_status == ConStatus.Stop)
+            if (_status == ConStatus.Disconnected)
                 return ErrorCodes.CAM_SUCCESS;
 
             int errorCode = 0;
@@ -221,7 +221,7 @@ namespace Peldatro.RKSeries
                 try
                 {
                     securityLevel = UserSecurityLevelType.None;
-                    status = ConStatus.Stop;
+                    status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException)
                 {

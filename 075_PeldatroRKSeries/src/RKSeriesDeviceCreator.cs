@@ -13,11 +13,11 @@ namespace Peldatro.RKSeries
     public class RKSeriesDeviceCreator : BaseDeviceCreator
     {
         public override int Priority { get; set; } = 30;
-        protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.NotSet, bool createGeneralizedDevice = false)
+        protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             SysOptions sysOptions = null;
             string mac = string.Empty;
-            if (type != CamType.ONVIF)
+            if (type != CamType.RKSeries)
             {
                 var sysInfoRequest = new SystemInfoRKRequest(new HttpAuthorizationContext(), conString, networkTimeouts);
                 var sysoptsTuple = sysInfoRequest.GetSysOptionsAsync(token).GetAwaiter().GetResult();
@@ -30,11 +30,11 @@ namespace Peldatro.RKSeries
             return CreateDevice(conString, model, type, sysOptions, mac);
         }
 
-        protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.NotSet, bool createGeneralizedDevice = false)
+        protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             SysOptions sysOptions = null;
             string mac = string.Empty;
-            if (type != CamType.ONVIF)
+            if (type != CamType.RKSeries)
             {
                 var sysInfoRequest = new SystemInfoRKRequest(new HttpAuthorizationContext(), conString, networkTimeouts);
                 var sysoptsTuple = await sysInfoRequest.GetSysOptionsAsync(token).ConfigureAwait(false);
@@ -58,7 +58,7 @@ namespace Peldatro.RKSeries
                     MacAddress = MACAddress.StringToMacAddress(mac)
                 };
             }
-            else if (type == CamType.ONVIF)
+            else if (type == CamType.RKSeries)
             {
                 return new DeviceRK(model ?? string.Empty) { conString = conString };
             }

@@ -18,7 +18,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using LogMessages = DBManager.Res.LogMessages;
-using ErrorMessages = DBManager.Res.ErrorMessages;
 using System.Threading;
 using Peldatro;
 using DBManager.Interfaces;
@@ -2670,8 +2669,9 @@ namespace DBManager
             // on IsUTF8Needed. Extra settings can override the charset, dialect and pooling.
             FbConnectionStringBuilder csb = new FbConnectionStringBuilder
             {
-                // Имя БД
-                Database = dbName,
+                // Имя БД; the embedded engine takes the path as is, so Windows separators become
+                // the host's own (a no-op on Windows).
+                Database = dbName.Replace('\\', Path.DirectorySeparatorChar),
 
                 // Имя пользователя
                 UserID = "SYSDBA",
@@ -2866,7 +2866,7 @@ namespace DBManager
             {
                 FieldDefinition _tmp = FieldDefinition.Create(str, DatabaseType);
 
-                if (_tmp.Type == FieldType.NULL)
+                if (_tmp.Type == FieldType.UNKNOWN)
                     throw new FieldTypeDefinitionException(_tmp.Name, tableName);
 
                 if (_tmp.Length == 0)
@@ -2955,7 +2955,7 @@ namespace DBManager
             foreach (FieldDefinition fdc in curFD)
             {
                 //проверка на определение типа - если неизвестно -  ошибка
-                if (fdc.Type == FieldType.NULL)
+                if (fdc.Type == FieldType.UNKNOWN)
                     throw new FieldTypeVerificationException(fdc.TypeName, tableName);
 
                 // Only the first stored field missing from the new structure is dropped in one
@@ -3087,7 +3087,7 @@ namespace DBManager
             foreach (FieldDefinition fdc in curFD)
             {
                 // проверка на определение типа - если неизвестно -  ошибка
-                if (fdc.Type == FieldType.NULL)
+                if (fdc.Type == FieldType.UNKNOWN)
                     throw new FieldTypeVerificationException(fdc.TypeName, tableName);
 
                 if (!nwFD.Contains(fdc))
@@ -3319,7 +3319,7 @@ namespace DBManager
             {
                 FieldDefinition fd = FieldDefinition.Create(str, DatabaseType);
 
-                if (fd.Type == FieldType.NULL)
+                if (fd.Type == FieldType.UNKNOWN)
                 {
                     throw new FieldTypeDefinitionException(fd.Name, tableName);
                 }

@@ -1,6 +1,5 @@
 using Peldatro;
 using log4net;
-using Peldatro.ExceptionHandling;
 using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;
 

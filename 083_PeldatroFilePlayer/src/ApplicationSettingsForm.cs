@@ -31,7 +31,7 @@ namespace Peldatro.FilePlayer
 
             #region All dictribution kits
 
-            if (OEMResources.Items.OemVersion != OEMResources.VersionItems.Peldatro)
+            if (OEMResources.Items.OemVersion != OEMResources.VersionItems.PeldatroProduct)
             {
                 tabControl.TabPages.Remove(aboutTabPage);
             }

@@ -511,9 +511,9 @@ namespace Peldatro.FilePlayer
     [Serializable]
     public class CurrentTimeTrackBarSynchronizationException : DifferentPublishException
     {
-        public CurrentTimeTrackBarSynchronizationException() : base(ErrorMessages.CurrentTimeTrackBarSynchronizationException) { publishVariant = PublishVariants.onlyToFile; }
+        public CurrentTimeTrackBarSynchronizationException() : base(ErrorMessages.CurrentTimeTrackBarSynchronizationException) { publishVariant = PublishVariants.OnlyFile; }
 
-        public CurrentTimeTrackBarSynchronizationException(Exception inner) : base(ErrorMessages.CurrentTimeTrackBarSynchronizationException, inner) { publishVariant = PublishVariants.onlyToFile; }
+        public CurrentTimeTrackBarSynchronizationException(Exception inner) : base(ErrorMessages.CurrentTimeTrackBarSynchronizationException, inner) { publishVariant = PublishVariants.OnlyFile; }
 
         protected CurrentTimeTrackBarSynchronizationException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
@@ -547,9 +547,9 @@ namespace Peldatro.FilePlayer
     [Serializable]
     public class FileTotalTimeException : DifferentPublishException
     {
-        public FileTotalTimeException(string fileName) : base(string.Format(ErrorMessages.FileTotalTimeException, fileName)) { publishVariant = PublishVariants.onlyToFile; }
+        public FileTotalTimeException(string fileName) : base(string.Format(ErrorMessages.FileTotalTimeException, fileName)) { publishVariant = PublishVariants.OnlyFile; }
 
-        public FileTotalTimeException(string fileName, Exception inner) : base(string.Format(ErrorMessages.FileTotalTimeException, fileName), inner) { publishVariant = PublishVariants.onlyToFile; }
+        public FileTotalTimeException(string fileName, Exception inner) : base(string.Format(ErrorMessages.FileTotalTimeException, fileName), inner) { publishVariant = PublishVariants.OnlyFile; }
         protected FileTotalTimeException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 

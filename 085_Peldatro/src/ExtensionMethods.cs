@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -20,6 +21,14 @@ public static class ExtensionMethods
         // returned, so a lazy source is enumerated again by the caller.
         enumerable.ToList().ForEach(action);
         return enumerable;
+    }
+
+    /// <summary>
+    /// Name of the variable or member read by <paramref name="expression"/>, e.g. () => uri gives "uri".
+    /// </summary>
+    public static string NameOf<T>(Expression<Func<T>> expression)
+    {
+        return ((MemberExpression)expression.Body).Member.Name;
     }
 
     public static string UnitedMessage(this Exception exception)

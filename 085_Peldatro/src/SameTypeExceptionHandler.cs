@@ -8,7 +8,7 @@ namespace Peldatro
     /// <summary>
     /// Обработчик ошибок одного типа.
     /// </summary>
-    public class SameTypeExceptionHandler
+    public class SameTypeExceptionHandler : ISameTypeExceptionHandler
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -16,6 +16,16 @@ namespace Peldatro
         private Func<string, int, string> createLogMessageFunction;
         private Exception collectedException;
         private int collectedExceptionTotal;
+        private SameTypeExceptionHandlerFlags flags;
+
+        /// <summary>
+        /// Публикует само исключение при первом улавливании и пишет в лог число его повторов.
+        /// </summary>
+        public SameTypeExceptionHandler(SameTypeExceptionHandlerFlags flags = SameTypeExceptionHandlerFlags.NONE)
+            : this(exception => exception, (message, total) => string.Format("Исключение \"{0}\" повторилось ещё {1} раз(а).", message, total))
+        {
+            this.flags = flags;
+        }
 
         /// <summary>
         /// Конструктор с параметрами.
@@ -80,7 +90,8 @@ namespace Peldatro
         {
             // Nothing is logged if only the first exception occurred: the count excludes it, so 0
             // means no repeats.
-            if (collectedException != null && collectedExceptionTotal > 0 && createLogMessageFunction != null)
+            if (collectedException != null && collectedExceptionTotal > 0 && createLogMessageFunction != null
+                && (flags & SameTypeExceptionHandlerFlags.BriefReset) == 0)
             {
                 string logMessage = createLogMessageFunction.Invoke(collectedException.Message, collectedExceptionTotal);
                 if (!string.IsNullOrEmpty(logMessage))

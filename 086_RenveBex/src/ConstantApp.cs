@@ -20,7 +20,7 @@ namespace RenveBex
 		/// </summary>
 		internal const int MaxChanelNum = 36;
 		public const int MaxGridSize = 100;
-		public static CamType defaultCamType = CamType.TYPE_AUTO;
+		public static CamType defaultCamType = CamType.Unknown;
 
 
 		/// <summary>

@@ -87,15 +87,15 @@ namespace RenveBex
                     }
                     if (device.Capabilities.MediaReceivingProtocols.RtspTcpSupported)
                     {
-                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.RTSP_TCP, NET_PROTOCOL_TYPE.RTSP_TCP.GetName()));
+                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.TCP, NET_PROTOCOL_TYPE.TCP.GetName()));
                     }
                     if (device.Capabilities.MediaReceivingProtocols.RtspUdpSupported)
                     {
-                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.RTSP_UDP, NET_PROTOCOL_TYPE.RTSP_UDP.GetName()));
+                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.UDP, NET_PROTOCOL_TYPE.UDP.GetName()));
                     }
                     if (device.Capabilities.MediaReceivingProtocols.RtspMulticastSupported)
                     {
-                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.RTSP_MULTICAST, NET_PROTOCOL_TYPE.RTSP_MULTICAST.GetName()));
+                        protocolList.Add(new OptionRangeItem<NET_PROTOCOL_TYPE>(NET_PROTOCOL_TYPE.MULTICAST, NET_PROTOCOL_TYPE.MULTICAST.GetName()));
                     }
                     // Value is assigned before the PropertyChanged handler is attached, so loading
                     // the stored protocol is not counted as a user edit.
@@ -126,7 +126,7 @@ namespace RenveBex
                             new OptionRangeItem<VideoStreamDisplayState>(VideoStreamDisplayState.Resize, VideoStreamDisplayState.Resize.GetName())
                         }
                         ,
-                        () => device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Resizable)
+                        () => device.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Enable)
                     );
                     // Stretch wins when its bit is set. Any state without the Stretch bit shows as
                     // Resize.
@@ -154,20 +154,20 @@ namespace RenveBex
                     (
                         new List<OptionRangeItem<ImageCrop>>()
                         {
-                            new OptionRangeItem<ImageCrop>(ImageCrop.Disable, ImageCrop.Disable.GetName()),
-                            new OptionRangeItem<ImageCrop>(ImageCrop.Enable, ImageCrop.Enable.GetName()),
+                            new OptionRangeItem<ImageCrop>(ImageCrop.Field, ImageCrop.Field.GetName()),
+                            new OptionRangeItem<ImageCrop>(ImageCrop.Crop, ImageCrop.Crop.GetName()),
                         }
                         ,
-                        () => device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Supported)
+                        () => device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.ImageCropSupported)
                     );
                     // A state without the Enable bit shows as Disable.
-                    if (device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Enable))
+                    if (device.SpecialParams.IsImageCropEnabled.HasFlag(ImageCrop.Crop))
                     {
-                        imageCropMode.Value = ImageCrop.Enable;
+                        imageCropMode.Value = ImageCrop.Crop;
                     }
                     else
                     {
-                        imageCropMode.Value = ImageCrop.Disable;
+                        imageCropMode.Value = ImageCrop.Field;
                     }
                 }
 

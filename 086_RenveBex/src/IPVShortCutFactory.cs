@@ -137,7 +137,7 @@ namespace RenveBex
                 {
                     // A disconnected device, or one without an IO controller, ignores the key
                     // silently.
-                    if (device.status != ConStatus.CONNECTED || !device.Capabilities.IOControllerManagerSupported)
+                    if (device.status != ConStatus.Connected || !device.Capabilities.IOControllerManagerSupported)
                         return;
                     
                     // The work runs on a thread-pool task so the device round-trips do not block

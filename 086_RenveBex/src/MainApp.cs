@@ -74,9 +74,9 @@ namespace RenveBex
             }
             catch (Exception ex)
             {
-                // LoadAudioDevicesListException is created with PublishVariants.WriteToLog, so the
+                // LoadAudioDevicesListException is created with PublishVariants.Log, so the
                 // failure is logged and startup goes on.
-                ExceptionManager.Publish(new LoadAudioDevicesListException(ex, PublishVariants.WriteToLog), null);
+                ExceptionManager.Publish(new LoadAudioDevicesListException(ex, PublishVariants.Log), null);
             }
 
             // Отправка сообщения о том, что приложение запущено

@@ -204,7 +204,7 @@ namespace RenveBex
                 camerasForConnect = new List<CamConnection>();
                 foreach (CamConnection conn in listCon)
                 {
-                    if (conn.Status != ConStatus.CONSTATUS_DISABLED)
+                    if (conn.Status != ConStatus.Disconnected)
                     {
                         camerasForConnect.Add(conn);
                     }
@@ -340,7 +340,7 @@ namespace RenveBex
             // Asks for confirmation only when a recording context is active and the camera being
             // left is connected with talk on. Answering No cancels the selection change and
             // nothing is unsubscribed.
-            if (RecordServiceContext.Instance.IsContextEnabled && oldCam != null && newCam != null && oldCam.status == ConStatus.CONSTATUS_OK && oldCam.IsTalkOn && oldCam != newCam)
+            if (RecordServiceContext.Instance.IsContextEnabled && oldCam != null && newCam != null && oldCam.status == ConStatus.Connected && oldCam.IsTalkOn && oldCam != newCam)
             {
                 var message = string.Format(MainAppMessages.SelectedCameraChangedMessage, oldCam.CamModel + " (" + oldCam.conString.ToString() + ")");
                 if (System.Windows.Forms.MessageBox.Show(this, message, MainAppMessages.Warning, System.Windows.Forms.MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.No)
@@ -367,7 +367,7 @@ namespace RenveBex
                         {
                             // Audio is stopped only while no alarm popup is shown, so that the
                             // popups can keep using the camera's audio.
-                            if (oldCam.status == ConStatus.CONSTATUS_OK && AlarmFormController.DisplayFormCount == 0)
+                            if (oldCam.status == ConStatus.Connected && AlarmFormController.DisplayFormCount == 0)
                             {
                                 oldCam.StopAudio();
                                 ViewManager.instance.SetAudioState(oldCam, false);
@@ -389,7 +389,7 @@ namespace RenveBex
                             {
                                 try
                                 {
-                                    if (oldCam.status == ConStatus.CONSTATUS_OK && AlarmFormController.DisplayFormCount == 0)
+                                    if (oldCam.status == ConStatus.Connected && AlarmFormController.DisplayFormCount == 0)
                                     {
                                         oldCam.StopOutAudio();
 
@@ -463,7 +463,7 @@ namespace RenveBex
         /// </summary>
         private void CheckControlsGroops(IAMCamera cam)
         {
-            if (cam != null && cam.status == ConStatus.CONSTATUS_OK)
+            if (cam != null && cam.status == ConStatus.Connected)
             {
                 CheckCameraPTZButtons(cam);
                 bool isControlRight = true;
@@ -512,15 +512,15 @@ namespace RenveBex
 
             // Events from cameras other than the selected one, and ping faults, are ignored so
             // that a transient ping fault does not stop duplex recording.
-            if (cam == null || cam != SelectedCamera || (ConStatus)status == ConStatus.CONSTATUS_PING_FAULT) return;
+            if (cam == null || cam != SelectedCamera || (ConStatus)status == ConStatus.ConnectionError) return;
             if (cam.IsTalkOn)
             {
-                if (cam.IsTalkEnabled == false && cam.status == ConStatus.CONSTATUS_OK)
+                if (cam.IsTalkEnabled == false && cam.status == ConStatus.Connected)
                 {
                     OutAudioOnAsync(cam);
                 }
 
-                if ((ConStatus)status == ConStatus.CONSTATUS_OK)
+                if ((ConStatus)status == ConStatus.Connected)
                 {
                     DuplexAudioRecordingController.StartDuplexAudioRecording(cam);
                 }

@@ -281,7 +281,7 @@ namespace RenveBex
             {
                 try
                 {
-                    var args = new ControlInterface.ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress), ExternalEventType.ControlAudio, null, device.conString);
+                    var args = new ControlInterface.ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress), ExternalEventType.AUDIO_RECORD, null, device.conString);
                     ControlInterface.RecordServiceContext.Instance.ServiceConfig.OnExternalEventRaise(args);
                 }
                 catch (ThreadAbortException) { }

@@ -241,8 +241,8 @@ namespace RenveBex
             switch (status)
             {
                 case ConStatus.Connected:
-                case ConStatus.BdConnected:
-                case ConStatus.AsyncConnectedSuccess:
+                case ConStatus.VideoLost:
+                case ConStatus.Error:
                     return true;
 
                 default: return false;

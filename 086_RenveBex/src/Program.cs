@@ -35,7 +35,7 @@ namespace RenveBex
             // The relative path resolves against the current directory, not the executable's
             // folder. The file is watched and reloaded when edited.
             XmlConfigurator.ConfigureAndWatch(new FileInfo("log4net.config"));
-            OEMResources.Items.OemVersion = OEMResources.VersionItems.v1;
+            OEMResources.Items.OemVersion = OEMResources.VersionItems.RenveBex;
 
             // Attached before any form exists, so exceptions from the UI thread and from other
             // threads both reach the handlers.
@@ -73,7 +73,7 @@ namespace RenveBex
                 catch (Exception) { }
 
                 if (OEMResources.Items.OemVersion == OEMResources.VersionItems.v20012012 ||
-                    OEMResources.Items.OemVersion == OEMResources.VersionItems.v1 ||
+                    OEMResources.Items.OemVersion == OEMResources.VersionItems.RenveBex ||
                     OEMResources.Items.OemVersion == OEMResources.VersionItems.v20013818 ||
                     OEMResources.Items.OemVersion == OEMResources.VersionItems.v803954)
                 {

@@ -232,7 +232,7 @@ namespace Peldatro.DeviceStreamReceptionInterface
 				byte[] macAddress = parameterValue as byte[];
 				if(macAddress != null)
 				{
-					return $"{MACAddress.AsMACFormattedString(macAddress)} ({parameterValue.GetType().Name})";
+					return $"{MACAddress.MacAddressToString(macAddress, ":")} ({parameterValue.GetType().Name})";
 				}
 			}
 			if(parameterName.IndexOf("password", StringComparison.InvariantCultureIgnoreCase) >= 0)

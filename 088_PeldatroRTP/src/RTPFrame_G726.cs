@@ -27,7 +27,7 @@ namespace Peldatro.RTP
             catch (ThreadAbortException) { }
             catch (Exception e)
             {
-                frameError.Add(new RTP.FrameDepacketizationException(connParams, StreamFormat.AUDIO_G726_16 ,timestamp, e));
+                frameError.Add(new RTP.FrameDepacketizationException(connParams, StreamFormat.G726 ,timestamp, e));
             }
             return len;
         }

@@ -78,7 +78,7 @@ namespace Peldatro.RTP
             catch (ThreadAbortException) { }
             catch (Exception e)
             {
-                frameError.Add(new FrameDepacketizationException(connParams, StreamFormat.VIDEO_H264 ,timestamp, e));
+                frameError.Add(new FrameDepacketizationException(connParams, StreamFormat.H264 ,timestamp, e));
             }
             finally
             {

@@ -109,7 +109,7 @@ namespace Peldatro.RTP
             catch (ThreadAbortException) { }
             catch (Exception e)
             {
-                frameError.Add(new RTP.FrameDepacketizationException(connParams, StreamFormat.VIDEO_H264, timestamp, e));
+                frameError.Add(new RTP.FrameDepacketizationException(connParams, StreamFormat.H264, timestamp, e));
             }
             finally
             {

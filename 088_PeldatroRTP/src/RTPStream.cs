@@ -346,7 +346,7 @@ namespace Peldatro.RTP
                 rtpVideoFrame = new RTPFrame_H265(conString, this.sprop_max_don_diff);
                 break;
 
-              case StreamFormat.JPEG:
+              case StreamFormat.MJPEG:
                 rtpVideoFrame = new RTPFrame_JPEG(conString) { Jpeg_Header = this.jpegHeader };
                 break;
 
@@ -373,7 +373,7 @@ namespace Peldatro.RTP
       {
         // The cast relies on pooled frames being RTPFrame_JPEG whenever the format is JPEG; the
         // header is refreshed because a recycled frame may carry an older one.
-        if (VideoFormat == StreamFormat.JPEG)
+        if (VideoFormat == StreamFormat.MJPEG)
           ((RTPFrame_JPEG)rtpVideoFrame).Jpeg_Header=this.jpegHeader;
       }
       return rtpVideoFrame;

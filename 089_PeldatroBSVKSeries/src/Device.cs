@@ -57,7 +57,7 @@ namespace Peldatro.BSVKSeries
         public Device()
             : base()
         {
-            _type = CamType.BS_Series;
+            _type = CamType.BSSeries;
 
             // Инициализация параметров камеры
             NetworkSettings.CameraSeries = _type;
@@ -107,7 +107,7 @@ namespace Peldatro.BSVKSeries
 
         public override HHERR_CODE Connect(ConString conString)
         {
-            return HHERR_CODE.NO_ERROR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public void ResetDeviceConString(ConString conString)
@@ -208,7 +208,7 @@ namespace Peldatro.BSVKSeries
         {
             try
             {
-                return HHERR_CODE.NO_ERROR;
+                return HHERR_CODE.HHERR_NOERROR;
             }
             catch (System.Threading.ThreadAbortException)
             {

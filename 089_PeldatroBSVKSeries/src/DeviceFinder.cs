@@ -251,7 +251,7 @@ namespace Peldatro.BSVKSeries
                     if (!fatalNetworkErrorTotal.ContainsKey(addr) || fatalNetworkErrorTotal[addr] != th)
                     {                        
                         fatalNetworkErrorTotal[addr] = th;
-                        ExceptionManager.Publish(new DevicesSeriesOnNetworkInterfacesFindException(CamType.VK_Series, ctx.host, DeviceSearchProtocol.NetPELDATRO, exc));                        
+                        ExceptionManager.Publish(new DevicesSeriesOnNetworkInterfacesFindException(CamType.BSSeries, ctx.host, DeviceSearchProtocol.NetPELDATRO, exc));                        
                     }                                                           
                 }
                 finally

@@ -93,7 +93,7 @@ namespace Peldatro.NetworkDeviceInfo
         /// serialized under the field name.
         /// </summary>
         [DataMember(Name = "networkInterfaces")]
-        protected List<NetworkInterfaceInfo> networkInterfaces = new List<NetworkInterfaceInfo> { new NetworkInterfaceInfo { Type = ConnectionType.LAN } };
+        protected List<NetworkInterfaceInfo> networkInterfaces = new List<NetworkInterfaceInfo> { new NetworkInterfaceInfo { Type = ConnectionType.Ethernet } };
 
         public DeviceInfo()
         {

@@ -9,7 +9,7 @@ namespace Peldatro.NetworkDeviceInfo
     /// <summary>
     /// Values start at 1, so a default ConnectionType of 0 matches none of the names.
     /// </summary>
-    public enum ConnectionType { LAN = 1, WIFI = 2, VPN = 3 };
+    public enum ConnectionType { Ethernet = 1, WiFi = 2, Vpn = 3 };
 
     /// <summary>
     /// One network interface of a device; its hardware address identifies it when interfaces are

@@ -52,5 +52,29 @@ namespace OEMResources
 
         BrataVioPeldatro_Product = 327680,
         BrataVioPeldatro_UVDetectorFourChannel = 327689,
+
+        // Builds with no Customization entry: each takes its own brand number past Torlelin (11),
+        // so Items gives them the Peldatro resources; the low 16 bits still name the product.
+        v20012012 = 12 << 16 | 1,
+        v20013818 = 13 << 16 | 1,
+        v803954 = 14 << 16 | 1,
+        Entire = 15 << 16 | 1,
+        EntireNoLogo = 16 << 16 | 1,
+        BasicVersion = 17 << 16 | 1,
+        ProfessionalVersion = 18 << 16 | 1,
+        Selbevo = 19 << 16 | 1,
+        BAE = 20 << 16 | 1,
+        COMMEND2 = 21 << 16 | 1,
+        UOS = 22 << 16 | 1,
+        BUH_debug = 23 << 16 | 1,
+        PELDATRO_debug = 24 << 16 | 1,
+        eIPVigrid = 25 << 16 | 1,
+        ePower = 26 << 16 | 1,
+        eAddi = 27 << 16 | 1,
+        eSafeProtect = 28 << 16 | 1,
+        ePGPBrazil = 29 << 16 | 1,
+        RCF = 30 << 16 | 2,
+        TorteRio = 31 << 16 | 4,
+        BeewardBuild = 32 << 16,
     }
 }

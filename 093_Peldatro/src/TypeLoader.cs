@@ -56,7 +56,7 @@ namespace Peldatro
                 }
                 else
                 {
-                    path = Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", "");
+                    path = Assembly.GetExecutingAssembly().CodeBase.Replace("file://", "");
                 }
                 
                 Parallel.ForEach(Directory.GetFiles(Path.GetDirectoryName(path), "*.dll"), (name) =>

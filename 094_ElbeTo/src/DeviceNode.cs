@@ -68,7 +68,7 @@ namespace ElbeTo
 
         #region DeviceInfo properties
         // все DeviceInfo имеют одинаковые данные, поэтому здесь проверку не осуществляем, в обработчике нужно всегда проверять счетчик c использованием rwlock-объекта!
-        public VideoSource.CamType Series { get { lock (infos) return infos.Count > 0 ? infos[0].Series : VideoSource.CamType.H264; } }
+        public VideoSource.CamType Series { get { lock (infos) return infos.Count > 0 ? infos[0].Series : VideoSource.CamType.Unknown; } }
         public string Model { get { lock (infos) return infos.Count > 0 ? infos[0].Model : ""; } }
         // для прошитых устройств версия прошивки может быть различная, пусть выводится любая.
         public string FirmwareVersion { get { lock (infos) return infos.Count > 0 ? infos[0].FirmwareVersion ?? "" : ""; } }

@@ -47,8 +47,8 @@ namespace ElbeTo
             deviceConnectEvent.Set();
             break;
           case ConStatus.ConnectionError:
-          case ConStatus.Reconnecting:
-          case ConStatus.UnhandledException:
+          case ConStatus.Reconnect:
+          case ConStatus.Disconnected:
             deviceConnectEvent.Reset();
             break;
           default:

@@ -257,7 +257,7 @@ namespace ElbeTo
         if (ifaceCollection.Count() > 0)
         {
           // Сначала попытаемся подключиться через интерфейс к локальной сети, т.к. он более надёжный
-          var localIfaces = ifaceCollection.Where(i => i.MainNetworkInterfaceType == ConnectionType.Local);
+          var localIfaces = ifaceCollection.Where(i => i.MainNetworkInterfaceType == ConnectionType.Ethernet);
 
           if (localIfaces.Count() > 0)
           {

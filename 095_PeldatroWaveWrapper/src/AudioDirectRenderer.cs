@@ -1,4 +1,3 @@
-using Peldatro.Dispose;
 using log4net;
 using SharpDX.DirectSound;
 using System;

@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Peldatro.ExceptionHandling;
 using log4net;
 using SharpDX.DirectSound;
 

@@ -109,5 +109,137 @@ namespace Peldatro.WaveWrapper {
                 return ResourceManager.GetString("SoundPlayerResetException", resourceCulture);
             }
         }
+        
+        internal static string MMSYSERR_ALLOCATED_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_ALLOCATED_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_BADDB_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_BADDB_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_BADDEVICEID_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_BADDEVICEID_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_BADERRNUM_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_BADERRNUM_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_DELETEERROR_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_DELETEERROR_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_ERROR_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_ERROR_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_HANDLEBUSY_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_HANDLEBUSY_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_INVALFLAG_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_INVALFLAG_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_INVALHANDLE_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_INVALHANDLE_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_INVALIDALIAS_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_INVALIDALIAS_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_INVALPARAM_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_INVALPARAM_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_KEYNOTFOUND_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_KEYNOTFOUND_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_NODRIVER_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_NODRIVER_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_NODRIVERCB_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_NODRIVERCB_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_NOMEM_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_NOMEM_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_NOTENABLED_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_NOTENABLED_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_NOTSUPPORTED_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_NOTSUPPORTED_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_READERROR_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_READERROR_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_UNKNOWN_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_UNKNOWN_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_VALNOTFOUND_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_VALNOTFOUND_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string MMSYSERR_WRITEERROR_EXCEPTION {
+            get {
+                return ResourceManager.GetString("MMSYSERR_WRITEERROR_EXCEPTION", resourceCulture);
+            }
+        }
+        
+        internal static string SoundDeviceParentMissingException {
+            get {
+                return ResourceManager.GetString("SoundDeviceParentMissingException", resourceCulture);
+            }
+        }
     }
 }

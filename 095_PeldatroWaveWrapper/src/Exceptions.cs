@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Peldatro.Resources;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 namespace Peldatro.WaveWrapper

@@ -907,7 +907,7 @@ namespace Peldatro.Intercom.Components
                         net.WebPort = newInterSettings.WebPort;
                         net.DataPort = newInterSettings.DataPort;
                         net.IP = newInterSettings.GetIp();
-                        net.MAC = ToolsClass.StringToMacAddress(newInterSettings.MacAddress);
+                        net.MAC = Peldatro.Core.HexConvert.StringToByteArray(newInterSettings.MacAddress);
 
                         // An intercom named after its address is renamed to follow the new IP, so
                         // the name stays equal to its address.
@@ -1118,7 +1118,7 @@ namespace Peldatro.Intercom.Components
 
                                 // A failed SDK connect is only logged. Whether the connection
                                 // works is decided by the video stream attempt below.
-                                if (_camera.Connect() != HHERR_CODE.HHSUCCESS)
+                                if (_camera.Connect() != HHERR_CODE.HHERR_NOERROR)
                                     WriteDebug("!!! Intercom.Connect(): _camera.Connect() failed.");
 
                                 // if we are resuming, need to set audio off first
@@ -1173,7 +1173,7 @@ namespace Peldatro.Intercom.Components
                                 {
                                     _reconnecting = false;
                                     _lastReconnect = DateTime.Now;
-                                    if (_camera != null && _camera.status == ConStatus.ONLINE)
+                                    if (_camera != null && _camera.status == ConStatus.Connected)
                                         _lastAuthValidation = _lastFrame = DateTime.Now;
                                 }
                                 // The online check starts even after a failed connect, so the
@@ -1248,18 +1248,18 @@ namespace Peldatro.Intercom.Components
                                 // Talk is stopped on the device only while the connection is
                                 // Normal and online. Otherwise the device cannot be reached to
                                 // stop it.
-                                if (IsTalkOn && _connectionState == ConnectionStates.Normal && _camera.status == ConStatus.ONLINE)
+                                if (IsTalkOn && _connectionState == ConnectionStates.Normal && _camera.status == ConStatus.Connected)
                                 {
                                     StopOutAudio_worker(null, new DoWorkEventArgs(null));
                                     IntercomManager.Instance.IsTalkOn = false;
                                 }
                                 // Stream and SDK disconnect calls are made only while online. An
                                 // offline camera is just unhooked and disposed.
-                                if (_camera.status == ConStatus.ONLINE)
+                                if (_camera.status == ConStatus.Connected)
                                 {
                                     SetAudioState(false);
                                     _camera.CloseVideoStream();
-                                    if (_camera.Disconnect() != HHERR_CODE.HHSUCCESS)
+                                    if (_camera.Disconnect() != HHERR_CODE.HHERR_NOERROR)
                                         WriteDebug("!!! Intercom.Disconnect(): _camera.Disconnect() failed.");
                                 }
                                 // Handlers are removed before disposal, so late SDK callbacks
@@ -1317,7 +1317,7 @@ namespace Peldatro.Intercom.Components
                     if (_camera == null)
                         break;
 
-                    if (_camera.GetVideoStream() == HHERR_CODE.HHSUCCESS)
+                    if (_camera.GetVideoStream() == HHERR_CODE.HHERR_NOERROR)
                     {
                         grabbed = true;
                         lastEx = null;
@@ -1389,7 +1389,7 @@ namespace Peldatro.Intercom.Components
                     groundPlayer.OsdSettings = osdSettings;
                     groundPlayer.OsdSettings.IsOsdOn = false;
                     groundPlayer.IsZoomOn = false;
-                    groundPlayer.ImageMode = ImageCrop.MODE_16_t_9;
+                    groundPlayer.ImageMode = ImageCrop.FULL_FRAME;
                 }
 
                 // A new player starts silent. The requested audio state is applied later on the UI
@@ -1725,7 +1725,7 @@ namespace Peldatro.Intercom.Components
                     needFrame2Load = _camera.VideoStreamState != StreamState.ON;
 
             if (_player != null && !needFrame2Load)
-                needFrame2Load = (_player.Status != PlayerStatus.PLAY);
+                needFrame2Load = (_player.Status != PlayerStatus.Play);
 
             ThreadPool.QueueUserWorkItem(
                 (obj) =>
@@ -1793,14 +1793,14 @@ namespace Peldatro.Intercom.Components
                                     if (_player != null)
                                     {
                                         if (!_settings.KeepDecodingWhenHidden ||
-                                              _player.Status != PlayerStatus.PLAY)
+                                              _player.Status != PlayerStatus.Play)
                                         {
                                             // A paused player resumes. A stopped one is rebound to
                                             // the window and started. A player that is already
                                             // playing is left alone.
-                                            if (_player.Status == PlayerStatus.PAUSE)
+                                            if (_player.Status == PlayerStatus.Pause)
                                                 _player.Resume();
-                                            else if (_player.Status == PlayerStatus.STOP)
+                                            else if (_player.Status == PlayerStatus.Stop)
                                             {
                                                 _player.SetPlayWnd(_playWndHandle);
                                                 _player.Start();
@@ -1939,24 +1939,24 @@ namespace Peldatro.Intercom.Components
             OnOutputContactStateChanged(e);
         }
 
-        private ConStatus _cameraConStatus = ConStatus.OFFLINE;
+        private ConStatus _cameraConStatus = ConStatus.Disconnected;
         private void Camera_CamStatusChanged(object sender, object status)
         {
             ConStatus _status = (ConStatus)status;
             WriteDebug(string.Format("CamStatus = {0}" , _status));
             switch (_status)
             {
-                case ConStatus.CONNECTING:
+                case ConStatus.Connecting:
                     if (!_disconnecting)
                         OnStatusStringChanged(Messages.ImageLoading);
                     break;
-                case ConStatus.ONLINE:
+                case ConStatus.Connected:
                     // The first ONLINE after UNINIT is not published, because Connect publishes
                     // Normal itself once the stream is up.
-                    if (_cameraConStatus != ConStatus.UNINIT)
+                    if (_cameraConStatus != ConStatus.Undefined)
                         OnConnectionStateChanged(ConnectionStates.Normal);
                     break;
-                case ConStatus.OFFLINE:
+                case ConStatus.Disconnected:
                     // A single OFFLINE only marks the loss. A second one publishes it and
                     // disconnects, but only while the online check is running, so the check can
                     // reconnect later.
@@ -2060,7 +2060,7 @@ namespace Peldatro.Intercom.Components
                         Monitor.Exit(_getTimeLock);
                 }
 
-                if (_player != null && _player.Status == PlayerStatus.PLAY)
+                if (_player != null && _player.Status == PlayerStatus.Play)
                 {
                     // In streaming-without-decoding mode, frames are dropped until the first
                     // I-frame after a restore. That key frame is played after the callback, so
@@ -2083,7 +2083,7 @@ namespace Peldatro.Intercom.Components
                     if (_gotFirstIFrame != null)
                     {
                         BaseFrame baseFrame = (BaseFrame)frameData;
-                        if (baseFrame.Type == FrameType.VIDEO_I_FRAME)
+                        if (baseFrame.Type == FrameType.VideoI)
                         {
                             _gotFirstIFrame();
                             _gotFirstIFrame = null;
@@ -2296,7 +2296,7 @@ namespace Peldatro.Intercom.Components
             set.AlternativeDns = net_set.DNS2;
             // When the device does not report a data port, the default port is used.
             set.DataPort = net_set.DataPort.HasValue ? (ushort)net_set.DataPort.Value : IntercomSettings.DefaultDataPort;
-            set.MacAddress = ToolsClass.MacAddressToString(net_set.MAC);
+            set.MacAddress = Peldatro.Core.HexConvert.ByteArrayToString(net_set.MAC, "-");
             // Network fields are read from the device. The IP and web port already held in set are
             // left unchanged.
             set.RtspPort = rtsp_settings.RTSPPort;

@@ -614,7 +614,7 @@ namespace Peldatro.Intercom.Forms
                 PausePlaying();
                 return;
             }
-            if (_needPaintCurrentOnClientSizeChanged && _presenterController != null && _presenterController.PlayerStatus != PlayerStatus.play)
+            if (_needPaintCurrentOnClientSizeChanged && _presenterController != null && _presenterController.PlayerStatus != PlayerStatus.Play)
             {
                 PresentCurrentFrameDelayed(500);
             }
@@ -1404,7 +1404,7 @@ namespace Peldatro.Intercom.Forms
             {
                 EventManagement.EventManager.Unpublish(selectedRec);
             }
-            if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.play) PausePlaying();
+            if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.Play) PausePlaying();
             _selectedRecord = selectedRec;
             if (_selectedRecord == null)
             {
@@ -1489,7 +1489,7 @@ namespace Peldatro.Intercom.Forms
 
         private void btOverview_Click(object sender, EventArgs e)
         {
-            if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.play) PausePlaying();
+            if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.Play) PausePlaying();
             if (recordList.IsOverviewOn)
             {
                 btOverviewClicked = true;
@@ -1547,7 +1547,7 @@ namespace Peldatro.Intercom.Forms
             {
                 case PlaybackControllerAction.PlayPause:
                     {
-                        if (_presenterController != null && _presenterController.PlayerStatus != PlayerStatus.play)
+                        if (_presenterController != null && _presenterController.PlayerStatus != PlayerStatus.Play)
                         {
                             EventManagement.EventManager.Unpublish(_recordToPlay);
                             ResumePlaying(_recordToPlay);
@@ -1557,13 +1557,13 @@ namespace Peldatro.Intercom.Forms
                     }
                 case PlaybackControllerAction.NextFrame:
                     {
-                        if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.play) PausePlaying();
+                        if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.Play) PausePlaying();
                         if (_presenterController != null && _presenterController.PresentTime < _recordToPlay.DisplayEndDate) _presenterController.PresentNext();
                         break;
                     }
                 case PlaybackControllerAction.PrevFrame:
                     {
-                        if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.play) PausePlaying();
+                        if (_presenterController != null && _presenterController.PlayerStatus == PlayerStatus.Play) PausePlaying();
                         if (_presenterController != null && _presenterController.PresentTime > _recordToPlay.DisplayBeginDate) _presenterController.PresentPrevious();
                         break;
                     }
@@ -1675,7 +1675,7 @@ namespace Peldatro.Intercom.Forms
                 try
                 {
                     if (_presenterController == null) return false;
-                    if (_presenterController.PlayerStatus != PlayerStatus.pause) PausePlaying();
+                    if (_presenterController.PlayerStatus != PlayerStatus.Pause) PausePlaying();
 
                     List<FrameStream> fsTemp = null;
                     DataTable dt = GetRecordAsTable(_selectedRecord, out fsTemp);
@@ -1769,7 +1769,7 @@ namespace Peldatro.Intercom.Forms
         private void PausePlaying()
         {
             if (_presenterController == null) return;
-            if (_presenterController.PlayerStatus != PlayerStatus.pause)
+            if (_presenterController.PlayerStatus != PlayerStatus.Pause)
             {
                 pnlControlButtons.Set_IsPlaying(false);
                 _presenterController.Pause();

@@ -383,7 +383,7 @@ namespace Peldatro.Intercom.Forms
                         {
                             lock (_screenshotDictLock)
                             {
-                                DeviceInfo d = c1.MainNetworkInterfaceType == ConnectionType.WLAN ? c2 : c1;
+                                DeviceInfo d = c1.MainNetworkInterfaceType == ConnectionType.WiFi ? c2 : c1;
                                 string host = d.WebPort == IntercomSettings.DefaultWebPort ? d.IPAddress : string.Format("{0}:{1}", d.IPAddress, d.WebPort);
                                 _screenshotDict.Remove(host);
                             }

@@ -16,13 +16,13 @@ namespace Peldatro.Intercom.Recording
         {
             // Log-only publishing marks this as an expected condition rather than one to surface
             // to the user.
-            publishVariant = PublishVariants.LogOnly;
+            publishVariant = PublishVariants.OnlyToLog;
         }
 
         public OperationNotSupportedBySnapshotRecorderException(string operation, Exception inner)
             : base(String.Format(ErrorMessages.OperationNotSupportedBySnapshotRecorder, operation), inner)
         {
-            publishVariant = PublishVariants.LogOnly;
+            publishVariant = PublishVariants.OnlyToLog;
         }
 
         protected OperationNotSupportedBySnapshotRecorderException(

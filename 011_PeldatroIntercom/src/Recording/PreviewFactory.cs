@@ -72,9 +72,9 @@ namespace Peldatro.Intercom.Recording
                 // An unmanaged buffer is preferred when present; otherwise the managed Content
                 // array is decoded.
                 if (frame.ContentPtr != IntPtr.Zero)
-                    return decoder.DecodeFrame(frame.ContentPtr, frame.Length, frame.Type == CameraStream.FrameType.DummyFrame);
+                    return decoder.DecodeFrame(frame.ContentPtr, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
                 else
-                    return decoder.DecodeFrame(frame.Content, frame.Length, frame.Type == CameraStream.FrameType.DummyFrame);
+                    return decoder.DecodeFrame(frame.Content, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
             }
             catch (Exception ex)
             {
@@ -84,7 +84,7 @@ namespace Peldatro.Intercom.Recording
             }
         }
 
-        private static Peldatro.FFmpegWrapper.BaseVideoDecoder GetVideoDecoder(int encodeType, VideoSource.VideoResolution resolution)
+        private static Peldatro.FFmpegWrapper.BaseVideoDecoder GetVideoDecoder(int encodeType, Peldatro.AudioVideoFormats.VideoResolution resolution)
         {
             lock (decodersLock)
             {
@@ -101,7 +101,7 @@ namespace Peldatro.Intercom.Recording
             }
         }
 
-        private static Peldatro.FFmpegWrapper.BaseVideoDecoder GetVideoDecoder(Peldatro.FFmpegWrapper.FFmpeg52.CodecID encodeType, VideoSource.VideoResolution resolution)
+        private static Peldatro.FFmpegWrapper.BaseVideoDecoder GetVideoDecoder(Peldatro.FFmpegWrapper.FFmpeg52.CodecID encodeType, Peldatro.AudioVideoFormats.VideoResolution resolution)
         {
             lock (decodersLock)
             {
@@ -120,14 +120,14 @@ namespace Peldatro.Intercom.Recording
             }
         }
 
-        private static string GetVideoDecoderKey(int encodeType, VideoSource.VideoResolution resolution)
+        private static string GetVideoDecoderKey(int encodeType, Peldatro.AudioVideoFormats.VideoResolution resolution)
         {
             // Key example: 640x480 with code 5 gives "640x480_5". The CodecID overload uses the
             // enum name, so the two key forms normally differ.
             return resolution.Width.ToString() + "x" + resolution.Height.ToString() + "_" + encodeType.ToString();
         }
 
-        private static string GetVideoDecoderKey(Peldatro.FFmpegWrapper.FFmpeg52.CodecID encodeType, VideoSource.VideoResolution resolution)
+        private static string GetVideoDecoderKey(Peldatro.FFmpegWrapper.FFmpeg52.CodecID encodeType, Peldatro.AudioVideoFormats.VideoResolution resolution)
         {
             return resolution.Width.ToString() + "x" + resolution.Height.ToString() + "_" + encodeType.ToString();
         }

@@ -463,7 +463,7 @@ namespace Peldatro.Intercom.Recording
                                         else if (frame.IsVideo)
                                         {
                                             vStream.AddFrame(frame.ContentPtr, frame.Length,
-                                                             frame.Type == FrameType.IntraFrame);
+                                                             frame.Type == FrameType.VideoI);
                                         }
 
                                         while (_frameStream.GetNextFrame(frame))
@@ -511,7 +511,7 @@ namespace Peldatro.Intercom.Recording
                                                 else if (frame.IsVideo)
                                                 {
                                                     vStream.AddFrame(frame.ContentPtr, frame.Length,
-                                                                     frame.Type == FrameType.IntraFrame);
+                                                                     frame.Type == FrameType.VideoI);
                                                 }
                                             }
                                             catch (Exception e)

@@ -54,16 +54,16 @@ namespace Peldatro.VideoCamRecord.ReusableFramePool
 
             switch (frameType)
             {
-                case FrameType.MJPEGCompression:
-                case FrameType.YUV420Planner:
-                case FrameType.YUV422Planner:
-                case FrameType.RGB:
-                case FrameType.RAW:
-                case FrameType.H264:
+                case FrameType.JPEG:
+                case FrameType.Video:
+                case FrameType.VideoI:
+                case FrameType.VideoP:
+                case FrameType.VideoB:
+                case FrameType.VideoS:
                     framePool = new ReusableVideoFramePool(factory, 20);
                     break;
-                case FrameType.G726:
-                case FrameType.MS_ADPCM:
+                case FrameType.Audio:
+                case FrameType.PCM:
                     framePool = new ReusableAudioFramePool(factory, 40);
                     break;
                 default:

@@ -190,7 +190,7 @@ public abstract class BaseDeviceRequest
         Exception error = null;
         SameTypeExceptionHandler exceptionHandler = null;
         if (RequestParams.PublishExceptions)
-            exceptionHandler = new SameTypeExceptionHandler(SameTypeExceptionHandlerFlags.Default);
+            exceptionHandler = new SameTypeExceptionHandler(SameTypeExceptionHandlerFlags.NONE);
 
         while (!token.IsCancellationRequested)
         {

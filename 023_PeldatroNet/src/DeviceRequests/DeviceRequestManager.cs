@@ -114,7 +114,7 @@ namespace Peldatro.Net.DeviceRequests
 			else
 			{
 				if ( log.IsDebugEnabled )
-					log.DebugFormat( LogMessages.DReq_GettingNewRequestObject, key );
+					log.DebugFormat( LogMessages.DReq_CreatingNewRequestObject, key );
 
 				return null;
 			}

@@ -2,13 +2,8 @@ using System;
 
 using log4net;
 
-using Peldatro.ExceptionHandling;
-using Peldatro.ExceptionWrapper;
-using Peldatro.ExceptionWrapper.Contracts;
 using Peldatro.Log4net.Extensions;
 
-using ApplicationException = Peldatro.ExceptionHandling.ApplicationException;
-using ArgumentInvalidException = Peldatro.ExceptionWrapper.ArgumentInvalidException;
 
 namespace Peldatro.Net.DeviceRequests
 {

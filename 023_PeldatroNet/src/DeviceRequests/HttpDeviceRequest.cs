@@ -7,14 +7,10 @@ using System.Threading.Tasks;
 
 using log4net;
 
-using Peldatro.ExceptionHandling;
 using Peldatro.Log4net.Extensions;
 #pragma warning disable 618
-using Peldatro.Net.Traffic;
 #pragma warning restore 618
 
-using ApplicationException = Peldatro.ExceptionHandling.ApplicationException;
-using ArgumentInvalidException = Peldatro.ExceptionWrapper.ArgumentInvalidException;
 
 namespace Peldatro.Net.DeviceRequests
 {

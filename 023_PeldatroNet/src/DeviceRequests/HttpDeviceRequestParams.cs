@@ -1,10 +1,7 @@
 using System;
 using System.Text;
 
-using Peldatro.ExceptionWrapper.Contracts;
 
-using ApplicationException = Peldatro.ExceptionHandling.ApplicationException;
-using ArgumentInvalidException = Peldatro.ExceptionWrapper.ArgumentInvalidException;
 
 namespace Peldatro.Net.DeviceRequests
 {

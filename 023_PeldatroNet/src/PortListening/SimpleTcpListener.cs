@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
@@ -42,6 +43,13 @@ namespace Peldatro.Net.PortListening {
 
         #endregion
 
+
+        public SimpleTcpListener(IListenerConfiguration configuration, ITcpConnectionRecipient connectionRecipient)
+            : base(configuration.ListeningPort, null, null, configuration.ListeningIPAddresses?.FirstOrDefault()) {
+            this.configuration = configuration;
+            this.connectionRecipient = connectionRecipient;
+            sendPacketToRecipientExceptionHandler = new SameTypeExceptionHandler();
+        }
 
         /// <summary>
         /// Обработчик события получения ассинхронного соединения

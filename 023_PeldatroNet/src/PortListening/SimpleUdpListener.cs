@@ -224,7 +224,7 @@ namespace Peldatro.Net.PortListening {
 
                     if (sendPacketToRecipientExceptionHandler == null) {
                         sendPacketToRecipientExceptionHandler = new SameTypeExceptionHandler(
-                            (exception, args) => new SendPacketToRecipientException(configuration.ListenerName, exception),
+                            exception => new SendPacketToRecipientException(configuration.ListenerName, exception),
                             (exceptionMessage, sameTypeExceptionTotal) => string.Format(LogMessages.Log_SendPacketToRecipientErrorsSequenceFixed, configuration.ListenerName, exceptionMessage, sameTypeExceptionTotal)
                         );
                     }

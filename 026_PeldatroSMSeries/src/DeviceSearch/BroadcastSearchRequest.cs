@@ -8,7 +8,7 @@ namespace Peldatro.SMSeries.DeviceSearch
 {
     class BroadcastSearchRequest : Peldatro.Camera.DeviceSearch.BroadcastSearchRequest
     {
-        public BroadcastSearchRequest() : base(CamType.PELDATRO_SmartMirror, new BroadcastSearchRequestParameters(8002, 0)) { }
+        public BroadcastSearchRequest() : base(CamType.SM_Series, new BroadcastSearchRequestParameters(8002, 0)) { }
 
         protected override byte[] GetRequestContent()
         {

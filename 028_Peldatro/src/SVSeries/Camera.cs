@@ -385,8 +385,8 @@ namespace Peldatro.SVSeries
 
         public Camera(string camModel = null)
         {
-            _type = VideoSource.CamType.SV_ZERO;
-            networkSettings.CameraSeries = VideoSource.CamType.SV_ZERO;
+            _type = VideoSource.CamType.Peldatro_SV_SERIES;
+            networkSettings.CameraSeries = VideoSource.CamType.Peldatro_SV_SERIES;
             if (!string.IsNullOrEmpty(camModel))
             {
                 _camModel = camModel;
@@ -979,7 +979,7 @@ namespace Peldatro.SVSeries
             {
                 var profile = Profiles.EditingProfiles.FirstOrDefault(profile1 => profile1.Index == Profiles.Current.Index);
                 if (profile == null)
-                    return HHERR_CODE.HHERR_UNKNOWFAILD;
+                    return HHERR_CODE.HHNET_COM_ERROR;
                 profile.Resolution.Width = opt.ResolutionWidth;
                 profile.Resolution.Height = opt.ResolutionHeight;
                 profile.VideoKeyFrameInterval = (int)opt.KeyInterval;
@@ -1005,7 +1005,7 @@ namespace Peldatro.SVSeries
 
                 return HHERR_CODE.HHERR_NOERROR;
             }
-            return HHERR_CODE.HHERR_UNKNOWFAILD;
+            return HHERR_CODE.HHNET_COM_ERROR;
 
         }
 
@@ -1265,7 +1265,7 @@ namespace Peldatro.SVSeries
             AudioVideoStreamParameters audioSettings = new AudioVideoStreamParameters();
             audioSettings.audioBitsPerSample = 16;
             audioSettings.audioChannels = 1;
-            audioSettings.audioFormatTag = AudioFormatTag.PCM;
+            audioSettings.audioFormatTag = AudioFormatTag.WAVE_FORMAT_PCM;
             audioSettings.audioSamplesPerSec = 8000;
 
             return audioSettings;
@@ -1863,7 +1863,7 @@ namespace Peldatro.SVSeries
                 {
                     if (_ActionOnPTZEvent.GoToIfAlarmNum != null)
                     {
-                        if (_ActionOnPTZEvent.GoToIfAlarmType == VideoSource.PresetTour.PRESET)
+                        if (_ActionOnPTZEvent.GoToIfAlarmType == VideoSource.PresetTour.preset)
                         {
                             if (ptzCtrl != null)
                             {
@@ -2472,9 +2472,9 @@ namespace Peldatro.SVSeries
             bool isLocked = Monitor.TryEnter(videoStreamLockObject, 10 * 1000);
             try
             {
-                if (status == ConStatus.Streaming)
+                if (status == ConStatus.Reconnect)
                 {
-                    return HHERR_CODE.HHERR_TEMPUNAVAILABLE;
+                    return HHERR_CODE.hherr_code_needpolling;
                 }
                 else if (status != ConStatus.Connected && status != ConStatus.Connecting)
                 {
@@ -2497,7 +2497,7 @@ namespace Peldatro.SVSeries
 
                 string uri = profiles.Current.Uri;
 
-                if (streamInfo.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.Multicast)
+                if (streamInfo.TransportProtocolType == VideoSource.NET_PROTOCOL_TYPE.MULTICAST)
                 {
                     uri = "mcast" + uri;
                 }
@@ -2518,12 +2518,12 @@ namespace Peldatro.SVSeries
                     SysOptions info = (SysOptions)GetSysConfig();
                     SendCameraSettingsChanged(currentSettings.VideoSettings, info, _protocol);
                 }
-                status = ConStatus.Streaming;
+                status = ConStatus.Connected;
             }
             catch (ThreadAbortException) { throw; }
             catch (Exception ex)
             {
-                status = ConStatus.NotSupport;
+                status = ConStatus.Error;
                 CloseVideoStream();
                 throw new CameraStreamReceivingException(conString, ex);
             }
@@ -2611,9 +2611,9 @@ namespace Peldatro.SVSeries
                     streamInfo.ConString = _conString;
                     streamInfo.Port = _conString.port;
                 }
-                if (Protocol == VideoSource.NET_PROTOCOL_TYPE.UASBCRTP)
+                if (Protocol == VideoSource.NET_PROTOCOL_TYPE.NET_PROTOCOL_UNSUPPORTED)
                 {
-                    Protocol = VideoSource.NET_PROTOCOL_TYPE.AUTO;
+                    Protocol = VideoSource.NET_PROTOCOL_TYPE.RTSP_AUTO;
                 }
                 streamInfo.TransportProtocolType = Protocol;
                 try
@@ -2734,7 +2734,7 @@ namespace Peldatro.SVSeries
                     }
                     else
                         ExceptionManager.Publish(new CameraStreamFatalException(_conString, fatalError));
-                    status = ConStatus.NotSupport;
+                    status = ConStatus.Error;
                 }
                 else
                 {
@@ -2774,7 +2774,7 @@ namespace Peldatro.SVSeries
                 {
                     lock (pictureBuffer)
                     {
-                        if (frame.Type == FrameType.AudioAndVideoMerged && pictureBuffer.Count > 0)
+                        if (frame.Type == FrameType.VideoI && pictureBuffer.Count > 0)
                         {
                             pictureBuffer.Clear();
                         }
@@ -2831,7 +2831,7 @@ namespace Peldatro.SVSeries
         {
             if (connectingParams == null || string.IsNullOrEmpty(connectingParams.ip))
             {
-                status = ConStatus.BadConnect;
+                status = ConStatus.ConnectionError;
                 throw new ArgumentNullException("connectingParams");
             }
             if (status == ConStatus.Connected && _conString.Equals(connectingParams))
@@ -2842,10 +2842,10 @@ namespace Peldatro.SVSeries
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return HHERR_CODE.HHERR_UNKNOWFAILD;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
 
-            status = isReconnecting ? ConStatus.ConnectingWithReboot : ConStatus.Connecting;
+            status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
             isReconnecting = false;
             conString = connectingParams;
             try
@@ -2853,8 +2853,8 @@ namespace Peldatro.SVSeries
                 if (!IsAccessibleCamera())
                 {
                     _needConnectFl = true;
-                    status = ConStatus.BadConnect;
-                    return HHERR_CODE.HHERR_ACTIVEX_UNAUTHORIZED;
+                    status = ConStatus.ConnectionError;
+                    return HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS;
                 }
                 FillCamInfo();
                 AlarmConnect();
@@ -2866,7 +2866,7 @@ namespace Peldatro.SVSeries
             catch (Exception ex)
             {
                 _needConnectFl = true;
-                status = ConStatus.BadConnect;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(_conString.ip, _conString.login, ex);
             }
             awaitReconnectEvent.Set();
@@ -2878,7 +2878,7 @@ namespace Peldatro.SVSeries
 
         public override HHERR_CODE Disconnect()
         {
-            if (_status == ConStatus.ReconnectBad)
+            if (_status == ConStatus.Disconnected)
             {
                 return HHERR_CODE.HHERR_NOERROR;
             }
@@ -2923,7 +2923,7 @@ namespace Peldatro.SVSeries
                 try
                 {
                     securityLevel = UserSecurityLevelType.NO_RIGHTS;
-                    status = ConStatus.ReconnectBad;
+                    status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException) { }
                 catch

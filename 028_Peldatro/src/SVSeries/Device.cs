@@ -196,7 +196,7 @@ public class SVSeriesProfile: VideoProfileInfo
             case "1": 
                 return StreamFormat.H264; //1
             case "2": 
-                return StreamFormat.HttpMJPEG; //2
+                return StreamFormat.MJPEG; //2
             case "3":
                 return StreamFormat.HTTPVK_H26L; //26
         }
@@ -211,7 +211,7 @@ public class SVSeriesProfile: VideoProfileInfo
                 return "0";
             case StreamFormat.H264: 
                 return "1";
-            case StreamFormat.HttpMJPEG: 
+            case StreamFormat.MJPEG: 
                 return "2";
             case StreamFormat.HTTPVK_H26L:
                 return "3";

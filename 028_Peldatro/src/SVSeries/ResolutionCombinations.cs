@@ -55,7 +55,7 @@ namespace Peldatro.SVSeries
             foreach (var p in profiles)
             {
                 var hasChangedProfile = false;
-                if (p.VideoFormat == StreamFormat.Mjpeg)
+                if (p.VideoFormat == StreamFormat.MJPEG)
                 {
                     var resolutions = new List<VideoResolution>();
                     resolutions.AddRange(sourceResolutions[p.Index]);
@@ -99,7 +99,7 @@ namespace Peldatro.SVSeries
                 foreach (SVSeriesProfile p in profiles)
                 {
                     // в случае MJPEG
-                    if ((p.VideoFormat == StreamFormat.Mjpeg && p.Resolution.Width >= 1920 && p.Resolution.Height >= 1080)
+                    if ((p.VideoFormat == StreamFormat.MJPEG && p.Resolution.Width >= 1920 && p.Resolution.Height >= 1080)
                         || p.Resolution.Width >= 2592 && p.Resolution.Height >= 1520 || p.Resolution.Width >= 2560 && p.Resolution.Height >= 1920)
                     {
                         hasChanges |= p.MaxFramerate != 20;
@@ -107,7 +107,7 @@ namespace Peldatro.SVSeries
                     }
                     else
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -119,9 +119,9 @@ namespace Peldatro.SVSeries
                 {
                     // в случае MJPEG
                     if ((p.Index == 2) ||
-                        (p.VideoFormat == StreamFormat.Mjpeg))
+                        (p.VideoFormat == StreamFormat.MJPEG))
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -139,22 +139,22 @@ namespace Peldatro.SVSeries
                 {
                     if (model.In(new[] { "SV2012DZ", "SV2012DZ-PDA" }))
                     {
-                        if (p.Index == 0 && p.VideoFormat.In(new[] { StreamFormat.Mpeg4, StreamFormat.H264 }))
+                        if (p.Index == 0 && p.VideoFormat.In(new[] { StreamFormat.MPEG4, StreamFormat.H264 }))
                         {
-                            maxFrameRate = p.TVFormat == TVSystem.Pal ? 50 : 60;
+                            maxFrameRate = p.TVFormat == TVSystem.PAL ? 50 : 60;
                             hasChanges |= p.MaxFramerate != maxFrameRate;
                             p.MaxFramerate = maxFrameRate;
                         }
                         else
                         {
-                            maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                            maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                             hasChanges |= p.MaxFramerate != maxFrameRate;
                             p.MaxFramerate = maxFrameRate;
                         }
                     }
                     else
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -166,23 +166,23 @@ namespace Peldatro.SVSeries
                 || SupportFunctions.IsSV2018(model) || SupportFunctions.IsSV2215(model) || SupportFunctions.IsSV2216(model)
                 || (SupportFunctions.IsSV2218(model) && (fw.Platform == 61)))
             {
-                hasChanges = profiles.Any(p => (((p.Index != 2) && (p.VideoFormat != StreamFormat.Mjpeg))
-                    ? (p.MaxFramerate != (p.TVFormat == TVSystem.Pal ? 50 : 60))
-                    : (p.MaxFramerate != (p.TVFormat == TVSystem.Pal ? 25 : 30))));
+                hasChanges = profiles.Any(p => (((p.Index != 2) && (p.VideoFormat != StreamFormat.MJPEG))
+                    ? (p.MaxFramerate != (p.TVFormat == TVSystem.PAL ? 50 : 60))
+                    : (p.MaxFramerate != (p.TVFormat == TVSystem.PAL ? 25 : 30))));
 
                 foreach (SVSeriesProfile p in profiles)
                 {
                     // в первом случае MJPEG
                     if ((p.Index == 2) ||
-                        (p.VideoFormat == StreamFormat.Mjpeg))
+                        (p.VideoFormat == StreamFormat.MJPEG))
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
                     else
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 50 : 60;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 50 : 60;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -194,9 +194,9 @@ namespace Peldatro.SVSeries
                 {
                     // в первом случае MJPEG
                     if ((p.Index == 2) ||
-                        (p.VideoFormat == StreamFormat.Mjpeg))
+                        (p.VideoFormat == StreamFormat.MJPEG))
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -212,7 +212,7 @@ namespace Peldatro.SVSeries
             {
                 foreach (SVSeriesProfile p in profiles)
                 {
-                    maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                    maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                     hasChanges |= p.MaxFramerate != maxFrameRate;
                     p.MaxFramerate = maxFrameRate;
                 }
@@ -223,15 +223,15 @@ namespace Peldatro.SVSeries
                 {
                     if (p.Index == 2)
                     {
-                        p.MaxFramerate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        p.MaxFramerate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                     }
                     else
                     {
-                        if ((p.VideoFormat == StreamFormat.Mjpeg) ||
+                        if ((p.VideoFormat == StreamFormat.MJPEG) ||
                             ((profiles.First().Resolution.Width >= 2592) &&
                              (profiles.First().Resolution.Height >= 1520)))
                         {
-                            maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                            maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                             hasChanges |= p.MaxFramerate != maxFrameRate;
                             p.MaxFramerate = maxFrameRate;
                         }
@@ -242,8 +242,8 @@ namespace Peldatro.SVSeries
                         }
                         else
                         {
-                            hasChanges |= p.MaxFramerate != (p.TVFormat == TVSystem.Pal ? 50 : 60);
-                            p.MaxFramerate = p.TVFormat == TVSystem.Pal ? 50 : 60;
+                            hasChanges |= p.MaxFramerate != (p.TVFormat == TVSystem.PAL ? 50 : 60);
+                            p.MaxFramerate = p.TVFormat == TVSystem.PAL ? 50 : 60;
                         }
                     }
                 }
@@ -251,21 +251,21 @@ namespace Peldatro.SVSeries
             // SV4218xx 
             else if (SupportFunctions.IsSV4218(model))
             {
-                hasChanges = profiles.Any(p => p.Index < 1 && p.VideoFormat != StreamFormat.Mjpeg
-                    ? p.MaxFramerate != (p.TVFormat == TVSystem.Pal ? 50 : 60)
-                    : p.MaxFramerate != (p.TVFormat == TVSystem.Pal ? 25 : 30));
+                hasChanges = profiles.Any(p => p.Index < 1 && p.VideoFormat != StreamFormat.MJPEG
+                    ? p.MaxFramerate != (p.TVFormat == TVSystem.PAL ? 50 : 60)
+                    : p.MaxFramerate != (p.TVFormat == TVSystem.PAL ? 25 : 30));
 
                 foreach (SVSeriesProfile p in profiles)
                 {
-                    if (p.Index >= 1 || p.VideoFormat == StreamFormat.Mjpeg)
+                    if (p.Index >= 1 || p.VideoFormat == StreamFormat.MJPEG)
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 25 : 30;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 25 : 30;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
                     else
                     {
-                        maxFrameRate = p.TVFormat == TVSystem.Pal ? 50 : 60;
+                        maxFrameRate = p.TVFormat == TVSystem.PAL ? 50 : 60;
                         hasChanges |= p.MaxFramerate != maxFrameRate;
                         p.MaxFramerate = maxFrameRate;
                     }
@@ -282,7 +282,7 @@ namespace Peldatro.SVSeries
             }
             else if (model == "SV6020FLM")
             {
-                maxFrameRate = profiles.First().TVFormat == TVSystem.Pal ? 25 : 30;
+                maxFrameRate = profiles.First().TVFormat == TVSystem.PAL ? 25 : 30;
                 foreach (SVSeriesProfile p in profiles)
                 {
                     if (p.Resolution.Width >= 4000)
@@ -300,7 +300,7 @@ namespace Peldatro.SVSeries
             // Остальные
             else
             {
-                maxFrameRate = profiles.First().TVFormat == TVSystem.Pal ? 25 : 30;
+                maxFrameRate = profiles.First().TVFormat == TVSystem.PAL ? 25 : 30;
                 hasChanges = profiles.Any(p => p.MaxFramerate != maxFrameRate);
                 if (hasChanges)
                 {

@@ -198,7 +198,7 @@ namespace Peldatro.SVSeries
                     return 1;
                 case StreamFormat.ADPCM:
                     return 2;
-                case StreamFormat.G711A:
+                case StreamFormat.PCMA:
                     return 3;
                 case StreamFormat.MP3:
                     return 4;
@@ -769,7 +769,7 @@ namespace Peldatro.SVSeries
                 case "2":
                     return StreamFormat.ADPCM;
                 case "3":
-                    return StreamFormat.G711A;
+                    return StreamFormat.PCMA;
                 case "4":
                     return StreamFormat.MP3;
                 case "5":

@@ -36,7 +36,7 @@ public class TalkHandler : BaseTalkHandler
     {
         StreamInfo svStreamInfo = new StreamInfo
         {
-            AudioFormat = StreamFormat.G711u,
+            AudioFormat = StreamFormat.PCMU,
             AudioSamplesPerSec = 8000,
             AudioFrameLength = 320,
             AudioBitsPerSample = 8,

@@ -14,7 +14,7 @@ namespace Peldatro.BSSeries.DeviceFactory
       protected override Peldatro.Camera.IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
       {
          SysOptions sysOptions = null;
-         if (type != CamType.Onvif)
+         if (type != CamType.BSSeries)
          {
             var request = new SysteminfoCgiRequest(conString, networkTimeouts);
             sysOptions = request.GetSysOptions(token);
@@ -26,7 +26,7 @@ namespace Peldatro.BSSeries.DeviceFactory
       protected override async Task<Peldatro.Camera.IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
       {
          SysOptions sysOptions = null;
-         if (type != CamType.Onvif)
+         if (type != CamType.BSSeries)
          {
             var request = new SysteminfoCgiRequest(conString, networkTimeouts);
             sysOptions = await request.GetSysOptionsAsync(token).ConfigureAwait(false);
@@ -45,7 +45,7 @@ namespace Peldatro.BSSeries.DeviceFactory
                FirmwareVersion = new Peldatro.Camera.FirmwareVersion(sysOptions.SysVer)
             };
 
-         if (type == CamType.Onvif)
+         if (type == CamType.BSSeries)
             return new Camera(model ?? string.Empty)
             {
                conString = conString

@@ -356,7 +356,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 {
                     int size = indx.dwSize & 0x7FFFFFFF;
                     bool isKey = (indx.dwSize & 0x80000000) != 0x80000000;
-                    FrameType type = isVideo ? (isKey ? FrameType.VideoFrameKey : FrameType.VideoFrameP) : FrameType.AudioFrame;
+                    FrameType type = isVideo ? (isKey ? FrameType.VideoI : FrameType.VideoP) : FrameType.Audio;
                     frameStatistic.Add(new FrameStatisticItem(type, DateTime.MinValue, (int)(qwBaseOffset + indx.dwOffset), size, channel, FileName));
                 }
             }

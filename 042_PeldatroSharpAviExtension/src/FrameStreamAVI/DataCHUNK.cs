@@ -4,7 +4,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 {
     public class DataCHUNK : CHUNK
     {
-        public DataCHUNK(Av.FrameType frameType, int frameLength) : base(frameType == Av.FrameType.aFrame ? "01wb" : "00dc")
+        public DataCHUNK(Av.FrameType frameType, int frameLength) : base(frameType == Av.FrameType.Audio ? "01wb" : "00dc")
         {
             this.contentSize = frameLength;
             this.Size += this.contentSize;

@@ -468,7 +468,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// Чтение первого видеофрейма локального AVI-файла.
         /// </summary>
         /// <param name="frame">Результирующий видеофрейм.</param>
-        /// <param name="frameType">Требуемый тип результирующего фрейма. При указании 'FrameType.IntraPredictive' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
+        /// <param name="frameType">Требуемый тип результирующего фрейма. При указании 'FrameType.VideoI' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
         /// <returns>Признак корректного выполнения операции.</returns>
         /// <exception cref="ObjectDisposedException"></exception>
         public override bool GetFirstFrame(RawFrame frame, FrameType frameType)
@@ -503,7 +503,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// <param name="frameType">Требуемый тип результирующего фрейма.</param>
         private void InitCurrentStreamPosition(FrameType frameType)
         {
-            if (frameType == FrameType.Any || frameType == FrameType.Video || frameType == FrameType.IntraPredictive)
+            if (frameType == FrameType.Unknown || frameType == FrameType.Video || frameType == FrameType.VideoI)
             {
                 if (videoStream != null)
                 {
@@ -511,7 +511,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 }
             }
 
-            if (frameType == FrameType.Any || frameType == FrameType.Audio)
+            if (frameType == FrameType.Unknown || frameType == FrameType.Audio)
             {
                 if (audioStreams != null)
                 {
@@ -525,7 +525,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// Чтение следующего фрейма локального AVI-файла.
         /// </summary>
         /// <param name="frame">Результирующий фрейм.</param>
-        /// <param name="type">Требуемый тип результирующего фрейма. При указании 'FrameType.IntraPredictive' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
+        /// <param name="type">Требуемый тип результирующего фрейма. При указании 'FrameType.VideoI' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
         /// <returns>Признак корректного выполнения операции.</returns>
         public override bool GetNextFrame(RawFrame frame, FrameType type)
         {
@@ -542,7 +542,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             {
                 var desiredType = CheckDesiredFrameType(type);
 
-                if (desiredType == FrameType.Any)
+                if (desiredType == FrameType.Unknown)
                 {
                     // In mixed mode, the stream whose next frame is earliest is read first, so
                     // frames come out in time order. Exhausted streams report MaxValue and are
@@ -557,7 +557,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 }
                 else
                 {
-                    if (desiredType == FrameType.Video || desiredType == FrameType.IntraPredictive)
+                    if (desiredType == FrameType.Video || desiredType == FrameType.VideoI)
                     {
                         success = ReadFrame(avi_frame, videoStream);
                     }
@@ -567,7 +567,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     // CheckDesiredFrameType may have widened Video to Any.
                     if (!success &&
                         type != FrameType.Video
-                        && desiredType != FrameType.IntraPredictive)
+                        && desiredType != FrameType.VideoI)
                     {
                         success = ReadAudioFrame(avi_frame);
                     }
@@ -590,7 +590,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// Асинхронное чтение следующего фрейма локального AVI-файла.
         /// </summary>
         /// <param name="frame">Результирующий фрейм.</param>
-        /// <param name="type">Требуемый тип результирующего фрейма. При указании 'FrameType.IntraPredictive' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
+        /// <param name="type">Требуемый тип результирующего фрейма. При указании 'FrameType.VideoI' происходит поиск ближайшего про-/интерполяционного фрейма.</param>
         /// <returns>Признак корректного выполнения операции.</returns>
         public override async Task<bool> GetNextFrameAsync(RawFrame frame, FrameType type, CancellationToken cancelToken)
         {
@@ -607,7 +607,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
             // Unlike GetNextFrame, this path takes no dispose lock, because await cannot be used
             // inside a lock.
-            if (desiredType == FrameType.Any)
+            if (desiredType == FrameType.Unknown)
             {
                 var readers = ExistingStreams?.Where(x => x.CurrentTime != DateTime.MaxValue).OrderBy(x => x.CurrentTime);
                 foreach (SharpAviReaderStream s in readers)
@@ -619,14 +619,14 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             }
             else
             {
-                if (desiredType == FrameType.Video || desiredType == FrameType.IntraPredictive)
+                if (desiredType == FrameType.Video || desiredType == FrameType.VideoI)
                 {
                     success = await ReadFrameAsync(avi_frame, videoStream, cancelToken).ConfigureAwait(false);
                 }
 
                 if (!success &&
                     type != FrameType.Video
-                    && desiredType != FrameType.IntraPredictive
+                    && desiredType != FrameType.VideoI
                     )
                 {
                     success = await ReadAudioFrameAsync(avi_frame, cancelToken).ConfigureAwait(false);
@@ -654,13 +654,13 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             // An Audio request on a file with no audio streams, or a Video request on a missing or
             // zero-size video stream, is widened to Any, so some frame is still returned.
             if (frameType == FrameType.Audio && audioStreams == null)
-                frameType = FrameType.Any;
+                frameType = FrameType.Unknown;
             else if (frameType == FrameType.Video)
             {
                 if (this.videoStream == null
                     || this.videoStream.Width == 0 || this.videoStream.Height == 0)
                 {
-                    frameType = FrameType.Any;
+                    frameType = FrameType.Unknown;
                 }
             }
 
@@ -812,7 +812,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     frame.Content = content;
                     frame.Fill(frameLength,
                                isReaderVideoStream
-                               ? frame.Type = (dataStream.IsCurrentFrameKey ? FrameType.IntraPredictive : FrameType.InterPredictive)
+                               ? frame.Type = (dataStream.IsCurrentFrameKey ? FrameType.VideoI : FrameType.VideoP)
                                : FrameType.Audio,
                                dataStream.CurrentTime, this, dataStream.CurrentFramePosition);
                     success = true;
@@ -823,7 +823,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     if (emptyFrame != null)
                     {
                         samplesPerFrame = dataStream.GetSamplesPerFrame(emptyFrame, emptyFrame.Length);
-                        frame.Fill(emptyFrame, this, dataStream.CurrentFramePosition, isReaderVideoStream ? FrameType.InterPredictive : FrameType.Audio, dataStream.CurrentTime);
+                        frame.Fill(emptyFrame, this, dataStream.CurrentFramePosition, isReaderVideoStream ? FrameType.VideoP : FrameType.Audio, dataStream.CurrentTime);
                         success = true;
                     }
                 }
@@ -1090,7 +1090,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                                 DateTime evaluatedFrameTime = videoStream.SamplesToTime((int)numVideoFrames++);
                                 // Video padding entries use the minimum frame size. The repair
                                 // code treats a frame of exactly this size as an inter frame.
-                                frameStatistic.Add(new FrameStatisticItem(FrameType.InterPredictive, evaluatedFrameTime, streamPosition, StreamStatistic.MinimumVideoFrameSizeLimit, 0, fileInfo.FullName));
+                                frameStatistic.Add(new FrameStatisticItem(FrameType.VideoP, evaluatedFrameTime, streamPosition, StreamStatistic.MinimumVideoFrameSizeLimit, 0, fileInfo.FullName));
 
                                 streamPosition += StreamStatistic.MinimumVideoFrameSizeLimit;
                             }
@@ -1278,7 +1278,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     // Uses the fps as a whole number; for example, a Rate/Scale of 30000/1001
                     // gives 29.97, which is written as 29.
                     fileWriter.AddVideoStream(info.Resolution.Width, info.Resolution.Height, info.VideoFormat.ToFourCC(), (int)info.Fps);
-                    if (info.AudioFormat != StreamFormat.Unknown)
+                    if (info.AudioFormat != StreamFormat.NONE)
                         fileWriter.AddAudioStream(info.GetWaveFormat());
 
                     using (var frame = new StreamFrame(1, info.VideoFormat))
@@ -1289,9 +1289,9 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         int frameOffset;
                         // The loop ends when the scanner returns 0 (no further valid chunk). id is
                         // set whenever a length greater than 0 is returned.
-                        while ((frameLength = GetNextFrameFromRepairFile(fs, FrameType.Any, ref intraFrameStreamOffset, ref frameBuffer, out id, out frameOffset)) > 0)
+                        while ((frameLength = GetNextFrameFromRepairFile(fs, FrameType.Unknown, ref intraFrameStreamOffset, ref frameBuffer, out id, out frameOffset)) > 0)
                         {
-                            var frameType = FrameType.Any;
+                            var frameType = FrameType.Unknown;
                             try
                             {
                                 // The chunk id suffix selects the stream: "dc" and "db" are video,
@@ -1326,7 +1326,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
                             // The callback receives only video frames that were actually written;
                             // audio and untyped frames are not reported.
-                            if (frameType == FrameType.IntraPredictive || frameType == FrameType.InterPredictive)
+                            if (frameType == FrameType.VideoI || frameType == FrameType.VideoP)
                             {
                                 if (callback != null)
                                 {
@@ -1387,7 +1387,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
         private static FrameType WriteVideoFrameToRepairFile(IFileWriter aviWriter, StreamFormat videoFormat, byte[] frameBuffer, int frameLength)
         {
-            var frameType = FrameType.Any;
+            var frameType = FrameType.Unknown;
             switch (videoFormat)
             {
                 case StreamFormat.MPEG4:
@@ -1402,16 +1402,16 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             // A frame the codec parser cannot type, but whose size equals the minimum video frame
             // size, is taken as an inter frame. This matches the padding frames that
             // GetFrameStatistic adds.
-            if (frameType == FrameType.Any)
+            if (frameType == FrameType.Unknown)
             {
                 if (frameLength == StreamStatistic.MinimumVideoFrameSizeLimit)
-                    frameType = FrameType.InterPredictive;
+                    frameType = FrameType.VideoP;
             }
 
             // Frames of any other undetermined type are dropped rather than written with an
             // unknown key flag.
-            if (frameType == FrameType.IntraPredictive || frameType == FrameType.InterPredictive)
-                aviWriter.WriteVideoFrame(frameBuffer, frameLength, 0, frameType == FrameType.IntraPredictive);
+            if (frameType == FrameType.VideoI || frameType == FrameType.VideoP)
+                aviWriter.WriteVideoFrame(frameBuffer, frameLength, 0, frameType == FrameType.VideoI);
 
             return frameType;
         }
@@ -1457,7 +1457,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             int dataLength = 0;
             byte[] data = null;
 
-            FrameType frameType = FrameType.Any;
+            FrameType frameType = FrameType.Unknown;
             // frameOffset is passed by ref as the scan cursor, while dataLength receives the out
             // frameOffset (the header offset of the frame found). The value returned below is that
             // header offset of the first intra frame, which RepairFile then uses as its starting
@@ -1467,7 +1467,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 // Header metadata is filled only when incomplete. Each video frame is probed first
                 // as H.264 SPS data, then as MPEG-4, until format, resolution and fps are all
                 // known.
-                if (streamInfo.VideoFormat == StreamFormat.Unknown || streamInfo.Resolution == null || streamInfo.Resolution.IsEmpty
+                if (streamInfo.VideoFormat == StreamFormat.NONE || streamInfo.Resolution == null || streamInfo.Resolution.IsEmpty
                     || streamInfo.Fps == 0)
                 {
                     H264SeqParameter h264Param = H264Core.GetH264SeqParameter(data, log);
@@ -1508,21 +1508,21 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
                 // Scanning stops at the first intra frame. Frames before it are skipped by the
                 // repair, since they cannot be decoded without a key frame.
-                if (frameType == FrameType.IntraPredictive)
+                if (frameType == FrameType.VideoI)
                 {
                     break;
                 }
             }
 
             // -1 tells RepairFile that no intra frame exists, and the file is not repaired.
-            if (frameType != FrameType.IntraPredictive)
+            if (frameType != FrameType.VideoI)
                 return -1;
 
             // If the header gave no audio format but an audio chunk exists after the first intra
             // frame, audio is assumed to be 8 kHz, 8-bit, mono PCMU. This scan advances
             // frameOffset, but the function returns the saved dataLength, so audio detection does
             // not move the repair start.
-            if (streamInfo.AudioFormat == StreamFormat.Unknown)
+            if (streamInfo.AudioFormat == StreamFormat.NONE)
             {
                 int dataLength2 = 0;
                 if (GetNextFrameFromRepairFile(stream, FrameType.Audio, ref frameOffset, ref data, out id, out dataLength2) > 0)
@@ -1598,7 +1598,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                             // read still leaves the scan positioned after this chunk for the next
                             // call.
                             streamOffset += result;
-                            if (requiredFrameType == FrameType.Video || requiredFrameType == FrameType.Any)
+                            if (requiredFrameType == FrameType.Video || requiredFrameType == FrameType.Unknown)
                             {
                                 // The caller's buffer is reused when it is big enough, and only
                                 // grown, never shrunk; callers must use the returned length, not
@@ -1621,7 +1621,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                             // the payload start while streamOffset has moved past it; the next
                             // call re-seeks because the two differ.
                             streamOffset += result;
-                            if (requiredFrameType == FrameType.Audio || requiredFrameType == FrameType.Any)
+                            if (requiredFrameType == FrameType.Audio || requiredFrameType == FrameType.Unknown)
                             {
                                 if (frameBuffer == null || frameBuffer.Length < result)
                                     frameBuffer = new byte[result];

@@ -33,7 +33,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         public int TotalFrames { get { return AvihChunk?.TotalFrames ?? 0; } }
         public int Streams { get { return AvihChunk?.Streams ?? 0; } }
 
-        public StreamFormat VideoFormat { get { return VideoChunk?.Format ?? StreamFormat.undefined; } }
+        public StreamFormat VideoFormat { get { return VideoChunk?.Format ?? StreamFormat.NONE; } }
 
         public byte[] AudioFormatExtraData
         {
@@ -74,7 +74,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
             //Если на входе pbc фиде устройства только один поток (видео), то выходе должен быть также только 1 поток. 
             //Если на входе также присутствует аудиопоток, то он добавляется в выводных данных отдельный чанк.
-            AvihChunk.Streams = 1 + (streamInfo.AudioFormat != StreamFormat.undefined && audioFramesTotal > 0 ? 1 : 0);
+            AvihChunk.Streams = 1 + (streamInfo.AudioFormat != StreamFormat.NONE && audioFramesTotal > 0 ? 1 : 0);
 
             AvihChunk.Resolution = streamInfo.Resolution;
             // Fixed header flag bits written as they stand.

@@ -27,7 +27,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 this.IndexEntries = new IndexEntryCollection();
                 foreach (CameraStream.FrameStatisticItem item in frameDescriptors)
                 {
-                    this.IndexEntries.Add(new AVIINDEXENTRY(item.type == Av.FrameType.aFrame ? "01wb" : "00dc", item.type == Av.FrameType.iFrame || item.type == Av.FrameType.aFrame ? AVIINDEXENTRY.iFrame : 0, _offset, item.size));
+                    this.IndexEntries.Add(new AVIINDEXENTRY(item.type == Av.FrameType.Audio ? "01wb" : "00dc", item.type == Av.FrameType.VideoI || item.type == Av.FrameType.Audio ? AVIINDEXENTRY.iFrame : 0, _offset, item.size));
                     _offset += item.size + CHUNK.HeadSize;
 
                     if ((item.size & 1) == 1) ++_offset;
@@ -111,7 +111,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 foreach (AVIINDEXENTRY entry in this.IndexEntries)
                 {
                     result.Add(new CameraStream.FrameStatisticItem(
-                        entry.id.Substring(2, 2) == "wb" ? Av.FrameType.aFrame : (entry.flags & AVIINDEXENTRY.iFrame) == AVIINDEXENTRY.iFrame || videoFormat == Av.StreamFormat.MJPEG ? Av.FrameType.iFrame : Av.FrameType.pFrame,
+                        entry.id.Substring(2, 2) == "wb" ? Av.FrameType.Audio : (entry.flags & AVIINDEXENTRY.iFrame) == AVIINDEXENTRY.iFrame || videoFormat == Av.StreamFormat.MJPEG ? Av.FrameType.VideoI : Av.FrameType.VideoP,
                         DateTime.MinValue,
                         entry.chunkOffset + localOffset,
                         entry.chunkLength,

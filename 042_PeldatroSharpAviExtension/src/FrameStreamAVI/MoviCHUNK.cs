@@ -71,16 +71,16 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
                     int dataLength = BitConverter.ToInt32(head_bytes, sizeOfSize);
 
-                    Av.FrameType frameType = Av.FrameType.Undefined;
+                    Av.FrameType frameType = Av.FrameType.Unknown;
 
-                    if (code.Substring(2, 2) == "wb") frameType = Av.FrameType.aFrame;
+                    if (code.Substring(2, 2) == "wb") frameType = Av.FrameType.Audio;
                     else
                     {
                         switch (videoFormat)
                         {
                             case Av.StreamFormat.MPEG4:
                                 frameType = MPEG4.MPEG4Core.GetFrameType(head_bytes, head_bytes.Length);
-                                if (frameType == Av.FrameType.Undefined && dataLength == CameraStream.StreamStatistic.MinimumVideoFrameSizeLimit) frameType = Av.FrameType.pFrame;
+                                if (frameType == Av.FrameType.Unknown && dataLength == CameraStream.StreamStatistic.MinimumVideoFrameSizeLimit) frameType = Av.FrameType.VideoP;
                                 break;
                             case Av.StreamFormat.H264:
                                 frameType = H264.H264Core.GetFrameType(head_bytes, head_bytes.Length);
@@ -88,12 +88,12 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         }
                     }
 
-                    if (frameType != Av.FrameType.Undefined)
+                    if (frameType != Av.FrameType.Unknown)
                     {
                         switch (frameType)
                         {
-                            case Av.FrameType.iFrame:
-                            case Av.FrameType.aFrame:
+                            case Av.FrameType.VideoI:
+                            case Av.FrameType.Audio:
                                 flags = AVIINDEXENTRY.iFrame;
                                 break;
                             default:
@@ -126,7 +126,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 foreach (AVIINDEXENTRY entry in this.IndexEntries)
                 {
                     result.Add(new CameraStream.FrameStatisticItem(
-                        entry.id.Substring(2, 2) == "wb" ? Av.FrameType.aFrame : (entry.flags & AVIINDEXENTRY.iFrame) == AVIINDEXENTRY.iFrame ? Av.FrameType.iFrame : Av.FrameType.pFrame,
+                        entry.id.Substring(2, 2) == "wb" ? Av.FrameType.Audio : (entry.flags & AVIINDEXENTRY.iFrame) == AVIINDEXENTRY.iFrame ? Av.FrameType.VideoI : Av.FrameType.VideoP,
                         DateTime.MinValue,
                         entry.chunkOffset + moviOffset,
                         entry.chunkLength,

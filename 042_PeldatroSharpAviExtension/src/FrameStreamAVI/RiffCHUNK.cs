@@ -225,7 +225,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 {
                     if (moviChunk != null)
                     {
-                        moviChunk.CreateIndexEntries(stream, hdrlChunk != null ? hdrlChunk.VideoFormat : StreamFormat.undefined);
+                        moviChunk.CreateIndexEntries(stream, hdrlChunk != null ? hdrlChunk.VideoFormat : StreamFormat.NONE);
                     }
                 }
             }
@@ -240,7 +240,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 // Sources are tried in order idx1, hdrl, then movi; the first non-null result
                 // wins.
                 collection = idx1Chunk.GetFrameStatistic((int)(moviChunk != null ? moviChunk.DataStreamPosition : 0), 
-                    hdrlChunk != null ? hdrlChunk.VideoFormat : StreamFormat.undefined);
+                    hdrlChunk != null ? hdrlChunk.VideoFormat : StreamFormat.NONE);
             }
 
             if (collection == null && hdrlChunk != null)

@@ -875,11 +875,11 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 							{
 								// GetNextIntra here returns the key frame before the wanted time,
 								// or -1 if the first key frame is already later.
-								case PositionSeekType.GetNextIntra:
+								case PositionSeekType.After:
 									return prevIndexEntryTime != DateTime.MinValue
 										? prevIndexEntryChunkOffset + aviReader.DataChunkCorrectionOffset : -1;
 
-								case PositionSeekType.GetPreviousIntra:
+								case PositionSeekType.Previous:
 									return indexEntry.ChunkOffset + aviReader.DataChunkCorrectionOffset;
 
 								default:
@@ -901,7 +901,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
 				// The wanted time is after the last key frame, so only these modes fall back to
 				// the last key frame; GetPreviousIntra gets -1.
-				if (direct == PositionSeekType.GetNextIntra || direct == PositionSeekType.Default) // True => wantedTime > last videoFrame.time
+				if (direct == PositionSeekType.After || direct == PositionSeekType.KeyFrame) // True => wantedTime > last videoFrame.time
 				{
 					return prevIndexEntryTime != DateTime.MinValue
 						? (prevIndexEntryChunkOffset + aviReader.DataChunkCorrectionOffset) : -1;
@@ -1016,8 +1016,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 						// WAVE tracks are bounded by their duration in milliseconds, since their
 						// header length may be informational; other formats are bounded by the
 						// sample count in the header.
-						if ((Format == StreamFormat.WAVE && SamplesToMilliseconds(currentSamples) <= Duration) ||
-							(Format != StreamFormat.WAVE && currentSamples > -1 && currentSamples <= AviChunk.Length))
+						if ((Format == StreamFormat.PCM && SamplesToMilliseconds(currentSamples) <= Duration) ||
+							(Format != StreamFormat.PCM && currentSamples > -1 && currentSamples <= AviChunk.Length))
 						{
 							SetCurrentPositionBySample(currentSamples);
 
@@ -1030,7 +1030,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
 							// Для wave-дескриптора файлов, записанных не нами,
 							// значение указанное в полях dwRate, dwScale, dwLength справочное, т.е. необязательное
-							if (Format == StreamFormat.WAVE)
+							if (Format == StreamFormat.PCM)
 							{
 								currentTime = SamplesToTime(currentSamples);
 							}
@@ -1111,7 +1111,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
 			FrameSize = aviReader.GetFirstAudioFrameSize(streamNumber);
 
-			if (Format == StreamFormat.WAVE)
+			if (Format == StreamFormat.PCM)
 			{
 				// For WAVE the duration is counted from index entries, not taken from the header.
 				preCalculatedDuration = GetStreamDurationByIndices();
@@ -1125,7 +1125,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 		{
 			// WAVE, AAC and ADPCM headers are left as they are; the repairs below apply only to
 			// other formats.
-			if (Format == StreamFormat.WAVE || Format == StreamFormat.AAC || Format == StreamFormat.ADPCM)
+			if (Format == StreamFormat.PCM || Format == StreamFormat.AAC || Format == StreamFormat.ADPCM)
 			{
 				return;
 			}
@@ -1334,7 +1334,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 		{
 			switch (Format)
 			{
-				case StreamFormat.WAVE:
+				case StreamFormat.PCM:
 					return (int)(milliseconds * SamplesPerSecond / 1000.0);
 
 				default:

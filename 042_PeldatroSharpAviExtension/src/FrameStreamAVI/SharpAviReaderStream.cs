@@ -75,7 +75,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         public Int32 StreamSequenceNumber { get; private set; }
         public StrlCHUNK AviChunk { get; private set; }
 
-        public virtual StreamFormat Format { get { return (AviChunk != null) ? AviChunk.Format : StreamFormat.NullFormat; } }
+        public virtual StreamFormat Format { get { return (AviChunk != null) ? AviChunk.Format : StreamFormat.NONE; } }
 
         public Byte[] ExtraData { get { return (AviChunk != null) ? AviChunk.ExtraData : null; } }
 
@@ -218,7 +218,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// <summary>
         /// LPCM audio has no key-frame flags, so every frame counts as a key frame.
         /// </summary>
-        public virtual Boolean IsCurrentFrameKey { get { return (Format == StreamFormat.LPCM) ? true : (indexEntryPosition?.Entry != null) && (((indexEntryPosition.Entry.Flags) & Defines.AVIIF_KEYFRAME) == Defines.AVIIF_KEYFRAME); } }
+        public virtual Boolean IsCurrentFrameKey { get { return (Format == StreamFormat.PCM) ? true : (indexEntryPosition?.Entry != null) && (((indexEntryPosition.Entry.Flags) & Defines.AVIIF_KEYFRAME) == Defines.AVIIF_KEYFRAME); } }
 
         public DateTime StartTime
         {

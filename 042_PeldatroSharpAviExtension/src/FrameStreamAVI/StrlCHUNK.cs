@@ -93,12 +93,12 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             {
                 if (this.IsVideo)
                 {
-                    if (Handler == Av.FourCC.H264) return Av.StreamFormat.H264;
-                    if (Handler == Av.FourCC.H265) return Av.StreamFormat.H265;
-                    if (Handler == Av.FourCC.XVID || Handler == Av.FourCC.FMP4) return Av.StreamFormat.MPEG4;
-                    if (Handler == Av.FourCC.MJPG || Handler == Av.FourCC.JPEG) return Av.StreamFormat.MJPEG;
+                    if (Handler == Av.Formats.FOURCC_H264) return Av.StreamFormat.H264;
+                    if (Handler == Av.Formats.FOURCC_H265) return Av.StreamFormat.H265;
+                    if (Handler == Av.Formats.FOURCC_XVID || Handler == Av.Formats.FOURCC_FMP4) return Av.StreamFormat.MPEG4;
+                    if (Handler == Av.Formats.FOURCC_MJPG || Handler == Av.Formats.FOURCC_JPEG) return Av.StreamFormat.MJPEG;
 
-                    return Av.StreamFormat.Undefined;
+                    return Av.StreamFormat.NONE;
                 }
                 else if (this.IsAudio)
                 {
@@ -108,29 +108,29 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                             return Av.StreamFormat.PCM;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_MULAW:
-                            return Av.StreamFormat.G711U;
+                            return Av.StreamFormat.PCMU;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_ALAW:
-                            return Av.StreamFormat.G711A;
+                            return Av.StreamFormat.PCMA;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_AAC:
                             return Av.StreamFormat.AAC;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_RAW_AAC1:
-                            return Av.StreamFormat.RAW_AAC;
+                            return Av.StreamFormat.AAC;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_G726_ADPCM:
                             return Av.StreamFormat.G726;
 
                         case Av.AudioFormatTag.WAVE_FORMAT_MPEG3:
-                            return Av.StreamFormat.MPEG3;
+                            return Av.StreamFormat.MP3;
 
                         default:
-                            return Av.StreamFormat.Undefined;
+                            return Av.StreamFormat.NONE;
                     }
                 }
 
-                return Av.StreamFormat.Undefined;
+                return Av.StreamFormat.NONE;
             }
         }
 

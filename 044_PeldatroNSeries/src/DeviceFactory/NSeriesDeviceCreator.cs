@@ -8,9 +8,9 @@ using VideoSource;
 namespace Peldatro.NSeries.DeviceFactory {
     public class NSeriesDeviceCreator : BaseDeviceCreator {
         public override int Priority { get; set; } = 90;
-        protected override Peldatro.Camera.IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Any, bool createGeneralizedDevice = false) {
+        protected override Peldatro.Camera.IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false) {
             SysOptions sysOptions = null;
-            if (type != CamType.Stream) {
+            if (type != CamType.NSeries) {
                 var requestString = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware";
                 CameraResponse response = HttpSource.GetCameraResponse($"/cgi-bin/admin/param?action=list{requestString}", conString, networkTimeouts, token: token);
                 sysOptions = ParseResponse(response);
@@ -19,10 +19,10 @@ namespace Peldatro.NSeries.DeviceFactory {
             return CreateDevice(conString, model, type, sysOptions);
         }
 
-        protected override async Task<Peldatro.Camera.IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Any, bool createGeneralizedDevice = false)
+        protected override async Task<Peldatro.Camera.IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             SysOptions sysOptions = null;
-            if (type != CamType.Stream) {
+            if (type != CamType.NSeries) {
                 var requestString = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware";
                 var uri = new System.Uri($"http://{conString.HttpHost}/cgi-bin/admin/param?action=list{requestString}");
                 CameraResponse response = await HttpSource.GetResponseAsync(uri, conString, networkTimeouts, token: token).ConfigureAwait(false);
@@ -41,7 +41,7 @@ namespace Peldatro.NSeries.DeviceFactory {
                 };
             }
 
-            if (type == CamType.Stream) {
+            if (type == CamType.NSeries) {
                 return new Camera(model ?? string.Empty) {conString = conString};
             }
 

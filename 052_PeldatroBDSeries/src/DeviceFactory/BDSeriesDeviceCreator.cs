@@ -21,7 +21,7 @@ namespace Peldatro.BDSeries.DeviceFactory
         } = 100;
 
         protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default(CancellationToken),
-                                                            string model = null, CamType type = CamType.Undefined,
+                                                            string model = null, CamType type = CamType.Unknown,
                                                             bool createGeneralizedDevice = false)
         {
 
@@ -43,7 +43,7 @@ namespace Peldatro.BDSeries.DeviceFactory
         }
 
         protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default(CancellationToken),
-                                                            string model = null, CamType type = CamType.Undefined,
+                                                            string model = null, CamType type = CamType.Unknown,
                                                             bool createGeneralizedDevice = false)
         {
 

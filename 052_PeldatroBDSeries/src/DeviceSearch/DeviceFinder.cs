@@ -5,13 +5,13 @@ using Peldatro.Camera.DeviceSearch;
 namespace Peldatro.BDSeries.DeviceSearch
 {
     /// <summary>
-    /// Registers with the shared discovery mechanism under CamType.ParkVisionCamera, so found
+    /// Registers with the shared discovery mechanism under CamType.BDSeries, so found
     /// devices are reported as that type.
     /// </summary>
     public class DeviceFinder : ManagedDeviceFinder
     {
         public DeviceFinder()
-            : base(CamType.ParkVisionCamera)
+            : base(CamType.BDSeries)
         {
         }
 

@@ -41,7 +41,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
         {
             get
             {
-                return (frameHead != null) ? frameHead.Type : FrameType.FT_UNKNOWN;
+                return (frameHead != null) ? frameHead.Type : FrameType.Unknown;
             }
         }
 

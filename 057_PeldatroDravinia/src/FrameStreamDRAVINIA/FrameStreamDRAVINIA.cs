@@ -378,7 +378,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
             else if (draviniaFrameIndex != null)
             {
                 foreach (DraviniaFrameIndexItem item in draviniaFrameIndex)
-                    if (item.FrameType == FrameType.Video_I)
+                    if (item.FrameType == FrameType.VideoI)
                         return GetFrame(item.Position, frame);
                 return false;
             }
@@ -462,7 +462,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                 currentFramePosition = 0;
                 while (currentFramePosition < draviniaFrameIndex.Count - 1)
                 {
-                    if (type == FrameType.All ||
+                    if (type == FrameType.Unknown ||
                         (type == FrameType.Audio && draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio) ||
                         (type == FrameType.Video && draviniaFrameIndex[currentFramePosition].FrameType != FrameType.Audio))
                     {
@@ -507,7 +507,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             currentFramePosition++;
                         }
 
-                        result = ReadFrame((DRAVINIAFrame)frame, FrameType.All);
+                        result = ReadFrame((DRAVINIAFrame)frame, FrameType.Unknown);
                     }
                 }
                 else
@@ -628,7 +628,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                         throw new InvalidFrameSizeException(FileFullName, frame.frameHead.storeHead.content_legth);
 
                     // В случае если тип кадра соответствует одному из запрошенных фреймов
-                    if (type == FrameType.All || type == frame.Type || (type == FrameType.Video && frame.IsVideo))
+                    if (type == FrameType.Unknown || type == frame.Type || (type == FrameType.Video && frame.IsVideo))
                     {
                         // сначала считывается TitleData, если она есть
                         if (frame.frameHead.storeHead.title_data_length > 0)
@@ -734,7 +734,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
 
                         returnTime = frame.Timestamp;
 
-                        if (frame.Type == FrameType.Video_I && frame.Timestamp > wantedTime)
+                        if (frame.Type == FrameType.VideoI && frame.Timestamp > wantedTime)
                         {
                             lastIntraVideoFrameTime = frame.Timestamp;
                             break;
@@ -762,7 +762,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
 
         private void RegFramePosition(FrameType type, DateTime timestamp, long position)
         {
-            if (type == FrameType.Video_I)
+            if (type == FrameType.VideoI)
             {
                 if (!intraVideoFramesPositions.ContainsKey(timestamp))
                     intraVideoFramesPositions.Add(timestamp, position);
@@ -871,7 +871,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                         while (currentFramePosition < draviniaFrameIndex.Count - 1)
                         {
                             currentFramePosition++;
-                            if (type == FrameType.All ||
+                            if (type == FrameType.Unknown ||
                                 (type == FrameType.Audio && draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio) ||
                                 (type == FrameType.Video && draviniaFrameIndex[currentFramePosition].FrameType != FrameType.Audio))
                                 break;

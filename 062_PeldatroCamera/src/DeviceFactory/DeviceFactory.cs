@@ -22,10 +22,10 @@ namespace Peldatro.Camera.DeviceFactory
             { CamType.NSeries, "nseries" },
             { CamType.NVR, "nvr" },
             { CamType.BSSeries, "bsseries" },
-            { CamType.SVSeries, "svseries" },
+            { CamType.Peldatro_SV_SERIES, "svseries" },
             { CamType.BSeries, "bseries" },
             { CamType.RKSeries, "rkseries" },
-            { CamType.SMSeries, "smseries" },
+            { CamType.SM_Series, "smseries" },
             { CamType.ATSeries, "atseries" }
         };
 

@@ -24,7 +24,7 @@ namespace Peldatro.Camera.DeviceFactory
 		/// <param name="model">Модель интересующего устройства</param>
 		/// <param name="type">Требуемый тип устройства</param>
 		/// <param name="createGeneralizedDevice">Создавать локальную сущность для связи вместо физического подключения</param>
-		IAMCamera CreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Undefined, bool createGeneralizedDevice = false);
+		IAMCamera CreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false);
 		/// <summary>
 		/// Создает видеоустройство
 		/// </summary>
@@ -33,6 +33,6 @@ namespace Peldatro.Camera.DeviceFactory
 		/// <param name="model">Модель интересующего устройства</param>
 		/// <param name="type">Требуемый тип устройства</param>
 		/// <param name="createGeneralizedDevice">Создавать локальную сущность для связи вместо физического подключения</param>
-		Task<IAMCamera> CreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Undefined, bool createGeneralizedDevice = false);
+		Task<IAMCamera> CreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false);
 	}
 }

@@ -16,7 +16,7 @@ namespace Peldatro.Camera.DeviceFactory
 		/// <param name="token">Токен отменяющий операцию</param>
 		/// <param name="model">Модель интересующего устройства</param>
 		/// <param name="type">Требуемый тип устройства</param>
-		IAMCamera CreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Undefined);
+		IAMCamera CreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown);
 
 		/// <summary>
 		/// Создает видеоустройство
@@ -25,6 +25,6 @@ namespace Peldatro.Camera.DeviceFactory
 		/// <param name="token">Токен отменяющий операцию</param>
 		/// <param name="model">Модель интересующего устройства</param>
 		/// <param name="type">Требуемый тип устройства</param>
-		Task<IAMCamera> CreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Undefined);
+		Task<IAMCamera> CreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown);
 	}
 }

@@ -285,12 +285,12 @@ namespace Peldatro.Camera.TalkHandler
                     SendFrameToDevice(e);
 
                     if (RawFrameReceived != null)
-                        if (e.Parameters.audioFormat == StreamFormat.LG16PCM)
+                        if (e.Parameters.audioFormat == StreamFormat.PCM)
                             OnRawFrameReceived(e);
                         else
                             DecodeAndProcessProvidedFrame(e);
                 }
-                else if (e.Parameters.audioFormat == StreamFormat.LG16PCM)
+                else if (e.Parameters.audioFormat == StreamFormat.PCM)
                 {
                     EnqueueProvidedFrameToRawAudioQueue(e);
 
@@ -335,7 +335,7 @@ namespace Peldatro.Camera.TalkHandler
 
                 if (decodedFrame != IntPtr.Zero && decodedFrameLength > 0)
                 {
-                    if (outputParameters.audioFormat == StreamFormat.LG16PCM)
+                    if (outputParameters.audioFormat == StreamFormat.PCM)
                         SendFrameToDevice(decodedFrame, decodedFrameLength);
                     else
                         EnqueueProvidedFrameToRawAudioQueue(new FrameProvidedArgs(decodedFrame, decodedFrameLength, default(AudioVideoStreamParameters)));

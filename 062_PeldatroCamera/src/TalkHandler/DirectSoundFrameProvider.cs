@@ -23,7 +23,7 @@ namespace Peldatro.Camera.TalkHandler
                 samplesPerSec, bufferSize, bufferNotifyPositions, preferredDeviceInfo);
             _capturer.ProcessCapturedBuffer += capturer_ProcessCapturedBuffer;
 
-            parameters.audioFormat = StreamFormat.LG16PCM;
+            parameters.audioFormat = StreamFormat.PCM;
             parameters.audioChannels = audioChannels;
             parameters.audioSamplesPerSec = samplesPerSec;
             parameters.audioBitsPerSample = 16;

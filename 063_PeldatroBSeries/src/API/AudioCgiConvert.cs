@@ -12,13 +12,13 @@ namespace Peldatro.BSeries.API
         case "AAC":
           return StreamFormat.AAC;
         case "G.726":
-          return StreamFormat.G726_16000;
+          return StreamFormat.G726;
         case "G.711A":
           return StreamFormat.PCMA;
         case "G.711U":
           return StreamFormat.PCMU;
       }
-      return StreamFormat.None;
+      return StreamFormat.NONE;
     }
 
 
@@ -28,7 +28,7 @@ namespace Peldatro.BSeries.API
       {
         case StreamFormat.AAC:
           return "AAC";
-        case StreamFormat.G726_16000:
+        case StreamFormat.G726:
           return "G.726";
         case StreamFormat.PCMA:
           return "G.711A";
@@ -76,7 +76,7 @@ namespace Peldatro.BSeries.API
       if (audioFormat.In(StreamFormat.PCMA, StreamFormat.PCMU))
         return sampleRate * 8;
 
-      if (audioFormat == StreamFormat.G726_16000)
+      if (audioFormat == StreamFormat.G726)
         return sampleRate * 2;
 
       return value != null ? int.Parse(value) : 0;
@@ -87,8 +87,8 @@ namespace Peldatro.BSeries.API
     {
       switch(audioSource)
       {
-        case AudioSource.Mic: return "Mic";
-        case AudioSource.Line: return "Line";
+        case AudioSource.Microphone: return "Mic";
+        case AudioSource.LineIn: return "Line";
       }
 
       return string.Empty;
@@ -99,8 +99,8 @@ namespace Peldatro.BSeries.API
     {
       switch (value)
       {
-        case "Mic": return AudioSource.Mic;
-        case "Line": return AudioSource.Line;
+        case "Mic": return AudioSource.Microphone;
+        case "Line": return AudioSource.LineIn;
       }
 
       return AudioSource.Unknown;

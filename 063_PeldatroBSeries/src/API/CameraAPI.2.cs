@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Net;	
 
 using Peldatro.Net;
-using Peldatro.ByteController;
 using Peldatro.Camera;
 using Peldatro.Camera.NetworkSettings;
 using Peldatro.MotionDetection;
@@ -117,7 +116,7 @@ namespace Peldatro.BSeries.API
 		{
 			HttpWebRequest homeCmdRequest = null;
 			CameraResponse response = null;
-			HHERR_CODE res = HHERR_CODE.S_OK;
+			HHERR_CODE res = HHERR_CODE.HHERR_NOERROR;
 
 			try
 			{
@@ -164,11 +163,11 @@ namespace Peldatro.BSeries.API
 				response = new CameraResponse(homeCmdRequest);
 
 				if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
-					res = HHERR_CODE.E_FAIL;
+					res = HHERR_CODE.HHNET_COM_ERROR;
 				#endregion
 
 			}
-			catch (ThreadAbortException) { res = HHERR_CODE.E_FAIL; }
+			catch (ThreadAbortException) { res = HHERR_CODE.HHNET_COM_ERROR; }
 			catch (Exception exc)
 			{
 				if (homeCmdRequest != null)
@@ -502,7 +501,7 @@ namespace Peldatro.BSeries.API
 			ProgramInputDetectionDelay = (UInt16)(inputConfig.Pins[0] as BSeriesInputPin).ProgramSensorDelay;
 			SensorAlarmReconnect(inputConfig);
 
-			return HHERR_CODE.S_OK;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 
 		public override IAMSysOptions GetSysConfig()
@@ -550,7 +549,7 @@ namespace Peldatro.BSeries.API
 			key = "standard";
 			if (response.BodyLines.Contains(key))
 			{
-				TVSystem standard = TVSystem.None;
+				TVSystem standard = TVSystem.NONE;
 				Enum.TryParse(response.BodyLines[key].ToString(), true, out standard);
 				sysOptions.SysStandart = standard;
 			}
@@ -617,7 +616,7 @@ namespace Peldatro.BSeries.API
 				UpdateParams(sysOptions.Clone());
 				SendCameraSettingsChanged(sysOptions);
 
-				if (status == ConStatus.Opened || status == ConStatus.InProcessReset)
+				if (status == ConStatus.Connected || status == ConStatus.Reconnect)
 				{
 					if (_needReboot == true)
 					{
@@ -637,7 +636,7 @@ namespace Peldatro.BSeries.API
 
 		private uint getChannelNum()
 		{
-			if (status == ConStatus.Opened)
+			if (status == ConStatus.Connected)
 				return channelNum;
 
 			HttpWebRequest homeCmdRequest = null;

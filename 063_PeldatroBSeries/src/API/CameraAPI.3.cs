@@ -123,7 +123,7 @@ namespace Peldatro.BSeries.API
 
 			HttpWebRequest request = null;
 			CameraResponse response = null;
-			HHERR_CODE result = HHERR_CODE.HHNET_NOERROR;
+			HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
 			try
 			{
 				string reqString = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", _conString.HttpHost, "date_cgi", "set", _conString.login, _conString.password) + string.Format("&timezone={0}", value.TimeZone)
@@ -256,7 +256,7 @@ namespace Peldatro.BSeries.API
 				fileUploadProgressTimer.AutoReset = false;
 				fileUploadProgressTimer.Elapsed += fileUploadProgressTimer_Elapsed;
 				fileUploadProgressTimer.Start();
-				HHERR_CODE lastErrCode = HHERR_CODE.HHNET_NOERROR;
+				HHERR_CODE lastErrCode = HHERR_CODE.HHERR_NOERROR;
 				try
 				{
 					var updateProgress = new Progress<int>();
@@ -268,7 +268,7 @@ namespace Peldatro.BSeries.API
 				}
 				finally
 				{
-					if (lastErrCode != HHERR_CODE.HHNET_NOERROR)
+					if (lastErrCode != HHERR_CODE.HHERR_NOERROR)
 						throw new SDKFunctionCallException("HHNET_Update", _conString.ip, lastErrCode.ToString());
 					token.ThrowIfCancellationRequested();
 					Thread.Sleep(10 * 1000);		//ожидание завершения закачки на камеру
@@ -498,12 +498,12 @@ namespace Peldatro.BSeries.API
 		{
 			if (value == null) throw new ArgumentNullException("value");
 			if (!value.IsUpdatePTZProtocolSettingsSupported)
-				return HHERR_CODE.HHNET_FUNCTION_NOT_SUPPORT;
+				return HHERR_CODE.ERR_NOT_IMPL;
 			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
 
 			HttpWebRequest request = null;
 			CameraResponse response = null;
-			HHERR_CODE result = HHERR_CODE.HHNET_NOERROR;
+			HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
 			try
 			{
 				string reqString = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", _conString.HttpHost, "com_cgi", "set", _conString.login, _conString.password, _conString.channel);
@@ -541,7 +541,7 @@ namespace Peldatro.BSeries.API
 			if (!string.IsNullOrEmpty(_uploadPath))
 				throw new BeingCurrentlyUpgradedException(_conString);
 
-			HHERR_CODE result = HHERR_CODE.HHNET_NOERROR;
+			HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
 			try
 			{
 				bool rebootResult = false;
@@ -600,17 +600,17 @@ namespace Peldatro.BSeries.API
 			bool lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);	//10 sec
 			try
 			{
-				if (status == ConStatus.SerialPortError)
+				if (status == ConStatus.Reconnect)
 					return HHERR_CODE.HHNET_COM_ERROR;
 
-				if (status != ConStatus.Connected && status != ConStatus.PingError)
+				if (status != ConStatus.Connected && status != ConStatus.Error)
 				{
 					_needGetVideoStreamFl = true;
 					CloseVideoStream();
 					throw new GetVideoStreamFromUnconnectedDeviceException(_conString);
 				}
 				if (cameraSource != null)
-					return HHERR_CODE.HHNET_NOERROR;
+					return HHERR_CODE.HHERR_NOERROR;
 
 				RefreshAvailableProfiles();
 				BSeriesVideoOptions options = ((BSeriesProfile)Profiles.Current).ProfileOptions;
@@ -634,7 +634,7 @@ namespace Peldatro.BSeries.API
 			}
 			catch (Exception ex)
 			{
-				status = ConStatus.PingError;
+				status = ConStatus.Error;
 				CloseVideoStream();
 				throw new CameraStreamReceivingException(_conString, ex);
 			}
@@ -643,7 +643,7 @@ namespace Peldatro.BSeries.API
 				if (lockTaken)
 					Monitor.Exit(videoStreamLockObject);
 			}
-			return HHERR_CODE.HHNET_NOERROR;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 		
 		public override void CloseVideoStream()
@@ -706,7 +706,7 @@ namespace Peldatro.BSeries.API
 						   new CameraStreamFatalException(_conString, isHostAccessibleException)));
 					else
 						ExceptionManager.Publish(new CameraStreamFatalException(_conString, isHostAccessibleException));
-					status = ConStatus.PingError;
+					status = ConStatus.Error;
 				}
 				else
 					GetVideoStreamWithConnect(TimeSpan.Zero);

@@ -66,7 +66,7 @@ namespace Peldatro.BSeries.API
                     lock (pictureBuffer)
                     {
                         //delete all previous frames only if the current one is a key frame (better transfer quality)
-                        if (frame.Type == Peldatro.AudioVideoFormats.FrameType.IDRFrame && pictureBuffer.Count > 0)
+                        if (frame.Type == Peldatro.AudioVideoFormats.FrameType.VideoI && pictureBuffer.Count > 0)
                         {
                             pictureBuffer.Clear();
                         }
@@ -144,7 +144,7 @@ namespace Peldatro.BSeries.API
                     profiles = options.Profiles;
                     profiles.Current = (BSeriesProfile)profiles.GetProfileByKey(_conString.ProfileKey);
 
-                    if (status != VideoSource.ConStatus.Disconnect) awaitReconnectEvent.Wait(); 
+                    if (status != VideoSource.ConStatus.Disconnected) awaitReconnectEvent.Wait(); 
                     SetVideoConfigAll(options.Profiles);                   
                 }
 
@@ -153,7 +153,7 @@ namespace Peldatro.BSeries.API
                 {
                     if (options.AudioSettings.HasChanges)
                     {
-                        if (status != VideoSource.ConStatus.Disconnect) awaitReconnectEvent.Wait();
+                        if (status != VideoSource.ConStatus.Disconnected) awaitReconnectEvent.Wait();
                         AudioSettings.Set(options.AudioSettings, false, default(CancellationToken));
                     }
                 }

@@ -1314,7 +1314,7 @@ namespace Peldatro.BSeries.API
                 {
                     if (isDateTimeDirty)
                     {
-                        isDateTimeDirty = SetDateTime(dateTime) != HHERR_CODE.HHERR_NONE;
+                        isDateTimeDirty = SetDateTime(dateTime) != HHERR_CODE.HHERR_NOERROR;
                         rebootDelay(reboot, "dateTime");
                     }
                 }
@@ -1330,7 +1330,7 @@ namespace Peldatro.BSeries.API
                 {
                     if (ntpChanged)
                     {
-                        ntpChanged = SetNTPConfig(ntpConfig) != HHERR_CODE.HHERR_NONE;
+                        ntpChanged = SetNTPConfig(ntpConfig) != HHERR_CODE.HHERR_NOERROR;
                         rebootDelay(reboot, "ntp");
                     }
                 }
@@ -1526,7 +1526,7 @@ namespace Peldatro.BSeries.API
                 {
                     if (isUsersConfigDirty)
                     {
-                        isUsersConfigDirty = SetUserConfig(users) != HHERR_CODE.HHERR_NONE;
+                        isUsersConfigDirty = SetUserConfig(users) != HHERR_CODE.HHERR_NOERROR;
                         rebootDelay(reboot, "users");
                     }
                 }
@@ -1579,7 +1579,7 @@ namespace Peldatro.BSeries.API
             {
                 OnTemplateLoadingFinished(this, true);
                 OnFileUploadFinished(this, templateName, true);
-                return HHERR_CODE.HHERR_NONE;
+                return HHERR_CODE.HHERR_NOERROR;
             }
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.BSeries.API
     {
 		private void rebootDelay(bool isAwaitReconnectSet, string nameParam)
 		{
-			if (status != ConStatus.Reboot)
+			if (status != ConStatus.Rebooting)
 				return;
 
 			awaitReconnectEvent.Reset();

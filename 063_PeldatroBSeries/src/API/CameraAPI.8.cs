@@ -157,14 +157,14 @@ namespace Peldatro.BSeries.API
 
                 if (waitForAvialability)
                 {
-                    if (status == ConStatus.CONNECTED || status == ConStatus.ERROR_OCCURED)
+                    if (status == ConStatus.Connected || status == ConStatus.Reconnect)
                     {
                         _needReboot = true;
                         DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
                         _needReboot = false;
                     }
                 }
-                else if (status == ConStatus.CONNECTED || status == ConStatus.ERROR_OCCURED)
+                else if (status == ConStatus.Connected || status == ConStatus.Reconnect)
                     Disconnect();
             }
             catch (ThreadAbortException)
@@ -182,21 +182,21 @@ namespace Peldatro.BSeries.API
         {
             if (connectingParams == null || string.IsNullOrEmpty(connectingParams.ip))
             {
-                status = ConStatus.ERROR_CONN;
+                status = ConStatus.ConnectionError;
                 throw new ArgumentNullException(nameof(connectingParams));
             }
-            if (status == ConStatus.CONNECTED && _conString.Equals(connectingParams))
+            if (status == ConStatus.Connected && _conString.Equals(connectingParams))
             {
-                return HHERR_CODE.S_OK;
+                return HHERR_CODE.HHERR_NOERROR;
             }
-            if (status == ConStatus.BUSY)
+            if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return HHERR_CODE.S_FALSE;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
             else
-                status = isReconnecting ? ConStatus.RECONNECTING : ConStatus.CONNECTING;
+                status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
             
             isReconnecting = false;
 
@@ -208,8 +208,8 @@ namespace Peldatro.BSeries.API
                 if (!IsAccessibleCamera(true))
                 {
                     _needConnectFl = true;
-                    status = ConStatus.ERROR_CONN;
-                    return HHERR_CODE.E_CONNECT_CAM;
+                    status = ConStatus.ConnectionError;
+                    return HHERR_CODE.HHNETERR_CONNECTFAIL;
                 }
                 var sysOpts = (BSeriesSystemOptions)GetSysConfig();
                 isIntermediateFirmware = IsIntermediateFirmware(sysOpts);
@@ -220,34 +220,34 @@ namespace Peldatro.BSeries.API
                     {
                         if (PerformDeviceTypeChange(sysOpts))
                         {
-                            status = ConStatus.CONNECTED;
-                            return HHERR_CODE.S_OK;
+                            status = ConStatus.Connected;
+                            return HHERR_CODE.HHERR_NOERROR;
                         }
                         else
                         {
-                            status = ConStatus.ERROR_CONN;
-                            return HHERR_CODE.S_FALSE;
+                            status = ConStatus.ConnectionError;
+                            return HHERR_CODE.HHNET_COM_ERROR;
                         }
                     }
                 }
                 FillCamInfo();
                 if (_conString.channel > channelNum)
                 {
-                    status = ConStatus.ERROR_CONN;
+                    status = ConStatus.ConnectionError;
                     return HHERR_CODE.WRONG_CHANNEL;
                 }
                 AlarmConnect();
                 base.Connect(_conString);
-                status = ConStatus.CONNECTED;
+                status = ConStatus.Connected;
             }
             catch (ThreadAbortException)
             {
-                return HHERR_CODE.S_FALSE;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception ex)
             {
                 _needConnectFl = true;
-                status = ConStatus.ERROR_CONN;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(_conString.ip, _conString.login, ex);
             }
 
@@ -255,12 +255,12 @@ namespace Peldatro.BSeries.API
             _needReconnect = false;
             _needReboot = false;
             _needConnectFl = false;
-            return HHERR_CODE.S_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override HHERR_CODE Disconnect() 
         {
-            if (_status == ConStatus.DISCONNECTED) return HHERR_CODE.S_OK;
+            if (_status == ConStatus.Disconnected) return HHERR_CODE.HHERR_NOERROR;
 
             int errorCode = 0;
             try
@@ -315,7 +315,7 @@ namespace Peldatro.BSeries.API
                 try
                 {
                     securityLevel = Camera.UserSecurityLevelType.Unknown;
-                    status = ConStatus.DISCONNECTED;
+                    status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException)
                 {
@@ -332,14 +332,14 @@ namespace Peldatro.BSeries.API
 
             if (errorCode != 0)
                 throw new CamDisconnectException(_conString, new Exception("Error code: " + errorCode.ToString()));
-            return HHERR_CODE.S_OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
         {
-            if (status == ConStatus.BUSY) return;
+            if (status == ConStatus.Rebooting) return;
 
-            var isClosingConnection = (status == ConStatus.CONNECTED);
+            var isClosingConnection = (status == ConStatus.Connected);
             HttpWebRequest webRequest = null;
             CameraResponse response = null;
             if (sendRequestToDevice)
@@ -560,9 +560,9 @@ namespace Peldatro.BSeries.API
         {
             lock (audioLockObject)
             {
-                if (status != ConStatus.CONNECTED) return -1;
+                if (status != ConStatus.Connected) return -1;
                 RegulateAudioOnState();
-                if (_needReboot || status == ConStatus.BUSY) return 0;
+                if (_needReboot || status == ConStatus.Rebooting) return 0;
 
                 if (talkHandler == null)
                 {

@@ -54,13 +54,13 @@ namespace Peldatro.BSeries.API
             {
                 RegulateAudioOnState();
 
-                if (_needReboot || status == ConStatus.waiting_available)
+                if (_needReboot || status == ConStatus.Rebooting)
                 {
-                    return (int)HHERR_CODE.OK;
+                    return (int)HHERR_CODE.HHERR_NOERROR;
                 }
                 isAudioEnabled = true;
 
-                return (int)HHERR_CODE.OK;
+                return (int)HHERR_CODE.HHERR_NOERROR;
             }
         }
 
@@ -74,7 +74,7 @@ namespace Peldatro.BSeries.API
             {
                 isAudioEnabled = false;
 
-                return (int)HHERR_CODE.OK;
+                return (int)HHERR_CODE.HHERR_NOERROR;
             }
         }
 
@@ -86,12 +86,12 @@ namespace Peldatro.BSeries.API
         {
             lock (audioLockObject)
             {
-                if (status != ConStatus.main_worker_inited) return -1;
+                if (status != ConStatus.Connected) return -1;
                 RegulateAudioOnState();
 
-                if (_needReboot || status == ConStatus.waiting_available)
+                if (_needReboot || status == ConStatus.Rebooting)
                 {
-                    return (int)HHERR_CODE.OK;
+                    return (int)HHERR_CODE.HHERR_NOERROR;
                 }
 
                 try
@@ -138,7 +138,7 @@ namespace Peldatro.BSeries.API
                     throw new TalkInitException(_conString, ex);
                 }
 
-                return (int)HHERR_CODE.OK;
+                return (int)HHERR_CODE.HHERR_NOERROR;
             }
         }
 
@@ -177,7 +177,7 @@ namespace Peldatro.BSeries.API
                     talkHandler = null;
                 }
 
-                return (int)HHERR_CODE.OK;
+                return (int)HHERR_CODE.HHERR_NOERROR;
             }
         }
 
@@ -256,7 +256,7 @@ namespace Peldatro.BSeries.API
         private VideoSource.HHERR_CODE setVideoConfigNew(VIDEO_CONFIG_NEW value)
         {
             DirectSDK.SetServerConfig(_conString, HHCMD_NET.HHCMD_SET_VIDEO_CONFIG_NEW, value, _conString.channel);
-            return HHERR_CODE.OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion DirectSDK
@@ -325,7 +325,7 @@ namespace Peldatro.BSeries.API
             HttpWebRequest request = null;
             CameraResponse response = null;
 
-            HHERR_CODE ret = HHERR_CODE.OK;
+            HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -467,7 +467,7 @@ namespace Peldatro.BSeries.API
 
             HttpWebRequest request = null;
             CameraResponse response = null;
-            var ret = HHERR_CODE.OK;
+            var ret = HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -490,13 +490,13 @@ namespace Peldatro.BSeries.API
                 {
                     switch (iP.VideoFormat)
                     {
-                        case StreamFormat.S_H264:
+                        case StreamFormat.H264:
                             url += string.Format("&EncType{0}={1}", key, "H.264");
                             break;
-                        case StreamFormat.S_H265:
+                        case StreamFormat.H265:
                             url += string.Format("&EncType{0}={1}", key, "H.265");
                             break;
-                        case StreamFormat.S_MJPEG:
+                        case StreamFormat.MJPEG:
                             url += string.Format("&EncType{0}={1}", key, "MJPEG");
                             break;
                     }
@@ -558,7 +558,7 @@ namespace Peldatro.BSeries.API
                     _needReboot = true;
                 }
 
-                if (status == ConStatus.main_worker_inited && ret == HHERR_CODE.OK)
+                if (status == ConStatus.Connected && ret == HHERR_CODE.HHERR_NOERROR)
                 {
                     ((BSeriesProfile)Profiles.Current).ProfileOptions = (BSeriesVideoOptions)iP.Clone();
 
@@ -611,7 +611,7 @@ namespace Peldatro.BSeries.API
 
             HttpWebRequest request = null;
             CameraResponse response = null;
-            var ret = HHERR_CODE.OK;
+            var ret = HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -641,13 +641,13 @@ namespace Peldatro.BSeries.API
                     {
                         switch (tmpOptions.VideoFormat)
                         {
-                            case StreamFormat.S_H264:
+                            case StreamFormat.H264:
                                 url += string.Format("&EncType{0}={1}", key, "H.264");
                                 break;
-                            case StreamFormat.S_H265:
+                            case StreamFormat.H265:
                                 url += string.Format("&EncType{0}={1}", key, "H.265");
                                 break;
-                            case StreamFormat.S_MJPEG:
+                            case StreamFormat.MJPEG:
                                 url += string.Format("&EncType{0}={1}", key, "MJPEG");
                                 break;
                         }
@@ -715,7 +715,7 @@ namespace Peldatro.BSeries.API
                     _needReboot = true;
                 }
 
-                if (ret == HHERR_CODE.OK)
+                if (ret == HHERR_CODE.HHERR_NOERROR)
                 {
                     var od2 = (BSeriesProfile)opt.Find(x => x.ProfileKey == _conString.ProfileKey);
                     if (od2 != null)
@@ -723,7 +723,7 @@ namespace Peldatro.BSeries.API
                         SendCameraSettingsChanged(od2.ProfileOptions);
                     }
 
-                    if (status == ConStatus.main_worker_inited && _needReboot)
+                    if (status == ConStatus.Connected && _needReboot)
                     {
                         DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
                         _needReboot = false;
@@ -793,7 +793,7 @@ namespace Peldatro.BSeries.API
                     SendCameraSettingsChanged(od2.ProfileOptions);
                 }
 
-                if (status == ConStatus.main_worker_inited)
+                if (status == ConStatus.Connected)
                 {
                     _needReboot = true;
                     DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
@@ -805,7 +805,7 @@ namespace Peldatro.BSeries.API
             {
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, ex);
             }
-            return HHERR_CODE.OK;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion Video

@@ -14,9 +14,9 @@ namespace Peldatro.BSeries.DeviceFactory
         public override int Priority { get; set; } = 40;
 
         protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default,
-            string model = null, CamType type = CamType.DigitalVideoRecorder, bool createGeneralizedDevice = false)
+            string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
-            if (type.In(CamType.DigitalVideoRecorder, CamType.Camera) == false)
+            if (type.In(CamType.Unknown, CamType.BSeries) == false)
                 return null;
             DeviceType deviceType = GetDeviceType(conString, model, out var sysOpts);
             if (deviceType.In(DeviceType.CameraAPI, DeviceType.DeviceDKS) && sysOpts == null)
@@ -28,9 +28,9 @@ namespace Peldatro.BSeries.DeviceFactory
         }
 
         protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default,
-            string model = null, CamType type = CamType.DigitalVideoRecorder, bool createGeneralizedDevice = false)
+            string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
-            if (type.In(CamType.DigitalVideoRecorder, CamType.Camera) == false)
+            if (type.In(CamType.Unknown, CamType.BSeries) == false)
                 return null;
             var (deviceType, sysOpts) = await GetDeviceTypeAsync(conString, model, token).ConfigureAwait(false);
             if (deviceType.In(DeviceType.CameraAPI, DeviceType.DeviceDKS) && sysOpts == null)

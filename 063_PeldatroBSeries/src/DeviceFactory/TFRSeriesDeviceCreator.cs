@@ -14,22 +14,22 @@ namespace Peldatro.BSeries.DeviceFactory
         public override int Priority { get; set; } = 50;
 
         protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default,
-            string model = null, CamType type = CamType.DigitalVideoRecorder, bool createGeneralizedDevice = false)
+            string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             SysOptions sysOptions = null;
             new LoginTFRRequest(conString, networkTimeouts).CheckLogin(token);
-            if (type != CamType.Camera)
+            if (type != CamType.BSeries)
                 sysOptions = (SysOptions)new SysParamTFRRequest(conString, networkTimeouts).GetSysConfig(token);
             return CreateDevice(conString, model, type, sysOptions);
         }
 
         protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default,
-            string model = null, CamType type = CamType.DigitalVideoRecorder, bool createGeneralizedDevice = false)
+            string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             SysOptions sysOptions = null;
             await new LoginTFRRequest(conString, networkTimeouts)
                 .CheckLoginAsync(token).ConfigureAwait(false);
-            if (type != CamType.Camera)
+            if (type != CamType.BSeries)
             {
                 var options = await new SysParamTFRRequest(conString, networkTimeouts)
                     .GetSysConfigAsync(token).ConfigureAwait(false);
@@ -50,7 +50,7 @@ namespace Peldatro.BSeries.DeviceFactory
                     FirmwareVersion = new TFRFirmwareVersion(sysOptions.SysVer)
                 };
             }
-            if (type == CamType.Camera)
+            if (type == CamType.BSeries)
                 return new DeviceTFR(conString) { CamModel = model ?? string.Empty };
             else return null;
         }

@@ -45,7 +45,7 @@ namespace Peldatro.BSeries.SDK
             this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
 
             if (_conString.channel >= 4)
-                return VideoSource.HHERR_CODE.VS_E_AUTOPARAMNOTSUPPORT;
+                return VideoSource.HHERR_CODE.ERR_NOT_IMPL;
 
             try
             {
@@ -149,7 +149,7 @@ namespace Peldatro.BSeries.SDK
                 if(mainProfile != null)
                     SendCameraSettingsChanged(new object[] {mainProfile.ProfileOptions});
 
-                if (this.status == VideoSource.ConStatus.connected)
+                if (this.status == VideoSource.ConStatus.Connected)
                 {
                     if (resetStream)
                     {
@@ -171,7 +171,7 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
 
-            return HHERR_CODE.VS_E_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override VideoSource.IAMImageOptions GetImageOptions()
@@ -364,7 +364,7 @@ namespace Peldatro.BSeries.SDK
                     DirectSDK.SetServerConfig(_conString, HHCMD_NET.NETCMD_SET_VI_SENSOR,
                                               video_in_sensor_new);
 
-                    return HHERR_CODE.VS_E_SUCCESS;
+                    return HHERR_CODE.HHERR_NOERROR;
                 }
 
 				if (this._camModel.In("B130"))
@@ -382,7 +382,7 @@ namespace Peldatro.BSeries.SDK
 
 					this.SET_HH_DOOM_CONFIG(config);
 
-					return HHERR_CODE.VS_E_SUCCESS;
+					return HHERR_CODE.HHERR_NOERROR;
 				}
 
                 VIDEO_SIGNAL_CONFIG value2 = new VIDEO_SIGNAL_CONFIG();
@@ -451,7 +451,7 @@ namespace Peldatro.BSeries.SDK
 				throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
 			}
 
-			return HHERR_CODE.VS_E_SUCCESS;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 
         public LensConfig GetLensControlConfig()
@@ -515,7 +515,7 @@ namespace Peldatro.BSeries.SDK
             this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
 
             if (this.IsNew2Model || this._camModel == "B130")
-                return HHERR_CODE.VS_E_SUCCESS;
+                return HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -578,7 +578,7 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
 
-            return HHERR_CODE.VS_E_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public HHERR_CODE LensPlusMinus(bool plus)
@@ -602,7 +602,7 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
 
-            return HHERR_CODE.VS_E_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
 		private HH_DOOM_CONFIG GET_HH_DOOM_CONFIG()
@@ -649,7 +649,7 @@ namespace Peldatro.BSeries.SDK
 				throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
 			}
 
-			return HHERR_CODE.VS_E_SUCCESS;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 
         protected override BSeriesNetworkSettings CreateNetworkSettings(string deviceModel,

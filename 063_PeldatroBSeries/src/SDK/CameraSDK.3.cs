@@ -215,7 +215,7 @@ namespace Peldatro.BSeries.SDK
             if (sensorConfig == null) throw new ArgumentNullException("sensorConfig");
             BSeriesInputPin pin = (BSeriesInputPin)sensorConfig.Pins[0];
             CheckSecurityLevel(sl => (long)sl == 2047L, true);
-            if (_conString.channel >= 4) return VideoSource.HHERR_CODE.HHERR_BADCHANNEL;
+            if (_conString.channel >= 4) return VideoSource.HHERR_CODE.WRONG_CHANNEL;
 
             try
             {
@@ -306,7 +306,7 @@ namespace Peldatro.BSeries.SDK
                 throw new Camera.CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
 
-            return VideoSource.HHERR_CODE.HHERR_NONE;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion
@@ -590,7 +590,7 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new Camera.CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
-            return VideoSource.HHERR_CODE.HHERR_NONE;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
         #endregion Date Time
         #region NTP Settings
@@ -642,7 +642,7 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new Camera.CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, ex);
             }
-            return VideoSource.HHERR_CODE.HHERR_NONE;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
         }
         #endregion NTP Settings
 

@@ -36,7 +36,7 @@ namespace Peldatro.BSeries.SDK
 		{
             if (String.IsNullOrEmpty(fullPath))
                 throw new ArgumentNullException("fullPath");
-            if (status != ConStatus.Connect)
+            if (status != ConStatus.Connected)
                 throw new CameraConnectionException(_conString.ip, _conString.login);
             CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
 			
@@ -145,7 +145,7 @@ namespace Peldatro.BSeries.SDK
 			}
 			else if (_uploadPercent == 95)//ожидание готовности камеры после переподключения
 			{
-				if (status == ConStatus.Connect)
+				if (status == ConStatus.Connected)
 					_uploadPercent = 100;
 				else if (status != ConStatus.Connecting && rebootInfo == null && DateTime.Compare(DateTime.Now, FinishConnectTime) >= 0)
 				{
@@ -267,7 +267,7 @@ namespace Peldatro.BSeries.SDK
 			if (value == null)
 				throw new ArgumentNullException("value");
             CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
-			HHERR_CODE retVal = HHERR_CODE.ERR_SDK_SUCCESS;
+			HHERR_CODE retVal = HHERR_CODE.HHERR_NOERROR;
 			if (_conString.channel >= 4)
 				return HHERR_CODE.ERR_SDK_PARAM;
 			try
@@ -313,9 +313,9 @@ namespace Peldatro.BSeries.SDK
 				PortConfiguration secondPort = null;
 				foreach (PortConfiguration port in value.PortConfigurationList)
 				{
-					if (port.Type == PortType.PortRS485_1)
+					if (port.Type == PortType.RS485)
 						firstPort = port;
-					if (port.Type == PortType.PortRS485_2)
+					if (port.Type == PortType.RS232)
 						secondPort = port;
 				}
 				if (firstPort == null)
@@ -344,10 +344,10 @@ namespace Peldatro.BSeries.SDK
 					case FlowControl.NONE:
 						Com_Para2.Flowctrl = 0;
 						break;
-					case FlowControl.CTR_RTSCTS:
+					case FlowControl.HardFlowControl:
 						Com_Para2.Flowctrl = 1;
 						break;
-					case FlowControl.CTR_XONXOFF:
+					case FlowControl.SoftFlowControl:
 						Com_Para2.Flowctrl = 2;
 						break;
 				}
@@ -382,10 +382,10 @@ namespace Peldatro.BSeries.SDK
 						case FlowControl.NONE:
 							Com_Para.Flowctrl = 0;
 							break;
-						case FlowControl.CTR_RTSCTS:
+						case FlowControl.HardFlowControl:
 							Com_Para.Flowctrl = 1;
 							break;
-						case FlowControl.CTR_XONXOFF:
+						case FlowControl.SoftFlowControl:
 							Com_Para.Flowctrl = 2;
 							break;
 					}
@@ -404,10 +404,10 @@ namespace Peldatro.BSeries.SDK
 		{
 			if (String.IsNullOrEmpty(fullPath))
 				throw new ArgumentNullException("file");
-            if (status != ConStatus.Connect)
+            if (status != ConStatus.Connected)
                 throw new CameraConnectionException(_conString.ip, _conString.login);
             CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
-            HHERR_CODE retVal = HHERR_CODE.ERR_SDK_SUCCESS;
+            HHERR_CODE retVal = HHERR_CODE.HHERR_NOERROR;
 			try
 			{
 				_uploadPercent = 0;
@@ -444,16 +444,16 @@ namespace Peldatro.BSeries.SDK
 			Boolean isLockObjGot = Monitor.TryEnter(videoStreamLockObject, 10000);
 			try
 			{
-				if (status == ConStatus.ClientStream)
+				if (status == ConStatus.Reconnect)
 					return HHERR_CODE.ERR_SDK_PARAM;
-				if (status != ConStatus.Connect && status != ConStatus.Error)
+				if (status != ConStatus.Connected && status != ConStatus.Error)
 				{
 					_needGetVideoStreamFl = true;
 					CloseVideoStream();
 					throw new GetVideoStreamFromUnconnectedDeviceException(_conString);
 				}
 				if (cameraSource != null)
-					return HHERR_CODE.ERR_SDK_SUCCESS;
+					return HHERR_CODE.HHERR_NOERROR;
                 RefreshAvailableProfiles();
 				var videoOptions = ((BSeriesProfile)Profiles.Current).ProfileOptions;
 				UpdateStreamInfo(videoOptions);
@@ -466,7 +466,7 @@ namespace Peldatro.BSeries.SDK
 				streamInfo.InitCounts();
 				if (cameraSettingsChanged != null)
                     base.SendCameraSettingsChanged(videoOptions, this._protocol);
-				status = ConStatus.Connect;
+				status = ConStatus.Connected;
 			}
 			catch (ThreadAbortException) { return HHERR_CODE.ERR_SDK_PARAM; }
 			catch (Exception err)
@@ -480,7 +480,7 @@ namespace Peldatro.BSeries.SDK
 				if (isLockObjGot)
 					Monitor.Exit(videoStreamLockObject);
 			}
-			return HHERR_CODE.ERR_SDK_SUCCESS;
+			return HHERR_CODE.HHERR_NOERROR;
 		}
 
 		public override void CloseVideoStream()

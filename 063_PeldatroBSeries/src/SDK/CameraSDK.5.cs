@@ -2027,7 +2027,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (dateTimeSet)
 						{
-							dateTimeSet = SetDateTime(dateTime) != HHERR_CODE.HHERR_SUCCESS;
+							dateTimeSet = SetDateTime(dateTime) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "dateTime");
 						}
 					}
@@ -2043,7 +2043,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (NTPConfigSet)
 						{
-							NTPConfigSet = SetNTPConfig(ntpConfig) != HHERR_CODE.HHERR_SUCCESS;
+							NTPConfigSet = SetNTPConfig(ntpConfig) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "ntp");
 						}
 					}
@@ -2059,7 +2059,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (networkSet)
 						{
-							networkSet = SetLanConfig(networkOptions, true) != HHERR_CODE.HHERR_SUCCESS;
+							networkSet = SetLanConfig(networkOptions, true) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "lan");
 						}
 					}
@@ -2075,7 +2075,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (wifiSet)
 						{
-							wifiSet = SetWiFiSettings(wifiSettings, true) != HHERR_CODE.HHERR_SUCCESS;
+							wifiSet = SetWiFiSettings(wifiSettings, true) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "wifi");
 						}
 					}
@@ -2150,11 +2150,11 @@ namespace Peldatro.BSeries.SDK
 						{
 						    if (_camModel == "B130")
 						    {
-						        lensControlSet = SET_HH_DOOM_CONFIG(camLensConfig) != HHERR_CODE.HHERR_SUCCESS;
+						        lensControlSet = SET_HH_DOOM_CONFIG(camLensConfig) != HHERR_CODE.HHERR_NOERROR;
 						    }
 						    else
 						    {
-						        lensControlSet = SetLensControlConfig(lensConfig) != HHERR_CODE.HHERR_SUCCESS;
+						        lensControlSet = SetLensControlConfig(lensConfig) != HHERR_CODE.HHERR_NOERROR;
 						    }
 
 						    rebootDelay(isReconnect, "lens");
@@ -2265,7 +2265,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (usersSet)
 						{
-							usersSet = SetUserConfig(users) != HHERR_CODE.HHERR_SUCCESS;
+							usersSet = SetUserConfig(users) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "users");
 						}
 					}
@@ -2281,7 +2281,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (emailSet)
 						{
-							emailSet = SetMailConfig(mailConfig) != HHERR_CODE.HHERR_SUCCESS;
+							emailSet = SetMailConfig(mailConfig) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "mail");
 						}
 					}
@@ -2297,7 +2297,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (txtFTPSet)
 						{
-							txtFTPSet = SetFtpConfig(txtFTP) != HHERR_CODE.HHERR_SUCCESS;
+							txtFTPSet = SetFtpConfig(txtFTP) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "ftp");
 						}
 					}
@@ -2313,7 +2313,7 @@ namespace Peldatro.BSeries.SDK
 					{
 					    if (upnpSet)
 					    {
-					        upnpSet = SetUpnpConfig(upnpConfig) != HHERR_CODE.HHERR_SUCCESS;
+					        upnpSet = SetUpnpConfig(upnpConfig) != HHERR_CODE.HHERR_NOERROR;
 					        rebootDelay(isReconnect, "upnp");
 					    }
 					}
@@ -2329,7 +2329,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (comPortSet)
 						{
-							comPortSet = SetPTZProtocolConfig(portConfig) != HHERR_CODE.HHERR_SUCCESS;
+							comPortSet = SetPTZProtocolConfig(portConfig) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "ptzProtocol");
 						}
 					}
@@ -2347,11 +2347,11 @@ namespace Peldatro.BSeries.SDK
 						{
 						    if (_camModel.In(BCamModels.B1000Server) || _camModel.In("B-9xx"))
 						    {
-						        genScheduleSet = SetSchedule(GenSchedules, ScheduleTypes.RecordSchedule) != HHERR_CODE.HHERR_SUCCESS;
+						        genScheduleSet = SetSchedule(GenSchedules, ScheduleTypes.RecordSchedule) != HHERR_CODE.HHERR_NOERROR;
 						    }
 						    else
 						    {
-						        genScheduleSet = SetSchedule(GenSchedules, ScheduleTypes.TimerVideoSchedule) != HHERR_CODE.HHERR_SUCCESS;
+						        genScheduleSet = SetSchedule(GenSchedules, ScheduleTypes.TimerVideoSchedule) != HHERR_CODE.HHERR_NOERROR;
 						    }
 
 						    rebootDelay(isReconnect, "genSchedule");
@@ -2366,7 +2366,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (shootScheduleSet)
 						{
-							shootScheduleSet = SetSchedule(shootSchedules, ScheduleTypes.TimerSnapSchedule) != HHERR_CODE.HHERR_SUCCESS;
+							shootScheduleSet = SetSchedule(shootSchedules, ScheduleTypes.TimerSnapSchedule) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "shootSchedule");
 						}
 					}
@@ -2379,7 +2379,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (serverScheduleSet && serverSchedules != null && _camModel.In(BCamModels.B1000Server))
 						{
-							serverScheduleSet = SetSchedule(serverSchedules, ScheduleTypes.TimerVideoSchedule) != HHERR_CODE.HHERR_SUCCESS;
+							serverScheduleSet = SetSchedule(serverSchedules, ScheduleTypes.TimerVideoSchedule) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "serverSchedule");
 						}
 					}
@@ -2414,7 +2414,7 @@ namespace Peldatro.BSeries.SDK
 				OnTemplateLoadingFinished(this, true);
 				OnFileUploadFinished(this, templateName, true);
 
-				return HHERR_CODE.HHERR_SUCCESS;
+				return HHERR_CODE.HHERR_NOERROR;
 		    }
 	}
 }

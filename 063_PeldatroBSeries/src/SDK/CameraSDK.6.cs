@@ -8,7 +8,7 @@ namespace Peldatro.BSeries.SDK
 
         private void rebootDelay(bool isAwaitReconnectSet, string nameParam)
         {
-            if(status == ConStatus.TemplatesLoaded)
+            if(status == ConStatus.Rebooting)
             {
                 awaitReconnectEvent.Reset();
 

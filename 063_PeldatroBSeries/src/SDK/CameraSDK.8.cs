@@ -96,18 +96,18 @@ namespace Peldatro.BSeries.SDK
         {
             if (connectingParams == null || String.IsNullOrEmpty(connectingParams.ip))
             {
-                status = ConStatus.ConnectingError;
+                status = ConStatus.ConnectionError;
                 throw new ArgumentNullException(nameof(connectingParams));
             }
-            if (status == ConStatus.Connected && _conString.Equals(connectingParams)) return HHERR_CODE.HHE_NOERROR;
+            if (status == ConStatus.Connected && _conString.Equals(connectingParams)) return HHERR_CODE.HHERR_NOERROR;
 
             if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return HHERR_CODE.HHE_NORESOURCE;
+                return HHERR_CODE.hherr_code_needpolling;
             }
-            status = isReconnecting ? ConStatus.Reconnecting : ConStatus.Connecting;
+            status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
             isReconnecting = false;
 
             // Запомнить глобабл пароль ДО замены на индивидуальный
@@ -115,7 +115,7 @@ namespace Peldatro.BSeries.SDK
             if (!IsAccessibleCamera())
             {
                 _needConnectFl = true;
-                status = ConStatus.ConnectingError;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(connectingParams.ip, connectingParams.login);
             }
 
@@ -140,8 +140,8 @@ namespace Peldatro.BSeries.SDK
 
                 if (_conString.channel > channelNum)
                 {
-                    status = ConStatus.ConnectingError;
-                    return HHERR_CODE.HHE_INVALID_PARAM;
+                    status = ConStatus.ConnectionError;
+                    return HHERR_CODE.ERR_SDK_PARAM;
                 }
 
                 AlarmConnect();
@@ -149,11 +149,11 @@ namespace Peldatro.BSeries.SDK
                 base.Connect(_conString);
                 status = ConStatus.Connected;
             }
-            catch (ThreadAbortException) { return HHERR_CODE.HHE_NORESOURCE; }
+            catch (ThreadAbortException) { return HHERR_CODE.hherr_code_needpolling; }
             catch (Exception exc)
             {
                 _needConnectFl = true;
-                status = ConStatus.ConnectingError;
+                status = ConStatus.ConnectionError;
                 throw new CameraConnectionException(_conString.ip, _conString.login, exc);
             }
 
@@ -161,11 +161,11 @@ namespace Peldatro.BSeries.SDK
             _needReconnect = false;
             _needReboot = false;
             _needConnectFl = false;
-            return HHERR_CODE.HHE_NOERROR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         public override HHERR_CODE Disconnect()
         {
-            if (_status == ConStatus.DisconnectedByCamera) return HHERR_CODE.HHE_NOERROR;
+            if (_status == ConStatus.Disconnected) return HHERR_CODE.HHERR_NOERROR;
             int res = 0; // Битовая маска для результатов действий
             try
             {
@@ -201,7 +201,7 @@ namespace Peldatro.BSeries.SDK
                 try
                 {
                     securityLevel = UserSecurityLevelType.None;
-                    status = ConStatus.DisconnectedByCamera;
+                    status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException) { }
                 catch { res += 16; }
@@ -211,7 +211,7 @@ namespace Peldatro.BSeries.SDK
 
             if (res != 0) throw new CamDisconnectException(_conString, new Exception("Error code: " + res));
 
-            return HHERR_CODE.HHE_NOERROR;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
         {

@@ -376,8 +376,8 @@ namespace Peldatro.BSeries.SDK
                     streamInfo.AudioBitrate = 0;
                     switch (streamInfo.AudioFormat)
                     {
-                        case StreamFormat.CCITT_ULAW:
-                        case StreamFormat.CCITT_ALAW:
+                        case StreamFormat.PCMU:
+                        case StreamFormat.PCMA:
                             streamInfo.AudioBitsPerSample = 8;
                             break;
                         case StreamFormat.ADPCM:
@@ -729,7 +729,7 @@ namespace Peldatro.BSeries.SDK
 
             if (_conString.channel >= 4)
             {
-                return HHERR_CODE.HC_ERR;
+                return HHERR_CODE.HHNET_COM_ERROR;
             }
 
             try
@@ -846,7 +846,7 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, MethodBase.GetCurrentMethod().Name, exc);                
 
             }
-            return HHERR_CODE.HC_NOERROR; //HC_NOERROR
+            return HHERR_CODE.HHERR_NOERROR; //HC_NOERROR
         }        
     }
 }

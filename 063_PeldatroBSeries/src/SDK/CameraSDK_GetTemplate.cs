@@ -336,7 +336,7 @@ namespace Peldatro.BSeries.SDK {
 				//Video
 				try {
 					int profilesNum = IsNewModel ? 2 : 1;
-					TVSystem tvSystem = TVSystem.UNDEFINED;
+					TVSystem tvSystem = TVSystem.NONE;
 					try {
 						tvSystem = ((VideoSource.SysOptions)this.GetSysConfig()).SysStandart;
 					} catch { }

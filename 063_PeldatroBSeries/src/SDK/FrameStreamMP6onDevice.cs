@@ -164,7 +164,7 @@ namespace Peldatro.BSeries.SDK
                         firstFramePosition = filePosition;
 
                         var frame = new MP6Frame();
-                        if (GetFirstFrame(frame, FrameType.NULL))
+                        if (GetFirstFrame(frame, FrameType.Unknown))
                         {
                             if (frame.Type == FrameType.Audio)
                             {
@@ -246,7 +246,7 @@ namespace Peldatro.BSeries.SDK
                     }
                 }
                 if (directSDKFile == null)
-                    throw new RemoteFileOpeningException(ip, FileFullName, HHERR_CODE.FILE_FAILURE, e);
+                    throw new RemoteFileOpeningException(ip, FileFullName, HHERR_CODE.HHSDK_ERR_MEMORY_CAN_NOT_FOUND, e);
                 try
                 {
                     directSDKFile.Seek(tempFileMode ? 0 : (int)filePosition, SeekOrigin.Begin);
@@ -482,7 +482,7 @@ namespace Peldatro.BSeries.SDK
 
                         if (framedata.Length < mp6Frame.frameHead.nByteNum)
                             framedata = new byte[mp6Frame.frameHead.nByteNum];
-                        if (type == FrameType.NULL || type == frame.Type || type == FrameType.Video && frame.IsVideo)
+                        if (type == FrameType.Unknown || type == frame.Type || type == FrameType.Video && frame.IsVideo)
                         {
                             Array.Copy(frame_content, frameHeadLength, framedata, 0, (long) mp6Frame.frameHead.nByteNum);
                             mp6Frame.Fill(framedata);
@@ -592,10 +592,10 @@ namespace Peldatro.BSeries.SDK
 
                             RegFramePosition(frame.Type, frame.FrameTime, filePosition - frame_content.Length);
                             ttt = frame.FrameTime;
-                            if (frame.Type == FrameType.VideoIFrame && frame.FrameTime > maxKeyFT)
+                            if (frame.Type == FrameType.VideoI && frame.FrameTime > maxKeyFT)
                                 maxKeyFT = frame.FrameTime;
 
-                            if (frame.Type == FrameType.VideoIFrame && frame.FrameTime > wantedTime)
+                            if (frame.Type == FrameType.VideoI && frame.FrameTime > wantedTime)
                             {
                                 lastIntraVideoFrameTime = frame.FrameTime;
                                 if (countIsGoingUpFlag && wantedTime > firstFrameTime)
@@ -613,12 +613,12 @@ namespace Peldatro.BSeries.SDK
                                             return ttt;
                                     }
                             }
-                            if (frame.Type == FrameType.VideoIFrame && frame.FrameTime == wantedTime)
+                            if (frame.Type == FrameType.VideoI && frame.FrameTime == wantedTime)
                             {
                                 lastIntraVideoFrameTime = frame.FrameTime;
                                 return ttt;
                             }
-                            if (frame.Type == FrameType.VideoIFrame && frame.FrameTime < wantedTime)
+                            if (frame.Type == FrameType.VideoI && frame.FrameTime < wantedTime)
                                 countIsGoingUpFlag = true;
 
                             if (IsDisposed)
@@ -746,7 +746,7 @@ namespace Peldatro.BSeries.SDK
                 return -1;
 			if (wantedTime <= firstFrameTime)
 			{
-				if (type != PositionSeekType.Before)
+				if (type != PositionSeekType.Previous)
 					return intraVideoFramesPositions[firstFrameTime];
 
 				return -1;
@@ -770,7 +770,7 @@ namespace Peldatro.BSeries.SDK
                     return -1;
 				if (lastIntraVideoFrameTime != DateTime.MinValue)
 				{
-					if (type == PositionSeekType.Before &&
+					if (type == PositionSeekType.Previous &&
 						lastIntraVideoFrameTime > wantedTime && intraVideoFramesPositions.Count > 1)
 					{
 						foreach (DateTime dt in intraVideoFramesPositions.Keys)
@@ -790,7 +790,7 @@ namespace Peldatro.BSeries.SDK
 				{
 					if (dt >= wantedTime)
 					{
-						if (type == PositionSeekType.Before)
+						if (type == PositionSeekType.Previous)
 							break;
                         // 15.07.15 - after seeking by dates it seems, the result can be
                         // keys frame prior to wanted time, so the player works in a loop because of over bounds of streamm 
@@ -849,7 +849,7 @@ namespace Peldatro.BSeries.SDK
 							        return false;
 							    RegFramePosition(frame.Type, frame.FrameTime,
 							                     filePosition - frame_content.Length);
-							    if (frame.Type == FrameType.VideoIFrame && frame.FrameTime > lastKeyFrameTime)
+							    if (frame.Type == FrameType.VideoI && frame.FrameTime > lastKeyFrameTime)
 							        lastKeyFrameTime = frame.FrameTime;
 							    if (frame.IsVideo)
 							    {

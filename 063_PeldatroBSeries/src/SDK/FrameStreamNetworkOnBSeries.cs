@@ -591,7 +591,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						HHERR_CODE errorCode = sdkEx.ErrorCode;
 						fatalError = new RemoteSnapshotSaveException(ip, fileName, errorCode, fatalError);
-						if (errorCode == HHERR_CODE.HHERR_OPENFILE)
+						if (errorCode == HHERR_CODE.HHSDK_ERR_MEMORY_CAN_NOT_FOUND)
 							fatalError = new RemoteSnapshotSaveCriticalException(ip, fileName, fatalError);
 					}
 					else

@@ -323,7 +323,7 @@ namespace Peldatro.BSeries.SDK
                 setLanConfigByStruct(net_conf);
                 UpdateParams(settings.Clone());
 
-                if ((status == ConStatus.Loaded) || (status == ConStatus.Connected))
+                if ((status == ConStatus.Reconnect) || (status == ConStatus.Connected))
                 {
                     _needReboot = true;
                     DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
@@ -339,20 +339,20 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, e);
             }
 
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
 
         private HHERR_CODE setLanConfigByStruct(NET_CONFIG value)
         {
             DirectSDK.SetServerConfig<NET_CONFIG>(_conString, HHCMD_NET.HHCMD_SET_NET_CONFIG, value, 0);
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         private HHERR_CODE setVPNConfigByStruct(VPN_CONFIG value)
         {
             DirectSDK.SetServerConfig<VPN_CONFIG>(_conString, HHCMD_NET.HHCMD_SET_VPN_CONFIG, value, _conString.channel);
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 
@@ -458,7 +458,7 @@ namespace Peldatro.BSeries.SDK
                 setWiFiConfigByStruct(net_conf);
                 UpdateParams(settings.Clone());
 
-                if ((status == ConStatus.Loaded) || (status == ConStatus.Connected))
+                if ((status == ConStatus.Reconnect) || (status == ConStatus.Connected))
                 {
                     _needReboot = true;
                     DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
@@ -474,13 +474,13 @@ namespace Peldatro.BSeries.SDK
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, e);
             }
 
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         private HHERR_CODE setWiFiConfigByStruct(WF_NET_CONFIG value)
         {
             DirectSDK.SetServerConfig<WF_NET_CONFIG>(_conString, HHCMD_NET.HHCMD_SET_WFNET, value, 0);
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion WiFi
@@ -530,7 +530,7 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, e);
             }
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 
@@ -580,7 +580,7 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, e);
             }
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion
@@ -625,7 +625,7 @@ namespace Peldatro.BSeries.SDK
 
             if (_camModel == "B-9xx")
             {
-                return HHERR_CODE.ERR_COMMON; //не поддерживает FTP
+                return HHERR_CODE.HHNET_COM_ERROR; //не поддерживает FTP
             }
 
             try
@@ -641,7 +641,7 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new CameraParamsSetException(_conString, System.Reflection.MethodBase.GetCurrentMethod().Name, e);
             }
-            return HHERR_CODE.SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         #endregion

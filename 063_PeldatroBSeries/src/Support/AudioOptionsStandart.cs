@@ -121,7 +121,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -138,7 +138,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
 			    o.audioInVolumeMax = 15;
@@ -155,10 +155,10 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    if(!cloudType.In(default(CloudType), CloudType.Bcloud))
 			    {
-				    o.audioFormatAvailable.Remove(StreamFormat.G711a);
+				    o.audioFormatAvailable.Remove(StreamFormat.PCMA);
 			    }
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -175,7 +175,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -192,7 +192,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -209,7 +209,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: false);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -226,7 +226,7 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: true, audioFormat: true, audioBitrate: false
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -256,7 +256,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: false);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA
 				    };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
@@ -274,7 +274,7 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: true, audioFormat: true, audioBitrate: false
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -292,7 +292,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -311,7 +311,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -331,7 +331,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -350,7 +350,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -375,7 +375,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -400,7 +400,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -422,8 +422,8 @@ namespace Peldatro.BSeries.Support
 					    , talkInVolume: v, talkOutVolume: v);
 
 				    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u
-				    , StreamFormat.G711a };
+				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU
+				    , StreamFormat.PCMA };
 				    o.audioBitrateAvailable = "16000";
 				    o.samplingFreqAvailable = "8000";
 				    o.audioInVolumeMin = 0;
@@ -440,7 +440,7 @@ namespace Peldatro.BSeries.Support
 					    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 				    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.G711u };
+				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.PCMU };
 				    o.audioBitrateAvailable = "16000";
 				    o.samplingFreqAvailable = "8000";
 				    o.audioInVolumeMin = 0;
@@ -473,7 +473,7 @@ namespace Peldatro.BSeries.Support
 				    , talkInVolume: v, talkOutVolume: v);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -491,7 +491,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -508,7 +508,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.G711a, StreamFormat.Adpcm, StreamFormat.G711u };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.PCMA, StreamFormat.ADPCM, StreamFormat.PCMU };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -526,7 +526,7 @@ namespace Peldatro.BSeries.Support
 				    , talkOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.G711a, StreamFormat.Adpcm, StreamFormat.G711u };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.PCMA, StreamFormat.ADPCM, StreamFormat.PCMU };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -548,7 +548,7 @@ namespace Peldatro.BSeries.Support
 				    , talkInVolume: v, talkOutVolume: v);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -566,7 +566,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.G711a, StreamFormat.Adpcm, StreamFormat.G711u };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.PCMA, StreamFormat.ADPCM, StreamFormat.PCMU };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -583,7 +583,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -600,7 +600,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
@@ -623,7 +623,7 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: false, audioFormat: true, audioBitrate: false
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioInVolumeMin = 0;
 			    o.audioInVolumeMax = 15;
 			    o.audioOutVolumeMin = 0;
@@ -704,12 +704,12 @@ namespace Peldatro.BSeries.Support
 
 			    if(cloudType.In(CloudType.Bcloud, default(CloudType)))
 			    {
-				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a
+				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA
 				    };
 			    }
 			    else
 			    {
-				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u };
+				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU };
 			    }
 			    o.audioInVolumeMin = 1;
 			    o.audioInVolumeMax = 16;
@@ -724,7 +724,7 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: false, audioFormat: true, audioBitrate: false
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioInVolumeMin = 1;
 			    o.audioInVolumeMax = 16;
 			    o.audioOutVolumeMin = 1;
@@ -741,7 +741,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource>{ AudioSource.Microphone };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.samplingFreqAvailable = "8000";
 			    o.audioInVolumeMin = 0;
 			    o.audioInVolumeMax = 15;
@@ -766,7 +766,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;16000;32000";
 			    o.audioInVolumeMin = 0;
@@ -782,8 +782,8 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: true, audioFormat: true, audioBitrate: false
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a,
-				    StreamFormat.Aac };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA,
+				    StreamFormat.AAC };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;16000;32000";
 			    o.audioInVolumeMin = 0;
@@ -802,7 +802,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -823,7 +823,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -844,7 +844,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource>{ AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -863,8 +863,8 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a,
-				    StreamFormat.Aac };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA,
+				    StreamFormat.AAC };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 1;
@@ -895,8 +895,8 @@ namespace Peldatro.BSeries.Support
 					    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 				    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a,
-					    StreamFormat.Aac };
+				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA,
+					    StreamFormat.AAC };
 				    o.audioBitrateAvailable = "16000";
 				    o.samplingFreqAvailable = "8000;32000";
 				    o.audioInVolumeMin = 1;
@@ -915,8 +915,8 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a,
-				    StreamFormat.Aac };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA,
+				    StreamFormat.AAC };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;16000;32000";
 			    o.audioInVolumeMin = 1;
@@ -933,7 +933,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: true, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "16000";
 			    o.samplingFreqAvailable = "8000;32000";
 			    o.audioInVolumeMin = 0;
@@ -961,7 +961,7 @@ namespace Peldatro.BSeries.Support
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.Microphone, AudioSource.LineIn };
-			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.Adpcm, StreamFormat.G711u, StreamFormat.G711a };
+			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
 			    o.audioBitrateAvailable = "";
 			    o.samplingFreqAvailable = "";
 			    o.audioInVolumeMin = 0;

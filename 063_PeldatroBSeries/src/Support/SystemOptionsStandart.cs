@@ -38,11 +38,11 @@ namespace Peldatro.BSeries.Support
             if (!string.IsNullOrEmpty(camModel) && camModel.In(BCamModels.B1012, BCamModels.B1014, BCamModels.B1018))
             {
                 systemOptionsStandart.TransportProtocolTypeAvailable.Add(
-                    NET_PROTOCOL_TYPE.HTTP);
+                    NET_PROTOCOL_TYPE.TCP);
             }
             else
             {
-                systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.HTTP);
+                systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.TCP);
                 systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.TCP);
                 systemOptionsStandart.TransportProtocolTypeAvailable.Add(NET_PROTOCOL_TYPE.UDP);
             }
@@ -50,9 +50,9 @@ namespace Peldatro.BSeries.Support
                 (BCamModels.IsB2520Series(camModel) || BCamModels.IsB2530Series(camModel) || (BCamModels.IsB2710Series(camModel) && (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_0_4_17)) || BCamModels.Is5350Series(camModel) || camModel == BCamModels.B57_30RW || camModel == BCamModels.DP303M || camModel == BCamModels.B4230RVZ || camModel == BCamModels.B4230RCVZ || camModel == BCamModels.DSN06PS || camModel == BCamModels.B2230_LP || camModel == BCamModels.S06N || camModel == BCamModels.DS07P_LP || camModel == BCamModels.BV2720RZKE || camModel == BCamModels.BVA1306MPA))
             {
                 systemOptionsStandart.TransportProtocolTypeAvailable.Add(
-                    NET_PROTOCOL_TYPE.RTSP);
+                    NET_PROTOCOL_TYPE.RTSP_AUTO);
             }
-            systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.HTTP;
+            systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
 
             switch (camModel)
             {
@@ -83,44 +83,44 @@ namespace Peldatro.BSeries.Support
                     if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_1_4_18)
                     {
                         systemOptionsStandart.SetSupportedValue(false);
-                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName();
                     }
                     else
                     {
                         systemOptionsStandart.SetSupportedValue(true);
-                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     }
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
                 case BCamModels.B4230RVZ:
                 case BCamModels.B4230RCVZ:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
                 case BCamModels.DK103M:
                     if (firmwareVersion != null && firmwareVersion.Platform == 17)
                     {
                         systemOptionsStandart.SetSupportedValue(true);
-                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     }
                     else if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_1_4_18)
                     {
                         systemOptionsStandart.SetSupportedValue(false);
-                        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
+                        systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName();
                     }
 			        else
 			        {
 				        systemOptionsStandart.SetSupportedValue(true);
-				        systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+				        systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
 			        }
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
                 case BCamModels.B57_30RW:
                 case BCamModels.NK54140R2:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
 
                 case BCamModels.B850102S:
@@ -197,9 +197,9 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.DKS961981_rev5_3_7_0_2:
                 case BCamModels.DKS977957_rev5_2_3_9_3:
                 case BCamModels.DKS977957_rev5_5_3_9_2:
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
                 case BCamModels.DKS15104rev52681:
                 case BCamModels.DKS15124rev52681:
@@ -207,9 +207,9 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.DKS15134rev52681:
                 case BCamModels.DKS15134rev52683:
                 case BCamModels.DKS850330rev42:
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
                     break;
                 case BCamModels.AD103IPP:
                 case BCamModels.AD209IP:
@@ -224,20 +224,20 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.S06P:
                 case BCamModels.S06M:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
                     break;
                 case BCamModels.S06N:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
                     systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
                     break;
                 case BCamModels.DSN06PS:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
                     break;
                 case BCamModels.BVA1306MPA:
@@ -245,37 +245,37 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.DS85006MP:
                 case BCamModels.DS07P_LP:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
                     systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
                     break;
                 case BCamModels.DS06APLUS:
                     systemOptionsStandart.SetSupportedValue(true);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName() + ";" + TVSystem.N.GetName();
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     if (firmwareVersion != null && firmwareVersion.Platform == 25)
                     {
                         if (firmwareVersion >= new BSeriesFirmwareVersion("3.1.0.0.1.25"))
                         {
-                            systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                            systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                             systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
                         }
                         else
                         {
-                            systemOptionsStandart.SetDefaultValue((int)TVSystem.N);
+                            systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
                             systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
                         }
                     }
                     else
                     {
-                        systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                        systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                         systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.TCP;
                     }
                     break;
 
                 default:
                     systemOptionsStandart.SetSupportedValue(false);
-                    systemOptionsStandart.TVSystemAvailable = TVSystem.P.GetName();
-                    systemOptionsStandart.SetDefaultValue((int)TVSystem.P);
+                    systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName();
+                    systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
             }
 

@@ -115,23 +115,23 @@ namespace Peldatro.BSeries.TFR
             if (connectingParams == null
                 || string.IsNullOrEmpty(connectingParams.ip))
             {
-                status = VideoSource.ConStatus.ACS_DISCONN;
+                status = VideoSource.ConStatus.ConnectionError;
                 throw new ArgumentNullException("connectingParams");
             }
 
-            if (this.status == VideoSource.ConStatus.ACS_CONNECT
+            if (this.status == VideoSource.ConStatus.Connected
                 && this._conString.Equals(connectingParams))
             {
                 return VideoSource.HHERR_CODE.HHERR_NOERROR;
             }
-            if (this.status == VideoSource.ConStatus.ACS_CONNWAITING)
+            if (this.status == VideoSource.ConStatus.Rebooting)
             {
                 this._needConnectFl = true;
                 this.isReconnecting = true;
-                return VideoSource.HHERR_CODE.HHERR_DVS_BUSY;
+                return VideoSource.HHERR_CODE.hherr_code_needpolling;
             }
 
-            this.status = this.isReconnecting ? VideoSource.ConStatus.ACS_RECONNING : VideoSource.ConStatus.ACS_CONNING;
+            this.status = this.isReconnecting ? VideoSource.ConStatus.Reconnect : VideoSource.ConStatus.Connecting;
             this.isReconnecting = false;
             this.conString = connectingParams;
 
@@ -143,8 +143,8 @@ namespace Peldatro.BSeries.TFR
                 if (!this.IsAccessibleCamera(false))
                 {
                     this._needConnectFl = true;
-                    this.status = VideoSource.ConStatus.ACS_DISCONN;
-                    return VideoSource.HHERR_CODE.HHERR_USERDISCONNECT;
+                    this.status = VideoSource.ConStatus.ConnectionError;
+                    return VideoSource.HHERR_CODE.ERROR_NOT_INITILIZATION;
                 }
 
 
@@ -161,20 +161,20 @@ namespace Peldatro.BSeries.TFR
 
                 if (this._conString.channel > this.channelNum)
                 {
-                    this.status = VideoSource.ConStatus.ACS_DISCONN;
-                    return VideoSource.HHERR_CODE.HHERR_NOTCURRSET;
+                    this.status = VideoSource.ConStatus.ConnectionError;
+                    return VideoSource.HHERR_CODE.WRONG_CHANNEL;
                 }
 
                 this.AlarmConnect();
                 base.Connect(this._conString);
 
-                this.status = VideoSource.ConStatus.ACS_CONNECT;
+                this.status = VideoSource.ConStatus.Connected;
             }
-            catch(ThreadAbortException) { return VideoSource.HHERR_CODE.HHERR_DVS_BUSY; }
+            catch(ThreadAbortException) { return VideoSource.HHERR_CODE.hherr_code_needpolling; }
             catch (Exception e)
             {
                 this._needConnectFl = true;
-                this.status = VideoSource.ConStatus.ACS_DISCONN;
+                this.status = VideoSource.ConStatus.ConnectionError;
                 throw new CameraConnectionException(this._conString.ip, this._conString.login, e);
             }
 
@@ -190,7 +190,7 @@ namespace Peldatro.BSeries.TFR
         /// </summary>
         public override VideoSource.HHERR_CODE Disconnect()
         {
-            if (this._status == VideoSource.ConStatus.ACS_UNDERCONSTR) { return VideoSource.HHERR_CODE.HHERR_NOERROR; }
+            if (this._status == VideoSource.ConStatus.Disconnected) { return VideoSource.HHERR_CODE.HHERR_NOERROR; }
 
             Int32 errorFlags = 0;
 
@@ -210,7 +210,7 @@ namespace Peldatro.BSeries.TFR
                 try
                 {
                     this.securityLevel = UserSecurityLevelType.None;
-                    this.status = ConStatus.ACS_UNDERCONSTR;
+                    this.status = ConStatus.Disconnected;
                 }
 
                 catch (ThreadAbortException) {}
@@ -370,21 +370,21 @@ namespace Peldatro.BSeries.TFR
 
             try
             {
-                if (this.status == VideoSource.ConStatus.ACS_RECONNING)
+                if (this.status == VideoSource.ConStatus.Reconnect)
                 {
                     // Возврат статуса "В обработке" при переподключении: иначе на приемном конце
                     // будет видно мигание изображение
-                    return HHERR_CODE.HHERR_DVS_BUSY;
+                    return HHERR_CODE.hherr_code_needpolling;
                 }
-                else if (this.status != VideoSource.ConStatus.ACS_CONNECT
-                    && this.status != VideoSource.ConStatus.ACS_STREAMERROR)
+                else if (this.status != VideoSource.ConStatus.Connected
+                    && this.status != VideoSource.ConStatus.Error)
                 {
                     this._needGetVideoStreamFl = true;
                     this.CloseVideoStream();
                     throw new GetVideoStreamFromUnconnectedDeviceException(this._conString);
                 }
 
-                if (this.cameraSource != null) { return VideoSource.HHERR_CODE.HHERR_DVS_REQUIRERES; }
+                if (this.cameraSource != null) { return VideoSource.HHERR_CODE.HHERR_NOERROR; }
 
                 this.RefreshAvailableProfiles();
                 BSeriesVideoOptions vo = (this.profiles.Current as BSeriesProfile).ProfileOptions;
@@ -419,12 +419,12 @@ namespace Peldatro.BSeries.TFR
                 {
                     this.SendCameraSettingsChanged(vo, this._protocol);
                 }
-                this.status = VideoSource.ConStatus.ACS_CONNECT;
+                this.status = VideoSource.ConStatus.Connected;
             }
-            catch (ThreadAbortException) { return VideoSource.HHERR_CODE.HHERR_DVS_REQUIRERES; }
+            catch (ThreadAbortException) { return VideoSource.HHERR_CODE.HHERR_NOERROR; }
             catch (Exception e)
             {
-                this.status = VideoSource.ConStatus.ACS_STREAMERROR;
+                this.status = VideoSource.ConStatus.Error;
                 this.CloseVideoStream();
                 throw new CameraStreamReceivingException(this._conString, e);
             }
@@ -454,7 +454,7 @@ namespace Peldatro.BSeries.TFR
                 {
                     lock (pictureBuffer)
                     {
-                        if (frame.Type == FrameType.vfI && pictureBuffer.Count > 0)
+                        if (frame.Type == FrameType.VideoI && pictureBuffer.Count > 0)
                         {
                             pictureBuffer.Clear();
                         }
@@ -483,7 +483,7 @@ namespace Peldatro.BSeries.TFR
                 try
                 {
                     this.Note.CameraStatusChangeNote = note;
-                    this.status = ConStatus.ACS_CONNLOST;
+                    this.status = ConStatus.Reconnect;
                     this._needReconnect = true;
 
                     Task.Run(() =>
@@ -511,7 +511,7 @@ namespace Peldatro.BSeries.TFR
                                     ExceptionManager.Publish(
                                         new CameraStreamFatalException(this._conString, cameraSourceException));
                                 } 
-                                this.status = ConStatus.ACS_STREAMERROR;
+                                this.status = ConStatus.Error;
                             }
                             else
                             {
@@ -582,7 +582,7 @@ namespace Peldatro.BSeries.TFR
             lock (audioLockObject)
             {
                 this.RegulateAudioOnState();
-                if (this._needReboot || this.status == ConStatus.ACS_CONNWAITING) { return 0; }
+                if (this._needReboot || this.status == ConStatus.Rebooting) { return 0; }
 
                 this.isAudioEnabled = true;
             }
@@ -645,8 +645,8 @@ namespace Peldatro.BSeries.TFR
 
             if (waitForAvialability)
             {
-                if (status == VideoSource.ConStatus.ACS_CONNECT ||
-                    status == VideoSource.ConStatus.ACS_CONNLOST)
+                if (status == VideoSource.ConStatus.Connected ||
+                    status == VideoSource.ConStatus.Reconnect)
                 {
                     _needReboot = true;
                     this.DisconnectAndStartWaitingForAvialability(this.RebootInterval, ConnectInterval);
@@ -655,8 +655,8 @@ namespace Peldatro.BSeries.TFR
                 }
             }
 
-            if (status == VideoSource.ConStatus.ACS_CONNECT ||
-                status == VideoSource.ConStatus.ACS_CONNLOST)
+            if (status == VideoSource.ConStatus.Connected ||
+                status == VideoSource.ConStatus.Reconnect)
             {
                 this.Disconnect();
             }
@@ -667,9 +667,9 @@ namespace Peldatro.BSeries.TFR
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, 
                                     Boolean sendRequestToDevice = true, Boolean waitForAvialability = true)
         {
-            if (this.status == VideoSource.ConStatus.ACS_CONNWAITING) { return; }
+            if (this.status == VideoSource.ConStatus.Rebooting) { return; }
 
-            Boolean wasConnected = this.status == VideoSource.ConStatus.ACS_CONNECT;
+            Boolean wasConnected = this.status == VideoSource.ConStatus.Connected;
 
             // Behaviour on .Dispose() 
             if (sendRequestToDevice)

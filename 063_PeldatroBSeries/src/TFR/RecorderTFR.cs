@@ -8,7 +8,7 @@ namespace Peldatro.BSeries.TFR
     {
         protected override void SpecificInitWrittenFile(WrittenFile writtenFile)
         {
-            if (this.camera.status == VideoSource.ConStatus.ReadyToRecord)
+            if (this.camera.status == VideoSource.ConStatus.Connected)
             {
                 this.audioVideoParameters = (this.camera as DeviceTFR).StreamInfo.GetStreamParameters();                
             }

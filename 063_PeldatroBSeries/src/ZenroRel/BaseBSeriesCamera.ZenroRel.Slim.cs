@@ -24,7 +24,7 @@ namespace Peldatro.BSeries.ZenroRel
     {
         void RebootDelay(bool isAwaitReconnectSet, string nameParam)
         {
-            if (status == ConStatus.Refreshing)
+            if (status == ConStatus.Rebooting)
             {
                 awaitReconnectEvent.Reset();
 
@@ -547,17 +547,17 @@ namespace Peldatro.BSeries.ZenroRel
                         item.SetValues(new string[] { "G711A", "G711U", "G726", "AAC" });
                         for (int i = 0; i < audioOptions.Length; i++)
                         {
-                            if (audioOptions[i].AudioFormat == StreamFormat.AudioG726)
+                            if (audioOptions[i].AudioFormat == StreamFormat.G726)
                             {
                                 item.multiSel[i] = 2;
                             }
                             else
-                            if (audioOptions[i].AudioFormat == StreamFormat.AudioG711U)
+                            if (audioOptions[i].AudioFormat == StreamFormat.PCMU)
                             {
                                 item.multiSel[i] = 1;
                             }
                             else
-                            if (audioOptions[i].AudioFormat == StreamFormat.AudioAAC)
+                            if (audioOptions[i].AudioFormat == StreamFormat.AAC)
                             {
                                 item.multiSel[i] = 3;
                             }
@@ -577,17 +577,17 @@ namespace Peldatro.BSeries.ZenroRel
 
                         item.SetValues(new string[] { "G711A", "G711U", "G726", "AAC" });
 
-                        if (audioOptions[0].AudioFormat == StreamFormat.AudioG726)
+                        if (audioOptions[0].AudioFormat == StreamFormat.G726)
                         {
                             item.selvalIndex = 2;
                         }
                         else
-                        if (audioOptions[0].AudioFormat == StreamFormat.AudioG711U)
+                        if (audioOptions[0].AudioFormat == StreamFormat.PCMU)
                         {
                             item.selvalIndex = 1;
                         }
                         else
-                        if (audioOptions[0].AudioFormat == StreamFormat.AudioAAC)
+                        if (audioOptions[0].AudioFormat == StreamFormat.AAC)
                         {
                             item.selvalIndex = 3;
                         }
@@ -874,7 +874,7 @@ namespace Peldatro.BSeries.ZenroRel
                 networkSettings.infoFilled = false;
                 networkSettings.networkFilled = saveNetworkSettings;
 
-                if (waitForAvialability && (status == ConStatus.Connected || status == ConStatus.Reconnecting))
+                if (waitForAvialability && (status == ConStatus.Connected || status == ConStatus.Reconnect))
                 {
                     _needReboot = true;
                     DisconnectAndStartWaitingForAvialability(new TimeSpan(_rebootInterval.Ticks * 2), ConnectInterval);
@@ -913,19 +913,19 @@ namespace Peldatro.BSeries.ZenroRel
             if (status == ConStatus.Connected && (_conString.Equals(connectingParams)))
             {
                 awaitReconnectEvent.Set();
-                return HHERR_CODE.HHERR_NoError;
+                return HHERR_CODE.HHERR_NOERROR;
             }
 
             //ic: разрешаем изменять конст. параметры, блокируем в случае перезагрузки камеры
-            if (status == ConStatus.Refreshing)
+            if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return HHERR_CODE.HHERR_InvalidMode;
+                return HHERR_CODE.ERR_SDK_PARAM;
             }
 
             //ic: объявление переходного состояния
-            status = isReconnecting ? ConStatus.Rebooting : ConStatus.Connecting;
+            status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
             conString = connectingParams;
 
             try
@@ -956,12 +956,12 @@ namespace Peldatro.BSeries.ZenroRel
                     if (PerformDeviceTypeChange(sysConfig))
                     {
                         status = ConStatus.Connected;
-                        return HHERR_CODE.HHERR_NoError;
+                        return HHERR_CODE.HHERR_NOERROR;
                     }
                     else
                     {
                         status = ConStatus.Disconnected;
-                        return HHERR_CODE.HHERR_InvalidMode;
+                        return HHERR_CODE.ERR_SDK_PARAM;
                     }
                 }
                 else
@@ -972,7 +972,7 @@ namespace Peldatro.BSeries.ZenroRel
                 if (_conString.channel > channelNum)
                 {
                     status = ConStatus.Disconnected;
-                    return HHERR_CODE.HHERR_InvalidProtocol;
+                    return HHERR_CODE.ERR_NOT_IMPL;
                 }
 
                 AlarmConnect();
@@ -984,7 +984,7 @@ namespace Peldatro.BSeries.ZenroRel
             catch (ThreadAbortException)
             {
                 /*перевыбрасываем*/
-                return HHERR_CODE.HHERR_InvalidMode;
+                return HHERR_CODE.ERR_SDK_PARAM;
             }
             catch (Exception ex)
             {
@@ -998,7 +998,7 @@ namespace Peldatro.BSeries.ZenroRel
             _needReboot = false;
             _needConnectFl = false;
 
-            return HHERR_CODE.HHERR_NoError;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace Peldatro.BSeries.ZenroRel
             {
                 securityLevel = UserSecurityLevelType.SlNone;
 
-                status = ConStatus.Initing;
+                status = ConStatus.Disconnected;
             }
             catch (ThreadAbortException)
             {
@@ -1072,7 +1072,7 @@ namespace Peldatro.BSeries.ZenroRel
 
             _ptzCtrl = null;
 
-            return HHERR_CODE.HHERR_NoError;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1084,7 +1084,7 @@ namespace Peldatro.BSeries.ZenroRel
         /// <param name="waitForAvialability">Ожидать переподключения</param>
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
         {
-            if (status == ConStatus.Refreshing)
+            if (status == ConStatus.Rebooting)
                 return;
             bool isConnected = status == ConStatus.Connected;
 

@@ -433,12 +433,12 @@ namespace Peldatro.BSeries.ZenroRel
         response = new CameraResponse( request );
         if (response.ResponseCode != HttpStatusCode.OK)
         {
-          if (this.status == ConStatus.Success && response.BodyLinesStr.IndexOf( "Device is rebooting" ) >= 0)
+          if (this.status == ConStatus.Connected && response.BodyLinesStr.IndexOf( "Device is rebooting" ) >= 0)
           {
             this._needReboot = true;
           }
         }
-        if (this.status == ConStatus.Success && this._needReboot)
+        if (this.status == ConStatus.Connected && this._needReboot)
         {
           DisconnectAndStartWaitingForAvialability( RebootInterval, ConnectInterval);
           this._needReboot = false;
@@ -593,8 +593,8 @@ namespace Peldatro.BSeries.ZenroRel
           port.Check = (CheckType)Enum.Parse( typeof( CheckType ), response.BodyLines[key].ToString() );
 
         port.AllowFlowControl.Add( FlowControl.NONE ); //0
-        port.AllowFlowControl.Add( FlowControl.Hardware ); //1
-        port.AllowFlowControl.Add( FlowControl.Software ); //2
+        port.AllowFlowControl.Add( FlowControl.HardFlowControl ); //1
+        port.AllowFlowControl.Add( FlowControl.SoftFlowControl ); //2
         key = "flowctrl1";
         if (response.BodyLines.Contains( key ))
           port.FlowCtrl = (FlowControl)Enum.Parse( typeof( FlowControl ), response.BodyLines[key].ToString() );
@@ -664,12 +664,12 @@ namespace Peldatro.BSeries.ZenroRel
         if (response.ResponseCode != HttpStatusCode.OK ||
             response.BodyLinesStr.IndexOf( "Request failed" ) >= 0)
         {
-          err = HHERR_CODE.HHERR_FAILED;
+          err = HHERR_CODE.HHNET_COM_ERROR;
         }
       }
       catch (ThreadAbortException)
       {
-        err = HHERR_CODE.HHERR_FAILED;
+        err = HHERR_CODE.HHNET_COM_ERROR;
       }
       catch (Exception exp)
       {

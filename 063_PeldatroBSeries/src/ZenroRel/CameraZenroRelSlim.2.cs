@@ -163,16 +163,16 @@ namespace Peldatro.BSeries.ZenroRel
         /// <exception cref="CameraParamsSetException"></exception>
         protected override HHERR_CODE SendImageOptions2Camera(IAMImageOptions value)
         {
-            HHERR_CODE rt = HHERR_CODE.PELDATRO_SUCCESS;
+            HHERR_CODE rt = HHERR_CODE.HHERR_NOERROR;
             try
             {
                 BSeriesImageOptions imgOpt = (BSeriesImageOptions)value;
                 rt = SendImageBaseOptions2Camera(imgOpt);
-                if (rt != HHERR_CODE.PELDATRO_SUCCESS) return rt;
+                if (rt != HHERR_CODE.HHERR_NOERROR) return rt;
                 rt = SendImageOtherOptions2Camera(imgOpt);
-                if (rt != HHERR_CODE.PELDATRO_SUCCESS) return rt;
+                if (rt != HHERR_CODE.HHERR_NOERROR) return rt;
             }
-            catch (ThreadAbortException) { rt = HHERR_CODE.PELDATRO_FAILURE; }
+            catch (ThreadAbortException) { rt = HHERR_CODE.HHNET_COM_ERROR; }
             catch (Exception exc)
             {
                 throw new CameraParamsSetException(this._conString, "SendImageOptions2Camera", exc);
@@ -190,7 +190,7 @@ namespace Peldatro.BSeries.ZenroRel
         {
             HttpWebRequest request = null;
             CameraResponse httpResponse = null;
-            HHERR_CODE rt = HHERR_CODE.PELDATRO_SUCCESS;
+            HHERR_CODE rt = HHERR_CODE.HHERR_NOERROR;
 
             try
             {
@@ -224,10 +224,10 @@ namespace Peldatro.BSeries.ZenroRel
                 httpResponse = new CameraResponse(request);
                 if (httpResponse.ResponseCode != HttpStatusCode.OK || httpResponse.BodyLinesStr.IndexOf("Request failed") >= 0)
                 {
-                    rt = HHERR_CODE.PELDATRO_FAILURE;
+                    rt = HHERR_CODE.HHNET_COM_ERROR;
                 }
             }
-            catch (ThreadAbortException) { rt = HHERR_CODE.PELDATRO_FAILURE; }
+            catch (ThreadAbortException) { rt = HHERR_CODE.HHNET_COM_ERROR; }
             catch (Exception exc)
             {
                 if (request != null) request.Abort(httpResponse);
@@ -245,7 +245,7 @@ namespace Peldatro.BSeries.ZenroRel
         {
             HttpWebRequest request = null;
             CameraResponse httpResponse = null;
-            HHERR_CODE rt = HHERR_CODE.PELDATRO_SUCCESS;
+            HHERR_CODE rt = HHERR_CODE.HHERR_NOERROR;
             try
             {
                 BSeriesImageOptions imgOpt = (BSeriesImageOptions)value;
@@ -301,7 +301,7 @@ namespace Peldatro.BSeries.ZenroRel
             }
             catch (ThreadAbortException)
             {
-                rt = HHERR_CODE.PELDATRO_FAILURE;
+                rt = HHERR_CODE.HHNET_COM_ERROR;
             }
             catch (Exception exc)
             {
@@ -485,7 +485,7 @@ namespace Peldatro.BSeries.ZenroRel
                 this.UpdateParams(viewOpt.Clone());
 
                 base.SendCameraSettingsChanged(viewOpt);
-                if (this.status == ConStatus.Connected || this.status == ConStatus.Listening)
+                if (this.status == ConStatus.Connected || this.status == ConStatus.Reconnect)
                 {
                     if (this._needReboot)
                     {
@@ -639,7 +639,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.ProgramInputDetectionDelay = (ushort)((BSeriesInputPin)inputConfig.Pins[0]).ProgramSensorDelay;
 
             base.SensorAlarmReconnect(inputConfig);
-            return HHERR_CODE.PELDATRO_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         #endregion
 

@@ -176,7 +176,7 @@ namespace Peldatro.BSeries.ZenroRel
                 UpdateParams(options.Clone());
                 SendCameraSettingsChanged(options);
 
-                if (status == ConStatus.Online || status == ConStatus.Offline)
+                if (status == ConStatus.Connected || status == ConStatus.Reconnect)
                 {
                     if (_needReboot)
                     {
@@ -254,7 +254,7 @@ namespace Peldatro.BSeries.ZenroRel
 
             HttpWebRequest request = null;
             CameraResponse response = null;
-            HHERR_CODE hhe = HHERR_CODE.NO_ERROR;
+            HHERR_CODE hhe = HHERR_CODE.HHERR_NOERROR;
             try
             {
                 String requestText = String.Format("http://{0}/cgi-bin/{1}?action={2}",
@@ -276,7 +276,7 @@ namespace Peldatro.BSeries.ZenroRel
             }
             catch (ThreadAbortException)
             {
-                hhe = HHERR_CODE.APPLICATION_EXIT;
+                hhe = HHERR_CODE.hherr_code_needpolling;
             }
             catch (Exception exc)
             {
@@ -603,7 +603,7 @@ namespace Peldatro.BSeries.ZenroRel
         {
             if (this.CheckDisposed(false))
             {
-                return HHERR_CODE.APPLICATION_EXIT;
+                return HHERR_CODE.hherr_code_needpolling;
             }
 
             bool videoStreamLockObjectTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
@@ -612,14 +612,14 @@ namespace Peldatro.BSeries.ZenroRel
                 #region Обработка  в соответствии со статусом соединения
                 switch (status)
                 {
-                    case ConStatus.Reconnecting:
-                        return HHERR_CODE.APPLICATION_EXIT;
+                    case ConStatus.Reconnect:
+                        return HHERR_CODE.hherr_code_needpolling;
                     case ConStatus.Error:
-                        status = ConStatus.Online;
+                        status = ConStatus.Connected;
                         break;
                 }
 
-                if (status != ConStatus.Online)
+                if (status != ConStatus.Connected)
                 {
                     _needGetVideoStreamFl = true;
                     CloseVideoStream();
@@ -627,7 +627,7 @@ namespace Peldatro.BSeries.ZenroRel
                     if (this.CheckDisposed(false))
                     {
                         _needGetVideoStreamFl = false;
-                        return HHERR_CODE.APPLICATION_EXIT;
+                        return HHERR_CODE.hherr_code_needpolling;
                     }
                     else
                         throw new GetVideoStreamFromUnconnectedDeviceException(_conString);
@@ -636,7 +636,7 @@ namespace Peldatro.BSeries.ZenroRel
 
                 if (cameraSource != null)
                 {
-                    return HHERR_CODE.NO_ERROR;
+                    return HHERR_CODE.HHERR_NOERROR;
                 }
 
                 this.CheckDisposed(true);
@@ -667,13 +667,13 @@ namespace Peldatro.BSeries.ZenroRel
                     SendCameraSettingsChanged(options, _protocol);
                 }
 
-                return HHERR_CODE.NO_ERROR;
+                return HHERR_CODE.HHERR_NOERROR;
             }
             catch (ThreadAbortException) { throw; }
             catch (ObjectDisposedException)
             {
                 CloseVideoStream();
-                return HHERR_CODE.APPLICATION_EXIT;
+                return HHERR_CODE.hherr_code_needpolling;
             }
             catch (Exception exc)
             {
@@ -724,7 +724,7 @@ namespace Peldatro.BSeries.ZenroRel
                 try
                 {
                     Note.CameraStatusChangeNote = note;
-                    status = ConStatus.Offline;
+                    status = ConStatus.Reconnect;
                     _needReconnect = true;
 
                     Thread th = new Thread(new ThreadStart(this.ResetCameraSourceMethod));

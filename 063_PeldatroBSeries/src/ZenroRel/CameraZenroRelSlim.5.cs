@@ -222,7 +222,7 @@ namespace Peldatro.BSeries.ZenroRel
       var config = (NetworkStorageConfig)opt;
       HttpWebRequest req = null;
       CameraResponse response = null;
-      var error = HHERR_CODE.NO;
+      var error = HHERR_CODE.HHERR_NOERROR;
       try
       {
         const string cgi = "nas_cgi";
@@ -246,7 +246,7 @@ namespace Peldatro.BSeries.ZenroRel
       }
       catch (ThreadAbortException)
       {
-        error = HHERR_CODE.NOT_REQUESTED;
+        error = HHERR_CODE.HHNET_COM_ERROR;
       }
       catch (Exception ex)
       {
@@ -337,7 +337,7 @@ namespace Peldatro.BSeries.ZenroRel
       var config = (LocalStorageConfig)opt;
       HttpWebRequest req = null;
       CameraResponse response = null;
-      var error = HHERR_CODE.NO;
+      var error = HHERR_CODE.HHERR_NOERROR;
       try
       {
         const string cgi = "storagedevices_cgi";
@@ -353,7 +353,7 @@ namespace Peldatro.BSeries.ZenroRel
       }
       catch (ThreadAbortException)
       {
-        error = HHERR_CODE.NOT_REQUESTED;
+        error = HHERR_CODE.HHNET_COM_ERROR;
       }
       catch (Exception ex)
       {
@@ -455,7 +455,7 @@ namespace Peldatro.BSeries.ZenroRel
       CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
       HttpWebRequest req = null;
       CameraResponse response = null;
-      var error = HHERR_CODE.NO;
+      var error = HHERR_CODE.HHERR_NOERROR;
       try
       {
         const string cgi = "record_cgi";
@@ -538,7 +538,7 @@ namespace Peldatro.BSeries.ZenroRel
       }
       catch (ThreadAbortException)
       {
-        error = HHERR_CODE.NOT_REQUESTED;
+        error = HHERR_CODE.HHNET_COM_ERROR;
       }
       catch (Exception ex)
       {
@@ -563,7 +563,7 @@ namespace Peldatro.BSeries.ZenroRel
       CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
       HttpWebRequest req = null;
       CameraResponse response = null;
-      var error = HHERR_CODE.NO;
+      var error = HHERR_CODE.HHERR_NOERROR;
       try
       {
         var stateStr = config.State == RecordOnlineState.Start ? "start" : "stop";
@@ -583,7 +583,7 @@ namespace Peldatro.BSeries.ZenroRel
       }
       catch (ThreadAbortException)
       {
-        error = HHERR_CODE.NOT_REQUESTED;
+        error = HHERR_CODE.HHNET_COM_ERROR;
       }
       catch (Exception ex)
       {
@@ -794,7 +794,7 @@ namespace Peldatro.BSeries.ZenroRel
     private HHERR_CODE SetSchedule(CamSchedule options, ScheduleTypesZenroRel type)
     {
       CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
-      var error = HHERR_CODE.NO;
+      var error = HHERR_CODE.HHERR_NOERROR;
       try
       {
         options.FillAllDays();
@@ -839,7 +839,7 @@ namespace Peldatro.BSeries.ZenroRel
       catch (Exception ex)
       {
         ExceptionManager.Publish(new CameraParamsSetException(_conString, "ScheduleParams", ex));
-        error = HHERR_CODE.NOT_REQUESTED;
+        error = HHERR_CODE.HHNET_COM_ERROR;
       }
 
       return error;

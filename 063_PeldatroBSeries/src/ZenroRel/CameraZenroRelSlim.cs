@@ -251,7 +251,7 @@ namespace Peldatro.BSeries.ZenroRel
 					// у которых есть микрофон
 					this.RegulateAudioOnState();
 					// Если потребовалась перезагрузка ничего не делаем:
-					if (_needReboot || status == ConStatus.ConnectionRestored) return 0;
+					if (_needReboot || status == ConStatus.Rebooting) return 0;
 				}
 
 				// А это нужно для случая, когда с камерой нет соединения 
@@ -457,7 +457,7 @@ namespace Peldatro.BSeries.ZenroRel
 		{
 			HttpWebRequest webRequest = null;
 			CameraResponse camResponse = null;
-			HHERR_CODE ret = HHERR_CODE.NoError;
+			HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
 
 			try
 			{
@@ -622,7 +622,7 @@ namespace Peldatro.BSeries.ZenroRel
 			HttpWebRequest webRequest = null;
 			CameraResponse camResponse = null;
 
-			HHERR_CODE ret = HHERR_CODE.NoError;
+			HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
 
 			try
 			{
@@ -712,7 +712,7 @@ namespace Peldatro.BSeries.ZenroRel
 				// проверим, идет ли перезагрузка 
 				bool isDeviceRebooting = (camResponse.BodyLinesStr.IndexOf("Device is rebooting") >= 0);
 
-				if (IsWaitCompleteRebootDevice && isDeviceRebooting && this.status.In(ConStatus.Initial, ConStatus.Connected))
+				if (IsWaitCompleteRebootDevice && isDeviceRebooting && this.status.In(ConStatus.Reconnect, ConStatus.Connected))
 				{
 					// Ожидаем перезагрузки
 
@@ -726,7 +726,7 @@ namespace Peldatro.BSeries.ZenroRel
 			}
 			catch (ThreadAbortException)
 			{
-				ret = HHERR_CODE.Ignore;
+				ret = HHERR_CODE.HHNET_COM_ERROR;
 			}
 			catch (Exception ex)
 			{
@@ -751,7 +751,7 @@ namespace Peldatro.BSeries.ZenroRel
 			HttpWebRequest webRequest = null;
 			CameraResponse camResponse = null;
 
-			HHERR_CODE ret = HHERR_CODE.NoError;
+			HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
 
 			try
 			{
@@ -842,7 +842,7 @@ namespace Peldatro.BSeries.ZenroRel
 				// Проверим, идет ли перезагрузка 
 				bool isDeviceRebooting = (camResponse.BodyLinesStr.IndexOf("Device is rebooting") >= 0);
 
-				if (IsWaitCompleteRebootDevice && isDeviceRebooting && this.status.In(ConStatus.Initial, ConStatus.Connected))
+				if (IsWaitCompleteRebootDevice && isDeviceRebooting && this.status.In(ConStatus.Reconnect, ConStatus.Connected))
 				{
 					// Ожидаем перезагрузки
 
@@ -856,7 +856,7 @@ namespace Peldatro.BSeries.ZenroRel
 			}
 			catch (ThreadAbortException)
 			{
-				ret = HHERR_CODE.Ignore;
+				ret = HHERR_CODE.HHNET_COM_ERROR;
 			}
 			catch (Exception ex)
 			{

@@ -8,7 +8,7 @@ namespace Peldatro.BSeries.ZenroRel
 	{
 		protected override void SpecificInitWrittenFile(WrittenFile writtenFile)
 		{
-			if (this.camera.status == VideoSource.ConStatus.connected)
+			if (this.camera.status == VideoSource.ConStatus.Connected)
 			{
 				//fill video properties before initialization 
 				audioVideoParameters = ((CameraZenroRel)this.camera).StreamInfo.GetStreamParameters();

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using Peldatro;
 using Peldatro.AudioVideoFormats;
-using Peldatro.Core.Net;
-using Peldatro.Dal;
-using Peldatro.ExceptionHandling;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
 using System.Windows.Forms;
@@ -41,11 +38,11 @@ namespace Peldatro.ApplicationEnviroment
         /// The default depends on the OEM player class, and LoadSettingStruct falls back to the
         /// same expression when the stored value is absent.
         /// </summary>
-        private bool _isMultiplayerMode = OEMResources.Items.FilePlayerClass == OEMResources.FilePlayerClass.VideoPlayer;
+        private bool _isMultiplayerMode = OEMResources.Items.FilePlayerClass == OEMResources.FilePlayerClass.PlayerForm;
         private string _frameStoredFolder = "";
-        private VideoStreamDisplayState streamDisplayState = VideoStreamDisplayState.Original;
+        private VideoStreamDisplayState streamDisplayState = VideoStreamDisplayState.Stretch;
         private System.Drawing.Color _selectForPlaybackBorderColor = System.Drawing.Color.Yellow;
-        private ImageCrop _isImageCropEnabled = ImageCrop.Original;
+        private ImageCrop _isImageCropEnabled = ImageCrop.Crop;
         private NetworkTimeoutAggregator _networkTimeouts = NetworkTimeoutAggregator.Default;
 
         #region public propert
@@ -365,7 +362,7 @@ namespace Peldatro.ApplicationEnviroment
             }
             else
             {
-                _isMultiplayerMode = Items.FilePlayerClass == FilePlayerClass.VideoPlayer;
+                _isMultiplayerMode = Items.FilePlayerClass == FilePlayerClass.PlayerForm;
             }
             // Reset before the read so that a key absent from the table yields an empty folder.
             _frameStoredFolder = "";
@@ -404,7 +401,7 @@ namespace Peldatro.ApplicationEnviroment
 			}
 			else
 			{
-				this._isImageCropEnabled = ImageCrop.Original;
+				this._isImageCropEnabled = ImageCrop.Crop;
 			}
 
 			// Network settings

@@ -15,7 +15,7 @@ namespace Peldatro.NVR.DeviceFactory
         {
         }
 
-        protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Device, bool createGeneralizedDevice = false)
+        protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             if (string.IsNullOrEmpty(model))
             {
@@ -32,7 +32,7 @@ namespace Peldatro.NVR.DeviceFactory
             return newDevice;
         }
 
-        protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Device, bool createGeneralizedDevice = false)
+        protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default(CancellationToken), string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
         {
             return await Task.Run(() => { return DoCreateDevice(conString, token, model, type, createGeneralizedDevice); }, token).ConfigureAwait(false);
         }

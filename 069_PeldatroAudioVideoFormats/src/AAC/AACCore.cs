@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Peldatro.ByteController;
-using Peldatro.ExceptionHandling;
 
 namespace Peldatro.AudioVideoFormats.AAC
 {
@@ -79,10 +77,10 @@ namespace Peldatro.AudioVideoFormats.AAC
 			}
 
 			buffer[byteTotal - 1] = 0;
-			ByteController.ByteController.WriteBits((byte)SyntacticElementsIds.ID_END, buffer, ref bitOffset, 3);
+			ByteController.WriteBits((byte)SyntacticElementsIds.ID_END, buffer, ref bitOffset, 3);
 			if (restBitsCount > 0)
 			{
-				ByteController.ByteController.WriteBits(0, buffer, ref bitOffset, restBitsCount);
+				ByteController.WriteBits(0, buffer, ref bitOffset, restBitsCount);
 			}
 			return (bitOffset / 8 - 1);
 		}
@@ -202,25 +200,25 @@ namespace Peldatro.AudioVideoFormats.AAC
 			public void Parse(byte[] data, ref int offset)
 			{
 				AudioObjectType = AACCore.GetAudioObjectType(data, ref offset);
-				SamplingFrequencyIndex = (int)ByteController.ByteController.ReadBits(data, ref offset, 4);
+				SamplingFrequencyIndex = (int)ByteController.ReadBits(data, ref offset, 4);
 				if (SamplingFrequencyIndex == 0x0F)
 				{
-					SamplingFrequency = (int)ByteController.ByteController.ReadBits(data, ref offset, 24);
+					SamplingFrequency = (int)ByteController.ReadBits(data, ref offset, 24);
 				}
 				else
 				{
 					SamplingFrequency = AACCore.GetSamplingFrequencyBySamplingFrequencyIndex(SamplingFrequencyIndex);
 				}
-				ChannelConfiguration = (short)ByteController.ByteController.ReadBits(data, ref offset, 4);
+				ChannelConfiguration = (short)ByteController.ReadBits(data, ref offset, 4);
 				SbrPresentFlag = -1;
 				if (AudioObjectType == MPEG_4_AudioObjectType.SBR)
 				{
 					ExtensionAudioObjectType = AudioObjectType;
 					SbrPresentFlag = 1;
-					ExtensionSamplingFrequencyIndex = (int)ByteController.ByteController.ReadBits(data, ref offset, 4);
+					ExtensionSamplingFrequencyIndex = (int)ByteController.ReadBits(data, ref offset, 4);
 					if (ExtensionSamplingFrequencyIndex == 0x0f)
 					{
-						ExtensionSamplingFrequency = (int)ByteController.ByteController.ReadBits(data, ref offset, 24);
+						ExtensionSamplingFrequency = (int)ByteController.ReadBits(data, ref offset, 24);
 					}
 					AudioObjectType = AACCore.GetAudioObjectType(data, ref offset);
 				}
@@ -246,35 +244,35 @@ namespace Peldatro.AudioVideoFormats.AAC
 
 			private void GASpecificConfigParse(byte[] data, ref int offset)
 			{
-				FrameLengthFlag = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
-				DependsOnCoreCoder = (int)ByteController.ByteController.ReadBits(data, ref offset, 1);
+				FrameLengthFlag = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
+				DependsOnCoreCoder = (int)ByteController.ReadBits(data, ref offset, 1);
 				if (DependsOnCoreCoder > 0)
 				{
-					CoreCoderDelay = (int)ByteController.ByteController.ReadBits(data, ref offset, 14);
+					CoreCoderDelay = (int)ByteController.ReadBits(data, ref offset, 14);
 				}
-				ExtensionFlag = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
+				ExtensionFlag = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
 				if ((AudioObjectType == MPEG_4_AudioObjectType.AAC_SCALABLE) || (AudioObjectType == MPEG_4_AudioObjectType.ER_AAC_SCALABLE))
 				{
-					LayerNr = (int)ByteController.ByteController.ReadBits(data, ref offset, 3);
+					LayerNr = (int)ByteController.ReadBits(data, ref offset, 3);
 				}
 				if (ExtensionFlag)
 				{
 					switch (AudioObjectType)
 					{
 						case MPEG_4_AudioObjectType.ER_BSAC:
-							NumOfSubFrame = (int)ByteController.ByteController.ReadBits(data, ref offset, 5);
-							LayerLength = (int)ByteController.ByteController.ReadBits(data, ref offset, 11);
+							NumOfSubFrame = (int)ByteController.ReadBits(data, ref offset, 5);
+							LayerLength = (int)ByteController.ReadBits(data, ref offset, 11);
 							break;
 						case MPEG_4_AudioObjectType.ER_AAC_LC:
 						case MPEG_4_AudioObjectType.ER_AAC_LTP:
 						case MPEG_4_AudioObjectType.ER_AAC_SCALABLE:
 						case MPEG_4_AudioObjectType.ER_AAC_LD:
-							AacSectionDataResilienceFlag = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
-							AacScalefactorDataResilienceFlag = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
-							AacSpectralDataResilienceFlag = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
+							AacSectionDataResilienceFlag = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
+							AacScalefactorDataResilienceFlag = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
+							AacSpectralDataResilienceFlag = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
 							break;
 					}
-					ExtensionFlag3 = (byte)ByteController.ByteController.ReadBits(data, ref offset, 1) == 1;
+					ExtensionFlag3 = (byte)ByteController.ReadBits(data, ref offset, 1) == 1;
 				}
 			}
 		}
@@ -308,26 +306,26 @@ namespace Peldatro.AudioVideoFormats.AAC
 				objectTypeExtension = profile - 0x20;
 				profile = 0x1f;
 			}
-			ByteController.ByteController.WriteBits(profile, buffer, ref bitOffset, 5);
+			ByteController.WriteBits(profile, buffer, ref bitOffset, 5);
 			if (profile == 0x1f)
 			{
-				ByteController.ByteController.WriteBits(objectTypeExtension, buffer, ref bitOffset, 6);
+				ByteController.WriteBits(objectTypeExtension, buffer, ref bitOffset, 6);
 			}
 			int samplingFrequency = config.SamplingFrequency;
 			int samplingFrequencyIndex = GetSamplingFrequencyIndexBySamplingFrequency(samplingFrequency);
 			if (samplingFrequencyIndex != -1)
 			{
-				ByteController.ByteController.WriteBits(samplingFrequencyIndex, buffer, ref bitOffset, lenBits: 4);
+				ByteController.WriteBits(samplingFrequencyIndex, buffer, ref bitOffset, 4);
 			}
 			else
 			{
-				ByteController.ByteController.WriteBits(0xF, buffer, ref bitOffset, 4);
-				ByteController.ByteController.WriteBits(samplingFrequency, buffer, ref bitOffset, lenBits: 24);
+				ByteController.WriteBits(0xF, buffer, ref bitOffset, 4);
+				ByteController.WriteBits(samplingFrequency, buffer, ref bitOffset, 24);
 			}
-			ByteController.ByteController.WriteBits(config.ChannelConfiguration, buffer, ref bitOffset, lenBits: 4);
-			ByteController.ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config FrameLengthFlag
-			ByteController.ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config dependsOnCoreCoder 
-			ByteController.ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config extensionFlag
+			ByteController.WriteBits(config.ChannelConfiguration, buffer, ref bitOffset, 4);
+			ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config FrameLengthFlag
+			ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config dependsOnCoreCoder 
+			ByteController.WriteBits(0, buffer, ref bitOffset, 1);  //ga_specific_config extensionFlag
 			Array.Resize(ref buffer, (int)Math.Ceiling(bitOffset / 8.0));
 
 			return buffer;
@@ -335,10 +333,10 @@ namespace Peldatro.AudioVideoFormats.AAC
 
 		private static MPEG_4_AudioObjectType GetAudioObjectType(byte[] buffer, ref int offset)
 		{
-			int type = (int)ByteController.ByteController.ReadBits(buffer, ref offset, 5);
+			int type = (int)ByteController.ReadBits(buffer, ref offset, 5);
 			if (type == 0x1F)
 			{
-				type = 0x20 + (int)ByteController.ByteController.ReadBits(buffer, ref offset, 6);
+				type = 0x20 + (int)ByteController.ReadBits(buffer, ref offset, 6);
 			}
 			return (MPEG_4_AudioObjectType)type;
 		}
@@ -444,24 +442,24 @@ namespace Peldatro.AudioVideoFormats.AAC
 
 		private static void adif_header(byte[] buffer, ref int byteOffset, ref int bitOffset)
 		{
-			ByteController.ByteController.ReadBytes(buffer, ref byteOffset, 4);
-			if (ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+			ByteController.ReadBytes(buffer, ref byteOffset, 4);
+			if (ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 			{
 				byte[] buf = new byte[9];
 				for (int i = 0; i < buf.Length; i++)
 				{
-					buf[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+					buf[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
 				}
 			}
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			byte bitrate_type = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 23);
-			byte num_program_config_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			byte bitrate_type = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 23);
+			byte num_program_config_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 
 			if (bitrate_type == 0)
 			{
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 20);
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 20);
 			}
 			for (int i = 0; i <= num_program_config_elements; i++)
 			{
@@ -484,7 +482,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 				{
 					throw new System.IO.InvalidDataException("AAC raw data block ends without ID_END element.");
 				}
-				byte syn_ele = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3/*3bit*/);
+				byte syn_ele = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3/*3bit*/);
 				SyntacticElementsIds id_syn_ele = (SyntacticElementsIds)syn_ele;
 				switch (id_syn_ele)
 				{
@@ -516,79 +514,79 @@ namespace Peldatro.AudioVideoFormats.AAC
 		{
 			//ISO/IEC 14496-3-2005(E); page 32;
 			var prevOffset = bitOffset;
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			byte num_front_channel_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			byte num_side_channel_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			byte num_back_channel_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			byte num_lfe_channel_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
-			byte num_assoc_data_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
-			byte num_valid_cc_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-			if (ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			byte num_front_channel_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			byte num_side_channel_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			byte num_back_channel_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			byte num_lfe_channel_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+			byte num_assoc_data_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+			byte num_valid_cc_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			if (ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 			{
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
-			if (ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+			if (ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 			{
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
-			if (ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+			if (ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 			{
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2/*2bit*/);
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2/*2bit*/);
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 			}
 			bool[] front_element_is_cpe = new bool[num_front_channel_elements];
 			byte[] front_element_tag_select = new byte[num_front_channel_elements];
 			for (int i = 0; i < num_front_channel_elements; i++)
 			{
-				front_element_is_cpe[i] = ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
-				front_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				front_element_is_cpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
+				front_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			bool[] side_element_is_cpe = new bool[num_side_channel_elements];
 			byte[] side_element_tag_select = new byte[num_side_channel_elements];
 			for (int i = 0; i < num_side_channel_elements; i++)
 			{
-				side_element_is_cpe[i] = ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
-				side_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				side_element_is_cpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
+				side_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			bool[] back_element_is_cpe = new bool[num_back_channel_elements];
 			byte[] back_element_tag_select = new byte[num_back_channel_elements];
 			for (int i = 0; i < num_back_channel_elements; i++)
 			{
-				back_element_is_cpe[i] = ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
-				back_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				back_element_is_cpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
+				back_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			byte[] lfe_element_tag_select = new byte[num_lfe_channel_elements];
 			for (int i = 0; i < num_lfe_channel_elements; i++)
 			{
-				lfe_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				lfe_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			byte[] assoc_data_element_tag_select = new byte[num_assoc_data_elements];
 			for (int i = 0; i < num_assoc_data_elements; i++)
 			{
-				assoc_data_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				assoc_data_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			bool[] cc_element_is_ind_sw = new bool[num_valid_cc_elements];
 			byte[] valid_cc_element_tag_select = new byte[num_valid_cc_elements];
 			for (int i = 0; i < num_valid_cc_elements; i++)
 			{
-				cc_element_is_ind_sw[i] = ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
-				valid_cc_element_tag_select[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				cc_element_is_ind_sw[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)) == 1;
+				valid_cc_element_tag_select[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			}
 			bitOffset = byte_alignment(prevOffset, bitOffset);
-			byte comment_field_bytes = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+			byte comment_field_bytes = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
 
 			byte[] comment_field_data = new byte[comment_field_bytes];
 			for (int i = 0; i < comment_field_bytes; i++)
 			{
-				comment_field_data[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+				comment_field_data[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
 			}
 		}
 
 		private static void single_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
 		{
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 4);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
 		}
 
@@ -610,16 +608,16 @@ namespace Peldatro.AudioVideoFormats.AAC
 			//ISO/IEC 14496-3-2005(E); page 34;
 			var info = new ICS_INFO();
 
-			byte ics_reserved_bit = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			info.WindowSequence = (WindowSequence)(byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
-			info.WindowShape = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			byte ics_reserved_bit = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			info.WindowSequence = (WindowSequence)(byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+			info.WindowShape = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 			if (info.WindowSequence == WindowSequence.EIGHT_SHORT_SEQUENCE)
 			{
-				info.MaxSfb = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+				info.MaxSfb = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 				for (int i = 0; i < 7; i++)
 				{
 					//page 57
-					if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 0)
+					if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 0)
 					{
 						info.NumWindowGroups++;
 					}
@@ -627,31 +625,31 @@ namespace Peldatro.AudioVideoFormats.AAC
 			}
 			else
 			{
-				info.MaxSfb = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 6);
-				if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+				info.MaxSfb = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 6);
+				if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 				{
 					if (coderConfig.AudioObjectType == MPEG_4_AudioObjectType.AAC_MAIN)
 					{
-						if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+						if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 						{
-							ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 5);
+							ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 5);
 						}
 						PredictionSpectralLimit predictionSpectralLimit = GetSpectralLimit(coderConfig.SamplingFrequency);
 						byte[] predictorResetGroupNumbers = new byte[Math.Min(info.MaxSfb, predictionSpectralLimit.Pread_SFB_MAX)];
 						for (int sfb = 0; sfb < predictorResetGroupNumbers.Length; sfb++)
 						{
-							predictorResetGroupNumbers[sfb] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+							predictorResetGroupNumbers[sfb] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 						}
 					}
 					else
 					{
-						if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+						if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 						{
 							ltp_data(buffer, byteOffset, ref bitOffset, coderConfig, info.WindowSequence, info.MaxSfb);
 						}
 						if (common_window > 0)
 						{
-							if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+							if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 							{
 								ltp_data(buffer, byteOffset, ref bitOffset, coderConfig, info.WindowSequence, info.MaxSfb);
 							}
@@ -666,10 +664,10 @@ namespace Peldatro.AudioVideoFormats.AAC
 		public static void coupling_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
 		{
 			//ISO/IEC 14496-3-2005(E); page 37;
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 4);//4
-			bool ind_sw_cce_flag = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);//4
+			bool ind_sw_cce_flag = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 
-			byte num_coupled_elements = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+			byte num_coupled_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
 			bool[] cc_lfe = new bool[num_coupled_elements + 1];
 			bool[] cc_domain = new bool[num_coupled_elements + 1];
 			bool[] cc_target_is_cpe = new bool[num_coupled_elements + 1];
@@ -678,12 +676,12 @@ namespace Peldatro.AudioVideoFormats.AAC
 			for (int c = 0; c < num_coupled_elements + 1; c++)
 			{
 				gain_element_lists += 1;
-				cc_lfe[c] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
-				cc_target_tag_select[c] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 4);
+				cc_lfe[c] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+				cc_target_tag_select[c] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 				if (cc_lfe[c])
 				{
-					cc_target_is_cpe[c] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
-					cc_domain[c] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+					cc_target_is_cpe[c] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+					cc_domain[c] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 					if (cc_target_is_cpe[c] && cc_domain[c])
 					{
 						gain_element_lists += 1;
@@ -691,9 +689,9 @@ namespace Peldatro.AudioVideoFormats.AAC
 				}
 			}
 
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 2);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
 			individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
 			bool[] cge = new bool[gain_element_lists];
 			bool cge_prev = false;
@@ -705,7 +703,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 				}
 				else
 				{
-					cge[c] = ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+					cge[c] = ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 				}
 				cge_prev = cge[c];
 			}
@@ -714,7 +712,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 		private static void lfe_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
 		{
 			//ISO/IEC 14496-3-2005(E); page 38;
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
 		}
 
@@ -722,10 +720,10 @@ namespace Peldatro.AudioVideoFormats.AAC
 		{
 			//ISO/IEC 14496-3-2005(E); page 38;
 
-			int count = (int)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 4); //4
+			int count = (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); //4
 			if (count == 15)
 			{
-				count += (int)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8//8
+				count += (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8//8
 				) - 1;
 			}
 			while (count > 0)
@@ -741,18 +739,18 @@ namespace Peldatro.AudioVideoFormats.AAC
 				return 0;
 
 			ClearBits(buffer, bitOffset, 24);
-			ByteController.ByteController.WriteBits((byte)SyntacticElementsIds.ID_FIL, buffer, ref bitOffset, 3); // 3bit
+			ByteController.WriteBits((byte)SyntacticElementsIds.ID_FIL, buffer, ref bitOffset, 3); // 3bit
 
 			var cnt = (bitCount - 3 - 4) / 8;
 			if (cnt < 15)
 			{
-				ByteController.ByteController.WriteBits((byte)cnt, buffer, ref bitOffset, 4); //4
+				ByteController.WriteBits((byte)cnt, buffer, ref bitOffset, 4); //4
 			}
 			else
 			{
-				ByteController.ByteController.WriteBits((byte)15, buffer, ref bitOffset, 4); //4
+				ByteController.WriteBits((byte)15, buffer, ref bitOffset, 4); //4
 				cnt = Math.Min(cnt - 1, 0xFF + 15 - 1);
-				ByteController.ByteController.WriteBits((byte)(cnt - 14), buffer, ref bitOffset, 8);
+				ByteController.WriteBits((byte)(cnt - 14), buffer, ref bitOffset, 8);
 			}
 			create_extension_payload(buffer, ref bitOffset, cnt, ExtensionPayloadType.EXT_FILL);
 
@@ -762,7 +760,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 		private static void individual_channel_stream(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig, int common_window, int scale_flag)
 		{
 			//ISO/IEC 14496-3-2005(E); page 38;
-			ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8); //8
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8); //8
 			var icsInfo = new ICS_INFO();
 			if (common_window == 0)
 			{ 
@@ -783,15 +781,15 @@ namespace Peldatro.AudioVideoFormats.AAC
 		{
 			//ISO/IEC 14496-3-2005(E); page 53;
 			int bytesRead = 4;
-			var extensionType = (ExtensionPayloadType)(byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			var extensionType = (ExtensionPayloadType)(byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			switch (extensionType)
 			{
 				case ExtensionPayloadType.EXT_FILL_DATA:
-					ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); //PC(Zero)
+					ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); //PC(Zero)
 					byte[] fill_bytes = new byte[cnt - 1];
 					for (int i = 0; i < fill_bytes.Length; i++)
 					{
-						fill_bytes[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+						fill_bytes[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
 					}
 					return cnt;
 				default:
@@ -799,7 +797,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 						byte[] other_bits = new byte[8 * (cnt - 1) + bytesRead];
 						for (int i = 0; i < other_bits.Length; i++)
 						{
-							other_bits[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+							other_bits[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 						}
 						return cnt;
 					}
@@ -808,7 +806,7 @@ namespace Peldatro.AudioVideoFormats.AAC
 
 		private static int create_extension_payload(byte[] buffer, ref int bitOffset, int cnt, ExtensionPayloadType extensionPayloadType)
 		{
-			ByteController.ByteController.WriteBits((byte)extensionPayloadType, buffer, ref bitOffset, 4); //4
+			ByteController.WriteBits((byte)extensionPayloadType, buffer, ref bitOffset, 4); //4
 			switch (extensionPayloadType)
 			{
 				case ExtensionPayloadType.EXT_FILL:
@@ -818,11 +816,11 @@ namespace Peldatro.AudioVideoFormats.AAC
 						return bitsLength;
 					}
 				case ExtensionPayloadType.EXT_FILL_DATA:
-					ByteController.ByteController.WriteBits((byte)0, buffer, ref bitOffset, 4); //4
+					ByteController.WriteBits((byte)0, buffer, ref bitOffset, 4); //4
 
 					for (int i = 0; i < cnt - 1; i++)
 					{	
-						ByteController.ByteController.WriteBits((byte)0xA5, buffer, ref bitOffset, 8);
+						ByteController.WriteBits((byte)0xA5, buffer, ref bitOffset, 8);
 					}
 					return (cnt - 1) * 8 + 4;
 				case ExtensionPayloadType.EXT_DYNAMIC_RANGE:
@@ -838,29 +836,29 @@ namespace Peldatro.AudioVideoFormats.AAC
 			//ISO/IEC 14496-3-2005(E); page 55;
 			if (coderConfig.AudioObjectType == MPEG_4_AudioObjectType.ER_AAC_LD)
 			{
-				if ((byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
+				if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1)
 				{
-					ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 10);//10
+					ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 10);//10
 				}
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 3); //3
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3); //3
 				byte tmp = (byte)Math.Min(max_sfb, MAX_LTP_LONG_SFB);
 				bool[] long_used = new bool[tmp];
 				for (int i = 0; i < tmp; i++)
 				{
-					long_used[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+					long_used[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 				}
 			}
 			else
 			{
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 11);//	11
-				ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, lenBits: 3); //3
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 11);//	11
+				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3); //3
 				if (window_sequence != WindowSequence.EIGHT_SHORT_SEQUENCE)
 				{
 					byte tmp2 = (byte)Math.Min(max_sfb, MAX_LTP_LONG_SFB);
 					bool[] used = new bool[tmp2];
 					for (int i = 0; i < tmp2; i++)
 					{
-						used[i] = (byte)ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+						used[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 					}
 				}
 			}

@@ -91,7 +91,7 @@ namespace Peldatro.AudioVideoFormats.H264
             return false;
         }
 
-        public static GeneralSyntaxElements.FrameType GetFrameType(byte[] content, int length)
+        public static FrameType GetFrameType(byte[] content, int length)
         {
             var startByte = 0;
 
@@ -114,21 +114,21 @@ namespace Peldatro.AudioVideoFormats.H264
                         index = content.Find(NextNalStartCode, startByte, length - index - 1);
                         if (index < 0)
                         {
-                            return GeneralSyntaxElements.FrameType.VideoHead;
+                            return FrameType.VideoHead;
                         }
                         break;
                     default:
-                        return GeneralSyntaxElements.FrameType.Unknown;
+                        return FrameType.Unknown;
                 }
             }
-            return GeneralSyntaxElements.FrameType.Unknown;
+            return FrameType.Unknown;
         }
 
-        private static GeneralSyntaxElements.FrameType SliceTypeToFrameType(byte[] content, int startByte)
+        private static FrameType SliceTypeToFrameType(byte[] content, int startByte)
         {
             int offsetCopy = 0;
-            Golomb.ExpCodedValue(content, startByte, ref offsetCopy);
-            return ((byte)Golomb.ExpCodedValue(content, startByte, ref offsetCopy)).H264SliceTypeToFrameType();
+            ByteController.Exp_Golomb_Coded_Value(content, startByte, ref offsetCopy);
+            return ((byte)ByteController.Exp_Golomb_Coded_Value(content, startByte, ref offsetCopy)).H264SliceTypeToFrameType();
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace Peldatro.AudioVideoFormats.H264
         /// <param name="log">Log object to write log info.</param>
         public void Parse(byte[] buffer, int dataLength, ref int byteOffset, ref int bitOffset, ILog log = null)
         {
-            cpb_cnt_minus1 = (int)Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
+            cpb_cnt_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
             if (cpb_cnt_minus1 < CPB_CNT_MINUS1_MIN_VALUE || CPB_CNT_MINUS1_MAX_VALUE < cpb_cnt_minus1)
             {
                 if (log != null)
@@ -70,8 +70,8 @@ namespace Peldatro.AudioVideoFormats.H264
             cbr_flag = new double[cpb_cnt_minus1 + 1];
             for (int i = 0; i <= cpb_cnt_minus1; i++)
             {
-                bit_rate_value_minus1[i] = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                cpb_size_value_minus1[i] = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
+                bit_rate_value_minus1[i] = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                cpb_size_value_minus1[i] = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
                 cbr_flag[i] = ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
                 if (byteOffset + bitOffset / 8 > buffer.Length - 1)
                 {

@@ -198,15 +198,15 @@ namespace Peldatro.AudioVideoFormats.H264
         public void Parse(byte[] data, int dataLength, ref int byteOffset)
         {
             int bitOffset = 0;
-            pic_parameter_set_id = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            seq_parameter_set_id = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            pic_parameter_set_id = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            seq_parameter_set_id = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             entropy_coding_mode_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             bottom_field_pic_order_in_frame_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
-            num_slice_groups_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            num_slice_groups_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
             if (num_slice_groups_minus1 > 0)
             {
-                slice_group_map_type = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                slice_group_map_type = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
                 if (slice_group_map_type == 0)
                 {
@@ -218,7 +218,7 @@ namespace Peldatro.AudioVideoFormats.H264
                     run_length_minus1 = new double[num_slice_groups_minus1 + 1];
                     for (int i = 0; i <= num_slice_groups_minus1; i++)
                     {
-                        run_length_minus1[i] = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                        run_length_minus1[i] = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
                 }
                 else if (slice_group_map_type == 2)
@@ -233,18 +233,18 @@ namespace Peldatro.AudioVideoFormats.H264
 
                     for (int i = 0; i < num_slice_groups_minus1; i++)
                     {
-                        top_left[i] = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                        bottom_right[i] = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                        top_left[i] = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                        bottom_right[i] = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
                 }
                 else if (slice_group_map_type == 3 || slice_group_map_type == 4 || slice_group_map_type == 5)
                 {
                     slice_group_change_direction_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
-                    slice_group_change_rate_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                    slice_group_change_rate_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                 }
                 else if (slice_group_map_type == 6)
                 {
-                    pic_size_in_map_units_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                    pic_size_in_map_units_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
                     int u = (int)Math.Ceiling(Math.Log((long)num_slice_groups_minus1 + 1, 2));
 
@@ -263,13 +263,13 @@ namespace Peldatro.AudioVideoFormats.H264
                 }
             }
 
-            num_ref_idx_l0_default_active_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            num_ref_idx_l1_default_active_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            num_ref_idx_l0_default_active_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            num_ref_idx_l1_default_active_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             weighted_pred_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             weighted_bipred_idc = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 2);
-            pic_init_qp_minus26 = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
-            pic_init_qs_minus26 = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
-            chroma_qp_index_offset = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+            pic_init_qp_minus26 = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
+            pic_init_qs_minus26 = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
+            chroma_qp_index_offset = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
             deblocking_filter_control_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             constrained_intra_pred_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             redundant_pic_cnt_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);

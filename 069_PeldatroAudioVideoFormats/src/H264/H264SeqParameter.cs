@@ -484,35 +484,35 @@ namespace Peldatro.AudioVideoFormats.H264
                 return;
 
             var bitOffset = 0;
-            seq_parameter_set_id = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            seq_parameter_set_id = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
             if (profile_idc == 100 || profile_idc == 110 || profile_idc == 122 || profile_idc == 244 || profile_idc == 44 ||
                 profile_idc == 83 || profile_idc == 86 || profile_idc == 118 || profile_idc == 128 || profile_idc == 138)
             {
-                chroma_format_idc = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                chroma_format_idc = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                 if (chroma_format_idc == 3)
                 {
                     separate_colour_plane_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
                 }
 
-                bit_depth_luma_minus8 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                bit_depth_chroma_minus8 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                bit_depth_luma_minus8 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                bit_depth_chroma_minus8 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                 qpprime_y_zero_transform_bypass_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
                 ParseScalingMatrices(data, byteOffset, ref bitOffset);
             }
 
-            log2_max_frame_num_minus4 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            pic_order_cnt_type = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            log2_max_frame_num_minus4 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            pic_order_cnt_type = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             if (pic_order_cnt_type == 0)
             {
-                log2_max_pic_order_cnt_lsb_minus4 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                log2_max_pic_order_cnt_lsb_minus4 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             }
             else if (pic_order_cnt_type == 1)
             {
                 delta_pic_order_always_zero_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
-                offset_for_non_ref_pic = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
-                offset_for_top_to_bottom_field = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
-                num_ref_frames_in_pic_order_cnt_cycle = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                offset_for_non_ref_pic = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
+                offset_for_top_to_bottom_field = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
+                num_ref_frames_in_pic_order_cnt_cycle = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
                 if (!(num_ref_frames_in_pic_order_cnt_cycle >= NUM_REF_FRAMES_IN_PIC_ORDER_CNT_CYCLE_MIN_VALUE &&
                       num_ref_frames_in_pic_order_cnt_cycle <= NUM_REF_FRAMES_IN_PIC_ORDER_CNT_CYCLE_MAX_VALUE))
@@ -531,15 +531,15 @@ namespace Peldatro.AudioVideoFormats.H264
 
                     for (int i = 0; i < num_ref_frames_in_pic_order_cnt_cycle; i++)
                     {
-                        offset_for_ref_frame[i] = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+                        offset_for_ref_frame[i] = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
                     }
                 }
             }
 
-            num_ref_frames = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            num_ref_frames = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             gaps_in_frame_num_value_allowed_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
-            pic_width_in_mbs_minus1 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            pic_height_in_map_units_minus1 = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            pic_width_in_mbs_minus1 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            pic_height_in_map_units_minus1 = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             frame_mbs_only_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             if (frame_mbs_only_flag == 0)
             {
@@ -550,10 +550,10 @@ namespace Peldatro.AudioVideoFormats.H264
             frame_cropping_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             if (frame_cropping_flag == 1)
             {
-                frame_crop_left_offset = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                frame_crop_right_offset = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                frame_crop_top_offset = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                frame_crop_bottom_offset = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                frame_crop_left_offset = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                frame_crop_right_offset = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                frame_crop_top_offset = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                frame_crop_bottom_offset = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             }
 
             vui_parameters_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
@@ -602,7 +602,7 @@ namespace Peldatro.AudioVideoFormats.H264
                     break;
                 }
 
-                int deltaScale = (int)Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+                int deltaScale = (int)ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
                 nextScale = (lastScale + deltaScale + 256) % 256;
                 lastScale = nextScale == 0 ? lastScale : nextScale;
             }

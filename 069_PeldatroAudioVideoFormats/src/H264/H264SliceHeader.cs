@@ -50,9 +50,9 @@ namespace Peldatro.AudioVideoFormats.H264
         {
             int bitOffset = 0;
             
-            this.first_mb_in_slice = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            this.slice_type = (byte)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-            this.pic_parameter_set_id = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            this.first_mb_in_slice = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            this.slice_type = (byte)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+            this.pic_parameter_set_id = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
             if (SeqParameter == null || PicParameter == null)
                 return;
@@ -66,22 +66,22 @@ namespace Peldatro.AudioVideoFormats.H264
                 if (this.field_pic_flag == 1) this.bottom_field_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             }
 
-            if (IdrPicFlag == true) this.idr_pic_id = Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            if (IdrPicFlag == true) this.idr_pic_id = ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
             if (SeqParameter.pic_order_cnt_type == 0)
             {
                 this.pic_order_cnt_lsb = (int)ByteController.ReadBits(data, byteOffset, ref bitOffset, (int)SeqParameter.log2_max_pic_order_cnt_lsb_minus4 + 4);
                 if (PicParameter.bottom_field_pic_order_in_frame_present_flag == 1 && this.field_pic_flag == 0)
-                    this.delta_pic_order_cnt_bottom = Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+                    this.delta_pic_order_cnt_bottom = ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
             }
 
             if (SeqParameter.pic_order_cnt_type == 1 && SeqParameter.delta_pic_order_always_zero_flag == 0)
             {
-                this.delta_pic_order_cnt[0] =  Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+                this.delta_pic_order_cnt[0] =  ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
                 if (PicParameter.bottom_field_pic_order_in_frame_present_flag == 1 && this.field_pic_flag == 0)
-                    this.delta_pic_order_cnt[1] =  Golomb.ExpCodedSignValue(data, byteOffset, ref bitOffset);
+                    this.delta_pic_order_cnt[1] =  ByteController.Exp_Golomb_Coded_Sign_Value(data, byteOffset, ref bitOffset);
             }
 
-            if (PicParameter.redundant_pic_cnt_present_flag == 1) this.redundant_pic_cnt =  Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+            if (PicParameter.redundant_pic_cnt_present_flag == 1) this.redundant_pic_cnt =  ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
             if (this.FrameType == FrameType.VideoB) this.direct_spatial_mv_pred_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             if (this.FrameType == FrameType.VideoP || this.FrameType == FrameType.VideoS || this.FrameType == FrameType.VideoB)
@@ -89,8 +89,8 @@ namespace Peldatro.AudioVideoFormats.H264
                 this.num_ref_idx_active_override_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
                 if (this.num_ref_idx_active_override_flag == 1)
                 {
-                    this.num_ref_idx_l0_active_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-                    if (this.FrameType == FrameType.VideoB) this.num_ref_idx_l1_active_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+                    this.num_ref_idx_l0_active_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+                    if (this.FrameType == FrameType.VideoB) this.num_ref_idx_l1_active_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                 }
             }
 
@@ -118,10 +118,10 @@ namespace Peldatro.AudioVideoFormats.H264
 				{
 					do
 					{
-						this.modification_of_pic_nums_idc = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 4 || this.modification_of_pic_nums_idc == 5) this.abs_diff_view_idx_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+						this.modification_of_pic_nums_idc = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 4 || this.modification_of_pic_nums_idc == 5) this.abs_diff_view_idx_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
 					while (this.modification_of_pic_nums_idc != 3 && HasMoreData(data, byteOffset, bitOffset));
 				}
@@ -133,10 +133,10 @@ namespace Peldatro.AudioVideoFormats.H264
 				{
 					do
 					{
-						this.modification_of_pic_nums_idc = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 4 || this.modification_of_pic_nums_idc == 5) this.abs_diff_view_idx_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+						this.modification_of_pic_nums_idc = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 4 || this.modification_of_pic_nums_idc == 5) this.abs_diff_view_idx_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
 					while (this.modification_of_pic_nums_idc != 3 && HasMoreData(data, byteOffset, bitOffset));
 				}
@@ -152,9 +152,9 @@ namespace Peldatro.AudioVideoFormats.H264
 				{
 					do
 					{
-						this.modification_of_pic_nums_idc = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+						this.modification_of_pic_nums_idc = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
 					while (this.modification_of_pic_nums_idc != 3 && HasMoreData(data, byteOffset, bitOffset));
 				}
@@ -166,9 +166,9 @@ namespace Peldatro.AudioVideoFormats.H264
 				{
 					do
 					{
-						this.modification_of_pic_nums_idc = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
-						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)Golomb.ExpCodedValue(data, byteOffset, ref bitOffset);
+						this.modification_of_pic_nums_idc = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						if (this.modification_of_pic_nums_idc == 0 || this.modification_of_pic_nums_idc == 1) this.abs_diff_pic_num_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
+						else if (this.modification_of_pic_nums_idc == 2) this.long_term_pic_num = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
                     }
 					while (this.modification_of_pic_nums_idc != 3 && HasMoreData(data, byteOffset, bitOffset));
 				}

@@ -190,8 +190,8 @@ namespace Peldatro.AudioVideoFormats.H264
 
             if (this.chroma_loc_info_present_flag == 1)
 			{
-                this.chroma_sample_loc_type_top_field = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.chroma_sample_loc_type_bottom_field = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
+                this.chroma_sample_loc_type_top_field = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.chroma_sample_loc_type_bottom_field = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
 			}
 
             this.timing_info_present_flag = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
@@ -218,12 +218,12 @@ namespace Peldatro.AudioVideoFormats.H264
             if (this.bitstream_restriction_flag == 1)
 			{
                 this.motion_vectors_over_pic_boundaries_flag = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-                this.max_bytes_per_pic_denom = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.max_bits_per_mb_denom = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.log2_max_mv_length_horizontal = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.log2_max_mv_length_vertical = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.num_reorder_frames = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
-                this.max_dec_frame_buffering = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
+                this.max_bytes_per_pic_denom = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.max_bits_per_mb_denom = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.log2_max_mv_length_horizontal = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.log2_max_mv_length_vertical = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.num_reorder_frames = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
+                this.max_dec_frame_buffering = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
 			}
 		}
 	}

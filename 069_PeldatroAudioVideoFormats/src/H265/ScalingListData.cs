@@ -1,5 +1,4 @@
 using System;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.H265
 {
@@ -51,21 +50,21 @@ namespace Peldatro.AudioVideoFormats.H265
             {
                 for (int matrixId = 0; matrixId < (sizeId == 3 ? 2 : 6); matrixId++)
                 {
-                    scaling_list_pred_mode_flag[sizeId, matrixId] = ByteController.ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)==1;
+                    scaling_list_pred_mode_flag[sizeId, matrixId] = ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1)==1;
                     if (!scaling_list_pred_mode_flag[sizeId, matrixId])
-                        scaling_list_pred_matrix_id_delta[sizeId, matrixId] = Golomb.ExpCodedValue(buffer, byteOffset, ref bitOffset);
+                        scaling_list_pred_matrix_id_delta[sizeId, matrixId] = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
                     else
                     {
                         int nextCoef = 8;
                         int coefNum = Math.Min(64, (1 << (4 + (sizeId << 1))));
                         if (sizeId > 1)
                         {
-                            scaling_list_dc_coef_minus8[sizeId - 2, matrixId] = (int)Golomb.ExpCodedSignValue(buffer, byteOffset, ref bitOffset);
+                            scaling_list_dc_coef_minus8[sizeId - 2, matrixId] = (int)ByteController.Exp_Golomb_Coded_Sign_Value(buffer, byteOffset, ref bitOffset);
                             nextCoef = scaling_list_dc_coef_minus8[sizeId - 2, matrixId] + 8;
                         }
                         for (int i = 0; i < coefNum; i++)
                         {
-                            scaling_list_delta_coef = (int)Golomb.ExpCodedSignValue(buffer, byteOffset, ref bitOffset);
+                            scaling_list_delta_coef = (int)ByteController.Exp_Golomb_Coded_Sign_Value(buffer, byteOffset, ref bitOffset);
                             nextCoef = (nextCoef + scaling_list_delta_coef + 256) % 256;
                             if (i < ScalingList.GetLength(2))
                             {

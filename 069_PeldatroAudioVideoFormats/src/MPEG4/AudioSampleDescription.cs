@@ -8,7 +8,6 @@
  */
 using System;
 using System.IO;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -66,19 +65,19 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         public AudioSampleDescription(byte[] buffer, ref int offset)
             : base(buffer, ref offset)
         {
-            number_of_channels = (Int16)buffer.ReadBytes(ref offset, 2);
-            sample_size = (Int16)buffer.ReadBytes(ref offset, 2);
-            compression_ID = (Int16)buffer.ReadBytes(ref offset, 2);
-            packet_size = (Int16)buffer.ReadBytes(ref offset, 2);
-            sample_rate = (UInt32)buffer.ReadBytes(ref offset, 4);
+            number_of_channels = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
+            sample_size = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
+            compression_ID = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
+            packet_size = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
+            sample_rate = (UInt32)ByteController.ReadBytes(buffer, ref offset, 4);
             // Version 1 descriptions carry four extra 32-bit fields; version 0 stops after the
             // sample rate.
             if (version == 1)
             {
-                samples_per_packet = (Int32)buffer.ReadBytes(ref offset, 4);
-                bytes_per_packet = (Int32)buffer.ReadBytes(ref offset, 4);
-                bytes_per_frame = (Int32)buffer.ReadBytes(ref offset, 4);
-                bytes_per_sample = (Int32)buffer.ReadBytes(ref offset, 4);
+                samples_per_packet = (Int32)ByteController.ReadBytes(buffer, ref offset, 4);
+                bytes_per_packet = (Int32)ByteController.ReadBytes(buffer, ref offset, 4);
+                bytes_per_frame = (Int32)ByteController.ReadBytes(buffer, ref offset, 4);
+                bytes_per_sample = (Int32)ByteController.ReadBytes(buffer, ref offset, 4);
             }
 
             // Any bytes left in the buffer are read as one extension box; Parse returns null for
@@ -129,11 +128,11 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             // - 8 = 12 bytes for a description built by the second constructor.
             byte[] bufferAudio = new byte[size - buffer.Length - (mediaSampleDescriptionExtension != null ? mediaSampleDescriptionExtension.Size : 0)];
             int offset = 0;
-            bufferAudio.WriteBytes(number_of_channels, ref offset, 2);
-            bufferAudio.WriteBytes(sample_size, ref offset, 2);
-            bufferAudio.WriteBytes(compression_ID, ref offset, 2);
-            bufferAudio.WriteBytes(packet_size, ref offset, 2);
-            bufferAudio.WriteBytes(sample_rate, ref offset, 4);
+            ByteController.WriteBytes(number_of_channels, bufferAudio, ref offset, 2);
+            ByteController.WriteBytes(sample_size, bufferAudio, ref offset, 2);
+            ByteController.WriteBytes(compression_ID, bufferAudio, ref offset, 2);
+            ByteController.WriteBytes(packet_size, bufferAudio, ref offset, 2);
+            ByteController.WriteBytes(sample_rate, bufferAudio, ref offset, 4);
 
             using (MemoryStream ms = new MemoryStream())
             {

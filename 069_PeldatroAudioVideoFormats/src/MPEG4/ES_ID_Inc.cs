@@ -2,7 +2,6 @@
  * Parses an ES_ID_Inc descriptor: after the shared tag and length header, it reads a four-byte
  * track ID.
  */
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -13,7 +12,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         public ES_ID_Inc(byte[] buffer, ref int offset)
             : base(buffer, ref offset)
         {
-            Track_ID = (int)buffer.ReadBytes(ref offset,4);
+            Track_ID = (int)ByteController.ReadBytes(buffer, ref offset,4);
         }
 
         public override byte[] ToByteArray()

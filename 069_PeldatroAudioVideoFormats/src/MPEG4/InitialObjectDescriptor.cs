@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -32,7 +31,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         {
             // The ID is the first byte times 100 plus the top two bits of the next byte: bytes
             // 0x01 and 0x4F give 100 + 1 = 101.
-            ObjectDescriptionID = (Int16)(buffer.ReadBytes(ref offset, 1) * 100);
+            ObjectDescriptionID = (Int16)(ByteController.ReadBytes(buffer, ref offset, 1) * 100);
             ObjectDescriptionID += (short)((buffer[offset] & 0xC0) >> 6);
             // The same byte also holds the URL flag (0x20), the inline profile flag (0x10) and
             // four reserved bits; for 0x4F both flags are false and reserved is 0xF. The offset
@@ -44,7 +43,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
 
             if (URL_Flag)
             {
-                URLlength = (short)buffer.ReadBytes(ref offset, 1);
+                URLlength = (short)ByteController.ReadBytes(buffer, ref offset, 1);
                 // The URL is copied only when its length is non-zero and it fits in the buffer;
                 // otherwise URLstring stays null and the offset does not move past it.
                 if (URLlength > 0 && offset + URLlength <= buffer.Length)
@@ -56,11 +55,11 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             }
             else
             {
-                ODProfileLevelIndication = (byte)buffer.ReadBytes(ref offset, 1);
-                sceneProfileLevelIndication = (byte)buffer.ReadBytes(ref offset, 1);
-                audioProfileLevelIndication = (byte)buffer.ReadBytes(ref offset, 1);
-                visualProfileLevelIndication = (byte)buffer.ReadBytes(ref offset, 1);
-                graphicsProfileLevelIndication = (byte)buffer.ReadBytes(ref offset, 1);
+                ODProfileLevelIndication = (byte)ByteController.ReadBytes(buffer, ref offset, 1);
+                sceneProfileLevelIndication = (byte)ByteController.ReadBytes(buffer, ref offset, 1);
+                audioProfileLevelIndication = (byte)ByteController.ReadBytes(buffer, ref offset, 1);
+                visualProfileLevelIndication = (byte)ByteController.ReadBytes(buffer, ref offset, 1);
+                graphicsProfileLevelIndication = (byte)ByteController.ReadBytes(buffer, ref offset, 1);
 
                 // Nested descriptors are read up to the end of the buffer, not up to this
                 // descriptor's own length.

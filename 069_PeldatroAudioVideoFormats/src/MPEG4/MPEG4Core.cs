@@ -5,7 +5,6 @@
  * MPEG4StreamParameter. GetFrameType looks only at the first VOP start code to classify the
  * picture.
  */
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {

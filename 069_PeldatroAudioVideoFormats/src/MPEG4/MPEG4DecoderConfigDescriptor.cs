@@ -7,7 +7,6 @@
  */
 using System;
 using System.IO;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -70,9 +69,9 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             streamType = (buffer[offset] & 0xFC) >> 2;
             upStream = ((buffer[offset] & 0x02) >> 1) == 1;
             specificInfoFlag = (buffer[offset++] & 0x01) != 0;
-            bufferSizeDB = (uint)buffer.ReadBytes(ref offset, 3);
-            maxBitrate = (uint)buffer.ReadBytes(ref offset, 4);
-            avgBitrate = (uint)buffer.ReadBytes(ref offset, 4);
+            bufferSizeDB = (uint)ByteController.ReadBytes(buffer, ref offset, 3);
+            maxBitrate = (uint)ByteController.ReadBytes(buffer, ref offset, 4);
+            avgBitrate = (uint)ByteController.ReadBytes(buffer, ref offset, 4);
             // The nested descriptor is read only when its 0x05 tag comes next; the flag bit is not
             // checked.
             if (offset < buffer.Length && buffer[offset] == 0x05)
@@ -110,9 +109,9 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             bufferDescriptor[offset++] = (byte)profileAndLevelIndication;
             // Stream type goes in the top six bits and upstream in bit 1.
             bufferDescriptor[offset++] = (byte)((streamType << 2) | (upStream ? 0x02 : 0));
-            bufferDescriptor.WriteBytes(bufferSizeDB, ref offset, 3);
-            bufferDescriptor.WriteBytes(maxBitrate, ref offset, 4);
-            bufferDescriptor.WriteBytes(avgBitrate, ref offset, 4);
+            ByteController.WriteBytes(bufferSizeDB, bufferDescriptor, ref offset, 3);
+            ByteController.WriteBytes(maxBitrate, bufferDescriptor, ref offset, 4);
+            ByteController.WriteBytes(avgBitrate, bufferDescriptor, ref offset, 4);
 
             using (MemoryStream ms = new MemoryStream())
             {

@@ -3,7 +3,6 @@
  * keeps length equal to the block's size, so enclosing descriptors can track their own lengths.
  */
 using System.IO;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -29,7 +28,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             if (length > 0 && offset + length <= buffer.Length)
             {
                 info = new byte[length];
-                buffer.ReadBlock(ref offset, info);
+                ByteController.ReadBlock(buffer, ref offset, info);
             }
         }
 

@@ -6,7 +6,6 @@
  */
 using System;
 using System.IO;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -90,11 +89,11 @@ namespace Peldatro.AudioVideoFormats.MPEG4
 
         public MediaSampleDescription(byte[] buffer, ref int offset)
         {
-            version = (Int16)buffer.ReadBytes(ref offset, 2);
-            revision_version = (Int16)buffer.ReadBytes(ref offset, 2);
+            version = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
+            revision_version = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
             // The vendor array is 4 bytes, so together with the two version fields this reads 8
             // bytes in all.
-            buffer.ReadBlock(ref offset, vendor);
+            ByteController.ReadBlock(buffer, ref offset, vendor);
         }
 
         public MediaSampleDescription()
@@ -112,8 +111,8 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             // after it.
             byte[] buffer = new byte[vendor.Length + 4];
             Int32 offset = 0;
-            buffer.WriteBytes(version, ref offset, 2);
-            buffer.WriteBytes(revision_version, ref offset, 2);
+            ByteController.WriteBytes(version, buffer, ref offset, 2);
+            ByteController.WriteBytes(revision_version, buffer, ref offset, 2);
             Buffer.BlockCopy(vendor, 0, buffer, offset, vendor.Length);
             offset += vendor.Length;
 

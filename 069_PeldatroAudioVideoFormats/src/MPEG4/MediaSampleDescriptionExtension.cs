@@ -6,7 +6,6 @@
  */
 using System;
 using System.Text;
-using Peldatro.ByteController;
 
 namespace Peldatro.AudioVideoFormats.MPEG4
 {
@@ -74,9 +73,9 @@ namespace Peldatro.AudioVideoFormats.MPEG4
 
             // The offset moves forward by 8 before dispatch, so each subclass constructor starts
             // reading at the payload.
-            UInt32 extension_size = (UInt32)buffer.ReadBytes(ref offset, 4);
+            UInt32 extension_size = (UInt32)ByteController.ReadBytes(buffer, ref offset, 4);
             byte[] extension_type = new byte[4];
-            buffer.ReadBlock(ref offset, extension_type);
+            ByteController.ReadBlock(buffer, ref offset, extension_type);
 
             string type = Encoding.Default.GetString(extension_type);
             switch (type)
@@ -117,7 +116,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             // Writes only the size and type header; the size written is the stored size field.
             byte[] buffer = new byte[type.Length + 4];
             int offset = 0;
-            buffer.WriteBytes(size, ref offset, 4);
+            ByteController.WriteBytes(size, buffer, ref offset, 4);
             System.Buffer.BlockCopy(type, 0, buffer, offset, type.Length);
             offset += type.Length;
 

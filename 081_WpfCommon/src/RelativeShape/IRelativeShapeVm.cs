@@ -1,5 +1,3 @@
-using Peldatro.ExceptionHandling;
-
 namespace WpfCommon.RelativeShape
 {
     /// <summary>

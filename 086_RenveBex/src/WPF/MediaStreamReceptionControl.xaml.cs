@@ -45,14 +45,14 @@ namespace RenveBex.WPF
 			this.InitializeComponent();
 
 			videoDisplayMode = new EnumOption<VideoStreamDisplayState>(new List<OptionRangeItem<VideoStreamDisplayState>> {
-				new OptionRangeItem<VideoStreamDisplayState> (VideoStreamDisplayState.DisplayNormally, x => x.Option.GetName()),
-				new OptionRangeItem<VideoStreamDisplayState>(VideoStreamDisplayState.Fullfit, x => x.Option.GetName()),
-				new OptionRangeItem<VideoStreamDisplayState>(VideoStreamDisplayState.Collage, x => x.Option.GetName()),
+				new OptionRangeItem<VideoStreamDisplayState> (VideoStreamDisplayState.Stretch, x => x.Option.GetName()),
+				new OptionRangeItem<VideoStreamDisplayState>(VideoStreamDisplayState.Resize, x => x.Option.GetName()),
+				new OptionRangeItem<VideoStreamDisplayState>(VideoStreamDisplayState.Enable, x => x.Option.GetName()),
 			});
 
 			updateVideoMode = (param) =>
 			{
-				if (videoDisplayMode.Value == VideoStreamDisplayState.Collage)
+				if (videoDisplayMode.Value == VideoStreamDisplayState.Enable)
 				{
 					// Collage is OR-ed into the current state, so flags already set are kept;
 					// every other mode replaces the whole value.
@@ -65,14 +65,14 @@ namespace RenveBex.WPF
 			};
 
 			imageCropMode = new EnumOption<ImageCrop>(new List<OptionRangeItem<ImageCrop>> {
-				new OptionRangeItem<ImageCrop>(ImageCrop.Strech, x => x.Option.GetName()),
+				new OptionRangeItem<ImageCrop>(ImageCrop.Field, x => x.Option.GetName()),
 				new OptionRangeItem<ImageCrop>(ImageCrop.Crop, x => x.Option.GetName()),
-				new OptionRangeItem<ImageCrop>(ImageCrop.NoResize, x => x.Option.GetName())
+				new OptionRangeItem<ImageCrop>(ImageCrop.ImageCropSupported, x => x.Option.GetName())
 			});
 
 			updateImageMode = (param) =>
 			{
-				if (imageCropMode.Value == ImageCrop.NoResize)
+				if (imageCropMode.Value == ImageCrop.ImageCropSupported)
 				{
 					// NoResize is OR-ed into the current value; the other crop modes overwrite it.
 					param.IsImageCropEnabled |= imageCropMode.Value;

@@ -15,7 +15,7 @@ public class SVSeriesDeviceCreator : BaseDeviceCreator
 {
 	public override int Priority { get; set; } = 60;
 
-	protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Common, bool createGeneralizedDevice = false)
+	protected override IAMCamera DoCreateDevice(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
 	{
 		SysOptions sysOptions = null;
         if (type != CamType.Peldatro_SV_SERIES)
@@ -27,7 +27,7 @@ public class SVSeriesDeviceCreator : BaseDeviceCreator
         return CreateDevice(conString, model, type, sysOptions);
 	}
 
-    protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Common, bool createGeneralizedDevice = false)
+    protected override async Task<IAMCamera> DoCreateDeviceAsync(ConString conString, CancellationToken token = default, string model = null, CamType type = CamType.Unknown, bool createGeneralizedDevice = false)
     {
         SysOptions sysOptions = null;
         if (type != CamType.Peldatro_SV_SERIES)

@@ -43,7 +43,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
             FillFrameContent(frame.Content, dataPortions);
 
             // на камерах HiSilicon серии Kit Pro формат видео может задаваться верно, а ширина и высота устанавливаются в 0, поэтому разрешение пробуем получить из SPS-пакета 
-            if(streamParams == null && priorityPacket.Header.GetFrameType() == FrameType.VideoKeyFrame && frame.VideoFormat != StreamFormat.None)
+            if(streamParams == null && priorityPacket.Header.GetFrameType() == FrameType.VideoI && frame.VideoFormat != StreamFormat.NONE)
             {
                 try
                 {

@@ -1,4 +1,3 @@
-using Peldatro.ByteController;
 using Newtonsoft.Json.Linq;
 using System;
 using VideoSource;

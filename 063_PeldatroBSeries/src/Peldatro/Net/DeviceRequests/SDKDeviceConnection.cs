@@ -140,10 +140,10 @@ namespace Peldatro.Net.DeviceRequests
 							throw new RequestAuthErrorException(this);
 					}
 
-					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_ANONY) // у учётной записи отсутствуют средства просмотра видеопотоков
+					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_NOACCESSRIGHTS) // у учётной записи отсутствуют средства просмотра видеопотоков
 						throw new RequestAuthErrorException(this);
 
-					if (logonServerInfoPacket.Header.nErrorCode != HHERR_CODE.HHERR_SDK_ERR_NO) // если SDK-сервер возвращает иные ошибки входа
+					if (logonServerInfoPacket.Header.nErrorCode != HHERR_CODE.HHERR_NOERROR) // если SDK-сервер возвращает иные ошибки входа
 						throw new SDKResponseCodeException(RemoteEndPoint.Address.ToString(), RemoteEndPoint.Port, logonServerInfoPacket.Header.nErrorCode);
 
 

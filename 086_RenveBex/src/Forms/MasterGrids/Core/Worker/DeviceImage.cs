@@ -120,11 +120,11 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 }
                 else
                 {
-                    if (_device.status == ConStatus.Ok)
+                    if (_device.status == ConStatus.Connected)
                     {
                         StartFrameRecived();
                     }
-                    else if (_device.status == ConStatus.HardwareIsBusy)
+                    else if (_device.status == ConStatus.Rebooting)
                     {
                         // The stream is marked as ours before connecting, so Dispose closes it; a
                         // successful connect reports Ok through CamStatusChanged, which then
@@ -265,15 +265,15 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                     return;
                 }
 
-                if (_device.status == ConStatus.Ok)
+                if (_device.status == ConStatus.Connected)
                 {
                     StartFrameRecived();
                 }
-                else if (_device.status == ConStatus.NotPairCamera) // nothing to do
+                else if (_device.status == ConStatus.Disconnected) // nothing to do
                 {
 
                 }
-                else if (_device.status == ConStatus.WebInProxyStep) // nothing to do
+                else if (_device.status == ConStatus.Connecting) // nothing to do
                 {
 
                 }
@@ -299,7 +299,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 }
                 try
                 {
-                    if (((BaseFrame)frameData).Type == FrameType.IFrame)
+                    if (((BaseFrame)frameData).Type == FrameType.VideoI)
                     {
                         _device.FrameRecived -= CameraFrameRecived;
                         StreamFrame streamFrame = (StreamFrame)frameData;
@@ -344,13 +344,13 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             BaseVideoDecoder videoDecoder = null;
 
             VideoResolution resolution = streamInfo.Resolution;
-            CommonPixelFormat pixelFormat = CommonPixelFormat.Bgr24;
+            CommonPixelFormat pixelFormat = CommonPixelFormat.BGR24;
 
-            if (streamInfo.VideoFormat == StreamFormat.HI)
+            if (streamInfo.VideoFormat == StreamFormat.HI264)
             {
                 videoDecoder = new HiVideoDecoder(streamInfo.VideoFormat, resolution.Width, resolution.Height, pixelFormat);
             }
-            else if (streamInfo.VideoFormat == StreamFormat.Undefined)
+            else if (streamInfo.VideoFormat == StreamFormat.NONE)
             {
                 throw new MediaFormatNotSupportedException(streamInfo.VideoFormat.ToString());
             }

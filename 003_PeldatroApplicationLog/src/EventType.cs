@@ -1,0 +1,55 @@
+namespace Peldatro.ApplicationLog
+{
+    /// <summary>
+    /// Members take implicit values counting from zero in declaration order, so inserting, removing
+    /// or reordering one renumbers every later member; adding new kinds after Empty keeps existing
+    /// values.
+    /// </summary>
+    public enum EventType
+    {
+        CamVideoLoss,
+        CamConnection,
+        DeviceAddRemove,
+        ChangeSettings,
+        CamNetworkErr,
+        System,
+        CamMotionAlarm,
+        CamSensorAlarm,
+        CamAdvancedMotionAlarm,
+        CamRegionEntranceAlarm,
+        CamRegionExitAlarm,
+        CamTamperAlarm,
+        CamLineCrossingAlarm,
+        CamLoiteringAlarm,
+        CamHumanAlarm,
+        CamPeopleCounting,
+        CamPeopleCountingInAlarm,
+        CamPeopleCountingOutAlarm,
+        CamPeopleCountingSumAlarm,
+        CamPeopleCountingCapacityAlarm,
+        CamFaceAlarm,
+        CamNoFaceMaskAlarm,
+        CamHighTemperatureAlarm,
+        CallButton,
+        CamAudioMotionAlarm,
+        UserAction,
+        TestEvent,
+        /// <summary>
+        /// All is 27 only while the 27 members above it stay unchanged.
+        /// </summary>
+        All,
+        CamAuth,
+        GroupFirmwareUpdateStart,
+        GroupFirmwareUpdateFinish,
+        CamFirmwareUpdateStart,
+        CamFirmwareUpdateFinish,
+        TemplateLoadingStart,
+        TemplateLoadingFinish,
+        CamResetSettings,
+        CamReboot,
+        SettingsEvent,
+        ZenrorelCheckConnection,
+        Empty,
+        ErrorLogArchivationEvent
+    }
+}

@@ -1,0 +1,47 @@
+namespace Peldatro.ExceptionHandling
+{
+    [System.Diagnostics.DebuggerNonUserCode()]
+    [System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    internal class ErrorMessages
+    {
+        private static System.Resources.ResourceManager resourceMan;
+        private static System.Globalization.CultureInfo resourceCulture;
+
+        internal ErrorMessages()
+        {
+        }
+
+        internal static System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                {
+                    resourceMan = new System.Resources.ResourceManager("Peldatro.ExceptionHandling.ErrorMessages", typeof(ErrorMessages).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static System.Globalization.CultureInfo Culture
+        {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+
+        internal static string LogCleanerClearRecordsException
+        {
+            get { return ResourceManager.GetString("LogCleanerClearRecordsException", resourceCulture); }
+        }
+
+        internal static string LogCleanerClearRecordsExceptionWithAdditionalMessage
+        {
+            get { return ResourceManager.GetString("LogCleanerClearRecordsExceptionWithAdditionalMessage", resourceCulture); }
+        }
+
+        internal static string LogFileAppearsCorrupt
+        {
+            get { return ResourceManager.GetString("LogFileAppearsCorrupt", resourceCulture); }
+        }
+    }
+}

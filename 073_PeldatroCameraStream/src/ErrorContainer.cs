@@ -1,0 +1,9 @@
+namespace Peldatro.CameraStream
+{
+    /// <summary>
+    /// Контейнер ошибки чтения потока детектора.
+    /// </summary>
+    public class ErrorContainer
+    {
+    }
+}
