@@ -50,6 +50,7 @@ namespace Peldatro.ApplicationLog
         SettingsEvent,
         ZenrorelCheckConnection,
         Empty,
-        ErrorLogArchivationEvent
+        ErrorLogArchivationEvent,
+        RECORD_STORAGE
     }
 }

@@ -131,7 +131,7 @@ namespace Peldatro.AudioFilter
 
             this.SamplesPerSec = 8000;
 
-            pcmBitsPerSample = FFmpegWrapper.FFmpeg52.av_get_bits_per_sample_format(FFmpegWrapper.FFmpeg52.AVSampleFormat.AV_SAMPLE_FMT_S16);
+            pcmBitsPerSample = 16;
         }
 
         #endregion

@@ -126,8 +126,8 @@ namespace Peldatro.AudioFilter
 
             this.SamplesPerSec = 8000;
         
-            // Bits per sample for signed 16-bit PCM, as reported by FFmpeg.
-            pcmBitsPerSample = FFmpegWrapper.FFmpeg52.av_get_bits_per_sample_format(FFmpegWrapper.FFmpeg52.AVSampleFormat.AV_SAMPLE_FMT_S16);
+            // Bits per sample of signed 16-bit PCM.
+            pcmBitsPerSample = 16;
         }
 
         #endregion

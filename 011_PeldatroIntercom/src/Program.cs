@@ -137,7 +137,7 @@ namespace Peldatro.Intercom
                             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
                             //Строка находится здесь, так как необходима инициализация VideoChannel, расположенного в MainSettingsForm.
-                            Application.AddMessageFilter(MessageFilter.instance);
+                            Application.AddMessageFilter(PeldatroMessageFilter.Instance);
                             MainSettingsForm.Instance.LoadAppSettings();
 
                             // A return here skips the message loop, but the finally below still
@@ -247,7 +247,7 @@ namespace Peldatro.Intercom
                 }
                 closingProcessStarted = true;
 
-                Application.RemoveMessageFilter(MessageFilter.instance);
+                Application.RemoveMessageFilter(PeldatroMessageFilter.Instance);
                 MouseHook.StopForAllSubscribers();
 
                 // The quotes keep the exit text together as one argument after the process name.

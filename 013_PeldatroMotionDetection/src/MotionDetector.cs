@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using VisualComponents;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Xml.Serialization;
 using System.Drawing;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VisualComponents;
 using System.Xml.Serialization;
 using System.Drawing;
 using Schedule;
@@ -467,11 +466,11 @@ namespace Peldatro.MotionDetection
             // MemberwiseClone.
             if (scheduleIntervals != null)
             {
-                newConfig.scheduleIntervals = ExtensionMethods.Clone<ScheduleInterval>(this.scheduleIntervals);
+                newConfig.scheduleIntervals = CollectionExtensions.DeepClone(this.scheduleIntervals);
             }
 
             // Areas are never null here because the field is initialized and has no setter.
-            newConfig.monitoredAreas = ExtensionMethods.Clone<MonitoredArea>(this.monitoredAreas);
+            newConfig.monitoredAreas = CollectionExtensions.DeepClone(this.monitoredAreas);
 
             // A null resolution stays null in the copy; otherwise the copy gets its own instance.
             if (this.ResolutionBased != null)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
+using VideoSource;
 
 namespace Peldatro.MotionDetection
 {

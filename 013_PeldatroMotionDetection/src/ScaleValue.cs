@@ -51,7 +51,7 @@ namespace Peldatro.MotionDetection
         /// </summary>
         /// <param name="value">Значение для преоброзования</param>
         /// <returns>Новое значение</returns>
-        public int Rescale(int value)
+        public int ReverseScale(int value)
         {
             if (value > newMaxValue)
                 return (int)Math.Round(maxValue);

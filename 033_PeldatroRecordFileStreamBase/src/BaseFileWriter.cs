@@ -101,7 +101,7 @@ namespace Peldatro.RecordFileStreamBase
             if ((int)waveFormat.nChannels < 1) throw new ArgumentOutOfRangeException($"{nameof(waveFormat)}", $"{nameof(waveFormat)}.{nameof(waveFormat.nChannels)}={waveFormat.nChannels}");
             if ((int)waveFormat.wBitsPerSample < 1) throw new ArgumentOutOfRangeException($"{nameof(waveFormat)}", $"{nameof(waveFormat)}.{nameof(waveFormat.wBitsPerSample)}={waveFormat.wBitsPerSample}");
             if ((int)waveFormat.nSamplesPerSec < 1) throw new ArgumentOutOfRangeException($"{nameof(waveFormat)}", $"{nameof(waveFormat)}.{nameof(waveFormat.nSamplesPerSec)}={waveFormat.nSamplesPerSec}");
-            if (((int)waveFormat.wFormatTag).ToStreamFormat() == StreamFormat.NONE) throw new ArgumentException($"{nameof(waveFormat)}.{nameof(waveFormat.wFormatTag)}()={((int)waveFormat.wFormatTag).ToStreamFormat()}", nameof(waveFormat));
+            if (waveFormat.wFormatTag.ToStreamFormat() == StreamFormat.NONE) throw new ArgumentException($"{nameof(waveFormat)}.{nameof(waveFormat.wFormatTag)}()={waveFormat.wFormatTag.ToStreamFormat()}", nameof(waveFormat));
 
             lock (writerSyncObject)
             {
@@ -142,7 +142,7 @@ namespace Peldatro.RecordFileStreamBase
         {
             if (width <= 0) throw new ArgumentOutOfRangeException($"{nameof(width)}", $"{nameof(width)}={width}");
             if (height <= 0) throw new ArgumentOutOfRangeException($"{nameof(height)}", $"{nameof(height)}={height}");
-            if (compression.ToStreamFormat() == StreamFormat.NONE) throw new ArgumentException($"{nameof(compression)}.{nameof(ExtensionMethods.ToStreamFormat)}()={compression.ToStreamFormat()}", nameof(compression));
+            if (compression.ToStreamFormat() == StreamFormat.NONE) throw new ArgumentException($"{nameof(compression)}.{nameof(AudioVideoFormats.ExtensionMethods.ToStreamFormat)}()={compression.ToStreamFormat()}", nameof(compression));
             if (frameRate <= 0) throw new ArgumentOutOfRangeException($"{nameof(frameRate)}", $"{nameof(frameRate)}={frameRate}");
 
             lock (writerSyncObject)

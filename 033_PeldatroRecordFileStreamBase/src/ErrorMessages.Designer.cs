@@ -119,6 +119,12 @@ namespace Peldatro.RecordFileStreamBase {
             }
         }
         
+        internal static string CreateFrameStreamCreatorException {
+            get {
+                return ResourceManager.GetString("CreateFrameStreamCreatorException", resourceCulture);
+            }
+        }
+        
         internal static string CreateInterfaceImplementationException {
             get {
                 return ResourceManager.GetString("CreateInterfaceImplementationException", resourceCulture);

@@ -8,8 +8,6 @@ using System.Threading;
 
 using log4net;
 
-using Peldatro.ExceptionHandling;
-
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 using Peldatro.ApplicationEnviroment;
@@ -153,7 +151,7 @@ namespace Peldatro.RecordFileStreamBase
         /// <param name="interfaceName">Полное имя интерфейса.</param>
         private static List<Type> GetInterfaceImplementsTypes(string interfaceName, CultureInfo culture = null)
         {
-            return TypeLoader.TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
+            return TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
         }
     }
 }

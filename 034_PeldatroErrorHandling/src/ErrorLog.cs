@@ -333,7 +333,7 @@ namespace Peldatro.ErrorHandling
                         {
                             try // если line - часть группы записей или часть стека вызовов - их нужно выводить
                             {
-                                DateTime ddtTmp = Convert.ToDateTime(lineBegin);
+                                DateTime ddtTmp = DateTime.ParseExact(lineBegin, "dd.MM.yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture);
                                 if (ddtTmp >= dtB && ddtTmp <= dtE)
                                 {
                                     cleanMode = false;

@@ -263,7 +263,7 @@ namespace Peldatro.ErrorHandling
                             strMessage = vvalues[1];
                             if (string.IsNullOrEmpty(strDate) == false)
                             {
-                                if (DateTime.TryParse(strDate, out dtDate))
+                                if (DateTime.TryParseExact(strDate, "dd.MM.yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtDate))
                                 {
                                     if (dtDate > dtLastDate)
                                     {

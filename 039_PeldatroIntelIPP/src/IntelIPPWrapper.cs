@@ -41,11 +41,11 @@ namespace Peldatro.IntelIPP
             }
         }
 
+        /// <summary>
+        /// Offset of the destination tile; callers always resize whole images, at Zero.
+        /// </summary>
         public struct IppiPoint
         {
-            public int x;
-            public int y;
-
             public static readonly IppiPoint Zero = new IppiPoint();
         }
 

@@ -13,9 +13,7 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.RecordFileStream.Properties;
-using Peldatro.RecordStorage.VideoRecorder;
 using Peldatro.ExceptionHandling;
-using Peldatro.RecordStorage.Search;
 using VideoSource;
 using Peldatro.ApplicationEnviroment;
 

@@ -1,5 +1,4 @@
 using Peldatro.ApplicationEnviroment;
-using Peldatro.ApplicationEnviroment.Exceptions;
 using Peldatro.AudioVideoFormats;
 using System;
 using System.Collections.Generic;

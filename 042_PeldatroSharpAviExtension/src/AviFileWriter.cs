@@ -8,12 +8,10 @@ namespace Peldatro.SharpAviExtension
 
     using Peldatro.AudioVideoFormats;
     using Peldatro.RecordFileStreamBase;
-    using Peldatro.SharpAviExtension.Resources;
     
     using SharpAvi.Output;
 
     using VideoSource;
-    using VideoSource.Resources;
 
     /// <summary>
     /// Запись медиапотоков в формате Avi с использованием библиотеки SharpAviSlim
@@ -260,7 +258,7 @@ namespace Peldatro.SharpAviExtension
                     if (timestamp > 0)
                     {
                         // Новый способ выравнивания fps для avi с имитацией таймстампов
-                        result = (int)fileParams.TimestampStatistic.GetCountFrames((uint)timestamp);
+                        result = (int)fileParams.TimestampStatistic.GetCountFrames((uint)timestamp, null);
                     }
                 }
                 else

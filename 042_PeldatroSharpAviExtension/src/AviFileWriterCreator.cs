@@ -1,4 +1,3 @@
-using Peldatro.CameraStreamContracts.Streaming.Settings;
 using Peldatro.RecordFileStreamBase;
 using log4net;
 using SharpAvi;

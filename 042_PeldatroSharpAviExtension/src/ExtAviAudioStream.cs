@@ -56,7 +56,7 @@ namespace Peldatro.SharpAviExtension
             
             // Tag 0xff is handled here as AAC. Rate and scale are derived from the sample rate,
             // and block alignment is set to the AAC packet length.
-            if (audioEncoder.WaveFormat.wFormatTag == 0xff)
+            if ((int)audioEncoder.WaveFormat.wFormatTag == 0xff)
             {
                 // Sets the encoder's block alignment to the AAC samples-per-packet value.
                 Granularity = Audio.UnitSamples(StreamFormat.AAC, IntPtr.Zero, 0, null);

@@ -1,4 +1,3 @@
-using Peldatro.AudioVideoFormats;
 using System;
 using System.Linq;
 using SharpAvi;

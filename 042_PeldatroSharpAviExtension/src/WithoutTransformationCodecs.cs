@@ -1,4 +1,5 @@
 using Peldatro.AudioVideoFormats;
+using Peldatro.CameraStream;
 using log4net;
 using SharpAvi;
 using System;
@@ -6,6 +7,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using SharpAvi.Codecs;
 using SharpAvi.Output;
+using FourCC = SharpAvi.FourCC;
 namespace Peldatro.SharpAviExtension
 {
     /// <summary>
@@ -225,7 +227,7 @@ namespace Peldatro.SharpAviExtension
         public static IExtAviVideoStream AddEncodedVideoStream(this AviWriter writer, int width, int height, StreamFormat streamFormat)
         {
             // Converts the format to a FourCC and uses the integer overload.
-            return AddEncodedVideoStream(writer, width, height, streamFormat.ToFourCC());
+            return AddEncodedVideoStream(writer, width, height, streamFormat.ToFOURCC());
         }
         /// <summary>
         /// Добавление видео потока в avi-файл.

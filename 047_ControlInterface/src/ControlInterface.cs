@@ -1,5 +1,6 @@
 using Peldatro.Camera;
 using Schedule;
+using Peldatro.RecordStorage;
 using VideoSource;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
 using ConnectionSettings;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using VideoSource;
 using VideoSource.Interfaces;
 

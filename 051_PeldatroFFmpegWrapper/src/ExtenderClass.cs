@@ -1,6 +1,6 @@
 using Peldatro.AudioVideoFormats;
 using ExceptionHandling;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 
 namespace Peldatro.FFmpegWrapper
 {

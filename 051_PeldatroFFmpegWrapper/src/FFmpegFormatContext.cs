@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Threading;
 using Peldatro.FFmpegWrapper;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using Peldatro.Log4net.Extensions;
 using System.Diagnostics;
 using Microsoft.Extensions.Logging;
@@ -69,7 +69,7 @@ namespace Peldatro.FFmpegWrapper
                 this.audioVideoParameters = audioVideoParameters;
 
                 #region OutputFormat
-                OutputFormat = FFmpeg57.FFmpeg57.av_guess_format(null, filename, null, true);
+                OutputFormat = FFmpeg57.av_guess_format(null, filename, null);
                 if (OutputFormat == null)
                 {
                     throw new FileOutputFormatException(filename);
@@ -108,7 +108,7 @@ namespace Peldatro.FFmpegWrapper
                 var executionStarted = DateTime.UtcNow;
 
                 #region OutputFormat
-                OutputFormat = FFmpeg57.FFmpeg57.av_guess_format(null, filename, null, true);
+                OutputFormat = FFmpeg57.av_guess_format(null, filename, null);
                 if (OutputFormat == null)
                 {
                     throw new FileOutputFormatException(filename);
@@ -146,7 +146,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 var executionStarted = DateTime.UtcNow;
 
-                FormatContext = FFmpeg57.FFmpeg57.avformat_alloc_context();
+                FormatContext = FFmpeg57.avformat_alloc_context();
                 if (FormatContext == null)
                 {
                     throw new FFmpegFunctionCallException("avformat_alloc_context");
@@ -204,8 +204,8 @@ namespace Peldatro.FFmpegWrapper
             {
                 var executionStarted = DateTime.UtcNow;
 
-                VideoCodec = FFmpeg57.FFmpeg57.GetEncoder(VideoCodecId);
-                VideoStream = FFmpeg57.FFmpeg57.avformat_new_stream(FormatContext, VideoCodec);
+                VideoCodec = FFmpeg57.GetEncoder(VideoCodecId);
+                VideoStream = FFmpeg57.avformat_new_stream(FormatContext, VideoCodec);
                 if (VideoStream == null)
                 {
                     throw new FFmpegFunctionCallException("avformat_new_stream");
@@ -230,7 +230,7 @@ namespace Peldatro.FFmpegWrapper
                 VideoStream->sample_aspect_ratio = videoCodecContext->sample_aspect_ratio;
                 VideoStream->time_base = videoCodecContext->time_base;
 
-                var res = FFmpeg57.FFmpeg57.avcodec_parameters_from_context(VideoStream->codecpar, videoCodecContext);
+                var res = FFmpeg57.avcodec_parameters_from_context(VideoStream->codecpar, videoCodecContext);
                 if (res < 0)
                 {
                     throw new FFmpegFunctionCallException("avcodec_parameters_from_context");
@@ -260,8 +260,8 @@ namespace Peldatro.FFmpegWrapper
             {
                 var executionStarted = DateTime.UtcNow;
 
-                AudioCodec = FFmpeg57.FFmpeg57.GetEncoder(AudioCodecId);
-                AudioStream = FFmpeg57.FFmpeg57.avformat_new_stream(FormatContext, AudioCodec);
+                AudioCodec = FFmpeg57.GetEncoder(AudioCodecId);
+                AudioStream = FFmpeg57.avformat_new_stream(FormatContext, AudioCodec);
                 if (AudioStream == null)
                 {
                     throw new FFmpegFunctionCallException("avformat_new_stream");
@@ -285,13 +285,13 @@ namespace Peldatro.FFmpegWrapper
                 if(audioVideoParameters.AudioCodecExtraData != null)
                 {
                     audioCodecContext->extradata_size = audioVideoParameters.AudioCodecExtraData.Length;
-                    audioCodecContext->extradata = (byte*)(void*)FFmpeg57.FFmpeg57.av_mallocz((UIntPtr)(ulong)audioCodecContext->extradata_size + 32);
+                    audioCodecContext->extradata = (byte*)(void*)FFmpeg57.av_mallocz((UIntPtr)(ulong)audioCodecContext->extradata_size + 32);
                     Marshal.Copy(audioVideoParameters.AudioCodecExtraData, 0, ((IntPtr)audioCodecContext->extradata), audioCodecContext->extradata_size);
                 }
 
                 AudioStream->time_base = audioCodecContext->time_base;
 
-                var res = FFmpeg57.FFmpeg57.avcodec_parameters_from_context(AudioStream->codecpar, audioCodecContext);
+                var res = FFmpeg57.avcodec_parameters_from_context(AudioStream->codecpar, audioCodecContext);
                 if (res < 0)
                 {
                     throw new FFmpegFunctionCallException("avcodec_parameters_from_context");
@@ -330,14 +330,14 @@ namespace Peldatro.FFmpegWrapper
                 {
                     var executionStarted = DateTime.UtcNow;
 
-                    var res = FFmpeg57.FFmpeg57.avcodec_open2(videoCodecContext, VideoCodec, null);
+                    var res = FFmpeg57.avcodec_open2(videoCodecContext, VideoCodec, null);
                     if (res < 0)
                     {
                         throw new CodecOpeningException(VideoCodecId.ToString(), res);
                     }
                     isVideoEncoderCodecOpen = true;
 
-                    var ret = FFmpeg57.FFmpeg57.avcodec_parameters_from_context(VideoStream->codecpar, videoCodecContext);
+                    var ret = FFmpeg57.avcodec_parameters_from_context(VideoStream->codecpar, videoCodecContext);
                     if (ret < 0)
                     {
                         throw new FFmpegFunctionCallException("avcodec_parameters_from_context");
@@ -377,14 +377,14 @@ namespace Peldatro.FFmpegWrapper
                 {
                     var executionStarted = DateTime.UtcNow;
 
-                    var res = FFmpeg57.FFmpeg57.avcodec_open2(audioCodecContext, AudioCodec, null);
+                    var res = FFmpeg57.avcodec_open2(audioCodecContext, AudioCodec, null);
                     if (res < 0)
                     {
                         throw new CodecOpeningException(AudioCodecId.ToString(), res);
                     }
                     isAudioEncoderCodecOpen = true;
 
-                    var ret = FFmpeg57.FFmpeg57.avcodec_parameters_from_context(AudioStream->codecpar, audioCodecContext);
+                    var ret = FFmpeg57.avcodec_parameters_from_context(AudioStream->codecpar, audioCodecContext);
                     if (ret < 0)
                     {
                         throw new FFmpegFunctionCallException("avcodec_parameters_from_context");

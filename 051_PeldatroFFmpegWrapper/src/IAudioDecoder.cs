@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using Peldatro.FFmpegWrapper;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using Peldatro.AudioVideoFormats;
 
 namespace Peldatro.FFmpegWrapper

@@ -1,7 +1,7 @@
 using System;
 using System.Timers;
 using Peldatro.FFmpegWrapper;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using Peldatro.AudioVideoFormats;
 
 namespace Peldatro.FFmpegWrapper

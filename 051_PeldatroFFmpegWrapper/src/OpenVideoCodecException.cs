@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 
 using Peldatro.DifferentPublishExceptions;
 

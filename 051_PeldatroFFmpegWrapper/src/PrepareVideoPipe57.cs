@@ -8,7 +8,6 @@ using log4net;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
-using Peldatro.IntelIPPWrapper;
 using Peldatro.AudioVideoFormats;
 
 using Peldatro.CameraStream;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
 using Peldatro.ExceptionHandling;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;

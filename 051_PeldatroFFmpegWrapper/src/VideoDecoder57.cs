@@ -1,6 +1,6 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.IntelIPP;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
@@ -25,7 +25,7 @@ namespace Peldatro.FFmpegWrapper
 		private unsafe AVCodecContext* codecContext = null;
 		private unsafe AVPacket* packet = null;
 
-		private readonly unsafe AVFrame* frame = ffmpeg.av_frame_alloc();
+		private readonly unsafe AVFrame* frame = FFmpeg57.av_frame_alloc();
 		private IntelIPPImageResizerAndConverter imageResizerAndConverter;
 		private PlanarImage dstImage;
 
@@ -218,8 +218,8 @@ namespace Peldatro.FFmpegWrapper
 			if (dstPixelFormat != intermediatePixelFormat)
 				InitSwsScale(srcWidth, srcHeight, dstPixelFormat);
 
-			packet = ffmpeg.av_packet_alloc();
-			ffmpeg.av_init_packet(packet);
+			packet = FFmpeg57.av_packet_alloc();
+			FFmpeg57.av_init_packet(packet);
 		}
 
 		/// <summary>
@@ -234,12 +234,12 @@ namespace Peldatro.FFmpegWrapper
 			if (SrcCodecId == AVCodecID.AV_CODEC_ID_NONE || srcWidth < 1 || srcHeight < 1)
 				throw new InvalidDecoderParametersException(SrcCodecId.ToString(), $"{srcWidth}x{srcHeight}");
 
-			var codec = ffmpeg.GetDecoder(SrcCodecId);
+			var codec = FFmpeg57.GetDecoder(SrcCodecId);
 			if (codec != null)
 			{
 				try
 				{
-					codecContext = ffmpeg.avcodec_alloc_context3(codec);
+					codecContext = FFmpeg57.avcodec_alloc_context3(codec);
 					if (codecContext == null)
 						throw new NullReferenceException("codecContext = null");
 				}
@@ -273,7 +273,7 @@ namespace Peldatro.FFmpegWrapper
 					if (extradata != null)
 						CodecExtraData = extradata;
 
-					var ret = ffmpeg.avcodec_open2(codecContext, codec, null);
+					var ret = FFmpeg57.avcodec_open2(codecContext, codec, null);
 					if (ret < 0)
 						throw new CodecOpeningException(SrcCodecId.ToString(), ret);
 				}
@@ -412,7 +412,7 @@ namespace Peldatro.FFmpegWrapper
 					return;
 
 				if (codecContext != null)
-					ffmpeg.avcodec_flush_buffers(codecContext);
+					FFmpeg57.avcodec_flush_buffers(codecContext);
 
 				base.Reset();
 			}
@@ -556,8 +556,8 @@ namespace Peldatro.FFmpegWrapper
 						{
 							dstImage = imageResizerAndConverter.ResizeAndConvert(new PlanarImage(capturedFrame, capturedFrameLinesize));
 
-							if (ffmpeg.av_frame_is_writable(decodedFrame) <= 0)
-								ffmpeg.av_frame_make_writable(decodedFrame);
+							if (FFmpeg57.av_frame_is_writable(decodedFrame) <= 0)
+								FFmpeg57.av_frame_make_writable(decodedFrame);
 
 							var data = decodedFrame->DataAsArray;
 							for (int i = 0; i < dstImage.Ptr.Length; i++)
@@ -606,9 +606,9 @@ namespace Peldatro.FFmpegWrapper
 					(*packet).data = encodedData;
 					(*packet).size = encodedDataLength;
 
-					if (ffmpeg.avcodec_send_packet(codecContext, packet) >= 0)
+					if (FFmpeg57.avcodec_send_packet(codecContext, packet) >= 0)
 					{
-						if (ffmpeg.avcodec_receive_frame(codecContext, frame) >= 0)
+						if (FFmpeg57.avcodec_receive_frame(codecContext, frame) >= 0)
 							return frame;
 					}
 				}
@@ -713,7 +713,7 @@ namespace Peldatro.FFmpegWrapper
 				try
 				{
 					fixed (AVCodecContext** codecContextPtr = &codecContext)
-						ffmpeg.avcodec_free_context(codecContextPtr);
+						FFmpeg57.avcodec_free_context(codecContextPtr);
 				}
 				finally
 				{
@@ -750,7 +750,7 @@ namespace Peldatro.FFmpegWrapper
 				try
 				{
 					fixed (AVPacket** packetPtr = &packet)
-						ffmpeg.av_packet_free(packetPtr);
+						FFmpeg57.av_packet_free(packetPtr);
 				}
 				catch (Exception exc)
 				{
@@ -768,7 +768,7 @@ namespace Peldatro.FFmpegWrapper
 			try
 			{
 				fixed (AVFrame** framePtr = &frame)
-					ffmpeg.av_frame_free(framePtr);
+					FFmpeg57.av_frame_free(framePtr);
 			}
 			catch (Exception exc)
 			{

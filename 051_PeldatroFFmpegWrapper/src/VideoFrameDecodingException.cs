@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 using Peldatro.DifferentPublishExceptions;
-using FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 
 namespace Peldatro.FFmpegWrapper
 {

@@ -1,6 +1,5 @@
 using System;
 using PELDATRO.Camera;
-using Peldatro.ApplicationEnviroment.Logging;
 using System.Runtime.Serialization.Formatters.Binary;
 using PELDATRO.WebSourceView;
 using PELDATRO.RecordFileStream;
@@ -14,7 +13,6 @@ using PELDATRO.RTSP;
 using PELDATRO.Net;
 using PELDATRO.SDP;
 using PELDATRO.WaveWrapper;
-using Peldatro.ApplicationEnviroment.Resources;
 using PELDATRO.AVIWrapper;
 using Version = PELDATRO.Camera.Version;
 using PELDATRO;

@@ -1,4 +1,3 @@
-using Peldatro.ApplicationEnviroment.Logging;
 using PELDATRO.Net;
 
 namespace Peldatro.BDSeries

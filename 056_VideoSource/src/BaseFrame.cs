@@ -156,7 +156,7 @@ namespace VideoSource
             get { return !isByteArrValid; }
         }
 
-        public DateTime FrameTime
+        public virtual DateTime FrameTime
         {
             get { return frameTime; }
             set { frameTime = value; }

@@ -15,7 +15,6 @@ using log4net;
 using VideoSource;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Microsoft.ApplicationBlocks.ExceptionManagement.Interfaces.Exceptions;
 
 using Peldatro.AudioVideoFormats;
 using Peldatro.RecordFileStreamBase;
@@ -285,7 +284,7 @@ namespace Peldatro.Dravinia
 
                 return new WaveFormatEx
                 {
-                    wFormatTag = ((StreamFormat)Enum.Parse(typeof(StreamFormat), Encoding.Unicode.GetString(audioStreamsInfo[streamId].format))).ToAudioFormatTag(),
+                    wFormatTag = ((StreamFormat)Enum.Parse(typeof(StreamFormat), Encoding.Unicode.GetString(audioStreamsInfo[streamId].format).Replace("\0", ""))).ToAudioFormatTag(),
                     nChannels = (short)audioStreamsInfo[streamId].audio_channels,
                     wBitsPerSample = (short)audioStreamsInfo[streamId].audio_bits_per_sample,
                     nSamplesPerSec = audioStreamsInfo[streamId].audio_samples_per_sec

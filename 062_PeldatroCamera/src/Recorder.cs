@@ -491,7 +491,7 @@ namespace Peldatro.Camera
                 else
                 {
                     AudioStream audioStream = (writtenFile.file as AviFileManager).AddAudioStream(waveFormat.nSamplesPerSec,
-                        waveFormat.wBitsPerSample, waveFormat.wFormatTag, 0);
+                        waveFormat.wBitsPerSample, (short)waveFormat.wFormatTag, 0);
                     if (audioStream == null)
                     {
                         throw new OptionalAudioStreamCreatingException();

@@ -1,4 +1,3 @@
-using Peldatro.RecordStorage.FileStreams;
 using Peldatro.FFmpegWrapper;
 using Peldatro.FilePlayer;
 using Peldatro.AudioVideoFormats;

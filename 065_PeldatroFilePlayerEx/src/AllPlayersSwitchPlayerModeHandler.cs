@@ -1,4 +1,3 @@
-using Peldatro.RecordStorage.FileStreams;
 
 namespace Peldatro.FilePlayerEx
 {

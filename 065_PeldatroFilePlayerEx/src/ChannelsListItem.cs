@@ -1,8 +1,6 @@
-using Peldatro.RecordStorage.FileStreams;
 using Peldatro.RecordStorage;
 using Peldatro.Core;
 using Peldatro.FilePlayerEx.FileRecovery;
-using Peldatro.RecordStorage.Indexes;
 using Peldatro.CameraStream;
 
 namespace Peldatro.FilePlayerEx

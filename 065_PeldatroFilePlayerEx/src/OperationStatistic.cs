@@ -1,4 +1,3 @@
-using Peldatro.RecordStorage.FileStreams;
 using Peldatro.Core;
 using Peldatro.FilePlayerEx.FileRecovery;
 using System.Windows.Forms;

@@ -58,6 +58,21 @@ namespace Peldatro.AudioVideoFormats
         }
 
         /// <summary>
+        /// Video codec FOURCC (see Formats) to stream format; other codes give NONE.
+        /// </summary>
+        public static StreamFormat ToStreamFormat(this int fourCC)
+        {
+            if (fourCC == Formats.FOURCC_H264) return StreamFormat.H264;
+            if (fourCC == Formats.FOURCC_H265) return StreamFormat.H265;
+            if (fourCC == Formats.FOURCC_XVID || fourCC == Formats.FOURCC_FMP4) return StreamFormat.MPEG4;
+            if (fourCC == Formats.FOURCC_MJPG || fourCC == Formats.FOURCC_JPEG) return StreamFormat.MJPEG;
+            if (fourCC == Formats.FOURCC_H263) return StreamFormat.H263;
+            if (fourCC == Formats.FOURCC_WMV1) return StreamFormat.WMV1;
+            if (fourCC == Formats.FOURCC_WVC1) return StreamFormat.WVC1;
+            return StreamFormat.NONE;
+        }
+
+        /// <summary>
         /// Number of separately addressed planes of the layout.
         /// </summary>
         public static uint GetPlaneCount(this CommonPixelFormat format)

@@ -5,7 +5,7 @@ namespace Peldatro.AudioVideoFormats
     /// <summary>
     /// An image given by one pointer and one line stride (bytes) per plane; the memory is not owned.
     /// </summary>
-    public class PlanarImage
+    public struct PlanarImage
     {
         public PlanarImage(uint planeCount)
         {

@@ -1,3 +1,4 @@
+using System;
 using Peldatro.AudioVideoFormats.H264;
 using Peldatro.AudioVideoFormats.H265;
 using Peldatro.AudioVideoFormats.MPEG4;
@@ -50,6 +51,18 @@ namespace Peldatro.AudioVideoFormats
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// Fills the space after a frame: for MPEG-4 with zero stuffing bytes, which decoders skip
+        /// up to the next start code. Returns the index of the last byte filled, -1 when none is.
+        /// </summary>
+        public static int FillEmptyFrame(StreamFormat format, byte[] buffer, int length)
+        {
+            if (format != StreamFormat.MPEG4) return -1;
+            length = Math.Min(length, buffer.Length);
+            Array.Clear(buffer, 0, length);
+            return length - 1;
         }
 
         private static FrameType GetH265FrameType(byte[] content, int length)

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
-using Peldatro.IntelIPPWrapper;
 using Peldatro.AudioVideoFormats;
 using Peldatro.WaveWrapper;
 using Peldatro.VideoDisplay;

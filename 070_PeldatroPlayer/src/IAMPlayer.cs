@@ -1,6 +1,5 @@
 using Peldatro.ApplicationEnviroment;
 using Peldatro.AudioVideoFormats;
-using Peldatro.IntelIPPWrapper;
 using Peldatro.VideoDisplay;
 using PELDATRO.CameraStream;
 using log4net;

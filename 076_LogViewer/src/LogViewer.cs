@@ -232,7 +232,7 @@ namespace LogViewer
 					foreach(string s in events)
 					{
 						EventType evtype = (EventType)Enum.Parse(typeof(EventType), s);
-						if(evtype != EventType._UNKNOWN_EVENT)
+						if(evtype != EventType.Empty)
 						{
 							string parsedEvt = VideoSource.EnumToStr.TypeToString(evtype);
 							if((parsedEvt != "")&&(dbEvents.ContainsKey(s)))
@@ -245,7 +245,7 @@ namespace LogViewer
 								}
 							}
 
-							if(evtype == EventType._ALL_EVENTS)
+							if(evtype == EventType.All)
 							{
 								this.cbEVTYPE.SelectedItem = VideoSource.EnumToStr.TypeToString(evtype);
 							}
@@ -364,7 +364,7 @@ namespace LogViewer
 				EventType evtype=VideoSource.EnumToStr.StringToType(this.cbEVTYPE.Text);
 				// "%" makes LIKE match every EVNAME. Otherwise the enum name has no wildcards, so
 				// LIKE works as an exact match.
-				if (evtype==EventType._ALL_EVENTS)
+				if (evtype==EventType.All)
 				{
 					eventType="%";					
 				}
@@ -428,17 +428,18 @@ namespace LogViewer
 					// "Table" is the default name a data adapter gives the first table it fills.
 					bs.DataMember = "Table";
 				
-					LogView.DataSource = bs;
 					LogView.Columns["colEVDate"].DataPropertyName = "EVDATE";	
 				
 					LogView.Columns["colEVIPEVName"].DataPropertyName = "EVIPNAME";	
 
-					LogView.Columns["colEVType"].DataPropertyName = "EVTYPE";
+					LogView.Columns["colEVTYPE"].DataPropertyName = "EVTYPE";
 				
 					LogView.Columns["colEVDiscription"].DataPropertyName = "EVDISCRIPTION";
 				
 					// colEVID carries the raw EVNAME, which GetRowType parses for row colours.
 					LogView.Columns["colEVID"].DataPropertyName = "EVNAME";
+					// Bound after the names are set: Mono reads cell values only when the source is set.
+					LogView.DataSource = bs;
 					
 					this.dMan.TransactCommit();
 					this.btSearch.Enabled = true;
@@ -526,134 +527,134 @@ namespace LogViewer
 			{
 				// A row whose type cannot be parsed comes back as _ALL_EVENTS and falls to the
 				// default grey.
-				EventType EvType = EventType._ALL_EVENTS;
+				EventType EvType = EventType.All;
 
 				EvType = GetRowType(e.RowIndex);
 		
 				DataGridViewCellStyle dcs = c.Style;
 				switch (EvType)
 				{
-					case EventType.SYSTEM_EVENT:
+					case EventType.System:
 						dcs.BackColor = SystemColor;
 						c.Style = dcs;
 						return;
-					case EventType.USER_CONNECTED:
+					case EventType.CamConnection:
 						dcs.BackColor = ConnectionColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_ADDED:
+					case EventType.DeviceAddRemove:
 						dcs.BackColor = AddRemoveColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_SETTINGS_CHANGED:
+					case EventType.ChangeSettings:
 						dcs.BackColor = ChangeSettingsColor;
 						c.Style = dcs;
 						return;
-					case EventType.MOTION:
+					case EventType.CamMotionAlarm:
 						dcs.BackColor = MotionColor;
 						c.Style = dcs;
 						return;
-					case EventType.SENSOR:
+					case EventType.CamSensorAlarm:
 						dcs.BackColor = SensorColor;
 						c.Style = dcs;
 						return;
-					case EventType.ADVANCED_MOTION:
+					case EventType.CamAdvancedMotionAlarm:
 						dcs.BackColor = AdvancedMotionColor;
 						c.Style = dcs;
 						return;
-					case EventType.REGION_ENTRANCE: 
+					case EventType.CamRegionEntranceAlarm: 
 						dcs.BackColor = RegionEntranceColor;
 						c.Style = dcs;
 						return;
-					case EventType.REGION_EXITING:
+					case EventType.CamRegionExitAlarm:
 						dcs.BackColor = RegionExitColor;
 						c.Style = dcs;
 						return;
-					case EventType.TAMPER_DETECTION:
+					case EventType.CamTamperAlarm:
 						dcs.BackColor = TamperColor;
 						c.Style = dcs;
 						return;
-					case EventType.LINE_CROSSING:
+					case EventType.CamLineCrossingAlarm:
 						dcs.BackColor = LineCrossingColor;
 						c.Style = dcs;
 						return;
-					case EventType.LOITERING:
+					case EventType.CamLoiteringAlarm:
 						dcs.BackColor = LoiteringColor;
 						c.Style = dcs;
 						return;
-					case EventType.HUMAN:
+					case EventType.CamHumanAlarm:
 						dcs.BackColor = HumanColor;
 						c.Style = dcs;
 						return;
-					case EventType.PEOPLE_COUNTING:
-					case EventType.PEOPLE_IN_COUNT_POINT:
-					case EventType.PEOPLE_OUT_COUNT_POINT:
-					case EventType.QUEUE_SINGLE_PEOPLE_COUNT:
-					case EventType.QUEUE_DOUBLE_PEOPLE_COUNT:
+					case EventType.CamPeopleCounting:
+					case EventType.CamPeopleCountingInAlarm:
+					case EventType.CamPeopleCountingOutAlarm:
+					case EventType.CamPeopleCountingSumAlarm:
+					case EventType.CamPeopleCountingCapacityAlarm:
 						dcs.BackColor = PeopleCountingColor;
 						c.Style = dcs;
 						return;
-					case EventType.FACE_DETECT:				
+					case EventType.CamFaceAlarm:				
 						dcs.BackColor = FaceColor;
 						c.Style = dcs;
 						return;
-					case EventType.NO_FACE_MASK:
+					case EventType.CamNoFaceMaskAlarm:
 						dcs.BackColor = NoFaceMaskColor;
 						c.Style = dcs;
 						return;
-					case EventType.HIGH_TEMPERATURE:
+					case EventType.CamHighTemperatureAlarm:
 						dcs.BackColor = HighTemperatureColor;
 						c.Style = dcs;
 						return;
-					case EventType.VIDEO_LOSS:
+					case EventType.CamVideoLoss:
 						dcs.BackColor = VideoLossColor;
 						c.Style = dcs;
 						return;
-					case EventType.NETWORK_ERROR:
+					case EventType.CamNetworkErr:
 						dcs.BackColor = VideoLossColor;
 						c.Style = dcs;
 						return;
-					case EventType.USER_INTERFACE_EVENT:
+					case EventType.UserAction:
 						dcs.BackColor = UserActionColor;
 						c.Style = dcs;
 						return;
-					case EventType.TEST_EVENT:
+					case EventType.TestEvent:
 						dcs.BackColor = TestEventColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_ACCESS_EVENT:
+					case EventType.CamAuth:
 						dcs.BackColor = CamAuthColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_FIRMWARE_UPDATE_STARTED:
+					case EventType.CamFirmwareUpdateStart:
 						dcs.BackColor = CamFirmwareUpdateStartColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_FIRMWARE_UPDATE_FINISHED:
+					case EventType.CamFirmwareUpdateFinish:
 						dcs.BackColor = CamFirmwareUpdateFinishColor;
 						c.Style = dcs;
 						return;
-					case EventType.GROUP_FIRMWARE_UPDATE_STARTED:
+					case EventType.GroupFirmwareUpdateStart:
 						dcs.BackColor = GroupFirmwareUpdateStartColor;
 						c.Style = dcs;
 						return;
-					case EventType.GROUP_FIRMWARE_UPDATE_FINISHED:
+					case EventType.GroupFirmwareUpdateFinish:
 						dcs.BackColor = GroupFirmwareUpdateFinishColor;
 						c.Style = dcs;
 						return;
-					case EventType.TEMPLATE_LOADING_STARTED:
+					case EventType.TemplateLoadingStart:
 						dcs.BackColor = TemplateLoadingStartColor;
 						c.Style = dcs;
 						return;
-					case EventType.TEMPLATE_LOADING_FINISHED:
+					case EventType.TemplateLoadingFinish:
 						dcs.BackColor = TemplateLoadingFinishColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_SETTINGS_ARE_RESETTED:
+					case EventType.CamResetSettings:
 						dcs.BackColor = CamResetSettingsColor;
 						c.Style = dcs;
 						return;
-					case EventType.DEVICE_IS_REBOOTED:
+					case EventType.CamReboot:
 						dcs.BackColor = CamRebootColor;
 						c.Style = dcs;
 						return;
@@ -679,7 +680,7 @@ namespace LogViewer
 			}
 			catch 
 			{
-				type = EventType._ALL_EVENTS;
+				type = EventType.All;
 			}
 
 			return type;
@@ -697,65 +698,65 @@ namespace LogViewer
 			
 			switch (EvType)
 			{
-				case EventType.USER_CONNECTED:
+				case EventType.CamConnection:
 					return ConnectionColor;
-				case EventType.DEVICE_ADDED:
+				case EventType.DeviceAddRemove:
 					return AddRemoveColor;
-				case EventType.DEVICE_SETTINGS_CHANGED:
+				case EventType.ChangeSettings:
 					return ChangeSettingsColor;
-				case EventType.MOTION:
+				case EventType.CamMotionAlarm:
 					return MotionColor;
-				case EventType.NETWORK_ERROR:
+				case EventType.CamNetworkErr:
 					return NetworkErrColor;
-				case EventType.SENSOR:
+				case EventType.CamSensorAlarm:
 					return SensorColor;
-				case EventType.ADVANCED_MOTION:
+				case EventType.CamAdvancedMotionAlarm:
 					return AdvancedMotionColor;
-				case EventType.REGION_ENTRANCE: 
+				case EventType.CamRegionEntranceAlarm: 
 					return RegionEntranceColor;
-				case EventType.REGION_EXITING:
+				case EventType.CamRegionExitAlarm:
 					return RegionExitColor;
-				case EventType.TAMPER_DETECTION:
+				case EventType.CamTamperAlarm:
 					return TamperColor;
-				case EventType.LINE_CROSSING:
+				case EventType.CamLineCrossingAlarm:
 					return LineCrossingColor;
-				case EventType.LOITERING:
+				case EventType.CamLoiteringAlarm:
 					return LoiteringColor;
-				case EventType.HUMAN:
+				case EventType.CamHumanAlarm:
 					return HumanColor;
-				case EventType.PEOPLE_COUNTING:
-				case EventType.PEOPLE_IN_COUNT_POINT:
-				case EventType.PEOPLE_OUT_COUNT_POINT:
-				case EventType.QUEUE_SINGLE_PEOPLE_COUNT:
-				case EventType.QUEUE_DOUBLE_PEOPLE_COUNT:
+				case EventType.CamPeopleCounting:
+				case EventType.CamPeopleCountingInAlarm:
+				case EventType.CamPeopleCountingOutAlarm:
+				case EventType.CamPeopleCountingSumAlarm:
+				case EventType.CamPeopleCountingCapacityAlarm:
 					return PeopleCountingColor;
-				case EventType.FACE_DETECT:				
+				case EventType.CamFaceAlarm:				
 					return FaceColor;
-				case EventType.NO_FACE_MASK:
+				case EventType.CamNoFaceMaskAlarm:
 					return NoFaceMaskColor;
-				case EventType.HIGH_TEMPERATURE:
+				case EventType.CamHighTemperatureAlarm:
 					return HighTemperatureColor;
-				case EventType.SYSTEM_EVENT:
+				case EventType.System:
 					return SystemColor;
-				case EventType.TEST_EVENT:
+				case EventType.TestEvent:
 					return TestEventColor;
-				case EventType.DEVICE_ACCESS_EVENT:
+				case EventType.CamAuth:
 					return CamAuthColor;
-				case EventType.DEVICE_FIRMWARE_UPDATE_STARTED:
+				case EventType.CamFirmwareUpdateStart:
 					return CamFirmwareUpdateStartColor;
-				case EventType.DEVICE_FIRMWARE_UPDATE_FINISHED:
+				case EventType.CamFirmwareUpdateFinish:
 					return CamFirmwareUpdateFinishColor;
-				case EventType.GROUP_FIRMWARE_UPDATE_STARTED:
+				case EventType.GroupFirmwareUpdateStart:
 					return GroupFirmwareUpdateStartColor;
-				case EventType.GROUP_FIRMWARE_UPDATE_FINISHED:
+				case EventType.GroupFirmwareUpdateFinish:
 					return GroupFirmwareUpdateFinishColor;
-				case EventType.TEMPLATE_LOADING_STARTED:
+				case EventType.TemplateLoadingStart:
 					return TemplateLoadingStartColor;
-				case EventType.TEMPLATE_LOADING_FINISHED:
+				case EventType.TemplateLoadingFinish:
 					return TemplateLoadingFinishColor;
-				case EventType.DEVICE_SETTINGS_ARE_RESETTED:
+				case EventType.CamResetSettings:
 					return CamResetSettingsColor;
-				case EventType.DEVICE_IS_REBOOTED:
+				case EventType.CamReboot:
 					return CamRebootColor;
 				default:
 					return DefaultEventColor;
@@ -800,7 +801,7 @@ namespace LogViewer
 
 					report_base.SetCellValue("A5",this.LogView.Columns["colEVDate"].HeaderText);
 					report_base.SetCellValue("B5",this.LogView.Columns["colEVIPEVName"].HeaderText);
-					report_base.SetCellValue("C5",this.LogView.Columns["colEVType"].HeaderText);
+					report_base.SetCellValue("C5",this.LogView.Columns["colEVTYPE"].HeaderText);
 					report_base.SetCellValue("D5",this.LogView.Columns["colEVDiscription"].HeaderText);
 
 					// Row 5 holds the headers, so data starts at row 6.
@@ -814,7 +815,7 @@ namespace LogViewer
 						// The cast holds because colEVDate is bound to EVDATE.
 						report_base.SetCellValue("A"+ProgressExportRowCount.ToString(),((DateTime)(r.Cells["colEVDate"].Value)).ToString(DateTimeFormat));
 						report_base.SetCellValue("B"+ProgressExportRowCount.ToString(),r.Cells["colEVIPEVName"].Value.ToString());
-						report_base.SetCellValue("C"+ProgressExportRowCount.ToString(),r.Cells["colEVType"].Value.ToString());
+						report_base.SetCellValue("C"+ProgressExportRowCount.ToString(),r.Cells["colEVTYPE"].Value.ToString());
 						report_base.SetCellValue("D"+ProgressExportRowCount.ToString(),r.Cells["colEVDiscription"].Value.ToString());
 						report_base.SetCellBColor(GetRowColor(r.Index), "A"+ProgressExportRowCount.ToString()+":D"+ProgressExportRowCount.ToString());
 						ProgressExportRowCount++;

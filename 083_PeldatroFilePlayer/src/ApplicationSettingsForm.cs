@@ -363,10 +363,10 @@ namespace Peldatro.FilePlayer
                 else
                 {
                     // Values follow the designer column order: dir, dir_login, dir_pass,
-                    // auto_clear_type, free_space_limit. New folders get a once-a-day auto-clean
-                    // and a zero free-space limit.
+                    // auto_clear_type, free_space_limit. New folders get the days-kept auto-clean
+                    // with a zero limit, which leaves it off.
                     rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
-                        new object[] {f.FolderName, f.Username, f.Password, AutoCleanType.OnceADay, 0}
+                        new object[] {f.FolderName, f.Username, f.Password, AutoCleanType.savingDays, 0}
                         );
                     // The new row is appended, so it is the grid's last row.
                     rootFolderList.Rows[rootFolderList.Rows.Count - 1].Selected = true;

@@ -59,7 +59,7 @@ namespace Peldatro.FilePlayer
 		{
 			// Shortcuts come from a shared filter. The handler is removed again in FormClosing;
 			// the new delegate there matches this one by target and method.
-			MessageFilter.ShorticutPressedEvent +=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
+			PeldatroMessageFilter.ShorticutPressedEvent +=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
 		}
 
 		private void RootFolderForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -69,7 +69,7 @@ namespace Peldatro.FilePlayer
 			// reach this question.
 			if(isListChanged && (MessageBox.Show(Messages.ChangeSavingQuestion, Messages.ChangeSavingConfirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes))
 				this.DialogResult = DialogResult.Cancel;
-			MessageFilter.ShorticutPressedEvent -=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
+			PeldatroMessageFilter.ShorticutPressedEvent -=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace Peldatro.FilePlayer
 						return true;
 					}
 
-					case ShorticutKeys.Esc:
+					case ShorticutKeys.Escape:
 					{
 						ExitWithoutSaving();
 						return true;

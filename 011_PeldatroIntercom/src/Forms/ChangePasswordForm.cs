@@ -46,8 +46,8 @@ namespace Peldatro.Intercom.Forms
     /// </summary>
     public ChangePasswordForm(IntercomSettings curSet)
     {
-      Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.AppCulture;
-      Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.AppCulture;
+      Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
+      Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
 
       InitializeComponent();
 

@@ -26,7 +26,7 @@ namespace Peldatro.Intercom.Forms
 
     public CloseQuestionForm(IntercomForm parent = null)
     {
-      Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.AppCulture;
+      Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
 
       InitializeComponent();
 

@@ -487,6 +487,11 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             }
         }
 
+        /// <summary>
+        /// Флаг ключевого кадра (AVIIF_KEYFRAME).
+        /// </summary>
+        public const int iFrame = 0x10;
+
         public AVIINDEXENTRY(string id, int flags, int chunkOffset, int chunkLength)
         {
             this.id = id;
@@ -555,13 +560,13 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// Optimized version of filling
         public  void Fill(int contentLength, FrameType type, DateTime time, FrameStream frameStream, long streamPosition)
         {
-            if (isDisposed)
+            if ((bool)isDisposed)
             {
                 throw new ObjectDisposedException(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name);
             }
             lock (isDisposed)
             {
-                if (isDisposed)
+                if ((bool)isDisposed)
                 {
                     throw new ObjectDisposedException(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name);
                 }

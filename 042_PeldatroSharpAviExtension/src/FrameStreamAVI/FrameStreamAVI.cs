@@ -888,7 +888,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         private void AddAudioMetadataToFrame(SharpAviReaderAudioStream stream, AVIFrame frame)
         {
             frame.AudioCodecExtraData = stream.ExtraData;
-            frame.AudioFormat = stream.Format;
+            frame.EncodingType = stream.Format;
             frame.WaveFormat = stream.WaveFormat;
             // The bitrate in bits per second is average bytes per second times 8; for example,
             // 8000 B/s gives 64000.
@@ -1277,7 +1277,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     fileWriter = new AviFileWriter(dstFileName);
                     // Uses the fps as a whole number; for example, a Rate/Scale of 30000/1001
                     // gives 29.97, which is written as 29.
-                    fileWriter.AddVideoStream(info.Resolution.Width, info.Resolution.Height, info.VideoFormat.ToFourCC(), (int)info.Fps);
+                    fileWriter.AddVideoStream(info.Resolution.Width, info.Resolution.Height, info.VideoFormat.ToFOURCC(), (int)info.Fps);
                     if (info.AudioFormat != StreamFormat.NONE)
                         fileWriter.AddAudioStream(info.GetWaveFormat());
 

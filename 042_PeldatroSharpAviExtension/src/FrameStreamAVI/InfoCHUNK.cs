@@ -6,11 +6,9 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
     using System.Threading;
 
     using Peldatro.RecordFileStreamBase;
-    using Peldatro.SharpAviExtension.Resources;
 
     using log4net;
 
-    using RecordFileStreamBase.Resources;
 
     public class InfoCHUNK : ListCHUNK
     {

@@ -218,7 +218,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         /// <summary>
         /// LPCM audio has no key-frame flags, so every frame counts as a key frame.
         /// </summary>
-        public virtual Boolean IsCurrentFrameKey { get { return (Format == StreamFormat.PCM) ? true : (indexEntryPosition?.Entry != null) && (((indexEntryPosition.Entry.Flags) & Defines.AVIIF_KEYFRAME) == Defines.AVIIF_KEYFRAME); } }
+        public virtual Boolean IsCurrentFrameKey { get { return (Format == StreamFormat.PCM) ? true : (indexEntryPosition?.Entry != null) && (((indexEntryPosition.Entry.Flags) & AVIINDEXENTRY.iFrame) == AVIINDEXENTRY.iFrame); } }
 
         public DateTime StartTime
         {

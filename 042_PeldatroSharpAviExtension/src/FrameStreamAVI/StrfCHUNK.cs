@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Av = Peldatro.AudioVideoFormats;
+using Peldatro.AVIWrapper;
 
 namespace Peldatro.SharpAviExtension.FrameStreamAVI
 {

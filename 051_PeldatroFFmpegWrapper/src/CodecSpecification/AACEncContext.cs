@@ -2,7 +2,6 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
 {
     using System;
     using System.Runtime.InteropServices;
-    using FFmpeg52;
 
     /// <summary>
     /// Function pointers only: each IntPtr holds a native entry point, so calling one needs a

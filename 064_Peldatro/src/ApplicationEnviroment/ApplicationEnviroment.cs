@@ -590,7 +590,11 @@ namespace Peldatro.ApplicationEnviroment
             NumPad9_Down,
             Spacebar_Down,
             Spacebar_Up,
-            F1
+            F1,
+            Ins,
+            Del,
+            E,
+            Alt_X
         }
 
         /// <summary>

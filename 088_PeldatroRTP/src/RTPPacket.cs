@@ -1,4 +1,4 @@
-namespace Peldatro.RTSP {
+namespace Peldatro.RTP {
 	using System;
 	using System.Collections.Generic;
 	using System.Text;

@@ -11,7 +11,7 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Net;
 using Timer = System.Timers.Timer;
 
-namespace Peldatro.RTSP
+namespace Peldatro.RTP
 {
     /// <summary>
     /// Base participant: holds its own SSRC and, when an interval is set, a one-shot timer that

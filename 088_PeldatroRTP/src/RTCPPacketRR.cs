@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace Peldatro.RTSP
+namespace Peldatro.RTP
 {
     /// <summary>
     /// Receiver report: header, sender SSRC, then report blocks.

@@ -1,1 +1,0 @@
-namespace Peldatro.Net { public struct MacAddress { public MacAddress(byte[] b){} public static bool IsValid(byte[] b)=>true; public string ToString(string f)=>""; } }
