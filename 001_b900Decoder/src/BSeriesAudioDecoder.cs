@@ -4,7 +4,7 @@ using Peldatro.BSeries.CamSettings;
 using VideoSource;
 using System.Runtime.InteropServices;
 using Peldatro.FFmpegWrapper;
-using Peldatro.FFmpegWrapper.FFmpeg52;
+using static Peldatro.FFmpegWrapper.FFmpeg52;
 using log4net;
 using System.Threading;
 using System.Drawing.Imaging;

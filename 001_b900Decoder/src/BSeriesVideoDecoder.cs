@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Peldatro.FFmpegWrapper;
-using Peldatro.FFmpegWrapper.FFmpeg52;
+using static Peldatro.FFmpegWrapper.FFmpeg52;
 using Peldatro.BSeries.CamSettings;
 using VideoSource;
 using System.Runtime.InteropServices;
@@ -33,7 +33,7 @@ namespace b900Decoder
 
         private void InitDecoder(int encodeType, VideoResolution resolution, FFmpeg52.PixelFormat dstPixelFormat)
         {
-            if (dstPixelFormat == FFmpeg52.PixelFormat.NONE)
+            if (dstPixelFormat == FFmpeg52.PixelFormat.PIX_FMT_NONE)
             {
                 throw new UnrecognizedPixelFormatException(dstPixelFormat.ToString());
             }
@@ -221,7 +221,7 @@ namespace b900Decoder
         private int[] rgbFrameLinesize;
         private IntPtr avInfo_ptr = IntPtr.Zero; 
 
-        private FFmpeg52.PixelFormat dstPixelFormat = FFmpeg52.PixelFormat.NONE;
+        private FFmpeg52.PixelFormat dstPixelFormat = FFmpeg52.PixelFormat.PIX_FMT_NONE;
         private PixelFormat outBitmapPixelFormat = PixelFormat.Format24bppRgb;
         #endregion
 

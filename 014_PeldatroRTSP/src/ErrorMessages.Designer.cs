@@ -183,6 +183,15 @@ namespace Peldatro.RTSP {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на Invalid multicast settings in the {0} reply of {1}: {2}.
+        /// </summary>
+        internal static string InvalidMulticastSettingsException {
+            get {
+                return ResourceManager.GetString("InvalidMulticastSettingsException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Marker bit missing in RTP packet received. Marker is required to process frames..
         /// </summary>
         internal static string MarkerMissingException {
@@ -390,6 +399,15 @@ namespace Peldatro.RTSP {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на RTP packets with sequence numbers {0} are missing.
+        /// </summary>
+        internal static string SequenceNumberMissingException {
+            get {
+                return ResourceManager.GetString("SequenceNumberMissingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Server answer doesn&apos;t contain required data..
         /// </summary>
         internal static string ServerAnswerNotContainRequiredDataException {
@@ -467,6 +485,15 @@ namespace Peldatro.RTSP {
         internal static string UnknownAudioModeException {
             get {
                 return ResourceManager.GetString("UnknownAudioModeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на The RTSP server {0} answered with an unknown transport.
+        /// </summary>
+        internal static string UnknownTransportException {
+            get {
+                return ResourceManager.GetString("UnknownTransportException", resourceCulture);
             }
         }
         

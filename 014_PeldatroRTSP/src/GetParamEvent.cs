@@ -2,6 +2,9 @@ using System;
 
 namespace Peldatro.RTSP
 {
+    public delegate void GetParameterReceiveDelegate(object sender, GetParameterReceiveEventArgs args);
+    public delegate void GetParameterSendDelegate(object sender, GetParameterSendEventArgs args);
+
     /// <summary>
     /// Passed to GetParameterSend before each keep-alive; a non-empty Data set by the handler
     /// replaces the GET_PARAMETER body.

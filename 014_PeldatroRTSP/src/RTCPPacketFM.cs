@@ -1,4 +1,5 @@
 using System;
+using Peldatro.RTP;
 
 namespace Peldatro.RTSP
 {

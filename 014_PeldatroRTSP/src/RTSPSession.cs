@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using PELDATRO;
 using VideoSource;
 using System.Net;
 using System.Net.Sockets;
@@ -588,7 +587,7 @@ namespace Peldatro.RTSP
                     {
                         try
                         {
-                            answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                            answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                             // On "401 Unauthorized" the challenge is stored and the request is
                             // resent once with a new CSeq and an Authorization header. A second
                             // 401 is then rejected by the status check. The check needs an index
@@ -599,7 +598,7 @@ namespace Peldatro.RTSP
                                 cseq++;
                                 request = "OPTIONS " + sourceUri + " RTSP/1.0\r\nCSeq: " + cseq + "\r\n" + GetAuthorizationHead("OPTIONS") + userAgent + "\r\n\r\n";
 
-                                answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                                answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                             }
                             if (!string.IsNullOrEmpty(answer))
                             {
@@ -627,14 +626,14 @@ namespace Peldatro.RTSP
                     request = "DESCRIBE " + sourceUri + " RTSP/1.0\r\nCSeq: " + cseq + "\r\nAccept: application/sdp\r\n" + GetAuthorizationHead("DESCRIBE") + userAgent + "\r\n\r\n";
                     try
                     {
-                        answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                        answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                         if (!string.IsNullOrEmpty(answer) && answer.ToLower().IndexOf("401 unauthorized") > 0)
                         {
                             SelectWWWAuthenticateHead(answer);
                             cseq++;
                             request = "DESCRIBE " + sourceUri + " RTSP/1.0\r\nCSeq: " + cseq + "\r\nAccept: application/sdp\r\n" + GetAuthorizationHead("DESCRIBE") + userAgent + "\r\n\r\n";
 
-                            answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                            answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                         }
                         if (!string.IsNullOrEmpty(answer))
                         {
@@ -702,7 +701,7 @@ namespace Peldatro.RTSP
                             request = request + userAgent + "\r\n\r\n";                          
                             try
                             {
-                                answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                                answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                                 if (answer.Length > 0)
                                 {
                                     videoSetupSourceResponse = new RTSPServerAnswer(answer);
@@ -756,7 +755,7 @@ namespace Peldatro.RTSP
                                 
                                 try
                                 {
-                                    answer = GetSocket.SocketSendReceive(rtspSocket, request);
+                                    answer = GetSocket.SocketSendReceive(rtspSocket, request, true);
                                     if (answer.Length > 0)
                                     {
                                         this.audioSetupSourceResponse = new RTSPServerAnswer(answer);
@@ -938,7 +937,7 @@ namespace Peldatro.RTSP
                     string responseText = "";
                     try
                     {
-                        responseText = GetSocket.SocketSendReceive(rtspSocket, request);
+                        responseText = GetSocket.SocketSendReceive(rtspSocket, request, true);
                     }
                     catch (ThreadAbortException)
                     {
@@ -972,7 +971,7 @@ namespace Peldatro.RTSP
             string[] list = answer.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             string authHead = list.FirstOrDefault(s => s.ToLower().Contains("www-authenticate:"));
             if (!String.IsNullOrEmpty(authHead))
-                authParams = HttpAuthentication.ParseWWWAuthenticateHead(authHead);
+                authParams = Peldatro.Net.HttpAuthentication.ParseWWWAuthenticateHead(authHead);
             return authParams != null;
         }
 
@@ -983,7 +982,7 @@ namespace Peldatro.RTSP
         {
             if (authParams == null)
                 return "";
-            return HttpAuthentication.GetAuthorizationHead(authParams, sourceConString, sourceUri, method);
+            return Peldatro.Net.HttpAuthentication.GetAuthorizationHead(authParams, sourceConString, sourceUri, method);
         }
         #endregion
 

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using Peldatro.RTP;
 
 namespace Peldatro.RTSP
 {
@@ -15,26 +17,6 @@ namespace Peldatro.RTSP
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>Вычислять время видеокадра по Timestamp по умолчанию</summary>
         public static bool CalculateVideoFrameTimeByTimestampDefault = false;
-
-        /// <summary>Класс для сохранения событий добавления пакетов</summary>
-        public class RtpFrameReceiveEventArgs: EventArgs
-        {
-            /// <summary>Тип фрейма</summary>
-            public FrameType FrameType { get; private set; }
-
-            /// <summary>Временная метка всего фрейма</summary>
-            public uint Timestamp { get; private set; }
-
-            /// <summary>Размер фрейма</summary>
-            public int FrameSize { get; private set; }
-
-            public RtpFrameReceiveEventArgs(FrameType frameType, uint timestamp, int frameSize)
-            {
-                this.FrameType = frameType;
-                this.Timestamp = timestamp;
-                this.FrameSize = frameSize;
-            }
-        }
 
         /// <summary>
         /// Класс, отвечающий за сбор статистики для RTSP потока
@@ -513,17 +495,12 @@ namespace Peldatro.RTSP
 
         #region События очистка очередей кадров
 
-        /// <summary>
-        /// Метод обработки события
-        /// </summary>
-        public delegate void QueueClearedHandler(RTPFrame frameForRemove);
-
-        private QueueClearedHandler queueCleared;
+        private RTPStream.QueueClearedHandler queueCleared;
 
         /// <summary>
         /// Событие, генерируемое при очистке очередей кадров
         /// </summary>
-        public event QueueClearedHandler QueueCleared
+        public event RTPStream.QueueClearedHandler QueueCleared
         {
             // Removing before adding makes subscription idempotent: the same handler added twice
             // is invoked only once.
@@ -555,11 +532,6 @@ namespace Peldatro.RTSP
         #endregion
 
         #region События при добавлении пакетов или фреймов
-
-        /// <summary>
-        /// Метод обработки события
-        /// </summary>
-        public delegate void RtpFrameReceiveDelegate(object sender, RtpFrameReceiveEventArgs args);
 
         /// <summary>
         /// Событие, генерируемое при добавлении пакета или фрейма
@@ -1388,7 +1360,7 @@ namespace Peldatro.RTSP
                         switch (this.sessionVideoFormat)
                         {
                             case StreamFormat.H264:
-                                frame = new RTPFrame_H264(this.conString, this.sps_nal_unit_content, this.pps_nal_unit_content);
+                                frame = new RTPFrame_H264(this.conString);
                                 break;
                             case StreamFormat.H265:
                                 frame = new RTPFrame_H265(this.conString, this.sprop_max_don_diff);
@@ -1506,7 +1478,7 @@ namespace Peldatro.RTSP
                         this.lostVideoFrameCount++;
                         lock (result.FrameError)
                         {
-                            result.FrameError.Add(new MarkerMissingException(conString, result.Timestamp));
+                            result.FrameError.Add(new MarkerMissingException(conString, result.Timestamp, result.SSRC));
                         }
                         break;//если фрейм полный, то можно не смотреть дальше
                     }
@@ -1754,7 +1726,7 @@ namespace Peldatro.RTSP
                             {
                                 // The bitrate is read through the property so that it is fetched
                                 // lazily from the session when still zero.
-                                audioFrame = new RTPFrame_G726(this.conString, AudioBitrate);
+                                audioFrame = new RTPFrame_G726(this.conString, AudioBitrate, true);
                                 break;
                             }
                         case StreamFormat.AMR:

@@ -4,9 +4,6 @@ using System.Runtime.InteropServices;
 
 namespace Peldatro.RTSP
 {
-    public delegate void GetParameterReceiveDelegate(object sender, GetParameterReceiveEventArgs args);
-    public delegate void GetParameterSendDelegate(object sender, GetParameterSendEventArgs args);
-
     [StructLayout(LayoutKind.Sequential)]
     public struct MainHeader
     {

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Runtime.Serialization;
 using Peldatro.FFmpegWrapper;
 using DirectShowLib;
-using Peldatro.RTSP;
+using Peldatro.RTP;
 using Peldatro.WaveWrapper;
 using Peldatro.Net;
 using Peldatro.DirectShowFilterInterfaces;

@@ -1,6 +1,5 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.ExceptionHandling;
 using Peldatro.RecordFileStreamBase;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
 using Peldatro.FFmpegWrapper;
-using Peldatro.FFmpegWrapper.FFmpeg57;
+using static Peldatro.FFmpegWrapper.FFmpeg57;
 using Peldatro.RecordFileStreamBase;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;

@@ -13,7 +13,6 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.RecordFileStream.Properties;
-using Peldatro.ExceptionHandling;
 using VideoSource;
 using Peldatro.ApplicationEnviroment;
 

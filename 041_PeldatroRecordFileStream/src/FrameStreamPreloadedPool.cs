@@ -155,7 +155,7 @@ namespace Peldatro.RecordFileStream
             // Only errors whose chain contains TmpFileStreamOpenException mark the file as
             // corrupted. Every error is forwarded through the Error event either way.
             Predicate<Exception> isCorrupted = item => item is TmpFileStreamOpenException;
-            if(global::ExceptionExtensions.CheckInnerException(e.Error, isCorrupted))
+            if(global::GeneralExtensions.CheckInnerException(e.Error, isCorrupted))
             {
                 RegisterCorruptedSource(errorSource.FileFullName);
             }

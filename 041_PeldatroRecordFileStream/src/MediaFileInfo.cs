@@ -10,7 +10,6 @@ using VideoSource;
 
 using Peldatro.RecordFileStream;
 
-using OEMResources.Tools;
 using System.Data;
 using System.Reflection;
 

@@ -1,7 +1,8 @@
 using System;
 using System.IO;
 using System.Text;
-using DirectShowLib;
+using Peldatro.AudioVideoFormats;
+using Peldatro.AudioVideoFormats.MPEG4;
 using Peldatro.CameraStream;
 using VideoSource;
 
@@ -43,19 +44,19 @@ namespace Peldatro.RecordFileStream
                         switch (Format)
                         {
                             case StreamFormat.PCMA:
-                                waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_ALAW_FORMATTAG;
+                                waveFormatEx.wFormatTag = AudioFormatTag.WAVE_FORMAT_ALAW;
                                 break;
                             case StreamFormat.PCMU:
-                                waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_ULAW_FORMATTAG;
+                                waveFormatEx.wFormatTag = AudioFormatTag.WAVE_FORMAT_MULAW;
                                 break;
                             case StreamFormat.G726:
-                                waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_G726_FORMATTAG;
+                                waveFormatEx.wFormatTag = AudioFormatTag.WAVE_FORMAT_G726_ADPCM;
                                 break;
                             case StreamFormat.MP3:
-                                waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_MP3_FORMATTAG;
+                                waveFormatEx.wFormatTag = AudioFormatTag.WAVE_FORMAT_MPEG3;
                                 break;
                             case StreamFormat.AAC:
-                                waveFormatEx.wFormatTag = (short)DirectShowConstants.AUDIO_AAC_FORMATTAG;
+                                waveFormatEx.wFormatTag = AudioFormatTag.WAVE_FORMAT_AAC;
                                 break;
                         }
                     }
@@ -278,188 +279,6 @@ namespace Peldatro.RecordFileStream
         #endregion
 
     }
-
-    public class MediaSampleDescription
-    {
-        protected int size;
-
-        public virtual int Size { get { return size; } }
-
-        protected short version;
-
-        protected short revision_version;
-
-        protected byte[] vendor = new byte[4];
-
-        protected MediaSampleDescriptionExtension mediaSampleDescriptionExtension;
-
-        public byte[] DecoderSpecificInfo
-        {
-            get
-            {
-                if (mediaSampleDescriptionExtension == null)
-                    return null;
-                return mediaSampleDescriptionExtension.DecoderSpecificInfo;
-            }
-            set
-            {
-                if (mediaSampleDescriptionExtension != null)
-                {
-                    size -= mediaSampleDescriptionExtension.Size;
-                    mediaSampleDescriptionExtension.DecoderSpecificInfo = value;
-                    size += mediaSampleDescriptionExtension.Size;
-                }
-            }
-        }
-
-        public int NalSizeFieldLength
-        {
-            get
-            {
-                if (mediaSampleDescriptionExtension == null)
-                    return 0;
-                if (mediaSampleDescriptionExtension is VideoSampleDescriptionAvcC)
-                {
-                    return (mediaSampleDescriptionExtension as VideoSampleDescriptionAvcC).NalSizeFieldLength;
-                }
-                return 0;
-            }
-        }
-
-        public uint Bitrate
-        {
-            get
-            {
-                if (mediaSampleDescriptionExtension == null)
-                    return 0;
-                return mediaSampleDescriptionExtension.Bitrate;
-            }
-            set
-            {
-                if (mediaSampleDescriptionExtension != null)
-                {
-                    mediaSampleDescriptionExtension.Bitrate = value;
-                }
-            }
-        }
-
-        public MediaSampleDescription(byte[] buffer, ref int offset)
-        {
-            version = (short)ByteController.ReadBytes(buffer, ref offset, 2);
-            revision_version = (short)ByteController.ReadBytes(buffer, ref offset, 2);
-            MP4Atom.ReadBlock(buffer, ref offset, vendor);
-        }
-
-        public MediaSampleDescription()
-        {
-            version = 0;
-            size = 2;
-            revision_version = 0;
-            size += 2;
-            size += vendor.Length;
-        }
-
-        public virtual byte[] ToByteArray()
-        {
-            byte[] buffer = new byte[vendor.Length + 4];
-            int offset = 0;
-            ByteController.WriteBytes(version, buffer, ref offset, 2);
-            ByteController.WriteBytes(revision_version, buffer, ref offset, 2);
-            Buffer.BlockCopy(vendor, 0, buffer, offset, vendor.Length);
-            offset += vendor.Length;
-
-            using (MemoryStream output = new MemoryStream())
-            {
-                output.Write(buffer, 0, buffer.Length);
-                return output.ToArray();
-            }
-        }
-    }
-
-    public class MediaSampleDescriptionExtension
-    {
-        protected uint size;
-
-        public int Size { get { return (int)size; } }
-
-        protected byte[] type = new byte[4];
-
-        public string ExtensionType { get { return Encoding.Default.GetString(type); } }
-
-        public virtual byte[] DecoderSpecificInfo { get { return null; } set { } }
-
-        public virtual uint Bitrate { get { return 0; } set { } }
-
-        public MediaSampleDescriptionExtension(uint size, byte[] type)
-        {
-            this.size = size;
-            Buffer.BlockCopy(type, 0, this.type, 0, this.type.Length);
-        }
-
-        public MediaSampleDescriptionExtension(string type)
-        {
-            size += 4;
-            this.type = Encoding.Default.GetBytes(type);
-            size += (uint)type.Length;
-        }
-
-        #region static methods
-
-        public static MediaSampleDescriptionExtension Parse(byte[] buffer, ref int offset)
-        {
-            MediaSampleDescriptionExtension sampleDescr = null;
-
-            uint size = (uint)ByteController.ReadBytes(buffer, ref offset, 4);
-            byte[] type = new byte[4];
-            MP4Atom.ReadBlock(buffer, ref offset, type);
-
-            switch (Encoding.Default.GetString(type))
-            {
-                case "esds":
-                    sampleDescr = new SampleDescriptionEsds(size, type, buffer, ref offset);
-                    break;
-                case "avcC":
-                case "avc1":
-                    sampleDescr = new VideoSampleDescriptionAvcC(size, type, buffer, ref offset);
-                    break;
-                case "wave":
-                    sampleDescr = new SampleDescriptionWave(size, type, buffer, ref offset);
-                    break;
-                case "frma":
-                    sampleDescr = new SampleDescriptionFrma(size, type, buffer, ref offset);
-                    break;
-                case "mp4a":
-                    sampleDescr = new SampleDescriptionMp4a(size, type, buffer, ref offset);
-                    break;
-                case "d263":
-                    sampleDescr = new SampleDescriptionH263SpecificBox(size, type, buffer, ref offset);
-                    break;
-                case "\0\0\0\0":
-                    sampleDescr = new SampleDescription0000(size, type, buffer, ref offset);
-                    break;
-            }
-
-            return sampleDescr;
-        }
-
-        #endregion
-
-        public virtual byte[] ToByteArray()
-        {
-            byte[] buffer = new byte[type.Length + 4];
-            int offset = 0;
-            ByteController.WriteBytes(size, buffer, ref offset, 4);
-            Buffer.BlockCopy(type, 0, buffer, offset, type.Length);
-            offset += type.Length;
-
-            using (MemoryStream output = new MemoryStream())
-            {
-                output.Write(buffer, 0, buffer.Length);
-                return output.ToArray();
-            }
-        }
-    }
-
 
     #endregion
 }

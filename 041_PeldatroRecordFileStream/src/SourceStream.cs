@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
-using Peldatro.ExceptionHandling;
 using Peldatro.FFmpegWrapper;
 using Peldatro.Net;
 using Peldatro.RecordFileStreamBase;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Peldatro.ExceptionHandling;
 using Peldatro.RecordStorage;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.ApplicationEnviroment;

@@ -3,6 +3,8 @@ using System.Linq;
 using System.IO;
 
 using VideoSource;
+using Peldatro.AudioVideoFormats;
+using Peldatro.AudioVideoFormats.MPEG4;
 
 namespace Peldatro.RecordFileStream
 {

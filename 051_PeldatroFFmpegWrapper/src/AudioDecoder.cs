@@ -5,7 +5,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using ComTypes = System.Runtime.InteropServices.ComTypes;
 using Peldatro.AudioVideoFormats;
 using System.Runtime.InteropServices;
-using DirectShowLib;
 using static Peldatro.FFmpegWrapper.FFmpeg52;
 
 
@@ -141,7 +140,7 @@ namespace Peldatro.FFmpegWrapper
 			try
 			{
 				waveFormat = new WaveFormatEx();
-				waveFormat.wFormatTag = (short) formatTag;
+				waveFormat.wFormatTag = (AudioFormatTag) formatTag;
 				waveFormat.nSamplesPerSec = samplesPerSec;
 				waveFormat.wBitsPerSample = (short) bitsPerSample;
 				waveFormat.nChannels = (short) channels;

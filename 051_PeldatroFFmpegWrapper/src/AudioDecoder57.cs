@@ -253,6 +253,22 @@ namespace Peldatro.FFmpegWrapper
                 return DecodeFrame((byte*)encodedDataPtr, encodedDataLength, out decodedDataLength);
             }
         }
+        public override int DecodeFrame(byte[] encodedData, int encodedDataLength, ref byte[] decodedData, int encodedDataOffset = 0)
+        {
+            unsafe
+            {
+                fixed (byte* data = encodedData)
+                    return DecodeFrame(data + encodedDataOffset, encodedDataLength, ref decodedData);
+            }
+        }
+        public override IntPtr DecodeFrame(byte[] encodedData, int encodedDataLength, out int decodedDataLength, int encodedDataOffset = 0)
+        {
+            unsafe
+            {
+                fixed (byte* data = encodedData)
+                    return DecodeFrame(data + encodedDataOffset, encodedDataLength, out decodedDataLength);
+            }
+        }
         private unsafe int DecodeFrame(byte* encodedData, int encodedDataLength, ref byte[] decodedData)
         {
             var decodedDataPtr = DecodeFrame(encodedData, encodedDataLength, out var decodedDataLength);
@@ -265,7 +281,7 @@ namespace Peldatro.FFmpegWrapper
 
                 fixed (byte* dataPtr = decodedData)
                 {
-                    ((IntPtr)dataPtr).memcpy(decodedDataPtr, decodedDataLength);
+                    ToolsClass.memcpy((IntPtr)dataPtr, decodedDataPtr, decodedDataLength);
                 }
             }
 

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using log4net;
 using Peldatro.AudioVideoFormats;
-using DirectShowLib;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Threading;
 using static Peldatro.FFmpegWrapper.FFmpeg52;
@@ -371,7 +370,7 @@ namespace Peldatro.FFmpegWrapper
           {
             // G.726 bits per sample come from the bit rate, for example 32000 / 8000 / 1 = 4; with
             // no bit rate set it defaults to 2.
-            int g726BitsPerSample = codecContext.bit_rate == 0 ? 2 : codecContext.bit_rate / codecContext.sample_rate / codecContext.channels;
+            int g726BitsPerSample = codecContext.bit_rate == 0 ? 2 : (int)(codecContext.bit_rate / codecContext.sample_rate / codecContext.channels);
             // G.711 always codes 8 bits per sample.
             codecContext.bits_per_coded_sample = codecContext.codec_id == CodecID.CODEC_ID_ADPCM_G726 ? g726BitsPerSample : 8;
           }
@@ -662,6 +661,8 @@ namespace Peldatro.FFmpegWrapper
       this.outChannels = outChannels;
       this.inSamplesPerSec = inSamplesPerSec;
       this.outSamplesPerSec = outSamplesPerSec;
+      this.inSampleFormat = inSampleFormat;
+      this.outSampleFormat = outSampleFormat;
 
       // 16 - kHigh in the FIR
       // 10 - log2 of the output polyphase count
@@ -767,6 +768,16 @@ namespace Peldatro.FFmpegWrapper
     private int outSamplesPerSec;
     private int inBitsPerSample;
     private int outBitsPerSample;
+    private AVSampleFormat inSampleFormat;
+    private AVSampleFormat outSampleFormat;
+
+    public int SrcChannels => inChannels;
+    public int DstChannels => outChannels;
+    public int SrcSampleRate => inSamplesPerSec;
+    public int DstSampleRate => outSamplesPerSec;
+    // FFmpeg52 and FFmpeg57 both carry the sample format values of the loaded FFmpeg.
+    public CommonSampleFormat SrcSampleFormat => ((FFmpeg57.AVSampleFormat)inSampleFormat).ToCommonSampleFormat();
+    public CommonSampleFormat DstSampleFormat => ((FFmpeg57.AVSampleFormat)outSampleFormat).ToCommonSampleFormat();
 
     protected bool isDisposed;
 

@@ -175,8 +175,8 @@ namespace Peldatro.FFmpegWrapper
                 CodecExtraData = extradata;
                 CoInitCodecContext(codecContext);
                 codecContext->channel_layout = (codecContext->channels == 1)
-                    ? (ulong)AV_CH_LAYOUT.AV_CH_LAYOUT_MONO
-                    : ((codecContext->channels == 2) ? (ulong)AV_CH_LAYOUT.AV_CH_LAYOUT_STEREO : 0);
+                    ? (ulong)AV_CH_LAYOUT._MONO
+                    : ((codecContext->channels == 2) ? (ulong)AV_CH_LAYOUT._STEREO : 0);
                 OpenCodec(codecId);
 
                 if (!codecContext->sample_fmt.In(AVSampleFormat.AV_SAMPLE_FMT_S16, AVSampleFormat.AV_SAMPLE_FMT_S16P))
@@ -441,6 +441,9 @@ namespace Peldatro.FFmpegWrapper
 
                 frame->DataAsArray = new byte*[] { (byte*)encoderInPtr };
                 frame->nb_samples = sampleCount;
+                frame->format = (int)codecContext->sample_fmt;
+                frame->sample_rate = codecContext->sample_rate;
+                frame->channels = codecContext->channels;
 
                 if (avcodec_send_frame(codecContext, frame) >= 0)
                 {

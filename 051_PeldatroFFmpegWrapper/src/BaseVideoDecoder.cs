@@ -4,10 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
-using ConnectionSettings;
 using static Peldatro.FFmpegWrapper.FFmpeg57;
 using VideoSource;
-using VideoSource.Interfaces;
 
 namespace Peldatro.FFmpegWrapper
 {

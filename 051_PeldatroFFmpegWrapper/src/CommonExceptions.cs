@@ -364,4 +364,66 @@ namespace Peldatro.FFmpegWrapper
         {
         }
     }
+
+    [Serializable]
+    public class AudioDecodingException : DifferentPublishException
+    {
+        public AudioDecodingException(FFmpeg52.CodecID codecId, int length, Exception inner)
+            : base(String.Format(ErrorMessages.AudioDecodingException, codecId, length), inner)
+        {
+            publishVariant = PublishVariants.OnlyToLog;
+        }
+
+        protected AudioDecodingException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    [Serializable]
+    public class ColorSpaceConvertingException : DifferentPublishException
+    {
+        public ColorSpaceConvertingException(CommonPixelFormat srcFormat, CommonPixelFormat dstFormat, Exception inner)
+            : base(String.Format(ErrorMessages.ColorSpaceConvertingException, srcFormat, dstFormat), inner)
+        {
+            publishVariant = PublishVariants.OnlyToLog;
+        }
+
+        public ColorSpaceConvertingException(FFmpeg52.PixelFormat srcFormat, FFmpeg52.PixelFormat dstFormat, int srcWidth, int srcHeight,
+            System.Drawing.Point areaLocation, System.Drawing.Size areaSize, int dstWidth, int dstHeight, int[] srcLinesize, int[] dstLinesize, Exception inner)
+            : base(String.Format(ErrorMessages.ColorSpaceConvertingExceptionEx, srcFormat, dstFormat, srcWidth, srcHeight, areaLocation, areaSize,
+                dstWidth, dstHeight, string.Join(",", srcLinesize ?? new int[0]), string.Join(",", dstLinesize ?? new int[0])), inner)
+        {
+            publishVariant = PublishVariants.OnlyToLog;
+        }
+
+        protected ColorSpaceConvertingException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    [Serializable]
+    public class ColorSpaceConverterDisposeException : DifferentPublishException
+    {
+        public ColorSpaceConverterDisposeException(Exception inner) : base(ErrorMessages.ColorSpaceConverterDisposeException, inner)
+        {
+            publishVariant = PublishVariants.OnlyToLog;
+        }
+
+        protected ColorSpaceConverterDisposeException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+
+    [Serializable]
+    public class DataSizeExceedsBufferSizeException : DifferentPublishException
+    {
+        public DataSizeExceedsBufferSizeException(int dataSize, int bufferSize)
+            : base(String.Format(ErrorMessages.DataSizeExceedsBufferSizeException, dataSize, bufferSize))
+        {
+        }
+
+        protected DataSizeExceedsBufferSizeException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
 }

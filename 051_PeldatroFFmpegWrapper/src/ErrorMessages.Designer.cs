@@ -490,5 +490,86 @@ namespace Peldatro.FFmpegWrapper {
                 return ResourceManager.GetString("VideoFrameDecodingExceptionEx", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error decoding audio {0}: {1} bytes of input..
+        /// </summary>
+        internal static string AudioDecodingException {
+            get {
+                return ResourceManager.GetString("AudioDecodingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error releasing the color space converter..
+        /// </summary>
+        internal static string ColorSpaceConverterDisposeException {
+            get {
+                return ResourceManager.GetString("ColorSpaceConverterDisposeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error converting a picture from {0} to {1}..
+        /// </summary>
+        internal static string ColorSpaceConvertingException {
+            get {
+                return ResourceManager.GetString("ColorSpaceConvertingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error converting a picture from {0} {2}x{3} (area {4}, {5}) to {1} {6}x{7} (line sizes {8} to {9})..
+        /// </summary>
+        internal static string ColorSpaceConvertingExceptionEx {
+            get {
+                return ResourceManager.GetString("ColorSpaceConvertingExceptionEx", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Data size {0} exceeds the buffer size {1}..
+        /// </summary>
+        internal static string DataSizeExceedsBufferSizeException {
+            get {
+                return ResourceManager.GetString("DataSizeExceedsBufferSizeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error setting a parameter of the format context..
+        /// </summary>
+        internal static string FormatContextParameterSetException {
+            get {
+                return ResourceManager.GetString("FormatContextParameterSetException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Timeout while guessing the output format for {0}..
+        /// </summary>
+        internal static string GuessFormatTimeoutException {
+            get {
+                return ResourceManager.GetString("GuessFormatTimeoutException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error loading the logo from {0}..
+        /// </summary>
+        internal static string LogoLoadException {
+            get {
+                return ResourceManager.GetString("LogoLoadException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Buffer of prepared RTP packets for {0}:{1} is full..
+        /// </summary>
+        internal static string PreparedRtpBufferOverflowException {
+            get {
+                return ResourceManager.GetString("PreparedRtpBufferOverflowException", resourceCulture);
+            }
+        }
     }
 }

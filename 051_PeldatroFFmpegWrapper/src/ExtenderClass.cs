@@ -1,5 +1,4 @@
 using Peldatro.AudioVideoFormats;
-using ExceptionHandling;
 using static Peldatro.FFmpegWrapper.FFmpeg57;
 
 namespace Peldatro.FFmpegWrapper
@@ -145,5 +144,11 @@ namespace Peldatro.FFmpegWrapper
 
                 _                                    =>    throw new EnumValueIsUnexpectedException<AVSampleFormat>(format)
             };
+
+        // FFmpeg52 carries the same values as FFmpeg57 (those of the loaded FFmpeg).
+        public static StreamFormat ToStreamFormat(this FFmpeg52.CodecID codecId) => ((AVCodecID)codecId).ToStreamFormat();
+        public static FFmpeg52.CodecID ToFFmpeg52CodecID(this StreamFormat format) => (FFmpeg52.CodecID)format.ToFFmpeg57CodecID();
+        public static CommonPixelFormat ToCommonPixelFormat(this FFmpeg52.PixelFormat format) => ((AVPixelFormat)format).ToCommonPixelFormat();
+        public static FFmpeg52.PixelFormat ToFFmpeg52PixelFormat(this CommonPixelFormat format) => (FFmpeg52.PixelFormat)format.ToFFmpeg57PixelFormat();
     }
 }

@@ -5,7 +5,6 @@ using Peldatro.CameraStream;
 using VideoSource;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Core;
-using Peldatro.ExceptionHandling;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;

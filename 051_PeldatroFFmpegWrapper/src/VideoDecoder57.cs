@@ -419,7 +419,7 @@ namespace Peldatro.FFmpegWrapper
 		}
 
 		/// <inheritdoc/>
-		public override unsafe nint DecodeFrameToPtr(nint encodedFramePtr, int encodedFrameLength, bool isKey, out int decodedFrameLength)
+		public override unsafe IntPtr DecodeFrameToPtr(IntPtr encodedFramePtr, int encodedFrameLength, bool isKey, out int decodedFrameLength)
 				=> DecodeFrameToPtr((byte*)(IntPtr)encodedFramePtr, encodedFrameLength, isKey, out decodedFrameLength);
 
 		[HandleProcessCorruptedStateExceptions]

@@ -6,7 +6,7 @@ using Peldatro.ApplicationEnviroment;
 using Peldatro.Camera;
 using Peldatro.DirectShowFilterInterfaces;
 using Peldatro.FFmpegWrapper;
-using Peldatro.RTSP;
+using Peldatro.RTP;
 using DirectShowLib;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Microsoft.DirectX.DirectSound;

@@ -186,7 +186,7 @@ namespace VideoSource
         /// <summary>
         /// Bytes per picture row of decoded video.
         /// </summary>
-        public int Stride
+        public virtual int Stride
         {
             get { return stride; }
             set { stride = value; }

@@ -49,6 +49,15 @@ namespace Peldatro.AudioVideoFormats
             UpdateRepresentation();
         }
 
+        public VideoResolution(System.Drawing.Size size) : this(size.Width, size.Height)
+        {
+        }
+
+        public static explicit operator System.Drawing.Size(VideoResolution resolution)
+        {
+            return new System.Drawing.Size(resolution.width, resolution.height);
+        }
+
         /// <param name="representation">"WxH", e.g. "1920x1080".</param>
         public VideoResolution(string representation)
         {

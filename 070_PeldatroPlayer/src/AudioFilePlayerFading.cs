@@ -55,7 +55,7 @@ namespace Peldatro.Player
 
         private void FadeOutSampleProvider_FadeStateChanged(object sender, FadeState e)
         {
-            if (e == FadeState.FullyFadedOut)
+            if (e == FadeState.Silence)
             {
                 // Stop takes the dispose lock, so it does nothing if the player is already
                 // disposed.

@@ -7,7 +7,6 @@ using System.Drawing.Text;
 using log4net;
 using VideoSource;
 using Peldatro.CameraStream;
-using VideoSource.FilterGraph;
 using Peldatro.VideoDisplay;
 using Peldatro.WaveWrapper;
 using Peldatro.ApplicationEnviroment;

@@ -469,7 +469,7 @@ namespace Peldatro.Player
                 }
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                     {
                         return;
                     }
@@ -515,7 +515,7 @@ namespace Peldatro.Player
             {
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                     {
                         return;
                     }
@@ -535,7 +535,7 @@ namespace Peldatro.Player
             {
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                     {
                         return;
                     }
@@ -554,7 +554,7 @@ namespace Peldatro.Player
             {
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                     {
                         return;
                     }
@@ -1655,7 +1655,7 @@ namespace Peldatro.Player
                                     if (videoDecoder != null)
                                     {
                                         framePtr = videoDecoder.DecodeFrameToPtr(incomingVideoFrame.ContentPtr,
-                                            frameSize, incomingVideoFrame.Type == FrameType.VideoI, ref lenDec);
+                                            frameSize, incomingVideoFrame.Type == FrameType.VideoI, out lenDec);
                                     }
                                 }
 

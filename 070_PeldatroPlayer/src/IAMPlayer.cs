@@ -1,17 +1,14 @@
 using Peldatro.ApplicationEnviroment;
 using Peldatro.AudioVideoFormats;
 using Peldatro.VideoDisplay;
-using PELDATRO.CameraStream;
 using log4net;
 using NAudio.Wave;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using VideoSource;
-using static VideoSource.VideoSourceApi;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Peldatro.Player.VideoLossDetection;
 using Peldatro.WaveWrapper;
 
 namespace Peldatro.Player

@@ -1,4 +1,5 @@
 using System;
+using XCtrls;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;

@@ -212,7 +212,7 @@ namespace VisualComponents
 		/// </summary>
 		private void upDownButtons_Paint(object sender, PaintEventArgs e)
 		{
-			if (type == NumericUpDownFixedType.Standard) return;
+			if (type == NumericUpDownFixedType.Standart) return;
 
 			int arrowSize;
 			// Each button takes half the client height, e.g. 20 px gives two 10 px buttons.

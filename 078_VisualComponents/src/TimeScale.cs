@@ -1,4 +1,3 @@
-using Peldatro.Support.CoreLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

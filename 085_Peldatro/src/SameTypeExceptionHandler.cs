@@ -17,6 +17,8 @@ namespace Peldatro
         private Exception collectedException;
         private int collectedExceptionTotal;
         private SameTypeExceptionHandlerFlags flags;
+        private TimeSpan republishInterval = TimeSpan.MaxValue;
+        private DateTime collectedTime;
 
         /// <summary>
         /// Публикует само исключение при первом улавливании и пишет в лог число его повторов.
@@ -25,6 +27,16 @@ namespace Peldatro
             : this(exception => exception, (message, total) => string.Format("Исключение \"{0}\" повторилось ещё {1} раз(а).", message, total))
         {
             this.flags = flags;
+        }
+
+        /// <summary>
+        /// As the constructor above; an exception of the collected type that comes more than
+        /// republishInterval after the published one starts a new series and is published again.
+        /// </summary>
+        public SameTypeExceptionHandler(SameTypeExceptionHandlerFlags flags, TimeSpan republishInterval)
+            : this(flags)
+        {
+            this.republishInterval = republishInterval;
         }
 
         /// <summary>
@@ -45,9 +57,10 @@ namespace Peldatro
         /// </summary>
         public void HandleException(Exception exception)
         {
-            // A new series starts on the first exception or when the type changes; an exception of
-            // the same type only increments the repeat counter.
-            if (collectedException == null || (collectedException != null && exception.GetType() != collectedException.GetType()))
+            // A new series starts on the first exception, when the type changes or after
+            // republishInterval; an exception of the same type only increments the repeat counter.
+            if (collectedException == null || (collectedException != null && exception.GetType() != collectedException.GetType())
+                || DateTime.Now - collectedTime > republishInterval)
             {
                 // Reset logs the repeats of the previous type before that type is replaced.
                 // Example: three IOExceptions followed by a TimeoutException publish the first
@@ -75,6 +88,7 @@ namespace Peldatro
                 // The first exception is stored even when nothing was published, so later
                 // same-type ones are still counted.
                 collectedException = exception;
+                collectedTime = DateTime.Now;
             }
             else
             {

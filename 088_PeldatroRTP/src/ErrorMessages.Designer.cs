@@ -120,6 +120,15 @@ namespace Peldatro.RTP {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Error ending send of RTCP packet (client -&gt; device/server: {0}).
+        /// </summary>
+        internal static string EndSendRTCPPacketException {
+            get {
+                return ResourceManager.GetString("EndSendRTCPPacketException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Error parsing RTP packet (FM field).
         /// </summary>
         internal static string FMPacketParseException {

@@ -20,7 +20,7 @@ namespace Peldatro.RTP
 
 		public RTPSender(IPEndPoint rtpClientEndpoint, IPEndPoint rtpServerEndpoint, int payloadType)
 		{
-			RtpParticipant = new RtpUdpParticipant(rtpClientEndpoint, rtpServerEndpoint, null);
+			RtpParticipant = new RtpUdpParticipant(rtpClientEndpoint, rtpServerEndpoint, null, null);
 			this.payloadType = payloadType;
 		}
 

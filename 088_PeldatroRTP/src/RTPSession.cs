@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using Peldatro.ExceptionHandling;
 
 namespace Peldatro.RTP
 {

@@ -6,9 +6,9 @@ using System.Threading;
 using System.Net.Sockets;
 using System.Timers;
 using Peldatro.ApplicationEnviroment;
-using Peldatro.DifferentSocketTypes;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Peldatro.Net;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Timer = System.Timers.Timer;
 
 namespace Peldatro.RTP
@@ -17,7 +17,7 @@ namespace Peldatro.RTP
     /// Base participant: holds its own SSRC and, when an interval is set, a one-shot timer that
     /// polls subscribed handlers for RTCP packets on each tick.
     /// </summary>
-    public class RtpParticipant : ICheckDisposable
+    public class RtpParticipant : CheckDisposable
     {
         protected bool receiveEnabled = false;
         protected List<uint> senderSsrcs = new List<uint>();
@@ -32,8 +32,10 @@ namespace Peldatro.RTP
         /// </summary>
         protected int rtcpSendInterval = 2500;
 
-        protected IPEndPoint rtpServer;
-        protected IPEndPoint rtcpServer;
+        public IPEndPoint RemoteRtpEndPoint { get; }
+        public IPEndPoint RemoteRtcpEndPoint { get; }
+
+        protected readonly ILogger logger;
 
         public string ID { get; set; }
 
@@ -87,16 +89,16 @@ namespace Peldatro.RTP
         /// </summary>
         public static int RtcpTimerElapsedCount = 0;
 
-        public RtpParticipant(IPEndPoint rtpServer, IPEndPoint rtcpServer, int rtcpSendInterval)
+        public RtpParticipant(IPEndPoint rtpServer, IPEndPoint rtcpServer, int rtcpSendInterval, ILogger logger)
         {
-            DisposeLockObject = new object();
             var rand = new Random();
             // Random.Next is never negative, so the SSRC always lies in 0..int.MaxValue-1 and its
             // top bit is never set.
             ssrc = (uint)rand.Next();
 
-            this.rtpServer = rtpServer;
-            this.rtcpServer = rtcpServer;
+            RemoteRtpEndPoint = rtpServer;
+            RemoteRtcpEndPoint = rtcpServer;
+            this.logger = logger ?? NullLogger.Instance;
 
             // With an interval of zero or less no timer is created, so RTCP is never sent for this
             // participant.
@@ -181,7 +183,7 @@ namespace Peldatro.RTP
                 {
                     // The handlers run on a timer thread-pool thread, so the application culture
                     // is applied before packets are formed.
-                    if (rtcpTimerHandlers != null && rtcpServer != null)
+                    if (rtcpTimerHandlers != null && RemoteRtcpEndPoint != null)
                     {
                         Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
 
@@ -213,7 +215,7 @@ namespace Peldatro.RTP
                                     }
                                     catch (Exception exc)
                                     {
-                                        ExceptionManager.Publish(new RTCPPacketSendException(rtcpServer, exc));
+                                        ExceptionManager.Publish(new RTCPPacketSendException(RemoteRtcpEndPoint, exc));
                                     }
                                 }
                             }
@@ -268,31 +270,14 @@ namespace Peldatro.RTP
 
 
 
-        public virtual void Dispose()
+        /// <summary>
+        /// CheckDisposable sets IsDisposed under DisposeLockObject before this runs, so a running
+        /// tick sees the flag before it tries to restart the timer.
+        /// </summary>
+        protected override void Dispose(bool disposing)
         {
-            if (IsDisposed)
-            {
-                return;
-            }
-            // Double-checked so that concurrent calls release resources only once, and a running
-            // tick sees the flag before it tries to restart the timer.
-            lock (DisposeLockObject)
-            {
-                if (IsDisposed)
-                {
-                    return;
-                }
-                IsDisposed = true;
-            }
             RtcpSendTimerDisabled();
             StopReceive();
 		}
-
-        public bool IsDisposed { get; private set; }
-        public object DisposeLockObject
-        {
-            get;
-            private set;
-        }
     }
 }

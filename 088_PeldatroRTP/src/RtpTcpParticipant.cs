@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Peldatro.ApplicationEnviroment;
-using Peldatro.ExceptionHandling;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Microsoft.Extensions.Logging;
 using System.Security.Authentication;

@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Peldatro.ExceptionHandling;
 using Peldatro.Log4net.Extensions;
 using Peldatro.Net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;

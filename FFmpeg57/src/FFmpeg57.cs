@@ -15,6 +15,7 @@ namespace Peldatro.FFmpegWrapper
         public const int AV_CODEC_FLAG_GLOBAL_HEADER = 1 << 22;
         public const int AV_CODEC_FLAG_QSCALE = 1 << 1;
         public const int AV_PKT_FLAG_KEY = 1;
+        public const int AVIO_FLAG_WRITE = 2;
 
         public enum AVCodecID
         {
@@ -45,7 +46,7 @@ namespace Peldatro.FFmpegWrapper
 
         public enum AVDiscard { AVDISCARD_ALL = 48 }
 
-        [Flags] public enum AVFmtFlags { AVFMT_GLOBALHEADER = 0x40 }
+        [Flags] public enum AVFmtFlags { AVFMT_NOFILE = 0x1, AVFMT_GLOBALHEADER = 0x40 }
 
         [Flags] public enum AVSeekFlags { AVSEEK_FLAG_BACKWARD = 1, AVSEEK_FLAG_ANY = 4 }
 
@@ -112,6 +113,8 @@ namespace Peldatro.FFmpegWrapper
             [FieldOffset(112)] public int nb_samples;
             [FieldOffset(116)] public int format;
             [FieldOffset(136)] public long pts;
+            [FieldOffset(208)] public int sample_rate;
+            [FieldOffset(380)] public int channels;
 
             /// <summary>The plane pointers data[0..7]; setting writes the given planes.</summary>
             public byte*[] DataAsArray
@@ -216,14 +219,6 @@ namespace Peldatro.FFmpegWrapper
             public int out_sample_rate => (int)Option("out_sample_rate");
             public AVSampleFormat in_sample_fmt => (AVSampleFormat)Option("in_sample_fmt");
             public AVSampleFormat out_sample_fmt => (AVSampleFormat)Option("out_sample_fmt");
-        }
-
-        /// <summary>libavformat's private RTP muxer context (rtpenc.h of 5.1), as priv_data of an "rtp" output.</summary>
-        [StructLayout(LayoutKind.Explicit)]
-        public struct RTPMuxContext
-        {
-            [FieldOffset(44)] public uint timestamp;
-            [FieldOffset(48)] public uint base_timestamp;
         }
 
         public static AVCodec* GetEncoder(AVCodecID id) => avcodec_find_encoder(id);

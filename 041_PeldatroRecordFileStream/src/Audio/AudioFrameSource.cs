@@ -97,7 +97,7 @@ namespace Peldatro.RecordFileStream.Audio
             }
         }
 
-        private void AudioFrameRecivedEventRaising(IntPtr audioFramePtr, int framelength, DirectShowLib.WaveFormatEx in_WaveFormat)
+        private void AudioFrameRecivedEventRaising(IntPtr audioFramePtr, int framelength, Peldatro.AudioVideoFormats.WaveFormatEx in_WaveFormat)
         {            
             var localRef = AudioFrameRecivedEvent;
             if (null == localRef)

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Peldatro.Browser;
 using Peldatro.Core;
-using PELDATRO;
 using VisualComponents.TabControlAdvanced;
 
 namespace VisualComponents.SettingsItems

@@ -35,7 +35,7 @@ namespace Peldatro.Intercom.Forms
             	
 	            InitializeComponent();
 	            Opacity = 0.8;
-	            BackgroundImage = Peldatro.Intercom.VisualComponents.Properties.Resources.CloseFormBG;
+	            BackgroundImage = VisualComponents.Properties.Resources.CloseFormBG;
                 this.BackgroundImageLayout = ImageLayout.Stretch;
 	
 	            Label label = new Label();
@@ -45,7 +45,7 @@ namespace Peldatro.Intercom.Forms
 	            label.TextAlign = ContentAlignment.MiddleCenter;
 	            label.Font = new Font("Segoe UI", 15F);
 	            label.BackColor = Color.Transparent;
-	            Image back = Peldatro.Intercom.VisualComponents.Properties.Resources.CloseFormBG;
+	            Image back = VisualComponents.Properties.Resources.CloseFormBG;
 	            label.Image = back;
 	
 	            label.Parent = this;

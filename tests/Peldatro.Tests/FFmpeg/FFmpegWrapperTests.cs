@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using Peldatro.AudioVideoFormats;
+using Peldatro.FFmpegWrapper;
+using Xunit;
+
+namespace Peldatro.Tests.FFmpeg
+{
+    public class FFmpegWrapperTests
+    {
+        // 10 frames of 320x240 H.264 (Annex B) from Debian's ffmpeg tool, split into access units.
+        private static List<(byte[] Data, bool IsKey)> EncodeTestStream()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".264");
+            var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg",
+                "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 10 -c:v libx264 -f h264 " + file)
+                { UseShellExecute = false });
+            ffmpeg.WaitForExit();
+            byte[] stream = File.ReadAllBytes(file);
+            File.Delete(file);
+
+            var frames = new List<(byte[], bool)>();
+            int unitStart = 0, nal = 0;
+            bool key = false;
+            for (int i = 0; i + 3 <= stream.Length; i++)
+            {
+                if (stream[i] != 0 || stream[i + 1] != 0 || stream[i + 2] != 1) continue;
+                int start = i > 0 && stream[i - 1] == 0 ? i - 1 : i;
+                if (nal == 1 || nal == 5)   // the previous NAL unit was the picture's slice: the access unit ends here
+                {
+                    frames.Add((Slice(stream, unitStart, start), key));
+                    unitStart = start;
+                    key = false;
+                }
+                nal = stream[i + 3] & 0x1f;
+                key |= nal == 5;
+                i += 2;
+            }
+            frames.Add((Slice(stream, unitStart, stream.Length), key));
+            return frames;
+        }
+
+        private static byte[] Slice(byte[] a, int from, int to)
+        {
+            var r = new byte[to - from];
+            Array.Copy(a, from, r, 0, r.Length);
+            return r;
+        }
+
+        // Live view (070 GroundPlayer): each camera frame goes through VideoDecoder57 to the display's BGRA picture.
+        [Fact]
+        public void VideoDecoder57_H264ToBgra_GivesFullSizeFrames()
+        {
+            var frames = EncodeTestStream();
+            Assert.Equal(10, frames.Count);
+            Assert.True(frames[0].IsKey);
+
+            int decoded = 0;
+            using (var decoder = new VideoDecoder57(StreamFormat.H264, 320, 240, CommonPixelFormat.BGRA32))
+            {
+                foreach (var (data, isKey) in frames)
+                {
+                    IntPtr ptr = Marshal.AllocHGlobal(data.Length);
+                    Marshal.Copy(data, 0, ptr, data.Length);
+                    IntPtr picture = decoder.DecodeFrameToPtr(ptr, data.Length, isKey, out int length);
+                    if (picture != IntPtr.Zero)
+                    {
+                        decoded++;
+                        Assert.Equal(320, decoder.DstWidth);
+                        Assert.Equal(240, decoder.DstHeight);
+                        Assert.True(decoder.Dst_Stride >= 320 * 4);
+                        Assert.Equal(decoder.Dst_Stride * 240, length);
+                    }
+                    Marshal.FreeHGlobal(ptr);
+                }
+            }
+            Assert.True(decoded >= 5, decoded + " frames decoded");
+        }
+
+        // Intercom preview (011 PreviewFactory): the 0.5-era VideoDecoder over the FFmpeg52 calls, converting to 32-bit RGB.
+        [Fact]
+        public void VideoDecoder_H264ToRgb_GivesFullSizeFrames()
+        {
+            int decoded = 0;
+            using (var decoder = new VideoDecoder(StreamFormat.H264.ToFFmpeg52CodecID(), 320, 240, true))
+            {
+                foreach (var (data, isKey) in EncodeTestStream())
+                {
+                    IntPtr picture = decoder.DecodeFrameToPtr(data, data.Length, isKey, out int length);
+                    if (picture != IntPtr.Zero)
+                    {
+                        decoded++;
+                        Assert.Equal(320 * 4 * 240, length);
+                    }
+                }
+            }
+            Assert.True(decoded >= 5, decoded + " frames decoded");
+        }
+
+        // Intercom recording (011 IntercomAudioPrepair.Save): G.711 A-law frames written by FFmpegFileWriter become a PCM WAV file.
+        [Fact]
+        public void FFmpegFileWriter_ALawToWav_WritesDecodedSamples()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".wav");
+            var parameters = new AudioVideoParameters(StreamFormat.NONE, 0, 0, StreamFormat.PCMA, 1, 8000, 64000) { audioBitsPerSample = 8 };
+            using (var writer = new FFmpegFileWriter(file, parameters))
+            {
+                for (int i = 0; i < 10; i++)   // 10 x 20 ms of A-law 0xD5, the code of the smallest positive sample (+8)
+                {
+                    byte[] alaw = new byte[160];
+                    for (int j = 0; j < alaw.Length; j++) alaw[j] = 0xD5;
+                    writer.WriteAudioFrame(new Peldatro.CameraStream.StreamFrame(alaw, alaw.Length, FrameType.Audio, (uint)(i * 160)));
+                }
+                writer.CloseFile();
+            }
+            byte[] wav = File.ReadAllBytes(file);
+            File.Delete(file);
+
+            string text = System.Text.Encoding.ASCII.GetString(wav);
+            int data = text.IndexOf("data") + 8;
+            Assert.StartsWith("RIFF", text);
+            Assert.Equal(1600 * 2, BitConverter.ToInt32(wav, data - 4));
+            Assert.Equal(8, BitConverter.ToInt16(wav, data));
+        }
+
+        // Intercom remote record (011 RemoteRecord.GetAudioDecoder): the 0.5-era AudioDecoder over the FFmpeg52 calls gives 16-bit samples.
+        [Fact]
+        public void AudioDecoder_MuLaw_GivesSigned16BitSamples()
+        {
+            var waveFormat = new WaveFormatEx { nChannels = 1, nSamplesPerSec = 8000, wBitsPerSample = 8 };
+            using (var decoder = new AudioDecoder(StreamFormat.PCMU.ToFFmpeg52CodecID(), waveFormat, 64000, null))
+            {
+                byte[] pcm = new byte[1];
+                int length = decoder.DecodeFrame(new byte[] { 0x00, 0x80, 0xFF, 0x7F }, 4, ref pcm);   // mu-law extremes and zeros
+
+                Assert.Equal(8, length);
+                Assert.Equal(new short[] { -32124, 32124, 0, 0 }, new[] { BitConverter.ToInt16(pcm, 0), BitConverter.ToInt16(pcm, 2), BitConverter.ToInt16(pcm, 4), BitConverter.ToInt16(pcm, 6) });
+            }
+        }
+    }
+}

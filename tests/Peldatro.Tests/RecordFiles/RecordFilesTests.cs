@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Peldatro.AudioVideoFormats;
+using Peldatro.AVIWrapper;
+using Peldatro.Dravinia;
+using Peldatro.Dravinia.FrameStreamDRAVINIA;
+using Peldatro.RecordFileStreamBase;
+using Peldatro.SharpAviExtension;
+using Peldatro.SharpAviExtension.FrameStreamAVI;
+using Xunit;
+using Base = Peldatro.RecordFileStreamBase;
+
+namespace Peldatro.Tests.RecordFiles
+{
+    public class RecordFilesTests : IDisposable
+    {
+        private static readonly DateTime Start = new DateTime(2024, 5, 6, 7, 8, 9);
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "recfiles-" + Guid.NewGuid().ToString("N"));
+
+        public RecordFilesTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private static byte[] Payload(int seed, int length)
+        {
+            return Enumerable.Range(0, length).Select(i => (byte)(seed * 31 + i * 7 + 1)).ToArray();
+        }
+
+        private static WaveFormatEx MuLaw8k()
+        {
+            return new WaveFormatEx(StreamFormat.PCMU) { nChannels = 1, nSamplesPerSec = 8000, wBitsPerSample = 8, nBlockAlign = 1, nAvgBytesPerSec = 8000 };
+        }
+
+        /// <summary>Reads every frame of one type: (type, time, content).</summary>
+        private static List<(FrameType type, DateTime time, byte[] data)> ReadAll(FrameStream stream, FrameType type)
+        {
+            var result = new List<(FrameType, DateTime, byte[])>();
+            using (RawFrame frame = stream.GetFrameBlank())
+            {
+                for (bool ok = stream.GetFirstFrame(frame, type); ok; ok = stream.GetNextFrame(frame, type))
+                {
+                    result.Add((frame.Type, frame.FrameTime, frame.Content.Take(frame.Length).ToArray()));
+                }
+            }
+            return result;
+        }
+
+        [Fact]
+        public void AviFileWriter_FramesReadBackThroughFrameStreamAVI()
+        {
+            string file = Path.Combine(dir, "cam.avi");
+            var video = Enumerable.Range(0, 6).Select(i => Payload(i, 101 + i * 10)).ToList();
+            var audio = Enumerable.Range(0, 3).Select(i => Payload(50 + i, 640)).ToList(); // 80 ms each, as long as the video
+            using (var writer = new AviFileWriter(file))
+            {
+                writer.AddVideoStream(320, 240, Formats.FOURCC_H264, 25);
+                Assert.Equal(0, writer.AddAudioStream(MuLaw8k()));
+                for (int i = 0; i < video.Count; i++)
+                {
+                    Assert.True(writer.WriteVideoFrame(video[i], video[i].Length, 0, i % 3 == 0, 0, Start.AddMilliseconds(40 * i)));
+                    if (i % 2 == 0)
+                        Assert.True(writer.WriteAudioFrame(audio[i / 2], audio[i / 2].Length, 0, 0, 0, Start.AddMilliseconds(40 * i)));
+                }
+                Assert.True(writer.CurrentFileSize > video.Sum(v => v.Length) + audio.Sum(a => a.Length));
+                writer.CloseFile();
+                Assert.Equal(Start.AddMilliseconds(200), writer.LastVideoFrameTime);
+            }
+
+            using (var stream = new FrameStreamAVI(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(StreamFormat.H264, stream.VideoFormat);
+                Assert.Equal(StreamFormat.PCMU, stream.AudioFormat);
+                Assert.Equal(new VideoResolution(320, 240), stream.Resolution);
+                Assert.Equal(25, stream.VideoFrameRate);
+
+                var frames = ReadAll(stream, FrameType.Video);
+                Assert.Equal(video, frames.Select(f => f.data));
+                Assert.Equal(new[] { FrameType.VideoI, FrameType.VideoP, FrameType.VideoP, FrameType.VideoI, FrameType.VideoP, FrameType.VideoP }, frames.Select(f => f.type).ToArray());
+                Assert.Equal(Enumerable.Range(0, 6).Select(i => Start.AddMilliseconds(40 * i)), frames.Select(f => f.time));
+                Assert.Equal(audio, ReadAll(stream, FrameType.Audio).Select(f => f.data));
+            }
+        }
+
+        [Fact]
+        public void AviFileManager_FileReadBackThroughFrameStreamAVI()
+        {
+            string file = Path.Combine(dir, "export.avi");
+            var video = Enumerable.Range(0, 3).Select(i => Payload(i, 64 + i)).ToList();
+            var manager = new AviFileManager(file, false);
+            AudioStream audio = manager.AddAudioStream(8000, 16, 1, 0);
+            VideoStream videoStream = manager.AddVideoStream(false, 10, 16 * 8 * 4, 16, 8, PixelFormat.Format32bppArgb, Formats.FOURCC_MJPG, -1);
+            foreach (byte[] v in video)
+            {
+                GCHandle pin = GCHandle.Alloc(v, GCHandleType.Pinned);
+                try { videoStream.AddFrame(pin.AddrOfPinnedObject(), v.Length, true); }
+                finally { pin.Free(); }
+                audio.AddFrame(new byte[1600], 1600);
+            }
+            Assert.Equal(2400, audio.CountSamples);
+            manager.Close();
+
+            using (var stream = new FrameStreamAVI(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(StreamFormat.MJPEG, stream.VideoFormat);
+                Assert.Equal(StreamFormat.PCM, stream.AudioFormat);
+                Assert.Equal(new VideoResolution(16, 8), stream.Resolution);
+                var frames = ReadAll(stream, FrameType.Video);
+                Assert.Equal(video, frames.Select(f => f.data));
+                Assert.Equal(Start.AddMilliseconds(200), frames.Last().time);
+                Assert.Equal(3, ReadAll(stream, FrameType.Audio).Count);
+            }
+        }
+
+        [Fact]
+        public void DraviniaFileWriter_FramesAndSubtitlesReadBackThroughFrameStreamDRAVINIA()
+        {
+            string file = Path.Combine(dir, "cam.dravinia");
+            var video = Enumerable.Range(0, 4).Select(i => Payload(i, 90 + i)).ToList();
+            byte[] sound = Payload(9, 160);
+            using (var writer = new DraviniaFileWriter(file))
+            {
+                writer.AddVideoStream(640, 480, Formats.FOURCC_H264, 25);
+                writer.AddAudioStream(MuLaw8k());
+                writer.AddSubtitleStream();
+                Assert.Equal(StreamFormat.PCMU, writer.GetAudioStreamFormat().wFormatTag.ToStreamFormat());
+                writer.WriteSubtitle(new object[] { "gate 1" });
+                for (int i = 0; i < video.Count; i++)
+                    writer.WriteVideoFrame(video[i], video[i].Length, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                writer.WriteAudioFrame(sound, sound.Length, 0, 0, 0, Start.AddMilliseconds(50));
+                writer.CloseFile();
+            }
+
+            using (var stream = new FrameStreamDRAVINIA(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(StreamFormat.H264, stream.VideoFormat);
+                Assert.Equal(new VideoResolution(640, 480), stream.Resolution);
+                Assert.Equal(4, stream.VideoFramesTotalCount);
+                Assert.Equal(1, stream.AudioFramesTotalCount);
+
+                var frames = ReadAll(stream, FrameType.Unknown);
+                Assert.Equal(new[] { video[0], video[1], sound, video[2], video[3] }, frames.Select(f => f.data));
+                Assert.Equal(new[] { FrameType.VideoI, FrameType.VideoP, FrameType.Audio, FrameType.VideoP, FrameType.VideoP }, frames.Select(f => f.type).ToArray());
+                Assert.Equal(Start.AddMilliseconds(120), frames.Last().time);
+
+                using (RawFrame frame = stream.GetFrameBlank())
+                {
+                    Assert.True(stream.GetFirstFrame(frame, FrameType.Video));
+                    Assert.Equal(new object[] { "gate 1" }, frame.TitleData);
+                }
+            }
+        }
+
+        [Fact]
+        public void DraviniaFileWriter_RejectsSecondAudioStreamAndUnknownStreams()
+        {
+            using (var writer = new DraviniaFileWriter(Path.Combine(dir, "bad.dravinia")))
+            {
+                writer.AddAudioStream(MuLaw8k());
+                var second = Assert.Throws<AddAudioStreamException>(() => writer.AddAudioStream(MuLaw8k()));
+                Assert.IsType<CheckAudioStreamIdException>(second.InnerException);
+                var video = Assert.Throws<Base.WriteVideoFrameException>(() => writer.WriteVideoFrame(new byte[4], 4, 0, true, 0, Start));
+                Assert.IsType<Base.CheckVideoStreamException>(video.InnerException);
+                Assert.Throws<Base.WriteAudioFrameException>(() => writer.WriteAudioFrame(new byte[4], 4, 0, 1, 0, Start));
+            }
+        }
+
+        [Fact]
+        public void FrameStreamFactory_PicksReaderPlugInByExtension()
+        {
+            string avi = Path.Combine(dir, "a.avi");
+            string dravinia = Path.Combine(dir, "d.dravinia");
+            File.WriteAllBytes(avi, new byte[0]);
+            File.WriteAllBytes(dravinia, new byte[0]);
+
+            using (FrameStream aviStream = FrameStreamFactory.CreateFrameStream(avi, Start, CultureInfo.InvariantCulture))
+            using (FrameStream draviniaStream = FrameStreamFactory.CreateFrameStream(dravinia, Start, CultureInfo.InvariantCulture))
+            {
+                Assert.IsType<FrameStreamAVI>(aviStream);
+                Assert.IsType<FrameStreamDRAVINIA>(draviniaStream);
+            }
+            Assert.Null(FrameStreamFactory.CreateFrameStream(Path.Combine(dir, "x.mkv"), Start, CultureInfo.InvariantCulture));
+        }
+    }
+}
