@@ -4,7 +4,6 @@ using Peldatro.BSeries.CamSettings;
 using VideoSource;
 using System.Runtime.InteropServices;
 using Peldatro.FFmpegWrapper;
-using static Peldatro.FFmpegWrapper.FFmpeg52;
 using log4net;
 using System.Threading;
 using System.Drawing.Imaging;
@@ -39,16 +38,16 @@ namespace b900Decoder
             nativeDecoder = new Decoder(0);
         }
 
-       public override int DecodeFrame(byte[] encodeSamples, int encodeSamplesLength, ref byte[] buffer)
+       public override int DecodeFrame(byte[] encodeSamples, int encodeSamplesLength, ref byte[] buffer, int encodedDataOffset = 0)
        {
             int decodedLength = 0;
 
-            if (!isDisposed)
+            if (!IsDisposed)
 	        {
-                lock (isDisposed)
+                lock (DisposeLockObject)
 	            {
 
-                    if (!isDisposed)
+                    if (!IsDisposed)
                     {
                         // The unmanaged input buffer only grows. It is reallocated when a packet
                         // exceeds the current capacity and reused for smaller ones.
@@ -64,7 +63,7 @@ namespace b900Decoder
                             inBufferMaxLength = encodeSamplesLength;
                         }
 
-                        Marshal.Copy(encodeSamples, 0, inBufferPtr, encodeSamplesLength);
+                        Marshal.Copy(encodeSamples, encodedDataOffset, inBufferPtr, encodeSamplesLength);
                         decodedLength = this.DecodeFrame(inBufferPtr, encodeSamplesLength, ref buffer);
                     }
                 }
@@ -79,8 +78,8 @@ namespace b900Decoder
 
             try
             {
-                Monitor.Enter(isDisposed);
-                if (!isDisposed)
+                Monitor.Enter(DisposeLockObject);
+                if (!IsDisposed)
                 {
                     try
                     {
@@ -108,7 +107,7 @@ namespace b900Decoder
             }
             finally
             {
-                Monitor.Exit(isDisposed);
+                Monitor.Exit(DisposeLockObject);
             }
 
             return outBufferLength;
@@ -119,12 +118,12 @@ namespace b900Decoder
            outBufferLength = 0;
            IntPtr decodedAudioFramePtr = IntPtr.Zero;
 
-            if (!isDisposed)
+            if (!IsDisposed)
 	        {
-                lock (isDisposed)
+                lock (DisposeLockObject)
 	            {
 
-                    if (!isDisposed)
+                    if (!IsDisposed)
                     {
                         try
                         {
@@ -143,11 +142,11 @@ namespace b900Decoder
            return decodedAudioFramePtr;
         }
 
-       public override void Dispose()
+       protected override void Dispose(bool disposing)
        {
            // The base class is disposed first, which sets isDisposed, so decode calls stop before
            // the native decoder and the info block are freed.
-           base.Dispose();
+           base.Dispose(disposing);
 
            if (nativeDecoder != null)
            {

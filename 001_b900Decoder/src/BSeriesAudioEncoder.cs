@@ -43,7 +43,7 @@ namespace b900Decoder
 			// empty result instead of touching freed memory.
 			lock (isDisposed)
 			{
-				if (isDisposed)
+				if ((bool)isDisposed)
 				{
 					return 0;
 				}
@@ -113,8 +113,7 @@ namespace b900Decoder
 									Buffer.BlockCopy(subframeHeader, 0, encodedBuffer, encodedBufferOffset, subframeHeader.Length);
 									encodedBufferOffset += subframeHeader.Length;
 
-									// ToInt32 limits the pointer arithmetic to 32-bit addresses.
-									Marshal.Copy(new IntPtr(encodedBufferPtr.ToInt32() + encodedBufferPtrOffset), encodedBuffer, encodedBufferOffset, SubframeSize);
+									Marshal.Copy(new IntPtr(encodedBufferPtr.ToInt64() + encodedBufferPtrOffset), encodedBuffer, encodedBufferOffset, SubframeSize);
 
 									encodedBufferPtrOffset += SubframeSize;
 									encodedBufferOffset += SubframeSize;
@@ -165,7 +164,7 @@ namespace b900Decoder
 
 			lock (isDisposed)
 			{
-				if (isDisposed)
+				if ((bool)isDisposed)
 				{
 					return IntPtr.Zero;
 				}

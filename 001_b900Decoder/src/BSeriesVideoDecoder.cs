@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Peldatro.FFmpegWrapper;
-using static Peldatro.FFmpegWrapper.FFmpeg52;
+using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.CamSettings;
 using VideoSource;
 using System.Runtime.InteropServices;
@@ -24,7 +24,7 @@ namespace b900Decoder
         public BSeriesVideoDecoder(int encodeType, VideoResolution resolution, PixelFormat outBitmapPixelFormat)
         {
             this.outBitmapPixelFormat = outBitmapPixelFormat;
-            this.InitDecoder(encodeType, resolution, FFmpeg52.PixelFormat.PIX_FMT_BGR24);
+            this.InitDecoder(encodeType, resolution, outBitmapPixelFormat == PixelFormat.Format32bppRgb ? FFmpeg52.PixelFormat.PIX_FMT_RGB32 : FFmpeg52.PixelFormat.PIX_FMT_BGR24);
         }
 
         #endregion
@@ -103,7 +103,7 @@ namespace b900Decoder
 
             // The disposal check is repeated under the lock because Dispose may run between the
             // first check and taking the lock.
-            lock (this.DisposeLockObject())
+            lock (this.DisposeLockObject)
             {
                 if (this.IsDisposed)
                 {
@@ -240,7 +240,7 @@ namespace b900Decoder
                 return IntPtr.Zero;
             }
 
-            lock (this.DisposeLockObject())
+            lock (this.DisposeLockObject)
             {
 			    if (this.IsDisposed)
                 {
@@ -307,7 +307,7 @@ namespace b900Decoder
                 return IntPtr.Zero;
             }
 
-            lock (this.DisposeLockObject())
+            lock (this.DisposeLockObject)
             {
                 if (this.IsDisposed)
                 {
@@ -336,15 +336,15 @@ namespace b900Decoder
                                 // YUV420P layout in one block: the Y plane is Width*Height bytes,
                                 // then U, then V, each a quarter of Y. For 704x576, Y is 405504
                                 // bytes, U starts at 405504 and V at 405504*5/4 = 506880.
-                                this.capturedFrame[1] = new IntPtr(this.capturedFrame[0].ToInt32() + this.resolution.Width * this.resolution.Height);
-                                this.capturedFrame[2] = new IntPtr(this.capturedFrame[0].ToInt32() + this.resolution.Width * this.resolution.Height * 5 / 4);
+                                this.capturedFrame[1] = new IntPtr(this.capturedFrame[0].ToInt64() + this.resolution.Width * this.resolution.Height);
+                                this.capturedFrame[2] = new IntPtr(this.capturedFrame[0].ToInt64() + this.resolution.Width * this.resolution.Height * 5 / 4);
                                 decodedFramePtr = this.capturedFrame[0];
                             }
                             else
                             {
                                 this.capturedFrame[0] = decodedFramePtr;
-                                this.capturedFrame[1] = new IntPtr(this.capturedFrame[0].ToInt32() + this.resolution.Width * this.resolution.Height);
-                                this.capturedFrame[2] = new IntPtr(this.capturedFrame[0].ToInt32() + this.resolution.Width * this.resolution.Height * 5 / 4);
+                                this.capturedFrame[1] = new IntPtr(this.capturedFrame[0].ToInt64() + this.resolution.Width * this.resolution.Height);
+                                this.capturedFrame[2] = new IntPtr(this.capturedFrame[0].ToInt64() + this.resolution.Width * this.resolution.Height * 5 / 4);
                             }
 
                             // Linesizes are Width, Width/2 and Width/2, so the sum times Height
@@ -381,7 +381,7 @@ namespace b900Decoder
                 return null;
             }
 
-            lock (this.DisposeLockObject())
+            lock (this.DisposeLockObject)
             {
                 if (!this.IsDisposed)
                 {
@@ -427,7 +427,7 @@ namespace b900Decoder
         private void ExtensionExecute(IntPtr ptrEncodeFrame)
         {
             _EXT_FRAME_VIDEO_HEAD frameExtVHead;
-            frameExtVHead = (_EXT_FRAME_VIDEO_HEAD)Marshal.PtrToStructure(new IntPtr(ptrEncodeFrame.ToInt32() + Marshal.SizeOf(typeof(HV_FRAME_HEAD))), typeof(_EXT_FRAME_VIDEO_HEAD));
+            frameExtVHead = (_EXT_FRAME_VIDEO_HEAD)Marshal.PtrToStructure(new IntPtr(ptrEncodeFrame.ToInt64() + Marshal.SizeOf(typeof(HV_FRAME_HEAD))), typeof(_EXT_FRAME_VIDEO_HEAD));
 
             if (frameExtVHead.CheckExtFlag())
             {
@@ -439,7 +439,7 @@ namespace b900Decoder
                 avInfo.nVideoEncodeType = frameExtVHead.szFrameInfo.nVideoEncodeType;
                 Marshal.StructureToPtr(avInfo, avInfo_ptr, true);
                 
-                switch (frameExtVHead.szFrameInfo.nVideoEncodeType)
+                switch ((uint)frameExtVHead.szFrameInfo.nVideoEncodeType)
                 {
                     case (uint)ENCODE_VIDEO_TYPE.MJPEG_CMP:
                         this.nativeVideoFormat = StreamFormat.MJPEG;

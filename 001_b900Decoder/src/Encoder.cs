@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using VideoCodec;
 
 namespace b900Decoder
 {

@@ -113,6 +113,12 @@ namespace Peldatro.RecordFileStreamBase {
             }
         }
 
+        public StreamFormat AudioFormat
+        {
+            get { return audioFormat; }
+            set { audioFormat = value; }
+        }
+
         public int VideoEncodeType
         {
             get {

@@ -48,7 +48,7 @@ public static class GeneralExtensions
     /// <summary>
     /// True when the exception itself or one of its inner exceptions matches.
     /// </summary>
-    public static bool CheckInnerException(this Exception exception, Func<Exception, bool> predicate)
+    public static bool CheckInnerException(this Exception exception, Predicate<Exception> predicate)
     {
         for (Exception ex = exception; ex != null; ex = ex.InnerException)
             if (predicate(ex))

@@ -36,7 +36,7 @@ namespace Peldatro.RecordFileStream
                 // serialized with this getter, with Fill and with Clone.
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                         return IntPtr.Zero;
 
                     if (bmp == null)
@@ -59,7 +59,7 @@ namespace Peldatro.RecordFileStream
             {
                 lock (isDisposed)
                 {
-                    if (isDisposed)
+                    if ((bool)isDisposed)
                         return 0;
 
                     // For a 24-bit 640x480 picture the stride is 1920 bytes, so the length is 1920
@@ -101,7 +101,7 @@ namespace Peldatro.RecordFileStream
         {
             lock (isDisposed)
             {
-                if (isDisposed)
+                if ((bool)isDisposed)
                     return;
 
                 // frameStream is dereferenced without a check, so it must not be null.
@@ -156,7 +156,7 @@ namespace Peldatro.RecordFileStream
         {
             lock (isDisposed)
             {
-                if (isDisposed)
+                if ((bool)isDisposed)
                     return null;
 
                 BmpFrame f = new BmpFrame();

@@ -269,6 +269,12 @@ namespace Peldatro.RecordFileStream {
             }
         }
         
+        internal static string UnexpectedESDescriptorException {
+            get {
+                return ResourceManager.GetString("UnexpectedESDescriptorException", resourceCulture);
+            }
+        }
+        
         internal static string UnknownContainerTypeException {
             get {
                 return ResourceManager.GetString("UnknownContainerTypeException", resourceCulture);

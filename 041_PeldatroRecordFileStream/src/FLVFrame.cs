@@ -454,7 +454,7 @@ namespace Peldatro.RecordFileStream
                             // reuse the stored record.
                             if (frameStream != null && frameStream.AVCDecoderConfigurationRecord == null)
                             {
-                                frameStream.AVCDecoderConfigurationRecord = new MPEG4.VideoSampleDescriptionAvcC(
+                                frameStream.AVCDecoderConfigurationRecord = new AudioVideoFormats.MPEG4.VideoSampleDescriptionAvcC(
                                     (uint)buffer.Length,
                                     new byte[] { 97, 118, 99, 67 },
                                     buffer,

@@ -325,7 +325,7 @@ namespace Peldatro.RecordFileStream
                             // starts at the form type.
                             using (MemoryStream input = new MemoryStream(resultBuffer, 8, (resultBuffer.Length - 8)))
                             {
-                                FrameStreamAVI.RiffCHUNK chunk = new FrameStreamAVI.RiffCHUNK("");
+                                SharpAviExtension.FrameStreamAVI.RiffCHUNK chunk = new SharpAviExtension.FrameStreamAVI.RiffCHUNK("");
                                 chunk.Parse(input, (int)input.Length);
 
                                 // Duration in seconds, e.g. 40000 µs per frame × 1500 frames /
@@ -413,7 +413,7 @@ namespace Peldatro.RecordFileStream
 
                     if (authParams != null)
                     {
-                        String authorization = HttpAuthentication.GetAuthorizationHeadValue(authParams, authParameters,
+                        String authorization = Net.HttpAuthentication.GetAuthorizationHeadValue(authParams, authParameters,
                             uri, this.httpRequest.Method);
                         this.httpRequest.Headers["Authorization"] = authorization;
                     }
@@ -435,7 +435,7 @@ namespace Peldatro.RecordFileStream
                         if (response.Headers.AllKeys.Contains(wwwAuthenticateHeadName))
                         {
                             Dictionary<String, String> newAuthParams =
-                                HttpAuthentication.ParseWWWAuthenticateHead(response.Headers[wwwAuthenticateHeadName]);
+                                Net.HttpAuthentication.ParseWWWAuthenticateHead(response.Headers[wwwAuthenticateHeadName]);
 
                             String schemeHeadName = "scheme";
 

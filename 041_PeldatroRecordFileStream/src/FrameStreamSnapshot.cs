@@ -123,7 +123,7 @@ namespace Peldatro.RecordFileStream
 
                         try
                         {
-                            if (ParseFileName(fileName, out conString, out deviceInfo, out time) && time != DateTime.MinValue)
+                            if (ParseFileName(fileName, ref conString, ref deviceInfo, ref time) && time != DateTime.MinValue)
                             {
                                 // When two names carry the same time, Add throws. The catch
                                 // swallows it, and because time is already set, that file is

@@ -379,7 +379,7 @@ namespace Peldatro.RecordFileStream
                     }
                     else
                     {
-                        int unitSamples = frame.ContentPtr != IntPtr.Zero ? Audio.UnitSamples(frame.AudioFormat, frame.Content, frame.Length, 0, frame.AudioCodecExtraData) : Audio.UnitSamples(frame.AudioFormat, frame.ContentPtr, frame.Length, frame.AudioCodecExtraData);
+                        int unitSamples = frame.ContentPtr != IntPtr.Zero ? AudioVideoFormats.Audio.UnitSamples(frame.AudioFormat, frame.Content, frame.Length, 0, frame.AudioCodecExtraData) : AudioVideoFormats.Audio.UnitSamples(frame.AudioFormat, frame.ContentPtr, frame.Length, frame.AudioCodecExtraData);
                         if (unitSamples <= 0)
                         {
                             try { log.WarnFormat("В потоке {0} не определено количество семплов в одном аудиофрейме (источник {1}, формат аудио {2}).", streamName, Path.GetFileName(frame.FileFullName), frame.AudioFormat); }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Peldatro.AudioVideoFormats;
+using Peldatro.RecordFileStreamBase;
 using System.IO;
 
 namespace Peldatro.RecordFileStream

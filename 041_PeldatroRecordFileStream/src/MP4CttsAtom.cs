@@ -2,6 +2,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4CttsAtom : MP4Atom
   {
+    public new const string Id = "ctts";
     private int number_of_entries;
     private System.Collections.Generic.List<composition_offset_table_row> composition_offset_table;
 

@@ -154,7 +154,7 @@ namespace Peldatro.RecordFileStream
 
             lock (isDisposed)
             {
-                if (isDisposed)
+                if ((bool)isDisposed)
                 {
                     return;
                 }
@@ -189,7 +189,7 @@ namespace Peldatro.RecordFileStream
         {
             lock (isDisposed)
             {
-                if (isDisposed)
+                if ((bool)isDisposed)
                 {
                     return null;
                 }

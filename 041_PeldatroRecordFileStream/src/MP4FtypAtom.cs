@@ -10,6 +10,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4FtypAtom : MP4Atom
     {
+        public new const string Id = "ftyp";
         uint minor_version;
         string[] compatible_brands;
         string major_brand = "";

@@ -2,6 +2,7 @@ namespace Peldatro.RecordFileStream
 {
     public class MP4MdatAtom : MP4Atom
     {
+        public new const string Id = "mdat";
         public MP4MdatAtom(string id, long size, long position) : base(id, size, position) { }
 
         /// <summary>

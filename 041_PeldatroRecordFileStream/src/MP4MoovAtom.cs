@@ -12,6 +12,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4MoovAtom : MP4Atom
     {
+        public new const string Id = "moov";
         MP4TrakAtom videoTrackAtom;
         MP4TrakAtom audioTrackAtom;
         MP4MvhdAtom mvhdAtom;

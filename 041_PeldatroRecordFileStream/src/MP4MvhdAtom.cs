@@ -10,6 +10,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4MvhdAtom : MP4Atom
     {
+        public new const string Id = "mvhd";
         uint creation_time;
         uint modification_time;
         int time_scale;

@@ -9,6 +9,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4StblAtom : MP4Atom
   {
+    public new const string Id = "stbl";
     private MP4StsdAtom stsdAtom;
     private MP4SttsAtom sttsAtom;
     private MP4StszAtom stszAtom;

@@ -6,6 +6,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4StscAtom : MP4Atom
   {
+    public new const string Id = "stsc";
     public class SampleToChunkTableRow
     {
       public int first_chunk;

@@ -8,6 +8,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4StsdAtom : MP4Atom
   {
+    public new const string Id = "stsd";
     private int number_of_entries;
     private List<SampleDescription> sampleDescriptions;
 

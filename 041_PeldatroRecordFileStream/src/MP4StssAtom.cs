@@ -5,6 +5,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4StssAtom : MP4Atom
   {
+    public new const string Id = "stss";
     private int number_of_entries;
     private List<int> sync_sample_table;
 

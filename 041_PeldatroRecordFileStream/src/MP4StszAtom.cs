@@ -5,6 +5,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4StszAtom : MP4Atom
   {
+    public new const string Id = "stsz";
     private int sample_size;
     private int number_of_entries;
     private List<int> sample_size_table;

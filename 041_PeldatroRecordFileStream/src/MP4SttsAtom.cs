@@ -6,6 +6,7 @@ namespace Peldatro.RecordFileStream
 {
   public class MP4SttsAtom : MP4Atom
   {
+    public new const string Id = "stts";
     public class TimeToSampleTableRow
     {
       public int count;

@@ -8,6 +8,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4TkhdAtom : MP4Atom
     {
+        public new const string Id = "tkhd";
         /// <summary>
         /// creation time is seconds since 1904-01-01
         /// </summary>

@@ -11,6 +11,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4TrakAtom : MP4Atom
     {
+        public new const string Id = "trak";
         MP4MdiaAtom mdiaAtom;
         MP4TkhdAtom tkhdAtom;
         MP4TrefAtom trefAtom;

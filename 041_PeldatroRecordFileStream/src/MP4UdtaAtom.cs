@@ -10,6 +10,7 @@ namespace Peldatro.RecordFileStream
     /// </summary>
     public class MP4UdtaAtom : MP4Atom
     {
+        public new const string Id = "udta";
         byte[] data;
 
         public MP4UdtaAtom(string id, long size, long position) : base(id, size, position) { }

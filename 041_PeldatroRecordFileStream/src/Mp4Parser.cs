@@ -9,6 +9,7 @@ namespace Peldatro.RecordFileStream
 	/// </summary>
 	public class MP4StcoAtom : MP4Atom
 	{
+		public new const string Id = "stco";
 		private int number_of_entries;
 		private List<int> chunk_offset_table;
 		
@@ -152,6 +153,7 @@ namespace Peldatro.RecordFileStream
 	/// </summary>
 	public class MP4Co64Atom : MP4Atom
 	{
+		public new const string Id = "co64";
 		private int number_of_entries;
 
 		/// <summary>
@@ -283,7 +285,8 @@ namespace Peldatro.RecordFileStream
 	/// </summary>
 	public class MP4IodsAtom : MP4Atom
 	{
-		private Peldatro.AudioVideoFormats.MPEG4.ObjectDescriptor objectDescriptor;
+		public new const string Id = "iods";
+		private ObjectDescriptor objectDescriptor;
 		private Peldatro.AudioVideoFormats.MPEG4.InitialObjectDescriptor initialObjectDescriptor;
 		
 		/// <summary>
@@ -316,14 +319,14 @@ namespace Peldatro.RecordFileStream
 			int descriptorType = buffer[offset];
 			switch(descriptorType)
 			{
-				case (int)Peldatro.AudioVideoFormats.MPEG4.DescriptorTypeEnum.ObjectDescriptorTag:
+				case (int)ISO_IEC_14496_1_DEscriptor_Tags.ObjectDescrTag:
 					// ObjectDescriptor
-					objectDescriptor = new Peldatro.AudioVideoFormats.MPEG4.ObjectDescriptor(buffer, ref offset);
+					objectDescriptor = new ObjectDescriptor(buffer, ref offset);
 					break;
 				// Both initial descriptor tags are parsed by the same InitialObjectDescriptor
 				// type.
-				case (int)Peldatro.AudioVideoFormats.MPEG4.DescriptorTypeEnum.InitialObjectDescriptorTag:
-				case (int)Peldatro.AudioVideoFormats.MPEG4.DescriptorTypeEnum.InitialESDescriptorTag:
+				case (int)ISO_IEC_14496_1_DEscriptor_Tags.InitialObjectDescrTag:
+				case (int)ISO_IEC_14496_1_DEscriptor_Tags.MP4_IOD_Tag:
 					// InitialObjectDescriptor, InitialESDescriptor
 					initialObjectDescriptor = new Peldatro.AudioVideoFormats.MPEG4.InitialObjectDescriptor(buffer, ref offset);
 					break;

@@ -374,24 +374,4 @@ namespace Peldatro.RecordFileStream
         {
         }
     }
-
-
-    [Serializable]
-    public class UnexpectedESDescriptorException : DifferentPublishException
-    {
-        /// <summary>
-        /// The tag fills {0} as a decimal int unless the table entry carries a format such as
-        /// {0:X2}.
-        /// </summary>
-        public UnexpectedESDescriptorException(int tagValue)
-            : base(string.Format(ErrorMessages.UnexpectedESDescriptorException, tagValue))
-        {
-            publishVariant = PublishVariants.Internal;
-        }
-
-        protected UnexpectedESDescriptorException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
-        {
-        }
-    }
 }

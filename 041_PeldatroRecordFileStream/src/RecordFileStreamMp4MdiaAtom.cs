@@ -11,6 +11,7 @@ namespace Peldatro.RecordFileStream
 
     public class MP4TrefAtom : MP4Atom
     {
+        public new const string Id = "tref";
         private MP4SyncAtom syncAtom;
 
        
@@ -103,6 +104,7 @@ namespace Peldatro.RecordFileStream
 
 	public class MP4SyncAtom : MP4TrrtBaseAtom
 	{
+		public new const string Id = "sync";
 		
         public MP4SyncAtom(string id, long size, long position)
 			: base(id, size, position)
@@ -223,6 +225,7 @@ namespace Peldatro.RecordFileStream
 {
     public class MP4MdiaAtom : MP4Atom
     {
+        public new const string Id = "mdia";
         private MP4MdhdAtom mdhdAtom;
         private MP4MinfAtom minfAtom;
         private MP4HdlrAtom hdlrAtom;
@@ -522,6 +525,7 @@ namespace Peldatro.RecordFileStream
 
     public class MP4MdhdAtom : MP4Atom
     {
+        public new const string Id = "mdhd";
         private uint creation_time;
         private uint modification_time;
         private int time_scale;
@@ -660,6 +664,7 @@ namespace Peldatro.RecordFileStream
     
     public class MP4HdlrAtom : MP4Atom
     {
+        public new const string Id = "hdlr";
         private byte[] component_type = new byte[4];
         private byte[] component_subtype = new byte[4];
         private byte[] component_manufacturer = new byte[4];
@@ -797,6 +802,7 @@ namespace Peldatro.RecordFileStream
 {	
 	public class MP4MinfAtom : MP4Atom
 	{
+		public new const string Id = "minf";
 		private MP4VmhdAtom vmhdAtom;
 		private MP4DinfAtom dinfAtom;
 		private MP4StblAtom stblAtom;
@@ -1022,6 +1028,7 @@ namespace Peldatro.RecordFileStream
 	
 	public class MP4VmhdAtom : MP4Atom
 	{
+		public new const string Id = "vmhd";
 		private short graphics_mode;
 		private short opcolor_red;
 		private short opcolor_green;
@@ -1087,6 +1094,7 @@ namespace Peldatro.RecordFileStream
 
 	public class MP4SmhdAtom : MP4Atom
 	{
+		public new const string Id = "smhd";
 		private short balance;
 		private byte[] reserved = new byte[2];
 
@@ -1139,6 +1147,7 @@ namespace Peldatro.RecordFileStream
 
 	public class MP4DinfAtom : MP4Atom
 	{
+		public new const string Id = "dinf";
 		private MP4DrefAtom drefAtom;
 
 		
@@ -1187,6 +1196,7 @@ namespace Peldatro.RecordFileStream
 {
     public class MP4DrefAtom : MP4Atom
     {
+        public new const string Id = "dref";
         private int number_of_entries;
         private MP4DrefInfo[] drefInfos;
 

@@ -207,8 +207,8 @@ namespace Peldatro.RecordFileStream
         public SampleDescription(byte[] buffer, ref int offset)
         {
             size = (int)ByteController.ReadBytes(buffer, ref offset, 4);
-            MP4Atom.ReadBlock(buffer, ref offset, data_format);
-            MP4Atom.ReadBlock(buffer, ref offset, reserved);
+            ByteController.ReadBlock(buffer, ref offset, data_format);
+            ByteController.ReadBlock(buffer, ref offset, reserved);
             data_reference_index = (short)ByteController.ReadBytes(buffer, ref offset, 2);
             if (IsVideo)
             {

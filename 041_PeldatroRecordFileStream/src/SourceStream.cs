@@ -1532,7 +1532,7 @@ namespace Peldatro.RecordFileStream
 
                     if (fs != null)
                     {
-                        var vf = fs.VideoFramesTotalCount;
+                        long vf = fs.VideoFramesTotalCount;
                         if (vf == 0 || fs.Duration == 0)
                         {
                             continue;
@@ -1715,7 +1715,7 @@ namespace Peldatro.RecordFileStream
                             var key = frameStat[0].streamPosition;
                             if (fs.AudioFormat != StreamFormat.NONE)
                             {
-                                foreach (var item in frameStat)
+                                foreach (FrameStatisticItem item in frameStat)
                                 {
                                     if (item.type == FrameType.Audio)
                                     {
@@ -1756,7 +1756,7 @@ namespace Peldatro.RecordFileStream
 
                             if (totalBytesInt != 0)
                             {
-                                foreach (var item in frameStat)
+                                foreach (FrameStatisticItem item in frameStat)
                                 {
                                     // This rebases positions so that each file's items follow the
                                     // bytes counted for the earlier files. Example: 6000 bytes

@@ -61,7 +61,7 @@ namespace Peldatro.RecordFileStream
                 this.data_size = (Int32)ByteController.ReadBytes(buffer, ref offset, 4);
                 this.frame_count = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
                 // The compressor name is always a fixed 32-byte block.
-                MP4Atom.ReadBlock(buffer, ref offset, compressor_name);
+                ByteController.ReadBlock(buffer, ref offset, compressor_name);
                 this.depth = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
                 this.color_table_id = (Int16)ByteController.ReadBytes(buffer, ref offset, 2);
 

@@ -55,6 +55,13 @@ namespace Peldatro.FFmpegWrapper
 		protected DateTime lastExceptionTime = DateTime.MinValue;
 		#endregion
 
+		/// <summary>
+		/// For a subclass that decodes without FFmpeg (001 BSeriesAudioDecoder): opens no codec.
+		/// </summary>
+		protected AudioDecoder()
+		{
+		}
+
 		public AudioDecoder(CodecID srcCodecId, uint bitrate, int samplesPerSec, int channels)
 			: this(srcCodecId, bitrate, samplesPerSec, channels, null)
 		{

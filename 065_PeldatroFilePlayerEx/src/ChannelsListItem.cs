@@ -1,6 +1,5 @@
 using Peldatro.RecordStorage;
 using Peldatro.Core;
-using Peldatro.FilePlayerEx.FileRecovery;
 using Peldatro.CameraStream;
 
 namespace Peldatro.FilePlayerEx

@@ -414,7 +414,7 @@ namespace Peldatro.FilePlayerEx
                             if (srcFramePtr != IntPtr.Zero && srcFrameLength > 0)
                             {
                                 encodeFramePtr = videoEncoder.EncodeFrame(srcFramePtr, frame.Stride,
-                                    ref encodeFrameLength, ref isIntraEncodedFrame);
+                                    out encodeFrameLength, out isIntraEncodedFrame);
                                 RegisterVideoFrameStatistic(frame, encodeFrameLength);
 
                                 if (encodeFramePtr != IntPtr.Zero && encodeFrameLength > 0)
@@ -559,7 +559,7 @@ namespace Peldatro.FilePlayerEx
             IFileWriter tempRecorder = new AviFileWriter(fileName);
 
             tempRecorder.AddVideoStream(aviParameters.videoWidth, aviParameters.videoHeight,
-                aviParameters.videoFormat.ToFourCC(), aviParameters.videoFrameRate);
+                aviParameters.videoFormat.ToFOURCC(), aviParameters.videoFrameRate);
 
             // An audio stream is added only when a wave format was found. Without audio export the
             // tag stays 0 and the file holds video only.

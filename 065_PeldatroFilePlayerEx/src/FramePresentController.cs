@@ -6,7 +6,6 @@ using System.Threading;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
-using Peldatro.ExceptionHandling;
 using Peldatro.FilePlayer;
 using Peldatro.Player;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
@@ -131,7 +130,7 @@ namespace Peldatro.FilePlayerEx
             }
 
             ControllerPlayMode = PlayerMode.Unknown;
-            framePresenter = new FramePresenter(handle, monitorNumber, isLive: true)
+            framePresenter = new FramePresenter(handle, monitorNumber, isAudioOn: true)
             {
                 IsImageCropEnabled = false
             };
@@ -989,7 +988,7 @@ namespace Peldatro.FilePlayerEx
                     //на EventDetailsView (c sourceStream=null) показываем кадры последовательно один за другим
                     while (!presentFrameCopy.IsVideo)
                     {
-                        presentFrameCopy = sourceStream.GetNextFrame(); //на полный Interleave с упором на видео
+                        presentFrameCopy = sourceStream.GetNextFrame(FrameType.Unknown); //на полный Interleave с упором на видео
                         if (presentFrameCopy == null) break;
                         if (presentFrameCopy?.FrameTime >= HighBoundPresentTime)
                         {

@@ -14,7 +14,6 @@ using Peldatro.Camera;
 using Peldatro.WaveWrapper;
 using log4net;
 using Peldatro.ApplicationEnviroment;
-using Peldatro.RecordFileStream.Extensions;
 
 
 namespace Peldatro.FilePlayerEx
@@ -477,12 +476,12 @@ namespace Peldatro.FilePlayerEx
 			#endregion
 		}
 
-		public int CreatePlayer(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage)
+		public int CreatePlayer(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage)
 		{
 			return CreatePlayer(conString, hWnd, recordStorage, new TimeSpanBound(), null, null, 0);
 		}
 
-		public int CreatePlayer(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage, TimeSpanBound timeScope)
+		public int CreatePlayer(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage, TimeSpanBound timeScope)
 		{
 			return CreatePlayer(conString, hWnd, recordStorage, timeScope, null, null, 0);
 		}
@@ -510,7 +509,7 @@ namespace Peldatro.FilePlayerEx
 		/// <param name="frameStreams">Потоки архива</param>
 		/// <param name="monitorNumber">Номер монитора, на котором будет производится отображение</param>
 		/// <param name="maxParallelLoadCount">Максимальное число параллельно загружаемых потоков</param>
-		public int CreatePlayer(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage, TimeSpanBound timeScope, DataTable files, List<FrameStream> frameStreams, int monitorNumber, int maxParallelLoadCount = -1)
+		public int CreatePlayer(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage, TimeSpanBound timeScope, DataTable files, List<FrameStream> frameStreams, int monitorNumber, int maxParallelLoadCount = -1)
 		{
 			int playerId = -1;
 			lock (this.isDisposed)
@@ -639,12 +638,12 @@ namespace Peldatro.FilePlayerEx
 			}
 		}
 
-		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage)
+		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage)
 		{
 			return CreatePlayerWithStart(conString, hWnd, recordStorage, new TimeSpanBound(), null, null, 0);
 		}
 
-		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage, TimeSpanBound timeScope)
+		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage, TimeSpanBound timeScope)
 		{
 			return CreatePlayerWithStart(conString, hWnd, recordStorage, timeScope, null, null, 0);
 		}
@@ -654,7 +653,7 @@ namespace Peldatro.FilePlayerEx
 			return CreatePlayerWithStart(conString, hWnd, null, null, files, frameStreams, 0);
 		}
 
-		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, RecordStorage recordStorage, TimeSpanBound timeScope, DataTable files, List<FrameStream> frameStreams, int monitorNumber, int maxParallelLoadCount = -1)
+		public int CreatePlayerWithStart(ConString conString, System.IntPtr hWnd, Peldatro.RecordStorage.RecordStorage recordStorage, TimeSpanBound timeScope, DataTable files, List<FrameStream> frameStreams, int monitorNumber, int maxParallelLoadCount = -1)
 		{
             int playerId = CreatePlayer(conString, hWnd, recordStorage, timeScope, files, frameStreams, monitorNumber, maxParallelLoadCount);
 			if (playerId != -1)
@@ -1892,7 +1891,7 @@ namespace Peldatro.FilePlayerEx
 						if(!isUpdated)
 							break;
 						this.pool[currentPlayerId].SetTimeCompleteTime = args.SetTimePosition;
-						this.pool[currentPlayerId].NearTimeAfterDataMissing = this.pool[currentPlayerId].Controller.ControllerPlayMode == Peldatro.FilePlayer.PlayerMode.Waiting ? args.SetTimePosition : System.DateTime.MinValue;
+						this.pool[currentPlayerId].NearTimeAfterDataMissing = this.pool[currentPlayerId].Controller.ControllerPlayMode == PlayerMode.Waiting ? args.SetTimePosition : System.DateTime.MinValue;
 						break;
 					}
 				}

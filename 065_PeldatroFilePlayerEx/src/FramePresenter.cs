@@ -1573,9 +1573,9 @@ namespace Peldatro.FilePlayerEx
 								}
 
 								if (frame.Frame_Ptr != IntPtr.Zero)
-									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.VideoI, ref decodedFrameSize);
+									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.ContentPtr, frame.Frame_Length, frame.Type == FrameType.VideoI, out decodedFrameSize);
 								else
-									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.Content, frame.Frame_Length, frame.Type == FrameType.VideoI, ref decodedFrameSize);
+									decodedFramePtr = videoDecoder.DecodeFrameToPtr(frame.Content, frame.Frame_Length, frame.Type == FrameType.VideoI, out decodedFrameSize);
 							}
 
 							// A frame of type None goes to the decoder to keep its state, but it
@@ -1742,11 +1742,11 @@ namespace Peldatro.FilePlayerEx
                         IntPtr decodedFramePtr = IntPtr.Zero;
                         if (encodedFrame.IsPtrContent && encodedFrame.Frame_Ptr != IntPtr.Zero)
                         {
-                            decodedFramePtr = audioDecoder.DecodeFrame(encodedFrame.ContentPtr, encodedFrame.Frame_Length, ref decodedFrameSize);
+                            decodedFramePtr = audioDecoder.DecodeFrame(encodedFrame.ContentPtr, encodedFrame.Frame_Length, out decodedFrameSize);
                         }
                         else
                         {
-                            decodedFramePtr = audioDecoder.DecodeFrame(encodedFrame.Content, encodedFrame.Frame_Length, ref decodedFrameSize, 0);
+                            decodedFramePtr = audioDecoder.DecodeFrame(encodedFrame.Content, encodedFrame.Frame_Length, out decodedFrameSize, 0);
                         }
 
                         if (decodedFramePtr != IntPtr.Zero && decodedFrameSize > 0)

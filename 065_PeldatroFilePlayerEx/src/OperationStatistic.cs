@@ -1,5 +1,4 @@
 using Peldatro.Core;
-using Peldatro.FilePlayerEx.FileRecovery;
 using System.Windows.Forms;
 
 namespace Peldatro.FilePlayerEx

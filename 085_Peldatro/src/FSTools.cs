@@ -17,5 +17,25 @@ namespace Peldatro
             totalBytes = drive.TotalSize;
             totalFreeBytes = drive.TotalFreeSpace;
         }
+
+        /// <summary>
+        /// Space of the disk holding dirPath free to the caller, in bytes.
+        /// </summary>
+        public static long GetDirFreeSpace(string dirPath)
+        {
+            return new DriveInfo(Path.GetFullPath(dirPath)).AvailableFreeSpace;
+        }
+
+        /// <summary>
+        /// Path cut to maxLength characters: its root, the ellipsis, then as much of its end as fits.
+        /// </summary>
+        public static string ShrinkPath(string path, int maxLength, string ellipsis)
+        {
+            if (path.Length <= maxLength)
+                return path;
+            int tail = maxLength - ellipsis.Length;
+            int head = System.Math.Min((Path.GetPathRoot(path) ?? "").Length, tail);
+            return path.Substring(0, head) + ellipsis + path.Substring(path.Length - (tail - head));
+        }
     }
 }

@@ -538,9 +538,9 @@ namespace RenveBex
 
                     outputContactControl.ImageInactive = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Inactive);
                     outputContactControl.ImageMouseOver = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.MouseOver);
-                    outputContactControl.ImageClampedMouseOver = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Pressed);
+                    outputContactControl.ImageClampedMouseOver = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Pushed);
                     outputContactControl.ImageNormal = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Normal);
-                    outputContactControl.ImagePressed = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Pressed);
+                    outputContactControl.ImagePressed = GetMainFormResourcesBy(outputContactProgram.Type, BtnState.Pushed);
                     outputContactControl.Invalidate();
                     _ToolTipForButtons.SetToolTip(outputContactControl, outputContactProgram.Title);
                 }

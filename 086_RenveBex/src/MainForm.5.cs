@@ -61,7 +61,7 @@ namespace RenveBex
                             imageResult = MainFormResources.btAlarm_ImageNormal;
                             break;
 
-                        case BtnState.Pressed:
+                        case BtnState.Pushed:
                             imageResult = MainFormResources.btAlarm_ImagePressed;
                             break;
                     }
@@ -82,7 +82,7 @@ namespace RenveBex
                             imageResult = MainFormResources.btBarrier_ImageNormal;
                             break;
 
-                        case BtnState.Pressed:
+                        case BtnState.Pushed:
                             imageResult = MainFormResources.btBarrier_ImagePressed;
                             break;
                     }
@@ -103,7 +103,7 @@ namespace RenveBex
                             imageResult = MainFormResources.btGate_ImageNormal;
                             break;
 
-                        case BtnState.Pressed:
+                        case BtnState.Pushed:
                             imageResult = MainFormResources.btGate_ImagePressed;
                             break;
                     }
@@ -124,7 +124,7 @@ namespace RenveBex
                             imageResult = MainFormResources.btKey_ImageNormal;
                             break;
 
-                        case BtnState.Pressed:
+                        case BtnState.Pushed:
                             imageResult = MainFormResources.btKey_ImagePressed;
                             break;
                     }
@@ -145,7 +145,7 @@ namespace RenveBex
                             imageResult = MainFormResources.btLamp_ImageNormal;
                             break;
 
-                        case BtnState.Pressed:
+                        case BtnState.Pushed:
                             imageResult = MainFormResources.btLamp_ImagePressed;
                             break;
                     }

@@ -5,6 +5,8 @@ using System.IO;
 using log4net;
 using VideoSource;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using Peldatro.RecordFileStreamBase;
 
 namespace Peldatro.RecordFileStream.Audio
 {
@@ -97,7 +99,7 @@ namespace Peldatro.RecordFileStream.Audio
             }
         }
 
-        private void AudioFrameRecivedEventRaising(IntPtr audioFramePtr, int framelength, Peldatro.AudioVideoFormats.WaveFormatEx in_WaveFormat)
+        private void AudioFrameRecivedEventRaising(IntPtr audioFramePtr, int framelength, WaveFormatEx in_WaveFormat)
         {            
             var localRef = AudioFrameRecivedEvent;
             if (null == localRef)

@@ -12,7 +12,7 @@ namespace Peldatro.Tests.FFmpeg
     public class FFmpegWrapperTests
     {
         // 10 frames of 320x240 H.264 (Annex B) from Debian's ffmpeg tool, split into access units.
-        private static List<(byte[] Data, bool IsKey)> EncodeTestStream()
+        internal static List<(byte[] Data, bool IsKey)> EncodeTestStream()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".264");
             var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg",

@@ -1,0 +1,44 @@
+using System;
+using System.Drawing;
+using System.Threading;
+using Peldatro.AudioVideoFormats;
+using Peldatro.CameraStream;
+using Peldatro.Player;
+using Peldatro.Tests.FFmpeg;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.Player
+{
+    public class GroundPlayerTests
+    {
+        // Live view (028/029/044/063 cameras): the camera's H.264 frames played into a GroundPlayer are
+        // decoded on its thread, and a snapshot gives the picture at the stream's resolution.
+        [Fact]
+        public void GroundPlayer_PlayedH264Frames_GiveSnapshotAtStreamResolution()
+        {
+            var streamInfo = new StreamInfo(new VideoResolution(320, 240)) { VideoFormat = StreamFormat.H264 };
+            var player = new GroundPlayer(new ConString { ip = "127.0.0.1" }, streamInfo, false);
+            try
+            {
+                player.Start();
+                foreach (var (data, isKey) in FFmpegWrapperTests.EncodeTestStream())
+                    player.PlayFrame(new StreamFrame(data, data.Length, isKey ? FrameType.VideoI : FrameType.VideoP, DateTime.Now) { VideoFormat = StreamFormat.H264 });
+
+                Bitmap picture = null;
+                for (int i = 0; i < 50 && picture == null; i++)
+                {
+                    Thread.Sleep(100);
+                    picture = player.GetPicture(true);
+                }
+                Assert.NotNull(picture);
+                using (picture)
+                    Assert.Equal(new Size(320, 240), picture.Size);
+            }
+            finally
+            {
+                player.Dispose();
+            }
+        }
+    }
+}

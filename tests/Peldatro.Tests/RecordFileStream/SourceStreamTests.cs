@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Peldatro.AudioVideoFormats;
+using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
+using Peldatro.SharpAviExtension;
+using Peldatro.SharpAviExtension.FrameStreamAVI;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.RecordFileStream
+{
+    public class SourceStreamTests : IDisposable
+    {
+        private static readonly DateTime Start = new DateTime(2024, 5, 6, 7, 8, 0);
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "srcstream-" + Guid.NewGuid().ToString("N"));
+        private readonly DataTable archive = new DataTable();
+
+        public SourceStreamTests()
+        {
+            Directory.CreateDirectory(dir);
+            archive.Columns.Add("destination", typeof(string));
+            archive.Columns.Add("filename", typeof(string));
+            archive.Columns.Add("timetag", typeof(DateTime));
+            archive.Columns.Add("close_timetag", typeof(DateTime));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private static byte[] Payload(int seed)
+        {
+            return Enumerable.Range(0, 90 + seed).Select(i => (byte)(seed * 13 + i)).ToArray();
+        }
+
+        /// <summary>Records six 25 fps H.264 frames as the recorder does (a key frame every third) and registers the file.</summary>
+        private List<byte[]> Record(string name, DateTime begin, int seed)
+        {
+            var frames = Enumerable.Range(seed, 6).Select(Payload).ToList();
+            using (var writer = new AviFileWriter(Path.Combine(dir, name)))
+            {
+                writer.AddVideoStream(320, 240, Formats.FOURCC_H264, 25);
+                for (int i = 0; i < frames.Count; i++)
+                    writer.WriteVideoFrame(frames[i], frames[i].Length, 0, i % 3 == 0, 0, begin.AddMilliseconds(40 * i));
+                writer.CloseFile();
+            }
+            archive.Rows.Add(dir, name, begin, begin.AddMilliseconds(200));
+            return frames;
+        }
+
+        private static (DateTime, byte[]) Take(RawFrame frame)
+        {
+            return (frame.FrameTime, frame.Content.Take(frame.Length).ToArray());
+        }
+
+        [Fact]
+        public void ArchivePlayback_ReadsRecordedFilesInTimeOrderAcrossFiles()
+        {
+            DateTime second = Start.AddMinutes(1);
+            var expected = Record("07-08-00.avi", Start, 0).Select((f, i) => (Start.AddMilliseconds(40 * i), f))
+                .Concat(Record("07-09-00.avi", second, 10).Select((f, i) => (second.AddMilliseconds(40 * i), f))).ToList();
+            var changes = new List<string>();
+
+            using (var source = new SourceStream())
+            {
+                source.ChangeFrameStream += (s, e) => changes.Add(Path.GetFileName(e.PreviousFileName) + ">" + Path.GetFileName(e.NextFileName));
+                source.LoadFileList(archive);
+
+                var read = new List<(DateTime, byte[])>();
+                for (RawFrame frame = source.GetNearIntraFrame(Start); frame != null; frame = source.GetNextFrame(FrameType.Video))
+                    read.Add(Take(frame));
+
+                Assert.IsType<FrameStreamAVI>(source.GetFrameStream(Path.Combine(dir, "07-08-00.avi")));
+                Assert.Equal(expected.Select(f => f.Item1), read.Select(f => f.Item1));
+                Assert.Equal(expected.Select(f => f.Item2), read.Select(f => f.Item2));
+                Assert.Equal(new[] { "07-08-00.avi>07-09-00.avi" }, changes);
+            }
+        }
+
+        [Fact]
+        public void GetNearIntraFrame_SeeksToKeyFrameAtOrBeforeTimeInFileHoldingIt()
+        {
+            Record("07-08-00.avi", Start, 0);
+            var frames = Record("07-09-00.avi", Start.AddMinutes(1), 10);
+
+            using (var source = new SourceStream())
+            {
+                source.LoadFileList(archive);
+                RawFrame frame = source.GetNearIntraFrame(Start.AddMinutes(1).AddMilliseconds(190));
+
+                Assert.Equal(FrameType.VideoI, frame.Type);
+                Assert.Equal(Start.AddMinutes(1).AddMilliseconds(120), frame.FrameTime);
+                Assert.Equal(frames[3], Take(frame).Item2);
+                Assert.Equal(Path.Combine(dir, "07-09-00.avi"), source.FileFullName);
+            }
+        }
+
+        [Fact]
+        public void GetNearIntraFrame_DamagedFileIsReportedOnceThenSkipped()
+        {
+            File.WriteAllBytes(Path.Combine(dir, "07-08-00.avi"), Enumerable.Repeat((byte)0x5A, 4096).ToArray());
+            archive.Rows.Add(dir, "07-08-00.avi", Start, Start.AddMilliseconds(200));
+            var frames = Record("07-09-00.avi", Start.AddMinutes(1), 10);
+
+            using (var source = new SourceStream())
+            {
+                source.LoadFileList(archive);
+                Assert.Throws<NearIntraFrameFindException>(() => source.GetNearIntraFrame(Start));
+
+                RawFrame frame = source.GetNearIntraFrame(Start);
+                Assert.Equal(Start.AddMinutes(1), frame.FrameTime);
+                Assert.Equal(frames[0], Take(frame).Item2);
+            }
+        }
+    }
+}
