@@ -249,7 +249,7 @@ namespace b900Decoder
                     outBufferLength = this.videoWidth * videoHeight * 2;
                     break;
                 case 1:
-                    outBufferLength = this.videoWidth * videoHeight * 1;
+                    outBufferLength = this.videoWidth * videoHeight * 3;
                     break;
             }
 

@@ -1,5 +1,4 @@
 using System;
-using Peldatro.BSeries.PlayerSDK;
 using VideoSource;
 
 namespace Peldatro.BSeries.CamSettings

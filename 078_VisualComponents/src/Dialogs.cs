@@ -1,4 +1,7 @@
+using System;
+using System.ComponentModel;
 using System.Diagnostics;
+using System.ServiceProcess;
 
 namespace VisualComponents
 {
@@ -13,6 +16,27 @@ namespace VisualComponents
 		public static void StartDefaultMailClient(string address)
 		{
 			Process.Start("mailto:" + address);
+		}
+
+		/// <summary>
+		/// A worker that starts the Windows Audio service ("Audiosrv") when it is not running, so a
+		/// sound renderer can be made before any video arrives. A failure stays in the worker's result.
+		/// </summary>
+		public static BackgroundWorker AsyncPrepareAudioService()
+		{
+			BackgroundWorker worker = new BackgroundWorker();
+			worker.DoWork += (sender, e) =>
+			{
+				using (ServiceController audio = new ServiceController("Audiosrv"))
+				{
+					if (audio.Status != ServiceControllerStatus.Running)
+					{
+						audio.Start();
+						audio.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+					}
+				}
+			};
+			return worker;
 		}
 	}
 }

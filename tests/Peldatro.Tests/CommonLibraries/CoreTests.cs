@@ -86,7 +86,8 @@ namespace Peldatro.Tests.CommonLibraries
             gate.Set();
 
             SpinWait.SpinUntil(() => invoker.TotalQueueSize == 0, 5000);
-            Assert.Equal(new[] { 0, 1 }, received);
+            Thread.Sleep(200);
+            lock (received) Assert.Equal(new[] { 0, 1 }, received);
         }
     }
 }

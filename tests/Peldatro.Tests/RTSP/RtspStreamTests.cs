@@ -183,6 +183,7 @@ namespace Peldatro.Tests.RTSP
                 };
                 foreach (var p in packets)
                     c.Rtp.SendTo(p, c.ClientRtp);
+                Thread.Sleep(200);
 
                 var sr = new byte[28];
                 sr[0] = 0x80; sr[1] = 200; sr[3] = 6;
@@ -200,7 +201,6 @@ namespace Peldatro.Tests.RTSP
                         for (;;)
                         {
                             int n = c.Rtcp.Receive(buffer);
-                            System.IO.File.AppendAllText("/tmp/rtcpdbg.txt", BitConverter.ToString(buffer, 0, n) + "\n");
                             if (n > 4 && buffer[1] == 201 && Get(buffer, 24) == 6600)
                             {
                                 report = buffer.Take(n).ToArray();
@@ -208,7 +208,7 @@ namespace Peldatro.Tests.RTSP
                             }
                         }
                     }
-                    catch (SocketException e) { System.IO.File.AppendAllText("/tmp/rtcpdbg.txt", e.SocketErrorCode + "\n"); }
+                    catch (SocketException) { }
                 }
             }))
             using (var stream = Open(camera, true))
