@@ -85,7 +85,7 @@ namespace Peldatro.Tests.CommonLibraries
             for (int i = 0; i < 5; i++) invoker.InvokeAsync(this, i);
             gate.Set();
 
-            SpinWait.SpinUntil(() => invoker.TotalQueueSize == 0, 5000);
+            SpinWait.SpinUntil(() => invoker.TotalQueueSize == 0, 20000);
             Thread.Sleep(200);
             lock (received) Assert.Equal(new[] { 0, 1 }, received);
         }

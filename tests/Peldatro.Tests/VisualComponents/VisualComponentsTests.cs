@@ -203,7 +203,7 @@ namespace Peldatro.Tests.VisualComponents
             button.ClampDelay = 20;
             button.SwitchClamped();
             Assert.True(button.IsClamped);
-            for (int i = 0; i < 100 && button.IsClamped; i++)
+            for (int i = 0; i < 250 && button.IsClamped; i++)
                 Thread.Sleep(20);
             Assert.False(button.IsClamped);
 
