@@ -422,6 +422,13 @@ namespace Peldatro.FFmpegWrapper
 		public override unsafe IntPtr DecodeFrameToPtr(IntPtr encodedFramePtr, int encodedFrameLength, bool isKey, out int decodedFrameLength)
 				=> DecodeFrameToPtr((byte*)(IntPtr)encodedFramePtr, encodedFrameLength, isKey, out decodedFrameLength);
 
+		/// <inheritdoc/>
+		public override unsafe IntPtr DecodeFrameToPtr(byte[] encodedFrame, int encodedFrameLength, bool isKey, out int decodedFrameLength)
+		{
+			fixed (byte* encodedData = encodedFrame)
+				return DecodeFrameToPtr(encodedData, encodedFrameLength, isKey, out decodedFrameLength);
+		}
+
 		[HandleProcessCorruptedStateExceptions]
 		protected unsafe nint DecodeFrameToPtr(byte* encodedData, int encodedDataLength, bool isKey, out int decodedFrameLength)
 		{
