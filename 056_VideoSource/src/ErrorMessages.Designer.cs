@@ -553,24 +553,6 @@ namespace VideoSource
                     return ResourceManager.GetString("GetInterfaceIndexError", resourceCulture);
                 }
             }
-            
-            internal static string InvalidParametersFolderException {
-                get {
-                    return ResourceManager.GetString("InvalidParametersFolderException", resourceCulture);
-                }
-            }
-            
-            internal static string ConnectSharedFolderException {
-                get {
-                    return ResourceManager.GetString("ConnectSharedFolderException", resourceCulture);
-                }
-            }
-            
-            internal static string DisconnectSharedFolderException {
-                get {
-                    return ResourceManager.GetString("DisconnectSharedFolderException", resourceCulture);
-                }
-            }
         }
 #pragma warning restore 1591
 

@@ -1,3 +1,4 @@
+using Peldatro;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
