@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Peldatro.AudioVideoFormats;
+using Peldatro.FilePlayerEx;
+using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
+using Peldatro.SharpAviExtension.FrameStreamAVI;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.FilePlayerEx
+{
+    // Needs an X display (xvfb-run): the controller draws into a panel of a form, as 011 CallLogForm does.
+    public class FramePresentControllerTests : IDisposable
+    {
+        private static readonly DateTime Start = new DateTime(2024, 5, 6, 7, 8, 9);
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "fileplayerex-" + Guid.NewGuid().ToString("N"));
+
+        public FramePresentControllerTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>A call recording: 10 H.264 frames, 100 ms apart, made with Debian's ffmpeg tool.</summary>
+        private string WriteRecording()
+        {
+            string file = Path.Combine(dir, "call.avi");
+            Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 10 " +
+                "-c:v libx264 -tune zerolatency -pix_fmt yuv420p " + file) { UseShellExecute = false }).WaitForExit();
+            return file;
+        }
+
+        [Fact]
+        public void FramePresentController_StepsThroughRecordedFile()
+        {
+            string file = WriteRecording();
+            var stream = new FrameStreamAVI(file, Start);
+            stream.Open();
+            // The file table of 011 CallLogForm.GetRecordAsTable.
+            var table = new DataTable();
+            foreach (string column in new[] { "TIMETAG", "DESTINATION", "FILENAME", "FILESIZE", "DEVICEIP", "DEVICETYPE", "MOTIONDETECTION", "CLOSE_TIMETAG", "CHANNEL" })
+                table.Columns.Add(column);
+            table.Rows.Add(Start, dir, "call.avi", new FileInfo(file).Length, "127.0.0.1", "", 0, Start.AddSeconds(1), 0);
+
+            var times = new List<DateTime>();
+            using (var form = new Form())
+            {
+                var panel = new Panel();
+                form.Controls.Add(panel);
+                var controller = new FramePresentController(panel.Handle, 0);
+                try
+                {
+                    controller.BeforeNextFramePresented += (s, e) => { lock (times) times.Add(e.Frame.FrameTime); };
+                    controller.SourceStream = new SourceStream();
+                    controller.SourceStream.LoadFileList(table, new List<FrameStream> { stream });
+                    var interval = new TimeSpanBound(Start, Start.AddSeconds(1));
+                    controller.SetPresentTime(interval.lowBound, interval, false);
+                    controller.SetPresentTimeWithPaint(Start);   // the key frame at the start
+                    for (int i = 0; i < 5; i++)
+                        controller.PresentNext();
+                    Assert.Equal(Start.AddMilliseconds(500), controller.PresentTime);
+                    // The frames were decoded (FFmpeg): the last one is there to capture.
+                    using (Bitmap picture = controller.GetPicture())
+                        Assert.NotNull(picture);
+                }
+                finally
+                {
+                    controller.Dispose();
+                }
+            }
+            Assert.Equal(Enumerable.Range(0, 6).Select(i => Start.AddMilliseconds(100 * i)), times);
+        }
+    }
+}
