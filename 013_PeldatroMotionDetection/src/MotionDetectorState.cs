@@ -27,7 +27,10 @@ namespace Peldatro.MotionDetection
         /// Switches on and off accordingly to scheduler.
         /// </summary>
         [Name("Scheduled")]
-        Scheduled = 2
+        Scheduled = 2,
+
+        [Name("NotConfigured")]
+        NotConfigured = 3
     }
 
     public static class MotionDetectorStateExtensions

@@ -55,4 +55,14 @@ public static class GeneralExtensions
                 return true;
         return false;
     }
+    /// <summary>
+    /// The exception itself or the first of its inner exceptions that matches; null when none does.
+    /// </summary>
+    public static Exception GetExceptionFromStack(this Exception exception, Func<Exception, bool> predicate)
+    {
+        for (Exception ex = exception; ex != null; ex = ex.InnerException)
+            if (predicate(ex))
+                return ex;
+        return null;
+    }
 }

@@ -308,6 +308,7 @@ namespace Peldatro.Camera
         [NonSerialized]
         protected UserSecurityLevelType securityLevel;
         public virtual UserSecurityLevelType SecurityLevel { get { return this.securityLevel; } }
+        public virtual UserSecurityLevelType GetUserSecurityLevel() { return this.securityLevel; }
         #endregion SecurityLevel
 
         #region FirmwareVersion
@@ -334,7 +335,7 @@ namespace Peldatro.Camera
 
         #region Stream Profiles
 
-        public virtual IEnumerable<MotionDetection.MotionDetectorState> AvailableStates { get { return new MotionDetection.MotionDetectorState[] { MotionDetection.MotionDetectorState.NotConfigured, MotionDetection.MotionDetectorState.Disabled }; } }
+        public virtual IEnumerable<MotionDetection.MotionDetectorState> AvailableStates { get { return new MotionDetection.MotionDetectorState[] { MotionDetection.MotionDetectorState.NotConfigured, MotionDetection.MotionDetectorState.Off }; } }
 
         [NonSerialized]
         protected ProfileInfoSearchParams preferredProfileSearchParams;
@@ -598,7 +599,7 @@ namespace Peldatro.Camera
             {
                 try
                 {
-                    if (this.StreamInfo != null && this.videoStreamState == StreamState.Created)
+                    if (this.StreamInfo != null && this.videoStreamState == StreamState.Started)
                     {
                         return this.StreamInfo.Resolution;
                     }
@@ -982,7 +983,7 @@ namespace Peldatro.Camera
 
         public bool IsAccessibleCamera(bool throwException = false)
         {
-            if (this._connectionMethod == ConnectionMethods.ActiveVPN)
+            if (this._connectionMethod == ConnectionMethods.VPN)
             {
                 var vpnConString = (VpnConString)this._conString;
                 if (vpnConString.IsRegisteredOnVpnServer == false)
@@ -1098,7 +1099,7 @@ namespace Peldatro.Camera
         }
         protected virtual void CameraStreamStateChanged(StreamState state, string note)
         {
-            if (state == StreamState.Created)
+            if (state == StreamState.Started)
             {
                 if (this.IsAudioDetectorEnable)
                 {
@@ -1252,7 +1253,7 @@ namespace Peldatro.Camera
                     this._needConnectFl = (this.status == ConStatus.Connected);
                     if (this._needConnectFl)
                     {
-                        this._needGetVideoStreamFl = (this.videoStreamState == StreamState.Created);
+                        this._needGetVideoStreamFl = (this.videoStreamState == StreamState.Started);
                         this.Disconnect();
                     }
                     this.status = VideoSource.ConStatus.Rebooting;
@@ -1421,7 +1422,7 @@ namespace Peldatro.Camera
 
         protected virtual bool IsNeedReconnectVideoStream()
         {
-            return this.status == ConStatus.Connected && this.VideoStreamState == StreamState.Created;
+            return this.status == ConStatus.Connected && this.VideoStreamState == StreamState.Started;
         }
         
         public virtual void ReconnectVideoStreamDelay()
@@ -2862,8 +2863,8 @@ namespace Peldatro.Camera
             StreamFrame streamFrame = frameData as StreamFrame;
             if (streamFrame != null && streamFrame.Type == Peldatro.AudioVideoFormats.FrameType.OverlayChanges)
             {
-                this.VideoStreamState = StreamState.Closing;
-                this.VideoStreamState = StreamState.Created;
+                this.VideoStreamState = StreamState.Stopped;
+                this.VideoStreamState = StreamState.Started;
             }
         }
 
@@ -2986,7 +2987,7 @@ namespace Peldatro.Camera
         {
             try
             {
-                if (args.AlarmType != AlarmType.MotionDetector)
+                if (args.AlarmType != AlarmType.Motion)
                 {
                     return;
                 }
@@ -3104,7 +3105,7 @@ namespace Peldatro.Camera
                     }
                     bool isMotionAlarmOn, isInputAlarmOn, isAudioAlarmOn;
                     this.CheckAlarmStatus(out isMotionAlarmOn, out isInputAlarmOn, out isAudioAlarmOn);
-                    this.OnMotionDetectorAlarm(this, new AlarmStatusChangedArgs(AlarmType.MotionDetector, isMotionAlarmOn));
+                    this.OnMotionDetectorAlarm(this, new AlarmStatusChangedArgs(AlarmType.Motion, isMotionAlarmOn));
                 }
             }
             catch (ThreadAbortException) { return; }
@@ -3277,7 +3278,7 @@ namespace Peldatro.Camera
         {
             try
             {
-                if (args.AlarmType != AlarmType.InputDetector)
+                if (args.AlarmType != AlarmType.Input)
                 {
                     return;
                 }
@@ -3369,7 +3370,7 @@ namespace Peldatro.Camera
                     }
                     bool isMotionAlarmOn, isInputAlarmOn, isAudioAlarmOn;
                     this.CheckAlarmStatus(out isMotionAlarmOn, out isInputAlarmOn, out isAudioAlarmOn);
-                    this.OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.InputDetector, isInputAlarmOn));
+                    this.OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.Input, isInputAlarmOn));
                 }
             }
             catch (ThreadAbortException) { return; }
@@ -3683,7 +3684,7 @@ namespace Peldatro.Camera
 
             if (isMotionAlarmOn)
             {
-                this.OnMotionDetectorAlarm(this, new AlarmStatusChangedArgs(AlarmType.MotionDetector, isMotionAlarmOn));
+                this.OnMotionDetectorAlarm(this, new AlarmStatusChangedArgs(AlarmType.Motion, isMotionAlarmOn));
             }
             if (isPirAlarmOn)
             {
@@ -3691,7 +3692,7 @@ namespace Peldatro.Camera
             }
             if (isInputAlarmOn)
             {
-                this.OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.InputDetector, isInputAlarmOn));
+                this.OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.Input, isInputAlarmOn));
             }
             if (isAudioAlarmOn)
             {
@@ -3789,6 +3790,11 @@ namespace Peldatro.Camera
         public virtual Object Clone()
         {
             throw new MethodNotImplementationException(this._conString, "Clone()");
+        }
+
+        public virtual Task<byte[]> GetImageAsync(System.Drawing.Imaging.ImageFormat imageFormat = null, Peldatro.AudioVideoFormats.VideoResolution resolution = null, int timeout = -1, CancellationToken cancelToken = default)
+        {
+            throw new MethodNotImplementationException(this._conString, "GetImageAsync()");
         }
 
         #region Connect thread work
@@ -3908,7 +3914,7 @@ namespace Peldatro.Camera
                                 break;
                         }
 
-                        if ((code == HHERR_CODE.HHERR_NOERROR) && (this.connectAdditionalFunction.HasFlag(ConnectAdditionalFunction.VideoStream)) && (this.videoStreamState != StreamState.Created) && (this.status != ConStatus.Kill))
+                        if ((code == HHERR_CODE.HHERR_NOERROR) && (this.connectAdditionalFunction.HasFlag(ConnectAdditionalFunction.VideoStream)) && (this.videoStreamState != StreamState.Started) && (this.status != ConStatus.Kill))
                         {
                             connected = false;
                             this.GetVideoStream();
@@ -4403,8 +4409,8 @@ namespace Peldatro.Camera
 	
         public virtual CheckFirmwareStates CheckFirmwareFile(string file)
         {
-            var modelState = CheckFirmwareStates.Compatible;
-            CheckFirmwareStates res = CheckFirmwareStates.Uncompatible;
+            var modelState = CheckFirmwareStates.OK;
+            CheckFirmwareStates res = CheckFirmwareStates.UnknownFileType;
             if (System.IO.File.Exists(file))
             {
                 var versionState = this.CheckFirmwareModel(file);

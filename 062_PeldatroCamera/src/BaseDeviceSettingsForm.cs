@@ -1,4 +1,3 @@
-using Peldatro.Groups;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System;
-using Peldatro.DevComponents.DotNetBar.Controls;
 using System.Windows.Forms;
 using VideoSource;
 

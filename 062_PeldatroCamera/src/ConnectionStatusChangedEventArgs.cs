@@ -16,7 +16,10 @@ namespace Peldatro.Camera
         /// <summary>
         /// Сброс счётчика ошибок
         /// </summary>
-        Reset = 2
+        Reset = 2,
+        Current = 3,
+        Load = 4,
+        Unload = 5
     }
     
     public class ConnectionStatusChangedEventArgs : EventArgs

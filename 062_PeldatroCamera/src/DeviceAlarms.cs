@@ -198,7 +198,7 @@ namespace Peldatro.Camera
 
     protected virtual MotionDetectorAlarm CreateMotionDetectorImpl()
     {
-      return new MotionDetectorAlarm(AlarmType.MotionDetector, Camera, Logger);
+      return new MotionDetectorAlarm(AlarmType.Motion, Camera, Logger);
     }
 
     protected virtual PirMotionDetectorAlarm CreatePirMotionDetectorImpl()
@@ -208,7 +208,7 @@ namespace Peldatro.Camera
 
     protected virtual GeneralAlarm CreateInputImpl()
     {
-      return new GeneralAlarm(AlarmType.InputDetector, Camera, Logger);
+      return new GeneralAlarm(AlarmType.Input, Camera, Logger);
     }
 
     protected virtual GeneralAlarm CreateDeviceTamperImpl()

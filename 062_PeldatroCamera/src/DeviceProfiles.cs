@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Peldatro.Log;
 using log4net;
 using VideoSource;
 

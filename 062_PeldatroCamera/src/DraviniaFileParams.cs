@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using Peldatro.RecordFileStream;
+using Peldatro.Dravinia;
 using VideoSource;
 using Peldatro.AudioVideoFormats;
 

@@ -83,6 +83,12 @@ namespace Peldatro.Camera {
             }
         }
         
+        internal static string AlarmResetException {
+            get {
+                return ResourceManager.GetString("AlarmResetException", resourceCulture);
+            }
+        }
+        
         internal static string AlarmTOnException {
             get {
                 return ResourceManager.GetString("AlarmTOnException", resourceCulture);
@@ -152,6 +158,12 @@ namespace Peldatro.Camera {
         internal static string BeingCurrentlyUpgradedException {
             get {
                 return ResourceManager.GetString("BeingCurrentlyUpgradedException", resourceCulture);
+            }
+        }
+        
+        internal static string CamConnectException {
+            get {
+                return ResourceManager.GetString("CamConnectException", resourceCulture);
             }
         }
         
@@ -545,6 +557,12 @@ namespace Peldatro.Camera {
             }
         }
         
+        internal static string LoadIPSpanException {
+            get {
+                return ResourceManager.GetString("LoadIPSpanException", resourceCulture);
+            }
+        }
+        
         internal static string MethodNotImplementationException {
             get {
                 return ResourceManager.GetString("MethodNotImplementationException", resourceCulture);
@@ -578,6 +596,12 @@ namespace Peldatro.Camera {
         internal static string NewFrameProcessingException {
             get {
                 return ResourceManager.GetString("NewFrameProcessingException", resourceCulture);
+            }
+        }
+        
+        internal static string NoFreeIPAdressesException {
+            get {
+                return ResourceManager.GetString("NoFreeIPAdressesException", resourceCulture);
             }
         }
         
@@ -710,6 +734,12 @@ namespace Peldatro.Camera {
         internal static string RemoteFileOpeningExceptionNoCode {
             get {
                 return ResourceManager.GetString("RemoteFileOpeningExceptionNoCode", resourceCulture);
+            }
+        }
+        
+        internal static string RemoteFileOpeningTimeoutException {
+            get {
+                return ResourceManager.GetString("RemoteFileOpeningTimeoutException", resourceCulture);
             }
         }
         
@@ -1007,6 +1037,12 @@ namespace Peldatro.Camera {
             }
         }
         
+        internal static string UpdateRecorderOptionsCacheException {
+            get {
+                return ResourceManager.GetString("UpdateRecorderOptionsCacheException", resourceCulture);
+            }
+        }
+        
         internal static string UpdateStreamInfoException {
             get {
                 return ResourceManager.GetString("UpdateStreamInfoException", resourceCulture);
@@ -1064,6 +1100,12 @@ namespace Peldatro.Camera {
         internal static string VpnIpToMacMappingException {
             get {
                 return ResourceManager.GetString("VpnIpToMacMappingException", resourceCulture);
+            }
+        }
+        
+        internal static string WriteTitleDataException {
+            get {
+                return ResourceManager.GetString("WriteTitleDataException", resourceCulture);
             }
         }
         

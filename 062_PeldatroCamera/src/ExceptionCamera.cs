@@ -3,10 +3,8 @@ using System.Runtime.Serialization;
 using System.Net;
 
 using Peldatro.Camera.Properties;
-using Peldatro.API.TextLocalization;
 using Peldatro.DifferentPublishExceptions;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Peldatro.Logging;
 using Peldatro.Core;
 using Peldatro.MotionDetection;
 

@@ -1,6 +1,5 @@
 using Peldatro.Camera;
 
-using AlarmMessages = Peldatro.WinformsUI.OEMResources.AlarmMessages;
 using Microsoft.Extensions.Logging;
 
 namespace Peldatro.Camera

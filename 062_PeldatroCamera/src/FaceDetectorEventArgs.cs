@@ -1,6 +1,5 @@
 using System.Text;
 
-using Peldatro.WinformsUI.OEMResources;
 
 namespace Peldatro.Camera
 {

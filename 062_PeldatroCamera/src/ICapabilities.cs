@@ -2,27 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Peldatro.Collections;
-using static Peldatro.Camera.TransportProtocols;
 
 namespace Peldatro.Camera
 {
-	/// <summary>
-	/// Обёртка, позволяет скрыть основной класс Capabilities, чтобы все свойства и параметры задавать
-	/// создав объект обёртки: ICapabilities.... , это сразу понятно из кода
-	/// </summary>
-
-	public interface ICapabilities
-	{
-		IAlarmsCapabilities Alarms { get; }
-		IAudioCapabilities Audio { get; }
-		IIntercomCapabilities Intercom { get; }
-		IMaintenanceCapabilities Maintenance { get; }
-		IMediaReceivingProtocolsCapabilities MediaReceivingProtocols { get; }
-		INetworkCapabilities Network { get; }
-		IPtzCapabilities Ptz { get; }
-	}
-
     [Serializable]
     public class AudioCapabilities : IAudioCapabilities
     {

@@ -2,17 +2,6 @@ using Microsoft.Extensions.Logging;
 
 namespace Peldatro.Camera
 {
-    public interface INetworkManager
-    {
-        IEthernetSettingsManager EthernetSettings { get; }
-
-        IMacSettingsManager MacSettings { get; }
-
-        IRtspSettingsManager RtspSettings { get; }
-
-        IWiFiSettingsManager WiFiSettings { get; }
-    }
-
     public class BaseNetworkManager : INetworkManager
     {
         public virtual IEthernetSettingsManager EthernetSettings

@@ -399,6 +399,24 @@ namespace Peldatro.Camera {
             }
         }
         
+        public static string TalkModeInitError {
+            get {
+                return ResourceManager.GetString("TalkModeInitError", resourceCulture);
+            }
+        }
+        
+        public static string TalkModeIsBusy {
+            get {
+                return ResourceManager.GetString("TalkModeIsBusy", resourceCulture);
+            }
+        }
+        
+        public static string TalkModeIsNotSupported {
+            get {
+                return ResourceManager.GetString("TalkModeIsNotSupported", resourceCulture);
+            }
+        }
+        
         public static string ToOpenDoorEnableSetting {
             get {
                 return ResourceManager.GetString("ToOpenDoorEnableSetting", resourceCulture);

@@ -2,7 +2,6 @@ namespace Peldatro.Camera
 {
     using System;
     using System.Linq;
-    using PELDATRO.OEMResources;
     using Microsoft.ApplicationBlocks.ExceptionManagement;
 
     public static class NamedEnumExtensions

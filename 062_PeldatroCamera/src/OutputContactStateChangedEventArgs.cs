@@ -51,7 +51,7 @@ namespace Peldatro.Camera
         public override string ToString()
         {
             var builder = new StringBuilder();
-            builder.AppendFormat("{0}={1}", nameof(AlarmType), AlarmType.OutputDetector);
+            builder.AppendFormat("{0}={1}", nameof(AlarmType), AlarmType.Output);
             builder.AppendFormat(", {0}={1}", nameof(IsClosed), IsClosed);
             builder.AppendFormat(", {0}={1}", nameof(NumberContact), NumberContact);
             builder.AppendFormat(", {0}={1}", nameof(IsExternal), IsExternal);

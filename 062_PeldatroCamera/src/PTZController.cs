@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading;
-using PELDATRO;
 using DBManager;
 using VideoSource;
 

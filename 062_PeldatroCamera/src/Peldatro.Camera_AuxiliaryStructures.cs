@@ -145,17 +145,17 @@ namespace Peldatro.Camera
         /// <summary>
         /// Portrait mode in on state
         /// </summary>
-        [Attributes.Name("On")]
+        [Name("On")]
         On = 0,
         /// <summary>
         /// Portrait mode is off
         /// </summary>
-        [Attributes.Name("Off")]
+        [Name("Off")]
         Off = 1,
         /// <summary>
         /// Device don't support portrait mode
         /// </summary>
-        [Attributes.Name("NotSupport")]
+        [Name("NotSupport")]
         NotSupport = 2,
     }
     #endregion

@@ -1,7 +1,6 @@
 using System.Text;
 
 using Peldatro.Camera.Settings;
-using Peldatro.WinformsUI.OEMResources;
 
 namespace Peldatro.Camera
 {

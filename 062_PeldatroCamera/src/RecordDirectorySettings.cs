@@ -1,6 +1,5 @@
 using System;
 
-using global::Peldatro.Device;
 
 namespace Peldatro.Camera
 {
@@ -25,7 +24,7 @@ namespace Peldatro.Camera
 			{
 				if (value < FileLengthMin || value > FileLengthMax)
 					throw new ArgumentOutOfRangeException("FileLength",
-														  string.Format(OEMResources.ErrorMessages.OutOfRangeFileLengthException,
+														  string.Format(ErrorMessages.OutOfRangeFileLengthException,
 																		FileLengthMin, FileLengthMax));
 				fileLength = value;
 			}

@@ -48,7 +48,7 @@ namespace Peldatro.Camera
         private static Regex validSimbolsForFileName =
             new Regex(@"[a-zA-Zа-яА-Я0-9ёЁ№.,()\-*{}\[\]';#@$%&_ ]");
 
-        protected TargetVideoFormat targetVideoFormat = TargetVideoFormat.No;
+        protected TargetVideoFormat targetVideoFormat = TargetVideoFormat.Unknown;
 
         public event StreamStateChangedHandler StreamStateChanged;
 
@@ -679,9 +679,9 @@ namespace Peldatro.Camera
                         DraviniaFileParams fileParams = (DraviniaFileParams)writtenFile.fileParams;
                         DRAVINIA_FILE_HEAD_STORE_END fileHeaderEnd = new DRAVINIA_FILE_HEAD_STORE_END();
                         fileHeaderEnd.last_video_frame_timestamp =
-                            fileParams.LastVideoFrameTime.ToBinary();
+                            fileParams.lastVideoFrameTime.ToBinary();
                         fileHeaderEnd.last_audio_frame_timestamp =
-                            fileParams.LastAudioFrameTime.ToBinary();
+                            fileParams.lastAudioFrameTime.ToBinary();
                         fileHeaderEnd.videoFramesTotalCount = fileParams.VideoFramesTotalCount;
                         fileHeaderEnd.audioFramesTotalCount = fileParams.AudioFramesTotalCount;
                         fileHeaderEnd.intraFramesTotalCount = fileParams.IntraFramesTotalCount;
@@ -820,7 +820,7 @@ namespace Peldatro.Camera
                         audioFramesTotal++;
                     }
 
-                    fileParams.AddFrameToStatistic(type, totalWritten, timeStamp,
+                    fileParams.FrameAdded(type, totalWritten, timeStamp,
                         beforeFrameWritePosition, stream_num);
                 }
             }

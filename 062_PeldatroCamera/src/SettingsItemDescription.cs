@@ -1,10 +1,7 @@
 using System;
-using Peldatro.Resource;
 using System.Globalization;
 using System.Collections;
-using Peldatro.DevComponents.DotNetBar.Controls;
 
-using Peldatro.Groups;
 namespace Peldatro.Camera
 
 {

@@ -1,4 +1,3 @@
-using Peldatro.Groups;
 
 namespace Peldatro.Camera
 {

@@ -509,7 +509,7 @@ namespace Peldatro.Camera
 
             public override string ToString()
             {
-                return string.Format("({0}:{1}) {2}", RemoteEndPointIp, RemotePort, Peldatro.Camera.MACAddress.MacAddressToString(MAC, "-"));
+                return string.Format("({0}:{1}) {2}", RemoteEndPointIp, RemotePort, MACAddress.MacAddressToString(MAC, "-"));
             }
 
             public void Dispose()

@@ -116,7 +116,7 @@ namespace Peldatro.Camera
         /// A preset must be selected; turning the washer on selects the first one when none is
         /// chosen.
         /// </summary>
-        public int WasherNumP { get { return (preset_comboBox.SelectedItem as PresetDescription).NumP; } }
+        public int WasherNumP { get { return (preset_comboBox.SelectedItem as PresetDescription).NumP.Value; } }
         public bool WasherIsActive { get { return cbWasherActive.Checked; } }
         /// <summary>
         /// Заполняет объект WasherConfiguration, а также толгает isChanged.

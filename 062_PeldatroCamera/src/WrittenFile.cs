@@ -5,10 +5,7 @@
  */
 using Peldatro.AVIWrapper;
 using Peldatro.Dravinia;
-using Peldatro.Core.Utils;
-using Peldatro.Device;
 using Peldatro.FFmpegWrapper;
-using Peldatro.Video;
 using System;
 using System.Collections.Generic;
 using System.IO;

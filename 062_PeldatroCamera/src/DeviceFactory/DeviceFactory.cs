@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using log4net;
 
 using VideoSource;
-using TypeLoader;
+using static Peldatro.TypeLoader;
 
 namespace Peldatro.Camera.DeviceFactory
 {
@@ -129,7 +129,7 @@ namespace Peldatro.Camera.DeviceFactory
                 creators = GetReflectionCreators(camType, token);
 
             if (creators == null)
-                throw new GetInterfaceImplementsTypesException("IDeviceCreator");
+                throw new GetInterfaceImplementsTypesException("IDeviceCreator", null);
 
             return creators.OrderByDescending(dc => dc.Priority);
         }
@@ -204,7 +204,7 @@ namespace Peldatro.Camera.DeviceFactory
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Reviewed")]
         private static List<Type> GetInterfaceImplementsTypes(string interfaceName, System.Globalization.CultureInfo culture = null)
         {
-            return TypeLoader.TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
+            return TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
         }
     }
 }

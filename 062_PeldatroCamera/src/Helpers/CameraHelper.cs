@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Peldatro.Net;
 using Microsoft.Win32;
-using Peldatro.Net.Primitives;
 using System.Windows.Forms;
 using VideoSource;
-using ApplicationEnviroment;
 using System.Xml.Serialization;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

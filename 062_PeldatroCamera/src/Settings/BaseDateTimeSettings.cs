@@ -52,7 +52,7 @@ namespace Peldatro.Camera.Settings {
 		}
 
 		public virtual StringOption NtpServerAddress => ntpServerAddress;
-		public virtual IntOption NtpServerPort => ntpServerPort ?? (ntpServerPort = new IntOption(65535, 0, () => SyncMode.Value == DeviceDateTimeSyncMode.Ntp));
+		public virtual IntOption NtpServerPort => ntpServerPort ?? (ntpServerPort = new IntOption(65535, 0, () => SyncMode.Value == DeviceDateTimeSyncMode.NTP));
 		public virtual TimeSpanOption NtpSyncInterval => ntpSyncInterval;
 
 		public virtual void AcceptChanges() {

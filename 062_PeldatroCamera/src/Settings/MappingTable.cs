@@ -207,7 +207,7 @@ namespace Peldatro.Camera.Settings
             // проверяем, является ли первый символ представления буквой, если да, то ищем данное значение в файле ресурсов 
             if (char.IsLetter(representation[0]))
             {
-                var localized = Peldatro.Camera.Settings.OptionsLocalize.ResourceManager.GetString(representation);
+                var localized = OptionsLocalize.ResourceManager.GetString(representation);
                 Representation = string.IsNullOrEmpty(localized) ? representation : localized;
             }
             else

@@ -1,4 +1,3 @@
-using Peldatro.AudioFilter.Codecs;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
 using Peldatro.FFmpegWrapper;
@@ -414,7 +413,7 @@ namespace Peldatro.Camera.TalkHandler
                 if (sendFrameToDeviceExceptionHandler != null)
                     return;
 
-                sendFrameToDeviceExceptionHandler = new SameTypeExceptionHandler((exception, args) =>
+                sendFrameToDeviceExceptionHandler = new SameTypeExceptionHandler(exception =>
                 new TalkSendFrameToDeviceException(conString.ip, exception),
                 (exceptionMessage, sameTypeExceptionTotal) =>
                 string.Format(LogMessages.Log_SendFrameToDeviceErrorsSequenceFixed, conString.ip, exceptionMessage, sameTypeExceptionTotal));
@@ -565,7 +564,7 @@ namespace Peldatro.Camera.TalkHandler
                 if (onRawFrameReceivedExceptionHandler != null)
                     return;
 
-                onRawFrameReceivedExceptionHandler = new SameTypeExceptionHandler((exception, args) =>
+                onRawFrameReceivedExceptionHandler = new SameTypeExceptionHandler(exception =>
                 new TalkRawFrameReceivedException(conString.ip, exception),
                 (exceptionMessage, sameTypeExceptionTotal) =>
                 string.Format(LogMessages.Log_RawFrameReceivedErrorsSequenceFixed, conString.ip, exceptionMessage, sameTypeExceptionTotal));
@@ -580,7 +579,7 @@ namespace Peldatro.Camera.TalkHandler
             int encodedFrameLength = default(int), rawFrameMaxLength = 0;
             IntPtr rawFramePtr = IntPtr.Zero;
 
-            var exceptionHandler = new SameTypeExceptionHandler((exception, args) =>
+            var exceptionHandler = new SameTypeExceptionHandler(exception =>
                 new TalkProcessRawAudioQueueException(conString.ip, exception),
                 (exceptionMessage, sameTypeExceptionTotal) =>
                 string.Format(LogMessages.Log_ProcessRawAudioQueueErrorsSequenceFixed, conString.ip, exceptionMessage, sameTypeExceptionTotal));
@@ -745,7 +744,7 @@ namespace Peldatro.Camera.TalkHandler
                 if (sendOnAsyncErrorExceptionHandler != null)
                     return;
 
-                sendOnAsyncErrorExceptionHandler = new SameTypeExceptionHandler((exception, args) =>
+                sendOnAsyncErrorExceptionHandler = new SameTypeExceptionHandler(exception =>
                 new TalkAsyncErrorException(conString.ip, exception),
                 (exceptionMessage, sameTypeExceptionTotal) =>
                 string.Format(LogMessages.Log_AsyncErrorsSequenceFixed, conString.ip, exceptionMessage, sameTypeExceptionTotal));

@@ -280,31 +280,31 @@ namespace Peldatro.AlarmListeners
 
             switch (args.Status)
             {
-                case InnerRequestStatus.Stopped:
+                case InnerRequestStatus.Completed:
                     status = ConnectionStatus.Disconnected;
-                    if (args.CompletionStatus == RequestCompletionStatus.DueToError)
+                    if (args.CompletionStatus == RequestCompletionStatus.Error)
                     {
                         error = args.Error;
                     }
-                    else if (args.CompletionStatus == RequestCompletionStatus.DueToCancellation)
+                    else if (args.CompletionStatus == RequestCompletionStatus.Cancel)
                     {
                         error = new OperationCanceledException();
                     }
                     break;
 
-                case InnerRequestStatus.NetworkOnExpectation:
+                case InnerRequestStatus.Waiting:
                     status = ConnectionStatus.Waiting;
                     break;
 
-                case InnerRequestStatus.NetworkAccessing:
+                case InnerRequestStatus.Initializing:
                     status = ConnectionStatus.Connecting;
                     break;
 
-                case InnerRequestStatus.NetworkAccessed:
+                case InnerRequestStatus.Running:
                     status = ConnectionStatus.Connected;
                     break;
 
-                case InnerRequestStatus.ReturningTimeoutExpectation:
+                case InnerRequestStatus.Completing:
                     status = ConnectionStatus.Disconnecting;
                     break;
             }

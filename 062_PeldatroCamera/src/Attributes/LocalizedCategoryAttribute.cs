@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using System.Text;
+using Peldatro.Camera;
 
-namespace Peldatro.BDSeries
+namespace Peldatro.Attributes
 {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
     public class LocalizedCategoryAttribute : CategoryAttribute

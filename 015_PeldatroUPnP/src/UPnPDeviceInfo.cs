@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
+using Peldatro.NetworkDeviceInfo;
+
 namespace Peldatro.UPnP
 {
-    public class UPnPCameraInfo
+    public class UPnPDeviceInfo : DeviceInfo
     {
         string description = "";
         string friendlyName = "";
@@ -29,9 +31,11 @@ namespace Peldatro.UPnP
         const string uniqueDeviceNameElement = "UDN";
 
         /// <summary>
-        /// Stores the values as given. Parse can pass nulls here.
+        /// Stores the values as given. Parse can pass nulls here. The device name, model, address
+        /// and web port come from the friendly name, model number and presentation link; the MAC
+        /// address from a serial number written as one ("00408C1A2B3C").
         /// </summary>
-        public UPnPCameraInfo(string description, 
+        public UPnPDeviceInfo(string description, 
             string friendlyName,
             string manufacturerName,
             string manufacturerURL,
@@ -52,6 +56,12 @@ namespace Peldatro.UPnP
             this.presentationURL = presentationURL;
             this.serialNumber = serialNumber;
             this.uniqueDeviceName = uniqueDeviceName;           
+            Name = friendlyName;
+            Model = modelNumber;
+            IPAddress = PresentationIPAddress;
+            WebPort = Port;
+            try { MacAddress = string.IsNullOrEmpty(serialNumber) ? null : MACAddress.StringToMacAddress(serialNumber); }
+            catch (HexConvertException) { }
         }
 
         public string Description
@@ -122,7 +132,7 @@ namespace Peldatro.UPnP
             }
         }
 
-        public string IPAddress
+        private string PresentationIPAddress
         {
             get
             {
@@ -185,7 +195,7 @@ namespace Peldatro.UPnP
         /// Builds the info from a device description document. Any element the document lacks stays
         /// null, so that property returns null rather than an empty string.
         /// </summary>
-        public static UPnPCameraInfo Parse( string xmlString )
+        public static UPnPDeviceInfo Parse( string xmlString )
         {
             XDocument doc = XDocument.Parse(xmlString);
 
@@ -245,7 +255,7 @@ namespace Peldatro.UPnP
                 }
             }
 
-            return new UPnPCameraInfo(deviceDescription, friendlyName, manufacturerName, manufacturerURL,
+            return new UPnPDeviceInfo(deviceDescription, friendlyName, manufacturerName, manufacturerURL,
                 modelName, modelNumber, modelUrl, presentationUrl, serialNumber, uniqueDeviceName);
         }
     }

@@ -1,0 +1,9 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Модель адаптеров коммутатора домофона: номер "adaptertype", как его сообщает устройство
+    /// </summary>
+    public enum CmnAdapterModel
+    {
+    }
+}

@@ -1,0 +1,23 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Способ, которым подключено устройство
+    /// </summary>
+    public enum ConnectionMethods
+    {
+        Unknown,
+        LAN,
+        WiFi,
+        Mobile,
+        VPN,
+        /// <summary>
+        /// По адресу, которого нет ни на одном интерфейсе устройства
+        /// </summary>
+        Other,
+        Direct,
+        Registration,
+        Hostname,
+        WebSite,
+        WWW
+    }
+}

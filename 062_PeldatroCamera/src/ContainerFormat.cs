@@ -1,0 +1,12 @@
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Формат файла записи
+    /// </summary>
+    public enum ContainerFormat
+    {
+        Avi,
+        Dravinia,
+        MP6
+    }
+}

@@ -1,0 +1,6 @@
+namespace Peldatro.Camera
+{
+    public interface IFaceDetectorAlarm : IDeviceAlarm<FaceDetectorEventArgs>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Peldatro.Camera
+{
+    public interface IPersonPassAlarm : IDeviceAlarm<PersonPassEventArgs>
+    {
+    }
+}
