@@ -227,7 +227,7 @@ namespace Peldatro.TemplateRepositor
                 {
                     case Constants.SAVE_ELEMENT_TYPE_ENUM:
                         {
-                            parameter.type = SettingsItemTypes.enumeration;
+                            parameter.type = SettingsItemTypes.Enumeration;
                             parameter.values = attrib["values"].Value.ToString().Split(',');
                             parameter.valuenames = attrib[culture].Value.ToString().Split(',');
 
@@ -245,7 +245,7 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_INT:
                         {
-                            parameter.type = SettingsItemTypes.integer;
+                            parameter.type = SettingsItemTypes.Integer;
                             parameter.minval = Convert.ToInt32(attrib["min"].Value.ToString());
                             parameter.maxval = Convert.ToInt32(attrib["max"].Value.ToString());
                             parameter.defval = Convert.ToInt32(xNode.SelectSingleNode("Value").InnerText);
@@ -253,20 +253,20 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_STRING:
                         {
-                            parameter.type = SettingsItemTypes.str;
+                            parameter.type = SettingsItemTypes.Str;
                             parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value.ToString());
                             parameter.defstrval = (string)xNode.SelectSingleNode("Value").InnerText;
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_CHECK:
                         {
-                            parameter.type = SettingsItemTypes.checkbox;
+                            parameter.type = SettingsItemTypes.Checkbox;
                             parameter.Check = Convert.ToBoolean(xNode.SelectSingleNode("Value").InnerText.ToString());
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULCHECK:
                         {
-                            parameter.type = SettingsItemTypes.multicheck;
+                            parameter.type = SettingsItemTypes.MulCheck;
 
                             string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
 
@@ -288,7 +288,7 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULINT:
                         {
-                            parameter.type = SettingsItemTypes.multiint;
+                            parameter.type = SettingsItemTypes.MulInt;
                             parameter.minval = Convert.ToInt32(attrib["min"].Value.ToString());
                             parameter.maxval = Convert.ToInt32(attrib["max"].Value.ToString());
 
@@ -308,7 +308,7 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULSTRINGS:
                         {
-                            parameter.type = SettingsItemTypes.multistring;
+                            parameter.type = SettingsItemTypes.MulStr;
                             parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value.ToString());
 
                             string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
@@ -327,7 +327,7 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULENUM:
                         {
-                            parameter.type = SettingsItemTypes.multienum;
+                            parameter.type = SettingsItemTypes.MulEnum;
                             parameter.values = attrib["values"].Value.ToString().Split(',');
                             parameter.valuenames = attrib[culture].Value.ToString().Split(',');
 
@@ -355,13 +355,13 @@ namespace Peldatro.TemplateRepositor
                         }
                     case Constants.SAVE_ELEMENT_TYPE_SCHEDULE:
                         {
-                            parameter.type = SettingsItemTypes.schedule;
+                            parameter.type = SettingsItemTypes.Schedule;
                             parameter.varObj = new CamSchedule(xNode.SelectSingleNode("Value").InnerText.ToString());
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULSCHEDULE:
                         {
-                            parameter.type = SettingsItemTypes.multischedule;
+                            parameter.type = SettingsItemTypes.MulSchedule;
 
                             string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
 
@@ -493,12 +493,12 @@ namespace Peldatro.TemplateRepositor
 
                 switch (parameter.type)
                 {
-                    case SettingsItemTypes.checkbox:
+                    case SettingsItemTypes.Checkbox:
                         {                            
                             streamWriter.WriteLine(parameter.name + " " + parameter.Check.ToString());
                             break;
                         }
-                    case SettingsItemTypes.enumeration:
+                    case SettingsItemTypes.Enumeration:
                         {
                             // A negative selection is stored as 0, and the parameter itself is
                             // changed.
@@ -507,22 +507,22 @@ namespace Peldatro.TemplateRepositor
                             streamWriter.WriteLine(parameter.name + " " + parameter.selvalIndex.ToString());
                             break;
                         }
-                    case SettingsItemTypes.integer:
+                    case SettingsItemTypes.Integer:
                         {
                             streamWriter.WriteLine(parameter.name + " " + parameter.defval.ToString());
                             break;
                         }
-                    case SettingsItemTypes.str:
+                    case SettingsItemTypes.Str:
                         {
                             streamWriter.WriteLine(parameter.name + " " + parameter.defstrval);
                             break;
                         }
-                    case SettingsItemTypes.schedule:
+                    case SettingsItemTypes.Schedule:
                         {
                             streamWriter.WriteLine(parameter.name + " " + ((parameter.varObj as CamSchedule).ToString()));
                             break;
                         }
-                    case SettingsItemTypes.multicheck:                       
+                    case SettingsItemTypes.MulCheck:                       
                         {
                             // In the list cases below the items are written straight to the stream
                             // with a delimiter each; the multiStr used for trimming stays empty,
@@ -539,7 +539,7 @@ namespace Peldatro.TemplateRepositor
                             streamWriter.WriteLine(multiStr);
                             break;
                         }
-                    case SettingsItemTypes.multienum:
+                    case SettingsItemTypes.MulEnum:
                         {
                             streamWriter.Write(parameter.name + " ");
                             string multiStr = "";
@@ -556,7 +556,7 @@ namespace Peldatro.TemplateRepositor
                             streamWriter.WriteLine(multiStr);
                             break;
                         }
-                    case SettingsItemTypes.multiint:
+                    case SettingsItemTypes.MulInt:
                         {
                             streamWriter.Write(parameter.name + " ");
                             string multiStr = "";
@@ -568,7 +568,7 @@ namespace Peldatro.TemplateRepositor
                             streamWriter.WriteLine(multiStr);
                             break;
                         }
-                    case SettingsItemTypes.multistring:
+                    case SettingsItemTypes.MulStr:
                         {
                             streamWriter.Write(parameter.name + " ");
                             string multiStr = "";
@@ -580,7 +580,7 @@ namespace Peldatro.TemplateRepositor
                             streamWriter.WriteLine(multiStr);
                             break;
                         }
-                    case SettingsItemTypes.multischedule:
+                    case SettingsItemTypes.MulSchedule:
                         {
                             streamWriter.Write(parameter.name + " ");
                             string multiStr = "";
@@ -662,7 +662,7 @@ namespace Peldatro.TemplateRepositor
 
                     switch (parameter.type)
                     {
-                        case SettingsItemTypes.checkbox:
+                        case SettingsItemTypes.Checkbox:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_CHECK);
                                 // Booleans are written in lower case here, while
@@ -670,7 +670,7 @@ namespace Peldatro.TemplateRepositor
                                 xmlValueText = parameter.Check.ToString().ToLower();
                                 break;
                             }
-                        case SettingsItemTypes.enumeration:
+                        case SettingsItemTypes.Enumeration:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_ENUM);
 
@@ -717,7 +717,7 @@ namespace Peldatro.TemplateRepositor
                                     xmlValueText = 0.ToString();
                                 break;
                             }
-                        case SettingsItemTypes.integer:
+                        case SettingsItemTypes.Integer:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_INT);
                                 xmlValue.SetAttribute("min", parameter.minval.ToString());
@@ -725,14 +725,14 @@ namespace Peldatro.TemplateRepositor
                                 xmlValueText = parameter.defval.ToString();
                                 break;
                             }
-                        case SettingsItemTypes.str:
+                        case SettingsItemTypes.Str:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_STRING);
                                 xmlValue.SetAttribute("maxlen", parameter.maxlen.ToString());
                                 xmlValueText = parameter.defstrval;
                                 break;
                             }
-                        case SettingsItemTypes.multicheck:
+                        case SettingsItemTypes.MulCheck:
                             {                                
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULCHECK);
 
@@ -742,7 +742,7 @@ namespace Peldatro.TemplateRepositor
                                     xmlValueText = xmlValueText.Remove(xmlValueText.Length - 1);
                                 break;
                             }
-                        case SettingsItemTypes.multienum:
+                        case SettingsItemTypes.MulEnum:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULENUM);
 
@@ -797,7 +797,7 @@ namespace Peldatro.TemplateRepositor
                                     }
                                 }
                             }
-                        case SettingsItemTypes.multiint:
+                        case SettingsItemTypes.MulInt:
                             {                                
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULINT);
                                 xmlValue.SetAttribute("min", parameter.minval.ToString());
@@ -809,7 +809,7 @@ namespace Peldatro.TemplateRepositor
                                     xmlValueText = xmlValueText.Remove(xmlValueText.Length - 1);
                                 break;
                             }
-                        case SettingsItemTypes.multistring:
+                        case SettingsItemTypes.MulStr:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULSTRINGS);
                                 xmlValue.SetAttribute("maxlen", parameter.maxlen.ToString());
@@ -820,7 +820,7 @@ namespace Peldatro.TemplateRepositor
                                     xmlValueText = xmlValueText.Remove(xmlValueText.Length - 1);
                                 break;
                             }
-                        case SettingsItemTypes.schedule:
+                        case SettingsItemTypes.Schedule:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_SCHEDULE);
 
@@ -828,7 +828,7 @@ namespace Peldatro.TemplateRepositor
 
                                 break;
                             }
-                        case SettingsItemTypes.multischedule:
+                        case SettingsItemTypes.MulSchedule:
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULSCHEDULE);                                
 

@@ -20,7 +20,7 @@ namespace Peldatro.CamSearch
         {
             // Subscribes to static NVRProvider events, so every NVRSearcher instance receives all
             // NVR results; Dispose must unsubscribe or the instance stays reachable.
-            NVRProvider.DeviceFound += new DeviceFoundDelegate(AddFoundDevice);
+            NVRProvider.DeviceFound += AddFoundDevice;
             NVRProvider.SearchCompleted += CompletedDeviceSearch;
         }
 

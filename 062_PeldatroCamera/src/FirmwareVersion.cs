@@ -115,7 +115,7 @@ namespace Peldatro.Camera
                     return 1;
                 }
             }
-            return 0;
+            return Levels.Length < other.Levels.Length ? -1 : 0;
         }
 
         #region Реализация интерфейса IComparable

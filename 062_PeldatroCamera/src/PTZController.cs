@@ -86,7 +86,7 @@ namespace Peldatro.Camera
 		private void Init()
 		{
             dbPath = Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath ?? System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            dbPath = System.IO.Path.Combine(dbPath, @"DB\Settings.FDB");
+            dbPath = System.IO.Path.Combine(dbPath, "DB", "Settings.FDB");
 
             dbMan = new DBManager.DBManager(dbPath);
 

@@ -281,13 +281,13 @@ namespace Peldatro.Camera
             secondLevelDirDeviceNamePart = ConStringExtensions.GetRegistrationIP(camera.conString) + "(" + camera.conString.port.ToString() + ")" +
                 (secondLevelDirDeviceNamePart.Trim().Length > 0 ? "_" + secondLevelDirDeviceNamePart : "");
 
-            string secondLevelDir = firstLevelDir + "\\" + secondLevelDirDeviceNamePart;
+            string secondLevelDir = firstLevelDir + Path.DirectorySeparatorChar + secondLevelDirDeviceNamePart;
 
             string secondLevelDirChannelName = CheckSimbolsForFileName(this.camera.ChannelName).Trim();
             string thirdLevelDir = (this.camera.conString.channel + 1).ToString() +
                 (secondLevelDirChannelName.Trim().Length > 0 ? "_" + secondLevelDirChannelName : "") + "-CAM" + (this.camera.conString.channel + 1).ToString();
 
-            var result = $"{dirPath}\\{secondLevelDir}\\{thirdLevelDir}\\";
+            var result = $"{dirPath}{Path.DirectorySeparatorChar}{secondLevelDir}{Path.DirectorySeparatorChar}{thirdLevelDir}{Path.DirectorySeparatorChar}";
 
             result += (filePrefix.Trim().Length > 0 ? filePrefix + "_" : "") +
                     openFileTime.ToString("HH-mm-ss") + GetExtentionByContainerFormat(containerFormat);

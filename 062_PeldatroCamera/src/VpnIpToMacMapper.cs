@@ -89,7 +89,7 @@ namespace Peldatro.Camera
                         {
                             _openVpnManager = new OpenVpnManager(true);
                         }
-                        catch (VideoSource.ObjectConstructorException ex)
+                        catch (ObjectCreatingException ex)
                         {
                             Predicate<Exception> match = item => item is OpenVPNConfigurationException;
                             if (ex.CheckInnerException(match))

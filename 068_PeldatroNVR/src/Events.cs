@@ -119,6 +119,12 @@ namespace Peldatro.NVR
 	[Serializable]
 	public class DeviceConnectTimeoutException : DifferentPublishException
 	{
+		public DeviceConnectTimeoutException(ConString conString)
+			: base(String.Format(ErrorMessages.DeviceConnectTimeoutException, conString != null ? String.Format("{0}:{1}", conString.ip, conString.port) : "---"))
+		{
+			publishVariant = PublishVariants.AloneWithInner;
+		}
+
 		protected DeviceConnectTimeoutException(SerializationInfo info, StreamingContext context) : base(info, context) {}
 	}
 

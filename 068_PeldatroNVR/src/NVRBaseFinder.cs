@@ -9,7 +9,6 @@ using System.Threading;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
-using Peldatro.Core.Network;
 using Peldatro.Net;
 using Peldatro.NetworkDeviceInfo;
 

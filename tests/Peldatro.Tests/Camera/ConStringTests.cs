@@ -1,0 +1,128 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using Peldatro.Camera;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.Camera
+{
+    public class ConStringTests
+    {
+        private const string Mac = "00-1A-2B-3C-4D-5E";
+
+        private static DataTable DeviceTable(string macColumn, string httpColumn)
+        {
+            var table = new DataTable("CAMERAS");
+            foreach (string name in new[] { "URL", "IP", "REGISTRATIONIP", macColumn, "LOGIN", "PASS", "Profile" })
+                table.Columns.Add(name, typeof(string));
+            foreach (string name in new[] { "PORT", httpColumn, "RTSPPORT", "CHANNEL" })
+                table.Columns.Add(name, typeof(int));
+            return table;
+        }
+
+        // 072/043 read a device's ConString from its row and write it back: the kind follows the filled columns
+        [Theory]
+        [InlineData("localhost", "", "MACADDRESS", "HTTPPORT", typeof(UrlConString))]
+        [InlineData("", "203.0.113.5", "MACADDRESS", "HTTPPORT", typeof(VpnConString))]
+        [InlineData("", "203.0.113.5", "MAC", "HTTP", typeof(VpnConString))]
+        [InlineData("", "", "MACADDRESS", "HTTP", typeof(ConString))]
+        public void DeviceRow_RoundTripsThroughConString(string url, string regIp, string macColumn, string httpColumn, Type kind)
+        {
+            DataTable table = DeviceTable(macColumn, httpColumn);
+            DataRow row = table.Rows.Add();
+            row["URL"] = url;
+            row["IP"] = "10.8.0.6";
+            row["REGISTRATIONIP"] = regIp;
+            row[macColumn] = Mac;
+            row["PORT"] = 8000;
+            row[httpColumn] = 8080;
+            row["RTSPPORT"] = 8554;
+            row["LOGIN"] = "admin";
+            row["PASS"] = "1234";
+            row["CHANNEL"] = 2;
+            row["Profile"] = "1";
+
+            ConString conString = ConStringFactory.FromDataRow(row);
+
+            Assert.IsType(kind, conString);
+            Assert.Equal(url == "" ? "10.8.0.6" : "127.0.0.1", conString.ip);
+            Assert.Equal(new object[] { 8000, 8080, 8554, 2u, "admin", "1234", "1" },
+                new object[] { (int)conString.port, (int)conString.HttpPort, (int)conString.RtspPort, conString.channel,
+                    conString.login, conString.password, conString.ProfileKey });
+
+            DataRow back = table.NewRow();
+            back[macColumn] = Mac;
+            conString.ToDataRow(back);
+            ConString again = ConStringFactory.FromDataRow(back);
+
+            Assert.IsType(kind, again);
+            Assert.Equal(conString, again);
+            Assert.Equal("1", again.ProfileKey);
+        }
+
+        [Theory]
+        [InlineData(false, null, false, "192.168.1.20:80")]
+        [InlineData(true, "Hall", false, "Hall 192.168.1.20-ch3:80")]
+        [InlineData(false, null, true, "203.0.113.5:80")]
+        public void CreateDeviceKey_UsesRegistrationIpChannelAndGroup(bool showChannel, string group, bool vpn, string expected)
+        {
+            Assert.Equal(expected, Device(vpn).CreateDeviceKey(showChannel, group));
+        }
+
+        [Theory]
+        [InlineData(DeviceNameDisplayFormat.IpOnly, false, false, "192.168.1.20:80")]
+        [InlineData(DeviceNameDisplayFormat.DeviceNameOnly, false, false, "Gate")]
+        [InlineData(DeviceNameDisplayFormat.DeviceWithIpAndName, true, false, "192.168.1.20-ch3:80 (Gate)")]
+        [InlineData(DeviceNameDisplayFormat.IpOnly, false, true, "10.8.0.6 (203.0.113.5):80")]
+        public void CreateDeviceTitle_FollowsDisplayFormat(DeviceNameDisplayFormat format, bool multiChannel, bool vpn, string expected)
+        {
+            Assert.Equal(expected, Device(vpn).СreateDeviceTitle("Gate", multiChannel, format));
+        }
+
+        // 043/065: an address typed by the user
+        [Theory]
+        [InlineData("", typeof(ConString), "")]
+        [InlineData("localhost", typeof(UrlConString), "127.0.0.1")]
+        public void FromIpOrUrl_PicksKindByAddress(string ipOrUrl, Type kind, string expectedIp)
+        {
+            ConString conString = ConStringFactory.FromIpOrUrl(ipOrUrl);
+
+            Assert.IsType(kind, conString);
+            Assert.Equal(expectedIp, conString.ip);
+        }
+
+        // No OpenVPN server is configured here: the VPN address mapper turns itself off, and an IP stays plain
+        [Fact]
+        public void FromIpOrUrl_IpWithoutOpenVpnConfig_IsPlainAndPublishesNoError()
+        {
+            var published = new StringWriter();
+            var listener = new TextWriterTraceListener(published);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                ConString first = ConStringFactory.FromIpOrUrl("10.8.0.6");
+                ConString second = ConStringFactory.FromIpOrUrl("10.8.0.7");
+
+                Assert.IsType<ConString>(first);
+                Assert.Equal("10.8.0.7", second.ip);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            Assert.DoesNotContain("VpnIpToMac", published.ToString());
+        }
+
+        private static ConString Device(bool vpn)
+        {
+            ConString conString = vpn
+                ? new VpnConString("10.8.0.6", "203.0.113.5", Peldatro.MACAddress.StringToMacAddress(Mac))
+                : new ConString { ip = "192.168.1.20" };
+            conString.port = 80;
+            conString.channel = 3;
+            return conString;
+        }
+    }
+}

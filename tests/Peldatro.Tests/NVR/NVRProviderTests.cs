@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Peldatro.NVR;
+using Xunit;
+
+namespace Peldatro.Tests.NVR
+{
+    /// <summary>
+    /// Test-only NVR finder plug-in: NVRProvider finds it in Peldatro.Tests.dll beside the program and runs it.
+    /// It reports the answers the test leaves in the AppDomain data (none in other tests).
+    /// </summary>
+    public class TestNVRFinder : NVRBaseFinder
+    {
+        public override List<NVRSearchInfo> SyncFind(uint searchTimeOut)
+        {
+            base.SyncFind(searchTimeOut);
+            foreach (var answer in AppDomain.CurrentDomain.GetData(NVRProviderTests.AnswersKey) as NVRSearchInfo[] ?? new NVRSearchInfo[0])
+                OnDeviceFinded(answer);
+            OnSearchComplete();
+            return deviceList;
+        }
+    }
+
+    public class NVRProviderTests
+    {
+        public const string AnswersKey = "Peldatro.Tests.NVR.Answers";
+
+        private static NVRSearchInfo Answer(string ip, byte lastMacByte) =>
+            new NVRSearchInfo { IPAddress = ip, Model = "BDR16V", MacAddress = new byte[] { 0, 0x1A, 0x2B, 0x3C, 0x4D, lastMacByte } };
+
+        [Fact]
+        public void AsyncFindReportsEachRecorderOnceThenCompletes()
+        {
+            // The same recorder answers twice (two host interfaces), another one once.
+            AppDomain.CurrentDomain.SetData(AnswersKey, new[] { Answer("127.0.0.2", 1), Answer("127.0.0.2", 1), Answer("127.0.0.3", 2) });
+            var found = new List<string>();
+            var completed = new ManualResetEventSlim();
+            DeviceFoundDelegate onFound = info => { lock (found) found.Add(info.IPAddress); };
+            Action onCompleted = completed.Set;
+            NVRProvider.DeviceFound += onFound;
+            NVRProvider.SearchCompleted += onCompleted;
+            try
+            {
+                NVRProvider.AsyncFind(500);
+
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                found.Sort();
+                Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, found);
+            }
+            finally
+            {
+                NVRProvider.DeviceFound -= onFound;
+                NVRProvider.SearchCompleted -= onCompleted;
+                AppDomain.CurrentDomain.SetData(AnswersKey, null);
+            }
+        }
+    }
+}
