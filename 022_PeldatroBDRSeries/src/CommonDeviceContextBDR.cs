@@ -14,7 +14,6 @@ using VideoSource;
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.Core;
-using Peldatro.ExceptionHandling;
 using Peldatro.NVR;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.WebSourceView;
@@ -386,7 +385,7 @@ namespace Peldatro.BDRSeries
                     group = "System.",
                     ruPath = "Системные.Имя камеры",
                     enPath = "Systeme.Camera name",
-                    type = SettingsItemTypes.String
+                    type = SettingsItemTypes.Str
                 };
                 template.Add(item);
             }
@@ -705,12 +704,12 @@ namespace Peldatro.BDRSeries
                         name = settingsNamePrefix + "Resolution",
                         ruPath = videoRu + ruProfileName + "Разрешение",
                         enPath = videoEn + enProfileName + "Resolution",
-                        type = SettingsItemTypes.SingleChoice,
+                        type = SettingsItemTypes.Enumeration,
                         values = new string[] { stream.Resolution.Representation },
                         selvalIndex = 0
                     });
 
-            var item = new SettingsItemDescription(groupEn, settingsNamePrefix + "Framerate", SettingsItemTypes.MultipleValues, (uint)channelsTotal)
+            var item = new SettingsItemDescription(groupEn, settingsNamePrefix + "Framerate", SettingsItemTypes.MulInt, (uint)channelsTotal)
             {
                 ruPath = videoRu + ruProfileName + "Частота кадров",
                 enPath = videoEn + enProfileName + "Framerate",
@@ -721,7 +720,7 @@ namespace Peldatro.BDRSeries
             item.multiVal[channelNum] = stream.Fps;
             template.Add(item);
 
-            item = new SettingsItemDescription(groupEn, settingsNamePrefix + "Bitrate", SettingsItemTypes.MultipleValues, (uint)channelsTotal)
+            item = new SettingsItemDescription(groupEn, settingsNamePrefix + "Bitrate", SettingsItemTypes.MulInt, (uint)channelsTotal)
             {
                 ruPath = videoRu + ruProfileName + "Битрейт",
                 enPath = videoEn + enProfileName + "Bitrate",
@@ -749,7 +748,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.DHCP вкл/выкл",
                         enPath = "Connection.DHCP on/off",
-                        type = SettingsItemTypes.Checker
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -759,7 +758,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.IP адрес",
                         enPath = "Connection.IP address",
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -769,7 +768,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.Маска подсети",
                         enPath = "Connection.Subnet",
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -779,7 +778,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.Шлюз",
                         enPath = "Connection.Gateway",
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -789,7 +788,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.Предпочитаемый DNS",
                         enPath = "Connection.Primary DNS",
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -799,7 +798,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.Альтернативный DNS",
                         enPath = "Connection.Secondary DNS",
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -809,7 +808,7 @@ namespace Peldatro.BDRSeries
                         group = connection,
                         ruPath = "Подключение.DDNS вкл/выкл",
                         enPath = "Connection.DDNS on/off",
-                        type = SettingsItemTypes.Checker
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     var provider = new SettingsItemDescription()
@@ -819,7 +818,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.DDNS провайдер",
                         enPath = "Connection.DDNS provider",
                         maxlen = 100,
-                        type = SettingsItemTypes.SingleChoice
+                        type = SettingsItemTypes.Enumeration
                     };
 
                     provider.values = new string[] { "IView", "ChangeIP" };
@@ -843,7 +842,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.Домен DDNS",
                         enPath = "Connection.DDNS domain",
                         maxlen = 100,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -854,7 +853,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.Имя пользователя DDNS",
                         enPath = "Connection.DDNS user name",
                         maxlen = 100,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -865,7 +864,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.Пароль DDNS",
                         enPath = "Connection.DDNS password",
                         maxlen = 100,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -877,7 +876,7 @@ namespace Peldatro.BDRSeries
                         enPath = "Connection.HTTP порт",
                         minval = 0x1,
                         maxval = 0xFFFF,
-                        type = SettingsItemTypes.Number
+                        type = SettingsItemTypes.Integer
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -888,7 +887,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.Логин PPPoE",
                         enPath = "Connection.PPPoE login",
                         maxlen = 100,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -899,7 +898,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.Пароль PPPoE",
                         enPath = "Connection.PPPoE password",
                         maxlen = 100,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
 
                     template.Add(new SettingsItemDescription()
@@ -910,7 +909,7 @@ namespace Peldatro.BDRSeries
                         ruPath = "Подключение.IP-адрес PPPoE",
                         enPath = "Connection.PPPoE IP address",
                         maxlen = 0,
-                        type = SettingsItemTypes.String
+                        type = SettingsItemTypes.Str
                     });
                 }
             }

@@ -80,7 +80,7 @@ namespace Peldatro.BDRSeries
         {
             get
             {
-                if (securityLevel == UserSecurityLevelType.NotDefined)
+                if (securityLevel == UserSecurityLevelType.Unknown)
                 {
                     securityLevel = GetUserSecurityLevel();
                 }
@@ -606,7 +606,7 @@ namespace Peldatro.BDRSeries
             if (_status == ConStatus.Connected)
                 return HHERR_CODE.HHERR_NOERROR;
             
-            securityLevel = UserSecurityLevelType.NotDefined;
+            securityLevel = UserSecurityLevelType.Unknown;
             this.conString = (ConString)conString.Clone();
 
             HHERR_CODE result = base.Connect(conString);
@@ -747,7 +747,7 @@ namespace Peldatro.BDRSeries
             {
                 switch (type)
                 {
-                    case SettingsCategory.ImageSettings:
+                    case SettingsCategory.ImageOptions:
                         MessageBox.Show(String.Format(Messages.Msg_NotImplemented, CamModel),
                                     Messages.ConfigureImage,
                                     MessageBoxButtons.OK,
@@ -755,7 +755,7 @@ namespace Peldatro.BDRSeries
 
                         return true;
 
-                    case SettingsCategory.VideoSettings:
+                    case SettingsCategory.VideoOptions:
                         form = new VideoSetForm(videoOptions, this);
                         form.SaveSettingsNeeded += this.SaveSettingsNeeded;
 
@@ -845,14 +845,14 @@ namespace Peldatro.BDRSeries
             try
             {
                 DateTime origin = DateTime.Now;
-                while (VideoStreamState == StreamState.Opening || StreamInfo.Resolution.Width == 0)
+                while (VideoStreamState == StreamState.Starting || StreamInfo.Resolution.Width == 0)
                 {
                     Thread.Sleep(100);
                     if ((DateTime.Now - origin).TotalSeconds > 10)
                         break;
                 }
 
-                if (VideoStreamState == StreamState.Opening)
+                if (VideoStreamState == StreamState.Starting)
                     throw new UnknownStreamParamException(_conString);
 
                 if (CamResolution.Width == 0)
@@ -888,7 +888,7 @@ namespace Peldatro.BDRSeries
             try
             {
                 DevicesResponsesRecipient dev = new DevicesResponsesRecipient(conStr);
-                Response resp = dev.GetResponse("/information/sys_info_get", "GET", null, "text/plain");
+                CameraResponse resp = dev.GetResponse("/information/sys_info_get", "GET", null, "text/plain");
 
                 return resp.ResponseCode == HttpStatusCode.OK;
             }
@@ -1289,6 +1289,36 @@ namespace Peldatro.BDRSeries
             return null;
         }
 
+        public override HHERR_CODE SetOSDConfig(IAMTextOverlay opt)
+        {
+            return HHERR_CODE.HHERR_NOERROR;
+        }
+
+        public override IAMImageOptions GetImageOptions()
+        {
+            return null;
+        }
+
+        public override void SetImageOptions(IAMImageOptions opt)
+        {
+        }
+
+        public override void SetSysConfig(IAMSysOptions opt)
+        {
+        }
+
+        public override IAMVideoOptions GetVideoConfig()
+        {
+            return videoOptions;
+        }
+
+        public override HHERR_CODE SetVideoConfig(IAMVideoOptions opt)
+        {
+            videoOptions.TransportProtocolType = ((BDRSeriesVideoOptions)opt).TransportProtocolType;
+
+            return HHERR_CODE.HHERR_NOERROR;
+        }
+
         public override List<UserOptions> GetUserConfig()
         {
             return null;
@@ -1400,7 +1430,7 @@ namespace Peldatro.BDRSeries
         {
             base.CameraStreamStateChanged(state, note);
 
-            if (state == StreamState.Opening && (!isSourceDisconnected))
+            if (state == StreamState.Error && (!isSourceDisconnected))
             {
                 Note.CameraStatusChangeNote = note;
                 base.status = ConStatus.Reconnect;

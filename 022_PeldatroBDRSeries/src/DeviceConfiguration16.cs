@@ -352,7 +352,7 @@ namespace Peldatro.BDRSeries
         /// a channel of 32 or more throws.
         /// </summary>
         public override UserSecurityLevelType GetUserSecurityLevel(string username, int channel) {
-            UserSecurityLevelType securityLevel = UserSecurityLevelType.None;
+            UserSecurityLevelType securityLevel = UserSecurityLevelType.Unknown;
 
             //<ACC-2> - bits - if user can look the channel
             var result = nvrDeviceContext.GetResponseJSON(
@@ -378,11 +378,11 @@ namespace Peldatro.BDRSeries
 
                         // check for rights
                         if (access1Bit5 | access1Bit2)
-                            securityLevel = UserSecurityLevelType.Full;  // allow editing
+                            securityLevel = UserSecurityLevelType.Administrator;  // allow editing
 						else if (access1Bit3)             //allow viewing if user has "view video" permission
-                            securityLevel = UserSecurityLevelType.Viewing;
+                            securityLevel = UserSecurityLevelType.Viewer;
                         else if (access1Bit4 | access1Bit1) // allow connect to channel
-                            securityLevel = UserSecurityLevelType.Connecting;
+                            securityLevel = UserSecurityLevelType.Viewer;
                     }
                 }
             }

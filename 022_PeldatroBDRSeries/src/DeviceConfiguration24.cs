@@ -14,8 +14,6 @@ using Peldatro.RecordFileStreamBase;
 
 namespace Peldatro.BDRSeries
 {
-	using SearchMethods;
-
 	/// <summary>
 	/// Driver configuration for this recorder family over its HTTP JSON interface; network options
 	/// load lazily and are guarded by networkOptionsSyncObject.
@@ -315,7 +313,7 @@ namespace Peldatro.BDRSeries
 		/// </summary>
 		public override UserSecurityLevelType GetUserSecurityLevel(String username, Int32 channel)
 		{
-			UserSecurityLevelType securityLevel = UserSecurityLevelType.GUEST;
+			UserSecurityLevelType securityLevel = UserSecurityLevelType.Unknown;
 			// Accounts load once; if the device returns none the load is retried on every call.
 			if (accountSettings.Count == 0)
 			{
@@ -328,15 +326,15 @@ namespace Peldatro.BDRSeries
 			{
 				if (setting.MenuPermission || setting.CameraPermission)
 				{
-					securityLevel = UserSecurityLevelType.USER;
+					securityLevel = UserSecurityLevelType.Administrator;
 				}
 				else if (setting.PtzPermission)
 				{
-					securityLevel = UserSecurityLevelType.OPERATOR;
+					securityLevel = UserSecurityLevelType.Operator;
 				}
 				else if (setting.LivePermission || setting.PlaybackPermission)
 				{
-					securityLevel = UserSecurityLevelType.MEDIA;
+					securityLevel = UserSecurityLevelType.Viewer;
 				}
 			}
 
@@ -490,7 +488,7 @@ namespace Peldatro.BDRSeries
 			if (response != null)
 			{
 				var hexPlaybackBar = Convert.ToString(response["PbBar"]);
-				var intevals = ParsePlaybackBar(hexPlaybackBar.StringToByteArray(), interval.lowBound);
+				var intevals = ParsePlaybackBar(HexConvert.StringToByteArray(hexPlaybackBar), interval.lowBound);
 				if (0 < intevals.Count)
 				{
 					foreach (var bound in intevals)

@@ -488,7 +488,7 @@ namespace Peldatro.BDRSeries
 
         void RtspSource_CameraStreamStateChanged(StreamState state, string note)
         {
-            if (state == StreamState.Disconnect && !IsDisposed)
+            if (state == StreamState.Error && !IsDisposed)
             {
                 log.WarnFormat("Выполняется переподключение к регистратору {0} для воспроизведения архива канала {1}.", nvrDeviceContext.ConString.ip, channel);
                 Task.Run(() =>

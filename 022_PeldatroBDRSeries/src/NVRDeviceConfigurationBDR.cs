@@ -134,7 +134,7 @@ namespace Peldatro.BDRSeries
           int channel
         )
         {
-            return UserSecurityLevelType.None;
+            return UserSecurityLevelType.Unknown;
         }
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace Peldatro.BDRSeries
                 // out without credentials.
                 lock(authParams) { // вставка Authorization-заголовка в запрос при наличии в authParams данных для этого
                     if(authParams.Keys.Count > 0) {
-                        string authorizationMessage = HttpAuthentication.GetAuthorizationHeadValue(authParams, conString, uri, method);
+                        string authorizationMessage = VideoSource.HttpAuthentication.GetAuthorizationHeadValue(authParams, conString, uri, method);
                         if(!string.IsNullOrEmpty(authorizationMessage))
                             req.Headers.Add(@"Authorization", authorizationMessage); //#-5251
                         // authUsed is set even when no Authorization header was added, for example
@@ -457,7 +457,7 @@ namespace Peldatro.BDRSeries
                         // The whole authParams dictionary is replaced here, so any cookie stored
                         // earlier is dropped. A new cookie is then taken from the next 200
                         // response.
-                        lock(authParams) authParams = HttpAuthentication.ParseWWWAuthenticateHead(camResponse.ResponseHeaders[@"WWW-Authenticate"]);
+                        lock(authParams) authParams = VideoSource.HttpAuthentication.ParseWWWAuthenticateHead(camResponse.ResponseHeaders[@"WWW-Authenticate"]);
                         log.Debug(@"Устройство отказало в подключении и вернуло параметры аутентификации");
 
                         authUsed = true;

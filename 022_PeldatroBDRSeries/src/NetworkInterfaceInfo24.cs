@@ -97,7 +97,7 @@ namespace Peldatro.BDRSeries
 						break;
 
 					case "MAC":
-						MAC = Convert.ToString(dict[key]).StringToMacAddress();
+						MAC = MACAddress.StringToMacAddress(Convert.ToString(dict[key]));
 						break;
 
 					case "HTTP_PORT":
@@ -161,7 +161,7 @@ namespace Peldatro.BDRSeries
 				{
 					// MAC is compared by text, not by array reference, so cloned interfaces
 					// compare equal.
-					if (left.MAC.MacAddressToString("-") != right.MAC.MacAddressToString("-"))
+					if (MACAddress.MacAddressToString(left.MAC, "-") != MACAddress.MacAddressToString(right.MAC, "-"))
 					{
 						return false;
 					}
@@ -202,7 +202,7 @@ namespace Peldatro.BDRSeries
 			{
 				if (property.Name == "MAC")
 				{
-					hash ^= MAC.MacAddressToString("-").GetHashCode();
+					hash ^= MACAddress.MacAddressToString(MAC, "-").GetHashCode();
 				}
 				else
 				{

@@ -125,7 +125,7 @@ namespace Peldatro.BDRSeries
                 // This is set before the save request is raised.
                 device.NeedReconnect = true; // После изменения настроек необходимо переподключить камеру
 
-                OnSaveSettingsNeeded(options, SettingsCategory.Video);
+                OnSaveSettingsNeeded(options, SettingsCategory.VideoOptions);
                 // The dialog closes only after the save request returned without throwing.
                 DialogResult = DialogResult.OK;
             }

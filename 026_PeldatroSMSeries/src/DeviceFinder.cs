@@ -14,7 +14,7 @@ namespace Peldatro.SMSeries
         {
             return new List<ISearchRequest>(1)
             {
-                new BroadcastSearchRequest()
+                new DeviceSearch.BroadcastSearchRequest()
             };
         }
     }

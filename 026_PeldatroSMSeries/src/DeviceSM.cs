@@ -5,10 +5,7 @@ namespace Peldatro.SMSeries
     using Peldatro.CameraStream;
     using Peldatro.Core;
     using Peldatro.DifferentPublishExceptions;
-    using Peldatro.ExceptionHandling;
     using Peldatro.NetworkDeviceInfo;
-    using Peldatro.SMSeries.Helpers;
-    using Peldatro.SMSeries.Props;
     using Peldatro.WebSourceView;
     using log4net;
     using Microsoft.ApplicationBlocks.ExceptionManagement;
@@ -202,7 +199,7 @@ namespace Peldatro.SMSeries
                 {
                     var so = (SysOptions)GetSysConfig();
                     group = "System.";
-                    sid = new SettingsItemDescription(group, "CameraTitle", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "CameraTitle", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = so.SysName; sid.maxlen = 32;
                     sid.ruPath = "Системные.Имя камеры";
                     sid.enPath = "System.Camera name";
@@ -213,37 +210,37 @@ namespace Peldatro.SMSeries
                 {
                     var no = (NetworkOptions)GetNetworkConfig();
                     group = "Connection.";
-                    sid = new SettingsItemDescription(group, "MAC", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "MAC", SettingsItemTypes.Str, channelNum);
                     sid.ruPath = "Подключение.MAC адрес";
                     sid.enPath = "Connection.MAC address";
                     sid.defstrval =
  MACAddress.MacAddressToString(no.MAC, "-");
                     sid.maxlen = 25; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DHCPOn", SettingsItemTypes.Boolean, channelNum);
+                    sid = new SettingsItemDescription(group, "DHCPOn", SettingsItemTypes.Checkbox, channelNum);
                     sid.ruPath = "Подключение.DHCP вкл/выкл";
                     sid.enPath = "Connection.DHCP on/off";
                     sid.Check = no.DHCPOn; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "IP", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "IP", SettingsItemTypes.Str, channelNum);
                     sid.ruPath = "Подключение.IP адрес";
                     sid.enPath = "Connection.IP address";
                     sid.defstrval = no.IP;
                     sid.maxlen = 25; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "Mask", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "Mask", SettingsItemTypes.Str, channelNum);
                     sid.ruPath = "Подключение.Подсеть";
                     sid.enPath = "Connection.Subnet";
                     sid.defstrval = no.Subnet;
                     sid.maxlen = 25; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "Gateway", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "Gateway", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.Gateway;
                     sid.ruPath = "Подключение.Шлюз";
                     sid.enPath = "Connection.Gateway";
                     sid.maxlen = 25; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DNS", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "DNS", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DNS;
                     sid.ruPath = "Подключение.Предпочитаемый DNS";
                     sid.enPath = "Connection.DNS";
                     sid.maxlen = 25; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DNS2", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "DNS2", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DNS2;
                     sid.ruPath = "Подключение.Альтернативный DNS";
                     sid.enPath = "Connection.Alternative DNS";
@@ -258,12 +255,12 @@ namespace Peldatro.SMSeries
                     sid.ruPath = "Подключение.Порт веб";
                     sid.enPath = "Connection.Web port";
                     sid.minval = 80; sid.maxval = 65534; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DDNSOn", SettingsItemTypes.Boolean, channelNum);
+                    sid = new SettingsItemDescription(group, "DDNSOn", SettingsItemTypes.Checkbox, channelNum);
                     sid.Check = no.DDNSOn;
                     sid.ruPath = "Подключение.DDNS вкл/выкл";
                     sid.enPath = "Connection.DDNS on/off";
                     template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DDNSProvider", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "DDNSProvider", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DDNSProvider;
                     sid.ruPath = "Подключение.Адрес провайдера DDNS";
                     sid.enPath = "Connection.DDNS provider address";
@@ -274,17 +271,17 @@ namespace Peldatro.SMSeries
                     sid.enPath = "Connection.DDNS port";
                     sid.minval = 1; sid.maxval =
  65534; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "DomainName", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "DomainName", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DDNSDomainName;
                     sid.ruPath = "Подключение.Домен DDNS";
                     sid.enPath = "Connection.DDNS domain";
                     sid.maxlen = 100; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "RegName", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "RegName", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DDNSRegname;
                     sid.ruPath = "Подключение.Имя пользователя DDNS";
                     sid.enPath = "Connection.DDNS username";
                     sid.maxlen = 100; template.Add(sid);
-                    sid = new SettingsItemDescription(group, "RegPwd", SettingsItemTypes.String, channelNum);
+                    sid = new SettingsItemDescription(group, "RegPwd", SettingsItemTypes.Str, channelNum);
                     sid.defstrval = no.DDNSPass;
                     sid.ruPath = "Подключение.Пароль для DDNS";
                     sid.enPath = "Connection.DDNS password";
@@ -295,7 +292,7 @@ namespace Peldatro.SMSeries
                 {
                     var uo = GetUserConfig();
                     group = "Users.";
-                    sid = new SettingsItemDescription(group, "UserList", SettingsItemTypes.ListOfValues, channelNum);
+                    sid = new SettingsItemDescription(group, "UserList", SettingsItemTypes.Enumeration, channelNum);
                     sid.values = new suString[uo.Count];
                     for (int i = 0; i < uo.Count; i++)
                     {
@@ -520,7 +517,7 @@ namespace Peldatro.SMSeries
 
                 var no = (NetworkOptions)value;
                 set.EthernetSettings.WebPort = Convert.ToUInt16(value.WebPort);
-                if (_connectionMethod == ConnectionMethods.Ethernet)
+                if (_connectionMethod == ConnectionMethods.LAN)
                 {
                     set.EthernetSettings.IPAddress = no.IP;
                     set.EthernetSettings.SubnetMask = no.Subnet;
@@ -539,7 +536,7 @@ namespace Peldatro.SMSeries
 
                     request.SetEthernetSettingsAsync(set).GetAwaiter().GetResult();
                 }
-                else if (_connectionMethod == ConnectionMethods.Wifi)
+                else if (_connectionMethod == ConnectionMethods.WiFi)
                 {
                     set.WifiSettings.IPAddress = no.IP;
                     set.WifiSettings.SubnetMask = no.Subnet;
@@ -599,11 +596,11 @@ namespace Peldatro.SMSeries
             var priority = anyCMIPriority ? set.DeviceNetworkInterfacePriority[0] : default(ConnectionMethods);
             if (!string.IsNullOrEmpty(set.EthernetSettings.IPAddress) && conString.ip == set.EthernetSettings.IPAddress)
             {
-                _connectionMethod = ConnectionMethods.Ethernet;
+                _connectionMethod = ConnectionMethods.LAN;
             }
             else if (!string.IsNullOrEmpty(set.WifiSettings.IPAddress) && conString.ip == set.WifiSettings.IPAddress)
             {
-                _connectionMethod = ConnectionMethods.Wifi;
+                _connectionMethod = ConnectionMethods.WiFi;
             }
             else if (!string.IsNullOrEmpty(set.EthernetSettings.IPAddress) && !set.WifiSettings.Enabled
                     || !string.IsNullOrEmpty(set.EthernetSettings.IPAddress) && !string.IsNullOrEmpty(set.WifiSettings.IPAddress))
@@ -612,23 +609,23 @@ namespace Peldatro.SMSeries
             }
             else
             {
-                if (priority == ConnectionMethods.Wifi)
+                if (priority == ConnectionMethods.WiFi)
                 {
                     if (!string.IsNullOrEmpty(set.WifiSettings.IPAddress) && conString.ip != set.WifiSettings.IPAddress)
                     {
-                        _connectionMethod = ConnectionMethods.Ethernet;
+                        _connectionMethod = ConnectionMethods.LAN;
                     }
                     else
                     {
                         if(set.WifiSettings.Enabled)
-                            _connectionMethod = ConnectionMethods.Wifi;
+                            _connectionMethod = ConnectionMethods.WiFi;
                         else
-                            _connectionMethod = ConnectionMethods.Ethernet;
+                            _connectionMethod = ConnectionMethods.LAN;
                     }
                 }
                 else
                 {
-                    _connectionMethod = ConnectionMethods.Ethernet;
+                    _connectionMethod = ConnectionMethods.LAN;
                 }
             }
 
@@ -685,7 +682,7 @@ namespace Peldatro.SMSeries
             // Пока что устанавливаем настройки только для проводного соединения
             options.WebPort = (int)networkSettings.EthernetSettings.WebPort.Value;
 
-            if (_connectionMethod == ConnectionMethods.Wifi)
+            if (_connectionMethod == ConnectionMethods.WiFi)
             {
                 options.IP = networkSettings.WifiSettings.IPAddress;
                 options.Subnet = networkSettings.WifiSettings.SubnetMask;
@@ -730,16 +727,16 @@ namespace Peldatro.SMSeries
                     {
                         case 10: return UserSecurityLevelType.Administrator;
                         case 5: return UserSecurityLevelType.Operator;
-                        default: return UserSecurityLevelType.Undefined;
+                        default: return UserSecurityLevelType.Unknown;
                     }
                 }
             }
-            return UserSecurityLevelType.Undefined;
+            return UserSecurityLevelType.Unknown;
         }
 
         protected bool CheckSecurityLevel(Predicate<UserSecurityLevelType> userSecurityLevelCondition, bool throwPermissionRestrictionException = true)
         {
-            if (securityLevel == UserSecurityLevelType.Undefined) securityLevel = GetUserSecurityLevel();
+            if (securityLevel == UserSecurityLevelType.Unknown) securityLevel = GetUserSecurityLevel();
             if (!userSecurityLevelCondition(securityLevel))
             {
                 if (throwPermissionRestrictionException)
@@ -917,20 +914,20 @@ namespace Peldatro.SMSeries
             }
             else if (System.IO.File.Exists(fullPath) == false)
             {
-                throw new System.IO.FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
+                throw new System.IO.FileNotFoundException(string.Format(VideoSource.Messages.MSG_FileNotFound, fullPath));
             }
             else if (System.IO.Path.GetExtension(fullPath) != ".z")
             {
-                return CheckFirmwareStates.ExtensionNotSupported;
+                return CheckFirmwareStates.UnknownFileType;
             }
             else
             {
-                return CheckFirmwareStates.Ok;
+                return CheckFirmwareStates.OK;
             }
         }
         public override CheckFirmwareStates CheckFirmwareVersion(suString fullPath)
         {
-            return CheckFirmwareStates.Ok;
+            return CheckFirmwareStates.OK;
         }
 
         public override void UpdateFirmware(suString fullPath, CancellationTokenSource cancelSource = null, bool checkFirmware = true)

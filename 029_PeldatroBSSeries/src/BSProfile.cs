@@ -78,7 +78,7 @@ namespace Peldatro.BSSeries
                 return;
             string imageQuality = values[(object)key].ToString();
             if(imageQuality == "Not So Good")
-                this.ProfileOptions.ImageQuality = ImageQuality.Not_so_good;
+                this.ProfileOptions.ImageQuality = ImageQuality.NotSoGood;
             else
                 this.ProfileOptions.ImageQuality = (ImageQuality)Enum.Parse(typeof(ImageQuality), values[(object)key].ToString());
         }

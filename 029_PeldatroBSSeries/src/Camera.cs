@@ -10,27 +10,18 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
-using AudioFilter;
 using Peldatro;
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
 using Peldatro.Core;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.ExceptionHandling;
 using Peldatro.MotionDetection;
 using Peldatro.Net;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.NetworkDeviceInfo.Data;
 using Peldatro.Player;
 using Peldatro.WebSourceView;
-using PELDATRO.Camera;
-using PELDATRO.Components;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using VIDEOSOURCE.AV.VIDEOSOURCE;
-using VIDEOSOURCE.AV.VIDEOSOURCE.BSSeries;
-using VIDEOSOURCE.AV.VIDEOSOURCE.IPForm;
-using VIDEOSOURCE.VIDEOVIEWER;
 
 namespace Peldatro.BSSeries
 {
@@ -196,7 +187,7 @@ namespace Peldatro.BSSeries
 
         public Camera(string camModel = null)
         {
-            _type = CamType.BSSeries;
+            _type = VideoSource.CamType.BSSeries;
             NetworkSettings.CameraSeries = _type;
             if (!string.IsNullOrEmpty(camModel))
             {
@@ -255,13 +246,13 @@ namespace Peldatro.BSSeries
         public override UserSecurityLevelType GetUserSecurityLevel()
         {
             if (_conString.ip == null)
-                return UserSecurityLevelType.Jib;
+                return UserSecurityLevelType.Unknown;
 
             HttpWebRequest request = null;
 
             try
             {
-                securityLevel = UserSecurityLevelType.Jib;
+                securityLevel = UserSecurityLevelType.Unknown;
 
                 request = HttpSource.GetWebRequest(
                     string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "pwdgrp_cgi", "get", _conString.login, _conString.password),
@@ -287,8 +278,8 @@ namespace Peldatro.BSSeries
                             // пользователь admin определяется как админ. Ему нельзя для браузера разрешить пользоваться апплетом.
                             // у него отказывает функция авторизации
                             securityLevel = lines.Length > 2 && lines[2] == "0"
-                                ? UserSecurityLevelType.CameraSettings
-                                : UserSecurityLevelType.LightWork;
+                                ? UserSecurityLevelType.Administrator
+                                : UserSecurityLevelType.Viewer;
 
                             break;
                         }
@@ -676,29 +667,29 @@ namespace Peldatro.BSSeries
             var opts = settingsObject as BSSeriesVideoOptions;
             if (opts != null)
             {
-                ret = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.Text);
+                ret = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.Str);
                 ret.defstrval = opts.ResolutionRepresentation.ToString();
                 retValues.Add(ret);
 
-                ret = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.Text);
+                ret = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.Str);
                 ret.defstrval = opts.FrameRate.ToString();
                 retValues.Add(ret);
 
-                ret = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.Text);
+                ret = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.Str);
                 ret.defstrval = opts.VideoFormat.ToString();
                 retValues.Add(ret);
 
-                ret = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.Text);
+                ret = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.Str);
                 ret.defstrval = (opts.RtspEnabled ? "RTSP" : "HTTP") + " (" +
                                 opts.TransportProtocolType.ToString().Replace("NET_PROTOCOL_", "") + ")";
                 retValues.Add(ret);
 
-                ret = new SettingsItemDescription("System.", "FIRMWARE", SettingsItemTypes.Text);
+                ret = new SettingsItemDescription("System.", "FIRMWARE", SettingsItemTypes.Str);
                 ret.defstrval = opts.FwVersion;
                 retValues.Add(ret);
             }
 
-            ret = new SettingsItemDescription("System.", "CAMMODEL", SettingsItemTypes.Text);
+            ret = new SettingsItemDescription("System.", "CAMMODEL", SettingsItemTypes.Str);
             ret.defstrval = CamModel;
             retValues.Add(ret);
 
@@ -1169,9 +1160,9 @@ namespace Peldatro.BSSeries
         {
             try
             {
-                if (securityLevel == UserSecurityLevelType.Jib)
+                if (securityLevel == UserSecurityLevelType.Unknown)
                     securityLevel = GetUserSecurityLevel();
-                if ((int)securityLevel < (int)UserSecurityLevelType.CameraSettings)
+                if ((int)securityLevel < (int)UserSecurityLevelType.Administrator)
                     throw new PermissionRestrictionException(conString, securityLevel);
 
                 if (sysOptions != null && sysOptions.SysVer != "")
@@ -1301,7 +1292,7 @@ namespace Peldatro.BSSeries
 
         private VideoSource.HHERR_CODE SetInputConfig(byte inputModeSetting)
         {
-            if (securityLevel < UserSecurityLevelType.CameraSettings)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(conString, securityLevel);
 
             VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
@@ -1339,7 +1330,7 @@ namespace Peldatro.BSSeries
         {
             try
             {
-                _type = CamType.BSSeries;
+                _type = VideoSource.CamType.BSSeries;
                 _camModel = BS1114;
                 securityLevel = GetUserSecurityLevel();
                 ExtractVideoConfig();
@@ -1481,7 +1472,7 @@ namespace Peldatro.BSSeries
         {
             base.CameraStreamStateChanged(state, note);
 
-            if (state == StreamState.ConnectionBroken)
+            if (state == StreamState.Error)
             {
                 Note.CameraStatusChangeNote = note;
                 status = VideoSource.ConStatus.Reconnect;
@@ -1613,7 +1604,7 @@ namespace Peldatro.BSSeries
                 // if operarion when the stream is reconnecting we'll try wait while it is connected again
                 DateTime now = DateTime.Now;
 
-                while (this.VideoStreamState == StreamState.ConnectionBroken)
+                while (this.VideoStreamState == StreamState.Error)
                 {
                     Thread.Sleep(100);
 
@@ -1621,7 +1612,7 @@ namespace Peldatro.BSSeries
                         break;
                 }
 
-                if (VideoStreamState == StreamState.ConnectionBroken)
+                if (VideoStreamState == StreamState.Error)
                     throw new UnknownStreamParamException(_conString);
 
                 return new Peldatro.Player.GroundPlayer(_conString, curVideoOptions.StreamInfo, IsAudioOn || base.IsTalkOn, ((int)SpecialParams.IsImageCropEnabled & 0x1) == 1, curTextOverlay);
@@ -1734,12 +1725,12 @@ namespace Peldatro.BSSeries
             {
                 switch (type)
                 {
-                    case SettingsCategory.Image:
+                    case SettingsCategory.ImageOptions:
                         var imgSetForm = new ImageSettingsForm_BS(this);
                         form = imgSetForm;
                         imgSetForm.SaveSettingsNeeded += SaveSettingsNeeded;
                         return true;
-                    case SettingsCategory.Video:
+                    case SettingsCategory.VideoOptions:
                         BSSeriesVideoOptions curVideo = (BSSeriesVideoOptions)GetVideoConfig();
                         if (curVideo == null)
                             return false;
@@ -1920,7 +1911,7 @@ namespace Peldatro.BSSeries
             if (curVideoOptions.ImageQuality != newVideoOptions.ImageQuality)
             {
                 template = "&ImageQuality{0}={1}";
-                if (newVideoOptions.ImageQuality == ImageQuality.Not)
+                if (newVideoOptions.ImageQuality == ImageQuality.NotSoGood)
                     setStream += string.Format(template, profileNum, "Not So Good");
                 else
                     setStream += string.Format(template, profileNum, newVideoOptions.ImageQuality);
@@ -2001,7 +1992,7 @@ namespace Peldatro.BSSeries
 
                 base.OnInputAlarm(sender, args);
 
-                if (args.AlarmType == AlarmType.DryContact && !isInputDetectionWasAlarmOn)
+                if (args.AlarmType == Peldatro.Camera.AlarmType.Input && !isInputDetectionWasAlarmOn)
                     ptzAlarmEventBySensorDetection(args.IsAlarmOn);
             }
             catch (EventProcessingException ex)
@@ -2030,7 +2021,7 @@ namespace Peldatro.BSSeries
 
             var confList = new List<MotionDetectorConfig>();
             var moveDetectors = new List<ThresholdDefinition>();
-            if (securityLevel < UserSecurityLevelType.CameraSettings)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(conString, securityLevel);
 
             if (cameraTypeSpecificParameters == null)
@@ -2069,7 +2060,7 @@ namespace Peldatro.BSSeries
                 {
                     MotionDetectorConfig curConf = new MotionDetectorConfig();
 
-                    curConf.State = moveDet.IsSheduleIntervalEnable ? moveDet.State : MotionDetectorState.InActive;
+                    curConf.State = moveDet.IsSheduleIntervalEnable ? moveDet.State : MotionDetectorState.Off;
                     curConf.ScheduleOnOff = moveDet.isSheduleEnabled;
                     curConf.IsScheduleEnabled = false;
                     curConf.MonitoredRowCount = 576;
@@ -2111,9 +2102,9 @@ namespace Peldatro.BSSeries
 
         public override void SetMotionDetectorConfigList(List<MotionDetectorConfig> configList)
         {
-            if (securityLevel == UserSecurityLevelType.Jib)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
-            if ((int)securityLevel < (int)UserSecurityLevelType.CameraSettings)
+            if ((int)securityLevel < (int)UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(conString, securityLevel);
 
             var moveDetects = new List<ThresholdDefinition>();
@@ -2200,7 +2191,7 @@ namespace Peldatro.BSSeries
             {
                 isMotionDetectorFree.WaitOne();
 
-                if (motionDetector == null && securityLevel == UserSecurityLevelType.CameraSettings)
+                if (motionDetector == null && securityLevel == UserSecurityLevelType.Administrator)
                 {
                     if (_status == VideoSource.ConStatus.Connected)
                     {
@@ -2282,10 +2273,10 @@ namespace Peldatro.BSSeries
 
                 if (alarmStatus.statusMotionAlarm != 0)
                     OnMotionDetectorAlarm(this,
-                        new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus.statusMotionAlarm == 1));
+                        new AlarmStatusChangedArgs(Peldatro.Camera.AlarmType.Motion, alarmStatus.statusMotionAlarm == 1));
                 else
                 if (alarmStatus.statusSensorAlarm != 0)
-                    OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.DryContact, alarmStatus.statusSensorAlarm == 1));
+                    OnInputAlarm(this, new AlarmStatusChangedArgs(Peldatro.Camera.AlarmType.Input, alarmStatus.statusSensorAlarm == 1));
             }
             catch (ThreadAbortException)
             {
@@ -2324,7 +2315,7 @@ namespace Peldatro.BSSeries
         public override VideoSource.PTZProtocolConfig GetPTZProtocolConfig()
         {
             if (ptzCtrl == null ||
-                securityLevel < UserSecurityLevelType.CameraSettings)
+                securityLevel < UserSecurityLevelType.Administrator)
                 return null;
 
             VideoSource.PTZProtocolConfig rightConfig = null;
@@ -2419,7 +2410,7 @@ namespace Peldatro.BSSeries
             VideoSource.HHERR_CODE retStatus = VideoSource.HHERR_CODE.HHNET_COM_ERROR;
 
             if (ptzCtrl == null ||
-                securityLevel < UserSecurityLevelType.CameraSettings)
+                securityLevel < UserSecurityLevelType.Administrator)
                 return retStatus;
             HttpWebRequest request = null;
 
@@ -2503,7 +2494,7 @@ namespace Peldatro.BSSeries
                     if (isInputDetectionAlarmOn)
                         if (_ActionOnPTZEvent.GoToIfAlarmNum != null)
                         {
-                            if (_ActionOnPTZEvent.GoToIfAlarmType == PresetTour.preset)
+                            if (_ActionOnPTZEvent.GoToIfAlarmType == VideoSource.PresetTour.preset)
                             {
                                 if (ptzCtrl != null)
                                 {
@@ -2530,7 +2521,7 @@ namespace Peldatro.BSSeries
 
       public override void UpdateFirmware(string file, CancellationTokenSource cancelSource = null, bool checkFirmware = true)
         {
-            if (securityLevel < UserSecurityLevelType.CameraSettings)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(this.conString, this.securityLevel);
 
             FileInfo info = new FileInfo(file);

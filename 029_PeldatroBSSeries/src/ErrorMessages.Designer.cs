@@ -119,6 +119,18 @@ namespace Peldatro.BSSeries {
             }
         }
         
+        internal static string TalkHandlerDisposeException {
+            get {
+                return ResourceManager.GetString("TalkHandlerDisposeException", resourceCulture);
+            }
+        }
+        
+        internal static string TalkHandlerException {
+            get {
+                return ResourceManager.GetString("TalkHandlerException", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Неизвестный формат аудиопотока {0} камеры {1}. Невозможно закодировать аудиоданные..
         /// </summary>

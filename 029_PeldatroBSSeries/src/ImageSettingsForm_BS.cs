@@ -219,7 +219,7 @@ namespace Peldatro.BSSeries
 			UpdateImageSettingsTimer.Stop();
 			try
 			{
-				if (DateTime.Now - lastChangeTime >= TimeSpan.FromMilliseconds(200.0) && ValuesChanged && OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.Image, null, null))
+				if (DateTime.Now - lastChangeTime >= TimeSpan.FromMilliseconds(200.0) && ValuesChanged && OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, null))
 				{
 					ValuesChanged = false;
 				}
@@ -259,7 +259,7 @@ namespace Peldatro.BSSeries
 				{
 					if (initImageSettings != null && currentImageSettings != null && (initImageSettings.Brightness != currentImageSettings.Brightness || initImageSettings.ColorLevel != currentImageSettings.ColorLevel || initImageSettings.Contrast != currentImageSettings.Contrast || initImageSettings.Expcomp != currentImageSettings.Expcomp || initImageSettings.Hue != currentImageSettings.Hue || initImageSettings.MaxSharpness != currentImageSettings.MaxSharpness || initImageSettings.Saturation != currentImageSettings.Saturation || initImageSettings.Sharpness != currentImageSettings.Sharpness))
 					{
-						OnSaveSettingsNeeded(initImageSettings, SettingsCategory.Image, null, null);
+						OnSaveSettingsNeeded(initImageSettings, SettingsCategory.ImageOptions, null, null);
 					}
 				}
 				catch (Exception e2)
@@ -276,7 +276,7 @@ namespace Peldatro.BSSeries
 			{
 				if (ValuesChanged)
 				{
-					OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.Image, null, null);
+					OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, null);
 				}
 			}
 			catch (Exception inner)

@@ -307,7 +307,7 @@ namespace Peldatro.BSSeries
 				Regex motionswitch = new Regex(@"motionswitch=open");
 				if (motionswitch.IsMatch(httpResponse.BodyLinesStr.ToLower()))
 				{
-					threshold.State = MotionDetectorState.Enabled_By_Command;
+					threshold.State = MotionDetectorState.On;
 				}
 				Regex MonitoredAreaRegex = new Regex(@"(\w+)=(\d+)");
 
@@ -447,7 +447,7 @@ namespace Peldatro.BSSeries
 			string str = string.Empty;
 			foreach (ThresholdDefinition definition in definitionList)
 			{
-				str += string.Format("&MotionSwitch={0}", definition.State == MotionDetectorState.Enabled_By_Command ? @"open" : @"close");
+				str += string.Format("&MotionSwitch={0}", definition.State == MotionDetectorState.On ? @"open" : @"close");
 				if (definition.MonitoredAreas.Count > 0)
 				{
 					str += string.Format("&Sensitivity={0}", definition.MonitoredAreas.First().Sensitivity);
@@ -480,7 +480,7 @@ namespace Peldatro.BSSeries
 			{
 				for (int i = 1; i < 3; i++)
 				{
-					str += string.Format("&Time{0}Switch={1}", i, definition.State == MotionDetectorState.Enabled_By_Command ? @"open" : @"close");
+					str += string.Format("&Time{0}Switch={1}", i, definition.State == MotionDetectorState.On ? @"open" : @"close");
 					str += string.Format("&Time{0}_BgnHour={1}", i, 0);
 					str += string.Format("&Time{0}_BgnMinute={1}", i, 0);
 					str += string.Format("&Time{0}_EndHour={1}", i, 23);
@@ -660,14 +660,14 @@ namespace Peldatro.BSSeries
 			}
 		}
 
-		private MotionDetectorState state = MotionDetectorState.Disabled;
+		private MotionDetectorState state = MotionDetectorState.Off;
 
 		public MotionDetectorState State
 		{
 			get { return state; }
 			set
 			{
-				if (state == MotionDetectorState.Enabled_By_Schedule)
+				if (state == MotionDetectorState.Scheduled)
 				{
 					isSheduleEnabled = true;
 				}

@@ -598,7 +598,7 @@ namespace Peldatro.BSSeries
 			catch (Exception e)
 			{
 				// обработка ошибки выполнения PTZ-запроса
-				new SendRequestException(requestStr, device.conString.ip, e).Publish(null);
+				ExceptionManager.Publish(new SendRequestException(requestStr, device.conString.ip, e));
 			}
 		}
 
@@ -701,7 +701,7 @@ namespace Peldatro.BSSeries
 			catch (Exception e)
 			{
 				// обработка ошибки выполнения PTZ-запроса
-				new SendRequestException(requestText, device.conString.ip, e).Publish(null);
+				ExceptionManager.Publish(new SendRequestException(requestText, device.conString.ip, e));
 			}
 		}
 
@@ -730,7 +730,7 @@ namespace Peldatro.BSSeries
 			catch (Exception e)
 			{
 				// обработка ошибки выполнения PTZ-запроса
-				new SendRequestException(requestText, device.conString.ip, e).Publish(null);
+				ExceptionManager.Publish(new SendRequestException(requestText, device.conString.ip, e));
 				// Only a published failure returns false. A thread abort is neither published nor
 				// counted as a failure.
 				success = false;

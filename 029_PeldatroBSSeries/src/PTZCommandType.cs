@@ -1,6 +1,3 @@
-using Peldatro.Logs;
-using PELDATRO;
-using OEMResources;
 
 namespace Peldatro.BSSeries
 {

@@ -145,7 +145,7 @@ namespace Peldatro.BSSeries
             numIFrameRate.Value = 50;
             numFrameRate.Value = 25;
             numBitrate.Value = 1536;
-            cbQuality.SelectedItem = ImageQuality.High.GetName();
+            cbQuality.SelectedItem = ImageQuality.Good.GetName();
             cbRateControl.SelectedIndex = 1;
             cbResolution.SelectedIndex = 0;
             cbVideoFormat.SelectedItem = StreamFormat.H264.ToString();
@@ -157,7 +157,7 @@ namespace Peldatro.BSSeries
             numIFrameRate.Value = 50;
             numFrameRate.Value = 15;
             numBitrate.Value = 128;
-            cbQuality.SelectedItem = ImageQuality.High.GetName();
+            cbQuality.SelectedItem = ImageQuality.Good.GetName();
             cbRateControl.SelectedIndex = 1;
             cbResolution.SelectedIndex = 1;
             cbVideoFormat.SelectedItem = StreamFormat.H264.ToString();

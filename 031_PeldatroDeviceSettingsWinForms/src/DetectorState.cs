@@ -16,7 +16,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
         public DetectorState() {
             InitializeComponent();
-            CurrentState = MotionDetectorState.Deactive;
+            CurrentState = MotionDetectorState.Off;
         }
 
         /// <summary>

@@ -376,7 +376,7 @@ namespace Peldatro.DeviceSettings.WinForms
             this.detectorState1.CurrentState = Peldatro.MotionDetection.MotionDetectorState.Off;
             this.detectorState1.Name = "detectorState1";
             this.sharedToolTip.SetToolTip(this.detectorState1, resources.GetString("detectorState1.ToolTip"));
-            this.detectorState1.MotionDetectorStateChange += new MotionDetectorStateHandler(this.detectorState1_MotionDetectorStateChange);
+            this.detectorState1.MotionDetectorStateChange += new Peldatro.MotionDetection.MotionDetectorStateHandler(this.detectorState1_MotionDetectorStateChange);
             // 
             // ConfigForm
             // 

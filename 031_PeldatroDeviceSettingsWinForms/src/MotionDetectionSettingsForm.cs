@@ -9,6 +9,7 @@ using VisualComponents;
 using Peldatro.MotionDetection;
 using System.ComponentModel;
 using Peldatro.ApplicationEnviroment;
+using Schedule;
 
 namespace Peldatro.DeviceSettings.WinForms
 {
@@ -185,7 +186,7 @@ namespace Peldatro.DeviceSettings.WinForms
         #region CheckBoxAreasEvent
         private void trackBar1_ValueChanged(object sender, EventArgs e)
         {
-            TrackBarValueChanged((TrackBar)sender, CurrentConfig.SensitivityStep, CurrentConfig.IsSensitivityShared);
+            TrackBarValueChanged((TrackBar)sender, CurrentConfig.SensetivityStep, CurrentConfig.IsSensitivityShared);
         }
 
         private void trackBar2_ValueChanged(object sender, EventArgs e)
@@ -242,7 +243,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
         private void trackBar1_MouseWheel(object sender, MouseEventArgs e)
         {
-            TrackBarMouseWheel((TrackBar)sender, e.Delta, CurrentConfig.SensitivityStep);
+            TrackBarMouseWheel((TrackBar)sender, e.Delta, CurrentConfig.SensetivityStep);
         }
 
         private void trackBar2_MouseWheel(object sender, MouseEventArgs e)
@@ -272,7 +273,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
         private void trackBar1_KeyUp(object sender, KeyEventArgs e)
         {
-            TrackBarKeyUp((TrackBar)sender, e.KeyCode, CurrentConfig.SensitivityStep);
+            TrackBarKeyUp((TrackBar)sender, e.KeyCode, CurrentConfig.SensetivityStep);
         }
 
         private void trackBar2_KeyUp(object sender, KeyEventArgs e)
@@ -357,7 +358,7 @@ namespace Peldatro.DeviceSettings.WinForms
                             if (track != null)
                             {
                                 if (track.Name.Contains("trackBar1"))
-                                    track.TickFrequency = CurrentConfig.SensitivityStep;
+                                    track.TickFrequency = CurrentConfig.SensetivityStep;
                                 else if (track.Name.Contains("trackBar2"))
                                     track.TickFrequency = CurrentConfig.ThresholdStep;
                             }

@@ -7,7 +7,6 @@ using VisualComponents.ShadowedComponents;
 using Peldatro.Core;
 using Peldatro.Camera;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.Core.WinForms;
 using VideoSource;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

@@ -9,8 +9,7 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
 using System.Threading;
 using Microsoft.Win32;
-using Peldatro.Resources;
-using PELDATRO;
+using Peldatro;
 
 namespace Peldatro.NSeries
 {
@@ -91,7 +90,7 @@ namespace Peldatro.NSeries
                 if (response.BodyLines.ContainsKey("root.image.i3.mpeg4.quality.bitrateformat"))
                     videoOptions.PossibleBitrate_string_G3PP = (string)response.BodyLines["root.image.i3.mpeg4.quality.bitrateformat"];
 
-                if (cameraSubtype == CameraSubtype.Usual)
+                if (cameraSubtype == CameraSubtype.Normal)
                 {
                     videoOptions.PossibleBitrate_string_MPEG4 = videoOptions.PossibleBitrate_string_MJPEG = "64,128,256,512,768,1024,1536,2048,3072,4096,6144,10000";
                 }
@@ -424,7 +423,7 @@ namespace Peldatro.NSeries
                     if (response.BodyLines.ContainsKey("root.image.i3.resolutionformat"))
                         videoOptions.PossibleResolution_G3PP = (string)response.BodyLines["root.image.i3.resolutionformat"];
 
-                    if (cameraSubtype == CameraSubtype.Usual)
+                    if (cameraSubtype == CameraSubtype.Normal)
                     {
                         videoOptions.PossibleResolution_MPEG4 = videoOptions.PossibleResolution_MJPEG = videoOptions.PossibleResolution;
                     }
@@ -460,7 +459,7 @@ namespace Peldatro.NSeries
                 if (response.BodyLines.ContainsKey("root.image.i3.fpsformat"))
                     videoOptions.PossibleFPS_G3PP = (string)response.BodyLines["root.image.i3.fpsformat"];
 
-				if (cameraSubtype == CameraSubtype.Usual)
+				if (cameraSubtype == CameraSubtype.Normal)
 				{
                     videoOptions.PossibleFPS_MPEG4 = "1,2,3,4,5,7,10,15,20,25,30"; //Как минимум нужно убрать 25-30 для MJPEG
                     switch (CamModel)
@@ -497,7 +496,7 @@ namespace Peldatro.NSeries
                 step += ", варианты частоты кадров";
 
                 if (!FillFps(response, videoOptions))
-                    if (securityLevel == 2047)
+                    if (securityLevel == UserSecurityLevelType.Administrator)
 						missedParams = (missedParams.Length == 0 ? "" : missedParams + ",") + "FrameRate";//Загрузка из камеры, если доступны пароли, а иначе обойдусь дефолтом
                 curVideoOptions.StreamInfo.Fps = curVideoOptions.FrameRate;
 
@@ -572,7 +571,7 @@ namespace Peldatro.NSeries
                 #endregion (Качество и чувствительность) - качество видео
 
                 #region Интервал кадров
-                if (this.CameraSubtype == CameraSubtype.Usual)
+                if (this.CameraSubtype == CameraSubtype.Normal)
                     if (response.BodyLines.ContainsKey("root.image.i0.mpeg4.pcount"))
                     {
                         videoOptions.KeyInterval = Convert.ToUInt32((string)response.BodyLines["root.image.i0.mpeg4.pcount"]);

@@ -209,7 +209,7 @@ namespace Peldatro.NSeries
                 var needUpdate = false;
                 string postData = "";
 
-                if (cameraSubtype == CameraSubtype.Regular)
+                if (cameraSubtype == CameraSubtype.Normal)
                     postData = VideoParamsStringNormal(options);
                 else
                     postData = VideoParamsStringMegapixel(options);
@@ -230,7 +230,7 @@ namespace Peldatro.NSeries
                 if (postData.Length > 0)
                 {
                     var portStr = conString.port > 0 && conString.port != 80 ? ":" + conString.port : "";
-                    requests = HttpSource.GetWebRequest("http://" + string.Format("{0}{1}/cgi-bin/admin/param?action=update{2}", conString.ip, portStr, postData), conString, 256, NetworkTimeouts, true);
+                    requests = HttpSource.GetWebRequestUseCredentionals("http://" + string.Format("{0}{1}/cgi-bin/admin/param?action=update{2}", conString.ip, portStr, postData), conString, 256, NetworkTimeouts);
                     GetResponse(requests, true);
 
                     int delay = 0;

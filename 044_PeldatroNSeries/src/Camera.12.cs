@@ -571,7 +571,7 @@ namespace Peldatro.NSeries
 			{
 				switch (type)
 				{
-				case SettingsCategory.Video:
+				case SettingsCategory.VideoOptions:
 				{
 					NSeriesVideoOptions nseriesVideoOptions = (NSeriesVideoOptions)GetVideoConfig();
 					if (nseriesVideoOptions != null)
@@ -588,7 +588,7 @@ namespace Peldatro.NSeries
 					form.SaveSettingsNeeded += SaveSettingsNeeded;
 					return true;
 				}
-				case SettingsCategory.Connect:
+				case SettingsCategory.NetworkOptions:
 					if (base.TryGetForm(type, out form))
 					{
 						if (cameraTypeSpecificParameters != null && cameraSubtype != CameraSubtype.Megapixel && !IsMotionDetectorNewFormat)
@@ -598,7 +598,7 @@ namespace Peldatro.NSeries
 						return true;
 					}
 					return false;
-				case SettingsCategory.Image:
+				case SettingsCategory.ImageOptions:
 					form = new ImageSettingsForm(this);
 					((ImageSettingsForm)form).SaveSettingsNeeded += SaveSettingsNeeded;
 					return true;
@@ -630,7 +630,7 @@ namespace Peldatro.NSeries
 			}
 			catch (CameraUnauthorizedResponseException ex)
 			{
-				if (level == UserSecurityLevelType.eSecurityLevelViewer)
+				if (level == UserSecurityLevelType.Viewer)
 				{
 					if (ex.Message.Contains("401 Unauthorized"))
 					{
@@ -651,30 +651,30 @@ namespace Peldatro.NSeries
 		internal CameraResponse GetParamsResponse(string parameters, int requestLifetime = 0, NetworkTimeoutAggregator networkTimeouts = null)
 		{
 			CameraResponse paramsResponse = null;
-			if (securityLevel != UserSecurityLevelType.None)
+			if (securityLevel != UserSecurityLevelType.Unknown)
 			{
 				paramsResponse = GetParamsResponse(parameters, securityLevel, requestLifetime, networkTimeouts);
 			}
 			if (paramsResponse == null || paramsResponse.ResponseCode != HttpStatusCode.OK)
 			{
-				paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.eSecurityLevelAdmin, requestLifetime, networkTimeouts);
+				paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.Administrator, requestLifetime, networkTimeouts);
 				if (paramsResponse != null && paramsResponse.ResponseCode == HttpStatusCode.OK)
 				{
-					securityLevel = UserSecurityLevelType.eSecurityLevelAdmin;
+					securityLevel = UserSecurityLevelType.Administrator;
 				}
 				else
 				{
-					paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.eSecurityLevelOperator, requestLifetime, networkTimeouts);
+					paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.Operator, requestLifetime, networkTimeouts);
 					if (paramsResponse != null && paramsResponse.ResponseCode == HttpStatusCode.OK)
 					{
-						securityLevel = UserSecurityLevelType.eSecurityLevelOperator;
+						securityLevel = UserSecurityLevelType.Operator;
 					}
 					else
 					{
-						paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.eSecurityLevelViewer, requestLifetime, networkTimeouts);
+						paramsResponse = GetParamsResponse(parameters, UserSecurityLevelType.Viewer, requestLifetime, networkTimeouts);
 						if (paramsResponse != null && paramsResponse.ResponseCode == HttpStatusCode.OK)
 						{
-							securityLevel = UserSecurityLevelType.eSecurityLevelViewer;
+							securityLevel = UserSecurityLevelType.Viewer;
 						}
 					}
 				}

@@ -12,7 +12,6 @@ using Microsoft.Extensions.Logging;
 using VideoSource;
 using Peldatro.Camera;
 using Peldatro.Net;
-using Peldatro.Net.Primitives;
 using Peldatro.MotionDetection;
 using Peldatro.WebSourceView;
 using Peldatro;

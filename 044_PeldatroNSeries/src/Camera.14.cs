@@ -199,7 +199,7 @@ namespace Peldatro.NSeries
                         }
                         catch
                         {
-                            if (config.IsDetectorOn.HasValue)
+                            if (config != null)
                             {
                                 MotionAlarmReconnect(config);
                             }
@@ -257,7 +257,7 @@ namespace Peldatro.NSeries
                 }
                 config.MonitoredAreas.Clear();
                 config.MonitoredAreas.AddRange(list);
-                if (config.IsDetectorOn.HasValue)
+                if (config != null)
                 {
                     MotionAlarmReconnect(config);
                 }
@@ -502,11 +502,11 @@ namespace Peldatro.NSeries
                     {
                         if (((string)response.BodyLines[key]).ToLower() == "l")
                         {
-                            item.NormalState = PinNormalState.Closed;
+                            item.NormalState = PinNormalState.NormalClosed;
                         }
                         else if (((string)response.BodyLines[key]).ToLower() == "h")
                         {
-                            item.NormalState = PinNormalState.Opened;
+                            item.NormalState = PinNormalState.NormalOpen;
                         }
                     }
                     key = string.Format("root.input.i{0}.trig", i);
@@ -556,7 +556,7 @@ namespace Peldatro.NSeries
                     string url = string.Format("http://{0}/cgi-bin/admin/param?action=update", _conString.Host);
                     for (int i = 0; i < options.Pins.Count; i++)
                     {
-                        url += string.Format("&Input.I{0}.DI={1}", i, (options.Pins[i].NormalState == PinNormalState.Closed) ? "L" : "H");
+                        url += string.Format("&Input.I{0}.DI={1}", i, (options.Pins[i].NormalState == PinNormalState.NormalClosed) ? "L" : "H");
                         url += string.Format("&Input.I{0}.Trig={1}", i, options.Pins[i].Enabled ? "open" : "closed");
                     }
                     request = HttpSource.GetWebRequest(url, _conString, NetworkTimeouts, allowAutoRedirect);
@@ -636,11 +636,11 @@ namespace Peldatro.NSeries
                             bool detectorOn = false;
                             try
                             {
-                                if ((motionConfig == null) || !motionConfig.IsDetectorOn.HasValue)
+                                if (motionConfig == null)
                                 {
                                     motionConfig = GetMotionDetectorConfig();
                                 }
-                                detectorOn = motionConfig.IsDetectorOn.Value;
+                                detectorOn = motionConfig.IsDetectorOn;
                             }
                             catch (Exception ex)
                             {
@@ -667,7 +667,7 @@ namespace Peldatro.NSeries
                                     {
                                         device |= GroupCamera.IsN6603Group;
                                     }
-                                    if (cameraSubtype == CameraSubtype.Ordinary)
+                                    if (cameraSubtype == CameraSubtype.Normal)
                                     {
                                         device |= GroupCamera.IsNormal;
                                     }
@@ -744,7 +744,7 @@ namespace Peldatro.NSeries
             }
             catch (Exception ex)
             {
-                AlarmOnException exception = new AlarmOnException(_conString, AlarmType.Sensor.ToString(), ex);
+                AlarmOnException exception = new AlarmOnException(_conString, AlarmType.Input.ToString(), ex);
                 if (throwException)
                 {
                     throw exception;
@@ -824,7 +824,7 @@ namespace Peldatro.NSeries
                 }
                 if (sender is SensorAlarmListener)
                 {
-                    OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.Sensor, alarmStatus.statusSensorAlarm == 1, 0x00));
+                    OnInputAlarm(this, new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus.statusSensorAlarm == 1, 0x00));
                 }
             }
             catch (ThreadAbortException)

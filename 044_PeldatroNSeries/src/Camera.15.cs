@@ -1,8 +1,8 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
+using Peldatro.CameraStream;
 using Peldatro.Log4net.Extensions;
 using Peldatro.Net;
-using Peldatro.Net.Rtsp;
 using Peldatro.WebSourceView;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
@@ -20,7 +20,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using VideoSource;
-using IAudioCodec = Peldatro.NSeries.AudioCodec.IAudioCodec;
 
 namespace Peldatro.NSeries
 {
@@ -86,7 +85,7 @@ namespace Peldatro.NSeries
         {
             base.CameraStreamStateChanged(state, note);
 
-            if (state == CameraStream.StreamState.Loss && !isSourceDisconnected)
+            if (state == CameraStream.StreamState.Stopped && !isSourceDisconnected)
             {
                 try
                 {
@@ -159,7 +158,7 @@ namespace Peldatro.NSeries
 
         public override CheckFirmwareStates CheckFirmwareVersion(string file)
         {
-            return  CheckFirmwareStates.Firmware;
+            return  CheckFirmwareStates.OK;
         }
 
         public override FirmwareFileType[] GetFirmwareFileTypes()
@@ -473,7 +472,7 @@ namespace Peldatro.NSeries
             try
             {
                 player = new Player.GroundPlayer(_conString, curVideoOptions.StreamInfo,
-                    IsAudioOn || IsTalkOn, (SpecialParams.IsImageCropEnabled & ImageCropType.Player) == ImageCropType.Player, curTextOverlay, true, true, false);
+                    IsAudioOn || IsTalkOn, (SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop, curTextOverlay, true, true, false);
             }
             // прерывание потока
             catch (ThreadAbortException)
@@ -510,8 +509,8 @@ namespace Peldatro.NSeries
         /// <returns>ok-файл подходит, нет, не подходит</returns>
         public override CheckFirmwareStates CheckFirmwareModel(string file)
         {
-            CheckFirmwareStates res = CheckFirmwareStates.FirmwareFileParamsDonsNotMatchDevice;
-            if (File.Exists(file) && Path.GetExtension(file) == Constants.bin)
+            CheckFirmwareStates res = CheckFirmwareStates.UnknownFileType;
+            if (File.Exists(file) && Path.GetExtension(file) == Peldatro.Camera.Constants.bin)
             {
 
 
@@ -534,7 +533,7 @@ namespace Peldatro.NSeries
                     }
                     if (camCod)
                     {
-                        res = CheckFirmwareStates.Firmware;
+                        res = CheckFirmwareStates.OK;
                     }
                     else
                     {
@@ -543,25 +542,25 @@ namespace Peldatro.NSeries
 
                 }
             }
-            else if(File.Exists(file) && Path.GetExtension(file) == Constants.img)
+            else if(File.Exists(file) && Path.GetExtension(file) == Peldatro.Camera.Constants.img)
             {
                 //image
                 if(CamModel.Contains("N3"))
-                    res = CheckFirmwareStates.Firmware;
+                    res = CheckFirmwareStates.OK;
                 else 
                     res = CheckFirmwareStates.AnotherFirmwareFile;
             }
-            else if(File.Exists(file) && Path.GetExtension(file) == Constants.lang)
+            else if(File.Exists(file) && Path.GetExtension(file) == Peldatro.Camera.Constants.lang)
             {
 
-                res = CheckFirmwareStates.Firmware;
+                res = CheckFirmwareStates.OK;
             }
             else if(File.Exists(file) && Path.GetExtension(file) == ".p12")
             {
 
-                res = CheckFirmwareStates.Firmware;
+                res = CheckFirmwareStates.OK;
             }
-            else if (File.Exists(file) && Path.GetExtension(file) == Constants.bst)
+            else if (File.Exists(file) && Path.GetExtension(file) == Peldatro.Camera.Constants.bst)
             {
                 Peldatro.TemplateRepositor.TextTemplateRepositor templateRepositor = new Peldatro.TemplateRepositor.TextTemplateRepositor();
                 templateRepositor.Filename = file;
@@ -577,7 +576,7 @@ namespace Peldatro.NSeries
                     try
                     {
                         if ((securityLevel != UserSecurityLevelType.Unknown) && (romVersion == GetSysConfig().SysVer))
-                            return CheckFirmwareStates.Firmware;
+                            return CheckFirmwareStates.OK;
                         else
                             return CheckFirmwareStates.AnotherFirmwareFile;
 
@@ -587,10 +586,10 @@ namespace Peldatro.NSeries
                         return CheckFirmwareStates.AnotherFirmwareFile;
                     }
                 }
-                else return CheckFirmwareStates.FirmwareFileParamsDonsNotMatchDevice;
+                else return CheckFirmwareStates.UnknownFileType;
             }
             else
-                res = CheckFirmwareStates.FirmwareFileParamsDonsNotMatchDevice;
+                res = CheckFirmwareStates.UnknownFileType;
             return res;
         }
 
@@ -627,7 +626,7 @@ namespace Peldatro.NSeries
                         break;
                     case Peldatro.Camera.Constants.img:
                     case Peldatro.Camera.Constants.bin:
-                        if (CheckFirmwareFile(f.FullName) != CheckFirmwareStates.FirmwareFileParamsDonsNotMatchDevice)
+                        if (CheckFirmwareFile(f.FullName) != CheckFirmwareStates.UnknownFileType)
                             UploadCameraFirmware(f.FullName, cancelSource);
                         else throw new IncompatibleFirmwareFileException(conString.ip);
                         break;

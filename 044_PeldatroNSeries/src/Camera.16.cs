@@ -11,25 +11,16 @@ using System.Xml.XPath;
 
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
-using Peldatro.Camera.IvaSettings.Events;
-using Peldatro.Camera.MotionDetector;
 using Peldatro.Camera.NetworkSettings;
-using Peldatro.Camera.VideoSettings;
 using Peldatro.CameraStream;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.ExceptionHandling;
-using Peldatro.FormExtension;
 using Peldatro.Log4net.Extensions;
 using Peldatro.MotionDetection;
 using Peldatro.NSeries.CgiRequests;
 using Peldatro.NSeries.Components;
-using Peldatro.NSeries.Components.VideoSettings;
-using Peldatro.Primitives;
-using Peldatro.Resources;
 using Peldatro.TemplateRepositor;
 using Peldatro.WebSourceView;
 using VideoSource;
-using static Peldatro.Camera.IvaSettings.IvaControllers.MD100IvaController;
 
 namespace Peldatro.NSeries
 {

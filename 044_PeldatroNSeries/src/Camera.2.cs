@@ -105,7 +105,7 @@ namespace Peldatro.NSeries
         {
             if (this._conString.ip == null)
             {
-                return UserSecurityLevelType.Denied;
+                return UserSecurityLevelType.Unknown;
             }
             try
             {
@@ -124,7 +124,7 @@ namespace Peldatro.NSeries
 
         UserSecurityLevelType GetUserSecurityLevel(Peldatro.WebSourceView.CameraResponse camParams)
         {
-            UserSecurityLevelType userLvl = UserSecurityLevelType.Denied;
+            UserSecurityLevelType userLvl = UserSecurityLevelType.Unknown;
             if (this._conString.ip == null)
             {
                 return userLvl;
@@ -159,7 +159,7 @@ namespace Peldatro.NSeries
                 }
             }
 
-            if (userLvl == UserSecurityLevelType.Denied)
+            if (userLvl == UserSecurityLevelType.Unknown)
             {
                 userLvl = GetUserSecurityLevel();
             }
@@ -518,20 +518,20 @@ namespace Peldatro.NSeries
             NSeriesVideoOptions vOpts = settingsObject as NSeriesVideoOptions;
             if (vOpts != null)
             {
-                itmDesc = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.String) { defstrval = vOpts.ResolutionRepresentation };
+                itmDesc = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.Str) { defstrval = vOpts.ResolutionRepresentation };
                 desc.Add(itmDesc);
-                itmDesc = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.String) { defstrval = vOpts.FrameRate.ToString() };
+                itmDesc = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.Str) { defstrval = vOpts.FrameRate.ToString() };
                 desc.Add(itmDesc);
-                itmDesc = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.String) { defstrval = vOpts.VideoFormat.ToString() };
+                itmDesc = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.Str) { defstrval = vOpts.VideoFormat.ToString() };
                 desc.Add(itmDesc);
-                itmDesc = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.String) { defstrval = (vOpts.RtspEnabled ? "RTSP" : "HTTP") + " (" + vOpts.TransportProtocolType.ToString().Replace("NET_PROTOCOL_", "") + ")" };
+                itmDesc = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.Str) { defstrval = (vOpts.RtspEnabled ? "RTSP" : "HTTP") + " (" + vOpts.TransportProtocolType.ToString().Replace("NET_PROTOCOL_", "") + ")" };
                 desc.Add(itmDesc);
                 if (this.sysOptions != null && this.sysOptions.SysVer != "")
                 {
-                    itmDesc = new SettingsItemDescription("System.", "FIRMWARE", SettingsItemTypes.String) { defstrval = this.sysOptions.SysVer };
+                    itmDesc = new SettingsItemDescription("System.", "FIRMWARE", SettingsItemTypes.Str) { defstrval = this.sysOptions.SysVer };
                     desc.Add(itmDesc);
                 }
-                itmDesc = new SettingsItemDescription("System.", "CAMMODEL", SettingsItemTypes.String) { defstrval = this.CamModel };
+                itmDesc = new SettingsItemDescription("System.", "CAMMODEL", SettingsItemTypes.Str) { defstrval = this.CamModel };
                 desc.Add(itmDesc);
             }
             else
@@ -541,7 +541,7 @@ namespace Peldatro.NSeries
                 {
                     cameraTypeSpecificParameters.detectorPort = nsConOpts.DetectorPort;
                     cameraTypeSpecificParameters.DetectorPortChanged = false;
-                    itmDesc = new SettingsItemDescription("ConnectConfig", "Specific", SettingsItemTypes.String);
+                    itmDesc = new SettingsItemDescription("ConnectConfig", "Specific", SettingsItemTypes.Str);
                     desc.Add(itmDesc);
                 }
             }

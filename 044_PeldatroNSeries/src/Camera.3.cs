@@ -18,7 +18,7 @@ namespace Peldatro.NSeries
                 securityLevel = GetUserSecurityLevel();  
             }
 
-            if (securityLevel != UserSecurityLevelType.Admin)
+            if (securityLevel != UserSecurityLevelType.Administrator)
             {
                 throw new PermissionRestrictionException(_conString, securityLevel);
             }
@@ -561,7 +561,7 @@ namespace Peldatro.NSeries
                                                 case "Lightning":
                                                 case "PowerFrequencyCompensation":
                                                     {
-                                                        if (cameraSubtype == CameraSubtype.N1)
+                                                        if (cameraSubtype == CameraSubtype.Normal)
                                                         {
                                                             switch (t.selvalIndex)
                                                             {
@@ -1712,10 +1712,10 @@ namespace Peldatro.NSeries
                                     {
                                         if (t.name == "InputTrigMode")
                                         {
-                                            PinNormalState normalState = t.defval > 0 ? PinNormalState.Low : PinNormalState.Hi;
+                                            PinNormalState normalState = t.defval > 0 ? PinNormalState.NormalClosed : PinNormalState.NormalOpen;
                                             if (inputOptions.Pins[0].NormalState != normalState)
                                             {
-                                                inputOptions.Pins[0].NormalState = t.defval > 0 ? PinNormalState.Low : PinNormalState.Hi;
+                                                inputOptions.Pins[0].NormalState = t.defval > 0 ? PinNormalState.NormalClosed : PinNormalState.NormalOpen;
                                                 bInputOptionsConfigSet = true;
                                             }
                                         }
@@ -1807,7 +1807,7 @@ namespace Peldatro.NSeries
                     }
                     if (bLanSettingsSet)
                     {
-                        if (_connectionMethod == ConnectionMethods.Lan)
+                        if (_connectionMethod == ConnectionMethods.LAN)
                         {
                             ConString varConStr = (ConString)conString.Clone();
                             awaitReconnectEvent.Reset();
@@ -1861,8 +1861,8 @@ namespace Peldatro.NSeries
                     if(NeedReconnect)
                     {
                         var chanFunction = ConnectAdditionalFunction.None;
-                        if (VideoStreamState == Peldatro.CameraStream.StreamState.Online)
-                            chanFunction |= ConnectAdditionalFunction.PlayVideo;
+                        if (VideoStreamState == Peldatro.CameraStream.StreamState.Started)
+                            chanFunction |= ConnectAdditionalFunction.VideoStream;
                         Disconnect();
                         ConnectWithAdditionalFunction(chanFunction, new TimeSpan(0, 0, 30));
                     }

@@ -16,12 +16,12 @@ namespace Peldatro.NSeries
             List<SettingsItemDescription> retList = new List<SettingsItemDescription>();
             SettingsItemDescription descr = null;
 
-            if (securityLevel == UserSecurityLevelType.NotInitialized)
+            if (securityLevel == UserSecurityLevelType.Unknown)
             {
                 securityLevel = GetUserSecurityLevel();
             }            
 
-            if (securityLevel != UserSecurityLevelType.SecurityType_ReadWrite)
+            if (securityLevel != UserSecurityLevelType.Administrator)
             {
                 throw new PermissionRestrictionException(_conString, securityLevel);
             }
@@ -87,7 +87,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.MAC адрес";
                     descr.enPath = "Connection.MAC address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -96,7 +96,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Использовать DHCP";
                     descr.enPath = "Connection.Use DHCP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -105,7 +105,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.IP адрес";
                     descr.enPath = "Connection.IP address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -114,7 +114,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Подсеть";
                     descr.enPath = "Connection.Subnet";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -123,7 +123,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Шлюз";
                     descr.enPath = "Connection.Gateway";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -132,7 +132,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Предпочитаемый DNS";
                     descr.enPath = "Connection.DNS";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -141,7 +141,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Альтернативный DNS";
                     descr.enPath = "Connection.Secondary DNS";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -150,7 +150,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Автоопределение DNS";
                     descr.enPath = "Connection.DNS autodetect";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -159,7 +159,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Использовать PPPoE";
                     descr.enPath = "Connection.Use PPPoE";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -168,7 +168,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Автоопределение DNS для PPPoE";
                     descr.enPath = "Connection.PPPoE DNS autodetect";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -178,7 +178,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.IP адрес PPPoE";
                     descr.enPath = "Connection.PPPoE IP address";
                     descr.maxlen = 25;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -188,7 +188,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Имя пользователя PPPoE";
                     descr.enPath = "Connection.PPPoE login";
                     descr.maxlen = 25;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -198,7 +198,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Пароль PPPoE";
                     descr.enPath = "Connection.PPPoE password";
                     descr.maxlen = 25;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -208,7 +208,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.DNS для PPPoE";
                     descr.enPath = "Connection.DNS for PPPoE";
                     descr.maxlen = 25;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -218,7 +218,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Вспомогательный DNS для PPPoE";
                     descr.enPath = "Connection.Secondary DNS for PPPoE";
                     descr.maxlen = 25;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -227,7 +227,7 @@ namespace Peldatro.NSeries
                     descr.group = "Connection.";
                     descr.ruPath = "Подключение.Использовать DDNS";
                     descr.enPath = "Connection.Use DDNS";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -237,7 +237,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.DDNS провайдер";
                     descr.enPath = "Connection.DDNS provider";
                     descr.maxlen = 100;
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 3; i++)
                         if (descr.values[i].Split(',')[1] == IAMnetOpts.DDNSProvider)
                             descr.selvalIndex = i;
@@ -251,7 +251,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Домен DDNS";
                     descr.enPath = "Connection.DDNS domain";
                     descr.maxlen = 100;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -261,7 +261,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Имя пользователя DDNS";
                     descr.enPath = "Connection.DDNS login";
                     descr.maxlen = 100;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -271,7 +271,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "Подключение.Пароль DDNS";
                     descr.enPath = "Connection.DDNS password";
                     descr.maxlen = 100;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -282,7 +282,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "Connection.HTTP port";
                     descr.minval = 1024;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
                 }
 
@@ -296,7 +296,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Формат видео";
                     descr.enPath = "Video.Video format";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.H264)
                         descr.selvalIndex = 0;
                     if (IAMVO.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG)
@@ -311,7 +311,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Разрешение";
                     descr.enPath = "Video.resolution";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.ResolutionRepresentation)
                             descr.selvalIndex = i;
@@ -323,7 +323,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Разрешение H264";
                     descr.enPath = "Video.H264 resolution";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.ResolutionRepresentation_H264)
                             descr.selvalIndex = i;
@@ -335,7 +335,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Разрешение MJPEG";
                     descr.enPath = "Video.MJPEG resolution";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.ResolutionRepresentation_MJPEG)
                             descr.selvalIndex = i;
@@ -347,7 +347,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Разрешение MPEG4";
                     descr.enPath = "Video.MPEG4 resolution";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.ResolutionRepresentation_MPEG4)
                             descr.selvalIndex = i;
@@ -359,7 +359,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Разрешение 3GPP";
                     descr.enPath = "Video.3GPP resolution";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.ResolutionRepresentation_G3PP)
                             descr.selvalIndex = i;
@@ -376,7 +376,7 @@ namespace Peldatro.NSeries
                             descr.group = "Video.";
                             descr.ruPath = "Видео.Интервал опорных кадров H264";
                             descr.enPath = "Video.H264 key frame interval";
-                            descr.type = SettingsItemTypes.StringListItem;
+                            descr.type = SettingsItemTypes.Enumeration;
                             if (descr.valuenames[0] == "0")
                                 descr.valuenames[0] = Messages.Auto;
                             for (int i = 0; i < descr.values.Length; i++)
@@ -394,7 +394,7 @@ namespace Peldatro.NSeries
                             descr.group = "Video.";
                             descr.ruPath = "Видео.Интервал опорных кадров MPEG4";
                             descr.enPath = "Video.MPEG4 key frame interval";
-                            descr.type = SettingsItemTypes.StringListItem;
+                            descr.type = SettingsItemTypes.Enumeration;
                             if (descr.valuenames[0] == "0")
                                 descr.valuenames[0] = Messages.Auto;
                             for (int i = 0; i < descr.values.Length; i++)
@@ -412,7 +412,7 @@ namespace Peldatro.NSeries
                             descr.group = "Video.";
                             descr.ruPath = "Видео.Интервал опорных кадров 3GPP";
                             descr.enPath = "Video.3GPP key frame interval";
-                            descr.type = SettingsItemTypes.StringListItem;
+                            descr.type = SettingsItemTypes.Enumeration;
                             if (descr.valuenames[0] == "0")
                                 descr.valuenames[0] = Messages.Auto;
                             for (int i = 0; i < descr.values.Length; i++)
@@ -428,7 +428,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Частота кадров H264";
                     descr.enPath = "Video.H264 frame rate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.FrameRate_H264.ToString())
                             descr.selvalIndex = i;
@@ -440,7 +440,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Частота кадров MJPEG";
                     descr.enPath = "Video.MJPEG frame rate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.FrameRate_MJPEG.ToString())
                             descr.selvalIndex = i;
@@ -452,7 +452,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Частота кадров MPEG4";
                     descr.enPath = "Video.MPEG4 frame rate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.FrameRate_MPEG4.ToString())
                             descr.selvalIndex = i;
@@ -464,7 +464,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Частота кадров 3GPP";
                     descr.enPath = "Video.3GPP frame rate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.FrameRate_G3PP.ToString())
                             descr.selvalIndex = i;
@@ -476,7 +476,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Максимальная частота кадров";
                     descr.enPath = "Video.Max frame rate";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -484,7 +484,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Качество H264";
                     descr.enPath = "Video.H264 quality";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     string[] strArr = IAMVO.PossibleQuant_H264.Split(',');
                     string[] reverted_array = new string[strArr.Length];
 
@@ -501,7 +501,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Качество MJPEG";
                     descr.enPath = "Video.MJPEG quality";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     strArr = IAMVO.PossibleQuant_MJPEG.Split(',');
                     reverted_array = new string[strArr.Length];
                     for (int i = 0; i < strArr.Length; i++)
@@ -518,7 +518,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Качество MPEG4";
                     descr.enPath = "Video.MPEG4 quality";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     strArr = IAMVO.PossibleQuant_MPEG4.Split(',');
                     reverted_array = new string[strArr.Length];
                     for (int i = 0; i < strArr.Length; i++)
@@ -534,7 +534,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Качество 3GPP";
                     descr.enPath = "Video.3GPP quality";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     strArr = IAMVO.PossibleQuant_G3PP.Split(',');
                     reverted_array = new string[strArr.Length];
                     for (int i = 0; i < strArr.Length; i++)
@@ -551,7 +551,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт H264";
                     descr.enPath = "Video.H264 bitrate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.Bitrate_string_H264)
                             descr.selvalIndex = i;
@@ -563,7 +563,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт MJPEG";
                     descr.enPath = "Video.MJPEG bitrate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.Bitrate_string_MJPEG)
                             descr.selvalIndex = i;
@@ -575,7 +575,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт MPEG4";
                     descr.enPath = "Video.MPEG4 bitrate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.Bitrate_string_MPEG4)
                             descr.selvalIndex = i;
@@ -587,7 +587,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт 3GPP";
                     descr.enPath = "Video.3GPP bitrate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.Bitrate_string_G3PP)
                             descr.selvalIndex = i;
@@ -599,7 +599,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Максимальное сжатие";
                     descr.enPath = "Video.Maximal compression";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -608,7 +608,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Минимальное сжатие";
                     descr.enPath = "Video.Minimal compression";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -617,7 +617,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Уровень сжатия";
                     descr.enPath = "Video.Compression level";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -626,7 +626,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Использовать RTSP";
                     descr.enPath = "Video.Use RTSP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -637,7 +637,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Порт RTSP";
                     descr.enPath = "Video.RTSP port";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -646,7 +646,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Компенсация встречной засветки";
                     descr.enPath = "Video.Backlight compensation";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -654,8 +654,8 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Формат аудио";
                     descr.enPath = "Video.Audio format";
-                    descr.type = SettingsItemTypes.StringListItem;
-                    if (cameraSubtype == CameraSubtype.PELDATRO)
+                    descr.type = SettingsItemTypes.Enumeration;
+                    if (cameraSubtype == CameraSubtype.Normal)
                     {
                         descr.SetValues(new string[] { "ULAW8000", "ALAW8000" });
                         descr.SetValueNames(new string[] { "G.711 u-law", "G.711 a-law" });
@@ -676,7 +676,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Аудио вкл/выкл";
                     descr.enPath = "Video.Audio on/off";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -685,7 +685,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Управление потоком H264";
                     descr.enPath = "Video.H264 rate control";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Auto", "VBR", "CBR" });
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.RateControl_H264)
@@ -701,7 +701,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Управление потоком MJPEG";
                     descr.enPath = "Video.MJPEG rate control";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Auto", "VBR", "CBR" });
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.RateControl_MJPEG)
@@ -717,7 +717,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Управление потоком MPEG4";
                     descr.enPath = "Video.MPEG4 rate control";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Auto", "VBR", "CBR" });
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.RateControl_MPEG4)
@@ -733,7 +733,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Управление потоком 3GPP";
                     descr.enPath = "Video.3GPP rate control";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Auto", "VBR", "CBR" });
                     for (int i = 0; i < descr.values.Length; i++)
                         if (descr.values[i] == IAMVO.RateControl_G3PP)
@@ -744,7 +744,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     descr.Check = IAMVO.Flip == "on";
                     descr.name = "Flip";
                     descr.group = "Video.";
@@ -753,7 +753,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     descr.Check = IAMVO.Mirror == "on";
                     descr.name = "Mirror";
                     descr.group = "Video.";
@@ -762,7 +762,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.name = "LedIrLighting";
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Режим светодиодной/инфракрасной подсветки";
@@ -773,7 +773,7 @@ namespace Peldatro.NSeries
                     if (IAMVO.LedIndicator != null)
                     {
                         descr = new SettingsItemDescription();
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         descr.name = "LedIndicator";
                         descr.group = "Video.";
                         descr.ruPath = "Видео.Включение/отключение индикации";
@@ -785,7 +785,7 @@ namespace Peldatro.NSeries
                     if (IsN37210Group)
                     {
                         descr = new SettingsItemDescription();
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         descr.name = "AudioInputGain";
                         descr.group = "Video.";
                         descr.ruPath = "Видео.Уровень входного усиления звука";
@@ -794,7 +794,7 @@ namespace Peldatro.NSeries
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         descr.name = "AudioOutputGain";
                         descr.group = "Video.";
                         descr.ruPath = "Видео.Уровень выходного усиления звука";
@@ -808,7 +808,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Баланс белого";
                     descr.enPath = "Video.White balance";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     if (CamModel == N13100)
                     {
                         descr.SetValues(new string[] { "auto", "fluorescent", "incandescent", "sunny", "cloudy" });
@@ -832,7 +832,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Ночной режим";
                     descr.enPath = "Video.Night mode";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetValues(new string[] { "auto", "on", "off" });
                     descr.SetLocalizedValueNames(new string[] { "Auto", "On", "Off" });
                     for (int i = 0; i < descr.values.Length; i++)
@@ -849,7 +849,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт";
                     descr.enPath = "Video.Bitrate";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -860,7 +860,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "Video.MPEG4 port";
                     descr.minval = 0;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -871,7 +871,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Порт для MJPEG";
                     descr.enPath = "Video.MJPEG port";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -880,7 +880,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Авторизация для видео";
                     descr.enPath = "Video.Video authorisation";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -889,7 +889,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Авторизация для H264 по RTSP";
                     descr.enPath = "Video.Authorisation for H264 over RTSP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -898,7 +898,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Авторизация для MPEG4 по RTSP";
                     descr.enPath = "Video.Authorisation for MPEG4 over RTSP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -907,7 +907,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Авторизация для MJPEG по RTSP";
                     descr.enPath = "Video.Authorisation for MJPEG over RTSP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -916,7 +916,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Авторизация для 3GPP по RTSP";
                     descr.enPath = "Video.Authorisation for 3GPP over RTSP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -925,7 +925,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Битрейт аудио";
                     descr.enPath = "Video.Audio bitrate";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 8; i++)
                         if (descr.values[i] == IAMVO.AudioBitrate)
                         {
@@ -939,7 +939,7 @@ namespace Peldatro.NSeries
                     descr.group = "Video.";
                     descr.ruPath = "Видео.Полнодуплексный звук";
                     descr.enPath = "Video.Full duplex audio";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
                 }
 
@@ -956,7 +956,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Brightness";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -970,7 +970,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Saturation";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -984,7 +984,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Contrast";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -998,7 +998,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Sharpness";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -1012,7 +1012,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Hue";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -1026,7 +1026,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "Image.Exposition";
                         descr.minval = 0;
                         descr.maxval = 99;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
                     }
 
@@ -1035,7 +1035,7 @@ namespace Peldatro.NSeries
                     descr.group = "Image.";
                     descr.ruPath = "Изображение.Частота освещения";
                     descr.enPath = "Image.Lightning frequency";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetValues(new string[] { "auto", "50Hz", "60Hz" });
                     descr.SetLocalizedValueNames(new string[] { "Auto", "Freq50", "Freq60" });
                     if (cameraSubtype == CameraSubtype.Megapixel)
@@ -1071,7 +1071,7 @@ namespace Peldatro.NSeries
                         descr.group = "Image.";
                         descr.ruPath = "Изображение.Плавный затвор";
                         descr.enPath = "Image.Slow shutter";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -1080,7 +1080,7 @@ namespace Peldatro.NSeries
                         descr.group = "Image.";
                         descr.ruPath = "Изображение.Усиление";
                         descr.enPath = "Image.Gain";
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         for (int i = 0; i < 10; i++)
                             descr.values[i] = i.ToString();
                         descr.selvalIndex = Convert.ToInt32(((NSeriesImageOptions)ImgOpts).Gain);
@@ -1092,7 +1092,7 @@ namespace Peldatro.NSeries
                         descr.group = "Image.";
                         descr.ruPath = "Изображение.Выдержка";
                         descr.enPath = "Image.Exposure";
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         descr.SetLocalizedValueNames(new string[] { "Auto", "AutoFastShutter", "Manual" });
                         for (int i = 0; i < 3; i++)
                             if (descr.values[i] == ((NSeriesImageOptions)ImgOpts).Exposure)
@@ -1108,7 +1108,7 @@ namespace Peldatro.NSeries
                         descr.group = "Image.";
                         descr.ruPath = "Изображение.Скорость затвора";
                         descr.enPath = "Image.Shutter speed";
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         retList.Add(descr);
                     }
                 }
@@ -1120,7 +1120,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Использовать WiFi";
                     descr.enPath = "WiFi.Use WiFi";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1129,7 +1129,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Использовать DHCP";
                     descr.enPath = "WiFi.Use DHCP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1138,7 +1138,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Получать DNS по DHCP";
                     descr.enPath = "WiFi.Obtain DNS from DHCP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1148,7 +1148,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Режим WiFi";
                     descr.enPath = "WiFi.WiFi mode";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "AdHoc", "Client" });
                     retList.Add(descr);
 
@@ -1159,7 +1159,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.IP адрес";
                     descr.enPath = "WiFi.IP address";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1169,7 +1169,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.Маска подсети";
                     descr.enPath = "WiFi.Subnet mask";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1179,7 +1179,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.Шлюз";
                     descr.enPath = "WiFi.Gateway";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1189,7 +1189,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.DNS";
                     descr.enPath = "WiFi.DNS";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1199,7 +1199,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.Вспомогательный DNS";
                     descr.enPath = "WiFi.Secondary DNS";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1209,7 +1209,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.SSID";
                     descr.enPath = "WiFi.SSID";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1219,7 +1219,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.ASCII-пароль";
                     descr.enPath = "WiFi.ASCII password";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1229,7 +1229,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "WiFi.HEX-пароль";
                     descr.enPath = "WiFi.HEX password";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1240,7 +1240,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "WiFi.Interface number";
                     descr.minval = 0;
                     descr.maxval = 0;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1249,7 +1249,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Тип шифрования";
                     descr.enPath = "WiFi.Encryption type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "OpenSystem", "SharedKey", "WPA", "WPA2" });
                     for (int i = 0; i < 4; i++)
                         if (descr.values[i] == WifiOpts.AuthType)
@@ -1265,7 +1265,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Тип шифрования WPA";
                     descr.enPath = "WiFi.WPA encryption type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == WifiOpts.AuthType)
                         {
@@ -1280,7 +1280,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Тип ключа WPA";
                     descr.enPath = "WiFi.WPA key type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == WifiOpts.AuthType)
                         {
@@ -1296,7 +1296,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Шифрование WEP";
                     descr.enPath = "WiFi.WEP encryption";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Off", "WEP" });
                     retList.Add(descr);
 
@@ -1307,7 +1307,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Длина ключа WEP";
                     descr.enPath = "WiFi.WEP key length";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Wep64", "Wep128" });
                     retList.Add(descr);
 
@@ -1318,11 +1318,11 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Тип ключа WEP";
                     descr.enPath = "WiFi.WEP key type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPActKey";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Номер ключа WEP";
@@ -1333,7 +1333,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPKey0";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Ключ WEP #0";
@@ -1343,7 +1343,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPKey1";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Ключ WEP #1";
@@ -1353,7 +1353,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPKey2";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Ключ WEP #2";
@@ -1363,7 +1363,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPKey3";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Ключ WEP #3";
@@ -1373,7 +1373,7 @@ namespace Peldatro.NSeries
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     descr.name = "WF_WEPPass";
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.Пароль WEP";
@@ -1388,7 +1388,7 @@ namespace Peldatro.NSeries
                     descr.group = "WiFi.";
                     descr.ruPath = "WiFi.MAC адрес";
                     descr.enPath = "WiFi.MAC address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
                 }
 
@@ -1400,7 +1400,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Использовать FTP";
                     descr.enPath = "FTP.Use FTP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1409,7 +1409,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Пассивный режим FTP";
                     descr.enPath = "FTP.Passive FTP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1418,7 +1418,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Периодический режим";
                     descr.enPath = "FTP.Periodic mode";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1427,7 +1427,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Запись по тревоге";
                     descr.enPath = "FTP.Record on alarm";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     if (cameraSubtype == CameraSubtype.Megapixel)
@@ -1438,7 +1438,7 @@ namespace Peldatro.NSeries
                         descr.group = "FTP.";
                         descr.ruPath = "FTP.Запись по звуку";
                         descr.enPath = "FTP.Record on audio";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
                     }
 
@@ -1448,7 +1448,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Запись по потере сети";
                     descr.enPath = "FTP.Record on network loss";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1457,7 +1457,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Запись по детекции";
                     descr.enPath = "FTP.Record on detection";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1466,7 +1466,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Запись по сенсору";
                     descr.enPath = "FTP.Record on sensor";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1476,7 +1476,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Адрес FTP сервера";
                     descr.enPath = "FTP.FTP server address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1486,7 +1486,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Каталог для записи";
                     descr.enPath = "FTP.Recording path";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1496,7 +1496,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Имя файла записи";
                     descr.enPath = "FTP.Recording file name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1506,7 +1506,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Имя файла периодической записи";
                     descr.enPath = "FTP.Periodic recording file name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1516,7 +1516,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Каталог для периодической записи";
                     descr.enPath = "FTP.Periodic recording path";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1526,7 +1526,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Интервал периодической записи";
                     descr.enPath = "FTP.Periodic recording interval";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1535,7 +1535,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Суффикс записи";
                     descr.enPath = "FTP.Record suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == IAMFTPopts.FileSuffix)
@@ -1549,7 +1549,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Расписание периодической записи";
                     descr.enPath = "FTP.Periodic record schedule";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Always", "Schedule" });
                     retList.Add(descr);
 
@@ -1559,7 +1559,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Суффикс периодических записей";
                     descr.enPath = "FTP.Periodic record suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == IAMFTPopts.PeriodSuffix)
@@ -1573,7 +1573,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Тип записей";
                     descr.enPath = "FTP.Record type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Image", "Video" });
                     retList.Add(descr);
 
@@ -1586,7 +1586,7 @@ namespace Peldatro.NSeries
                         descr.group = "FTP.";
                         descr.ruPath = "FTP.Формат видео";
                         descr.enPath = "FTP.Video format";
-                        descr.type = SettingsItemTypes.StringListItem;
+                        descr.type = SettingsItemTypes.Enumeration;
                         retList.Add(descr);
                     }
 
@@ -1597,7 +1597,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Имя пользователя FTP";
                     descr.enPath = "FTP.FTP login";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1607,7 +1607,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Пароль FTP";
                     descr.enPath = "FTP.FTP password";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1617,7 +1617,7 @@ namespace Peldatro.NSeries
                     descr.group = "FTP.";
                     descr.ruPath = "FTP.Режим отправки по тревоге";
                     descr.enPath = "FTP.Send by alarm mode";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Always", "Schedule" });
                     retList.Add(descr);
                 }
@@ -1630,7 +1630,7 @@ namespace Peldatro.NSeries
                     descr.group = "UPNP.";
                     descr.ruPath = "UPnP.Использовать UPnP";
                     descr.enPath = "UPnP.Use UPnP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1639,7 +1639,7 @@ namespace Peldatro.NSeries
                     descr.group = "UPNP.";
                     descr.ruPath = "UPnP.Проходить NAT";
                     descr.enPath = "UPnP.NAT traversal";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1650,7 +1650,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "UPnP.HTTP Port";
                     descr.minval = 1024;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1661,7 +1661,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "UPnP.HTTPS Port";
                     descr.minval = 1024;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1672,7 +1672,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "UPnP.RTSP Port";
                     descr.minval = 1024;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
                 }
 
@@ -1684,7 +1684,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.E-Mail вкл/выкл";
                     descr.enPath = "E-Mail.E-Mail on/off";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1693,7 +1693,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Отправка по тревоге";
                     descr.enPath = "E-Mail.Send on alarm";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1702,7 +1702,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Вложение";
                     descr.enPath = "E-Mail.Attachment";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1712,7 +1712,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "E-Mail.Адрес отправителя";
                     descr.enPath = "E-Mail.Sender address";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1722,7 +1722,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Адрес получателя";
                     descr.enPath = "E-Mail.Receiver address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1732,7 +1732,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "E-Mail.Адрес сервера SMTP";
                     descr.enPath = "E-Mail.SMTP server address";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1743,7 +1743,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "E-Mail.SMTP server port";
                     descr.minval = 1;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1753,7 +1753,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Имя пользователя SMTP";
                     descr.enPath = "E-Mail.SMTP login";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1763,7 +1763,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "E-Mail.Пароль SMTP";
                     descr.enPath = "E-Mail.SMTP password";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1773,7 +1773,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "E-Mail.Адрес сервера POP";
                     descr.enPath = "E-Mail.POP server address";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1783,7 +1783,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Имя пользователя POP";
                     descr.enPath = "E-Mail.POP login";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1793,7 +1793,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "E-Mail.Пароль POP";
                     descr.enPath = "E-Mail.POP password";
                     descr.maxlen = 32;
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1803,7 +1803,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Тема письма";
                     descr.enPath = "E-Mail.Message subject";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1813,7 +1813,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Текст письма";
                     descr.enPath = "E-Mail.Message text";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1822,7 +1822,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.SSL";
                     descr.enPath = "E-Mail.SSL";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     if (cameraSubtype == CameraSubtype.Megapixel)
@@ -1833,7 +1833,7 @@ namespace Peldatro.NSeries
                         descr.group = "Mail.";
                         descr.ruPath = "E-Mail.Отправка почты по звуку";
                         descr.enPath = "E-Mail.Send mail on audio trigger";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
                     }
 
@@ -1843,7 +1843,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Отправка почты по потере сети";
                     descr.enPath = "E-Mail.Send mail on network loss";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1852,7 +1852,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Отправка почты по детекции";
                     descr.enPath = "E-Mail.Send mail on detection";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1861,7 +1861,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Отправка почты по сенсору";
                     descr.enPath = "E-Mail.Send mail on sensor";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1870,7 +1870,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Записывать видео";
                     descr.enPath = "E-Mail.Record video";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1880,7 +1880,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Имя файла записи";
                     descr.enPath = "E-Mail.Record file name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1889,7 +1889,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Суффикс записи ";
                     descr.enPath = "E-Mail.Record suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == IAMMailOpts.FileSuffix)
@@ -1902,7 +1902,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Авторизация ";
                     descr.enPath = "E-Mail.Authorisation";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1911,7 +1911,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Авторизация через POP";
                     descr.enPath = "E-Mail.POP authorisation";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1921,7 +1921,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Режим отправки по тревоге";
                     descr.enPath = "E-Mail.Send by alarm mode";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Always", "Schedule" });
                     retList.Add(descr);
 
@@ -1931,7 +1931,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Отправка периодических записей";
                     descr.enPath = "E-Mail.Send periodic records";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1940,7 +1940,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Суффикс периодических записей";
                     descr.enPath = "E-Mail.Periodic records suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == IAMMailOpts.PeriodicSuffix)
@@ -1953,7 +1953,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Использовать периодическое расписание";
                     descr.enPath = "E-Mail.Use periodical schedule";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1963,7 +1963,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Интервал отправки почты";
                     descr.enPath = "E-Mail.Mail sending interval";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1973,7 +1973,7 @@ namespace Peldatro.NSeries
                     descr.group = "Mail.";
                     descr.ruPath = "E-Mail.Имя файла периодической записи";
                     descr.enPath = "E-Mail.Periodical recording file name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
                 }
 
@@ -1985,7 +1985,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Получать время по DHCP";
                     descr.enPath = "Date and time.Recieve time from DHCP";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -1994,7 +1994,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Дата и время";
                     descr.enPath = "Date and time.Date and time";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2004,7 +2004,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Адрес сервера NTP";
                     descr.enPath = "Date and time.NTP server address";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2014,7 +2014,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Текущий сервер NTP";
                     descr.enPath = "Date and time.Current NTP server";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2023,7 +2023,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Частота обновления";
                     descr.enPath = "Date and time.Update interval";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 1; i < 25; i++)
                         descr.values[i - 1] = i.ToString();
 
@@ -2043,7 +2043,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Формат даты";
                     descr.enPath = "Date and time.Date format";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "yyyymmdd", "mmddyyyy", "ddmmyyyy" });
                     for (int i = 0; i < 3; i++)
                         if (descr.values[i] == IAMTimeOpts.DateFormat)
@@ -2056,7 +2056,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Метод синхронизации";
                     descr.enPath = "Date and time.Sync method";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "PC", "NTP", "No" });
                     for (int i = 0; i < 2; i++)
                         if (descr.values[i] == IAMTimeOpts.SyncSource)
@@ -2069,7 +2069,7 @@ namespace Peldatro.NSeries
                     descr.group = "Datetime.";
                     descr.ruPath = "Дата и время.Часовой пояс для NTP";
                     descr.enPath = "Date and time.NTP time zone";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     string[] locvalnames = new string[descr.values.Length];
                     for (int i = 0; i < descr.values.Length; i++)
                         locvalnames[i] = "GMT_" + i;
@@ -2090,7 +2090,7 @@ namespace Peldatro.NSeries
                     descr.group = "Users.";
                     descr.ruPath = "Пользователи.Список пользователей";
                     descr.enPath = "Users.User list";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     int userscount = 0;
                     for (int i = 0; i < IAMusers.Count; i++)
                     {
@@ -2116,7 +2116,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "RTP.Port range beginning";
                     descr.minval = 1024;
                     descr.maxval = 65532;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2127,7 +2127,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "RTP.Port range end";
                     descr.minval = 1025;
                     descr.maxval = 65535;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     if (cameraSubtype == CameraSubtype.Megapixel)
@@ -2140,7 +2140,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.H264 video port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2151,7 +2151,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.H264 audio port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2162,7 +2162,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.TTL for H264 ";
                         descr.minval = 0;
                         descr.maxval = 255;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2171,7 +2171,7 @@ namespace Peldatro.NSeries
                         descr.group = "RTP.";
                         descr.ruPath = "RTP.Мультикаст H264 вкл/выкл";
                         descr.enPath = "RTP.H264 multicast on/off";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2181,7 +2181,7 @@ namespace Peldatro.NSeries
                         descr.ruPath = "RTP.IP адрес мультикаста H264";
                         descr.enPath = "RTP.H264 multicast IP address";
                         descr.maxval = 25;
-                        descr.type = SettingsItemTypes.StringItem;
+                        descr.type = SettingsItemTypes.Str;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2192,7 +2192,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.MPEG4 video port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2203,7 +2203,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.MPEG4 audio port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2214,7 +2214,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.TTL for MPEG4 ";
                         descr.minval = 0;
                         descr.maxval = 255;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2223,7 +2223,7 @@ namespace Peldatro.NSeries
                         descr.group = "RTP.";
                         descr.ruPath = "RTP.Мультикаст MPEG4 вкл/выкл";
                         descr.enPath = "RTP.MPEG4 multicast on/off";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2233,7 +2233,7 @@ namespace Peldatro.NSeries
                         descr.ruPath = "RTP.IP адрес мультикаста MPEG4";
                         descr.enPath = "RTP.MPEG4 multicast IP address";
                         descr.maxlen = 25;
-                        descr.type = SettingsItemTypes.StringItem;
+                        descr.type = SettingsItemTypes.Str;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2244,7 +2244,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.MJPEG video port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2255,7 +2255,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.MJPEG audio port";
                         descr.minval = 0;
                         descr.maxval = 65535;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2266,7 +2266,7 @@ namespace Peldatro.NSeries
                         descr.enPath = "RTP.TTL for MJPEG ";
                         descr.minval = 0;
                         descr.maxval = 255;
-                        descr.type = SettingsItemTypes.IntItem;
+                        descr.type = SettingsItemTypes.Integer;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2275,7 +2275,7 @@ namespace Peldatro.NSeries
                         descr.group = "RTP.";
                         descr.ruPath = "RTP.Мультикаст MJPEG вкл/выкл";
                         descr.enPath = "RTP.MJPEG multicast on/off";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
 
                         descr = new SettingsItemDescription();
@@ -2285,7 +2285,7 @@ namespace Peldatro.NSeries
                         descr.ruPath = "RTP.IP адрес мультикаста MJPEG";
                         descr.enPath = "RTP.MJPEG multicast IP address";
                         descr.maxlen = 25;
-                        descr.type = SettingsItemTypes.StringItem;
+                        descr.type = SettingsItemTypes.Str;
                         retList.Add(descr);
                     }
                 }
@@ -2298,7 +2298,7 @@ namespace Peldatro.NSeries
                     descr.group = "OSD.";
                     descr.ruPath = "OSD.Использовать OSD";
                     descr.enPath = "OSD.Use OSD";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2307,7 +2307,7 @@ namespace Peldatro.NSeries
                     descr.group = "OSD.";
                     descr.ruPath = "OSD.Отображать дату";
                     descr.enPath = "OSD.Display date ";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2316,7 +2316,7 @@ namespace Peldatro.NSeries
                     descr.group = "OSD.";
                     descr.ruPath = "OSD.Текст примечания";
                     descr.enPath = "OSD.Title text";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2326,7 +2326,7 @@ namespace Peldatro.NSeries
                     descr.group = "OSD.";
                     descr.ruPath = "OSD.Расположение";
                     descr.enPath = "OSD.Position";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Top", "Bottom" });
                     retList.Add(descr);
 
@@ -2337,7 +2337,7 @@ namespace Peldatro.NSeries
                     descr.ruPath = "OSD.Цвет текста";
                     descr.enPath = "OSD.Text color";
                     descr.selvalIndex = IAMOSDOpts.TColor == "black" ? 0 : 1;
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Black", "White" });
                     retList.Add(descr);
 
@@ -2347,7 +2347,7 @@ namespace Peldatro.NSeries
                     descr.group = "OSD.";
                     descr.ruPath = "OSD.Цвет фона";
                     descr.enPath = "OSD.Background color";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Black", "White", "Transparent" });
                     for (int i = 0; i < 3; i++)
                         if (descr.values[i] == IAMOSDOpts.BColor)
@@ -2368,7 +2368,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание записи на FTP по тревоге";
                         descr.enPath = "Schedule.FTP alarm recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2380,7 +2380,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание периодической записи на FTP";
                         descr.enPath = "Schedule.FTP periodical recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2392,7 +2392,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание отправки по SMTP по тревоге";
                         descr.enPath = "Schedule.SMTP alarm sending schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2404,7 +2404,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание периодической отправки по SMTP";
                         descr.enPath = "Schedule.SMTP periodical sending schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2416,7 +2416,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание тревожного выхода";
                         descr.enPath = "Schedule.Alarm out schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2428,7 +2428,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание таймера тревожного выхода";
                         descr.enPath = "Schedule.Alarm out timer schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2440,7 +2440,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание HTTP события";
                         descr.enPath = "Schedule.HTTP event schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
                 }
@@ -2458,7 +2458,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание записи на сетевой диск по тревоге";
                         descr.enPath = "Schedule.Network storage alarm recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2470,7 +2470,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание периодической записи на сетевой диск";
                         descr.enPath = "Schedule.Network storage periodical recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
                 }
@@ -2488,7 +2488,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание записи на карту памяти по тревоге";
                         descr.enPath = "Schedule.Memory card alarm recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2500,7 +2500,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание периодической записи на карту памяти";
                         descr.enPath = "Schedule.Memory card periodical recording schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
 
@@ -2512,7 +2512,7 @@ namespace Peldatro.NSeries
                         descr.group = "Schedule.";
                         descr.ruPath = "Расписание.Расписание тревоги светодиодов";
                         descr.enPath = "Schedule.LED alarm schedule";
-                        descr.type = SettingsItemTypes.ScheduleItem;
+                        descr.type = SettingsItemTypes.Schedule;
                         retList.Add(descr);
                     }
                 }
@@ -2525,7 +2525,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Использовать сетевой диск";
                     descr.enPath = "Network storage.Use network storage";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2534,7 +2534,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись по тревоге";
                     descr.enPath = "Network storage.Record on alarm";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2543,7 +2543,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись видео";
                     descr.enPath = "Network storage.Video recording";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2552,7 +2552,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись";
                     descr.enPath = "Network storage.Recording";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2562,7 +2562,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись по тревоге периодами";
                     descr.enPath = "Network storage.Periodical alarm recording";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "Always", "Schedule" });
                     retList.Add(descr);
 
@@ -2573,7 +2573,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись периодами";
                     descr.enPath = "Network storage.Periodical recording";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     descr.SetLocalizedValueNames(new string[] { "Always", "Schedule" });
                     retList.Add(descr);
 
@@ -2585,7 +2585,7 @@ namespace Peldatro.NSeries
                         descr.group = "NetStorage.";
                         descr.ruPath = "Сетевой диск.Запись по звуку";
                         descr.enPath = "Network storage.Record on audio trigger";
-                        descr.type = SettingsItemTypes.BoolItem;
+                        descr.type = SettingsItemTypes.Checkbox;
                         retList.Add(descr);
                     }
 
@@ -2595,7 +2595,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись по потере сети";
                     descr.enPath = "Network storage.Record on network loss";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2604,7 +2604,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись по сенсору";
                     descr.enPath = "Network storage.Record on sensor";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2613,7 +2613,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Запись по детектору";
                     descr.enPath = "Network storage.Record on detector";
-                    descr.type = SettingsItemTypes.BoolItem;
+                    descr.type = SettingsItemTypes.Checkbox;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2623,7 +2623,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Тип сетевой ФС";
                     descr.enPath = "Network storage.Network FS type";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "WindowsNet", "UnixNet" });
                     retList.Add(descr);
 
@@ -2633,7 +2633,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Каталог на сетевом диске";
                     descr.enPath = "Network storage.Network storage directory";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2642,7 +2642,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Имя пользователя сетевого диска";
                     descr.enPath = "Network storage.Network storage login";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2651,7 +2651,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Имя пользователя сетевого диска";
                     descr.enPath = "Network storage.Network storage login";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2660,7 +2660,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Пароль сетевого диска";
                     descr.enPath = "Network storage.Network storage password";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2669,7 +2669,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Имя записи по тревоге";
                     descr.enPath = "Network storage.Alarm record name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2679,7 +2679,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Суффикс записи по тревоге";
                     descr.enPath = "Network storage.Alarm record suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     retList.Add(descr);
 
@@ -2689,7 +2689,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Имя записи";
                     descr.enPath = "Network storage.Record name";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2699,7 +2699,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Суффикс записей";
                     descr.enPath = "Network storage.Record suffix";
-                    descr.type = SettingsItemTypes.StringListItem;
+                    descr.type = SettingsItemTypes.Enumeration;
                     descr.SetLocalizedValueNames(new string[] { "DateTime", "SequenceNumber" });
                     retList.Add(descr);
 
@@ -2709,7 +2709,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Длительность записи";
                     descr.enPath = "Network storage.Record length";
-                    descr.type = SettingsItemTypes.StringListItem;                    
+                    descr.type = SettingsItemTypes.Enumeration;                    
                     for (int i = 0; i < 12; i++)
                     {
                         descr.values[i] = ((i + 1) * 5).ToString();
@@ -2728,7 +2728,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "Network storage.Total records size";
                     descr.minval = 1;
                     descr.maxval = 100;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2739,7 +2739,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "Network storage.Record size";
                     descr.minval = 1;
                     descr.maxval = 50;
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2748,7 +2748,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Предбуфер записи";
                     descr.enPath = "Network storage.PreAlarm";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2757,7 +2757,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Постбуфер записи";
                     descr.enPath = "Network storage.PostAlarm";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2766,7 +2766,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Интервал";
                     descr.enPath = "Network storage.Interval";
-                    descr.type = SettingsItemTypes.IntItem;
+                    descr.type = SettingsItemTypes.Integer;
                     retList.Add(descr);
 
                     descr = new SettingsItemDescription();
@@ -2775,7 +2775,7 @@ namespace Peldatro.NSeries
                     descr.group = "NetStorage.";
                     descr.ruPath = "Сетевой диск.Условие срабатывания события";
                     descr.enPath = "Network storage.Trigger Condition";
-                    descr.type = SettingsItemTypes.StringItem;
+                    descr.type = SettingsItemTypes.Str;
                     retList.Add(descr);
                 }
 
@@ -2790,7 +2790,7 @@ namespace Peldatro.NSeries
                             group = "MemoryCard.",
                             ruPath = "Карта памяти. Доступность карты памяти",
                             enPath = "Memory card. MemoryCard Enabled",
-                            type = SettingsItemTypes.BoolItem
+                            type = SettingsItemTypes.Checkbox
                         });
                     }
                     if (IAMMCOpts.PreAlarm.HasValue)
@@ -2802,7 +2802,7 @@ namespace Peldatro.NSeries
                             group = "MemoryCard.",
                             ruPath = "Карта памяти. Размер буфера предзаписи на карту памяти",
                             enPath = "Memory card. MemoryCard PreAlarm",
-                            type = SettingsItemTypes.IntItem
+                            type = SettingsItemTypes.Integer
                         });
                     }
                     if (IAMMCOpts.PostAlarm.HasValue)
@@ -2814,7 +2814,7 @@ namespace Peldatro.NSeries
                             group = "MemoryCard.",
                             ruPath = "Карта памяти. Размер буфераа постзаписи на карту памяти",
                             enPath = "Memory card. MemoryCard PostAlarm",
-                            type = SettingsItemTypes.IntItem
+                            type = SettingsItemTypes.Integer
                         });
                     }
                     if (IAMMCOpts.Overwrite != null)
@@ -2826,7 +2826,7 @@ namespace Peldatro.NSeries
                             group = "MemoryCard.",
                             ruPath = "Карта памяти. Статус перезаписи файлов при заполнении карты памяти",
                             enPath = "Memory card. MemoryCard Overwrite",
-                            type = SettingsItemTypes.StringItem
+                            type = SettingsItemTypes.Str
                         });
                     }
                 }
@@ -2842,7 +2842,7 @@ namespace Peldatro.NSeries
                         group = "IPNotify.",
                         ruPath = "IP-уведомление.Уведомление вкл/выкл",
                         enPath = "IP notification.Notify on/off",
-                        type = SettingsItemTypes.BoolItem
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2852,7 +2852,7 @@ namespace Peldatro.NSeries
                         group = "IPNotify.",
                         ruPath = "IP-уведомление.Уведомлять о DHCP",
                         enPath = "IP notification.Notify on DHCP",
-                        type = SettingsItemTypes.BoolItem
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2862,7 +2862,7 @@ namespace Peldatro.NSeries
                         group = "IPNotify.",
                         ruPath = "IP-уведомление.Уведомлять о ручной смене IP",
                         enPath = "IP notification.Notify on manual IP change",
-                        type = SettingsItemTypes.BoolItem
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2872,7 +2872,7 @@ namespace Peldatro.NSeries
                         group = "IPNotify.",
                         ruPath = "IP-уведомление.Уведомлять о PPPoE",
                         enPath = "IP notification.Notify on PPPoE",
-                        type = SettingsItemTypes.BoolItem
+                        type = SettingsItemTypes.Checkbox
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2883,7 +2883,7 @@ namespace Peldatro.NSeries
                         ruPath = "IP-уведомление.Адрес получателя",
                         enPath = "IP notification.Receiver address",
                         maxlen = 100,
-                        type = SettingsItemTypes.StringItem
+                        type = SettingsItemTypes.Str
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2894,7 +2894,7 @@ namespace Peldatro.NSeries
                         ruPath = "IP-уведомление.Текст уведомления",
                         enPath = "IP notification.Notification message",
                         maxlen = 250,
-                        type = SettingsItemTypes.StringItem
+                        type = SettingsItemTypes.Str
                     });
 
                     retList.Add(new SettingsItemDescription
@@ -2905,7 +2905,7 @@ namespace Peldatro.NSeries
                         ruPath = "IP-уведомление.Тема уведомления",
                         enPath = "IP notification.Notification subject",
                         maxlen = 250,
-                        type = SettingsItemTypes.StringItem
+                        type = SettingsItemTypes.Str
                     });
                 }
 
@@ -2915,7 +2915,7 @@ namespace Peldatro.NSeries
                 descr.group = "System.";
                 descr.ruPath = "Системные.Имя камеры";
                 descr.enPath = "Systeme.camera name";
-                descr.type = SettingsItemTypes.StringItem;
+                descr.type = SettingsItemTypes.Str;
                 retList.Add(descr);
 
 

@@ -313,7 +313,7 @@ namespace Peldatro.NSeries
          }
          if (CamModel == "N13100W" ||
              CamModel == N1250 ||
-             this._connectionMethod == Peldatro.Camera.ConnectionMethods.Wireless)
+             this._connectionMethod == Peldatro.Camera.ConnectionMethods.WiFi)
          {
             if (this.cachedWifi == null || this.invalidateWifi)
             {
@@ -321,7 +321,7 @@ namespace Peldatro.NSeries
             }
             if (this.MacAddress.SequenceEqual(this.cachedWifi.MAC))
             {
-               this._connectionMethod = Peldatro.Camera.ConnectionMethods.Wireless;
+               this._connectionMethod = Peldatro.Camera.ConnectionMethods.WiFi;
                result = (VideoSource.IAMNetworkOptions)((VideoSource.NetworkOptions)this.cachedLAN).Clone();
                result.IP = this.cachedWifi.IP;
                result.Gateway = this.cachedWifi.Gateway;
@@ -331,7 +331,7 @@ namespace Peldatro.NSeries
          }
          if (result == null)
          {
-            this._connectionMethod = Peldatro.Camera.ConnectionMethods.Lan;
+            this._connectionMethod = Peldatro.Camera.ConnectionMethods.LAN;
             result = (VideoSource.IAMNetworkOptions)((VideoSource.NetworkOptions)this.cachedLAN).Clone();
          }
          NetworkSettings.Gateway = result.Gateway;
@@ -661,7 +661,7 @@ namespace Peldatro.NSeries
          {
             GetNetworkConfig();
          }
-         if (_connectionMethod == Peldatro.Camera.ConnectionMethods.Lan)
+         if (_connectionMethod == Peldatro.Camera.ConnectionMethods.LAN)
          {
             SetLanConfig(options, fullSetting: true);
          }
@@ -836,13 +836,13 @@ namespace Peldatro.NSeries
             request = Peldatro.WebSourceView.HttpSource.GetWebRequest(urlStr, conString, NetworkTimeouts);
 
             var response = new Peldatro.WebSourceView.CameraResponse(request, null, 0, true, null, default(System.Threading.CancellationToken), true);
-            if (_connectionMethod == Peldatro.Camera.ConnectionMethods.Lan && IsIPValid(options.IP))
+            if (_connectionMethod == Peldatro.Camera.ConnectionMethods.LAN && IsIPValid(options.IP))
             {
                conString.ip = options.IP;
             }
             conString.port = (ushort)options.WebPort;
             NetworkSettings.conString.port = conString.port;
-            if (_connectionMethod == Peldatro.Camera.ConnectionMethods.Lan)
+            if (_connectionMethod == Peldatro.Camera.ConnectionMethods.LAN)
             {
                NetworkSettings.conString.ip = conString.ip;
                if (IsIPValid(options.Subnet))

@@ -211,13 +211,13 @@ namespace Peldatro.NSeries
         /// <param name="fullSetting">True - полный набор параметров, False - некоторые параметры</param>
         public HHERR_CODE SetWifiConfig(WifiOptions options, bool fullSetting)
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
 
-            if (securityLevel < UserSecurityLevelType.Admin)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(this._conString, securityLevel);
 
-            if(_connectionMethod == ConnectionMethods.None || invalidateLAN || invalidateWifi)
+            if(_connectionMethod == ConnectionMethods.Unknown || invalidateLAN || invalidateWifi)
                 GetNetworkConfig();
 
             HHERR_CODE hherr = HHERR_CODE.HHERR_NOERROR;
@@ -452,10 +452,10 @@ namespace Peldatro.NSeries
         /// </summary>
         public HHERR_CODE SetUpnpConfig(UpnpOptions options)
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
             
-            if (securityLevel < UserSecurityLevelType.Admin)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(this._conString, securityLevel);
 
             HHERR_CODE hherr = HHERR_CODE.HHERR_NOERROR;

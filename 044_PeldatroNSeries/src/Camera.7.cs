@@ -182,7 +182,7 @@ namespace Peldatro.NSeries
         public VideoSource.HHERR_CODE SetFTPConfig(FTPConfig options)
         {
             #region  ------------------------------  Проверяем на подлинность  ---------------------------------------
-            if(securityLevel == Peldatro.Camera.UserSecurityLevelType.None)
+            if(securityLevel == Peldatro.Camera.UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
             if((long)securityLevel < 2047L)
                 throw new Peldatro.Camera.PermissionRestrictionException(_conString, securityLevel);
@@ -345,7 +345,7 @@ namespace Peldatro.NSeries
         private VideoSource.HHERR_CODE SetRTPConfig(RTPConfig options)
         {
             #region  ------------------------------  Проверяем на подлинность  ---------------------------------------
-            if(securityLevel == Peldatro.Camera.UserSecurityLevelType.None)
+            if(securityLevel == Peldatro.Camera.UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
             if((long)securityLevel < 2047L)
                 throw new Peldatro.Camera.PermissionRestrictionException(_conString, securityLevel);

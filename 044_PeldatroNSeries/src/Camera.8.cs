@@ -141,7 +141,7 @@ namespace Peldatro.NSeries
 
 		private HHERR_CODE SetNOSDConfig(OSDConfig options)
 		{
-			if( securityLevel is UserSecurityLevelType.None )
+			if( securityLevel is UserSecurityLevelType.Unknown )
 				securityLevel = GetUserSecurityLevel();
 
 			if( securityLevel < UserSecurityLevelType.Operator )
@@ -153,7 +153,7 @@ namespace Peldatro.NSeries
 
 			try
 			{
-				string prefix = (cameraSubtype == CameraSubtype.CommonQuality) ? "&Image.I0.OSD." : "&Image.OSD.";
+				string prefix = (cameraSubtype == CameraSubtype.Normal) ? "&Image.I0.OSD." : "&Image.OSD.";
 
 				request = HttpSource.GetWebRequest( "http://" + conString.ip + (((conString.port > 0) && (conString.port != 80 )) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update" +
 													prefix + "Alias=" + options.Title 

@@ -10,29 +10,24 @@ using System.Threading;
 using System.Text.RegularExpressions;
 using Peldatro.Camera;
 using VideoSource;
-using NDataLib = Peldatro.Common.Data;
 using Peldatro.DifferentPublishExceptions;
 using Peldatro.Core;
 using Peldatro.Log4net.Extensions;
-using CommonOEM = VideoSource.OEMResources;
 using Peldatro.WebSourceView;
-using DataCon = Peldatro.Common.Data.DataConnect;
 using log4net;
 
 namespace Peldatro.NSeries
 {
-    using CameraHelper = AxisEnums.Helper;
 
-    [Serializable]
     public partial class Camera: BaseCamera, ISerializable
     {
         #region New methods
 
         public VideoSource.HHERR_CODE SetNetworkStorageConfig(NetworkStorageConfig options, NetworkStorageConfig optionsOld = null)
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
-            if (securityLevel < UserSecurityLevelType.Full)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
             
             VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
@@ -344,9 +339,9 @@ namespace Peldatro.NSeries
 
         public MemoryCardConfig GetMemoryCardConfig()
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
-            if (securityLevel != UserSecurityLevelType.Full)
+            if (securityLevel != UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 
             MemoryCardConfig result = new MemoryCardConfig();
@@ -417,9 +412,9 @@ namespace Peldatro.NSeries
 
         public VideoSource.HHERR_CODE SetMemoryCardConfig(MemoryCardConfig options, MemoryCardConfig optionsOld = null)
         {
-            if(securityLevel == UserSecurityLevelType.None)
+            if(securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
-            if (securityLevel < UserSecurityLevelType.Full)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
             
             VideoSource.HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
@@ -469,9 +464,9 @@ namespace Peldatro.NSeries
 
         private void SetMotionDetectorEvents(NetworkStorageConfig storageConfig)
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
-            if (securityLevel < UserSecurityLevelType.Full)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 
             try

@@ -7,6 +7,7 @@ using System.Net;
 using System.Threading;
 using VideoSource;
 using Peldatro.Camera;
+using ScheduleElement = Peldatro.Camera.ScheduleElement;
 
 namespace Peldatro.NSeries
 {
@@ -714,7 +715,7 @@ namespace Peldatro.NSeries
         {
             string RequestString;
 
-            if (cameraSubtype == CameraSubtype.Megapixel || (cameraSubtype == CameraSubtype.NSeriesDefault && IsScheduleNewFormat.Value))
+            if (cameraSubtype == CameraSubtype.Megapixel || (cameraSubtype == CameraSubtype.Normal && IsScheduleNewFormat.Value))
             {
                 string days = "";
                 foreach (ScheduleElement se in dayOfWeek)

@@ -19,7 +19,6 @@ using Peldatro.Camera;
 using Peldatro.Camera.Properties;
 using Peldatro.Camera.TalkHandler;
 using Peldatro.CameraStream;
-using Peldatro.ExceptionHandling;
 using Peldatro.MotionDetection;
 using Peldatro.Net;
 using Peldatro.NetworkDeviceInfo;
@@ -30,10 +29,7 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using OEMResources;
 using VideoSource;
 using CameraResponse = Peldatro.WebSourceView.CameraResponse;
-using ConnectFormat = Peldatro.AudioVideoFormats.ConnectFormat;
-using IAMConnectSettings = VideoSource.IAMConnectSettings;
 using Size = System.Drawing.Size;
-using DeviceModel = Peldatro.Camera.DeviceModels.Model;
 
 namespace Peldatro.NSeries
 {
@@ -684,11 +680,11 @@ namespace Peldatro.NSeries
     {
       switch (level ?? this.SecurityLevel)
       {
-        case UserSecurityLevelType.ADMIN:
+        case UserSecurityLevelType.Administrator:
           return "admin";
-        case UserSecurityLevelType.OPERATOR:
+        case UserSecurityLevelType.Operator:
           return "operator";
-        case UserSecurityLevelType.USER:
+        case UserSecurityLevelType.Viewer:
           return "view";
         default:
           return "admin";
@@ -812,7 +808,7 @@ namespace Peldatro.NSeries
     public override VideoSource.HHERR_CODE Connect(ConString connectingParams)
     {
       
-      this.securityLevel = UserSecurityLevelType.ALL;
+      this.securityLevel = UserSecurityLevelType.Administrator;
       VideoSource.HHERR_CODE hheErrCode = VideoSource.HHERR_CODE.HHERR_NOERROR;
       switch (this._status)
       {

@@ -74,3 +74,17 @@ namespace Peldatro.NSeries
         IsNormal = 16
     }
 }
+
+namespace Peldatro.Camera
+{
+    /// <summary>
+    /// Extensions of the files a device is updated from (Camera.UpdateFirmware, CheckFirmwareModel).
+    /// </summary>
+    public static class Constants
+    {
+        public const string bin = ".bin";
+        public const string img = ".img";
+        public const string lang = ".lang";
+        public const string bst = ".bst";
+    }
+}

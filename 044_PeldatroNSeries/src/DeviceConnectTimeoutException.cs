@@ -11,6 +11,9 @@ namespace Peldatro.NSeries
     [Serializable()]
     public class DeviceConnectTimeoutException : DifferentPublishException
     {
+        public DeviceConnectTimeoutException(VideoSource.ConString conString)
+            : base(string.Format(ErrorMessages.DeviceConnectTimeoutException, conString.ip, conString.port)) { }
+
         protected DeviceConnectTimeoutException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

@@ -11,6 +11,9 @@ namespace Peldatro.NSeries
     [Serializable()]
     public class DeviceResponseNotContainParamException : DifferentPublishException
     {
+        public DeviceResponseNotContainParamException(VideoSource.ConString conString, string param)
+            : base(string.Format(ErrorMessages.DeviceResponseNotContainParamException, conString.ip, param)) { }
+
         protected DeviceResponseNotContainParamException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

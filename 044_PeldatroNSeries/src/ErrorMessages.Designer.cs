@@ -47,6 +47,42 @@ namespace Peldatro.NSeries {
             }
         }
         
+        internal static string CameraMotionDetectionSendErrorException {
+            get {
+                return ResourceManager.GetString("CameraMotionDetectionSendErrorException", resourceCulture);
+            }
+        }
+        
+        internal static string CameraSensorSignalReceivingException {
+            get {
+                return ResourceManager.GetString("CameraSensorSignalReceivingException", resourceCulture);
+            }
+        }
+        
+        internal static string FillCamMACException {
+            get {
+                return ResourceManager.GetString("FillCamMACException", resourceCulture);
+            }
+        }
+        
+        internal static string MotionDetectionProcessingException {
+            get {
+                return ResourceManager.GetString("MotionDetectionProcessingException", resourceCulture);
+            }
+        }
+        
+        internal static string SensorDataProcessingException {
+            get {
+                return ResourceManager.GetString("SensorDataProcessingException", resourceCulture);
+            }
+        }
+        
+        internal static string GetVideoConfigConnectException {
+            get {
+                return ResourceManager.GetString("GetVideoConfigConnectException", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Ищет локализованную строку, похожую на Invalid parameter value: {0} (value: {1}).
         /// </summary>

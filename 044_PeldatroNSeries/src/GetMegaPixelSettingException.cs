@@ -11,6 +11,9 @@ namespace Peldatro.NSeries
     [Serializable()]
     public class GetMegaPixelSettingException : DifferentPublishException
     {
+        public GetMegaPixelSettingException(VideoSource.ConString conString, Exception inner)
+            : base(string.Format(ErrorMessages.GetMegaPixelSettingException, conString.ip), inner) { }
+
         protected GetMegaPixelSettingException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

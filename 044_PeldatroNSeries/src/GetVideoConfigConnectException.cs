@@ -15,6 +15,10 @@ namespace Peldatro.NSeries
 		/// <summary>
 		/// Serialization constructor used when the exception is deserialized.
 		/// </summary>
+		public GetVideoConfigConnectException(VideoSource.ConString conString, Exception inner)
+			: base(string.Format(ErrorMessages.GetVideoConfigConnectException, conString.ip), inner)
+		{ }
+
 		protected GetVideoConfigConnectException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{ }

@@ -92,10 +92,10 @@ namespace Peldatro.NSeries
         protected async override Task ChangeTriggerStateAsync(bool status = true, int outputIndex = 0, int controllerIndex = 0, CancellationToken token = default(CancellationToken))
         {
             UserSecurityLevelType usl = camera.SecurityLevel;
-            if (usl == UserSecurityLevelType.NONE)
+            if (usl == UserSecurityLevelType.Unknown)
                 usl = camera.GetUserSecurityLevel();
 
-            if (usl != UserSecurityLevelType.WRITE_LEVEL)
+            if (usl != UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(camera.conString, usl);
 
             if (numberOfOutputs == -1)
@@ -120,10 +120,10 @@ namespace Peldatro.NSeries
         protected override void ChangeTriggerState(bool status = true, int outputIndex = 0, int controllerIndex = 0, CancellationToken token = default(CancellationToken))
         {
             UserSecurityLevelType usl = camera.SecurityLevel;
-            if (usl == UserSecurityLevelType.NONE)
+            if (usl == UserSecurityLevelType.Unknown)
                 usl = camera.GetUserSecurityLevel();
 
-            if (usl != UserSecurityLevelType.WRITE_LEVEL)
+            if (usl != UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(camera.conString, usl);
 
             if (numberOfOutputs == -1)

@@ -198,7 +198,7 @@ namespace Peldatro.NSeries
                         this.initImageSettings.Hue != this.afterImageSettings.Hue
                         )
                     {
-                        if (!OnSaveSettingsNeeded(this.initImageSettings))
+                        if (!OnSaveSettingsNeeded(this.initImageSettings, Peldatro.Camera.SettingsCategory.ImageOptions))
                             this.waitingImageSettings = this.initImageSettings;
                     }
                 }
@@ -356,7 +356,7 @@ namespace Peldatro.NSeries
         {
             if (this.waitingImageSettings != null)
             {
-                OnSaveSettingsNeeded(this.waitingImageSettings);
+                OnSaveSettingsNeeded(this.waitingImageSettings, Peldatro.Camera.SettingsCategory.ImageOptions);
             }
         }
 
@@ -384,7 +384,7 @@ namespace Peldatro.NSeries
         {
             this.updateImageSettingsTimer.Stop();
 
-            if (!OnSaveSettingsNeeded(this.beforeImageSettings))
+            if (!OnSaveSettingsNeeded(this.beforeImageSettings, Peldatro.Camera.SettingsCategory.ImageOptions))
                 this.waitingImageSettings = this.beforeImageSettings;
 
             this.DialogResult = DialogResult.OK;

@@ -38,14 +38,14 @@ namespace Peldatro.NSeries
         private void motionAlarmListener_CausedCommand(object sender,
             CommandStatus status, CancelEventArgs e)
         {
-            if (status == CommandStatus.Disconnected) --numberMotionOfConnections;
+            if (status == CommandStatus.Stop) --numberMotionOfConnections;
             e.Cancel = (numberMotionOfConnections > 0);
         }
 
         private void sensorAlarmListener_CausedCommand(object sender,
             CommandStatus status, CancelEventArgs e)
         {
-            if (status == CommandStatus.Disconnected) --numberSensorOfConnections;
+            if (status == CommandStatus.Stop) --numberSensorOfConnections;
             e.Cancel = (numberSensorOfConnections > 0);
         }
 

@@ -6,7 +6,7 @@ namespace Peldatro.NSeries
     /// <summary>
     /// Represent a model of the upnp device storage settings 
     /// </summary>
-    public class MemoryCardConfig : StorageConfig
+    public class MemoryCardConfig : Peldatro.Camera.StorageConfig
     {
         private int? preAlarm;
         public int? PreAlarm

@@ -43,11 +43,11 @@ namespace Peldatro.NSeries
 					var tdN37210 = new ThresholdDefinition();
 					if (response.BodyLines.ContainsKey(enabledName))
 					{
-						tdN37210.isEnabled = true;
+						tdN37210.IsEnabled = true;
 					}
 					else
 					{
-						tdN37210.isEnabled = false;
+						tdN37210.IsEnabled = false;
 					}
 
 					CreateArea(ref tdN37210, response.BodyLines, area);
@@ -63,11 +63,11 @@ namespace Peldatro.NSeries
 						// Values other than "yes" or "no" leave isEnabled at its default.
 						if ((String)response.BodyLines[enabledName] == "yes")
 						{
-							td.isEnabled = true;
+							td.IsEnabled = true;
 						}
 						else if ((String)response.BodyLines[enabledName] == "no")
 						{
-							td.isEnabled = false;
+							td.IsEnabled = false;
 						}
 
 						CreateArea(ref td, response.BodyLines, area);
@@ -88,13 +88,13 @@ namespace Peldatro.NSeries
 			parameterName = "root.motion.m" + areaStr + ".threshold";
 			if (parameters.ContainsKey(parameterName))
 			{
-				thresholdDefinition.monitoredArea.Threshold = Convert.ToInt32(parameters[parameterName]);
+				thresholdDefinition.MonitoredArea.Threshold = Convert.ToInt32(parameters[parameterName]);
 			}
 
 			parameterName = "root.motion.m" + areaStr + ".sensitivity";
 			if (parameters.ContainsKey(parameterName))
 			{
-				thresholdDefinition.monitoredArea.Sensitivity = Convert.ToInt32(parameters[parameterName]);
+				thresholdDefinition.MonitoredArea.Sensitivity = Convert.ToInt32(parameters[parameterName]);
 			}
 
 			parameterName = "root.motion.m" + areaStr + ".top";
@@ -126,7 +126,7 @@ namespace Peldatro.NSeries
 			{
 				// Right and bottom are treated as inclusive edges; left 10 and right 20 give width
 				// 9.
-				thresholdDefinition.monitoredArea.Bounds = new Rectangle(x0, y0, (x1 - x0) - 1, (y1 - y0) - 1);
+				thresholdDefinition.MonitoredArea.Bounds = new Rectangle(x0, y0, (x1 - x0) - 1, (y1 - y0) - 1);
 			}
 		}
 	}

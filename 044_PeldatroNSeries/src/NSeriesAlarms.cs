@@ -55,7 +55,7 @@ namespace Peldatro.NSeries
             var camera = (Peldatro.NSeries.Camera)Camera;
             if ((camera.CameraSubtype == CameraSubtype.Megapixel) || camera.IsMotionDetectorNewFormat)
             {
-                var protocolVersion = (camera.IsN13102Group || camera.IsN6603Group || (camera.CameraSubtype == CameraSubtype.Unknown)) ? 3 : 0;
+                var protocolVersion = (camera.IsN13102Group || camera.IsN6603Group || (camera.CameraSubtype == CameraSubtype.Normal)) ? 3 : 0;
                 return new MotionAlarmListenerHttp(Camera.conString, Camera.NetworkTimeouts, Camera.GetMotionDetectorConfig().MonitoredAreaMaxCount, protocolVersion);
             }
             return new MotionAlarmListenerTcp(Camera.conString, Camera.NetworkTimeouts, camera.cameraTypeSpecificParameters.detectorPort, Camera.GetMotionDetectorConfig());
@@ -71,7 +71,7 @@ namespace Peldatro.NSeries
 
         protected override MotionDetectorAlarm CreateMotionDetectorImpl()
         {
-            return new NSeriesMotionDetectorAlarm(AlarmType.MotionDetector, Camera, Logger);
+            return new NSeriesMotionDetectorAlarm(AlarmType.Motion, Camera, Logger);
         }
 
         protected override GeneralAlarm CreateInputImpl()

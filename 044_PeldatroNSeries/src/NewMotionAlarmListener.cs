@@ -1,5 +1,6 @@
 namespace Peldatro.NSeries
 {
+    using Peldatro.Camera;
     using Peldatro.CameraStream;
     using Peldatro.MotionDetection;
     using Peldatro.WebSourceView;

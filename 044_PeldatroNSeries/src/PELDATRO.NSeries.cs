@@ -14,7 +14,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Net;
 using Peldatro.CameraStream;
 using Peldatro.WebSourceView;
-using Peldatro.NSeries.Audio;
 
 
 namespace Peldatro.NSeries
@@ -132,12 +131,12 @@ namespace Peldatro.NSeries
 
     public HHERR_CODE SetNotifyConfig(NotifyConfig options)
     {
-      if (securityLevel == UserSecurityLevelType.NotDefined)
+      if (securityLevel == UserSecurityLevelType.Unknown)
       {
         securityLevel = GetUserSecurityLevel();
       }
 
-      if (securityLevel < UserSecurityLevelType.Admin)
+      if (securityLevel < UserSecurityLevelType.Administrator)
       {
         throw new PermissionRestrictionException(_conString, securityLevel);
       }
@@ -395,12 +394,12 @@ namespace Peldatro.NSeries
     /// <param name="opt">Настройки пользователей</param>
     public override HHERR_CODE SetUserConfig(List<UserOptions> opt)
     {
-      if (securityLevel == UserSecurityLevelType.NotDefined)
+      if (securityLevel == UserSecurityLevelType.Unknown)
       {
         securityLevel = GetUserSecurityLevel();
       }
 
-      if (securityLevel < UserSecurityLevelType.Admin)
+      if (securityLevel < UserSecurityLevelType.Administrator)
       {
         throw new PermissionRestrictionException(_conString, securityLevel);
       }
@@ -453,12 +452,12 @@ namespace Peldatro.NSeries
     /// </summary>
     public override IAMSysOptions GetSysConfig()
     {
-      if (securityLevel == UserSecurityLevelType.NotDefined)
+      if (securityLevel == UserSecurityLevelType.Unknown)
       {
         securityLevel = GetUserSecurityLevel();
       }
-      var useN37210Emulation = IsN37210Group && (securityLevel == UserSecurityLevelType.FullAccess || securityLevel == UserSecurityLevelType.Operator);
-      if (securityLevel < UserSecurityLevelType.Admin && !useN37210Emulation)
+      var useN37210Emulation = IsN37210Group && (securityLevel == UserSecurityLevelType.Administrator || securityLevel == UserSecurityLevelType.Operator);
+      if (securityLevel < UserSecurityLevelType.Administrator && !useN37210Emulation)
       {
         throw new PermissionRestrictionException(_conString, securityLevel);
       }
@@ -563,7 +562,7 @@ namespace Peldatro.NSeries
 
     private void ExtractVideoConfig(CameraResponse response, NSeriesVideoOptions videoOptions)
     {
-      if (securityLevel != UserSecurityLevelType.FullAccess)
+      if (securityLevel != UserSecurityLevelType.Administrator)
       {
         log.WarnFormat("Уровень прав пользователя {0} при получении видеопараметров устройства {1}:{2} недостаточен: {3}.", conString.login, conString.ip, conString.port, securityLevel);
       }

@@ -1,7 +1,6 @@
 using System;
 using Peldatro.Core;
 using VideoSource;
-using Peldatro.Net.Rtsp;
 using Peldatro.WebSourceView;
 using Peldatro.Camera;
 using Peldatro.AudioVideoFormats;
@@ -26,7 +25,7 @@ namespace Peldatro.NSeries
 
                 bool isRTSPEnabled = false;
 
-                int refCount = Peldatro.WebSourceView.HttpSource.GetConnectingCount(device);
+                int refCount = HttpSource.GetConnectingCount(device);
                 if (!HttpSource.IsRTSPEnabled(device, out isRTSPEnabled) && isRTSPEnabled)
                 {
                     if (refCount == 0)

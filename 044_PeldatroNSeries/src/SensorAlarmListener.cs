@@ -104,7 +104,7 @@ namespace Peldatro.NSeries
             try
             {
                 int num = Convert.ToInt32(inputNum);
-                if (inputOptions.Pins[num - 1].NormalState == PinNormalState.Closed)
+                if (inputOptions.Pins[num - 1].NormalState == PinNormalState.NormalClosed)
                     inputState = (inputState == "0" ? "1" : "0");
 
                 //первичная проверка

@@ -11,6 +11,9 @@ namespace Peldatro.NSeries
     [Serializable()]
     public class SetMotionDetectorEventsException : DifferentPublishException
     {
+        public SetMotionDetectorEventsException(VideoSource.ConString conString, Exception inner)
+            : base(string.Format(ErrorMessages.SetMotionDetectorEventsException, conString.ip), inner) { }
+
         protected SetMotionDetectorEventsException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

@@ -290,7 +290,7 @@ namespace Peldatro.NSeries
 
                 options.BLC = checkBoxBLC.Checked;
 
-                OnSaveSettingsNeeded(options, SettingsCategory.Video);
+                OnSaveSettingsNeeded(options, SettingsCategory.VideoOptions);
                 DialogResult = DialogResult.OK;
             }
             catch (Exception ex)

@@ -111,13 +111,13 @@ namespace Peldatro.WebSourceView
 
 
         #region Public operation
-        public RTSPSource(string endAddress, ConString connectingParams, StreamInfo streamInfo)
+        public RTSPSource(string endAddress, ConString connectingParams, StreamInfo streamInfo, SemaphoreSlim audioIncomeSemaphore = null)
             : base(endAddress, connectingParams, streamInfo)
         {
             // If the stream cannot be opened, the base is disposed so nothing is left half built.
             try
             {
-                OpenStream();
+                OpenStream(audioIncomeSemaphore);
             }
             catch
             {
@@ -133,7 +133,7 @@ namespace Peldatro.WebSourceView
         /// Finds the RTSP port, opens the stream and copies the known audio and video parameters
         /// into streamInfo; values the stream does not report leave streamInfo unchanged.
         /// </summary>
-        protected virtual void OpenStream()
+        protected virtual void OpenStream(SemaphoreSlim audioIncomeSemaphore = null)
         {
             int rtspPort = streamInfo.RtspPort;
             try
@@ -181,7 +181,7 @@ namespace Peldatro.WebSourceView
                 }
                 #endregion
 
-                rtspStream = new RTSPStream(connectingParams, rtspPort, source, streamInfo.TransportProtocolType, false);
+                rtspStream = new RTSPStream(connectingParams, rtspPort, source, streamInfo.TransportProtocolType, audioIncomeSemaphore);
                 {
                     // RTCP settings made before the stream existed are applied here; the setters
                     // above pass later changes through.
@@ -994,7 +994,7 @@ namespace Peldatro.WebSourceView
                         length = 0;
                         try
                         {
-                            length = rtspStream?.GetCompleteAudioFrame(ref content, ref lastFrameTime, ref lastTimeStamp, ref ratioTimestamp) ?? 0;
+                            length = rtspStream?.GetCompleteAudioFrame(ref content, out lastFrameTime, out lastTimeStamp, out ratioTimestamp) ?? 0;
                         }
                         catch (ThreadAbortException) { continue; }
                         catch (Exception e)

@@ -22,6 +22,9 @@ namespace Peldatro.Camera
         private readonly TextBox tbUserName = new TextBox();
         private readonly TextBox tbPassword = new TextBox { UseSystemPasswordChar = true };
 
+        /// <summary>The options shown; a caller may change them (e.g. DetectorPort) before the form loads.</summary>
+        public ConnectConfigOptions Options { get { return options; } }
+
         public bool ReadOnly { get; set; }
 
         public List<IAMCamera> DeviceChannels { get; set; }
@@ -62,12 +65,17 @@ namespace Peldatro.Camera
                 tbGateway.Text = options.NetworkOptions.Gateway;
                 nudWebPort.Value = options.NetworkOptions.WebPort;
             }
-            nudDetectorPort.Value = options.DetectorPort;
             if (options.CurrentUserOptions != null)
             {
                 tbUserName.Text = options.CurrentUserOptions.Username;
                 tbPassword.Text = options.CurrentUserOptions.Password;
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            nudDetectorPort.Value = options.DetectorPort;
+            base.OnLoad(e);
         }
 
         private void AddRow(string label, Control control)

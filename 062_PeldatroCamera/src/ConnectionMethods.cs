@@ -18,6 +18,10 @@ namespace Peldatro.Camera
         Registration,
         Hostname,
         WebSite,
-        WWW
+        WWW,
+        /// <summary>
+        /// По проводной сети и по Wi-Fi (адреса есть на обоих интерфейсах)
+        /// </summary>
+        Both
     }
 }

@@ -167,6 +167,24 @@ namespace Peldatro.Camera {
             }
         }
         
+        internal static string CameraStreamFatalException {
+            get {
+                return ResourceManager.GetString("CameraStreamFatalException", resourceCulture);
+            }
+        }
+        
+        internal static string UnknownStreamParamException {
+            get {
+                return ResourceManager.GetString("UnknownStreamParamException", resourceCulture);
+            }
+        }
+        
+        internal static string CameraMotionDetectionSignalReceivingException {
+            get {
+                return ResourceManager.GetString("CameraMotionDetectionSignalReceivingException", resourceCulture);
+            }
+        }
+        
         internal static string CamDisconnectException {
             get {
                 return ResourceManager.GetString("CamDisconnectException", resourceCulture);
@@ -1118,6 +1136,12 @@ namespace Peldatro.Camera {
         internal static string XmlFileNotFound {
             get {
                 return ResourceManager.GetString("XmlFileNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string NotConnectedCameraUsedException {
+            get {
+                return ResourceManager.GetString("NotConnectedCameraUsedException", resourceCulture);
             }
         }
     }

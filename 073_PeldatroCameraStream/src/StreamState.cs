@@ -10,6 +10,8 @@ namespace Peldatro.CameraStream
         Stopped = 2,
         Undefined = 3,
         Changed = 4,
-        NoData = 5
+        NoData = 5,
+        /// <summary>the source ended by itself: lost video or a broken connection</summary>
+        Error = 6
     }
 }

@@ -1,9 +1,7 @@
 using log4net;
 using System;
 using System.Linq;
-using PELDATRO.AudioVideoFormats.VideoFormats;
 using Peldatro.CameraStream;
-using Peldatro.ExceptionHandling;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -130,13 +128,13 @@ namespace Peldatro.RKSeries
             }
 
             if (status == ConStatus.Connected && _conString.Equals(connectingParams))
-                return ErrorCodes.CAM_SUCCESS;
+                return HHERR_CODE.HHERR_NOERROR;
 
             if (status == ConStatus.Rebooting)
             {
                 _needConnectFl = true;
                 isReconnecting = true;
-                return ErrorCodes.CAM_SUCCESS_NOTCONNECTED;
+                return HHERR_CODE.hherr_code_needpolling;
             }
 
             status = isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
@@ -149,7 +147,7 @@ namespace Peldatro.RKSeries
                 {
                     _needConnectFl = true;
                     status = ConStatus.ConnectionError;
-                    return ErrorCodes.CAM_ERR_INVALID_REQUEST;
+                    return HHERR_CODE.HHNET_COM_ERROR;
                 }
                 FillCamInfo();
 
@@ -174,7 +172,7 @@ namespace Peldatro.RKSeries
             _needReboot = false;
             _needConnectFl = false;
 
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -183,7 +181,7 @@ namespace Peldatro.RKSeries
         public override HHERR_CODE Disconnect()
         {
             if (_status == ConStatus.Disconnected)
-                return ErrorCodes.CAM_SUCCESS;
+                return HHERR_CODE.HHERR_NOERROR;
 
             int errorCode = 0;
 
@@ -220,7 +218,7 @@ namespace Peldatro.RKSeries
             {
                 try
                 {
-                    securityLevel = UserSecurityLevelType.None;
+                    securityLevel = UserSecurityLevelType.Unknown;
                     status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException)
@@ -236,7 +234,7 @@ namespace Peldatro.RKSeries
             if (errorCode != 0)
                 throw new CamDisconnectException(_conString, new Exception($"Error code: {errorCode}"));
 
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -279,7 +277,7 @@ namespace Peldatro.RKSeries
         /// <returns>Список представлений параметров камеры</returns>
         public override List<SettingsItemDescription> GetTemplate()
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FullAccess);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             var template = new List<SettingsItemDescription>();
             try
@@ -294,7 +292,7 @@ namespace Peldatro.RKSeries
                     var so = (SysOptions)GetSysConfig();
 
                     groupStart = "System.";
-                    siDesc = new SettingsItemDescription(groupStart, "CameraTitle", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "CameraTitle", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = so.SysName,
                         maxlen = 32,
@@ -314,7 +312,7 @@ namespace Peldatro.RKSeries
                     var no = (NetworkOptions)GetNetworkConfig();
 
                     groupStart = "Connection.";
-                    siDesc = new SettingsItemDescription(groupStart, "MAC", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "MAC", SettingsItemTypes.Str, channelNum)
                     {
                         ruPath = "Подключение.MAC адрес",
                         enPath = "Connection.MAC address",
@@ -323,7 +321,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DHCPOn", SettingsItemTypes.BOOL, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DHCPOn", SettingsItemTypes.Checkbox, channelNum)
                     {
                         ruPath = "Подключение.DHCP вкл/выкл",
                         enPath = "Connection.DHCP on/off",
@@ -331,7 +329,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "IP", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "IP", SettingsItemTypes.Str, channelNum)
                     {
                         ruPath = "Подключение.IP адрес",
                         enPath = "Connection.IP address",
@@ -340,7 +338,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "Mask", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "Mask", SettingsItemTypes.Str, channelNum)
                     {
                         ruPath = "Подключение.Подсеть",
                         enPath = "Connection.Subnet",
@@ -349,7 +347,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
                     
-                    siDesc = new SettingsItemDescription(groupStart, "Gateway", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "Gateway", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.Gateway,
                         ruPath = "Подключение.Шлюз",
@@ -358,7 +356,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DNS", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DNS", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DNS,
                         ruPath = "Подключение.Предпочитаемый DNS",
@@ -366,7 +364,7 @@ namespace Peldatro.RKSeries
                         maxlen = 25
                     };
                     template.Add(siDesc);
-                    siDesc = new SettingsItemDescription(groupStart, "DNS2", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DNS2", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DNS2,
                         ruPath = "Подключение.Альтернативный DNS",
@@ -374,7 +372,7 @@ namespace Peldatro.RKSeries
                         maxlen = 25
                     };
                     template.Add(siDesc);
-                    siDesc = new SettingsItemDescription(groupStart, "DataPort", SettingsItemTypes.NUMBER, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DataPort", SettingsItemTypes.Integer, channelNum)
                     {
                         defval = no.DataPort.Value,
                         ruPath = "Подключение.Порт данных",
@@ -383,7 +381,7 @@ namespace Peldatro.RKSeries
                         maxval = 65534
                     };
                     template.Add(siDesc);
-                    siDesc = new SettingsItemDescription(groupStart, "WebPort", SettingsItemTypes.NUMBER, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "WebPort", SettingsItemTypes.Integer, channelNum)
                     {
                         defval = no.WebPort,
                         ruPath = "Подключение.Порт веб",
@@ -393,7 +391,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DDNSOn", SettingsItemTypes.BOOL, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DDNSOn", SettingsItemTypes.Checkbox, channelNum)
                     {
                         Check = no.DDNSOn,
                         ruPath = "Подключение.DDNS вкл/выкл",
@@ -401,7 +399,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DDNSProvider", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DDNSProvider", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DDNSProvider,
                         ruPath = "Подключение.Адрес провайдера DDNS",
@@ -410,7 +408,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DDNSPort", SettingsItemTypes.NUMBER, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DDNSPort", SettingsItemTypes.Integer, channelNum)
                     {
                         defval = no.DDNSServerPort,
                         ruPath = "Подключение.Порт DDNS",
@@ -420,7 +418,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "DomainName", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "DomainName", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DDNSDomainName,
                         ruPath = "Подключение.Домен DDNS",
@@ -429,7 +427,7 @@ namespace Peldatro.RKSeries
                     };
                     template.Add(siDesc);
 
-                    siDesc = new SettingsItemDescription(groupStart, "RegName", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "RegName", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DDNSRegname,
                         ruPath = "Подключение.Имя пользователя DDNS",
@@ -437,7 +435,7 @@ namespace Peldatro.RKSeries
                         maxlen = 100
                     };
                     template.Add(siDesc);
-                    siDesc = new SettingsItemDescription(groupStart, "RegPwd", SettingsItemTypes.TEXT, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "RegPwd", SettingsItemTypes.Str, channelNum)
                     {
                         defstrval = no.DDNSPass,
                         ruPath = "Подключение.Пароль для DDNS",
@@ -457,7 +455,7 @@ namespace Peldatro.RKSeries
                     var uos = GetUserConfig();
 
                     groupStart = "Users.";
-                    siDesc = new SettingsItemDescription(groupStart, "UserList", SettingsItemTypes.SELECTION, channelNum)
+                    siDesc = new SettingsItemDescription(groupStart, "UserList", SettingsItemTypes.Enumeration, channelNum)
                     {
                         values = new string[uos.Count()]
                     };
@@ -491,7 +489,7 @@ namespace Peldatro.RKSeries
         /// <param name="template">Список представлений параметров камеры</param>
         public override HHERR_CODE LoadTemplate(List<SettingsItemDescription> template)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FullAccess);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             var wasWaiting = awaitReconnectEvent.Wait(1);
 
@@ -760,7 +758,7 @@ namespace Peldatro.RKSeries
                 {
                     try
                     {
-                        needPostUsersConfig = SetUserConfig(uos) != ErrorCodes.CAM_SUCCESS;
+                        needPostUsersConfig = SetUserConfig(uos) != HHERR_CODE.HHERR_NOERROR;
                     }
                     catch
                     {
@@ -791,7 +789,7 @@ namespace Peldatro.RKSeries
 
             OnTemplateLoadingFinished(this, true);
             OnFileUploadFinished(this, templateName, true);
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1073,7 +1071,7 @@ namespace Peldatro.RKSeries
         /// <param name="opt">Данные о пользователях</param>
         public override HHERR_CODE SetUserConfig(List<UserOptions> opt)
         {
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1087,12 +1085,12 @@ namespace Peldatro.RKSeries
 
         public UserSecurityLevelType GetUserSecurityLevel(List<UserOptions> userOptions)
         {
-            return UserSecurityLevelType.FullAccess;
+            return UserSecurityLevelType.Administrator;
         }
 
         protected bool CheckSecurityLevel(Predicate<UserSecurityLevelType> userSecurityLevelCondition, bool throwPermissionRestrictionException = true)
         {
-            if (securityLevel == UserSecurityLevelType.None)
+            if (securityLevel == UserSecurityLevelType.Unknown)
                 securityLevel = GetUserSecurityLevel();
 
             if (!userSecurityLevelCondition(securityLevel))
@@ -1140,7 +1138,7 @@ namespace Peldatro.RKSeries
         /// <param name="opt">Параметры видеоканала(ов) камеры</param>
         public override HHERR_CODE SetVideoConfig(IAMVideoOptions opt)
         {
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1149,7 +1147,7 @@ namespace Peldatro.RKSeries
         /// <param name="opt">Параметры текстовых надписей</param>
         public override HHERR_CODE SetOSDConfig(IAMTextOverlay opt)
         {
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         /// <summary>
@@ -1167,7 +1165,7 @@ namespace Peldatro.RKSeries
         /// <param name="dt">Настраиваемое время</param>
         public override HHERR_CODE SetDateTime(DateTime dt)
         {
-            return ErrorCodes.CAM_SUCCESS;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         public override void RefreshAvailableProfiles()
@@ -1176,7 +1174,7 @@ namespace Peldatro.RKSeries
 
         public override HHERR_CODE GetVideoStream()
         {
-            return ErrorCodes.CAM_SUCCESS;//не требуется
+            return HHERR_CODE.HHERR_NOERROR;//не требуется
         }
 
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
@@ -1213,8 +1211,8 @@ namespace Peldatro.RKSeries
                 throw new System.IO.FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
 
             if (System.IO.Path.GetExtension(fullPath) == ".sw")
-                return CheckFirmwareStates.CanBeChecked;
-            return CheckFirmwareStates.IncompatibleModel;
+                return CheckFirmwareStates.OK;
+            return CheckFirmwareStates.UnknownFileType;
         }
 
         /// <summary>
@@ -1225,7 +1223,7 @@ namespace Peldatro.RKSeries
         /// <returns>Код ошибки проверки</returns>
         public override CheckFirmwareStates CheckFirmwareVersion(string fullPath)
         {
-            return CheckFirmwareStates.CanBeChecked;
+            return CheckFirmwareStates.OK;
         }
 
         public override void UpdateFirmware(string fullPath, CancellationTokenSource cancelSource = null, bool checkFirmware = true)

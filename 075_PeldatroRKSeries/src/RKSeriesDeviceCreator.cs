@@ -1,6 +1,5 @@
 using Peldatro.Camera;
 using Peldatro.Camera.DeviceFactory;
-using Peldatro.RKSeries.DeviceOptions;
 using Peldatro.RKSeries.Requests;
 using Peldatro.WebSourceView;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Peldatro.Camera;
 using VideoSource;
-using Peldatro.Utils;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.NVR;

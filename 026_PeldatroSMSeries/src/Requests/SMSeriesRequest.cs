@@ -34,7 +34,7 @@ namespace Peldatro.SMSeries.Requests
             catch (HttpRequestException e)
             {
                 if (response.StatusCode == HttpStatusCode.Unauthorized)
-                    throw new CameraUnauthorizedResponseException(request.RequestUri.ToString(), conString, request.Headers.Authorization.ToString(), e);
+                    throw new CameraUnauthorizedResponseException(request.RequestUri.ToString(), conString.Host, request.Headers.Authorization?.ToString(), e);
             }
         }
 
@@ -45,7 +45,7 @@ namespace Peldatro.SMSeries.Requests
                 case HttpStatusCode.OK:
                     return;
                 case HttpStatusCode.Unauthorized:
-                    throw new CameraUnauthorizedResponseException(request.RequestUri.ToString(), conString, request.Headers.Get("Authorization"));
+                    throw new CameraUnauthorizedResponseException(request.RequestUri.ToString(), conString.Host, request.Headers.Get("Authorization"));
                 case HttpStatusCode.Forbidden:
                     throw new CameraForbiddenResponseException(request.RequestUri.ToString(), conString);
                 default:

@@ -112,7 +112,7 @@ namespace Peldatro.SMSeries.Requests
                 request = WebSourceView.HttpSource.GetWebRequest($"http://{conString.Host}/xmlservice", conString, networkTimeouts, true, true, "POST");
                 request.ContentType = "text/xml";
                 request.ContentLength = content.Length;
-                request.Headers.Add("Connection", "Keep-Alive");
+                request.KeepAlive = true;
                 using (Stream stream = request.GetRequestStream())
                 {
                     stream.Write(content, 0, content.Length);
@@ -435,7 +435,7 @@ namespace Peldatro.SMSeries.Requests
             {
                 if (tmpStr.StartsWith("01"))
                 {
-                    settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.UseEthernet, ConnectionMethods.UseWiFi };
+                    settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.LAN, ConnectionMethods.WiFi };
 
                     if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSetings.EthernetSettings.IPAddress = tmpStr;
                     if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSetings.EthernetSettings.SubnetMask = tmpStr;
@@ -447,7 +447,7 @@ namespace Peldatro.SMSeries.Requests
                 {
                     if (tmpStr.StartsWith("10"))
                     {
-                        settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.UseWiFi, ConnectionMethods.UseEthernet };
+                        settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.WiFi, ConnectionMethods.LAN };
 
                         if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSetings.WifiSettings.IPAddress = tmpStr;
                         if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSetings.WifiSettings.SubnetMask = tmpStr;

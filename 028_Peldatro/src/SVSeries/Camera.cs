@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using PELDATRO;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Runtime.Serialization;
 using System.Net;
@@ -29,7 +28,6 @@ using System.Text;
 using Peldatro.Log4net.Extensions;
 using Peldatro.MotionDetection;
 using Peldatro.Net;
-using Peldatro.Net.Rtsp;
 using Peldatro.WebSourceView;
 using Microsoft.Extensions.Logging;
 using Peldatro.NetworkDeviceInfo;
@@ -396,7 +394,7 @@ namespace Peldatro.SVSeries
             specificParams = new CameraTypeSpecificParameters();
         }
         public Camera(DeviceInfo deviceInfo)
-            : this(null)
+            : this((string)null)
         {
             _conString = new ConString()
             {
@@ -459,36 +457,36 @@ namespace Peldatro.SVSeries
                 SVSeriesVideoSettings videoSettings = (SVSeriesVideoSettings)settingsObject;
                 if (videoSettings.Profiles.Current != null)
                 {
-                    item = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.String);
+                    item = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.Str);
                     item.defstrval = videoSettings.Profiles.Current.Resolution.Representation;
                     template.Add(item);
-                    item = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.String);
+                    item = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.Str);
                     item.defstrval = videoSettings.Profiles.Current.FrameRate.ToString();
                     template.Add(item);
                 }
-                item = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.String);
+                item = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.Str);
                 item.defstrval = videoSettings.Profiles.Current.VideoFormat.ToString();
                 template.Add(item);
             }
             else if (settingsObject is VideoSource.NET_PROTOCOL_TYPE)
             {
                 string tmpstr = ((VideoSource.NET_PROTOCOL_TYPE)settingsObject).ToString();
-                item = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.String);
+                item = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.Str);
                 item.defstrval = "RTSP (" + tmpstr.Replace("NET_PROTOCOL_", "") + ")";
                 template.Add(item);
             }
             else if (settingsObject is SysOptions)
             {
                 var net1 = (SysOptions)settingsObject;
-                item = new SettingsItemDescription("System.", "Firmware", SettingsItemTypes.String);
+                item = new SettingsItemDescription("System.", "Firmware", SettingsItemTypes.Str);
                 item.defstrval = net1.SysVer;
                 template.Add(item);
-                item = new SettingsItemDescription("System.", "CamModel", SettingsItemTypes.String);
+                item = new SettingsItemDescription("System.", "CamModel", SettingsItemTypes.Str);
                 item.defstrval = net1.SysModel;
                 template.Add(item);
                 if (net1.SysNameChanged)
                 {
-                    item = new SettingsItemDescription("ConnectConfig", "Name", SettingsItemTypes.String);
+                    item = new SettingsItemDescription("ConnectConfig", "Name", SettingsItemTypes.Str);
                     item.defstrval = net1.SysName;
                     template.Add(item);
                 }
@@ -562,7 +560,7 @@ namespace Peldatro.SVSeries
             {
                 NetworkOptions net = (NetworkOptions)value;
                 _macAddress = net.MAC;
-                if (_connectionMethod != ConnectionMethods.UPNP)
+                if (_connectionMethod != ConnectionMethods.Other)
                 {
                     _conString.ip = net.IP;
                     if (net.WebPort != 0)
@@ -737,7 +735,7 @@ namespace Peldatro.SVSeries
                 throw new ArgumentNullException("value");
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             try
             {
                 VideoSource.SysOptions opt = (VideoSource.SysOptions)value;
@@ -910,7 +908,7 @@ namespace Peldatro.SVSeries
 
         public override void ConfigureVideo(object settings)
         {
-            CheckSecurityLevel(en => en == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(en => en == UserSecurityLevelType.Administrator);
 
             SVSettingsContainer svSettings = settings as SVSettingsContainer;
             if (svSettings != null)
@@ -1286,7 +1284,7 @@ namespace Peldatro.SVSeries
 
                 if (opt.IP != conString.ip)
                 {
-                    _connectionMethod = ConnectionMethods.UPNP;
+                    _connectionMethod = ConnectionMethods.Other;
                 }
 
                 UpdateParams(opt);
@@ -1505,7 +1503,7 @@ namespace Peldatro.SVSeries
                 throw new ArgumentNullException("value");
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             try
             {
                 VideoSource.NetworkOptions opt = (VideoSource.NetworkOptions)value;
@@ -1636,8 +1634,8 @@ namespace Peldatro.SVSeries
 
         protected override void CheckAlarmStatus(out bool isMotionAlarmOn, out bool isInputAlarmOn, out bool isAudioAlarmOn)
         {
-            isMotionAlarmOn = (alarmListener != null) && alarmListener.IsAlarmOn(AlarmType.MOTION_DETECT);
-            isInputAlarmOn = (alarmListener != null) && alarmListener.IsAlarmOn(AlarmType.INPUT);
+            isMotionAlarmOn = (alarmListener != null) && alarmListener.IsAlarmOn(AlarmType.Motion);
+            isInputAlarmOn = (alarmListener != null) && alarmListener.IsAlarmOn(AlarmType.Input);
             isAudioAlarmOn = (audioDetector != null) && audioDetector.IsRaised;
         }
 
@@ -1680,7 +1678,7 @@ namespace Peldatro.SVSeries
                 throw new ArgumentNullException("value");
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             SVSeriesMotionDetectorConfig newConfig = (SVSeriesMotionDetectorConfig)value;
 
             try
@@ -1722,9 +1720,9 @@ namespace Peldatro.SVSeries
                     alarmListener.AlarmStatusChanged += AlarmOnOff;
                 }
                 if (IsMotionDetectorSupport)
-                    alarmListener.Add(new Peldatro.AlarmListeners.SVSeries.AlarmListener(_conString, AlarmType.MOTION_DETECT));
+                    alarmListener.Add(new Peldatro.AlarmListeners.SVSeries.AlarmListener(_conString, AlarmType.Motion));
                 if (IsSensorSupport)
-                    alarmListener.Add(new Peldatro.AlarmListeners.SVSeries.AlarmListener(_conString, AlarmType.INPUT));
+                    alarmListener.Add(new Peldatro.AlarmListeners.SVSeries.AlarmListener(_conString, AlarmType.Input));
             }
         }
 
@@ -1748,20 +1746,20 @@ namespace Peldatro.SVSeries
             {
                 lock (lockAlarmListener)
                 {
-                    if (alarmListener?[AlarmType.MOTION_DETECT] != null)
+                    if (alarmListener?[AlarmType.Motion] != null)
                     {
-                        if (motionConfig == null || !motionConfig.IsDetectorOn.HasValue)
+                        if (motionConfig == null)
                         {
                             motionConfig = GetMotionDetectorConfig();
                         }
-                        if (motionConfig.IsDetectorOn.Value)
-                            alarmListener[AlarmType.MOTION_DETECT].Start();
+                        if (motionConfig.IsDetectorOn)
+                            alarmListener[AlarmType.Motion].Start();
                     }
                 }
             }
             catch (Exception ex)
             {
-                var ex1 = new AlarmOnException(_conString, AlarmType.MOTION_DETECT.ToString(), ex);
+                var ex1 = new AlarmOnException(_conString, AlarmType.Motion.ToString(), ex);
                 if (throwException)
                     throw ex1;
                 ExceptionManager.Publish(ex1);
@@ -1774,15 +1772,15 @@ namespace Peldatro.SVSeries
             {
                 lock (lockAlarmListener)
                 {
-                    if (alarmListener?[AlarmType.INPUT] != null)
+                    if (alarmListener?[AlarmType.Input] != null)
                     {
-                        alarmListener[AlarmType.INPUT].Start();
+                        alarmListener[AlarmType.Input].Start();
                     }
                 }
             }
             catch (Exception ex)
             {
-                var ex1 = new AlarmOnException(_conString, AlarmType.INPUT.ToString(), ex);
+                var ex1 = new AlarmOnException(_conString, AlarmType.Input.ToString(), ex);
                 if (throwException)
                     throw ex1;
                 ExceptionManager.Publish(ex1);
@@ -1821,14 +1819,14 @@ namespace Peldatro.SVSeries
         {
             lock (lockAlarmListener)
             {
-                alarmListener?[AlarmType.MOTION_DETECT]?.Stop();
+                alarmListener?[AlarmType.Motion]?.Stop();
             }
         }
         protected override void InputAlarmDisconnect()
         {
             lock (lockAlarmListener)
             {
-                alarmListener?[AlarmType.INPUT]?.Stop();
+                alarmListener?[AlarmType.Input]?.Stop();
             }
         }
 
@@ -1838,10 +1836,10 @@ namespace Peldatro.SVSeries
             {
                 switch (args.AlarmType)
                 {
-                    case AlarmType.MOTION_DETECT:
+                    case AlarmType.Motion:
                         OnMotionDetectorAlarm(this, args);
                         break;
-                    case AlarmType.INPUT:
+                    case AlarmType.Input:
                         OnInputAlarm(this, args);
                         break;
                 }
@@ -1894,7 +1892,7 @@ namespace Peldatro.SVSeries
             {
                 bool prevInputStatus = isInputDetectionAlarmOnRaised;
                 base.OnInputAlarm(sender, args);
-                if (args.AlarmType == AlarmType.INPUT && !prevInputStatus)
+                if (args.AlarmType == AlarmType.Input && !prevInputStatus)
                 {
                     PTZAlarmEventBySensorDetection(args.IsAlarmOn);
                 }
@@ -1987,20 +1985,20 @@ namespace Peldatro.SVSeries
                 else
                     missingParams.Add(key);
 
-                currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.None;
+                currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.UNDEFINED;
                 key = "system_datetime_datetimetype";
                 if (response.BodyLines.ContainsKey(key))
                 {
                     switch (Convert.ToInt32(response[key]))
                     {
                         case 0:
-                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.NtpAuto;
+                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.NTP;
                             break;
                         case 1:
-                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.NtpManual;
+                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.PC_SYNC;
                             break;
                         case 2:
-                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.NtpUserDefined;
+                            currentSettings.DateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.Manual;
                             break;
                         default:
                             break;
@@ -2059,7 +2057,7 @@ namespace Peldatro.SVSeries
             if (settings == null || !settings.HasChanges)
                 return;
 
-            if ((long)securityLevel < (long)UserSecurityLevelType.FULL_ACCESS)
+            if ((long)securityLevel < (long)UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 
             StringBuilder request = new StringBuilder();
@@ -2084,15 +2082,15 @@ namespace Peldatro.SVSeries
                 request.Append("&system_datetime_ntp_interval=").Append((int)settings.NtpSyncInterval.Value.TotalMinutes);
             }
             if (settings.SyncMode.IsValueChanged || settings.DeviceDateTime.IsValueChanged ||
-                (request.Length > 0 && settings.SyncMode.Value != DeviceDateTimeSyncMode.NtpAuto))
+                (request.Length > 0 && settings.SyncMode.Value != DeviceDateTimeSyncMode.NTP))
             {
                 switch (settings.SyncMode.Value)
                 {
-                    case DeviceDateTimeSyncMode.NtpManual:
-                    case DeviceDateTimeSyncMode.NtpUserDefined:
+                    case DeviceDateTimeSyncMode.PC_SYNC:
+                    case DeviceDateTimeSyncMode.Manual:
                         request.Append(GetQueryForManualDateTimeSetting(settings));
                         break;
-                    case DeviceDateTimeSyncMode.NtpAuto:
+                    case DeviceDateTimeSyncMode.NTP:
                         request.Append("&system_datetime_datetimetype=0&system_datetime_ntp_sync_enable=1");
                         break;
                     default:
@@ -2101,7 +2099,7 @@ namespace Peldatro.SVSeries
             }
             HttpSource.GetCameraResponse(AdminCGI + "?action=set.system.datetime" + request, _conString, NetworkTimeouts);
 
-            if (settings.TimeZone.IsValueChanged && settings.SyncMode.Value != DeviceDateTimeSyncMode.NtpAuto)//need reset date and time due to different time zone
+            if (settings.TimeZone.IsValueChanged && settings.SyncMode.Value != DeviceDateTimeSyncMode.NTP)//need reset date and time due to different time zone
             {
                 HttpSource.GetCameraResponse(AdminCGI + "?action=set.system.datetime" + GetQueryForManualDateTimeSetting(settings), _conString, NetworkTimeouts);
             }
@@ -2167,7 +2165,7 @@ namespace Peldatro.SVSeries
             try
             {
                 List<VideoSource.UserOptions> users = GetUserConfig();
-                UserSecurityLevelType result = UserSecurityLevelType.NO_RIGHTS;
+                UserSecurityLevelType result = UserSecurityLevelType.Unknown;
                 foreach (var user in users)
                 {
                     if (user.Username == _conString.login)
@@ -2175,13 +2173,13 @@ namespace Peldatro.SVSeries
                         switch (user.Level)
                         {
                             case 0:
-                                result = UserSecurityLevelType.FULL_ACCESS;
+                                result = UserSecurityLevelType.Administrator;
                                 break;
                             case 1:
-                                result = UserSecurityLevelType.MAXIMUM;
+                                result = UserSecurityLevelType.Operator;
                                 break;
                             case 2:
-                                result = UserSecurityLevelType.MEDIUM;
+                                result = UserSecurityLevelType.Viewer;
                                 break;
                             default:
                                 break;
@@ -2189,7 +2187,7 @@ namespace Peldatro.SVSeries
                         break;
                     }
                 }
-                if (result == UserSecurityLevelType.NO_RIGHTS)
+                if (result == UserSecurityLevelType.Unknown)
                 {
                     log.WarnFormat(LogMessages.Log_UndefinedDeviceRights, conString.ip, MacAddress != null ? MACAddress.MacAddressToString(MacAddress, ":") : "---", users.Count, _conString.login);
                 }
@@ -2204,7 +2202,7 @@ namespace Peldatro.SVSeries
 
         protected bool CheckSecurityLevel(Predicate<UserSecurityLevelType> userSecurityLevelCondition, bool throwPermissionRestrictionException = true)
         {
-            if (this.securityLevel == UserSecurityLevelType.NO_RIGHTS)
+            if (this.securityLevel == UserSecurityLevelType.Unknown)
                 this.securityLevel = GetUserSecurityLevel();
             if (!userSecurityLevelCondition(this.securityLevel))
             {
@@ -2217,7 +2215,7 @@ namespace Peldatro.SVSeries
 
         public override HHERR_CODE SetUserConfig(List<VideoSource.UserOptions> newOptions)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             try
             {
                 List<VideoSource.UserOptions> oldOptions = GetUserConfig();
@@ -2256,12 +2254,12 @@ namespace Peldatro.SVSeries
                 return false;
             try
             {
-                if (type == SettingsCategory.Audio || type == SettingsCategory.Video
-                    || type == SettingsCategory.Image || type == SettingsCategory.DateTime)
+                if (type == SettingsCategory.AudioOptions || type == SettingsCategory.VideoOptions
+                    || type == SettingsCategory.ImageOptions || type == SettingsCategory.DateTimeOptions)
                 {
                     if (currentSettings == null)
                         return false;
-                    if (type == SettingsCategory.DateTime && !CamSupportFunctions.IsDateTimeSupported)
+                    if (type == SettingsCategory.DateTimeOptions && !CamSupportFunctions.IsDateTimeSupported)
                         throw new SettingsNotSupportedException(type.ToString(), conString, CamModel);
 
                     GetAudioSettings();
@@ -2323,7 +2321,7 @@ namespace Peldatro.SVSeries
 
         public override List<SettingsItemDescription> GetTemplate()
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             List<SettingsItemDescription> template = new List<SettingsItemDescription>();
             try
@@ -2333,7 +2331,7 @@ namespace Peldatro.SVSeries
                 try
                 {
                     SysOptions sysOptions = (SysOptions)GetSysConfig();
-                    item = new SettingsItemDescription("System.", "CameraTitle", SettingsItemTypes.String, channelNum);
+                    item = new SettingsItemDescription("System.", "CameraTitle", SettingsItemTypes.Str, channelNum);
                     item.defstrval = sysOptions.SysName;
                     item.maxlen = 32;
                     item.ruPath = "Системные.Имя камеры";
@@ -2351,7 +2349,7 @@ namespace Peldatro.SVSeries
 
         public override HHERR_CODE LoadTemplate(List<Peldatro.Camera.SettingsItemDescription> template)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             var wasLocked = awaitReconnectEvent.Wait(1);
 
             Dictionary<string, List<Peldatro.Camera.SettingsItemDescription>> groupedTemplate = new Dictionary<string, List<Peldatro.Camera.SettingsItemDescription>>();
@@ -2699,7 +2697,7 @@ namespace Peldatro.SVSeries
         protected override void CameraStreamStateChanged(Peldatro.CameraStream.StreamState state, string note)
         {
             base.CameraStreamStateChanged(state, note);
-            if (state == Peldatro.CameraStream.StreamState.Disconnect && !isSourceDisconnected)
+            if (state == Peldatro.CameraStream.StreamState.Error && !isSourceDisconnected)
             {
                 try
                 {
@@ -2797,20 +2795,20 @@ namespace Peldatro.SVSeries
             try
             {
                 DateTime startGetStatus = DateTime.Now;
-                while (VideoStreamState == Peldatro.CameraStream.StreamState.Disconnect || VideoStreamState == Peldatro.CameraStream.StreamState.Undefined)
+                while (VideoStreamState == Peldatro.CameraStream.StreamState.Error || VideoStreamState == Peldatro.CameraStream.StreamState.Undefined)
                 {
                     Thread.Sleep(100);
                     if ((DateTime.Now - startGetStatus).TotalSeconds > 10)
                         break;
                 }
-                if (VideoStreamState == Peldatro.CameraStream.StreamState.Disconnect)
+                if (VideoStreamState == Peldatro.CameraStream.StreamState.Error)
                 {
                     throw new UnknownStreamParamException(this._conString);
                 }
                 RefreshAvailableProfiles();
                 VideoSource.IAMTextOverlay textOverlay = specificParams.textOverlay;
                 UpdateStreamInfo(currentSettings.VideoSettings, currentSettings.AudioSettings);
-                player = new GroundPlayer(_conString, streamInfo, IsAudioOn || IsTalkOn, (SpecialParams.IsImageCropEnabled & CameraSpecialParams.ImageCropOptions.Player) == CameraSpecialParams.ImageCropOptions.Player, textOverlay, initImageBuffer: true, isNeedSupportVideoStatistic: true);
+                player = new GroundPlayer(_conString, streamInfo, IsAudioOn || IsTalkOn, (SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop, textOverlay);
                 player.PostprocessImage += OnPostprocessImage;
             }
             catch (ThreadAbortException) { }
@@ -2922,7 +2920,7 @@ namespace Peldatro.SVSeries
             {
                 try
                 {
-                    securityLevel = UserSecurityLevelType.NO_RIGHTS;
+                    securityLevel = UserSecurityLevelType.Unknown;
                     status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException) { }
@@ -2952,7 +2950,7 @@ namespace Peldatro.SVSeries
             }
             if (isOutAudio)
             {
-                AudioModes neededMode = currentSettings.AudioSettings.AudioMode.Range.Any(x => x.Option == AudioModes.Bidirrectional) ? AudioModes.Bidirrectional : AudioModes.HalfDuplex;
+                AudioModes neededMode = currentSettings.AudioSettings.AudioMode.Range.Any(x => x.Option == AudioModes.INPUT_OUTPUT) ? AudioModes.INPUT_OUTPUT : AudioModes.HalfDuplex;
                 if (currentSettings.AudioSettings.AudioMode.Value != neededMode)
                 {
                     currentSettings.AudioSettings.AudioMode.Value = neededMode;
@@ -2960,14 +2958,14 @@ namespace Peldatro.SVSeries
             }
             else
             {
-                if (currentSettings.AudioSettings.AudioMode.Value == AudioModes.SimplexRecieve)
+                if (currentSettings.AudioSettings.AudioMode.Value == AudioModes.OUTPUT)
                 {
                     currentSettings.AudioSettings.AudioMode.Value = AudioModes.HalfDuplex;
                 }
             }
             if (currentSettings.AudioSettings.HasChanges)
             {
-                if (IsAudioSupported && securityLevel == UserSecurityLevelType.FULL_ACCESS)
+                if (IsAudioSupported && securityLevel == UserSecurityLevelType.Administrator)
                 {
                     try
                     {
@@ -3149,7 +3147,7 @@ namespace Peldatro.SVSeries
 
         public override void SetDefaultParameter(bool saveNetworkSettings = false, bool waitForAvialability = true)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             try
             {
                 HttpSource.GetCameraResponse(AdminCGI + "?action=" + (saveNetworkSettings ? "loaddefault" : "loadfactory") + ".system.maintenance",
@@ -3216,11 +3214,11 @@ namespace Peldatro.SVSeries
             {
                 throw new ArgumentNullException("fullPath");
             }
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.FULL_ACCESS);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             FileInfo file = new FileInfo(fullPath);
             if (!file.Exists)
             {
-                throw new FileNotFoundException(string.Format(Peldatro.ErrorMessages.FileNotFoundException, fullPath));
+                throw new FileNotFoundException(string.Format(ErrorMessages.FileNotFoundException, fullPath));
             }
             if (CheckFirmwareModel(file.FullName) != CheckFirmwareStates.OK)
             {
@@ -3421,7 +3419,7 @@ namespace Peldatro.SVSeries
 
         public override CheckFirmwareStates CheckFirmwareModel(string fullPath)
         {
-            CheckFirmwareStates result = CheckFirmwareStates.ModelMismatch;
+            CheckFirmwareStates result = CheckFirmwareStates.AnotherFirmwareFile;
             string fileName = Path.GetFileName(fullPath);
             if (!Regex.Match(fileName, @"^MSFImage_\d+\.\d+\.\d+\.\d+").Success)
                 return result;
@@ -3449,7 +3447,7 @@ namespace Peldatro.SVSeries
                 return null;
             }
 
-            CheckSecurityLevel(sl => sl >= UserSecurityLevelType.MAXIMUM);
+            CheckSecurityLevel(sl => sl >= UserSecurityLevelType.Operator);
             VideoSource.PTZProtocolConfig protocolConfig = new VideoSource.PTZProtocolConfig();
             try
             {

@@ -5,18 +5,11 @@ using System.Linq;
 using System.Text;
 using VideoSource;
 using Peldatro.Camera;
-using Peldatro.Camera.Mobotix.IO;
 using Peldatro.CameraStream;
 using Peldatro.WebSourceView;
 using Peldatro.AudioFilter;
 using System.Reflection;
-using Peldatro.Camera.Exceptions;
-using Peldatro.Camera.Imaging;
-using Peldatro.Net.Rtsp;
 using Peldatro.AudioVideoFormats;
-using IResponseLines = Peldatro.WebSourceView.IResponseLines;
-using HttpRequestHeaders = Peldatro.WebSourceView.HttpRequestHeaders;
-using Schedule=Peldatro.Camera.Schedule;
 
 namespace Peldatro.SVSeries;
 

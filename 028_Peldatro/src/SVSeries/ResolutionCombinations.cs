@@ -429,7 +429,7 @@ namespace Peldatro.SVSeries
                     var available01 = new List<DeviceDateTimeSyncMode>
                         {
                             DeviceDateTimeSyncMode.Manual,
-                            DeviceDateTimeSyncMode.Syslog,
+                            DeviceDateTimeSyncMode.PC_SYNC,
                             DeviceDateTimeSyncMode.NTP,
                         };
                     var available = new List<OptionRangeItem<DeviceDateTimeSyncMode>>();

@@ -500,7 +500,7 @@ namespace Peldatro.SVSeries
                             this.AudioMode.Value = AudioModes.INPUT_OUTPUT;
                             break;
                         default:
-                            this.AudioMode.Value = AudioModes.NONE;
+                            this.AudioMode.Value = AudioModes.Mute;
                             break;
                     }
                 }

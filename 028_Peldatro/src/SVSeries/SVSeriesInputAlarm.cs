@@ -32,7 +32,7 @@ namespace Peldatro.SVSeries
                 return null;
             }
 
-            return new AlarmListener(Camera.conString, AlarmType.io);
+            return new AlarmListener(Camera.conString, AlarmType.Input);
         }
 
     }

@@ -30,7 +30,7 @@ namespace Peldatro.SVSeries
                 return null;
             }
 
-            return new AlarmListener(Camera.conString, AlarmType.motion);
+            return new AlarmListener(Camera.conString, AlarmType.Motion);
         }
     }
 }

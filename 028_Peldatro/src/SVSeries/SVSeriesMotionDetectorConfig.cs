@@ -98,7 +98,7 @@ namespace Peldatro.SVSeries
             config.MonitoredAreaMaxCount = 1;
 
             // Шаг чуствительности фиксированный - 10%
-            config.SensitivityStep = 10;
+            config.SensetivityStep = 10;
 
             config.IsThresholdEnabled = false;
 
@@ -151,10 +151,7 @@ namespace Peldatro.SVSeries
 
             request.Append("?action=update.event.configuration");
 
-            if (IsDetectorOn.HasValue)
-            {
-                request.Append("&event_rule_triggerbymotion_enable=" + Convert.ToInt32(IsDetectorOn.Value));
-            }
+            request.Append("&event_rule_triggerbymotion_enable=" + Convert.ToInt32(IsDetectorOn));
 
             requests.Add(request.ToString());
 

@@ -50,7 +50,7 @@ public class SVSeriesImageSettings: BaseImageSettings
 		{
 			if (brightness == null)
 			{
-				brightness = new MappedIntOption(table);
+				brightness = new MappedIntOption(table, null);
                 options.Add(brightness);
 			}
 			return brightness;
@@ -63,7 +63,7 @@ public class SVSeriesImageSettings: BaseImageSettings
 		{
 			if (contrast == null)
 			{
-				contrast = new MappedIntOption(table);
+				contrast = new MappedIntOption(table, null);
 				options.Add(contrast);
 			}
 			return contrast;
@@ -76,7 +76,7 @@ public class SVSeriesImageSettings: BaseImageSettings
 		{
 			if (colorLevel == null)
 			{
-				colorLevel = new MappedIntOption(table);
+				colorLevel = new MappedIntOption(table, null);
                 options.Add(colorLevel);
 			}
 			return colorLevel;
@@ -89,7 +89,7 @@ public class SVSeriesImageSettings: BaseImageSettings
 		{
 			if (sharpness == null)
 			{
-				sharpness = new MappedIntOption(table);
+				sharpness = new MappedIntOption(table, null);
                 options.Add(sharpness);
 			}
 			return sharpness;

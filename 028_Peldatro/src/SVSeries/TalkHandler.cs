@@ -9,7 +9,6 @@ using System.Threading;
 
 using VideoSource;
 using Peldatro.Camera;
-using Peldatro.Camera.CamAudio;
 using Peldatro.Camera.TalkHandler;
 using Peldatro.CameraStream;
 using Peldatro.AudioFilter;
@@ -156,7 +155,7 @@ public class TalkHandler : BaseTalkHandler
             {
                 if (line.ToLower().Contains("#error"))
                 {
-                    var ex = new Peldatro.Camera.UnexpectedDeviceResponse(conString, httpCode, line);
+                    var ex = new Peldatro.Camera.UnexpectedDeviceResponse(conString, httpCode, line, null);
                     if (line.ToLower().Contains("busy"))
                         throw new TalkInitException(conString, ex, true);
                     else

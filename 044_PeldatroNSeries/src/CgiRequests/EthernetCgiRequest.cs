@@ -87,7 +87,7 @@ namespace Peldatro.NSeries.CgiRequests {
 
             key = "root.general.network.eth0.macaddress";
             if (bodyLines.Contains(key)) {
-                result.MacAddress = VideoSource.MACAddress.StringToMacAddress(bodyLines[key].ToString());
+                result.MacAddress = Peldatro.MACAddress.StringToMacAddress(bodyLines[key].ToString());
             }
 
             key = "root.general.network.eth0.subnetmask";

@@ -1,5 +1,4 @@
 using Peldatro.Camera;
-using Peldatro.ExceptionHandling;
 using Peldatro.WebSourceView;
 using System;
 using System.Net.Http;
@@ -30,13 +29,18 @@ namespace Peldatro.NSeries.CgiRequests
             this.nCamera = nCamera;
         }
 
+        protected CameraResponse Send(string requestString, CancellationToken cancelToken = default(CancellationToken))
+        {
+            return SendAsync(requestString, cancelToken).GetAwaiter().GetResult();
+        }
+
         protected async Task<CameraResponse> SendAsync(string requestString, CancellationToken cancelToken = default(CancellationToken))
         {
-            if (SecurityLevel != UserSecurityLevelType.None)
+            if (SecurityLevel != UserSecurityLevelType.Unknown)
             {
                 return await HttpSource
                     .GetResponseAsync(new Uri(@"http://" + conString.HttpHost + "/cgi-bin/" + GetQueryUserName(SecurityLevel) + "/" + requestString), conString, 
-                        networkTimeouts: networkTimeouts, cancelToken: cancelToken)
+                        timeout: networkTimeouts, cancelToken: cancelToken)
                     .ConfigureAwait(false);
             }
 
@@ -46,11 +50,11 @@ namespace Peldatro.NSeries.CgiRequests
 
             try
             {  //trying to find highest security level           
-                level = UserSecurityLevelType.AdminReadWrite | UserSecurityLevelType.OperatorReadWrite | UserSecurityLevelType.ViewerReadOnly;
+                level = UserSecurityLevelType.Administrator | UserSecurityLevelType.Operator | UserSecurityLevelType.Viewer;
 
                 response = await HttpSource
                     .GetResponseAsync(new Uri(@"http://" + conString.HttpHost + "/cgi-bin/" + GetQueryUserName(level) + "/" + requestString), conString,
-                        networkTimeouts: networkTimeouts, cancelToken: cancelToken)
+                        timeout: networkTimeouts, cancelToken: cancelToken)
                     .ConfigureAwait(false);             
 
                 SecurityLevel = level;   
@@ -63,11 +67,11 @@ namespace Peldatro.NSeries.CgiRequests
             {
                 try
                 {   //trying operator security level
-                    level = UserSecurityLevelType.OperatorReadWrite | UserSecurityLevelType.ViewerReadOnly;
+                    level = UserSecurityLevelType.Operator | UserSecurityLevelType.Viewer;
 
                     response = await HttpSource
                         .GetResponseAsync(new Uri(@"http://" + conString.HttpHost + "/cgi-bin/" + GetQueryUserName(level) + "/" + requestString), conString,
-                            networkTimeouts: networkTimeouts, cancelToken: cancelToken)
+                            timeout: networkTimeouts, cancelToken: cancelToken)
                         .ConfigureAwait(false);
 
                     SecurityLevel = level;
@@ -75,11 +79,11 @@ namespace Peldatro.NSeries.CgiRequests
                 catch (Exception exc) when (exc.CheckInnerException(e => e is CameraUnauthorizedResponseException))
                 {   //trying viewer security level
 
-                    level = UserSecurityLevelType.ViewerReadOnly;
+                    level = UserSecurityLevelType.Viewer;
 
                     response = await HttpSource
                         .GetResponseAsync(new Uri(@"http://" + conString.HttpHost + "/cgi-bin/" + GetQueryUserName(level) + "/" + requestString), conString,
-                            networkTimeouts: networkTimeouts, cancelToken: cancelToken)
+                            timeout: networkTimeouts, cancelToken: cancelToken)
                         .ConfigureAwait(false);
                     
                     SecurityLevel = level;
@@ -93,15 +97,15 @@ namespace Peldatro.NSeries.CgiRequests
         {
             switch (level)
             {
-                case UserSecurityLevelType.ViewerReadOnly:
+                case UserSecurityLevelType.Viewer:
                     {
                         return "view";
                     }
-                case UserSecurityLevelType.OperatorReadWrite:
+                case UserSecurityLevelType.Operator:
                     {
                         return "operator";
                     }
-                case UserSecurityLevelType.AdminReadWrite:
+                case UserSecurityLevelType.Administrator:
                 default:
                     {
                         return "admin";

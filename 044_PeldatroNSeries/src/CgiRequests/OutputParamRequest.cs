@@ -1,5 +1,4 @@
 using Peldatro.Camera;
-using Peldatro.ExceptionHandling;
 using Peldatro.WebSourceView;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
@@ -80,11 +79,11 @@ namespace Peldatro.NSeries.CgiRequests
                     {
                         if ((response.BodyLines[key] as string).ToLower() == "l")
                         {
-                            pin.NormalState = PinNormalState.Closed;
+                            pin.NormalState = PinNormalState.NormalClosed;
                         }
                         else if ((response.BodyLines[key] as string).ToLower() == "h")
                         {
-                            pin.NormalState = PinNormalState.Opened;
+                            pin.NormalState = PinNormalState.NormalOpen;
                         }
                     }                    
                     
@@ -176,11 +175,11 @@ namespace Peldatro.NSeries.CgiRequests
                     {
                         if ((response.BodyLines[key] as string).ToLower() == "l")
                         {
-                            pin.NormalState = PinNormalState.Closed;
+                            pin.NormalState = PinNormalState.NormalClosed;
                         }
                         else if ((response.BodyLines[key] as string).ToLower() == "h")
                         {
-                            pin.NormalState = PinNormalState.Opened;
+                            pin.NormalState = PinNormalState.NormalOpen;
                         }
                     }
 

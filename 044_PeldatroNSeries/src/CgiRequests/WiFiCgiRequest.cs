@@ -93,7 +93,7 @@ namespace Peldatro.NSeries.CgiRequests {
 
             key = "root.general.network.wireless.macaddress";
             if (bodyLines.Contains(key)) {
-                result.MacAddress = VideoSource.MACAddress.StringToMacAddress(bodyLines[key].ToString());
+                result.MacAddress = Peldatro.MACAddress.StringToMacAddress(bodyLines[key].ToString());
             }
 
             key = "root.general.network.wireless.subnetmask";

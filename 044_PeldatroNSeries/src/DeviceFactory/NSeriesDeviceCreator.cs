@@ -12,7 +12,7 @@ namespace Peldatro.NSeries.DeviceFactory {
             SysOptions sysOptions = null;
             if (type != CamType.NSeries) {
                 var requestString = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware";
-                CameraResponse response = HttpSource.GetCameraResponse($"/cgi-bin/admin/param?action=list{requestString}", conString, networkTimeouts, token: token);
+                CameraResponse response = HttpSource.GetCameraResponse($"/cgi-bin/admin/param?action=list{requestString}", conString, networkTimeouts, cancelToken: token);
                 sysOptions = ParseResponse(response);
             }
 
@@ -25,7 +25,7 @@ namespace Peldatro.NSeries.DeviceFactory {
             if (type != CamType.NSeries) {
                 var requestString = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware";
                 var uri = new System.Uri($"http://{conString.HttpHost}/cgi-bin/admin/param?action=list{requestString}");
-                CameraResponse response = await HttpSource.GetResponseAsync(uri, conString, networkTimeouts, token: token).ConfigureAwait(false);
+                CameraResponse response = await HttpSource.GetResponseAsync(uri, conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
                 sysOptions = ParseResponse(response);
             }
 

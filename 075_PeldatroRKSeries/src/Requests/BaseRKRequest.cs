@@ -28,14 +28,14 @@ namespace Peldatro.RKSeries.Requests
             CameraResponse response;
             try
             {
-                response = await CameraResponse.FromHttpClientAsync(httpClient, request, httpMethod, createContent, token: token).ConfigureAwait(false);
+                response = await CameraResponse.FromHttpClientAsync(httpClient, request, httpMethod, createContent?.Invoke(), token: token).ConfigureAwait(false);
             }
             catch (Exception e)
             {
                 if (e is CameraErrorResponseException && e.Message.Contains("\"error_code\":\"no_login\""))
                 {
                     httpClient = await auth.GetHttpClientAsync(conString, networkTimeouts).ConfigureAwait(false);
-                    response = await CameraResponse.FromHttpClientAsync(httpClient, request, httpMethod, createContent, token: token).ConfigureAwait(false);
+                    response = await CameraResponse.FromHttpClientAsync(httpClient, request, httpMethod, createContent?.Invoke(), token: token).ConfigureAwait(false);
                     return response;
                 }
                 throw;

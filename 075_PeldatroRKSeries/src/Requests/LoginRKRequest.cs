@@ -18,11 +18,11 @@ namespace Peldatro.RKSeries.Requests
             try
             {
                 string requestStr = "http://" + conString.HttpHost + "/API/Web/Login";
-                CameraResponse response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString, networkTimeouts, HttpMethod.Post, token: token).ConfigureAwait(false);
+                CameraResponse response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString, networkTimeouts, HttpMethod.Post, cancelToken: token).ConfigureAwait(false);
 
                 if (response.ResponseCode != HttpStatusCode.OK)
                 {
-                    throw new CameraResponseException(conString.Host, requestStr, responseCode: response.ResponseCode);
+                    throw new CameraResponseException(conString.Host, requestStr, null, httpStatusCode: response.ResponseCode);
                 }
 
                 string xcsrftoken = string.Empty;

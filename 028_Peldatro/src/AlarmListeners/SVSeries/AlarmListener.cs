@@ -95,26 +95,26 @@ namespace Peldatro.AlarmListeners.SVSeries
             Dictionary<string, string> data = e.UserData as Dictionary<string, string>;
             if (data == null)
             {
-                data = DeviceResponseParser.Parse(e.Data);
+                data = DeviceResponseParser.Parse((List<string>)e.Data);
                 e.UserData = data; //и сохранить в объекте для повторного использования.
             }
 
             switch (AlarmType)
             {
-                case AlarmType.BeginMotionDetection:
+                case AlarmType.Motion:
                     {
                         bool alarmStatus;
                         string s;
                         alarmStatus = data.TryGetValue("md#", out s) && s == "active";
-                        UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.BeginMotionDetection, alarmStatus));
+                        UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus));
                     }
                     break;
-                case AlarmType.BeginIO:
+                case AlarmType.Input:
                     {
                         bool alarmStatus;
                         string s;
                         alarmStatus = data.TryGetValue("input#", out s) && s == "active";
-                        UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.BeginIO, alarmStatus));
+                        UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus));
                     }
                     break;
                 default:
@@ -129,20 +129,18 @@ namespace Peldatro.AlarmListeners.SVSeries
             eventHandlerSyncObject = new object();
             try
             {
-                if (!alarmType.In(AlarmType.BeginMotionDetection, AlarmType.BeginIO))
+                if (!alarmType.In(AlarmType.Motion, AlarmType.Input))
                     throw new ArgumentInvalidException("alarmType");
                 this.alarmType = alarmType;
 
                 string url = string.Format("http://{0}/cgi-bin/notify.fcgi", conString.HttpHost);
                 var networkTimeout = new NetworkTimeoutAggregator();
 
-                var requestParams = new HttpDeviceRequestParams(isSupportsContinueExecutionOnNetworkError: true, isReadResponseInCurrentThread: true,
-                    completionTimeout: TimeSpan.FromMilliseconds(500d),
-                    receviedDataTimeout: null, disableTimeOut: false, isSupportsKeepAlive: true,
-                    login: conString.login, password: conString.password, connectionTimeout: TimeSpan.FromMilliseconds(networkTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    responseTimeout: TimeSpan.FromMilliseconds(networkTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    httpCommand: "GET", data: null, contentType: null, innerRequestErrorHandler: null,
-                    requestDescription: GetRequestDescription(new Uri(url)));
+                var requestParams = new HttpDeviceRequestParams(restartOnError: true, restartOnSuccess: true,
+                    useAuthenticationCache: true, useBasicAuth: true,
+                    login: conString.login, password: conString.password, connectTimeout: TimeSpan.FromMilliseconds(networkTimeout.GetRequestTimeoutByIP(conString.ip)),
+                    readWriteTimeout: TimeSpan.FromMilliseconds(networkTimeout.GetRequestTimeoutByIP(conString.ip)),
+                    method: "GET", description: GetRequestDescription(new Uri(url)));
 
                 request = FullHttpDeviceRequest.GetShared(new Uri(url), requestParams);
                 request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;

@@ -1,7 +1,6 @@
 using System;
 
 using Peldatro.Camera;
-using Peldatro.Camera.Exceptions;
 using Peldatro.SVSeries;
 using VideoSource;
 using Peldatro.WebSourceView;

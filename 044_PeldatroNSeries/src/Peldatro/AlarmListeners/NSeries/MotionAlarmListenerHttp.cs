@@ -100,7 +100,7 @@ namespace Peldatro.AlarmListeners.NSeries
                 return;
             }
 
-            if (e.Status == InnerRequestStatus.NoConnect)
+            if (e.Status == InnerRequestStatus.Completed)
             {
                 ClearAlarmStatuses(true);
             }
@@ -173,13 +173,13 @@ namespace Peldatro.AlarmListeners.NSeries
                 const bool requestHasSingleFlow = true;
                 const bool createInitialConnection = true;
                 var requestParams = new HttpDeviceRequestParams(
-                    connectRepeatRequestCount: requestHasSingleFlow,
-                    connectContinuously: createInitialConnection,
+                    restartOnError: requestHasSingleFlow,
+                    restartOnSuccess: createInitialConnection,
                     connectTimeout: TimeSpan.FromMilliseconds(
                         requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    receiveTimeout: TimeSpan.FromMilliseconds(
+                    readWriteTimeout: TimeSpan.FromMilliseconds(
                         requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    login: conString.login, password: conString.password,
+                    useBasicAuth: true, login: conString.login, password: conString.password,
                     description: GetRequestDescription(new Uri(uriString)));
                 this.request = HttpDeviceRequest.GetShared(new Uri(uriString), requestParams);
                 this.request.InnerRequestStatusChangedOrDataReceived +=

@@ -102,7 +102,7 @@ namespace Peldatro.AlarmListeners.NSeries
                 return;
             }
 
-            if (e.Status == InnerRequestStatus.NoConnect)
+            if (e.Status == InnerRequestStatus.Completed)
             {
                 ClearAlarmStatuses(true);
             }
@@ -182,11 +182,11 @@ namespace Peldatro.AlarmListeners.NSeries
                 const bool requestHasSingleFlow = true;
                 const bool createInitialConnection = true;
                 var requestParams = new TextTcpDeviceRequestParams(
-                    connectRepeatRequestCount: requestHasSingleFlow,
-                    connectContinuously: createInitialConnection,
+                    restartOnError: requestHasSingleFlow,
+                    restartOnSuccess: createInitialConnection,
                     connectTimeout: TimeSpan.FromMilliseconds(
                         requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    receiveTimeout: TimeSpan.FromMilliseconds(
+                    readWriteTimeout: TimeSpan.FromMilliseconds(
                         requestTimeout.GetRequestTimeoutByIP(conString.ip)),
                     description: GetRequestDescription(endpoint));
                 this.request = TextTcpDeviceRequest.GetShared(endpoint, requestParams);
