@@ -1,6 +1,7 @@
 using System;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
+using Peldatro.FFmpegWrapper;
 using VideoSource;
 
 namespace Peldatro.AudioFilter
@@ -21,6 +22,9 @@ namespace Peldatro.AudioFilter
 
         [NonSerialized]
         private Func<byte[], int, byte[]> decoder;
+
+        [NonSerialized]
+        private IAudioDecoder audioDecoder;
 
         public AudioDetectorSettings Settings { get; set; } = new AudioDetectorSettings();
 
@@ -50,8 +54,8 @@ namespace Peldatro.AudioFilter
         public event AudioDetectorSignalGetHandler AudioDetectorSignalGet;
 
         /// <summary>
-        /// Takes one frame of the camera stream; video frames, and audio in a format without a
-        /// decoder here (only PCM and G.711 are decoded), are skipped.
+        /// Takes one frame of the camera stream; video frames, audio in a format that no decoder
+        /// takes, and frames that decode to no samples are skipped.
         /// </summary>
         public void ProcessFrame(object frameData)
         {
@@ -63,6 +67,8 @@ namespace Peldatro.AudioFilter
 
             if (NeedAudioDecoder || gate == null)
             {
+                audioDecoder?.Dispose();
+                audioDecoder = null;
                 decoder = GetDecoder(streamInfo.AudioFormat);
                 gate = new AudioGate();
                 if (streamInfo.AudioSamplesPerSec > 0)
@@ -82,6 +88,10 @@ namespace Peldatro.AudioFilter
             gate.SetThresholdDB(Settings.ThresholdDecibels);
 
             byte[] pcm = decoder(frame.Content, frame.Length);
+            if (pcm.Length == 0)
+            {
+                return;
+            }
             bool isAlarmOn = gate.PutSample(pcm, pcm.Length);
 
             AudioDetectorSignalGet?.Invoke(this, new AudioDetectionSignalGetArgs(gate.LastFrameDecibel));
@@ -93,7 +103,7 @@ namespace Peldatro.AudioFilter
             }
         }
 
-        private static Func<byte[], int, byte[]> GetDecoder(StreamFormat format)
+        private Func<byte[], int, byte[]> GetDecoder(StreamFormat format)
         {
             switch (format)
             {
@@ -104,8 +114,19 @@ namespace Peldatro.AudioFilter
                 case StreamFormat.PCMU:
                     return (data, length) => DecodeG711(data, length, MuLawToLinear);
                 default:
-                    return null;
+                    // G.726, AAC and the other coded formats go through 051's decoders, as live view
+                    // (070 GroundPlayer) decodes them; null when none takes the stream.
+                    audioDecoder = AudioDecoderFactory.CreateAudioDecoder(streamInfo, streamInfo.GetStreamParameters());
+                    return audioDecoder == null ? null : (Func<byte[], int, byte[]>)DecodeThroughFFmpeg;
             }
+        }
+
+        private byte[] DecodeThroughFFmpeg(byte[] data, int length)
+        {
+            byte[] pcm = new byte[0];
+            int pcmLength = audioDecoder.DecodeFrame(data, length, ref pcm);
+            Array.Resize(ref pcm, pcmLength);
+            return pcm;
         }
 
         private static byte[] DecodeG711(byte[] data, int length, Func<int, int> expand)

@@ -267,9 +267,10 @@ namespace Peldatro.FFmpegWrapper
 						}
 						catch
 						{
-							// If opening fails, the pointer is cleared and isCodecOpen stays
-							// false.
+							// If opening fails (no decoder for the codec, or parameters it refuses), the
+							// pointer is cleared, isCodecOpen stays false and the failure goes to the caller.
 							codecContextPtr = IntPtr.Zero;
+							throw;
 						}
 					}
 					finally

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Peldatro.AudioFilter;
 using Peldatro.AudioVideoFormats;
@@ -18,6 +21,34 @@ namespace Peldatro.Tests.AudioFilter
             for (int i = 0; i < length; i++)
                 content[i] = value;
             return new StreamFrame(content, length, FrameType.Audio, DateTime.Now);
+        }
+
+        // Half a second of a 1 kHz tone (about -22 dB) at 8 kHz mono, or the same tone 60 dB down, coded by
+        // Debian's ffmpeg tool and cut into the frames a camera sends: G.726 at 16 kbit/s in 20 ms frames
+        // (40 bytes), AAC-LC as the bare access units of RTP (the ADTS heads dropped; the stream's config
+        // 0x15 0x88 comes with the SDP).
+        private static List<byte[]> EncodeTone(StreamFormat format, int volumeDb)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string codec = format == StreamFormat.G726 ? "-c:a g726 -b:a 16k -f g726" : "-c:a aac -b:a 16k -f adts";
+            var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i sine=frequency=1000:sample_rate=8000:duration=0.5 " +
+                "-af volume=" + volumeDb + "dB " + codec + " " + file) { UseShellExecute = false });
+            ffmpeg.WaitForExit();
+            byte[] stream = File.ReadAllBytes(file);
+            File.Delete(file);
+
+            var frames = new List<byte[]>();
+            for (int pos = 0; pos < stream.Length;)
+            {
+                int length = format == StreamFormat.G726 ? Math.Min(40, stream.Length - pos)
+                    : ((stream[pos + 3] & 3) << 11) | (stream[pos + 4] << 3) | (stream[pos + 5] >> 5);
+                int head = format == StreamFormat.G726 ? 0 : 7;
+                byte[] frame = new byte[length - head];
+                Array.Copy(stream, pos + head, frame, 0, frame.Length);
+                frames.Add(frame);
+                pos += length;
+            }
+            return frames;
         }
 
         private static byte[] Pcm16(short value, int samples)
@@ -54,10 +85,45 @@ namespace Peldatro.Tests.AudioFilter
             Assert.True(signals[2] < -60);
         }
 
+        // G.726 and AAC go through 051's decoders (AAC's planar float samples through its resampler); the
+        // windows (10 ms attack, 100 ms release) are a camera's settings.
+        [Theory]
+        [InlineData(StreamFormat.G726)]
+        [InlineData(StreamFormat.AAC)]
+        public void Controller_CodedStream_RaisesAlarmOnLoudToneOnly(StreamFormat format)
+        {
+            foreach (int volumeDb in new[] { 0, -60 })
+            {
+                var detector = new AudioDetectorController { StreamInfo = new StreamInfo { AudioFormat = format, AudioSamplesPerSec = 8000, AudioChannels = 1,
+                    AudioBitsPerSample = format == StreamFormat.G726 ? 2 : 16, AudioCodecExtraData = format == StreamFormat.AAC ? new byte[] { 0x15, 0x88 } : null },
+                    Settings = new AudioDetectorSettings { Attack = 80, Release = 800 } };
+                var alarms = new List<bool>();
+                var signals = new List<double>();
+                detector.AudioDetectionAlarm += (s, e) => alarms.Add(e.IsAlarmOn);
+                detector.AudioDetectorSignalGet += (s, e) => signals.Add(e.Signal);
+
+                foreach (byte[] frame in EncodeTone(format, volumeDb))
+                    detector.ProcessFrame(new StreamFrame(frame, frame.Length, FrameType.Audio, DateTime.Now));
+
+                Assert.True(signals.Count >= 4, signals.Count + " frames decoded");
+                if (volumeDb == 0)
+                {
+                    Assert.True(alarms.FirstOrDefault(), "alarm on");
+                    Assert.InRange(signals.Max(), -30, -15);
+                }
+                else
+                {
+                    Assert.Empty(alarms);
+                    Assert.All(signals, signal => Assert.True(signal < -50, signal + " dB"));
+                }
+            }
+        }
+
+        // No FFmpeg decoder takes G.722.1: the factory publishes the failure and the frames are skipped.
         [Fact]
         public void Controller_FormatWithoutDecoder_IsSkipped()
         {
-            var detector = new AudioDetectorController { StreamInfo = new StreamInfo { AudioFormat = StreamFormat.AAC } };
+            var detector = new AudioDetectorController { StreamInfo = new StreamInfo { AudioFormat = StreamFormat.G7221 } };
             int events = 0;
             detector.AudioDetectorSignalGet += (s, e) => events++;
 

@@ -140,5 +140,14 @@ namespace Peldatro.Tests.FFmpeg
                 Assert.Equal(new short[] { -32124, 32124, 0, 0 }, new[] { BitConverter.ToInt16(pcm, 0), BitConverter.ToInt16(pcm, 2), BitConverter.ToInt16(pcm, 4), BitConverter.ToInt16(pcm, 6) });
             }
         }
+
+        // A format that FFmpeg has no decoder for (011 RemoteRecord hands any recorded format to AudioDecoder): creation
+        // fails with an exception the caller handles, not with a decoder whose first frame crashes in native code.
+        [Fact]
+        public void AudioDecoder_FormatWithoutFFmpegDecoder_ThrowsOnCreation()
+        {
+            var waveFormat = new WaveFormatEx { nChannels = 1, nSamplesPerSec = 16000, wBitsPerSample = 16 };
+            Assert.Throws<AudioDecoderCreationException>(() => new AudioDecoder(StreamFormat.G7221.ToFFmpeg52CodecID(), waveFormat, 24000, null));
+        }
     }
 }
