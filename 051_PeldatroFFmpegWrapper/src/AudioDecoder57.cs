@@ -233,6 +233,11 @@ namespace Peldatro.FFmpegWrapper
             {
                 codecContext->bit_rate = codecContext->sample_rate * bitsPerSample * codecContext->channels;
             }
+            else if ((bitsPerSample == 0) && (bitrate > 0) && (samplesPerSec > 0) && (channels > 0))
+            {
+                // An RTSP source knows only the bitrate (G726-16..40); G.726 opens with its bits per sample.
+                codecContext->bits_per_coded_sample = bitrate / (samplesPerSec * channels);
+            }
         }
 
         #endregion Construction

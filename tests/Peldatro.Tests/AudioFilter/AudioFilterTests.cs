@@ -85,8 +85,8 @@ namespace Peldatro.Tests.AudioFilter
             Assert.True(signals[2] < -60);
         }
 
-        // G.726 and AAC go through 051's decoders (AAC's planar float samples through its resampler); the
-        // windows (10 ms attack, 100 ms release) are a camera's settings.
+        // G.726 and AAC go through 051's decoders (AAC's planar float samples through its resampler; G.726 with
+        // only the bitrate that an RTSP source knows); the windows (10 ms attack, 100 ms release) are a camera's settings.
         [Theory]
         [InlineData(StreamFormat.G726)]
         [InlineData(StreamFormat.AAC)]
@@ -95,7 +95,7 @@ namespace Peldatro.Tests.AudioFilter
             foreach (int volumeDb in new[] { 0, -60 })
             {
                 var detector = new AudioDetectorController { StreamInfo = new StreamInfo { AudioFormat = format, AudioSamplesPerSec = 8000, AudioChannels = 1,
-                    AudioBitsPerSample = format == StreamFormat.G726 ? 2 : 16, AudioCodecExtraData = format == StreamFormat.AAC ? new byte[] { 0x15, 0x88 } : null },
+                    AudioBitsPerSample = format == StreamFormat.G726 ? 0 : 16, AudioBitrate = format == StreamFormat.G726 ? 16000u : 0u, AudioCodecExtraData = format == StreamFormat.AAC ? new byte[] { 0x15, 0x88 } : null },
                     Settings = new AudioDetectorSettings { Attack = 80, Release = 800 } };
                 var alarms = new List<bool>();
                 var signals = new List<double>();
