@@ -295,9 +295,9 @@ namespace Peldatro.BDRSeries
                 {
                     case ConStatus.Connecting:
                     case ConStatus.ConnectionError:
-                    case ConStatus.Reconnect:
+                    case ConStatus.Searching:
                     case ConStatus.Rebooting:
-                    case ConStatus.Disconnected:
+                    case ConStatus.NoDevice:
                         return result;
                 }
                 ChannelInfo activeChannel = null;

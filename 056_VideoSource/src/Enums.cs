@@ -88,7 +88,12 @@ namespace VideoSource
         /// <summary>
         /// The camera asked for digest authentication; connecting is not retried.
         /// </summary>
-        DigestAuthenticationRequired
+        [Name("DigestAuthenticationRequired")] DigestAuthenticationRequired,
+
+        /// <summary>
+        /// The device is being searched for on the network.
+        /// </summary>
+        [Name("Searching")] Searching
     }
 
     #region hhplaysdk

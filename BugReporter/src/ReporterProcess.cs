@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Drawing;
 using System.IO;
 using System.Net.Mail;
 using System.Runtime.CompilerServices;
@@ -20,31 +19,18 @@ namespace Peldatro.BugReporter
     /// by the appSettings BugReportSmtpHost / BugReportSmtpPort (default 127.0.0.1:25).
     /// Closes with OK once the server has taken the mail; on failure shows why and closes with Cancel.
     /// </summary>
-    public class ReporterProcess : Form
+    public partial class ReporterProcess : Form
     {
         private string errors = "";
         private string description = "";
-        private Label lbState;
-        private ProgressBar pbSending;
-        private Button btClose;
 
         public ReporterProcess()
         {
-            lbState = new Label() { Dock = DockStyle.Fill, Padding = new Padding(8), Text = "Sending the report to " + Items.SupportMail + "..." };
-            pbSending = new ProgressBar() { Dock = DockStyle.Bottom, Style = ProgressBarStyle.Marquee };
-            btClose = new Button() { Text = "Close", DialogResult = DialogResult.Cancel, Enabled = false };
-            FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
-            buttons.Controls.Add(btClose);
-            Controls.Add(lbState);
-            Controls.Add(pbSending);
-            Controls.Add(buttons);
-            CancelButton = btClose;
-            Text = "Bug report";
+            InitializeComponent();
+            lbState.Text = String.Format(Messages.Sending, Items.SupportMail);
+            btClose.Text = Messages.Close;
+            Text = Messages.Caption;
             Icon = Items.FormIcon;
-            ClientSize = new Size(400, 130);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            ControlBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
         }
 
         /// <summary>
@@ -72,7 +58,7 @@ namespace Peldatro.BugReporter
                 {
                     BeginInvoke(new MethodInvoker(() =>
                     {
-                        lbState.Text = "The report was not sent: " + ex.Message;
+                        lbState.Text = String.Format(Messages.NotSent, ex.Message);
                         pbSending.Visible = false;
                         btClose.Enabled = true;
                     }));
@@ -84,7 +70,7 @@ namespace Peldatro.BugReporter
         {
             using (MailMessage mail = new MailMessage(Items.SupportMail, Items.SupportMail))
             {
-                mail.Subject = Items.ShortProductName + " bug report";
+                mail.Subject = String.Format(Messages.MailSubject, Items.ShortProductName);
                 mail.Body = errors + Environment.NewLine + Environment.NewLine + description;
                 foreach (string file in LogFiles())
                 {

@@ -92,7 +92,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <summary>
         /// заголовок типа "FIDA"
         /// </summary>
-        private static uint adif_id_pattern = (uint)AudioVideoFormats.FourCC.MmioStringToFOURCC("FIDA", 0);
+        private static uint adif_id_pattern = (uint)ToolsClass.MmioStringToFOURCC("FIDA", 0);
 
         /// <summary>
         /// шаблон маски для режима AND
@@ -278,23 +278,23 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
             result.AudioObjectType = GetAudioObjectType(extradata, ref offset);
 
             // Sampling Frequency Index
-            result.SamplingFrequencyIndex = (int)ByteController.ReadBits(extradata, ref offset, 4);
+            result.SamplingFrequencyIndex = (int)ToolsClass.ReadBits(extradata, ref offset, 4);
             result.SamplingFrequency = result.SamplingFrequencyIndex == 15
-                                                              ? (int)ByteController.ReadBits(extradata, ref offset, 24)
+                                                              ? (int)ToolsClass.ReadBits(extradata, ref offset, 24)
                                                               : GetSamplingFrequencyBySamplingFrequencyIndex(result.SamplingFrequencyIndex);
 
             // Channel Configuration
-            result.ChannelConfiguration = (short)ByteController.ReadBits(extradata, ref offset, 4);
+            result.ChannelConfiguration = (short)ToolsClass.ReadBits(extradata, ref offset, 4);
 
             result.SbrPresentFlag = -1;
             if (result.AudioObjectType == Audio.MPEG_4_AudioObjectType.SBR)
             {
                 result.ExtensionAudioObjectType = result.AudioObjectType;
                 result.SbrPresentFlag = 1;
-                result.ExtensionSamplingFrequencyIndex = (int)ByteController.ReadBits(extradata, ref offset, 4);
+                result.ExtensionSamplingFrequencyIndex = (int)ToolsClass.ReadBits(extradata, ref offset, 4);
                 if (result.ExtensionSamplingFrequencyIndex == 0xf)
                 {
-                    result.ExtensionSamplingFrequency = (int)ByteController.ReadBits(extradata, ref offset, 24);
+                    result.ExtensionSamplingFrequency = (int)ToolsClass.ReadBits(extradata, ref offset, 24);
                 }
 
                 result.AudioObjectType = GetAudioObjectType(extradata, ref offset);
@@ -338,10 +338,10 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <returns></returns>
         static Audio.MPEG_4_AudioObjectType GetAudioObjectType(byte[] buffer, ref int offset)
         {
-            int result = (int)ByteController.ReadBits(buffer, ref offset, 5);
+            int result = (int)ToolsClass.ReadBits(buffer, ref offset, 5);
             if (result == 31)
             {
-                result = 32 + (int)ByteController.ReadBits(buffer, ref offset, 6);
+                result = 32 + (int)ToolsClass.ReadBits(buffer, ref offset, 6);
             }
 
             return (Audio.MPEG_4_AudioObjectType)result;
@@ -397,19 +397,19 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <param name="config"></param>
         protected static void GASpecificConfig(byte[] buffer, ref int offset, AudioSpecificConfig config)
         {
-            config.FrameLengthFlag = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
+            config.FrameLengthFlag = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
 
-            config.DependsOnCoreCoder = (int)ByteController.ReadBits(buffer, ref offset, 1);
+            config.DependsOnCoreCoder = (int)ToolsClass.ReadBits(buffer, ref offset, 1);
             if (config.DependsOnCoreCoder > 0)
             {
-                config.CoreCoderDelay = (int)ByteController.ReadBits(buffer, ref offset, 14);
+                config.CoreCoderDelay = (int)ToolsClass.ReadBits(buffer, ref offset, 14);
             }
 
-            config.ExtensionFlag = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
+            config.ExtensionFlag = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
 
             if ((config.AudioObjectType == Audio.MPEG_4_AudioObjectType.AAC_SCALABLE) || (config.AudioObjectType == Audio.MPEG_4_AudioObjectType.ER_AAC_SCALABLE))
             {
-                config.LayerNr = (int)ByteController.ReadBits(buffer, ref offset, 3);
+                config.LayerNr = (int)ToolsClass.ReadBits(buffer, ref offset, 3);
             }
 
             if (config.ExtensionFlag)
@@ -417,21 +417,21 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                 switch (config.AudioObjectType)
                 {
                     case Audio.MPEG_4_AudioObjectType.ER_BSAC:
-                        config.NumOfSubFrame = (int)ByteController.ReadBits(buffer, ref offset, 5);
-                        config.LayerLength = (int)ByteController.ReadBits(buffer, ref offset, 11);
+                        config.NumOfSubFrame = (int)ToolsClass.ReadBits(buffer, ref offset, 5);
+                        config.LayerLength = (int)ToolsClass.ReadBits(buffer, ref offset, 11);
                         break;
                     case Audio.MPEG_4_AudioObjectType.ER_AAC_LC:
                     case Audio.MPEG_4_AudioObjectType.ER_AAC_LTP:
                     case Audio.MPEG_4_AudioObjectType.ER_AAC_SCALABLE:
                     case Audio.MPEG_4_AudioObjectType.ER_AAC_LD:
-                        config.AacSectionDataResilienceFlag = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
-                        config.AacScalefactorDataResilienceFlag = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
-                        config.AacSpectralDataResilienceFlag = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
+                        config.AacSectionDataResilienceFlag = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
+                        config.AacScalefactorDataResilienceFlag = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
+                        config.AacSpectralDataResilienceFlag = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
                         break;
                 }
 
                 // extensionFlag3
-                config.ExtensionFlag3 = ((byte)ByteController.ReadBits(buffer, ref offset, 1) == 1);
+                config.ExtensionFlag3 = ((byte)ToolsClass.ReadBits(buffer, ref offset, 1) == 1);
             }
         }
 
@@ -483,35 +483,35 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         private static void adif_header(byte[] buffer, ref int byteOffset, ref int bitOffset)
         {
             // после идентификатора блока всегда "FIDA"
-            ByteController.ReadBytes(buffer, ref byteOffset, 4);
+            ToolsClass.ReadBytes(buffer, ref byteOffset, 4);
 
-            var copyrightIdPresent = ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+            var copyrightIdPresent = ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 
             if (copyrightIdPresent)
             {
                 var copyrightStartBuffer = new byte[9];
                 for (int i = 0; i < copyrightStartBuffer.Length; i++)
                 {
-                    copyrightStartBuffer[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+                    copyrightStartBuffer[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
                 }
             }
 
             // проверка на оригинальность или копию
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 
             // проверка смены битрейта
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 
             // проверка контроля скорости потока
-            var bitstreamType = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            var bitstreamType = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 23);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 23);
 
             // количество элементов описания программ - 1
-            var numProgramConfigElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            var numProgramConfigElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             if (bitstreamType == 0)
             {
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 20);
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 20);
             }
 
             for (int i = 0; i <= numProgramConfigElements; i++)
@@ -543,7 +543,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
 
             while (bitOffset + 3 <= bitLength)
             {
-                id_syn_ele = (SyntacticElementsIds)(byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+                id_syn_ele = (SyntacticElementsIds)(byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 3);
 
                 switch (id_syn_ele)
                 {
@@ -588,82 +588,82 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         private static void program_config_element(byte[] buffer, int byteOffset, ref int bitOffset)
         {
             int bitInit = bitOffset;
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);// индекс частоты дискретизации
-            var NumFrontChannelElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов передних каналов
-            var NumSideChannelElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов боковых каналов}
-            var NumBackChannelElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число задних эл-тов
-            var NumLfeChannelElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2); // число эл-тов низкочаст-ых каналов
-            var NumAssocDataElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3); // количество ассоциированных элементов данных
-            var NumValidCcElements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов управляющих каналов
-            var MonoMixdownPresent = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // монофоническое смешение присутствует
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);// индекс частоты дискретизации
+            var NumFrontChannelElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов передних каналов
+            var NumSideChannelElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов боковых каналов}
+            var NumBackChannelElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число задних эл-тов
+            var NumLfeChannelElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2); // число эл-тов низкочаст-ых каналов
+            var NumAssocDataElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 3); // количество ассоциированных элементов данных
+            var NumValidCcElements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // число эл-тов управляющих каналов
+            var MonoMixdownPresent = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // монофоническое смешение присутствует
             if (MonoMixdownPresent)
             {
                 // если присутствует
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // элемент монофонического смешения
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // элемент монофонического смешения
             }
-            var StereoMixdownPresent = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // стереофоническое смешение присутствует
+            var StereoMixdownPresent = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // стереофоническое смешение присутствует
             if (StereoMixdownPresent)
             {
                 // если присутствует
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); // элемент стереофонического смешения
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); // элемент стереофонического смешения
             }
-            var MatrixMixdownIdxPresent = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // присутствует матричный элемент смешения
+            var MatrixMixdownIdxPresent = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1; // присутствует матричный элемент смешения
             if (MatrixMixdownIdxPresent)
             {
                 // если присутствует
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2); // индекс матрицы смешения
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1); // индекс псевдо-объёмного звучания
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2); // индекс матрицы смешения
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1); // индекс псевдо-объёмного звучания
             }
 
             var FrontElementIsCpe = new bool[NumFrontChannelElements]; // элемент передних каналов является CPE-элементом
             var FrontElementTagSelect = new byte[NumFrontChannelElements]; // элемент отметки передних каналов
             for (int i = 0; i < NumFrontChannelElements; i++)
             {
-                FrontElementIsCpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-                FrontElementTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                FrontElementIsCpe[i] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                FrontElementTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
             var SideElementIsCpe = new bool[NumSideChannelElements]; // элемент боковых каналов является CPE-элементом
             var SideElementTagSelect = new byte[NumSideChannelElements]; // элемент отметки боковых каналов
 
             for (int i = 0; i < NumSideChannelElements; i++)
             {
-                SideElementIsCpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-                SideElementTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                SideElementIsCpe[i] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                SideElementTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
             var BackElementIsCpe = new bool[NumBackChannelElements]; // элемент задних каналов является CPE-элементом
             var BackElementTagSelect = new byte[NumBackChannelElements]; // элемент отметки задних каналов
             for (int i = 0; i < NumBackChannelElements; i++)
             {
-                BackElementIsCpe[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-                BackElementTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                BackElementIsCpe[i] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                BackElementTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
             var LfeElementTagSelect = new byte[NumLfeChannelElements]; // элемент отметки неречастотных каналов
             for (int i = 0; i < NumLfeChannelElements; i++)
             {
-                LfeElementTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                LfeElementTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
             var AssocDataElementTagSelect = new byte[NumAssocDataElements]; // элемент отметки ассоциированных элементов данных
             for (int i = 0; i < NumAssocDataElements; i++)
             {
-                AssocDataElementTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                AssocDataElementTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
             var CceElementIsIndSw = new bool[NumValidCcElements]; // элемент управляющего канала мультиплексирован независимо
             var ValidCceTagSelect = new byte[NumValidCcElements]; // элемент отметки управляющего канала
             for (int i = 0; i < NumValidCcElements; i++)
             {
-                CceElementIsIndSw[i] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-                ValidCceTagSelect[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                CceElementIsIndSw[i] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                ValidCceTagSelect[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             }
 
             bitOffset = byte_alignment(bitInit, bitOffset);
 
-            var CommentFieldBytes = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+            var CommentFieldBytes = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
             var CommentFieldData = new byte[CommentFieldBytes];
             for (int i = 0; i < CommentFieldBytes; i++)
             {
-                CommentFieldData[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+                CommentFieldData[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
             }
         }
 
@@ -676,7 +676,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <param name="coderConfig"></param>
         private static void single_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
         {
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
         }
 
@@ -686,18 +686,18 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         {
             ICS_INFO info = new ICS_INFO();
 
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-            info.WindowSequence = (WindowSequence)(byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
-            info.WindowShape = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            info.WindowSequence = (WindowSequence)(byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+            info.WindowShape = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 
             if (info.WindowSequence == WindowSequence.EIGHT_SHORT_SEQUENCE)
             {
-                info.MaxSfb = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                info.MaxSfb = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 
                 for (int i = 0; i < 7; i++)
                 {
                     // bool 0 - значение false
-                    if ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 0)
+                    if ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 0)
                     {
                         ++info.NumWindowGroups;
                     }
@@ -705,19 +705,19 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
             }
             else
             {
-                info.MaxSfb = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 6);
+                info.MaxSfb = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 6);
 
                 // bool  true / false
-                var predictorDataPresent = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                var predictorDataPresent = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                 if (predictorDataPresent)
                 {
                     if (coderConfig.AudioObjectType == Audio.MPEG_4_AudioObjectType.AAC_MAIN)
                     {
                         // bool  true / false
-                        var predictorReset = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                        var predictorReset = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                         if (predictorReset)
                         {
-                            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 5);
+                            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 5);
                         }
 
                         PredictionSpectralLimit limit = GetSpectralLimit(coderConfig.SamplingFrequency);
@@ -726,13 +726,13 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                         var predictionUsed = new byte[max];
                         for (int i = 0; i < predictionUsed.Length; i++)
                         {
-                            predictionUsed[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+                            predictionUsed[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
                         }
                     }
                     else
                     {
                         // bool  true / false
-                        predictorDataPresent = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                        predictorDataPresent = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                         if (predictorDataPresent)
                         {
 
@@ -742,7 +742,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                         if (common_window > 0)
                         {
                             // bool  true / false
-                            predictorDataPresent = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                            predictorDataPresent = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                             if (predictorDataPresent)
                             {
                                 ltp_data(buffer, byteOffset, ref bitOffset, coderConfig, info.WindowSequence, info.MaxSfb);
@@ -757,11 +757,11 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
 
         public static void coupling_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
         {
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 
             // bool  true / false
-            bool ind_sw_cce_flag = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-            var num_coupled_elements = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+            bool ind_sw_cce_flag = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+            var num_coupled_elements = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 3);
             int num_gain_element_lists = 0;
             var cc_target_is_cpe = new bool[num_coupled_elements + 1];
             var cc_l = new bool[num_coupled_elements + 1];
@@ -772,15 +772,15 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
             {
                 num_gain_element_lists++;
                 // bool  true / false
-                cc_target_is_cpe[c] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-                cc_target_tag_select[c] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+                cc_target_is_cpe[c] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                cc_target_tag_select[c] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 
                 if (cc_target_is_cpe[c])
                 {
                     // bool  true / false
-                    cc_l[c] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                    cc_l[c] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                     // bool  true / false
-                    cc_r[c] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                    cc_r[c] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
 
                     if (cc_l[c] && cc_r[c])
                     {
@@ -789,10 +789,10 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                 }
             }
 
-            var cc_domain = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            var cc_domain = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
 
-            var gain_element_sign = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
-            var gain_element_scale = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
+            var gain_element_sign = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+            var gain_element_scale = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2);
 
             individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
 
@@ -807,7 +807,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                 else
                 {
                     // bool  true / false
-                    cge[c] = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                    cge[c] = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                     bool_ind_sw_flag = cge[c];
                 }
             }
@@ -815,7 +815,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
 
         private static void lfe_channel_element(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig)
         {
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
         }
 
@@ -835,10 +835,10 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
 
 
             // заполнение начинается с 4-и битового слова, как маркера для заполняющего элемента
-            int count = (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            int count = (int)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             if (count == 0xf)
             {
-                count += (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8) - 1;
+                count += (int)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8) - 1;
             }
 
             while (count > 0)
@@ -890,7 +890,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <param name="coderConfig"></param>
         private static void individual_channel_stream(byte[] buffer, int byteOffset, ref int bitOffset, AudioSpecificConfig coderConfig, int common_window, int scale_flag)
         {
-            ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
 
             ICS_INFO ics = new ICS_INFO();
             if (common_window == 0 && scale_flag == 0)
@@ -912,17 +912,17 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         private static int parse_extension_payload(byte[] buffer, int byteOffset, ref int bitOffset, int cnt)
         {
             int cntInit = 4;
-            ExtensionPayloadType extensionPayloadType = (ExtensionPayloadType)(byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            ExtensionPayloadType extensionPayloadType = (ExtensionPayloadType)(byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 
             switch (extensionPayloadType)
             {
                 case ExtensionPayloadType.EXT_FILL_DATA:
-                    ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4); //fill_nibble
+                    ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4); //fill_nibble
 
                     var filler = new byte[cnt - 1];
                     for (int i = 0; i < filler.Length; i++)
                     {
-                        filler[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+                        filler[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
                     }
                     return cnt;
 
@@ -930,7 +930,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                     var unknownData = new byte[(8 * (cnt - 1)) + cntInit];
                     for (int i = 0; i < unknownData.Length; i++)
                     {
-                        unknownData[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+                        unknownData[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1);
                     }
                     return cnt;
             }
@@ -966,31 +966,31 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
             if (coderConfig.AudioObjectType == Audio.MPEG_4_AudioObjectType.ER_AAC_LD)
             {
                 // bool  true / false
-                var ltp_lag_update = ((byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
+                var ltp_lag_update = ((byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1);
                 if (ltp_lag_update)
                 {
-                    ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 10);
+                    ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 10);
                 }
 
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 3);
 
                 var long_used = new bool[Math.Min(max_sfb, MAX_LTP_LONG_SFB)];
                 for (int i = 0; i < long_used.Length; i++)
                 {
-                    long_used[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+                    long_used[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
                 }
             }
             else
             {
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 11);
-                ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 11);
+                ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 3);
 
                 if (window_sequence != WindowSequence.EIGHT_SHORT_SEQUENCE)
                 {
                     var long_used = new bool[Math.Min(max_sfb, MAX_LTP_LONG_SFB)];
                     for (int i = 0; i < long_used.Length; i++)
                     {
-                        long_used[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+                        long_used[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
                     }
                 }
             }

@@ -11,12 +11,13 @@ namespace Peldatro.Tests.FFmpeg
 {
     public class FFmpegWrapperTests
     {
-        // 10 frames of 320x240 H.264 (Annex B) from Debian's ffmpeg tool, split into access units.
-        internal static List<(byte[] Data, bool IsKey)> EncodeTestStream()
+        // 10 frames of 320x240 H.264 (Annex B) from Debian's ffmpeg tool, split into access units;
+        // source names the lavfi picture (the test pattern, or e.g. color=c=red for one colour).
+        internal static List<(byte[] Data, bool IsKey)> EncodeTestStream(string source = "testsrc")
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".264");
             var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg",
-                "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 10 -c:v libx264 -f h264 " + file)
+                "-nostdin -loglevel error -f lavfi -i " + source + (source.Contains("=") ? ":" : "=") + "size=320x240:rate=10 -frames:v 10 -c:v libx264 -f h264 " + file)
                 { UseShellExecute = false });
             ffmpeg.WaitForExit();
             byte[] stream = File.ReadAllBytes(file);

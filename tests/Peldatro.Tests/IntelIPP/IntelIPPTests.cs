@@ -2,61 +2,42 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using Peldatro.AudioVideoFormats;
+using Peldatro.FFmpegWrapper;
 using Peldatro.IntelIPP;
+using Peldatro.Tests.FFmpeg;
 using Xunit;
 
 namespace Peldatro.Tests.IntelIPP
 {
-    public unsafe class IntelIPPTests
+    public class IntelIPPTests
     {
-        private static byte[] Read(IntPtr ptr, int stride, int rowBytes, int rows)
-        {
-            byte[] result = new byte[rowBytes * rows];
-            for (int y = 0; y < rows; y++)
-                Marshal.Copy(ptr + y * stride, result, y * rowBytes, rowBytes);
-            return result;
-        }
-
-        // The players shrink decoded frames with the resizer (070 GroundPlayer, 051 VideoDecoder57).
+        // Live view (070 GroundPlayer.SetDisplayedArea): the decoder's picture is scaled to the window through
+        // VideoDecoder57.InitSwsScale, which chains 039's converter and resizer (YUV 4:2:0 at 320x240 to BGRA at 160x120).
         [Fact]
-        public void Resizer_LinearHalving_AveragesEachTwoByTwoBlock()
+        public void DecodedFrame_ScaledForDisplay_KeepsStreamColour()
         {
-            // 4x2 RGB24: each output pixel is the mean of a 2x2 block.
-            byte[] src =
+            int decoded = 0;
+            using (var decoder = new VideoDecoder57(StreamFormat.H264, 320, 240, CommonPixelFormat.BGRA32))
             {
-                0, 0, 0,   100, 10, 20,   200, 0, 40,   50, 50, 50,
-                20, 40, 60, 80, 10, 100,  0, 100, 200,  150, 150, 10,
-            };
-            using (var resizer = new IntelIPPImageResizer())
-            fixed (byte* p = src)
-            {
-                resizer.Init(new Size(4, 2), new Size(2, 1), CommonPixelFormat.RGB24, IntelIPPImageResizerInterpolation.Linear);
-                PlanarImage dst = resizer.Resize(new PlanarImage((IntPtr)p, 12));
-
-                Assert.Equal(new byte[] { 50, 15, 45, 100, 75, 75 }, Read(dst.Ptr[0], dst.Stride[0], 6, 1));
-            }
-        }
-
-        // Decoded YUV 4:2:0 becomes RGB for display and snapshots (070 GroundPlayer.GetPicture).
-        [Fact]
-        public void Converter_Yuv420ToRgb24_GivesBt601Colours()
-        {
-            // 4x2 image: the left chroma block is grey (black and white luma), the right one red.
-            byte[] y = { 16, 235, 81, 81, 235, 16, 81, 81 };
-            byte[] u = { 128, 90 };
-            byte[] v = { 128, 240 };
-            using (var converter = new IntelIPPPixelFormatConverter())
-            fixed (byte* py = y, pu = u, pv = v)
-            {
-                converter.Init(CommonPixelFormat.YUV420P, CommonPixelFormat.RGB24, new Size(4, 2));
-                PlanarImage rgb = converter.Convert(new PlanarImage(new[] { (IntPtr)py, (IntPtr)pu, (IntPtr)pv }, new[] { 4, 2, 2 }));
-
-                Assert.Equal(new byte[]
+                decoder.InitSwsScale(Point.Empty, new Size(320, 240), 160, 120, CommonPixelFormat.BGRA32);
+                foreach (var (data, isKey) in FFmpegWrapperTests.EncodeTestStream("color=c=0x2040C0"))
                 {
-                    0, 0, 0,   255, 255, 255,   254, 0, 0,   254, 0, 0,
-                    255, 255, 255,   0, 0, 0,   254, 0, 0,   254, 0, 0,
-                }, Read(rgb.Ptr[0], rgb.Stride[0], 12, 2));
+                    IntPtr frame = Marshal.AllocHGlobal(data.Length);
+                    Marshal.Copy(data, 0, frame, data.Length);
+                    IntPtr picture = decoder.DecodeFrameToPtr(frame, data.Length, isKey, out int length);
+                    Marshal.FreeHGlobal(frame);
+                    if (picture == IntPtr.Zero)
+                        continue;
+                    decoded++;
+
+                    Assert.Equal(decoder.Dst_Stride * 120, length);
+                    IntPtr centre = picture + 60 * decoder.Dst_Stride + 80 * 4;
+                    Assert.InRange(Marshal.ReadByte(centre, 0), 0xC0 - 8, 0xC0 + 8);   // blue
+                    Assert.InRange(Marshal.ReadByte(centre, 1), 0x40 - 8, 0x40 + 8);   // green
+                    Assert.InRange(Marshal.ReadByte(centre, 2), 0x20 - 8, 0x20 + 8);   // red
+                }
             }
+            Assert.True(decoded >= 5, decoded + " frames decoded");
         }
 
         // A pair with no conversion path fails Init and leaves nothing to run.

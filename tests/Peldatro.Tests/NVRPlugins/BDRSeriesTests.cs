@@ -142,19 +142,21 @@ namespace Peldatro.Tests.NVRPlugins
             }
         }
 
-        /// <summary>The recorder's RTSP server on 127.0.0.1: answers OPTIONS, DESCRIBE (H.264), SETUP and PLAY on one connection.</summary>
+        /// <summary>The recorder's RTSP server on 127.0.0.1: answers OPTIONS, DESCRIBE (H.264), SETUP and PLAY, one session a connection;
+        /// with dropFirstSession it closes the first connection after PLAY, as a recorder that loses the channel.</summary>
         private sealed class RtspServer : IDisposable
         {
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly List<string> Requests = new List<string>();
 
-            public RtspServer()
+            public RtspServer(bool dropFirstSession = false)
             {
                 listener.Start();
                 Task.Run(() =>
                 {
                     try
                     {
+                        for (int session = 0; ; session++)
                         using (var client = listener.AcceptTcpClient())
                         using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
                             for (string line; (line = reader.ReadLine()) != null;)
@@ -172,6 +174,8 @@ namespace Peldatro.Tests.NVRPlugins
                                     (line.StartsWith("DESCRIBE") ? "Content-Type: application/sdp\r\nContent-Length: " + sdp.Length + "\r\n\r\n" + sdp : "Public: OPTIONS, DESCRIBE, SETUP, PLAY, TEARDOWN\r\n\r\n");
                                 byte[] bytes = Encoding.ASCII.GetBytes(reply);
                                 client.GetStream().Write(bytes, 0, bytes.Length);
+                                if (dropFirstSession && session == 0 && line.StartsWith("PLAY"))
+                                    break;
                             }
                     }
                     catch (Exception) { }   // listener stopped
@@ -200,6 +204,24 @@ namespace Peldatro.Tests.NVRPlugins
                 Assert.Equal(StreamFormat.H264, nvr.StreamInfo.VideoFormat);
                 Assert.Contains(rtsp.Requests, r => r.StartsWith("DESCRIBE rtsp://127.0.0.1:" + rtsp.Port + "/CH00M "));
                 Assert.True(SpinWait.SpinUntil(() => { lock (rtsp.Requests) return rtsp.Requests.Any(r => r.StartsWith("PLAY")); }, 5000));
+            }
+        }
+
+        // A recorder that drops the channel's stream: the source ends with StreamState.Error and the channel opens the stream again.
+        [Fact]
+        public void LostStreamOfChannelIsRequestedAgain()
+        {
+            var requests = new List<string>();
+            using (var rtsp = new RtspServer(dropFirstSession: true))
+            using (var device = new Recorder(requests, path => path == "/information/network_info_get2"
+                ? "{\"Code\":\"success\",\"Network\":[{\"NAME\":\"LAN (eth0)\",\"IP\":\"127.0.0.1\",\"RTSP_PORT\":\"" + rtsp.Port + "\"}]}" : null))
+            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            {
+                nvr.Connect(nvr.conString);
+                nvr.Profiles.Current = nvr.Profiles[0];
+                nvr.GetVideoStream();
+
+                Assert.True(SpinWait.SpinUntil(() => { lock (rtsp.Requests) return rtsp.Requests.Count(r => r.StartsWith("DESCRIBE")) == 2; }, 30000));
             }
         }
 

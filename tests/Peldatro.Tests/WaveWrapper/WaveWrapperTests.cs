@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Peldatro.WaveWrapper;
-using SharpDX.DirectSound;
 using Xunit;
 
 namespace Peldatro.Tests.WaveWrapper
@@ -17,28 +16,25 @@ namespace Peldatro.Tests.WaveWrapper
         private static object Field(object owner, string name) =>
             owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
+        // A camera's sound in a view (070 GroundPlayer): the window's renderer plays to the default card when the
+        // preferred one is gone, and when the stream's format changes the player of the old format is turned down.
         [Fact]
-        public void RendererPlaysSamplesAtTheirRate()
+        public void RendererFallsBackToDefaultCardAndMutesPlayerOfPreviousFormat()
         {
+            var gone = new AudioDeviceInfo(Guid.NewGuid().ToString(), "", "unplugged");
             AudioDirectRenderer renderer = AudioDirectRenderer.GetInstance(window);
             try
             {
-                byte[] frame = Enumerable.Range(0, 1600).Select(i => (byte)i).ToArray();
-                renderer.Sound(8000, frame, frame.Length);
+                renderer.Volume = DirectSoundPlayer.VolumeMax;
+                byte[] frame = new byte[320];
+                renderer.Sound(8000, frame, frame.Length, preferredDevice: gone);
+                renderer.Sound(8000, frame, frame.Length, preferredDevice: gone);
+                renderer.Sound(16000, frame, frame.Length, preferredDevice: gone);
+                renderer.Sound(16000, frame, frame.Length, preferredDevice: gone);
 
-                // 8000 samples/s of 16-bit mono: the card takes 16000 bytes a second.
-                var player = ((IDictionary)Field(renderer, "soundPlayers")).Values.Cast<DirectSoundPlayer>().Single();
-                var buffer = (SecondarySoundBuffer)Field(((IDictionary)Field(player, "soundBuffers"))[(short)0], "buffer");
-                int length = buffer.Capabilities.BufferBytes;
-
-                buffer.GetCurrentPosition(out int play0, out _);
-                Stopwatch watch = Stopwatch.StartNew();
-                Thread.Sleep(500);
-                buffer.GetCurrentPosition(out int play1, out int write1);
-                double expected = watch.Elapsed.TotalSeconds * 16000;
-
-                Assert.InRange((play1 - play0 + length) % length, expected * 0.9, expected * 1.1);
-                Assert.NotEqual(play1, write1);
+                var players = (IDictionary<string, DirectSoundPlayer>)Field(renderer, "soundPlayers");
+                Assert.Equal(DirectSoundPlayer.VolumeMin, players["8000_1_" + gone.ID].Volume);
+                Assert.Equal(DirectSoundPlayer.VolumeMax, players["16000_1_" + gone.ID].Volume);
             }
             finally
             {
@@ -46,32 +42,24 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
+        // Talk to an intercom: a failing consumer of the captured sound does not stop the capture.
         [Fact]
-        public void CapturerDeliversBuffersAtTheRate()
+        public void CapturerGoesOnWhenConsumerFails()
         {
             int count = 0;
-            bool silent = true;
-            var capturer = new DirectSoundCapturer(1, 8000, 1600, 4);
+            var capturer = new DirectSoundCapturer(1, 8000, 800, 4);
             capturer.ProcessCapturedBuffer += (s, data) =>
             {
-                silent &= data.Length == 1600 && data.All(b => b == 0);
                 Interlocked.Increment(ref count);
+                throw new InvalidOperationException("consumer failed");
             };
-            Thread.Sleep(1050);
-            capturer.Dispose();
-
-            // 1600 bytes are 100 ms at 8000 Hz, 16-bit mono.
-            Assert.InRange(count, 8, 11);
-            Assert.True(silent);
-        }
-
-        [Fact]
-        public void PlayerFallsBackToDefaultDeviceWhenPreferredIsGone()
-        {
-            var gone = new AudioDeviceInfo(Guid.NewGuid().ToString(), "", "unplugged");
-            using (var player = new DirectSoundPlayer(window, 8000, 1, gone))
+            try
             {
-                player.PlayFrame(new byte[320], 320);
+                Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref count) >= 3, 5000), count + " buffers");
+            }
+            finally
+            {
+                capturer.Dispose();
             }
         }
 

@@ -13,14 +13,15 @@ namespace Peldatro.Tests.B900Decoder
     public class BSeriesDecoderTests
     {
         // Intercom preview of a B-series record (011 PreviewFactory): frames as an .mp6 file holds them
-        // (HV_FRAME_HEAD, then H.264) become 32-bit pictures through the vendor decoder (stubs/HH5KDecoder).
+        // (HV_FRAME_HEAD, then H.264) become 32-bit pictures: the decoder's YUV 4:2:0 block is split into its
+        // planes by 001 and converted to RGB, so the picture keeps the recorded colour.
         [Fact]
-        public void BSeriesVideoDecoder_RecordedH264Frames_GivePreviewBitmaps()
+        public void BSeriesVideoDecoder_RecordedH264Frames_GivePreviewBitmapsOfRecordedColour()
         {
             int pictures = 0;
             using (var decoder = new BSeriesVideoDecoder((int)ENCODE_VIDEO_TYPE.H264_CMP, new VideoResolution(320, 240), PixelFormat.Format32bppRgb))
             {
-                foreach (var (data, isKey) in FFmpegWrapperTests.EncodeTestStream())
+                foreach (var (data, isKey) in FFmpegWrapperTests.EncodeTestStream("color=c=0x2040C0"))
                 {
                     byte[] frame = new byte[12 + data.Length];   // 00 00 01 flag, byte count, time stamp
                     frame[2] = 1;
@@ -34,6 +35,10 @@ namespace Peldatro.Tests.B900Decoder
                         {
                             pictures++;
                             Assert.Equal(new Size(320, 240), picture.Size);
+                            Color centre = picture.GetPixel(160, 120);
+                            Assert.InRange(centre.R, 0x20 - 8, 0x20 + 8);
+                            Assert.InRange(centre.G, 0x40 - 8, 0x40 + 8);
+                            Assert.InRange(centre.B, 0xC0 - 8, 0xC0 + 8);
                         }
                     }
                     pin.Free();
@@ -42,20 +47,24 @@ namespace Peldatro.Tests.B900Decoder
             Assert.True(pictures >= 5, pictures + " pictures");
         }
 
-        // Intercom remote record of a B-series camera (011 RemoteRecord, g711B audio): A-law becomes 16-bit samples.
+        // Intercom remote record of a B-series camera (011 RemoteRecord, g711B audio): packets are taken from the
+        // caller's array at the given offset, and the caller's sample buffer grows when a packet needs more room.
         [Fact]
-        public void BSeriesAudioDecoder_ALaw_GivesSigned16BitSamples()
+        public void BSeriesAudioDecoder_PacketsAtOffset_FillGrowingBuffer()
         {
-            byte[] alaw = new byte[160];
-            for (int i = 0; i < alaw.Length; i++) alaw[i] = 0xD5;   // the code of the sample +8
+            byte[] small = new byte[160], large = new byte[10 + 320];
+            for (int i = 0; i < small.Length; i++) small[i] = 0xD5;          // the A-law code of the sample +8
+            for (int i = 0; i < large.Length; i++) large[i] = (byte)(i < 10 ? 0x55 : 0xD5);   // 0x55: the code of -8
+            byte[] samples = new byte[100];
             using (var decoder = new BSeriesAudioDecoder(3, 8000, 8, 1))   // 3: the devices' number of G.711 A-law
             {
-                GCHandle pin = GCHandle.Alloc(alaw, GCHandleType.Pinned);
-                IntPtr pcm = decoder.DecodeFrame(pin.AddrOfPinnedObject(), alaw.Length, out int length);
-                pin.Free();
+                Assert.Equal(320, decoder.DecodeFrame(small, small.Length, ref samples));
+                Assert.Equal(320, samples.Length);
 
-                Assert.Equal(320, length);
-                Assert.Equal(8, Marshal.ReadInt16(pcm, 318));
+                Assert.Equal(640, decoder.DecodeFrame(large, 320, ref samples, 10));
+                Assert.Equal(640, samples.Length);
+                for (int i = 0; i < 640; i += 2)
+                    Assert.Equal(8, BitConverter.ToInt16(samples, i));
             }
         }
     }
