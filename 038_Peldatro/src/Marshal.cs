@@ -9,6 +9,10 @@ namespace Peldatro {
         AllowLongerArray   = 1,
         AllowShorterArray  = 2,
         AllowSizeMismatch  = AllowLongerArray | AllowShorterArray,
+        /// <summary>
+        /// Numeric fields (also of nested structures and arrays) are stored most significant byte first.
+        /// </summary>
+        BigEndian          = 4,
     }
 
     public static class MarshalEx {
@@ -32,6 +36,14 @@ namespace Peldatro {
                     sourceArray = new byte[structSize];
                     sourceOffset = 0;
                     Array.Copy(array.Array, array.Offset, sourceArray, sourceOffset, array.Count);
+                }
+
+                if (flags.HasFlag(ByteArrayToStructureFlags.BigEndian)) {
+                    var swapped = new byte[structSize];
+                    Array.Copy(sourceArray, sourceOffset, swapped, 0, Math.Min(structSize, sourceArray.Length - sourceOffset));
+                    ReverseFieldBytes(typeof(T), swapped, 0);
+                    sourceArray = swapped;
+                    sourceOffset = 0;
                 }
                     
                 var gch = GCHandle.Alloc(sourceArray, GCHandleType.Pinned);
@@ -70,6 +82,37 @@ namespace Peldatro {
             index += consumedBytes;
 
             return structure;
+        }
+        /// <summary>
+        /// Reverses the bytes of each numeric field of the marshalled layout of <paramref name="type"/> at <paramref name="offset"/>.
+        /// </summary>
+        private static void ReverseFieldBytes(Type type, byte[] buffer, int offset) {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)) {
+                int fieldOffset = offset + Marshal.OffsetOf(type, field.Name).ToInt32();
+                var fieldType = field.FieldType.IsEnum ? Enum.GetUnderlyingType(field.FieldType) : field.FieldType;
+                if (fieldType.IsArray) {
+                    var marshalAs = (MarshalAsAttribute)Attribute.GetCustomAttribute(field, typeof(MarshalAsAttribute));
+                    if (marshalAs == null || marshalAs.Value != UnmanagedType.ByValArray) continue;
+                    var elementType = fieldType.GetElementType();
+                    if (elementType.IsEnum) elementType = Enum.GetUnderlyingType(elementType);
+                    int elementSize = Marshal.SizeOf(elementType);
+                    for (int i = 0; i < marshalAs.SizeConst; i++)
+                        ReverseValueBytes(elementType, buffer, fieldOffset + i * elementSize);
+                }
+                else {
+                    ReverseValueBytes(fieldType, buffer, fieldOffset);
+                }
+            }
+        }
+
+        private static void ReverseValueBytes(Type type, byte[] buffer, int offset) {
+            if (type.IsPrimitive) {
+                int size = Marshal.SizeOf(type);
+                if (size > 1) Array.Reverse(buffer, offset, size);
+            }
+            else if (type.IsValueType || type.IsLayoutSequential || type.IsExplicitLayout) {
+                ReverseFieldBytes(type, buffer, offset);
+            }
         }
         #endregion ByteArrayToStructure
 

@@ -596,7 +596,7 @@ namespace Peldatro.CamSearch
                             log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString6.HttpHost, "TFR");//попытка идентификации устройства {0} как {1} серии
                         }
 
-                        if (BSeries.TFR.TFRQualifier.TryGetDeviceType(tempConString6, ref deviceModel))
+                        if (BSeries.TFR.TFRQualifier.TryGetDeviceType(tempConString6, out deviceModel))
                         {
                             camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tempConString6, deviceModel);
                         }

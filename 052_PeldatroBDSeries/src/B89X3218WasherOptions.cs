@@ -23,19 +23,19 @@ namespace Peldatro.BDSeries
             B89X3218WasherEnabled en;
             int x, x1, x2;
 
-            var key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWasherEnabled.ToLower();
+            var key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherEnabled.ToLower();
             if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), out en)))
                 return null;
 
-            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWasherOnDelay.ToLower();
+            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherOnDelay.ToLower();
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x)))
                 return null;
 
-            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWiperOnDelay;
+            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWiperOnDelay.ToLower();
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x1)))
                 return null;
 
-            key = BDSeriesConst.WasherRoot + "." + BDSeriesConst.SettingWashingDuration;
+            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWashingDuration.ToLower();
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x2)))
                 return null;
 

@@ -1,5 +1,4 @@
 using Peldatro.Camera;
-using Peldatro.ExceptionHandling;
 using Schedule;
 using System;
 using System.Collections.Generic;

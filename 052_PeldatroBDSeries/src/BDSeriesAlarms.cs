@@ -16,7 +16,7 @@ namespace Peldatro.BDSeries
         }
 
         protected override MotionDetectorAlarm CreateMotionDetectorImpl()
-            => new BDSeriesMotionDetectorAlarm(AlarmType.MotionDetector, Camera, Logger);
+            => new BDSeriesMotionDetectorAlarm(AlarmType.Motion, Camera, Logger);
 
         protected override GeneralAlarm CreateInputImpl()
             => new BDSeriesInputAlarm(AlarmType.Input, Camera, Logger);
@@ -72,9 +72,9 @@ namespace Peldatro.BDSeries
             var configList = Camera.GetMotionDetectorConfigList();
             var num = configList.Count;
             if (num > 1)
-                return new AlarmListenerHttp(Camera.conString, AlarmType.MotionDetector, Camera.NetworkTimeouts, num, ((Camera)Camera).cameraTypeSpecificParameters.motionDetectionScheduleList);
+                return new AlarmListenerHttp(Camera.conString, AlarmType.Motion, Camera.NetworkTimeouts, num, ((Camera)Camera).cameraTypeSpecificParameters.motionDetectionScheduleList);
             if (num == 1)
-                return new AlarmListenerTcp(Camera.conString, AlarmType.MotionDetector, Camera.NetworkTimeouts, ((Camera)Camera).cameraTypeSpecificParameters.detectorPort,
+                return new AlarmListenerTcp(Camera.conString, AlarmType.Motion, Camera.NetworkTimeouts, ((Camera)Camera).cameraTypeSpecificParameters.detectorPort,
                     configList[0], ((Camera)Camera).cameraTypeSpecificParameters.motionDetectionScheduleList?.FirstOrDefault());
             return null;
         }

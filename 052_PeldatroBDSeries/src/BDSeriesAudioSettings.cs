@@ -151,9 +151,7 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
                 bool audioOnDef;
 
                 this.audioOn = new BooleanOption(
-                    displayName: string.Empty,
-                    optionName: char.ToLower(audioModeString[0]) + audioModeString.Substring(1),
-                    isVisibleFunc: null,
+                    condition: null,
                     defaultValue: bool.TryParse(this.GetDefaultValue("audioOn"), out audioOnDef)
                         ? audioOnDef
                         : true);
@@ -193,7 +191,7 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
                 }
                 else
                 {
-                    this.audioMode = new EnumOption<AudioModes>(tempRange, AudioModes.SendReceive, isVisibleFunc);
+                    this.audioMode = new EnumOption<AudioModes>(tempRange, AudioModes.INPUT_OUTPUT, isVisibleFunc);
                 }
             }
 

@@ -18,6 +18,26 @@ namespace Peldatro.BDSeries
 		/// <summary>Interval in msec to send the next RTCP-packet.</summary>
 		public static int rtcpSendInterval = 5000;
 
+		/// <summary>Address the search request is broadcast to.</summary>
+		public static string broadCastAddress = "255.255.255.255";
+
+		/// <summary>UDP port the cameras listen on for the search request.</summary>
+		public static int sendPort = 5858;
+
+		/// <summary>UDP port the search replies are received on.</summary>
+		public static int receivePort = 5859;
+
+		/// <summary>Group of the washer settings (param.cgi keys are lower-cased).</summary>
+		public const string WasherRoot = "root.washer";
+
+		public const string SettingWasherEnabled = "Enabled";
+
+		public const string SettingWasherOnDelay = "WasherOnDelay";
+
+		public const string SettingWiperOnDelay = "WiperOnDelay";
+
+		public const string SettingWashingDuration = "WashingDuration";
+
 		protected BDSeriesConstant()
 		{
 		}

@@ -170,8 +170,8 @@ namespace Peldatro.BDSeries
                     List<DeviceDateTimeSyncMode> data = new List<DeviceDateTimeSyncMode>
                         {
                             DeviceDateTimeSyncMode.Manual,
-                            DeviceDateTimeSyncMode.Local,
-                            DeviceDateTimeSyncMode.Ntp
+                            DeviceDateTimeSyncMode.PC_SYNC,
+                            DeviceDateTimeSyncMode.NTP
                         };
 
                     var range = new List<OptionRangeItem<DeviceDateTimeSyncMode>>();
@@ -193,7 +193,7 @@ namespace Peldatro.BDSeries
             {
                 if (this.ntpServerAddress == null)
                 {
-                    Func<bool> visibility = () => { return this.SyncMode.Value == DeviceDateTimeSyncMode.Ntp; };                    
+                    Func<bool> visibility = () => { return this.SyncMode.Value == DeviceDateTimeSyncMode.NTP; };                    
                     this.ntpServerAddress = new StringOption(visibility);
                 }
 
@@ -250,7 +250,7 @@ namespace Peldatro.BDSeries
                         new OptionRangeItem<TimeSpan>(x, y => Peldatro.Camera.Settings.BaseDateTimeSettings
                             .GetHumanFriendlyTimeSpanInterval(y.Option))));
 
-                    Func<bool> visibility = () => { return this.SyncMode.Value == DeviceDateTimeSyncMode.Ntp; };
+                    Func<bool> visibility = () => { return this.SyncMode.Value == DeviceDateTimeSyncMode.NTP; };
                     this.ntpSyncInterval = new TimeSpanOption(range, visibility);
                 }
 

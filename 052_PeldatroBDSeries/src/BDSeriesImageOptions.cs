@@ -86,7 +86,7 @@ namespace Peldatro.BDSeries
 		/// </summary>
 		public override object Clone()
 		{
-			return new BDSeriesImageOptions(_Brightness, colorLevel, _Contrast, sharpness)
+			return new BDSeriesImageOptions(brightness, colorLevel, contrast, sharpness)
 			{
 				expcomp = expcomp,
 				Hue = base.Hue,

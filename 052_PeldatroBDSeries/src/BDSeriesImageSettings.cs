@@ -45,7 +45,7 @@ namespace Peldatro.BDSeries
                 if (brightness == null)
                 {
                     MappingTable table = tables.FirstOrDefault(t => t.Name == "brightness");
-                    brightness = new MappedIntOption(table);
+                    brightness = new MappedIntOption(table, null);
                     brightness.Update();
                     options.Add(brightness);
                 }
@@ -60,7 +60,7 @@ namespace Peldatro.BDSeries
                 if (contrast == null)
                 {
                     MappingTable table = tables.FirstOrDefault(t => t.Name == "contrast");
-                    contrast = new MappedIntOption(table);
+                    contrast = new MappedIntOption(table, null);
                     contrast.Update();
                     options.Add(contrast);
                 }
@@ -75,7 +75,7 @@ namespace Peldatro.BDSeries
                 if (sharpness == null)
                 {
                     MappingTable table = tables.FirstOrDefault(t => t.Name == "sharpness");
-                    sharpness = new MappedIntOption(table);
+                    sharpness = new MappedIntOption(table, null);
                     sharpness.Update();
                     options.Add(sharpness);
                 }
@@ -90,7 +90,7 @@ namespace Peldatro.BDSeries
                 if (colorLevel == null)
                 {
                     MappingTable table = tables.FirstOrDefault(t => t.Name == "colorlevel");
-                    colorLevel = new MappedIntOption(table);
+                    colorLevel = new MappedIntOption(table, null);
                     colorLevel.Update();
                     options.Add(colorLevel);
                 }
@@ -105,7 +105,7 @@ namespace Peldatro.BDSeries
                 if (hue == null)
                 {
                     MappingTable table = tables.FirstOrDefault(t => t.Name == "hue");
-                    hue = new MappedIntOption(table);
+                    hue = new MappedIntOption(table, null);
                     hue.Update();
                     options.Add(hue);
                 }

@@ -6,15 +6,13 @@ using VideoSource;
 using System.Text.RegularExpressions;
 
 using Peldatro.CameraStream;
-using VideoEncoder;
+using Peldatro.AudioVideoFormats;
 using Color = System.Drawing.Color;
 using Size = System.Drawing.Size;
 using Point = System.Drawing.Point;
 using Image = System.Drawing.Image;
 using Camera = Peldatro.Camera;
-using DSLib;
 using System.Linq;
-using Plugins.Classes;
 
 namespace Peldatro.BDSeries
 {
@@ -358,7 +356,7 @@ namespace Peldatro.BDSeries
         /// Public field that shares its name with the property, apart from case. Assigning the
         /// field directly skips the TVSystem update done in the property setter.
         /// </summary>
-        public TVSystem_NSX tvSystem_NSX = TVSystem_NSX.other;
+        public TVSystem_NSX tvSystem_NSX = TVSystem_NSX.None;
         public TVSystem_NSX TVSystem_NSX
         {
             get { return tvSystem_NSX; }
@@ -1518,12 +1516,12 @@ namespace Peldatro.BDSeries
         {
             if (tvSystem != TVSystem.NONE && CamModel != null && CamModel != "" && fwVersion != null && fwVersion != "")
             {
-                if (TVSystem_NSX != TVSystem_NSX.other)
+                if (TVSystem_NSX != TVSystem_NSX.None)
                 {
                     // The first run of digits in the extended value's string form becomes the
                     // maximum. For example, a value whose string contains "50" gives 50. When no
                     // digits are found, the resolution and model checks below apply.
-                    Match m = Regex.Match(TVSystem_NSX.AsString(),@"\d{1,}");
+                    Match m = Regex.Match(TVSystem_NSX.ToString(),@"\d{1,}");
                     if (m.Success)
                         if (int.TryParse(m.Value, out maxFramerate))
                             return;
@@ -1756,7 +1754,7 @@ namespace Peldatro.BDSeries
         }
 
        
-        private Peldatro.Camera.PortraitModeState portraitMode = Camera.PortraitModeState.Undefined;
+        private Peldatro.Camera.PortraitModeState portraitMode = Peldatro.Camera.PortraitModeState.NotSupport;
         public Peldatro.Camera.PortraitModeState PortraitMode
         {
             get { return portraitMode; }
@@ -1765,22 +1763,22 @@ namespace Peldatro.BDSeries
         public string PortraitModeStr
         {
             // Any state other than On, including Undefined, is reported as "0".
-            get { return portraitMode == Camera.PortraitModeState.On ? "1" : "0"; }
+            get { return portraitMode == Peldatro.Camera.PortraitModeState.On ? "1" : "0"; }
         }
         public bool ResolutionRotation
         {
             // Portrait mode or either quarter-turn rotation swaps width and height. Any other
             // Rotation value does not.
-            get { return PortraitMode == Camera.PortraitModeState.On || Rotation == "clockwise" || Rotation == "counterclockwise"; }
+            get { return PortraitMode == Peldatro.Camera.PortraitModeState.On || Rotation == "clockwise" || Rotation == "counterclockwise"; }
         }
 
         #region OTP 2014
 
-        private FisheyeCorrection fisheyeCorrection = FisheyeCorrection.Undefined;
+        private Peldatro.Camera.FisheyeCorrection fisheyeCorrection = Peldatro.Camera.FisheyeCorrection.None;
         /// <summary>
         /// Параметр устанавливает коррекцию на дисторцию при использовании сферической камеры с объективом рыбий глаз
         /// </summary>
-        public FisheyeCorrection FisheyeCorrection {
+        public Peldatro.Camera.FisheyeCorrection FisheyeCorrection {
             get { return fisheyeCorrection; } 
             set { fisheyeCorrection = value; }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using PELDATRO;
 using Peldatro;
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
@@ -244,7 +243,7 @@ namespace Peldatro.BDSeries
 				{
 
 					exposure = new UpdatedRangeStringOption(XmlParser.Instance.RetriveOptionFromXml(firmWare, model,
-								XmlRequests.ExposureMods, IsNSX ? TVSystemStr : null, out ids), ids[0]);
+								XmlRequests.ExposureMods, IsNSX ? TVSystemStr : null, out ids), ids[0], null);
 
 					exposure.PropertyChanged += (s, e) =>
 					{
@@ -397,8 +396,8 @@ namespace Peldatro.BDSeries
 			{
 				if (this.minShutterSpeed == null)
 				{
-					minShutterSpeed = new MappedIntOption(mapTables: () => this.mapTables.FirstOrDefault(t => t.Name != "maxshuttergain" && XmlParser.IsContain(t.Mods, this.exposure.Value) && (tvSystem == TVSystem.PAL ? t.Name.EndsWith("_PAL") : !t.Name.EndsWith("_PAL"))),//strange case from XML 
-						stringToInt: str =>
+					minShutterSpeed = new MappedIntOption(visible: null, update: () => this.mapTables.FirstOrDefault(t => t.Name != "maxshuttergain" && XmlParser.IsContain(t.Mods, this.exposure.Value) && (tvSystem == TVSystem.PAL ? t.Name.EndsWith("_PAL") : !t.Name.EndsWith("_PAL"))),//strange case from XML 
+						getVal: str =>
 						{
 							try
 							{
@@ -418,7 +417,7 @@ namespace Peldatro.BDSeries
 								throw new DontSupportParamValueException("root.imagesource.i0.sensor.exposure.minshutterspeed", str);
 							}
 						},
-						intToRepresentation: val =>
+						setVal: val =>
 						{
 							int t;
 							return int.TryParse(val.Replace("dB", string.Empty), out t) && t >= 50 ? "1_" + val.ToString() : (val == "10" && this.minShutterSpeedIsString ? "1_1000" : val.ToString());
@@ -457,7 +456,7 @@ namespace Peldatro.BDSeries
 			{
 				if (this.manualPresetIris == null)
 				{
-					manualPresetIris = new MappedIntOption(mapTables: () => this.mapTables.FirstOrDefault(t => (t.Name == BDSeriesVideoSettings.piris || t.Name == BDSeriesVideoSettings.irispriority) && XmlParser.IsContain(t.Mods, this.exposure.Value)));
+					manualPresetIris = new MappedIntOption(visible: null, update: () => this.mapTables.FirstOrDefault(t => (t.Name == BDSeriesVideoSettings.piris || t.Name == BDSeriesVideoSettings.irispriority) && XmlParser.IsContain(t.Mods, this.exposure.Value)));
 					settingsToManage.Add(manualPresetIris);
 					manualPresetIris.Update();
 				}
@@ -660,7 +659,7 @@ namespace Peldatro.BDSeries
 			{
 				if (ePtz == null)
 				{
-					ePtz = new BooleanOption(() => IsEPTZAvailable, false, readOnly: true);
+					ePtz = new BooleanOption(() => IsEPTZAvailable, false);
 					settingsToManage.Add(ePtz);
 				}
 				return this.ePtz;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Text;
 using VideoSource;
-using VideoSource.RTSP;
 using Peldatro.Log4net.Extensions;
 using log4net;
 using Peldatro.Net;
@@ -12,10 +11,8 @@ using Peldatro.Camera;
 using System.Globalization;
 using System.Windows.Forms;
 using Peldatro.WebSourceView;
-using Peldatro.Extensions.Handlers;
 using Peldatro.Camera.Settings;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.ExceptionHandling;
 using System.Linq;
 namespace Peldatro.BDSeries
 {
@@ -46,7 +43,7 @@ namespace Peldatro.BDSeries
             if (!string.IsNullOrEmpty(dateTimeVal.SyncSource)) {
                 switch (dateTimeVal.SyncSource.ToLowerInvariant()) {
                     case "none": {
-                            currentSettings.BDDateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.NONE;
+                            currentSettings.BDDateTimeSettings.SyncMode.Value = DeviceDateTimeSyncMode.UNDEFINED;
                             break;
                         }
                     case "pc": {
@@ -136,7 +133,7 @@ namespace Peldatro.BDSeries
             if (currentExternalSettings?.HasChanges != true) {
                 return;
             }
-            if (securityLevel < SecurityLevel.ADMINISTRATOR) {
+            if (securityLevel < UserSecurityLevelType.Administrator) {
                 throw new PermissionRestrictionException(_conString, securityLevel);
             }
             StringBuilder urlPartBuilder = new StringBuilder();
@@ -151,7 +148,7 @@ namespace Peldatro.BDSeries
                 urlPartBuilder.Append("&Time.TimeZone=").Append(gmtStr.Replace("+","%2B"));
             }
             switch (currentExternalSettings.SyncMode.Value) {
-                case DeviceDateTimeSyncMode.NONE: {
+                case DeviceDateTimeSyncMode.UNDEFINED: {
                         syncSource = "None";
                         break;
                     }
@@ -208,9 +205,9 @@ namespace Peldatro.BDSeries
                 }
             }
             if (currentExternalSettings.SyncMode.Value == DeviceDateTimeSyncMode.PC_SYNC ||
-                (currentExternalSettings.SyncMode.Value == DeviceDateTimeSyncMode.NONE && currentExternalSettings.DeviceDateTime.IsValueChanged)) {
+                (currentExternalSettings.SyncMode.Value == DeviceDateTimeSyncMode.UNDEFINED && currentExternalSettings.DeviceDateTime.IsValueChanged)) {
                 SetDateTime(currentExternalSettings.DeviceDateTime.Value);
-                if (currentExternalSettings.SyncMode.Value != DeviceDateTimeSyncMode.NONE && syncSrcParam != null) {
+                if (currentExternalSettings.SyncMode.Value != DeviceDateTimeSyncMode.UNDEFINED && syncSrcParam != null) {
                     Thread.Sleep(1000);
                     HttpSource.GetCameraResponse("/cgi-bin/admin/param.cgi?action=update" + syncSrcParam.ToString(),
                                                  _conString, NetworkTimeouts,

@@ -14,15 +14,10 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Peldatro.Log4net.Extensions;
 using Peldatro.WebSourceView;
 using Peldatro.CameraStream;
-using Peldatro.SDP.MediaStream;
-using Peldatro.SDP.MediaStream.Provider;
 using Peldatro.Player;
 using Peldatro.Camera;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.ExceptionHandling;
 using Peldatro.MotionDetection;
-using Peldatro.Core.Extensions;
-using Peldatro.Log.Enums;
 
 namespace Peldatro.BDSeries
 {

@@ -17,6 +17,8 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
 using Peldatro.WebSourceView;
+using ScheduleElement = Peldatro.Camera.ScheduleElement;
+using HttpAuthentication = Peldatro.Net.HttpAuthentication;
 
 namespace Peldatro.BDSeries
 {
@@ -137,7 +139,7 @@ namespace Peldatro.BDSeries
 		}
 		private HHERR_CODE SetSchedule(CamSchedule schedule)
 		{
-            if (securityLevel < SecurityLevel.Administrator)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 			HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
             string request = "";
@@ -319,9 +321,9 @@ namespace Peldatro.BDSeries
                     if (response.BodyLines.ContainsKey(key))
                     {
                         if ((string)response.BodyLines[key] == @"closed")
-                            pin.NormalState = PinNormalState.Closed;
+                            pin.NormalState = PinNormalState.NormalClosed;
                         else if ((string)response.BodyLines[key] == @"open")
-                            pin.NormalState = PinNormalState.Opened;
+                            pin.NormalState = PinNormalState.NormalOpen;
                     }
 
                     int eNum = i != 0 ? i + 2 : 0;
@@ -362,7 +364,7 @@ namespace Peldatro.BDSeries
 
         private HHERR_CODE SetInputOptions(PinOptions options)
         {
-            if (securityLevel < SecurityLevel.Administrator)
+            if (securityLevel < UserSecurityLevelType.Administrator)
                 throw new PermissionRestrictionException(_conString, securityLevel);
 
             HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
@@ -376,9 +378,9 @@ namespace Peldatro.BDSeries
                 for (int i = 0; i < options.Pins.Count; i++)
                 {
                     BDSeriesInputPin pin = (BDSeriesInputPin)options.Pins[i];
-                    if (pin.NormalState != PinNormalState.NoMatter)
+                    if (pin.NormalState != PinNormalState.Undefined)
                     {
-                        var trig = pin.NormalState == PinNormalState.Opened ? "closed" : "open";
+                        var trig = pin.NormalState == PinNormalState.NormalOpen ? "closed" : "open";
                         request += string.Format(@"&root.input.i{0}.trig={1}", i, trig);
                     }
 
@@ -419,9 +421,9 @@ namespace Peldatro.BDSeries
 			{
 				switch (type)
 				{
-                    case SettingsCategory.DevDisplay:
-                    case SettingsCategory.Image:
-                    case SettingsCategory.Time:
+                    case SettingsCategory.VideoOptions:
+                    case SettingsCategory.ImageOptions:
+                    case SettingsCategory.DateTimeOptions:
                         if (currentSettings == null)
                             return false;
 
@@ -436,7 +438,7 @@ namespace Peldatro.BDSeries
                         currentSettings.InitiallySelectedSettingsCategory = type;
                         form = currentSettings;
                         return true;
-                    case SettingsCategory.Connect:
+                    case SettingsCategory.NetworkOptions:
                         bool result = base.TryGetForm(type, out form);
                         if (result && cameraTypeSpecificParameters != null)
                             ((ConnectConfigForm)form).Options.DetectorPort = cameraTypeSpecificParameters.detectorPort;
@@ -454,7 +456,7 @@ namespace Peldatro.BDSeries
 
         public override CheckFirmwareStates CheckFirmwareVersion(string file)
 		{
-            CheckFirmwareStates state = CheckFirmwareStates.RightFirmware;
+            CheckFirmwareStates state = CheckFirmwareStates.OK;
 
 			return state;
 		}

@@ -20,6 +20,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Text.RegularExpressions;
 using Peldatro.RecordFileStreamBase;
+using HttpAuthentication = Peldatro.Net.HttpAuthentication;
 
 namespace Peldatro.BDSeries
 {
@@ -242,7 +243,7 @@ namespace Peldatro.BDSeries
                         else
                         {
                             Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(
-                                new UnknownFirmwareTypeException(file, this.conString));
+                                new UnknownFirmwareTypeException(file));
                         }
                     }
                 }

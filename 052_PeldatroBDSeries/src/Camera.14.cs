@@ -199,7 +199,7 @@ namespace Peldatro.BDSeries
                 }
 				catch (Exception ex)
 				{
-					throw new GetProfileConfigException(conString, ex);
+					throw new GetProfileConfigException(conString.ip, ex);
 				}
             }
 

@@ -12,10 +12,6 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.Camera.Components;
 using Peldatro.Camera.Settings;
-using Peldatro.Camera.Settings.Rtsp;
-using Peldatro.Camera.Settings.Sntp;
-using Peldatro.Camera.Streaming;
-using Peldatro.Camera.Streaming.StreamForcing;
 using Peldatro.CameraStream;
 using Peldatro.FFmpegWrapper;
 using Peldatro.Log4net.Extensions;
@@ -27,9 +23,8 @@ using Peldatro.RTP;
 using Peldatro.WebSourceView;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
+using VideoSource;
 using Charset = System.Text.Encoding;
-using Paths = Peldatro.Camera.Paths;
-using PluralExceptions = Peldatro.Camera.PluralExceptions;
 
 namespace Peldatro.BDSeries
 {
@@ -241,7 +236,7 @@ namespace Peldatro.BDSeries
         {
             try
             {
-                CameraStreamStateChanged(StreamState.Resume, string.Empty);
+                CameraStreamStateChanged(StreamState.Started, string.Empty);
             }
             catch (Exception ex)
             {

@@ -4,16 +4,11 @@ namespace Peldatro.BDSeries
 	using System.Collections.Generic;
 	using System.Runtime.Serialization;
 
-	using Peldatro.Log;
 	using VideoSource;
 	using Peldatro.Camera;
 	using Peldatro.RTP;
 	using Peldatro.Core;
 	using Peldatro.NetworkDeviceInfo;
-	using Peldatro.Schedule;
-	using Peldatro.Net.Rtsp;
-	using Peldatro.ExceptionHandling;
-	using Log = Peldatro.Log;
 	using System.Linq;
 	using Peldatro.NVR;
 
@@ -31,12 +26,12 @@ namespace Peldatro.BDSeries
 		/// <returns></returns>
 		public override HHERR_CODE LoadTemplate(List<SettingsItemDescription> template)
 		{
-			if (securityLevel == UserSecurityLevelType.None)
+			if (securityLevel == UserSecurityLevelType.Unknown)
 			{
 				securityLevel = GetUserSecurityLevel();
 			}
 
-			if (securityLevel != UserSecurityLevelType.All)
+			if (securityLevel != UserSecurityLevelType.Administrator)
 			{
 				throw new PermissionRestrictionException(_conString, securityLevel);
 			}
@@ -1204,10 +1199,10 @@ namespace Peldatro.BDSeries
 
                                     if (it.name == "InputTrigMode")
                                     {
-                                        PinNormalState normalState = (it.defval > 0) ? PinNormalState.NormallyOpened : PinNormalState.NormallyClosed;
+                                        PinNormalState normalState = (it.defval > 0) ? PinNormalState.NormalOpen : PinNormalState.NormalClosed;
                                         if (options.Pins[0].NormalState != normalState)
                                         {
-                                            options.Pins[0].NormalState = (it.defval > 0) ? PinNormalState.NormallyOpened : PinNormalState.NormallyClosed;
+                                            options.Pins[0].NormalState = (it.defval > 0) ? PinNormalState.NormalOpen : PinNormalState.NormalClosed;
                                             NeedOptionsUpdate = true;
                                         }
                                     }

@@ -15,13 +15,13 @@ namespace Peldatro.BDSeries
     {
         public override List<SettingsItemDescription> GetTemplate()
         {
-            if (securityLevel == UserSecurityLevelType.UnderZero)
+            if (securityLevel == UserSecurityLevelType.Unknown)
             {
                 securityLevel = GetUserSecurityLevel();
             }
 
 
-            if (securityLevel != UserSecurityLevelType.Admin)
+            if (securityLevel != UserSecurityLevelType.Administrator)
             {
                 throw new PermissionRestrictionException(_conString, securityLevel);
             }
@@ -68,7 +68,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.DHCP вкл/выкл";
                     desc.enPath = "Connection.DHCP on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -77,7 +77,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.IP адрес";
                     desc.enPath = "Connection.IP address";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -86,7 +86,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.Маска подсети";
                     desc.enPath = "Connection.Subnet";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
 
@@ -96,7 +96,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.Шлюз";
                     desc.enPath = "Connection.Gateway";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -105,7 +105,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.Предпочитаемый DNS";
                     desc.enPath = "Connection.Primary DNS";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -114,7 +114,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.Альтернативный DNS";
                     desc.enPath = "Connection.Secondary DNS";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -123,7 +123,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Connection.";
                     desc.ruPath = "Подключение.DDNS вкл/выкл";
                     desc.enPath = "Connection.DDNS on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -146,7 +146,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.DDNS провайдер";
                     desc.enPath = "Connection.DDNS provider";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -156,7 +156,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.Домен DDNS";
                     desc.enPath = "Connection.DDNS domain";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -166,7 +166,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.Имя пользователя DDNS";
                     desc.enPath = "Connection.DDNS user name";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -176,7 +176,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.Пароль DDNS";
                     desc.enPath = "Connection.DDNS password";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -187,7 +187,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Connection.HTTP порт";
                     desc.minval = 1;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
 
@@ -198,7 +198,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.Логин PPPoE";
                     desc.enPath = "Connection.PPPoE login";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -208,7 +208,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.Пароль PPPoE";
                     desc.enPath = "Connection.PPPoE password";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -218,7 +218,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "Подключение.IP-адрес PPPoE";
                     desc.enPath = "Connection.PPPoE IP address";
                     desc.maxlen = 0;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
                 }
 
@@ -298,7 +298,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Разрешение H264";
                         desc.enPath = "Video.H264 resolution";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -336,7 +336,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Разрешение MJPEG";
                         desc.enPath = "Video.MJPEG resolution";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -374,7 +374,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Разрешение MJPEG";
                         desc.enPath = "Video.MJPEG resolution";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -395,7 +395,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Разрешение MPEG4";
                         desc.enPath = "Video.MPEG4 resolution";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -410,7 +410,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.RTSP-порт";
                     desc.enPath = "Video.RTSP port";
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -423,7 +423,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.Сжатие";
                     desc.enPath = "Video.Compression";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel == BD3070)
@@ -436,7 +436,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Битрейт MPEG4";
                         desc.enPath = "Video.MPEG4 bitrate";
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -477,7 +477,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Битрейт аудио";
                         desc.enPath = "Video.Audio bitrate";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -512,7 +512,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Режим аудио";
                         desc.enPath = "Video.Audio mode";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
 
@@ -528,7 +528,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Усиление аудиовхода";
                         desc.enPath = "Video.Audio Input Gain";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -542,7 +542,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Усиление аудиовыхода";
                         desc.enPath = "Video.Audio Output Gain";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -579,7 +579,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.Частота кадров H264";
                     desc.enPath = "Video.H264 frame rate";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -594,7 +594,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.Частота кадров MJPEG";
                     desc.enPath = "Video.MJPEG frame rate";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel == BD3070)
@@ -612,7 +612,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Частота кадров MPEG4";
                         desc.enPath = "Video.MPEG4 frame rate";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -655,7 +655,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.Формат видео";
                     desc.enPath = "Video.Video format";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
 
                     template.Add(desc);
 
@@ -681,7 +681,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Поворот";
                         desc.enPath = "Video.Rotation";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -714,7 +714,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Минимальная скорость затвора";
                         desc.enPath = "Video.Minimal shutter speed";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -754,7 +754,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Минимальная скорость затвора";
                         desc.enPath = "Video.Minimal shutter speed";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -814,7 +814,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Минимальная скорость затвора";
                         desc.enPath = "Video.Minimal shutter speed";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -864,7 +864,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Минимальная скорость затвора";
                         desc.enPath = "Video.Minimal shutter speed";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -931,7 +931,7 @@ namespace Peldatro.BDSeries
                         }
                     }
 
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel == BD3070)
@@ -943,7 +943,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Video.Manual white balance";
                         desc.minval = 0;
                         desc.maxval = 63;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
 
                         if (curVS.WhiteBalance.Value.Contains("manual"))
                         {
@@ -1002,7 +1002,7 @@ namespace Peldatro.BDSeries
                         }
                     }
 
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel == BD3070)
@@ -1023,7 +1023,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Ручная выдержка";
                         desc.enPath = "Video.Manual exposure";
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1045,7 +1045,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Приоритет затвора";
                         desc.enPath = "Video.Shutter priority";
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1109,7 +1109,7 @@ namespace Peldatro.BDSeries
                             desc.selvalIndex = 19;
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else if (CamModel == BD75_5)
@@ -1141,7 +1141,7 @@ namespace Peldatro.BDSeries
                             desc.selvalIndex = 21;
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else if (CamModel.In(BD3370, BD3570, BD4570, BD2570, BD2570DVZ, BD2570RVZ, BD3570RC))
@@ -1183,7 +1183,7 @@ namespace Peldatro.BDSeries
                             desc.selvalIndex = 9;
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else if (CamModel.Contains(BD2070))
@@ -1224,7 +1224,7 @@ namespace Peldatro.BDSeries
                             desc.selvalIndex = 9;
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else
@@ -1297,7 +1297,7 @@ namespace Peldatro.BDSeries
                             desc.selvalIndex = 18;
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -1323,7 +1323,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Шумоподавление";
                         desc.enPath = "Video.Noise reduction";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else if (CamModel.In(BD3370, BD4370, BD3570, BD4570, BD2570, BD2570DVZ, BD2570RVZ, BD3570RC))
@@ -1353,7 +1353,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Шумоподавление";
                         desc.enPath = "Video.Noise reduction";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
                     else if (CamModel == BD75_5)
@@ -1372,7 +1372,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.3D шумоподавление";
                         desc.enPath = "Video.3D noise reduction";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
 
@@ -1385,7 +1385,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Компенсация встречной засветки";
                         desc.enPath = "Video.Backlight compensation";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
 
@@ -1446,7 +1446,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Video.";
                     desc.ruPath = "Видео.ИК";
                     desc.enPath = "Video.IR";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel == BD75_5)
@@ -1467,7 +1467,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "Видео.Переворот";
                         desc.enPath = "Video.Flip";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -1490,7 +1490,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 127;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -1510,7 +1510,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 127;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1554,7 +1554,7 @@ namespace Peldatro.BDSeries
                             }
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -1573,7 +1573,7 @@ namespace Peldatro.BDSeries
                             desc.values[i] = i.ToString();
                         }
 
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -1606,7 +1606,7 @@ namespace Peldatro.BDSeries
                         desc.values[i] = i.ToString();
                     }
 
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1617,7 +1617,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Video.MJPEG quality factor";
                     desc.minval = 1;
                     desc.maxval = 70;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1627,7 +1627,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Video.Videocontrast";
                     desc.minval = 0;
                     desc.maxval = 255;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     if (curVS.FunctionWDR.Value != "")
@@ -1639,7 +1639,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Video.";
                         desc.ruPath = "WDR";
                         desc.enPath = "WDR";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
                 }
@@ -1673,7 +1673,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 255;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1696,7 +1696,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 255;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1719,7 +1719,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 255;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1752,7 +1752,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 15;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1775,7 +1775,7 @@ namespace Peldatro.BDSeries
                             desc.maxval = 255;
                         }
 
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -1789,7 +1789,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Image.Expcomp";
                         desc.minval = 1;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                 }
@@ -1806,7 +1806,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Пассивный режим основного сервера";
                     desc.enPath = "FTP.Primary server passive mode";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1815,7 +1815,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Загрузка записи по 1му входу";
                     desc.enPath = "FTP.1st input alarm record upload";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     if (CamModel != BD75_5) // Model depended
@@ -1826,7 +1826,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Загрузка записи по детектору";
                         desc.enPath = "FTP.Detection alarm record upload";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
 
                         template.Add(desc);
                     }
@@ -1838,7 +1838,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Загрузка записи по 2му входу";
                         desc.enPath = "FTP.2nd input alarm record upload";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -1847,7 +1847,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Загрузка записи по 3му входу";
                         desc.enPath = "FTP.3rd input alarm record upload";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -1856,7 +1856,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Загрузка записи по 4му входу";
                         desc.enPath = "FTP.4th input alarm record upload";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
 
@@ -1867,7 +1867,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Адрес основного сервера";
                     desc.enPath = "FTP.Secondary server path";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1877,7 +1877,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Каталог на основного сервере";
                     desc.enPath = "FTP.Primary server path";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1887,7 +1887,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Имя пользователя основного сервера";
                     desc.enPath = "FTP.Primary server login";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1897,7 +1897,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Пароль основного сервера";
                     desc.enPath = "FTP.Primary server password";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1908,7 +1908,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Порт основного сервера";
                     desc.enPath = "FTP.Primary server port";
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1918,7 +1918,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Адрес вспомогательного сервера";
                     desc.enPath = "FTP.Secondary server path";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1928,7 +1928,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Каталог на вспомогательном сервере";
                     desc.enPath = "FTP.Secondary server path";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1938,7 +1938,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Имя пользователя вспомогательного сервера";
                     desc.enPath = "FTP.Secondary server login";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1948,7 +1948,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Пароль вспомогательного сервера";
                     desc.enPath = "FTP.Secondary server password";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1959,7 +1959,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Порт вспомогательного сервера";
                     desc.enPath = "FTP.Secondary server port";
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1968,7 +1968,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Пассивный режим вспомогательного сервера";
                     desc.enPath = "FTP.Secondary server passive mode";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -1980,7 +1980,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Сервер для загрузки записей по 1му входу";
                     desc.enPath = "FTP.1st input alarm record upload server";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel != BD75_5) // Model depended
@@ -1995,7 +1995,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по детектору";
                         desc.enPath = "FTP.Detection alarm record upload server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
 
                         template.Add(desc);
                     }
@@ -2010,7 +2010,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по 2му входу";
                         desc.enPath = "FTP.2nd input alarm record upload server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2022,7 +2022,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по 3му входу";
                         desc.enPath = "FTP.3rd input alarm record upload server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2035,7 +2035,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по 4му входу";
                         desc.enPath = "FTP.4th input alarm record upload server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -2045,7 +2045,7 @@ namespace Peldatro.BDSeries
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Использовать лучшую запись по тревоге по 1му входу";
                     desc.enPath = "FTP.1rd input recording best effort";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2056,7 +2056,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "FTP.1st input recording duration before alarm";
                     desc.minval = 1;
                     desc.maxval = 20;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2067,7 +2067,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "FTP.1st input recording duration after alarm";
                     desc.minval = 1;
                     desc.maxval = 20;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2078,7 +2078,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "FTP.1st input snap effort duration";
                     desc.minval = 0;
                     desc.maxval = 99999;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2089,7 +2089,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "FTP.1st input snap effort interval";
                     desc.minval = 0;
                     desc.maxval = 15;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
                     if (CamModel != BD75_5)
                     {
@@ -2099,7 +2099,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Использовать лучшую запись по тревоге по детектору";
                         desc.enPath = "FTP.Detection recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2110,7 +2110,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.Detection recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2121,7 +2121,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.Detection recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2132,7 +2132,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.Detection snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2143,7 +2143,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.Detection snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                     else
@@ -2154,7 +2154,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Использовать лучшую запись по тревоге по 2му входу";
                         desc.enPath = "FTP.2nd input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2165,7 +2165,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.2nd input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2176,7 +2176,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.2nd input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2187,7 +2187,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.2nd input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2198,7 +2198,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.2nd input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2207,7 +2207,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Использовать лучшую запись по тревоге по 3му входу";
                         desc.enPath = "FTP.3rd input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2218,7 +2218,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.3rd input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2229,7 +2229,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.3rd input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2240,7 +2240,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.3rd input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2251,7 +2251,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.3rd input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2260,7 +2260,7 @@ namespace Peldatro.BDSeries
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Использовать лучшую запись по тревоге по 4му входу";
                         desc.enPath = "FTP.4th input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2271,7 +2271,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.4th input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2282,7 +2282,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.4th input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2293,7 +2293,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.4th input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2304,7 +2304,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "FTP.4th input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                 }
@@ -2322,7 +2322,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "E-Mail.Адрес отправителя";
                     desc.enPath = "E-Mail.Sender address";
                     desc.maxlen = 32;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2332,7 +2332,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Адрес основного получателя";
                     desc.enPath = "E-Mail.Primary receiver address";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2342,7 +2342,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "E-Mail.Адрес основного сервера";
                     desc.enPath = "E-Mail.Primary server address";
                     desc.maxlen = 32;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2353,7 +2353,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.Primary server port";
                     desc.minval = 1;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2363,7 +2363,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Имя пользователя основного сервера";
                     desc.enPath = "E-Mail.Primary server login";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2373,7 +2373,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "E-Mail.Пароль основного сервера";
                     desc.enPath = "E-Mail.Primary server password";
                     desc.maxlen = 32;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2383,7 +2383,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Адрес вспомогательного получателя";
                     desc.enPath = "E-Mail.Secondary receiver address";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2393,7 +2393,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "E-Mail.Адрес вспомогательного сервера";
                     desc.enPath = "E-Mail.Secondary server address";
                     desc.maxlen = 32;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2404,7 +2404,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.Secondary server port";
                     desc.minval = 1;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2414,7 +2414,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Имя пользователя вспомогательного сервера";
                     desc.enPath = "E-Mail.Secondary server login";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2424,7 +2424,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "E-Mail.Пароль вспомогательного сервера";
                     desc.enPath = "E-Mail.Secondary server password";
                     desc.maxlen = 32;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2433,7 +2433,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Отправка почты по 1му входу";
                     desc.enPath = "E-Mail.1st input alarm mail send";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     if (CamModel != BD75_5) // Model depended
@@ -2444,7 +2444,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Отправка почты по детектору";
                         desc.enPath = "E-Mail.Detection alarm mail send";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
                     else
@@ -2455,7 +2455,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Отправка почты по 2му входу";
                         desc.enPath = "E-Mail.2nd input alarm mail send";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2464,7 +2464,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Отправка почты по 3му входу";
                         desc.enPath = "E-Mail.3rd input alarm mail send";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2473,7 +2473,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Отправка почты по 4му входу";
                         desc.enPath = "E-Mail.4th input alarm mail send";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
 
@@ -2488,7 +2488,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Основной сервер для отправки почты по 1му входу";
                     desc.enPath = "E-Mail.1st input alarm primary mail server";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     // first input alarm secondary 
@@ -2502,7 +2502,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Вспомогательный сервер для отправки почты по 1му входу";
                     desc.enPath = "E-Mail.1st input alarm secondary mail server";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     if (CamModel != BD75_5) // Model depended
@@ -2518,7 +2518,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Основной сервер для отправки почты по детекции";
                         desc.enPath = "E-Mail.Detector alarm primary mail server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         // motion package secondary 
@@ -2532,7 +2532,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Вспомогательный сервер для отправки почты по детекции";
                         desc.enPath = "E-Mail.Detector alarm secondary mail server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
 
                         template.Add(desc);
                     }
@@ -2548,7 +2548,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Сервер для отправки почты по 2му входу";
                         desc.enPath = "E-Mail.2nd input alarm mail server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2561,7 +2561,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Сервер для отправки почты по 3му входу";
                         desc.enPath = "E-Mail.3rd input alarm mail server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2574,7 +2574,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Сервер для отправки почты по 4му входу";
                         desc.enPath = "E-Mail.4th input alarm mail server";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
                     }
 
@@ -2584,7 +2584,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Mail.";
                     desc.ruPath = "E-Mail.Использовать лучшую запись по тревоге по 1му входу";
                     desc.enPath = "E-Mail.1st input recording best effort";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2595,7 +2595,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.1st input recording duration before alarm";
                     desc.minval = 1;
                     desc.maxval = 20;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2606,7 +2606,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.1st input recording duration after alarm";
                     desc.minval = 1;
                     desc.maxval = 20;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2617,7 +2617,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.1st input snap effort duration";
                     desc.minval = 0;
                     desc.maxval = 99999;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2628,7 +2628,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "E-Mail.1st input snap effort interval";
                     desc.minval = 0;
                     desc.maxval = 15;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     if (CamModel != BD75_5) // Model depended
@@ -2639,7 +2639,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Использовать лучшую запись по тревоге по детектору";
                         desc.enPath = "E-Mail.Detection recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2650,7 +2650,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.Detection recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2661,7 +2661,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.Detection recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2672,7 +2672,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.Detection snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2683,7 +2683,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.Detection snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                     else
@@ -2694,7 +2694,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Использовать лучшую запись по тревоге по 2му входу";
                         desc.enPath = "E-Mail.2nd input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2705,7 +2705,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.2nd input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2716,7 +2716,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.2nd input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2727,7 +2727,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.2nd input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2738,7 +2738,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.2nd input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2747,7 +2747,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Использовать лучшую запись по тревоге по 3му входу";
                         desc.enPath = "E-Mail.3rd input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2758,7 +2758,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.3rd input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2769,7 +2769,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.3rd input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2780,7 +2780,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.3rd input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2791,7 +2791,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.3rd input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2800,7 +2800,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Mail.";
                         desc.ruPath = "E-Mail.Использовать лучшую запись по тревоге по 4му входу";
                         desc.enPath = "E-Mail.4th input recording best effort";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2811,7 +2811,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.4th input recording duration before alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2822,7 +2822,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.4th input recording duration after alarm";
                         desc.minval = 1;
                         desc.maxval = 20;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2833,7 +2833,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.4th input snap effort duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -2844,7 +2844,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "E-Mail.4th input snap effort interval";
                         desc.minval = 0;
                         desc.maxval = 15;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                 }
@@ -2861,7 +2861,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Time.";
                     desc.ruPath = "Дата и время.Дата и время";
                     desc.enPath = "Date and time.Date and time";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2871,7 +2871,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Time.";
                     desc.ruPath = "Дата и время.Адрес сервера NTP";
                     desc.enPath = "Date and time.NTP server address";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2892,7 +2892,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Time.";
                     desc.ruPath = "Дата и время.Частота обновления";
                     desc.enPath = "Date and time.Update interval";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2913,7 +2913,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Time.";
                     desc.ruPath = "Дата и время.Метод синхронизации";
                     desc.enPath = "Date and time.Sync method";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -2963,7 +2963,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Time.";
                     desc.ruPath = "Дата и время.Часовой пояс для NTP";
                     desc.enPath = "Date and time.NTP time zone";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
                 }
 
@@ -2989,7 +2989,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Users.";
                     desc.ruPath = "Пользователи.Список пользователей";
                     desc.enPath = "User.User list";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
                 }
 
@@ -3008,7 +3008,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.Audio port";
                     desc.minval = 1024;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3019,7 +3019,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.H264 Port";
                     desc.minval = 1024;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3030,7 +3030,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.H264 Port#2";
                     desc.minval = 1024;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3041,7 +3041,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.MPEG Port";
                     desc.minval = 1024;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3052,7 +3052,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.MJPEG Port";
                     desc.minval = 1024;
                     desc.maxval = 65535;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3063,7 +3063,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "RTP.TTL";
                     desc.minval = 1;
                     desc.maxval = 255;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3073,7 +3073,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "RTP.IP аудио";
                     desc.enPath = "RTP.Audio IP";
                     desc.maxlen = 25;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3083,7 +3083,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "RTP.IP видео";
                     desc.enPath = "RTP.Video IP";
                     desc.maxlen = 25;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
                 }
 
@@ -3112,7 +3112,7 @@ namespace Peldatro.BDSeries
                     desc.group = "OSD.";
                     desc.ruPath = "OSD.Цвет фона";
                     desc.enPath = "OSD.Background color";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3134,7 +3134,7 @@ namespace Peldatro.BDSeries
                     desc.group = "OSD.";
                     desc.ruPath = "OSD.Цвет текста";
                     desc.enPath = "OSD.Text color";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
                 }
 
@@ -3144,7 +3144,7 @@ namespace Peldatro.BDSeries
                 desc.group = "OSD.";
                 desc.ruPath = "OSD.Дата вкл/выкл";
                 desc.enPath = "OSD.Date on/off";
-                desc.type = SettingsItemTypes.isCheck;
+                desc.type = SettingsItemTypes.Checkbox;
                 template.Add(desc);
 
                 desc = new SettingsItemDescription();
@@ -3153,7 +3153,7 @@ namespace Peldatro.BDSeries
                 desc.group = "OSD.";
                 desc.ruPath = "OSD.Время вкл/выкл";
                 desc.enPath = "OSD.Time on/off";
-                desc.type = SettingsItemTypes.isCheck;
+                desc.type = SettingsItemTypes.Checkbox;
                 template.Add(desc);
 
                 desc = new SettingsItemDescription();
@@ -3162,7 +3162,7 @@ namespace Peldatro.BDSeries
                 desc.group = "OSD.";
                 desc.ruPath = "OSD.Примечание вкл/выкл";
                 desc.enPath = "OSD.Title on/off";
-                desc.type = SettingsItemTypes.isCheck;
+                desc.type = SettingsItemTypes.Checkbox;
                 template.Add(desc);
 
                 desc = new SettingsItemDescription();
@@ -3171,7 +3171,7 @@ namespace Peldatro.BDSeries
                 desc.group = "OSD.";
                 desc.ruPath = "OSD.Текст примечания";
                 desc.enPath = "OSD.Title text";
-                desc.type = SettingsItemTypes.isEditor;
+                desc.type = SettingsItemTypes.Str;
                 template.Add(desc);
 
                 #endregion "OSD"
@@ -3187,7 +3187,7 @@ namespace Peldatro.BDSeries
                     desc.group = "UPNP.";
                     desc.ruPath = "UPnP.UPnP вкл/выкл";
                     desc.enPath = "UPnP.UPnP on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3196,7 +3196,7 @@ namespace Peldatro.BDSeries
                     desc.group = "UPNP.";
                     desc.ruPath = "UPnP.Прохождение NAT используя UPnP, вкл/выкл";
                     desc.enPath = "UPnP.UPnP NAT traversal on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3206,7 +3206,7 @@ namespace Peldatro.BDSeries
                     desc.ruPath = "UPnP.Имя UPnP";
                     desc.enPath = "UPnP.UPnP name";
                     desc.maxlen = 100;
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
                 }
 
@@ -3223,7 +3223,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Уровень 1го входа";
                     desc.enPath = "Event-triggered actions.1st input level";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     if (CamModel == BD75_5)
@@ -3234,7 +3234,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Уровень 2го входа";
                         desc.enPath = "Event-triggered actions.2nd input level";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3243,7 +3243,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Уровень 3го входа";
                         desc.enPath = "Event-triggered actions.3rd input level";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3252,7 +3252,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Уровень 4го входа";
                         desc.enPath = "Event-triggered actions.4th input level";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
                     }
 
@@ -3262,7 +3262,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Уровень выхода";
                     desc.enPath = "Event-triggered actions.Output level";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3271,7 +3271,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Тревожный вход 1 вкл/выкл";
                     desc.enPath = "Event-triggered actions.1th alarm input on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3280,7 +3280,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Активация тревожного выхода по 1му входу вкл/выкл";
                     desc.enPath = "Event-triggered actions.1st input alarm output triggering on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3289,7 +3289,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Запись по 1му входу вкл/выкл";
                     desc.enPath = "Event-triggered actions.1st input recording on/off";
-                    desc.type = SettingsItemTypes.isCheck;
+                    desc.type = SettingsItemTypes.Checkbox;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3298,7 +3298,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Имя файла записи по 1му входу";
                     desc.enPath = "Event-triggered actions.1st input record file name";
-                    desc.type = SettingsItemTypes.isEditor;
+                    desc.type = SettingsItemTypes.Str;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3309,7 +3309,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Event-triggered actions.1st input record file maximum number";
                     desc.minval = 0;
                     desc.maxval = 9999999;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3331,7 +3331,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Events.";
                     desc.ruPath = "Действия при событиях.Суффикс имени файла записи по 1му входу";
                     desc.enPath = "Event-triggered actions.1st input record file suffix";
-                    desc.type = SettingsItemTypes.isListbox;
+                    desc.type = SettingsItemTypes.Enumeration;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3342,7 +3342,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Event-triggered actions.1st input snap pre-record duration";
                     desc.minval = 1;
                     desc.maxval = 3;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     desc = new SettingsItemDescription();
@@ -3353,7 +3353,7 @@ namespace Peldatro.BDSeries
                     desc.enPath = "Event-triggered actions.1st input snap record duration";
                     desc.minval = 0;
                     desc.maxval = 99999;
-                    desc.type = SettingsItemTypes.isSpin;
+                    desc.type = SettingsItemTypes.Integer;
                     template.Add(desc);
 
                     if (CamModel == BD75_5) // BD_RVZ
@@ -3364,7 +3364,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.PTZ по 1му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.1st input PTZ on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3380,7 +3380,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Действие PTZ по 1му входу";
                         desc.enPath = "Event-triggered actions.1st input PTZ action";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3391,7 +3391,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.1st input PTZ line duration";
                         desc.minval = 0;
                         desc.maxval = 255;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3402,7 +3402,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.1st input PTZ action duration";
                         desc.minval = 0;
                         desc.maxval = 127;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
 
@@ -3414,7 +3414,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Тревога по детектору вкл/выкл";
                         desc.enPath = "Event-triggered actions.Motion alarm on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3423,7 +3423,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Включение тревожного выхода по детектору";
                         desc.enPath = "Event-triggered actions.Alarm output activation on detection";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3432,7 +3432,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Включение записи по детектору";
                         desc.enPath = "Event-triggered actions.Recording on detection";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3441,7 +3441,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Имя файла записи по детектору";
                         desc.enPath = "Event-triggered actions.Detector recording file name";
-                        desc.type = SettingsItemTypes.isEditor;
+                        desc.type = SettingsItemTypes.Str;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3452,7 +3452,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.Detection record file maximum number";
                         desc.minval = 0;
                         desc.maxval = 9999999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3474,7 +3474,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Суффикс имени файла записи по детектору";
                         desc.enPath = "Event-triggered actions.Detection record file suffix";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3485,7 +3485,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.Detector snap pre-record duration";
                         desc.minval = 1;
                         desc.maxval = 3;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3496,7 +3496,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.Detector snap record duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
                     }
                     else // BD_RVZ 4 inputs and no motion
@@ -3507,7 +3507,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Тревожный вход 2 вкл/выкл";
                         desc.enPath = "Event-triggered actions.2nd alarm input on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3516,7 +3516,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Активация тревожного выхода по 2му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.2nd input alarm output triggering on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3525,7 +3525,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Запись по 2му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.2nd input recording on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3534,7 +3534,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Имя файла записи по 2му входу";
                         desc.enPath = "Event-triggered actions.2nd input record file name";
-                        desc.type = SettingsItemTypes.isEditor;
+                        desc.type = SettingsItemTypes.Str;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3545,7 +3545,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.2nd input record file maximum number";
                         desc.minval = 0;
                         desc.maxval = 9999999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3567,7 +3567,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Суффикс имени файла записи по 2му входу";
                         desc.enPath = "Event-triggered actions.2nd input record file suffix";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3578,7 +3578,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.2nd input snap pre-record duration";
                         desc.minval = 1;
                         desc.maxval = 3;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3589,7 +3589,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.2nd input snap record duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         if (CamModel == BD75_5)
@@ -3600,7 +3600,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.PTZ по 2му входу вкл/выкл";
                             desc.enPath = "Event-triggered actions.2nd input PTZ on/off";
-                            desc.type = SettingsItemTypes.isCheck;
+                            desc.type = SettingsItemTypes.Checkbox;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3616,7 +3616,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.Действие PTZ по 2му входу";
                             desc.enPath = "Event-triggered actions.2nd input PTZ action";
-                            desc.type = SettingsItemTypes.isListbox;
+                            desc.type = SettingsItemTypes.Enumeration;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3627,7 +3627,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.2nd input PTZ line duration";
                             desc.minval = 0;
                             desc.maxval = 255;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3638,7 +3638,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.2nd input PTZ action duration";
                             desc.minval = 0;
                             desc.maxval = 127;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
                         }
 
@@ -3648,7 +3648,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Тревожный вход 3 вкл/выкл";
                         desc.enPath = "Event-triggered actions.3rd alarm input on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3657,7 +3657,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Активация тревожного выхода по 3му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.3rd input alarm output triggering on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3666,7 +3666,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Запись по 3му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.3rd input recording on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3675,7 +3675,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Имя файла записи по 3му входу";
                         desc.enPath = "Event-triggered actions.3rd input record file name";
-                        desc.type = SettingsItemTypes.isEditor;
+                        desc.type = SettingsItemTypes.Str;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3686,7 +3686,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.3rd input record file maximum number";
                         desc.minval = 0;
                         desc.maxval = 9999999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3708,7 +3708,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Суффикс имени файла записи по 3му входу";
                         desc.enPath = "Event-triggered actions.3rd input record file suffix";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3719,7 +3719,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.3rd input snap pre-record duration";
                         desc.minval = 1;
                         desc.maxval = 3;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3730,7 +3730,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.3rd input snap record duration";
                         desc.minval = 0;
                         desc.maxval = 99999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         if (CamModel == BD75_5) // BD_RVZ
@@ -3741,7 +3741,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.PTZ по 3му входу вкл/выкл";
                             desc.enPath = "Event-triggered actions.3rd input PTZ on/off";
-                            desc.type = SettingsItemTypes.isCheck;
+                            desc.type = SettingsItemTypes.Checkbox;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3757,7 +3757,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.Действие PTZ по 3му входу";
                             desc.enPath = "Event-triggered actions.3rd input PTZ action";
-                            desc.type = SettingsItemTypes.isListbox;
+                            desc.type = SettingsItemTypes.Enumeration;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3768,7 +3768,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.3rd input PTZ line duration";
                             desc.minval = 0;
                             desc.maxval = 255;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3779,7 +3779,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.3rd input PTZ action duration";
                             desc.minval = 0;
                             desc.maxval = 127;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
                         }
 
@@ -3789,7 +3789,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Тревожный вход 4 вкл/выкл";
                         desc.enPath = "Event-triggered actions.4th alarm input on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3798,7 +3798,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Активация тревожного выхода по 4му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.4th input alarm output triggering on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3807,7 +3807,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Запись по 4му входу вкл/выкл";
                         desc.enPath = "Event-triggered actions.4th input recording on/off";
-                        desc.type = SettingsItemTypes.isCheck;
+                        desc.type = SettingsItemTypes.Checkbox;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3816,7 +3816,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Имя файла записи по 4му входу";
                         desc.enPath = "Event-triggered actions.4th input record file name";
-                        desc.type = SettingsItemTypes.isEditor;
+                        desc.type = SettingsItemTypes.Str;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3827,7 +3827,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.4th input record file maximum number";
                         desc.minval = 0;
                         desc.maxval = 9999999;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3849,7 +3849,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Суффикс имени файла записи по 4му входу";
                         desc.enPath = "Event-triggered actions.4th input record file suffix";
-                        desc.type = SettingsItemTypes.isListbox;
+                        desc.type = SettingsItemTypes.Enumeration;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3860,7 +3860,7 @@ namespace Peldatro.BDSeries
                         desc.enPath = "Event-triggered actions.4th input snap pre-record duration";
                         desc.minval = 1;
                         desc.maxval = 3;
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         desc = new SettingsItemDescription();
@@ -3871,7 +3871,7 @@ namespace Peldatro.BDSeries
                         desc.group = "Events.";
                         desc.ruPath = "Действия при событиях.Длительность съемки по 4му входу";
                         desc.enPath = "Event-triggered actions.4th input snap record duration";
-                        desc.type = SettingsItemTypes.isSpin;
+                        desc.type = SettingsItemTypes.Integer;
                         template.Add(desc);
 
                         if (CamModel == BD75_5) // BD_RVZ
@@ -3882,7 +3882,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.PTZ по 4му входу вкл/выкл";
                             desc.enPath = "Event-triggered actions.4th input PTZ on/off";
-                            desc.type = SettingsItemTypes.isCheck;
+                            desc.type = SettingsItemTypes.Checkbox;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3898,7 +3898,7 @@ namespace Peldatro.BDSeries
                             desc.group = "Events.";
                             desc.ruPath = "Действия при событиях.Действие PTZ по 4му входу";
                             desc.enPath = "Event-triggered actions.4th input PTZ action";
-                            desc.type = SettingsItemTypes.isListbox;
+                            desc.type = SettingsItemTypes.Enumeration;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3909,7 +3909,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.4th input PTZ line duration";
                             desc.minval = 0;
                             desc.maxval = 255;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
 
                             desc = new SettingsItemDescription();
@@ -3920,7 +3920,7 @@ namespace Peldatro.BDSeries
                             desc.enPath = "Event-triggered actions.4th input PTZ action duration";
                             desc.minval = 0;
                             desc.maxval = 127;
-                            desc.type = SettingsItemTypes.isSpin;
+                            desc.type = SettingsItemTypes.Integer;
                             template.Add(desc);
                         }
                     }
@@ -3938,7 +3938,7 @@ namespace Peldatro.BDSeries
                     desc.group = "Schedule.";
                     desc.ruPath = "Расписание.Расписание записи";
                     desc.enPath = "Schedule.Recording schedule";
-                    desc.type = SettingsItemTypes.isSchedule;
+                    desc.type = SettingsItemTypes.Schedule;
                     template.Add(desc);
                 }
 
@@ -3949,7 +3949,7 @@ namespace Peldatro.BDSeries
                 desc.group = "System.";
                 desc.ruPath = "Системные.Имя камеры";
                 desc.enPath = "Systeme.Camera name";
-                desc.type = SettingsItemTypes.isEditor;
+                desc.type = SettingsItemTypes.Str;
                 template.Add(desc);
 
                 #endregion

@@ -19,9 +19,7 @@ using Peldatro.MotionDetection;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.RTP;
 using log4net;
-using SDP;
 using VideoSource;
-using WebSourceView;
 
 namespace Peldatro.BDSeries
 {
@@ -71,7 +69,7 @@ namespace Peldatro.BDSeries
         public Camera(string camModel = null)
         {
             lockAlarmListener = new object();
-            NetworkSettings.CameraSeries = _type = (CamType)TypeCamera.BD;
+            NetworkSettings.CameraSeries = _type = CamType.BDSeries;
             isMotionDetectorSupport = true;
             if (!string.IsNullOrEmpty(camModel))
             {
@@ -82,7 +80,7 @@ namespace Peldatro.BDSeries
         }
 
         public Camera(SerializationInfo info, StreamingContext context)
-            : this(null)
+            : this((string)null)
         {
             foreach (FieldInfo fieldInfo in info.ObjectType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
@@ -92,7 +90,7 @@ namespace Peldatro.BDSeries
         }
 
         public Camera(DeviceInfo camInfo)
-            : this(null)
+            : this((string)null)
         {
             conString = new ConString { ip = camInfo.IPAddress, port = (ushort)camInfo.WebPort, channel = camInfo.Channel, login = camInfo.Login ?? "", password = camInfo.Password ?? "" };
             _macAddress = (byte[])camInfo.MacAddress.Clone();
@@ -113,7 +111,7 @@ namespace Peldatro.BDSeries
         }
 
         public Camera(ConString conString, uint channelNum, CameraNetworkSettings networkSettings)
-            : this(null)
+            : this((string)null)
         {
             this.conString = conString;
             _macAddress = networkSettings.MACAddress;

@@ -10,30 +10,16 @@ using System.Net;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Text;
-using AdvancedSourceView;
-using AudioDetection;
-using AudioVideoFormats;
+using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
-using Peldatro.Camera.Events;
 using Peldatro.Camera.Settings;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.Net.Util;
-using Peldatro.Net.Util.CIH;
 using Peldatro.SDP;
-using CameraStream;
-using Clock;
-using Configuration;
-using Log4NetExceptionHandler;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using MotionDetection;
-using NetworkDeviceInfo;
-using NVR;
+using Peldatro.MotionDetection;
 using Schedule;
-using Schedule.EntityFramework;
-using SchedulerClient;
-using TemplateRepository;
 using VideoSource;
-using WebSourceView;
+using Peldatro.WebSourceView;
 
 #endregion
 
@@ -595,7 +581,7 @@ namespace Peldatro.BDSeries
 					if (bodyLines.ContainsKey(key))
 					{
 						string enabled = (String)bodyLines[key];
-						var state = MotionDetectorState.AlwaysOff;
+						var state = MotionDetectorState.Off;
 						switch (enabled)
 
 						{
@@ -604,7 +590,7 @@ namespace Peldatro.BDSeries
 								state = MotionDetectorState.Scheduled;
 								break;
 							case cNo:
-								state = MotionDetectorState.AlwaysOff;
+								state = MotionDetectorState.Off;
 								break;
 						}
 						result.State = state;

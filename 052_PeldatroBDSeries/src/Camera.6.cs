@@ -441,7 +441,7 @@ namespace Peldatro.BDSeries
 				{
 					if (motionDetectorConfig.IsDetectorOn != null)
 					{
-						urlParametersList += string.Format("&Event.E{0}.Actions.A0.Enabled={1}", eventNumStr, motionDetectorConfig.IsDetectorOn.Value ? cYes : cNo);
+						urlParametersList += string.Format("&Event.E{0}.Actions.A0.Enabled={1}", eventNumStr, motionDetectorConfig.IsDetectorOn ? cYes : cNo);
 					}
 				}
 
@@ -597,7 +597,7 @@ namespace Peldatro.BDSeries
 				{
 					if (motionDetectorConfig.IsDetectorOn != null)
 					{
-						urlParametersList += string.Format("&Event.E{0}.Actions.A0.Enabled={1}", eventNumStr, motionDetectorConfig.IsDetectorOn.Value ? cYes : cNo);
+						urlParametersList += string.Format("&Event.E{0}.Actions.A0.Enabled={1}", eventNumStr, motionDetectorConfig.IsDetectorOn ? cYes : cNo);
 					}
 				}
 
@@ -774,7 +774,7 @@ namespace Peldatro.BDSeries
 							try
 							{
 								this.motionDetectorConfigListCache = GetMotionDetectorConfigList();
-								isMotionOn = this.motionDetectorConfigListCache.Any(m => m.IsDetectorOn.Value);
+								isMotionOn = this.motionDetectorConfigListCache.Any(m => m.IsDetectorOn);
 							}
 							catch (ThreadAbortException)
 							{

@@ -199,7 +199,7 @@ namespace Peldatro.BDSeries
                             }
                             try
                             {
-                                string body = HttpSource.SendRequestOverSocket("http://" + conString.HttpHost + req, _conString, false, NetworkTimeouts.GetRequestTimeoutByIP(conString.ip));
+                                string body = HttpSource.SendRequestOverSocket("http://" + conString.HttpHost + req, _conString, NetworkTimeouts, false);
                             }
                             catch (ThreadAbortException)
                             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Peldatro.NetworkDeviceInfo.DTO.HttpApi.JointUse;
 
 namespace Peldatro.BDSeries
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VideoSource;
+using Peldatro.AudioVideoFormats;
 
 namespace Peldatro.BDSeries
 {

@@ -15,6 +15,11 @@ namespace Peldatro.BDSeries
 	[Serializable]
 	public class DeviceConfigurationOptionsLoadException : DifferentPublishException
 	{
+		public DeviceConfigurationOptionsLoadException(VideoSource.ConString conString, Exception inner)
+			: base(String.Format(ErrorMessages.DeviceConfigurationOptionsLoadException, inner?.Message), inner)
+		{
+		}
+
 		/// <summary>
 		/// Initializes a new instance of the DeviceConfigurationOptionsLoadException class with a specified error message and serialized data.
 		/// </summary>

@@ -17,6 +17,10 @@ namespace Peldatro.BDSeries
             : base(ErrorMessages.ParseResolutionException, inner)
         { }
 
+        public ParseResolutionException(string representation, Exception inner)
+            : base(ErrorMessages.ParseResolutionException + " " + representation, inner)
+        { }
+
         /// <summary>
         /// Required for [Serializable] exceptions so they can be rebuilt when deserialized.
         /// </summary>

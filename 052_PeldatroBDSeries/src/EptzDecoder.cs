@@ -58,7 +58,7 @@ namespace Peldatro.BDSeries
 
         private void DecoderInitSwsScale()
         {
-            videoDecoder.InitSwsScale(Point.Empty, streamInfo.Resolution, streamInfo.Resolution.Width, streamInfo.Resolution.Height, videoDecoder.DstPixelFormat);
+            videoDecoder.InitSwsScale(Point.Empty, new Size(streamInfo.Resolution.Width, streamInfo.Resolution.Height), streamInfo.Resolution.Width, streamInfo.Resolution.Height, videoDecoder.DstPixelFormat);
 
             keyFrameRecived = false;
         }
@@ -272,7 +272,7 @@ namespace Peldatro.BDSeries
                         if (isGeneralStop || decodedFrame == null)
                             break;
                         // Пробуем декодировать кадр
-                        decodedFramePtr = videoDecoder.DecodeFrameToPtr(decodedFrame.Content, decodedFrame.Content.Length, decodedFrame.Type == FrameType.VideoI, ref decodedFrameSize);
+                        decodedFramePtr = videoDecoder.DecodeFrameToPtr(decodedFrame.Content, decodedFrame.Content.Length, decodedFrame.Type == FrameType.VideoI, out decodedFrameSize);
 
                         // Если получили изображение - отправляем в очередь на вывод
                         if (decodedFramePtr != IntPtr.Zero && !isGeneralStop)

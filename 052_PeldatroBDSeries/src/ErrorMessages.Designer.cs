@@ -385,5 +385,113 @@ namespace Peldatro.BDSeries {
                 return ResourceManager.GetString("UnknownEncodeAudioFormatException", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Не удалось автоматически выбрать аудиокодек {0} с битрейтом {1} для модели {2}.
+        /// </summary>
+        internal static string AutoSelectAudioCodecException {
+            get {
+                return ResourceManager.GetString("AutoSelectAudioCodecException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Не удалось создать широковещательный сокет поиска устройств на адресе {0}, порт {1}.
+        /// </summary>
+        internal static string BroadcasterCreateException {
+            get {
+                return ResourceManager.GetString("BroadcasterCreateException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка разбора данных {0}.
+        /// </summary>
+        internal static string DataParseException {
+            get {
+                return ResourceManager.GetString("DataParseException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка разбора разрешения видео.
+        /// </summary>
+        internal static string ParseResolutionException {
+            get {
+                return ResourceManager.GetString("ParseResolutionException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка заполнения сообщения поиска устройств.
+        /// </summary>
+        internal static string FiledFillMasegeException {
+            get {
+                return ResourceManager.GetString("FiledFillMasegeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка освобождения канала передачи звука на устройство {0}.
+        /// </summary>
+        internal static string TalkHandlerDisposeException {
+            get {
+                return ResourceManager.GetString("TalkHandlerDisposeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка канала передачи звука на устройство {0}.
+        /// </summary>
+        internal static string TalkHandlerException {
+            get {
+                return ResourceManager.GetString("TalkHandlerException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка инициализации канала передачи звука на устройство {0}.
+        /// </summary>
+        internal static string TalkHandlerInitException {
+            get {
+                return ResourceManager.GetString("TalkHandlerInitException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка обработки данных детектора движения {1} от устройства {0}.
+        /// </summary>
+        internal static string MotionDetectionProcessingException {
+            get {
+                return ResourceManager.GetString("MotionDetectionProcessingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка обработки данных датчика от устройства {0}.
+        /// </summary>
+        internal static string SensorDataProcessingException {
+            get {
+                return ResourceManager.GetString("SensorDataProcessingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка приёма сигналов тревоги от устройства {0}.
+        /// </summary>
+        internal static string CameraAlarmStateSignalReceivingException {
+            get {
+                return ResourceManager.GetString("CameraAlarmStateSignalReceivingException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на Ошибка оповещения об изменении состояния видеопотока устройства {0}.
+        /// </summary>
+        internal static string OnCameraStreamStateChangedException {
+            get {
+                return ResourceManager.GetString("OnCameraStreamStateChangedException", resourceCulture);
+            }
+        }
     }
 }

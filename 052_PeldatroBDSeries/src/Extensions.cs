@@ -1,3 +1,6 @@
+using System;
+using Peldatro.AudioVideoFormats;
+
 namespace Peldatro.BDSeries
 {
     public static class Extensions
@@ -43,6 +46,53 @@ namespace Peldatro.BDSeries
                     return false;
             }
             return true;
+        }
+
+        public static bool IsNull<T>(this T value) where T : class
+        {
+            return value == null;
+        }
+
+        public static bool IsNotNull<T>(this T value) where T : class
+        {
+            return value != null;
+        }
+
+        public static bool IsNotNullOrEmpty(this string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// Целая часть (округление вниз), например для интервала таймера в миллисекундах
+        /// </summary>
+        public static int Floor(this double value)
+        {
+            return (int)Math.Floor(value);
+        }
+
+        /// <summary>
+        /// Разрешение под именем, которым его называет устройство (param.cgi), для потоков H.264
+        /// </summary>
+        public static string GetResolutionString(this VideoResolution resolution)
+        {
+            return BDSeriesVideoResolutionFps.GetNameByResolutionFps(resolution);
+        }
+
+        /// <summary>
+        /// Разрешение под именем устройства для потока MJPEG, у которого имя не несёт частоты кадров
+        /// </summary>
+        public static string GetMJPEGrResolutionString(this VideoResolution resolution)
+        {
+            return BDSeriesVideoResolutionFps.GetNameByResolutionFps(resolution, true);
+        }
+
+        /// <summary>
+        /// Разрешение в виде ШиринаxВысота, как его записывает FFmpeg
+        /// </summary>
+        public static string GetFFmpegResolutionString(this VideoResolution resolution)
+        {
+            return resolution.Width + "x" + resolution.Height;
         }
     }
 }

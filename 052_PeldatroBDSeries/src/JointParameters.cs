@@ -97,7 +97,7 @@ namespace Peldatro.BDSeries
         /// <summary>
         /// Версия прошивки текущей камеры
         /// </summary>
-        public Camera.FirmwareVersion FirmwareVersion { get; set; }
+        public Peldatro.Camera.FirmwareVersion FirmwareVersion { get; set; }
 
         #endregion
     }

@@ -433,7 +433,7 @@ namespace Peldatro.BDSeries
 		{
 			if (_isFocusSupported)
 			{
-				string commandString = autofocusCommand(device.CamModel);
+				string commandString = this.autofocusCommand(device.CamModel);
 				PTZCommandDescription autofocusCommand = CreatePTZCommand(commandString, PTZCommandType.ZoomStartCommand);
 				lock (ptzCommands)
 				{

@@ -172,7 +172,7 @@ namespace Peldatro.BDSeries
                 0,
                 b89X3218WasherOptions.WiperOnDelay * 1000, // BrushDelay
                 0, //brushDuration
-                MACAddress.MacAddressToString(cam.MacAddress),
+                MACAddress.MacAddressToString(cam.MacAddress, "-"),
                 (int)cam.conString.channel);
         }
 

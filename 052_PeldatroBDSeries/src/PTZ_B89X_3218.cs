@@ -9,12 +9,12 @@ namespace Peldatro.BDSeries
         private const int PresetForBrushOn = 63;
 
 
-        public PTZ_B89X_3218(Camera.IAMCamera device, CameraResponse ptzParams, bool isBrushSupported = true, bool isLampSupported = false)
+        public PTZ_B89X_3218(Peldatro.Camera.IAMCamera device, CameraResponse ptzParams, bool isBrushSupported = true, bool isLampSupported = false)
             : base(device, ptzParams, isBrushSupported, isLampSupported)
         {
         }
 
-        public PTZ_B89X_3218(Camera.IAMCamera device, bool isPanSupported, bool isTiltSupported, bool isZoomSupported, bool isFocusSupported, bool isBrushSupported = false, bool isLampSupported = false)
+        public PTZ_B89X_3218(Peldatro.Camera.IAMCamera device, bool isPanSupported, bool isTiltSupported, bool isZoomSupported, bool isFocusSupported, bool isBrushSupported = false, bool isLampSupported = false)
             : base(device, isPanSupported, isTiltSupported, isZoomSupported, isFocusSupported, isBrushSupported, isLampSupported)
         {
         }

@@ -14,6 +14,7 @@ using Peldatro.WebSourceView;
 using VideoSource;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
+using HttpAuthentication = Peldatro.Net.HttpAuthentication;
 
 namespace Peldatro.BDSeries
 {
@@ -100,6 +101,18 @@ namespace Peldatro.BDSeries
 		internal static string Camera_GroupName {
 			get {
 				return ResourceManager.GetString("Camera_GroupName", resourceCulture);
+			}
+		}
+		
+		internal static string ImpossibleDisableAllProfiles {
+			get {
+				return ResourceManager.GetString("ImpossibleDisableAllProfiles", resourceCulture);
+			}
+		}
+		
+		internal static string MaxProfileCount {
+			get {
+				return ResourceManager.GetString("MaxProfileCount", resourceCulture);
 			}
 		}
 		
@@ -632,7 +645,7 @@ namespace Peldatro.BDSeries
 
 		protected virtual MotionString ParseMotionDetectionData(string value)
 		{
-			MotionString motion = new MotionString((int)conString.channel, -1, 0, AlarmState.Unknown);
+			MotionString motion = new MotionString((int)conString.channel, -1, 0, AlarmState.None);
 
 			Match motionMatch = MotionValueRegex.Match(value);
 			if (motionMatch.Length > 0)
@@ -648,9 +661,9 @@ namespace Peldatro.BDSeries
 				if (motionMatch.Groups[3].Length > 0)
 				{
 					if (motionMatch.Groups[3].Value == "1")
-						motion.State = AlarmState.Detected;
+						motion.State = AlarmState.Active;
 					else if (motionMatch.Groups[3].Value == "0")
-						motion.State = AlarmState.NotDetected;
+						motion.State = AlarmState.Inactive;
 				}
 			}
 
@@ -740,7 +753,7 @@ namespace Peldatro.BDSeries
 							if (motion.Detector >= 0 && motion.Detector < detectors.Length)
 							{
 								if (!detectors[motion.Detector])
-									motion.State = AlarmState.NotDetected;
+									motion.State = AlarmState.Inactive;
 								RaiseMotionAlarm(motion);
 							}
 
@@ -775,7 +788,7 @@ namespace Peldatro.BDSeries
 						string defaultValue = "undefined";
 						string ip = conString == null ? defaultValue : conString.ip;
 						string port = conString == null ? defaultValue : conString.port.ToString();
-						log.DebugFormat(Camera.LogMessages.Log_AlarmListenerReset, this.GetType().Name, ip, port);
+						log.DebugFormat(LogMessages.Log_AlarmListenerReset, this.GetType().Name, ip, port);
 					}
 				}
 			}

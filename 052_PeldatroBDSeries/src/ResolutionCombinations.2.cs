@@ -14,6 +14,7 @@ namespace Peldatro.BDSeries
     using Peldatro.Camera;
     using Peldatro.WebSourceView;
     using VideoSource;
+    using Peldatro.AudioVideoFormats;
 
     //Тут:
     //1. Кеширование разрешений (кеш - словарь по StreamType)

@@ -23,7 +23,7 @@ namespace Peldatro.BDSeries
                 }
                 catch (Exception ex)
                 {
-                    throw new Peldatro.AudioVideoFormats.ParseResolutionException(resNames[i], ex);
+                    throw new ParseResolutionException(resNames[i], ex);
                 }
             }
 

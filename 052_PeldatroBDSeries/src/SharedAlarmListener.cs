@@ -38,7 +38,7 @@ namespace Peldatro.BDSeries
 
 		private AlarmString ParseMotionDetectionData(byte[] bank, ref int sensitivityThreshold)
 		{
-			AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Motion, AlarmState.Unknown);
+			AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Motion, AlarmState.None);
 
 			try
 			{
@@ -60,10 +60,10 @@ namespace Peldatro.BDSeries
 				}
 
 				if (b < 101 && b > sensitivityThreshold)
-					alarmString.State = AlarmState.On;
+					alarmString.State = AlarmState.Active;
 
 				if (b <= sensitivityThreshold)
-					alarmString.State = AlarmState.Off;
+					alarmString.State = AlarmState.Inactive;
 			}
 			catch (ThreadAbortException) { }
 			catch (Exception ex)
@@ -76,7 +76,7 @@ namespace Peldatro.BDSeries
 
 		protected virtual AlarmString ParseSensorData(byte[] bank)
 		{
-			AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Sensor, AlarmState.Unknown);
+			AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Input, AlarmState.None);
 
 			try
 			{
@@ -87,10 +87,10 @@ namespace Peldatro.BDSeries
 				byte b = Convert.ToByte(((char)bank[0]).ToString() + (char)bank[1], 16);
 
 				if ((c & b) != 0)
-					alarmString.State = AlarmState.On;
+					alarmString.State = AlarmState.Active;
 
 				if ((b & c) == 0)
-					alarmString.State = AlarmState.Off;
+					alarmString.State = AlarmState.Inactive;
 			}
 			catch (ThreadAbortException) { }
 			catch (Exception ex)
@@ -231,7 +231,7 @@ namespace Peldatro.BDSeries
 			if (!isDetectionRaisedDict.ContainsKey(alarmString.Detector))
 				isDetectionRaisedDict[alarmString.Detector] = false;
 
-			if (alarmString.State == AlarmState.On && !isDetectionRaisedDict[alarmString.Detector])
+			if (alarmString.State == AlarmState.Active && !isDetectionRaisedDict[alarmString.Detector])
 			{
 				isDetectionRaisedDict[alarmString.Detector] = true;
 				isDetectionRaised = true;
@@ -239,7 +239,7 @@ namespace Peldatro.BDSeries
 				alarmStatus.StatusMotionAlarm = 1;
 				OnAlarmOn(alarmStatus);
 			}
-			else if (alarmString.State == AlarmState.Off && isDetectionRaisedDict[alarmString.Detector])
+			else if (alarmString.State == AlarmState.Inactive && isDetectionRaisedDict[alarmString.Detector])
 			{
 				isDetectionRaisedDict[alarmString.Detector] = false;
 				isDetectionRaised = isDetectionRaisedDict.Any(item => item.Value);
@@ -270,21 +270,21 @@ namespace Peldatro.BDSeries
 		}
 		protected virtual void RaiseSensorAlarm(AlarmString alarmString)
 		{
-			if (alarmString == null || alarmString.Type != AlarmType.Sensor)
+			if (alarmString == null || alarmString.Type != AlarmType.Input)
 				return;
 
 			AlarmStatusOutput alarmStatus = new AlarmStatusOutput();
 			alarmStatus.Date = DateTime.Now;
 			alarmStatus.DetectorId = (byte)alarmString.Detector;
 
-			if (alarmString.State == AlarmState.On && !isSensorRaised)
+			if (alarmString.State == AlarmState.Active && !isSensorRaised)
 			{
 				isSensorRaised = true;
 
 				alarmStatus.StatusSensorAlarm = 1;
 				OnAlarmOn(alarmStatus);
 			}
-			else if (alarmString.State == AlarmState.Off && isSensorRaised)
+			else if (alarmString.State == AlarmState.Inactive && isSensorRaised)
 			{
 				isSensorRaised = false;
 
@@ -380,7 +380,7 @@ namespace Peldatro.BDSeries
 
 									if (!foundSchedule)
 									{
-										AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Motion, AlarmState.Off);
+										AlarmString alarmString = new AlarmString((int)conString.channel, 0, AlarmType.Motion, AlarmState.Inactive);
 										RaiseMotionAlarm(alarmString);
 									}
 									sensInd = 0;

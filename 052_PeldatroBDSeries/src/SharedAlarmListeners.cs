@@ -31,7 +31,7 @@ namespace Peldatro.BDSeries
             Channel = 0;
             Detector = 0;
             Type = default(AlarmType);
-            State = AlarmState.Unknown;
+            State = AlarmState.None;
         }
 
         public AlarmString(int channel, int detector, AlarmType type, AlarmState state) : this()
@@ -52,11 +52,11 @@ namespace Peldatro.BDSeries
 
         public MotionString()
         {
-            Type = AlarmType.MotionDetection;
+            Type = AlarmType.Motion;
             Level = 0;
         }
 
-        public MotionString(int channel, int detector, int level, AlarmState state) : base(channel, detector, AlarmType.MotionDetection, state)
+        public MotionString(int channel, int detector, int level, AlarmState state) : base(channel, detector, AlarmType.Motion, state)
         {
             Level = level;
         }

@@ -1,4 +1,4 @@
-using PELDATRO.Net;
+using Peldatro.Net;
 
 namespace Peldatro.BDSeries
 {

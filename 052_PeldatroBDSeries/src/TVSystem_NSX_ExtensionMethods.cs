@@ -9,7 +9,7 @@ namespace Peldatro.BDSeries
             var res = Peldatro.AudioVideoFormats.TVSystem.PAL;
             // Only the text before the first underscore is parsed, case-sensitively, as a TVSystem
             // name.
-            var s = system_nsx.AsString().Split(new[] { '_' })[0];
+            var s = system_nsx.ToString().Split(new[] { '_' })[0];
             Enum.TryParse(s, false, out res);
             return res;
         }

@@ -49,7 +49,7 @@ namespace Peldatro.BDSeries
       }
 
 
-      private MotionDetectorState state = MotionDetectorState.Enabled;
+      private MotionDetectorState state = MotionDetectorState.On;
 
       public ThresholdDefinition(){}
 

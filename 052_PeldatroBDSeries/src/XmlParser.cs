@@ -45,7 +45,7 @@ namespace Peldatro.BDSeries
         {
           doc = null;
 
-          string path = AppDomain.CurrentDomain.BaseDirectory + @"xml\" + firmwareVersion.Suffix + ".xml";
+          string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"xml\" + firmwareVersion.Suffix + ".xml");
           if (File.Exists(path))
           {
             try
@@ -134,7 +134,7 @@ namespace Peldatro.BDSeries
         {
           commonDoc = new XmlDocument();
 
-          string path = AppDomain.CurrentDomain.BaseDirectory + @"xml\modelInfo.xml";
+          string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"xml\modelInfo.xml");
           if (File.Exists(path) && commonDoc.ChildNodes.Count == 0)
           {
             try

@@ -10,6 +10,7 @@ using VisualComponents;
 using OEMResources;
 using Peldatro.AudioFilter;
 using System.Runtime.ExceptionServices;
+using Peldatro.BSeries.SDK.Definitions;
 
 
 namespace Peldatro.Camera
@@ -49,18 +50,18 @@ namespace Peldatro.Camera
         public VolumeMeter VMeter;
 
         /// <summary>
-        /// This forwards to ProgramSensorDelay, so reading or writing either one gives the same
+        /// This forwards to ProgramInputDetectionDelay, so reading or writing either one gives the same
         /// value.
         /// </summary>
         public virtual int SensorDelay
         {
             get
             {
-                return ProgramSensorDelay;
+                return ProgramInputDetectionDelay;
             }
             set
             {
-                ProgramSensorDelay = value;
+                ProgramInputDetectionDelay = (ushort)value;
             }
         }
 

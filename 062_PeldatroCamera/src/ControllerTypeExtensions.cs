@@ -12,13 +12,20 @@ namespace Peldatro.Camera
                 case ControllerType.OneChannel:
                 case ControllerType.OneChannelEmbedded:
                 case ControllerType.NCS102:
+                case ControllerType.SinglePin_EM:
+                case ControllerType.OneNoOneNc:
                     return 1;
                 case ControllerType.TwoChannelEmbedded:
+                case ControllerType.LPC:
                     return 2;
                 case ControllerType.ThreeChannel:
                 case ControllerType.ThreeChannelNC311P:
                 case ControllerType.ThreeChannelNC315P:
                 case ControllerType.ThreeChannelEmbedded:
+                case ControllerType.SnrCnrNprF:
+                case ControllerType.WithInputPinsW:
+                case ControllerType.WithInputPinsN:
+                case ControllerType.WithInputPinsNwiegand:
                     return 3;
             }
             return 0;

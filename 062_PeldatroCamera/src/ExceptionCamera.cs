@@ -81,7 +81,7 @@ namespace Peldatro.Camera
     [Serializable]
     public class UnexpectedDeviceResponse : BaseApplicationException
     {
-        public UnexpectedDeviceResponse(VideoSource.ConString conString, HttpStatusCode statusCode, string responseContent, Exception inner)
+        public UnexpectedDeviceResponse(VideoSource.ConString conString, HttpStatusCode statusCode, string responseContent, Exception inner = null)
             : base(string.Format(ErrorMessages.UnexpectedDeviceResponse,
                 conString != null ? string.Format("{0} ({1})", conString.ip, conString.port) : "---", statusCode, responseContent),
                 inner)

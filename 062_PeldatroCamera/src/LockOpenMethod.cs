@@ -28,6 +28,14 @@ namespace Peldatro.Camera
 		/// <summary>
 		/// SIP
 		/// </summary>
-		Sip
+		Sip,
+		/// <summary>
+		/// Код по Bluetooth
+		/// </summary>
+		BluetoothCode,
+		/// <summary>
+		/// QR-код
+		/// </summary>
+		QRCode
 	}
 }

@@ -25,6 +25,18 @@ namespace Peldatro.Camera
         /// </summary>
         QR = 0x04,
         /// <summary>
+        /// Мобильное приложение
+        /// </summary>
+        MobileApp = 0x08,
+        /// <summary>
+        /// Удостоверение личности считано
+        /// </summary>
+        IdCaptured = 0x10,
+        /// <summary>
+        /// Удостоверение личности проверено
+        /// </summary>
+        IdVerified = 0x20,
+        /// <summary>
         /// Маска
         /// </summary>	
         Mask = 0x100,

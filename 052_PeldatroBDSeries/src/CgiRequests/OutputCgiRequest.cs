@@ -28,7 +28,7 @@ namespace Peldatro.BDSeries.CgiRequests
             try
             {
                 Uri request = new Uri(requestStr);
-                var result = await HttpSource.GetResponseAsync(request, conString, networkTimeouts, token: token).ConfigureAwait(false);
+                var result = await HttpSource.GetResponseAsync(request, conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
 
                 if (result.ResponseCode != HttpStatusCode.OK)
                     throw new HttpResponseException(conString, request.ToString());
@@ -84,7 +84,7 @@ namespace Peldatro.BDSeries.CgiRequests
 
             try
             {
-                var result = HttpSource.GetCameraResponse(requestStr, conString, networkTimeouts, token: token, isByForce: true);
+                var result = HttpSource.GetCameraResponse(requestStr, conString, networkTimeouts, cancelToken: token, isByForce: true);
 
                 if (result.ResponseCode != HttpStatusCode.OK)
                     throw new HttpResponseException(conString, requestStr);
@@ -136,7 +136,7 @@ namespace Peldatro.BDSeries.CgiRequests
             try
             {
                 Uri request = new Uri($"http://{conString.HttpHost}/cgi-bin/io/output.cgi?action=1:{(close ? @"\" : "/")}");
-                var result = await HttpSource.GetResponseAsync(request, conString, networkTimeouts, token: token).ConfigureAwait(false);
+                var result = await HttpSource.GetResponseAsync(request, conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
                 if (result.ResponseCode != HttpStatusCode.OK)
                     throw new HttpResponseException(conString, request.ToString());
             }
@@ -155,7 +155,7 @@ namespace Peldatro.BDSeries.CgiRequests
             try
             {
                 string request = $"http://{conString.HttpHost}/cgi-bin/io/output.cgi?action=1:{(close ? @"\" : "/")}";
-                var result = HttpSource.GetCameraResponse(request, conString, networkTimeouts, token: token, isByForce: true);
+                var result = HttpSource.GetCameraResponse(request, conString, networkTimeouts, cancelToken: token, isByForce: true);
                 if (result.ResponseCode != HttpStatusCode.OK)
                     throw new HttpResponseException(conString, request.ToString());
             }

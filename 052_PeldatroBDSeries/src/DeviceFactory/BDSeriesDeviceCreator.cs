@@ -34,7 +34,7 @@ namespace Peldatro.BDSeries.DeviceFactory
                                                             "&group=Network.HostName" +
                                                             "&group=Properties.Firmware",
                                                             conString,
-                                                            networkTimeouts, token: token, isByForce: true);
+                                                            networkTimeouts, cancelToken: token, isByForce: true);
 
                 sysOptions = ParseResponse(response);
             }
@@ -55,7 +55,7 @@ namespace Peldatro.BDSeries.DeviceFactory
                         new Uri($"http://{conString.HttpHost}/cgi-bin/admin/param.cgi?action=list" +
                             $"&group=Network.HostName" +
                             $"&group=Properties.Firmware"),
-                        conString, networkTimeouts, token: token).ConfigureAwait(false);
+                        conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
 
                 sysOptions = ParseResponse(response);
             }

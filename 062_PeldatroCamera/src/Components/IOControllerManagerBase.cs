@@ -40,6 +40,14 @@ namespace Peldatro.Camera.Components
         protected abstract void ChangeTriggerState(bool status = true, int outputIndex = 0, int controllerIndex = 0, CancellationToken token = default);
 
         /// <summary>
+        /// Номер выходного контакта, который замыкается, когда номер не указан (-1)
+        /// </summary>
+        protected virtual int GetDefaultOutputContactNumber(ControllerType type)
+        {
+            return 0;
+        }
+
+        /// <summary>
         /// Замыкает (размыкает) контакт; при заданной длительности по её истечении возвращает его в прежнее состояние
         /// </summary>
         public virtual async Task TriggerOutputAsync(bool status = true, int outputIndex = 0, int controllerIndex = 0,

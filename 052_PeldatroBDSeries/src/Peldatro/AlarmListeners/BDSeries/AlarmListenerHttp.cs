@@ -15,7 +15,7 @@ using ExceptionManagement = Microsoft.ApplicationBlocks.ExceptionManagement;
 namespace Peldatro.AlarmListeners.BDSeries
 {
     [AlarmListenerConnectionStatusChangedSupported]
-    [AlarmListenerRawDataReceivedSupported(AlarmType.MotionDetector)]
+    [AlarmListenerRawDataReceivedSupported(AlarmType.Motion)]
     public class AlarmListenerHttp : BaseAlarmListener
     {
         private static readonly Regex motionRegex = new Regex("^Motion(?<index>\\d+)?(:Level=(?<level>\\d+);Triggered=(?<triggered>\\d+))?", RegexOptions.ExplicitCapture);
@@ -71,7 +71,7 @@ namespace Peldatro.AlarmListeners.BDSeries
             if (!UpdateConnectionStatus(sender, e))
                 return;
 
-            if (e.Status == InnerRequestStatus.Exception)
+            if (e.Status == InnerRequestStatus.Completed)
                 ClearAlarmStatuses();
         }
 
@@ -103,9 +103,9 @@ namespace Peldatro.AlarmListeners.BDSeries
                         isAlarm = false;
                     }
 
-                    events[AlarmType.MotionDetector] = new List<EventArgs> { new AlarmStatusChangedArgs(AlarmType.MotionDetector, isAlarm, index) };
+                    events[AlarmType.Motion] = new List<EventArgs> { new AlarmStatusChangedArgs(AlarmType.Motion, isAlarm, index) };
                     if (match.Groups["level"].Success)
-                        events[AlarmType.MotionDetector].Add(new MotionDetectorDataReceivedEventArgs(GetNextPacketNumber(), index, level));
+                        events[AlarmType.Motion].Add(new MotionDetectorDataReceivedEventArgs(GetNextPacketNumber(), index, level));
                 }
                 else if ((match = inputRegex.Match(reply)).Success)
                 {
@@ -151,7 +151,7 @@ namespace Peldatro.AlarmListeners.BDSeries
 
             try
             {
-                if (!alarmType.In(AlarmType.MotionDetector, AlarmType.Input))
+                if (!alarmType.In(AlarmType.Motion, AlarmType.Input))
                     throw new ArgumentInvalidException(nameof(alarmType));
                 this.alarmType = alarmType;
 
@@ -164,7 +164,7 @@ namespace Peldatro.AlarmListeners.BDSeries
                 var url = $"http://{conString.HttpHost}/cgi-bin/admin/eventdata.cgi?action=monitor&group={string.Join(",", Enumerable.Range(0, motionDetectorCount).Select(x => "Motion" + (x == 0 ? "" : x.ToString())))},IO,&MotionParam=Triggered,Level";
                 var requestParams = new HttpDeviceRequestParams(true, true, null, null, true, true, conString.login, conString.password,
                         TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)), TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                        "GET", null, null, requestDataResponsesOrTimeoutOrErrorCheck: null, GetRequestDescription(new Uri(url)));
+                        "GET", null, null, getRestartMinInterval: null, GetRequestDescription(new Uri(url)));
                 request = HttpDeviceRequest.GetShared(new Uri(url), requestParams);
 
                 request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;

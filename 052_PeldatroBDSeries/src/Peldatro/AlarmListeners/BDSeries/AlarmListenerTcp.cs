@@ -15,7 +15,7 @@ using ExceptionManagement = Microsoft.ApplicationBlocks.ExceptionManagement;
 namespace Peldatro.AlarmListeners.BDSeries
 {
     [AlarmListenerConnectionStatusChangedSupported]
-    [AlarmListenerRawDataReceivedSupported(AlarmType.MotionDetector)]
+    [AlarmListenerRawDataReceivedSupported(AlarmType.Motion)]
     public class AlarmListenerTcp : BaseAlarmListener
     {
         private readonly TextTcpDeviceRequest request;
@@ -69,7 +69,7 @@ namespace Peldatro.AlarmListeners.BDSeries
             if (!UpdateConnectionStatus(sender, e))
                 return;
 
-            if (e.Status == InnerRequestStatus.Exception)
+            if (e.Status == InnerRequestStatus.Completed)
                 ClearAlarmStatuses();
         }
 
@@ -107,9 +107,9 @@ namespace Peldatro.AlarmListeners.BDSeries
                             isAlarm = false;
                         }
 
-                        events[AlarmType.MotionDetector] = new List<EventArgs> { new AlarmStatusChangedArgs(AlarmType.MotionDetector, isAlarm, 0) };
+                        events[AlarmType.Motion] = new List<EventArgs> { new AlarmStatusChangedArgs(AlarmType.Motion, isAlarm, 0) };
                         if (isReliable)
-                            events[AlarmType.MotionDetector].Add(new MotionDetectorDataReceivedEventArgs(GetNextPacketNumber(), 0, intensity));
+                            events[AlarmType.Motion].Add(new MotionDetectorDataReceivedEventArgs(GetNextPacketNumber(), 0, intensity));
                     }
                 }
                 else if (reply.EndsWith("#"))
@@ -154,7 +154,7 @@ namespace Peldatro.AlarmListeners.BDSeries
 
             try
             {
-                if (!alarmType.In(AlarmType.MotionDetector, AlarmType.Input))
+                if (!alarmType.In(AlarmType.Motion, AlarmType.Input))
                     throw new ArgumentInvalidException(nameof(alarmType));
                 this.alarmType = alarmType;
 
@@ -163,8 +163,8 @@ namespace Peldatro.AlarmListeners.BDSeries
 
                 var endpoint = new IPEndPoint(IPAddress.Parse(conString.ip), port);
                 var requestParams = new TextTcpDeviceRequestParams(true, true, null, null, TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                        TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)), requestDataResponsesOrTimeoutOrErrorCheck: null, GetRequestDescription(endpoint),
-                        frameTags: new List<string> { "#", "$", "%" }, frameTagsAreNeededForReply: true);
+                        TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)), getRestartMinInterval: null, GetRequestDescription(endpoint),
+                        lineSeparators: new List<string> { "#", "$", "%" }, returnSeparators: true);
                 request = TextTcpDeviceRequest.GetShared(endpoint, requestParams);
 
                 request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;

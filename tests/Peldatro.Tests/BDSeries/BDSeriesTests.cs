@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BDSeries;
+using Peldatro.Camera;
+using Peldatro.CameraStream;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.BDSeries
+{
+    /// <summary>A BD camera on 127.0.0.1: param.cgi?action=list answers root.X.Y=value lines, action=options the ranges.</summary>
+    internal sealed class BDDevice : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        public readonly Dictionary<string, string> Params = new Dictionary<string, string>();
+        public readonly Dictionary<string, string> Options = new Dictionary<string, string>();
+        public readonly List<string> Requests = new List<string>();
+
+        public BDDevice(string brandUrl = "www.peldatro.ru")
+        {
+            listener.Start();
+            Params["root.Brand.WebURL"] = brandUrl;
+            Params["root.Brand.ProdShortName"] = "BD4780";
+            Params["root.Properties.Firmware.Version"] = "bw20211220NX";
+            Params["root.Network.HostName"] = "gate-cam";
+            Params["root.Network.eth0.MACAddress"] = "00:1A:2B:3C:4D:5E";
+            Params["root.Network.eth0.IPAddress"] = "127.0.0.1";
+            Params["root.Network.eth0.SubnetMask"] = "255.0.0.0";
+            Params["root.Network.RTSP.Port"] = "8554";
+            Params["root.Audio.DuplexMode"] = "full";
+            Params["root.Properties.Image.Format"] = "h264,mjpeg";
+            Params["root.ImageSource.I0.Video.DetectedType"] = "pal";
+            Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "1920x1080";
+            Params["root.Image.I0.Appearance.Stream.S0.Enabled"] = "yes";
+            Params["root.Image.I0.Appearance.Stream.S0.EncodeType"] = "h264";
+            Params["root.Image.I0.Appearance.Stream.S0.Framerate"] = "25";
+            Params["root.Image.I0.Appearance.Stream.S0.Bitrate"] = "4096";
+            Params["root.Image.I0.Appearance.Stream.S0.Qfactor"] = "50";
+            Params["root.Image.I0.Appearance.Stream.S0.VideoKeyFrameInterval"] = "32";
+            Params["root.Image.I0.Appearance.Stream.S0.RateControl.Mode"] = "vbr";
+            Params["root.Image.I0.Appearance.Stream.S1.Resolution"] = "640x360";
+            Params["root.Image.I0.Appearance.Stream.S1.Enabled"] = "no";
+            Params["root.Image.I0.Appearance.Stream.S1.EncodeType"] = "mjpeg";
+            Params["root.Image.I0.Appearance.Stream.S1.Framerate"] = "10";
+            Params["root.Image.I0.Appearance.Stream.S1.Bitrate"] = "1024";
+            Params["root.Image.I0.Appearance.Stream.S1.Qfactor"] = "70";
+            Params["root.Image.I0.Appearance.Stream.S1.VideoKeyFrameInterval"] = "16";
+            Params["root.Image.I0.Appearance.Stream.S1.RateControl.Mode"] = "cbr";
+            foreach (var s in new[] { "S0", "S1" })
+            {
+                Options["root.Image.I0.Appearance.Stream." + s + ".Bitrate"] = "64-8192";
+                Options["root.Image.I0.Appearance.Stream." + s + ".Framerate"] = "1-25";
+                Options["root.Image.I0.Appearance.Stream." + s + ".VideoKeyFrameInterval"] = "1-128";
+            }
+            Task.Run(() =>
+            {
+                try { for (;;) { TcpClient client = listener.AcceptTcpClient(); Task.Run(() => Serve(client)); } }
+                catch (Exception) { }   // listener stopped
+            });
+        }
+
+        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        public ConString ConString() => new ConString { ip = "127.0.0.1", port = (ushort)Port, login = "admin", password = "admin" };
+
+        public void Dispose() => listener.Stop();
+
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            {
+                try
+                {
+                    var stream = client.GetStream();
+                    var head = new StringBuilder();
+                    var buffer = new byte[8192];
+                    while (!head.ToString().Contains("\r\n\r\n"))
+                    {
+                        int n = stream.Read(buffer, 0, buffer.Length);
+                        if (n == 0) return;   // an accessibility probe that only connects
+                        head.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                    }
+                    string path = head.ToString().Split(' ')[1];
+                    lock (Requests) Requests.Add(path);
+                    string body = "";
+                    if (path.Contains("param.cgi?action=options"))
+                        body = string.Join("\r\n", Options.Select(p => p.Key + "=" + p.Value)) + "\r\n";
+                    else if (path.Contains("param.cgi?action=list"))
+                        body = string.Join("\r\n", Params.Select(p => p.Key + "=" + p.Value)) + "\r\n";
+                    string reply = "HTTP/1.0 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + Encoding.ASCII.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body;
+                    byte[] bytes = Encoding.ASCII.GetBytes(reply);
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+                catch (Exception) { }
+            }
+        }
+    }
+
+    public class BDSeriesTests
+    {
+        // the prefix of every BD search datagram, taken from the finder's request as is
+        private static readonly byte[] Header = { 0xBB, 0x86, 0x91, 0x9E, 0xBC, 0x90, 0x93, 0x90, 0x8D, 0xD3 };
+
+        private static int FreeUdpPort()
+        {
+            using (var u = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0))) return ((IPEndPoint)u.Client.LocalEndPoint).Port;
+        }
+
+        private static byte[] Reply(string csv)
+        {
+            byte[] body = Encoding.ASCII.GetBytes(csv).Select(b => (byte)(b ^ 0xFF)).ToArray();
+            return Encoding.ASCII.GetBytes(Convert.ToBase64String(Header.Concat(body).ToArray()));
+        }
+
+        [Fact]
+        public void SearchReplyFromCameraBecomesCameraInfo()
+        {
+            int sendPort = FreeUdpPort(), receivePort = FreeUdpPort();
+            string oldAddress = BDSeriesConstant.broadCastAddress;
+            int oldSend = BDSeriesConstant.sendPort, oldReceive = BDSeriesConstant.receivePort;
+            BDSeriesConstant.broadCastAddress = "127.0.0.1";
+            BDSeriesConstant.sendPort = sendPort;
+            BDSeriesConstant.receivePort = receivePort;
+            byte[] request = null;
+            using (var camera = new UdpClient(new IPEndPoint(IPAddress.Loopback, sendPort)))
+            {
+                var answer = Task.Run(() =>
+                {
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    request = camera.Receive(ref from);
+                    byte[] reply = Reply("01,BD4780,IPCAM,gate-cam,127.0.0.1,8080,255.0.0.0,127.0.0.254,127.0.0.53,00:1A:2B:3C:4D:5E,0,x;bw20211220NX,1,");
+                    camera.Send(reply, reply.Length, new IPEndPoint(IPAddress.Loopback, receivePort));
+                });
+                try
+                {
+                    var finder = new CameraFinder { HostAddress = new[] { IPAddress.Loopback } };
+                    List<CameraInfo> found = finder.SyncFind(1500);
+
+                    Assert.True(answer.Wait(2000));
+                    byte[] decoded = Convert.FromBase64String(Encoding.ASCII.GetString(request));
+                    Assert.Equal(Header, decoded.Take(Header.Length).ToArray());
+                    Assert.Equal("00,????", Encoding.ASCII.GetString(decoded.Skip(Header.Length).Take(7).Select(b => (byte)(b ^ 0xFF)).ToArray()));
+
+                    CameraInfo info = Assert.Single(found);
+                    Assert.Equal("BD4780", info.ModelName);
+                    Assert.Equal("gate-cam", info.UniqueDeviceName);
+                    Assert.Equal("127.0.0.1", info.IPAddress);
+                    Assert.Equal(8080, info.Port);
+                    Assert.Equal("255.0.0.0", info.Netmask);
+                    Assert.Equal("00:1A:2B:3C:4D:5E", info.MACAddress);
+                }
+                finally
+                {
+                    BDSeriesConstant.broadCastAddress = oldAddress;
+                    BDSeriesConstant.sendPort = oldSend;
+                    BDSeriesConstant.receivePort = oldReceive;
+                }
+            }
+        }
+
+        [Fact]
+        public void ConnectParsesParamListIntoSettingsAndProfiles()
+        {
+            using (var device = new BDDevice())
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.Equal(ConStatus.Connected, cam.status);
+                    Assert.Equal("BD4780", cam.CamModel);
+                    Assert.Equal("NX", cam.FirmwareVersion.Suffix);
+                    Assert.Equal("gate-cam", cam.DeviceName);
+                    Assert.Equal(new byte[] { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E }, cam.MacAddress);
+                    Assert.Equal(8554, cam.NetworkSettings.Port);
+
+                    var main = (BDProfileInfo)cam.Profiles[0];
+                    Assert.True(main.IsEnable);
+                    Assert.Equal(StreamFormat.H264, main.VideoFormat);
+                    Assert.Equal("h264", main.Uri);
+                    Assert.Equal(1920, main.Resolution.Width);
+                    Assert.Equal(1080, main.Resolution.Height);
+                    Assert.Equal(25f, main.FrameRate);
+                    Assert.Equal(4096, main.Bitrate);
+                    Assert.Equal(64, main.MinBitrate);
+                    Assert.Equal(8192, main.MaxBitrate);
+                    Assert.Equal(32, main.VideoKeyFrameInterval);
+                    Assert.Equal(25, main.MaxFramerate);
+
+                    var second = (BDProfileInfo)cam.Profiles[1];
+                    Assert.False(second.IsEnable);
+                    Assert.Equal(StreamFormat.MJPEG, second.VideoFormat);
+                    Assert.Equal("mjpeg_2", second.Uri);
+                    Assert.Equal(640, second.Resolution.Width);
+                    Assert.Equal(70, second.MjpegQFactor);
+
+                    lock (device.Requests)
+                    {
+                        Assert.Contains(device.Requests, r => r.StartsWith("/cgi-bin/admin/param.cgi?action=list&group=AudioSource.A0"));
+                        Assert.Contains(device.Requests, r => r.StartsWith("/cgi-bin/admin/param.cgi?action=options"));
+                    }
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
+        [Fact]
+        public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
+        {
+            using (var device = new BDDevice())
+            {
+                // 2592x1944 takes 19683 units a frame of the 405000 a PAL encoder of these firmwares has: 20 frames/s
+                device.Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "2592x1944";
+                device.Params["root.Image.I0.Appearance.Stream.S0.Framerate"] = "20";
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var main = (BDProfileInfo)cam.Profiles[0];
+                    Assert.Equal(2592, main.Resolution.Width);
+                    Assert.Equal(20, main.MaxFramerate);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
+        /// <summary>A 640x360 ceiling fisheye picture (circle of 360 px, equidistant: 90 px per 45 degrees off the
+        /// axis): green at the centre, red 45 degrees off the axis towards pan 0 (+x), blue elsewhere; as JPEG.</summary>
+        private static byte[] FisheyeJpeg()
+        {
+            using (var bmp = new System.Drawing.Bitmap(640, 360))
+            {
+                for (int y = 0; y < 360; y++)
+                    for (int x = 0; x < 640; x++)
+                    {
+                        double toCentre = Math.Sqrt((x - 320) * (x - 320) + (y - 180) * (y - 180));
+                        double toRed = Math.Sqrt((x - 410) * (x - 410) + (y - 180) * (y - 180));
+                        bmp.SetPixel(x, y, toCentre < 40 ? System.Drawing.Color.Lime : toRed < 30 ? System.Drawing.Color.Red : System.Drawing.Color.Blue);
+                    }
+                using (var ms = new System.IO.MemoryStream())
+                {
+                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    return ms.ToArray();
+                }
+            }
+        }
+
+        [Fact]
+        public void EptzDewarperTurnsFisheyeFrameIntoTheViewPanAndTiltPointAt()
+        {
+            using (var device = new BDDevice())
+            {
+                device.Params["root.Brand.ProdShortName"] = "BD3670FL";
+                device.Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "640x360";
+                device.Params["root.Image.I0.Appearance.Stream.S0.EncodeType"] = "mjpeg";
+                device.Params["root.Fisheye.F0.Location"] = "ceiling";
+                device.Params["root.Fisheye.F0.Projection"] = "equidistant";
+                device.Params["root.Fisheye.F0.View.V0.Diameter"] = "360";
+                var cam = new Peldatro.BDSeries.Camera("BD3670FL") { conString = device.ConString() };
+                EptzDewarper dewarper = cam.EPTZDewarper;
+                Assert.NotNull(dewarper);
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.True(dewarper.IsInitialized);
+
+                    var centre = new byte[4];
+                    var width = 0;
+                    var ready = new AutoResetEvent(false);
+                    dewarper.FrameReady += frame =>
+                    {
+                        var core = (Peldatro.Player.CoreFrame)frame;
+                        width = core.FrameResolution.Width;
+                        int offset = (core.FrameResolution.Height / 2 * width + width / 2) * 4;
+                        Marshal.Copy(core.ContentPtr + offset, centre, 0, 4);
+                        ready.Set();
+                    };
+                    dewarper.InitializeObject(cam.conString, cam.StreamInfo);
+                    dewarper.EPTZOn = true;
+                    byte[] jpeg = FisheyeJpeg();
+                    Func<byte[]> dewarp = () =>
+                    {
+                        for (int i = 0; i < 20; i++)
+                        {
+                            dewarper.AddFrameToDecodeQueue(new StreamFrame(jpeg, jpeg.Length, FrameType.VideoI, DateTime.Now) { VideoFormat = StreamFormat.MJPEG });
+                            if (ready.WaitOne(500))
+                                return (byte[])centre.Clone();
+                        }
+                        throw new TimeoutException("no dewarped frame");
+                    };
+
+                    // pan 0, tilt 0: straight along the axis, the centre of the circle (BGRA)
+                    byte[] home = dewarp();
+                    Assert.Equal(640, width);
+                    Assert.True(home[1] > 200 && home[0] < 60 && home[2] < 60, "green expected: " + string.Join(",", home));
+
+                    // tilt 45 towards pan 0: the red spot 90 px right of the centre
+                    dewarper.Tilt = 45;
+                    ready.Reset();
+                    byte[] tilted = dewarp();
+                    Assert.True(tilted[2] > 200 && tilted[0] < 60 && tilted[1] < 60, "red expected: " + string.Join(",", tilted));
+
+                    // pan 180: the other side of the circle is blue
+                    dewarper.Pan = 180;
+                    ready.Reset();
+                    byte[] opposite = dewarp();
+                    Assert.True(opposite[0] > 200 && opposite[1] < 60 && opposite[2] < 60, "blue expected: " + string.Join(",", opposite));
+                }
+                finally
+                {
+                    dewarper.ClearEPTZFields();
+                    cam.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void ConnectRefusesForeignBrand()
+        {
+            using (var device = new BDDevice("www.example.org"))
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                var ex = Assert.ThrowsAny<Exception>(() => cam.Connect(cam.conString));
+                Assert.IsType<UnknownManufacturerException>(ex.InnerException);
+                Assert.NotEqual(ConStatus.Connected, cam.status);
+            }
+        }
+    }
+}
