@@ -2,7 +2,6 @@ using Peldatro.BSeries.API;
 using Peldatro.Camera;
 using Peldatro.Camera.Helpers;
 using Peldatro.Camera.Settings;
-using Peldatro.Camera.Settings.Equalizer;
 
 using System;
 using System.Threading;

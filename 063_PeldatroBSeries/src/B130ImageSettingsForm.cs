@@ -138,7 +138,7 @@ namespace Peldatro.BSeries
       {
         if (ValuesChanged)
         {
-          if (!OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.Image))
+          if (!OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions))
           {
             waitingImageSettings = currentImageSettings;
           }
@@ -206,7 +206,7 @@ namespace Peldatro.BSeries
       {
         if (ValuesChanged)
         {
-          if (OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.Image, null, SaveSettingsFinish))
+          if (OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, SaveSettingsFinish))
           {
             ValuesChanged = false;
           }
@@ -226,7 +226,7 @@ namespace Peldatro.BSeries
     {
       if (waitingImageSettings != null)
       {
-        OnSaveSettingsNeeded(waitingImageSettings, SettingsCategory.Image);
+        OnSaveSettingsNeeded(waitingImageSettings, SettingsCategory.ImageOptions);
       }
     }
 
@@ -292,7 +292,7 @@ namespace Peldatro.BSeries
                 initImageSettings.Saturation != currentImageSettings.Saturation ||
                 initImageSettings.WDRFlag != currentImageSettings.WDRFlag)
             {
-              if (!OnSaveSettingsNeeded(initImageSettings, SettingsCategory.Image))
+              if (!OnSaveSettingsNeeded(initImageSettings, SettingsCategory.ImageOptions))
               {
                 waitingImageSettings = initImageSettings;
               }

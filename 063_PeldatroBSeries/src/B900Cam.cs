@@ -14,7 +14,6 @@ using System.Net.Sockets;
 using System.Net;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Peldatro.Core.Exceptions;
 using Peldatro.Camera;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.WebSourceView;
@@ -30,7 +29,6 @@ using Peldatro.CameraStream;
 using Peldatro.Player;
 using Peldatro.Net;
 using Peldatro.BSeries.API;
-using Peldatro.Dispose.Exceptions;
 
 namespace Peldatro.BSeries
 {
@@ -1837,7 +1835,7 @@ namespace Peldatro.BSeries
 
 		private bool IsUserSecurityLevelViewer(ConString conString)
 		{
-			return BSeriesBaseCamera.TryGetUserSecurityLevel(conString) == UserSecurityLevelType.AllRights;
+			return BSeriesBaseCamera.TryGetUserSecurityLevel(conString) == UserSecurityLevelType.Administrator;
 		}
 
 		#endregion /Функции для работы с камерами серии B900
@@ -1854,7 +1852,7 @@ namespace Peldatro.BSeries
 			return device.StopAudio();
 		}
 
-		public int StartOutAudio(TalkHandler.IFrameProviderFactory frameProviderFactory = null)
+		public int StartOutAudio(Camera.TalkHandler.IFrameProviderFactory frameProviderFactory = null)
 		{
 			return device.StartOutAudio(frameProviderFactory);
 		}
@@ -1864,7 +1862,7 @@ namespace Peldatro.BSeries
 			return device.StopOutAudio();
 		}
 
-		public TalkHandler.ITalkHandler GetTalkHandler()
+		public Camera.TalkHandler.ITalkHandler GetTalkHandler()
 		{
 			return device.GetTalkHandler();
 		}

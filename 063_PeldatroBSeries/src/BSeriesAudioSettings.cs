@@ -112,7 +112,7 @@ namespace Peldatro.BSeries
                 }
 
                 var defaultValue = audioOptionsStandart.AudioBitrateDefault.ToString();
-                this.bitrate = new UpdatedRangeStringOption(values, defaultValue);
+                this.bitrate = new UpdatedRangeStringOption(values, defaultValue, null);
             }
 
             if (!audioOptionsStandart.SamplingFreqSupported)

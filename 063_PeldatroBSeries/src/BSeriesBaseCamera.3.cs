@@ -1,14 +1,11 @@
 using System.Runtime.Serialization;
 using System.Security;
-using Peldatro.BSeries.CoordinateTransform;
 using Peldatro.BSeries.SDK;
 using Peldatro.BSeries.SDK.Definitions;
-using Peldatro.BSeries.SDK.Messages;
 using Peldatro.Camera;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.StreamSource.SdkFactory.Factories;
-using PELDATRO.CameraStream;
-using PELDATRO.DeviceStreamReceptionInterface;
+using Peldatro.CameraStream;
+using Peldatro.DeviceStreamReceptionInterface;
 
 namespace Peldatro.BSeries
 {

@@ -19,8 +19,8 @@ using Peldatro.Log4net.Extensions;
 using Peldatro.Player;
 using Peldatro.RecordFileStream;
 using Peldatro.WebSourceView;
-using PELDATRO;
-using PELDATRO.TemplateRepositor;
+using Peldatro;
+using Peldatro.TemplateRepositor;
 using log4net;
 using Newtonsoft.Json;
 
@@ -524,12 +524,12 @@ namespace Peldatro.BSeries
     protected override void CheckAlarmStatus(out bool isMotionAlarmOn, out bool isInputAlarmOn, out bool isAudioAlarmOn)
     {
         isMotionAlarmOn = alarmListener?.IsAlarmOn(AlarmType.Motion) ?? false;
-        isInputAlarmOn = alarmListener?.IsAlarmOn(AlarmType.DinAlarm) ?? false;
+        isInputAlarmOn = alarmListener?.IsAlarmOn(AlarmType.Input) ?? false;
         isAudioAlarmOn = audioDetector?.IsRaised ?? false;
     }
     protected override bool CheckPirAlarmStatus()
     {
-        return alarmListener?.IsAlarmOn(AlarmType.PIR) ?? false;
+        return alarmListener?.IsAlarmOn(AlarmType.PirMotionDetector) ?? false;
     }
     public BSeriesPirDetectorConfig GetPirDetectorConfig()
     {
@@ -604,7 +604,7 @@ namespace Peldatro.BSeries
                         break;
                     case "duration":
                     default:      
-                        result.RecordLimitType = RecordLimitType.Time;
+                        result.RecordLimitType = RecordLimitType.Duration;
                         break;
                 }
             }
@@ -736,7 +736,7 @@ namespace Peldatro.BSeries
             var currentOutput = outputContactProgramList[i];
             if (currentOutput == null)
             {
-                currentOutput = new OutputContactProgram(i, isDefaultInstanceHint: i == 0);
+                currentOutput = new OutputContactProgram(i, enabled: i == 0);
                 currentOutput.LocalizeDefaultTitle = true;
 
                 if (i < dynamicDefaults.Length)

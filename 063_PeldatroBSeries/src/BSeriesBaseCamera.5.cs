@@ -83,7 +83,7 @@ namespace Peldatro.BSeries
                 base.OnInputAlarm(sender, args);
                 // при изменении состояния датчика тревоги, генерируем событие
                 // (+ если поворот камеры по тревоге уже включен - рассинхронизации не произойдет, т.к. проьерка только по срабатыванию или объявлению о срабатывании)
-                if (args.AlarmType == AlarmType.Sensor && _lastAlarmState == false/*если уже сут было "срабатывание" то не генерим(рассинхронизируется)*/)
+                if (args.AlarmType == AlarmType.Input && _lastAlarmState == false/*если уже сут было "срабатывание" то не генерим(рассинхронизируется)*/)
                     ptzAlarmEventBySensorDetection(args.IsAlarmOn);
             }
             catch (EventProcessingException) { throw; }
@@ -186,19 +186,19 @@ namespace Peldatro.BSeries
             switch (protocol)
             {
                 case InputDetectorProtocol.CGIv2r1:
-                    inputAlarmListener = new AlarmListenerCGIv2r1(_conString, AlarmType.Sensor, sensorConfig.Pins.Count);
+                    inputAlarmListener = new AlarmListenerCGIv2r1(_conString, AlarmType.Input, sensorConfig.Pins.Count);
                     goto case InputDetectorProtocol.Unsupported;
 
                 case InputDetectorProtocol.CGIv1r2:
-                    inputAlarmListener = new AlarmListenerCGIv1r2(this._conString, AlarmType.Sensor);
+                    inputAlarmListener = new AlarmListenerCGIv1r2(this._conString, AlarmType.Input);
                     goto case InputDetectorProtocol.Unsupported;
 
                 case InputDetectorProtocol.CGIv1r1:
-                    inputAlarmListener = new AlarmListenerCGIv1r1(this._conString, AlarmType.Sensor);
+                    inputAlarmListener = new AlarmListenerCGIv1r1(this._conString, AlarmType.Input);
                     goto case InputDetectorProtocol.Unsupported;
 
                 case InputDetectorProtocol.SDK_CGIv1r1:
-                    inputAlarmListener = new AlarmListenerSDK_CGIv1r1(_conString, AlarmType.Sensor);
+                    inputAlarmListener = new AlarmListenerSDK_CGIv1r1(_conString, AlarmType.Input, true);
                     goto case InputDetectorProtocol.Unsupported;
 
                 case InputDetectorProtocol.Unsupported:
@@ -217,11 +217,11 @@ namespace Peldatro.BSeries
             switch (protocol)
             {
                 case OutputDetectorProtocol.CGIv2r1:
-                    outputAlarmListener = new MergingAlarmListener(new AlarmListenerCGIv2r1(_conString, AlarmType.Relay, 1));
+                    outputAlarmListener = new MergingAlarmListener(new AlarmListenerCGIv2r1(_conString, AlarmType.Output, 1));
                     goto case OutputDetectorProtocol.Unsupported;
 
                 case OutputDetectorProtocol.CGIv1r2:
-                    outputAlarmListener = new AlarmListenerCGIv1r2(this._conString, AlarmType.Relay);
+                    outputAlarmListener = new AlarmListenerCGIv1r2(this._conString, AlarmType.Output);
                     goto case OutputDetectorProtocol.Unsupported;
 
                 case OutputDetectorProtocol.Unsupported:
@@ -253,7 +253,7 @@ namespace Peldatro.BSeries
                     goto case MotionDetectorProtocol.Unsupported;
 
                 case MotionDetectorProtocol.SDK_CGIv1r1:
-                    motionAlarmListener = new AlarmListenerSDK_CGIv1r1(_conString, AlarmType.Motion);
+                    motionAlarmListener = new AlarmListenerSDK_CGIv1r1(_conString, AlarmType.Motion, true);
                     goto case MotionDetectorProtocol.Unsupported;
 
                 case MotionDetectorProtocol.Unsupported:
@@ -284,13 +284,13 @@ namespace Peldatro.BSeries
                     case AlarmType.Motion:
                         OnMotionDetectorAlarm(this, args);
                         break;
-                    case AlarmType.PIR:
+                    case AlarmType.PirMotionDetector:
                         OnPirDetectorAlarm(this, args);
                         break;
-                    case AlarmType.Sensor:
+                    case AlarmType.Input:
                         OnInputAlarm(this, args);
                         break;
-                    case AlarmType.Relay:
+                    case AlarmType.Output:
                         if (!closeOutputContactProcessing.Any(any => any.Key.NumberContact == args.AlarmIndex))
                         {
                             var contact = outputContactProgramList.FirstOrDefault(item => item.NumberContact == args.AlarmIndex);
@@ -372,9 +372,9 @@ namespace Peldatro.BSeries
                     var motionAlarmListener = alarmListener?[AlarmType.Motion];
                     if (motionAlarmListener != null)
                     {
-                        if (motionConfig == null || !motionConfig.IsDetectorOn.HasValue)
+                        if (motionConfig == null)
                             motionConfig = GetMotionDetectorConfig();
-                        if (motionConfig.IsDetectorOn.Value)
+                        if (motionConfig.IsDetectorOn)
                             motionAlarmListener.Start();
                     }
                 }
@@ -395,14 +395,14 @@ namespace Peldatro.BSeries
             {
                 lock (lockAlarmListener)
                 {
-                    var pirAlarmListener = alarmListener?[AlarmType.PIR];
+                    var pirAlarmListener = alarmListener?[AlarmType.PirMotionDetector];
                     if (pirAlarmListener != null)
                         pirAlarmListener.Start();
                 }
             }
             catch (Exception ex)
             {
-                var exception = new AlarmOnException(_conString, AlarmType.PIR.ToString(), ex);
+                var exception = new AlarmOnException(_conString, AlarmType.PirMotionDetector.ToString(), ex);
                 if (throwException)
                     throw exception;
 
@@ -416,7 +416,7 @@ namespace Peldatro.BSeries
             {
                 lock (lockAlarmListener)
                 {
-                    BaseAlarmListener inputAlarmListener = alarmListener?[AlarmType.Sensor];
+                    BaseAlarmListener inputAlarmListener = alarmListener?[AlarmType.Input];
                     if (inputAlarmListener != null)
                     {
                         if (inputOptions == null)
@@ -428,7 +428,7 @@ namespace Peldatro.BSeries
             }
             catch (Exception ex)
             {
-                var exception = new AlarmOnException(_conString, AlarmType.Sensor.ToString(), ex);
+                var exception = new AlarmOnException(_conString, AlarmType.Input.ToString(), ex);
                 if (throwException)
                     throw exception;
 
@@ -442,7 +442,7 @@ namespace Peldatro.BSeries
             {
                 lock (lockAlarmListener)
                 {
-                    BaseAlarmListener outputAlarmListener = alarmListener?[AlarmType.Relay];
+                    BaseAlarmListener outputAlarmListener = alarmListener?[AlarmType.Output];
                     if (outputAlarmListener != null)
                     {
                         if (inputOptions == null)
@@ -454,7 +454,7 @@ namespace Peldatro.BSeries
             }
             catch (Exception ex)
             {
-                var exception = new AlarmOnException(_conString, AlarmType.Relay.ToString(), ex);
+                var exception = new AlarmOnException(_conString, AlarmType.Output.ToString(), ex);
                 if (throwException)
                     throw exception;
                 ExceptionManager.Publish(exception);
@@ -488,19 +488,19 @@ namespace Peldatro.BSeries
         protected override void PirAlarmDisconnect()
         {
             lock (lockAlarmListener)
-                alarmListener?[AlarmType.PIR]?.Stop();
+                alarmListener?[AlarmType.PirMotionDetector]?.Stop();
         }
 
         protected override void InputAlarmDisconnect()
         {
             lock (lockAlarmListener)
-                alarmListener?[AlarmType.Sensor]?.Stop();
+                alarmListener?[AlarmType.Input]?.Stop();
         }
 
         public override void OutputAlarmDisconnect()
         {
             lock (lockAlarmListener)
-                alarmListener?[AlarmType.Relay]?.Stop();
+                alarmListener?[AlarmType.Output]?.Stop();
         }
 
         #endregion //AlarmListener
@@ -608,7 +608,7 @@ namespace Peldatro.BSeries
                 throw new ArgumentNullException("value");
 
             // Проверка пользовательских прав
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.AllRightsMask);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             GetUserOptionsManager()?.SetUserOptions(value);
 
@@ -628,7 +628,7 @@ namespace Peldatro.BSeries
             if (conString == null ||
                 string.IsNullOrEmpty(conString.ip) ||
                 string.IsNullOrEmpty(conString.login) || string.IsNullOrEmpty(conString.password))
-                return UserSecurityLevelType.UnknownUser;
+                return UserSecurityLevelType.Unknown;
 
             var timeOutMillisec = VideoSource.NetworkTimeoutAggregator.Default.GetHostAccessibleTimeoutByIP(conString.ip);
             try
@@ -640,7 +640,7 @@ namespace Peldatro.BSeries
             }
             catch { }
 
-            return UserSecurityLevelType.UnknownUser;
+            return UserSecurityLevelType.Unknown;
         }
 
         public override UserSecurityLevelType GetUserSecurityLevel()
@@ -654,12 +654,12 @@ namespace Peldatro.BSeries
                 return securityLevel;
 
             IUserOptionsManager userOptionsManager = GetUserOptionsManager();
-            UserSecurityLevelType result = UserSecurityLevelType.UnknownUser;
+            UserSecurityLevelType result = UserSecurityLevelType.Unknown;
             if (userOptionsManager != null)
                 result = userOptionsManager.GetUserSecurityLevel();
-            if (result == UserSecurityLevelType.UnknownUser)
+            if (result == UserSecurityLevelType.Unknown)
                 log.WarnFormat(LogMessages.Log_UndefinedDeviceRights, conString.ip,
-                    MacAddress != null ? MACAddress.MacAddressToString(MacAddress) : "---",
+                    MacAddress != null ? MACAddress.MacAddressToString(MacAddress, ":") : "---",
                     _conString.login);
             return result;
         }
@@ -722,7 +722,7 @@ namespace Peldatro.BSeries
 
         public override CheckFirmwareStates CheckFirmwareVersion(string fullPath)
         {
-            return CheckFirmwareStates.Fail;
+            return CheckFirmwareStates.UnknownFileType;
         }
 
         /// <summary>

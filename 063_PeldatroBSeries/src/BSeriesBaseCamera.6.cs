@@ -1,14 +1,9 @@
 using Peldatro.AudioVideoFormats;
-using Peldatro.BSeries.Block;
 using Peldatro.BSeries.Support;
 using Peldatro.Camera;
 using Peldatro.Camera.NetworkSettings;
-using Peldatro.Camera.Services;
 using Peldatro.Camera.Settings;
 using Peldatro.Net;
-using Peldatro.Net.Requests.Http;
-using Peldatro.Net.Responses.Http;
-using Peldatro.Net.Rtsp;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.WebSourceView;
 using OEMResources;
@@ -246,7 +241,7 @@ namespace Peldatro.BSeries
         /// </summary>
         public override HHERR_CODE ConfigureSensor(IntPtr parent)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Control, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
             HHERR_CODE size = HHERR_CODE.HHNET_COM_ERROR;
 
             try
@@ -283,7 +278,7 @@ namespace Peldatro.BSeries
 
                 switch (type)
                 {
-                    case SettingsCategory.Other:
+                    case SettingsCategory.DateTimeOptions:
                         // общие настройки
                         BSettingsContainer container = new BSettingsContainer();
                         container.SaveSettingsNeeded += SaveSettingsNeeded;
@@ -291,13 +286,13 @@ namespace Peldatro.BSeries
                         FillDateTimeSettings(container);
                         form = container;
                         return true;
-                    case SettingsCategory.Image:
+                    case SettingsCategory.ImageOptions:
                         // IMG
                         var standartImageOptions = Peldatro.BSeries.Support.ImageOptionsStandart.Distribute(_camModel, FirmwareVersion as BSeriesFirmwareVersion);
                         form = new BSeriesImageSettingsForm(this, standartImageOptions, maxValueParamImageOptions);
                         form.SaveSettingsNeeded += SaveSettingsNeeded;
                         return true;
-                    case SettingsCategory.Video:
+                    case SettingsCategory.VideoOptions:
                         // VIDEO
                         BSeriesOptions videoSysOptions = new BSeriesOptions((SysOptions)GetSysConfig(), AudioSettings?.Get(), GetAvaliableProfiles(), SpecialParams.StreamDisplayState, SpecialParams.IsImageCropEnabled, IsOutputSensorSettingSupported || CamModel.In("B2530RZQ-LP") ? outputContactProgramList : null);
                         BSeriesVideoSettingsForm videoSettingsForm = new BSeriesVideoSettingsForm(videoSysOptions) { Model = CamModel, AllowedChangeAudioOn = !IsIntercom };
@@ -330,17 +325,17 @@ namespace Peldatro.BSeries
                         else
                             formats = new TVSystem[] { videoSysOptions.SystemOptions.SysStandart };
 
-                        int mainProfileResolutionOnDevice = ((BSeriesProfile)videoSysOptions.Profiles.Where(i => Convert.ToUInt32(i.ProfileKey) == 0).First()).ProfileOptions.Resolution;
+                        var mainProfileResolutionOnDevice = ((BSeriesProfile)videoSysOptions.Profiles.Where(i => Convert.ToUInt32(i.ProfileKey) == 0).First()).ProfileOptions.Resolution;
 
                         foreach (var format in formats)
                         {
-                            if (format == TVSystem.SECAM)
+                            if (!format.In(TVSystem.PAL, TVSystem.NTSC))
                                 continue;
                             availableTVandVCS.Add(format, VideoCodingStandart.CreateVcsListForTVSystem(format, _camModel, (BSeriesFirmwareVersion)FirmwareVersion, videoSysOptions.Profiles.Count));
                         }
 
                         // ограничиваем доступные разрешения выбранной видеокодировки
-                        var currentVcs = availableTVandVCS[videoSysOptions.SystemOptions.SysStandart].Where(item => item.VideoCodingStandart.ProfileKey == "0");
+                        var currentVcs = availableTVandVCS[videoSysOptions.SystemOptions.SysStandart].Where(item => item.ProfileIndex == 0);
                         foreach (var item in currentVcs)
                         {
                             RegulateResolutionInVideoCodingStandart(item.VideoCodingStandart, (BSeriesProfile)videoSysOptions.Profiles[item.ProfileIndex]);
@@ -492,6 +487,22 @@ namespace Peldatro.BSeries
             return CheckRemainingFrameAfterEnd(result, ref descriptor);
         }
 
+        /// <summary>
+        /// Согласует результат поиска с описанием: поиск, прерванный на середине, оставляет в описании строки
+        /// файлов, потоки которых в список не попали. Такие строки после конца списка удаляются.
+        /// </summary>
+        private static List<FrameStream> CheckRemainingFrameAfterEnd(List<FrameStream> frameStreams, ref DataTable descriptor)
+        {
+            if (frameStreams == null)
+                frameStreams = new List<FrameStream>();
+            if (descriptor != null)
+            {
+                while (descriptor.Rows.Count > frameStreams.Count)
+                    descriptor.Rows.RemoveAt(descriptor.Rows.Count - 1);
+            }
+            return frameStreams;
+        }
+
         private void loader_ProgressChanged(object sender, GetFrameStreamsInProgressArgs args)
         {
             OnGetFrameStreamsInProgress(this, args);
@@ -506,20 +517,20 @@ namespace Peldatro.BSeries
             BSeriesVideoOptions options = settingsObject as BSeriesVideoOptions;
             if (options != null)
             {
-                description = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.String);
+                description = new SettingsItemDescription("Video.", "Resolution", SettingsItemTypes.Str);
                 description.defstrval = options.ResolutionRepresentation.ToString();
                 descriptions.Add(description);
-                description = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.String);
+                description = new SettingsItemDescription("Video.", "FrameRate", SettingsItemTypes.Str);
                 description.defstrval = options.FrameRate.ToString();
                 descriptions.Add(description);
-                description = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.String);
+                description = new SettingsItemDescription("Video.", "VideoFormat", SettingsItemTypes.Str);
                 description.defstrval = options.VideoFormat.ToString();
                 descriptions.Add(description);
             }
             else if (settingsObject is NET_PROTOCOL_TYPE)
             {
                 string enumRepresentation = ((NET_PROTOCOL_TYPE)settingsObject).ToString();
-                description = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.String);
+                description = new SettingsItemDescription("Video.", "Transport", SettingsItemTypes.Str);
                 description.defstrval = "RTSP (" + enumRepresentation.Replace("NET_PROTOCOL_", "") + ")";
                 descriptions.Add(description);
             }
@@ -528,15 +539,15 @@ namespace Peldatro.BSeries
                 SysOptions sysOptions = settingsObject as SysOptions;
                 if (sysOptions != null)
                 {
-                    description = new SettingsItemDescription("System.", "Firmware", SettingsItemTypes.String);
+                    description = new SettingsItemDescription("System.", "Firmware", SettingsItemTypes.Str);
                     description.defstrval = sysOptions.SysVer;
                     descriptions.Add(description);
-                    description = new SettingsItemDescription("System.", "CamModel", SettingsItemTypes.String);
+                    description = new SettingsItemDescription("System.", "CamModel", SettingsItemTypes.Str);
                     description.defstrval = sysOptions.SysModel;
                     descriptions.Add(description);
                     if (sysOptions.SysNameChanged)
                     {
-                        description = new SettingsItemDescription("ConnectConfig", "Name", SettingsItemTypes.String);
+                        description = new SettingsItemDescription("ConnectConfig", "Name", SettingsItemTypes.Str);
                         description.defstrval = sysOptions.SysName;
                         descriptions.Add(description);
                     }
@@ -546,7 +557,7 @@ namespace Peldatro.BSeries
                     VpnConString vpnConString = settingsObject as VpnConString;
                     if (vpnConString != null)
                     {
-                        description = new SettingsItemDescription("Connection.", "IP", SettingsItemTypes.String);
+                        description = new SettingsItemDescription("Connection.", "IP", SettingsItemTypes.Str);
                         description.defstrval = vpnConString.ip;
                         descriptions.Add(description);
                     }

@@ -2,7 +2,6 @@ using Peldatro.BSeries.SDK;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.ExceptionHandling;
 using Peldatro.MotionDetection;
 using Peldatro.Net;
 using Peldatro.NetworkDeviceInfo;
@@ -82,8 +81,8 @@ namespace Peldatro.BSeries
                     var lockAlarmProtocol = this.CamSupportFunctions.LockOpenAlarmProtocol;
 
                     var AlarmWithOutPop_Up = incomingCallAlarmProtocol == Peldatro.BSeries.Support.IncomingCallAlarmProtocol.CGIv2r1;
-                    capabilities.Alarms.IncomingCallSupported = incomingCallAlarmProtocol != Peldatro.BSeries.Support.IncomingCallAlarmProtocol.NONE;
-                    capabilities.Alarms.LockOpenSupported = lockAlarmProtocol != Peldatro.BSeries.Support.LockOpenAlarmProtocol.NONE;
+                    capabilities.Alarms.IncomingCallSupported = incomingCallAlarmProtocol != Peldatro.BSeries.Support.IncomingCallAlarmProtocol.Unsupported;
+                    capabilities.Alarms.LockOpenSupported = lockAlarmProtocol != Peldatro.BSeries.Support.LockOpenAlarmProtocol.Unsupported;
                     capabilities.Alarms.DeviceTamperSupported = AlarmWithOutPop_Up;
                     capabilities.Alarms.DoorOpenSupported = AlarmWithOutPop_Up;
                     capabilities.Alarms.DoorLongOpenSupported = AlarmWithOutPop_Up;
@@ -108,9 +107,9 @@ namespace Peldatro.BSeries
                 {
                     capabilities.Alarms.FaceDetectorSupported = true;
                     capabilities.Alarms.NoFaceMaskDetectorSupported = true;
-                    capabilities.Alarms.HighTemperatureDetectorSupported = this.CamSupportFunctions.HighTemperatureAlarmProtocol != HighTemperatureAlarmProtocol.NONE;
+                    capabilities.Alarms.HighTemperatureDetectorSupported = this.CamSupportFunctions.HighTemperatureAlarmProtocol != HighTemperatureAlarmProtocol.Unsupported;
                     capabilities.Alarms.PersonPassSupported = true;
-                    capabilities.Alarms.LockOpenSupported = this.CamSupportFunctions.LockOpenAlarmProtocol != LockOpenAlarmProtocol.NONE;
+                    capabilities.Alarms.LockOpenSupported = this.CamSupportFunctions.LockOpenAlarmProtocol != LockOpenAlarmProtocol.Unsupported;
 
                     capabilities.Audio = new AudioCapabilities(this.CamSupportFunctions);
 
@@ -124,10 +123,10 @@ namespace Peldatro.BSeries
                 }
                 else
                 {
-                    capabilities.Alarms.IncomingCallSupported = this.CamSupportFunctions.IncomingCallAlarmProtocol != Peldatro.BSeries.Support.IncomingCallAlarmProtocol.NONE;
-                    capabilities.Alarms.LockOpenSupported = this.CamSupportFunctions.LockOpenAlarmProtocol != Peldatro.BSeries.Support.LockOpenAlarmProtocol.NONE;
+                    capabilities.Alarms.IncomingCallSupported = this.CamSupportFunctions.IncomingCallAlarmProtocol != Peldatro.BSeries.Support.IncomingCallAlarmProtocol.Unsupported;
+                    capabilities.Alarms.LockOpenSupported = this.CamSupportFunctions.LockOpenAlarmProtocol != Peldatro.BSeries.Support.LockOpenAlarmProtocol.Unsupported;
 
-                    capabilities.IOControllerManagerSupported = CamSupportFunctions.OutputSensorSupported || CamSupportFunctions.OutputSensorSettingsProtocol != OutputSensorSettingsProtocol.NONE;
+                    capabilities.IOControllerManagerSupported = CamSupportFunctions.OutputSensorSupported || CamSupportFunctions.OutputSensorSettingsProtocol != OutputSensorSettingsProtocol.Unsupported;
                     capabilities.Audio = new AudioCapabilities(this.CamSupportFunctions);
 
                     capabilities.Ptz = new PtzCapabilities(this.CamSupportFunctions);
@@ -150,11 +149,11 @@ namespace Peldatro.BSeries
                     }
                 }
                 capabilities.CloudSettingsManagerSupported = CamSupportFunctions.CloudSettingsSupported;
-                capabilities.Alarms.MotionDetectorSupported = this.CamSupportFunctions.MotionDetectorProtocol != MotionDetectorProtocol.NONE;
-                capabilities.Alarms.PirMotionDetectorSupported = this.CamSupportFunctions.PirDetectorProtocol != PirDetectorProtocol.NONE;
-                capabilities.Alarms.InputSupported = this.CamSupportFunctions.InputDetectorProtocol != InputDetectorProtocol.NONE;
-                capabilities.Maintenance.ExportSettingsSupported = this.CamSupportFunctions.DeviceSettingsExportProtocol != DeviceSettingsExportProtocol.NONE;
-                capabilities.Maintenance.ImportSettingsSupported = this.CamSupportFunctions.DeviceSettingsImportProtocol != DeviceSettingsImportProtocol.NONE;
+                capabilities.Alarms.MotionDetectorSupported = this.CamSupportFunctions.MotionDetectorProtocol != MotionDetectorProtocol.Unsupported;
+                capabilities.Alarms.PirMotionDetectorSupported = this.CamSupportFunctions.PirDetectorProtocol != PirDetectorProtocol.Unsupported;
+                capabilities.Alarms.InputSupported = this.CamSupportFunctions.InputDetectorProtocol != InputDetectorProtocol.Unsupported;
+                capabilities.Maintenance.ExportSettingsSupported = this.CamSupportFunctions.DeviceSettingsExportProtocol != DeviceSettingsExportProtocol.Unsupported;
+                capabilities.Maintenance.ImportSettingsSupported = this.CamSupportFunctions.DeviceSettingsImportProtocol != DeviceSettingsImportProtocol.Unsupported;
                 List<NET_PROTOCOL_TYPE> tsps_res = Peldatro.BSeries.Support.SystemOptionsStandart.Distribute(this.CamModel, (this.FirmwareVersion as BSeriesFirmwareVersion)).TransportProtocolTypeAvailable;
                 capabilities.MediaReceivingProtocols.RtspTcpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.TCP);
                 capabilities.MediaReceivingProtocols.RtspUdpSupported = tsps_res.Contains(NET_PROTOCOL_TYPE.UDP);
@@ -320,7 +319,7 @@ namespace Peldatro.BSeries
         }
 
 
-        public BSeriesBaseCamera(ConString connectionString) : this(null)
+        public BSeriesBaseCamera(ConString connectionString) : this((string)null)
         {
             if (connectionString == null)
             {
@@ -339,7 +338,7 @@ namespace Peldatro.BSeries
 
         }
 
-        public BSeriesBaseCamera(DeviceInfo deviceInfo, uint channel) : this(null)
+        public BSeriesBaseCamera(DeviceInfo deviceInfo, uint channel) : this((string)null)
         {
             if (deviceInfo == null)
             {
@@ -400,7 +399,7 @@ namespace Peldatro.BSeries
 
         /// <param name="channelNum">Количество каналов.</param>
         public BSeriesBaseCamera(ConString connectionString, uint channelNum, DVS_MACHINE_TYPE deviceType,
-           Peldatro.Camera.CameraNetworkSettings networkSettings, int deviceID) : this(null)
+           Peldatro.Camera.CameraNetworkSettings networkSettings, int deviceID) : this((string)null)
         {
             if (connectionString == null)
             {
@@ -422,7 +421,7 @@ namespace Peldatro.BSeries
             this.networkSettings.conString = this._conString;
         }
 
-        public BSeriesBaseCamera(SerializationInfo info, StreamingContext context) : this(null)
+        public BSeriesBaseCamera(SerializationInfo info, StreamingContext context) : this((string)null)
         {
             foreach (FieldInfo fieldInfo in info.ObjectType.GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance))
             {

@@ -26,7 +26,6 @@ using VideoSource;
 
 using Peldatro.ApplicationEnviroment;
 using Peldatro.AudioVideoFormats;
-using Peldatro.Camera.UI;
 using Peldatro.CameraStream;
 using Peldatro.Camera;
 
@@ -40,7 +39,6 @@ using Peldatro.NetworkDeviceInfo;
 
 
 using Peldatro.AlarmListeners;
-using Peldatro.AlarmNotifications;
 
 
 
@@ -511,10 +509,10 @@ namespace Peldatro.BSeries
 
     public override bool IsSensorSupport { get { return CamSupportFunctions.SensorSupported; } }
     public override bool IsOutputSensorSupported { get { return CamSupportFunctions.OutputSensorSupported; } }
-    public bool IsOutputSensorSettingSupported { get { return CamSupportFunctions.OutputSensorSettingsProtocol != HttpProtocolVersion.Unknown; } }
+    public bool IsOutputSensorSettingSupported { get { return CamSupportFunctions.OutputSensorSettingsProtocol != OutputSensorSettingsProtocol.Unsupported; } }
 
     public override bool IsMotionDetectorSupport { get { return CamSupportFunctions.MotionDetectorSupported; } }
-    public bool IsPirDetectorSupported { get { return CamSupportFunctions.PirDetectorProtocol != HttpProtocolVersion.Unknown; } }
+    public bool IsPirDetectorSupported { get { return CamSupportFunctions.PirDetectorProtocol != PirDetectorProtocol.Unsupported; } }
 
     public override bool IsUpdatePTZProtocolSupported { get { return Capabilities.Ptz.UpdatePTZProtocolSupported; } }
 
@@ -618,7 +616,7 @@ namespace Peldatro.BSeries
 
 
         BSeriesVideoOptions videoOptions = null;
-        Settings.BaseAudioSettings audioSettings = null;
+        Camera.Settings.BaseAudioSettings audioSettings = null;
         RtspSettings rtspSettings = null;
 
         if(values != null)
@@ -629,9 +627,9 @@ namespace Peldatro.BSeries
             {
               videoOptions = (BSeriesVideoOptions)value;
             }
-            else if(value is Settings.BaseAudioSettings)
+            else if(value is Camera.Settings.BaseAudioSettings)
             {
-              audioSettings = (Settings.BaseAudioSettings)value;
+              audioSettings = (Camera.Settings.BaseAudioSettings)value;
             }
             else if(value is RtspSettings)
             {
@@ -722,7 +720,7 @@ namespace Peldatro.BSeries
 
     }
 
-    protected void UpdateStreamInfoAudio(Settings.BaseAudioSettings audioSettings = null)
+    protected void UpdateStreamInfoAudio(Camera.Settings.BaseAudioSettings audioSettings = null)
     {
 
       if(streamInfo == null)
@@ -1037,12 +1035,12 @@ namespace Peldatro.BSeries
 
         else if(value is Camera.Settings.BaseAudioSettings)
         {
-          var settings = value as Settings.BaseAudioSettings;
+          var settings = value as Camera.Settings.BaseAudioSettings;
 
 
-          isAudioEnabledOnDevice = (bool)settings.AudioOn;
+          isAudioEnabledOnDevice = settings.AudioOn.Value;
 
-          if(settings.AudioOn == false)
+          if(settings.AudioOn.Value == false)
           {
             if(isAudioEnabled)
             {
@@ -1089,7 +1087,7 @@ namespace Peldatro.BSeries
     protected bool CheckSecurityLevel(Predicate<UserSecurityLevelType> userSecurityLevelCondition, bool throwPermissionRestrictionException = true)
     {
 
-      if(securityLevel == UserSecurityLevelType.Undefined)
+      if(securityLevel == UserSecurityLevelType.Unknown)
       {
         securityLevel = GetUserSecurityLevel();
 

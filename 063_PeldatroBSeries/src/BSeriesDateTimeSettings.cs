@@ -40,7 +40,7 @@ namespace Peldatro.BSeries
       get
       {
         return this.deviceDateTime ?? (this.deviceDateTime = new DateTimeOption(() =>
-            this.SyncMode.Value == DeviceDateTimeSyncMode.Manually));
+            this.SyncMode.Value == DeviceDateTimeSyncMode.Manual));
       }
     }
 
@@ -100,9 +100,9 @@ namespace Peldatro.BSeries
         {
           var range = new List<DeviceDateTimeSyncMode>()
         {
-          DeviceDateTimeSyncMode.Manually,
-          DeviceDateTimeSyncMode.SyncWithComputerTime,
-          DeviceDateTimeSyncMode.SyncWithNtpServer
+          DeviceDateTimeSyncMode.Manual,
+          DeviceDateTimeSyncMode.PC_SYNC,
+          DeviceDateTimeSyncMode.NTP
         };
           var syncModeRange = new List<OptionRangeItem<DeviceDateTimeSyncMode>>();
           syncModeRange.AddRange(range.Select(x => new OptionRangeItem<DeviceDateTimeSyncMode>(x, y => y.Option.GetName())));
@@ -120,7 +120,7 @@ namespace Peldatro.BSeries
         if (this.ntpServerSetManually == null)
         {
           this.ntpServerSetManually = new BooleanOption(() => this.NtpServerSetModeSupported &&
-            this.SyncMode.Value == DeviceDateTimeSyncMode.SyncWithNtpServer, true);
+            this.SyncMode.Value == DeviceDateTimeSyncMode.NTP, true);
           this.ntpServerSetManually.Value = true;
         }
 
@@ -136,7 +136,7 @@ namespace Peldatro.BSeries
       {
         if (this.ntpServerAddress == null)
           this.ntpServerAddress = new StringOption(() => this.SyncMode.Value ==
-            DeviceDateTimeSyncMode.SyncWithNtpServer);
+            DeviceDateTimeSyncMode.NTP);
 
         return this.ntpServerAddress;
       }
@@ -160,7 +160,7 @@ namespace Peldatro.BSeries
           var intervalRange = new List<OptionRangeItem<TimeSpan>>();
           intervalRange.AddRange(syncRange.Select(x => new OptionRangeItem<TimeSpan>(x, y => BaseDateTimeSettings.GetHumanFriendlyTimeSpanInterval(y.Option))));
           this.ntpSyncInterval = new TimeSpanOption(intervalRange, () => this.SyncMode.Value ==
-            DeviceDateTimeSyncMode.SyncWithNtpServer);
+            DeviceDateTimeSyncMode.NTP);
         }
 
         return this.ntpSyncInterval;

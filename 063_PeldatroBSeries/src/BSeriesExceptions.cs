@@ -79,8 +79,8 @@ namespace Peldatro.BSeries
             this.publishVariant = pVariant;
         }
 
-        public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage, Exception inner, DifferentPublishExceptions.PublishVariants pVariant = DifferentPublishExceptions.PublishVariants.Log) : 
-            base(String.Format(ErrorMessages.SDKFunctionCallException, functionName, cameraIP, errorMessage), inner)
+        public SDKFunctionCallException(string functionName, string cameraIP, string errorMessage = "", Exception innerException = null, DifferentPublishExceptions.PublishVariants pVariant = DifferentPublishExceptions.PublishVariants.Log) : 
+            base(String.Format(ErrorMessages.SDKFunctionCallException, functionName, cameraIP, errorMessage), innerException)
         {
             this.publishVariant = pVariant;
         }

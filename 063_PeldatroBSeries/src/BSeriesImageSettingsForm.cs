@@ -231,7 +231,7 @@ namespace Peldatro.BSeries
 
             if (valuesChanged)
             {
-                if (!OnSaveSettingsNeeded(currentImageSettings))
+                if (!OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions))
                 {
                     waitingImageSettings = currentImageSettings;
                 }
@@ -261,7 +261,7 @@ namespace Peldatro.BSeries
                      initImageSettings.Gamma != currentImageSettings.Gamma ||
                      initImageSettings.Hue != currentImageSettings.Hue))
                 {
-                    if (!OnSaveSettingsNeeded(initImageSettings))
+                    if (!OnSaveSettingsNeeded(initImageSettings, SettingsCategory.ImageOptions))
                     {
                         waitingImageSettings = initImageSettings;
                     }
@@ -514,7 +514,7 @@ namespace Peldatro.BSeries
 		{
 			if (waitingImageSettings != null)
 			{
-				OnSaveSettingsNeeded(waitingImageSettings);
+				OnSaveSettingsNeeded(waitingImageSettings, SettingsCategory.ImageOptions);
 			}
 		}
 

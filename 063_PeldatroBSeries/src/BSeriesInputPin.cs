@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Peldatro.Camera;
 using VideoSource;
+using ScheduleElement = VideoSource.ScheduleElement;
 
 namespace Peldatro.BSeries
 {

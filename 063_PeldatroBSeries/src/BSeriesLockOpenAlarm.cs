@@ -48,16 +48,16 @@ namespace Peldatro.BSeries
 			switch (protocol)
 			{
 				case LockOpenAlarmProtocol.CGIv1r2:
-					aListener = new AlarmListenerCGIv1r2(Camera.conString, AlarmType.DoorUnlock);
+					aListener = new AlarmListenerCGIv1r2(Camera.conString, AlarmType.LockOpen);
 					break;
 				case LockOpenAlarmProtocol.CGIv2r1FilterByAlarmType:
-					aListener = new AlarmListenerCGIv2r1(Camera.conString, AlarmType.DoorUnlock, 3);
+					aListener = new AlarmListenerCGIv2r1(Camera.conString, AlarmType.LockOpen, 3);
 					break;
 				case LockOpenAlarmProtocol.CGIv2r1:
-					aListener = new AlarmListenerCGIv2r1(Camera.conString, AlarmType.DoorUnlock);
+					aListener = new AlarmListenerCGIv2r1(Camera.conString, AlarmType.LockOpen);
 					break;
 				case LockOpenAlarmProtocol.TFR:
-					aListener = new AlarmListenerTFR(Camera.conString, AlarmType.DoorUnlock);
+					aListener = new AlarmListenerTFR(Camera.conString, AlarmType.LockOpen);
 					break;
 
 				default:

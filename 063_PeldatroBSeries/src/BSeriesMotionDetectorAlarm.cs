@@ -83,7 +83,7 @@ namespace Peldatro.BSeries
           try
           {
             var config = bSeriesCamera.GetMotionDetectorConfig();
-            if (!config.IsDetectorOn.Value)
+            if (!config.IsDetectorOn)
             {
               config.IsDetectorOn = true;
               bSeriesCamera.SetMotionDetectorConfig(config);

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Peldatro.ExceptionHandling;
 using OEMResources;
 using VideoSource;
+using ScheduleElement = VideoSource.ScheduleElement;
 using Peldatro.Camera;
 using Peldatro.BSeries.Support;
 

@@ -1068,7 +1068,7 @@ namespace Peldatro.BSeries
             this.outputContactThreeOCC.Name = "outputContactThreeOCC";
             this.outputContactThreeOCC.NumberContact = 2;
             this.outputContactThreeOCC.TitleContact = "Включить";
-            this.outputContactThreeOCC.TypeContact = Peldatro.Camera.TypeContact.One;
+            this.outputContactThreeOCC.TypeContact = Peldatro.Camera.TypeContact.Lamp;
             this.outputContactThreeOCC.TypeContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_TypeContactChanged);
             this.outputContactThreeOCC.EnabledContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_EnabledContactChanged);
             this.outputContactThreeOCC.ConfirmClosureContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_ConfirmClosureContactChanged);
@@ -1088,7 +1088,7 @@ namespace Peldatro.BSeries
             this.outputContactTwoOCC.EnabledContact = false;
             this.outputContactTwoOCC.Name = "outputContactTwoOCC";
             this.outputContactTwoOCC.TitleContact = "Открыть";
-            this.outputContactTwoOCC.TypeContact = Peldatro.Camera.TypeContact.Zero;
+            this.outputContactTwoOCC.TypeContact = Peldatro.Camera.TypeContact.Gate;
             this.outputContactTwoOCC.TypeContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_TypeContactChanged);
             this.outputContactTwoOCC.EnabledContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_EnabledContactChanged);
             this.outputContactTwoOCC.ConfirmClosureContactChanged += new System.EventHandler<System.EventArgs>(this.outputContactControl_ConfirmClosureContactChanged);

@@ -1,7 +1,7 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.Support;
 using Peldatro.Camera;
-using PELDATRO.CameraStream;
+using Peldatro.CameraStream;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
 using System.Collections.Generic;
@@ -1711,7 +1711,7 @@ namespace Peldatro.BSeries
         //--------------SAVE CHANGES--------------//
         private void okButton_Click(object sender, EventArgs e)
         {
-            OnSaveSettingsNeeded(BSeriesSettings, SettingsCategory.Display, DeviceChannels, null);
+            OnSaveSettingsNeeded(BSeriesSettings, SettingsCategory.VideoOptions, DeviceChannels, null);
         }
 
         #endregion Change Events

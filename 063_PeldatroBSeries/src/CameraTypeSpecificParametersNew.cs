@@ -23,7 +23,7 @@ namespace Peldatro.BSeries {
 			transportProtocolType = NET_PROTOCOL_TYPE.TCP;
 			textOverlay = new TextOverlay();
 			networkTimeouts = NetworkTimeoutAggregator.MaximumDefault;
-			controllerType = ControllerType.None;
+			controllerType = ControllerType.Unknown;
 			outputContactProgramList = new OutputContactProgram[0];
 		}
 		public CameraTypeSpecificParametersNew( SerializationInfo info, StreamingContext context ): this() {			

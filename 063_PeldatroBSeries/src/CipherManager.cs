@@ -98,12 +98,12 @@ namespace Peldatro.BSeries
         {
             switch (type)
             {
-                case CipherType.KeyboardCode:
+                case CipherType.Crypto1KeyA:
                     return 12;
-                case CipherType.Hash:
-                case CipherType.Md5:
+                case CipherType.TwoKey3DES:
+                case CipherType.AES128:
                     return 32;
-                case CipherType.Uid:
+                case CipherType.None:
                 default:
                     break;
             }

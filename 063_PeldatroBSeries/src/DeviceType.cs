@@ -7,6 +7,7 @@ namespace Peldatro.BSeries
         CameraZenroRel,
         DeviceDK103M,
         DeviceDKS,
-        DeviceTFR
+        DeviceTFR,
+        Unknown
     }
 }

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Linq;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 
 namespace Peldatro.BSeries

@@ -5,7 +5,9 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {
@@ -67,7 +69,7 @@ namespace Peldatro.BSeries
               conString.ip,
               err_code.ToString());
 
-          config = SDKResponse.GetCombinedData().ByteArrayToStructure<T>(ByteArrayToStructureFlags.Exact | ByteArrayToStructureFlags.SkipTrailingBytes);
+          config = SDKResponse.GetCombinedData().ByteArrayToStructure<T>(ByteArrayToStructureFlags.AllowLongerArray);
 
           if(log.IsDebugEnabled)
             log.DebugFormat("[{0}] <<== {1}", conString, config);

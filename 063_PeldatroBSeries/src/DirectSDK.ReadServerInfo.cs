@@ -3,8 +3,10 @@ using System.Reflection;
 using System.Net;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 using Peldatro.Log4net.Extensions;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {

@@ -8,6 +8,7 @@ using System.Threading.Tasks.Dataflow;
 using VideoSource;
 
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 
 

@@ -3,6 +3,7 @@ using System.Net;
 using System.Reflection;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 
 namespace Peldatro.BSeries

@@ -5,7 +5,9 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {

@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using VideoSource;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 
 namespace Peldatro.BSeries

@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using VideoSource;
 using Definitions = Peldatro.BSeries.SDK.Definitions;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {
@@ -307,7 +308,7 @@ namespace Peldatro.BSeries
 			remainedBytes = 0;
 			try
 			{
-				SDKPacket requestCommand = new SDKPacket(new Definitions.COMM_HEAD(firstFrame ? Definitions.HHNET_CMD_TYPE.HHNET_FILE_READ_FIRST : Definitions.HHNET_CMD_TYPE.HHNET_FILE_READ_NEXT, 0, 0, 0, 0), null);
+				SDKPacket requestCommand = new SDKPacket(new Definitions.COMM_HEAD(firstFrame ? Definitions.HHNET_CMD_TYPE.HHNET_READ_FIRST_FRAME : Definitions.HHNET_CMD_TYPE.HHNET_READ_NEXT_FRAME, 0, 0, 0, 0), null);
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VideoSource;
 using Definitions = Peldatro.BSeries.SDK.Definitions;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {
@@ -88,7 +89,7 @@ namespace Peldatro.BSeries
 						if (e is InnerRequestStatusChangedEventArgs)
 						{
 							var ea = (InnerRequestStatusChangedEventArgs)e;
-							if (ea.Status.In(InnerRequestStatus.ResultObtaining, InnerRequestStatus.Completed))
+							if (ea.Status.In(InnerRequestStatus.Running, InnerRequestStatus.Completed))
 							{
 								lock (lockObject)
 								{
@@ -104,7 +105,7 @@ namespace Peldatro.BSeries
 											requestCompleted.SetException(new SDKPacketSendException(requestCommand.Header.nCommand.ToString()));
 										}
 									}
-									else if (ea.CompletionStatus == RequestCompletionStatus.FinishedWithException)
+									else if (ea.CompletionStatus == RequestCompletionStatus.Error)
 									{
 										requestCompleted.SetException(ea.Error);
 									}

@@ -3,17 +3,16 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Peldatro.PELDATRO;
 using Peldatro.BSeries.SDK;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
-using Peldatro.BSeries.SDK.Utils;
-using Peldatro.DebugTools;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 
 using Newtonsoft.Json;
 
 using VideoSource;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries
 {
@@ -158,13 +157,13 @@ namespace Peldatro.BSeries
                 else
                     connectionReady.TrySetException(new InvalidOperationException());
             }
-            else if (e.Status == InnerRequestStatus.Done)
+            else if (e.Status == InnerRequestStatus.Completed)
             {
                 if (e.CompletionStatus == RequestCompletionStatus.Error)
                 {
                     connectionReady.TrySetException(e.Error);
                 }
-                else if (e.CompletionStatus == RequestCompletionStatus.Cancelled)
+                else if (e.CompletionStatus == RequestCompletionStatus.Cancel)
                 {
                     connectionReady.TrySetCanceled();
                 }

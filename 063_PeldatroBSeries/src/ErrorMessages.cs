@@ -101,6 +101,15 @@ namespace Peldatro.BSeries {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на {0} - Failed to get the camera MAC address.
+        /// </summary>
+        internal static string FillCamMACException {
+            get {
+                return ResourceManager.GetString("FillCamMACException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на {0} - Failed to close channel.
         /// </summary>
         internal static string CloseChannelException {

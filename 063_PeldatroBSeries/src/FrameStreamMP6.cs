@@ -1,7 +1,6 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.CameraStream;
-using Peldatro.Log;
 using Peldatro.RecordFileStreamBase;
 using System;
 using System.Collections.Generic;
@@ -529,7 +528,7 @@ namespace Peldatro.BSeries
                             return false;
 
                         int freeBytes = 0;
-                        if (MarshalEx.ByteArrayToStructure<HV_FRAME_HEAD>(new ArraySegment<byte>(frame_content, 0, frameHeadLength), ref freeBytes).nByteNum > lenDiff)
+                        if (MarshalEx.ByteArrayToStructure<HV_FRAME_HEAD>(new ArraySegment<byte>(frame_content, 0, frameHeadLength), out freeBytes).nByteNum > lenDiff)
                             return false;
 
                         if (len > frameHeadLength)

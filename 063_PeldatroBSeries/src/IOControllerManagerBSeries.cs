@@ -1,8 +1,6 @@
 using Peldatro;
 using Peldatro.Camera;
 using Peldatro.Camera.Components;
-using Peldatro.Camera.IntercomCommon;
-using Peldatro.SDK.Messages;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -370,12 +368,35 @@ namespace Peldatro.BSeries
 
         protected virtual async Task ChangeTriggerStateAsync(bool status = true, int outputIndex = 0, int controllerIndex = 0, int requestTimeout = -1, CancellationToken token = default)
         {
-            await base.ChangeTriggerStateAsync(status, outputIndex, controllerIndex, token).ConfigureAwait(false);
+            await ChangeTriggerStateAsync(status, outputIndex, controllerIndex, token).ConfigureAwait(false);
         }
 
         protected virtual void ChangeTriggerState(bool status = true, int outputIndex = 0, int controllerIndex = 0, int requestTimeout = -1, CancellationToken token = default)
         {
-            base.ChangeTriggerState(status, outputIndex, controllerIndex, token);
+            ChangeTriggerState(status, outputIndex, controllerIndex, token);
+        }
+
+        /// <summary>
+        /// Настройки контроллера с указанным индексом (null, если такого нет)
+        /// </summary>
+        protected async Task<IOControllerSettings> GetIOControllerAsync(int controllerIndex, CancellationToken token = default)
+        {
+            var controllers = await GetIOControllerSettingsAsync(token).ConfigureAwait(false);
+            return controllers?.FirstOrDefault(c => c.Index == controllerIndex);
+        }
+
+        protected IOControllerSettings GetIOController(int controllerIndex, CancellationToken token = default)
+        {
+            return GetIOControllerSettings(token)?.FirstOrDefault(c => c.Index == controllerIndex);
+        }
+
+        /// <summary>
+        /// Нужно ли менять состояние контакта: не нужно, если программа контакта уже в этом состоянии
+        /// </summary>
+        protected bool IsNeedfulChangeTriggerState(bool status, int outputIndex, int controllerIndex)
+        {
+            var outputContactProgram = camera.OutputContactProgramList?.FirstOrDefault(item => item.NumberContact == outputIndex);
+            return outputContactProgram == null || outputContactProgram.Closure != status;
         }
 
         protected override int GetDefaultOutputContactNumber(ControllerType type)

@@ -1,4 +1,4 @@
-using PELDATRO;
+using Peldatro;
 using Peldatro.BSeries.API;
 using Peldatro.BSeries.ZenroRel;
 using Peldatro.BSeries.Support;
@@ -19,6 +19,11 @@ namespace Peldatro.BSeries
     internal class IOControllerManagerCgi : IOControllerManagerBSeries
     {
         #region Construction
+
+        /// <summary>
+        /// Параметры контроллеров, прочитанные последними (по возрастанию индекса).
+        /// </summary>
+        private readonly List<IOControllerSettings> controllerSettingsCache = new List<IOControllerSettings>();
 
         /// <summary>
         /// Конструктор.
@@ -94,6 +99,12 @@ namespace Peldatro.BSeries
             for (int i = 0; i < controllerSettings.Count; i++)
             {
                 controllerSettings[i].Index = i;
+            }
+
+            lock (controllerSettingsCache)
+            {
+                controllerSettingsCache.Clear();
+                controllerSettingsCache.AddRange(controllerSettings);
             }
 
             return controllerSettings;
@@ -418,6 +429,12 @@ namespace Peldatro.BSeries
             for (int i = 0; i < controllerSettings.Count; i++)
             {
                 controllerSettings[i].Index = i;
+            }
+
+            lock (controllerSettingsCache)
+            {
+                controllerSettingsCache.Clear();
+                controllerSettingsCache.AddRange(controllerSettings);
             }
 
             return controllerSettings;

@@ -21,7 +21,7 @@ namespace Peldatro.BSeries
             {
                 securityLevel = camera.GetUserSecurityLevel();
             }
-            if (securityLevel != UserSecurityLevelType.Admin)
+            if (securityLevel != UserSecurityLevelType.Administrator)
             {
                 throw new PermissionRestrictionException(camera.conString, securityLevel);
             }
@@ -45,7 +45,7 @@ namespace Peldatro.BSeries
             {
                 securityLevel = camera.GetUserSecurityLevel();
             }
-            if (securityLevel != UserSecurityLevelType.Admin)
+            if (securityLevel != UserSecurityLevelType.Administrator)
             {
                 throw new PermissionRestrictionException(camera.conString, securityLevel);
             }

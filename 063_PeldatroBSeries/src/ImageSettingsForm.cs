@@ -6,8 +6,8 @@ using System.Resources;
 using System.Timers;
 using System.Windows.Forms;
 using Peldatro.Camera;
-using PELDATRO.CameraStream;
-using PELDATRO.DeviceStreamReceptionInterface;
+using Peldatro.CameraStream;
+using Peldatro.DeviceStreamReceptionInterface;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.BSeries.SDK;
 
@@ -350,7 +350,7 @@ namespace Peldatro.BSeries
 			{
 				//если пользватель изменил настройки в контролах - применяем их к камере
 				if (ValuesChanged)
-					if (this.OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.IMAGE_SETTINGS, null, SaveSettingsFinish))
+					if (this.OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, SaveSettingsFinish))
 						ValuesChanged = false;
 
 				if(LensValuesChanged)
@@ -371,7 +371,7 @@ namespace Peldatro.BSeries
 		private void SaveSettingsFinish()
 		{
 			if (waitingImageSettings != null)
-				this.OnSaveSettingsNeeded(waitingImageSettings, SettingsCategory.IMAGE_SETTINGS, null, null);
+				this.OnSaveSettingsNeeded(waitingImageSettings, SettingsCategory.ImageOptions, null, null);
 		}
 		private void DisableInput(bool Enable)
 		{
@@ -414,7 +414,7 @@ namespace Peldatro.BSeries
 							initImageSettings.WBGreen != currentImageSettings.WBGreen ||
 							initImageSettings.WBRed != currentImageSettings.WBRed)
 						{
-							if (!this.OnSaveSettingsNeeded(initImageSettings, SettingsCategory.IMAGE_SETTINGS, null, null))
+							if (!this.OnSaveSettingsNeeded(initImageSettings, SettingsCategory.ImageOptions, null, null))
 								waitingImageSettings = initImageSettings;
 						}
 					}
@@ -433,7 +433,7 @@ namespace Peldatro.BSeries
 			if (ValuesChanged)
 			{
 
-				if (!this.OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.IMAGE_SETTINGS, null, null))
+				if (!this.OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, null))
 					waitingImageSettings = currentImageSettings;
 
 			}

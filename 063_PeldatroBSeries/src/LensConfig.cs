@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Camera;
-using Peldatro.Tools;
 
 namespace Peldatro.BSeries
 {

@@ -389,5 +389,59 @@ namespace Peldatro.BSeries {
 				return ResourceManager.GetString("Log_UnknownOutputContactWarning", resourceCulture);
 			}
 		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to Device {0} [{1}]: firmware version {2}.
+		/// </summary>
+		internal static string Log_DeviceFirmwareVersion {
+			get {
+				return ResourceManager.GetString("Log_DeviceFirmwareVersion", resourceCulture);
+			}
+		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to Device {0} [{1}]: firmware file {2} uploaded in {3}.
+		/// </summary>
+		internal static string Log_FirmwareFileUploadFinish {
+			get {
+				return ResourceManager.GetString("Log_FirmwareFileUploadFinish", resourceCulture);
+			}
+		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to Device {0} [{1}]: uploading firmware file {2}.
+		/// </summary>
+		internal static string Log_FirmwareFileUploadStart {
+			get {
+				return ResourceManager.GetString("Log_FirmwareFileUploadStart", resourceCulture);
+			}
+		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to Device {0} [{1}]: registration IP {2} kept, the device reports {3}.
+		/// </summary>
+		internal static string Log_ResetRegistrationIpPrevented {
+			get {
+				return ResourceManager.GetString("Log_ResetRegistrationIpPrevented", resourceCulture);
+			}
+		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to Device {0} [{1}]: the rights of user {2} are undefined.
+		/// </summary>
+		internal static string Log_UndefinedDeviceRights {
+			get {
+				return ResourceManager.GetString("Log_UndefinedDeviceRights", resourceCulture);
+			}
+		}
+		
+		/// <summary>
+		///   Looks up a localized string similar to {0} Sending request: {1}.
+		/// </summary>
+		internal static string SendingRequest {
+			get {
+				return ResourceManager.GetString("SendingRequest", resourceCulture);
+			}
+		}
 	}
 }

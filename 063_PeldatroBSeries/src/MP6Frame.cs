@@ -113,9 +113,9 @@ namespace Peldatro.BSeries {
 		}
 
 		public void FillHead( byte[] buffer, FrameStream frameStream, long framePosition, int bufferLength = -1 ) {
-			if( isDisposed ) return;
+			if( (bool)isDisposed ) return;
 			lock( isDisposed ) {
-				if( isDisposed ) return;
+				if( (bool)isDisposed ) return;
 				firstFrameTime = frameStream.FirstFrameTime;
 				resolution = frameStream.Resolution;
 				videoFormat = frameStream.VideoFormat;
@@ -234,9 +234,9 @@ namespace Peldatro.BSeries {
 			return framesTimestamps.Values[index];
 		}
 		public void Fill( byte[] content ) {
-			if( isDisposed ) return;
+			if( (bool)isDisposed ) return;
 			lock( isDisposed ) {
-				if( isDisposed ) return;
+				if( (bool)isDisposed ) return;
 				int contentOffset = 0;
 				length = (int) frameHead.nByteNum;
 				// Если у видео-/аудиофрейма есть доп. заголовок, то удаляем его из данных фрейма
@@ -281,9 +281,9 @@ namespace Peldatro.BSeries {
 		}
 		
 		public override Object Clone() {
-			if( isDisposed ) return null;
+			if( (bool)isDisposed ) return null;
 			lock( isDisposed ) {
-				if( isDisposed ) return null;
+				if( (bool)isDisposed ) return null;
 				MP6Frame destFrame = new MP6Frame();
 				CopyTo( destFrame );
 				return destFrame;

@@ -13,7 +13,7 @@ namespace Peldatro.BSeries
 
 		protected override byte[] ExportSettingsInternal(CancellationToken cancelToken)
 		{
-			HttpResponseAnf response = HttpSource.GetCameraResponse("/cgi-bin/backup.cgi?action=download", camera.conString,
+			CameraResponse response = HttpSource.GetCameraResponse("/cgi-bin/backup.cgi?action=download", camera.conString,
 				camera.NetworkTimeouts, 0, cancelToken: cancelToken);
 			return response.RawData;
 		}

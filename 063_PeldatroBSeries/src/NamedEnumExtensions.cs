@@ -53,7 +53,7 @@ namespace Peldatro.BSeries
         if(attr != null)
         {
           var messageKey = ((NameAttribute) attr).Name;
-          var localizedString = OEMResources.Messages.ResourceManager.GetString(messageKey);
+          var localizedString = Messages.ResourceManager.GetString(messageKey);
           if(localizedString != null)
             return localizedString;
         }

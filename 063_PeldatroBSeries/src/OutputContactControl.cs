@@ -201,7 +201,7 @@ namespace Peldatro.BSeries
             System.Drawing.Bitmap bitmap = null;
             switch (type)
             {
-                case TypeContact.Lock:
+                case TypeContact.Alarm:
                     {
                         bitmap = Forms.Controls.OutputContactControl.Resources.TypeContactPictuteBox_Alarm;
                         break;
@@ -221,7 +221,7 @@ namespace Peldatro.BSeries
                         bitmap = Forms.Controls.OutputContactControl.Resources.TypeContactPictuteBox_Key;
                         break;
                     }
-                case TypeContact.Stairlight:
+                case TypeContact.Lamp:
                     {
                         bitmap = Forms.Controls.OutputContactControl.Resources.TypeContactPictuteBox_Lamp;
                         break;

@@ -19,7 +19,7 @@ namespace Peldatro.BSeries
 
         protected override MotionDetectorAlarm CreateMotionDetectorImpl()
             {
-            return new BSeriesMotionDetectorAlarm(AlarmType.MotionDetector, Camera, Logger);
+            return new BSeriesMotionDetectorAlarm(AlarmType.Motion, Camera, Logger);
             }
 
         protected override PirMotionDetectorAlarm CreatePirMotionDetectorImpl()
@@ -74,7 +74,7 @@ namespace Peldatro.BSeries
 
         protected override FaceDetectorAlarm CreateHighTemperatureDetectorImpl()
             {
-            return new BSeriesHighTemperatureDetectorAlarm(AlarmType.HightTemperatureDetector, Camera, Logger);
+            return new BSeriesHighTemperatureDetectorAlarm(AlarmType.HighTemperatureDetector, Camera, Logger);
             }
 
         protected override PersonPassAlarm CreatePersonPassImpl()

@@ -1,5 +1,4 @@
 using System;
-using Peldatro.Resources;
 
 namespace Peldatro.BSeries
 {

@@ -24,5 +24,10 @@ namespace Peldatro.BSeries
 
             return this.contactIndex == other.contactIndex && this.controllerIndex == other.controllerIndex;
         }
+
+        public override int GetHashCode()
+        {
+            return (this.controllerIndex << 16) ^ this.contactIndex;
+        }
     }
 }

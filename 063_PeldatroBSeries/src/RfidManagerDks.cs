@@ -94,7 +94,7 @@ namespace Peldatro.BSeries
         public void ImportRfidKeysFromFile(FileInfo fileInfo)
             {
             var url = $"http://{camera.conString.HttpHost}/cgi-bin/rfid_cgi?action=import";
-            ((BSeriesBaseCamera)camera).UploadFile(fileInfo, url: url);
+            ((BSeriesBaseCamera)camera).UploadFile(fileInfo, requestStr: url);
             }
 
         public List<RfidKeyRegCodePair> ListTempRfidRegistrationCodes()
@@ -146,8 +146,8 @@ namespace Peldatro.BSeries
             var list = new List<CipherType>();
             switch (type)
                 {
-                case RfidKeyType.Mifare:
-                    list.Add(CipherType.Mifare);
+                case RfidKeyType.MifareClassic:
+                    list.Add(CipherType.Crypto1KeyA);
                     break;
 
                 case RfidKeyType.Clock:
@@ -159,8 +159,8 @@ namespace Peldatro.BSeries
                     list.Add(CipherType.ByUser);
                     break;
 
-                case RfidKeyType.Em:
-                    list.Add(CipherType.Em);
+                case RfidKeyType.EmMarin:
+                    list.Add(CipherType.RfidEM);
                     break;
 
                 default:
@@ -178,7 +178,7 @@ namespace Peldatro.BSeries
                 case RfidKeyType.Clock:
                     return 8;
 
-                case RfidKeyType.Mifare:
+                case RfidKeyType.MifareClassic:
                 case RfidKeyType.iCode:
                 case RfidKeyType.UniCode:
                     return 14;

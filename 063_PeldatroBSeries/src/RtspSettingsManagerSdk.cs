@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Peldatro.BSeries.SDK;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
-using DirectSDK = BSeriesSdkTypeDef.BWSystem;
 
 namespace Peldatro.BSeries
     {

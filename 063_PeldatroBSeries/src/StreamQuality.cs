@@ -1,4 +1,3 @@
-using Peldatro.Resources;
 
 namespace Peldatro.BSeries
 {

@@ -58,7 +58,7 @@ namespace Peldatro.BSeries
             {
                 if (deviceDateTime == null)
                 {
-                    Func<bool> dependsOn = () => SyncMode.Value == DeviceDateTimeSyncMode.LocalDevice;
+                    Func<bool> dependsOn = () => SyncMode.Value == DeviceDateTimeSyncMode.Manual;
                     deviceDateTime = new DateTimeOption(dependsOn);
                 }
                 return deviceDateTime;
@@ -123,7 +123,7 @@ namespace Peldatro.BSeries
                 {
                     var values = new List<DeviceDateTimeSyncMode>
                     {
-                        DeviceDateTimeSyncMode.LocalDevice,
+                        DeviceDateTimeSyncMode.Manual,
                         DeviceDateTimeSyncMode.NTP
                     };
                     var ranges = new List<OptionRangeItem<DeviceDateTimeSyncMode>>();

@@ -21,5 +21,7 @@ namespace Peldatro.BSeries
 
         [Name("Refl_ThreeChannelNC311P")]
         ThreeChannelNC311P = 4,
+
+        SingleChannelNC = 5,
     }
 }

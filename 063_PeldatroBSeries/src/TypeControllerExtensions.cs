@@ -24,7 +24,7 @@ namespace Peldatro.BSeries
             int count = 0;
             switch (typeController)
             {
-                case TypeController.SingleChannel:
+                case TypeController.OneChannel:
                 case TypeController.SingleChannelNC:
                     count = 1;
                     break;

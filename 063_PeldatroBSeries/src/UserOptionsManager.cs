@@ -33,7 +33,7 @@ namespace Peldatro.BSeries
 				if (ex.CheckInnerException(item => item is CameraForbiddenResponseException))
 				{
 					// If forbidden occured then we have the lowest security level
-					return UserSecurityLevelType.GuestViewProtected;
+					return UserSecurityLevelType.Viewer;
 				}
 
 				throw new GetUserSecurityLevelException(camera.conString, ex);
@@ -42,7 +42,7 @@ namespace Peldatro.BSeries
 			try
 			{
 				UserOptions thisUser = optionsList.Single(uo => uo.Username == camera.conString.login);
-				return thisUser.Level == 1 ? UserSecurityLevelType.AllPrivilegies : UserSecurityLevelType.GuestViewProtected;
+				return thisUser.Level == 1 ? UserSecurityLevelType.Administrator : UserSecurityLevelType.Viewer;
 			}
 			catch (InvalidOperationException)
 			{

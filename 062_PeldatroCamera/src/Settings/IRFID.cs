@@ -33,7 +33,7 @@ namespace Peldatro.Camera.Settings
         RFIDMifareEM = 6, // код cipher_cgi: ключ Mifare, номер как у EM-Marin
         RFIDMifareHID = 7, // код cipher_cgi: ключ Mifare, номер как у HID
         PIN = 8, // код cipher_cgi: код с клавиатуры
-        Clock = 9, // ключа Clock
+        Clock = 9, // шифр ключа Clock
         ByUser = 10, // задаётся пользователем
     }
 }

@@ -6,7 +6,6 @@ using System.Net;
 
 
 using Peldatro.Camera;
-using PELDATRO.CameraHttpBrowser;
 using Peldatro.WebSourceView;
 using VideoSource;
 using Peldatro.DifferentPublishExceptions;
@@ -74,10 +73,10 @@ namespace Peldatro.BSeries.API
                 };
             }
 
-            using (HttpClient httpClient = HttpSource.GetHttpClient(conString, timeout, true, parserException: true))
+            using (HttpClient httpClient = HttpSource.GetHttpClient(conString, timeout, true))
             {
                 CameraResponse response = await CameraResponse.FromHttpClientAsync(httpClient, requestStr,
-                    cancelToken: token).ConfigureAwait(false);
+                    token: token).ConfigureAwait(false);
 
                 if (response.ResponseCode != HttpStatusCode.OK
                     || response.BodyLinesStr.IndexOf("Request failed") >= 0)

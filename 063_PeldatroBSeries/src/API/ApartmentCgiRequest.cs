@@ -7,7 +7,6 @@ namespace Peldatro.BSeries.API
     using VideoSource;
     using Peldatro.Net;
     using Peldatro.WebSourceView;
-    using Exceptions_Change;
     using Peldatro.Camera;
 
     /// <summary>

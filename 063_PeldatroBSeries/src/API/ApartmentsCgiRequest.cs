@@ -4,12 +4,9 @@ using System.Linq;
 using System.Collections;
 
 
-using PELDATRO.CameraHttpBrowser;
 using Peldatro.WebSourceView;
-using Peldatro.ResolveCameraConnectionParameters;
 using VideoSource;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.RequestUtil;
 using Peldatro.Camera;
 
 namespace Peldatro.BSeries.API
@@ -64,7 +61,7 @@ namespace Peldatro.BSeries.API
             for (int j = min; j < max; j++)
             {
                 ApartmentOptions opts = GetApartmentOptions(j);
-                if (!opts.Equals(EmptyOptions, noAccountPhone: false))
+                if (!opts.Equals(EmptyOptions, compareNumber: false))
                 {
                     first = opts.Number;
                     break;
@@ -75,7 +72,7 @@ namespace Peldatro.BSeries.API
                 for (int j = max; j >= first; j--)
                 {
                     ApartmentOptions opts = GetApartmentOptions(j);
-                    if (!opts.Equals(EmptyOptions, noAccountPhone: false))
+                    if (!opts.Equals(EmptyOptions, compareNumber: false))
                     {
                         last = opts.Number;
                         break;
@@ -92,7 +89,7 @@ namespace Peldatro.BSeries.API
                 for (int i = firstNumber; i <= lastNumber; i++)
                 {
                     ApartmentOptions opts = GetApartmentOptions(i);
-                    if (!opts.Equals(EmptyOptions, noAccountPhone: false))
+                    if (!opts.Equals(EmptyOptions, compareNumber: false))
                     {
                         options.Add(opts);
                     }

@@ -4,7 +4,6 @@ using Peldatro.Log4net.Extensions;
 using Peldatro.WebSourceView;
 using Peldatro.Camera;
 using Peldatro.MotionDetection;
-using Peldatro.ExceptionHandling;
 using Peldatro.DifferentPublishExceptions;
 
 namespace Peldatro.BSeries.API

@@ -6,13 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections;
 
-using global::Helpers;
 using Peldatro.Camera;
-using PELDATRO.CameraHttpBrowser;
 using Peldatro.WebSourceView;
 using VideoSource;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.RequestUtil;
 
 namespace Peldatro.BSeries.API
 {
@@ -31,7 +28,7 @@ namespace Peldatro.BSeries.API
 
             try
             {
-                CameraResponse response = HttpSource.GetCameraResponse(requestString, conString, networkTimeouts: networkTimeouts,
+                CameraResponse response = HttpSource.GetCameraResponse(requestString, conString, timeoutNet: networkTimeouts,
                     cancelToken: cancelToken);
 
                 ThrowExceptionIfErrorRespose(this.conString, requestString, response.BodyLinesStr, response.ResponseCode);
@@ -58,7 +55,7 @@ namespace Peldatro.BSeries.API
 
             try
             {
-                CameraResponse response = await HttpSource.GetResponseAsync(new Uri(requestString), conString, networkTimeouts: networkTimeouts,
+                CameraResponse response = await HttpSource.GetResponseAsync(new Uri(requestString), conString, timeout: networkTimeouts,
                     cancelToken: cancelToken).ConfigureAwait(false);
 
                 ThrowExceptionIfErrorRespose(this.conString, requestString, response.BodyLinesStr, response.ResponseCode);
@@ -80,7 +77,7 @@ namespace Peldatro.BSeries.API
             FillRequestString(settings, forced, ref requestString);
             try
             {
-                CameraResponse response = HttpSource.GetCameraResponse(requestString, conString, networkTimeouts: networkTimeouts,
+                CameraResponse response = HttpSource.GetCameraResponse(requestString, conString, timeoutNet: networkTimeouts,
                     cancelToken: cancelToken);
 
                 ThrowExceptionIfErrorRespose(this.conString, requestString, response.BodyLinesStr, response.ResponseCode);
@@ -101,7 +98,7 @@ namespace Peldatro.BSeries.API
             try
             {
                 CameraResponse response = await HttpSource.GetResponseAsync(new Uri(requestString), conString,
-                    networkTimeouts: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
+                    timeout: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
 
                 ThrowExceptionIfErrorRespose(this.conString, requestString, response.BodyLinesStr, response.ResponseCode);
 

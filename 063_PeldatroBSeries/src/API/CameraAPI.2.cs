@@ -13,7 +13,6 @@ using Peldatro.DifferentPublishExceptions;
 using Peldatro.AudioVideoFormats;
 
 using Peldatro.BSeries.Support;
-using Peldatro.BSeries.RequestPackage;
 using Peldatro.BSeries.NetworkSettings;
 
 using VideoSource;
@@ -201,7 +200,7 @@ namespace Peldatro.BSeries.API
 			{
 				getNetworkParameters(ref networkOptions);
 
-				if (securityLevel == UserSecurityLevelType.AdministratorLogin)
+				if (securityLevel == UserSecurityLevelType.Administrator)
 				{
 					getDDNSParameters(ref networkOptions);
 					getVPNParameters(ref networkOptions);
@@ -234,7 +233,7 @@ namespace Peldatro.BSeries.API
 
 			if (clientNetworkSettings.IPAddress == _conString.ip)
 			{
-				_connectionMethod = ConnectionMethods.Ethernet;
+				_connectionMethod = ConnectionMethods.LAN;
 
 				if (clientNetworkSettings.DHCPOn != null)
 					networkOptions.DHCPOn = clientNetworkSettings.DHCPOn.Value;
@@ -248,7 +247,7 @@ namespace Peldatro.BSeries.API
 					if (wifiSettings != null && wifiSettings.Enabled && wifiSettings.Exists &&
 						wifiSettings.IPAddress == _conString.ip)
 					{
-						_connectionMethod = ConnectionMethods.Wifi;
+						_connectionMethod = ConnectionMethods.WiFi;
 						if (wifiSettings.MacAddress == null)
 							wifiSettings.MacAddress = (Byte[])clientNetworkSettings.MacAddress.Clone();
 						networkOptions.IP = wifiSettings.IPAddress;
@@ -267,7 +266,7 @@ namespace Peldatro.BSeries.API
 						if (lteSettings != null && lteSettings.Enabled && lteSettings.Exists &&
 							lteSettings.IPAddress == _conString.ip)
 						{
-							_connectionMethod = ConnectionMethods.LTE;
+							_connectionMethod = ConnectionMethods.Mobile;
 							networkOptions.IP = lteSettings.IPAddress;
 							networkOptions.MAC = lteSettings.MacAddress;
 							networkOptions.Subnet = lteSettings.SubnetMask;
@@ -324,7 +323,7 @@ namespace Peldatro.BSeries.API
 		public override void SetNetworkConfig(IAMNetworkOptions value)
 		{
 			if (value == null) throw new ArgumentNullException();
-			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.AdministratorLogin, true);
+			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.Administrator, true);
 
 			try
 			{
@@ -352,7 +351,7 @@ namespace Peldatro.BSeries.API
 
 		private void setNetworkParameters(NetworkOptions networkOptions)
 		{
-			if (_connectionMethod == ConnectionMethods.Ethernet)
+			if (_connectionMethod == ConnectionMethods.LAN)
 			{
 				if (networkSettingsNew.IsEthernetSupported)
 				{
@@ -372,7 +371,7 @@ namespace Peldatro.BSeries.API
 					networkSettingsNew.SetEthernetSettings(ethernetSettings);
 				}
 			}
-			else if (_connectionMethod == ConnectionMethods.Wifi)
+			else if (_connectionMethod == ConnectionMethods.WiFi)
 			{
 				if (networkSettingsNew.IsWiFiSupported)
 				{
@@ -388,7 +387,7 @@ namespace Peldatro.BSeries.API
 					networkSettingsNew.SetWiFiSettings(wifiSettings);
 				}
 			}
-			else if (_connectionMethod == ConnectionMethods.LTE)
+			else if (_connectionMethod == ConnectionMethods.Mobile)
 			{
 				if (networkSettingsNew.IsLTESupported)
 				{
@@ -404,7 +403,7 @@ namespace Peldatro.BSeries.API
 				}
 			}
 
-			if (_connectionMethod != ConnectionMethods.Ethernet && networkSettingsNew.IsEthernetSupported)
+			if (_connectionMethod != ConnectionMethods.LAN && networkSettingsNew.IsEthernetSupported)
 			{
 				IEthernetSettings ethernetSettings = networkSettingsNew.GetEthernetSettings();
 
@@ -464,7 +463,7 @@ namespace Peldatro.BSeries.API
 		public override void SetMotionDetectorConfig(MotionDetectorConfig motionConfig)
 		{
 			if (motionConfig == null) throw new ArgumentNullException("motionConfig");
-			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.AdministratorLogin, true);
+			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.Administrator, true);
 
 			MotionDetectorFunctions.SetMotionDetectorConfig(motionConfig);
 			ProgramMotionDetectionDelay = MotionDetectorFunctions.ProgramMotionDetectionDelay;
@@ -489,7 +488,7 @@ namespace Peldatro.BSeries.API
 		public override HHERR_CODE SetSensorConfig(PinOptions inputConfig)
 		{
 			if (inputConfig == null) throw new ArgumentNullException("inputConfig");
-			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.AdministratorLogin, true);
+			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.Administrator, true);
 
 			SensorCgiRequest sensorCgiRequest = CamSupportFunctions.MultipleSensorSupported
 				? new MultisensorCgiRequest(_conString, networkTimeouts,
@@ -594,7 +593,7 @@ namespace Peldatro.BSeries.API
 		{
 			if (value == null) throw new ArgumentNullException("value");
 
-			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.AdministratorLogin, true);
+			CheckSecurityLevel((UserSecurityLevelType sl) => sl == UserSecurityLevelType.Administrator, true);
 			HttpWebRequest homeCmdRequest = null;
 			CameraResponse response = null;
 			try

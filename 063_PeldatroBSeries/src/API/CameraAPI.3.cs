@@ -53,7 +53,7 @@ namespace Peldatro.BSeries.API
 		}
 		public void SetTVSystem(TVSystem value)
 		{
-			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
+			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.Administrator);
 
 			HttpWebRequest request = null;
 			CameraResponse response = null;
@@ -119,7 +119,7 @@ namespace Peldatro.BSeries.API
 		public HHERR_CODE SetNTPConfig(NTPConfig value)
 		{
 			if (value == null) throw new ArgumentNullException("value");
-			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
+			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.Administrator);
 
 			HttpWebRequest request = null;
 			CameraResponse response = null;
@@ -152,11 +152,11 @@ namespace Peldatro.BSeries.API
 		{
 			if (string.IsNullOrEmpty(fullPath))
 				throw new ArgumentNullException("fullPath");
-			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
+			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.Administrator);
 			FileInfo fileInfo = new FileInfo(fullPath);
 			if (!fileInfo.Exists)
 				throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
-			if (this.CheckFirmwareModel(fileInfo.FullName) != CheckFirmwareStates.CFS_Valid)
+			if (this.CheckFirmwareModel(fileInfo.FullName) != CheckFirmwareStates.OK)
 				throw new UnknownFirmwareTypeException("*." + fileInfo.Extension);
 			if (!string.IsNullOrEmpty(_uploadPath))
 				throw new BeingCurrentlyUpgradedException(_conString);
@@ -454,8 +454,8 @@ namespace Peldatro.BSeries.API
 			if (!File.Exists(fullPath))
 				throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
 			if (Path.GetExtension(fullPath) == ".udx")
-				return CheckFirmwareStates.CFS_Valid;
-			return CheckFirmwareStates.CFS_InvalidFirmware;
+				return CheckFirmwareStates.OK;
+			return CheckFirmwareStates.UnknownFileType;
 		}
 
 
@@ -499,7 +499,7 @@ namespace Peldatro.BSeries.API
 			if (value == null) throw new ArgumentNullException("value");
 			if (!value.IsUpdatePTZProtocolSettingsSupported)
 				return HHERR_CODE.ERR_NOT_IMPL;
-			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
+			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.Administrator);
 
 			HttpWebRequest request = null;
 			CameraResponse response = null;
@@ -534,7 +534,7 @@ namespace Peldatro.BSeries.API
 		{
 			if (string.IsNullOrEmpty(fullPath))
 				throw new ArgumentNullException("fullPath");
-			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.ULSL_ADMINISTRATOR);
+			CheckSecurityLevel((UserSecurityLevelType userLevel) => userLevel == UserSecurityLevelType.Administrator);
 			FileInfo fileInfo = new FileInfo(fullPath);
 			if (!fileInfo.Exists)
 				throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));

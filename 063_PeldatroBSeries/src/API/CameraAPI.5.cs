@@ -12,7 +12,7 @@ namespace Peldatro.BSeries.API
     {
         public override HHERR_CODE LoadTemplate(List<SettingsItemDescription> template)
         {
-            CheckSecurityLevel(sl => { return sl == UserSecurityLevelType.Config; }, true);
+            CheckSecurityLevel(sl => { return sl == UserSecurityLevelType.Administrator; }, true);
 
             var reboot = awaitReconnectEvent.Wait(1);
 

@@ -1,4 +1,3 @@
-using PELDATRO;
 using Peldatro.Camera;
 using Peldatro.Core;
 using Peldatro.NetworkDeviceInfo;
@@ -37,7 +36,7 @@ namespace Peldatro.BSeries.API
                 {
                     VideoSource.SysOptions sys = (VideoSource.SysOptions)GetSysConfig();
                     pref = "System.";
-                    p = new SettingsItemDescription(pref, "CameraTitle", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "CameraTitle", SettingsItemTypes.Str, channelNum);
                     p.defstrval = sys.SysName;
                     p.maxlen = 32;
                     p.ruPath = "Системные.Имя камеры";
@@ -50,7 +49,7 @@ namespace Peldatro.BSeries.API
                 {
                     DateTime time = GetDateTime();
                     pref = "Time.";
-                    p = new SettingsItemDescription(pref, "DateTime", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "DateTime", SettingsItemTypes.Str, channelNum);
                     p.defstrval = time.ToString();
                     p.ruPath = "Дата и время.Дата и время";
                     p.enPath = "Date and time.Date and time";
@@ -62,14 +61,14 @@ namespace Peldatro.BSeries.API
                 {
                     NTPConfig ntp_config = GetNTPConfig();
                     pref = "Time.";
-                    p = new SettingsItemDescription(pref, "NTPServer", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "NTPServer", SettingsItemTypes.Str, channelNum);
                     p.defstrval = ntp_config.ServerURL;
                     p.maxlen = 32;
                     p.ruPath = "Дата и время.Адрес сервера NTP";
                     p.enPath = "Date and time.NTP server address";
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "NTPTimeZone", SettingsItemTypes._int, channelNum);
+                    p = new SettingsItemDescription(pref, "NTPTimeZone", SettingsItemTypes.Integer, channelNum);
                     p.SetValues(new string[] {
                         "GMT -12:00","GMT -11:00","GMT -10:00","GMT -9:00","GMT -8:00","GMT -7:00",
                         "GMT -6:00","GMT -5:00","GMT -5:00","GMT -4:00","GMT -3:30","GMT -3:00","GMT -2:00","GMT -1:00",
@@ -90,55 +89,55 @@ namespace Peldatro.BSeries.API
                     VideoSource.NetworkOptions net = (VideoSource.NetworkOptions)GetNetworkConfig();
 
                     pref = "Connection.";
-                    p = new SettingsItemDescription(pref, "MAC", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "MAC", SettingsItemTypes.Str, channelNum);
                     p.ruPath = "Подключение.MAC адрес";
                     p.enPath = "Connection.MAC address";
                     p.defstrval = MACAddress.MacAddressToString(net.MAC, "-");
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DHCPOn", SettingsItemTypes._bool, channelNum);
+                    p = new SettingsItemDescription(pref, "DHCPOn", SettingsItemTypes.Checkbox, channelNum);
                     p.ruPath = "Подключение.DHCP вкл/выкл";
                     p.enPath = "Connection.DHCP on/off";
                     p.Check = net.DHCPOn;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "IP", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "IP", SettingsItemTypes.Str, channelNum);
                     p.ruPath = "Подключение.IP адрес";
                     p.enPath = "Connection.IP address";
                     p.defstrval = net.IP;
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "Mask", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "Mask", SettingsItemTypes.Str, channelNum);
                     p.ruPath = "Подключение.Подсеть";
                     p.enPath = "Connection.Subnet";
                     p.defstrval = net.Subnet;
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "Gateway", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "Gateway", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.Gateway;
                     p.ruPath = "Подключение.Шлюз";
                     p.enPath = "Connection.Gateway";
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DNS", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "DNS", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DNS;
                     p.ruPath = "Подключение.Предпочитаемый DNS";
                     p.enPath = "Connection.DNS";
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DNS2", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "DNS2", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DNS2;
                     p.ruPath = "Подключение.Альтернативный DNS";
                     p.enPath = "Connection.Alternative DNS";
                     p.maxlen = 25;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DataPort", SettingsItemTypes._int, channelNum);
+                    p = new SettingsItemDescription(pref, "DataPort", SettingsItemTypes.Integer, channelNum);
                     p.defval = net.DataPort.Value;
                     p.ruPath = "Подключение.Порт данных";
                     p.enPath = "Connection.Data port";
@@ -146,7 +145,7 @@ namespace Peldatro.BSeries.API
                     p.maxval = 65534;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "WebPort", SettingsItemTypes._int, channelNum);
+                    p = new SettingsItemDescription(pref, "WebPort", SettingsItemTypes.Integer, channelNum);
                     p.defval = net.WebPort;
                     p.ruPath = "Подключение.Порт веб";
                     p.enPath = "Connection.Web port";
@@ -154,20 +153,20 @@ namespace Peldatro.BSeries.API
                     p.maxval = 65534;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DDNSOn", SettingsItemTypes._bool, channelNum);
+                    p = new SettingsItemDescription(pref, "DDNSOn", SettingsItemTypes.Checkbox, channelNum);
                     p.Check = net.DDNSOn;
                     p.ruPath = "Подключение.DDNS вкл/выкл";
                     p.enPath = "Connection.DDNS on/off";
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DDNSProvider", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "DDNSProvider", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DDNSProvider;
                     p.ruPath = "Подключение.Адрес провайдера DDNS";
                     p.enPath = "Connection.DDNS provider address";
                     p.maxlen = 100;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DDNSPort", SettingsItemTypes._int, channelNum);
+                    p = new SettingsItemDescription(pref, "DDNSPort", SettingsItemTypes.Integer, channelNum);
                     p.defval = net.DDNSServerPort;
                     p.ruPath = "Подключение.Порт DDNS";
                     p.enPath = "Connection.DDNS port";
@@ -175,21 +174,21 @@ namespace Peldatro.BSeries.API
                     p.maxval = 65534;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "DomainName", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "DomainName", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DDNSDomainName;
                     p.ruPath = "Подключение.Домен DDNS";
                     p.enPath = "Connection.DDNS domain";
                     p.maxlen = 100;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "RegName", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "RegName", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DDNSRegname;
                     p.ruPath = "Подключение.Имя пользователя DDNS";
                     p.enPath = "Connection.DDNS username";
                     p.maxlen = 100;
                     list.Add(p);
 
-                    p = new SettingsItemDescription(pref, "RegPwd", SettingsItemTypes._string, channelNum);
+                    p = new SettingsItemDescription(pref, "RegPwd", SettingsItemTypes.Str, channelNum);
                     p.defstrval = net.DDNSPass;
                     p.ruPath = "Подключение.Пароль для DDNS";
                     p.enPath = "Connection.DDNS password";
@@ -204,7 +203,7 @@ namespace Peldatro.BSeries.API
                     {
                         Peldatro.Camera.RtspSettings rtsp = Network.RtspSettings.Get();
                         pref = "RTSP.";
-                        p = new SettingsItemDescription(pref, "RTSPPort", SettingsItemTypes._int, channelNum);
+                        p = new SettingsItemDescription(pref, "RTSPPort", SettingsItemTypes.Integer, channelNum);
                         p.defval = rtsp.Port.Value;
                         p.ruPath = "RTSP.Порт RTSP";
                         p.enPath = "RTSP.RTSP Port";
@@ -249,14 +248,14 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "VideoFormat", SettingsItemTypes._multi, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "VideoFormat", SettingsItemTypes.MulEnum, channelNum);
                                 p.values = vsss[i].VideoFormatAvailable.Split(';');
 
                                 for (int ch = 0; ch < profilesOptions[i].Length; ch++)
                                 {
                                     for (int vv = 0; vv < p.values.Length; vv++)
                                     {
-                                        if (p.values[vv] == NamedEnumExtensions.GetName(profilesOptions[i][ch].VideoFormat))
+                                        if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(profilesOptions[i][ch].VideoFormat))
                                         {
                                             p.multiSel[ch] = vv;
                                             break;
@@ -266,12 +265,12 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "VideoFormat", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "VideoFormat", SettingsItemTypes.Integer, channelNum);
                                 p.values = vsss[i].VideoFormatAvailable.Split(';');
 
                                 for (int vv = 0; vv < p.values.Length; vv++)
                                 {
-                                    if (p.values[vv] == NamedEnumExtensions.GetName(profilesOptions[i][0].VideoFormat))
+                                    if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(profilesOptions[i][0].VideoFormat))
                                     {
                                         p.selvalIndex = vv;
                                         break;
@@ -287,7 +286,7 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Resolution", SettingsItemTypes._multi, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Resolution", SettingsItemTypes.MulEnum, channelNum);
                                 p.values = vsss[i].ResolutionAvailable.Split(';');
 
                                 for (int ch = 0; ch < profilesOptions[i].Length; ch++)
@@ -304,7 +303,7 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Resolution", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Resolution", SettingsItemTypes.Integer, channelNum);
                                 p.values = vsss[i].ResolutionAvailable.Split(';');
 
                                 for (int vv = 0; vv < p.values.Length; vv++)
@@ -326,7 +325,7 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Bitrate", SettingsItemTypes._multi_int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Bitrate", SettingsItemTypes.MulInt, channelNum);
                                 p.minval = vsss[i].BitrateMin;
                                 p.maxval = vsss[i].BitrateMax;
                                 for (int j = 0; j < profilesOptions[i].Length; j++)
@@ -336,7 +335,7 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Bitrate", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Bitrate", SettingsItemTypes.Integer, channelNum);
                                 p.minval = vsss[i].BitrateMin;
                                 p.maxval = vsss[i].BitrateMax;
                                 p.defval = Convert.ToInt32(profilesOptions[i][0].Bitrate);
@@ -351,7 +350,7 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "FrameRate", SettingsItemTypes._multi_int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "FrameRate", SettingsItemTypes.MulInt, channelNum);
                                 p.minval = vsss[i].FramerateMin;
                                 p.maxval = vsss[i].FramerateMax;
                                 for (int j = 0; j < profilesOptions[i].Length; j++)
@@ -361,7 +360,7 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "FrameRate", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "FrameRate", SettingsItemTypes.Integer, channelNum);
                                 p.minval = vsss[i].FramerateMin;
                                 p.maxval = vsss[i].FramerateMax;
                                 p.defval = Convert.ToInt32(profilesOptions[i][0].FrameRate);
@@ -376,7 +375,7 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "KeyInterval", SettingsItemTypes._multi_int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "KeyInterval", SettingsItemTypes.MulInt, channelNum);
                                 p.minval = vsss[i].KeyIntervalMin;
                                 p.maxval = vsss[i].KeyIntervalMax;
                                 for (int j = 0; j < profilesOptions[i].Length; j++)
@@ -386,7 +385,7 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "KeyInterval", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "KeyInterval", SettingsItemTypes.Integer, channelNum);
                                 p.minval = vsss[i].KeyIntervalMin;
                                 p.maxval = vsss[i].KeyIntervalMax;
                                 p.defval = Convert.ToInt32(profilesOptions[i][0].KeyInterval);
@@ -401,7 +400,7 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Quality", SettingsItemTypes._multi_int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Quality", SettingsItemTypes.MulInt, channelNum);
                                 p.minval = 0;
                                 p.maxval = 5;
                                 for (int j = 0; j < profilesOptions[i].Length; j++)
@@ -411,7 +410,7 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "Quality", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "Quality", SettingsItemTypes.Integer, channelNum);
                                 p.minval = 0;
                                 p.maxval = 5;
                                 p.defval = Convert.ToInt32(profilesOptions[i][0].Quality);
@@ -426,14 +425,14 @@ namespace Peldatro.BSeries.API
                         {
                             if (isMultiChannel)
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "RateControl", SettingsItemTypes._multi, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "RateControl", SettingsItemTypes.MulEnum, channelNum);
                                 p.values = vsss[i].RateControlAvailable.Split(';');
 
                                 for (int ch = 0; ch < profilesOptions[i].Length; ch++)
                                 {
                                     for (int vv = 0; vv < p.values.Length; vv++)
                                     {
-                                        if (p.values[vv] == NamedEnumExtensions.GetName(profilesOptions[i][ch].RateControl))
+                                        if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(profilesOptions[i][ch].RateControl))
                                         {
                                             p.multiSel[ch] = vv;
                                             break;
@@ -443,12 +442,12 @@ namespace Peldatro.BSeries.API
                             }
                             else
                             {
-                                p = new SettingsItemDescription(pref, prefixId + "RateControl", SettingsItemTypes._int, channelNum);
+                                p = new SettingsItemDescription(pref, prefixId + "RateControl", SettingsItemTypes.Integer, channelNum);
                                 p.values = vsss[i].RateControlAvailable.Split(';');
 
                                 for (int vv = 0; vv < p.values.Length; vv++)
                                 {
-                                    if (p.values[vv] == NamedEnumExtensions.GetName(profilesOptions[i][0].RateControl))
+                                    if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(profilesOptions[i][0].RateControl))
                                     {
                                         p.selvalIndex = vv;
                                         break;
@@ -483,7 +482,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Brightness", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Brightness", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.BrightnessMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -493,7 +492,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Brightness", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Brightness", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.BrightnessMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Brightness, imosst1.BrightnessMax, maxValueParamImageOptions));
@@ -507,7 +506,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Hue", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Hue", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.HueMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -517,7 +516,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Hue", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Hue", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.HueMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Hue, imosst1.HueMax, maxValueParamImageOptions));
@@ -531,7 +530,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Saturation", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Saturation", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.SaturationMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -541,7 +540,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Saturation", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Saturation", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.SaturationMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Saturation, imosst1.SaturationMax, maxValueParamImageOptions));
@@ -555,7 +554,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Contrast", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Contrast", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.ContrastMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -565,7 +564,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Contrast", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Contrast", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.ContrastMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Contrast, imosst1.ContrastMax, maxValueParamImageOptions));
@@ -579,7 +578,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Acutance", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Acutance", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.AcutanceMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -589,7 +588,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Acutance", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Acutance", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.AcutanceMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Acutance, imosst1.AcutanceMax, maxValueParamImageOptions));
@@ -603,7 +602,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Gamma", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Gamma", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.GammaMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -613,7 +612,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Gamma", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Gamma", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.GammaMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].Gamma, imosst1.GammaMax, maxValueParamImageOptions));
@@ -627,7 +626,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Red", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Red", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.WBRedMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -637,7 +636,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Red", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Red", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.WBRedMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].WBRed, imosst1.WBRedMax, maxValueParamImageOptions));
@@ -651,7 +650,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Green", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Green", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.WBGreenMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -661,7 +660,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Green", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Green", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.WBGreenMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].WBGreen, imosst1.WBGreenMax, maxValueParamImageOptions));
@@ -675,7 +674,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Blue", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "Blue", SettingsItemTypes.MulInt, channelNum);
                             p.minval = imosst1.WBBlueMin;
                             p.maxval = maxValueParamImageOptions;
                             for (int j = 0; j < imos.Length; j++)
@@ -685,7 +684,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Blue", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Blue", SettingsItemTypes.Integer, channelNum);
                             p.minval = imosst1.WBBlueMin;
                             p.maxval = maxValueParamImageOptions;
                             p.defval = Convert.ToInt32(Helper.Scaling(imos[0].WBBlue, imosst1.WBBlueMax, maxValueParamImageOptions));
@@ -699,7 +698,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Flip", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "Flip", SettingsItemTypes.MulCheck, channelNum);
                             for (int j = 0; j < imos.Length; j++)
                             {
                                 p.multiCheck[j] = imos[j].Flip;
@@ -707,7 +706,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Flip", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "Flip", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = imos[0].Flip;
                         }
                         p.ruPath = "Изображение.Переворот";
@@ -719,7 +718,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Mirror", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "Mirror", SettingsItemTypes.MulCheck, channelNum);
                             for (int j = 0; j < imos.Length; j++)
                             {
                                 p.multiCheck[j] = imos[j].Mirror;
@@ -727,7 +726,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Mirror", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "Mirror", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = imos[0].Mirror;
                         }
                         p.ruPath = "Изображение.Зеркальное отображение";
@@ -761,7 +760,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "OSDBitrate", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDBitrate", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiCheck[i] = oss[i].IsVisibleBitrate;
@@ -769,7 +768,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "OSDBitrate", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDBitrate", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = oss[0].IsVisibleBitrate;
                         }
                         p.ruPath = "OSD.Отображение битрейта";
@@ -781,7 +780,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "OSDDate", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDDate", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiCheck[i] = oss[i].IsVisibleDate;
@@ -789,7 +788,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "OSDDate", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDDate", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = oss[0].IsVisibleDate;
                         }
                         p.ruPath = "OSD.Отображение даты";
@@ -801,7 +800,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "OSDTime", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDTime", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiCheck[i] = oss[i].IsVisibleTime;
@@ -809,7 +808,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "OSDTime", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDTime", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = oss[0].IsVisibleTime;
                         }
                         p.ruPath = "OSD.Отображение времени";
@@ -821,7 +820,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "OSDTitle", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDTitle", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiCheck[i] = oss[i].IsVisibleTitle;
@@ -829,7 +828,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "OSDTitle", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDTitle", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = oss[0].IsVisibleTitle;
                         }
                         p.ruPath = "OSD.Отображение примечания";
@@ -841,7 +840,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "OSDWeek", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDWeek", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiCheck[i] = oss[i].IsVisibleWeek;
@@ -849,7 +848,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "OSDWeek", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "OSDWeek", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = oss[0].IsVisibleWeek;
                         }
                         p.ruPath = "OSD.Отображение дня недели";
@@ -861,7 +860,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Title", SettingsItemTypes._multi_string, channelNum);
+                            p = new SettingsItemDescription(pref, "Title", SettingsItemTypes.MulStr, channelNum);
                             for (int i = 0; i < oss.Length; i++)
                             {
                                 p.multiStr[i] = oss[i].Title;
@@ -869,7 +868,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Title", SettingsItemTypes._string, channelNum);
+                            p = new SettingsItemDescription(pref, "Title", SettingsItemTypes.Str, channelNum);
                             p.defstrval = oss[0].Title;
                         }
                         p.maxlen = 64;
@@ -882,7 +881,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Color", SettingsItemTypes._multi, channelNum);
+                            p = new SettingsItemDescription(pref, "Color", SettingsItemTypes.MulEnum, channelNum);
                             p.values = tos1.ColorAvailable.Split(';');
 
                             for (int i = 0; i < oss.Length; i++)
@@ -892,7 +891,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Color", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "Color", SettingsItemTypes.Integer, channelNum);
                             p.values = tos1.ColorAvailable.Split(';');
                             p.selvalIndex = oss[0].Color;
                         }
@@ -922,7 +921,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "AudioOn", SettingsItemTypes._multi_bool, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioOn", SettingsItemTypes.MulCheck, channelNum);
                             for (int i = 0; i < aos.Length; i++)
                             {
                                 p.multiCheck[i] = aos[i].AudioOn.Value;
@@ -930,7 +929,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "AudioOn", SettingsItemTypes._bool, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioOn", SettingsItemTypes.Checkbox, channelNum);
                             p.Check = aos[0].AudioOn.Value;
                         }
                         p.ruPath = "Аудио.Звук вкл/выкл";
@@ -942,13 +941,13 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "AudioFormat", SettingsItemTypes._multi, channelNum);
-                            p.values = aoss1.AudioFormatAvailable.Select(value => NamedEnumExtensions.GetName(value)).ToArray();
+                            p = new SettingsItemDescription(pref, "AudioFormat", SettingsItemTypes.MulEnum, channelNum);
+                            p.values = aoss1.AudioFormatAvailable.Select(value => VideoSource.NamedEnumExtensions.GetName(value)).ToArray();
                             for (int i = 0; i < aos.Length; i++)
                             {
                                 for (int vv = 0; vv < p.values.Length; vv++)
                                 {
-                                    if (p.values[vv] == NamedEnumExtensions.GetName(aos[i].AudioFormat))
+                                    if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(aos[i].AudioFormat))
                                     {
                                         p.multiSel[i] = vv;
                                         break;
@@ -958,11 +957,11 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "AudioFormat", SettingsItemTypes._int, channelNum);
-                            p.values = aoss1.AudioFormatAvailable.Select(value => NamedEnumExtensions.GetName(value)).ToArray();
+                            p = new SettingsItemDescription(pref, "AudioFormat", SettingsItemTypes.Integer, channelNum);
+                            p.values = aoss1.AudioFormatAvailable.Select(value => VideoSource.NamedEnumExtensions.GetName(value)).ToArray();
                             for (int vv = 0; vv < p.values.Length; vv++)
                             {
-                                if (p.values[vv] == NamedEnumExtensions.GetName(aos[0].AudioFormat))
+                                if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(aos[0].AudioFormat))
                                 {
                                     p.selvalIndex = vv;
                                     break;
@@ -978,7 +977,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "SampleRate", SettingsItemTypes._multi, channelNum);
+                            p = new SettingsItemDescription(pref, "SampleRate", SettingsItemTypes.MulEnum, channelNum);
                             p.values = aoss1.SamplingFreqAvailable.Split(';');
                             for (int i = 0; i < aos.Length; i++)
                             {
@@ -994,7 +993,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "SampleRate", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "SampleRate", SettingsItemTypes.Integer, channelNum);
                             p.values = aoss1.SamplingFreqAvailable.Split(';');
                             for (int vv = 0; vv < p.values.Length; vv++)
                             {
@@ -1014,13 +1013,13 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "Source", SettingsItemTypes._multi, channelNum);
-                            p.values = aoss1.SourceAvailable.Select(value => NamedEnumExtensions.GetName(value)).ToArray();
+                            p = new SettingsItemDescription(pref, "Source", SettingsItemTypes.MulEnum, channelNum);
+                            p.values = aoss1.SourceAvailable.Select(value => VideoSource.NamedEnumExtensions.GetName(value)).ToArray();
                             for (int i = 0; i < aos.Length; i++)
                             {
                                 for (int vv = 0; vv < p.values.Length; vv++)
                                 {
-                                    if (p.values[vv] == NamedEnumExtensions.GetName(aos[i].AudioSourceValue))
+                                    if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(aos[i].AudioSourceValue))
                                     {
                                         p.multiSel[i] = vv;
                                         break;
@@ -1030,11 +1029,11 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "Source", SettingsItemTypes._int, channelNum);
-                            p.values = aoss1.SourceAvailable.Select(value => NamedEnumExtensions.GetName(value)).ToArray();
+                            p = new SettingsItemDescription(pref, "Source", SettingsItemTypes.Integer, channelNum);
+                            p.values = aoss1.SourceAvailable.Select(value => VideoSource.NamedEnumExtensions.GetName(value)).ToArray();
                             for (int vv = 0; vv < p.values.Length; vv++)
                             {
-                                if (p.values[vv] == NamedEnumExtensions.GetName(aos[0].AudioSourceValue))
+                                if (p.values[vv] == VideoSource.NamedEnumExtensions.GetName(aos[0].AudioSourceValue))
                                 {
                                     p.selvalIndex = vv;
                                     break;
@@ -1050,7 +1049,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "AudioBitrate", SettingsItemTypes._multi, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioBitrate", SettingsItemTypes.MulEnum, channelNum);
                             p.values = aoss1.AudioBitrateAvailable.Split(';');
                             for (int i = 0; i < aos.Length; i++)
                             {
@@ -1066,7 +1065,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "AudioBitrate", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioBitrate", SettingsItemTypes.Integer, channelNum);
                             p.values = aoss1.AudioBitrateAvailable.Split(';');
                             for (int vv = 0; vv < p.values.Length; vv++)
                             {
@@ -1086,7 +1085,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "AudioInVolume", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioInVolume", SettingsItemTypes.MulInt, channelNum);
                             p.minval = aoss1.AudioInVolumeMin;
                             p.maxval = aoss1.AudioInVolumeMax;
                             for (int i = 0; i < aos.Length; i++)
@@ -1096,7 +1095,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "AudioInVolume", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioInVolume", SettingsItemTypes.Integer, channelNum);
                             p.minval = aoss1.AudioInVolumeMin;
                             p.maxval = aoss1.AudioInVolumeMax;
                             p.defval = aos[0].AudioInputGain.Value;
@@ -1110,7 +1109,7 @@ namespace Peldatro.BSeries.API
                     {
                         if (isMultiChannel)
                         {
-                            p = new SettingsItemDescription(pref, "AudioOutVolume", SettingsItemTypes._multi_int, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioOutVolume", SettingsItemTypes.MulInt, channelNum);
                             p.minval = aoss1.AudioOutVolumeMin;
                             p.maxval = aoss1.AudioOutVolumeMax;
                             for (int i = 0; i < aos.Length; i++)
@@ -1120,7 +1119,7 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            p = new SettingsItemDescription(pref, "AudioOutVolume", SettingsItemTypes._int, channelNum);
+                            p = new SettingsItemDescription(pref, "AudioOutVolume", SettingsItemTypes.Integer, channelNum);
                             p.minval = aoss1.AudioOutVolumeMin;
                             p.maxval = aoss1.AudioOutVolumeMax;
                             p.defval = aos[0].AudioOutputGain.Value;
@@ -1137,7 +1136,7 @@ namespace Peldatro.BSeries.API
                 {
                     var us = GetUserConfig();
                     pref = "Users.";
-                    p = new SettingsItemDescription(pref, "UserList", SettingsItemTypes._int, channelNum);
+                    p = new SettingsItemDescription(pref, "UserList", SettingsItemTypes.Integer, channelNum);
                     p.values = new string[us.Count];
                     for (int i = 0; i < us.Count; i++)
                     {

@@ -11,21 +11,12 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.BSeries.Support;
 using Peldatro.Camera;
-using Peldatro.Camera.DirectAccess;
-using Peldatro.Camera.DirectAccess.BitStreamSignalState;
-using Peldatro.Camera.Methods;
 using Peldatro.Camera.Settings;
-using Peldatro.Camera.Settings.SettingsDeserialize;
-using Peldatro.Camera.Settings.SettingsSet;
 using Peldatro.Camera.TalkHandler;
-using Peldatro.Camera.Video;
-using Peldatro.Camera.Video.Profiles;
-using Peldatro.Camera.Video.Resolutions;
 using Peldatro.Core;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.Player;
 using Peldatro.WebSourceView;
-using iMotionDetection;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
 
@@ -39,9 +30,6 @@ namespace Peldatro.BSeries.API
         #region Service Members
         [NonSerialized]
         protected readonly object audioLockObject = new object();
-
-        [NonSerialized]
-        private readonly object cameraSourceDiscLockObj = new object();
 
         Regex datetimeTemplate = new Regex(
             @"^(?<month>\d{1,2})\s(?<day>\d{1,2})\,\s(?<year>\d{4})\s*(?<hour>\d{1,2}):(?<minutes>\d{1,2}):(?<seconds>\d{1,2})*\s(?<ntp>\d{2})*\s(?<server>[\w'.']{1,})",
@@ -57,8 +45,8 @@ namespace Peldatro.BSeries.API
             try
             {
                 DateTime startMoment = DateTime.Now;
-                while (VideoStreamState == CameraStream.StreamState.STREAM_STATE_CONNECTING
-                    || VideoStreamState == CameraStream.StreamState.STREAM_STATE_PAUSED)
+                while (VideoStreamState == CameraStream.StreamState.Starting
+                    || VideoStreamState == CameraStream.StreamState.NoData)
                 {
                     Thread.Sleep(100);
                     var delta = DateTime.Now - startMoment;
@@ -68,7 +56,7 @@ namespace Peldatro.BSeries.API
                     }
                 }
 
-                if (VideoStreamState == CameraStream.StreamState.STREAM_STATE_CONNECTING)
+                if (VideoStreamState == CameraStream.StreamState.Starting)
                 {
                     throw new UnknownStreamParamException(_conString);
                 }
@@ -81,7 +69,7 @@ namespace Peldatro.BSeries.API
 
                 result = new GroundPlayer(_conString, streamInfo,
                     IsAudioOn || IsTalkOn,
-                    (SpecialParams.IsImageCropEnabled & ImageCropModes.Enabled) == ImageCropModes.Enabled,
+                    (SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop,
                     titleSource);
                 if ((_FirmwareVersion != null) && (_FirmwareVersion < BCamModels.FirmwareVersion3Gen))
                 {
@@ -126,7 +114,7 @@ namespace Peldatro.BSeries.API
 
         public override void SetDefaultParameter(bool saveNetworkSettings = false, bool waitForAvialability = true)
         {
-            CheckSecurityLevel(sl => sl == Camera.UserSecurityLevelType.SecurityLevel1_Administrator_full_privileges, true);
+            CheckSecurityLevel(sl => sl == Camera.UserSecurityLevelType.Administrator, true);
             HttpWebRequest webRequest = null;
             CameraResponse response = null;
             try
@@ -511,7 +499,7 @@ namespace Peldatro.BSeries.API
 
         protected override void AlarmOnOff(object sender, AlarmStatusChangedArgs args)
         {
-            if (args.AlarmType == AlarmType.IntercomCall)
+            if (args.AlarmType == AlarmType.IncomingCall)
             {
                 _isMultiUserMode = args.AlarmIndex != 0;
             }

@@ -6,11 +6,7 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Net;
 using Peldatro.Net;
 using System.Threading;
-using Peldatro.Lib.Cameras;
 using Peldatro.Camera.TalkHandler;
-using Peldatro.Camera.InnerStream;
-using Peldatro.Camera.RTSP;
-using Peldatro.ActiveWrapper;
 using Peldatro.WebSourceView;
 using Peldatro.BSeries.SDK.Definitions;
 using System.Reflection;
@@ -35,10 +31,6 @@ namespace Peldatro.BSeries.API
         private System.Timers.Timer fileUploadProgressTimer;
         [NonSerialized]
         private bool updateInProgress;
-        [NonSerialized]
-        private RTSPSourceAPI cameraSource;
-        [NonSerialized]
-        private bool isSourceDisconnected;
 
         private bool disposed = false;
 
@@ -463,7 +455,7 @@ namespace Peldatro.BSeries.API
                 throw new ArgumentNullException();
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.sl_Administrator, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -524,12 +516,12 @@ namespace Peldatro.BSeries.API
                     }
                 }
                 if (videocodingCaps.KeyIntervalSupported &&
-                    iP.KeyInterval.IsValueValid(videocodingCaps.KeyIntervalMin, videocodingCaps.KeyIntervalMax))
+                    ((int)iP.KeyInterval).IsValueValid(videocodingCaps.KeyIntervalMin, videocodingCaps.KeyIntervalMax))
                 {
                     url += string.Format("&KeyInterval{0}={1}", key, iP.KeyInterval);
                 }
                 if (videocodingCaps.BitrateSupported &&
-                    iP.Bitrate.IsValueValid(videocodingCaps.BitrateMin, videocodingCaps.BitrateMax))
+                    ((int)iP.Bitrate).IsValueValid(videocodingCaps.BitrateMin, videocodingCaps.BitrateMax))
                 {
                     url += string.Format("&NormalBitrate{0}={1}", key, iP.Bitrate);
                 }
@@ -607,7 +599,7 @@ namespace Peldatro.BSeries.API
                 throw new ArgumentNullException();
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.sl_Administrator, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -620,7 +612,7 @@ namespace Peldatro.BSeries.API
                         _conString.login, _conString.password, _conString.channel);
 
                 var tvsystem = GetTVSystem();
-                var od = (BSeriesVideoOptions)opt.First(item => item.IsDefaultProfileKey).ProfileOptions;
+                var od = ((BSeriesProfile)opt.First(item => item.IsDefaultProfileKey)).ProfileOptions;
                 var resolutionDef = od.Resolution;
                 var resIdx = Array.IndexOf(od.PossibleResolution.Split(','), resolutionDef.Representation);
 
@@ -680,12 +672,12 @@ namespace Peldatro.BSeries.API
                         }
                     }
                     if (videocodingCaps.KeyIntervalSupported && 
-                        tmpOptions.KeyInterval.IsValueValid(videocodingCaps.KeyIntervalMin, videocodingCaps.KeyIntervalMax))
+                        ((int)tmpOptions.KeyInterval).IsValueValid(videocodingCaps.KeyIntervalMin, videocodingCaps.KeyIntervalMax))
                     {
                         url += string.Format("&KeyInterval{0}={1}", key, tmpOptions.KeyInterval);
                     }
                     if (videocodingCaps.BitrateSupported &&
-                        tmpOptions.Bitrate.IsValueValid(videocodingCaps.BitrateMin, videocodingCaps.BitrateMax))
+                        ((int)tmpOptions.Bitrate).IsValueValid(videocodingCaps.BitrateMin, videocodingCaps.BitrateMax))
                     {
                         url += string.Format("&NormalBitrate{0}={1}", key, tmpOptions.Bitrate);
                     }
@@ -750,7 +742,7 @@ namespace Peldatro.BSeries.API
                 throw new ArgumentNullException("opt");
             }
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.sl_Administrator, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             try
             {

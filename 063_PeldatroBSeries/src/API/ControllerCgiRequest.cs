@@ -239,7 +239,7 @@ namespace Peldatro.BSeries.API
                             result.Type = ControllerType.WithInputPinsNwiegand;
                             break;
                         default:
-                            result.Type = ControllerType.Undefined;
+                            result.Type = ControllerType.Unknown;
                             break;
                     }
                 }
@@ -332,7 +332,7 @@ namespace Peldatro.BSeries.API
                             result.Type = ControllerType.WithInputPinsNwiegand;
                             break;
                         default:
-                            result.Type = ControllerType.Undefined;
+                            result.Type = ControllerType.Unknown;
                             break;
                     }
                 }

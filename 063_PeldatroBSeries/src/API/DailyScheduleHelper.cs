@@ -7,6 +7,7 @@ using Peldatro.WebSourceView;
 using Peldatro.Camera;
 using Peldatro.DifferentPublishExceptions;
 using Peldatro.BSeries.Support;
+using ScheduleElement = VideoSource.ScheduleElement;
 
 namespace Peldatro.BSeries.API
 {

@@ -84,7 +84,7 @@ namespace Peldatro.BSeries.API
                 settings.TimeZone.Value = settings.TimeZoneFromIndex(parameters.TimeZone);
                 settings.NtpServerAddress.Value = parameters.ServerURL;
                 settings.SyncMode.Value =
-                    parameters.Enabled ? DeviceDateTimeSyncMode.Ntp : DeviceDateTimeSyncMode.None;
+                    parameters.Enabled ? DeviceDateTimeSyncMode.NTP : DeviceDateTimeSyncMode.Manual;
             }
             catch (ThreadAbortException) { } // pass
 
@@ -280,7 +280,7 @@ namespace Peldatro.BSeries.API
             {
                 requestStr += string.Format("&timezone={0}", set.IndexFromTimeZone(set.TimeZone.Value));
             }
-            string syncEnabled = set.SyncMode.Value == DeviceDateTimeSyncMode.Ntp ? "open" : "close";
+            string syncEnabled = set.SyncMode.Value == DeviceDateTimeSyncMode.NTP ? "open" : "close";
             requestStr += "&ntpEnable=" + syncEnabled;
             if (set.NtpServerAddress.IsValueChanged)
             {

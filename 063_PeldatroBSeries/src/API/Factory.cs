@@ -4,14 +4,14 @@ namespace Peldatro.BSeries.API
 {
 	public static class Factory
 	{
-		public static IMotionDetectorFunctions CreateMotionDetectorStrategy(BSeriesBaseCamera device, CloudType cloudType = CloudType.NoCloud)
+		public static IMotionDetectorFunctions CreateMotionDetectorStrategy(BSeriesBaseCamera device, CloudType cloudType = CloudType.None)
 		{
 			//	Сначала в подавляющем большинстве случаев подойдёт програмный детектор
 			IMotionDetectorFunctions strategy = new MotionDetectorFunctionsAPI();
 
 			BSeriesFirmwareVersion firmwareVersion = (BSeriesFirmwareVersion)device.FirmwareVersion;
 			if (BCamModels.IsDeviceZenroRel(device.CamModel)) {
-				cloudType = CloudType.Zenrorel;
+				cloudType = CloudType.ZenroRel;
 			}
 			
 			if
@@ -21,7 +21,7 @@ namespace Peldatro.BSeries.API
 			{
 				
 				//	Проверяем облачный сервис, если есть, то используем облачный детектор
-				if(cloudType == CloudType.Zenrorel || cloudType == CloudType.Dyndrive) 
+				if(cloudType == CloudType.ZenroRel || cloudType == CloudType.Dyndrive) 
 				{
 					strategy = new MotionDetectorFunctionsCloud();
 				}

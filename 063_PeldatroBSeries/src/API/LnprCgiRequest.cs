@@ -1,6 +1,5 @@
 namespace Peldatro.BSeries.API
 {
-    using PELDATRO.CameraStream;
     using Peldatro.Camera;
     using Peldatro.WebSourceView;
     using System;
@@ -210,9 +209,9 @@ namespace Peldatro.BSeries.API
                 }
 
                 var result = ParseListResponse<LicensePlateSettings>(
-                    respBodyLines: respBodyLines,
-                    keyName: "number",
-                    getRecord: getRecord).ToList();
+                    respBodyLines,
+                    "number",
+                    getRecord).ToList();
                 return result;
             }
             catch (Exception exc)

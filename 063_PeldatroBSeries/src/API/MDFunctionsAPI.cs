@@ -152,7 +152,7 @@ namespace Peldatro.BSeries.API {
 
 				// Detector On / Off
 				if (value.IsDetectorOn != null) {
-					requestStr += string.Format("&MotionSwitch={0}", value.IsDetectorOn.Value ? "open" : "close");
+					requestStr += string.Format("&MotionSwitch={0}", value.IsDetectorOn ? "open" : "close");
 				}
 
 				ScheduleTask task = new ScheduleTask();

@@ -92,13 +92,13 @@ namespace Peldatro.BSeries.API
             {
                 switch (keyType)
                 {
-                    case RfidKeyType.EmMarine:
+                    case RfidKeyType.EmMarin:
                         return 0;
                     case RfidKeyType.HiTag1:
                         return 1;
                     case RfidKeyType.HiTag2:
                         return 2;
-                    case RfidKeyType.MifareClassic1K:
+                    case RfidKeyType.MifareClassic:
                         return 3;
                     default:
                         throw new EnumValueIsUnexpectedException<RfidKeyType>(set.KeyType);
@@ -372,7 +372,7 @@ namespace Peldatro.BSeries.API
                     catch (Exception)
                     {
                         log.WarnFormat(
-                            LogMessages.Log_InvalidRfidParamValue,
+                            BSeries.LogMessages.Log_InvalidRfidParamValue,
                             index,
                             deviceMac,
                             curKey,
@@ -387,13 +387,13 @@ namespace Peldatro.BSeries.API
             switch (index)
             {
                 case 0:
-                    return RfidKeyType.EmMarine;
+                    return RfidKeyType.EmMarin;
                 case 1:
                     return RfidKeyType.HiTag1;
                 case 2:
                     return RfidKeyType.HiTag2;
                 case 3:
-                    return RfidKeyType.MifareClassic1K;
+                    return RfidKeyType.MifareClassic;
                 default:
                     throw new EnumValueIsUnexpectedException<int>(index);
             }

@@ -11,7 +11,6 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.MotionDetection;
 using Peldatro.WebSourceView;
-using Peldatro.WebSourceView.PeldatroSDK;
 
 namespace Peldatro.BSeries.API
 {
@@ -204,10 +203,7 @@ namespace Peldatro.BSeries.API
 					ConnectionString.password,
 					ConnectionString.channel);
 
-				if (value.IsDetectorOn.HasValue)
-				{
-					cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn.Value ? "open" : "close");
-				}
+				cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn ? "open" : "close");
 
 				Schedule.ScheduleTask st = new Schedule.ScheduleTask();
 				if (value.WeeklySchedule.ContainsKey(7))

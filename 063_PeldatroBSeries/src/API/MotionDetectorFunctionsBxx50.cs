@@ -4,7 +4,6 @@ using System.Threading;
 using Peldatro.Camera;
 using Peldatro.MotionDetection;
 using Peldatro.WebSourceView;
-using Peldatro.WebSourceView.PeldatroSDK;
 
 namespace Peldatro.BSeries.API
 {
@@ -40,10 +39,7 @@ namespace Peldatro.BSeries.API
 					ConnectionString.password,
 					ConnectionString.channel);
 
-				if (value.IsDetectorOn.HasValue)
-				{
-					cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn.Value ? "open" : "close");
-				}
+				cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn ? "open" : "close");
 
 				Schedule.ScheduleTask st = new Schedule.ScheduleTask();
 				if (value.WeeklySchedule.ContainsKey(7))

@@ -7,11 +7,8 @@ using Peldatro.MotionDetection;
 using Peldatro.AudioVideoFormats;
 using Peldatro.WebSourceView;
 using System;
-using Exceptions_Change;
-using GeneralAbstractions.ShadowCopy;
 using log4net;
 using OEMResources;
-using VideoSource.Authentication;
 using System.Collections.Concurrent;
 using System.Drawing;
 
@@ -169,11 +166,10 @@ namespace Peldatro.BSeries.API
                 MotionDetectorConfigExtended configEx = null;
                 if (config is MotionDetectorConfigExtended)
                     configEx = (MotionDetectorConfigExtended)config;
-                if (configEx == null || !configEx.IsDetectorOn.HasValue)
+                if (configEx == null)
                 {
                     configEx = (MotionDetectorConfigExtended)GetMotionDetectorConfig();
-                    if (config.IsDetectorOn.HasValue)
-                        configEx.IsDetectorOn = config.IsDetectorOn;
+                    configEx.IsDetectorOn = config.IsDetectorOn;
                     configEx.MonitoredAreas.Clear();
                     configEx.MonitoredAreas.AddRange(config.MonitoredAreas);
                 }
@@ -194,7 +190,7 @@ namespace Peldatro.BSeries.API
                 string httpReqStr = string.Format("http://{0}/cgi-bin/{1}?action={2}&channel={3}", ConnectionString.HttpHost, "motion_cgi", "set", ConnectionString.channel);
                 Support.MotionDetectorOptionsStandart limits = Support.MotionDetectorOptionsStandart.Distribute(DeviceModel, FirmwareVersion as BSeriesFirmwareVersion);
 
-                httpReqStr += string.Format("&MotionSwitch={0}", configEx.IsDetectorOn.Value ? "open" : "close");
+                httpReqStr += string.Format("&MotionSwitch={0}", configEx.IsDetectorOn ? "open" : "close");
                 httpReqStr += string.Format("&RecordSwitch={0}", configEx.RecordSwitch ? "open" : "close");
 
                 if (configEx.RecordSaveMode == 1)
@@ -300,7 +296,7 @@ namespace Peldatro.BSeries.API
         private string GetIdentificator()
         {
             string address = ConnectionString != null ? ConnectionString.HttpHost : "0.0.0.0:0";
-            string mac = MacAddress != null ? Peldatro.Net.MACAddress.MacAddressToString(MacAddress, ":") : "00:00:00:00:00:00";
+            string mac = MacAddress != null ? Peldatro.MACAddress.MacAddressToString(MacAddress, ":") : "00:00:00:00:00:00";
             return string.Format("{0} [{1}]", address, mac);
         }
 

@@ -1,6 +1,5 @@
+using Peldatro.Camera;
 using Peldatro.Camera.Settings;
-using Peldatro.Camera.Settings.SettingsDeserialize;
-using Peldatro.Camera.Settings.SettingsSet;
 using Peldatro.WebSourceView;
 using System;
 using System.Linq;
@@ -59,7 +58,7 @@ namespace Peldatro.BSeries.API
             if (response.BodyLines.ContainsKey(keyToCheck))
             {
                 //ntp, manual
-                settings.DateTimeSettings.SyncMode.Value = (response.BodyLines[keyToCheck].ToString() == "ntp" ? DeviceDateTimeSyncMode.SyncWithNtpServer : DeviceDateTimeSyncMode.Manual);
+                settings.DateTimeSettings.SyncMode.Value = (response.BodyLines[keyToCheck].ToString() == "ntp" ? DeviceDateTimeSyncMode.NTP : DeviceDateTimeSyncMode.Manual);
             }
 
             keyToCheck = "root.time.typentp";
@@ -164,7 +163,7 @@ namespace Peldatro.BSeries.API
             {
                 //Если было активировано получение внешнего времени, реализованное
                 //Через NTP, выбор автоматического или ручного получения синхронизации
-                var syncMode = settings.DateTimeSettings.SyncMode.Value == DeviceDateTimeSyncMode.SyncWithNtpServer
+                var syncMode = settings.DateTimeSettings.SyncMode.Value == DeviceDateTimeSyncMode.NTP
                     ? "ntp" : "manual";
                 requestStr = $"{requestStr}&{"Time.SyncSource"}={syncMode}";
             }

@@ -1,6 +1,5 @@
 using Peldatro.CameraStream;
 using VideoSource;
-using Peldatro.Net.Rtsp;
 using Peldatro.WebSourceView;
 
 namespace Peldatro.BSeries.API

@@ -6,7 +6,7 @@ using Peldatro.WebSourceView;
 using log4net;
 
 namespace Peldatro.BSeries.API {
-	public class RecorderAPI : Recorder {
+	public class RecorderAPI : WebSourceView.Recorder {
 		public RecorderAPI(CameraAPI camera, bool isVideoEnabled, bool isAudioEnabled, bool isNewAlignmentMethodFrameRate = false)
 			: base(camera, isVideoEnabled, isAudioEnabled, isNewAlignmentMethodFrameRate) {
 

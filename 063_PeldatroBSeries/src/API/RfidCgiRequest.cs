@@ -176,7 +176,7 @@ namespace Peldatro.BSeries.API
 
         private List<RfidKeySettings> ParseListResponse(Hashtable respBodyLines)
         {
-            return ParseListResponse<RfidKeySettings>(respBodyLines: respBodyLines, keyStr: "keyvalue", createFunc: index =>
+            return ParseListResponse<RfidKeySettings>(respBodyLines, "keyvalue", index =>
             {
                 var result = new RfidKeySettings();
                 string requestStr = $"keyvalue{index}";

@@ -1,6 +1,5 @@
 namespace Peldatro.BSeries.API
 {
-    using PELDATRO.CameraStream;
     using Peldatro.Camera;
     using Peldatro.WebSourceView;
     using System.Collections;
@@ -242,7 +241,7 @@ namespace Peldatro.BSeries.API
                         result[deviceIndex].Model = respBodyLines[key].ToString();
                         if (result[deviceIndex].Model.Equals("ncs102", StringComparison.OrdinalIgnoreCase))
                         {
-                            result[deviceIndex].Type = ControllerType.ncs102_2;
+                            result[deviceIndex].Type = ControllerType.NCS102;
                         }
                         else
                         {

@@ -99,16 +99,16 @@ namespace Peldatro.BSeries.API
                 switch (bodyLines[paramName].ToString().ToLower())
                 {
                     case "normalopen":
-                        pin.NormalState = PinNormalState.NormallyOpen;
+                        pin.NormalState = PinNormalState.NormalOpen;
                         break;
 
                     case "normalclose":
-                        pin.NormalState = PinNormalState.NormallyClose;
+                        pin.NormalState = PinNormalState.NormalClosed;
                         break;
 
                     // Unrecognised sensor types fall back to NormallyOpen.
                     default:
-                        pin.NormalState = PinNormalState.NormallyOpen;
+                        pin.NormalState = PinNormalState.NormalOpen;
                         break;
                 }
             }
@@ -121,7 +121,7 @@ namespace Peldatro.BSeries.API
 
             // The schedule starts as a copy of the default, so parsed values never change the
             // shared default instance.
-            pin.DailySchedule = sensorOptionsStandart.DailyScheduleDefault.Clone<ScheduleElement>();
+            pin.DailySchedule = sensorOptionsStandart.DailyScheduleDefault.DeepClone();
             DailyScheduleHelper.ParseGetResponse(bodyLines, pin.DailySchedule, requestedNumberStr);
 
             return pin;
@@ -138,7 +138,7 @@ namespace Peldatro.BSeries.API
 
             if (sensorOptionsStandart.SensorTypeSupported)
             {
-                requestStr += "&SensorType=" + ((pin.NormalState == PinNormalState.NormallyClose) ? "NormalClose" : "NormalOpen");
+                requestStr += "&SensorType=" + ((pin.NormalState == PinNormalState.NormalClosed) ? "NormalClose" : "NormalOpen");
             }
 
             if (sensorOptionsStandart.AlarmLinkage.OutputSwitchSupported)

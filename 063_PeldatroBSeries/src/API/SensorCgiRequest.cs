@@ -106,7 +106,7 @@ namespace Peldatro.BSeries.API
         switch (bodyLines[keyName].ToString().ToLower())
         {
           case "normalclose":
-            pin.NormalState = PinNormalState.NormalClose;
+            pin.NormalState = PinNormalState.NormalClosed;
             break;
           case "normalopen":
           default:
@@ -140,7 +140,7 @@ namespace Peldatro.BSeries.API
         requestStr += "&DetectSwitch=" + (pin.Enabled ? "open" : "close");
 
       if (sensorOptionsStandart.SensorTypeSupported)
-        requestStr += "&SensorType=" + (pin.NormalState == PinNormalState.NormalClose ? "NormalClose" : "NormalOpen");
+        requestStr += "&SensorType=" + (pin.NormalState == PinNormalState.NormalClosed ? "NormalClose" : "NormalOpen");
 
       if (sensorOptionsStandart.AlarmLinkage.OutputSwitchSupported)
         requestStr += "&OutputSwitch=" + (pin.AlarmLinkage.OutputSwitch ? "open" : "close");

@@ -562,10 +562,10 @@ namespace Peldatro.BSeries.API
                 case SipAccountOptions.CallStreamType.Main:
                     return "main";
 
-                case SipAccountOptions.CallStreamType.Sub:
+                case SipAccountOptions.CallStreamType.Alternative:
                     return "sub";
 
-                case SipAccountOptions.CallStreamType.Audio:
+                case SipAccountOptions.CallStreamType.AudioOnly:
                     return "audio";
 
                 default:
@@ -584,10 +584,10 @@ namespace Peldatro.BSeries.API
                     return SipAccountOptions.CallStreamType.Main;
 
                 case "sub":
-                    return SipAccountOptions.CallStreamType.Sub;
+                    return SipAccountOptions.CallStreamType.Alternative;
 
                 case "audio":
-                    return SipAccountOptions.CallStreamType.Audio;
+                    return SipAccountOptions.CallStreamType.AudioOnly;
 
                 default:
                     return SipAccountOptions.CallStreamType.Undefined;

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Text;
 using System.Collections;
 using Peldatro.Camera;
-using PELDATRO.CameraHttpBrowser;
 using Peldatro.WebSourceView;
 using VideoSource;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.DifferentPublishExceptions.StorageSettings;
 
 namespace Peldatro.BSeries.API
 {
@@ -91,11 +89,11 @@ namespace Peldatro.BSeries.API
                         }
                         else
                         {
-                            settings.CloudServiceType = CloudType.ServiceUnknown;
+                            settings.CloudServiceType = CloudType.Unknown;
                         }
                         break;
                     case "1":
-                        settings.CloudServiceType = CloudType.CloudKto;
+                        settings.CloudServiceType = CloudType.KtoTam;
                         break;
                     case "2":
                         settings.CloudServiceType = CloudType.CloudBward;
@@ -127,7 +125,7 @@ namespace Peldatro.BSeries.API
                 {
                     if (servierstr.Contains("kto") && servierstr.Contains("tam"))
                     {
-                        settings.CloudServiceType = CloudType.CloudKto;
+                        settings.CloudServiceType = CloudType.KtoTam;
                     }
                     else if (servierstr.Contains("cam") && servierstr.Contains("drive"))
                     {

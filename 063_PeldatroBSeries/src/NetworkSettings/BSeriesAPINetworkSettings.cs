@@ -38,7 +38,7 @@ namespace Peldatro.BSeries.NetworkSettings
             {
                 if (response_lower.Contains("user or password error"))
                 {
-                    throw new CameraConnectParamsInvalidException(ConnectionString);
+                    throw new CameraConnectParamsInvalidException(ConnectionString, null);
                 }
 
                 throw new RequestFailedException(request);
@@ -120,7 +120,7 @@ namespace Peldatro.BSeries.NetworkSettings
             if (value is null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.all);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -221,7 +221,7 @@ namespace Peldatro.BSeries.NetworkSettings
                     switch (at_type)
                     {
                         case "none":
-                            result.EncryptionType = EncryptionTypeWiFi.none;
+                            result.EncryptionType = EncryptionTypeWiFi.None;
                             break;
                         case "wep":
                             result.EncryptionType = EncryptionTypeWiFi.WEP;
@@ -264,7 +264,7 @@ namespace Peldatro.BSeries.NetworkSettings
                 }
                 else
                 {
-                    result.EncryptionMode = EncryptionModeWiFi.none;
+                    result.EncryptionMode = EncryptionModeWiFi.None;
                 }                
             }
             catch (System.Threading.ThreadAbortException)
@@ -273,7 +273,7 @@ namespace Peldatro.BSeries.NetworkSettings
             }
             catch (Exception exc)
             {
-                if ((exc.InnerException is WebException) && (SecurityLevel == UserSecurityLevelType.admin))
+                if ((exc.InnerException is WebException) && (SecurityLevel == UserSecurityLevelType.Administrator))
                     return result;
 
                 throw new CameraParamsReceptionException(ConnectionString, "GetWiFiSettings", exc);
@@ -292,7 +292,7 @@ namespace Peldatro.BSeries.NetworkSettings
             if (value is null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.all);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -323,7 +323,7 @@ namespace Peldatro.BSeries.NetworkSettings
 
                     switch (value.EncryptionType)
                     {
-                        case EncryptionTypeWiFi.none:
+                        case EncryptionTypeWiFi.None:
                             et_type = "none";
                             break;
                         case EncryptionTypeWiFi.WEP:
@@ -346,7 +346,7 @@ namespace Peldatro.BSeries.NetworkSettings
                 {
                     string em_type = "";
 
-                    if (value.EncryptionMode != EncryptionModeWiFi.none)
+                    if (value.EncryptionMode != EncryptionModeWiFi.None)
                     {                        
                         switch (value.EncryptionMode)
                         {
@@ -467,7 +467,7 @@ namespace Peldatro.BSeries.NetworkSettings
             if (value is null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.all);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -564,7 +564,7 @@ namespace Peldatro.BSeries.NetworkSettings
             if (value is null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.all);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -668,7 +668,7 @@ namespace Peldatro.BSeries.NetworkSettings
             if (value is null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.all);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             HttpWebRequest request = null;
             CameraResponse response = null;

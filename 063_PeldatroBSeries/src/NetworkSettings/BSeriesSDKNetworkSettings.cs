@@ -4,7 +4,6 @@ using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
 using Peldatro.Camera.NetworkSettings;
 using Peldatro.Log4net.Extensions;
-using Peldatro.TransmittedParameters;
 using VideoSource;
 
 namespace Peldatro.BSeries.NetworkSettings
@@ -56,7 +55,7 @@ namespace Peldatro.BSeries.NetworkSettings
         {
             if ( value == null ) throw new ArgumentNullException( nameof( value ) );
 
-            CheckSecurityLevel( sl => sl == UserSecurityLevelType.SL_ADMISYSTEM );
+            CheckSecurityLevel( sl => sl == UserSecurityLevelType.Administrator );
 
             try
             {
@@ -140,7 +139,7 @@ namespace Peldatro.BSeries.NetworkSettings
         {
             if ( value == null ) throw new ArgumentNullException( nameof( value ) );
 
-            CheckSecurityLevel( sl => sl == UserSecurityLevelType.SL_ADMISYSTEM );
+            CheckSecurityLevel( sl => sl == UserSecurityLevelType.Administrator );
 
             try
             {
@@ -200,6 +199,16 @@ namespace Peldatro.BSeries.NetworkSettings
             throw new NotSupportedException();
         }
 
+        protected override PPPoESettings GetPPPoESettingsInternal()
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override void SetPPPoESettingsInternal( PPPoESettings value )
+        {
+            throw new NotSupportedException();
+        }
+
         protected override VPNSettings GetVPNSettingsInternal()
         {
             throw new NotSupportedException();
@@ -242,7 +251,7 @@ namespace Peldatro.BSeries.NetworkSettings
         {
             if ( value == null ) throw new ArgumentNullException( nameof( value ) );
 
-            CheckSecurityLevel( sl => sl == UserSecurityLevelType.SL_ADMISYSTEM );
+            CheckSecurityLevel( sl => sl == UserSecurityLevelType.Administrator );
 
             try
             {

@@ -3,7 +3,6 @@ using System.Text;
 using Peldatro.Camera;
 using Peldatro.Camera.NetworkSettings;
 using Peldatro.BSeries.SDK.Definitions;
-using Peldatro.TransmittedParameters;
 using VideoSource;
 
 namespace Peldatro.BSeries.NetworkSettings
@@ -59,7 +58,7 @@ namespace Peldatro.BSeries.NetworkSettings
         {
             if ( value == null ) throw new ArgumentNullException( nameof( value ) );
 
-            CheckSecurityLevel( sl => sl == UserSecurityLevelType.SL_ADMISYSTEM );
+            CheckSecurityLevel( sl => sl == UserSecurityLevelType.Administrator );
 
             try
             {

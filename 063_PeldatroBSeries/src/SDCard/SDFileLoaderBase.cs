@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 
 using Peldatro.Log4net.Extensions;
+using VideoSource;
 
 namespace Peldatro.BSeries.SDCard
 {
@@ -112,7 +113,7 @@ namespace Peldatro.BSeries.SDCard
 
 				if (log.IsInfoEnabled)
 				{
-					log.InfoFormat(global::Peldatro.BSeries.SDCard.LogMessages.Log_SDFL_BeginOpenSDFile, sdFileName, conString.ip, GetType().Name);
+					log.InfoFormat(global::Peldatro.BSeries.LogMessages.Log_SDFL_BeginOpenSDFile, sdFileName, conString.ip, GetType().Name);
 				}
 			}
 
@@ -147,7 +148,7 @@ namespace Peldatro.BSeries.SDCard
 
 				if (log.IsInfoEnabled)
 				{
-					log.InfoFormat(global::Peldatro.BSeries.SDCard.LogMessages.Log_SDFL_CloseSDFile, sdFileName, conString.ip, GetType().Name);
+					log.InfoFormat(global::Peldatro.BSeries.LogMessages.Log_SDFL_CloseSDFile, sdFileName, conString.ip, GetType().Name);
 				}
 			}
 

@@ -6,31 +6,15 @@ using System.Reflection;
  
 using Peldatro;
 using Peldatro.Camera; 
-using Peldatro.Extensions; 
-using Peldatro.ExceptionHandling;
 using Peldatro.AudioVideoFormats; 
-using Peldatro.ArgumentVerifier;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.Common;
 
 
-using Peldatro.BSeries.Schedule;
-using Peldatro.BSeries.Telemetry;
-using Peldatro.BSeries.Archive;
-using Peldatro.BSeries.Cameras;
 using Peldatro.BSeries.NetworkSettings;
-using Peldatro.BSeries.I2C;
 using Peldatro.BSeries.SDK.Definitions;
-using Peldatro.BSeries.EntranceCodeProvider;
 
-using Peldatro.Log;
-using Peldatro.Properties;
 using VideoSource;
-using Peldatro.BSeries.MetaData;
 using System.Linq;
-using Peldatro.BSeries.PTZ;
-using Peldatro.BSeries.StorageManagement;
-using Peldatro.BSeries.LensControl;
 using Peldatro.BSeries.Support;
 
 namespace Peldatro.BSeries.SDK
@@ -42,7 +26,7 @@ namespace Peldatro.BSeries.SDK
             if (opt == null || opt.Count == 0)
                 throw new ArgumentNullException(nameof(opt));
 
-            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
+            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             if (_conString.channel >= 4)
                 return VideoSource.HHERR_CODE.ERR_NOT_IMPL;
@@ -107,7 +91,7 @@ namespace Peldatro.BSeries.SDK
                             (profileOptions.BitflowType*16));
                     config.Bitrate = profileOptions.Bitrate;
                     config.FrameRate = (int) profileOptions.FrameRate;
-                    config.KeyInterval = (int) profileOptions.KeyInterval;
+                    config.KeyInterval = (uint) profileOptions.KeyInterval;
                     config.Qulity = (byte) (profileOptions.Quality + 1);
                     var tmpSysVideoFormat = dvsParameter.sysVideoFormat;
                     if (this.CamModel == "B-9xx")
@@ -154,7 +138,7 @@ namespace Peldatro.BSeries.SDK
                     if (resetStream)
                     {
                         _needReboot = true;
-                        DisconnectAndStartWaitingForAvialability(RebootInterval, (uint) ConnectInterval);
+                        DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
                         _needReboot = false;
                     }
                     else
@@ -512,7 +496,7 @@ namespace Peldatro.BSeries.SDK
             if (value == null)
                 throw new ArgumentNullException("value");
 
-            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
+            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             if (this.IsNew2Model || this._camModel == "B130")
                 return HHERR_CODE.HHERR_NOERROR;
@@ -703,7 +687,7 @@ namespace Peldatro.BSeries.SDK
                 else if (ipStr == lanSettings.IP)
                     _connectionMethod = ConnectionMethods.LAN;
                 else
-                    _connectionMethod = ConnectionMethods.High;
+                    _connectionMethod = ConnectionMethods.Other;
                 
                 UpdateParams(result);
             }

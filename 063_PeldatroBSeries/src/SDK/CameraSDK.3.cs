@@ -7,7 +7,6 @@ using System.Reflection;
 
 #region "BSeries classes alias"
 using Definitions = Peldatro.BSeries.SDK.Definitions;
-using BCamModels = Peldatro.BSeries.CameraModels;
 using Support = Peldatro.BSeries.Support;
 #endregion
 
@@ -59,8 +58,7 @@ namespace Peldatro.BSeries.SDK
                         vmCfg.tSchTable1[0].nBgnMinute = Convert.ToByte(task.StartTime.Minute);
                         vmCfg.tSchTable1[0].nEndHour = Convert.ToByte(task.EndTime.Hour);
                         vmCfg.tSchTable1[0].nEndMinute = Convert.ToByte(task.EndTime.Minute);
-                        if (motionConfig.IsDetectorOn != null)
-                            vmCfg.DetectOpen = Convert.ToInt32(motionConfig.IsDetectorOn.Value);
+                        vmCfg.DetectOpen = Convert.ToInt32(motionConfig.IsDetectorOn);
                         DirectSDK.SetServerConfig(_conString, Definitions.HHCMD_NET.HHCMD_SET_VMOTION_CONFIG_NEW, vmCfg, _conString.channel);
                 }
                 else
@@ -101,8 +99,7 @@ namespace Peldatro.BSeries.SDK
                             
                         }
                     }
-                    if (motionConfig.IsDetectorOn != null)
-                        vmCfg.DetectOpen = Convert.ToByte(motionConfig.IsDetectorOn.Value);
+                    vmCfg.DetectOpen = Convert.ToByte(motionConfig.IsDetectorOn);
                     DirectSDK.SetServerConfig(_conString, Definitions.HHCMD_NET.HHCMD_SET_VMOTION_CONFIG, vmCfg, _conString.channel);
                 }
                 if (motionConfig.MonitoredAreas.Count != 0)
@@ -137,10 +134,10 @@ namespace Peldatro.BSeries.SDK
                     {
                         case 0:
                         default:
-                            pin.NormalState = Camera.PinNormalState.Closed;
+                            pin.NormalState = Camera.PinNormalState.NormalClosed;
                             break;
                         case 1:
-                            pin.NormalState = Camera.PinNormalState.Opened;
+                            pin.NormalState = Camera.PinNormalState.NormalOpen;
                             break;
                     }
 
@@ -171,10 +168,10 @@ namespace Peldatro.BSeries.SDK
                     {
                         case 0:
                         default:
-                            pin.NormalState = Camera.PinNormalState.Closed;
+                            pin.NormalState = Camera.PinNormalState.NormalClosed;
                             break;
                         case 1:
-                            pin.NormalState = Camera.PinNormalState.Opened;
+                            pin.NormalState = Camera.PinNormalState.NormalOpen;
                             break;
                     }
 
@@ -230,10 +227,10 @@ namespace Peldatro.BSeries.SDK
                     cfg.DetectOpen = Convert.ToByte(pin.Enabled);
                     switch (pin.NormalState)
                     {
-                        case Camera.PinNormalState.Closed:
+                        case Camera.PinNormalState.NormalClosed:
                             cfg.SensorType = 0;
                             break;
-                        case Camera.PinNormalState.Opened:
+                        case Camera.PinNormalState.NormalOpen:
                             cfg.SensorType = 1;
                             break;
                     }
@@ -268,10 +265,10 @@ namespace Peldatro.BSeries.SDK
                     cfg.DetectOpen = Convert.ToByte(pin.Enabled);
                     switch (pin.NormalState)
                     {
-                        case Camera.PinNormalState.Closed:
+                        case Camera.PinNormalState.NormalClosed:
                             cfg.SensorType = 0;
                             break;
-                        case Camera.PinNormalState.Opened:
+                        case Camera.PinNormalState.NormalOpen:
                             cfg.SensorType = 1;
                             break;
                     }
@@ -324,14 +321,14 @@ namespace Peldatro.BSeries.SDK
 
             switch (protocol)
             {
-                case Support.MotionDetectorProtocol.None:
+                case Support.MotionDetectorProtocol.Unsupported:
                     break;
                 case Support.MotionDetectorProtocol.SDK_SDK:
                 default:
-                    _motionAlarmListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDK(_conString, Camera.AlarmType.MotionDetected);
+                    _motionAlarmListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDK(_conString, Camera.AlarmType.Motion, true);
                     break;
                 case Support.MotionDetectorProtocol.SDK_SDKClear:
-                    _motionAlarmListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDKClear(_conString, Camera.AlarmType.MotionDetected);
+                    _motionAlarmListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDKClear(_conString, Camera.AlarmType.Motion, false);
                     break;
             }
 
@@ -348,14 +345,14 @@ namespace Peldatro.BSeries.SDK
 
             switch (protocol)
             {
-                case Support.InputDetectorProtocol.None:
+                case Support.InputDetectorProtocol.Unsupported:
                     break;
                 case Support.InputDetectorProtocol.SDK_SDK:
                 default:
-                    _baseInputListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDK(_conString, Camera.AlarmType.SensorStateChanged);
+                    _baseInputListener = new AlarmListeners.BSeries.AlarmListenerSDK_SDK(_conString, Camera.AlarmType.Input, true);
                     break;
                 case Support.InputDetectorProtocol.SDK_SDKClear:
-                    _baseInputListener =  new AlarmListeners.BSeries.AlarmListenerSDK_SDKClear(_conString, Camera.AlarmType.SensorStateChanged);
+                    _baseInputListener =  new AlarmListeners.BSeries.AlarmListenerSDK_SDKClear(_conString, Camera.AlarmType.Input, false);
                     break;
             }
 
@@ -528,7 +525,7 @@ namespace Peldatro.BSeries.SDK
 
         /// <summary>Retrieve DateTimeSettings specific fields.</summary>
         /// <param name="settings">Base device settings info.</param>
-        protected override void FillDateTimeSettings(BSeriesBaseCamera.BSettingsContainer settings)
+        protected override void FillDateTimeSettings(BSettingsContainer settings)
         {
             BSeriesDateTimeSettings dts = settings.BDateTimeSettings;
 
@@ -539,7 +536,7 @@ namespace Peldatro.BSeries.SDK
             dts.TimeZone.Value = dts.TimeZoneFromIndex(ntpCfg.TimeZone);
             dts.NtpServerAddress.Value = ntpCfg.ServerURL;
             dts.SyncMode.Value = ntpCfg.Enabled 
-                ? Camera.DeviceDateTimeSyncMode.NtpSync
+                ? Camera.DeviceDateTimeSyncMode.NTP
                 : Camera.DeviceDateTimeSyncMode.Manual;
 
             
@@ -547,7 +544,7 @@ namespace Peldatro.BSeries.SDK
 
         /// <summary>Действия, необходимые для отправки данных камере.</summary>
         /// <param name="settings">Параметры, которые хотим отправить.</param>
-        protected override void SendDateTimeSettingsToDevice(BSeriesBaseCamera.BSettingsContainer settings)
+        protected override void SendDateTimeSettingsToDevice(BSettingsContainer settings)
         {
             BSeriesDateTimeSettings dts = settings.BDateTimeSettings;
 
@@ -562,7 +559,7 @@ namespace Peldatro.BSeries.SDK
                 {
                     TimeZone = dts.IndexFromTimeZone(dts.TimeZone.Value),
                     ServerURL = dts.NtpServerAddress.Value,
-                    Enabled = (dts.SyncMode.Value == Camera.DeviceDateTimeSyncMode.NtpSync)
+                    Enabled = (dts.SyncMode.Value == Camera.DeviceDateTimeSyncMode.NTP)
                 });
             }
         }

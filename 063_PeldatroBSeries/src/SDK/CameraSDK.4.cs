@@ -18,7 +18,6 @@ using Peldatro.Camera;
 using Peldatro.WebSourceView;
 using Peldatro.AudioVideoFormats;
 using Peldatro.RecordFileStream;
-using Peldatro.ExceptionHandling;
 using VideoSource;
 using Peldatro.BSeries.SDK.MediaStream;
 using Peldatro.BSeries.SDK.Definitions;
@@ -38,12 +37,12 @@ namespace Peldatro.BSeries.SDK
                 throw new ArgumentNullException("fullPath");
             if (status != ConStatus.Connected)
                 throw new CameraConnectionException(_conString.ip, _conString.login);
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 			
 			FileInfo updateFile = new FileInfo(fullPath);
 			if (!updateFile.Exists)
 				throw new FileNotFoundException(String.Format(Messages.MSG_FileNotFound, fullPath));
-			if (checkFirmware && CheckFirmwareModel(updateFile.FullName) != CheckFirmwareStates.NoError)
+			if (checkFirmware && CheckFirmwareModel(updateFile.FullName) != CheckFirmwareStates.OK)
 				throw new UnknownFirmwareTypeException("*." + updateFile.Extension);
 			if (updateFile.Extension.ToLower() == ".bst")
 			{
@@ -224,7 +223,7 @@ namespace Peldatro.BSeries.SDK
                     {
                         case ".uke":
                             DVS_MACHINE_TYPE dvs_magic = BSeriesBaseCamera.CalculateDeviceType(_camModel);
-                            if (dvs_magic >= DVS_MACHINE_TYPE.B920)
+                            if (dvs_magic >= DVS_MACHINE_TYPE.HH5301)
                             {
                                 if ((dvs_magic == DVS_MACHINE_TYPE.HH5301 || dvs_magic == DVS_MACHINE_TYPE.HH5700))
                                 {
@@ -254,7 +253,7 @@ namespace Peldatro.BSeries.SDK
                     }
                 }
             }
-            return CheckFirmwareStates.NoError;
+            return CheckFirmwareStates.OK;
         }
         #endregion
 		#region Video
@@ -266,7 +265,7 @@ namespace Peldatro.BSeries.SDK
 		{
 			if (value == null)
 				throw new ArgumentNullException("value");
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 			HHERR_CODE retVal = HHERR_CODE.HHERR_NOERROR;
 			if (_conString.channel >= 4)
 				return HHERR_CODE.ERR_SDK_PARAM;
@@ -406,7 +405,7 @@ namespace Peldatro.BSeries.SDK
 				throw new ArgumentNullException("file");
             if (status != ConStatus.Connected)
                 throw new CameraConnectionException(_conString.ip, _conString.login);
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             HHERR_CODE retVal = HHERR_CODE.HHERR_NOERROR;
 			try
 			{
@@ -621,7 +620,7 @@ namespace Peldatro.BSeries.SDK
 		{
 			base.CameraStreamStateChanged(state, note);
 
-            if (state == StreamState.EXCEPTION && !isSourceDisconnected)
+            if (state == StreamState.Error && !isSourceDisconnected)
             {
 				try
 				{
@@ -641,7 +640,7 @@ namespace Peldatro.BSeries.SDK
 		#region Other configurations
 		public override void ConfigureVideo(Object settings)
 		{
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SLAll);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             base.ConfigureVideo(settings);
 			BSeriesOptions bSeriesOtions = settings as BSeriesOptions;
 			if (bSeriesOtions == null)
@@ -697,7 +696,7 @@ namespace Peldatro.BSeries.SDK
             {
                 switch (type)
                 {
-                    case SettingsCategory.ImageSettings:
+                    case SettingsCategory.ImageOptions:
                         if (_camModel.In(BCamModels.B900Megapixel) || _camModel.In(BCamModels.B2980Megapixel))
                         {
 							return base.TryGetForm(type, out form);
@@ -720,7 +719,7 @@ namespace Peldatro.BSeries.SDK
 						{
 							return base.TryGetForm(type, out form);
 						}						
-					case SettingsCategory.VideoSettings:                        
+					case SettingsCategory.VideoOptions:                        
 		                    base.TryGetForm(type, out form);
                             ((BSeriesVideoSettingsForm)form).IsMegaPixelCamera = IsNewModel;
                             return true;

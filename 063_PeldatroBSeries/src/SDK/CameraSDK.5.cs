@@ -8,62 +8,34 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Json;
 using System.Windows.Forms;
-using System.Windows.Media.Media3D;
 using Peldatro.AudioFilter;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
-using Peldatro.Camera.CameraFTPRecord;
-using Peldatro.Camera.Network;
 using Peldatro.Camera.NetworkSettings;
 using Peldatro.Camera.Settings;
 using Peldatro.Core;
-using Peldatro.EventBus;
-using Peldatro.EventConnections;
-using Peldatro.ExceptionHandling;
-using Peldatro.GB28181.CascadeSIP.XmlModels;
-using Peldatro.HiKvision.Camera.Settings;
-using Peldatro.HiKvision.Camera.Skyline.Extensions;
 using Peldatro.Log4net.Extensions;
-using Peldatro.Net.FTP;
-using Peldatro.Net.Primitives;
-using Peldatro.Net.Rtsp;
-using Peldatro.Net.UDP;
-using Peldatro.OwnIPCamera.Onvif.Camera.API;
-using Peldatro.OwnIPCamera.Onvif.Camera.API.CameraCapabilities.Audio;
 using Peldatro.Player;
-using Peldatro.Player.PlayerControlers;
 using Peldatro.RecordFileStream;
 using Peldatro.UPnP;
-using PELDATRO;
-using PeldatroSecurityAPI.Camera.Settings;
 using log4net;
 using Microsoft.Win32;
-using Plk.ViSca.Viscaapi;
-using SBA.Error;
 using VideoSource;
 using AudioSource = VideoSource.AudioSource;
 using CheckType = VideoSource.CheckType;
-using DataBit = VideoSource.DataBit;
 using FileInfo = System.IO.FileInfo;
 using FlowControl = VideoSource.FlowControl;
 using NetworkOptions = VideoSource.NetworkOptions;
-using Parity = VideoSource.Parity;
-using Queue = Peldatro.RecordFileStream.Queue;
 using RateControl = VideoSource.RateControl;
-using SchedSource = VideoSource.SchedSource;
-using SchedType = VideoSource.SchedType;
-using StopBit = VideoSource.StopBit;
 using StreamFormat = Peldatro.AudioVideoFormats.StreamFormat;
 using SysOptions = VideoSource.SysOptions;
 using TextOverlay = VideoSource.TextOverlay;
 using UserOptions = VideoSource.UserOptions;
-using FileSystem = PeldatroSecurityAPI.Camera.Settings.FileSystem;
 
 namespace Peldatro.BSeries.SDK
 {
-	[Serializable]
-	public class CameraSDK : BSeriesBaseCamera, ITransmittedParameters
+	public partial class CameraSDK : BSeriesBaseCamera, ITransmittedParameters
 	{
 		public override HHERR_CODE LoadTemplate(List<SettingsItemDescription> template)
 			{
@@ -623,14 +595,14 @@ namespace Peldatro.BSeries.SDK
 							                    {
 							                        for (int i = 0; i < videoConfigs[numProfile].Length; i++)
 							                        {
-							                            if ((ulong)videoConfigs[numProfile][i].Bitrate != item.multiVal[i])
+							                            if ((long)videoConfigs[numProfile][i].Bitrate != item.multiVal[i])
 							                            {
 							                                videoConfigs[numProfile][i].Bitrate = Convert.ToUInt32(item.multiVal[i]);
 							                                videoParamsSet[numProfile, i] = true;
 							                            }
 							                        }
 							                    }
-							                    else if ((ulong)videoConfigs[numProfile][0].Bitrate != item.defval)
+							                    else if ((long)videoConfigs[numProfile][0].Bitrate != item.defval)
 							                    {
 							                        videoConfigs[numProfile][0].Bitrate = Convert.ToUInt32(item.defval);
 							                        videoParamsSet[numProfile, 0] = true;
@@ -659,14 +631,14 @@ namespace Peldatro.BSeries.SDK
 							                    {
 							                        for (int i = 0; i < videoConfigs[numProfile].Length; i++)
 							                        {
-							                            if ((ulong)videoConfigs[numProfile][i].KeyInterval != item.multiVal[i])
+							                            if ((long)videoConfigs[numProfile][i].KeyInterval != item.multiVal[i])
 							                            {
 							                                videoConfigs[numProfile][i].KeyInterval = Convert.ToUInt32(item.multiVal[i]);
 							                                videoParamsSet[numProfile, i] = true;
 							                            }
 							                        }
 							                    }
-							                    else if ((ulong)videoConfigs[numProfile][0].KeyInterval != item.defval)
+							                    else if ((long)videoConfigs[numProfile][0].KeyInterval != item.defval)
 							                    {
 							                        videoConfigs[numProfile][0].KeyInterval = Convert.ToUInt32(item.defval);
 							                        videoParamsSet[numProfile, 0] = true;

@@ -8,18 +8,16 @@ using Peldatro.Core;
 using Peldatro.Log4net.Extensions;
 using Peldatro.Camera;
 using Peldatro.Net;
-using Peldatro.Net.Module.Rtsp;
 using Peldatro.DifferentPublishExceptions;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.NetworkDeviceInfo;
 using Newtonsoft.Json;
 
-using PELDATRO.LocalResources;
 
 using VideoSource;
 
-using PELDATRO.CameraSDKInterfaces;
 using Peldatro.BSeries.SDK.Definitions;
+using ScheduleElement = Peldatro.Camera.ScheduleElement;
 
 namespace Peldatro.BSeries.SDK
 {
@@ -42,7 +40,7 @@ namespace Peldatro.BSeries.SDK
                   {
                      EXTINFO_CONFIG extinfo = new EXTINFO_CONFIG();
                      DirectSDK.GetServerConfig(this._conString, HHCMD_NET.HHCMD_GET_EXTINFO, out extinfo);
-                     int minChNum = Math.Min(extinfo.recordConfig.ChRecordCfg.Length, this.channelNum);
+                     int minChNum = Math.Min(extinfo.recordConfig.ChRecordCfg.Length, (int)this.channelNum);
                      Camera.CamSchedule[] schedules = new Camera.CamSchedule[minChNum];
                      for (int i = 0; i < minChNum; i++)
                      {
@@ -346,7 +344,7 @@ namespace Peldatro.BSeries.SDK
                      TIMER_RECORD_CONFIG configuration;
                      configuration = new TIMER_RECORD_CONFIG();
                      DirectSDK.GetServerConfig(this._conString, HHCMD_NET.HHCMD_GET_RECORD_CONFIG, out configuration);
-                     int chanNumber = Math.Min(configuration.ChRecordCfg.Length, this.channelNum);
+                     int chanNumber = Math.Min(configuration.ChRecordCfg.Length, (int)this.channelNum);
                      CamSchedule[] schedules = new CamSchedule[chanNumber];
                      for (int index = 0; index < chanNumber; index++)
                      {
@@ -667,7 +665,7 @@ namespace Peldatro.BSeries.SDK
                      TIMER_SHOOT_CONFIG configuration;
                      configuration = new TIMER_SHOOT_CONFIG();
                      DirectSDK.GetServerConfig(this._conString, HHCMD_NET.HHCMD_GET_SHOOT_CONFIG, out configuration);
-                     int chanNumber = Math.Min(configuration.ChShootCfg.Length, this.channelNum);
+                     int chanNumber = Math.Min(configuration.ChShootCfg.Length, (int)this.channelNum);
                      CamSchedule[] schedules = new CamSchedule[chanNumber];
                      for (int index = 0; index < chanNumber; index++)
                      {

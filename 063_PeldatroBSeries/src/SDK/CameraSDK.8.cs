@@ -10,15 +10,11 @@ using System.Timers;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries.SDK.Definitions;
 using Peldatro.Camera;
-using Peldatro.Camera.IOControllers;
-using Peldatro.Camera.PTZCameraControl;
 using Peldatro.Camera.TalkHandler;
 using Peldatro.Log4net.Extensions;
 using Peldatro.Net;
-using Peldatro.Net.Rtsp;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.Player;
-using Peldatro.Player.Main;
 using Peldatro.RecordFileStream;
 using Peldatro.UPnP;
 using VideoSource;
@@ -27,13 +23,11 @@ namespace Peldatro.BSeries.SDK
 {
     public partial class CameraSDK : BSeriesBaseCamera, ITransmittedParameters
     {
-        [NonSerialized] protected readonly object audioLockObject = new object();
-
         public override async Task<byte[]> GetImageAsync(ImageFormat imageFormat = null, VideoResolution resolution = null,
             int timeout = -1, CancellationToken cancelToken = default(CancellationToken))
         {
-            CameraImageGettingProtocolType ip = CamSupportFunctions.ImageGettingProtocol;
-            if (ip == CameraImageGettingProtocolType.ByCheckingVideo) return null;
+            Support.ImageGettingProtocol ip = CamSupportFunctions.ImageGettingProtocol;
+            if (ip == Support.ImageGettingProtocol.Unsupported) return null;
 
             return await GetImageBySdkAsync(imageFormat, resolution, timeout, cancelToken).ConfigureAwait(false);
         }
@@ -41,7 +35,7 @@ namespace Peldatro.BSeries.SDK
         public override IAMPlayer GetVideoPlayer()
         {
             return new GroundPlayer(_conString, streamInfo, IsAudioOn || IsTalkOn ? true : false,
-                SpecialParams.IsImageCropEnabled);
+                (SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop);
         }
 
         public override Peldatro.Camera.IAMRecorder GetRecorder()
@@ -200,7 +194,7 @@ namespace Peldatro.BSeries.SDK
             {
                 try
                 {
-                    securityLevel = UserSecurityLevelType.None;
+                    securityLevel = UserSecurityLevelType.Unknown;
                     status = ConStatus.Disconnected;
                 }
                 catch (ThreadAbortException) { }

@@ -12,24 +12,8 @@ using System;
 using System.Reflection;
 using System.Threading;
 using Peldatro.Camera;
-using Peldatro.Camera.PictureAdjustment;
 using Peldatro.Net;
-using Peldatro.Net.Primitives.Converters;
-using Peldatro.Net.Primitives.Decoders;
-using Peldatro.Net.Primitives.Encoders;
-using PELDATRO.CameraStream;
-using PELDATRO.DeviceStreamReceptionInterface.Audio;
-using PELDATRO.DeviceStreamReceptionInterface.Events;
-using PELDATRO.DeviceStreamReceptionInterface.KeyCodes;
-using PELDATRO.DeviceStreamReceptionInterface.PTZ;
-using PELDATRO.DeviceStreamReceptionInterface.VirtualStream.Video;
 using Peldatro.BSeries.SDK.Definitions;
-using Peldatro.BSeries.SDK.PTZ;
-using Peldatro.BSeries.SDK.Streaming;
-using Peldatro.Logging;
-using Peldatro.Schedule;
-using static Peldatro.Log4net.Extensions.Log4netExtensions;
-using Peldatro.Configuration;
 namespace Peldatro.BSeries.SDK
 {
     public partial class CameraSDK : BSeriesBaseCamera, ITransmittedParameters

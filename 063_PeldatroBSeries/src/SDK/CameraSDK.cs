@@ -7,16 +7,12 @@ using System.Reflection;
 using System.Threading;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
-using VideoSource.Settings;
-using Peldatro.Camera.Formatters;
 using System.Net.NetworkInformation;
 using Peldatro.Camera;
 using Peldatro.BSeries.SDK.Definitions;
-using VisualComponents.Controls;
 using Peldatro.Log4net.Extensions;
 using Peldatro.AudioVideoFormats;
 using System.Net.Http;
-using Peldatro.BSeries.SDK.DirectRequests;
 using Peldatro.Camera.TalkHandler;
 using Peldatro.Camera.Settings;
 
@@ -416,24 +412,24 @@ namespace Peldatro.BSeries.SDK
             }
             else if (value is NetworkOptions)
             {
-                if (_connectionMethod == ConnectionMethods.NoData)
+                if (_connectionMethod == ConnectionMethods.Unknown)
                 {
                     GetNetworkConfig();
                 }
-                if ((_connectionMethod == ConnectionMethods.Eth) || (_connectionMethod == ConnectionMethods.Cellular))
+                if ((_connectionMethod == ConnectionMethods.LAN) || (_connectionMethod == ConnectionMethods.Mobile))
                 {
                     base.UpdateParams(value);
                 }
             }
-            else if (value is NetworkSettings.WiFiSettings)
+            else if (value is Camera.NetworkSettings.WiFiSettings)
             {               
-                if (_connectionMethod == ConnectionMethods.NoData)
+                if (_connectionMethod == ConnectionMethods.Unknown)
                 {
                     GetNetworkConfig();
                 }
                 if (_connectionMethod == ConnectionMethods.WiFi)
                 {
-                    NetworkSettings.WiFiSettings wifiSettings = value as NetworkSettings.WiFiSettings;
+                    Camera.NetworkSettings.WiFiSettings wifiSettings = value as Camera.NetworkSettings.WiFiSettings;
                     if (networkSettings == null)
                     {
                         networkSettings = new CameraNetworkSettings();
@@ -703,7 +699,7 @@ namespace Peldatro.BSeries.SDK
                 {                   
                     if (profile.ProfileKey == _conString.ProfileKey)
                     {
-                        ret = profile.ProfileOptions as BSeriesVideoOptions;
+                        ret = (profile as BSeriesProfile)?.ProfileOptions;
                     }
                 }
             }

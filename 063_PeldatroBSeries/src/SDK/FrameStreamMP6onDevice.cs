@@ -12,14 +12,12 @@ using Peldatro.RecordFileStream;
 using Peldatro.RecordFileStreamBase;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
-using VideoSource.Utils;
-using ImPlayer;
 using Peldatro.BSeries.SDK.Definitions;
 using HHERR_CODE = VideoSource.HHERR_CODE;
 
 namespace Peldatro.BSeries.SDK
 {
-    public class FrameStreamMP6onDevice : BSeries.SDK.FrameStreamMP6
+    public class FrameStreamMP6onDevice : BSeries.FrameStreamMP6
     {
         private byte[] framedata = new byte[0x01];
 
@@ -704,7 +702,7 @@ namespace Peldatro.BSeries.SDK
                                 ExtAudioFrameHead = frame.ExtAudioFrameHead;
 						    }
 						    RegFramePosition(frame.Type, frame.FrameTime, p);
-							frameStatistic.Add(new FrameStatisticItem(frame.Type, frame.FrameTime, (int)p, (uint)frame.Frame_Length, 0, ""));
+							frameStatistic.Add(new FrameStatisticItem(frame.Type, frame.FrameTime, (int)p, (int)frame.Frame_Length, 0, ""));
 							if (frame.frameHead.nByteNum == 0)
 								break;
                             p = filePosition;

@@ -12,13 +12,11 @@ using System.Timers;
 using Peldatro.Log4net.Extensions;
 using log4net;
 
-using Peldatro.ExceptionHandling;
 using Peldatro.Camera;
 using Peldatro.DifferentPublishExceptions;
 
 using VideoSource;
 
-using Peldatro.Net.Primitives;
 using Peldatro.BSeries.SDK.Definitions;
 
 namespace Peldatro.BSeries.SDK
@@ -35,8 +33,8 @@ namespace Peldatro.BSeries.SDK
             }
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
-            if (_connectionMethod == ConnectionMethods.Undefined)
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
+            if (_connectionMethod == ConnectionMethods.Unknown)
             {
               GetNetworkConfig();
             }
@@ -69,7 +67,7 @@ namespace Peldatro.BSeries.SDK
                     _conString.ip = value.IP;
 
             }
-            else if (_connectionMethod == ConnectionMethods.NAT)
+            else if (_connectionMethod == ConnectionMethods.Other)
             {
               string connectionString_ip = _conString.ip;
               if (!isDDNSDomainNameExplicitlySpecifiedInConstringGuess)
@@ -214,7 +212,7 @@ namespace Peldatro.BSeries.SDK
             }
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
 
             try
             {
@@ -405,7 +403,7 @@ namespace Peldatro.BSeries.SDK
                 throw (new ArgumentNullException("value"));
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
 
             Peldatro.Camera.NetworkSettings.WiFiSettings settings = (Peldatro.Camera.NetworkSettings.WiFiSettings)value;
 
@@ -515,7 +513,7 @@ namespace Peldatro.BSeries.SDK
             }
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
 
             try
             {
@@ -565,7 +563,7 @@ namespace Peldatro.BSeries.SDK
             }
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
 
             try
             {
@@ -621,7 +619,7 @@ namespace Peldatro.BSeries.SDK
             }
 
             // Проверка прав доступа
-            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Supervisor), true);
+            CheckSecurityLevel(sl => (sl == UserSecurityLevelType.Administrator), true);
 
             if (_camModel == "B-9xx")
             {
@@ -670,7 +668,7 @@ namespace Peldatro.BSeries.SDK
                 {
                     settings.MonitoredRowCount = 576;
                     settings.MonitoredColumnCount = 704;
-                    settings.SensitivityStep = 25; //100/4
+                    settings.SensetivityStep = 25; //100/4
                     VIDEOMOTION_CONFIG_NEW detectorParams = getDVSParameterNew().sysVideoMotion[_conString.channel];
                     int level = detectorParams.DetectLevel;
 
@@ -712,7 +710,7 @@ namespace Peldatro.BSeries.SDK
                 {
                     settings.MonitoredRowCount = 18;
                     settings.MonitoredColumnCount = 22;
-                    settings.SensitivityStep = 5; //20/4
+                    settings.SensetivityStep = 5; //20/4
                     VIDEO_MOTION_CONFIG detectorParams = getDVSParameter().sysVideoMotion[_conString.channel];
                     int level = detectorParams.DetectLevel;
 

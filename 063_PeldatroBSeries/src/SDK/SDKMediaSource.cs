@@ -12,6 +12,7 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Reflection;
 using Peldatro.Camera;
 using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries.SDK
 {
@@ -153,7 +154,7 @@ namespace Peldatro.BSeries.SDK
         {
             StartPingTimer();
 
-            curState = StreamState.CssOK;
+            curState = StreamState.Started;
             OnCameraStreamStateChanged(curState, "");
             try
             {
@@ -191,7 +192,7 @@ namespace Peldatro.BSeries.SDK
                         {
                             try
                             {
-                                audioFrame.AudioFormat = streamInfo.AudioFormat;
+                                audioFrame.EncodingType = streamInfo.AudioFormat;
                                 AudioStreamParams p = (AudioStreamParams)audioDepacketizer.FillFrame(audioFrame, packTimeStamp);
                                 ReportIfAudioStreamParametersChanged(p);
                                 OnNewFrame(audioFrame);

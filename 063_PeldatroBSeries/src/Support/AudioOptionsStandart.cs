@@ -156,7 +156,7 @@ namespace Peldatro.BSeries.Support
 
 			    o.sourceAvailable = new List<AudioSource> { AudioSource.LineIn };
 			    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA };
-			    if(!cloudType.In(default(CloudType), CloudType.Bcloud))
+			    if(!cloudType.In(default(CloudType), CloudType.CloudBward))
 			    {
 				    o.audioFormatAvailable.Remove(StreamFormat.PCMA);
 			    }
@@ -702,7 +702,7 @@ namespace Peldatro.BSeries.Support
 			    o.SetSupportedValue(audioOn: true, source: false, audioFormat: true, audioBitrate: false
 				    , samplingFreq: false, audioInVolume: true, audioOutVolume: true);
 
-			    if(cloudType.In(CloudType.Bcloud, default(CloudType)))
+			    if(cloudType.In(CloudType.CloudBward, default(CloudType)))
 			    {
 				    o.audioFormatAvailable = new List<StreamFormat>{ StreamFormat.ADPCM, StreamFormat.PCMU, StreamFormat.PCMA
 				    };

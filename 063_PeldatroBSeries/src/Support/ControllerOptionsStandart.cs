@@ -19,7 +19,7 @@ namespace Peldatro.BSeries.Support
             }
             else
             {
-                options.ControllerType = ControllerType.NotSupported;
+                options.ControllerType = ControllerType.Unknown;
             }
             return options;
         }

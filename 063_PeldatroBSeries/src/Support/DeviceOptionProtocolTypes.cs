@@ -134,7 +134,8 @@ namespace Peldatro.BSeries.Support
 	{
 		Unsupported = 0,    //Не поддерживается протокол
 		CGIv1 = 1,          //Протокол CGI v1.0
-		CGIv2AdminOnly = 2	//Протокол CGI v2.0 (получить кадр с устройства может только пользователь с правами администратора)
+		CGIv2AdminOnly = 2,	//Протокол CGI v2.0 (получить кадр с устройства может только пользователь с правами администратора)
+		SDK = 3				//Протокол SDK (кадр получает CameraSDK)
 	}
 	#endregion
 	#region ImageOptionsProtocol настройки параметров видео изображения
@@ -198,6 +199,7 @@ namespace Peldatro.BSeries.Support
 	{
 		Unsupported = 0, //Не поддерживается протокол
 		CGIv2       = 1, //Протокол CGI v2.0
+		CGI_CGIv24  = 2, //Протокол CGI v2.0 прошивок до CD1.0.0.0.3.18
 	}
 	#endregion
 	#region LockOpenAlarmProtocol тревога по открытию замка

@@ -360,7 +360,7 @@ namespace Peldatro.BSeries.Support
                                                contrast: 100);
                     }; break;
 
-                case BCamModels.B85_54_IP2:
+                case BCamModels.B85_54_x_IP2:
                     {
                         rezult.SetSupportedValue(brightness: true,
                                                  hue: true,
@@ -1043,7 +1043,7 @@ namespace Peldatro.BSeries.Support
                                                gamma: 120);
                     }; break;
 
-                case BCamModels.BB57_30RW:
+                case BCamModels.B57_30RW:
                 {
                         rezult.SetSupportedValue(brightness: true,
                                                  hue: true,
@@ -1855,7 +1855,7 @@ namespace Peldatro.BSeries.Support
 
                 #region MT9M033_1_91  //MT9M034 
 
-                case BCamModels.B_9xx:
+                case BCamModels.B9xx:
                     {
                         rezult.SetSupportedValue(brightness: true,
                                                  hue: false,

@@ -88,33 +88,33 @@ namespace Peldatro.BSeries.Support
             }
             if (controllerType == ControllerType.SnrCnrNprF)
             {
-                result[0].SetDefaultValue(false, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
-                result[1].SetDefaultValue(false, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
-                result[2].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
+                result[0].SetDefaultValue(false, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
+                result[1].SetDefaultValue(false, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
+                result[2].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
                 result[2].EnabledDefault = true;
             }
             else if (controllerType == ControllerType.LPC)
             {
                 if (cameraModel == "B2530RZQ-LP")
                 {                  
-                    result[0].SetDefaultValue(true, TypeContact.NO, TypeContact.NO.GetTitle(), false, true);
-                    result[1].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
+                    result[0].SetDefaultValue(true, TypeContact.Gate, TypeContact.Gate.GetTitle(), false, true);
+                    result[1].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
                 }
                 else
                 {
-                    result[0].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
-                    result[1].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
+                    result[0].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
+                    result[1].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
                 }
             }
             else if (controllerType == ControllerType.OneNoOneNc)
             {
-                result[0].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
+                result[0].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
             }
             else
             {
-                if (result.Length > 0) result[0].SetDefaultValue(true, TypeContact.NC, TypeContact.NC.GetTitle(), false, true);
-                if (result.Length > 1) result[1].SetDefaultValue(false, TypeContact.NO, TypeContact.NO.GetTitle(), false, true);
-                if (result.Length > 2) result[2].SetDefaultValue(false, TypeContact.K_1, TypeContact.K_1.GetTitle(), false, true);
+                if (result.Length > 0) result[0].SetDefaultValue(true, TypeContact.Key, TypeContact.Key.GetTitle(), false, true);
+                if (result.Length > 1) result[1].SetDefaultValue(false, TypeContact.Gate, TypeContact.Gate.GetTitle(), false, true);
+                if (result.Length > 2) result[2].SetDefaultValue(false, TypeContact.Lamp, TypeContact.Lamp.GetTitle(), false, true);
             }
             return result;
         }

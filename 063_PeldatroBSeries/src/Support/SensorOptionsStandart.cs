@@ -118,7 +118,7 @@ namespace Peldatro.BSeries.Support
                 case "LTV-5CNSD20-Z33-RU":
                     {
                         options.SetSupportedValue(true, true, true, true);
-                        options.sensorTypeAvailable = PinNormalState.Closed.GetName() + ";" + PinNormalState.Open.GetName();
+                        options.sensorTypeAvailable = PinNormalState.NormalClosed.GetName() + ";" + PinNormalState.NormalOpen.GetName();
                         var dailySchedule1 = new List<VideoSource.ScheduleElement>(2);
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new System.DateTime(2000, 1, 1, 0, 0, 0), new System.DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayOne));
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new System.DateTime(2000, 1, 1, 0, 0, 0), new System.DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayTwo));
@@ -133,7 +133,7 @@ namespace Peldatro.BSeries.Support
                 case "B85(54)-x-IP2":
                     {
                         options.SetSupportedValue(true, true, true, true);
-                        options.sensorTypeAvailable = PinNormalState.Closed.GetName() + ";" + PinNormalState.Open.GetName();
+                        options.sensorTypeAvailable = PinNormalState.NormalClosed.GetName() + ";" + PinNormalState.NormalOpen.GetName();
                         var dailySchedule1 = new List<VideoSource.ScheduleElement>(2);
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new System.DateTime(2000, 1, 1, 0, 0, 0), new System.DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayOne) { Active = true });
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new System.DateTime(2000, 1, 1, 0, 0, 0), new System.DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayTwo));
@@ -148,7 +148,7 @@ namespace Peldatro.BSeries.Support
                 case "B-9xx":
                     {
                         options.SetSupportedValue(true, true, true, true);
-                        options.sensorTypeAvailable = PinNormalState.Closed.GetName() + ";" + PinNormalState.Open.GetName();
+                        options.sensorTypeAvailable = PinNormalState.NormalClosed.GetName() + ";" + PinNormalState.NormalOpen.GetName();
                         var dailySchedule1 = new List<VideoSource.ScheduleElement>(1);
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new System.DateTime(2000, 1, 1, 0, 0, 0), new System.DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayOne));
                         options.programDelayMin = 2;
@@ -273,7 +273,7 @@ namespace Peldatro.BSeries.Support
                 case "B1731CRW":
                     {
                         options.SetSupportedValue(true, false, true, true);
-                        options.sensorTypeAvailable = PinNormalState.Closed.GetName() + ";" + PinNormalState.Open.GetName();
+                        options.sensorTypeAvailable = PinNormalState.NormalClosed.GetName() + ";" + PinNormalState.NormalOpen.GetName();
                         List<VideoSource.ScheduleElement> dailySchedule1 = new List<VideoSource.ScheduleElement>(2);
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new DateTime(2000, 1, 1, 0, 0, 0), new DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayOne));
                         dailySchedule1.Add(new VideoSource.ScheduleElement(new DateTime(2000, 1, 1, 0, 0, 0), new DateTime(2000, 1, 1, 23, 59, 59), Messages.EverydayTwo));

@@ -1,10 +1,8 @@
 using System;
 using Peldatro.Camera;
 using Peldatro.Camera.Settings;
-using Peldatro.Core.Exceptions;
 using Peldatro.BSeries.SDK;
 using Peldatro.BSeries.ZenroRel;
-using Peldatro.BSeries.Firmware;
 
 namespace Peldatro.BSeries.Support
 {
@@ -1357,7 +1355,7 @@ public sealed class SupportFunctions : IAudioCapabilities, IPtzCapabilities
             case "CD310":
 		    case "CD330":
                 support.PirDetectorProtocol = (firmwareVersion == null || BCamModels.FirmwareVersionCD1_0_0_0_3_18 < firmwareVersion) ?
-                    PirDetectorProtocol.CGI : PirDetectorProtocol.CGI_CGIv24;
+                    PirDetectorProtocol.CGIv2 : PirDetectorProtocol.CGI_CGIv24;
                 break;
 
             default:

@@ -59,7 +59,7 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.B1011:
                 case BCamModels.B1012:
                 case BCamModels.B1014:
-                case BCamModels.B101P:
+                case BCamModels.B101S_P:
                 case BCamModels.B102S:
                 case BCamModels.B10xx:
                 case BCamModels.B130:
@@ -74,8 +74,8 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.B55_5H:
                 case BCamModels.B5650:
                 case BCamModels.B9xx:
-                case BCamModels.DS03MP:
-                case BCamModels.DK103P:
+                case BCamModels.DS03M_P:
+                case BCamModels.DK103_P:
                 case BCamModels.B85_20H:
                 case BCamModels.B85_20H2:
                 case BCamModels.B85_54_x_IP2:
@@ -129,71 +129,71 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.DKS15120:
                 case BCamModels.DKS15121:
                 case BCamModels.DKS15374:
-                case BCamModels.DKS1510x_rev22:
-                case BCamModels.DKS1512x_rev22:
-                case BCamModels.DKS1510x_rev221:
-                case BCamModels.DKS1512x_rev221:
-                case BCamModels.DKS1510x_rev321:
-                case BCamModels.DKS1512x_rev321:
-                case BCamModels.DKS15374rev43:
-                case BCamModels.DKS15103rev52701:
-                case BCamModels.DKS15123rev52701:
-                case BCamModels.DKS15123rev52703:
-                case BCamModels.DKS15133rev52701:
-                case BCamModels.DKS15133rev52703:
-                case BCamModels.DKS15103Erev52901:
-                case BCamModels.DKS15123Erev52901:
-                case BCamModels.DKS15123Erev52903:
-                case BCamModels.DKS15133Erev52901:
-                case BCamModels.DKS15133Erev52903:
-                case BCamModels.DKS15103rev53101:
-                case BCamModels.DKS15123rev53101:
-                case BCamModels.DKS15123rev53102:
-                case BCamModels.DKS15133rev53101:
-                case BCamModels.DKS15133rev53102:
-                case BCamModels.DKS15103Erev53301:
-                case BCamModels.DKS15123Erev53301:
-                case BCamModels.DKS15123Erev53302:
-                case BCamModels.DKS15133Erev53301:
-                case BCamModels.DKS15133Erev53302:
-                case BCamModels.DKS15103rev53701:
-                case BCamModels.DKS15123rev53701:
-                case BCamModels.DKS15123rev53702:
-                case BCamModels.DKS15133rev53701:
-                case BCamModels.DKS15133rev53702:
-                case BCamModels.DKS15103Erev53901:
-                case BCamModels.DKS15123Erev53901:
-                case BCamModels.DKS15123Erev53902:
-                case BCamModels.DKS15133Erev53901:
-                case BCamModels.DKS15133Erev53902:
-                case BCamModels.DKS15105rev55685:
-                case BCamModels.DKS15125rev55685:
-                case BCamModels.DKS15125rev55682:
-                case BCamModels.DKS15135rev55685:
-                case BCamModels.DKS15135rev55682:
-                case BCamModels.DKS20210rev541:
-                case BCamModels.DKS20210rev5410:
-                case BCamModels.DKS20210Erev5430:
-                case BCamModels.DKS20210rev5470:
-                case BCamModels.DKS20210Erev5490:
-                case BCamModels.DKS20210WIGrev54110:
-                case BCamModels.DKS20211rev54384:
-                case BCamModels.DKS20211rev54684:
-                case BCamModels.DKS20211rev56684:
-                case BCamModels.DKS85012xRev11:
-                case BCamModels.DKS85010xRev22:
-                case BCamModels.DKS85010xRev23:
-                case BCamModels.DKS85012xRev23:
-                case BCamModels.DKS85010xRev231:
-                case BCamModels.DKS85012xRev231:
-                case BCamModels.DKS850130Rev321:
-                case BCamModels.DKS850230Rev321:
-                case BCamModels.DKS850430Rev42:
-                case BCamModels.DKS850330Rev43:
-                case BCamModels.DKS850430Rev43:
-                case BCamModels.DKS910990Rev52:
-                case BCamModels.DKS978968Rev52821:
-                case BCamModels.DKS15198Rev53312:
+                case BCamModels.DKS1510x_rev2_2:
+                case BCamModels.DKS1512x_rev2_2:
+                case BCamModels.DKS1510x_rev2_2_1:
+                case BCamModels.DKS1512x_rev2_2_1:
+                case BCamModels.DKS1510x_rev3_2_1:
+                case BCamModels.DKS1512x_rev3_2_1:
+                case BCamModels.DKS15374_rev4_3_0:
+                case BCamModels.DKS15103_rev5_2_7_0_1:
+                case BCamModels.DKS15123_rev5_2_7_0_1:
+                case BCamModels.DKS15123_rev5_2_7_0_3:
+                case BCamModels.DKS15133_rev5_2_7_0_1:
+                case BCamModels.DKS15133_rev5_2_7_0_3:
+                case BCamModels.DKS15103E_rev5_2_9_0_1:
+                case BCamModels.DKS15123E_rev5_2_9_0_1:
+                case BCamModels.DKS15123E_rev5_2_9_0_3:
+                case BCamModels.DKS15133E_rev5_2_9_0_1:
+                case BCamModels.DKS15133E_rev5_2_9_0_3:
+                case BCamModels.DKS15103_rev5_3_1_0_1:
+                case BCamModels.DKS15123_rev5_3_1_0_1:
+                case BCamModels.DKS15123_rev5_3_1_0_2:
+                case BCamModels.DKS15133_rev5_3_1_0_1:
+                case BCamModels.DKS15133_rev5_3_1_0_2:
+                case BCamModels.DKS15103E_rev5_3_3_0_1:
+                case BCamModels.DKS15123E_rev5_3_3_0_1:
+                case BCamModels.DKS15123E_rev5_3_3_0_2:
+                case BCamModels.DKS15133E_rev5_3_3_0_1:
+                case BCamModels.DKS15133E_rev5_3_3_0_2:
+                case BCamModels.DKS15103_rev5_3_7_0_1:
+                case BCamModels.DKS15123_rev5_3_7_0_1:
+                case BCamModels.DKS15123_rev5_3_7_0_2:
+                case BCamModels.DKS15133_rev5_3_7_0_1:
+                case BCamModels.DKS15133_rev5_3_7_0_2:
+                case BCamModels.DKS15103E_rev5_3_9_0_1:
+                case BCamModels.DKS15123E_rev5_3_9_0_1:
+                case BCamModels.DKS15123E_rev5_3_9_0_2:
+                case BCamModels.DKS15133E_rev5_3_9_0_1:
+                case BCamModels.DKS15133E_rev5_3_9_0_2:
+                case BCamModels.DKS15105_rev5_5_6_8_5:
+                case BCamModels.DKS15125_rev5_5_6_8_5:
+                case BCamModels.DKS15125_rev5_5_6_8_2:
+                case BCamModels.DKS15135_rev5_5_6_8_5:
+                case BCamModels.DKS15135_rev5_5_6_8_2:
+                case BCamModels.DKS20210_rev54_1:
+                case BCamModels.DKS20210_rev5_4_1_0_4:
+                case BCamModels.DKS20210E_rev5_4_3_0_4:
+                case BCamModels.DKS20210_rev5_4_7_0_4:
+                case BCamModels.DKS20210E_rev5_4_9_0_4:
+                case BCamModels.DKS20210_WIG_rev5_4_11_0_4:
+                case BCamModels.DKS20211_rev5_4_3_8_4:
+                case BCamModels.DKS20211_rev5_4_6_8_4:
+                case BCamModels.DKS20211_rev5_6_6_8_4:
+                case BCamModels.DKS85012x_rev1_1:
+                case BCamModels.DKS85010x_rev1_2:
+                case BCamModels.DKS85010x_rev2_2:
+                case BCamModels.DKS85012x_rev2_2:
+                case BCamModels.DKS85010x_rev2_2_1:
+                case BCamModels.DKS85012x_rev2_2_1:
+                case BCamModels.DKS850130_rev3_2_1:
+                case BCamModels.DKS850230_rev3_2_1:
+                case BCamModels.DKS850430_rev4_2_0:
+                case BCamModels.DKS850330_rev4_3_0:
+                case BCamModels.DKS850430_rev4_3_0:
+                case BCamModels.DKS910990_rev5_3_2:
+                case BCamModels.DKS978968_rev5_2_8_2_1:
+                case BCamModels.DKS15198_rev5_3_3_1_2:
                 case BCamModels.DKS961981_rev5_3_7_0_2:
                 case BCamModels.DKS977957_rev5_2_3_9_3:
                 case BCamModels.DKS977957_rev5_5_3_9_2:
@@ -201,12 +201,12 @@ namespace Peldatro.BSeries.Support
                     systemOptionsStandart.SetSupportedValue(true);
                     systemOptionsStandart.SetDefaultValue((int)TVSystem.PAL);
                     break;
-                case BCamModels.DKS15104rev52681:
-                case BCamModels.DKS15124rev52681:
-                case BCamModels.DKS15124rev52683:
-                case BCamModels.DKS15134rev52681:
-                case BCamModels.DKS15134rev52683:
-                case BCamModels.DKS850330rev42:
+                case BCamModels.DKS15104_rev5_2_6_8_1:
+                case BCamModels.DKS15124_rev5_2_6_8_1:
+                case BCamModels.DKS15124_rev5_2_6_8_3:
+                case BCamModels.DKS15134_rev5_2_6_8_1:
+                case BCamModels.DKS15134_rev5_2_6_8_3:
+                case BCamModels.DKS850330_rev4_2_0:
                     systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     systemOptionsStandart.SetSupportedValue(true);
                     systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
@@ -214,7 +214,7 @@ namespace Peldatro.BSeries.Support
                 case BCamModels.AD103IPP:
                 case BCamModels.AD209IP:
                 case BCamModels.ADDI06P_3L:
-                case BCamModels.DS05MP:
+                case BCamModels.DS05M_P:
                 case BCamModels.DS06:
                 case BCamModels.DS06M:
                 case BCamModels.DSN23215P:
@@ -249,7 +249,7 @@ namespace Peldatro.BSeries.Support
                     systemOptionsStandart.SetDefaultValue((int)TVSystem.NTSC);
                     systemOptionsStandart.TransportProtocolTypeDefault = NET_PROTOCOL_TYPE.UDP;
                     break;
-                case BCamModels.DS06APLUS:
+                case BCamModels.DS06A:
                     systemOptionsStandart.SetSupportedValue(true);
                     systemOptionsStandart.TVSystemAvailable = TVSystem.PAL.GetName() + ";" + TVSystem.NTSC.GetName();
                     if (firmwareVersion != null && firmwareVersion.Platform == 25)

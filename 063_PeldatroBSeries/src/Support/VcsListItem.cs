@@ -1,4 +1,3 @@
-using Peldatro.AudioVideoFormats.Support;
 using Newtonsoft.Json;
 
 namespace Peldatro.BSeries.Support

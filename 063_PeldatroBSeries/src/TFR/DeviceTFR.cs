@@ -16,7 +16,6 @@ using Peldatro.BSeries.TFR.Requests;
 using Peldatro.Player;
 using Peldatro.WebSourceView;
 using Peldatro.Camera;
-using Peldatro.Net.Rtsp;
 
 namespace Peldatro.BSeries.TFR
 {
@@ -82,11 +81,11 @@ namespace Peldatro.BSeries.TFR
             try
             {
                 CheckAuthorization(conString, networkTimeouts);
-                return UserSecurityLevelType.All;
+                return UserSecurityLevelType.Administrator;
             }
             catch
             {
-                return UserSecurityLevelType.None;
+                return UserSecurityLevelType.Unknown;
             }
         }
 
@@ -209,7 +208,7 @@ namespace Peldatro.BSeries.TFR
             {
                 try
                 {
-                    this.securityLevel = UserSecurityLevelType.None;
+                    this.securityLevel = UserSecurityLevelType.Unknown;
                     this.status = ConStatus.Disconnected;
                 }
 
@@ -263,7 +262,7 @@ namespace Peldatro.BSeries.TFR
 
             if (netOpts.IP == this._conString.ip)
             {
-                this._connectionMethod = ConnectionMethods.ByIP;
+                this._connectionMethod = ConnectionMethods.LAN;
 
                 #region fix
 
@@ -274,7 +273,7 @@ namespace Peldatro.BSeries.TFR
             }
             else
             {
-                this._connectionMethod = ConnectionMethods.ByAddrBook;
+                this._connectionMethod = ConnectionMethods.Other;
 
                 if (!MACAddress.IsEmpty(this._macAddress))
                 {
@@ -341,6 +340,33 @@ namespace Peldatro.BSeries.TFR
             return videoOptions;
         }
 
+        // API терминала (action/*) читает параметры кодирования, но не задаёт их
+        // и не знает настроек изображения и входов (ImageOptionsProtocol.Unsupported, SensorSupported = false)
+        public override VideoSource.HHERR_CODE SetVideoConfig(VideoSource.IAMVideoOptions value)
+        {
+            throw new NotSupportedException("SetVideoConfig");
+        }
+
+        public override VideoSource.IAMImageOptions GetImageOptions()
+        {
+            throw new NotSupportedException("GetImageOptions");
+        }
+
+        protected override VideoSource.HHERR_CODE SendImageOptions2Camera(VideoSource.IAMImageOptions value)
+        {
+            throw new NotSupportedException("SendImageOptions2Camera");
+        }
+
+        public override PinOptions GetSensorConfig()
+        {
+            throw new NotSupportedException("GetSensorConfig");
+        }
+
+        public override VideoSource.HHERR_CODE SetSensorConfig(PinOptions value)
+        {
+            throw new NotSupportedException("SetSensorConfig");
+        }
+
         /// <summary>
         /// Получает список доступных профилей на устройстве.
         /// </summary>
@@ -393,7 +419,7 @@ namespace Peldatro.BSeries.TFR
                 var hostAccessibleTimeout = this.networkTimeouts.GetHostAccessibleTimeoutByIP(this._conString.ip);
 
                 ConString.IsHostAndPortAccessible(
-                                                    this._conString.ip, this.streamInfo.RtspPort,
+                                                    this._conString.ip, (ushort)this.streamInfo.RtspPort,
                                                     hostAccessibleTimeout
                                                  );
 
@@ -710,7 +736,7 @@ namespace Peldatro.BSeries.TFR
                 // Ожидание готовности видеопотока.
                 var eventCheckBegin = DateTime.Now;
                 while (this.VideoStreamState == StreamState.Error
-                    || this.VideoStreamState == StreamState.Opening)
+                    || this.VideoStreamState == StreamState.Starting)
                 {
                     Thread.Sleep(100);
                     if ((DateTime.Now - eventCheckBegin).TotalSeconds > 10.0) { break; }
@@ -729,7 +755,7 @@ namespace Peldatro.BSeries.TFR
 
                 player = new GroundPlayer(this._conString, this.streamInfo,
                                                     this.IsAudioOn || base.IsTalkOn, 
-                                                    (this.SpecialParams.IsImageCropEnabled & 1) == 1,
+                                                    ((int)this.SpecialParams.IsImageCropEnabled & 1) == 1,
                                                     txOverlay, true, true, false);
                 player.PostprocessImage += this.OnPostprocessImage;
             }
@@ -782,7 +808,7 @@ namespace Peldatro.BSeries.TFR
             if (String.IsNullOrEmpty(fullPath)) { throw new ArgumentNullException("file"); }
             if (!File.Exists(fullPath)) { throw new FileNotFoundException(String.Format(Messages.MSG_FileNotFound, fullPath)); }
 
-            return (Path.GetExtension(fullPath) == ".swx") ? CheckFirmwareStates.OK : CheckFirmwareStates.WrongFile;
+            return (Path.GetExtension(fullPath) == ".swx") ? CheckFirmwareStates.OK : CheckFirmwareStates.UnknownFileType;
         }
 
         public override void UpdateFirmware(String fullPath, CancellationTokenSource cancelSource = null, Boolean checkFirmware = true)
@@ -869,7 +895,7 @@ namespace Peldatro.BSeries.TFR
                 try
                 {
                     var sysOpt = (BSeriesSystemOptions)this.GetSysConfig() as VideoSource.SysOptions;
-                    item = new SettingsItemDescription("System.", "CameraTitle", SettingsItemTypes.SettingsItemTypeString, this.channelNum)
+                    item = new SettingsItemDescription("System.", "CameraTitle", SettingsItemTypes.Str, this.channelNum)
                     {
                         defstrval = sysOpt.SysName,
                         maxlen = 32,

@@ -1,4 +1,3 @@
-using Peldatro.Extentions;
 using Peldatro.Camera;
 using VideoSource;
 

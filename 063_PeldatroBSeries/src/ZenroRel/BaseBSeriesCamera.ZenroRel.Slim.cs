@@ -4,8 +4,6 @@ namespace Peldatro.BSeries.ZenroRel
     using Peldatro.AudioVideoFormats;
     using Peldatro.Camera;
     using Peldatro.Camera.Settings;
-    using Peldatro.Core.Log;
-    using Peldatro.Core.Threading;
     using Peldatro.Net;
     using Peldatro.WebSourceView;
     using log4net;
@@ -45,13 +43,13 @@ namespace Peldatro.BSeries.ZenroRel
         /// </summary>
         public override List<SettingsItemDescription> GetTemplate()
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SlAll, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             List<SettingsItemDescription> rl = new List<SettingsItemDescription>();
 
             try
             {
-                SettingsItemDescription.GetLocalizedText = Messages.ResourceManager.GetString;
+                SettingsItemDescription.GetLocalizedText = BSeries.Messages.ResourceManager.GetString;
                 uint curChannel = _conString.channel;
                 bool isMultiChannel = channelNum > 1;
                 SettingsItemDescription item = null;
@@ -85,7 +83,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "VideoFormat",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         item.SetValues(new[] { "H264", "MJPEG" });
@@ -101,7 +99,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "VideoFormat",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         item.SetValues(new[] { "H264", "MJPEG" });
@@ -119,7 +117,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Resolution",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         //ic: для отображения используются значения чистого списка возможных разрешений
@@ -143,7 +141,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Resolution",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         //ic: для отображения используются значения чистого списка возможных разрешений
@@ -169,7 +167,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Bitrate",
-                                              Peldatro.Camera.SettingsItemTypes.MultiContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.MulInt,
                                               channelNum);
 
                         for (int chan = 0; chan < videoOptionsCollection[streamNum].Length; chan++)
@@ -182,7 +180,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Bitrate",
-                                              Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.Integer,
                                               channelNum);
 
                         item.defval = Convert.ToInt32(videoOptionsCollection[streamNum][0].Bitrate);
@@ -198,7 +196,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "FrameRate",
-                                              Peldatro.Camera.SettingsItemTypes.MultiContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.MulInt,
                                               channelNum);
 
                         for (int chan = 0; chan < videoOptionsCollection[streamNum].Length; chan++)
@@ -211,7 +209,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "FrameRate",
-                                              Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.Integer,
                                               channelNum);
 
                         item.defval = Convert.ToInt32(videoOptionsCollection[streamNum][0].FrameRate);
@@ -227,7 +225,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "KeyInterval",
-                                              Peldatro.Camera.SettingsItemTypes.MultiContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.MulInt,
                                               channelNum);
 
                         for (int chan = 0; chan < videoOptionsCollection[streamNum].Length; chan++)
@@ -240,7 +238,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "KeyInterval",
-                                              Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.Integer,
                                               channelNum);
 
                         item.defval = Convert.ToInt32(videoOptionsCollection[streamNum][0].KeyInterval);
@@ -256,7 +254,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Quality",
-                                              Peldatro.Camera.SettingsItemTypes.MultiContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.MulInt,
                                               channelNum);
                         item.minval = 1;
                         item.maxval = 6;
@@ -271,7 +269,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Quality",
-                                              Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue,
+                                              Peldatro.Camera.SettingsItemTypes.Integer,
                                               channelNum);
 
                         item.minval = 1;
@@ -289,7 +287,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "RateControl",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         item.SetValues(new[] { "CBR", "VBR" });
@@ -304,7 +302,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "RateControl",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         item.SetValues(new[] { "CBR", "VBR" });
@@ -322,7 +320,7 @@ namespace Peldatro.BSeries.ZenroRel
                 for (uint channel = 0; channel < channelNum; channel++)
                 {
                     _conString.channel = channel;
-                    osdList[channel] = GetOSDConfig();
+                    osdList[channel] = (TextOverlay)GetOSDConfig();
                 }
                 _conString.channel = curChannel;
 
@@ -334,7 +332,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDBitrate",
-                                          Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                          Peldatro.Camera.SettingsItemTypes.MulCheck,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -347,7 +345,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDBitrate",
-                                          Peldatro.Camera.SettingsItemTypes.Check,
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox,
                                           channelNum);
 
                     item.Check = osdList[0].IsVisibleBitrate;
@@ -361,7 +359,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDDate",
-                                          Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                          Peldatro.Camera.SettingsItemTypes.MulCheck,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -374,7 +372,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDDate",
-                                          Peldatro.Camera.SettingsItemTypes.Check,
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox,
                                           channelNum);
 
                     item.Check = osdList[0].IsVisibleDate;
@@ -388,7 +386,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDTime",
-                                          Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                          Peldatro.Camera.SettingsItemTypes.MulCheck,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -401,7 +399,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDTime",
-                                          Peldatro.Camera.SettingsItemTypes.Check,
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox,
                                           channelNum);
 
                     item.Check = osdList[0].IsVisibleTime;
@@ -415,7 +413,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDTitle",
-                                          Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                          Peldatro.Camera.SettingsItemTypes.MulCheck,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -428,7 +426,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDTitle",
-                                          Peldatro.Camera.SettingsItemTypes.Check,
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox,
                                           channelNum);
 
                     item.Check = osdList[0].IsVisibleTitle;
@@ -442,7 +440,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDWeek",
-                                          Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                          Peldatro.Camera.SettingsItemTypes.MulCheck,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -455,7 +453,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "OSDWeek",
-                                          Peldatro.Camera.SettingsItemTypes.Check,
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox,
                                           channelNum);
 
                     item.Check = osdList[0].IsVisibleWeek;
@@ -469,7 +467,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "Title",
-                                          Peldatro.Camera.SettingsItemTypes.MultiString,
+                                          Peldatro.Camera.SettingsItemTypes.MulStr,
                                           channelNum);
 
                     for (int i = 0; i < osdList.Length; i++)
@@ -482,7 +480,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "Title",
-                                          Peldatro.Camera.SettingsItemTypes.String,
+                                          Peldatro.Camera.SettingsItemTypes.Str,
                                           channelNum);
 
                     item.defstrval = osdList[0].Title;
@@ -512,7 +510,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "AudioOn",
-                                              Peldatro.Camera.SettingsItemTypes.MultiCheck,
+                                              Peldatro.Camera.SettingsItemTypes.MulCheck,
                                               channelNum);
 
                         for (int i = 0; i < audioOptions.Length; i++)
@@ -525,7 +523,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "AudioOn",
-                                              Peldatro.Camera.SettingsItemTypes.Check,
+                                              Peldatro.Camera.SettingsItemTypes.Checkbox,
                                               channelNum);
 
                         item.Check = audioOptions[0].AudioOn.Value;
@@ -541,7 +539,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "AudioFormat",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         item.SetValues(new string[] { "G711A", "G711U", "G726", "AAC" });
@@ -572,7 +570,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "AudioFormat",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         item.SetValues(new string[] { "G711A", "G711U", "G726", "AAC" });
@@ -606,7 +604,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "SampleRate",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         item.SetValues(new string[] { "8000", "32000" });
@@ -621,7 +619,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "SampleRate",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         item.SetValues(new string[] { "8000", "32000" });
@@ -639,7 +637,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Source",
-                                              Peldatro.Camera.SettingsItemTypes.MultiSelection,
+                                              Peldatro.Camera.SettingsItemTypes.MulEnum,
                                               channelNum);
 
                         item.SetValues(new string[] { "Microphone", "LineIn" });
@@ -655,7 +653,7 @@ namespace Peldatro.BSeries.ZenroRel
                         item = new SettingsItemDescription(
                                               group,
                                               "Source",
-                                              Peldatro.Camera.SettingsItemTypes.Selection,
+                                              Peldatro.Camera.SettingsItemTypes.Enumeration,
                                               channelNum);
 
                         item.SetValues(new string[] { "Microphone", "LineIn" });
@@ -675,7 +673,7 @@ namespace Peldatro.BSeries.ZenroRel
                 item = new SettingsItemDescription(
                                       group,
                                       "UserList",
-                                      Peldatro.Camera.SettingsItemTypes.Selection,
+                                      Peldatro.Camera.SettingsItemTypes.Enumeration,
                                       channelNum);
 
                 item.values = new string[users.Count];
@@ -742,7 +740,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "IsPushEnabled",
-                                          Peldatro.Camera.SettingsItemTypes.Check);
+                                          Peldatro.Camera.SettingsItemTypes.Checkbox);
 
                     item.ruPath = "PUSH.Отправлять PUSH уведомления о вызове";
                     item.enPath = "PUSH.Send PUSH call notifications";
@@ -753,7 +751,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "MainPushServerUrl",
-                                          Peldatro.Camera.SettingsItemTypes.String);
+                                          Peldatro.Camera.SettingsItemTypes.Str);
 
                     item.ruPath = "PUSH.Основной PUSH-сервер";
                     item.enPath = "PUSH.Main PUSH server";
@@ -764,7 +762,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "AlternativePushServerUrl",
-                                          Peldatro.Camera.SettingsItemTypes.String);
+                                          Peldatro.Camera.SettingsItemTypes.Str);
 
                     item.ruPath = "PUSH.Дополнительный PUSH-сервер";
                     item.enPath = "PUSH.Alternative PUSH server";
@@ -775,7 +773,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "CallRetryTimeout",
-                                          Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue);
+                                          Peldatro.Camera.SettingsItemTypes.Integer);
 
                     item.ruPath = "PUSH.Задержка перед повторным вызовом";
                     item.enPath = "PUSH.Repeat call timeout";
@@ -793,7 +791,7 @@ namespace Peldatro.BSeries.ZenroRel
                     item = new SettingsItemDescription(
                                           group,
                                           "UtcDiffering",
-                                          Peldatro.Camera.SettingsItemTypes.ContinuedPositiveValue);
+                                          Peldatro.Camera.SettingsItemTypes.Integer);
 
                     item.ruPath = "Time.Различие времени часового пояса относительно UTC+0";
                     item.enPath = "Time.Timezone time difference relative to UTC+0";
@@ -834,7 +832,7 @@ namespace Peldatro.BSeries.ZenroRel
         /// </summary>
         public override void SetDefaultParameter(bool saveNetworkSettings = false, bool waitForAvialability = true)
         {
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.SlAll, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -1057,7 +1055,7 @@ namespace Peldatro.BSeries.ZenroRel
 
             try
             {
-                securityLevel = UserSecurityLevelType.SlNone;
+                securityLevel = UserSecurityLevelType.Unknown;
 
                 status = ConStatus.Disconnected;
             }

@@ -3,11 +3,9 @@ namespace Peldatro.BSeries.ZenroRel
   using Peldatro.AlarmListeners;
   using Peldatro.AudioVideoFormats;
   using Peldatro.BSeries.API;
-  using Peldatro.BSeries.ZenroRel.Settings;
   using Peldatro.BSeries.NetworkSettings;
   using Peldatro.BSeries.SDK.Definitions;
   using Peldatro.Camera;
-  using Peldatro.Camera.Extend;
   using Peldatro.Camera.Helpers;
   using Peldatro.Camera.NetworkSettings;
   using Peldatro.Camera.Settings;
@@ -16,7 +14,6 @@ namespace Peldatro.BSeries.ZenroRel
   using Peldatro.MotionDetection;
   using Peldatro.Net;
   using Peldatro.NetworkDeviceInfo;
-  using Peldatro.Net.Http;
   using Peldatro.Player;
   using Peldatro.RecordFileStream;
   using Peldatro.WebSourceView;
@@ -28,7 +25,6 @@ namespace Peldatro.BSeries.ZenroRel
   using System.Runtime.Serialization;
   using System.Threading;
   using VideoSource;
-  using static Peldatro.BSeries.API.SetCameraLanguageRequest;
 
   /// <summary>
   ///   <para>Класс отображает функциональность камер
@@ -85,7 +81,7 @@ namespace Peldatro.BSeries.ZenroRel
       value.DNS2 = ethernetSettings.DNS2;
       if (ethernetSettings.IPAddress == this._conString.ip)
       {
-        this._connectionMethod = ConnectionMethods.ByEthernet;
+        this._connectionMethod = ConnectionMethods.LAN;
         if (!ethernetSettings.DHCPOn.HasValue)
           return;
         value.DHCPOn = ethernetSettings.DHCPOn.Value;
@@ -95,7 +91,7 @@ namespace Peldatro.BSeries.ZenroRel
         IWiFiSettings wiFiSettings = this.networkSettingsNew.IsWiFiSupported ? this.networkSettingsNew.GetWiFiSettings() : (IWiFiSettings) null;
         if (wiFiSettings != null && wiFiSettings.Enabled && (wiFiSettings.Exists && wiFiSettings.IPAddress == this._conString.ip))
         {
-          this._connectionMethod = ConnectionMethods.ByWiFi;
+          this._connectionMethod = ConnectionMethods.WiFi;
           if (wiFiSettings.MacAddress == null)
             wiFiSettings.MacAddress = (byte[]) ethernetSettings.MacAddress.Clone();
           value.IP = wiFiSettings.IPAddress;
@@ -113,7 +109,7 @@ namespace Peldatro.BSeries.ZenroRel
           IMobileSettings mobileSettings = this.networkSettingsNew.IsLTESupported ? this.networkSettingsNew.GetLTESettings() : (IMobileSettings) null;
           if (mobileSettings != null && mobileSettings.Enabled && (mobileSettings.Exists && mobileSettings.IPAddress == this._conString.ip))
           {
-            this._connectionMethod = ConnectionMethods.ByMobile;
+            this._connectionMethod = ConnectionMethods.Mobile;
             value.IP = mobileSettings.IPAddress;
             value.MAC = mobileSettings.MacAddress;
             value.Subnet = mobileSettings.SubnetMask;
@@ -123,7 +119,7 @@ namespace Peldatro.BSeries.ZenroRel
           }
           else
           {
-            this._connectionMethod = ConnectionMethods.Any;
+            this._connectionMethod = ConnectionMethods.Other;
             value.IP = this._conString.ip;
             value.WebPort = (int) this._conString.HttpPort;
             value.DataPort = new int?((int) this._conString.port);
@@ -154,7 +150,7 @@ namespace Peldatro.BSeries.ZenroRel
 
     protected override void SetNetworkParameters(NetworkOptions value)
     {
-      if (this._connectionMethod == ConnectionMethods.ByEthernet)
+      if (this._connectionMethod == ConnectionMethods.LAN)
       {
         if (this.networkSettingsNew.IsEthernetSupported)
         {
@@ -171,7 +167,7 @@ namespace Peldatro.BSeries.ZenroRel
           this.networkSettingsNew.SetEthernetSettings(ethernetSettings);
         }
       }
-      else if (this._connectionMethod == ConnectionMethods.ByWiFi)
+      else if (this._connectionMethod == ConnectionMethods.WiFi)
       {
         if (this.networkSettingsNew.IsWiFiSupported)
         {
@@ -185,7 +181,7 @@ namespace Peldatro.BSeries.ZenroRel
           this.networkSettingsNew.SetWiFiSettings(wiFiSettings);
         }
       }
-      else if (this._connectionMethod == ConnectionMethods.ByMobile && this.networkSettingsNew.IsLTESupported)
+      else if (this._connectionMethod == ConnectionMethods.Mobile && this.networkSettingsNew.IsLTESupported)
       {
         IMobileSettings lteSettings = this.networkSettingsNew.GetLTESettings();
         lteSettings.IPAddress = value.IP;
@@ -196,7 +192,7 @@ namespace Peldatro.BSeries.ZenroRel
         this.networkSettingsNew.SetLTESettings(lteSettings);
       }
 
-      if (this._connectionMethod != ConnectionMethods.ByEthernet && this.networkSettingsNew.IsEthernetSupported)
+      if (this._connectionMethod != ConnectionMethods.LAN && this.networkSettingsNew.IsEthernetSupported)
       {
         IEthernetSettings ethernetSettings = this.networkSettingsNew.GetEthernetSettings();
         ethernetSettings.WebPort = new ushort?(Convert.ToUInt16(value.WebPort));
@@ -240,22 +236,22 @@ namespace Peldatro.BSeries.ZenroRel
       {
         lock (this.lockAlarmListener)
         {
-          if (this.alarmListener?[AlarmType.MotionAlarm] != null)
+          if (this.alarmListener?[AlarmType.Motion] != null)
           {
-            if ((motionConfig == null) || !motionConfig.IsDetectorOn.HasValue)
+            if (motionConfig == null)
             {
               motionConfig = GetMotionDetectorConfig();
             }
-            if (motionConfig.IsDetectorOn.Value)
+            if (motionConfig.IsDetectorOn)
             {
-              this.alarmListener[AlarmType.MotionAlarm].Start();
+              this.alarmListener[AlarmType.Motion].Start();
             }
           }
         }
       }
       catch (Exception Е)
       {
-        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.MotionAlarm.ToString(), Е);
+        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.Motion.ToString(), Е);
         if (throwException)
         {
           throw alarmOn;
@@ -282,7 +278,7 @@ namespace Peldatro.BSeries.ZenroRel
       {
         lock (this.lockAlarmListener)
         {
-          if (this.alarmListener?[AlarmType.SensorInputAlarm] != null)
+          if (this.alarmListener?[AlarmType.Input] != null)
           {
             if (inputOptions == null)
             {
@@ -290,14 +286,14 @@ namespace Peldatro.BSeries.ZenroRel
             }
             if (inputOptions.EnabledAny)
             {
-              this.alarmListener[AlarmType.SensorInputAlarm].Start();
+              this.alarmListener[AlarmType.Input].Start();
             }
           }
         }
       }
       catch (Exception Е)
       {
-        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.SensorInputAlarm.ToString(), Е);
+        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.Input.ToString(), Е);
         if (throwException)
         {
           throw alarmOn;
@@ -324,7 +320,7 @@ namespace Peldatro.BSeries.ZenroRel
       {
         lock (this.lockAlarmListener)
         {
-          if (this.alarmListener?[AlarmType.SensorOutputAlarm] != null)
+          if (this.alarmListener?[AlarmType.Output] != null)
           {
             if (inputOptions == null)
             {
@@ -332,14 +328,14 @@ namespace Peldatro.BSeries.ZenroRel
             }
             if (inputOptions.EnabledAny)
             {
-              this.alarmListener[AlarmType.SensorOutputAlarm].Start();
+              this.alarmListener[AlarmType.Output].Start();
             }
           }
         }
       }
       catch (Exception Е)
       {
-        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.SensorOutputAlarm.ToString(), Е);
+        AlarmOnException alarmOn = new AlarmOnException(this._conString, AlarmType.Output.ToString(), Е);
         if (throwException)
         {
           throw alarmOn;
@@ -376,7 +372,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.NetworkTimeouts,
             true,
             true,
-            method: "GET" );
+            httpMethod: "GET" );
         response = new CameraResponse( request );
 
         if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf( "Request failed" ) >= 0)
@@ -415,7 +411,7 @@ namespace Peldatro.BSeries.ZenroRel
     {
       // /cgi-bin/videoformat_cgi?action=set&Videoformat=PAL
 
-      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Management, true );
+      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Administrator, true );
 
       HttpWebRequest request = null;
       CameraResponse response = null;
@@ -429,7 +425,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.NetworkTimeouts,
             true,
             true,
-            method: "GET" );
+            httpMethod: "GET" );
         response = new CameraResponse( request );
         if (response.ResponseCode != HttpStatusCode.OK)
         {
@@ -488,7 +484,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.NetworkTimeouts,
             true,
             true,
-            method: "GET" );
+            httpMethod: "GET" );
         response = new CameraResponse( request );
         if (response.ResponseCode != HttpStatusCode.OK ||
             response.BodyLinesStr.IndexOf( "Request failed" ) >= 0)
@@ -525,7 +521,7 @@ namespace Peldatro.BSeries.ZenroRel
       if (!(this.isPanSupported || this.isTiltSupported || this.isBrushSupported || this.IsUpdatePTZProtocolSupported))
         return null;
 
-      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Management, true );
+      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Administrator, true );
 
       HttpWebRequest request = null;
       CameraResponse response = null;
@@ -542,7 +538,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.NetworkTimeouts,
             true,
             true,
-            method: "GET" );
+            httpMethod: "GET" );
         response = new CameraResponse( request );
 
         if (response.ResponseCode != HttpStatusCode.OK ||
@@ -631,7 +627,7 @@ namespace Peldatro.BSeries.ZenroRel
         throw new ArgumentNullException( "value" );
       }
 
-      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Management, true );
+      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Administrator, true );
 
       HttpWebRequest request = null;
       CameraResponse response = null;
@@ -658,7 +654,7 @@ namespace Peldatro.BSeries.ZenroRel
             this.NetworkTimeouts,
             true,
             true,
-            method: "GET" );
+            httpMethod: "GET" );
         response = new CameraResponse( request );
 
         if (response.ResponseCode != HttpStatusCode.OK ||
@@ -698,7 +694,7 @@ namespace Peldatro.BSeries.ZenroRel
 
     public override void ConfigureVideo(object settings)
     {
-      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Management, true );
+      this.CheckSecurityLevel( ( sl ) => sl == UserSecurityLevelType.Administrator, true );
 
       base.ConfigureVideo( settings );
 
@@ -777,7 +773,7 @@ namespace Peldatro.BSeries.ZenroRel
       try
       {
         DateTime now = DateTime.Now;
-        while (this.VideoStreamState == StreamState.StateStarting || this.VideoStreamState == StreamState.StateStopping)
+        while (this.VideoStreamState == StreamState.Starting || this.VideoStreamState == StreamState.NoData)
         {
           Thread.Sleep( 100 );
           if ((DateTime.Now - now).TotalSeconds > 10)
@@ -785,7 +781,7 @@ namespace Peldatro.BSeries.ZenroRel
             break;
           }
         }
-        if (this.VideoStreamState == StreamState.StateStarting)
+        if (this.VideoStreamState == StreamState.Starting)
         {
           throw new UnknownStreamParamException( this._conString );
         }
@@ -798,7 +794,7 @@ namespace Peldatro.BSeries.ZenroRel
 
         player = new GroundPlayer( this._conString, this.streamInfo,
         this.IsAudioOn || this.IsTalkOn,
-        (this.SpecialParams.IsImageCropEnabled & ImageCropModes.Crop) == ImageCropModes.Crop,
+        (this.SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop,
         textOverlayFilter );
       }
       catch (ThreadAbortException) { } catch (VideoPlayerInitException visPE)

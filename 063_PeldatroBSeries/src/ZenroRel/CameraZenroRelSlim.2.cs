@@ -10,18 +10,14 @@ using Peldatro.Camera;
 using Peldatro.WebSourceView;
 using Peldatro.BSeries.Support;
 using Peldatro.Log4net.Extensions;
-using Peldatro.Net.Primitives;
 
 using VideoSource;
 using ExManager = Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager;
 using Peldatro.BSeries.API;
 using Peldatro.AlarmListeners;
 using Peldatro.AlarmListeners.BSeries;
-using Peldatro.Core.Parameters.Channelization.ImageOptions;
-using Peldatro.Core.Parameters.Channelization;
 using Peldatro.Core;
 using Peldatro.ApplicationEnviroment;
-using Peldatro.BSeries.Core.Parameters.Channelization.ImageOptions;
 
 namespace Peldatro.BSeries.ZenroRel
 {
@@ -327,12 +323,12 @@ namespace Peldatro.BSeries.ZenroRel
             try
             {
                 this.GetNetworkParameters(ref rt);
-                if (this.securityLevel == UserSecurityLevelType.Full)
+                if (this.securityLevel == UserSecurityLevelType.Administrator)
                     this.GetDDNSParameters(ref rt);
                 rt.DefaultDHCPOn = this.CamSupportFunctions.DHCPOnByDefault;
 
                 if (rt.IP != this._conString.ip)
-                    this._connectionMethod = ConnectionMethods.ConnectRemote;
+                    this._connectionMethod = ConnectionMethods.Other;
 
                 this.UpdateParams(rt);
             }
@@ -472,7 +468,7 @@ namespace Peldatro.BSeries.ZenroRel
         public override void SetNetworkConfig(IAMNetworkOptions value)
         {
             if (value == null) throw new ArgumentNullException();
-            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Full);
+            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             try
             {
                 var viewOpt = (NetworkOptions)value;
@@ -595,7 +591,7 @@ namespace Peldatro.BSeries.ZenroRel
         public override void SetMotionDetectorConfig(MotionDetection.MotionDetectorConfig config)
         {
             if (config == null) throw new ArgumentNullException();
-            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Full);
+            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
             MotionDetectorFunctions.SetMotionDetectorConfig(config);
             this.ProgramMotionDetectionDelay = this.MotionDetectorFunctions.ProgramMotionDetectionDelay;
 
@@ -630,7 +626,7 @@ namespace Peldatro.BSeries.ZenroRel
         public override HHERR_CODE SetSensorConfig(PinOptions inputConfig)
         {
             if (inputConfig == null) throw new ArgumentNullException("inputConfig");
-            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Full);
+            this.CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
             var sensorQuery = this.CamSupportFunctions.MultipleSensorSupported
                 ? new MultisensorCgiRequest(this._conString, this.networkTimeouts, SensorOptionsStandart.Distribute(this._camModel))
@@ -657,24 +653,24 @@ namespace Peldatro.BSeries.ZenroRel
             {
                 lock (lockAlarmListener)
                 {
-                    var listener = this.alarmListener?[AlarmType.AlarmMotion];
+                    var listener = this.alarmListener?[AlarmType.Motion];
                     if (listener != null)
                     {
                         if (motionConfig == null || motionConfig.IsDetectorOn == null)
                             motionConfig = this.GetMotionDetectorConfig();
 
-                        if (!motionConfig.IsDetectorOn.Value)
+                        if (!motionConfig.IsDetectorOn)
                         {
                             motionConfig.IsDetectorOn = true;
                             this.SetMotionDetectorConfig(motionConfig);
                         }
-                        this.alarmListener[AlarmType.AlarmMotion].Start();
+                        this.alarmListener[AlarmType.Motion].Start();
                     }
                 }
             }
             catch (Exception exc)
             {
-                var excAlMe = new AlarmOnException(this._conString, AlarmType.AlarmMotion.ToString(), exc);
+                var excAlMe = new AlarmOnException(this._conString, AlarmType.Motion.ToString(), exc);
                 if (throwException) throw excAlMe;
                 else ExManager.Publish(excAlMe);
             }
@@ -686,12 +682,12 @@ namespace Peldatro.BSeries.ZenroRel
             {
                 lock (lockAlarmListener)
                 {
-                    this.alarmListener?[AlarmType.AlarmPIR]?.Start();
+                    this.alarmListener?[AlarmType.PirMotionDetector]?.Start();
                 }
             }
             catch (Exception exc)
             {
-                var excAlMe = new AlarmOnException(_conString, AlarmType.AlarmPIR.ToString(), exc);
+                var excAlMe = new AlarmOnException(_conString, AlarmType.PirMotionDetector.ToString(), exc);
                 if (throwException) throw excAlMe;
                 else ExManager.Publish(excAlMe);
             }

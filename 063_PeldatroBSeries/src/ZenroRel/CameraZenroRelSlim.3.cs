@@ -12,7 +12,6 @@ using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
 using Peldatro.DifferentPublishExceptions;
-using Peldatro.TextNotify;
 using Peldatro.WebSourceView;
 using VideoSource;
 
@@ -158,7 +157,7 @@ namespace Peldatro.BSeries.ZenroRel
             if (value == null)
                 throw new ArgumentNullException("value");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -250,7 +249,7 @@ namespace Peldatro.BSeries.ZenroRel
             if (value == null)
                 throw new ArgumentNullException();
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             HttpWebRequest request = null;
             CameraResponse response = null;
@@ -297,7 +296,7 @@ namespace Peldatro.BSeries.ZenroRel
 
         public override UserSecurityLevelType GetUserSecurityLevel()
         {
-            return UserSecurityLevelType.All;
+            return UserSecurityLevelType.Administrator;
         }
 
         public override void UpdateFirmware(string fullPath, CancellationTokenSource cancelSource = null, bool checkFirmware = true)
@@ -305,14 +304,14 @@ namespace Peldatro.BSeries.ZenroRel
             if (String.IsNullOrEmpty(fullPath))
                 throw new ArgumentNullException("fullPath");
 
-            CheckSecurityLevel(sl => sl == UserSecurityLevelType.All, true);
+            CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
             FileInfo fInfo = new FileInfo(fullPath);
             if (!fInfo.Exists)
             {
                 throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
             }
-            if (CheckFirmwareModel(fInfo.FullName) != CheckFirmwareStates.Correct)
+            if (CheckFirmwareModel(fInfo.FullName) != CheckFirmwareStates.OK)
             {
                 throw new UnknownFirmwareTypeException("*." + fInfo.Extension);
             }
@@ -352,7 +351,7 @@ namespace Peldatro.BSeries.ZenroRel
                         UploadFile(fInfo, cancelSource);
                         break;
                     }
-                    catch (Exception exc) when (ExceptionExtensions.CheckInnerException(exc, filterBy))
+                    catch (Exception exc) when (exc.CheckInnerException(filterBy))
                     {
                         #region Exception part
                         Thread.Sleep(10000);
@@ -589,11 +588,11 @@ namespace Peldatro.BSeries.ZenroRel
             if (!File.Exists(fullPath))
                 throw new FileNotFoundException(String.Format(Messages.MSG_FileNotFound, fullPath));
 
-            CheckFirmwareStates chs = CheckFirmwareStates.Correct;
+            CheckFirmwareStates chs = CheckFirmwareStates.OK;
             String ext = Path.GetExtension(fullPath);
 
             if (ext != ".udx")
-                return CheckFirmwareStates.InappropriateFile;
+                return CheckFirmwareStates.UnknownFileType;
 
             return chs;
         }
@@ -719,7 +718,7 @@ namespace Peldatro.BSeries.ZenroRel
         {
             base.CameraStreamStateChanged(state, note);
 
-            if (state == StreamState.Faulted && !isSourceDisconnected)
+            if (state == StreamState.Error && !isSourceDisconnected)
             {
                 try
                 {

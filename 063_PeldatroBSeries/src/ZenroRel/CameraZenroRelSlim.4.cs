@@ -1,10 +1,8 @@
 using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
 using Peldatro.Camera.Settings;
-using Peldatro.Core.Enums;
 using Peldatro.DeviceStreamReceptionInterface;
 using Peldatro.MotionDetection;
-using PELDATRO.TemplateRepositor.Item;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -191,7 +189,7 @@ namespace Peldatro.BSeries.ZenroRel
 						{
 							try
 							{
-								try { imageOtherOptions = base.GetImageOtherOptions(null); }
+								try { imageOtherOptions = this.GetImageOtherOptions(null); }
 								catch (Exception ex)
 								{
 									exceptions["get.imageOther"] = ex;
@@ -1025,7 +1023,7 @@ namespace Peldatro.BSeries.ZenroRel
 										{
 											switch (parameter)
 											{
-												case DeviceSettingsParameter.RecordMaxFileSize:
+												case DeviceSettingsParameter.PirMaxRecordSize:
 													try
 													{
 														if (pirConfig.MaxRecordSize != null && pirConfig.MaxRecordSize != (Int64)item.defval)
@@ -1037,7 +1035,7 @@ namespace Peldatro.BSeries.ZenroRel
 													catch (Exception ex) { exceptions["set.pir.MaxRecordSize"] = ex; }
 													break;
 
-												case DeviceSettingsParameter.RecordMaxTime:
+												case DeviceSettingsParameter.PirMaxRecordTime:
 													try
 													{
 														if (pirConfig.MaxRecordTime != null && pirConfig.MaxRecordTime != (Int32)item.defval)
@@ -1048,7 +1046,7 @@ namespace Peldatro.BSeries.ZenroRel
 													}
 													catch (Exception ex) { exceptions["set.pir.MaxRecordTime"] = ex; }
 													break;
-												case DeviceSettingsParameter.RecordPostAlarmTime:
+												case DeviceSettingsParameter.PirPostRecordTime:
 													try
 													{
 														if (pirConfig.PostRecordTime != (Int32)item.defval)
@@ -1059,7 +1057,7 @@ namespace Peldatro.BSeries.ZenroRel
 													}
 													catch (Exception ex) { exceptions["set.pir.PostRecordTime"] = ex; }
 													break;
-												case DeviceSettingsParameter.RecordPreAlarmTime:
+												case DeviceSettingsParameter.PirPreRecordTime:
 													try
 													{
 														if (pirConfig.PreRecordTime != (Int32)item.defval)
@@ -1070,7 +1068,7 @@ namespace Peldatro.BSeries.ZenroRel
 													}
 													catch (Exception ex) { exceptions["set.pir.PreRecordTime"] = ex; }
 													break;
-												case DeviceSettingsParameter.RecordLimitType:
+												case DeviceSettingsParameter.PirRecordLimitType:
 													try
 													{
 														if (Enum.TryParse<RecordLimitType>(item.defstrval, out RecordLimitType limitType))

@@ -22,23 +22,15 @@ namespace Peldatro.BSeries.ZenroRel
   using System.Windows.Forms;
   using Peldatro.Camera;
   using Peldatro.Camera.TalkHandler;
-  using Peldatro.Core.Primitives;
-  using Peldatro.Core.WpfPrimitives;
-  using Peldatro.Log4net.Constants;
-  using Peldatro.Net.RtspRecord;
-  using Peldatro.Net.Rtsp.Rfc4571;
   using Peldatro.RecordFileStreamBase;
   using Peldatro.WebSourceView;
-  using HP.RecordFileStream;
   using Microsoft.ApplicationBlocks.ExceptionManagement;
   using VideoSource;
   using RecordLimitType = Peldatro.DeviceStreamReceptionInterface.RecordLimitType;
   using RecordOnlineState = Peldatro.DeviceStreamReceptionInterface.RecordOnlineState;
   using DeviceInfo = Peldatro.NetworkDeviceInfo.DeviceInfo;
   using DVS_MACHINE_TYPE = Peldatro.BSeries.SDK.Definitions.DVS_MACHINE_TYPE;
-  using XmlFormat = ExtensionMethods.XmlFormat;
-  using Logging = Logging;
-  using MJPEGSource = MJPEGSource;
+  using ScheduleElement = Peldatro.Camera.ScheduleElement;
 
   public partial class CameraZenroRelSlim : BSeriesBaseCamera, IAMCamera, ICheckDisposable
   {
@@ -218,7 +210,7 @@ namespace Peldatro.BSeries.ZenroRel
         throw new ArgumentNullException();
       }
 
-      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
       var config = (NetworkStorageConfig)opt;
       HttpWebRequest req = null;
       CameraResponse response = null;
@@ -333,7 +325,7 @@ namespace Peldatro.BSeries.ZenroRel
         throw new ArgumentNullException();
       }
 
-      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
       var config = (LocalStorageConfig)opt;
       HttpWebRequest req = null;
       CameraResponse response = null;
@@ -452,7 +444,7 @@ namespace Peldatro.BSeries.ZenroRel
         throw new ArgumentNullException();
       }
 
-      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
       HttpWebRequest req = null;
       CameraResponse response = null;
       var error = HHERR_CODE.HHERR_NOERROR;
@@ -485,7 +477,7 @@ namespace Peldatro.BSeries.ZenroRel
             var tmp = MathEx.Clamp(opt.PackageTime.Value, (uint)supports.PackageTimeMin, (uint)supports.PackageTimeMax);
             if (tmp != opt.PackageTime.Value)
             {
-              log.WarnFormat(LogMessages.Log_ArgumentOutOfRange, GetIdentificator(), nameof(RecordConfig.PackageTime), opt.PackageTime, supports.PackageTimeMin, supports.PackageTimeMax, tmp);
+              log.WarnFormat(BSeries.LogMessages.Log_ArgumentOutOfRange, GetIdentificator(), nameof(RecordConfig.PackageTime), opt.PackageTime, supports.PackageTimeMin, supports.PackageTimeMax, tmp);
             }
 
             url += $"&PackageTime={tmp}";
@@ -499,7 +491,7 @@ namespace Peldatro.BSeries.ZenroRel
             var tmp = MathEx.Clamp(opt.PackageSize.Value, (uint)supports.PackageSizeMin, (uint)supports.PackageSizeMax);
             if (tmp != opt.PackageSize.Value)
             {
-              log.WarnFormat(LogMessages.Log_ArgumentOutOfRange, GetIdentificator(), nameof(RecordConfig.PackageSize), opt.PackageSize, supports.PackageSizeMin, supports.PackageSizeMax, tmp);
+              log.WarnFormat(BSeries.LogMessages.Log_ArgumentOutOfRange, GetIdentificator(), nameof(RecordConfig.PackageSize), opt.PackageSize, supports.PackageSizeMin, supports.PackageSizeMax, tmp);
             }
 
             url += $"&PackageSize={tmp}";
@@ -560,7 +552,7 @@ namespace Peldatro.BSeries.ZenroRel
         throw new ArgumentNullException(nameof(config));
       }
 
-      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
       HttpWebRequest req = null;
       CameraResponse response = null;
       var error = HHERR_CODE.HHERR_NOERROR;
@@ -607,7 +599,7 @@ namespace Peldatro.BSeries.ZenroRel
 
       try
       {
-        CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+        CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
 
         scheduleParams = new CamSchedule()
         {
@@ -621,7 +613,7 @@ namespace Peldatro.BSeries.ZenroRel
             cgi = "record_cgi";
             break;
           case ScheduleTypesZenroRel.RecordMotionSend:
-            if (Support.SupportFunctions.Distribute(CamModel, GetType(), null).MotionDetectorProtocol != Support.MotionDetectorProtocol.None)
+            if (Support.SupportFunctions.Distribute(CamModel, GetType(), null).MotionDetectorProtocol != Support.MotionDetectorProtocol.Unsupported)
             {
               cgi = "motion_cgi";
             }
@@ -635,7 +627,7 @@ namespace Peldatro.BSeries.ZenroRel
 
             break;
           case ScheduleTypesZenroRel.RecordPirSend:
-            if (Support.SupportFunctions.Distribute(CamModel, GetType(), null).PirDetectorProtocol != Support.PirDetectorProtocol.None)
+            if (Support.SupportFunctions.Distribute(CamModel, GetType(), null).PirDetectorProtocol != Support.PirDetectorProtocol.Unsupported)
             {
               cgi = "sensor_cgi";
             }
@@ -773,7 +765,7 @@ namespace Peldatro.BSeries.ZenroRel
 
             if (leftGrigth != 0)
             {
-              currentDay.Add(new ScheduleElement(current, finish));
+              currentDay.Add(new ScheduleElement(current, finish, true));
             }
           }
         }
@@ -793,7 +785,7 @@ namespace Peldatro.BSeries.ZenroRel
 
     private HHERR_CODE SetSchedule(CamSchedule options, ScheduleTypesZenroRel type)
     {
-      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Admin);
+      CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator);
       var error = HHERR_CODE.HHERR_NOERROR;
       try
       {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using VideoSource;
 
 using Peldatro.Log4net.Extensions;
-using Peldatro.Log4net.Extensions.Utils;
 using Peldatro.DifferentPublishExceptions;
 using Peldatro.Camera;
 using Peldatro.Camera.Helpers;
@@ -101,14 +100,14 @@ namespace Peldatro.BSeries.ZenroRel
 		{
 			get
 			{
-				if ((this.motionDetectorFunctions == null) || (this.motionDetectorFunctions.DeviceModel != _camModel) || (this.motionDetectorFunctions.FirmwareVersion != _FirmwareVersion) || (this.Capabilities.CloudSettingsManagerSupported && this.cloudType == CloudType.NotApplicable))
+				if ((this.motionDetectorFunctions == null) || (this.motionDetectorFunctions.DeviceModel != _camModel) || (this.motionDetectorFunctions.FirmwareVersion != _FirmwareVersion) || (this.Capabilities.CloudSettingsManagerSupported && this.cloudType == CloudType.Unknown))
 				{
-					if (this.SecurityLevel == UserSecurityLevelType.AccessNone)
+					if (this.SecurityLevel == UserSecurityLevelType.Unknown)
 					{
 						this.GetUserSecurityLevel();
 					}
 
-					if ((long)this.SecurityLevel == BSeriesUserSecurityLevelType.Administrator && this.Capabilities.CloudSettingsManagerSupported)
+					if (this.SecurityLevel == UserSecurityLevelType.Administrator && this.Capabilities.CloudSettingsManagerSupported)
 					{
 						this.cloudType = this.CloudSettingsManager.GetCloudSettings().CloudServiceType;
 					}
@@ -161,7 +160,7 @@ namespace Peldatro.BSeries.ZenroRel
 			List<VcsListItem> vcsList = VideoCodingStandart.CreateVcsListForTVSystem(tvSystem, this.CamModel, this.FirmwareVersion as BSeriesFirmwareVersion, 2);
 
 			// Сначала ищем среди вспомогательных - таких, у которых главный профиль может быть 720
-			var vcsModeMax4CH = vcsList.Where(x => x.MainProfileResolution >= requestedResolution);
+			var vcsModeMax4CH = vcsList.Where(x => x.MainProfileResolution.Width * x.MainProfileResolution.Height >= requestedResolution.Width * requestedResolution.Height);
 			if (vcsModeMax4CH.Count() > 0)
 			{
 				VcsListItem mainProfileModeMax4CH = vcsModeMax4CH.Where(x => x.ProfileIndex == mainProfileIndex).FirstOrDefault();
@@ -205,7 +204,7 @@ namespace Peldatro.BSeries.ZenroRel
 
 				// или ищем среди вспомогательных - таких у которых максимальное разрешение на главном профиле меньше чем запрашивается
 				// они имеют больший vide_mode и мы хотим установить для главного профиля его
-				var profMode4 = vcsModeMax4CH.Where(x => x.MainProfileResolution < requestedResolution)
+				var profMode4 = vcsModeMax4CH.Where(x => x.MainProfileResolution.Width * x.MainProfileResolution.Height < requestedResolution.Width * requestedResolution.Height)
 											 .FirstOrDefault();
 
 				if (profMode4 != null)
@@ -236,7 +235,7 @@ namespace Peldatro.BSeries.ZenroRel
 			try
 			{
 				// Такие камеры не получают события AudioMute, по этому делаем отдельный запрос при необходимости:
-				hasEnableStateFromCameraRequest = this.GetCloudType() == CloudType.PeldatroLocalServer;
+				hasEnableStateFromCameraRequest = CameraHelper.GetCloudType(this) == CloudType.PeldatroLocalServer;
 			}
 			catch (Exception)
 			{
@@ -615,7 +614,7 @@ namespace Peldatro.BSeries.ZenroRel
 				throw new ArgumentNullException();
 
 			// ПРОВЕРКА ПРАВ В КАМЕРЕ
-			CheckSecurityLevel(sl => (long)sl == BSeriesUserSecurityLevelType.Administrator, true);
+			CheckSecurityLevel(sl => sl == UserSecurityLevelType.Administrator, true);
 
 			BSeriesVideoOptions videoOptions = (BSeriesVideoOptions)value;
 
@@ -745,7 +744,7 @@ namespace Peldatro.BSeries.ZenroRel
 
 			// ПРОВЕРКА ПРАВ В КАМЕРЕ
 			CheckSecurityLevel(
-				sl => (long)sl == BSeriesUserSecurityLevelType.Administrator,
+				sl => sl == UserSecurityLevelType.Administrator,
 				true);
 
 			HttpWebRequest webRequest = null;

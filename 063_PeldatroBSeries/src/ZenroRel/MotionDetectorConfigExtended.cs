@@ -1,7 +1,6 @@
 using Peldatro.Camera;
 using Peldatro.DeviceStreamReceptionInterface;
 using Peldatro.MotionDetection;
-using BSeries;
 using VideoSource;
 using Newtonsoft.Json;
 using Peldatro.WebSourceView;

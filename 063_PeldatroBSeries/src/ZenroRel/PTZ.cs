@@ -1,9 +1,7 @@
 using Peldatro.Camera;
 using Peldatro.Log4net.Extensions;
 using Peldatro.Net;
-using Peldatro.PTZInterface;
 using Peldatro.WebSourceView;
-using BSeries;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -13,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using VideoSource;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
-using Peldatro.Extensions.GeneralExtensions;
 using log4net;
 
 namespace Peldatro.BSeries.ZenroRel

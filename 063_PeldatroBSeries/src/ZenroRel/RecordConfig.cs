@@ -3,6 +3,7 @@ using Peldatro.DeviceStreamReceptionInterface;
 using System.Collections;
 using Peldatro.Camera;
 using Peldatro.AudioVideoFormats;
+using ScheduleElement = Peldatro.Camera.ScheduleElement;
 
 namespace Peldatro.BSeries.ZenroRel
 {

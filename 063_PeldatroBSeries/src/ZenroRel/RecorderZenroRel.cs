@@ -1,10 +1,9 @@
 using Peldatro.Camera;
-using Peldatro.CameraStream.AudioVideoParameters;
 using Peldatro.WebSourceView;
 
 namespace Peldatro.BSeries.ZenroRel
 {
-	public class RecorderZenroRel : Recorder
+	public class RecorderZenroRel : WebSourceView.Recorder
 	{
 		protected override void SpecificInitWrittenFile(WrittenFile writtenFile)
 		{

@@ -35,7 +35,7 @@ namespace Peldatro.BSeries.API.CgiRequests
             }
             catch (Exception e)
             {
-                var exc = HandleCommonException(e: e, requestStr: requestStr);
+                var exc = HandleCommonException(e, requestStr);
                 throw new CameraParamsReceptionException(conString, "RtspSettings", exc);
             }
 
@@ -51,13 +51,13 @@ namespace Peldatro.BSeries.API.CgiRequests
                 requestStr = $"http://{conString.HttpHost}/cgi-bin/rtsp_cgi?action=get";
                 requestStr = AppendAuthIfNeeded(requestStr);
 
-                var response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString: conString, timeoutNet: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
+                var response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString: conString, timeout: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
                 ThrowExceptionIfErrorRespose(conString, requestStr, response.BodyLinesStr, response.ResponseCode);
                 settings = ParseGetResponse(response.BodyLines);
             }
             catch (Exception e)
             {
-                var exc = HandleCommonException(e: e, requestStr: requestStr);
+                var exc = HandleCommonException(e, requestStr);
                 throw new CameraParamsReceptionException(conString, "RtspSettings", exc);
             }
 
@@ -95,7 +95,7 @@ namespace Peldatro.BSeries.API.CgiRequests
 
                 FillRequestString(settings, ref requestStr);
 
-                var response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString: conString, timeoutNet: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
+                var response = await HttpSource.GetResponseAsync(new Uri(requestStr), conString: conString, timeout: networkTimeouts, cancelToken: cancelToken).ConfigureAwait(false);
                 this.ThrowExceptionIfErrorRespose(conString, requestStr, response.BodyLinesStr, response.ResponseCode);
             }
             catch (Exception exc)

@@ -61,6 +61,8 @@ namespace Peldatro.BSeries.SDK.Definitions
 		HHNET_ALARM_STATUS_NEW,
 
 		HHNET_REQUEST_PIC = 103,
-		HHNET_GPS_STATUS
+		HHNET_GPS_STATUS,
+
+		HDV5_U_RSC_DATA = 200	// очередная порция (до 1 КБ) файла обновления прошивки после HHNET_UPDATE_FILE
 	}
 }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Peldatro.Net.DeviceRequests;
 using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.BSeries.SDK.MediaStream
 {
@@ -140,7 +141,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
             {
                 return 0;
             }
-            frameHeader = buffer.ByteArrayToStructure<HV_FRAME_HEAD>(ByteArrayToStructureFlags.BigEndian);
+            frameHeader = buffer.ByteArrayToStructure<HV_FRAME_HEAD>(ByteArrayToStructureFlags.BigEndian | ByteArrayToStructureFlags.AllowLongerArray);
             if (frameHeader.zeroFlag == 0 && frameHeader.oneFlag == 1)
             {
                 return hdrLen;
@@ -157,7 +158,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
             {
                 return 0;
             }
-            extAudioHeader = buffer.ByteArrayToStructure<EXT_FRAME_AUDIO_HEAD>(ByteArrayToStructureFlags.BigEndian);
+            extAudioHeader = buffer.ByteArrayToStructure<EXT_FRAME_AUDIO_HEAD>(ByteArrayToStructureFlags.BigEndian | ByteArrayToStructureFlags.AllowLongerArray);
             if (extAudioHeader.CheckExtFlag())
             {
                 return hdrLen;
@@ -174,7 +175,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
             {
                 return 0;
             }
-            extVideoHeader = buffer.ByteArrayToStructure<EXT_FRAME_VIDEO_HEAD>(ByteArrayToStructureFlags.BigEndian);
+            extVideoHeader = buffer.ByteArrayToStructure<EXT_FRAME_VIDEO_HEAD>(ByteArrayToStructureFlags.BigEndian | ByteArrayToStructureFlags.AllowLongerArray);
             if (extVideoHeader.CheckExtFlag())
             {
                 return hdrLen;

@@ -92,18 +92,18 @@ namespace Peldatro.BSeries.TFR.Requests
 			personInfo.Add(new JProperty("Tempvalid", accSet.AccessType.ToInt()));
 			switch (accSet.AccessType)
 			{
-				case AccessType.Period:
-				case AccessType.DynamicPeriod:
+				case AccessType.TimePeriod:
+				case AccessType.DailyTimePeriod:
 					personInfo.Add(new JProperty("ValidBegin", accSet.ValidBegin.ToString("yyyy-MM-ddTHH:mm:ss")));
 					personInfo.Add(new JProperty("ValidEnd", accSet.ValidEnd.ToString("yyyy-MM-ddTHH:mm:ss")));
 					break;
-				case AccessType.PassCount:
+				case AccessType.FixedNumber:
 					personInfo.Add(new JProperty("EffectNumber", accSet.PassCount));
 					break;
 			}
 
 			if ( newSet.WiegandSettings?.CardNumber > 1u ||
-				 newSet.WiegandSettings?.CardNumberInitMode == WiegandCardNumberInitMode.UserWithoutCard )
+				 newSet.WiegandSettings?.CardNumberInitMode == WiegandCardNumberInitMode.DoNotUse )
 			{
 				personInfo.Add(new JProperty("MjCardFrom", newSet.WiegandSettings.CardNumberInitMode.ToInt()));
 				personInfo.Add(new JProperty("CardMode", newSet.WiegandSettings.NumeralSystem.ToInt()));

@@ -62,7 +62,7 @@ namespace Peldatro.BSeries.TFR.Requests
 		private static VideoProfileInfo GetVideoProfile(string model, int profileNumber, Newtonsoft.Json.Linq.JToken respToken)
 		{
 			BSeriesProfile prof = new BSeriesProfile(profileNumber.ToString());
-			VideoCodingStandart devVC = VideoCodingStandart.Distribute(model,profileNumber:(uint)profileNumber);
+			VideoCodingStandart devVC = VideoCodingStandart.Distribute(model,profileIndex:(uint)profileNumber);
 			string stringValue;
 			int intValue;
 

@@ -60,7 +60,7 @@ namespace Peldatro.BSeries.TFR.Requests
                     errMessage = response.BodyLines["root.ERR.des"].ToString();
                 }
 
-                throw new CameraUnauthorizedResponseException("webs/login", conString, Convert.ToBase64String(Encoding.Default.GetBytes(conString.login + ":" + conString.password)),
+                throw new CameraUnauthorizedResponseException("webs/login", conString.HttpHost, Convert.ToBase64String(Encoding.Default.GetBytes(conString.login + ":" + conString.password)),
                     new CameraErrorResponseException(conString, errMessage));
             }
             throw new UnexpectedDeviceResponse(conString, response.ResponseCode, response.RawData != null ? Encoding.UTF8.GetString(response.RawData) : response.BodyLinesStr);

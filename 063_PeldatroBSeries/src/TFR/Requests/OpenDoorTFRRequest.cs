@@ -40,7 +40,7 @@ namespace Peldatro.BSeries.TFR.Requests
 				CameraResponse rs = new CameraResponse(request, onlyGetBody: true);
 				if (CheckAccessModeNotEnabledCode(rs.BodyLinesStr))
 				{
-					throw new SettingNotEnabledException(Peldatro.BSeries.Properties.Messages.AccessModeRemoteOpening);
+					throw new SettingNotEnabledException(Peldatro.BSeries.Messages.AccessModeRemoteOpening);
 				}
 
 			}
@@ -67,7 +67,7 @@ namespace Peldatro.BSeries.TFR.Requests
 					CameraResponse rs = await CameraResponse.FromHttpClientAsync(httpClient, GetRequestString("action/OpenDoor"), HttpMethod.Post, httpContent, null, token, true).ConfigureAwait(false);
 					if (CheckAccessModeNotEnabledCode(rs.BodyLinesStr))
 					{
-						throw new SettingNotEnabledException(Peldatro.BSeries.Properties.Messages.AccessModeRemoteOpening);
+						throw new SettingNotEnabledException(Peldatro.BSeries.Messages.AccessModeRemoteOpening);
 					}
 				}
 			}

@@ -77,14 +77,14 @@ namespace Peldatro.BSeries.TFR.Requests
                         {
                             wSettings.CardNumberInitMode = GetWiegandCardNumberInitMode(mjCardFrom);
                         } else
-                        wSettings.CardNumberInitMode = WiegandCardNumberInitMode.NONE;
+                        wSettings.CardNumberInitMode = WiegandCardNumberInitMode.Undefined;
                         break;
                     case "CardMode":
                         if (item.TryGetValue<int>(out int cardMode))
                         {
                             wSettings.NumeralSystem = GetWiegandCardNumeralSystem(cardMode);
                         } else
-                        wSettings.NumeralSystem = WiegandCardNumeralSystem.NONE;
+                        wSettings.NumeralSystem = WiegandCardNumeralSystem.Undefined;
                         break;
                     case "MjCardNo":
                         wSettings.CardNumber = item.GetValue<uint>();
@@ -216,12 +216,12 @@ namespace Peldatro.BSeries.TFR.Requests
                 jprops.Add(new JProperty("Tempvalid", accessSet.AccessType.ToInt()));
                 switch (accessSet.AccessType)
                 {
-                    case AccessType.ALWAYSVALID:
-                    case AccessType.TIMEBLOCK:
+                    case AccessType.TimePeriod:
+                    case AccessType.DailyTimePeriod:
                         jprops.Add(new JProperty("ValidBegin", accessSet.ValidBegin.ToString("yyyy-MM-ddTHH:mm:ss")));
                         jprops.Add(new JProperty("ValidEnd", accessSet.ValidEnd.ToString("yyyy-MM-ddTHH:mm:ss")));
                         break;
-                    case AccessType.FULLTIMEBLOCK:
+                    case AccessType.FixedNumber:
                         jprops.Add(new JProperty("EffectNumber", accessSet.PassCount));
                         break;
                 }                
@@ -253,13 +253,13 @@ namespace Peldatro.BSeries.TFR.Requests
             switch (intValue)
             {
                 case 0:
-                    return AccessType.NONE;
+                    return AccessType.Permanent;
                 case 1:
-                    return AccessType.ALWAYSVALID;
+                    return AccessType.TimePeriod;
                 case 2:
-                    return AccessType.TIMEBLOCK;
+                    return AccessType.DailyTimePeriod;
                 case 3:
-                    return AccessType.FULLTIMEBLOCK;
+                    return AccessType.FixedNumber;
                 default:
                     throw new ParameterNotSupportedException("Tempvalid");
             }
@@ -271,11 +271,11 @@ namespace Peldatro.BSeries.TFR.Requests
             switch (intValue)
             {
                 case 0:
-                    return Camera.PersonAccessListType.NORMAL;
+                    return Camera.PersonAccessListType.Whitelist;
                 case 1:
-                    return Camera.PersonAccessListType.BLANK;
+                    return Camera.PersonAccessListType.Undefined;
                 case 2:
-                    return Camera.PersonAccessListType.BAN;
+                    return Camera.PersonAccessListType.Blacklist;
                 default:
                     throw new ParameterNotSupportedException("PersonType");
             }
@@ -286,13 +286,13 @@ namespace Peldatro.BSeries.TFR.Requests
             switch (intValue)
             {
                 case 0:
-                    return WiegandCardNumberInitMode.BIT2HEX;
+                    return WiegandCardNumberInitMode.PublicCardNumber;
                 case 1:
-                    return WiegandCardNumberInitMode.RX;
+                    return WiegandCardNumberInitMode.AutomaticGeneration;
                 case 2:
-                    return WiegandCardNumberInitMode.LAYOUT_0;
+                    return WiegandCardNumberInitMode.ManualInput;
                 case 3:
-                    return WiegandCardNumberInitMode.LAYOUT_1;
+                    return WiegandCardNumberInitMode.DoNotUse;
                 default:
                     throw new ParameterNotSupportedException("MjCardFrom");
             }
@@ -303,9 +303,9 @@ namespace Peldatro.BSeries.TFR.Requests
             switch (intValue)
             {
                 case 0:
-                    return WiegandCardNumeralSystem.DECIMAL;
+                    return WiegandCardNumeralSystem.DEC;
                 case 1:
-                    return WiegandCardNumeralSystem.HEXADECIMAL;
+                    return WiegandCardNumeralSystem.HEX;
                 default:
                     throw new ParameterNotSupportedException("CardMode");
             }
@@ -318,10 +318,10 @@ namespace Peldatro.BSeries.TFR.Requests
         {
             switch (accessType)
             {
-                case AccessType.NONE: return 0;
-                case AccessType.ALWAYSVALID: return 1;
-                case AccessType.TIMEBLOCK: return 2;
-                case AccessType.FULLTIMEBLOCK: return 3;
+                case AccessType.Permanent: return 0;
+                case AccessType.TimePeriod: return 1;
+                case AccessType.DailyTimePeriod: return 2;
+                case AccessType.FixedNumber: return 3;
                 default:
                     throw new EnumValueIsUnexpectedException<AccessType>(accessType);
             }
@@ -331,11 +331,11 @@ namespace Peldatro.BSeries.TFR.Requests
         {
             switch (filterListType)
             {
-                case PersonAccessListType.NORMAL:
+                case PersonAccessListType.Whitelist:
                     return 0;
-                case PersonAccessListType.BLANK:
+                case PersonAccessListType.Undefined:
                     return 1;
-                case PersonAccessListType.BAN:
+                case PersonAccessListType.Blacklist:
                     return 2;
                 default:
                     return 2;
@@ -346,10 +346,10 @@ namespace Peldatro.BSeries.TFR.Requests
         {
             switch (mode)
             {
-                case WiegandCardNumberInitMode.BIT2HEX: return 0;
-                case WiegandCardNumberInitMode.RX: return 1;
-                case WiegandCardNumberInitMode.LAYOUT_0: return 2;
-                case WiegandCardNumberInitMode.LAYOUT_1: return 3;
+                case WiegandCardNumberInitMode.PublicCardNumber: return 0;
+                case WiegandCardNumberInitMode.AutomaticGeneration: return 1;
+                case WiegandCardNumberInitMode.ManualInput: return 2;
+                case WiegandCardNumberInitMode.DoNotUse: return 3;
                 default:
                     throw new EnumValueIsUnexpectedException<WiegandCardNumberInitMode>(mode);
             }
@@ -359,8 +359,8 @@ namespace Peldatro.BSeries.TFR.Requests
         {
             switch (nSys)
             {
-                case WiegandCardNumeralSystem.DECIMAL: return 0;
-                case WiegandCardNumeralSystem.HEXADECIMAL: return 1;
+                case WiegandCardNumeralSystem.DEC: return 0;
+                case WiegandCardNumeralSystem.HEX: return 1;
                 default:
                     throw new EnumValueIsUnexpectedException<WiegandCardNumeralSystem>(nSys);
             }

@@ -112,7 +112,7 @@ namespace Peldatro.BSeries.TFR.Requests
 			string pic = null;
 			double? temperature = null;
 			bool? alarmTemperature = null;
-			var temperatureUnit = TemperatureUnit.Kelvin;
+			var temperatureUnit = TemperatureUnit.Undefined;
 
 			if (events != null && events.Count() > 0)
 			{
@@ -164,9 +164,9 @@ namespace Peldatro.BSeries.TFR.Requests
 									continue;
 
 								temperatureUnit =
-									tu == 1 ? TemperatureUnit.Farenheit:
-									tu == 0 ? TemperatureUnit.Celcium:
-									Peldatro.Camera.Settings.TemperatureUnit.Kelvin;
+									tu == 1 ? TemperatureUnit.Fahrenheit:
+									tu == 0 ? TemperatureUnit.Celsius:
+									Peldatro.Camera.Settings.TemperatureUnit.Undefined;
 
 								break;
 
@@ -186,7 +186,7 @@ namespace Peldatro.BSeries.TFR.Requests
 						null,
 						null,
 						null,
-						PersonAccessListType.White,
+						PersonAccessListType.Whitelist,
 						null,
 						null,
 						pic,

@@ -5,9 +5,7 @@ using Peldatro.AlarmListeners.BSeries;
 using Peldatro.BSeries.Support;
 using Peldatro.Camera;
 using Peldatro.Camera.Settings;
-using Peldatro.HTTPFramework;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.Net.Http.Body.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Peldatro.BSeries.TFR.Requests
@@ -52,7 +50,7 @@ namespace Peldatro.BSeries.TFR.Requests
             string currentPhoto = null;
             double? temperature = default;
             bool? temperatureAlarm = default;
-            var temperatureUnit = TemperatureUnit.none;
+            var temperatureUnit = TemperatureUnit.Undefined;
             var alarmType = AlarmType.unknown;
             if (searchInfo != null && searchInfo.Count() > 0)
             {
@@ -86,7 +84,7 @@ namespace Peldatro.BSeries.TFR.Requests
                                 {
                                     ps.Portrait = item3;
                                 }
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "VerifyStatus":
                                 if (p.TryGetValue<int?>(out var item4))
@@ -105,11 +103,11 @@ namespace Peldatro.BSeries.TFR.Requests
                                     }
                                 }
 
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "SnapPicinfo":
                                 p.TryGetValue(out currentPhoto);
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "Mask":
                                 if (p.TryGetValue<int?>(out var item5))
@@ -128,11 +126,11 @@ namespace Peldatro.BSeries.TFR.Requests
                                     }
                                 }
 
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "Temperature":
                                 p.TryGetValue(out temperature);
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "TemperatureAlarm":
                                 if (p.TryGetValue<int>(out var item6))
@@ -151,7 +149,7 @@ namespace Peldatro.BSeries.TFR.Requests
                                     }
                                 }
 
-                                alarmType = AlarmType.PersonVerificationPass;
+                                alarmType = AlarmType.PersonPass;
                                 break;
                             case "TemperatureMode":
                                 {
@@ -159,13 +157,13 @@ namespace Peldatro.BSeries.TFR.Requests
                                     {
                                         temperatureUnit = item7 switch
                                         {
-                                            0 => TemperatureUnit.C,
-                                            1 => TemperatureUnit.F,
-                                            _ => TemperatureUnit.none,
+                                            0 => TemperatureUnit.Celsius,
+                                            1 => TemperatureUnit.Fahrenheit,
+                                            _ => TemperatureUnit.Undefined,
                                         };
                                     }
 
-                                    alarmType = AlarmType.PersonVerificationPass;
+                                    alarmType = AlarmType.PersonPass;
                                     break;
                                 }
                             case "RemoteOpenDoor":
@@ -174,7 +172,7 @@ namespace Peldatro.BSeries.TFR.Requests
                                     closeContact = item8 == 1;
                                 }
 
-                                alarmType = AlarmType.lockOpenExitButton;
+                                alarmType = AlarmType.LockOpen;
                                 break;
                         }
                     }
@@ -187,11 +185,11 @@ namespace Peldatro.BSeries.TFR.Requests
                     {
                         FillPersonPassEventArgs(ps, ae);
                     }
-                    else if (alarmType == AlarmType.lockOpenExitButton)
+                    else if (alarmType == AlarmType.LockOpen)
                     {
                         FillLockOpenEventArgs(ae);
                     }
-                    else if (alarmType == AlarmType.PersonVerificationPass)
+                    else if (alarmType == AlarmType.PersonPass)
                     {
                         FillPersonPassEventArgs(ps, ae);
                     }
@@ -204,14 +202,14 @@ namespace Peldatro.BSeries.TFR.Requests
 
             void FillPersonPassEventArgs(PersonSettings ps, AccessEvent ae)
             {
-                ae.PersonEvent = new PersonPassEventArgs(AlarmType.PersonVerificationPass, notificationMessage: true, channel: 0, eventId: ae.ID, verificationType: ((!verifyType.HasValue) ? PersonPassVerificationType.none : AlarmListenerTFR.FillPersonPassVerificationType(verifyType.Value)), isPersonReg: true, allowed: passAllowed, personFirstName: ps.Name, personLastName: ps.Surname, personMiddleName: ps.Patronymic, personCustomizeID: ps.ID, personType: ps.PersonAccessListType, staffID: ps.StaffNumber, cardNumber: ps.WiegandSettings?.CardNumber, currPic: currentPhoto, regPic: ps.Portrait, maskDetected: maskDetected, temperature: temperature, temperatureUnit: temperatureUnit, temperatureAlarm: temperatureAlarm);
-                ae.EventType = AlarmType.PersonVerificationPass;
+                ae.PersonEvent = new PersonPassEventArgs(AlarmType.PersonPass, isAlarmOn: true, alarmIndex: 0, eventId: ae.ID, personPassVerificationType: ((!verifyType.HasValue) ? PersonPassVerificationType.Undefined : AlarmListenerTFR.FillPersonPassVerificationType(verifyType.Value)), registered: true, passAllowed: passAllowed, name: ps.Name, surname: ps.Surname, patronymic: ps.Patronymic, personId: ps.ID, personAccessListType: ps.PersonAccessListType, staffNumber: ps.StaffNumber, cardNumber: ps.WiegandSettings?.CardNumber, currentPhoto: currentPhoto, referencePhoto: ps.Portrait, maskDetected: maskDetected, temperature: temperature, temperatureUnit: temperatureUnit, temperatureAlarm: temperatureAlarm);
+                ae.EventType = AlarmType.PersonPass;
             }
 
             void FillLockOpenEventArgs(AccessEvent ae)
             {
-                ae.LockOpenEvent = new LockOpenEventArgs(AlarmType.lockOpenExitButton, closeContact.HasValue ? closeContact.Value : true, 0, ae.ID, verifyType.HasValue ? AlarmListenerTFR.FillLockOpenMethod(verifyType.Value) : LockOpenMethod.none);
-                ae.EventType = AlarmType.lockOpenExitButton;
+                ae.LockOpenEvent = new LockOpenEventArgs(AlarmType.LockOpen, closeContact.HasValue ? closeContact.Value : true, 0, ae.ID, verifyType.HasValue ? AlarmListenerTFR.FillLockOpenMethod(verifyType.Value) : LockOpenMethod.Unknown);
+                ae.EventType = AlarmType.LockOpen;
             }
         }
         #endregion

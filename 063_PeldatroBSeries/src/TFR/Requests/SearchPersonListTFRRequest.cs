@@ -119,7 +119,7 @@ namespace Peldatro.BSeries.TFR.Requests
                 new JProperty("operator", "SearchPersonList"),
                 new JProperty("info",
                     new JObject(
-                        new JProperty("PersonType", PersonAccessListType.allowedStaff.ToInt()),
+                        new JProperty("PersonType", PersonAccessListType.Whitelist.ToInt()),
                         new JProperty("Gender", 2),
                         new JProperty("Age", $"-1000-{int.MaxValue}"),
                         new JProperty("Picture", getPicture ? 1 : 0),

@@ -20,7 +20,7 @@ namespace Peldatro.BSeries.TFR.Requests
             byte[] data = Encoding.UTF8.GetBytes(config.GetReguestBody());
             try
             {
-                req = HttpSource.GetWebRequest(GetRequestString("action/SetFactoryDefault"), conString, networkTimeouts, cancelByTimeout: true, writeRequestLog: true, "POST");
+                req = HttpSource.GetWebRequest(GetRequestString("action/SetFactoryDefault"), conString, networkTimeouts, true, true, "POST");
                 req.ContentType = "application/json";
                 req.ContentLength = data.Length;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Peldatro.Camera;
-using Peldatro.Extensions.Enums;
 
 namespace Peldatro.BSeries.TFR.Requests
 {
@@ -79,9 +78,9 @@ namespace Peldatro.BSeries.TFR.Requests
 				switch (intValue)
 				{
 					case 0:
-						return DeviceDateTimeSyncMode.NTP;
+						return DeviceDateTimeSyncMode.Manual;
 					case 1:
-						return DeviceDateTimeSyncMode.ServerNTP;
+						return DeviceDateTimeSyncMode.NTP;
 				}
 				throw new ParameterNotSupportedException("NtpEnable");
 			}
@@ -90,9 +89,9 @@ namespace Peldatro.BSeries.TFR.Requests
 			{
 				switch (value)
 				{
-					case DeviceDateTimeSyncMode.NTP:
+					case DeviceDateTimeSyncMode.Manual:
 						return 0;
-					case DeviceDateTimeSyncMode.ServerNTP:
+					case DeviceDateTimeSyncMode.NTP:
 						return 1;
 					default:
 						throw new EnumValueIsUnexpectedException<DeviceDateTimeSyncMode>(value);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Peldatro.Camera;
-using Peldatro.Log4NetExtensions;
 using Peldatro.WebSourceView;
 
 

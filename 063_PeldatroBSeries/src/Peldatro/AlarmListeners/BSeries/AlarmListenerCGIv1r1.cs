@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text.RegularExpressions;
-using static Peldatro.Camera.CameraBase;
 
 using static Peldatro.Net.DeviceRequests.RequestEventArgs;
 using VideoSource;
@@ -58,9 +57,9 @@ namespace Peldatro.AlarmListeners.BSeries
         }
         private void InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
         {
-            if (e.Status == InnerRequestStatus.Complete)
+            if (e.Status == InnerRequestStatus.Completed)
             {
-                if (e.CompletionStatus != RequestCompletionStatus.RanToCompletion)
+                if (e.CompletionStatus != RequestCompletionStatus.Success)
                 {
                     currentErrorCount++;
                     if (currentErrorCount >= errorCountBeforeConnectionFail)
@@ -113,8 +112,8 @@ namespace Peldatro.AlarmListeners.BSeries
                 {
                     if (m.Groups["type"].Value switch
                     {
-                        "MotionDetection" => AlarmType.MotionDetection,
-                        "SensorAlarm" => AlarmType.SensorObjectDetection,
+                        "MotionDetection" => AlarmType.Motion,
+                        "SensorAlarm" => AlarmType.Input,
                         _ => default,
                     } != alarmType) continue;
 
@@ -126,7 +125,7 @@ namespace Peldatro.AlarmListeners.BSeries
                             TimeSpan.FromMinutes(1));
                         return false;
                     }
-                    if (alarmType == AlarmType.SensorObjectDetection && monitorAllInputPins)
+                    if (alarmType == AlarmType.Input && monitorAllInputPins)
                     {
                         ch = (ushort)iCh;
                         iCh = conString.channel;
@@ -136,7 +135,7 @@ namespace Peldatro.AlarmListeners.BSeries
                     continue;
                 }
 
-                if (alarmType != AlarmType.MotionDetection || !monitorMotionAreas) continue;
+                if (alarmType != AlarmType.Motion || !monitorMotionAreas) continue;
 
                 m = motionAreaRegex.Match(item);
                 if (m.Success)
@@ -174,10 +173,10 @@ namespace Peldatro.AlarmListeners.BSeries
 
             IRequestTimeout timeout = new NetworkTimeoutAggregator();
             var httpDeviceRequestParams = new HttpDeviceRequestParams
-                (autoStart: true, autoReconnect: true, restartMinInterval, runDelay, false, true,
+                (restartOnError: true, restartOnSuccess: true, restartMinInterval, runDelay, false, true,
                 conString.login, conString.password,
                 connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
-                dataTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
+                readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
                 description: GetRequestDescription(new Uri(url)));
             return FullHttpDeviceRequest.GetShared(new Uri(url), httpDeviceRequestParams);
         }
@@ -190,7 +189,7 @@ namespace Peldatro.AlarmListeners.BSeries
         {
             try
             {
-                if (!alarmType.In(AlarmType.MotionDetection, AlarmType.SensorObjectDetection))
+                if (!alarmType.In(AlarmType.Motion, AlarmType.Input))
                     throw new ArgumentInvalidException(nameof(alarmType));
 
                 this.alarmType = alarmType;

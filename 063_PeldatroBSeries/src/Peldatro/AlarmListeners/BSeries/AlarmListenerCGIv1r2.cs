@@ -70,7 +70,7 @@ namespace Peldatro.AlarmListeners.BSeries
             switch (this.AlarmType)
             {
                 case AlarmType.IncomingCall:
-                    return new IncomingCallEventArgs(this.AlarmType, false, alarmIndex, MUICallType.Normal, 0);
+                    return new IncomingCallEventArgs(this.AlarmType, false, alarmIndex, MUICallType.None, 0);
 
                 case AlarmType.LockOpen:
                     return new LockOpenEventArgs(this.AlarmType, false, alarmIndex, null, LockOpenMethod.Unknown, null, null);
@@ -116,7 +116,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 return;
             }
 
-            if (e.Status == Peldatro.Net.DeviceRequests.InnerRequestStatus.ConnectionFailed) //Если соединение только что установлено, то устанавливать/сбрасывать (если есть) результат тревог пока не требуется.
+            if (e.Status == Peldatro.Net.DeviceRequests.InnerRequestStatus.Completed) //Если соединение только что установлено, то устанавливать/сбрасывать (если есть) результат тревог пока не требуется.
             {
                 base.ClearAlarmStatuses(true); //ложные срабатывания при сбое нужно сбрасывать, иначе может произойти залипание состояния тревоги, если ее сброс на самом устройстве по тем или иным причинам не приходит.
             }
@@ -175,10 +175,10 @@ namespace Peldatro.AlarmListeners.BSeries
                 {
                     case "MotionDetection": //состояние тревоги детектора движения в кадре.
                         {
-                            a[AlarmType.MotionDetection] = new List<AlarmStatusChangedArgs>();
+                            a[AlarmType.Motion] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp)
                             {
-                                a[AlarmType.MotionDetection].Add(new AlarmStatusChangedArgs(AlarmType.MotionDetection, alarmStatus, alarmIndex));
+                                a[AlarmType.Motion].Add(new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus, alarmIndex));
                             }
                         }
                         break;
@@ -187,26 +187,26 @@ namespace Peldatro.AlarmListeners.BSeries
                         {
                             Func<ushort, bool> alarmIndexPredicate = x => this.InputPinCount > 0 ? x < this.InputPinCount : true;
                             
-                            a[AlarmType.Sensor] = new List<AlarmStatusChangedArgs>();
+                            a[AlarmType.Input] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp.Where(alarmIndexPredicate))
                             {
-                                a[AlarmType.Sensor].Add(new AlarmStatusChangedArgs(AlarmType.Sensor, alarmStatus, alarmIndex));
+                                a[AlarmType.Input].Add(new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus, alarmIndex));
                             }
 
                             a[AlarmType.IncomingCall] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp.Where(x => this.InputPinCount > 0 ? x >= this.InputPinCount : true))
                             {
-                                a[AlarmType.IncomingCall].Add(new IncomingCallEventArgs(AlarmType.IncomingCall, alarmStatus, alarmIndex, MUICallType.Normal, 0));
+                                a[AlarmType.IncomingCall].Add(new IncomingCallEventArgs(AlarmType.IncomingCall, alarmStatus, alarmIndex, MUICallType.None, 0));
                             }
                         }
                         break;
 
                     case "SensorOutAlarm": //состояние тревоги выхода.
                         {
-                            a[AlarmType.SensorOut] = new List<AlarmStatusChangedArgs>();
+                            a[AlarmType.Output] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp)
                             {
-                                a[AlarmType.SensorOut].Add(new AlarmStatusChangedArgs(AlarmType.SensorOut, alarmStatus, alarmIndex));
+                                a[AlarmType.Output].Add(new AlarmStatusChangedArgs(AlarmType.Output, alarmStatus, alarmIndex));
                             }
 
                             a[AlarmType.LockOpen] = new List<AlarmStatusChangedArgs>();
@@ -231,6 +231,44 @@ namespace Peldatro.AlarmListeners.BSeries
             return;
         }
         
+        private const string generalCgiFilename = "alarmevent_cgi";
+
+        /// <summary>
+        /// Создаёт новый экземпляр AlarmListener-а.
+        /// </summary>
+        /// <param name="inputPinCount">Фактическое число входов датчиков тревоги (см. <see cref="InputPinCount"/>).</param>
+        /// <param name="isSharingAllowed">Разрешено ли делить запрос с другими прослушками этого устройства.</param>
+        public AlarmListenerCGIv1r2(VideoSource.ConString conString, AlarmType alarmType, int inputPinCount = 0, bool isSharingAllowed = true)
+            : base(conString)
+        {
+            try
+            {
+                this.alarmType = alarmType;
+                this.InputPinCount = inputPinCount;
+
+                var uri = new Uri($"http://{conString.HttpHost}/cgi-bin/{generalCgiFilename}?action=get&user={conString.login}&pwd={conString.password}");
+                VideoSource.IRequestTimeout timeout = new VideoSource.NetworkTimeoutAggregator();
+                var requestParams = new Peldatro.Net.DeviceRequests.HttpDeviceRequestParams(
+                    restartOnError: true,
+                    restartOnSuccess: true,
+                    login: conString.login,
+                    password: conString.password,
+                    connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
+                    readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip) + 10000),
+                    description: GetRequestDescription(uri));
+
+                this.request = isSharingAllowed
+                    ? Peldatro.Net.DeviceRequests.HttpDeviceRequest.GetShared(uri, requestParams)
+                    : new Peldatro.Net.DeviceRequests.HttpDeviceRequest(uri, requestParams);
+                this.request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);

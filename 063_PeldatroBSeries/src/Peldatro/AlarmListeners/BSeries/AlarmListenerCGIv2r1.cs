@@ -50,8 +50,8 @@ namespace Peldatro.AlarmListeners.BSeries
     /// <returns></returns>
     protected override AlarmStatusChangedArgs CreateAlarmOffEventArgs(ushort alarmIndex) => AlarmType switch
     {
-      AlarmType.IncomingCall => new IncomingCallEventArgs(AlarmType, false, alarmIndex, MUICallType.Unset, 0),
-      AlarmType.LockOpen => new LockOpenEventArgs(AlarmType, false, alarmIndex, default, LockOpenMethod.Unset, default, default),
+      AlarmType.IncomingCall => new IncomingCallEventArgs(AlarmType, false, alarmIndex, MUICallType.None, 0),
+      AlarmType.LockOpen => new LockOpenEventArgs(AlarmType, false, alarmIndex, default, LockOpenMethod.Unknown, default, default),
       _ => new AlarmStatusChangedArgs(AlarmType, false, alarmIndex),
     };
     #endregion
@@ -80,7 +80,7 @@ namespace Peldatro.AlarmListeners.BSeries
     void InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
     {
       if (!UpdateConnectionStatus(sender, e)) return;
-      if (e.Status == InnerRequestStatus.Newbie)
+      if (e.Status == InnerRequestStatus.Initializing)
         // очищаем все алармы в случае окончательной попытки со стороны Request-а начать опрaшивать Device
         ClearAlarmStatuses(true);
     }
@@ -115,23 +115,25 @@ namespace Peldatro.AlarmListeners.BSeries
         switch (type)
         {
           case "I":
-            statusTable[AlarmType.Input] = new(AlarmType.Input, status, index);
-            var mUICallType = MUICallType.Unset;
+            if (InputPinCount <= 0 || index < InputPinCount)
+              statusTable[AlarmType.Input] = new(AlarmType.Input, status, index);
+            var mUICallType = MUICallType.None;
             var roomN = 0;
             if (!string.IsNullOrEmpty(extra))
             {
               if (extra.ToUpper() == "SOS")
                 mUICallType = MUICallType.SOS;
               else if (int.TryParse(extra, out roomN))
-                mUICallType = MUICallType.RoomN;
+                mUICallType = MUICallType.Apartment;
             }
-            statusTable[AlarmType.IncomingCall] = new IncomingCallEventArgs(AlarmType.IncomingCall, status, index, mUICallType, roomN);
+            if (InputPinCount <= 0 || index >= InputPinCount)
+              statusTable[AlarmType.IncomingCall] = new IncomingCallEventArgs(AlarmType.IncomingCall, status, index, mUICallType, roomN);
             break;
 
           case "O":
             statusTable[AlarmType.Output] = new(AlarmType.Output, status, index);
 
-            var lockOpenMethod = LockOpenMethod.Unset;
+            var lockOpenMethod = LockOpenMethod.Unknown;
             string rfid = null, bkey = null;
             if (!string.IsNullOrEmpty(extra))
             {
@@ -140,12 +142,12 @@ namespace Peldatro.AlarmListeners.BSeries
               {
                 if (splits[0] == "RFID")
                 {
-                  lockOpenMethod = LockOpenMethod.RFID;
+                  lockOpenMethod = LockOpenMethod.Rfid;
                   rfid = splits[1];
                 }
                 else if (splits[0] == "CODE")
                 {
-                  lockOpenMethod = LockOpenMethod.BKEY;
+                  lockOpenMethod = LockOpenMethod.Code;
                   bkey = splits[1];
                 }
               }
@@ -159,10 +161,10 @@ namespace Peldatro.AlarmListeners.BSeries
               statusTable[AlarmType.MagicInput] = new(AlarmType.MagicInput, status, index);
             break;
           case "T":
-            statusTable[AlarmType.TamperGuard] = new(AlarmType.TamperGuard, status, index);
+            statusTable[AlarmType.DeviceTamper] = new(AlarmType.DeviceTamper, status, index);
             break;
           case "X":
-            statusTable[AlarmType.AudioAnalyzer] = new(AlarmType.AudioAnalyzer, status, index);
+            statusTable[AlarmType.AudioDetector] = new(AlarmType.AudioDetector, status, index);
             break;
           default: break; // неизвестный тип
         }
@@ -171,6 +173,45 @@ namespace Peldatro.AlarmListeners.BSeries
       // Диспатчим в соответствии с AlarmType 
       if (statusTable.TryGetValue(AlarmType, out var args))
         UpdateAlarmStatus(args);
+    }
+    #endregion
+    #region Создание
+    const string generalCgiFilename = "io/iodata.cgi?monitor";
+
+    /// <summary>
+    /// Фактическое число входов датчиков тревоги. Если больше нуля, входы с индексом не меньше этого числа
+    /// сообщают только о входящих вызовах, меньше - только о тревогах входа; ноль - о том и другом.
+    /// </summary>
+    public int InputPinCount { get; }
+
+    public AlarmListenerCGIv2r1(VideoSource.ConString conString, AlarmType alarmType, int inputPinCount = 0)
+      : base(conString)
+    {
+      try
+      {
+        this.alarmType = alarmType;
+        InputPinCount = inputPinCount;
+
+        var uri = new Uri($"http://{conString.HttpHost}/cgi-bin/{generalCgiFilename}");
+        VideoSource.IRequestTimeout timeout = new VideoSource.NetworkTimeoutAggregator();
+        var requestParams = new HttpDeviceRequestParams(
+          restartOnError: true,
+          restartOnSuccess: true,
+          useBasicAuth: true,
+          login: conString.login,
+          password: conString.password,
+          connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
+          readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip) + 10000),
+          description: GetRequestDescription(uri));
+
+        request = HttpDeviceRequest.GetShared(uri, requestParams);
+        request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;
+      }
+      catch
+      {
+        Dispose();
+        throw;
+      }
     }
     #endregion
     #region Реализация Dispose

@@ -8,7 +8,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;
 using VideoSource;
-using static Peldatro.Camera.CameraBase;
 
 
 using static Peldatro.Net.DeviceRequests.RequestEventArgs;
@@ -94,7 +93,7 @@ namespace Peldatro.AlarmListeners.BSeries
         }
         private void Connection_InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
         {
-            if (e.Status == InnerRequestStatus.ConnectionEstablished)
+            if (e.Status == InnerRequestStatus.Running)
             {
                 RunRequest();
                 useAlarmStatusFromRequestStartTime = DateTime.UtcNow + useAlarmStatusFromRequestGuardInterval;
@@ -125,10 +124,10 @@ namespace Peldatro.AlarmListeners.BSeries
                     }
 
                     var alarms = MarshalEx.ByteArrayToStructure<ALARM_STATUS_OUTPUT>(packet.Data);
-                    if (log.IsDebugEnabled) log.DebugFormat(LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarms);
+                    if (log.IsDebugEnabled) log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarms);
                     sensorId = AlarmType switch
                     {
-                        AlarmType.MotionDetection => alarms.statusMotionAlarm,
+                        AlarmType.Motion => alarms.statusMotionAlarm,
                         _ => alarms.statusSensorAlarm,
                     };
 
@@ -146,11 +145,11 @@ namespace Peldatro.AlarmListeners.BSeries
                     }
 
                     var alarm = MarshalEx.ByteArrayToStructure<ALARM_STATUS_OUTPUT_NEW>(packet.Data,
-                        ByteArrayToStructureFlags.AllowLessData | ByteArrayToStructureFlags.AllowMoreData);
-                    if (log.IsDebugEnabled) log.DebugFormat(LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarm);
+                        ByteArrayToStructureFlags.AllowShorterArray | ByteArrayToStructureFlags.AllowLongerArray);
+                    if (log.IsDebugEnabled) log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarm);
                     sensorId = AlarmType switch
                     {
-                        AlarmType.MotionDetection => alarm.MotionAlarm,
+                        AlarmType.Motion => alarm.MotionAlarm,
                         _ => alarm.SensorAlarm,
                     };
 
@@ -192,7 +191,7 @@ namespace Peldatro.AlarmListeners.BSeries
             try
             {
                 if (conString.channel > 7) throw new ArgumentOutOfRangeException(nameof(conString));
-                if (!alarmType.In(AlarmType.MotionDetection, AlarmType.SensorObjectDetection))
+                if (!alarmType.In(AlarmType.Motion, AlarmType.Input))
                     throw new ArgumentInvalidException(nameof(alarmType));
 
                 this.alarmType = alarmType;
@@ -201,7 +200,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 lock (eventHandlerSyncObject)
                 {
                     var param = new SDKDeviceConnectionParams(conString.login, conString.password,
-                        periodicReconnectInterval: null, sendFirstAutoAuthArgs: false);
+                        restartMinInterval: null, encryptCredentials: false);
                     connection = SDKDeviceConnection.GetShared(new IPEndPoint(IPAddress.Parse(conString.ip), conString.port), param);
                     connection.InnerRequestStatusChangedOrDataReceived += Connection_InnerRequestStatusChangedOrDataReceivedEventHandler;
                     useAlarmStatusFromRequestStartTime = DateTime.UtcNow + useAlarmStatusFromRequestGuardInterval;

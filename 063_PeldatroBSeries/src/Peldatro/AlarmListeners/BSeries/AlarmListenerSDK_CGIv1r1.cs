@@ -5,7 +5,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Peldatro.BSeries.SDK.Definitions;
-using static Peldatro.Camera.CameraBase;
 using static Peldatro.Net.DeviceRequests.RequestEventArgs;
 using VideoSource;
 

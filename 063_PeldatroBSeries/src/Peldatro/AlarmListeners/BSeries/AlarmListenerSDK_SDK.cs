@@ -6,7 +6,6 @@ using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using static Peldatro.Camera.CameraBase;
 using static Peldatro.Net.DeviceRequests.RequestEventArgs;
 using VideoSource;
 
@@ -34,10 +33,10 @@ namespace Peldatro.AlarmListeners.BSeries
             }
 
             var alarms = MarshalEx.ByteArrayToStructure<ALARM_STATUS_OUTPUT>(packet.GetCombinedData());
-            if (log.IsDebugEnabled) log.DebugFormat(LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarms);
+            if (log.IsDebugEnabled) log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, ((BaseDeviceRequest)sender).GetLogPrefix(e.RequestID), alarms);
             var sensorId = AlarmType switch
             {
-                AlarmType.MotionDetection => alarms.statusMotionAlarm,
+                AlarmType.Motion => alarms.statusMotionAlarm,
                 _ => alarms.statusSensorAlarm,
             };
             var alarmStatus = (sensorId & (1 << (int)ConString.channel)) != 0;

@@ -5,7 +5,6 @@ using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using static Peldatro.Camera.CameraBase;
 using static Peldatro.Net.DeviceRequests.RequestEventArgs;
 using Peldatro.BSeries.SDK.Definitions;
 using VideoSource;

@@ -53,7 +53,7 @@ namespace Peldatro.AlarmListeners.BSeries
         protected override AlarmStatusChangedArgs CreateAlarmOffEventArgs(ushort alarmIndex)
         {
             if (this.AlarmType == AlarmType.PersonPass)
-                return new PersonPassEventArgs(this.AlarmType, false, alarmIndex, null, PersonPassVerificationType.Unknown, null, null, null, null, null, null, PersonAccessListType.Unknown, null, null, null, null, null, null, TemperatureUnit.None, null);
+                return new PersonPassEventArgs(this.AlarmType, false, alarmIndex, null, PersonPassVerificationType.Undefined, null, null, null, null, null, null, PersonAccessListType.Undefined, null, null, null, null, null, null, TemperatureUnit.Undefined, null);
             else if (this.AlarmType == AlarmType.LockOpen)
                 return new LockOpenEventArgs(this.AlarmType, false, alarmIndex, null, LockOpenMethod.Unknown, null, null);
             else
@@ -96,7 +96,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 return;
             }
 
-            if (e.Status == Peldatro.Net.DeviceRequests.InnerRequestStatus.ConnectionFailed) //Если соединение только что установлено, то устанавливать/сбрасывать (если есть) результат тревог пока не требуется.
+            if (e.Status == Peldatro.Net.DeviceRequests.InnerRequestStatus.Completed) //Если соединение только что установлено, то устанавливать/сбрасывать (если есть) результат тревог пока не требуется.
             {
                 base.ClearAlarmStatuses(true); //ложные срабатывания при сбое нужно сбрасывать, иначе может произойти залипание состояния тревоги, если ее сброс на самом устройстве по тем или иным причинам не приходит.
             }
@@ -116,7 +116,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 string dataStr = string.Join("\n", eData);
                 
                 if (this.log.IsTraceEnabled)
-                    this.log.TraceFormat(LogMessages.DReq_ReceivedDataBlock, this.GetLogPrefix(), dataStr);
+                    this.log.TraceFormat(Peldatro.Net.LogMessages.DReq_ReceivedDataBlock, this.GetLogPrefix(), dataStr);
 
                 try
                 {
@@ -146,7 +146,7 @@ namespace Peldatro.AlarmListeners.BSeries
                         return;
                     }
                     uint? VerifyType = (uint?)info["VerifyType"];
-                    var personPassVerificationType = VerifyType == null ? PersonPassVerificationType.Unknown : FillPersonPassVerificationType(VerifyType.Value);
+                    var personPassVerificationType = VerifyType == null ? PersonPassVerificationType.Undefined : FillPersonPassVerificationType(VerifyType.Value);
                     var lockOpenMethod = VerifyType == null ? LockOpenMethod.Unknown : FillLockOpenMethod(VerifyType.Value);
                     string name = (string)info["Name"];
                     double? temperature = (double?)info["Temperature"];
@@ -156,7 +156,7 @@ namespace Peldatro.AlarmListeners.BSeries
                     a = new Dictionary<AlarmType, AlarmStatusChangedArgs>();
                     if (operatorStr == "VerifyPush")
                     {
-                        if (personPassVerificationType != PersonPassVerificationType.Unknown)
+                        if (personPassVerificationType != PersonPassVerificationType.Undefined)
                         {
                             a[AlarmType.PersonPass] = FillPersonPassEventArgs(o);
                         }
@@ -173,16 +173,16 @@ namespace Peldatro.AlarmListeners.BSeries
                     if(operatorStr != "VerifyPush" || 
                         personPassVerificationType.HasFlag(PersonPassVerificationType.Face) 
                         || personPassVerificationType.HasFlag(PersonPassVerificationType.MobileApp) 
-                        || personPassVerificationType.HasFlag(PersonPassVerificationType.QRCode))
+                        || personPassVerificationType.HasFlag(PersonPassVerificationType.QR))
                     {
-                        a[AlarmType.MotionIsDetected] = new FaceDetectorEventArgs(AlarmType.MotionIsDetected, true, 0, name, temperature);
+                        a[AlarmType.FaceDetector] = new FaceDetectorEventArgs(AlarmType.FaceDetector, true, 0, name, temperature);
                         if (mask == 0) // 0 = "WithoutMask"
                         {
-                            a[AlarmType.WithoutMask] = new FaceDetectorEventArgs(AlarmType.WithoutMask, true, 0, name, temperature);
+                            a[AlarmType.NoFaceMaskDetector] = new FaceDetectorEventArgs(AlarmType.NoFaceMaskDetector, true, 0, name, temperature);
                         }
                         if (temperatureAlarm == 1) // 1 = "HasAlarm"
                         {
-                            a[AlarmType.TemperatureAlarm] = new FaceDetectorEventArgs(AlarmType.TemperatureAlarm, true, 0, name, temperature);
+                            a[AlarmType.HighTemperatureDetector] = new FaceDetectorEventArgs(AlarmType.HighTemperatureDetector, true, 0, name, temperature);
                         }
                     }
                 } catch(Exception exc) {
@@ -209,7 +209,7 @@ namespace Peldatro.AlarmListeners.BSeries
             var info = (JObject)json["info"];
             long? eventId = (long?)info?["EventID"];
             uint? VerifyType = (uint?)info?["VerifyType"];
-            var personPassVerificationType = VerifyType == null ? PersonPassVerificationType.Unknown : FillPersonPassVerificationType(VerifyType.Value);
+            var personPassVerificationType = VerifyType == null ? PersonPassVerificationType.Undefined : FillPersonPassVerificationType(VerifyType.Value);
             int? VerifyStatus = (int?)info?["VerifyStatus"];
             bool? isPersonPass = operatorStr == "VerifyPush" ? (VerifyStatus == 3 ? false : (VerifyStatus == null ? (bool?)null : true)) : (operatorStr == "SnapPush" ? false : (bool?)null);
             bool? isPersonPassRefusal = VerifyStatus == 1 ? true : ((VerifyStatus == 2 || VerifyStatus == 3) ? false : (bool?)null);
@@ -219,7 +219,7 @@ namespace Peldatro.AlarmListeners.BSeries
             var notes = (string)(info?["Patronymic"] ?? info?["Notes"]);
             int? person_id = (int?)info?["CustomizeID"];
             int? personType = (int?)info?["PersonType"];
-            var personCategory = personType == 0 ? PersonAccessListType.WhiteList : (personType == 1 ? PersonAccessListType.BlackList : PersonAccessListType.Unknown);
+            var personCategory = personType == 0 ? PersonAccessListType.Whitelist : (personType == 1 ? PersonAccessListType.Blacklist : PersonAccessListType.Undefined);
             string idCard = (string)info?["IdCard"];
             uint? cardNo = (uint?)info?["MjCardNo"];
             string snapPic = (string)json?["SnapPic"];
@@ -228,7 +228,7 @@ namespace Peldatro.AlarmListeners.BSeries
             bool? wearMask = mask == 1 ? true : (mask == 0 ? false : (bool?)null);
             double? temperature = (double?)info?["Temperature"];
             int? temperatureMode = (int?)info?["TemperatureMode"];
-            TemperatureUnit temperatureValueMode = temperatureMode == 0 ? TemperatureUnit.Celsius : (temperatureMode == 1 ? TemperatureUnit.Fahrenheit : TemperatureUnit.None);
+            TemperatureUnit temperatureValueMode = temperatureMode == 0 ? TemperatureUnit.Celsius : (temperatureMode == 1 ? TemperatureUnit.Fahrenheit : TemperatureUnit.Undefined);
             int? temperatureAlarm = (int?)info?["TemperatureAlarm"];
             bool? temperatureStatusAlarm = temperatureAlarm == 1 ? true : (temperatureAlarm == 0 ? false : (bool?)null);
             return new PersonPassEventArgs(AlarmType.PersonPass, true, 0, eventId, personPassVerificationType, isPersonPass, isPersonPassRefusal, name, surname, notes, person_id, personCategory, idCard, cardNo, snapPic, registeredPic, wearMask, temperature, temperatureValueMode, temperatureStatusAlarm);
@@ -239,11 +239,11 @@ namespace Peldatro.AlarmListeners.BSeries
         /// </summary>
         public static PersonPassVerificationType FillPersonPassVerificationType(uint deviceValue)
         {
-            PersonPassVerificationType result = PersonPassVerificationType.Unknown;
+            PersonPassVerificationType result = PersonPassVerificationType.Undefined;
             if ((deviceValue & 0x100) != 0)
                 result |= PersonPassVerificationType.MobileApp;
             if ((deviceValue & 0x200) != 0)
-                result |= PersonPassVerificationType.QRCode;
+                result |= PersonPassVerificationType.QR;
             switch (deviceValue & 0xFF)
             {
                 case 0x01:
@@ -256,7 +256,7 @@ namespace Peldatro.AlarmListeners.BSeries
                     result |= PersonPassVerificationType.IdVerified;
                     break;
                 case 0x20: //32
-                    result |= PersonPassVerificationType.RFID;
+                    result |= PersonPassVerificationType.Card;
                     break;
             }
             return result;
@@ -279,13 +279,48 @@ namespace Peldatro.AlarmListeners.BSeries
             switch (deviceValue)
             {
                 case 0x1b: //27
-                    return LockOpenMethod.WGCard;
+                    return LockOpenMethod.Rfid;
                 case 0x1E: //30
                     return LockOpenMethod.BluetoothCode;
                 case 0x1f: //31
                     return LockOpenMethod.QRCode;
                 default:
                     return LockOpenMethod.Unknown;
+            }
+        }
+
+        private const string pushActionPath = "action/PushMessage";
+
+        /// <summary>
+        /// Создаёт новый экземпляр AlarmListener-а: долгоживущий запрос, в котором устройство присылает
+        /// JSON-сообщения VerifyPush и SnapPush.
+        /// </summary>
+        public AlarmListenerTFR(VideoSource.ConString conString, AlarmType alarmType)
+            : base(conString)
+        {
+            try
+            {
+                this.alarmType = alarmType;
+
+                var uri = new Uri($"http://{conString.HttpHost}/{pushActionPath}");
+                VideoSource.IRequestTimeout timeout = new VideoSource.NetworkTimeoutAggregator();
+                var requestParams = new Peldatro.Net.DeviceRequests.HttpDeviceRequestParams(
+                    restartOnError: true,
+                    restartOnSuccess: true,
+                    useBasicAuth: true,
+                    login: conString.login,
+                    password: conString.password,
+                    connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
+                    readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip) + 10000),
+                    description: GetRequestDescription(uri));
+
+                this.request = Peldatro.Net.DeviceRequests.MultilineHttpDeviceRequest.GetShared(uri, requestParams);
+                this.request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 

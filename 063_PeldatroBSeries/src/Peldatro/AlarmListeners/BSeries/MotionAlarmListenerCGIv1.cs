@@ -11,10 +11,10 @@ using System.Threading.Tasks;
 namespace Peldatro.AlarmListeners.BSeries
 {
     [AlarmListenerConnectionStatusChangedSupportedAttribute]
-    [AlarmListenerRawDataReceivedSupportedAttribute(AlarmType.Md)]
+    [AlarmListenerRawDataReceivedSupportedAttribute(AlarmType.Motion)]
     public class MotionAlarmListenerCGIv1 : BaseAlarmListener
     {
-        public override AlarmType AlarmType => AlarmType.Md;
+        public override AlarmType AlarmType => AlarmType.Motion;
         public MotionDetectorConfig MotionDetectorConfig { get; private set; }
 
         // -------------------
@@ -65,12 +65,12 @@ namespace Peldatro.AlarmListeners.BSeries
 
         private void InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
         {
-            // ВНИМАНИЕ! частоту обращения к устройству (в данном случае частоту переподключений - InnerRequestStatus.Disconnected)
-            // управляет вызываемый делегат - здесь имеется ввиду Delegate, который указан в параметрах запроса - HttpDeviceRequestParams.cspCreator
+            // ВНИМАНИЕ! частоту обращения к устройству (в данном случае частоту переподключений - InnerRequestStatus.Completed)
+            // управляет интервал, который указан в параметрах запроса - HttpDeviceRequestParams.RestartMinInterval
             if (!UpdateConnectionStatus(sender, e)) return;
 
             // очищаем последние значения для тревог в случае, когда связь резко терялась
-            if (e.Status == InnerRequestStatus.Disconnected) ClearAlarmStatuses();
+            if (e.Status == InnerRequestStatus.Completed) ClearAlarmStatuses();
         }
 
         private void DataReceivedEventHandler(object sender, DataReceivedEventArgs e)
@@ -132,21 +132,16 @@ namespace Peldatro.AlarmListeners.BSeries
 
                 var uri = $"http://{conString.HttpHost}/cgi-bin/{generalCgiFilename}";
                 var rp = new HttpDeviceRequestParams(
-                    isSingleRequest: true,
-                    isSharingAllowed: true,
-                    codePage: null,
-                    analyzeCopyBufferCapacity: null,
-                    analyzeHttpKeyCaseSensitive: false,
-                    analyzeHeaderWithoutBody: true,
-                    credentialsUserName: conString.login,
-                    credentialsUserPassword: conString.password,
-                    connectInterval: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    receiveInterval: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
-                    httpMethod: "GET",
-                    sendData: null,
-                    headerFieldsToSend: null,
-                    cspCreator: null,
-                    requestDescription: GetRequestDescription(new Uri(uri)));
+                    restartOnError: true,
+                    restartOnSuccess: true,
+                    useBasicAuth: true,
+                    login: conString.login,
+                    password: conString.password,
+                    connectTimeout: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
+                    readWriteTimeout: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip)),
+                    method: "GET",
+                    contentData: null,
+                    description: GetRequestDescription(new Uri(uri)));
                 request = HttpDeviceRequest.GetShared(new Uri(uri), rp);
                 request.InnerRequestStatusChangedOrDataReceived += InnerRequestStatusChangedOrDataReceivedEventHandler;
             }

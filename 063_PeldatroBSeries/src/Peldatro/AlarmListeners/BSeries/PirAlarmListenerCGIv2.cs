@@ -10,10 +10,10 @@ using System.Threading.Tasks;
 namespace Peldatro.AlarmListeners.BSeries
 {
     [AlarmListenerConnectionStatusChangedSupportedAttribute]
-    [AlarmListenerRawDataReceivedSupportedAttribute(AlarmType.Pir)]
+    [AlarmListenerRawDataReceivedSupportedAttribute(AlarmType.PirMotionDetector)]
     public class PirAlarmListenerCGIv2 : BaseAlarmListener
     {
-        public override AlarmType AlarmType => AlarmType.Pir;
+        public override AlarmType AlarmType => AlarmType.PirMotionDetector;
 
         // -------------------
         // !!! ниже важные поля
@@ -63,12 +63,12 @@ namespace Peldatro.AlarmListeners.BSeries
 
         private void InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
         {
-            // ВНИМАНИЕ! частоту обращения к устройству (в данном случае частоту переподключений - InnerRequestStatus.Disconnected)
-            // управляет вызываемый делегат - здесь имеется ввиду Delegate, который указан в параметрах запроса - HttpDeviceRequestParams.cspCreator
+            // ВНИМАНИЕ! частоту обращения к устройству (в данном случае частоту переподключений - InnerRequestStatus.Completed)
+            // управляет интервал, который указан в параметрах запроса - HttpDeviceRequestParams.RestartMinInterval
             if (!UpdateConnectionStatus(sender, e)) return;
 
             // очищаем последние значения для тревог в случае, когда связь резко терялась
-            if (e.Status == InnerRequestStatus.Disconnected) ClearAlarmStatuses();
+            if (e.Status == InnerRequestStatus.Completed) ClearAlarmStatuses();
         }
 
         private void DataReceivedEventHandler(object sender, DataReceivedEventArgs e)
@@ -116,14 +116,15 @@ namespace Peldatro.AlarmListeners.BSeries
                 // Также есть различия по кодировке: в старых прошивках UTF-8, в новых CP1251.
                 // поэтому мы все определяем по проверке на "плохие данные" (# standard request processing error! и т.п.)
                 var rp = new HttpDeviceRequestParams(
-                    isSingleRequest: true,
-                    isSharingAllowed: true,
-                    credentialsUserName: conString.login,
-                    credentialsUserPassword: conString.password,
-                    connectInterval: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip) + 10000),
-                    receiveInterval: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip) + 10000),
-                    httpMethod: "GET",
-                    requestDescription: GetRequestDescription(new Uri(uri)));
+                    restartOnError: true,
+                    restartOnSuccess: true,
+                    useBasicAuth: true,
+                    login: conString.login,
+                    password: conString.password,
+                    connectTimeout: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip) + 10000),
+                    readWriteTimeout: TimeSpan.FromMilliseconds(requestTimeout.GetRequestTimeoutByIP(conString.ip) + 10000),
+                    method: "GET",
+                    description: GetRequestDescription(new Uri(uri)));
 
                 // получаем экземпляр запроса
                 request = HttpDeviceRequest.GetShared(new Uri(uri), rp);

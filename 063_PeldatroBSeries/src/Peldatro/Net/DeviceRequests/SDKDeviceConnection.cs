@@ -11,6 +11,7 @@ using Peldatro.BSeries;
 using Peldatro.BSeries.SDK.Definitions;
 using log4net;
 using VideoSource;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.Net.DeviceRequests
 {
@@ -90,14 +91,14 @@ namespace Peldatro.Net.DeviceRequests
 					if (ct.IsCancellationRequested)
 						return;
 
-					// отправляем учётные данные
-					state.EncryptCredentials = true;
+					// отправляем учётные данные открытым текстом: шифрованный вид учётных данных не описан
+					state.EncryptCredentials = false;
 					await SendAcceptHeadAsync(
 							state.RequestID,
 							socket,
 							socketArgs,
-							login: SDKUtils.EncryptString(ConnectionParams.Login),
-							password: SDKUtils.EncryptString(ConnectionParams.Password),
+							login: ConnectionParams.Login,
+							password: ConnectionParams.Password,
 							ct)
 						.ConfigureAwait(false);
 					if (ct.IsCancellationRequested)
@@ -111,34 +112,13 @@ namespace Peldatro.Net.DeviceRequests
 						if (ct.IsCancellationRequested)
 							return;
 					}
-					catch (EndOfStreamException) // SDK-сервер многих устройств Peldatro игнорирует попытки входа вида ENCRYPT_LOGIN.ENCRYPT_PASSWORD и/или рвёт соединение
+					catch (EndOfStreamException) // SDK-сервер рвёт соединение, не приняв учётные данные
 					{
 						throw new RequestAuthErrorException(this);
 					}
 					// анализируем код ошибки входа
-					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS) // SDK-сервер не принял шифрованные учётные данные
-					{
-						// отправляем обычные учётные данные
-						state.EncryptCredentials = false;
-						await SendAcceptHeadAsync(
-								state.RequestID,
-								socket,
-								socketArgs,
-								login: ConnectionParams.Login,
-								password: ConnectionParams.Password,
-								ct)
-							.ConfigureAwait(false);
-						if (ct.IsCancellationRequested)
-							return;
-
-						// опять получаем сообщение о входе
-						logonServerInfoPacket = await ReceivePacketAsync(state.RequestID, socket, socketArgs, ct).ConfigureAwait(false);
-						if (ct.IsCancellationRequested)
-							return;
-
-						if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS)
-							throw new RequestAuthErrorException(this);
-					}
+					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS) // SDK-сервер не принял учётные данные
+						throw new RequestAuthErrorException(this);
 
 					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_NOACCESSRIGHTS) // у учётной записи отсутствуют средства просмотра видеопотоков
 						throw new RequestAuthErrorException(this);

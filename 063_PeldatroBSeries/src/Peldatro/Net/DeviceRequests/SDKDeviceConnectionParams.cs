@@ -15,6 +15,12 @@ namespace Peldatro.Net.DeviceRequests
 
 		public string Password { get; private set; }
 
+		/// <summary>
+		/// Ожидает ли устройство сначала учётные данные в шифрованном виде; шифрованный вид не описан,
+		/// поэтому вход всегда идёт с открытыми учётными данными.
+		/// </summary>
+		public bool EncryptCredentials { get; private set; }
+
 		internal virtual uint Misc => 0;
 
 		#endregion
@@ -26,9 +32,29 @@ namespace Peldatro.Net.DeviceRequests
 			StringBuilder mods = new StringBuilder();
 			mods.AppendFormat(", {0}={1}", nameof(Login), Login);
 			mods.AppendFormat(", {0}={1}", nameof(Password), Password);
+			mods.AppendFormat(", {0}={1}", nameof(EncryptCredentials), EncryptCredentials);
 
 			string ToStringBase = base.ToString();
 			return ToStringBase.Insert(ToStringBase.LastIndexOf(')'), mods.ToString());
+		}
+
+		#endregion
+
+		#region Constructors
+
+		/// <summary>
+		/// Параметры подключения, которое переподключается к устройству при обрыве.
+		/// </summary>
+		/// <param name="login">Логин.</param>
+		/// <param name="password">Пароль.</param>
+		/// <param name="restartMinInterval">Пауза перед переподключением (по умолчанию 2 с).</param>
+		/// <param name="encryptCredentials">Ожидает ли устройство сначала шифрованные учётные данные.</param>
+		public SDKDeviceConnectionParams(String login, String password, TimeSpan? restartMinInterval = null, bool encryptCredentials = true)
+			: base(restartOnError: true, restartOnSuccess: true, restartMinInterval: restartMinInterval, longRunning: true)
+		{
+			Login = login ?? "";
+			Password = password ?? "";
+			EncryptCredentials = encryptCredentials;
 		}
 
 		#endregion

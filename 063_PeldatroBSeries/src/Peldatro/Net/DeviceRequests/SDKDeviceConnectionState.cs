@@ -40,7 +40,7 @@ namespace Peldatro.Net.DeviceRequests
 
 			lock (InternalDisposeLockObject)
 			{
-				if (IsDisposed || Status != InnerRequestStatus.ConnectionInitialized)
+				if (IsDisposed || Status != InnerRequestStatus.Running)
 					return false;
 
 				outgoingPacketQueue.Post(new SDKQueuedPacket(packet, null));
@@ -55,7 +55,7 @@ namespace Peldatro.Net.DeviceRequests
 
 			lock (InternalDisposeLockObject)
 			{
-				if (IsDisposed || Status != InnerRequestStatus.ConnectionInitialized)
+				if (IsDisposed || Status != InnerRequestStatus.Running)
 					return null;
 
 				TaskCompletionSource<Boolean> tcs = new TaskCompletionSource<Boolean>();

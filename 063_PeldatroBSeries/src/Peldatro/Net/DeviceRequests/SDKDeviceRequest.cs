@@ -106,9 +106,8 @@ namespace Peldatro.Net.DeviceRequests
 
         private void InnerRequestStatusChangedEventHandler(object sender, InnerRequestStatusChangedEventArgs e)
         {
-            if ((e.Status == InnerRequestStatus.ReceivingResponse) ||
-                (e.Status == InnerRequestStatus.Completed) ||
-                (e.Status == InnerRequestStatus.Running))
+            if ((e.Status == InnerRequestStatus.Running) ||
+                (e.Status == InnerRequestStatus.Completed))
             {
                 SDKDeviceRequestState state = GetRequestState() as SDKDeviceRequestState;
 
@@ -130,13 +129,11 @@ namespace Peldatro.Net.DeviceRequests
                         return;
                     }
 
-                    if (e.Status == InnerRequestStatus.Running)
+                    if ((e.Status == InnerRequestStatus.Completed) &&
+                        (e.CompletionStatus == RequestCompletionStatus.Error) && 
+                        (e.Error is RequestAuthErrorException))
                     {
-                        if ((e.CompletionStatus == RequestCompletionStatus.Error) && 
-                            (e.Error is RequestAuthErrorException))
-                        {
-                            state.RequestCompleted.SetException(e.Error);
-                        }
+                        state.RequestCompleted.SetException(e.Error);
                     }
                     else if (e.Status == InnerRequestStatus.Completed)
                     {
@@ -209,6 +206,68 @@ namespace Peldatro.Net.DeviceRequests
             }
         }
 
+        /// <summary>
+        /// Отправляет команду через подключение и ожидает ответ устройства.
+        /// </summary>
+        /// <param name="ct">Токен отмены операции.</param>
+        /// <returns>Пакеты ответа (пусто, если ответ не ожидается).</returns>
+        public virtual async Task<SDKPacketSequence> SendCommandAsync(CancellationToken ct = default(CancellationToken))
+        {
+            object lockObject = new object();
+            int runID = 0;
+            var result = new TaskCompletionSource<SDKPacketSequence>();
+
+            EventHandler<RequestEventArgs> handler = (sender, e) =>
+            {
+                lock (lockObject)
+                {
+                    if (e.RequestID != runID)
+                    {
+                        return;
+                    }
+                }
+
+                if (e is DataReceivedEventArgs dataArgs && dataArgs.Data is SDKPacketSequence sequence)
+                {
+                    result.TrySetResult(sequence);
+                }
+                else if (e is InnerRequestStatusChangedEventArgs statusArgs && statusArgs.Status == InnerRequestStatus.Completed)
+                {
+                    if (statusArgs.CompletionStatus == RequestCompletionStatus.Error)
+                    {
+                        result.TrySetException(statusArgs.Error);
+                    }
+                    else if (statusArgs.CompletionStatus == RequestCompletionStatus.Cancel)
+                    {
+                        result.TrySetCanceled();
+                    }
+                    else
+                    {
+                        result.TrySetResult(new SDKPacketSequence());
+                    }
+                }
+            };
+
+            InnerRequestStatusChangedOrDataReceived += handler;
+            try
+            {
+                lock (lockObject)
+                {
+                    runID = Run();
+                }
+
+                using (ct.Register(() => result.TrySetCanceled()))
+                {
+                    return await result.Task.ConfigureAwait(false);
+                }
+            }
+            finally
+            {
+                Cancel(runID);
+                InnerRequestStatusChangedOrDataReceived -= handler;
+            }
+        }
+
         public static Task<SDKPacketSequence> SendCommandAsync(
             SDKDeviceConnection connection, 
             SDKPacket command, 
@@ -259,7 +318,7 @@ namespace Peldatro.Net.DeviceRequests
 
                         InnerRequestStatusChangedEventArgs iArgs = (InnerRequestStatusChangedEventArgs)e;
 
-                        if ((iArgs.Status == InnerRequestStatus.Running) &&
+                        if ((iArgs.Status == InnerRequestStatus.Completed) &&
                             (iArgs.CompletionStatus == RequestCompletionStatus.Error))
                         {
                             if ((iArgs.Error is RequestAuthErrorException) ||
@@ -357,7 +416,7 @@ namespace Peldatro.Net.DeviceRequests
                             return;
                         }
 
-                        if (iArgs.Status == InnerRequestStatus.ReceivingResponse)
+                        if (iArgs.Status == InnerRequestStatus.Running)
                         {
                             if (!dataTransferStarted.Task.IsCompleted)
                             {
@@ -373,7 +432,7 @@ namespace Peldatro.Net.DeviceRequests
                                 }
                             }
                         }
-                        else if (iArgs.Status == InnerRequestStatus.Running)
+                        else if (iArgs.Status == InnerRequestStatus.Completed)
                         {
                             if ((iArgs.CompletionStatus == RequestCompletionStatus.Error))
                             {

@@ -40,8 +40,7 @@ namespace Peldatro.Net.DeviceRequests
 										Boolean waitForResponse = true, uint responseExpectedSize = 0, TimeSpan? totalTimeout = null)
 			: base(restartOnError: restartOnError, restartOnSuccess: restartOnSuccess,
 						restartMinInterval: restartMinInterval ?? TimeSpan.FromSeconds(2), runDelay: runDelay ?? TimeSpan.Zero,
-						longRunning: longRunning, publishExceptions: publishExceptions,
-						retryOnErrorDelayCallback: null, sharedRequestID: null)
+						longRunning: longRunning, publishExceptions: publishExceptions)
 		{
 			if (totalTimeout == null)
 				totalTimeout = TimeSpan.FromSeconds(10);

@@ -1,10 +1,12 @@
 using Peldatro.BSeries.SDK.Definitions;
 using log4net;
+using VideoSource;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 
 namespace Peldatro.Net.DeviceRequests
@@ -34,7 +36,7 @@ namespace Peldatro.Net.DeviceRequests
 			if (packet.Data.Length < structSize)
 				return false;
 
-			HH_FILE_INFO fileInfo = packet.Data.ByteArrayToStructure<HH_FILE_INFO>(ByteArrayToStructureFlags.AllowExtraBytes);
+			HH_FILE_INFO fileInfo = packet.Data.ByteArrayToStructure<HH_FILE_INFO>(ByteArrayToStructureFlags.AllowLongerArray);
 
 			if (fileInfo.szFileName.Length < 12)	//"x_xxxxxxxx_x" minimum valid file name length
 				return false;
@@ -91,6 +93,15 @@ namespace Peldatro.Net.DeviceRequests
 			{
 				fileInfoQueue.Complete();
 			}
+		}
+
+		#endregion
+
+		#region Constructors
+
+		public SDKFileSearchRequestV1(SDKDeviceConnection connection, INNER_SEARCH_REC_FILE searchParams, TimeSpan timeout)
+			: base(connection, BuildCommand(searchParams), new SDKDeviceRequestParams(totalTimeout: timeout))
+		{
 		}
 
 		#endregion

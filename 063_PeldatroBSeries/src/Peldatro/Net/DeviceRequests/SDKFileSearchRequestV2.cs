@@ -1,10 +1,12 @@
 using Peldatro.BSeries.SDK.Definitions;
 using log4net;
+using VideoSource;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 
 namespace Peldatro.Net.DeviceRequests
@@ -57,6 +59,15 @@ namespace Peldatro.Net.DeviceRequests
 			{
 				fileInfoQueue.Complete();
 			}
+		}
+
+		#endregion
+
+		#region Constructors
+
+		public SDKFileSearchRequestV2(SDKDeviceConnection connection, INNER_SEARCH_REC_FILE_EX searchParams, TimeSpan timeout)
+			: base(connection, BuildCommand(searchParams), new SDKDeviceRequestParams(totalTimeout: timeout))
+		{
 		}
 
 		#endregion

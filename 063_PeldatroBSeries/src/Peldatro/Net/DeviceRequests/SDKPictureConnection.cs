@@ -100,7 +100,7 @@ public class SDKPictureConnection : SDKDeviceConnection
         {
             if (e is InnerRequestStatusChangedEventArgs statusEvent)
             {
-                if (statusEvent.Status == InnerRequestStatus.Connected || statusEvent.Status == InnerRequestStatus.Running || statusEvent.Status == InnerRequestStatus.HasErrors)
+                if (statusEvent.Status == InnerRequestStatus.Running || statusEvent.Status == InnerRequestStatus.Completed)
                 {
                     lock (lockObject)
                     {
@@ -108,14 +108,11 @@ public class SDKPictureConnection : SDKDeviceConnection
                         {
                             return;
                         }
-                        if (statusEvent.Status == InnerRequestStatus.HasErrors)
+                        if (statusEvent.Status == InnerRequestStatus.Completed && statusEvent.CompletionStatus == RequestCompletionStatus.Error && statusEvent.Error is RequestAuthErrorException)
                         {
-                            if (statusEvent.CompletionStatus == RequestCompletionStatus.FinishedByError && statusEvent.Error is RequestAuthErrorException)
-                            {
-                                requestCompleted.SetException(statusEvent.Error);
-                            }
+                            requestCompleted.SetException(statusEvent.Error);
                         }
-                        else if (statusEvent.Status == InnerRequestStatus.Running)
+                        else if (statusEvent.Status == InnerRequestStatus.Completed)
                         {
                             isCommandSent = false;
                             responseSequence = new List<SDKPicturePacket>();

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Peldatro.BSeries.SDK.Definitions;
 using log4net;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
 
 namespace Peldatro.Net.DeviceRequests
 {

@@ -1,0 +1,9 @@
+namespace Peldatro.BSeries.API
+{
+    /// <summary>
+    /// Положение выводимого на изображение текста (Paratext, WatermarkPaste)
+    /// </summary>
+    public class DisplayText
+    {
+    }
+}
