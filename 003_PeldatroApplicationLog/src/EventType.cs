@@ -51,6 +51,20 @@ namespace Peldatro.ApplicationLog
         ZenrorelCheckConnection,
         Empty,
         ErrorLogArchivationEvent,
-        RECORD_STORAGE
+        RECORD_STORAGE,
+        /// <summary>
+        /// General notice or error of a device or of the program; the event logger keeps these
+        /// only when they name a camera.
+        /// </summary>
+        Information,
+        Error,
+        /// <summary>
+        /// The joystick was lost (082 JoystickAbortedLogEvent).
+        /// </summary>
+        Joystick,
+        /// <summary>
+        /// A device's relay (output contact) was switched on or off, or failed to switch (072 CamConnection).
+        /// </summary>
+        Relay
     }
 }

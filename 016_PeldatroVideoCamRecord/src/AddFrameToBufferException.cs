@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.Serialization;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
 using Peldatro.DifferentPublishExceptions;
 
 namespace Peldatro.VideoCamRecord

@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmAudioDetectionDisablePermanent : Event {
         public AlarmAudioDetectionDisablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmAudioDetectionDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmAudioDetectionDisablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmAudioDetectionDisablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmAudioDetectionDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmAudioDetectionDisablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmAudioDetectionEnablePermanent : Event {
         public AlarmAudioDetectionEnablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmAudioDetectionEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmAudioDetectionEnablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmAudioDetectionEnablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmAudioDetectionEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmAudioDetectionEnablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

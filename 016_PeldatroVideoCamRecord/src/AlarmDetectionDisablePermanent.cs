@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmDetectionDisablePermanent : Event {
         public AlarmDetectionDisablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmDetectionDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionDisablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmDetectionDisablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmDetectionDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionDisablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

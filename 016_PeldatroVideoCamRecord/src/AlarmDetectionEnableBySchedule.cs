@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmDetectionEnableBySchedule : Event {
         public AlarmDetectionEnableBySchedule(IAMCamera camera)
-            : base(LogEventMessages.AlarmDetectionEnableBySchedule_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionEnableBySchedule_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmDetectionEnableBySchedule(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmDetectionEnableBySchedule_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionEnableBySchedule_Message, EventType.Information, "") {
             Param = param;
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmDetectionEnablePermanent : Event {
         public AlarmDetectionEnablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmDetectionEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionEnablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmDetectionEnablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmDetectionEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmDetectionEnablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmSensorDisablePermanent : Event {
         public AlarmSensorDisablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmSensorDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmSensorDisablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmSensorDisablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmSensorDisablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmSensorDisablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class AlarmSensorEnablePermanent : Event {
         public AlarmSensorEnablePermanent(IAMCamera camera)
-            : base(LogEventMessages.AlarmSensorEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmSensorEnablePermanent_Message, EventType.Information, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public AlarmSensorEnablePermanent(CamInfoForEvent param)
-            : base(LogEventMessages.AlarmSensorEnablePermanent_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.AlarmSensorEnablePermanent_Message, EventType.Information, "") {
             Param = param;
         }
     }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
 using Peldatro.VideoCamRecord.FrameBuffer;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

@@ -7,7 +7,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class DirAvailable : Event {
         public DirAvailable(CamInfoForEvent info, string directoryName)
-            : base(string.Format(LogEventMessages.DirAvailable_Message, directoryName), EventType.ERROR, "") {
+            : base(string.Format(LogEventMessages.DirAvailable_Message, directoryName), EventType.Error, "") {
                 Param=info;
         }
     }

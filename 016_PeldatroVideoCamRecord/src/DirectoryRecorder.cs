@@ -12,6 +12,8 @@ using log4net;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
 using Peldatro.VideoCamRecord.FrameBuffer;
 using Peldatro.VideoCamRecord.TaskIO;
 
@@ -1722,9 +1724,9 @@ namespace Peldatro.VideoCamRecord
          lock (operationLock)
          {
             log.DebugFormat(LogMessages.DR_StopRecord, sourceId, State, lastWrittenVideoFrameTime, (DateTime.Now - start).ToString("c"));
-            // The flag is set even when not recording. A second call with IgnorePostbuffer while
+            // The flag is set even when not recording. A second call with SuddenStop while
             // already stopping cuts the post-buffer short.
-            if (param == StopRecordType.IgnorePostbuffer)
+            if (param == StopRecordType.SuddenStop)
                isNeedForciblyStop = true;
             if (State != RecorderState.Recording)
                return;

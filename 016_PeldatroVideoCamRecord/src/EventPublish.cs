@@ -41,7 +41,7 @@ namespace Peldatro.VideoCamRecord
         #region Private metods
         private void PublishStopRecordEvents(RecordType recordType, ConString conString, string channelName, byte[] macAddress)
         {
-            CamInfoForEvent cameraInfo = new CamInfoForEvent(conString.ip, macAddress, channelName);
+            CamInfoForEvent cameraInfo = new CamInfoForEvent(conString.ip, macAddress, channelName, conString.channel);
             Event retEvent;
             switch (recordType)
             {
@@ -84,7 +84,7 @@ namespace Peldatro.VideoCamRecord
 
         private void PublishStartRecordEvents(RecordType recordType, ConString conString, string channelName, byte[] macAddress)
         {
-            CamInfoForEvent cameraInfo = new CamInfoForEvent(conString.ip, macAddress, channelName);
+            CamInfoForEvent cameraInfo = new CamInfoForEvent(conString.ip, macAddress, channelName, conString.channel);
             Event retEvent;
             switch (recordType)
             {
@@ -128,8 +128,8 @@ namespace Peldatro.VideoCamRecord
             // These handlers may run on a recorder thread, so the application culture is set
             // first; otherwise localized event text would follow that thread's default culture.
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            // Only Started and Stopped publish events; any other state is ignored.
-            if (args.State == RecorderState.Started)
+            // Only Recording and Stopped publish events; any other state is ignored.
+            if (args.State == RecorderState.Recording)
             {
                 PublishStartRecordEvents(recordType, device.conString, device.ChannelName, device.MacAddress);
             }
@@ -145,7 +145,7 @@ namespace Peldatro.VideoCamRecord
         /// </summary>
         public void RecorderIOError(IRecorder sender, RecorderIOErrorArgs args)
         {
-            CamInfoForEvent cameraInfo = new CamInfoForEvent(device.conString.ip, device.MacAddress, device.ChannelName);
+            CamInfoForEvent cameraInfo = new CamInfoForEvent(device.conString.ip, device.MacAddress, device.ChannelName, device.conString.channel);
             Event retEvent;
             switch (args.TypeIOError)
             {

@@ -11,7 +11,7 @@ namespace Peldatro.VideoCamRecord {
         /// Only a live camera is accepted here.
         /// </summary>
         public FileWriteBeginLogEvent(IAMCamera camera, string fileName, bool motionDetect)
-            : base(string.Format(LogEventMessages.FileWriteBeginLogEvent_Message, fileName, (motionDetect ? LogEventMessages.MOTION_DETECT : LogEventMessages.SCHEDULER_DETECT)), EventType.SUCCESS, "") {
+            : base(string.Format(LogEventMessages.FileWriteBeginLogEvent_Message, fileName, (motionDetect ? LogEventMessages.MOTION_DETECT : LogEventMessages.SCHEDULER_DETECT)), EventType.Information, "") {
             Param = camera;
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class FileWriteEndLogEvent : Event {
         public FileWriteEndLogEvent(IAMCamera camera, string fileName)
-            : base(string.Format(LogEventMessages.FileWriteEndLogEvent_Message, fileName), EventType.SUCCESS, "") {
+            : base(string.Format(LogEventMessages.FileWriteEndLogEvent_Message, fileName), EventType.Information, "") {
             Param = camera;
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class HDDSpaceLimitExceededLogEvent : Event {
         public HDDSpaceLimitExceededLogEvent(CamInfoForEvent info, string directoryName)
-            : base(string.Format(LogEventMessages.HDDSpaceLimitExceededLogEvent_Message, directoryName), EventType.SUCCESS, "") {
+            : base(string.Format(LogEventMessages.HDDSpaceLimitExceededLogEvent_Message, directoryName), EventType.Information, "") {
             Param = info;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using Peldatro.CameraStream;
 
 namespace Peldatro.VideoCamRecord
 {

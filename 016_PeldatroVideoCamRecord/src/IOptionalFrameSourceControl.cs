@@ -1,4 +1,5 @@
 using Peldatro.CameraStream;
+using VideoSource;
 
 namespace Peldatro.VideoCamRecord
 {

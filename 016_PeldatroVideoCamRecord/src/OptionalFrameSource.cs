@@ -1,5 +1,6 @@
 using System;
 using Peldatro.CameraStream;
+using VideoSource;
 using Peldatro.Camera;
 
 namespace Peldatro.VideoCamRecord

@@ -8,14 +8,14 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class PermanentRecordSropped : Event {
         public PermanentRecordSropped(IAMCamera camera)
-            : base(LogEventMessages.PermanentRecordSropped_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.PermanentRecordSropped_Message, EventType.Information, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public PermanentRecordSropped(CamInfoForEvent param)
-            : base(LogEventMessages.PermanentRecordSropped_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.PermanentRecordSropped_Message, EventType.Information, "") {
             Param = param;
         }
     }

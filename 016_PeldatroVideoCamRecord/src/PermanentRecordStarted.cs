@@ -4,11 +4,11 @@ using Peldatro.Camera;
 namespace Peldatro.VideoCamRecord {
     /// <summary>
     /// Logs the start of permanent recording, meaning recording with no alarm trigger. The entry is
-    /// typed SUCCESS.
+    /// typed Information.
     /// </summary>
     public class PermanentRecordStarted : Event {
         public PermanentRecordStarted(IAMCamera camera)
-            : base(LogEventMessages.PermanentRecordStarted_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.PermanentRecordStarted_Message, EventType.Information, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public PermanentRecordStarted(CamInfoForEvent param)
-            : base(LogEventMessages.PermanentRecordStarted_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.PermanentRecordStarted_Message, EventType.Information, "") {
             Param = param;
         }
     }

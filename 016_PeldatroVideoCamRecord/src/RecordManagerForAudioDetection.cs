@@ -18,7 +18,7 @@ namespace Peldatro.VideoCamRecord
         {
             // The enable event is published before the base start, so it goes out even if the base
             // throws because the manager is already running.
-            eventpublisher.OnEvent(new AlarmAudioDetectionEnablePermanent(new Camera.CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmAudioDetectionEnablePermanent(new Camera.CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StartWork();
         }
 
@@ -26,7 +26,7 @@ namespace Peldatro.VideoCamRecord
         {
             // Published on every call, including when the base stop returns early because the
             // manager was not running.
-            eventpublisher.OnEvent(new AlarmAudioDetectionDisablePermanent(new Camera.CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmAudioDetectionDisablePermanent(new Camera.CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StopWork();
         }
 

@@ -166,7 +166,7 @@ namespace Peldatro.VideoCamRecord
         private void CameraAlarmHandler(Object sender, AlarmStatusChangedArgs args)
         {
             // Runs on the camera's event thread and only enqueues, so it returns at once.
-            if (log.IsDebugEnabled) log.DebugFormat(LogMessages.RMan_AlarmEventReceived, GetType().Name, args.AlarmSource, Camera.conString.ip, Camera.conString.port, args.IsAlarmOn);
+            if (log.IsDebugEnabled) log.DebugFormat(LogMessages.RMan_AlarmEventReceived, GetType().Name, args.AlarmType, Camera.conString.ip, Camera.conString.port, args.IsAlarmOn);
             lock (eventQueueSyncObject)
             {
                 eventQueue.Enqueue(args);

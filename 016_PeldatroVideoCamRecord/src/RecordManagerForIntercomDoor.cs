@@ -2,6 +2,7 @@ using Peldatro.Camera;
 using log4net;
 using System;
 using System.Threading;
+using Peldatro.CameraStream;
 
 namespace Peldatro.VideoCamRecord
 {

@@ -20,7 +20,7 @@ namespace Peldatro.VideoCamRecord
         {
             // Published before the base start, so it goes out even if the base throws because the
             // manager is already running.
-            eventpublisher.OnEvent(new AlarmDetectionEnablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmDetectionEnablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StartWork();
         }
 
@@ -28,7 +28,7 @@ namespace Peldatro.VideoCamRecord
         {
             // Published on every call, including when the base stop returns early because the
             // manager was not running.
-            eventpublisher.OnEvent(new AlarmDetectionDisablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmDetectionDisablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StopWork();
         }
 

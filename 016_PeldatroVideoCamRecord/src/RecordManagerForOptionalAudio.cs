@@ -1,5 +1,6 @@
 using Peldatro.Camera;
 using System;
+using Peldatro.CameraStream;
 
 namespace Peldatro.VideoCamRecord
 {

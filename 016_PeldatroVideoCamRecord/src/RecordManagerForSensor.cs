@@ -21,7 +21,7 @@ namespace Peldatro.VideoCamRecord
         {
             // Published before the base start, so it goes out even if the base throws because the
             // manager is already running.
-            eventpublisher.OnEvent(new AlarmSensorEnablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmSensorEnablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StartWork();
         }
 
@@ -29,7 +29,7 @@ namespace Peldatro.VideoCamRecord
         public override void StopWork()
         {
             // Publishes the schedule-disable event, not the permanent one that StartWork mirrors.
-            eventpublisher.OnEvent(new AlarmSensorDisableBySchedule(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName)));
+            eventpublisher.OnEvent(new AlarmSensorDisableBySchedule(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StopWork();
         }
 

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class RecordStartedByAudioDetector : Event {
         public RecordStartedByAudioDetector(IAMCamera camera)
-            : base(LogEventMessages.RecordStartedByAudioDetection_Message, EventType.AUDIO_EVENT_RECEIVED, "") {
+            : base(LogEventMessages.RecordStartedByAudioDetection_Message, EventType.CamAudioMotionAlarm, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public RecordStartedByAudioDetector(CamInfoForEvent param)
-            : base(LogEventMessages.RecordStartedByAudioDetection_Message, EventType.AUDIO_EVENT_RECEIVED, "") {
+            : base(LogEventMessages.RecordStartedByAudioDetection_Message, EventType.CamAudioMotionAlarm, "") {
             Param = param;
         }
     }

@@ -3,12 +3,12 @@ using Peldatro.Camera;
 
 namespace Peldatro.VideoCamRecord {
     /// <summary>
-    /// Logs that recording was started by schedule. It is typed SUCCESS, unlike the alarm-triggered
+    /// Logs that recording was started by schedule. It is typed Information, unlike the alarm-triggered
     /// start entries.
     /// </summary>
     public class RecordStartedBySchedule : Event {
         public RecordStartedBySchedule(IAMCamera camera)
-            : base(LogEventMessages.RecordStartedBySchedule_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.RecordStartedBySchedule_Message, EventType.Information, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public RecordStartedBySchedule(CamInfoForEvent param)
-            : base(LogEventMessages.RecordStartedBySchedule_Message, EventType.SUCCESS, "") {
+            : base(LogEventMessages.RecordStartedBySchedule_Message, EventType.Information, "") {
             Param = param;
         }
     }

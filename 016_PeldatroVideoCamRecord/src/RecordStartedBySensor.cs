@@ -4,11 +4,11 @@ using Peldatro.Camera;
 namespace Peldatro.VideoCamRecord {
     /// <summary>
     /// Logs that recording was started by the sensor input. The entry is typed
-    /// ALARM_INPUT_RECEIVED, shared with the stop entry.
+    /// CamSensorAlarm, shared with the stop entry.
     /// </summary>
     public class RecordStartedBySensor : Event {
         public RecordStartedBySensor(IAMCamera camera)
-            : base(LogEventMessages.RecordStartedBySensor_Message, EventType.ALARM_INPUT_RECEIVED, "") {
+            : base(LogEventMessages.RecordStartedBySensor_Message, EventType.CamSensorAlarm, "") {
             Param = camera;
         }
 
@@ -16,7 +16,7 @@ namespace Peldatro.VideoCamRecord {
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public RecordStartedBySensor(CamInfoForEvent param)
-            : base(LogEventMessages.RecordStartedBySensor_Message, EventType.ALARM_INPUT_RECEIVED, "") {
+            : base(LogEventMessages.RecordStartedBySensor_Message, EventType.CamSensorAlarm, "") {
             Param = param;
         }
     }

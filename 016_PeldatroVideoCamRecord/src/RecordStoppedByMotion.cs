@@ -4,18 +4,18 @@ using Peldatro.Camera;
 namespace Peldatro.VideoCamRecord {
     /// <summary>
     /// Logs that recording was stopped by motion detection. Start and stop both carry the
-    /// MOTION_DETECTED type.
+    /// CamMotionAlarm type.
     /// </summary>
     public class RecordStoppedByMotion : Event {
         public RecordStoppedByMotion(IAMCamera camera)
-            : base(LogEventMessages.RecordStoppedByMotion_Message, EventType.MOTION_DETECTED, "") {
+            : base(LogEventMessages.RecordStoppedByMotion_Message, EventType.CamMotionAlarm, "") {
             Param = camera;
         }
         /// <summary>
         /// Takes camera details already gathered into a CamInfoForEvent instead of a live camera.
         /// </summary>
         public RecordStoppedByMotion(CamInfoForEvent param)
-            : base(LogEventMessages.RecordStoppedByMotion_Message, EventType.MOTION_DETECTED, "") {
+            : base(LogEventMessages.RecordStoppedByMotion_Message, EventType.CamMotionAlarm, "") {
             Param = param;
         }
     }

@@ -8,7 +8,7 @@ namespace Peldatro.VideoCamRecord {
     /// </summary>
     public class WriteRestoredLogEvent : Event {
         public WriteRestoredLogEvent(CamInfoForEvent info, string directoryName)
-            : base(string.Format(LogEventMessages.WriteRestoredLogEvent_Message, directoryName), EventType.SUCCESS, "") {
+            : base(string.Format(LogEventMessages.WriteRestoredLogEvent_Message, directoryName), EventType.Information, "") {
             Param = info;
         }
     }

@@ -76,7 +76,7 @@ namespace ElbeTo
           {
             operationState(Messages.Msg_DeviceConnection);
           }
-          device.ConnectWithAdditionalFunction(ConnectAdditionalFunction.Default, new TimeSpan(0, 1, 0));
+          device.ConnectWithAdditionalFunction(ConnectAdditionalFunction.None, new TimeSpan(0, 1, 0));
           // Throws OperationCanceledException if the token is cancelled; this is caught below as a
           // failure.
           deviceConnectEvent.Wait(operationWaitCancelToken);

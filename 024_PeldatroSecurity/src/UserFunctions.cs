@@ -4,19 +4,21 @@ namespace Peldatro.Security
     {
         IsEnableMinMainForm,
         IsEnableExitMainForm,
-        IsEnableEventForm,
-        IsEnableLogForm,
-        IsEnableOption,
+        ViewEvents,
+        ViewLog,
+        ProgramSettings,
         IsEnableOptionCamList,
-        IsEnableOptionCam,
-        IsEnableOptionMonitor,
+        EditCamSettings,
+        AdvMonitormanagment,
         IsEnableMinPlayer,
-        IsEnablePlayerOption,
+        ConfigurePlay,
         IsEnablePTZControl,
         IsEnablePTZSetup,
         IsEnableOSDMenu,
-        IsEnableDisconnection,
-        IsEnableOpenDoorIntercom,
-        IsEnableTalkIntercom
+        DisconnectCameras,
+        CanOpenIntercomDoor,
+        CanUseIntercomMicrophone,
+        AccessToOtherProducts,
+        f_ServiceXmlRules
     }
 }

@@ -202,10 +202,9 @@ namespace EventLogger
           // Non-short-circuit OR; every comparison is evaluated, with the same result as ||.
           if (ev.Type == EventType.Information | 
               ev.Type == EventType.Error   |
-              ev.Type == EventType.DeviceDiscover   |
-              ev.Type == EventType.DeviceOnline  |
-              ev.Type == EventType.DeviceOffline |
-              ev.Type == EventType.DeviceNewFW)
+              ev.Type == EventType.DeviceAddRemove   |
+              ev.Type == EventType.CamConnection  |
+              ev.Type == EventType.CamFirmwareUpdateFinish)
           {
             // Events of these types are stored only when tied to a camera address or name.
             if (eCamName == "" && eIp == "") //ошибки не привязанные к камере

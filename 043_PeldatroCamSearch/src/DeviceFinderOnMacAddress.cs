@@ -6,7 +6,7 @@ using VideoSource;
 
 namespace Peldatro.CamSearch
 {
-    public class DeviceFinderOnMacAddress
+    public class DeviceFinderOnMacAddress : IAMDeviceFinder
     {
         public bool IsProcessing { get; protected set; }
 

@@ -96,9 +96,8 @@ namespace Peldatro.CamSearch
             List<IPAddress> ips, 
             string login,
             string password)
-            : base(deviceFindCallback : deviceFindCallback,
-                    deviceSearchCompleteCallback : deviceSearchCompleteCallback,
-                    deviceLostCallback : null, watchDog : true)
+            : base(deviceFoundCallback : deviceFindCallback,
+                    deviceSearchCompleteCallback : deviceSearchCompleteCallback)
         {
             this.devicesIPs = ips;
             this.deviceLogin = login;

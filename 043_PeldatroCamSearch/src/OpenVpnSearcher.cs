@@ -16,7 +16,6 @@ using log4net;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
-using ExceptionMng;
 
 namespace Peldatro.CamSearch
 {

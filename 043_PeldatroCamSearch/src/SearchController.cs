@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using ExceptionMng;
 using VideoSource;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.NVR;

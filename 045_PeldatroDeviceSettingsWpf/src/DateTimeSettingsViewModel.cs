@@ -22,8 +22,8 @@ namespace Peldatro.DeviceSettings.Wpf
 			CurrentDeviceDateTime = new DateTimeOption();
 			CurrentDeviceDateTime.RepresentationNotify = true;
 			initialDeviceDateTime = model.DeviceDateTime.Value;
-			// The computer clock is shown only while sync mode is SyncWithComputer.
-			CurrentComputerDateTime = new DateTimeOption(() => this.SyncMode.Value == DeviceDateTimeSyncMode.SyncWithComputer);
+			// The computer clock is shown only while sync mode is PC_SYNC.
+			CurrentComputerDateTime = new DateTimeOption(() => this.SyncMode.Value == DeviceDateTimeSyncMode.PC_SYNC);
 			CurrentComputerDateTime.RepresentationNotify = true;
 			model.SyncMode.PropertyChanged += SyncMode_PropertyChanged;
 
@@ -79,7 +79,7 @@ namespace Peldatro.DeviceSettings.Wpf
 
 			// In computer-sync mode the device time is set to local now when the dialog closes,
 			// and its fill timestamp is reset to match.
-			if (this.SyncMode.Value == DeviceDateTimeSyncMode.SyncWithComputer)
+			if (this.SyncMode.Value == DeviceDateTimeSyncMode.PC_SYNC)
 			{
 				DeviceDateTime.Value = DateTime.Now;
 				model.DeviceDateTimeFilledAt = DateTime.UtcNow;

@@ -211,16 +211,16 @@ namespace Peldatro.DeviceSettings.Wpf
 					ProfilesVM.ToDefault();
 					break;
 				case "AudioTab":
-					settings.ResetToDefault(SettingsCategory.Audio);
+					settings.ResetToDefault(SettingsCategory.AudioOptions);
 					break;
 				case "ImageTab":
-					settings.ResetToDefault(SettingsCategory.Image);
+					settings.ResetToDefault(SettingsCategory.ImageOptions);
 					break;
 				case "AdvancedTab":
-					settings.ResetToDefault(SettingsCategory.Video);
+					settings.ResetToDefault(SettingsCategory.VideoOptions);
 					break;
 				case "DateTimeTab":
-					settings.ResetToDefault(SettingsCategory.DateTime);
+					settings.ResetToDefault(SettingsCategory.DateTimeOptions);
 					break;
 				case "WasherTab":
 					WasherVM.ResetToDefault();

@@ -67,23 +67,23 @@ namespace Peldatro.DeviceSettings.Wpf
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			WpfCommon.WindowExtensions.HideMinimizeAndMaximizeButtons(this);
+			VisualComponents.WPF.WindowExtensions.HideMinimizeAndMaximizeButtons(this);
 
 			switch (initiallySelectedSettingsCategory)
 			{
-				case SettingsCategory.Image:
+				case SettingsCategory.ImageOptions:
 					if (ImageTab.Visibility == Visibility.Visible)
 						tabControl.SelectedItem = ImageTab;
 					break;
-				case SettingsCategory.Video:
+				case SettingsCategory.VideoOptions:
 					if (ProfilesTab.Visibility == Visibility.Visible)
 						tabControl.SelectedItem = ProfilesTab;
 					break;
-				case SettingsCategory.Audio:
+				case SettingsCategory.AudioOptions:
 					if (AudioTab.Visibility == Visibility.Visible)
 						tabControl.SelectedItem = AudioTab;
 					break;
-				case SettingsCategory.DateTime:
+				case SettingsCategory.DateTimeOptions:
 					if (DateTimeTab.Visibility == Visibility.Visible)
 						tabControl.SelectedItem = DateTimeTab;
 					break;

@@ -389,7 +389,8 @@ namespace Peldatro.WebSourceView
                 {
                     request.ContentType = "multipart/form-data; boundary=" + boundary;
                     request.ContentLength = head.Length + stream.Length + tail.Length;
-                    request.AllowWriteStreamBuffering = false;
+                    // buffered, so that the body goes again when the device answers the first try with a challenge
+                    request.AllowWriteStreamBuffering = true;
                     request.ServicePoint.Expect100Continue = false;
                     using (Stream output = request.GetRequestStream())
                     {

@@ -6,7 +6,6 @@ using System.Threading;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.IO;
 using System.Data;
-using Peldatro.ExceptionHandling;
 using Peldatro.RecordFileStreamBase;
 using Peldatro.ApplicationEnviroment;
 
@@ -370,7 +369,7 @@ namespace Peldatro.IPVisorMultiplayer
                         request.Camera.GetFrameStreamsInProgress += progressHandler;
 
                         bool isSnapshot = (request.RecordsType == StorageType.StorageOnDeviceSnapShot);
-                        framestreams = request.Camera.GetFrameStreams(request.Interval, ref descriptionTable, isSnapshot);
+                        framestreams = request.Camera.GetFrameStreams(request.Interval, out descriptionTable, isSnapshot);
                         if (framestreams == null || framestreams.Count == 0  || descriptionTable == null)
                         {
                             // When nothing is found, a zero-count progress with no file is raised

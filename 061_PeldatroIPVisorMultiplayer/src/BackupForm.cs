@@ -229,7 +229,7 @@ namespace Peldatro.IPVisorMultiplayer
                 }
                 else
                 {
-                    var type = rbSnapshot.Checked ? StorageType.Snapshot : StorageType.Video;
+                    var type = rbSnapshot.Checked ? StorageType.StorageOnDeviceSnapShot : StorageType.SDCard;
                     List<SearchRecordRequest> requests = new List<SearchRecordRequest>();
 
                     SearchRecordRequest request = new SearchRecordRequest(curCamera, backupTimeSpan, type);

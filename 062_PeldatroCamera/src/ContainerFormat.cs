@@ -7,6 +7,7 @@ namespace Peldatro.Camera
     {
         Avi,
         Dravinia,
-        MP6
+        MP6,
+        MP4
     }
 }

@@ -59,7 +59,7 @@ namespace Peldatro.HotKeysManagement
 
                 // Columns are addressed by position, so "select *" relies on the column order of
                 // tableStructure.
-                table = dbMan.QuerryExecuteSellect("select * from SHORTCUTS").Tables[0];
+                table = ((DataSet)dbMan.QuerryExecuteSellect("select * from SHORTCUTS", null)).Tables[0];
 
                 if (table != null && 
                     table.Rows != null &&

@@ -20,6 +20,10 @@ namespace Peldatro.HotKeysManagement
         [DllImport("user32.dll")]
         static extern int ToAscii(uint uVirtualKey, uint uScanCode, byte[] lpKeyState, out char ipChar, uint wFlags);
 
+        // Цифры, буквы, цифровой и OEM-блок: код клавиши и её символ на той же позиции.
+        const string usVirtualKeys = " 0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ\x60\x61\x62\x63\x64\x65\x66\x67\x68\x69\x6A\x6B\x6C\x6D\x6E\x6F\xBA\xBB\xBC\xBD\xBE\xBF\xC0\xDB\xDC\xDD\xDE\xE2";
+        const string usKeyChars = " 0123456789abcdefghijklmnopqrstuvwxyz0123456789*+,-./;=,-./`[\\]'\\";
+
         /// <summary>
         /// Converts a virtual key with an empty keyboard state, so the result ignores Shift and
         /// Caps Lock; Cyrillic letters from a Russian layout are folded to the punctuation on the
@@ -29,6 +33,13 @@ namespace Peldatro.HotKeysManagement
         {
             // Stays a space if ToAscii writes no character for the key.
             char ch = ' ';
+
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                // Без user32 (Mono): символ клавиши английской раскладки без Shift, как его дал бы ToAscii.
+                int index = usVirtualKeys.IndexOf((char)virtualKey);
+                return index >= 0 ? usKeyChars[index] : ch;
+            }
 
             uint scanCode = MapVirtualKey(virtualKey, MapType.MAPVK_VK_TO_CHAR);
             // All 256 entries are zero, meaning no key counts as held down during the translation.

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WpfCommon;
+using VisualComponents.WPF;
 
 namespace Peldatro.HotKeysManagement
 {

@@ -8,14 +8,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Peldatro.Camera;
-using Peldatro.XMLParsing;
 using Peldatro.NetworkDeviceInfo;
 using VideoSource;
-using Peldatro.Members;
 
 using ToolsClass = VideoSource.ToolsClass;
 
-using DisplayClass = Peldatro.NetworkDeviceInfo.DisplayClass;
 using System.Threading;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 

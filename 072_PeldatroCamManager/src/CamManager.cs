@@ -51,7 +51,7 @@ namespace Peldatro.CamManager
                     res = new BDSeries.Camera(camModel);
                     res.conString = conString;
                     if (UseEptzJointElementCacheForBD && res.isEPTZSupported &&
-                        CamConnectionPool.instance.GetJointElementForBD(conString, out JointUseElement jointUseElement))
+                        CamConnectionPool.instance.GetJointElementForBD(conString, out BDSeries.JointUseElement jointUseElement))
                     {
                         ((BDSeries.Camera)res).SetJointUseElement(jointUseElement);
                     }
@@ -169,7 +169,7 @@ namespace Peldatro.CamManager
         }
 
         #region Plugins
-        private class AssemblySelector : global::TypeLoader.IAssemblySelector
+        private class AssemblySelector : Peldatro.TypeLoader.IAssemblySelector
         {
             public bool IsAssemblySuitable(string assemblyName)
             {
@@ -181,7 +181,7 @@ namespace Peldatro.CamManager
 
         private static List<Type> GetInterfaceImplementsTypes(string interfaceName, CultureInfo culture = null)
         {
-            return global::TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
+            return Peldatro.TypeLoader.GetInterfaceImplementsTypes(interfaceName, culture ?? ApplicationEnviroment.ApplicationEnviroment.AppCulture, new AssemblySelector(), log);
         }
 
         #endregion Plugins

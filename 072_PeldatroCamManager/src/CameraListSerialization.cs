@@ -96,9 +96,9 @@ namespace Peldatro.CamManager
 
                     DataSet ds = null;
                     if (databaseType == DatabaseTypes.Firebird)
-                        ds = (DataSet)dbManager.QuerryExecuteSellect("select * from " + tableName + " " + where);
+                        ds = (DataSet)dbManager.QuerryExecuteSellect("select * from " + tableName + " " + where, null);
                     else if (databaseType == DatabaseTypes.MSSQL)
-                        ds = dbManager.MSSQL_QuerryExecuteSellect("select * from " + tableName + " " + where);
+                        ds = dbManager.MSSQL_QuerryExecuteSellect("select * from " + tableName + " " + where, null);
 
                     if (ds != null && ds.Tables.Count > 0) return ds.Tables[0];
                 }

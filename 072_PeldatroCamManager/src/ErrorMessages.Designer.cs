@@ -180,6 +180,15 @@ namespace Peldatro.CamManager {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на Не удалось загрузить модель и версию прошивки устройства {0}.
+        /// </summary>
+        internal static string ModelAndFirmwareLoadException {
+            get {
+                return ResourceManager.GetString("ModelAndFirmwareLoadException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на Ошибка загрузки настроек для {0} {1}, поддерживаемых данным источником видеопотока: {2}: {3}.
         /// </summary>
         internal static string ObjectSettingsLoadException {

@@ -248,7 +248,7 @@ public class CamConnection
                     {
                         SubscribeToAlarms(device);
                     }
-                    if (device.VideoStreamState == StreamState.Opened || device.VideoStreamState == StreamState.Playing)
+                    if (device.VideoStreamState == StreamState.Starting || device.VideoStreamState == StreamState.Started)
                     {
                         AppEvents.OnAppEvent(new Event(string.Format(EventMessage.CamLogin, device.conString.login), EventType.Information, EventName.CamLogin)
                         {
@@ -365,68 +365,68 @@ public class CamConnection
             bool isOn = args.IsAlarmOn;
             switch (args.AlarmType)
             {
-                case AlarmType.MotionDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.MotionDetectOn, EventMessage.MotionDetectOff, EventType.MotionDetector, EventName.CamMotionDetectOn, EventName.CamMotionDetectOff);
+                case AlarmType.Motion:
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.MotionDetectOn, EventMessage.MotionDetectOff, EventType.CamMotionAlarm, EventName.CamMotionDetectOn, EventName.CamMotionDetectOff);
                     break;
-                case AlarmType.Sensor:
+                case AlarmType.Input:
                     if (device.IsIntercom)
                     {
                         appEvent = CreateOnOffEvent(isOn, EventMessage.CallButtonOn, EventMessage.CallButtonOff, EventType.CallButton, EventName.CamCallButtonAlarmOn, EventName.CamCallButtonAlarmOff);
                     }
                     else
                     {
-                        appEvent = CreateOnOffEvent(isOn, EventMessage.SensorAlarmOn, EventMessage.SensorAlarmOff, EventType.Sensor, EventName.CamSensorAlarmOn, EventName.CamSensorAlarmOff);
+                        appEvent = CreateOnOffEvent(isOn, EventMessage.SensorAlarmOn, EventMessage.SensorAlarmOff, EventType.CamSensorAlarm, EventName.CamSensorAlarmOn, EventName.CamSensorAlarmOff);
                     }
                     break;
                 case AlarmType.AdvancedMotionDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.AdvancedMotionDetectOn, EventMessage.AdvancedMotionDetectOff, EventType.AdvancedMotionDetector, EventName.CamAdvancedMotionDetectOn, EventName.CamAdvancedMotionDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.AdvancedMotionDetectOn, EventMessage.AdvancedMotionDetectOff, EventType.CamAdvancedMotionAlarm, EventName.CamAdvancedMotionDetectOn, EventName.CamAdvancedMotionDetectOff);
                     break;
                 case AlarmType.RegionEntranceDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.RegionEntranceDetectOn, EventMessage.RegionEntranceDetectOff, EventType.RegionEntranceDetector, EventName.CamRegionEntranceDetectOn, EventName.CamRegionEntranceDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.RegionEntranceDetectOn, EventMessage.RegionEntranceDetectOff, EventType.CamRegionEntranceAlarm, EventName.CamRegionEntranceDetectOn, EventName.CamRegionEntranceDetectOff);
                     break;
                 case AlarmType.RegionExitDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.RegionExitDetectOn, EventMessage.RegionExitDetectOff, EventType.RegionExitDetector, EventName.CamRegionExitDetectOn, EventName.CamRegionExitDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.RegionExitDetectOn, EventMessage.RegionExitDetectOff, EventType.CamRegionExitAlarm, EventName.CamRegionExitDetectOn, EventName.CamRegionExitDetectOff);
                     break;
                 case AlarmType.TamperDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.TamperDetectOn, EventMessage.TamperDetectOff, EventType.TamperDetector, EventName.CamTamperDetectOn, EventName.CamTamperDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.TamperDetectOn, EventMessage.TamperDetectOff, EventType.CamTamperAlarm, EventName.CamTamperDetectOn, EventName.CamTamperDetectOff);
                     break;
                 case AlarmType.LineCrossingDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.LineCrossingDetectOn, EventMessage.LineCrossingDetectOff, EventType.LineCrossingDetector, EventName.CamLineCrossingDetectOn, EventName.CamLineCrossingDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.LineCrossingDetectOn, EventMessage.LineCrossingDetectOff, EventType.CamLineCrossingAlarm, EventName.CamLineCrossingDetectOn, EventName.CamLineCrossingDetectOff);
                     break;
                 case AlarmType.LoiteringDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.LoiteringDetectOn, EventMessage.LoiteringDetectOff, EventType.LoiteringDetector, EventName.CamLoiteringDetectOn, EventName.CamLoiteringDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.LoiteringDetectOn, EventMessage.LoiteringDetectOff, EventType.CamLoiteringAlarm, EventName.CamLoiteringDetectOn, EventName.CamLoiteringDetectOff);
                     break;
                 case AlarmType.HumanDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.HumanDetectOn, EventMessage.HumanDetectOff, EventType.HumanDetector, EventName.CamHumanDetectOn, EventName.CamHumanDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.HumanDetectOn, EventMessage.HumanDetectOff, EventType.CamHumanAlarm, EventName.CamHumanDetectOn, EventName.CamHumanDetectOff);
                     break;
                 case AlarmType.PeopleCountingInDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingInDetectOn, EventMessage.PeopleCountingInDetectOff, EventType.PeopleCountingInDetector, EventName.CamPeopleCountingInDetectOn, EventName.CamPeopleCountingInDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingInDetectOn, EventMessage.PeopleCountingInDetectOff, EventType.CamPeopleCountingInAlarm, EventName.CamPeopleCountingInDetectOn, EventName.CamPeopleCountingInDetectOff);
                     break;
                 case AlarmType.PeopleCountingOutDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingOutDetectOn, EventMessage.PeopleCountingOutDetectOff, EventType.PeopleCountingOutDetector, EventName.CamPeopleCountingOutDetectOn, EventName.CamPeopleCountingOutDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingOutDetectOn, EventMessage.PeopleCountingOutDetectOff, EventType.CamPeopleCountingOutAlarm, EventName.CamPeopleCountingOutDetectOn, EventName.CamPeopleCountingOutDetectOff);
                     break;
                 case AlarmType.PeopleCountingSumDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingSumDetectOn, EventMessage.PeopleCountingSumDetectOff, EventType.PeopleCountingSumDetector, EventName.CamPeopleCountingSumDetectOn, EventName.CamPeopleCountingSumDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingSumDetectOn, EventMessage.PeopleCountingSumDetectOff, EventType.CamPeopleCountingSumAlarm, EventName.CamPeopleCountingSumDetectOn, EventName.CamPeopleCountingSumDetectOff);
                     break;
                 case AlarmType.PeopleCountingCapacityDetector:
-                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingCapacityDetectOn, EventMessage.PeopleCountingCapacityDetectOff, EventType.PeopleCountingCapacityDetector, EventName.CamPeopleCountingCapacityDetectOn, EventName.CamPeopleCountingCapacityDetectOff);
+                    appEvent = CreateOnOffEvent(isOn, EventMessage.PeopleCountingCapacityDetectOn, EventMessage.PeopleCountingCapacityDetectOff, EventType.CamPeopleCountingCapacityAlarm, EventName.CamPeopleCountingCapacityDetectOn, EventName.CamPeopleCountingCapacityDetectOff);
                     break;
                 case AlarmType.FaceDetector:
                     if (isOn)
                     {
-                        appEvent = new Event(string.Format(EventMessage.FaceDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.FaceDetector, EventTypeStr.CamFaceDetectorEventType);
+                        appEvent = new Event(string.Format(EventMessage.FaceDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.CamFaceAlarm, EventTypeStr.CamFaceDetectorEventType);
                     }
                     break;
                 case AlarmType.NoFaceMaskDetector:
                     if (isOn)
                     {
-                        appEvent = new Event(string.Format(EventMessage.NoFaceMaskDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.NoFaceMaskDetector, EventTypeStr.CamNoFaceMaskDetectorEventType);
+                        appEvent = new Event(string.Format(EventMessage.NoFaceMaskDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.CamNoFaceMaskAlarm, EventTypeStr.CamNoFaceMaskDetectorEventType);
                     }
                     break;
                 case AlarmType.HighTemperatureDetector:
                     if (isOn)
                     {
-                        appEvent = new Event(string.Format(EventMessage.HighTemperatureDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.HighTemperatureDetector, EventTypeStr.CamHighTemperatureDetectorEventType);
+                        appEvent = new Event(string.Format(EventMessage.HighTemperatureDetect, FormatFaceDetectorEventArgs((FaceDetectorEventArgs)args)), EventType.CamHighTemperatureAlarm, EventTypeStr.CamHighTemperatureDetectorEventType);
                     }
                     break;
             }
@@ -482,16 +482,16 @@ public class CamConnection
             switch (args.Type)
             {
                 case PeopleCountType.In:
-                    appEvent = new Event(string.Format(EventMessage.PeopleCountingInCount, args.Count), EventType.PeopleCount, EventName.CamPeopleCountingInDetectOn);
+                    appEvent = new Event(string.Format(EventMessage.PeopleCountingInCount, args.Count), EventType.CamPeopleCounting, EventName.CamPeopleCountingInDetectOn);
                     break;
                 case PeopleCountType.Out:
-                    appEvent = new Event(string.Format(EventMessage.PeopleCountingOutCount, args.Count), EventType.PeopleCount, EventName.CamPeopleCountingOutDetectOn);
+                    appEvent = new Event(string.Format(EventMessage.PeopleCountingOutCount, args.Count), EventType.CamPeopleCounting, EventName.CamPeopleCountingOutDetectOn);
                     break;
                 case PeopleCountType.Sum:
-                    appEvent = new Event(string.Format(EventMessage.PeopleCountingSumCount, args.Count), EventType.PeopleCount, EventName.CamPeopleCountingSumDetectOn);
+                    appEvent = new Event(string.Format(EventMessage.PeopleCountingSumCount, args.Count), EventType.CamPeopleCounting, EventName.CamPeopleCountingSumDetectOn);
                     break;
                 case PeopleCountType.Capacity:
-                    appEvent = new Event(string.Format(EventMessage.PeopleCountingCapacityCount, args.Count), EventType.PeopleCount, EventName.CamPeopleCountingCapacityDetectOn);
+                    appEvent = new Event(string.Format(EventMessage.PeopleCountingCapacityCount, args.Count), EventType.CamPeopleCounting, EventName.CamPeopleCountingCapacityDetectOn);
                     break;
             }
             if (appEvent != null)

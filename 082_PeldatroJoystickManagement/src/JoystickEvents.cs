@@ -11,7 +11,7 @@ namespace Peldatro.JoystickManagement
         /// <summary>
         /// No movement on that axis. The numeric values of this enum are not tied to the hardware.
         /// </summary>
-        Not = 0,
+        None = 0,
         Up,
         Down,
         Left,
@@ -21,11 +21,13 @@ namespace Peldatro.JoystickManagement
     public enum JoystickZoomFocusState
     {
         /// <summary>
-        /// Not changing. Plus and Minus follow the focus or zoom button pressed.
+        /// Not changing. Zoom or focus, plus or minus, follow the button pressed.
         /// </summary>
-        Fixed = 0,
-        Plus,
-        Minus
+        None = 0,
+        ZoomPlus,
+        ZoomMinus,
+        FocusPlus,
+        FocusMinus
     }
 
     public enum JoystickPressButtons

@@ -122,7 +122,7 @@ namespace RenveBex
             // A simple user without the program-settings right can never close the window this
             // way. Alarm processing stays paused in this case because Resume is only called on the
             // No branch.
-            if (!SecuritySettings.GetRight(UserFunctions.ProgramSettings) && SecuritySettings.CurrentRole == UserRole.SIMPLEUSER)
+            if (!SecuritySettings.GetRight(UserFunctions.ProgramSettings) && SecuritySettings.CurrentRole == UserRole.Operator)
             {
                 e.Cancel = true;
                 return;
@@ -142,9 +142,9 @@ namespace RenveBex
                 setPresetForm = null;
             }
 
-            if (SecuritySettings.CurrentRole == UserRole.ADMIN ||
-                (SecuritySettings.CurrentRole == UserRole.SIMPLEUSER &&
-                SecuritySettings.GetRight(UserFunctions.ControlCamera)))
+            if (SecuritySettings.CurrentRole == UserRole.Administrator ||
+                (SecuritySettings.CurrentRole == UserRole.Operator &&
+                SecuritySettings.GetRight(UserFunctions.IsEnablePTZControl)))
             {
                 JoystickController.instance.DisconnectJoystick();
             }
@@ -162,7 +162,7 @@ namespace RenveBex
             EventManager.EventManager.Instance.Disposed += new EventHandler(EventManager_Disposed);
             EventManager.EventManager.Instance.Dispose();
             KeyUp -= base.Process_KeyUp;
-            if (ForMonoWork.Get() && SecuritySettings.CurrentRole == UserRole.SIMPLEUSER)
+            if (ForMonoWork.Get() && SecuritySettings.CurrentRole == UserRole.Operator)
             {
                 ForMonoWork.StopMonopolyWorking();
             }
@@ -233,19 +233,19 @@ namespace RenveBex
         {
             if (SecuritySettings.IsShellMode)
             {
-                return SecuritySettings.GetRight(UserFunctions.ArchivePlayback); //доступна только в явном виде
+                return SecuritySettings.GetRight(UserFunctions.IsEnableMinPlayer); //доступна только в явном виде
             }
             else
             {
-                return (SecuritySettings.CurrentRole != UserRole.SIMPLEUSER ||
-                        (!ForMonoWork.Get() && SecuritySettings.GetRight(UserFunctions.ArchivePlayback)));
+                return (SecuritySettings.CurrentRole != UserRole.Operator ||
+                        (!ForMonoWork.Get() && SecuritySettings.GetRight(UserFunctions.IsEnableMinPlayer)));
                 //административная роль включает воспроизведение в правах неявно
             }
         }
 
         private bool GetRuleAccessEnablePlayerOption()
         {
-            return (SecuritySettings.CurrentRole != UserRole.SIMPLEUSER ||
+            return (SecuritySettings.CurrentRole != UserRole.Operator ||
                         SecuritySettings.GetRight(UserFunctions.ConfigurePlay));
         }
 
@@ -469,10 +469,10 @@ namespace RenveBex
                 bool isControlRight = true;
                 bool isPresetRight = true;
 
-                if (SecuritySettings.CurrentRole == UserRole.SIMPLEUSER)
+                if (SecuritySettings.CurrentRole == UserRole.Operator)
                 {
                     isControlRight = SecuritySettings.GetRight(UserFunctions.EditCamSettings);
-                    isPresetRight = SecuritySettings.GetRight(UserFunctions.ControlCamera);
+                    isPresetRight = SecuritySettings.GetRight(UserFunctions.IsEnablePTZControl);
                 }
 
                 // Electronic PTZ cameras never get preset setup or touring, even if tilt is

@@ -747,14 +747,14 @@ namespace RenveBex
 
         private bool CheckAccessIntercomOpenDoor()
         {
-            // An Unknown role is given access without checking rights.
-            return (Peldatro.Security.SecuritySettings.CurrentRole == Peldatro.Security.UserRole.Unknown || Peldatro.Security.SecuritySettings.GetRight(Peldatro.Security.UserFunctions.CanOpenIntercomDoor));
+            // An administrator (the role also while access control is off) is given access without checking rights.
+            return (Peldatro.Security.SecuritySettings.CurrentRole == Peldatro.Security.UserRole.Administrator || Peldatro.Security.SecuritySettings.GetRight(Peldatro.Security.UserFunctions.CanOpenIntercomDoor));
         }
 
         private bool CheckAccessIntercomTalk()
         {
-            // An Unknown role may use the microphone without checking rights.
-            return (Peldatro.Security.SecuritySettings.CurrentRole == Peldatro.Security.UserRole.Unknown || Peldatro.Security.SecuritySettings.GetRight(Peldatro.Security.UserFunctions.CanUseIntercomMicrophone));
+            // An administrator (the role also while access control is off) may use the microphone without checking rights.
+            return (Peldatro.Security.SecuritySettings.CurrentRole == Peldatro.Security.UserRole.Administrator || Peldatro.Security.SecuritySettings.GetRight(Peldatro.Security.UserFunctions.CanUseIntercomMicrophone));
         }
 
         private BitmapButtonEx[] GetOutputContactButtons()

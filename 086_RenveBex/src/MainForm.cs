@@ -226,8 +226,8 @@ namespace RenveBex
 			{
 				btLog.Enabled = SecuritySettings.GetRight(UserFunctions.ViewLog);
 
-				btMin.Enabled = SecuritySettings.GetRight(UserFunctions.PushToTaskBar);
-				btExit.Enabled = SecuritySettings.GetRight(UserFunctions.Quit);
+				btMin.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm);
+				btExit.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableExitMainForm);
 
 				btEvents.Enabled = SecuritySettings.GetRight(UserFunctions.ViewEvents);
 
@@ -236,14 +236,14 @@ namespace RenveBex
 				btPTZHome.Enabled = PTZSpeed.Enabled = btPTZFocus.Enabled = btPTZMinus.Enabled =
 				btPTZPlus.Enabled = PTZ_right.Enabled = PTZ_left.Enabled = PTZ_up.Enabled = PTZ_down.Enabled =
 				btTourGroupStartStop.Enabled = btTourStartStop.Enabled =
-				SecuritySettings.GetRight(UserFunctions.CameraAllControlFunction);
+				SecuritySettings.GetRight(UserFunctions.IsEnablePTZControl);
 
-				btPresetOptions.Enabled = SecuritySettings.GetRight(UserFunctions.PresetSetup);
+				btPresetOptions.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnablePTZSetup);
 
 				// The joystick follows the same right as the on-screen PTZ buttons, so it is
 				// connected or disconnected on every role change and never drives the camera when
 				// those buttons are disabled.
-				if (SecuritySettings.GetRight(UserFunctions.CameraAllControlFunction))
+				if (SecuritySettings.GetRight(UserFunctions.IsEnablePTZControl))
 				{
 					JoystickController.instance.ConnectJoystick();
 				}
@@ -271,7 +271,7 @@ namespace RenveBex
 				{
 					// In shell mode the minimize button is the one control that still depends on a
 					// right outside the Administrator role.
-					btMin.Enabled = SecuritySettings.GetRight(UserFunctions.PushToTaskBar);
+					btMin.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm);
 				}
 
 				JoystickController.instance.ConnectJoystick();

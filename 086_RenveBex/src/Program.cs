@@ -157,9 +157,9 @@ namespace RenveBex
         #region SHELL
 		private static void ModifySettingsOnNewRules()
 		{
-			// Clears f_ServiceXmlRules only when f_IPV_Log is missing. Every other combination is
+			// Clears f_ServiceXmlRules only when ViewLog is missing. Every other combination is
 			// left as is.
-			if (!SecuritySettings.GetRight(UserFunctions.f_IPV_Log) &&
+			if (!SecuritySettings.GetRight(UserFunctions.ViewLog) &&
 				SecuritySettings.GetRight(UserFunctions.f_ServiceXmlRules))
 				SecuritySettings.SetRight(UserFunctions.f_ServiceXmlRules, false);
 		}

@@ -409,11 +409,14 @@ namespace BSeriesCamera
                 text.Append("Content-Length: ").Append(bodyBytes.Length).Append("\r\n");
             text.Append("\r\n");
             byte[] head = Encoding.UTF8.GetBytes(text.ToString());
+            // One write for head and body, so that the reply leaves in one segment as a device's does.
+            byte[] reply = new byte[head.Length + (bodyBytes == null ? 0 : bodyBytes.Length)];
+            Buffer.BlockCopy(head, 0, reply, 0, head.Length);
+            if (bodyBytes != null)
+                Buffer.BlockCopy(bodyBytes, 0, reply, head.Length, bodyBytes.Length);
             lock (connection.WriteLock)
             {
-                connection.Stream.Write(head, 0, head.Length);
-                if (bodyBytes != null)
-                    connection.Stream.Write(bodyBytes, 0, bodyBytes.Length);
+                connection.Stream.Write(reply, 0, reply.Length);
                 connection.Stream.Flush();
             }
         }

@@ -1243,7 +1243,7 @@ namespace Peldatro.Intercom.Components
                     foreach (KeyValuePair<string, IAMCamera> pair in interDic)
                     {
                         result.Add(new SearchRecordRequest(pair.Value, bound,
-                            StorageType.Snapshots, pair.Key + " (" + Messages.Snapshots + ")"));
+                            StorageType.StorageOnDeviceSnapShot, pair.Key + " (" + Messages.Snapshots + ")"));
                     }
                 }
 

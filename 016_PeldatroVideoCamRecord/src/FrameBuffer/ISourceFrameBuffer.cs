@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Peldatro.CameraStream;
+using VideoSource;
 
 namespace Peldatro.VideoCamRecord.FrameBuffer
 {

@@ -1,5 +1,6 @@
 using System;
 using Peldatro.CameraStream;
+using VideoSource;
 
 namespace Peldatro.VideoCamRecord.ReusableFramePool
 {

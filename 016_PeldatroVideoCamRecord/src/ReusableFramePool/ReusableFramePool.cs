@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
 using log4net;
 using System.Reflection;
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
+using VideoSource;
 
 namespace Peldatro.VideoCamRecord.ReusableFramePool
 {

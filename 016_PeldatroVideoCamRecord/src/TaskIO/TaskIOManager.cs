@@ -31,6 +31,32 @@ namespace Peldatro.VideoCamRecord.TaskIO
         public Boolean IsDisposed { get; protected set; }
 
 
+        public TaskIOManager(Object sourceId)
+        {
+            this.sourceId = sourceId;
+            typeFullName = GetType().FullName;
+            tasks = new List<TaskIO>();
+            taskSemaphore = new SemaphoreSlim(0);
+            tokenSource = new CancellationTokenSource();
+            threadAbortResetEvent = new ManualResetEventSlim(false);
+
+            String threadName = String.Format("Task IO manager work thread ({0}).", sourceId);
+            try
+            {
+                thread = new Thread(WorkMethod) { Name = threadName, IsBackground = true };
+                thread.Start();
+            }
+            catch (Exception e)
+            {
+                // As for the recorder's own thread, running out of memory here is a fatal start error.
+                Exception newException = new ThreadCreateException(threadName, e);
+                if (e is OutOfMemoryException)
+                    newException = new StartRecordFatalException(sourceId, newException);
+                throw newException;
+            }
+        }
+
+
         protected void CheckInputArgs(params Tuple<Object, String>[] args)
         {
             if (IsDisposed) throw new ObjectDisposedException(typeFullName);
@@ -94,6 +120,7 @@ namespace Peldatro.VideoCamRecord.TaskIO
                     if (thread.ThreadState.HasFlagOR(ThreadState.Running, ThreadState.WaitSleepJoin))
                     {
                         log.DebugFormat(LogMessages.ThreadAborting, sourceId);
+                        threadAbortResetEvent.Reset();
                         thread.Abort();
 
                         var timeout = 200;

@@ -96,11 +96,14 @@ namespace Peldatro.ApplicationEnviroment
         }
 
         /// <summary>
-        /// Name of the program's own settings database: the name of the running program's assembly.
+        /// Name of the program's own settings database: the name of the running program's assembly, or
+        /// in an application domain that runs no program of its own (a host's, such as a test runner's)
+        /// the name of that domain.
         /// </summary>
         public static string GetDefaultDBFileName()
         {
-            return Assembly.GetEntryAssembly().GetName().Name;
+            Assembly program = Assembly.GetEntryAssembly();
+            return program != null ? program.GetName().Name : AppDomain.CurrentDomain.FriendlyName;
         }
 
         /// <summary>

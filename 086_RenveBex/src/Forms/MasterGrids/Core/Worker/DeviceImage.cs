@@ -130,7 +130,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                         // successful connect reports Ok through CamStatusChanged, which then
                         // starts frame capture.
                         _isNeedCloseStream = true;
-                        _device.ConnectWithAdditionalFunction(ConnectAdditionalFunction.GetVideoOnly, TimeSpan.FromSeconds(60));
+                        _device.ConnectWithAdditionalFunction(ConnectAdditionalFunction.VideoStream, TimeSpan.FromSeconds(60));
                     }
                     else
                         InternalErrorHandler(_device.status.GetName());

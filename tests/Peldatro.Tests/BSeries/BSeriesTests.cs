@@ -1,0 +1,450 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BSeriesCamera;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries;
+using Peldatro.BSeries.SDK.Definitions;
+using Peldatro.BSeries.SDK.HelpersAndExtensions;
+using Peldatro.Camera;
+using Peldatro.CameraStream;
+using Peldatro.Player;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.BSeries
+{
+    /// <summary>The B series device stand-in (stubs/BSeriesCamera) in this process, on 127.0.0.1 and free ports.</summary>
+    internal sealed class StandIn : IDisposable
+    {
+        public readonly BSeriesDevice Device;
+
+        public StandIn(string model = "B2230", string firmware = "", int searchPort = 0)
+        {
+            var options = new DeviceOptions
+            {
+                Ip = "127.0.0.1",
+                HttpPort = FreeTcpPort(),
+                RtspPort = FreeTcpPort(),
+                DataPort = FreeTcpPort(),
+                SearchPort = searchPort > 0 ? searchPort : FreeUdpPort(),
+                Model = model,
+                Firmware = firmware,
+                ClipSeconds = 2,
+                RebootSeconds = 1,
+                // the clips made with ffmpeg are kept between runs
+                WorkFolder = Path.Combine(Path.GetTempPath(), "Peldatro.Tests.BSeries"),
+            };
+            Device = new BSeriesDevice(options) { Quiet = true };
+            // a small main stream, so that the clip is made and decoded quickly
+            Device.Store("videocoding_cgi").Set("Resolution1", "320*240");
+            Device.Start();
+        }
+
+        public ConString ConString(string login = "admin", string password = "admin") => new ConString
+        {
+            ip = "127.0.0.1",
+            port = (ushort)Device.DataPort,
+            HttpPort = (ushort)Device.HttpPort,
+            login = login,
+            password = password,
+        };
+
+        public List<string> Requests(string part)
+        {
+            lock (Device.Requests)
+                return Device.Requests.Where(r => r.Contains(part)).ToList();
+        }
+
+        public void Dispose() => Device.Stop();
+
+        private static int FreeTcpPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static int FreeUdpPort()
+        {
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                return ((IPEndPoint)udp.Client.LocalEndPoint).Port;
+        }
+    }
+
+    public class BSeriesConnectTests
+    {
+        // 072 CamManager.CreateCam: new B900Cam(conString, model), then Connect; the systeminfo/network/videocoding
+        // CGI replies (Key=Value lines) become the device's model, firmware, name, MAC and profiles.
+        [Fact]
+        public void Connect_ReadsCgiRepliesIntoSettings()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Device.Store("network_cgi").Set("HostName", "gate-cam");
+                standIn.Device.Store("network_cgi").Set("MACAddress", "00-0C-A5-12-34-56");
+                standIn.Device.Store("videocoding_cgi").Set("FrameRate1", "15");
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    Assert.Equal(ConStatus.Connected, cam.status);
+                    Assert.False(cam.IsIntercom);
+                    Assert.Equal("B2230", cam.CamModel);
+                    Assert.Equal("3.1.0.0.3.17.46", cam.FirmwareVersion.String);
+                    Assert.Equal(UserSecurityLevelType.Administrator, cam.SecurityLevel);
+                    Assert.Equal(new byte[] { 0x00, 0x0C, 0xA5, 0x12, 0x34, 0x56 }, cam.MacAddress);
+
+                    var main = cam.Profiles[0];
+                    Assert.Equal(StreamFormat.H264, main.VideoFormat);
+                    Assert.Equal(320, main.Resolution.Width);
+                    Assert.Equal(240, main.Resolution.Height);
+                    Assert.Equal(15f, main.FrameRate);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // The reply to systeminfo_cgi decides the kind of device: an intercom model becomes the DKS intercom device.
+        [Fact]
+        public void Connect_IntercomModelReplyMakesIntercomDevice()
+        {
+            using (var standIn = new StandIn("DKS15374"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.True(cam.IsIntercom);
+                    Assert.Equal("DKS15374", cam.CamModel);
+                }
+                finally
+                {
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // pwdgrp_cgi gives the connecting user's level: a viewer connects, but a firmware update is refused before
+        // anything is sent to the device.
+        [Fact]
+        public void UpdateFirmware_ByViewer_IsRefusedBeforeUpload()
+        {
+            using (var standIn = new StandIn())
+            {
+                var conString = standIn.ConString("user", "user");
+                var cam = new B900Cam(conString, "");
+                string file = Path.Combine(Path.GetTempPath(), "Peldatro.Tests.BSeries.udx");
+                File.WriteAllBytes(file, new byte[1024]);
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    Assert.Equal(UserSecurityLevelType.Viewer, cam.SecurityLevel);
+
+                    Assert.Throws<PermissionRestrictionException>(() => cam.UpdateFirmware(file));
+                    Assert.Empty(standIn.Requests("upgrade_cgi"));
+                }
+                finally
+                {
+                    File.Delete(file);
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // Settings backup and restore (IMaintenanceManager): the restore is a multipart POST that the device first
+        // answers with a login challenge; the body goes again with the login and the device takes the settings.
+        [Fact]
+        public void Maintenance_RestoreAfterLoginChallenge_PutsBackExportedSettings()
+        {
+            using (var standIn = new StandIn())
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    standIn.Device.Store("textoverlay_cgi").Set("Title", "before");
+                    DeviceSettingsBackup backup = cam.Maintenance.ExportSettings();
+                    standIn.Device.Store("textoverlay_cgi").Set("Title", "after");
+
+                    cam.Maintenance.ImportSettings(backup);
+
+                    Assert.Equal("before", standIn.Device.Store("textoverlay_cgi")["Title"]);
+                    // the first try without a login, the second with it
+                    Assert.Equal(2, standIn.Requests("POST /cgi-bin/config_cgi?action=restore").Count);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+    }
+
+    public class BSeriesStreamTests
+    {
+        // Live view: the camera's RTSP H.264 frames handed on by FrameRecived, played into the player the camera
+        // gives (070 GroundPlayer, decoding through 051), make a picture of the main stream's size.
+        [Fact]
+        public void GetVideoStream_FramesDecodeToPictureOfStreamSize()
+        {
+            using (var standIn = new StandIn())
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                GroundPlayer player = null;
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var keyFrame = new ManualResetEventSlim();
+                    StreamFormat format = StreamFormat.NONE;
+                    // as the live view does: each frame goes to the player while the handler has it (the source
+                    // reuses the frame afterwards)
+                    cam.FrameRecived += (sender, data) =>
+                    {
+                        var frame = data as StreamFrame;
+                        if (frame == null || frame.Type != FrameType.VideoI && frame.Type != FrameType.VideoP)
+                            return;
+                        if (frame.Type == FrameType.VideoI)
+                        {
+                            format = frame.VideoFormat;
+                            keyFrame.Set();
+                        }
+                        if (keyFrame.IsSet)
+                            Volatile.Read(ref player)?.PlayFrame(frame);
+                    };
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.GetVideoStream());
+                    Assert.True(keyFrame.Wait(TimeSpan.FromSeconds(30)), "no key frame");
+                    Assert.Equal(StreamFormat.H264, format);
+
+                    var videoPlayer = Assert.IsType<GroundPlayer>(cam.GetVideoPlayer());
+                    videoPlayer.Start();
+                    Volatile.Write(ref player, videoPlayer);
+
+                    Bitmap picture = null;
+                    for (var deadline = DateTime.UtcNow.AddSeconds(30); picture == null && DateTime.UtcNow < deadline;)
+                    {
+                        Thread.Sleep(100);
+                        picture = videoPlayer.GetPicture(true);
+                    }
+                    Assert.NotNull(picture);
+                    using (picture)
+                        Assert.Equal(new Size(320, 240), picture.Size);
+                }
+                finally
+                {
+                    player?.Dispose();
+                    cam.CloseVideoStream();
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+    }
+
+    public class BSeriesPtzAndAlarmTests
+    {
+        private static void WaitForRequest(StandIn standIn, string part)
+        {
+            for (int i = 0; i < 100 && standIn.Requests(part).Count == 0; i++)
+                Thread.Sleep(100);
+            Assert.NotEmpty(standIn.Requests(part));
+        }
+
+        // A PTZ camera of the third firmware generation: a pan and a preset call go as ptz_cgi continuous commands.
+        [Fact]
+        public void Ptz_MoveAndPresetCall_ReachCamera()
+        {
+            using (var standIn = new StandIn("B85-20H2"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    cam.ptzCtrl.Left(50);
+                    cam.ptzCtrl.StopLeft();
+                    cam.ptzCtrl.GoToPreset(2);
+
+                    WaitForRequest(standIn, "ptz_cgi?gotopresetno=2&");
+                    Assert.NotEmpty(standIn.Requests("ptz_cgi?continuouspantilt=-"));
+                    Assert.NotEmpty(standIn.Requests("ptz_cgi?continuouspantilt=0,0&"));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // Firmware before the third generation (2.x) speaks the older PTZ commands: ptz_cgi actions and domecontrol presets.
+        [Fact]
+        public void Ptz_SecondGenerationFirmware_UsesActionCommands()
+        {
+            using (var standIn = new StandIn("B85-20H2", "2.18.0.0.1.17.3"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    cam.ptzCtrl.Left(50);
+                    cam.ptzCtrl.GoToPreset(2);
+
+                    WaitForRequest(standIn, "domecontrol_cgi?action=PresetCall&");
+                    Assert.NotEmpty(standIn.Requests("ptz_cgi?action=Left&"));
+                    Assert.Empty(standIn.Requests("continuouspantilt"));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // An alarm input switched on at the device reaches the program as InputAlarm (io/iodata.cgi?monitor).
+        [Fact]
+        public void InputSwitchedOn_RaisesInputAlarm()
+        {
+            using (var standIn = new StandIn())
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    AlarmStatusChangedArgs raised = null;
+                    var alarm = new ManualResetEventSlim();
+                    cam.InputAlarm += (sender, args) =>
+                    {
+                        if (args.IsAlarmOn)
+                        {
+                            raised = args;
+                            alarm.Set();
+                        }
+                    };
+                    WaitForRequest(standIn, "io/iodata.cgi?monitor");
+
+                    standIn.Device.Execute("input 0 on");
+
+                    Assert.True(alarm.Wait(TimeSpan.FromSeconds(20)), "no InputAlarm");
+                    Assert.Equal(AlarmType.Input, raised.AlarmType);
+                    Assert.Equal(0, raised.AlarmIndex);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+    }
+
+    public class BSeriesSearchTests
+    {
+        // 043 BSeriesSearcher: DeviceFinder.AsyncFind broadcasts HHNET_SEARCH_SERVER on the search port; the device's
+        // answer becomes a BSeriesDeviceInfo with its address, MAC, ports and device type.
+        [Fact]
+        public void AsyncFind_FindsDeviceWithItsAddressAndPorts()
+        {
+            using (var standIn = new StandIn("B2230", "", DeviceFinder.SearchPort))
+            {
+                var finder = new DeviceFinder { HostAddress = new[] { IPAddress.Loopback } };
+                BSeriesDeviceInfo found = null;
+                var added = new ManualResetEventSlim();
+                var ended = new ManualResetEventSlim();
+                finder.DeviceAdded += info =>
+                {
+                    if (info.WebPort == standIn.Device.HttpPort)
+                    {
+                        found = info;
+                        added.Set();
+                    }
+                };
+
+                Assert.True(finder.AsyncFind(3000, ended.Set));
+
+                Assert.True(added.Wait(TimeSpan.FromSeconds(10)), "device not found");
+                Assert.Equal("127.0.0.1", found.IPAddress);
+                Assert.Equal(standIn.Device.DataPort, found.DataPort);
+                Assert.Equal(standIn.Device.Options.Mac, BitConverter.ToString(found.MacAddress));
+                Assert.Equal((DVS_MACHINE_TYPE?)standIn.Device.Options.DeviceType, found.DeviceType);
+                Assert.Equal("3.1.0.0.3.17.46", found.FirmwareVersion);
+                Assert.Equal(CamType.BSeries, found.Series);
+                Assert.True(ended.Wait(TimeSpan.FromSeconds(10)), "search did not end");
+            }
+        }
+    }
+
+    public class BSeriesRulesTests
+    {
+        // The SDK header of a configuration command as DirectSDK sends it: 28 bytes little-endian, the command as
+        // 0x10000 + HHCMD_NET; a device's answer (flag 0, an error code) read back field by field.
+        [Fact]
+        public void CommHead_ConfigCommandBytesAndAnswer()
+        {
+            byte[] bytes = new COMM_HEAD(HHCMD_NET.HHCMD_GET_ALL_PARAMETER, 0, 3, 2, 0).StructureToByteArray();
+            Assert.Equal(new byte[]
+            {
+                0x67, 0x45, 0, 0,   0, 0, 1, 0,   0, 0, 0, 0,   3, 0, 0, 0,   2, 0, 0, 0,   0, 0, 0, 0,   0, 0, 0, 0,
+            }, bytes);
+
+            byte[] answer =
+            {
+                0, 0, 0, 0,   0, 0, 1, 0,   0, 0, 0, 0,   3, 0, 0, 0,   4, 0, 0, 0,   (byte)HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS, 0, 0, 0,   0x10, 0x01, 0, 0,
+            };
+            var head = answer.ByteArrayToStructure<COMM_HEAD>();
+            Assert.Equal(0u, head.nFlag);
+            Assert.Equal(HHCMD_NET.HHCMD_GET_ALL_PARAMETER.To_HHNET_CMD_TYPE(), head.nCommand);
+            Assert.Equal("HHCMD_GET_ALL_PARAMETER", head.CommandToString());
+            Assert.Equal(4, head.nMisc);
+            Assert.Equal(HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS, head.nErrorCode);
+            Assert.Equal(0x110u, head.nBufSize);
+        }
+
+        // A firmware version with a prefix and a suffix: the levels alone are compared (the third generation begins
+        // at 3.0.0.0.0.0), the sixth level is the platform.
+        [Fact]
+        public void FirmwareVersion_PrefixAndSuffixStayOutOfLevels()
+        {
+            var cd = new BSeriesFirmwareVersion("CD1.0.0.0.4.18.7");
+            Assert.Equal("CD", cd.Prefix);
+            Assert.Equal(new uint[] { 1, 0, 0, 0, 4, 18, 7 }, cd.Levels);
+            Assert.Equal(18u, cd.Platform);
+
+            var intermediate = new BSeriesFirmwareVersion("3.1.0.0.4.18.12T");
+            Assert.Equal("T", intermediate.Suffix);
+            Assert.True(intermediate >= BCamModels.FirmwareVersion3Gen);
+            Assert.True(new BSeriesFirmwareVersion("2.18") < BCamModels.FirmwareVersion3Gen);
+            Assert.True(new BSeriesFirmwareVersion("3.1.0.0.4.18.9") < intermediate);
+        }
+
+        // An empty or unreadable version cannot be ordered; it equals only the same text.
+        [Fact]
+        public void FirmwareVersion_Unreadable_EqualsOnlySameText()
+        {
+            var unreadable = new BSeriesFirmwareVersion("unknown");
+            Assert.False(unreadable.IsComparable(BCamModels.FirmwareVersion3Gen));
+            Assert.True(unreadable.Equals(new BSeriesFirmwareVersion("unknown")));
+            Assert.False(unreadable.Equals(BCamModels.FirmwareEmpty));
+            Assert.True(BCamModels.FirmwareEmpty.Equals(new BSeriesFirmwareVersion("")));
+        }
+    }
+}

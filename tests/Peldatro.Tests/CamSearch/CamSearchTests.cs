@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Peldatro.BSeries;
+using Peldatro.CamSearch;
+using Peldatro.NetworkDeviceInfo;
+using Peldatro.Tests.BSeries;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.CamSearch
+{
+    // The background search over the plug-ins' finders (062's DeviceFinderFactory loads them by file name from the
+    // program's folder) finding the B series stand-in (stubs/BSeriesCamera) on 127.0.0.1 through the B series
+    // DeviceFinder's UDP search on its fixed port.
+    public class CamsBackgroundSearchTests
+    {
+        private static byte[] Mac(StandIn standIn) =>
+            standIn.Device.Options.Mac.Split('-', ':').Select(x => Convert.ToByte(x, 16)).ToArray();
+
+        // The first search adds the device; the next search, 10 s after the 30 s one ends, finds it renamed and
+        // updates it; once it has not been seen for DeviceLoseTimeout it is dropped.
+        [Fact]
+        public void Device_AddedUpdatedAndDropped()
+        {
+            using (var standIn = new StandIn("B2230", "", DeviceFinder.SearchPort))
+            using (var search = new CamsBackgroundSearch(new[] { IPAddress.Loopback }, true))
+            {
+                string mac = BitConverter.ToString(Mac(standIn)).Replace('-', ':');
+                DeviceInfo found = null, updated = null, removed = null;
+                var foundEvent = new ManualResetEventSlim();
+                var updatedEvent = new ManualResetEventSlim();
+                var removedEvent = new ManualResetEventSlim();
+                search.DeviceFound += (s, info) => { if (info.MacAddressPresent == mac) { found = info; foundEvent.Set(); } };
+                search.DeviceUpdated += (s, info) => { if (info.MacAddressPresent == mac) { updated = info; updatedEvent.Set(); } };
+                search.DeviceRemoved += (s, info) => { if (info.MacAddressPresent == mac) { removed = info; removedEvent.Set(); } };
+
+                search.StartBackgroundSearch();
+
+                Assert.True(foundEvent.Wait(TimeSpan.FromSeconds(15)), "device not found");
+                Assert.Equal("127.0.0.1", found.IPAddress);
+                Assert.Equal(standIn.Device.HttpPort, found.WebPort);
+                Assert.Equal(standIn.Device.DataPort, found.DataPort);
+                Assert.Equal(CamType.BSeries, found.Series);
+
+                standIn.Device.Store("network_cgi").Set("HostName", "Renamed");
+                Assert.True(updatedEvent.Wait(TimeSpan.FromSeconds(60)), "device not updated");
+                Assert.Equal("Renamed", updated.Name);
+                Assert.False(removedEvent.IsSet);
+
+                search.DeviceLoseTimeout = 1000;
+                Assert.True(removedEvent.Wait(TimeSpan.FromSeconds(10)), "device not dropped");
+                Assert.Equal("Renamed", removed.Name);
+            }
+        }
+
+        // Narrowing the subnets drops at once the devices found outside them; finding a lost device by its MAC
+        // (017's firmware upgrade and reset) waits on the running search.
+        [Fact]
+        public void FoundDevice_FoundByMacAndDroppedOutsideNewSubnets()
+        {
+            using (var standIn = new StandIn("B2230", "", DeviceFinder.SearchPort))
+            using (var search = new CamsBackgroundSearch(new[] { IPAddress.Loopback }, true))
+            {
+                var removed = new ManualResetEventSlim();
+                search.DeviceRemoved += (s, info) => removed.Set();
+                search.StartBackgroundSearch();
+
+                IAMDeviceFinder finder = new DeviceFinderOnMacAddress(Mac(standIn));
+                DeviceInfo info = finder.Find(default(CancellationToken), search, 15000);
+                Assert.NotNull(info);
+                Assert.Equal(standIn.Device.HttpPort, info.WebPort);
+
+                search.UpdateSubnets(new[] { IPAddress.Parse("10.20.30.1") });
+                Assert.True(removed.Wait(TimeSpan.FromSeconds(1)), "device outside the subnets kept");
+            }
+        }
+    }
+
+    public class SearchRulesTests
+    {
+        // A multichannel device is offered channel by channel (0 .. ChannelTotal-1), each a copy; a single channel
+        // device is offered as it is.
+        [Fact]
+        public void ConnectedChannels_OnePerChannelOfAMultichannelDevice()
+        {
+            using (var controller = new SearchController())
+            {
+                var recorder = new DeviceInfo { Name = "Rec", Model = "B2230", ChannelTotal = 4, MacAddress = new byte[] { 0, 1, 2, 3, 4, 5 } };
+                List<DeviceInfo> channels = controller.GetConnectedChannels(recorder);
+                Assert.Equal(new uint[] { 0, 1, 2, 3 }, channels.Select(c => c.Channel).ToArray());
+                Assert.All(channels, c => Assert.NotSame(recorder, c));
+                Assert.Equal(0u, recorder.Channel);
+
+                var camera = new DeviceInfo { Name = "Cam", Model = "B2230", ChannelTotal = 1 };
+                Assert.Same(camera, Assert.Single(controller.GetConnectedChannels(camera)));
+            }
+        }
+
+        // The adding policy refuses a device without a model and the prohibited models whatever their case.
+        [Fact]
+        public void AddingPolicy_RefusesProhibitedModelsInAnyCaseAndUnknownModels()
+        {
+            IDeviceAddingPolicy policy = new BaseDeviceAddingPolicy(new List<string> { "dks1510x_rev2.2" });
+            Assert.False(policy.CanAdd("DKS1510X_REV2.2"));
+            Assert.True(policy.CanAdd("B2230"));
+            Assert.False(policy.CanAdd(new DeviceInfo { Model = "" }));
+            Assert.False(policy.CanAdd((DeviceInfo)null));
+        }
+    }
+}

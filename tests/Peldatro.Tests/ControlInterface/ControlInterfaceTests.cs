@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using ControlInterface;
+using OEMResources;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.ControlInterfaceTests
+{
+    public class RecordServiceContextTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "controlinterface-" + Guid.NewGuid().ToString("N"));
+
+        public RecordServiceContextTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            RecordServiceContext.ReleaseInstance();
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void WithoutTheRecordServiceTheClientGetsTheDummy()
+        {
+            RecordServiceContext context = RecordServiceContext.Instance;
+
+            // RenveBex asks IsContextEnabled before each call to the service.
+            Assert.False(context.IsContextEnabled);
+            Assert.IsType<ControlInterfaceDummy>(context.ServiceConfig);
+            Assert.Throws<NotImplementedException>(() => context.ServiceConfig.OnExternalEventRaise(
+                new ExternalEventArgs("00-11-22-33-44-55", ExternalEventType.AUDIO_RECORD, null, new ConString())));
+        }
+
+        [Fact]
+        public void TheServiceAddressFallsBackToTheBuiltInOne()
+        {
+            // No BRServiceTCPRemotingChannelUrl / BRServiceIPCRemotingChannelUrl / BRServiceRemotingChannelName in the
+            // test configuration.
+            Assert.Equal(Items.TCPConnectString, RecordServiceContext.GetRemotingConStringByStartupConfig(0));
+            Assert.Equal(Items.IPCConnectString, RecordServiceContext.GetRemotingConStringByStartupConfig(1));
+            Assert.Equal(Items.ConnectName, RecordServiceContext.GetRemotingChannelNameByStartupConfig());
+            Assert.Throws<ArgumentOutOfRangeException>(() => RecordServiceContext.GetRemotingConStringByStartupConfig(2));
+        }
+
+        [Fact]
+        public void RemotingChannelsComeFromTheConfigurationFileAndAreReleased()
+        {
+            string config = Path.Combine(dir, "client.exe.config");
+            File.WriteAllText(config,
+                "<configuration><system.runtime.remoting><application><channels>" +
+                "<channel ref=\"tcp\" port=\"0\" name=\"brclient\" />" +
+                "</channels></application></system.runtime.remoting></configuration>");
+
+            RecordServiceContext.FillRemotingConfigurationByStartupConfig(config);
+            Assert.Contains(RecordServiceContext.GetRegisteredChannels(), c => c.ChannelName == "brclient");
+            // A second search registers the file's channels again in place of the first ones.
+            RecordServiceContext.FillRemotingConfigurationByStartupConfig(config);
+            Assert.Single(RecordServiceContext.GetRegisteredChannels(), c => c.ChannelName == "brclient");
+
+            RecordServiceContext.ReleaseRegisteredChannels();
+            Assert.DoesNotContain(RecordServiceContext.GetRegisteredChannels(), c => c.ChannelName == "brclient");
+            Assert.Throws<FileNotFoundException>(() =>
+                RecordServiceContext.FillRemotingConfigurationByStartupConfig(Path.Combine(dir, "missing.config")));
+        }
+    }
+
+    public class RestartScheduleTests
+    {
+        // Slots 1..7 are Monday..Sunday.
+        private static int Slot(DayOfWeek day) => day == DayOfWeek.Sunday ? 7 : (int)day;
+
+        [Fact]
+        public void AWeekdayAlreadyGoneThisWeekIsTakenNextWeek()
+        {
+            var schedule = new RestartSchedule();
+            int yesterday = Slot(DateTime.Today.AddDays(-1).DayOfWeek);
+            schedule.SetEnabling(yesterday, true);
+            schedule[yesterday] = TimeSpan.FromHours(12);
+
+            Assert.Equal(DateTime.Today.AddDays(6).AddHours(12), schedule.GetNearStartTime());
+        }
+
+        [Fact]
+        public void TheDailyRestartComesFirstWhenItIsNearer()
+        {
+            var schedule = new RestartSchedule();
+            int yesterday = Slot(DateTime.Today.AddDays(-1).DayOfWeek);
+            schedule.SetEnabling(yesterday, true);
+            schedule[yesterday] = TimeSpan.FromHours(12);
+            schedule.SetEnabling(0, true);
+            schedule[0] = TimeSpan.FromHours(3);
+
+            DateTime daily = DateTime.Today.AddHours(3);
+            if (daily <= DateTime.Now)
+                daily = daily.AddDays(1);
+            Assert.Equal(daily, schedule.GetNearStartTime());
+        }
+
+        [Fact]
+        public void ACopiedRestartScheduleIsEditedApartFromItsSource()
+        {
+            var settings = new AppSettings();
+            var copy = (AppSettings)settings.Clone();
+            Assert.True(copy == settings);
+
+            copy.restartSchedule.SetEnabling(3, true);
+            Assert.False(settings.restartSchedule.GetEnabling(3));
+            Assert.True(copy != settings);
+        }
+    }
+}

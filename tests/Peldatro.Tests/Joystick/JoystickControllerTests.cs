@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using Peldatro.JoystickManagement;
+using Xunit;
+
+namespace Peldatro.Tests.Joystick
+{
+    // The joystick as 086 MainApp joins it: JoystickController polls the device (the
+    // SharpDX.DirectInput stand-in, whose stick and buttons are the lines of the file that
+    // DIRECTINPUT_JOYSTICK_FILE names) and JoystickSettings/VelocityIntervals turn what it
+    // reports into a camera command and a speed.
+    public class JoystickControllerTests : IDisposable
+    {
+        private const string FileVariable = "DIRECTINPUT_JOYSTICK_FILE";
+        private readonly string file = Path.Combine(Path.GetTempPath(), "joystick-" + Guid.NewGuid().ToString("N") + ".txt");
+
+        public JoystickControllerTests()
+        {
+            Move("x 32767", "y 32767");
+            Environment.SetEnvironmentVariable(FileVariable, file);
+        }
+
+        public void Dispose()
+        {
+            JoystickController.instance.DisconnectJoystick();
+            Environment.SetEnvironmentVariable(FileVariable, null);
+            File.Delete(file);
+        }
+
+        private void Move(params string[] lines)
+        {
+            string next = file + ".new";
+            File.WriteAllLines(next, lines);
+            if (File.Exists(file))
+                File.Replace(next, file, null);
+            else
+                File.Move(next, file);
+        }
+
+        [Fact]
+        public void StickAndButtonOfTheDeviceReachTheCommandAndSpeedMapping()
+        {
+            var pressed = new BlockingCollection<JoystickPressButtons>();
+            var released = new BlockingCollection<JoystickPressButtons>();
+            var movedRight = new BlockingCollection<int>();
+            JoystickButtonEventHandler down = (s, e) => pressed.Add(e.ButtonCode);
+            JoystickButtonEventHandler up = (s, e) => released.Add(e.ButtonCode);
+            JoystickMoveEventHandler move = (x, y) => { if (x > 0) movedRight.Add(x); };
+
+            // Connecting takes the centre the stick rests at.
+            JoystickController.instance.ConnectJoystick();
+            Assert.NotNull(JoystickController.joystick);
+            JoystickController.instance.JoystickButtonDown += down;
+            JoystickController.instance.JoystickButtonUp += up;
+            JoystickController.instance.JoystickMove += move;
+            try
+            {
+                // Stick fully right, the third button held.
+                Move("x 65535", "y 32767", "buttons 2");
+
+                Assert.True(pressed.TryTake(out JoystickPressButtons button, 3000));
+                string command = (string)JoystickSettings.instance.Buttons.Single(b => b.Value == (int)button).Key;
+                Assert.Equal("ZoomPlus", command);
+
+                Assert.True(movedRight.TryTake(out int offsetX, 3000));
+                int speed = VelocityIntervals.GetCurVelocityX((uint)offsetX, (uint)JoystickController.joystick.MaxOffsetX,
+                                                              (uint)JoystickSettings.instance.JoystickMaxVelocityH);
+                Assert.Equal(JoystickSettings.instance.JoystickMaxVelocityH, speed);
+
+                Move("x 32767", "y 32767");
+                Assert.True(released.TryTake(out JoystickPressButtons releasedButton, 3000));
+                Assert.Equal(button, releasedButton);
+            }
+            finally
+            {
+                JoystickController.instance.JoystickButtonDown -= down;
+                JoystickController.instance.JoystickButtonUp -= up;
+                JoystickController.instance.JoystickMove -= move;
+            }
+        }
+    }
+}
