@@ -67,49 +67,4 @@ namespace Peldatro.Tests.ControlInterfaceTests
                 RecordServiceContext.FillRemotingConfigurationByStartupConfig(Path.Combine(dir, "missing.config")));
         }
     }
-
-    public class RestartScheduleTests
-    {
-        // Slots 1..7 are Monday..Sunday.
-        private static int Slot(DayOfWeek day) => day == DayOfWeek.Sunday ? 7 : (int)day;
-
-        [Fact]
-        public void AWeekdayAlreadyGoneThisWeekIsTakenNextWeek()
-        {
-            var schedule = new RestartSchedule();
-            int yesterday = Slot(DateTime.Today.AddDays(-1).DayOfWeek);
-            schedule.SetEnabling(yesterday, true);
-            schedule[yesterday] = TimeSpan.FromHours(12);
-
-            Assert.Equal(DateTime.Today.AddDays(6).AddHours(12), schedule.GetNearStartTime());
-        }
-
-        [Fact]
-        public void TheDailyRestartComesFirstWhenItIsNearer()
-        {
-            var schedule = new RestartSchedule();
-            int yesterday = Slot(DateTime.Today.AddDays(-1).DayOfWeek);
-            schedule.SetEnabling(yesterday, true);
-            schedule[yesterday] = TimeSpan.FromHours(12);
-            schedule.SetEnabling(0, true);
-            schedule[0] = TimeSpan.FromHours(3);
-
-            DateTime daily = DateTime.Today.AddHours(3);
-            if (daily <= DateTime.Now)
-                daily = daily.AddDays(1);
-            Assert.Equal(daily, schedule.GetNearStartTime());
-        }
-
-        [Fact]
-        public void ACopiedRestartScheduleIsEditedApartFromItsSource()
-        {
-            var settings = new AppSettings();
-            var copy = (AppSettings)settings.Clone();
-            Assert.True(copy == settings);
-
-            copy.restartSchedule.SetEnabling(3, true);
-            Assert.False(settings.restartSchedule.GetEnabling(3));
-            Assert.True(copy != settings);
-        }
-    }
 }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Peldatro.Camera;
 using Peldatro.IPVisorMultiplayer;
@@ -74,7 +75,7 @@ namespace Peldatro.Tests.IPVisorMultiplayer
 
         // 086 opens the multi-player with the cameras picked for playback; their recordings in the
         // record folders play side by side, one player each, in step with each other.
-        [Fact(Skip = "Hangs at times under Mono in the players of 065's FramePresentControllerPool (passes when it does not); not found yet")]
+        [Fact]
         public void MultiPlayer_PlaysCamerasRecordingsFromRecordFoldersSideBySide()
         {
             Record("127.0.0.1", 0, Start);
@@ -105,7 +106,12 @@ namespace Peldatro.Tests.IPVisorMultiplayer
                 foreach (int id in form.Players.Keys)
                 {
                     WaitFor(() => form.PlayerPool.GetPresentTime(id) == Start.AddMilliseconds(100));
-                    using (var picture = form.PlayerPool.GetPicture(id))
+                    // The player keeps its lock while it paints the stepped frame, and its display is
+                    // made on the form's thread (Invoke; here on every paint, as Direct2D is missing):
+                    // the picture is taken aside while this thread pumps messages, as a UI thread does.
+                    var capture = Task.Run(() => form.PlayerPool.GetPicture(id));
+                    WaitFor(() => capture.IsCompleted);
+                    using (var picture = capture.Result)
                         Assert.NotNull(picture);
                 }
                 Close(form);

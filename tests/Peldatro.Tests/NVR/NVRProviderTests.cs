@@ -42,9 +42,14 @@ namespace Peldatro.Tests.NVR
             NVRProvider.SearchCompleted += onCompleted;
             try
             {
-                NVRProvider.AsyncFind(500);
-
-                Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                // A search that another test's background search began may still run: AsyncFind then adds none
+                // of its own and the completion is that search's, so search once more.
+                for (int attempt = 0; attempt < 2 && found.Count == 0; attempt++)
+                {
+                    completed.Reset();
+                    NVRProvider.AsyncFind(500);
+                    Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                }
                 found.Sort();
                 Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, found);
             }
