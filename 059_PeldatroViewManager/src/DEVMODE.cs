@@ -4,10 +4,7 @@ using System.Windows.Forms;
 
 using Peldatro.Camera;
 using Peldatro.CamManager;
-using Peldatro.Log;
 using Peldatro.Player;
-using Peldatro.Exceptions;
-using Peldatro.ViewManager.Exceptions;
 using Peldatro.VideoDisplay;
 using Peldatro.AudioVideoFormats;
 

@@ -12,7 +12,7 @@ namespace Peldatro.ViewManager
 {
     public enum VideoPanelStatus
     {
-        Selected,
+        SelectedForShow,
         SelectedForPlayback,
         Unselected,
     };

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.ComponentModel;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.Camera;
+using Peldatro.CameraStream;
 using Peldatro.AudioVideoFormats;
 using Peldatro.Player;
 using Peldatro.WaveWrapper;
@@ -733,6 +734,75 @@ namespace Peldatro.ViewManager
             #endregion
 
             SetPostIntercomButtons(margin);
+        }
+
+        // The second monitor's form (SecondMainForm) has only the template buttons, btUserView,
+        // FullScreen, btMin and btExit on its bottom panel; the panels share the form as on the main form.
+        private void SetComponentsPosSF5x4(int width, int height)
+        {
+            SetComponentsPosSF(width, height, 0.88, 0.91, 0.9f, false);
+        }
+
+        private void SetComponentsPosSF16x10(int width, int height)
+        {
+            SetComponentsPosSF(width, height, 0.9, 0.87, 0.7f, true);
+        }
+
+        private void SetComponentsPosSF16x9(int width, int height)
+        {
+            SetComponentsPosSF(width, height, 0.9, 0.88, 0.9f, true);
+        }
+
+        /// <summary>
+        /// Two rows of square buttons: btUserView and the first five templates, then the other five
+        /// templates and FullScreen. The n-th wide template takes the slot of the n-th standard one;
+        /// only the set that fits the screen is shown.
+        /// </summary>
+        private void SetComponentsPosSF(int width, int height, double videoWidth, double videoHeight, float varScale, bool wide)
+        {
+            int margin = 5;
+            mainForm.FormBorderStyle = FormBorderStyle.None;
+            mainForm.Size = new Size(width, height);
+
+            Control VideoPanel = mainForm.Controls["mainVideoPanel"];
+            Control BottomControlPanel = mainForm.Controls["ToolPanelBottom"];
+            Control RightControlPanel = mainForm.Controls["ToolPanelRight"];
+
+            VideoPanel.Size = new Size((int)Math.Round(width * videoWidth, 0), (int)Math.Round(height * videoHeight, 0));
+            VideoPanel.Location = new Point(0, 0);
+            BottomControlPanel.Height = height - VideoPanel.Height;
+            BottomControlPanel.Width = width;
+            RightControlPanel.Width = width - VideoPanel.Width;
+            RightControlPanel.Height = height;
+
+            Control btExit = BottomControlPanel.Controls["btExit"];
+            Control btMin = BottomControlPanel.Controls["btMin"];
+            btExit.Height = (int)(Math.Round((((float)BottomControlPanel.Height * 1.33) - (2 * margin)) * 0.6, 0));
+            btExit.Width = btExit.Height;
+            btExit.Location = new Point(BottomControlPanel.Width - btExit.Width - margin, BottomControlPanel.Height - btExit.Height - margin);
+            btExit.TabStop = false;
+            btMin.Width = (int)(Math.Round((((float)BottomControlPanel.Height * 1.33) - (2 * margin)) * 0.3, 0));
+            btMin.Height = (int)Math.Round(btMin.Width * 0.75);
+            btMin.Location = new Point(btExit.Location.X - btMin.Width - margin, btExit.Location.Y - btMin.Height + 2 * margin);
+
+            string[] standard = { "VT1x1", "VT2x2", "VT4in1_3x3", "VT3x3", "VT4in1_4x4c", "VT9in1_5x5c", "VT2x4in1_4x4", "VT4x4", "VT5x5", "VT6x6" };
+            string[] wideSet = { "VT1x1Wide", "VT4in1_3x2Wide", "VT3x2Wide", "VT2x9in1_6x4Wide", "VT16in1_6x4Wide", "VT4x3Wide", "VT2c_6x4Wide", "VT4in1c_6x4Wide", "VT6x4Wide", "VT7x5Wide" };
+            List<string> slots = new List<string> { "btUserView" };
+            slots.AddRange(wide ? wideSet : standard);
+            slots.Add("FullScreen");
+
+            int size = (int)Math.Round((((float)(BottomControlPanel.Height - (3 * margin)) / 2) * varScale), 0);
+            int top = (BottomControlPanel.Height - (size * 2) - margin) / 2;
+            for (int i = 0; i < slots.Count; i++)
+            {
+                Control button = BottomControlPanel.Controls[slots[i]];
+                int level = i % 6;
+                button.Size = new Size(size, size);
+                button.Location = new Point(margin + (margin * level) + (size * level), top + (i < 6 ? 0 : size + margin));
+                button.Visible = true;
+            }
+            foreach (string name in wide ? standard : wideSet)
+                BottomControlPanel.Controls[name].Visible = false;
         }
 
         /// <summary>
@@ -1642,7 +1712,7 @@ namespace Peldatro.ViewManager
                                 }
                                 // A player already in playerTable is reused. A new one is asked
                                 // for only when the camera's stream is not running.
-                                if (view.Player == null && currentViewList != null && view.Connection.Camera.VideoStreamState == StreamState.NotRunning)
+                                if (view.Player == null && currentViewList != null && view.Connection.Camera.VideoStreamState == StreamState.Stopped)
                                     view.Player = this.currentViewList.GetPlayer(view.Connection);
                                 if (freeList.Contains(view))
                                 {
@@ -2739,6 +2809,9 @@ namespace Peldatro.ViewManager
         /// </summary>
         public static Size GetHardwareScreenResolution(Screen screen)
         {
+            // Без user32 (Mono): режим экрана из Screen.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return screen.Bounds.Size;
             DEVMODE dm = new DEVMODE();
             dm.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
             EnumDisplaySettings(screen.DeviceName, -1, ref dm);
@@ -2746,6 +2819,9 @@ namespace Peldatro.ViewManager
         }
         public static Point GetHardwareScreenLocation(Screen screen)
         {
+            // Без user32 (Mono): режим экрана из Screen.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return screen.Bounds.Location;
             DEVMODE dm = new DEVMODE();
             dm.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
             EnumDisplaySettings(screen.DeviceName, -1, ref dm);

@@ -183,14 +183,14 @@ namespace Peldatro.ViewManager
               this.openWithIE.Visible = true;
               // применяем аутентификаци
               // проверяем уровень доступа пользователя
-              if (SecuritySettings.CurrentRole == UserRole.Guest)
+              if (SecuritySettings.CurrentRole == UserRole.Operator)
               {
                   // проверяем есть ли права на использование функции
                   openWithIE.Enabled = SecuritySettings.GetRight(UserFunctions.AccessToOtherProducts);
 
                   // разреваем отключать/подключать камеры
                   this.menuDisconnect.Enabled = SecuritySettings.GetRight(UserFunctions.DisconnectCameras);
-                  // Guests need the DisconnectCameras right for Connect as well as for Disconnect.
+                  // Operators need the DisconnectCameras right for Connect as well as for Disconnect.
                   this.menuConnect.Enabled = SecuritySettings.GetRight(UserFunctions.DisconnectCameras);
               }
               else

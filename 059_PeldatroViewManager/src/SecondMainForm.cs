@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using VideoSource;
-using Peldatro.AudioVideo;
 
 using Peldatro.Camera;
 using Peldatro.HotKeysManagement;
@@ -426,7 +425,7 @@ namespace Peldatro.ViewManager
             // triggers is allowed through.
             isExitButtonClose = true;
 
-            AppEvents.OnAppEvent(new Event(EventMessage.AppExit, EventType.UiControl, "AppExit"));
+            AppEvents.OnAppEvent(new Event(EventMessage.AppExit, EventType.UserAction, "AppExit"));
         }
 
         /// <summary>
@@ -582,11 +581,11 @@ namespace Peldatro.ViewManager
         private void CheckRulesAccess()
         {
             // super user have such rights
-            if (SecuritySettings.CurrentRole == UserRole.SingleLocalUser)
+            if (SecuritySettings.CurrentRole == UserRole.Operator)
             {
                 // Just for admin mode
-                btMin.Enabled = SecuritySettings.GetRight(UserFunctions.DesktopAppControl);
-                btExit.Enabled = SecuritySettings.GetRight(UserFunctions.ApplicationFullControl);
+                btMin.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm);
+                btExit.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableExitMainForm);
             }
             else
             {
@@ -596,7 +595,7 @@ namespace Peldatro.ViewManager
                 // KIOSK in standard mode could minimize window to desktop
                 if (SecuritySettings.IsShellMode)
                 {
-                    btMin.Enabled = SecuritySettings.GetRight(UserFunctions.DesktopAppControl);
+                    btMin.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm);
                 }
             }
         }
@@ -627,14 +626,14 @@ namespace Peldatro.ViewManager
             // Стабилный коннект
             if (cam != null && cam.status == ConStatus.Connected)
             {
-                // Only SingleLocalUser is limited by the PTZ right. Every other role is treated as
+                // Only the operator is limited by the PTZ right. Every other role is treated as
                 // having it.
                 bool anybodyTokenOnPtzExist = true;
 
                 // Cтанд. пользователь не просмотре
-                if (SecuritySettings.CurrentRole == UserRole.SingleLocalUser)
+                if (SecuritySettings.CurrentRole == UserRole.Operator)
                 {
-                    anybodyTokenOnPtzExist = SecuritySettings.GetRight(UserFunctions.CurrentCamera_PTZ);
+                    anybodyTokenOnPtzExist = SecuritySettings.GetRight(UserFunctions.IsEnablePTZControl);
                 }
 
                 EnableFocusControls((cam.isFocusSupported & anybodyTokenOnPtzExist));

@@ -6,12 +6,9 @@ using System.Windows.Forms;
 
 using DBManager;
 
-using PELDATRO;
 using Peldatro.Camera;
 using Peldatro.CamManager;
 using Peldatro.Player;
-using Peldatro.ViewManager.Exceptions;
-using Peldatro.Exceptions;
 using Peldatro.Core;
 using Peldatro.VideoDisplay;
 using Peldatro.AudioVideoFormats;

@@ -11,6 +11,7 @@ namespace Peldatro.ViewManager
   using ApplicationEnviroment;
   using VideoSource;
   using Camera;
+  using CameraStream;
   using CamManager;
   using Microsoft.ApplicationBlocks.ExceptionManagement;
   using Player;
@@ -238,7 +239,7 @@ namespace Peldatro.ViewManager
 
           // Only the selected panel reports the camera change, since listeners track the selected
           // camera.
-          if (this.Status == VideoPanelStatus.Selected)
+          if (this.Status == VideoPanelStatus.SelectedForShow)
           {
             CancelEventArgs e = new CancelEventArgs();
             if (oldConnection != null)
@@ -326,7 +327,7 @@ namespace Peldatro.ViewManager
               // The stream is only requested when it is absent, a preview has been obtained, and
               // the user did not disconnect the camera manually. If not connected, it connects
               // with a 30 s timeout.
-              if (this.connection.Camera.VideoStreamState != StreamState.Have && this.connection.Camera.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Stretch)
+              if (this.connection.Camera.VideoStreamState != StreamState.Started && this.connection.Camera.SpecialParams.StreamDisplayState.HasFlag(VideoStreamDisplayState.Stretch)
                   && !this.connection.Camera.UserDisconnectedFlag)
               {
                 if (this.connection.Status != ConStatus.Connected)
@@ -478,7 +479,7 @@ namespace Peldatro.ViewManager
         this.visualControl.BorderStyle = BorderStyle.Fixed3D;
         this.visualControl.BorderWidth = settings.borderWidth;
         this.visualControl.BackColor = settings.videoPanelBackColor;
-        if (this.Status == VideoPanelStatus.Selected)
+        if (this.Status == VideoPanelStatus.SelectedForShow)
           this.visualControl.BorderColor = selectedCol;
         if (this.Status == VideoPanelStatus.Unselected)
           this.visualControl.BorderColor = unselectedCol;
@@ -515,9 +516,9 @@ namespace Peldatro.ViewManager
       else
       {
         visualControl.BorderColor = selectedCol;
-        if (this.Status != VideoPanelStatus.Selected)
+        if (this.Status != VideoPanelStatus.SelectedForShow)
         {
-          this.status = VideoPanelStatus.Selected;
+          this.status = VideoPanelStatus.SelectedForShow;
           OnViewSelecting(this);
 
           if (this.connection != null)
@@ -754,7 +755,7 @@ namespace Peldatro.ViewManager
         // The current state is applied at once, before subscribing, so the panel shows the right
         // status without waiting for the next change.
         connection_ConnectionStateChanged(this.connection, connection.Status);
-        if (this.connection.Camera.VideoStreamState == StreamState.Have)
+        if (this.connection.Camera.VideoStreamState == StreamState.Started)
           this.Camera_StreamStateChanged(this.connection.Camera, this.connection.Camera.VideoStreamState);
 
         this.connection.ConnectionStateChanged += this.connection_ConnectionStateChanged;
@@ -764,7 +765,7 @@ namespace Peldatro.ViewManager
 
         // Connects automatically with a 30 s timeout unless a stream already exists, the status is
         // NotConnect or Reboot, or the user disconnected.
-        if (connection.Camera.VideoStreamState != StreamState.Have && connection.Status.In(ConStatus.Connecting, ConStatus.Rebooting) == false && !this.connection.Camera.UserDisconnectedFlag)
+        if (connection.Camera.VideoStreamState != StreamState.Started && connection.Status.In(ConStatus.Connecting, ConStatus.Rebooting) == false && !this.connection.Camera.UserDisconnectedFlag)
           this.connection.ConnectWithVideoStream(new TimeSpan(0, 0, 30));
       }
 
@@ -983,7 +984,7 @@ namespace Peldatro.ViewManager
       {
         switch (state)
         {
-          case StreamState.Have:
+          case StreamState.Started:
             this.visualControl.statusText = statusText.None;
             this.visualControl.BottomStatusText = statusText.None;
             if (!this.visualControl.Disposing && !this.visualControl.IsDisposed)
@@ -1006,7 +1007,7 @@ namespace Peldatro.ViewManager
               }
             }
             break;
-          case StreamState.NotExist:
+          case StreamState.Stopped:
             // Setting Player to null goes through the setter, which only locks again. The lock is
             // re-entrant on the same thread.
             lock (playerSync)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
-using Peldatro.ViewManager.Exceptions;
 
 namespace Peldatro.ViewManager
 {

@@ -47,7 +47,9 @@ namespace Peldatro.Tests.EventManagerTests
             if (ui != null)
             {
                 ui.Invoke(new Action(Application.ExitThread));
-                uiThread.Join(5000);
+                // A window loop left running takes the X events that later tests' controls wait for.
+                if (!uiThread.Join(5000))
+                    uiThread.Abort();
             }
             if (connections.Count > 0)
                 CamConnectionPool.instance.RemoveConnection(connections);
