@@ -220,6 +220,7 @@ namespace Peldatro.IPVisorMultiplayer
             if (curTask == null)
                 return;
             
+            lock (curTask)
             foreach (AsyncFileLoaderTaskItem task in curTask.Values)
             {
                 if (task != null)
@@ -455,8 +456,9 @@ namespace Peldatro.IPVisorMultiplayer
             results = this.GetCurrentOperationResult();
             isBusy = false;
 
+            // under the lock: the first signal of ReleaseTask wakes this thread while it still walks the table
             if(curTask != null)
-                curTask.Clear();
+                lock (curTask) curTask.Clear();
 
             // sourceTask is the list passed to StartTask, not a copy, so this also empties the
             // caller's list.
