@@ -29,7 +29,7 @@ namespace ElbeTo
             {
                 // A failed search is only logged, not rethrown; the method then returns null, as
                 // it may also when the search finds nothing.
-                log?.Error(new FindDeviceException(MACAddress.MacAddressToString(device.MacAddress)));
+                log?.Error(new FindDeviceException(MACAddress.MacAddressToString(device.MacAddress, ":")));
             }
 
             return deviceInfo;

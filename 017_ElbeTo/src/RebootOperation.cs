@@ -6,7 +6,7 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 using log4net;
 
-using ElbeTo.LogEvents;
+using static ElbeTo.LogEvents;
 
 using Peldatro;
 using Peldatro.Camera;

@@ -435,7 +435,7 @@ namespace ElbeTo {
                 info = deviceFinder.Find(default(CancellationToken), null, timeout);
             }
             catch {
-                log.Error(new FindDeviceException(MACAddress.MacAddressToString(device.MacAddress)));
+                log.Error(new FindDeviceException(MACAddress.MacAddressToString(device.MacAddress, ":")));
             }
 
             return info != null;

@@ -258,7 +258,7 @@ namespace ElbeTo
                     }
                 }
             }
-            AppEvents.OnAppEvent(new Event(EventMessage.AppSettingsChanged, (Peldatro.ApplicationLog.EventType)((int)LogType.MiddleEvent | (int)EventCategory.Configuration), EventName.AppSettingsChanged));
+            AppEvents.OnAppEvent(new Event(EventMessage.AppSettingsChanged, Peldatro.ApplicationLog.EventType.ChangeSettings, EventName.AppSettingsChanged));
 
             DialogResult = DialogResult.OK;
         }

@@ -19,7 +19,7 @@ namespace ElbeTo
             public DeviceFirmwareUpgradeStartSuccessful(IAMCamera device, string fwFilePath) :
                 base(
                         string.Format(EventLogMessages.DeviceFirmwareUpgradeStartSuccessful_Message, device.FirmwareVersion,
-                                      fwFilePath), EventType.firmware_event, "")
+                                      fwFilePath), EventType.CamFirmwareUpdateStart, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }
@@ -29,7 +29,7 @@ namespace ElbeTo
         {
             public DeviceFirmwareUpgradeFinishSuccessful(IAMCamera device, string fwFilePath) :
                 base(
-                        string.Format(EventLogMessages.DeviceFirmwareUpgradeFinishSuccessful_Message, fwFilePath), EventType.firmware_event, "")
+                        string.Format(EventLogMessages.DeviceFirmwareUpgradeFinishSuccessful_Message, fwFilePath), EventType.CamFirmwareUpdateFinish, "")
              {
                  Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
              }
@@ -39,7 +39,7 @@ namespace ElbeTo
         {
             public DeviceFirmwareUpgradeFinishFailure(IAMCamera device, string fwFilePath) :
                 base(
-                        string.Format(EventLogMessages.DeviceFirmwareUpgradeFinishFailure_Message, fwFilePath), EventType.firmware_event, "")
+                        string.Format(EventLogMessages.DeviceFirmwareUpgradeFinishFailure_Message, fwFilePath), EventType.CamFirmwareUpdateFinish, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }
@@ -53,7 +53,7 @@ namespace ElbeTo
         {
             public DeviceResetSettingsSuccessful(IAMCamera device) :
                 base(
-                        EventLogMessages.DeviceResetSettingsSuccessful_Message, EventType.reset_to_defaults, "")
+                        EventLogMessages.DeviceResetSettingsSuccessful_Message, EventType.CamResetSettings, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }
@@ -63,7 +63,7 @@ namespace ElbeTo
         {
             public DeviceResetSettingsFailure(IAMCamera device) :
                 base(
-                        EventLogMessages.DeviceResetSettingsFailure_Message, EventType.reset_to_defaults, "")
+                        EventLogMessages.DeviceResetSettingsFailure_Message, EventType.CamResetSettings, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }
@@ -76,7 +76,7 @@ namespace ElbeTo
         {
             public DeviceRebootSuccessful(IAMCamera device) :
                 base(
-                        EventLogMessages.DeviceRebootSuccessful_Message, EventType.device_restart, "")
+                        EventLogMessages.DeviceRebootSuccessful_Message, EventType.CamReboot, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }
@@ -86,7 +86,7 @@ namespace ElbeTo
         {
             public DeviceRebootFailure(IAMCamera device) :
                 base(
-                        EventLogMessages.DeviceRebootFailure_Message, EventType.device_restart, "")
+                        EventLogMessages.DeviceRebootFailure_Message, EventType.CamReboot, "")
             {
                 Param = new CamInfoForEvent(device.conString.ip, (byte[])device.MacAddress.Clone(), device.DeviceName, device.conString.channel);
             }

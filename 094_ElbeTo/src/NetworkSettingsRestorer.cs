@@ -96,7 +96,7 @@ namespace ElbeTo
                     device.conString.ip = newDevice.IPAddress;
                     device.conString.port = (UInt16)newDevice.DataPort;
                     device.conString.HttpPort = (UInt16)newDevice.WebPort;
-                    device.ReconnectCam();
+                    device.ReconnectCam(0);
                 }
 
                 try

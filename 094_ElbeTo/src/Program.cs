@@ -41,7 +41,7 @@ namespace ElbeTo
                 log4net.GlobalContext.Properties["version"] = Application.ProductVersion;
                 log4net.GlobalContext.Properties["platform"] = Environment.Is64BitProcess ? "x64" : "x86";
                 log4net.Config.XmlConfigurator.ConfigureAndWatch(new FileInfo("log4net.config"));
-                string userInterfaceLanguage =  Settings.Default.Language;
+                string userInterfaceLanguage =  Properties.Settings.Default.Language;
                 ApplicationEnviroment.SetAppCulture(String.IsNullOrEmpty(userInterfaceLanguage) ? ApplicationEnviroment.DefaultCulture : new CultureInfo(userInterfaceLanguage), false); //установка культуры пользовательского интерфейса
                 ApplicationEnviroment.SetDefaultCulture(ApplicationEnviroment.AppCulture);
                 Application.AddMessageFilter(PeldatroMessageFilter.Instance);
