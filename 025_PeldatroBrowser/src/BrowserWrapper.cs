@@ -41,8 +41,12 @@ namespace Peldatro.Browser
         {
             try
             {
-                // Hands the URL to the shell, which picks the default handler.
-                Process.Start(url);
+                // Hands the URL to the shell, which picks the default handler; outside Windows that is
+                // the desktop's xdg-open, which Mono's shell execute does not reach for a URL.
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", url);
+                else
+                    Process.Start(url);
             }
             catch (Exception ex)
             {

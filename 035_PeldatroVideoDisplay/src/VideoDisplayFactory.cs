@@ -26,7 +26,7 @@ namespace Peldatro.VideoDisplay {
         /// <summary>
         /// Latest display control can use only this pixel format.
         /// </summary>
-        public const CommonPixelFormat PixelFormat = CommonPixelFormat.RGBA32;
+        public const CommonPixelFormat PixelFormat = CommonPixelFormat.BGRA32;
         /// <summary>
         /// Four bytes per RGB32 pixel, matching PixelFormat.
         /// </summary>

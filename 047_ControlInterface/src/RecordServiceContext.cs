@@ -16,6 +16,7 @@ namespace ControlInterface{
         DateTime lastAccessTime;
         DateTime lastServiceSearchTime;
         bool serviceConfigInit;
+        bool withoutServiceManager;
         ServiceController serviceController;
         IControlInterface serviceConfig;
 
@@ -165,8 +166,16 @@ namespace ControlInterface{
                 lastServiceSearchTime = DateTime.Now;
                 try
                 {
-                    serviceController = FindRecordService();
-                    if (serviceController == null)
+                    try
+                    {
+                        serviceController = FindRecordService();
+                    }
+                    // A host without a service manager (Mono) reaches the service the exe config names.
+                    catch (NotImplementedException) when (ConfigurationManager.AppSettings["BRServiceTCPRemotingChannelUrl"] != null)
+                    {
+                        withoutServiceManager = true;
+                    }
+                    if (serviceController == null && !withoutServiceManager)
                     {
                         return;
                     }
@@ -184,10 +193,10 @@ namespace ControlInterface{
         }
 
         private void RefreshServiceConfig(){
-            if (serviceController == null)
+            if (serviceController == null && !withoutServiceManager)
             {
                 FindAndInitRecordService();
-                if (serviceController == null)
+                if (serviceController == null && !withoutServiceManager)
                 {
                     return;
                 }
@@ -199,8 +208,8 @@ namespace ControlInterface{
                 lastAccessTime = DateTime.Now;
                 try
                 {
-                    serviceController.Refresh();
-                    if (serviceController.Status == ServiceControllerStatus.Running)
+                    serviceController?.Refresh();
+                    if (serviceController == null || serviceController.Status == ServiceControllerStatus.Running)
                     {
                         if (serviceConfigInit == false)
                         {

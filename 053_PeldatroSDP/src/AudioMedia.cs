@@ -75,10 +75,12 @@ namespace Peldatro.SDP
                                     case "PCMA":
                                         this.mediaFormat = StreamFormat.PCMA;
                                         this.bitRate = 64000;
+                                        this.channels = 1;
                                         break;
                                     case "PCMU":
                                         this.mediaFormat = StreamFormat.PCMU;
                                         this.bitRate = 64000;
+                                        this.channels = 1;
                                         break;
                                     case "L16":
                                         this.mediaFormat = StreamFormat.PCM_S16BE;

@@ -52,6 +52,8 @@ namespace Peldatro.Camera
         HHERR_CODE Disconnect();
         void ConnectWithAdditionalFunction(ConnectAdditionalFunction functions, TimeSpan timeout);
         HHERR_CODE FillCamInfo();
+        IAMTextOverlay GetOSDConfig();
+        HHERR_CODE SetOSDConfig(IAMTextOverlay opt);
         void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true);
         void ReconnectCam(int delay);
         bool AuthorizationParamValidate(ConString conStr, bool throwException = false);

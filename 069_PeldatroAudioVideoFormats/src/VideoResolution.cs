@@ -58,6 +58,16 @@ namespace Peldatro.AudioVideoFormats
             return new System.Drawing.Size(resolution.width, resolution.height);
         }
 
+        public static bool operator ==(VideoResolution left, VideoResolution right)
+        {
+            return left is null ? right is null : left.Equals(right);
+        }
+
+        public static bool operator !=(VideoResolution left, VideoResolution right)
+        {
+            return !(left == right);
+        }
+
         /// <param name="representation">"WxH", e.g. "1920x1080".</param>
         public VideoResolution(string representation)
         {

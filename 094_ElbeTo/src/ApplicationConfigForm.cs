@@ -105,19 +105,19 @@ namespace ElbeTo
 
         private void txtbxKeys_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == (int)Keys.ShiftKey)
+            if (e.KeyCode == Keys.ShiftKey)
             {
                 shiftPressed = true;
             }
-            else if (e.KeyValue == (int)Keys.ControlKey)
+            else if (e.KeyCode == Keys.ControlKey)
             {
                 ctrlPressed = true;
             }
-            else if (e.KeyValue == (int)Keys.Menu)
+            else if (e.KeyCode == Keys.Menu)
             {
                 altPressed = true;
             }
-            else if (e.Alt || e.Control || e.KeyValue >= 112 && e.KeyValue <= 123)
+            else if (e.Alt || e.Control || (int)e.KeyCode >= 112 && (int)e.KeyCode <= 123)
             {
                 txtbxKeys.Text = (ctrlPressed ? "Ctrl + " : "") + (altPressed ? "Alt + " : "") + (shiftPressed ? "Shift + " : "") + e.KeyCode.ToString();
                 currentKeys = e.KeyData;
@@ -135,15 +135,15 @@ namespace ElbeTo
 
         private void txtbxKeys_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == (int)Keys.ShiftKey)
+            if (e.KeyCode == Keys.ShiftKey)
             {
                 shiftPressed = false;
             }
-            else if (e.KeyValue == (int)Keys.ControlKey)
+            else if (e.KeyCode == Keys.ControlKey)
             {
                 ctrlPressed = false;
             }
-            else if (e.KeyValue == (int)Keys.Menu)
+            else if (e.KeyCode == Keys.Menu)
             {
                 altPressed = false;
             }

@@ -385,7 +385,14 @@ namespace ElbeTo
             // при сбросе настроек сетевые настройки устройства сохраняются, чтобы оно осталось доступным по прежнему адресу
             bool saveNetworkSettings = true;
 
-            IAMCamera device = CamManager.CreateCam(node.Series, DeviceFinderByMac.CreateConString(node, ipAddress), node.Model);
+            // учётные данные, заданные для устройства (окно обновления ПО), иначе - по умолчанию
+            var conString = DeviceFinderByMac.CreateConString(node, ipAddress);
+            if (string.IsNullOrEmpty(conString.login))
+            {
+                conString.login = ConstantApp.DefaultLogin;
+                conString.password = ConstantApp.DefaultPassword;
+            }
+            IAMCamera device = CamManager.CreateCam(node.Series, conString, node.Model);
             operationCancel = new CancellationTokenSource();
             CancellationToken token = operationCancel.Token;
             StateCallback state = text => InvokeOnForm(() => tsslState.Text = text);
@@ -411,9 +418,9 @@ namespace ElbeTo
                 finally
                 {
                     device.Dispose();
-                    InvokeOnForm(UpdateOperationItems);
                 }
             });
+            operation.ContinueWith(t => InvokeOnForm(UpdateOperationItems));
             UpdateOperationItems();
         }
 

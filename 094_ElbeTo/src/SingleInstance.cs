@@ -15,12 +15,23 @@ namespace Peldatro
     {
         private static TcpListener listener;
 
+        /// <summary>
+        /// Один экземпляр на машину, а не на пользователя.
+        /// </summary>
+        public static bool IsSingleInstanceAcrossAllSessions { get; set; }
+
+        /// <summary>
+        /// Показ главного окна по сигналу второго экземпляра, если программа задала свой.
+        /// </summary>
+        public static Action ApplicationRestored { get; set; }
+
         private static string PortFile
         {
             get
             {
                 return Path.Combine(Path.GetTempPath(),
-                                    Path.GetFileNameWithoutExtension(Application.ExecutablePath) + "." + Environment.UserName + ".instance");
+                                    Path.GetFileNameWithoutExtension(Application.ExecutablePath) +
+                                    (IsSingleInstanceAcrossAllSessions ? "" : "." + Environment.UserName) + ".instance");
             }
         }
 
@@ -117,6 +128,11 @@ namespace Peldatro
             Form mainForm = Application.OpenForms[0];
             mainForm.BeginInvoke((MethodInvoker)delegate
             {
+                if (ApplicationRestored != null)
+                {
+                    ApplicationRestored();
+                    return;
+                }
                 mainForm.Show();
                 if (mainForm.WindowState == FormWindowState.Minimized)
                     mainForm.WindowState = FormWindowState.Normal;

@@ -14,7 +14,7 @@ namespace Peldatro.BSeries.API {
 		}
 
 		protected override void SpecificInitWrittenFile(WrittenFile writtenFile) {
-			if (camera.status == VideoSource.ConStatus.Undefined) {
+			if (camera.status == VideoSource.ConStatus.Connected) {
 				audioVideoParameters = ((CameraAPI)camera).StreamInfo.GetStreamParameters();
 			}
 			isAudioEnabled = camera.IsAudioEnabled;

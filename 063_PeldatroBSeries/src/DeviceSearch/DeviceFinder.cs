@@ -264,6 +264,34 @@ namespace Peldatro.BSeries
         }
 
         /// <summary>
+        /// Дополняет найденное устройство моделью: по типу устройства (B900Cam.CalculateCamModel), а тип, модели
+        /// которого каталог не знает, - по модели, которую называет само устройство (systeminfo_cgi).
+        /// </summary>
+        protected override void ProcessDeviceFound(DeviceFoundEventArgs args)
+        {
+            var deviceInfo = (BSeriesDeviceInfo)args.DeviceInfo;
+            var conString = ConStringFactory.FromDeviceInfo(deviceInfo);
+            conString.port = (ushort)deviceInfo.DataPort;
+            conString.HttpPort = (ushort)deviceInfo.WebPort;
+            conString.login = conString.password = "admin";
+
+            string model = UnknownModel;
+            try
+            {
+                model = B900Cam.CalculateCamModel(deviceInfo.DeviceType.Value, conString, (uint)deviceInfo.ChannelTotal);
+                if (model == UnknownModel)
+                    model = B900Cam.GetSystemInfo(conString, true, args.CancelToken).SysModel;
+            }
+            catch (Exception)
+            {
+                // устройство не ответило на запрос или не приняло учётные данные: модель остаётся неизвестной
+            }
+            deviceInfo.Model = string.IsNullOrEmpty(model) ? UnknownModel : model;
+
+            base.ProcessDeviceFound(args);
+        }
+
+        /// <summary>
         /// Формирует запрос поиска: COMM_HEAD(HHNET_SEARCH_SERVER) без данных.
         /// </summary>
         public static byte[] GetRequestContent()

@@ -24,11 +24,11 @@ namespace Peldatro.Tests.BSeries
     {
         public readonly BSeriesDevice Device;
 
-        public StandIn(string model = "B2230", string firmware = "", int searchPort = 0)
+        public StandIn(string model = "B2230", string firmware = "", int searchPort = 0, string ip = "127.0.0.1")
         {
             var options = new DeviceOptions
             {
-                Ip = "127.0.0.1",
+                Ip = ip,
                 HttpPort = FreeTcpPort(),
                 RtspPort = FreeTcpPort(),
                 DataPort = FreeTcpPort(),
@@ -308,7 +308,7 @@ namespace Peldatro.Tests.BSeries
                     cam.ptzCtrl.GoToPreset(2);
 
                     WaitForRequest(standIn, "domecontrol_cgi?action=PresetCall&");
-                    Assert.NotEmpty(standIn.Requests("ptz_cgi?action=Left&"));
+                    WaitForRequest(standIn, "ptz_cgi?action=Left&");
                     Assert.Empty(standIn.Requests("continuouspantilt"));
                 }
                 finally
@@ -360,7 +360,7 @@ namespace Peldatro.Tests.BSeries
     public class BSeriesSearchTests
     {
         // 043 BSeriesSearcher: DeviceFinder.AsyncFind broadcasts HHNET_SEARCH_SERVER on the search port; the device's
-        // answer becomes a BSeriesDeviceInfo with its address, MAC, ports and device type.
+        // answer becomes a BSeriesDeviceInfo with its address, MAC, ports, device type and the model that type names.
         [Fact]
         public void AsyncFind_FindsDeviceWithItsAddressAndPorts()
         {
@@ -386,6 +386,7 @@ namespace Peldatro.Tests.BSeries
                 Assert.Equal(standIn.Device.DataPort, found.DataPort);
                 Assert.Equal(standIn.Device.Options.Mac, BitConverter.ToString(found.MacAddress));
                 Assert.Equal((DVS_MACHINE_TYPE?)standIn.Device.Options.DeviceType, found.DeviceType);
+                Assert.Equal("B2230", found.Model);
                 Assert.Equal("3.1.0.0.3.17.46", found.FirmwareVersion);
                 Assert.Equal(CamType.BSeries, found.Series);
                 Assert.True(ended.Wait(TimeSpan.FromSeconds(10)), "search did not end");

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using ControlInterface;
 using OEMResources;
 using VideoSource;
@@ -65,6 +70,53 @@ namespace Peldatro.Tests.ControlInterfaceTests
             Assert.DoesNotContain(RecordServiceContext.GetRegisteredChannels(), c => c.ChannelName == "brclient");
             Assert.Throws<FileNotFoundException>(() =>
                 RecordServiceContext.FillRemotingConfigurationByStartupConfig(Path.Combine(dir, "missing.config")));
+        }
+
+        // Mono has no service manager: a program whose configuration names the service's channel URL reaches the
+        // record service there, and its calls arrive (the client runs in a domain of its own with that configuration).
+        [Fact]
+        public void WithTheChannelUrlConfiguredTheClientReachesTheRecordService()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string config = Path.Combine(dir, "client.exe.config");
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"BRServiceTCPRemotingChannelUrl\" value=\"tcp://127.0.0.1:" +
+                port + "/BRService\" /></appSettings></configuration>");
+
+            var channel = new TcpChannel(new System.Collections.Hashtable { ["port"] = port, ["bindTo"] = "127.0.0.1", ["name"] = "brservice" }, null, null);
+            ChannelServices.RegisterChannel(channel, false);
+            var service = new BRService.RecordService();
+            RemotingServices.Marshal(service, "BRService", typeof(IControlInterface));
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            AppDomain client = AppDomain.CreateDomain("client", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                client.DoCallBack(RaiseAudioRecordEvent);
+
+                Assert.True((bool)client.GetData("enabled"));
+                Assert.Contains("OnExternalEventRaise(00-11-22-33-44-55, AUDIO_RECORD", output.ToString());
+            }
+            finally
+            {
+                AppDomain.Unload(client);
+                Console.SetOut(console);
+                RemotingServices.Disconnect(service);
+                ChannelServices.UnregisterChannel(channel);
+            }
+        }
+
+        private static void RaiseAudioRecordEvent()
+        {
+            RecordServiceContext context = RecordServiceContext.Instance;
+            AppDomain.CurrentDomain.SetData("enabled", context.IsContextEnabled);
+            context.ServiceConfig.OnExternalEventRaise(
+                new ExternalEventArgs("00-11-22-33-44-55", ExternalEventType.AUDIO_RECORD, null, new ConString()));
+            RecordServiceContext.ReleaseInstance();
         }
     }
 }
