@@ -132,7 +132,7 @@ namespace VideoSource
               fileName = DateTime.Now.ToString( "yyyy-MM-dd" ) + "_" + DateTime.Now.ToString( "HH-mm-ss" ) + ".jpg";
             }
             try {
-              string filePath = pictureDirectory + "\\" + fileName;
+              string filePath = Path.Combine( pictureDirectory, fileName );
               // Pixel formats whose name contains 32 are saved as they are; others are first
               // redrawn into a new bitmap of the same size.
               if( picture.PixelFormat.ToString().IndexOf( "32" ) > 0 ) {

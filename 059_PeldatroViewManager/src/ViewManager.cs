@@ -1560,10 +1560,11 @@ namespace Peldatro.ViewManager
                 }
 
 
-                // Row states are accepted only after every listed table was written. The states
-                // are kept until then so a failing call can be retried with the same pending
-                // changes.
-                viewManagerSettings.AcceptChanges();
+                // Row states of the listed tables are accepted only after every one was written. The
+                // states are kept until then so a failing call can be retried with the same pending
+                // changes; other tables keep theirs for the call that writes them.
+                foreach (string TableName in tableNames)
+                    viewManagerSettings.Tables[TableName].AcceptChanges();
             }
             catch (Exception ex) { viewManagerSettings.RejectChanges(); throw new UpdateDBDataException(settingsPath, ex); }
             finally { dbMan.Disconnect(); }

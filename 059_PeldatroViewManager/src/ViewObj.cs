@@ -394,8 +394,9 @@ namespace Peldatro.ViewManager
       this.visualControl.ForeColor = Color.Gray;
       this.VideoPanelInit();
       // The handle is read here, which creates the window, and is cached for the player's output
-      // window.
+      // window (again whenever the window is recreated).
       visualControlHandle = visualControl.Handle;
+      visualControl.HandleCreated += (sender, e) => visualControlHandle = visualControl.Handle;
       AppEvents.LanguageChanged += this.AppEvents_LanguageChanged;
     }
 
@@ -406,6 +407,7 @@ namespace Peldatro.ViewManager
       if (!isPreviewMode)
         this.VideoPanelInit();
       visualControlHandle = visualControl.Handle;
+      visualControl.HandleCreated += (sender, e) => visualControlHandle = visualControl.Handle;
       AppEvents.LanguageChanged += this.AppEvents_LanguageChanged;
     }
 

@@ -267,11 +267,29 @@ namespace RenveBex {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The record service is not connected.
+        /// </summary>
+        internal static string RecordServiceNotConnectException {
+            get {
+                return ResourceManager.GetString("RecordServiceNotConnectException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Unable to start tour for [FIDevice IP={0}].
         /// </summary>
         internal static string StartTourException {
             get {
                 return ResourceManager.GetString("StartTourException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to start audio recording.
+        /// </summary>
+        internal static string StartAudioRecordException {
+            get {
+                return ResourceManager.GetString("StartAudioRecordException", resourceCulture);
             }
         }
         

@@ -272,7 +272,7 @@ namespace RenveBex
 			// none, returns false.
 			if (Peldatro.Camera.Helpers.CameraHelper.CheckRestrictiveCloudEnabled(device, out cloudType))
 			{
-				if (cloudType == CloudType.Zenrorel)
+				if (cloudType == CloudType.ZenroRel)
 				{
 					MessageBox.Show(string.Format(MainAppMessages.Msg_CloudNotSupported, MainAppMessages.Zenrorel), Peldatro.Camera.Messages.WarningTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					return true;
@@ -298,6 +298,16 @@ namespace RenveBex
 		private void btShowDeviceSettingsWindow_Click(object sender, EventArgs e)
 		{
 			ShowDeviceEventSettingsForm();
+		}
+
+		private void ShowDeviceEventSettingsForm()
+		{
+			IAMCamera camera = GetCamFromTree(CamTreeView);
+			if (camera == null || ShowMessageIfZenrorelEnabled(camera))
+				return;
+			ISettingsChangedNotifier form;
+			if (camera.TryGetForm(SettingsCategory.VideoOptions, out form) && form is Form)
+				((Form)form).ShowDialog(this);
 		}
 
 		private List<IEventAction> GetActionsToAdd(ICamEvent camEvent)
@@ -431,7 +441,7 @@ namespace RenveBex
 			if (cbEventsGroups.SelectedItem != null && Peldatro.ViewManager.ViewManager.instance.GetCurrentGroupID() != Peldatro.ViewManager.ViewManager.instance.GetGroupIDByName(cbEventsGroups.SelectedItem.ToString()))
 			{
 				Peldatro.ViewManager.ViewManager.instance.SetCurrentGroup(cbEventsGroups.SelectedItem.ToString());
-				Peldatro.ViewManager.ViewManager.instance.SetCameraMonitorSettings(forceUpdate: false, allowSave: false);
+				Peldatro.ViewManager.ViewManager.instance.SetCameraMonitorSettings(false, false);
 			}
 		}
 
@@ -441,7 +451,7 @@ namespace RenveBex
 			if (Peldatro.ViewManager.ViewManager.instance.GetCurrentGroupID() != Peldatro.ViewManager.ViewManager.instance.GetGroupIDByName(initialSelectedGroup))
 			{
 				Peldatro.ViewManager.ViewManager.instance.SetCurrentGroup(initialSelectedGroup);
-				Peldatro.ViewManager.ViewManager.instance.SetCameraMonitorSettings(forceUpdate: false, allowSave: false);
+				Peldatro.ViewManager.ViewManager.instance.SetCameraMonitorSettings(false, false);
 			}
 			// Prevents FormClosingEv from running the Cancel logic a second time.
 			CancelClick = true;

@@ -594,4 +594,42 @@ namespace RenveBex
 
 		}
 	}
+
+	/// <summary>
+	/// Выбрасывается, если не удалось начать запись аудио в сервисе записи
+	/// </summary>
+	[Serializable]
+	public class StartAudioRecordException : BaseApplicationException
+	{
+		public StartAudioRecordException(System.Exception inner)
+            : base(ErrorMessages.StartAudioRecordException, inner)
+		{
+
+		}
+
+		protected StartAudioRecordException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+		{
+
+		}
+	}
+
+	/// <summary>
+	/// Выбрасывается, если сервис записи не подключен
+	/// </summary>
+	[Serializable]
+	public class RecordServiceNotConnectException : BaseApplicationException
+	{
+		public RecordServiceNotConnectException()
+            : base(ErrorMessages.RecordServiceNotConnectException)
+		{
+
+		}
+
+		protected RecordServiceNotConnectException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+		{
+
+		}
+	}
 }

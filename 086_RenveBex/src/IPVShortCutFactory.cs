@@ -15,6 +15,7 @@ using VideoSource;
 using System.Threading.Tasks;
 using Peldatro.BSeries;
 using Peldatro.ViewManager;
+using Messages = Peldatro.Camera.Messages;
 
 namespace RenveBex
 {
@@ -330,7 +331,7 @@ namespace RenveBex
                 try
                 {
                     // The MAC address is formatted with hyphens as the external event source.
-                    ExternalEventArgs ex = new ExternalEventArgs(device.MacAddress.MacAddressToString("-"), ExternalEventType.AUDIO_RECORD, null, device.conString);
+                    ExternalEventArgs ex = new ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress, "-"), ExternalEventType.AUDIO_RECORD, null, device.conString);
 
                     Singleton<RecordServiceContext>.Instance.ServiceConfig.OnExternalEventRaise(ex);
                 }

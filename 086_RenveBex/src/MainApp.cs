@@ -80,7 +80,7 @@ namespace RenveBex
             }
 
             // Отправка сообщения о том, что приложение запущено
-            AppEvents.OnAppEvent(new Peldatro.ApplicationLog.Event(EventMessage.AppStarted, global::Peldatro.ApplicationLog.EventType.Application, EventName.AppStart));
+            AppEvents.OnAppEvent(new Peldatro.ApplicationLog.Event(EventMessage.AppStarted, global::Peldatro.ApplicationLog.EventType.System, EventName.AppStart));
 
             // Отправка сообщения о смене локализации
             AppEvents.OnLanguageChanged(null);

@@ -6,11 +6,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using Peldatro.CamManager;
 using Peldatro.Camera;
+using Peldatro.CameraStream;
 using VideoSource;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using AudioRecAPI;
 using System.Linq;
 using Peldatro.Security;
 using XCtrls;
@@ -25,21 +25,12 @@ using EventManager;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VisualComponents;
 using Peldatro.DeviceSettings.WinForms;
-using Peldatro.HotKeysManagement.CommandKeys;
-using Peldatro.Network;
 using RenveBex.Common;
-using RenveBex.Common.TourManagement;
 using Peldatro.ApplicationEnviroment;
-using Peldatro.ThreadPoolHelpers;
-using Peldatro.HotKeysManagement.Interfaces;
 using Peldatro.ViewManager;
-using Peldatro.CommonView;
-using Peldatro.HotKeysManagement.ConcreteCommands;
 using Peldatro.JoystickManagement;
-using Peldatro.AudioVideoFormats.Decoders;
 using Peldatro.WaveWrapper;
 using ControlInterface;
-using PELDATRO.WebSourceView;
 
 #endregion
 namespace RenveBex
@@ -50,48 +41,48 @@ namespace RenveBex
         {
             var m = WinFormsShortcutManager.Instance;
             // Which set of layout buttons gets the hotkeys depends on whether the wide-screen set
-            // is visible; the command enum names do not match the button grids.
+            // is visible.
             if (VT1x1Wide.Visible)
             {
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout1x1, VT1x1Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout2x2, VT4in1_3x2Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout3x3, VT3x2Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout4x4, VT2x9in1_6x4Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout5x5, VT16in1_6x4Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout6x6, VT4x3Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout2in1_6x4, VT2c_6x4Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout4in1_6x4, VT4in1c_6x4Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout6x4, VT6x4Wide, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout7x5, VT7x5Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView1, VT1x1Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView2, VT4in1_3x2Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView3, VT3x2Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView4, VT2x9in1_6x4Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView5, VT16in1_6x4Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView6, VT4x3Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView7, VT2c_6x4Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView8, VT4in1c_6x4Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView9, VT6x4Wide, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView0, VT7x5Wide, _ToolTipForButtons);
             }
             else
             {
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout1x1, VT1x1, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout2x2, VT2x2, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout3x3, VT4in1_3x3, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout4x4, VT3x3, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout5x5, VT4in1_4x4c, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout6x6, VT9in1_5x5c, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout2in1_6x4, VT2x4in1_4x4, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout4in1_6x4, VT4x4, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout6x4, VT5x5, _ToolTipForButtons);
-                m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_VideoTypeLayout7x5, VT6x6, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView1, VT1x1, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView2, VT2x2, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView3, VT4in1_3x3, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView4, VT3x3, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView5, VT4in1_4x4c, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView6, VT9in1_5x5c, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView7, VT2x4in1_4x4, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView8, VT4x4, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView9, VT5x5, _ToolTipForButtons);
+                m.BindCommandToControl((int)IpvCommands.SelectView0, VT6x6, _ToolTipForButtons);
             }
 
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_UserViewLayout, btUserView, _ToolTipForButtons);
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_FullScreen, FullScreen, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.SelectUserView, btUserView, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.FullScreen, FullScreen, _ToolTipForButtons);
 
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Left, PTZ_left, _ToolTipForButtons);
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Right, PTZ_right, _ToolTipForButtons);
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Up, PTZ_up, _ToolTipForButtons);
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Down, PTZ_down, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzLeft, PTZ_left, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzRight, PTZ_right, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzUp, PTZ_up, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzDown, PTZ_down, _ToolTipForButtons);
             // Plus and minus both bind to the same speed control.
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Plus, PTZSpeed, _ToolTipForButtons);
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_PTZ_Minus, PTZSpeed, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzIncSpeed, PTZSpeed, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.PtzDecSpeed, PTZSpeed, _ToolTipForButtons);
 
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_Talk, btTalk, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.StartStopIntercomConversation, btTalk, _ToolTipForButtons);
             // One talk command drives both the talk and intercom buttons.
-            m.BindCommandToControl((int)KeyCommandsEnum.MainWindow_Talk, btIntercomTalk, _ToolTipForButtons);
+            m.BindCommandToControl((int)IpvCommands.StartStopIntercomConversation, btIntercomTalk, _ToolTipForButtons);
         }
         private void ProductionLoad()
         {
@@ -151,7 +142,7 @@ namespace RenveBex
 
             //Dispose for AlarmFormController.
             AlarmFormController.Dispose();
-            AppEvents.OnAppEvent(new Event(EventMessage.AppExit, EventType.Info, EventName.AppExit));
+            AppEvents.OnAppEvent(new Event(EventMessage.AppExit, EventType.Information, EventName.AppExit));
             logger.Dispose();
             //отменяем закрытие, скрываем главную форму
             e.Cancel = true;
@@ -534,8 +525,8 @@ namespace RenveBex
 
         private void SelectedCamera_StreamStateChanged(IAMCamera camera, StreamState state)
         {
-            // The Install state does not change audio handling and is skipped.
-            if (camera == null || state == StreamState.Install)
+            // The Starting state does not change audio handling and is skipped.
+            if (camera == null || state == StreamState.Starting)
                 return;
 
             RegulateAudioForDevice(camera);

@@ -10,31 +10,21 @@ using System.Runtime.InteropServices;
 using System.Linq;
 #endregion
 #region Custom Directives
-using APILib;
 using Peldatro;
 using RenveBex;
-using Peldatro.BoardMain;
 using RenveBex.Common;
-using Peldatro.Data;
 using Peldatro.AudioVideoFormats;
 using Peldatro.FilePlayer;
 using System.Data;
 using Peldatro.UIGroupProfileManager;
-using AnalogClock;
 using Peldatro.BSeries;
 using Peldatro.JoystickManagement;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.ViewManager;
 using Peldatro.DeviceSettings;
-using Voyager;
-using Voyager.Common;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.Mapping;
-using Peldatro.MapView;
 using Peldatro.Camera;
 using OEMResources;
-using Peldatro.Cameras.UI;
-using Peldatro.ServiceAudioStream;
 using Peldatro.FFmpegWrapper;
 using Peldatro.ExceptionHandling;
 using Peldatro.HotKeysManagement.WinFormsSupport;
@@ -42,6 +32,7 @@ using EventManager;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VideoSource;
 using VisualComponents;
+using Messages = Peldatro.Camera.Messages;
 #endregion
 
 namespace RenveBex
@@ -281,7 +272,7 @@ namespace RenveBex
             {
                 try
                 {
-                    var args = new ControlInterface.ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress), ExternalEventType.AUDIO_RECORD, null, device.conString);
+                    var args = new ControlInterface.ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress, "-"), ExternalEventType.AUDIO_RECORD, null, device.conString);
                     ControlInterface.RecordServiceContext.Instance.ServiceConfig.OnExternalEventRaise(args);
                 }
                 catch (ThreadAbortException) { }
@@ -473,6 +464,15 @@ namespace RenveBex
                     SetStateOutputContactButtons(device, outputContactControl);
                 }
             }
+        }
+
+        /// <summary>
+        /// Удерживаемый на устройстве контакт (KeepClosed) отпускается только кнопкой
+        /// </summary>
+        private bool CheckOpenDoorStatus(IAMCamera device, int numberContact)
+        {
+            var outputContactProgram = device.OutputContactProgramList.FirstOrDefault(item => item.NumberContact == numberContact);
+            return outputContactProgram != null && outputContactProgram.KeepClosed == true;
         }
 
         private void SetStateOutputContactButtons(IAMCamera device, BitmapButtonEx outputContactControl)

@@ -1,15 +1,12 @@
 using Peldatro.ApplicationEnviroment;
-using Peldatro.BSeries.DeviceGroupsTable;
 using Peldatro.Camera;
 using Peldatro.CamManager;
 using Peldatro.ExceptionHandling;
-using Peldatro.FileHelpers;
 using Peldatro.FilePlayerEx;
 using Peldatro.HotKeysManagement;
 using Peldatro.HotKeysManagement.WinFormsSupport;
 using RenveBex.Common;
 using Peldatro.NetworkDeviceInfo;
-using Peldatro.ThreadPoolHelpers;
 using Peldatro.UIGroupProfileManager;
 using Peldatro.ViewManager;
 using Peldatro.WaveWrapper;
@@ -24,21 +21,19 @@ using System.Threading;
 using System.Windows.Forms;
 using VideoSource;
 using VisualComponents;
-using WpfCommon.VisualComponents;
 using Control = System.Windows.Forms.Control;
 using DataGridView = System.Windows.Forms.DataGridView;
-using ListView = WpfCommon.VisualComponents.ListView;
 using SplitContainer = System.Windows.Forms.SplitContainer;
 using Clipboard = System.Windows.Forms.Clipboard;
+using TalkModeManager = RenveBex.Common.TalkModeManager;
 
 namespace RenveBex
 {
     public partial class MainForm : KeyPreviewForm
     {
         /// <summary>
-        /// Maps a contact type and button state to its image. Door uses the barrier images, Lock
-        /// the key images and Light the lamp images. Any type or state without a case returns null,
-        /// so callers must handle a missing image.
+        /// Maps a contact type and button state to its image. Any type or state without a case
+        /// returns null, so callers must handle a missing image.
         /// </summary>
         private Bitmap GetMainFormResourcesBy(TypeContact typeContact, BtnState imageState)
         {
@@ -46,7 +41,7 @@ namespace RenveBex
 
             switch (typeContact)
             {
-                case TypeContact.InputAlarm:
+                case TypeContact.Alarm:
                     switch (imageState)
                     {
                         case BtnState.Inactive:
@@ -67,7 +62,7 @@ namespace RenveBex
                     }
                     break;
 
-                case TypeContact.Door:
+                case TypeContact.Barrier:
                     switch (imageState)
                     {
                         case BtnState.Inactive:
@@ -109,7 +104,7 @@ namespace RenveBex
                     }
                     break;
 
-                case TypeContact.Lock:
+                case TypeContact.Key:
                     switch (imageState)
                     {
                         case BtnState.Inactive:
@@ -130,7 +125,7 @@ namespace RenveBex
                     }
                     break;
 
-                case TypeContact.Light:
+                case TypeContact.Lamp:
                     switch (imageState)
                     {
                         case BtnState.Inactive:
@@ -532,7 +527,7 @@ namespace RenveBex
             Predicate<Exception> predicate = (item => item is TalkInitException);
             // A TalkInitException anywhere in the chain gets the user message and is published;
             // the other checks are then skipped.
-            Exception result = exception.GetExceptionFromStack(predicate);
+            Exception result = exception.GetExceptionFromStack(predicate.Invoke);
             if (result != null)
             {
                 TalkModeManager.ShowTalkModeErrorMessage(result, this);

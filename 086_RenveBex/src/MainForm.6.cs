@@ -12,36 +12,19 @@ using VisualComponents;
 using Peldatro.Core;
 using EventManager;
 using XCtrls;
-using AnalogClock;
-using RenveBex.EventActionsForm;
-using RenveBex.TrayIconForm;
 using VideoSource;
-using Peldatro.HotKeysManagement.HotKeysModel;
-using Peldatro.HotKeysManagement.HotKeysModel.HotKeys;
 using Peldatro.HotKeysManagement.WinFormsSupport;
 using ControlInterface;
-using Peldatro.JoystickManagement.JoystickModel;
 using Peldatro.Camera;
-using Peldatro.Camera.Models.CamAlarm;
-using Peldatro.Camera.Models.Zoom;
 using Peldatro.CamManager;
-using Peldatro.ThreadPoolHelpers;
 using Peldatro.ExceptionHandling;
-using ExceptionHandling;
 using Peldatro.ApplicationEnviroment;
 using OEMResources;
-using PELDATRO.Player;
-using Peldatro.NetworkDeviceInfo.Discovery;
-using Peldatro.EventLogManager;
 
 using TrueFalseType = System.Nullable<System.Boolean>;
 using Timer = System.Windows.Forms.Timer;
 
-using PeldatroLocalization = Peldatro.UniversalTools.LocalizationEx;
-using Peldatro.CamSearch.UPnP;
-using PELDATRO.WebSourceView;
 using System.ComponentModel.Design;
-using static RenveBex.OptionsForm.OptionsForm;
 using Peldatro.DeviceSettings.WinForms;
 using System.Collections.Concurrent;
 

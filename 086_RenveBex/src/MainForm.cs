@@ -24,7 +24,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 using VisualComponents;
 using VideoSource;
 
-using ThreadPoolHelper = Peldatro.ThreadPoolHelpers.ThreadPoolHelper;
 using UserRole = Peldatro.Security.UserRole;
 
 namespace RenveBex
@@ -61,7 +60,6 @@ namespace RenveBex
 		bool doNotCloseFocusContextMenu;
 		bool SelectedCameraHasEnabledDuplexAudioBeforeMinimizeToTray;
 		List<CamConnection> camerasForConnect;
-		System.Windows.Forms.Timer _SetSyncPtzSpeedTimer;
 		int LastPTZSpeedValue;
 
 		Dictionary<IAMCamera, OutAudioParams> outAudioStateDict = new Dictionary<IAMCamera, OutAudioParams>();
@@ -222,7 +220,7 @@ namespace RenveBex
 		/// </summary>
 		private void CheckRulesAccess()
 		{
-			if (SecuritySettings.CurrentRole == UserRole.Administrator)
+			if (SecuritySettings.CurrentRole == UserRole.Operator)
 			{
 				btLog.Enabled = SecuritySettings.GetRight(UserFunctions.ViewLog);
 
@@ -231,7 +229,7 @@ namespace RenveBex
 
 				btEvents.Enabled = SecuritySettings.GetRight(UserFunctions.ViewEvents);
 
-				// Every PTZ and tour control shares this one right, so an administrator without it
+				// Every PTZ and tour control shares this one right, so an operator without it
 				// loses pan, tilt, zoom, focus, home, speed and both tour buttons together.
 				btPTZHome.Enabled = PTZSpeed.Enabled = btPTZFocus.Enabled = btPTZMinus.Enabled =
 				btPTZPlus.Enabled = PTZ_right.Enabled = PTZ_left.Enabled = PTZ_up.Enabled = PTZ_down.Enabled =
@@ -254,7 +252,7 @@ namespace RenveBex
 			}
 			else
 			{
-				// For any role other than Administrator, log, minimize, exit, events, tours,
+				// For any role other than Operator, log, minimize, exit, events, tours,
 				// presets and PTZ buttons are enabled unconditionally, with no right being
 				// checked.
 				btLog.Enabled = btMin.Enabled = btExit.Enabled = btEvents.Enabled =
@@ -270,7 +268,7 @@ namespace RenveBex
 				if (SecuritySettings.IsShellMode)
 				{
 					// In shell mode the minimize button is the one control that still depends on a
-					// right outside the Administrator role.
+					// right outside the Operator role.
 					btMin.Enabled = SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm);
 				}
 

@@ -160,6 +160,8 @@ namespace EventManager
                 stopAudio = audioStarted;
                 audioStarted = false;
             }
+            // the player leaves the window while its handle still exists
+            stopped?.SetPlayWnd(IntPtr.Zero);
             IAMCamera camera = Camera;
             Task.Run(() =>
             {

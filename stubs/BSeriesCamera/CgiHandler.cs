@@ -166,6 +166,13 @@ namespace BSeriesCamera
                         return Reply(request, "FwVersion=" + device.Firmware + "\n");
                     if (action == "upgrade")
                         return Upload(request, user, "intercom_cgi");
+                    if (action == "maindoor" || action == "altdoor")
+                    {
+                        int door = action == "maindoor" ? 1 : 2;
+                        device.SetOutput(door, true);
+                        device.Log("OUTPUT " + door + " on (" + action + ")");
+                        return Reply(request, "OK\n");
+                    }
                     return Settings(request, user, name, action);
                 case "ptz_cgi":
                 case "domecontrol_cgi":
@@ -541,7 +548,7 @@ namespace BSeriesCamera
             bool firmware = !fileName.EndsWith(".wav", StringComparison.OrdinalIgnoreCase);
             device.Log(string.Format(CultureInfo.InvariantCulture, "UPLOAD {0} {1} ({2} bytes){3}", cgi, fileName, device.LastUploadSize, firmware ? ", restarting" : ""));
             if (!firmware)
-                return Reply(request, "OK\n");
+                return Reply(request, "OK\nUpload was successful\n");
             Reply(request, "OK\nUpgrade succeeded, device is rebooting\n", false);
             device.Reboot();
             return false;
@@ -661,6 +668,7 @@ namespace BSeriesCamera
                 if (line != null)
                     write(line);
             }
+            DateTime lastWrite = DateTime.Now;
             while (device.IsUp && !IsClosed(request))
             {
                 foreach (var e in hub.WaitEvents(seq, 1000))
@@ -668,7 +676,18 @@ namespace BSeriesCamera
                     seq = e.Seq;
                     string line = format(e);
                     if (line != null)
+                    {
                         write(line);
+                        lastWrite = DateTime.Now;
+                    }
+                }
+                // while nothing changes the device repeats the state of its first input, which keeps the answer alive
+                if (DateTime.Now - lastWrite > TimeSpan.FromSeconds(5))
+                {
+                    string state = format(new AlarmEvent { Kind = AlarmKind.Input, On = hub.IsOn(AlarmKind.Input, 0), Time = hub.Clock() });
+                    if (state != null)
+                        write(state);
+                    lastWrite = DateTime.Now;
                 }
             }
             return false;

@@ -69,6 +69,9 @@ namespace Peldatro.Tests.ElbeTo
                     devices.DeviceNodeAdded -= onAdded;
                     devices.DeviceNodeChanged -= onChanged;
                     devices.DevicesClear();
+                    // the plug-ins' searches still under way hold their fixed search ports until their 30 s time-out,
+                    // and would take the replies of the finder tests that follow
+                    Thread.Sleep(TimeSpan.FromSeconds(31));
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace Peldatro.Tests.EventManagerTests
         private readonly global::DBManager.DBManager db;
         private readonly List<CamConnection> connections = new List<CamConnection>();
         private Thread uiThread;
-        private Control ui;
+        private Form ui;
 
         public EventManagerTests()
         {
@@ -46,7 +46,8 @@ namespace Peldatro.Tests.EventManagerTests
             Manager.Instance.SetDataSource(null);
             if (ui != null)
             {
-                ui.Invoke(new Action(Application.ExitThread));
+                // Closing the main form ends this loop; Mono's ExitThread without one posts the quit to another thread.
+                ui.Invoke(new Action(ui.Close));
                 // A window loop left running takes the X events that later tests' controls wait for.
                 if (!uiThread.Join(5000))
                     uiThread.Abort();
@@ -110,11 +111,11 @@ namespace Peldatro.Tests.EventManagerTests
             var ready = new ManualResetEventSlim();
             uiThread = new Thread(() =>
             {
-                ui = new Control();
+                ui = new Form();
                 ui.CreateControl();
                 Manager.Instance.StartMonitoring();
                 ready.Set();
-                Application.Run();
+                Application.Run(ui);
             }) { IsBackground = true, Name = "EventManager UI" };
             uiThread.SetApartmentState(ApartmentState.STA);
             uiThread.Start();

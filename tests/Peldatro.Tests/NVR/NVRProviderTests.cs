@@ -42,13 +42,16 @@ namespace Peldatro.Tests.NVR
             NVRProvider.SearchCompleted += onCompleted;
             try
             {
-                // A search that another test's background search began may still run: AsyncFind then adds none
-                // of its own and the completion is that search's, so search once more.
+                // A search that another test's background search began may still run (up to its 30 s): AsyncFind
+                // then adds none of its own and the completion is that search's, so search once more. AsyncFind is
+                // refused until the ending search has cleared its flag, which it does after its completion: ask again.
                 for (int attempt = 0; attempt < 2 && found.Count == 0; attempt++)
                 {
                     completed.Reset();
-                    NVRProvider.AsyncFind(500);
-                    Assert.True(completed.Wait(TimeSpan.FromSeconds(30)));
+                    DateTime until = DateTime.Now.AddSeconds(40);
+                    do NVRProvider.AsyncFind(500);
+                    while (!completed.Wait(1000) && DateTime.Now < until);
+                    Assert.True(completed.IsSet);
                 }
                 found.Sort();
                 Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, found);

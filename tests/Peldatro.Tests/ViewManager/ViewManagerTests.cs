@@ -123,6 +123,27 @@ namespace Peldatro.Tests.ViewManager
             Assert.Equal("VT2x2", monitor.CurrentViewList.Template.Name);
         }
 
+        // Writing one table leaves the rows pending in the others (an event action's row, say) to the call that
+        // writes them: the save at exit.
+        [Fact]
+        public void RowPendingInAnotherTableIsWrittenAfterOneTableWasSynced()
+        {
+            VM manager = StartFresh();
+            int listId = manager.GetMonitorList.Single().CurrentViewList.MonitorViewListID;
+            manager.AddTableRow("MonitorView", row =>
+            {
+                row["MonitorViewListID"] = listId + 100;
+                row["MonitorViewName"] = "VT3x3";
+                row["ViewTemplateID"] = manager.GetMonitorList.Single().CurrentViewList.Template.ViewTemplateID;
+                row["MonitorID"] = 1;
+            });
+            manager.SyncData("Monitor");
+            manager.SyncData();
+            manager.Dispose();
+
+            Assert.NotNull(StartProgram(Db).GetTableRow("MonitorView", "MonitorID = 1"));
+        }
+
         // The first start makes Group1, selected, holding every camera of the pool, and gives each camera its monitor
         // row in that group; a restart keeps that one group.
         [Fact]

@@ -182,7 +182,7 @@ namespace RenveBex.Forms.MasterGrids.Components.RepresentImageDevice
                 // clears it.
                 _deviceImage.SetDevice = camConnection.Camera;
 
-                _panelImage.StatusText = Resources.MainAppMessages.ConnectingToDevice;
+                _panelImage.StatusText = MainAppMessages.ConnectingToDevice;
                 RedrawRepresent();
                 _deviceImage.GetImage();
 

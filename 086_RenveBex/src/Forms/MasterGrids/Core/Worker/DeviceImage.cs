@@ -156,7 +156,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
 
                 // The stream is opened, and marked for closing, only when it is not already
                 // running, so a stream opened elsewhere is never closed here.
-                if (_device.VideoStreamState != StreamState.Run)
+                if (_device.VideoStreamState != StreamState.Started)
                 {
                     _isNeedCloseStream = true;
                     _device.GetVideoStream();
@@ -217,11 +217,28 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 {
                     _isNeedCloseStream = false;
 
-                    if (_device.VideoStreamState == StreamState.Run)
+                    if (_device.VideoStreamState == StreamState.Started)
                     {
                         _device.CloseVideoStream();
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Empty while the device is connected or on its way to a connection, otherwise the name of its status
+        /// </summary>
+        private string CheckStatus()
+        {
+            switch (_device.status)
+            {
+                case ConStatus.Connected:
+                case ConStatus.Connecting:
+                case ConStatus.Disconnected:
+                case ConStatus.Rebooting:
+                    return string.Empty;
+                default:
+                    return _device.status.GetName();
             }
         }
 

@@ -6,7 +6,6 @@ using Peldatro.ViewManager;
 using System.Data;
 using Peldatro.ViewManager.UserGrid;
 using Peldatro.ViewManager.UserGrid.Core;
-using Peldatro.ViewManager.UserGrid.Core.Struct;
 using RenveBex.Forms.MasterGrids.Core.Worker;
 using RenveBex.Forms.MasterGrids.Core.Struct;
 

@@ -389,7 +389,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             // The handler receives only the main cells of the list, while panel colours are set
             // for every cell in it.
             _events.OnValidationChangeHandler(validate, GetMainCells(list));
-            SetStatusList(list, validate ? Enums.ETypeSelection.Select : Enums.ETypeSelection.NotSelect);
+            SetStatusList(list, validate ? Enums.ETypeSelection.Selected : Enums.ETypeSelection.Error);
         }
 
         /// <summary>

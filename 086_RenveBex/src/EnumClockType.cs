@@ -1,0 +1,12 @@
+namespace RenveBex
+{
+	/// <summary>
+	/// Вид часов главного окна (Settings.ClockType)
+	/// </summary>
+	public enum EnumClockType
+	{
+		None,
+		Analog,
+		Digital
+	}
+}
