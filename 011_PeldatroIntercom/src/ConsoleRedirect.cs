@@ -1,4 +1,3 @@
-using Peldatro.Utilities.DiagnosticsTools;
 using System;
 
 namespace Peldatro.Intercom {

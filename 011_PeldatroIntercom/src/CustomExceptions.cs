@@ -11,7 +11,7 @@ namespace Peldatro.Intercom
     using Peldatro.DifferentPublishExceptions;
 
     using VideoSource;
-    using DirectShowLib;
+    using Peldatro.AudioVideoFormats;
 
     #region Camera exceptions
     /// <summary>
@@ -235,6 +235,14 @@ namespace Peldatro.Intercom
         protected StartAudioException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }
+    }
+
+    /// <summary>
+    /// A port the device connection needs is not available.
+    /// </summary>
+    [Serializable]
+    public class AvailablePortException : Exception
+    {
     }
 
     [Serializable]

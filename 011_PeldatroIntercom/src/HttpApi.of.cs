@@ -8,7 +8,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Peldatro.ApplicationEnviroment;
 using Peldatro.Camera;
-using VideoSource.csCameraPush.Annotations;
+using JetBrains.Annotations;
 using VideoSource;
 using Peldatro.Intercom.Settings;
 using System.Threading;

@@ -6,6 +6,9 @@ using System.Runtime.InteropServices;
 using Peldatro.CameraStream;
 using Peldatro.FFmpegWrapper;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries;
 
 namespace Peldatro.Intercom
 {
@@ -251,7 +254,7 @@ namespace Peldatro.Intercom
                 // format, so the decoder matches the actual content.
                 if (stream is FrameStreamMP6)
                 {
-                    _inStreamInfo.AudioFormat = ((stream as FrameStreamMP6).NativeAudioFormat);
+                    _inStreamInfo.AudioFormat = ((stream as FrameStreamMP6).AudioFormat);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 using System;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using Peldatro.Intercom.Recording;
 
 namespace Peldatro.Intercom
@@ -58,9 +59,9 @@ namespace Peldatro.Intercom
                 return;
             // Checked again under the lock so that an instance disposed by another thread is not
             // filled after disposal.
-            lock (isDisposed)
+            lock (InternalDisposeLockObject)
             {
-                if ((bool)isDisposed)
+                if (IsDisposed)
                     return;
                 // Составляем фиктовный массив смещений.
                 if (snapshotFileNames != null)

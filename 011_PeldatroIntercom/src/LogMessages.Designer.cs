@@ -62,5 +62,29 @@ namespace Peldatro.Intercom {
                 return ResourceManager.GetString("SDCardSearchResults", resourceCulture);
             }
         }
+        
+        internal static string RManBufVideoRecordingThreadName {
+            get {
+                return ResourceManager.GetString("RManBufVideoRecordingThreadName", resourceCulture);
+            }
+        }
+        
+        internal static string RManWriteAudioFramePerfCounter {
+            get {
+                return ResourceManager.GetString("RManWriteAudioFramePerfCounter", resourceCulture);
+            }
+        }
+        
+        internal static string RManWriteReverseAudioFramePerfCounter {
+            get {
+                return ResourceManager.GetString("RManWriteReverseAudioFramePerfCounter", resourceCulture);
+            }
+        }
+        
+        internal static string RManWriteVideoFramePerfCounter {
+            get {
+                return ResourceManager.GetString("RManWriteVideoFramePerfCounter", resourceCulture);
+            }
+        }
     }
 }

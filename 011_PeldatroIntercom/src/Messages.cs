@@ -65,6 +65,12 @@ namespace Peldatro.Intercom {
             }
         }
         
+        internal static string _at {
+            get {
+                return ResourceManager.GetString("_at", resourceCulture);
+            }
+        }
+        
         internal static string AddressNotAvailable {
             get {
                 // GetString returns null when the key exists in no culture, including the neutral
@@ -647,6 +653,12 @@ namespace Peldatro.Intercom {
         internal static string NoMailClientInstalled {
             get {
                 return ResourceManager.GetString("NoMailClientInstalled", resourceCulture);
+            }
+        }
+        
+        internal static string NoMissedCalls {
+            get {
+                return ResourceManager.GetString("NoMissedCalls", resourceCulture);
             }
         }
         

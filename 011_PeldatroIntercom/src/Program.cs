@@ -15,7 +15,7 @@ using Peldatro.Intercom.Components;
 using Peldatro.Intercom.Recording;
 using Peldatro.Intercom.Settings;
 using Peldatro.Intercom.Properties;
-using Peldatro.CameraStream;
+using VideoSource;
 
 using OEMResources;
 

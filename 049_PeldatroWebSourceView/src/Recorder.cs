@@ -59,7 +59,6 @@ namespace Peldatro.WebSourceView
                 return;
             }
             IFileWriter writer = FileWriterFactory.CreateFileWriter(writtenFile.FullFileName);
-            writer.OpenFile(writtenFile.FullFileName);
             if (isVideoEnabled)
                 writer.AddVideoStream(audioVideoParameters.videoWidth, audioVideoParameters.videoHeight,
                     audioVideoParameters.videoCompression, audioVideoParameters.videoFrameRate);

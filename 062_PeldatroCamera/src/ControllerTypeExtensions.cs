@@ -16,6 +16,7 @@ namespace Peldatro.Camera
                 case ControllerType.OneNoOneNc:
                     return 1;
                 case ControllerType.TwoChannelEmbedded:
+                case ControllerType.Embedded:
                 case ControllerType.LPC:
                     return 2;
                 case ControllerType.ThreeChannel:

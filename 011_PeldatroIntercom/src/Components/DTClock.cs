@@ -85,8 +85,8 @@ namespace Peldatro.Intercom.Components
         {
             // Sets the culture of the thread that builds the control, before resources are
             // applied, so localized strings and date formatting follow the application culture.
-            System.Threading.Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.AppCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.AppCulture;
             this.Invalidate();
             this.DoubleBuffered = true;
             this.InitializeComponent();

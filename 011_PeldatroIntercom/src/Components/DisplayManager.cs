@@ -1620,6 +1620,9 @@ namespace Peldatro.Intercom.Components
 		/// </summary>
 		public void TurnScreensOn()
 		{
+			// No user32 (Mono): nothing to wake.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return;
 			mouse_event(1, 0, 1, 0, UIntPtr.Zero);
 			Thread.Sleep(40);
 			mouse_event(1, 0, -1, 0, UIntPtr.Zero);

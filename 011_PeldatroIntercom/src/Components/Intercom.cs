@@ -16,8 +16,9 @@ using System.Threading;
 using VideoSource;
 using Peldatro.Camera;
 using Peldatro.Player;
-using Peldatro.DirectDraw;
-using b900Cam;
+using Peldatro.VideoDisplay;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries;
 using Peldatro.ApplicationEnviroment;
 using System.Net.Sockets;
 using System.ComponentModel;
@@ -333,7 +334,7 @@ namespace Peldatro.Intercom.Components
         }
         #endregion
 
-        public b900Cam.B900Cam Camera
+        public B900Cam Camera
         {
             get { return _camera; }
         }
@@ -397,8 +398,8 @@ namespace Peldatro.Intercom.Components
 
         public UserSecurityLevelType SecurityLevel
         {
-            get { return _camera != null ? _camera.SecurityLevel : UserSecurityLevelType.NoAccess; }
-            // The setter does nothing. The level always comes from the camera, or NoAccess when
+            get { return _camera != null ? _camera.SecurityLevel : UserSecurityLevelType.Unknown; }
+            // The setter does nothing. The level always comes from the camera, or Unknown when
             // there is none.
             private set { }
         }
@@ -852,13 +853,11 @@ namespace Peldatro.Intercom.Components
                         tcContext.ReportProgress(Messages.IntercomSettingsAreBeingSaved);
                     try
                     {
-                        _camera.SetUserConfig(
-                            new UserOptions()
-                            {
-                                username = newInterSettings.Login,
-                                password = newInterSettings.Pass
-                            }
-                        );
+                        var users = _camera.GetUserConfig();
+                        var user = users.Find(u => u.Username == _settings.Login);
+                        user.Username = newInterSettings.Login;
+                        user.Password = newInterSettings.Pass;
+                        _camera.SetUserConfig(users);
                     }
                     catch (Exception ex)
                     {
@@ -877,9 +876,9 @@ namespace Peldatro.Intercom.Components
                         tcContext.ReportProgress(Messages.IntercomSettingsAreBeingSaved);
                     try
                     {
-                        var cfg = _camera.GetRTSPConfig();
-                        cfg.RTSPPort = newInterSettings.RtspPort;
-                        _camera.SetRTSPConfig(cfg);
+                        var cfg = _camera.Network.RtspSettings.Get();
+                        cfg.Port = newInterSettings.RtspPort;
+                        _camera.Network.RtspSettings.Set(cfg);
                         // Changing the RTSP port can reboot the device. The next step waits for it
                         // to come back.
                         WaitWhileRebooting(tcContext, opStarted);
@@ -1106,7 +1105,7 @@ namespace Peldatro.Intercom.Components
                                     _camera.StreamStateChanged += Camera_StreamStateChanged;
                                     _camera.AsyncCallException += Camera_AsyncException;
                                     _camera.InputAlarm += Camera_InputAlarm;
-                                    _camera.OutputContactStateChanged += Camera_OutputContactStateChanged;
+                                    _camera.IOControllerManager.OutputContactStateChanged += Camera_OutputContactStateChanged;
                                     _camera.FrameRecived += Camera_FrameRecived;
                                 }
                                 catch (AvailablePortException)
@@ -1266,7 +1265,7 @@ namespace Peldatro.Intercom.Components
                                 // cannot reach a camera that is being torn down.
                                 _camera.FrameRecived -= Camera_FrameRecived;
                                 _camera.InputAlarm -= Camera_InputAlarm;
-                                _camera.OutputContactStateChanged -= Camera_OutputContactStateChanged;
+                                _camera.IOControllerManager.OutputContactStateChanged -= Camera_OutputContactStateChanged;
                                 _camera.AsyncCallException -= Camera_AsyncException;
                                 _camera.StreamStateChanged -= Camera_StreamStateChanged;
                                 _camera.CamStatusChanged -= Camera_CamStatusChanged;
@@ -1385,7 +1384,7 @@ namespace Peldatro.Intercom.Components
                     );
                     osdSettings.TitleFont = new Font("Segoe UI", 18, System.Drawing.FontStyle.Bold);
                     osdSettings.TitleColor = System.Drawing.Color.FromArgb(120, 0, 0);
-                    osdSettings.OsdAlign = TitleAlign.TopLeft;
+                    osdSettings.OsdAlign = TitleAlign.Left;
                     groundPlayer.OsdSettings = osdSettings;
                     groundPlayer.OsdSettings.IsOsdOn = false;
                     groundPlayer.IsZoomOn = false;
@@ -1619,7 +1618,7 @@ namespace Peldatro.Intercom.Components
                 // The contact number travels as the controller argument. It defaults to contact 0,
                 // the main door, when none is given.
                 var contactNum = controllerContext.Argument != null ? (int)controllerContext.Argument : 0;
-                _camera.CloseOutputContact(contactNum);
+                _camera.IOControllerManager.TriggerOutput(true, contactNum);
             }
             catch (ThreadAbortException) { } // stopped because of ThreadController.Stop()
             finally
@@ -1722,7 +1721,7 @@ namespace Peldatro.Intercom.Components
             var needFrame2Load = _camera != null || LastStatusString == Messages.ImageLoading;
             if (_camera != null)
                 if (needFrame2Load)
-                    needFrame2Load = _camera.VideoStreamState != StreamState.ON;
+                    needFrame2Load = _camera.VideoStreamState != StreamState.Started;
 
             if (_player != null && !needFrame2Load)
                 needFrame2Load = (_player.Status != PlayerStatus.Play);
@@ -1768,7 +1767,7 @@ namespace Peldatro.Intercom.Components
                                     if (DateTime.Now.Subtract(_lastFrame).TotalSeconds > 2)
                                         _camera.CloseVideoStream();
                                     if (!_settings.KeepStreamingWhenHidden ||
-                                        _camera.VideoStreamState != StreamState.ON)
+                                        _camera.VideoStreamState != StreamState.Started)
                                     {
                                         // The stream wait is the inactivity hide time when that
                                         // feature is on, or 10 s otherwise.
@@ -1874,9 +1873,9 @@ namespace Peldatro.Intercom.Components
             OnIncomingCall();
             try
             {
-                // A nonzero alarm NumberID starts multi-user mode. That mode caps talk time and
+                // A nonzero alarm index starts multi-user mode. That mode caps talk time and
                 // changes how a door opening ends talk.
-                _isMultiUserEnabled = args.NumberID > 0;
+                _isMultiUserEnabled = args.AlarmIndex > 0;
                 BeginGetSnapshot();
             }
             catch (Exception ex)
@@ -1981,7 +1980,7 @@ namespace Peldatro.Intercom.Components
 
             switch (state)
             {
-                case StreamState.ON:
+                case StreamState.Started:
                     try
                     {
                         CreateNewPlayer();
@@ -1991,7 +1990,7 @@ namespace Peldatro.Intercom.Components
                         ExceptionManager.Publish(new Exception(ErrorMessages.PlayerInitError + string.Format(" ({0})", state), ex));
                     }
                     break;
-                case StreamState.OFF:
+                case StreamState.Stopped:
                     if (_player != null)
                     {
                         try
@@ -2288,7 +2287,7 @@ namespace Peldatro.Intercom.Components
             if (_camera == null) return;
 
             var net_set = _camera.GetNetworkConfig();
-            var rtsp_settings = _camera.GetRTSPConfig();
+            var rtsp_settings = _camera.Network.RtspSettings.Get();
 
             set.Mask = net_set.Subnet;
             set.Gate = net_set.Gateway;
@@ -2299,7 +2298,7 @@ namespace Peldatro.Intercom.Components
             set.MacAddress = Peldatro.Core.HexConvert.ByteArrayToString(net_set.MAC, "-");
             // Network fields are read from the device. The IP and web port already held in set are
             // left unchanged.
-            set.RtspPort = rtsp_settings.RTSPPort;
+            set.RtspPort = rtsp_settings.Port ?? IntercomSettings.DefaultRtspPort;
         }
 
         private void RespCallback(IAsyncResult asynchronousResult)

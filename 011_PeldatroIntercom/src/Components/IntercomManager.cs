@@ -462,7 +462,7 @@ namespace Peldatro.Intercom.Components
 
                 if (db.ExistsTable(settings.TableName))
                 {
-                    DataSet data = db.QuerryExecuteSellect("select ID from IntercomSettings", new object[0], 15);
+                    DataSet data = (DataSet)db.QuerryExecuteSellect("select ID from IntercomSettings", new object[0], 15);
 
                     foreach (DataRow row in data.Tables[0].Rows)
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using System.ComponentModel;
 using System.Data;
 using System.Timers;
@@ -296,7 +297,7 @@ namespace Peldatro.Intercom.Components
                 GetSourceStream(key).LoadFileList(lists[key], streams[key]);
                 // The total grows with every call and is never reset. The worker loop compares
                 // this against the first-frame count.
-                _streamTotalCount += GetSourceStream(key).Files.Rows.Count;
+                _streamTotalCount += GetSourceStream(key).Files.Count;
             }
         }
 
@@ -576,7 +577,7 @@ namespace Peldatro.Intercom.Components
                                 // Only the head of each pool's queue is loaded. It leaves the
                                 // queue in pool_PreloadEnded or frameStream_GotFirstIntraFrame,
                                 // and the next pass then takes the following stream.
-                                pool.Load(_nextStreamsToLoad[pool][0].FileFullName, FrameStreamPreloadedPool.PreloadPriority.Thumb);
+                                pool.Load(_nextStreamsToLoad[pool][0].FileFullName, FrameStreamPreloadedPool.PreloadPriority.Low);
                             }
                         }
                     }
@@ -623,7 +624,7 @@ namespace Peldatro.Intercom.Components
                 {
                     // The lookup is by sender, so a stream that finished in a pool it was never
                     // recorded under is ignored.
-                    _currentlyLoadingStreams[pool].Remove(e.FrameStream);
+                    _currentlyLoadingStreams[pool].Remove((FrameStream)e.FrameStream);
                 }
 
                 foreach (var pair in _currentlyLoadingStreams)
@@ -646,7 +647,7 @@ namespace Peldatro.Intercom.Components
 
                 if (_nextStreamsToLoad.ContainsKey(pool))
                 {
-                    _nextStreamsToLoad[pool].Remove(e.FrameStream);
+                    _nextStreamsToLoad[pool].Remove((FrameStream)e.FrameStream);
                 }
 
                 foreach (var pair in _nextStreamsToLoad)
@@ -726,11 +727,11 @@ namespace Peldatro.Intercom.Components
                             Monitor.Enter(_currentlyLoadingStreamsLock, ref lockSCSTL);
                             // The GotFirstIntraFrame handler is attached only the first time a
                             // stream enters the in-flight list, so it cannot be subscribed twice.
-                            if (!_currentlyLoadingStreams[pair.Value].Contains(e.FrameStream))
+                            if (!_currentlyLoadingStreams[pair.Value].Contains((FrameStream)e.FrameStream))
                             {
-                                _currentlyLoadingStreams[pair.Value].Add(e.FrameStream);
+                                _currentlyLoadingStreams[pair.Value].Add((FrameStream)e.FrameStream);
 
-                                if (e.Priority == FrameStreamPreloadedPool.PreloadPriority.Thumb)
+                                if (e.Priority == FrameStreamPreloadedPool.PreloadPriority.Low)
                                 {
                                     e.FrameStream.GotFirstIntraFrame += new EventHandler(frameStream_GotFirstIntraFrame);
                                 }

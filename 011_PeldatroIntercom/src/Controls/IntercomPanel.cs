@@ -11,10 +11,11 @@ namespace Peldatro.Intercom.Controls
 	using Peldatro.Intercom.Forms;
 	using Peldatro.Intercom.EventManagement;
 	using Peldatro.Intercom.Recording;
+	using ErrorMessages = Peldatro.Intercom.ErrorMessages;
+	using Messages = Peldatro.Intercom.Messages;
 	using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 	public delegate void DraggedAwayHandler(IntercomPanel sender);
-	public delegate void SpaceRequestedHandler(IntercomPanel sender, SpaceRequestDirection place);
 	public delegate void PanelDroppedHandler(
 		IntercomPanel dragged,
 		IntercomPanel droppedOn,
@@ -581,7 +582,7 @@ namespace Peldatro.Intercom.Controls
 				// The cursor's position relative to the midpoint decides the side, matching the
 				// rule used on drop.
 				OnSpaceRequested(this, e.Y <= middle ?
-					SpaceRequestDirection.Upper : SpaceRequestDirection.Under);
+					SpaceRequestDirection.Above : SpaceRequestDirection.Below);
 			}
 		}
 
@@ -592,8 +593,8 @@ namespace Peldatro.Intercom.Controls
 			OnPanelDropped((IntercomPanel)e.Data.GetData(typeof(IntercomPanel)),
 						   (IntercomPanel)sender,
 						   e.Y <= middle ?
-						   SpaceRequestDirection.Upper :
-						   SpaceRequestDirection.Under);
+						   SpaceRequestDirection.Above :
+						   SpaceRequestDirection.Below);
 		}
 
 		private void IntercomPanel_DragLeave(object sender, EventArgs e)

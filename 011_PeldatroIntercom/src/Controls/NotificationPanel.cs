@@ -8,7 +8,6 @@ using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 using Peldatro.Intercom.Components;
 using Peldatro.Intercom.EventManagement;
-using Peldatro.Intercom.Logging;
 
 namespace Peldatro.Intercom.Controls
 {
@@ -192,7 +191,7 @@ namespace Peldatro.Intercom.Controls
             {
                 // Any failure, including one from SetCurLocation, is rethrown wrapped, and nothing
                 // is added to _strings.
-                throw new Exception(ErrorMessages.NotificationPanelWirteError, e);
+                throw new Exception(EventManagement.ErrorMessages.NotificationPanelWirteError, e);
             }
         }
 
@@ -209,7 +208,7 @@ namespace Peldatro.Intercom.Controls
             }
             catch (Exception e)
             {
-                throw new Exception(ErrorMessages.NotificationPanelWirteError, e);
+                throw new Exception(EventManagement.ErrorMessages.NotificationPanelWirteError, e);
             }
         }
 
@@ -288,7 +287,7 @@ namespace Peldatro.Intercom.Controls
             }
             catch (Exception e)
             {
-                throw new Exception(ErrorMessages.NotificationPanelSetStringLocation, e);
+                throw new Exception(EventManagement.ErrorMessages.NotificationPanelSetStringLocation, e);
             }
         }
 
@@ -345,7 +344,7 @@ namespace Peldatro.Intercom.Controls
 					{
 						// Published instead of thrown, because an unhandled exception on a pool
 						// thread ends the process.
-						ExceptionManager.Publish(new Exception(ErrorMessages.NotificationPanelBlinkError, ex));
+						ExceptionManager.Publish(new Exception(EventManagement.ErrorMessages.NotificationPanelBlinkError, ex));
 					}
                 }), null);
         }

@@ -63,7 +63,7 @@ namespace Peldatro.Intercom.Controls
             }
             catch (Exception e)
             {
-                throw new Exception(ErrorMessages.NotificationPanelCreateStringError, e);
+                throw new Exception(EventManagement.ErrorMessages.NotificationPanelCreateStringError, e);
             }
         }
 

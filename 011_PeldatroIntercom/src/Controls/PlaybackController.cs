@@ -7,7 +7,6 @@ using System.ComponentModel;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 using Peldatro.Intercom.EventManagement;
-using Peldatro.Intercom.Logging;
 
 namespace Peldatro.Intercom.Controls
 {

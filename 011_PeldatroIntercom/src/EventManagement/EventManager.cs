@@ -855,7 +855,7 @@ namespace Peldatro.Intercom.EventManagement
 				missedCalls = GetMissedCalls(dispEvents);
 				if (missedCalls.Count == 0)
 				{
-					MsgBox.Show(null, Messages.NoMissedCalls, MsgBoxLevel.Message, null, MessageBoxButtons.OK, null);
+					MsgBox.Show(null, Peldatro.Intercom.Messages.NoMissedCalls, MsgBoxLevel.Message, null, MessageBoxButtons.OK, null);
 					return;
 				}
 			}

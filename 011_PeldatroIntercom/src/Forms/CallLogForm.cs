@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 using Peldatro.Camera;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using Peldatro.Intercom.Settings;
 using Peldatro.Intercom.Recording;
 using Peldatro.Intercom.Components;
@@ -21,6 +22,7 @@ namespace Peldatro.Intercom.Forms
     using Controls;
     using log4net;
     using VideoSource;
+    using Messages = Peldatro.Intercom.Messages;
 
     public partial class CallLogForm : Form
     {
@@ -1305,8 +1307,6 @@ namespace Peldatro.Intercom.Forms
                 {
                     DisableControls();
 
-                    b900Cam.SDCard.SDFileSearcherFactory.PreferredSDKType = b900Cam.SDCard.SDKType.HH_SDK;
-
                     var loader = new AsyncFileLoaderProgressForm(srchRequests);
                     loader.ShowDialog(this);
 
@@ -2101,7 +2101,7 @@ namespace Peldatro.Intercom.Forms
                         _reportedFrameStreamPreloadErrors.Add(e.ErrorSource.FileFullName, now);
                         Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
                         bool isBusy = false;
-                        var errorArgs = e.InnerErrorArgs as FrameStream.ErrorArgs;
+                        var errorArgs = e.InnerErrorArgs as FrameStreamErrorArgs;
                         if (errorArgs != null && errorArgs.Error is FileOpeningException)
                         {
                             for (Exception ex = errorArgs.Error; ex != null; ex = ex.InnerException)

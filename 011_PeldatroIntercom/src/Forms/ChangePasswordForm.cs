@@ -7,7 +7,6 @@ using XCtrls_i;
 using VisualComponents;
 using Peldatro.Intercom.Properties;
 using Peldatro.Intercom.Settings;
-using RenveBex.Object;
 using Peldatro.Intercom.Components;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.ApplicationEnviroment;

@@ -9,7 +9,6 @@ using Peldatro.ApplicationEnviroment;
 using Peldatro.Intercom.Components;
 using Peldatro.Intercom.Properties;
 using Peldatro.Intercom.Settings;
-using RenveBex.Object;
 
 namespace Peldatro.Intercom.Forms
 {

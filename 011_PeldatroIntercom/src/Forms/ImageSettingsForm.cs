@@ -7,7 +7,7 @@ using System.Net;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Text;
-using b900Cam;
+using Peldatro.BSeries;
 using System.Threading.Tasks;
 using System.Threading;
 

@@ -5,7 +5,6 @@ using System.Resources;
 using System.Windows.Forms;
 using Peldatro.Intercom.Components;
 using Peldatro.Intercom.Forms;
-using Peldatro.Intercom.Player;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 namespace Peldatro.Intercom.Forms
@@ -19,7 +18,7 @@ namespace Peldatro.Intercom.Forms
 		/// <summary>
 		/// The trailing backslash lets file names be appended straight onto this path.
 		/// </summary>
-		public static string TmpDirectory = Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath + "\\audio\\";
+		public static string TmpDirectory = Path.Combine(Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath, "audio") + Path.DirectorySeparatorChar;
 
 		private Size? _mouseGrabOffset;
 

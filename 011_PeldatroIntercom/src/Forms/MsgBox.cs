@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using XCtrls_i;
 using Peldatro.Intercom.Components;
-using Peldatro.Intercom.Forms.Helpers;
 using Peldatro.Intercom.Properties;
 
 namespace Peldatro.Intercom.Forms

@@ -59,8 +59,8 @@ namespace Peldatro.Intercom.Forms
             // Set before InitializeComponent so ApplyResources loads localized text for the
             // application culture. This stays in effect on the calling thread after the
             // constructor returns.
-            Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
+            Thread.CurrentThread.CurrentUICulture = ApplicationEnviroment.AppCulture;
+            Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.AppCulture;
             this.Invalidate();
             InitializeComponent();
             content_lbl.Font = new Font(new FontFamily("Segoe UI"), content_lbl.Font.Size);

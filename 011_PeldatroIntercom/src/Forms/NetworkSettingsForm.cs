@@ -9,8 +9,7 @@ using System.Windows.Forms;
 
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Camera;
-using PELDATRO.WebSourceView.b900.Messages;
-using b900Cam;
+using Peldatro.BSeries;
 using Peldatro.Intercom.Components;
 using Peldatro.Intercom.Properties;
 using Peldatro.Intercom.Settings;
@@ -110,7 +109,7 @@ namespace Peldatro.Intercom.Forms {
 					ipTb.Text = settings.GetIp ();
 					maskTb.Text = settings.Mask;
 					gateTb.Text = settings.Gate;
-					if (_connectionMethod == ConnectionMethods.IP) {
+					if (_connectionMethod == ConnectionMethods.LAN) {
 						preferredDnsTb.Text = settings.PreferredDns;
 						alternativeDnsTb.Text = settings.AlternativeDns;
 					}

@@ -335,7 +335,7 @@ namespace Peldatro.Intercom.Forms
             catch (Exception ex)
             {
                 // Wraps the failure with the event text. Callers see only this exception.
-                throw new Exception(String.Format(ErrorMessages.PublishNotificationError, evt.ToString()), ex);
+                throw new Exception(String.Format(EventManagement.ErrorMessages.PublishNotificationError, evt.ToString()), ex);
             }
         }
 
@@ -401,7 +401,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                Exception e = new Exception(String.Format(ErrorMessages.UnpublishNotificationError, evt.ToString()), ex);
+                Exception e = new Exception(String.Format(EventManagement.ErrorMessages.UnpublishNotificationError, evt.ToString()), ex);
 
                 if (throwException)
                 {
@@ -521,7 +521,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                throw new Exception(ErrorMessages.UpdateNotificationListError, ex);
+                throw new Exception(EventManagement.ErrorMessages.UpdateNotificationListError, ex);
             }
         }
 
@@ -572,7 +572,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new Exception(ErrorMessages.NotificationClickedError, ex));
+                ExceptionManager.Publish(new Exception(EventManagement.ErrorMessages.NotificationClickedError, ex));
             }
         }
 
@@ -778,7 +778,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new Exception(ErrorMessages.NotificationFormCloseError, ex));
+                ExceptionManager.Publish(new Exception(EventManagement.ErrorMessages.NotificationFormCloseError, ex));
             }
         }
 
@@ -799,7 +799,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new Exception(ErrorMessages.NotificationFormPaintError, ex));
+                ExceptionManager.Publish(new Exception(EventManagement.ErrorMessages.NotificationFormPaintError, ex));
             }
         }
 
@@ -812,7 +812,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new Exception(ErrorMessages.NotificationFormClearError, ex));
+                ExceptionManager.Publish(new Exception(EventManagement.ErrorMessages.NotificationFormClearError, ex));
             }
         }
 

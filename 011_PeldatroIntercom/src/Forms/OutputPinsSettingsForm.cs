@@ -118,11 +118,11 @@ namespace Peldatro.Intercom.Forms
 			switch (imageSet)
 			{
 				case ButtonsImageSets.Open:
-					this._outSensorContacts[pinNumber].Type = TypeContact.Open;					
+					this._outSensorContacts[pinNumber].Type = TypeContact.Key;					
 					break;
 
 				case ButtonsImageSets.Light:
-					this._outSensorContacts[pinNumber].Type = TypeContact.Light;
+					this._outSensorContacts[pinNumber].Type = TypeContact.Lamp;
 					break;
 
 				case ButtonsImageSets.Gate:

@@ -5,12 +5,6 @@ using Peldatro.Intercom.Recording;
 
 namespace Peldatro.Intercom.Forms
 {
-    public enum AsyncOperationType
-    {
-        GetRecord,
-        DeleteRecord
-    }
-
     /// <summary>
     /// Contains data for record file correct replacement in records list in main form ('RecordSetInfo' class)
     /// </summary>

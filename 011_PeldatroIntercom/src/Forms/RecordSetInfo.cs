@@ -167,8 +167,8 @@ namespace Peldatro.Intercom.Forms
         /// <returns>'true' if operation completed succesfuly</returns>
         public bool PrependRecord(BaseRecord rec)
         {
-            // Invalid records are never listed.
-            if (rec.Attribute == RecordAttribute.Invalid)
+            // Records without an attribute are never listed.
+            if (rec.Attribute == RecordAttributes.None)
                 return false;
 
             if (Records.Contains(rec))

@@ -13,7 +13,7 @@ using XCtrls_i;
 using VideoSource;
 using System.Diagnostics;
 using VisualComponents;
-using b900Cam;
+using Peldatro.BSeries;
 using Peldatro.Camera;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.WebSourceView;
@@ -757,7 +757,7 @@ namespace Peldatro.Intercom.Forms
         {
             if (_addedCams > 0)
             {
-                MsgBox.Show(this, Messages.ConnectAddedIntercoms, MsgBoxLevel.Question, result =>
+                MsgBox.Show(this, Messages.ConnectAddedIntercoms, MsgBoxLevel.Confirmation, result =>
                 {
                     if (result == DialogResult.Yes)
                     {
@@ -1143,6 +1143,7 @@ namespace Peldatro.Intercom.Forms
                         try
                         {
                             isPortsValid = Components.Intercom.IsPortsValid(_newSettings[_newSettingsCurIdx], checkPortsOpts,-1);
+                            isPortsValidMRE.Set();
                             if (isPortsValid)
                             {
                                 _syncContext.Send(obj => {
@@ -1153,7 +1154,6 @@ namespace Peldatro.Intercom.Forms
                             {
                                 pBox.StopReportProgress(ErrorMessages.FalseConParam, Messages.Message);
                             }
-                            isPortsValidMRE.Set();
                         }
                         catch (Exception ex)
                         {

@@ -164,11 +164,11 @@ namespace Peldatro.Intercom.Recording
 
                     DateTime dt = new DateTime(curDate.Year, curDate.Month, curDate.Day, hh, mm, ss);
 
-                    Intercom inter = IntercomManager.Instance.GetByName(interName);
+                    Components.Intercom inter = IntercomManager.Instance.GetByName(interName);
                     
                     // Если такая панель отсутствует - создадим заглушку
                     if (inter == null)
-                        inter = new Intercom(new IntercomSettings(-1) { Name = interName });
+                        inter = new Components.Intercom(new IntercomSettings(-1) { Name = interName });
 
                     if (isVideoRecord)
                         records.Add(new VideoRecord(dt, inter, parent.FilePath, parent.Attribute, names));

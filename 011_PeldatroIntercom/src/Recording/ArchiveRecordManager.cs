@@ -70,7 +70,7 @@ namespace Peldatro.Intercom.Recording
                 // что данный класс является статическим
                 // Будем считать, что размер всех папок, кроме текущей, это константа для всего времени работы программы,
                 // а размер текущей папки нужно будет вычислять после каждого вызова таймера
-                archTodaySize = GetArchiveSize(MainSettingsForm.Instance.AppSettings.CallLogArchivePath + "\\" + GetDateString(DateTime.Today));
+                archTodaySize = GetArchiveSize(Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, GetDateString(DateTime.Today)));
                 // The size of everything except today's folder is derived as total minus today, so
                 // a missing today folder gives archTodaySize 0 and the whole archive counts as
                 // older days.
@@ -240,7 +240,7 @@ namespace Peldatro.Intercom.Recording
 
                 // Мы не считали, сколько в текущей папке занимает архив, т.к. она могла непрерывно пополняться
                 // Сделаем это перед тем, как она поменяется
-                archTodaySize = GetArchiveSize(MainSettingsForm.Instance.AppSettings.CallLogArchivePath + "\\" + GetDateString(DateTime.Today));
+                archTodaySize = GetArchiveSize(Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, GetDateString(DateTime.Today)));
                 // Sizes are recomputed after cleaning so the removed days are no longer counted.
                 archWOTodaySize = GetArchiveSize() - archTodaySize; 
             }
@@ -262,7 +262,7 @@ namespace Peldatro.Intercom.Recording
                 if (MainSettingsForm.Instance.AppSettings.CallLogAutocleanMaxSize < 0)
                     return;
 
-                archTodaySize = GetArchiveSize(MainSettingsForm.Instance.AppSettings.CallLogArchivePath + "\\" + GetDateString(DateTime.Today));
+                archTodaySize = GetArchiveSize(Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, GetDateString(DateTime.Today)));
                 archWOTodaySize = GetArchiveSize() - archTodaySize; 
                 // Free space is in gigabytes, the same unit as the quota and archive sizes.
                 double freeSpace = GetFreeDiscSpace();
@@ -435,7 +435,7 @@ namespace Peldatro.Intercom.Recording
                     {
                         // The folder name after the last backslash is the yyyy-MM-dd date used
                         // only for the log line.
-                        string curDate = curDateFullPath.Substring(curDateFullPath.LastIndexOf('\\') + 1);
+                        string curDate = curDateFullPath.Substring(curDateFullPath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                         delDates += curDate + " ";
                         // Removed only when no file remains under any panel folder of this date.
                         DeleteDirectory(curDateFullPath, true);
@@ -631,7 +631,7 @@ namespace Peldatro.Intercom.Recording
                 foreach (var dir in dirs)
                 {                    
                     DateTime dt;
-                    if (DateTime.TryParse(dir.Substring(dir.LastIndexOf("\\") + 1), out dt))
+                    if (DateTime.TryParse(dir.Substring(dir.LastIndexOf(Path.DirectorySeparatorChar) + 1), out dt))
                     {
                         // Здесь проверка - содержит ли директория файлы
                         if (DirectoryContainsFiles(dir))
@@ -673,7 +673,7 @@ namespace Peldatro.Intercom.Recording
                 foreach (var dir in dirs)
                 {
                     // The folder name itself is the panel name; names and namePaths stay parallel.
-                    string fName = dir.Substring(dir.LastIndexOf("\\") + 1);
+                    string fName = dir.Substring(dir.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                     namePaths.Add(dir);
                     names.Add(fName);
                 }
@@ -693,7 +693,7 @@ namespace Peldatro.Intercom.Recording
         public static List<string> GetIntercomNamesForDate(out List<string> namePaths, DateTime date, string arcPath = "")
         {                       
             // Получим полный путь к этой папке
-            string namePath = (arcPath == "" ? MainSettingsForm.Instance.AppSettings.CallLogArchivePath : arcPath) + "\\" + GetDateString(date);
+            string namePath = Path.Combine(arcPath == "" ? MainSettingsForm.Instance.AppSettings.CallLogArchivePath : arcPath, GetDateString(date));
 
             // И вызовем стандартную функцию, возвращающую список имен
             // Имена - это папжки с названиями следующего уровня

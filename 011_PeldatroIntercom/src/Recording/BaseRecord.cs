@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using System.Windows.Forms;
 using System.IO;
 using Peldatro.Intercom.Components;
@@ -12,7 +13,7 @@ using System.Drawing.Imaging;
 using System.Threading;
 using Peldatro.ApplicationEnviroment;
 using System.Linq;
-using b900Cam;
+using Peldatro.BSeries;
 
 namespace Peldatro.Intercom.Recording
 {
@@ -242,7 +243,7 @@ namespace Peldatro.Intercom.Recording
             float ratio = defaultResolutionRatio;
             if (inter != null && inter.Camera != null && inter.Camera.CamModel != null)
             {
-                b900Cam.BSeriesProfile profile = inter.Camera.CurrentProfile as BSeriesProfile;
+                BSeriesProfile profile = inter.Camera.Profiles.Current as BSeriesProfile;
                 if (!profile.ProfileOptions.Resolution.IsEmpty)
                 {
                     switch (inter.Camera.CamModel)
@@ -327,7 +328,7 @@ namespace Peldatro.Intercom.Recording
             string date = ArchiveRecordManager.GetDateString(BeginDate);
             // The layout is archive root\date\intercom name\, and the folder is created on demand.
             // The source and its settings must be set, since they are used without a check.
-            string path = MainSettingsForm.Instance.AppSettings.CallLogArchivePath + "\\" + date + "\\" + Source.Settings.Name + "\\";
+            string path = Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, date, Source.Settings.Name) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
@@ -495,7 +496,10 @@ namespace Peldatro.Intercom.Recording
         /// </summary>
         public virtual Bitmap GetThumbnail()
         {
-            if (this.Thumbnail == null || this.Thumbnail.PixelFormat == System.Drawing.Imaging.PixelFormat.DontCare)
+            // A disposed bitmap reads as DontCare under .NET; Mono's libgdiplus throws instead.
+            var format = System.Drawing.Imaging.PixelFormat.DontCare;
+            try { if (this.Thumbnail != null) format = this.Thumbnail.PixelFormat; } catch (ArgumentException) { }
+            if (format == System.Drawing.Imaging.PixelFormat.DontCare)
             {
                 Thumbnail = GetCallSnapshot(thumbnailSize);
                 HasThumbnail = Thumbnail != null;
@@ -555,7 +559,7 @@ namespace Peldatro.Intercom.Recording
                 string name = Path.GetFileNameWithoutExtension(fileName);
                 string ext = Path.GetExtension(fileName);
 
-                String tmpFile = dir + "\\" + name + "_tmp" + ext;
+                String tmpFile = Path.Combine(dir, name + "_tmp" + ext);
                 File.Move(fileName, tmpFile);
 
                 // И использование его как входящего для новой интерпретации нового jpeg'а.

@@ -52,7 +52,7 @@ namespace Peldatro.Intercom.Recording
         /// </summary>
         /// <param name="frame">Frame+.</param>
         /// <returns>System.Drawing.Bitmap.</returns>
-        public static SysBitmap CreateBitmapFromFrame(RecordFileStream.RawFrame frame)
+        public static SysBitmap CreateBitmapFromFrame(RecordFileStreamBase.RawFrame frame)
         {
             try
             {
@@ -64,7 +64,7 @@ namespace Peldatro.Intercom.Recording
                 
                 // MP6Frame selects its decoder by AudioEncodeType as an integer code; other frames
                 // map VideoFormat to an FFmpeg codec ID.
-                if (frame is RecordFileStream.MP6Frame)
+                if (frame is BSeries.MP6Frame)
                     decoder = GetVideoDecoder(frame.AudioEncodeType, frame.Resolution);
                 else
                     decoder = GetVideoDecoder(frame.VideoFormat.ToFFmpeg52CodecID(), frame.Resolution);

@@ -5,6 +5,7 @@ using Peldatro.Camera;
 using Peldatro.Intercom.Components;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
 using Peldatro.ApplicationEnviroment;
 using System.Threading;
 using Peldatro.AVIWrapper;
@@ -103,7 +104,7 @@ namespace Peldatro.Intercom.Recording
 						// create new file in archive
 						_nextFile = recorder.OpenFile(
 							Record.GetNextChildFileName(),
-                            ContainerFormat.AVI
+                            ContainerFormat.Avi
 						);
 
 						// create optional channel in AVI file
@@ -111,7 +112,7 @@ namespace Peldatro.Intercom.Recording
 						{
 							audioBitsPerSample = ReverseAudioBitsPerSample,
 							audioChannels = 1, //monral channel
-							audioFormatTag = 1,// PhCM
+							audioFormatTag = AudioFormatTag.WAVE_FORMAT_PCM,// PhCM
 							audioSamplesPerSec = AudioSamplesPerSec
 						};
 						// The reverse-audio stream index is replaced here, while the current file

@@ -5,6 +5,7 @@ using Peldatro.VideoCamRecord.ReusableFramePool;
 using log4net;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.CameraStream;
+using VideoSource;
 using System.Threading;
 
 namespace Peldatro.Intercom.Recording
@@ -55,7 +56,7 @@ namespace Peldatro.Intercom.Recording
 			// create new file in the archive and setup optional reverse audio stream
 			recordCtx.File = _recorder.OpenFile(
                     recordCtx.Record.GetNextChildFileName(),
-                    ContainerFormat.AVI
+                    ContainerFormat.Avi
 				);
 			recordCtx.OptionalAudioStreamIndex = _recorder.CreateOptionalAudioStream(recordCtx.File, reverseAudioStreamParam);
 			
@@ -223,7 +224,7 @@ namespace Peldatro.Intercom.Recording
 
 			DateTime startWriting = DateTime.Now;
 			_recorder.WriteFrame(recCtx.File, frame);
-			if (frame.IsAudio && ((VideoSource.NativeFileParams)recCtx.File.fileParams).IsIntraFrameSended)
+			if (frame.IsAudio && ((Peldatro.RecordFileStreamBase.FileParams)recCtx.File.fileParams).IntraFrameProcessed)
 			{
 				// Only audio written after the first intra frame is counted. For example, 320
 				// bytes at 16 bits per sample add 160 samples.

@@ -8,9 +8,11 @@ using Peldatro.Intercom.Components;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using System.Timers;
 using Peldatro.CameraStream;
+using Peldatro.AudioVideoFormats;
 using Peldatro.Intercom.Forms;
 using log4net;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using System.IO;
 
 namespace Peldatro.Intercom.Recording
@@ -503,7 +505,7 @@ namespace Peldatro.Intercom.Recording
                         {
                             audioBitsPerSample = reccontext.ReverseAudioBitsPerSample,
                             audioChannels = 1,
-                            audioFormatTag = 1,
+                            audioFormatTag = AudioFormatTag.WAVE_FORMAT_PCM,
                             audioSamplesPerSec = reccontext.AudioSamplesPerSec
                         };
                         rec.StartRecording(reccontext, audioparams);

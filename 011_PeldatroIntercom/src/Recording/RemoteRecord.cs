@@ -10,13 +10,14 @@ using Peldatro.Intercom.Forms;
 using Peldatro.Intercom.Properties;
 using Peldatro.CameraStream;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using System.ComponentModel;
 
 using VideoSource;
 using System.Data;
 using Peldatro.AVIWrapper;
 using Peldatro.FFmpegWrapper;
-using DirectShowLib;
+using Peldatro.AudioVideoFormats;
 
 namespace Peldatro.Intercom.Recording
 {
@@ -78,7 +79,7 @@ namespace Peldatro.Intercom.Recording
         /// are attached only while less than the 1 MiB threshold has been downloaded; past that, a
         /// thumbnail can be built at once.
         /// </summary>
-        public RemoteRecord(DateTime beginDate, DateTime endDate, Intercom source, FrameStreamNetwork frameStream)
+        public RemoteRecord(DateTime beginDate, DateTime endDate, Components.Intercom source, FrameStreamNetwork frameStream)
             : base(beginDate, source)
         {
             Attribute = RecordAttributes.SDCard;
@@ -278,11 +279,11 @@ namespace Peldatro.Intercom.Recording
         {
             List<RemoteRecord> recordList = new List<RemoteRecord>();
 
-            Dictionary<string, Intercom> hostHeap = new Dictionary<string, Intercom>();
+            Dictionary<string, Components.Intercom> hostHeap = new Dictionary<string, Components.Intercom>();
 
             foreach (var streamDesc in streamDescHeap)
             {
-                Intercom intercom = null;
+                Components.Intercom intercom = null;
                 string host = (string)streamDesc.Value["DEVICEIP"];
                 if (!hostHeap.ContainsKey(host))
                 {
@@ -330,8 +331,7 @@ namespace Peldatro.Intercom.Recording
 
                                 BackgroundWorker worker = sender as BackgroundWorker;
 
-                                string path = MainSettingsForm.Instance.AppSettings.CallLogArchivePath +
-                                             @"\SD_out\";
+                                string path = Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, "SD_out") + Path.DirectorySeparatorChar;
 
                                 if (!Directory.Exists(path))
                                 {
@@ -382,7 +382,7 @@ namespace Peldatro.Intercom.Recording
 
                                 frame = _frameStream.GetFrameBlank();
 
-                                if (_frameStream.GetFirstFrame(frame))
+                                if (_frameStream.GetFirstFrame(frame, FrameType.Unknown))
                                 {
                                     bool isBmpFrame = frame is BmpFrame;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
 using System.Drawing;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.Intercom.Components;
@@ -78,7 +79,7 @@ namespace Peldatro.Intercom.Recording
         /// <param name="attribute">Причина записи</param>
         /// <param name="childSnapshotPaths">Пути к файлам доп. снимков</param>
         public SnapshotRecord(DateTime startDate,
-                              Intercom source,
+                              Components.Intercom source,
                               string callSnapshotPath,
                               RecordAttributes attribute,
                               List<string> childSnapshotPaths)
@@ -95,7 +96,7 @@ namespace Peldatro.Intercom.Recording
         /// </summary>
         /// <param name="creationTime">Время получения снимка</param>
         /// <param name="source">Домофон, с которого поступают данные</param>
-        public SnapshotRecord(DateTime creationTime, Intercom source)
+        public SnapshotRecord(DateTime creationTime, Components.Intercom source)
             : base(creationTime, source)
         {
             // Falls back to the default settings (one snapshot) when the configured call-log

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Peldatro.RecordFileStream;
+using Peldatro.RecordFileStreamBase;
+using Peldatro.SharpAviExtension.FrameStreamAVI;
 using Peldatro.Intercom.Components;
 using Peldatro.Intercom.Settings;
 using Peldatro.Intercom.Forms;
@@ -83,7 +85,7 @@ namespace Peldatro.Intercom.Recording
         /// <param name="attribute">Причина записи</param>
         /// <param name="childSnapshotPaths">Пути к файлам доп. снимков</param>
         public VideoRecord(DateTime startDate,
-                              Intercom source,
+                              Components.Intercom source,
                               string callSnapshotPath,
                               RecordAttributes attribute,
                               List<string> childSnapshotPaths)
@@ -98,7 +100,7 @@ namespace Peldatro.Intercom.Recording
         /// </summary>
         /// <param name="creationTime">Время начала записи</param>
         /// <param name="source">Домофон, с которого поступают данные</param>
-        public VideoRecord(DateTime creationTime, Intercom source)
+        public VideoRecord(DateTime creationTime, Components.Intercom source)
             : base(creationTime, source)
         {
         }

@@ -153,7 +153,7 @@ namespace Peldatro.Intercom.Settings
 
 				if (configDB.ExistsTable("Cameras"))
 				{
-					DataSet cams = (DataSet)configDB.QuerryExecuteSellect("select * from Cameras", new object[0], (int)BeReaderType.DataSet);
+					DataSet cams = (DataSet)configDB.QuerryExecuteSellect("select * from Cameras", new object[0]);
 
 					List<string> ips = new List<string>();
 					List<string> macs = new List<string>();

@@ -253,7 +253,7 @@ namespace Peldatro.Intercom.Settings
 			// Existing rows are matched by pin number: matching rows are updated, unmatched
 			// buttons are inserted with a generator ID, and rows whose ID was not touched are
 			// deleted afterwards.
-			DataSet extraFetch = (DataSet)settingsManager.QuerryExecuteSellect("select * from " + TableName + " where INTERCOMID = ?", new object[] { _intercomId }, (int)BeReaderType.DataSet);
+			DataSet extraFetch = (DataSet)settingsManager.QuerryExecuteSellect("select * from " + TableName + " where INTERCOMID = ?", new object[] { _intercomId });
 			List<int> addedIds = new List<int>();
 
 			foreach (CustomSettingsCollection cameraCollection in _current)
@@ -307,7 +307,7 @@ namespace Peldatro.Intercom.Settings
 		/// </summary>
 		protected override void ReadInternal(DBManager.DBManager settingsManager)
 		{
-			DataSet extraFetch = (DataSet)settingsManager.QuerryExecuteSellect("select * from " + TableName + " where INTERCOMID = ?", new object[] { _intercomId }, (int)BeReaderType.DataSet);
+			DataSet extraFetch = (DataSet)settingsManager.QuerryExecuteSellect("select * from " + TableName + " where INTERCOMID = ?", new object[] { _intercomId });
 
 			if (extraFetch.Tables[0].Rows.Count < 1)
 				return;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using DBManager;
-using Peldatro.Intercom.Qualifiers;
 using VideoSource;
 
 namespace Peldatro.Intercom.Settings

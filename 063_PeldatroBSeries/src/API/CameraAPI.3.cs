@@ -653,6 +653,7 @@ namespace Peldatro.BSeries.API
 			{
 				base.CloseVideoStream();
 				cameraSourceDelete();
+				VideoStreamState = CameraStream.StreamState.Stopped;
 			}
 			catch (ThreadAbortException) { }
 			catch (Exception ex)

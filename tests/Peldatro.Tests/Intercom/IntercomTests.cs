@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Peldatro.Intercom.Components;
+using Peldatro.Intercom.EventManagement;
+using Peldatro.Intercom.Forms;
+using Peldatro.Intercom.Recording;
+using Peldatro.Intercom.Settings;
+using Peldatro.Tests.BSeries;
+using Xunit;
+using Events = Peldatro.Intercom.EventManagement.EventManager;
+using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
+
+namespace Peldatro.Tests.Intercom
+{
+    /// <summary>
+    /// The intercom program as Program.Main starts it (settings, intercom list, event context), on a window
+    /// thread of its own, its settings database and archive in a temporary folder (Firebird's embedded engine
+    /// through LD_LIBRARY_PATH, an X display: xvfb-run).
+    /// </summary>
+    public sealed class IntercomProgram : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "intercom-" + Guid.NewGuid().ToString("N"));
+        private readonly Thread ui;
+        private Form main;
+
+        public IntercomProgram()
+        {
+            AppEnv.SettingsPath = Dir;
+            var ready = new ManualResetEventSlim();
+            Exception error = null;
+            ui = new Thread(() =>
+            {
+                try
+                {
+                    MainSettingsForm.Instance.LoadAppSettings();
+                    MainSettingsForm.Instance.AppSettings.PlayCallSound = false;
+                    MainSettingsForm.Instance.AppSettings.CallLogArchivePath = Path.Combine(Dir, "Archive");
+                    main = IntercomManager.Instance.IntercomListForm;
+                    Events.SetupContext(DisplayManager.Instance.UIContext);
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                ready.Set();
+                if (error == null)
+                    Application.Run(main);
+            }) { IsBackground = true, Name = "Intercom UI" };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ready.Wait(30000));
+            Assert.Null(error);
+        }
+
+        public T Invoke<T>(Func<T> f) => (T)main.Invoke(f);
+
+        public void Dispose()
+        {
+            main.Invoke(new Action(() =>
+            {
+                Events.ShutDown();
+                IntercomManager.Instance.Dispose();
+            }));
+            if (!ui.Join(10000))
+                ui.Abort();
+            AppEnv.SettingsPath = null;
+            try { Directory.Delete(Dir, true); } catch { }
+        }
+    }
+
+    public class IntercomTests : IClassFixture<IntercomProgram>
+    {
+        private readonly IntercomProgram program;
+
+        public IntercomTests(IntercomProgram program)
+        {
+            this.program = program;
+        }
+
+        private static bool WaitFor(Func<bool> condition, int ms)
+        {
+            var until = DateTime.Now.AddMilliseconds(ms);
+            while (!condition())
+            {
+                if (DateTime.Now > until)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        // The intercom's input alarm is a call: an incoming-call event, and a missed call once its time-out passes unanswered.
+        [Fact]
+        public void DeviceAlarm_IsIncomingCall_ThenMissedAfterTimeout()
+        {
+            double timeout = IncomingCallEvent.CallTimeout;
+            IncomingCallEvent.CallTimeout = 3;
+            using (var standIn = new StandIn("DKS15374"))
+            {
+                var settings = new IntercomSettings
+                {
+                    Name = "Door",
+                    IPorURL = "127.0.0.1",
+                    WebPort = (ushort)standIn.Device.HttpPort,
+                    DataPort = (ushort)standIn.Device.DataPort,
+                    RtspPort = (ushort)standIn.Device.RtspPort,
+                    ShowWindowOnIncomingCall = false,
+                    IsCallLogEnabled = false,
+                };
+                var intercom = program.Invoke(() => IntercomManager.Instance.AddIntercom(settings));
+                try
+                {
+                    intercom.Connect();
+                    Assert.True(WaitFor(() => intercom.ConnectionState == Peldatro.Intercom.Components.Intercom.ConnectionStates.Normal, 30000), "not connected");
+                    Assert.True(WaitFor(() => standIn.Requests("io/iodata.cgi?monitor").Any(), 10000), "no alarm listener");
+
+                    standIn.Device.Execute("input 0 on");
+
+                    Assert.True(WaitFor(() => Events.HasEventsFor(intercom, typeof(IncomingCallEvent)), 15000), "no incoming call");
+                    Assert.False(Events.HasEventsFor(intercom, typeof(MissedCallEvent)));
+                    Assert.True(WaitFor(() => Events.HasEventsFor(intercom, typeof(MissedCallEvent)), 10000), "not missed");
+                    Assert.False(Events.HasEventsFor(intercom, typeof(IncomingCallEvent)));
+                }
+                finally
+                {
+                    IncomingCallEvent.CallTimeout = timeout;
+                    intercom.Disconnect();
+                    Events.Unpublish();
+                }
+            }
+        }
+
+        // The call log reads the calls recorded in the archive folder and shows those its filters let through.
+        [Fact]
+        public void CallLog_FindsAndFiltersRecordedCalls()
+        {
+            string folder = Path.Combine(program.Dir, "Archive", ArchiveRecordManager.GetDateString(DateTime.Now), "Hall");
+            Directory.CreateDirectory(folder);
+            using (var bitmap = new Bitmap(64, 48))
+                foreach (string name in new[] { "080000_m.jpg", "081500_a.jpg", "083000_u.jpg", "090000_m.jpg" })
+                    bitmap.Save(Path.Combine(folder, name), ImageFormat.Jpeg);
+
+            var form = program.Invoke(() => CallLogForm.Instance);
+            T Field<T>(string name) => (T)typeof(CallLogForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            var recordList = Field<Peldatro.Intercom.Controls.RecordList>("recordList");
+            Func<List<RecordAttributes>> shown = () => program.Invoke(() => ((List<BaseRecord>)typeof(Peldatro.Intercom.Controls.RecordList).GetField("_records", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(recordList) ?? new List<BaseRecord>()).Select(r => r.Attribute).OrderBy(a => a).ToList());
+            // what a click on a filter box does: it turns over, then its MouseClick handler filters
+            Action<string> click = name => program.Invoke(() =>
+            {
+                var box = Field<CheckBox>(name);
+                box.Checked = !box.Checked;
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                return 0;
+            });
+            try
+            {
+                program.Invoke(() => { form.ShowUp(); return 0; });
+                Assert.True(WaitFor(() => shown().Count == 4, 15000), "recorded calls not listed");
+                Assert.Equal(new[] { RecordAttributes.AnsweredCall, RecordAttributes.MissedCall, RecordAttributes.MissedCall, RecordAttributes.ByUser }, shown().ToArray());
+
+                click("cbByUser");
+                Assert.True(WaitFor(() => shown().Count == 3, 5000), "user's record not filtered out");
+
+                click("cbAnswered");
+                Assert.True(WaitFor(() => shown().Count == 2, 5000), "answered call not filtered out");
+                Assert.All(shown(), a => Assert.Equal(RecordAttributes.MissedCall, a));
+            }
+            finally
+            {
+                program.Invoke(() => { form.Close(true); return 0; });
+            }
+        }
+    }
+}
