@@ -772,6 +772,7 @@ namespace RenveBex
                 {
                     AlarmFormController.Resume();
                     EventManager.EventManager.Instance.UpdateSettings(frm.Settings);
+                    ViewManager.instance.SyncData("CameraSignalAction", "CameraSignalAction2");
                     CamConnectionPool.instance.UpdateCameraInfo();
                     mainApp.CheckUnusedConnectionsWithEvents();
                 }
