@@ -275,7 +275,7 @@ namespace Peldatro.Intercom
                 }
                 // desired format
                 _outStreamInfo = new StreamInfo();
-                _outStreamInfo.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMU;
+                _outStreamInfo.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCM;
                 _outStreamInfo.AudioBitrate = (uint)(desiredBitsPerSample * desiredSamplesPerSec);
                 _outStreamInfo.AudioBitsPerSample = desiredBitsPerSample;
                 _outStreamInfo.AudioChannels = desiredChannels;
@@ -314,6 +314,7 @@ namespace Peldatro.Intercom
                             // A stop at or before start yields an empty frame instead of a
                             // negative array size.
                             outputFrame.Content = new byte[length > 0 ? length : 0];
+                            outputFrame.Length = outputFrame.Content.Length;
                             Buffer.BlockCopy(preparedFrame, start, outputFrame.Content, 0, outputFrame.Content.Length);
                             outputFrame.Type = FrameType.Audio;
                             outputFrame.FrameTime = inFrame.FrameTime;
@@ -457,6 +458,8 @@ namespace Peldatro.Intercom
                         Buffer.BlockCopy(audioFrame.Content, copyStart, copiedFrame, 0, copyLength);
                         RawFrame newAudioFrame = new RawFrame();
                         newAudioFrame.Content = copiedFrame;
+                        newAudioFrame.Length = copyLength;
+                        newAudioFrame.TimeStamp = audioFrame.TimeStamp;
                         writer.WriteAudioFrame(newAudioFrame);
                     }
                     else if (accByte + audioFrame.Length > _selectedStopIdx && accByte < _selectedStopIdx)
@@ -466,6 +469,8 @@ namespace Peldatro.Intercom
                         Buffer.BlockCopy(audioFrame.Content, 0, copiedFrame, 0, copyLength);
                         RawFrame newAudioFrame = new RawFrame();
                         newAudioFrame.Content = copiedFrame;
+                        newAudioFrame.Length = copyLength;
+                        newAudioFrame.TimeStamp = audioFrame.TimeStamp;
                         writer.WriteAudioFrame(newAudioFrame);
                         break;
                     }

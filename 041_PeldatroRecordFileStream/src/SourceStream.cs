@@ -645,13 +645,13 @@ namespace Peldatro.RecordFileStream
                         // Callers that keep it must clone it, as GetGopGroup does.
                         frame = GetFrameBlankForFrameStream(fs);
 
-                        if (!curFrameStream.GetFrame(position, frame))
+                        if (!fs.GetFrame(position, frame))
                         {
                             frame = null;
                         }
-                        else if (!string.IsNullOrWhiteSpace(prevFileName) && curFrameStream.FileFullName != prevFileName)
+                        else if (!string.IsNullOrWhiteSpace(prevFileName) && fs.FileFullName != prevFileName)
                         {
-                            OnChangeFrameStream(prevFileName, curFrameStream.FileFullName, FrameType.VideoI, frame);
+                            OnChangeFrameStream(prevFileName, fs.FileFullName, FrameType.VideoI, frame);
                         }
                     }
                 }

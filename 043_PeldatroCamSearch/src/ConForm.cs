@@ -222,7 +222,7 @@ namespace Peldatro.CamSearch
             // text. Every edit clears that label, so any change after connecting disables OK
             // again.
             okButton.Enabled = connectButton.Enabled &
-                               ((this.сonnectMessageLabel.Text == Messages.ConnectToDevicePerformed) &
+                               ((this.сonnectMessageLabel.Text == String.Format(Messages.ConnectToDevicePerformed, deviceAddress)) &
                                 (this.Device != null));
         }
 
@@ -308,6 +308,9 @@ namespace Peldatro.CamSearch
                 }
             }
         }
+
+        /// <summary>The address the status messages name: the URL or the IP address entered.</summary>
+        private string deviceAddress => useUrlCheckBox.Checked ? urlTextBox.Text : ipAddressTextBox.Text;
 
         private ConString createConnectionString()
         {
@@ -512,7 +515,7 @@ namespace Peldatro.CamSearch
                     connectionSettingsFLP.Enabled = false;
                     descriptionFLP.Enabled = false;
                     this.Cursor = Cursors.WaitCursor;
-                    сonnectMessageLabel.Text = Messages.ConnectToDeviceTrying;
+                    сonnectMessageLabel.Text = String.Format(Messages.ConnectToDeviceTrying, deviceAddress);
                     сonnectMessageLabel.ForeColor = Color.Blue;
                     Application.DoEvents();
                 }));
@@ -607,7 +610,7 @@ namespace Peldatro.CamSearch
             }
             else if (e.Error != null)
             {
-                сonnectMessageLabel.Text = Messages.ConnectToDeviceFailed;
+                сonnectMessageLabel.Text = String.Format(Messages.ConnectToDeviceFailed, deviceAddress);
                 сonnectMessageLabel.ForeColor = Color.Red;
                 Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(e.Error);
             }
@@ -620,7 +623,7 @@ namespace Peldatro.CamSearch
                     {
                         // The label must be set before setControlsEnabled, because that method
                         // enables OK by comparing this text.
-                        сonnectMessageLabel.Text = Messages.ConnectToDevicePerformed;
+                        сonnectMessageLabel.Text = String.Format(Messages.ConnectToDevicePerformed, deviceAddress);
                         сonnectMessageLabel.ForeColor = System.Drawing.Color.Blue;
 
                         setDescriptionDevice(Device);
@@ -628,13 +631,13 @@ namespace Peldatro.CamSearch
                     }
                     else
                     {
-                        сonnectMessageLabel.Text = Messages.ConnectToDeviceUnsuccessful;
+                        сonnectMessageLabel.Text = String.Format(Messages.ConnectToDeviceUnsuccessful, deviceAddress);
                         сonnectMessageLabel.ForeColor = System.Drawing.Color.Red;
                     }
                 }
                 catch (Exception ex)
                 {
-                    сonnectMessageLabel.Text = Messages.ConnectToDeviceUnsuccessful;
+                    сonnectMessageLabel.Text = String.Format(Messages.ConnectToDeviceUnsuccessful, deviceAddress);
                     сonnectMessageLabel.ForeColor = System.Drawing.Color.Red;
                     Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(ex);
                 }

@@ -24,7 +24,7 @@ namespace BSeriesCamera
                     "DNSServer1=" + gateway, "DNSServer2=8.8.8.8", "Port=" + Port(o.HttpPort), "WebPort=" + Port(o.HttpPort),
                     "DataPort=" + Port(o.DataPort), "BootProto=none", "MACAddress=" + o.Mac, "HostName=" + o.Name),
                 ["wifi_cgi"] = new SettingsStore("WifiSwitch=close", "WifiExists=close", "BootProto=dhcp", "IPAddress=0.0.0.0",
-                    "SubnetMask=0.0.0.0", "Gateway=0.0.0.0", "MACAddress=" + o.Mac, "SSID=", "Password=", "AuthType=open", "EncType=none"),
+                    "SubnetMask=0.0.0.0", "Gateway=0.0.0.0", "MACAddress=" + o.Mac, "SSID=", "Password=", "AuthType=none", "EncType=opensystem"),
                 ["lte_cgi"] = new SettingsStore("LteSwitch=close", "LteExists=close", "AccessPointName=", "UserName=", "Password=",
                     "IPAddress=0.0.0.0", "SubnetMask=0.0.0.0", "DefaultRouter=0.0.0.0", "MACAddress=" + o.Mac,
                     "DNSServer1=0.0.0.0", "DNSServer2=0.0.0.0"),

@@ -140,6 +140,7 @@ namespace Peldatro.Intercom.Forms
             this.btSnapshot.ImagePressed = Peldatro.Intercom.Properties.Resources.SnapshotPressed;
             this.btSnapshot.Name = "btSnapshot";
             this.btSnapshot.Size = new System.Drawing.Size(48, 48);
+            this.btSnapshot.Text = "Snap";
             this.btSnapshot.Click += new System.EventHandler(this.btSnapshot_Click);
             // 
             // btRecord
@@ -152,6 +153,7 @@ namespace Peldatro.Intercom.Forms
             this.btRecord.ImagePressed = Peldatro.Intercom.Properties.Resources.MyRecordsPressed;
             this.btRecord.Name = "btRecord";
             this.btRecord.Size = new System.Drawing.Size(48, 48);
+            this.btRecord.Text = "Record";
             this.btRecord.Click += new System.EventHandler(this.btRecord_Click);
             // 
             // btSound
@@ -159,6 +161,7 @@ namespace Peldatro.Intercom.Forms
             this.btSound.AutoUnclampOnTimeout = true;
             this.btSound.Name = "btSound";
             this.btSound.Size = new System.Drawing.Size(48, 48);
+            this.btSound.Text = "Sound";
             this.btSound.Click += new System.EventHandler(this.btSound_Click);
             // 
             // btSettings
@@ -169,6 +172,7 @@ namespace Peldatro.Intercom.Forms
             this.btSettings.ImagePressed = Peldatro.Intercom.Properties.Resources.SettingsOver_Pressed;
             this.btSettings.Name = "btSettings";
             this.btSettings.Size = new System.Drawing.Size(48, 48);
+            this.btSettings.Text = "Settings";
             this.btSettings.Click += new System.EventHandler(this.btSettings_Click);
             // 
             // btExit
@@ -179,6 +183,7 @@ namespace Peldatro.Intercom.Forms
             this.btExit.ImagePressed = Peldatro.Intercom.Properties.Resources.ExitOver;
             this.btExit.Name = "btExit";
             this.btExit.Size = new System.Drawing.Size(48, 48);
+            this.btExit.Text = "Exit";
             this.btExit.Click += new System.EventHandler(this.btExit_Click);
             // 
             // pbResize

@@ -254,6 +254,7 @@ namespace Peldatro.Intercom.Forms
                         buttons[i].AutoUnclampOnTimeout = true;
                         buttons[i].ForeColor = btOpen.ForeColor;
                         buttons[i].Click += btOpen_Click;
+                        buttons[i].Text = captions[i];
                         tooltip.SetToolTip(buttons[i], captions[i]);
                         flpLeft.Controls.Add(buttons[i]);
                         _extraButtons.Add(buttons[i]);
@@ -278,7 +279,7 @@ namespace Peldatro.Intercom.Forms
             button.ImagePressed = set.ImagePressed;
             button.ImageClampedMouseOver = set.ImageClampedOver;
             button.Size = size;
-            button.Text = _forSmall ? "" : caption;
+            button.Text = caption;
             tooltip.SetToolTip(button, caption);
         }
 

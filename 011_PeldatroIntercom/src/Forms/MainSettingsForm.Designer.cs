@@ -85,6 +85,7 @@ namespace Peldatro.Intercom.Forms
             this.btAdd.Location = new System.Drawing.Point(242, 20);
             this.btAdd.Name = "btAdd";
             this.btAdd.Size = new System.Drawing.Size(36, 36);
+            this.btAdd.Text = "Add";
             this.btAdd.Click += new System.EventHandler(this.btAdd_Click);
             // 
             // btEdit
@@ -97,6 +98,7 @@ namespace Peldatro.Intercom.Forms
             this.btEdit.Location = new System.Drawing.Point(242, 62);
             this.btEdit.Name = "btEdit";
             this.btEdit.Size = new System.Drawing.Size(36, 36);
+            this.btEdit.Text = "Edit";
             this.btEdit.Click += new System.EventHandler(this.btEdit_Click);
             // 
             // btDelete
@@ -109,6 +111,7 @@ namespace Peldatro.Intercom.Forms
             this.btDelete.Location = new System.Drawing.Point(242, 104);
             this.btDelete.Name = "btDelete";
             this.btDelete.Size = new System.Drawing.Size(36, 36);
+            this.btDelete.Text = "Delete";
             this.btDelete.Click += new System.EventHandler(this.btDelete_Click);
             // 
             // btNetwork

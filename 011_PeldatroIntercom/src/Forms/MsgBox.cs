@@ -432,6 +432,8 @@ namespace Peldatro.Intercom.Forms
             // tlp
             // 
             resources.ApplyResources(this.tlp, "tlp");
+            this.tlp.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+            this.tlp.RowStyles.Add(new RowStyle(SizeType.Absolute, 36F));
             this.tlp.BackColor = Color.FromArgb(45, 45, 45);
             this.tlp.Controls.Add(this.btReport, 0, 1);
             this.tlp.Controls.Add(this.lblContent, 0, 0);

@@ -110,4 +110,66 @@ namespace Peldatro.Tests.CamSearch
             Assert.False(policy.CanAdd((DeviceInfo)null));
         }
     }
+
+    // Options -> Devices -> Add (043's ConForm, as 086's OptionsForms opens it): the dialog checks the address and
+    // ports, connects the device and says so naming the address it was given; OK is offered only after that.
+    public class ConFormTests
+    {
+        private static T Field<T>(ConForm form, string name) =>
+            (T)typeof(ConForm).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+
+        [Fact]
+        public void Connect_NamesTheAddressAndOffersOk()
+        {
+            using (var standIn = new StandIn("B2230"))
+            {
+                string message = null;
+                bool okEnabled = false;
+                Peldatro.Camera.IAMCamera device = null;
+                Exception error = null;
+                var thread = new Thread(() =>
+                {
+                    try
+                    {
+                        using (var form = new ConForm(standIn.ConString()))
+                        {
+                            var label = Field<System.Windows.Forms.Label>(form, "сonnectMessageLabel");
+                            var deadline = DateTime.UtcNow.AddSeconds(60);
+                            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                            // the connection ends with the device (blue text) or without one (red text)
+                            timer.Tick += (s, e) =>
+                            {
+                                if (form.Device == null && label.ForeColor != System.Drawing.Color.Red && DateTime.UtcNow < deadline)
+                                    return;
+                                timer.Stop();
+                                message = label.Text;
+                                okEnabled = Field<System.Windows.Forms.Button>(form, "okButton").Enabled;
+                                device = form.Device;
+                                form.Close();
+                            };
+                            form.Shown += (s, e) =>
+                            {
+                                Field<System.Windows.Forms.Button>(form, "connectButton").PerformClick();
+                                timer.Start();
+                            };
+                            System.Windows.Forms.Application.Run(form);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                thread.Join();
+                device?.Dispose();
+
+                Assert.Null(error);
+                Assert.NotNull(device);
+                Assert.Contains("'127.0.0.1'", message);
+                Assert.True(okEnabled);
+            }
+        }
+    }
 }

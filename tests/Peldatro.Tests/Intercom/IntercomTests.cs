@@ -29,6 +29,12 @@ namespace Peldatro.Tests.Intercom
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "intercom-" + Guid.NewGuid().ToString("N"));
         private readonly Thread ui;
         private Form main;
+        // Mono sends every WindowsFormsSynchronizationContext's calls to one control, made on the thread that made
+        // the process's first control: in a whole run another test's thread, which pumps no messages, so the
+        // window thread's Send (CallLogForm's scroll bar) waited for good. As under Program.Main, the program's
+        // window thread makes it here; Dispose gives back the one found.
+        private static readonly FieldInfo sendTo = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+        private readonly object sentToBefore = sendTo.GetValue(null);
 
         public IntercomProgram()
         {
@@ -39,6 +45,9 @@ namespace Peldatro.Tests.Intercom
             {
                 try
                 {
+                    var control = new Control();
+                    control.CreateControl();
+                    sendTo.SetValue(null, control);
                     MainSettingsForm.Instance.LoadAppSettings();
                     MainSettingsForm.Instance.AppSettings.PlayCallSound = false;
                     MainSettingsForm.Instance.AppSettings.CallLogArchivePath = Path.Combine(Dir, "Archive");
@@ -70,6 +79,7 @@ namespace Peldatro.Tests.Intercom
             }));
             if (!ui.Join(10000))
                 ui.Abort();
+            sendTo.SetValue(null, sentToBefore);
             AppEnv.SettingsPath = null;
             try { Directory.Delete(Dir, true); } catch { }
         }

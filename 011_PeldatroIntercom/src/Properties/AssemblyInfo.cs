@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion(IntercomAssemblyInfo.Version)]
+[assembly: AssemblyFileVersion(IntercomAssemblyInfo.Version)]

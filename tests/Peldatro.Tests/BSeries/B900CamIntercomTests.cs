@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Threading;
+using Peldatro.AudioVideoFormats;
+using Peldatro.BSeries;
+using Peldatro.Camera;
+using Peldatro.CameraStream;
+using Peldatro.SharpAviExtension.FrameStreamAVI;
+using VideoSource;
+using Xunit;
+
+namespace Peldatro.Tests.BSeries
+{
+    /// <summary>
+    /// The intercom as 011's Intercom.Connect joins it: new B900Cam(conString, ""), Connect, then the door and the
+    /// call recording at once.
+    /// </summary>
+    public class B900CamIntercomTests
+    {
+        // The door button (011 OpenDoor_worker): the intercom's relay list holds its embedded controller's two doors, and
+        // the first is pulsed through intercom_cgi.
+        [Fact]
+        public void Door_RightAfterConnect_PulsesMainDoor()
+        {
+            using (var standIn = new StandIn("DKS15374"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    Assert.Equal(2, cam.OutputContactProgramList.Length);
+
+                    cam.IOControllerManager.TriggerOutput(true, 0);
+
+                    for (int i = 0; i < 50 && standIn.Requests("intercom_cgi?action=maindoor").Count == 0; i++)
+                        Thread.Sleep(100);
+                    Assert.NotEmpty(standIn.Requests("intercom_cgi?action=maindoor"));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // A call's video record (011 RecorderContext): the camera's recorder opens an AVI file and the stream's
+        // frames written into it read back as the main stream's H.264.
+        [Fact]
+        public void CallRecording_WritesStreamIntoAviFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "intercom-call-" + Guid.NewGuid().ToString("N") + ".avi");
+            using (var standIn = new StandIn("DKS15374"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                IAMRecorder recorder = null;
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var keyFrame = new ManualResetEventSlim();
+                    var written = new ManualResetEventSlim();
+                    var gate = new object();
+                    WrittenFile record = null;
+                    int videoFrames = 0;
+                    // as RecordingManager does: each frame of the stream goes to the open record (audio and video
+                    // arrive on threads of their own)
+                    cam.FrameRecived += (sender, data) =>
+                    {
+                        var frame = data as StreamFrame;
+                        if (frame == null)
+                            return;
+                        if (frame.Type == FrameType.VideoI)
+                            keyFrame.Set();
+                        lock (gate)
+                        {
+                            if (record == null || written.IsSet)
+                                return;
+                            recorder.WriteFrame(record, frame);
+                            // the file takes video from its first key frame on
+                            if (frame.Type == FrameType.VideoI || videoFrames > 0)
+                                videoFrames += frame.IsVideo ? 1 : 0;
+                            if (videoFrames == 10)
+                                written.Set();
+                        }
+                    };
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.GetVideoStream());
+                    Assert.True(keyFrame.Wait(TimeSpan.FromSeconds(30)), "no key frame");
+
+                    recorder = cam.GetRecorder();
+                    recorder.IsVideoEnabled = recorder.IsAudioEnabled = true;
+                    lock (gate)
+                        record = recorder.OpenFile(file, ContainerFormat.Avi);
+                    Assert.True(written.Wait(TimeSpan.FromSeconds(30)), "no frames written");
+                    lock (gate)
+                        recorder.CloseFile(record);
+
+                    using (var stream = new FrameStreamAVI(file, DateTime.Now))
+                    {
+                        stream.Open();
+                        Assert.Equal(StreamFormat.H264, stream.VideoFormat);
+                        Assert.Equal(new VideoResolution(320, 240), stream.Resolution);
+                        Assert.True(stream.VideoFramesTotalCount > 0);
+                    }
+                }
+                finally
+                {
+                    recorder?.Dispose();
+                    cam.CloseVideoStream();
+                    cam.Disconnect();
+                    cam.Dispose();
+                    File.Delete(file);
+                }
+            }
+        }
+    }
+}
