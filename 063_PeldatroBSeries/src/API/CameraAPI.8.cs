@@ -275,6 +275,7 @@ namespace Peldatro.BSeries.API
             try
             {
                 cameraSourceDelete();
+                VideoStreamState = CameraStream.StreamState.Undefined;
             }
             catch (ThreadAbortException)
             {

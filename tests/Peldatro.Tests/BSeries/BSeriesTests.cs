@@ -245,6 +245,10 @@ namespace Peldatro.Tests.BSeries
                     Assert.NotNull(picture);
                     using (picture)
                         Assert.Equal(new Size(320, 240), picture.Size);
+
+                    // a disconnected camera is as before its first connect: a cell (059 ViewObj) connects it again
+                    cam.Disconnect();
+                    Assert.Equal(StreamState.Undefined, cam.VideoStreamState);
                 }
                 finally
                 {

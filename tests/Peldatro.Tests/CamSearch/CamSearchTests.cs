@@ -131,6 +131,8 @@ namespace Peldatro.Tests.CamSearch
                 {
                     try
                     {
+                        // the connection's end comes back to the window thread through a BackgroundWorker
+                        using (new OwnSendControl())
                         using (var form = new ConForm(standIn.ConString()))
                         {
                             var label = Field<System.Windows.Forms.Label>(form, "сonnectMessageLabel");

@@ -29,12 +29,8 @@ namespace Peldatro.Tests.Intercom
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "intercom-" + Guid.NewGuid().ToString("N"));
         private readonly Thread ui;
         private Form main;
-        // Mono sends every WindowsFormsSynchronizationContext's calls to one control, made on the thread that made
-        // the process's first control: in a whole run another test's thread, which pumps no messages, so the
-        // window thread's Send (CallLogForm's scroll bar) waited for good. As under Program.Main, the program's
-        // window thread makes it here; Dispose gives back the one found.
-        private static readonly FieldInfo sendTo = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object sentToBefore = sendTo.GetValue(null);
+        // CallLogForm's scroll bar sends to the window thread
+        private OwnSendControl sends;
 
         public IntercomProgram()
         {
@@ -45,9 +41,7 @@ namespace Peldatro.Tests.Intercom
             {
                 try
                 {
-                    var control = new Control();
-                    control.CreateControl();
-                    sendTo.SetValue(null, control);
+                    sends = new OwnSendControl();
                     MainSettingsForm.Instance.LoadAppSettings();
                     MainSettingsForm.Instance.AppSettings.PlayCallSound = false;
                     MainSettingsForm.Instance.AppSettings.CallLogArchivePath = Path.Combine(Dir, "Archive");
@@ -79,7 +73,7 @@ namespace Peldatro.Tests.Intercom
             }));
             if (!ui.Join(10000))
                 ui.Abort();
-            sendTo.SetValue(null, sentToBefore);
+            sends?.Dispose();
             AppEnv.SettingsPath = null;
             try { Directory.Delete(Dir, true); } catch { }
         }
