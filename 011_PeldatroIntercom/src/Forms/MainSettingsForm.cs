@@ -248,7 +248,7 @@ namespace Peldatro.Intercom.Forms
         {
             try
             {
-                using (WizardForm wf = new WizardForm(IntercomManager.Instance.SelectedSettings, WizardRunMode.AddIntercomWizard))
+                using (WizardForm wf = new WizardForm(null, WizardRunMode.AddIntercomWizard))
                 {
                     if (wf.ShowDialog(this) != DialogResult.OK)
                         return;
