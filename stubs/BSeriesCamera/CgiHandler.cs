@@ -448,7 +448,7 @@ namespace BSeriesCamera
             if (int.TryParse(request["Output"], out int output))
                 index = output;
             else if (request["Output"] == null && request["user"] == null && int.TryParse(request["channel"], out int channel) && channel > 0)
-                index = channel;
+                index = channel + 1;  // contacts count from 0: channel=1 is the second output
             // older intercoms open the door with status=0&delay=N: the lock opens for the controller's delay
             bool on = status == "1" || request["delay"] != null;
             device.SetOutput(index, on);

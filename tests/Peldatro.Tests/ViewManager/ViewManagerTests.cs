@@ -37,8 +37,9 @@ namespace Peldatro.Tests.ViewManager
         }
 
         // ViewTemplateManager writes the default templates into the settings file once per process, when the first
-        // monitor loads; a start of the program on a fresh file here gets a copy of a file holding just those.
-        private static readonly Lazy<string> templates = new Lazy<string>(() =>
+        // monitor loads; a start of the program on a fresh file here (and in the RenveBex window tests) gets a copy of a
+        // file holding just those.
+        internal static readonly Lazy<string> templates = new Lazy<string>(() =>
         {
             string seedDir = Path.Combine(Path.GetTempPath(), "viewmanager-templates-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(seedDir, "DB"));

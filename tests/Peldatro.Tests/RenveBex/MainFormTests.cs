@@ -1,0 +1,542 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BSeriesCamera;
+using Peldatro.Camera;
+using Peldatro.CamManager;
+using Peldatro.Security;
+using Peldatro.ViewManager;
+using RenveBex;
+using VideoSource;
+using Xunit;
+using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
+using AppSettings = Peldatro.ApplicationEnviroment.Settings;
+using VM = Peldatro.ViewManager.ViewManager;
+
+namespace Peldatro.Tests.RenveBex
+{
+    /// <summary>
+    /// RenveBex's main window as Program.Main joins it: the settings file in a folder of its own, a B series PTZ
+    /// camera stand-in in the camera pool, the window on a thread of its own with its message loop. Handlers are called on that thread, as a click calls them.
+    /// </summary>
+    public sealed class MainFormFixture : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "renvebex-" + Guid.NewGuid().ToString("N"));
+        public readonly BSeriesDevice Ptz, Door;
+        public MainForm Form;
+        public IAMCamera PtzCamera, DoorCamera;
+        internal readonly Thread ui;
+        private OwnSendControl sends;
+        private readonly string previousSettingsPath = AppEnv.SettingsPath;
+
+        public MainFormFixture()
+        {
+            Directory.CreateDirectory(Path.Combine(Dir, "DB"));
+            File.Copy(Peldatro.Tests.ViewManager.ViewManagerTests.templates.Value, Path.Combine(Dir, "DB", "SETTINGS.FDB"));
+            KeepAttached(Path.Combine(Dir, "DB", "SETTINGS.FDB"));
+            KeepAttached(Path.Combine(Dir, "DB", "SYSLOG.FDB"));
+            AppEnv.SettingsPath = Dir;
+            // RenveBex.exe.config: the devices' alarm long-polls must not hold up the other requests
+            System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
+            Ptz = StartDevice("B85-20H2");
+            Door = StartDevice("B2530RZQ-LP", "--type", "2557");
+
+            // Program.Main: settings, login with access control off
+            AppSettings.instance.LoadSetting(ConstantApp.SettingsDB);
+            AppSettings.instance.FrameStoredFolder = Dir;
+            SecuritySettings.Аuthentication(false);
+            SecuritySettings.CurrentRole = UserRole.Administrator;
+            VM.instance = (VM)Activator.CreateInstance(typeof(VM), true);
+
+            var shown = new ManualResetEventSlim();
+            Exception failed = null;
+            ui = new Thread(() =>
+            {
+                try
+                {
+                    sends = new OwnSendControl();
+                    Form = new MainForm();
+                    Form.Shown += (s, e) => shown.Set();
+                    Application.Run(Form);
+                }
+                catch (Exception ex)
+                {
+                    failed = ex;
+                    shown.Set();
+                }
+            }) { IsBackground = true };  // unnamed: InitApp names the window thread
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.Wait(60000), "main window not shown");
+            Assert.Null(failed);
+
+            PtzCamera = OnUi(() => AddDevice(Ptz));
+            DoorCamera = OnUi(() => AddDevice(Door));
+            WaitFor(() => CameraOf(Ptz), "PTZ camera connected");
+            WaitFor(() => CameraOf(Door), "door camera connected");
+            WaitUntil(() => Requests(Ptz, "RTSP PLAY").Count > 0, "PTZ camera's live video in its cell");
+        }
+
+        // Debian's Firebird 3 can spin for good in the shutdown of a database at its last detach, when one of Mono's GC
+        // suspend signals breaks its wait there; the window's video makes those signals frequent. The program's databases
+        // stay attached for the rest of the test run, so its many short connections never shut them down.
+        private static readonly List<DBManager.DBManager> attached = new List<DBManager.DBManager>();
+
+        private static void KeepAttached(string db)
+        {
+            DBManager.DBManager.CreateDB(db);
+            var manager = new DBManager.DBManager();
+            manager.Connect(db);
+            attached.Add(manager);
+        }
+
+        /// <summary>Options -> Devices -> Add: the device the connection dialog made joins the pool, the camera table
+        /// and the current group on the main monitor.</summary>
+        private static IAMCamera AddDevice(BSeriesDevice device)
+        {
+            var conString = new ConString
+            {
+                ip = "127.0.0.1", port = (ushort)device.DataPort, HttpPort = (ushort)device.HttpPort,
+                RtspPort = (ushort)device.RtspPort, login = "admin", password = "admin"
+            };
+            IAMCamera found = Peldatro.CamSearch.IPRangeSearcher.CreateDevice(conString);
+            IAMCamera camera = CamConnectionPool.instance.CreateConnection(found).Camera;
+            camera.PtzController = (IPTZController)Program.GetMethod("PtzController").Invoke(null, new object[] { camera });
+            VM.instance.AddTableRow("Camera", row =>
+            {
+                row["CameraID"] = camera.CameraID;
+                row["CamModel"] = camera.CamModel;
+            });
+            CamConnectionPool.instance.UpdateCameraRowFromConnection(camera, ConstantApp.SettingsDB);
+            VM.instance.AddTableRow("CameraGroup", VM.instance.GetCurrentGroupID(), camera.CameraID);
+            VM.instance.AddTableRow("CameraMonitor", VM.instance.GetMonitorList[0].MonitorID, camera.CameraID, VM.instance.GetCurrentGroupID());
+            VM.instance.SetCameraMonitorSettings();
+            return camera;
+        }
+
+        public static readonly Type Program = typeof(MainForm).Assembly.GetType("RenveBex.Program");
+
+        private IAMCamera CameraOf(BSeriesDevice device) => CamConnectionPool.instance.GetCameraList()
+            .FirstOrDefault(c => c.conString.HttpPort == device.HttpPort && c.status == ConStatus.Connected);
+
+        private static BSeriesDevice StartDevice(string model, params string[] more)
+        {
+            var options = DeviceOptions.Parse(new[]
+            {
+                "--ip", "127.0.0.1", "--model", model, "--login", "admin", "--password", "admin",
+                "--http", FreeTcpPort().ToString(), "--rtsp", FreeTcpPort().ToString(), "--data", FreeTcpPort().ToString(),
+                "--search", FreeUdpPort().ToString(), "--clip-seconds", "2",
+                "--work", Path.Combine(Path.GetTempPath(), "Peldatro.Tests.BSeries"),
+            }.Concat(more).ToArray());
+            var device = new BSeriesDevice(options) { Quiet = true };
+            device.Store("videocoding_cgi").Set("Resolution1", "320*240");
+            device.Start();
+            return device;
+        }
+
+        private static int FreeTcpPort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static int FreeUdpPort()
+        {
+            using (var udp = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+                return ((System.Net.IPEndPoint)udp.Client.LocalEndPoint).Port;
+        }
+
+        public static T WaitFor<T>(Func<T> get, string what, int seconds = 30) where T : class
+        {
+            for (var deadline = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < deadline; Thread.Sleep(100))
+            {
+                T value = get();
+                if (value != null)
+                    return value;
+            }
+            throw new Xunit.Sdk.XunitException("timed out: " + what);
+        }
+
+        public static void WaitUntil(Func<bool> condition, string what, int seconds = 30) =>
+            WaitFor(() => condition() ? "" : null, what, seconds);
+
+        public T OnUi<T>(Func<T> call) => (T)Form.Invoke(call);
+        public void OnUi(Action call) => Form.Invoke(call);
+
+        public T Field<T>(string name) =>
+            (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Form);
+
+        /// <summary>Calls a handler of the window on its thread, with the control as sender, as a click does.</summary>
+        public void Click(string handler, object sender, EventArgs args = null) => OnUi(() =>
+            typeof(MainForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Invoke(Form, new[] { sender, args ?? EventArgs.Empty }));
+
+        public void Select(IAMCamera camera) => OnUi(() =>
+        {
+            ViewList list = VM.instance.GetMonitorList[0].CurrentViewList;
+            list.SelectPanel(list.Views.First(v => v.Connection != null && v.Connection.Camera == camera).PanelNum);
+        });
+
+        public List<string> Requests(BSeriesDevice device, string part)
+        {
+            lock (device.Requests)
+                return device.Requests.Where(r => r.Contains(part)).ToList();
+        }
+
+        public void Dispose()
+        {
+            if (Form != null && ui.IsAlive)
+            {
+                // the exit button: its confirmation answered Yes; the window closes itself once the program stopped
+                using (AnswerDialogs(d => Press(d, DialogResult.Yes)))
+                    Click("btExit_Click", Field<Control>("btExit"));
+                if (!ui.Join(30000))
+                {
+                    // the exit failed: the window goes anyway, else the pool's events below wait on its thread for ever
+                    Form.BeginInvoke(new Action(Form.Dispose));
+                    if (!ui.Join(30000))
+                        ui.Abort();
+                }
+            }
+            sends?.Dispose();
+            // the pool outlives the program here: later tests get it without the closed connections
+            CamConnectionPool.instance.RemoveConnection(CamConnectionPool.instance.GetConnectionList());
+            Ptz.Stop();
+            Door.Stop();
+            AppEnv.SettingsPath = previousSettingsPath;
+            try { Directory.Delete(Dir, true); } catch { }
+        }
+
+        /// <summary>While the result lives, each modal dialog the window opens is handed to <paramref name="answer"/>.</summary>
+        public IDisposable AnswerDialogs(Func<Form, bool> answer)
+        {
+            System.Windows.Forms.Timer timer = null;
+            var answered = new HashSet<Form>();
+            OnUi(() =>
+            {
+                timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                        if (form != Form && form.Visible && form.Modal && !answered.Contains(form) && answer(form))
+                            answered.Add(form);
+                };
+                timer.Start();
+            });
+            return new Disposer(() =>
+            {
+                try { OnUi(() => timer.Dispose()); } catch (ObjectDisposedException) { } catch (InvalidOperationException) { }
+            });
+        }
+
+        /// <summary>Presses the dialog's button that gives <paramref name="result"/>.</summary>
+        public static bool Press(Form dialog, DialogResult result)
+        {
+            Button button = All(dialog).OfType<Button>().FirstOrDefault(b => b.DialogResult == result);
+            // Mono's message box buttons carry no DialogResult
+            if (button == null)
+                dialog.DialogResult = result;
+            else
+                button.PerformClick();
+            return true;
+        }
+
+        public static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private sealed class Disposer : IDisposable
+        {
+            private readonly Action action;
+            public Disposer(Action action) { this.action = action; }
+            public void Dispose() => action();
+        }
+    }
+
+    [CollectionDefinition("RenveBex main window")]
+    public class MainFormCollection : ICollectionFixture<MainFormFixture> { }
+
+    /// <summary>Runs the exit test after the others, which need the window.</summary>
+    public sealed class ExitLastOrderer : Xunit.Sdk.ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : Xunit.Abstractions.ITestCase =>
+            testCases.OrderBy(t => t.TestMethod.Method.Name == nameof(MainFormTests.ExitButtonAsksThenEndsTalkStreamsAndTheProgram));
+    }
+
+    /// <summary>Runs the main window's tests after all others: its databases stay attached and its players' threads run on.</summary>
+    public sealed class MainWindowLast : ITestCollectionOrderer
+    {
+        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> testCollections) =>
+            testCollections.OrderBy(c => c.DisplayName == "RenveBex main window");
+    }
+
+    [Collection("RenveBex main window")]
+    [TestCaseOrderer("Peldatro.Tests.RenveBex.ExitLastOrderer", "Peldatro.Tests")]
+    public class MainFormTests
+    {
+        private readonly MainFormFixture app;
+
+        public MainFormTests(MainFormFixture app)
+        {
+            this.app = app;
+        }
+
+        private static MouseEventArgs Left => new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+        private static MouseEventArgs Right => new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0);
+
+        private int Mark(BSeriesDevice device)
+        {
+            lock (device.Requests)
+                return device.Requests.Count;
+        }
+
+        /// <summary>The requests since <paramref name="mark"/> holding <paramref name="part"/>, the part onwards.</summary>
+        private List<string> Since(BSeriesDevice device, int mark, string part)
+        {
+            lock (device.Requests)
+                return device.Requests.Skip(mark).Where(r => r.Contains(part)).Select(r => r.Substring(r.IndexOf(part))).ToList();
+        }
+
+        private List<string> PtzCommands(int mark) =>
+            Since(app.Ptz, mark, "ptz_cgi?").Select(r => r.Substring(0, r.IndexOf("&channel"))).ToList();
+
+        // The right panel's PTZ buttons: pressing and releasing an arrow or a zoom button with the left button moves the
+        // selected camera at the panel's speed and stops it; the focus menu's item focuses for a moment. The right
+        // button moves nothing.
+        [Fact]
+        public void PtzButtonsMoveZoomAndFocusTheSelectedCamera()
+        {
+            app.Select(app.PtzCamera);
+            var up = app.Field<Control>("PTZ_up");
+            var plus = app.Field<Control>("btPTZPlus");
+            app.OnUi(() => app.Form.PTZSpeed.Value = 40);
+            int mark = Mark(app.Ptz);
+
+            app.Click("PTZ_up_MouseDown", up, Right);
+            app.Click("PTZ_up_MouseDown", up, Left);
+            app.Click("PTZ_up_MouseUp", up, Left);
+            app.Click("btPTZPlus_MouseDown", plus, Left);
+            app.Click("btPTZPlus_MouseUp", plus, Left);
+            app.Click("FocusPlusMenuItem_Click", app.Field<ToolStripItem>("FocusPlusMenuItem"));
+
+            MainFormFixture.WaitUntil(() => PtzCommands(mark).Count >= 6, "focus stop", 10);
+            Assert.Equal(new[]
+            {
+                "ptz_cgi?continuouspantilt=0,40", "ptz_cgi?continuouspantilt=0,0",
+                "ptz_cgi?continuouszoom=1", "ptz_cgi?continuouszoom=0",
+                "ptz_cgi?continuousfocus=1", "ptz_cgi?continuousfocus=0",
+            }, PtzCommands(mark));
+        }
+
+        // A preset button sends the camera to the preset given that button in the preset dialog; the tour button's menu
+        // starts a tour of the camera, which goes through its presets, and the button stops it again.
+        [Fact]
+        public void PresetButtonGoesToItsPresetAndTourButtonStartsAndStopsATour()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            var ds = new DataSet();
+            camera.PtzController.GetData(ds, camera);
+            DataTable presets = ds.Tables["Preset"], tours = ds.Tables["Tour"], steps = ds.Tables["PresetTour"];
+            presets.Rows.Add(Row(presets, "NumP,PresetName,WaitTime,PresetByDefault,ButtonNum", 5, "Gate", 1, 0, 3));
+            presets.Rows.Add(Row(presets, "NumP,PresetName,WaitTime,PresetByDefault,ButtonNum", 6, "Yard", 1, 0, 0));
+            tours.Rows.Add(Row(tours, "NumT,TourName,byDefault,autoRun", 1, "Round", 1, 0));
+            steps.Rows.Add(Row(steps, "NumP,NumT,PresetOrder,WaitTime", 6, 1, 1, 1));
+            steps.Rows.Add(Row(steps, "NumP,NumT,PresetOrder,WaitTime", 5, 1, 2, 1));
+            camera.PtzController.SetData(ds, camera);
+            int mark = Mark(app.Ptz);
+
+            app.Click("btPositionN_Click", app.Field<Control>("btPosition3"));
+            WaitForCommand(mark, "ptz_cgi?gotopresetno=5");
+            Assert.Equal(new[] { "ptz_cgi?gotopresetno=5" }, PtzCommands(mark));
+
+            var tourButton = app.Field<Control>("btTourStartStop");
+            var startTour = app.Field<ToolStripMenuItem>("StartTourMenuItem");
+            app.Click("btTourStartStop_Click", tourButton);
+            try
+            {
+                Assert.Equal(new[] { "Round" }, app.OnUi(() => startTour.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray()));
+                mark = Mark(app.Ptz);
+                app.OnUi(() => startTour.DropDownItems[0].PerformClick());
+                WaitForCommand(mark, "ptz_cgi?gotopresetno=6");
+                WaitForCommand(mark, "ptz_cgi?gotopresetno=5");
+                Assert.Equal(1, camera.TourStarted);
+            }
+            finally
+            {
+                app.OnUi(() => app.Field<ContextMenuStrip>("TourContextMenu").Close());
+            }
+
+            app.Click("btTourStartStop_Click", tourButton);
+            Assert.Equal(-1, camera.TourStarted);
+            Thread.Sleep(2500);
+            mark = Mark(app.Ptz);
+            Thread.Sleep(2500);
+            Assert.Empty(PtzCommands(mark));
+        }
+
+        private void WaitForCommand(int mark, string command) =>
+            MainFormFixture.WaitUntil(() => PtzCommands(mark).Contains(command), command, 10);
+
+        private static DataRow Row(DataTable table, string columns, params object[] values)
+        {
+            DataRow row = table.NewRow();
+            string[] names = columns.Split(',');
+            for (int i = 0; i < names.Length; i++)
+                row[names[i]] = values[i];
+            return row;
+        }
+
+        private void Talk() => app.Click("btOutAudio_Click", app.Field<Control>("btTalk"));
+
+        private void WaitForTalk(IAMCamera camera, bool on) =>
+            MainFormFixture.WaitUntil(() => camera.IsTalkOn == on, "talk " + (on ? "on" : "off"), 20);
+
+        // Listen and talk: the audio button switches the selected camera's sound on and off; the talk button sends the
+        // microphone to the camera until it is pressed again.
+        [Fact]
+        public void AudioButtonListensAndTalkButtonTalksToTheSelectedCamera()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            app.Click("btAudio_Click", app.Field<Control>("btAudio"));
+            Assert.True(camera.IsAudioOn);
+            app.Click("btAudio_Click", app.Field<Control>("btAudio"));
+            Assert.False(camera.IsAudioOn);
+
+            int mark = Mark(app.Ptz);
+            long bytes = app.Ptz.TalkBytes;
+            Talk();
+            WaitForTalk(camera, true);
+            MainFormFixture.WaitUntil(() => app.Ptz.TalkBytes > bytes + 8000, "talk audio", 10);
+            Talk();
+            WaitForTalk(camera, false);
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "TALK end").Count > 0, "talk end", 10);
+            Assert.Single(Since(app.Ptz, mark, "TALK start"));
+        }
+
+        // The minimise button hides the window into the tray and ends a talk; a click on the tray icon brings the
+        // window back and the talk with it.
+        [Fact]
+        public void MinimiseToTrayEndsTheTalkAndRestoreResumesIt()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            Talk();
+            WaitForTalk(camera, true);
+            int mark = Mark(app.Ptz);
+
+            app.Click("MinimizeToTray", app.Field<Control>("btMin"));
+            Assert.False(app.OnUi(() => app.Form.Visible));
+            Assert.True(app.OnUi(() => app.Field<NotifyIcon>("notifyIcon").Visible));
+            WaitForTalk(camera, false);
+
+            app.Click("RestoreFromTray", app.Field<NotifyIcon>("notifyIcon"), Left);
+            Assert.True(app.OnUi(() => app.Form.Visible));
+            Assert.False(app.OnUi(() => app.Field<NotifyIcon>("notifyIcon").Visible));
+            WaitForTalk(camera, true);
+            Assert.Single(Since(app.Ptz, mark, "TALK start"));
+
+            Talk();
+            WaitForTalk(camera, false);
+        }
+
+        // The archive button hides the window behind the month-grid player and closes the live streams for it; closing
+        // the player brings the window back and the cameras' live streams with it.
+        [Fact]
+        public void ArchiveButtonOpensThePlayerInsteadOfTheLiveViewAndItsCloseBringsTheLiveViewBack()
+        {
+            int mark = Mark(app.Ptz);
+            app.Click("btPlayerStart_Click", app.Field<Control>("btPlayerStart"));
+            Form player = app.OnUi(() => Application.OpenForms.OfType<Peldatro.FilePlayerEx.MonthGridPlayerForm>().Single());
+            Assert.False(app.OnUi(() => app.Form.Visible));
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "RTSP TEARDOWN").Count > 0, "live stream closed");
+
+            mark = Mark(app.Ptz);
+            app.OnUi(() => player.Close());
+            Assert.True(app.OnUi(() => app.Form.Visible));
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "RTSP PLAY").Count > 0, "live stream again");
+        }
+
+        // A door contact button opens the door of the selected device: the button's contact (its Tag) is triggered.
+        [Fact]
+        public void DoorButtonOpensTheSelectedDevicesDoor()
+        {
+            app.Select(app.DoorCamera);
+            int mark = Mark(app.Door);
+
+            app.Click("btOutputContact_Click", app.Field<Control>("btOutputContact1"));
+
+            MainFormFixture.WaitUntil(() => Since(app.Door, mark, "OUTPUT ").Count > 0, "door output", 10);
+            Assert.Equal(new[] { "OUTPUT 1 on" }, Since(app.Door, mark, "OUTPUT "));
+        }
+
+        // A camera cell's menu captures the cell's picture; the capture dialog saves it as a JPEG file named after the
+        // camera in the pictures folder of the settings.
+        [Fact]
+        public void CellMenuCapturesThePictureAndTheDialogSavesItAsJpeg()
+        {
+            IAMView view = app.OnUi(() => VM.instance.GetMonitorList[0].CurrentViewList.Views
+                .First(v => v.Connection != null && v.Connection.Camera == app.PtzCamera));
+            MainFormFixture.WaitUntil(() => app.OnUi(() => view.Player?.GetPicture(false) != null), "live picture");
+            string name = app.PtzCamera.ChannelName + "_";
+
+            using (app.AnswerDialogs(dialog =>
+            {
+                if (dialog is FrameCaptureForm capture)
+                {
+                    // Save, then (after its message) close
+                    if (Directory.GetFiles(app.Dir, name + "*.jpg").Length == 0)
+                        capture.BeginInvoke(new Action(() => MainFormFixture.All(capture).OfType<Button>().Single(b => b.Name == "btnSave").PerformClick()));
+                    else
+                        capture.Close();
+                    return false;
+                }
+                return MainFormFixture.Press(dialog, DialogResult.OK);
+            }))
+            {
+                app.OnUi(() =>
+                {
+                    Peldatro.ViewManager.Monitor monitor = VM.instance.GetMonitorList[0];
+                    var menu = new MonitorContextMenu(monitor, CamConnectionPool.instance.GetConnectionList(), monitor.CurrentViewList, view);
+                    menu.Items.Cast<ToolStripItem>().Single(i => i.Name == "menuCapturePicture").PerformClick();
+                });
+            }
+
+            string file = Assert.Single(Directory.GetFiles(app.Dir, name + "*.jpg"));
+            using (var picture = System.Drawing.Image.FromFile(file))
+                Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, picture.RawFormat.Guid);
+        }
+
+        // The exit button asks first: No keeps the window; Yes ends the talk, closes the cameras' streams and the
+        // window, and the program's message loop returns. Runs last (ExitLastOrderer).
+        [Fact]
+        public void ExitButtonAsksThenEndsTalkStreamsAndTheProgram()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            var exit = app.Field<Control>("btExit");
+            using (app.AnswerDialogs(dialog => MainFormFixture.Press(dialog, DialogResult.No)))
+                app.Click("btExit_Click", exit);
+            Assert.True(app.OnUi(() => app.Form.Visible));
+
+            Talk();
+            WaitForTalk(camera, true);
+            int mark = Mark(app.Ptz);
+            using (app.AnswerDialogs(dialog => MainFormFixture.Press(dialog, DialogResult.Yes)))
+                app.Click("btExit_Click", exit);
+            Assert.True(app.ui.Join(30000), "message loop still running");
+            Assert.True(app.Form.IsDisposed);
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "TALK end").Count > 0, "talk end", 10);
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "RTSP TEARDOWN").Count > 0, "stream closed", 10);
+        }
+
+    }
+}
