@@ -478,6 +478,29 @@ namespace Peldatro.Tests.RenveBex
             Assert.Equal(new[] { "OUTPUT 1 on" }, Since(app.Door, mark, "OUTPUT "));
         }
 
+        // A layout button switches the main monitor's grid; the full-screen button spreads the video panel over the
+        // screen and a second press puts it back.
+        [Fact]
+        public void LayoutButtonSwitchesTheGridAndFullScreenButtonTogglesTheVideoPanel()
+        {
+            Peldatro.ViewManager.Monitor monitor = VM.instance.GetMonitorList[0];
+            Button Find(string name) => app.Field<Button>(name);
+            app.OnUi(() => Find("VT3x3").PerformClick());
+            Assert.Equal("VT3x3", app.OnUi(() => monitor.CurrentViewList.Template.Name));
+
+            Control panel = app.OnUi(() => app.Form.Controls["mainVideoPanel"]);
+            System.Drawing.Size size = app.OnUi(() => panel.Size);
+            app.OnUi(() => Find("FullScreen").PerformClick());
+            Assert.NotEqual(size, app.OnUi(() => panel.Size));
+            app.OnUi(() => Find("FullScreen").PerformClick());
+            Assert.Equal(size, app.OnUi(() => panel.Size));
+
+            app.OnUi(() => Find("VT2x2").PerformClick());
+            Assert.Equal("VT2x2", app.OnUi(() => monitor.CurrentViewList.Template.Name));
+            MainFormFixture.WaitUntil(() => app.OnUi(() => monitor.CurrentViewList.Views
+                .Any(v => v.Connection?.Camera == app.PtzCamera && v.Player?.GetPicture(false) != null)), "live video in the new grid");
+        }
+
         // A camera cell's menu captures the cell's picture; the capture dialog saves it as a JPEG file named after the
         // camera in the pictures folder of the settings.
         [Fact]
