@@ -7,7 +7,8 @@ using Peldatro.Camera;
 namespace EventManager
 {
     /// <summary>
-    /// Показаны ли всплывающие окна тревоги (displayed) и для какой камеры это изменилось
+    /// Показаны ли всплывающие окна тревоги (displayed) и для какой камеры окно открылось
+    /// (при закрытии окна камеры нет: её видео в главном окне не останавливается)
     /// </summary>
     public delegate void IsPopupFormsDisplayedHandler(bool displayed, IAMCamera cam = null);
 
@@ -98,7 +99,7 @@ namespace EventManager
                 forms.Remove(form.Camera);
             }
             form.Dispose();
-            OnIsPopupFormsDisplayed(DisplayFormCount != 0, form.Camera);
+            OnIsPopupFormsDisplayed(DisplayFormCount != 0, null);
         }
 
         /// <summary>

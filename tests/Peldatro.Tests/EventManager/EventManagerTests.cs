@@ -207,6 +207,38 @@ namespace Peldatro.Tests.EventManagerTests
         }
 
         [Fact]
+        public void AnAlarmWindowClosingAtItsShowTimeNamesNoCameraSoTheMainWindowKeepsItsVideo()
+        {
+            CamConnection connection = CamConnectionPool.instance.CreateConnection(new ConString { ip = "127.0.0.2", port = 80 }, CamType.NSeries, 9103);
+            connections.Add(connection);
+            IEventAction action = Manager.Instance.CreateActionByType(SignalActionType.PopupWindow, Manager.Instance.CreateEventByType(CameraSignalType.CGF, connection.Camera));
+            ((PopupWindowSettings)action.Settings).ShowTime = 1;
+            var closed = new ManualResetEventSlim();
+            IAMCamera closedCamera = connection.Camera;
+            IsPopupFormsDisplayedHandler handler = (displayed, cam) =>
+            {
+                if (!displayed)
+                {
+                    closedCamera = cam;
+                    closed.Set();
+                }
+            };
+            AlarmFormController.IsPopupFormsDisplayed += handler;
+            try
+            {
+                StartMonitoringOnUiThread();
+                action.RunTest();
+                // the main window stops the video of the camera named here (SetCameraDisplayVideoState)
+                Assert.True(closed.Wait(20000), "the alarm window did not close");
+                Assert.Null(closedCamera);
+            }
+            finally
+            {
+                AlarmFormController.IsPopupFormsDisplayed -= handler;
+            }
+        }
+
+        [Fact]
         public void ActionSettingsAreSavedToTheDatabaseAndReloadedAndARemovedActionIsGone()
         {
             CamConnection connection = CamConnectionPool.instance.CreateConnection(new ConString { ip = "127.0.0.2", port = 80 }, CamType.NSeries, 9102);
