@@ -24,7 +24,7 @@ namespace Peldatro.Tests.BSeries
     {
         public readonly BSeriesDevice Device;
 
-        public StandIn(string model = "B2230", string firmware = "", int searchPort = 0, string ip = "127.0.0.1")
+        public StandIn(string model = "B2230", string firmware = "", int searchPort = 0, string ip = "127.0.0.1", int deviceType = -1)
         {
             var options = new DeviceOptions
             {
@@ -35,6 +35,7 @@ namespace Peldatro.Tests.BSeries
                 SearchPort = searchPort > 0 ? searchPort : FreeUdpPort(),
                 Model = model,
                 Firmware = firmware,
+                DeviceType = deviceType,
                 ClipSeconds = 2,
                 RebootSeconds = 1,
                 // the clips made with ffmpeg are kept between runs

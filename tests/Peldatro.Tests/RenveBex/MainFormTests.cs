@@ -6,10 +6,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using BSeriesCamera;
 using Peldatro.Camera;
 using Peldatro.CamManager;
 using Peldatro.Security;
+using Peldatro.Tests.BSeries;
 using Peldatro.ViewManager;
 using RenveBex;
 using VideoSource;
@@ -27,7 +27,7 @@ namespace Peldatro.Tests.RenveBex
     public sealed class MainFormFixture : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "renvebex-" + Guid.NewGuid().ToString("N"));
-        public readonly BSeriesDevice Ptz, Door;
+        internal readonly StandIn Ptz, Door;
         public MainForm Form;
         public IAMCamera PtzCamera, DoorCamera;
         internal readonly Thread ui;
@@ -43,8 +43,8 @@ namespace Peldatro.Tests.RenveBex
             AppEnv.SettingsPath = Dir;
             // RenveBex.exe.config: the devices' alarm long-polls must not hold up the other requests
             System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
-            Ptz = StartDevice("B85-20H2");
-            Door = StartDevice("B2530RZQ-LP", "--type", "2557");
+            Ptz = new StandIn("B85-20H2");
+            Door = new StandIn("B2530RZQ-LP", deviceType: 2557);
 
             // Program.Main: settings, login with access control off
             AppSettings.instance.LoadSetting(ConstantApp.SettingsDB);
@@ -79,7 +79,7 @@ namespace Peldatro.Tests.RenveBex
             DoorCamera = OnUi(() => AddDevice(Door));
             WaitFor(() => CameraOf(Ptz), "PTZ camera connected");
             WaitFor(() => CameraOf(Door), "door camera connected");
-            WaitUntil(() => Requests(Ptz, "RTSP PLAY").Count > 0, "PTZ camera's live video in its cell");
+            WaitUntil(() => Ptz.Requests("RTSP PLAY").Count > 0, "PTZ camera's live video in its cell");
         }
 
         // Debian's Firebird 3 can spin for good in the shutdown of a database at its last detach, when one of Mono's GC
@@ -97,13 +97,10 @@ namespace Peldatro.Tests.RenveBex
 
         /// <summary>Options -> Devices -> Add: the device the connection dialog made joins the pool, the camera table
         /// and the current group on the main monitor.</summary>
-        private static IAMCamera AddDevice(BSeriesDevice device)
+        private static IAMCamera AddDevice(StandIn device)
         {
-            var conString = new ConString
-            {
-                ip = "127.0.0.1", port = (ushort)device.DataPort, HttpPort = (ushort)device.HttpPort,
-                RtspPort = (ushort)device.RtspPort, login = "admin", password = "admin"
-            };
+            ConString conString = device.ConString();
+            conString.RtspPort = (ushort)device.Device.RtspPort;
             IAMCamera found = Peldatro.CamSearch.IPRangeSearcher.CreateDevice(conString);
             IAMCamera camera = CamConnectionPool.instance.CreateConnection(found).Camera;
             camera.PtzController = (IPTZController)Program.GetMethod("PtzController").Invoke(null, new object[] { camera });
@@ -121,38 +118,8 @@ namespace Peldatro.Tests.RenveBex
 
         public static readonly Type Program = typeof(MainForm).Assembly.GetType("RenveBex.Program");
 
-        private IAMCamera CameraOf(BSeriesDevice device) => CamConnectionPool.instance.GetCameraList()
-            .FirstOrDefault(c => c.conString.HttpPort == device.HttpPort && c.status == ConStatus.Connected);
-
-        private static BSeriesDevice StartDevice(string model, params string[] more)
-        {
-            var options = DeviceOptions.Parse(new[]
-            {
-                "--ip", "127.0.0.1", "--model", model, "--login", "admin", "--password", "admin",
-                "--http", FreeTcpPort().ToString(), "--rtsp", FreeTcpPort().ToString(), "--data", FreeTcpPort().ToString(),
-                "--search", FreeUdpPort().ToString(), "--clip-seconds", "2",
-                "--work", Path.Combine(Path.GetTempPath(), "Peldatro.Tests.BSeries"),
-            }.Concat(more).ToArray());
-            var device = new BSeriesDevice(options) { Quiet = true };
-            device.Store("videocoding_cgi").Set("Resolution1", "320*240");
-            device.Start();
-            return device;
-        }
-
-        private static int FreeTcpPort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static int FreeUdpPort()
-        {
-            using (var udp = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
-                return ((System.Net.IPEndPoint)udp.Client.LocalEndPoint).Port;
-        }
+        private IAMCamera CameraOf(StandIn device) => CamConnectionPool.instance.GetCameraList()
+            .FirstOrDefault(c => c.conString.HttpPort == device.Device.HttpPort && c.status == ConStatus.Connected);
 
         public static T WaitFor<T>(Func<T> get, string what, int seconds = 30) where T : class
         {
@@ -185,12 +152,6 @@ namespace Peldatro.Tests.RenveBex
             list.SelectPanel(list.Views.First(v => v.Connection != null && v.Connection.Camera == camera).PanelNum);
         });
 
-        public List<string> Requests(BSeriesDevice device, string part)
-        {
-            lock (device.Requests)
-                return device.Requests.Where(r => r.Contains(part)).ToList();
-        }
-
         public void Dispose()
         {
             if (Form != null && ui.IsAlive)
@@ -209,8 +170,8 @@ namespace Peldatro.Tests.RenveBex
             sends?.Dispose();
             // the pool outlives the program here: later tests get it without the closed connections
             CamConnectionPool.instance.RemoveConnection(CamConnectionPool.instance.GetConnectionList());
-            Ptz.Stop();
-            Door.Stop();
+            Ptz.Dispose();
+            Door.Dispose();
             AppEnv.SettingsPath = previousSettingsPath;
             try { Directory.Delete(Dir, true); } catch { }
         }
@@ -291,17 +252,17 @@ namespace Peldatro.Tests.RenveBex
         private static MouseEventArgs Left => new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
         private static MouseEventArgs Right => new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0);
 
-        private int Mark(BSeriesDevice device)
+        private int Mark(StandIn device)
         {
-            lock (device.Requests)
-                return device.Requests.Count;
+            lock (device.Device.Requests)
+                return device.Device.Requests.Count;
         }
 
         /// <summary>The requests since <paramref name="mark"/> holding <paramref name="part"/>, the part onwards.</summary>
-        private List<string> Since(BSeriesDevice device, int mark, string part)
+        private List<string> Since(StandIn device, int mark, string part)
         {
-            lock (device.Requests)
-                return device.Requests.Skip(mark).Where(r => r.Contains(part)).Select(r => r.Substring(r.IndexOf(part))).ToList();
+            lock (device.Device.Requests)
+                return device.Device.Requests.Skip(mark).Where(r => r.Contains(part)).Select(r => r.Substring(r.IndexOf(part))).ToList();
         }
 
         private List<string> PtzCommands(int mark) =>
@@ -412,10 +373,10 @@ namespace Peldatro.Tests.RenveBex
             Assert.False(camera.IsAudioOn);
 
             int mark = Mark(app.Ptz);
-            long bytes = app.Ptz.TalkBytes;
+            long bytes = app.Ptz.Device.TalkBytes;
             Talk();
             WaitForTalk(camera, true);
-            MainFormFixture.WaitUntil(() => app.Ptz.TalkBytes > bytes + 8000, "talk audio", 10);
+            MainFormFixture.WaitUntil(() => app.Ptz.Device.TalkBytes > bytes + 8000, "talk audio", 10);
             Talk();
             WaitForTalk(camera, false);
             MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "TALK end").Count > 0, "talk end", 10);
