@@ -1,6 +1,8 @@
 // Stands in for the record service (BRService, a Windows service outside this repository): serves 047's
 // IControlInterface over .NET Remoting at the URL of appSettings BRServiceTCPRemotingChannelUrl and writes each
-// call it is sent to standard output. Ends on "quit" or Ctrl+C; with standard input closed it runs on.
+// call it is sent to standard output. The members the clients here call (the status probe, external events, duplex
+// audio frames) keep the recordings the events open and close; the others throw NotSupportedException.
+// Ends on "quit" or Ctrl+C; with standard input closed it runs on.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -18,8 +20,19 @@ namespace BRService
 {
     public class RecordService : MarshalByRefObject, IControlInterface
     {
-        private bool recording = true;
-        private int audioFrames;
+        // The "off" event that ends each recording an "on" event starts (alarm recordings, duplex-audio recording).
+        private static readonly Dictionary<ExternalEventType, ExternalEventType> onOf = new Dictionary<ExternalEventType, ExternalEventType>
+        {
+            [ExternalEventType.MotionDetectorTriggeringOff] = ExternalEventType.MotionDetectorTriggeringOn,
+            [ExternalEventType.SensorTriggeringOff] = ExternalEventType.SensorTriggeringOn,
+            [ExternalEventType.AudioDetectorTriggeringOff] = ExternalEventType.AudioDetectorTriggeringOn,
+            [ExternalEventType.DuplexAudioOff] = ExternalEventType.DuplexAudioOn,
+        };
+
+        // The recordings the clients' events opened and have not closed, by camera MAC; the audio frames sent for a
+        // camera's duplex-audio recording.
+        private readonly Dictionary<string, HashSet<ExternalEventType>> recordings = new Dictionary<string, HashSet<ExternalEventType>>();
+        private readonly Dictionary<string, int> audioFrames = new Dictionary<string, int>();
 
         public override object InitializeLifetimeService() => null;
 
@@ -29,55 +42,95 @@ namespace BRService
             return result;
         }
 
-        public void OnExternalEventRaise(ExternalEventArgs args) =>
-            Log(0, "OnExternalEventRaise", args.camMacAddressString, args.eventType, args.param, args.conString?.ip);
-        public void OnExternalEventRaise(string camMacAddressString, ExternalEventType eventType, object[] param) =>
-            Log(0, "OnExternalEventRaise", camMacAddressString, eventType, param);
+        private HashSet<ExternalEventType> Recordings(string camMacAddressString)
+        {
+            if (!recordings.TryGetValue(camMacAddressString, out HashSet<ExternalEventType> open))
+                recordings[camMacAddressString] = open = new HashSet<ExternalEventType>();
+            return open;
+        }
+
+        public void OnExternalEventRaise(ExternalEventArgs args)
+        {
+            lock (recordings)
+            {
+                Log(0, "OnExternalEventRaise", args.camMacAddressString, args.eventType, args.param, args.conString?.ip);
+                HashSet<ExternalEventType> open = Recordings(args.camMacAddressString);
+                if (onOf.TryGetValue(args.eventType, out ExternalEventType on))
+                    open.Remove(on);
+                else if (onOf.ContainsValue(args.eventType))
+                    open.Add(args.eventType);
+                if (args.eventType == ExternalEventType.DuplexAudioOff)
+                {
+                    audioFrames.TryGetValue(args.camMacAddressString, out int count);
+                    audioFrames.Remove(args.camMacAddressString);
+                    Console.WriteLine("  duplex-audio recording of {0} ended: {1} audio frames", args.camMacAddressString, count);
+                }
+                Console.WriteLine("  recording {0}: {1}", args.camMacAddressString, open.Count == 0 ? "none" : string.Join(" ", open));
+            }
+        }
+
         public void SendAudioFrame(string camMacAddressString, object audioFrame)
         {
-            if (audioFrames++ % 100 == 0)
-                Log(0, "SendAudioFrame", camMacAddressString, audioFrames);
+            lock (recordings)
+            {
+                if (!Recordings(camMacAddressString).Contains(ExternalEventType.DuplexAudioOn))
+                {
+                    Log(0, "SendAudioFrame", camMacAddressString, "no duplex-audio recording");
+                    return;
+                }
+                audioFrames.TryGetValue(camMacAddressString, out int count);
+                audioFrames[camMacAddressString] = ++count;
+                if (count % 100 == 1)
+                    Log(0, "SendAudioFrame", camMacAddressString, count);
+            }
         }
-        public bool GetStatusRecording() => recording;
-        public void StartAllRecord() => recording = Log(true, "StartAllRecord");
-        public void StopAllRecord() => recording = Log(false, "StopAllRecord");
 
-        public void SubscribeAudioPacketReceiveClient(IAudioDetectorPacketCallback channel) => Log(0, "SubscribeAudioPacketReceiveClient");
-        public void UnsubscribeAudioPacketReceiveClient(IAudioDetectorPacketCallback channel) => Log(0, "UnsubscribeAudioPacketReceiveClient");
-        public void AudioDetectorPacketSend(ConString deviceConString, double signal) => Log(0, "AudioDetectorPacketSend", deviceConString?.ip, signal);
-        public void SetSearchEnabled(bool enabled) => Log(0, "SetSearchEnabled", enabled);
-        public bool GetSearchEnabled() => Log(false, "GetSearchEnabled");
-        public List<Peldatro.NetworkDeviceInfo.DeviceInfo> ReceiveNewPortionDevices() => Log(new List<Peldatro.NetworkDeviceInfo.DeviceInfo>(), "ReceiveNewPortionDevices");
-        public List<Configuration> GetConfigurations() => Log(new List<Configuration>(), "GetConfigurations");
-        public FailedObjects SetConfigurations(ICollection<Configuration> configurations) => Log<FailedObjects>(null, "SetConfigurations", configurations?.Count);
-        public DeviceProfiles UpdateCamProfiles(string ip, ushort port) => Log<DeviceProfiles>(null, "UpdateCamProfiles", ip, port);
-        public DeviceProfiles GetCamProfiles(IAMCamera cam) => Log<DeviceProfiles>(null, "GetCamProfiles");
-        public IAMCamera CamQuery(IAMCamera target) => Log<IAMCamera>(null, "CamQuery");
-        public UserMessage CheckConnectionString(ConString value) => Log<UserMessage>(null, "CheckConnectionString", value?.ip);
-        public IAMCamera CreateDevice(ConString conString) => Log<IAMCamera>(null, "CreateDevice", conString?.ip);
-        public void SetAppSettings(AppSettings appSettings) => Log(0, "SetAppSettings");
-        public AppSettings GetAppSettings() => Log<AppSettings>(null, "GetAppSettings");
-        public void SetLogKillInterval(int newInterval) => Log(0, "SetLogKillInterval", newInterval);
-        public ContainerFormat GetContainerFormatDefault() => Log(default(ContainerFormat), "GetContainerFormatDefault");
-        public List<ContainerFormat> GetContainerFormatAvailable() => Log(new List<ContainerFormat>(), "GetContainerFormatAvailable");
-        public DataTable GetVideoArchive() => Log<DataTable>(null, "GetVideoArchive");
-        public DataTable GetVideoArchive(IAMCamera camera) => Log<DataTable>(null, "GetVideoArchive");
-        public DataTable GetVideoArchive(IAMCamera camera, string dir) => Log<DataTable>(null, "GetVideoArchive", dir);
-        public DataTable GetDateListForCameraFromVideoArchive(IAMCamera camera) => Log<DataTable>(null, "GetDateListForCameraFromVideoArchive");
-        public DataTable GetDestinationListForDateCameraFromVideoArchive(IAMCamera camera, DateTime date) => Log<DataTable>(null, "GetDestinationListForDateCameraFromVideoArchive", date);
-        public DataTable GetVideoArchive(IAMCamera camera, string dir, DateTime date) => Log<DataTable>(null, "GetVideoArchive", dir, date);
-        public string GetEventsLogName() => Log<string>(null, "GetEventsLogName");
-        public TemporaryFileReader GetErrorLogReader() => Log<TemporaryFileReader>(null, "GetErrorLogReader");
-        public UserMessage GetNextUserMessage() => null;
-        public List<RuntimeCamStatus> GetRuntimeStatus() => Log(new List<RuntimeCamStatus>(), "GetRuntimeStatus");
-        public HardDriveInfo GetDriveInfo(string path) => Log<HardDriveInfo>(null, "GetDriveInfo", path);
-        public CleaningResult ErrorLogCleanUp(DateTime dtBegin, DateTime dtEnd) => Log(default(CleaningResult), "ErrorLogCleanUp", dtBegin, dtEnd);
-        public bool CheckFolder(BRCRecordDirectorySettings rd) => Log(true, "CheckFolder");
-        public void SetAudioDetectorSettings(string configurationID, AudioDetectorSettings settings) => Log(0, "SetAudioDetectorSettings", configurationID);
-        public AudioDetectorSettings GetAudioDetectorSettings(string configurationID) => Log<AudioDetectorSettings>(null, "GetAudioDetectorSettings", configurationID);
-        public void ConnectAudioDetector(string configurationID) => Log(0, "ConnectAudioDetector", configurationID);
-        public void DisconnectAudioDetector(string configurationID) => Log(0, "DisconnectAudioDetector", configurationID);
-        public bool IsDeviceSupportAudio(string configurationID) => Log(false, "IsDeviceSupportAudio", configurationID);
+        public bool GetStatusRecording()
+        {
+            lock (recordings)
+                return recordings.Values.Any(open => open.Count > 0);
+        }
+
+        // Members of IControlInterface that no client here calls.
+        public void OnExternalEventRaise(string camMacAddressString, ExternalEventType eventType, object[] param) => throw new NotSupportedException();
+        public void StartAllRecord() => throw new NotSupportedException();
+        public void StopAllRecord() => throw new NotSupportedException();
+        public void SubscribeAudioPacketReceiveClient(IAudioDetectorPacketCallback channel) => throw new NotSupportedException();
+        public void UnsubscribeAudioPacketReceiveClient(IAudioDetectorPacketCallback channel) => throw new NotSupportedException();
+        public void AudioDetectorPacketSend(ConString deviceConString, double signal) => throw new NotSupportedException();
+        public void SetSearchEnabled(bool enabled) => throw new NotSupportedException();
+        public bool GetSearchEnabled() => throw new NotSupportedException();
+        public List<Peldatro.NetworkDeviceInfo.DeviceInfo> ReceiveNewPortionDevices() => throw new NotSupportedException();
+        public List<Configuration> GetConfigurations() => throw new NotSupportedException();
+        public FailedObjects SetConfigurations(ICollection<Configuration> configurations) => throw new NotSupportedException();
+        public DeviceProfiles UpdateCamProfiles(string ip, ushort port) => throw new NotSupportedException();
+        public DeviceProfiles GetCamProfiles(IAMCamera cam) => throw new NotSupportedException();
+        public IAMCamera CamQuery(IAMCamera target) => throw new NotSupportedException();
+        public UserMessage CheckConnectionString(ConString value) => throw new NotSupportedException();
+        public IAMCamera CreateDevice(ConString conString) => throw new NotSupportedException();
+        public void SetAppSettings(AppSettings appSettings) => throw new NotSupportedException();
+        public AppSettings GetAppSettings() => throw new NotSupportedException();
+        public void SetLogKillInterval(int newInterval) => throw new NotSupportedException();
+        public ContainerFormat GetContainerFormatDefault() => throw new NotSupportedException();
+        public List<ContainerFormat> GetContainerFormatAvailable() => throw new NotSupportedException();
+        public DataTable GetVideoArchive() => throw new NotSupportedException();
+        public DataTable GetVideoArchive(IAMCamera camera) => throw new NotSupportedException();
+        public DataTable GetVideoArchive(IAMCamera camera, string dir) => throw new NotSupportedException();
+        public DataTable GetDateListForCameraFromVideoArchive(IAMCamera camera) => throw new NotSupportedException();
+        public DataTable GetDestinationListForDateCameraFromVideoArchive(IAMCamera camera, DateTime date) => throw new NotSupportedException();
+        public DataTable GetVideoArchive(IAMCamera camera, string dir, DateTime date) => throw new NotSupportedException();
+        public string GetEventsLogName() => throw new NotSupportedException();
+        public TemporaryFileReader GetErrorLogReader() => throw new NotSupportedException();
+        public UserMessage GetNextUserMessage() => throw new NotSupportedException();
+        public List<RuntimeCamStatus> GetRuntimeStatus() => throw new NotSupportedException();
+        public HardDriveInfo GetDriveInfo(string path) => throw new NotSupportedException();
+        public CleaningResult ErrorLogCleanUp(DateTime dtBegin, DateTime dtEnd) => throw new NotSupportedException();
+        public bool CheckFolder(BRCRecordDirectorySettings rd) => throw new NotSupportedException();
+        public void SetAudioDetectorSettings(string configurationID, AudioDetectorSettings settings) => throw new NotSupportedException();
+        public AudioDetectorSettings GetAudioDetectorSettings(string configurationID) => throw new NotSupportedException();
+        public void ConnectAudioDetector(string configurationID) => throw new NotSupportedException();
+        public void DisconnectAudioDetector(string configurationID) => throw new NotSupportedException();
+        public bool IsDeviceSupportAudio(string configurationID) => throw new NotSupportedException();
     }
 
     internal static class Program

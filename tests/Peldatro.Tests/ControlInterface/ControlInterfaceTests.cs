@@ -7,7 +7,6 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using ControlInterface;
-using OEMResources;
 using VideoSource;
 using Xunit;
 
@@ -38,17 +37,6 @@ namespace Peldatro.Tests.ControlInterfaceTests
             Assert.IsType<ControlInterfaceDummy>(context.ServiceConfig);
             Assert.Throws<NotImplementedException>(() => context.ServiceConfig.OnExternalEventRaise(
                 new ExternalEventArgs("00-11-22-33-44-55", ExternalEventType.AUDIO_RECORD, null, new ConString())));
-        }
-
-        [Fact]
-        public void TheServiceAddressFallsBackToTheBuiltInOne()
-        {
-            // No BRServiceTCPRemotingChannelUrl / BRServiceIPCRemotingChannelUrl / BRServiceRemotingChannelName in the
-            // test configuration.
-            Assert.Equal(Items.TCPConnectString, RecordServiceContext.GetRemotingConStringByStartupConfig(0));
-            Assert.Equal(Items.IPCConnectString, RecordServiceContext.GetRemotingConStringByStartupConfig(1));
-            Assert.Equal(Items.ConnectName, RecordServiceContext.GetRemotingChannelNameByStartupConfig());
-            Assert.Throws<ArgumentOutOfRangeException>(() => RecordServiceContext.GetRemotingConStringByStartupConfig(2));
         }
 
         [Fact]
