@@ -31,11 +31,11 @@ namespace Peldatro.BDSeries
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x)))
                 return null;
 
-            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWiperOnDelay.ToLower();
+            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWiperOnDelay;
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x1)))
                 return null;
 
-            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWashingDuration.ToLower();
+            key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWashingDuration;
             if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x2)))
                 return null;
 

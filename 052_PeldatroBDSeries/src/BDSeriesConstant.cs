@@ -30,13 +30,13 @@ namespace Peldatro.BDSeries
 		/// <summary>Group of the washer settings (param.cgi keys are lower-cased).</summary>
 		public const string WasherRoot = "root.washer";
 
-		public const string SettingWasherEnabled = "Enabled";
+		public const string SettingWasherEnabled = "enabled";
 
-		public const string SettingWasherOnDelay = "WasherOnDelay";
+		public const string SettingWasherOnDelay = "washerondelay";
 
-		public const string SettingWiperOnDelay = "WiperOnDelay";
+		public const string SettingWiperOnDelay = "wiperondelay";
 
-		public const string SettingWashingDuration = "WashingDuration";
+		public const string SettingWashingDuration = "washingduration";
 
 		protected BDSeriesConstant()
 		{
