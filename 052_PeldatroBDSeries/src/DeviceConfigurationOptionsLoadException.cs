@@ -15,8 +15,13 @@ namespace Peldatro.BDSeries
 	[Serializable]
 	public class DeviceConfigurationOptionsLoadException : DifferentPublishException
 	{
+		/// <summary>
+		/// Initializes a new instance of the DeviceConfigurationOptionsLoadException class with the device's address and the inner exception as the cause.
+		/// </summary>
+		/// <param name="conString">Адрес камеры</param>
+		/// <param name="inner">Inner exception.</param>
 		public DeviceConfigurationOptionsLoadException(VideoSource.ConString conString, Exception inner)
-			: base(String.Format(ErrorMessages.DeviceConfigurationOptionsLoadException, inner?.Message), inner)
+			: base(String.Format(ErrorMessages.DeviceConfigurationOptionsLoadException, (conString != null ? conString.HttpHost + ": " : "") + inner?.Message), inner)
 		{
 		}
 
