@@ -499,7 +499,7 @@ namespace Peldatro.VideoCamRecord
       /// <returns>Да/нет.</returns>
       protected bool IsCurrentFileProcessing()
       {
-         return fileStatus.ContainsIn(FileStatus.Opening, FileStatus.Closing);
+         return fileStatus.In(FileStatus.Opening, FileStatus.Closing);
       }
 
       /// <summary>
@@ -508,7 +508,7 @@ namespace Peldatro.VideoCamRecord
       /// <returns>Да/нет.</returns>
       protected bool IsCurrentFileFailed()
       {
-         return fileStatus.ContainsIn(FileStatus.OpeningError, FileStatus.ClosingError);
+         return fileStatus.In(FileStatus.OpeningError, FileStatus.ClosingError);
       }
 
       /// <summary>
@@ -608,7 +608,7 @@ namespace Peldatro.VideoCamRecord
       {
          // Running counts as a failure because this is checked after the wait, when a task still
          // running has exceeded its time.
-         return taskIO != null && taskIO.Status.ContainsIn(TaskIOStatus.Faulted, TaskIOStatus.Running);
+         return taskIO != null && taskIO.Status.In(TaskIOStatus.Faulted, TaskIOStatus.Running);
       }
 
       /// <summary>
@@ -690,7 +690,7 @@ namespace Peldatro.VideoCamRecord
       protected void UpdateLastFrameTime(BaseFrame frame, FrameAssignment frameAssignment)
       {
          // Frames stamped with the provider's MinValue or MaxValue leave all times unchanged.
-         if (frame == null || frame.FrameTime.ContainsIn(
+         if (frame == null || frame.FrameTime.In(
             Singleton<DateTimeProvider>.Instance.MinValue,
             Singleton<DateTimeProvider>.Instance.MaxValue)) return;
          
@@ -766,7 +766,7 @@ namespace Peldatro.VideoCamRecord
             {
                // An open time equal to the provider's MinValue or MaxValue is published and
                // replaced by the current wall-clock time.
-               if (openFileTime.ContainsIn(
+               if (openFileTime.In(
                   Singleton<DateTimeProvider>.Instance.MinValue,
                   Singleton<DateTimeProvider>.Instance.MaxValue))
                {
@@ -1346,9 +1346,9 @@ namespace Peldatro.VideoCamRecord
       /// <param name="e">Аргумент.</param>
       protected virtual void TaskIOStatusChangedToOpening(TaskIO.TaskIO task, TaskIOEventArgs e)
       {
-         if (e.Status.ContainsIn(TaskIOStatus.Running))
+         if (e.Status.In(TaskIOStatus.Running))
             fileStatus = FileStatus.Opening;
-         else if (e.Status.ContainsIn(TaskIOStatus.RanToCompletion))
+         else if (e.Status.In(TaskIOStatus.RanToCompletion))
          {
             var action = (TaskFunc<ActionFileInParameters, ActionFileOutParameters>)task.Action;
             var result = action.Result;
@@ -1357,7 +1357,7 @@ namespace Peldatro.VideoCamRecord
             currentFile = result.File;
             fileStatus = FileStatus.Opened;
          }
-         else if (e.Status.ContainsIn(TaskIOStatus.Canceled, TaskIOStatus.Faulted))
+         else if (e.Status.In(TaskIOStatus.Canceled, TaskIOStatus.Faulted))
             fileStatus = FileStatus.OpeningError;
       }
 
@@ -1368,14 +1368,14 @@ namespace Peldatro.VideoCamRecord
       /// <param name="e">Аргумент.</param>
       protected virtual void TaskIOStatusChangedToClosing(TaskIO.TaskIO task, TaskIOEventArgs e)
       {
-         if (e.Status.ContainsIn(TaskIOStatus.Running))
+         if (e.Status.In(TaskIOStatus.Running))
          {
             // The optional audio stream belongs to the file being closed. Out-audio frames are
             // rejected until the next file creates its own stream.
             optionalAudioStreamItem = -1;
             fileStatus = FileStatus.Closing;
          }
-         else if (e.Status.ContainsIn(TaskIOStatus.RanToCompletion))
+         else if (e.Status.In(TaskIOStatus.RanToCompletion))
          {
             var action = (TaskAction<ActionFileInParameters>)task.Action;
             var inputParameters = action.Value;
@@ -1385,7 +1385,7 @@ namespace Peldatro.VideoCamRecord
             attemptCloseFile = 0;
             fileStatus = FileStatus.Closed;
          }
-         else if (e.Status.ContainsIn(TaskIOStatus.Canceled, TaskIOStatus.Faulted))
+         else if (e.Status.In(TaskIOStatus.Canceled, TaskIOStatus.Faulted))
             fileStatus = FileStatus.ClosingError;
       }
 
@@ -1396,7 +1396,7 @@ namespace Peldatro.VideoCamRecord
       /// <param name="e">Аргумент.</param>
       protected virtual void TaskIOStatusChangedToWriting(TaskIO.TaskIO task, TaskIOEventArgs e)
       {
-         if (e.Status.ContainsIn(TaskIOStatus.RanToCompletion))
+         if (e.Status.In(TaskIOStatus.RanToCompletion))
          {
             var action = (TaskAction<ActionFileInParameters>)task.Action;
             var inputParameters = action.Value;

@@ -192,8 +192,7 @@ namespace Peldatro.BDSeries
             public BroadcastSearchRequest()
                 : base(CamType.BDSeries, new Peldatro.Camera.DeviceSearch.BroadcastSearchRequestParameters(BDSeriesConstant.sendPort, BDSeriesConstant.receivePort))
             {
-                // the same prefix as the CameraFinder's request and replies
-                header = new byte[] { 0xBB, 0x86, 0x91, 0x9E, 0xBC, 0x90, 0x93, 0x90, 0x8D, 0xD3 };
+                header = CameraFinder.header;
             }
 
             /// <summary>

@@ -28,7 +28,7 @@ namespace Peldatro.BDSeries
         /// Every search request starts with this prefix, and every reply is matched by searching
         /// for it.
         /// </summary>
-        private byte[] header = new byte[]{ 0xBB, 0x86, 0x91, 0x9E, 0xBC, 0x90, 0x93, 0x90, 0x8D, 0xD3 };
+        internal static readonly byte[] header = new byte[]{ 0xBB, 0x86, 0x91, 0x9E, 0xBC, 0x90, 0x93, 0x90, 0x8D, 0xD3 };
         IPAddress[] hostAddress;
         bool IsDebug;
         bool IsRuning;

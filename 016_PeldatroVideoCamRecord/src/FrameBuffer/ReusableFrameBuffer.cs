@@ -320,7 +320,7 @@ namespace Peldatro.VideoCamRecord.FrameBuffer
 
         private static bool IsKeyFrame(BaseFrame frame)
         {
-            return frame.Type.ContainsIn(FrameType.VideoI, FrameType.VideoRAWIFrame, FrameType.JPEG);
+            return frame.Type.In(FrameType.VideoI, FrameType.VideoRAWIFrame, FrameType.JPEG);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Peldatro.VideoCamRecord.TaskIO
         }
         public AggregateException Exception { get; internal set; }
         public Boolean IsCanceled { get { return Status == TaskIOStatus.Canceled; } }
-        public Boolean IsCompleted { get { return Status.ContainsIn(TaskIOStatus.Canceled, TaskIOStatus.Faulted, TaskIOStatus.RanToCompletion); } }
+        public Boolean IsCompleted { get { return Status.In(TaskIOStatus.Canceled, TaskIOStatus.Faulted, TaskIOStatus.RanToCompletion); } }
         public Boolean IsFaulted { get { return Status == TaskIOStatus.Faulted; } }
 
         protected event TaskIOEventHandler statusChanged;

@@ -12,7 +12,7 @@ namespace Peldatro.VideoCamRecord.TaskIO
         /// <summary>
         /// True for all three final states, including Canceled and Faulted.
         /// </summary>
-        public Boolean IsCompleted { get { return Status.ContainsIn(TaskIOStatus.Canceled, TaskIOStatus.Faulted, TaskIOStatus.RanToCompletion); } }
+        public Boolean IsCompleted { get { return Status.In(TaskIOStatus.Canceled, TaskIOStatus.Faulted, TaskIOStatus.RanToCompletion); } }
         public Boolean IsFaulted { get { return Status == TaskIOStatus.Faulted; } }
         public TaskIOStatus Status { get; protected set; }
         public TaskIOType Type { get; protected set; }

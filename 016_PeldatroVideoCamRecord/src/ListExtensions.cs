@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace Peldatro.VideoCamRecord
@@ -6,16 +5,8 @@ namespace Peldatro.VideoCamRecord
     /// <summary>
     /// Вспомогательные расширения записи.
     /// </summary>
-    public static class ContainsInExtensions
+    public static class ListExtensions
     {
-        /// <summary>
-        /// Значение равно одному из перечисленных.
-        /// </summary>
-        public static bool ContainsIn<T>(this T value, params T[] values)
-        {
-            return Array.IndexOf(values, value) >= 0;
-        }
-
         /// <summary>
         /// Возвращает элемент списка по индексу и удаляет его из списка.
         /// </summary>
