@@ -11,9 +11,6 @@ using Peldatro.RecordStorage;
 using Peldatro.WaveWrapper;
 using VideoSource;
 
-// The tests drive the form's loading of records the way its buttons do
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Peldatro.Tests")]
-
 namespace Peldatro.IPVisorMultiplayer
 {
     /// <summary>
@@ -30,6 +27,7 @@ namespace Peldatro.IPVisorMultiplayer
 
         private readonly List<IAMCamera> cameras;
         private FramePresentControllerPool playerPool;
+        /// <summary>Хранилище записей программы: создается по сохраненным настройкам при первой загрузке</summary>
         private Peldatro.RecordStorage.RecordStorage recordStorage;
         private AudioDeviceInfo audioRenderDevice;
         private bool isOsdOn;
@@ -39,20 +37,6 @@ namespace Peldatro.IPVisorMultiplayer
         internal readonly Dictionary<int, IAMCamera> Players = new Dictionary<int, IAMCamera>();
         /// <summary>Время начала воспроизведения загруженных записей (первая запись интервала)</summary>
         internal DateTime StartTime { get; private set; }
-
-        /// <summary>
-        /// Хранилище записей программы; по умолчанию создается по сохраненным настройкам при первой загрузке
-        /// </summary>
-        internal Peldatro.RecordStorage.RecordStorage RecordStorage
-        {
-            get { return recordStorage; }
-            set { recordStorage = value; }
-        }
-
-        internal FramePresentControllerPool PlayerPool
-        {
-            get { return playerPool; }
-        }
 
         /// <summary>
         /// Устройство вывода звука плееров

@@ -19,8 +19,6 @@ using Peldatro.ErrorHandling;
 using Peldatro.NetworkDeviceInfo;
 using AppEvents = VideoSource.AppEvents;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Peldatro.Tests")]
-
 namespace ElbeTo
 {
   //=====================================

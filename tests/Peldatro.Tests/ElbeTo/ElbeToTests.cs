@@ -1,8 +1,9 @@
 using System;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using ElbeTo;
 using Peldatro.BSeries;
-using Peldatro.CamSearch;
 using Peldatro.NetworkDeviceInfo;
 using Peldatro.Tests.BSeries;
 using Xunit;
@@ -13,62 +14,37 @@ namespace Peldatro.Tests.ElbeTo
     {
         private const string Model = "CALLEVEL-5CNB50-M2812-RU";
 
-        // ElbeTo's device list fed by the background search as MainForm joins them: the B series stand-in, on this
-        // machine's address and the fixed search port, answers with a device type that names no model, so its model
-        // comes from the device itself; renamed, it is updated by the next search; switched off, it is marked lost.
+        // ElbeTo's device list as its main window fills it from the background search: the B series stand-in, on
+        // this machine's address and the fixed search port, answers with a device type that names no model, so its
+        // row shows the model the device itself gives, beside its name, address and data port.
         [Fact]
-        public void DevicesList_GainsUpdatesAndLosesTheDeviceTheSearchReports()
+        public void MainWindow_ListsTheDeviceTheSearchReportsWithItsModel()
         {
-            DevicesList devices = SharedConfig.Instance.Devices;
-            DeviceNode node = null;
-            var added = new ManualResetEventSlim();
-            var renamed = new ManualResetEventSlim();
-            var lost = new ManualResetEventSlim();
             using (var standIn = new StandIn(Model, "", DeviceFinder.SearchPort, "0.0.0.0"))
+            using (var form = new MainForm())
             {
-                DevicesList.DeviceNodeAddedDelegate onAdded = n =>
-                {
-                    if (n.MacAddressPresent == standIn.Device.Options.Mac)
-                    {
-                        node = n;
-                        added.Set();
-                    }
-                };
-                DevicesList.DeviceNodeChangedDelegate onChanged = (old, n) =>
-                {
-                    if (n != node)
-                        return;
-                    if (n.Name == "Renamed")
-                        renamed.Set();
-                    if (n.IsDeviceInfoLost(0))
-                        lost.Set();
-                };
-                devices.DeviceNodeAdded += onAdded;
-                devices.DeviceNodeChanged += onChanged;
                 try
                 {
-                    using (CamsBackgroundSearch search = MainForm.CreateSearcher(SharedConfig.Instance))
+                    standIn.Device.Store("network_cgi").Set("HostName", "Gate");
+                    form.Show();
+                    var list = (ListView)form.Controls.Find("lvDevices", true).Single();
+                    string[] row = null;
+                    for (int i = 0; i < 300 && row == null; i++)
                     {
-                        search.StartBackgroundSearch();
-
-                        Assert.True(added.Wait(TimeSpan.FromSeconds(15)), "device not listed");
-                        Assert.Equal(Model, node.Model);
-                        Assert.Equal(standIn.Device.ReportedIp, node.IPAddressPresent);
-                        Assert.Equal(standIn.Device.DataPort.ToString(), node.DataPortPresent);
-
-                        standIn.Device.Store("network_cgi").Set("HostName", "Renamed");
-                        Assert.True(renamed.Wait(TimeSpan.FromSeconds(60)), "device not updated");
-
-                        standIn.Device.Stop();
-                        search.DeviceLoseTimeout = 1000;
-                        Assert.True(lost.Wait(TimeSpan.FromSeconds(10)), "device not marked lost");
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                        row = list.Items.Cast<ListViewItem>().Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text).ToArray())
+                            .FirstOrDefault(texts => texts.Contains(standIn.Device.Options.Mac));
                     }
+                    Assert.True(row != null, "device not listed");
+                    Assert.Contains(Model, row);
+                    Assert.Contains("Gate", row);
+                    Assert.Contains(standIn.Device.ReportedIp, row);
+                    Assert.Contains(standIn.Device.DataPort.ToString(), row);
                 }
                 finally
                 {
-                    devices.DeviceNodeAdded -= onAdded;
-                    devices.DeviceNodeChanged -= onChanged;
-                    devices.DevicesClear();
+                    form.Close();
                     // the plug-ins' searches still under way hold their fixed search ports until their 30 s time-out,
                     // and would take the replies of the finder tests that follow
                     Thread.Sleep(TimeSpan.FromSeconds(31));

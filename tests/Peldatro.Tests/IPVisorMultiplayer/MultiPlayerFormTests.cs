@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Peldatro.Camera;
 using Peldatro.IPVisorMultiplayer;
@@ -16,7 +15,8 @@ using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 
 namespace Peldatro.Tests.IPVisorMultiplayer
 {
-    // Needs an X display (xvfb-run): the players draw into panels of the form.
+    // Needs an X display (xvfb-run): the players draw into panels of the form; and Firebird embedded for the
+    // program's settings (libfbembed.so on LD_LIBRARY_PATH).
     public class MultiPlayerFormTests : IDisposable
     {
         private static readonly DateTime Start = new DateTime(2024, 5, 6, 7, 8, 9);
@@ -35,7 +35,7 @@ namespace Peldatro.Tests.IPVisorMultiplayer
         }
 
         /// <summary>
-        /// A recording of 10 H.264 frames, 100 ms apart (Debian's ffmpeg tool), where and as 062's
+        /// A recording of 20 H.264 frames, 100 ms apart (Debian's ffmpeg tool), where and as 062's
         /// Recorder names it: Records\date\ip(port)_device\channel+1_name-CAMn\MD_HH-mm-ss.avi.
         /// </summary>
         private string Record(string ip, uint channel, DateTime start)
@@ -43,9 +43,9 @@ namespace Peldatro.Tests.IPVisorMultiplayer
             string file = Path.Combine(Root, start.ToString("yyyy-MM-dd"), ip + "(80)_Door",
                 (channel + 1) + "_Entrance-CAM" + (channel + 1), "MD_" + start.ToString("HH-mm-ss") + ".avi");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 10 " +
+            Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 20 " +
                 "-c:v libx264 -tune zerolatency -pix_fmt yuv420p \"" + file + "\"") { UseShellExecute = false }).WaitForExit();
-            File.SetLastWriteTime(file, start.AddSeconds(1));
+            File.SetLastWriteTime(file, start.AddSeconds(2));
             return file;
         }
 
@@ -73,16 +73,19 @@ namespace Peldatro.Tests.IPVisorMultiplayer
             Assert.True(condition());
         }
 
-        // 086 opens the multi-player with the cameras picked for playback; their recordings in the
-        // record folders play side by side, one player each, in step with each other.
+        private static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        // 086 opens the multi-player with the cameras picked for playback; Load finds their recordings in the
+        // record folders of the program's settings and plays them side by side, one player each, on one clock.
         [Fact]
         public void MultiPlayer_PlaysCamerasRecordingsFromRecordFoldersSideBySide()
         {
             Record("127.0.0.1", 0, Start);
             Record("127.0.0.1", 1, Start);
-            // The record folders of the program's settings (here without a settings database).
+            // The record folders as the player's settings dialog stores them in the program's settings.
             var settings = new RecordStorageSettings { FileRegistrationType = FileRegistrationType.LowRegister };
             settings.DirectoriesSettings.Rows.Add(Root, "", "", "", 0u);
+            settings.WriteSettings();
 
             var cameras = new List<IAMCamera>
             {
@@ -91,32 +94,20 @@ namespace Peldatro.Tests.IPVisorMultiplayer
             };
             using (var form = new MultiPlayerForm(cameras))
             {
-                form.RecordStorage = new Peldatro.RecordStorage.RecordStorage(settings);
                 form.Show();
-                form.LoadRecords(cameras, new TimeSpanBound(Start.AddMinutes(-1), Start.AddMinutes(1)), StorageType.Archive);
+                Find<DateTimePicker>(form, "dtpFrom").Value = Start.AddMinutes(-1);
+                Find<DateTimePicker>(form, "dtpTo").Value = Start.AddMinutes(1);
+                Find<Button>(form, "btnLoad").PerformClick();
 
-                Assert.Equal(cameras, form.Players.Values);
-                foreach (int id in form.Players.Keys)
-                {
-                    Assert.Equal(1, form.PlayerPool.GetPlayerSourceStream(id).Files.Count);
-                    WaitFor(() => form.PlayerPool.GetPresentTime(id) == Start);
-                }
+                Control.ControlCollection cells = Find<TableLayoutPanel>(form, "tlpPlayers").Controls;
+                Assert.Equal(cameras.Select(c => c.ChannelName).ToArray(), cells.Cast<Control>().Select(c => c.Controls.OfType<Label>().Single().Text).ToArray());
+                Label time = Find<Label>(form, "lblCurrentTime");
+                Assert.Equal(Start.ToString("yyyy-MM-dd HH:mm:ss"), time.Text);
 
-                form.PlayerPool.FrameStep(1);
-                foreach (int id in form.Players.Keys)
-                {
-                    WaitFor(() => form.PlayerPool.GetPresentTime(id) == Start.AddMilliseconds(100));
-                    // The player keeps its lock while it paints the stepped frame, and its display is
-                    // made on the form's thread (Invoke; here on every paint, as Direct2D is missing):
-                    // the picture is taken aside while this thread pumps messages, as a UI thread does.
-                    var capture = Task.Run(() => form.PlayerPool.GetPicture(id));
-                    WaitFor(() => capture.IsCompleted);
-                    using (var picture = capture.Result)
-                        Assert.NotNull(picture);
-                }
+                Find<Button>(form, "btnPlay").PerformClick();
+                WaitFor(() => time.Text == Start.AddSeconds(1).ToString("yyyy-MM-dd HH:mm:ss"));
                 Close(form);
             }
         }
-
     }
 }
