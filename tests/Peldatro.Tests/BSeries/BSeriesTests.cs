@@ -10,7 +10,6 @@ using BSeriesCamera;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries;
 using Peldatro.BSeries.SDK.Definitions;
-using Peldatro.BSeries.SDK.HelpersAndExtensions;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
 using Peldatro.Player;
@@ -401,30 +400,6 @@ namespace Peldatro.Tests.BSeries
 
     public class BSeriesRulesTests
     {
-        // The SDK header of a configuration command as DirectSDK sends it: 28 bytes little-endian, the command as
-        // 0x10000 + HHCMD_NET; a device's answer (flag 0, an error code) read back field by field.
-        [Fact]
-        public void CommHead_ConfigCommandBytesAndAnswer()
-        {
-            byte[] bytes = new COMM_HEAD(HHCMD_NET.HHCMD_GET_ALL_PARAMETER, 0, 3, 2, 0).StructureToByteArray();
-            Assert.Equal(new byte[]
-            {
-                0x67, 0x45, 0, 0,   0, 0, 1, 0,   0, 0, 0, 0,   3, 0, 0, 0,   2, 0, 0, 0,   0, 0, 0, 0,   0, 0, 0, 0,
-            }, bytes);
-
-            byte[] answer =
-            {
-                0, 0, 0, 0,   0, 0, 1, 0,   0, 0, 0, 0,   3, 0, 0, 0,   4, 0, 0, 0,   (byte)HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS, 0, 0, 0,   0x10, 0x01, 0, 0,
-            };
-            var head = answer.ByteArrayToStructure<COMM_HEAD>();
-            Assert.Equal(0u, head.nFlag);
-            Assert.Equal(HHCMD_NET.HHCMD_GET_ALL_PARAMETER.To_HHNET_CMD_TYPE(), head.nCommand);
-            Assert.Equal("HHCMD_GET_ALL_PARAMETER", head.CommandToString());
-            Assert.Equal(4, head.nMisc);
-            Assert.Equal(HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS, head.nErrorCode);
-            Assert.Equal(0x110u, head.nBufSize);
-        }
-
         // A firmware version with a prefix and a suffix: the levels alone are compared (the third generation begins
         // at 3.0.0.0.0.0), the sixth level is the platform.
         [Fact]

@@ -12,31 +12,34 @@ using Peldatro.Camera;
 using Peldatro.CamManager;
 using VideoSource;
 using Xunit;
+using Peldatro.Tests.ViewManager;
+using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 using Manager = EventManager.EventManager;
+using VM = Peldatro.ViewManager.ViewManager;
 
 namespace Peldatro.Tests.EventManagerTests
 {
     // Needs Firebird embedded (libfbembed.so on LD_LIBRARY_PATH), an X display (xvfb-run) for the alarm
-    // windows, and Debian's ffmpeg for the B series stand-in's clips. The action table is kept in
-    // SETTINGS.FDB as the view manager keeps it: created from its field list, read with "select *",
-    // written back by row state.
+    // windows, and Debian's ffmpeg for the B series stand-in's clips. As RenveBex joins them: at start the camera
+    // pool and the view manager load SETTINGS.FDB and the event manager works on the view manager's action tables
+    // (MainApp); OK in the events dialog hands its copy back and has the view manager write the tables (MainForm).
     public class EventManagerTests : IDisposable
     {
-        private const string CameraSignalActionFields = "CameraID Integer, CameraSignalType Varchar(100)," +
-                                                        "SignalActionType Varchar(100), Parameters Blob, PlaySoundDuration Integer";
-
         private readonly string dir = Path.Combine(Path.GetTempPath(), "eventmanager-" + Guid.NewGuid().ToString("N"));
-        private readonly global::DBManager.DBManager db;
+        private string Db => Path.Combine(dir, "SETTINGS.FDB");
+        // keeps the settings file attached between the program's short connections (see MainFormTests.KeepAttached)
+        private readonly global::DBManager.DBManager db = new global::DBManager.DBManager();
         private readonly List<CamConnection> connections = new List<CamConnection>();
+        private bool started;
         private Thread uiThread;
         private Form ui;
 
         public EventManagerTests()
         {
-            string file = Path.Combine(dir, "DB", "SETTINGS.FDB");
-            db = new global::DBManager.DBManager(file);
-            db.Connect(file);
-            db.CheckTableStructure("CameraSignalAction", CameraSignalActionFields);
+            Directory.CreateDirectory(Path.Combine(dir, "DB"));
+            AppEnv.SettingsPath = dir;
+            File.Copy(ViewManagerTests.templates.Value, Db);
+            db.Connect(Db);
         }
 
         public void Dispose()
@@ -44,6 +47,7 @@ namespace Peldatro.Tests.EventManagerTests
             AlarmFormController.Dispose();
             Manager.Instance.Dispose();
             Manager.Instance.SetDataSource(null);
+            Manager.Instance.SetDataSource2(null);
             if (ui != null)
             {
                 // Closing the main form ends this loop; Mono's ExitThread without one posts the quit to another thread.
@@ -52,41 +56,59 @@ namespace Peldatro.Tests.EventManagerTests
                 if (!uiThread.Join(5000))
                     uiThread.Abort();
             }
+            if (started)
+            {
+                VM.instance.Dispose();
+                connections.AddRange(CamConnectionPool.instance.GetConnectionList());
+            }
             if (connections.Count > 0)
                 CamConnectionPool.instance.RemoveConnection(connections);
+            AppEnv.SettingsPath = null;
             db.Dispose();
             if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
         }
 
-        private DataTable LoadTable()
+        /// <summary>A start of the program on the settings file (MainApp.LoadSettings); a restart drops the running one.</summary>
+        private void StartProgram()
         {
-            DataTable table = db.QuerryExecuteSellectWithConnect("select * from CameraSignalAction", null).Tables[0].Copy();
-            table.TableName = "CameraSignalAction";
-            return table;
+            if (started)
+            {
+                VM.instance.Dispose();
+                CamConnectionPool.instance.RemoveConnection(CamConnectionPool.instance.GetConnectionList());
+            }
+            started = true;
+            VM.instance = (VM)Activator.CreateInstance(typeof(VM), true);
+            CamConnectionPool.instance.LoadSettings(Db);
+            VM.instance.LoadSettings(Db);
+            Manager.Instance.SetDataSource(VM.instance.GetAllSettings().Tables["CameraSignalAction"]);
+            Manager.Instance.SetDataSource2(VM.instance.GetAllSettings().Tables["CameraSignalAction2"]);
+            Manager.Instance.LoadSettings();
         }
 
-        private void SaveTable(DataTable table)
+        /// <summary>Options -> Devices -> Add: the device joins the pool, the camera table and the current group on the
+        /// main monitor, and the tables are written.</summary>
+        private IAMCamera AddCamera(ConString conString, CamType type, string model)
         {
-            DataTable deleted = table.GetChanges(DataRowState.Deleted);
-            if (deleted != null)
+            IAMCamera camera = CamConnectionPool.instance.CreateConnection(conString, type, 0, model).Camera;
+            VM.instance.AddTableRow("Camera", row =>
             {
-                foreach (DataRow row in deleted.Rows)
-                {
-                    row.RejectChanges();
-                    db.QuerryExecuteVoid("delete from CameraSignalAction where (SignalActionType=? and CameraSignalType=? and CameraID=?)",
-                        new object[] { row["SignalActionType"], row["CameraSignalType"], row["CameraID"] });
-                }
-            }
-            foreach (DataRow row in table.Rows)
-            {
-                if (row.RowState == DataRowState.Added)
-                    db.InsertWithoutGen("CameraSignalAction", row);
-                else if (row.RowState == DataRowState.Modified)
-                    db.QuerryExecuteVoid("update CameraSignalAction set Parameters=?, PlaySoundDuration=? where (SignalActionType=? and CameraSignalType=? and CameraID=?)",
-                        new object[] { row["Parameters"], row["PlaySoundDuration"], row["SignalActionType"], row["CameraSignalType"], row["CameraID"] });
-            }
-            table.AcceptChanges();
+                row["CameraID"] = camera.CameraID;
+                row["CamModel"] = model;
+            });
+            CamConnectionPool.instance.UpdateCameraRowFromConnection(camera, Db);
+            VM.instance.AddTableRow("CameraGroup", VM.instance.GetCurrentGroupID(), camera.CameraID);
+            VM.instance.AddTableRow("CameraMonitor", VM.instance.GetMonitorList[0].MonitorID, camera.CameraID, VM.instance.GetCurrentGroupID());
+            VM.instance.SetCameraMonitorSettings();
+            return camera;
+        }
+
+        /// <summary>OK in the events dialog (MainForm's Events button): the copy goes back and is written.</summary>
+        private static void CloseEventsDialogWithOk(DataTable settings)
+        {
+            Manager.Instance.UpdateSettings(settings);
+            VM.instance.SyncData("CameraSignalAction", "CameraSignalAction2");
+            CamConnectionPool.instance.UpdateCameraInfo();
         }
 
         /// <summary>Adds an action the way the events dialog does: a row of the manager's settings copy.</summary>
@@ -152,22 +174,16 @@ namespace Peldatro.Tests.EventManagerTests
                     ip = "127.0.0.1", port = (ushort)options.DataPort, HttpPort = (ushort)options.HttpPort,
                     RtspPort = (ushort)options.RtspPort, login = "admin", password = "admin"
                 };
-                CamConnection connection = CamConnectionPool.instance.CreateConnection(conString, CamType.BSeries, 9101, "B2230");
-                connections.Add(connection);
-                IAMCamera camera = connection.Camera;
+                StartProgram();
+                IAMCamera camera = AddCamera(conString, CamType.BSeries, "B2230");
                 Assert.Equal(HHERR_CODE.HHERR_NOERROR, camera.Connect());
 
                 // the camera's alarm opens a window; the message is set on the audio detector only
-                DataTable table = LoadTable();
-                Manager.Instance.SetDataSource(table);
                 DataTable settings = Manager.Instance.GetSettings();
                 AddAction(settings, camera, CameraSignalType.CGF, SignalActionType.PopupWindow, s => ((PopupWindowSettings)s).ShowTime = 0);
                 AddAction(settings, camera, CameraSignalType.AudioDetect, SignalActionType.ShowMessage, s => ((ShowMessageSettings)s).Text = "noise");
-                Manager.Instance.UpdateSettings(settings);
-                SaveTable(table);
+                CloseEventsDialogWithOk(settings);
 
-                Manager.Instance.SetDataSource(LoadTable());
-                Manager.Instance.LoadSettings();
                 var shown = new ManualResetEventSlim();
                 IAMCamera shownCamera = null;
                 IsPopupFormsDisplayedHandler handler = (displayed, cam) =>
@@ -241,13 +257,10 @@ namespace Peldatro.Tests.EventManagerTests
         [Fact]
         public void ActionSettingsAreSavedToTheDatabaseAndReloadedAndARemovedActionIsGone()
         {
-            CamConnection connection = CamConnectionPool.instance.CreateConnection(new ConString { ip = "127.0.0.2", port = 80 }, CamType.NSeries, 9102);
-            connections.Add(connection);
-            IAMCamera camera = connection.Camera;
+            StartProgram();
+            IAMCamera camera = AddCamera(new ConString { ip = "127.0.0.2", port = 80 }, CamType.NSeries, null);
             string sound = Path.Combine(dir, "bell.wav");
 
-            DataTable table = LoadTable();
-            Manager.Instance.SetDataSource(table);
             DataTable settings = Manager.Instance.GetSettings();
             AddAction(settings, camera, CameraSignalType.CGF, SignalActionType.OutAudio, s =>
             {
@@ -259,11 +272,10 @@ namespace Peldatro.Tests.EventManagerTests
                 ((PopupWindowSettings)s).ShowTime = 7;
                 ((PopupWindowSettings)s).AudioOn = true;
             });
-            Manager.Instance.UpdateSettings(settings);
-            SaveTable(table);
+            CloseEventsDialogWithOk(settings);
 
-            Manager.Instance.SetDataSource(LoadTable());
-            Manager.Instance.LoadSettings();
+            StartProgram();
+            camera = CamConnectionPool.instance.GetCameraList().Single();
             List<IEventAction> actions = Manager.Instance.GetActionsForCam(camera).ToList();
             var outAudio = (OutAudioSettings)actions.Single(a => a.Type == SignalActionType.OutAudio).Settings;
             var popup = (PopupWindowSettings)actions.Single(a => a.Type == SignalActionType.PopupWindow).Settings;
@@ -271,17 +283,14 @@ namespace Peldatro.Tests.EventManagerTests
             Assert.Equal(25, outAudio.PlaySoundDuration);
             Assert.Equal(7, popup.ShowTime);
             Assert.True(popup.AudioOn);
-            Assert.Equal(25, LoadTable().Select("SignalActionType='OutAudio'").Single()["PlaySoundDuration"]);
 
             // the events dialog removes a row of its copy; OK hands the copy back
-            table = LoadTable();
-            Manager.Instance.SetDataSource(table);
             settings = Manager.Instance.GetSettings();
-            settings.Select("CameraID=9102 and CameraSignalType='CGF' and SignalActionType='OutAudio'")[0].Delete();
-            Manager.Instance.UpdateSettings(settings);
-            SaveTable(table);
+            settings.Select("CameraID=" + camera.CameraID + " and CameraSignalType='CGF' and SignalActionType='OutAudio'")[0].Delete();
+            CloseEventsDialogWithOk(settings);
 
-            Assert.Equal(new[] { "PopupWindow" }, LoadTable().Rows.Cast<DataRow>().Select(r => (string)r["SignalActionType"]).ToArray());
+            StartProgram();
+            camera = CamConnectionPool.instance.GetCameraList().Single();
             Assert.Equal(new[] { SignalActionType.PopupWindow }, Manager.Instance.GetActionsForCam(camera).Select(a => a.Type).ToArray());
         }
     }
