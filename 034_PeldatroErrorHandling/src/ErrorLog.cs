@@ -106,11 +106,15 @@ namespace Peldatro.ErrorHandling
         }
         private static void AlowWriteForAll(string path)
         {
-            NTAccount account = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
+            try
+            {
+                NTAccount account = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
 
-            FileSecurity fSecurity = File.GetAccessControl(path);
-            fSecurity.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.Modify, AccessControlType.Allow));
-            File.SetAccessControl(path, fSecurity);
+                FileSecurity fSecurity = File.GetAccessControl(path);
+                fSecurity.AddAccessRule(new FileSystemAccessRule(account, FileSystemRights.Modify, AccessControlType.Allow));
+                File.SetAccessControl(path, fSecurity);
+            }
+            catch (PlatformNotSupportedException) { } // нет списков доступа Windows (Mono): права остаются те, что дала система
         }
         /// <summary>
         /// Закрывает Error Log

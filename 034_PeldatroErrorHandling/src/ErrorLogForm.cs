@@ -290,6 +290,8 @@ namespace Peldatro.ErrorHandling
                                 syncContext.Send(delegate
                                 {
                                     int rowIndex = dgvMain.Rows.Add(dtDate, sbMessage.ToString());
+                                    // Mono не подгоняет высоту добавленной строки (AutoSizeRowsMode), а высота по тексту у него без рамок и полей ячейки
+                                    dgvMain.Rows[rowIndex].Height = dgvMain.Rows[rowIndex].GetPreferredHeight(rowIndex, DataGridViewAutoSizeRowMode.AllCells, true) + 4;
                                     if (this.chkbxFilter.Checked == true)
                                     {
                                         if (dtDate < dtpFrom.Value || dtDate > dtpTo.Value)

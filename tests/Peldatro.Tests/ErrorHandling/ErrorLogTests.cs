@@ -21,8 +21,7 @@ namespace Peldatro.Tests.ErrorHandlingTests
         {
             log = Path.Combine(dir, "Test_Error.log");
             Environment.SetEnvironmentVariable("PELDATRO_TEST_ERROR_LOG", log);
-            // The log of an earlier run: on Mono granting file rights throws, which loses the record
-            // that creates the file.
+            // The log of an earlier run.
             Directory.CreateDirectory(dir);
             File.WriteAllText(log, "01.03.2020 10:00:00.000\told record\n\tat old stack line\n");
         }
@@ -44,6 +43,19 @@ namespace Peldatro.Tests.ErrorHandlingTests
         {
             using (TemporaryFileReader reader = refresh())
                 return reader.ReadToEnd();
+        }
+
+        // A fresh install: neither the log nor its folder exists yet. The first error creates both and is kept,
+        // though Mono can't grant everyone write rights to them.
+        [Fact]
+        public void TheFirstRecordOfAFreshInstallIsKept()
+        {
+            Directory.Delete(dir, true);
+
+            ErrorLog.NewRecord(new List<string> { "-Host access error (Method Void Reboot())" });
+
+            Assert.True(File.Exists(log), "no log");
+            Assert.Contains("Host access error", ReadLog());
         }
 
         [Fact]
