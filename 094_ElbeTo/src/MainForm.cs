@@ -141,14 +141,20 @@ namespace ElbeTo
             notifyIcon.ContextMenuStrip = cmsNotifyIcon;
             notifyIcon.DoubleClick += (s, e) => ShowFromTray();
             notifyIcon.Visible = true;
+            Peldatro.SingleInstance.ApplicationRestored = ShowFromTray;
         }
+
+        /// <summary>Окно возвращается из области уведомлений: под Mono Show() сначала снова сворачивает его, и OnResize не прячет его при этом.</summary>
+        private bool restoring;
 
         private void ShowFromTray()
         {
+            restoring = true;
             Show();
             if (WindowState == FormWindowState.Minimized)
                 WindowState = FormWindowState.Normal;
             Activate();
+            restoring = false;
         }
 
         protected override void OnResize(EventArgs e)
@@ -156,7 +162,7 @@ namespace ElbeTo
             base.OnResize(e);
 
             // свёрнутое окно уходит в область уведомлений
-            if (WindowState == FormWindowState.Minimized && SharedConfig.Instance.NotifyIcon.Visible)
+            if (WindowState == FormWindowState.Minimized && SharedConfig.Instance.NotifyIcon.Visible && !restoring)
                 Hide();
         }
 
