@@ -119,7 +119,7 @@ namespace ElbeTo
             this.lvDevices.SelectedIndexChanged += new System.EventHandler(this.lvDevices_SelectedIndexChanged);
             this.lvDevices.DoubleClick += new System.EventHandler(this.tsmiOpenIE_Click);
             this.chModel.Text = Messages.ColModel;
-            this.chModel.Width = 180;
+            this.chModel.Width = 170;
             this.chName.Text = Messages.ColName;
             this.chName.Width = 120;
             this.chFirmware.Text = Messages.ColFirmware;
@@ -129,7 +129,7 @@ namespace ElbeTo
             this.chMac.Text = Messages.ColMac;
             this.chMac.Width = 130;
             this.chPort.Text = Messages.ColPort;
-            this.chPort.Width = 70;
+            this.chPort.Width = 90;
             this.chSeries.Text = Messages.ColSeries;
             this.chSeries.Width = 70;
             //

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using ElbeTo;
 using Peldatro.BSeries;
@@ -73,6 +74,24 @@ namespace Peldatro.Tests.ElbeTo
                     // and would take the replies of the finder tests that follow
                     Thread.Sleep(TimeSpan.FromSeconds(31));
                 }
+            }
+        }
+
+        // Settings → Language → Русский, then a restart: the program starts in ru-RU, and its windows take their texts
+        // from the ru satellite assembly (bin/ru/ElbeTo.resources.dll).
+        [Fact]
+        public void RussianCulture_WindowsTakeTheRussianTexts()
+        {
+            CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("ru-RU");
+            try
+            {
+                using (var form = new ApplicationConfigForm())
+                    Assert.Equal("Настройки", form.Text);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
             }
         }
 
