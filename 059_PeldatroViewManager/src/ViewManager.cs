@@ -1949,12 +1949,13 @@ namespace Peldatro.ViewManager
             }
 
             // A monitor ID that appears in CameraMonitor but has no Monitor object yet is created
-            // on demand with its own SecondMainForm.
+            // on demand with its own SecondMainForm. One whose screen is gone is left out, as a
+            // start leaves it out.
             foreach (DataRow row in cameraMonitorTable.Rows)
             {
                 if (row.RowState != DataRowState.Deleted)
                 {
-                    if (!monitorId.Contains(Convert.ToInt32(row["MonitorID"])))
+                    if (!monitorId.Contains(Convert.ToInt32(row["MonitorID"])) && ToolsClass.GetScreenFromIndex(Convert.ToInt32(row["MonitorID"])) != null)
                     {
                         var mon = new Monitor(Convert.ToInt32(row["MonitorID"]));
                         AddMonitor(mon);

@@ -174,6 +174,25 @@ namespace Peldatro.Tests.ViewManager
             Assert.Equal(new[] { cameraId }, reloaded.GetCamerasIDsByGroup(reloaded.GetCurrentGroupID()));
         }
 
+        // A camera given the second monitor (Options) while that monitor's screen is gone (here the one Xvfb screen): the
+        // view is rebuilt (a device added, a group chosen) without that monitor, as a start leaves it out.
+        [Fact]
+        public void CameraOnAMonitorWithoutItsScreenIsLeftOutWhenTheViewIsRebuilt()
+        {
+            VM manager = StartFresh();
+            DataRow camera = manager.AddTableRow("Camera", row =>
+            {
+                row["CameraID"] = CameraListSerialization.GetCameraID(Db);
+                row["CamType"] = CamType.BSeries.ToString();
+                row["CamModel"] = "B2230";
+            });
+            manager.AddTableRow("CameraGroup", manager.GetCurrentGroupID(), camera["CameraID"]);
+            manager.AddTableRow("CameraMonitor", 1, camera["CameraID"], manager.GetCurrentGroupID());
+
+            manager.SetCameraMonitorSettings();
+            Assert.Equal(0, Assert.Single(manager.GetMonitorList).MonitorID);
+        }
+
         // Group names sort by their number: Group2 before Group10, and of two spellings of one number the longer
         // first; other names by plain text.
         [Theory]
