@@ -26,6 +26,10 @@ namespace RenveBex.Options
             this.chModel = new System.Windows.Forms.ColumnHeader();
             this.btAddDevice = new System.Windows.Forms.Button();
             this.btRemoveDevices = new System.Windows.Forms.Button();
+            this.lbGroup = new System.Windows.Forms.Label();
+            this.cbGroups = new System.Windows.Forms.ComboBox();
+            this.btAddGroup = new System.Windows.Forms.Button();
+            this.btRemoveGroup = new System.Windows.Forms.Button();
             this.gbDevice = new System.Windows.Forms.GroupBox();
             this.lbOSDTitle = new System.Windows.Forms.Label();
             this.tbOSDTitle = new System.Windows.Forms.TextBox();
@@ -34,6 +38,8 @@ namespace RenveBex.Options
             this.cbSingleChannel = new System.Windows.Forms.ComboBox();
             this.lbMultiChannel = new System.Windows.Forms.Label();
             this.cbMultiChannel = new System.Windows.Forms.ComboBox();
+            this.lbMonitors = new System.Windows.Forms.Label();
+            this.clbMonitors = new System.Windows.Forms.CheckedListBox();
             this.tpGeneral = new System.Windows.Forms.TabPage();
             this.btUserGrid = new System.Windows.Forms.Button();
             this.btAudioDevices = new System.Windows.Forms.Button();
@@ -64,6 +70,10 @@ namespace RenveBex.Options
             this.tpDevices.Controls.Add(this.lvDevices);
             this.tpDevices.Controls.Add(this.btAddDevice);
             this.tpDevices.Controls.Add(this.btRemoveDevices);
+            this.tpDevices.Controls.Add(this.lbGroup);
+            this.tpDevices.Controls.Add(this.cbGroups);
+            this.tpDevices.Controls.Add(this.btAddGroup);
+            this.tpDevices.Controls.Add(this.btRemoveGroup);
             this.tpDevices.Controls.Add(this.gbDevice);
             this.tpDevices.Padding = new System.Windows.Forms.Padding(3);
             // 
@@ -75,7 +85,7 @@ namespace RenveBex.Options
             this.lvDevices.HideSelection = false;
             this.lvDevices.Location = new System.Drawing.Point(6, 6);
             this.lvDevices.MultiSelect = false;
-            this.lvDevices.Size = new System.Drawing.Size(450, 220);
+            this.lvDevices.Size = new System.Drawing.Size(410, 180);
             this.lvDevices.View = System.Windows.Forms.View.Details;
             this.lvDevices.SelectedIndexChanged += new System.EventHandler(this.lvDevices_SelectedIndexChanged);
             resources.ApplyResources(this.chName, "chName");
@@ -88,13 +98,30 @@ namespace RenveBex.Options
             // btAddDevice, btRemoveDevices
             // 
             resources.ApplyResources(this.btAddDevice, "btAddDevice");
-            this.btAddDevice.Location = new System.Drawing.Point(462, 6);
-            this.btAddDevice.Size = new System.Drawing.Size(120, 25);
+            this.btAddDevice.Location = new System.Drawing.Point(422, 6);
+            this.btAddDevice.Size = new System.Drawing.Size(160, 25);
             this.btAddDevice.Click += new System.EventHandler(this.btAddDevice_Click);
             resources.ApplyResources(this.btRemoveDevices, "btRemoveDevices");
-            this.btRemoveDevices.Location = new System.Drawing.Point(462, 37);
-            this.btRemoveDevices.Size = new System.Drawing.Size(120, 25);
+            this.btRemoveDevices.Location = new System.Drawing.Point(422, 37);
+            this.btRemoveDevices.Size = new System.Drawing.Size(160, 25);
             this.btRemoveDevices.Click += new System.EventHandler(this.btRemoveDevices_Click);
+            // 
+            // lbGroup, cbGroups, btAddGroup, btRemoveGroup
+            // 
+            resources.ApplyResources(this.lbGroup, "lbGroup");
+            this.lbGroup.AutoSize = true;
+            this.lbGroup.Location = new System.Drawing.Point(422, 76);
+            this.cbGroups.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.cbGroups.Location = new System.Drawing.Point(422, 94);
+            this.cbGroups.Size = new System.Drawing.Size(160, 21);
+            this.cbGroups.SelectedIndexChanged += new System.EventHandler(this.lvDevices_SelectedIndexChanged);
+            this.btAddGroup.Location = new System.Drawing.Point(422, 121);
+            this.btAddGroup.Size = new System.Drawing.Size(160, 25);
+            this.btAddGroup.Click += new System.EventHandler(this.btAddGroup_Click);
+            resources.ApplyResources(this.btRemoveGroup, "btRemoveGroup");
+            this.btRemoveGroup.Location = new System.Drawing.Point(422, 152);
+            this.btRemoveGroup.Size = new System.Drawing.Size(160, 25);
+            this.btRemoveGroup.Click += new System.EventHandler(this.btRemoveGroup_Click);
             // 
             // gbDevice
             // 
@@ -106,8 +133,10 @@ namespace RenveBex.Options
             this.gbDevice.Controls.Add(this.cbSingleChannel);
             this.gbDevice.Controls.Add(this.lbMultiChannel);
             this.gbDevice.Controls.Add(this.cbMultiChannel);
-            this.gbDevice.Location = new System.Drawing.Point(6, 232);
-            this.gbDevice.Size = new System.Drawing.Size(576, 150);
+            this.gbDevice.Controls.Add(this.lbMonitors);
+            this.gbDevice.Controls.Add(this.clbMonitors);
+            this.gbDevice.Location = new System.Drawing.Point(6, 192);
+            this.gbDevice.Size = new System.Drawing.Size(576, 196);
             // 
             // lbOSDTitle, tbOSDTitle, btOSDTitle
             // 
@@ -136,6 +165,15 @@ namespace RenveBex.Options
             this.cbMultiChannel.Location = new System.Drawing.Point(180, 100);
             this.cbMultiChannel.Size = new System.Drawing.Size(380, 21);
             this.cbMultiChannel.SelectedIndexChanged += new System.EventHandler(this.cbChannelProfile_SelectedIndexChanged);
+            // 
+            // lbMonitors, clbMonitors
+            // 
+            this.lbMonitors.AutoSize = true;
+            this.lbMonitors.Location = new System.Drawing.Point(10, 138);
+            this.clbMonitors.CheckOnClick = true;
+            this.clbMonitors.Location = new System.Drawing.Point(180, 135);
+            this.clbMonitors.Size = new System.Drawing.Size(380, 50);
+            this.clbMonitors.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.clbMonitors_ItemCheck);
             // 
             // tpGeneral
             // 
@@ -212,6 +250,10 @@ namespace RenveBex.Options
         private System.Windows.Forms.ColumnHeader chModel;
         private System.Windows.Forms.Button btAddDevice;
         private System.Windows.Forms.Button btRemoveDevices;
+        private System.Windows.Forms.Label lbGroup;
+        private System.Windows.Forms.ComboBox cbGroups;
+        private System.Windows.Forms.Button btAddGroup;
+        private System.Windows.Forms.Button btRemoveGroup;
         private System.Windows.Forms.GroupBox gbDevice;
         private System.Windows.Forms.Label lbOSDTitle;
         private System.Windows.Forms.TextBox tbOSDTitle;
@@ -220,6 +262,8 @@ namespace RenveBex.Options
         private System.Windows.Forms.ComboBox cbSingleChannel;
         private System.Windows.Forms.Label lbMultiChannel;
         private System.Windows.Forms.ComboBox cbMultiChannel;
+        private System.Windows.Forms.Label lbMonitors;
+        private System.Windows.Forms.CheckedListBox clbMonitors;
         private System.Windows.Forms.TabPage tpGeneral;
         private System.Windows.Forms.Button btUserGrid;
         private System.Windows.Forms.Button btAudioDevices;

@@ -9,6 +9,7 @@ using Peldatro.Camera;
 using Peldatro.CamManager;
 using Peldatro.CamSearch;
 using Peldatro.JoystickManagement;
+using Peldatro.Security;
 using Peldatro.ViewManager;
 using RenveBex.Common;
 using RenveBex.Forms.MasterGrids;
@@ -17,7 +18,7 @@ using VideoSource;
 namespace RenveBex.Options
 {
     /// <summary>
-    /// Настройки программы: устройства, пользовательская сетка, аудиоустройства, сетевые таймауты, безопасность, джойстик
+    /// Настройки программы: устройства (их группы и мониторы), пользовательская сетка, аудиоустройства, сетевые таймауты, безопасность, джойстик
     /// </summary>
     public partial class OptionsForms : Form
     {
@@ -26,6 +27,11 @@ namespace RenveBex.Options
         /// </summary>
         private bool filling;
 
+        /// <summary>
+        /// Set while a monitor added to a device waits to be applied to the view: when the dialog closes.
+        /// </summary>
+        private bool monitorsPending;
+
         public OptionsForms()
         {
             InitializeComponent();
@@ -33,7 +39,53 @@ namespace RenveBex.Options
             Icon = OEMResources.Items.FormIcon;
             lbSingleChannel.Text = OptionsFormsMessages.SingleChannelMode;
             lbMultiChannel.Text = OptionsFormsMessages.MultiChannelMode;
+            lbMonitors.Text = MainAppMessages.Monitor1;
+            btAddGroup.Text = MainAppMessages.AddNewGroup;
+            // a monitor for each screen, named as the user-grid editor names them
+            for (int i = 0; i < Screen.AllScreens.Length; i++)
+                clbMonitors.Items.Add(MainAppMessages.Monitor1 + (i + 1));
+            FillGroups(ViewManager.instance.GetCurrentGroupName());
             FillDevices();
+            CheckRulesAccess();
+            SecuritySettings.OnRoleChanged += SecuritySettings_OnRoleChanged;
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            SecuritySettings.OnRoleChanged -= SecuritySettings_OnRoleChanged;
+            if (monitorsPending)
+                ViewManager.instance.SetCameraMonitorSettings();
+            base.OnFormClosed(e);
+        }
+
+        private void SecuritySettings_OnRoleChanged(object sender, EventArgs e)
+        {
+            CheckRulesAccess();
+        }
+
+        /// <summary>
+        /// An operator changes the devices only with the camera-list right and the general settings only with the
+        /// program-settings right; other roles change both.
+        /// </summary>
+        private void CheckRulesAccess()
+        {
+            bool isOperator = SecuritySettings.CurrentRole == UserRole.Operator;
+            tpDevices.Enabled = !isOperator || SecuritySettings.GetRight(UserFunctions.IsEnableOptionCamList);
+            tpGeneral.Enabled = !isOperator || SecuritySettings.GetRight(UserFunctions.ProgramSettings);
+        }
+
+        private int SelectedGroupId
+        {
+            get { return ViewManager.instance.GetGroupIDByName(cbGroups.SelectedItem as string); }
+        }
+
+        private void FillGroups(string selected)
+        {
+            List<string> names = ViewManager.instance.GetTableRows("Groups", "").Select(row => row["GroupName"].ToString()).ToList();
+            names.Sort(ViewManager.CompareGroupsNames);
+            cbGroups.Items.Clear();
+            cbGroups.Items.AddRange(names.ToArray());
+            cbGroups.SelectedItem = selected;
         }
 
         private IAMCamera SelectedDevice
@@ -52,8 +104,40 @@ namespace RenveBex.Options
         }
 
         /// <summary>
-        /// Each channel the connection dialog returns joins the pool, the camera table and the current group on the
-        /// current monitor, where it takes a free cell.
+        /// A new group takes the next free name of the form the first one has (Group1, Group2...).
+        /// </summary>
+        private void btAddGroup_Click(object sender, EventArgs e)
+        {
+            int number = 1;
+            while (ViewManager.instance.GetGroupIDByName("Group" + number) != -1)
+                number++;
+            ViewManager.instance.AddTableRow("Groups", ViewManager.instance.GenerateNewGroupID(), "Group" + number, 0);
+            FillGroups("Group" + number);
+        }
+
+        /// <summary>
+        /// Removes the chosen group with its cameras' places (the group's rows cascade); the last group stays. When it
+        /// was the current group, the monitors switch to another one.
+        /// </summary>
+        private void btRemoveGroup_Click(object sender, EventArgs e)
+        {
+            string name = cbGroups.SelectedItem as string;
+            if (name == null || cbGroups.Items.Count < 2 || MessageBox.Show(this, string.Format(MainAppMessages.DeleteGroupQuestion, name),
+                OptionsFormsMessages.WarningMessage, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+
+            int groupId = SelectedGroupId;
+            bool current = groupId == ViewManager.instance.GetCurrentGroupID();
+            if (current)
+                ViewManager.instance.SetCurrentGroup(cbGroups.Items.Cast<string>().First(item => item != name));
+            ViewManager.instance.DeleteTabelRow("Groups", "GroupID = " + groupId);
+            ViewManager.instance.SetCameraMonitorSettings(current);
+            FillGroups(ViewManager.instance.GetCurrentGroupName());
+        }
+
+        /// <summary>
+        /// Each channel the connection dialog returns joins the pool, the camera table and the chosen group on the
+        /// main monitor, where it takes a free cell.
         /// </summary>
         private void btAddDevice_Click(object sender, EventArgs e)
         {
@@ -62,7 +146,7 @@ namespace RenveBex.Options
                 if (form.ShowDialog(this) != DialogResult.OK)
                     return;
 
-                int groupId = ViewManager.instance.GetCurrentGroupID();
+                int groupId = SelectedGroupId;
                 int monitorId = ViewManager.instance.GetMonitorList[0].MonitorID;
                 foreach (IAMCamera device in form.DevicesByChannels)
                 {
@@ -116,6 +200,10 @@ namespace RenveBex.Options
             IAMCamera camera = SelectedDevice;
             filling = true;
             gbDevice.Enabled = camera != null;
+            int groupId = SelectedGroupId;
+            for (int i = 0; i < clbMonitors.Items.Count; i++)
+                clbMonitors.SetItemChecked(i, camera != null && ViewManager.instance.FindTableRow("CameraMonitor",
+                    string.Format("MonitorID = {0} and CameraID = {1} and GroupID = {2}", i, camera.CameraID, groupId)));
             tbOSDTitle.Text = camera?.GetOSDConfig()?.Title ?? string.Empty;
             cbSingleChannel.Items.Clear();
             cbMultiChannel.Items.Clear();
@@ -129,6 +217,38 @@ namespace RenveBex.Options
                 cbMultiChannel.SelectedItem = profiles.FirstOrDefault(p => p.ProfileKey == camera.DisplayOnMultyScreenProfileKey) ?? current;
             }
             filling = false;
+        }
+
+        /// <summary>
+        /// A monitor checked for the device shows it there in the chosen group (the device joins the group), now or
+        /// when the dialog closes; unchecked, the monitor drops it at once, and the group with its last monitor.
+        /// </summary>
+        private void clbMonitors_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            IAMCamera camera = SelectedDevice;
+            int groupId = SelectedGroupId;
+            if (filling || camera == null || groupId == -1)
+                return;
+
+            string inGroup = string.Format("CameraID = {0} and GroupID = {1}", camera.CameraID, groupId);
+            bool apply = true;
+            if (e.NewValue == CheckState.Checked)
+            {
+                if (!ViewManager.instance.FindTableRow("CameraGroup", inGroup))
+                    ViewManager.instance.AddTableRow("CameraGroup", groupId, camera.CameraID);
+                ViewManager.instance.AddTableRow("CameraMonitor", e.Index, camera.CameraID, groupId);
+                apply = MessageBox.Show(this, string.Format(MainAppMessages.SelectedCameraChangedMessage, e.Index + 1, camera.DeviceName),
+                    OptionsFormsMessages.Attention, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+            }
+            else
+            {
+                ViewManager.instance.DeleteTableRows("CameraMonitor", "MonitorID = " + e.Index + " and " + inGroup);
+                if (!ViewManager.instance.FindTableRow("CameraMonitor", inGroup))
+                    ViewManager.instance.DeleteTableRows("CameraGroup", inGroup);
+            }
+            monitorsPending = !apply;
+            if (apply)
+                ViewManager.instance.SetCameraMonitorSettings();
         }
 
         private void btOSDTitle_Click(object sender, EventArgs e)

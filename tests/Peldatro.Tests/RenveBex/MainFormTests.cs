@@ -499,6 +499,121 @@ namespace Peldatro.Tests.RenveBex
                 Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, picture.RawFormat.Guid);
         }
 
+        /// <summary>Options opened from the main window (shown beside it here) and handed to <paramref name="use"/>.</summary>
+        private void WithOptions(Action<global::RenveBex.Options.OptionsForms> use)
+        {
+            var options = app.OnUi(() => new global::RenveBex.Options.OptionsForms());
+            app.OnUi(() => options.Show(app.Form));
+            try
+            {
+                use(options);
+            }
+            finally
+            {
+                app.OnUi(() => options.Close());
+            }
+        }
+
+        private static T Of<T>(Form form, string name) =>
+            (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+        private void SelectDevice(Form options, IAMCamera camera) => app.OnUi(() =>
+            Of<ListView>(options, "lvDevices").Items.Cast<ListViewItem>().Single(i => i.Tag == camera).Selected = true);
+
+        private IAMCamera[] MainGridCameras() => app.OnUi(() => VM.instance.GetMonitorList[0].CurrentViewList.Views
+            .Where(v => v.Connection != null).Select(v => v.Connection.Camera).ToArray());
+
+        // Options -> Devices: the selected device's monitor list. Unchecked, the monitor drops the device from its grid;
+        // checked again and its question answered Yes, the device is back there with live video.
+        [Fact]
+        public void OptionsMonitorListTakesTheDeviceOffTheMonitorAndPutsItBack()
+        {
+            WithOptions(options =>
+            {
+                var monitors = Of<CheckedListBox>(options, "clbMonitors");
+                SelectDevice(options, app.DoorCamera);
+                Assert.True(app.OnUi(() => monitors.GetItemChecked(0)));
+
+                app.OnUi(() => monitors.SetItemChecked(0, false));
+                Assert.DoesNotContain(app.DoorCamera, MainGridCameras());
+
+                using (app.AnswerDialogs(dialog => MainFormFixture.Press(dialog, DialogResult.Yes)))
+                    app.OnUi(() => monitors.SetItemChecked(0, true));
+                MainFormFixture.WaitUntil(() => app.OnUi(() => VM.instance.GetMonitorList[0].CurrentViewList.Views
+                    .Any(v => v.Connection?.Camera == app.DoorCamera && v.Player?.GetPicture(false) != null)), "door camera's video back");
+            });
+        }
+
+        // A group added in Options and given a device on the main monitor shows in a cell's menu, which switches the main
+        // grid to that group's devices and back; Options then removes the group.
+        [Fact]
+        public void GroupAddedInOptionsSwitchesTheGridFromTheCellMenu()
+        {
+            void ChooseGroup(string name) => app.OnUi(() =>
+            {
+                Peldatro.ViewManager.Monitor monitor = VM.instance.GetMonitorList[0];
+                var menu = new MonitorContextMenu(monitor, CamConnectionPool.instance.GetConnectionList(), monitor.CurrentViewList, monitor.CurrentViewList.Views[0]);
+                menu.Show(app.Form, new System.Drawing.Point(10, 10));
+                var groups = (ToolStripMenuItem)menu.Items["menuSetGroup"];
+                Assert.True(groups.Available);
+                groups.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == name).PerformClick();
+                menu.Close();
+            });
+
+            WithOptions(options =>
+            {
+                app.OnUi(() => Of<Button>(options, "btAddGroup").PerformClick());
+                Assert.Equal("Group2", app.OnUi(() => Of<ComboBox>(options, "cbGroups").SelectedItem));
+                SelectDevice(options, app.DoorCamera);
+                using (app.AnswerDialogs(dialog => MainFormFixture.Press(dialog, DialogResult.Yes)))
+                    app.OnUi(() => Of<CheckedListBox>(options, "clbMonitors").SetItemChecked(0, true));
+            });
+            try
+            {
+                ChooseGroup("Group2");
+                Assert.Equal(new[] { app.DoorCamera }, MainGridCameras());
+                ChooseGroup("Group1");
+                Assert.Contains(app.PtzCamera, MainGridCameras());
+            }
+            finally
+            {
+                WithOptions(options =>
+                {
+                    app.OnUi(() => Of<ComboBox>(options, "cbGroups").SelectedItem = "Group2");
+                    using (app.AnswerDialogs(dialog => MainFormFixture.Press(dialog, DialogResult.Yes)))
+                        app.OnUi(() => Of<Button>(options, "btRemoveGroup").PerformClick());
+                });
+            }
+            Assert.Equal(-1, VM.instance.GetGroupIDByName("Group2"));
+        }
+
+        // An operator without the camera-list right adds and removes no device in Options, without the program-settings
+        // right changes no general setting; signed in as administrator while the dialog is open, both come back.
+        [Fact]
+        public void OptionsFollowTheOperatorsRights()
+        {
+            app.OnUi(() =>
+            {
+                SecuritySettings.SetRight(UserFunctions.IsEnableOptionCamList, false);
+                SecuritySettings.SetRight(UserFunctions.ProgramSettings, false);
+                SecuritySettings.CurrentRole = UserRole.Operator;
+            });
+            try
+            {
+                WithOptions(options =>
+                {
+                    Control[] controls = { Of<Control>(options, "btAddDevice"), Of<Control>(options, "btRemoveDevices"), Of<Control>(options, "btUserGrid") };
+                    Assert.Equal(new[] { false, false, false }, app.OnUi(() => controls.Select(c => c.Enabled).ToArray()));
+                    app.OnUi(() => SecuritySettings.CurrentRole = UserRole.Administrator);
+                    Assert.Equal(new[] { true, true, true }, app.OnUi(() => controls.Select(c => c.Enabled).ToArray()));
+                });
+            }
+            finally
+            {
+                app.OnUi(() => SecuritySettings.CurrentRole = UserRole.Administrator);
+            }
+        }
+
         // The exit button asks first: No keeps the window; Yes ends the talk, closes the cameras' streams and the
         // window, and the program's message loop returns. Runs last (ExitLastOrderer).
         [Fact]
