@@ -1,7 +1,8 @@
 // Stands in for the data (SDK) port of a B series device: accepts TCP connections, so that the programs'
 // "is the device there" checks on the data port pass; a logon (063's ACCEPT_HEAD) with a device user's login is
-// answered with the logon server info (HHNET_LOGON_NETPLAY), and the SD-card record search (HHNET_REC_SEARCH_FILE_NEW)
-// with the card's records (FILE_INFO_EX, the last one marked); other commands are logged and consumed.
+// answered with the logon server info (HHNET_LOGON_NETPLAY), any other with HHERR_SDK_ERR_VERIFYNOPASS, and the SD-card
+// record search (HHNET_REC_SEARCH_FILE_NEW) with the card's records (FILE_INFO_EX, the last one marked);
+// other commands are logged and consumed.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -65,7 +66,17 @@ namespace BSeriesCamera
                 var stream = client.GetStream();
                 byte[] accept = Read(stream, 104, ref total);
                 string login = accept == null ? null : Field(accept, 0), password = accept == null ? null : Field(accept, 32);
-                if (accept != null && device.FindUser(login, password) != null)
+                // credentials that are no device user's login and password in plain text are refused with
+                // HHERR_SDK_ERR_VERIFYNOPASS (10), and the client may log on again on the same connection
+                while (accept != null && device.FindUser(login, password) == null)
+                {
+                    device.Log("DATA logon of " + login + " refused");
+                    Send(stream, 58, new byte[0], 10);
+                    accept = Read(stream, 104, ref total);
+                    login = accept == null ? null : Field(accept, 0);
+                    password = accept == null ? null : Field(accept, 32);
+                }
+                if (accept != null)
                 {
                     var info = new byte[132];
                     BitConverter.GetBytes(device.Options.DeviceType).CopyTo(info, 0);
@@ -82,8 +93,6 @@ namespace BSeriesCamera
                             device.Log("DATA command " + command + " not answered");
                     }
                 }
-                else if (accept != null)
-                    device.Log("DATA logon of " + login + " refused");
                 var buffer = new byte[4096];
                 int read;
                 while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
@@ -115,12 +124,13 @@ namespace BSeriesCamera
             return System.Text.Encoding.ASCII.GetString(data, offset, (end < 0 ? offset + 32 : end) - offset);
         }
 
-        /// <summary>A COMM_HEAD (flag 0x4567, no error) and its data.</summary>
-        private static void Send(NetworkStream stream, int command, byte[] data)
+        /// <summary>A COMM_HEAD (flag 0x4567, the error code, 0 none) and its data.</summary>
+        private static void Send(NetworkStream stream, int command, byte[] data, int errorCode = 0)
         {
             var packet = new byte[28 + data.Length];
             BitConverter.GetBytes(0x4567).CopyTo(packet, 0);
             BitConverter.GetBytes(command).CopyTo(packet, 4);
+            BitConverter.GetBytes(errorCode).CopyTo(packet, 20);
             BitConverter.GetBytes(data.Length).CopyTo(packet, 24);
             data.CopyTo(packet, 28);
             stream.Write(packet, 0, packet.Length);

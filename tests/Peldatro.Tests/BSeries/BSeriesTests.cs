@@ -138,6 +138,20 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // The SDK logon (063 SDKDeviceConnection) sends the credentials first through SDKUtils.EncryptString; a device
+        // that refuses them (HHERR_SDK_ERR_VERIFYNOPASS) is logged on in plain text on the same connection.
+        [Fact]
+        public void ReadServerInfo_EncodedCredentialsRefused_LogsOnInPlainText()
+        {
+            using (var standIn = new StandIn())
+            {
+                DirectSDK.ReadServerInfo(standIn.ConString(), out LOGON_SERVER_INFO info, out uint channels);
+
+                Assert.Equal(standIn.Device.Options.DeviceType, (int)info.nMachineType);
+                Assert.Equal(new[] { "DATA logon of " + SDKUtils.EncryptString("admin") + " refused" }, standIn.Requests("DATA logon of"));
+            }
+        }
+
         // pwdgrp_cgi gives the connecting user's level: a viewer connects, but a firmware update is refused before
         // anything is sent to the device.
         [Fact]

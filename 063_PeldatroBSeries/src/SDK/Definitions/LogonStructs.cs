@@ -9,7 +9,7 @@ namespace Peldatro.BSeries.SDK.Definitions
     /// 104 байта, little-endian:
     /// <code>
     /// 0   char[32] szUserName   логин, UTF-8, дополнен нулями
-    /// 32  char[32] szPassword   пароль, UTF-8, дополнен нулями (открытым текстом)
+    /// 32  char[32] szPassword   пароль, UTF-8, дополнен нулями (открытым текстом или, в первой попытке, SDKUtils.EncryptString)
     /// 64  char[32] szReserve    пусто (нули)
     /// 96  int32    nSockType    SOCK_TYPE: 0 вход/команды, 1 поток, 2 разговор, 3 файлы, 5 снимки
     /// 100 uint32   nMisc        для потока (stream &lt;&lt; 8) | channel, для снимка - канал, иначе 0

@@ -39,6 +39,14 @@ namespace Peldatro.BSeries.SDK.Definitions
             => CommandToString(header.nCommand);
 
         /// <summary>
+        /// Шифрованный вид логина или пароля для первой попытки входа (ACCEPT_HEAD): Base64 от UTF-8.
+        /// Кодирование самого устройства не описано; устройство, не принявшее этот вид, отвечает
+        /// HHERR_SDK_ERR_VERIFYNOPASS, и вход повторяется с открытыми учётными данными.
+        /// </summary>
+        public static string EncryptString(string value)
+            => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(value ?? ""));
+
+        /// <summary>
         /// Версия прошивки "a.b.c.d": по байту на уровень, старший байт - первый уровень.
         /// </summary>
         public static string VersionToString(uint version)

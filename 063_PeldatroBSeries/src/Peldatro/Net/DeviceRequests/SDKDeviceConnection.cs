@@ -91,14 +91,14 @@ namespace Peldatro.Net.DeviceRequests
 					if (ct.IsCancellationRequested)
 						return;
 
-					// отправляем учётные данные открытым текстом: шифрованный вид учётных данных не описан
-					state.EncryptCredentials = false;
+					// отправляем учётные данные
+					state.EncryptCredentials = ConnectionParams.EncryptCredentials;
 					await SendAcceptHeadAsync(
 							state.RequestID,
 							socket,
 							socketArgs,
-							login: ConnectionParams.Login,
-							password: ConnectionParams.Password,
+							login: state.EncryptCredentials ? SDKUtils.EncryptString(ConnectionParams.Login) : ConnectionParams.Login,
+							password: state.EncryptCredentials ? SDKUtils.EncryptString(ConnectionParams.Password) : ConnectionParams.Password,
 							ct)
 						.ConfigureAwait(false);
 					if (ct.IsCancellationRequested)
@@ -112,12 +112,35 @@ namespace Peldatro.Net.DeviceRequests
 						if (ct.IsCancellationRequested)
 							return;
 					}
-					catch (EndOfStreamException) // SDK-сервер рвёт соединение, не приняв учётные данные
+					catch (EndOfStreamException) // SDK-сервер многих устройств Peldatro игнорирует попытки входа вида ENCRYPT_LOGIN.ENCRYPT_PASSWORD и/или рвёт соединение
 					{
 						throw new RequestAuthErrorException(this);
 					}
 					// анализируем код ошибки входа
-					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS) // SDK-сервер не принял учётные данные
+					if (state.EncryptCredentials && logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS) // SDK-сервер не принял шифрованные учётные данные
+					{
+						// отправляем обычные учётные данные
+						state.EncryptCredentials = false;
+						await SendAcceptHeadAsync(
+								state.RequestID,
+								socket,
+								socketArgs,
+								login: ConnectionParams.Login,
+								password: ConnectionParams.Password,
+								ct)
+							.ConfigureAwait(false);
+						if (ct.IsCancellationRequested)
+							return;
+
+						// опять получаем сообщение о входе
+						logonServerInfoPacket = await ReceivePacketAsync(state.RequestID, socket, socketArgs, ct).ConfigureAwait(false);
+						if (ct.IsCancellationRequested)
+							return;
+
+						if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS)
+							throw new RequestAuthErrorException(this);
+					}
+					else if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_SDK_ERR_VERIFYNOPASS) // SDK-сервер не принял обычные учётные данные
 						throw new RequestAuthErrorException(this);
 
 					if (logonServerInfoPacket.Header.nErrorCode == HHERR_CODE.HHERR_NOACCESSRIGHTS) // у учётной записи отсутствуют средства просмотра видеопотоков

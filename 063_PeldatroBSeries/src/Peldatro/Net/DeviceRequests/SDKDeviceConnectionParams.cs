@@ -16,8 +16,8 @@ namespace Peldatro.Net.DeviceRequests
 		public string Password { get; private set; }
 
 		/// <summary>
-		/// Ожидает ли устройство сначала учётные данные в шифрованном виде; шифрованный вид не описан,
-		/// поэтому вход всегда идёт с открытыми учётными данными.
+		/// Посылать ли сначала учётные данные в шифрованном виде (SDKUtils.EncryptString); при отказе
+		/// устройства (HHERR_SDK_ERR_VERIFYNOPASS) вход повторяется с открытыми учётными данными.
 		/// </summary>
 		public bool EncryptCredentials { get; private set; }
 

@@ -123,6 +123,11 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 		COMM_HEAD cOMM_HEAD = new COMM_HEAD(HHNET_CMD_TYPE.HHNET_CLOSE_UDPCHANNEL, 0, 0, 0, (uint)Marshal.SizeOf(typeof(ACCEPT_HEAD)));
 		string login = ConnectionParams.Login;
 		string password = ConnectionParams.Password;
+		if (state.EncryptCredentials)
+		{
+			login = SDKUtils.EncryptString(login);
+			password = SDKUtils.EncryptString(password);
+		}
 		ACCEPT_HEAD aCCEPT_HEAD = new ACCEPT_HEAD(login, password, "")
 		{
 			nSockType = ConnectionType
