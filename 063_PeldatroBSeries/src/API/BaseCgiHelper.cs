@@ -95,6 +95,32 @@ namespace Peldatro.BSeries.API
         }
 
         /// <summary>
+        /// SecStatus of bezopasnost_cgi: "0" disarmed, "1" armed, anything else unknown.
+        /// </summary>
+        internal static Xml.SecurityStatus DecodeSecurityStatus(string value)
+        {
+            switch (value?.Trim())
+            {
+                case "0": return Xml.SecurityStatus.Disarmed;
+                case "1": return Xml.SecurityStatus.Armed;
+                default: return Xml.SecurityStatus.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// The SecStatus value of a set request.
+        /// </summary>
+        internal static string EncodeSecurityStatus(Xml.SecurityStatus status)
+        {
+            switch (status)
+            {
+                case Xml.SecurityStatus.Disarmed: return "0";
+                case Xml.SecurityStatus.Armed: return "1";
+                default: throw new ArgumentOutOfRangeException(nameof(status), status, null);
+            }
+        }
+
+        /// <summary>
         /// Escapes only '+', '#' and '&amp;', which would otherwise break the query string.
         /// </summary>
         protected static string EscapeCgiValue(string value)

@@ -6,6 +6,7 @@ using Peldatro.Camera;
 using Peldatro.MotionDetection;
 using Peldatro.WebSourceView;
 using VideoSource;
+using Peldatro.BSeries.Xml;
 using System.Xml.Schema;
 
 namespace Peldatro.BSeries.API
