@@ -340,8 +340,8 @@ namespace Peldatro.BSeries.TFR
             return videoOptions;
         }
 
-        // API терминала (action/*) читает параметры кодирования, но не задаёт их
-        // и не знает настроек изображения и входов (ImageOptionsProtocol.Unsupported, SensorSupported = false)
+        // API терминала (action/*) читает параметры кодирования (EncodeParamTFRRequest), но не задаёт их; настроек изображения
+        // и входов у терминала нет (SupportFunctions моделей TFR: ImageOptionsProtocol = ImageOptionsProtocol.Unsupported, SensorSupported = false)
         public override VideoSource.HHERR_CODE SetVideoConfig(VideoSource.IAMVideoOptions value)
         {
             throw new NotSupportedException("SetVideoConfig");
