@@ -49,6 +49,9 @@ namespace ElbeTo
                 AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(GlobalExceptionHandlers.CurrentDomain_UnhandledException);
 
                 
+                // найденные устройства опрашиваются о модели с учётными данными по умолчанию
+                Peldatro.BSeries.DeviceFinder.Login = ConstantApp.DefaultLogin;
+                Peldatro.BSeries.DeviceFinder.Password = ConstantApp.DefaultPassword;
                 Application.Run(new MainForm());
             }
             catch (Exception exception)

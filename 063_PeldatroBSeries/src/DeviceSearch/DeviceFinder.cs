@@ -84,6 +84,13 @@ namespace Peldatro.BSeries
             set { LocalSearchAddresses = value; }
         }
 
+        /// <summary>
+        /// Логин и пароль, с которыми найденное устройство опрашивается о модели (<see cref="ProcessDeviceFound"/>);
+        /// их задаёт программа, ведущая поиск.
+        /// </summary>
+        public static string Login { get; set; } = "";
+        public static string Password { get; set; } = "";
+
         private int isAsyncFindRunning;
 
         public DeviceFinder()
@@ -273,7 +280,8 @@ namespace Peldatro.BSeries
             var conString = ConStringFactory.FromDeviceInfo(deviceInfo);
             conString.port = (ushort)deviceInfo.DataPort;
             conString.HttpPort = (ushort)deviceInfo.WebPort;
-            conString.login = conString.password = "admin";
+            conString.login = Login;
+            conString.password = Password;
 
             string model = UnknownModel;
             try

@@ -45,6 +45,8 @@ namespace Peldatro.Tests.ElbeTo
                 };
                 devices.DeviceNodeAdded += onAdded;
                 devices.DeviceNodeChanged += onChanged;
+                // as Program.Main: the search reads a found device's model with ElbeTo's default login
+                DeviceFinder.Login = DeviceFinder.Password = "admin";
                 try
                 {
                     using (CamsBackgroundSearch search = MainForm.CreateSearcher(SharedConfig.Instance))
@@ -69,6 +71,7 @@ namespace Peldatro.Tests.ElbeTo
                     devices.DeviceNodeAdded -= onAdded;
                     devices.DeviceNodeChanged -= onChanged;
                     devices.DevicesClear();
+                    DeviceFinder.Login = DeviceFinder.Password = "";
                     // the plug-ins' searches still under way hold their fixed search ports until their 30 s time-out,
                     // and would take the replies of the finder tests that follow
                     Thread.Sleep(TimeSpan.FromSeconds(31));
