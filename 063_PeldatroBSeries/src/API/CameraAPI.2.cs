@@ -582,7 +582,7 @@ namespace Peldatro.BSeries.API
 			{
 				homeCmdRequest = HttpSource.GetWebRequest(String.Format("http://{0}/cgi-bin/{1}?user={2}&pwd={3}", _conString.HttpHost, "systeminfo_cgi", _conString.login, _conString.password),
 				_conString, NetworkTimeouts);
-				response = new CameraResponse(homeCmdRequest, _conString, 2);
+				response = new CameraResponse(homeCmdRequest, _conString, 2, true);
 			}
 			finally { if (homeCmdRequest != null) homeCmdRequest.Abort(response); }
 

@@ -138,6 +138,37 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // ElbeTo's firmware dialog makes the camera with the default login, then checks a typed login by writing it
+        // into the camera's conString and connecting (ConnectWithAdditionalFunction); it gives the Login and Password
+        // boxes back when the error chain holds a CameraUnauthorizedResponseException: the CGI camera's 401 to
+        // systeminfo_cgi must arrive as one.
+        [Fact]
+        public void Connect_WrongPassword_ReportsUnauthorizedResponse()
+        {
+            using (var standIn = new StandIn("CALLEVEL-5CNB50-M2812-RU"))
+            {
+                var cam = new B900Cam(standIn.ConString(), "CALLEVEL-5CNB50-M2812-RU");
+                var failed = new ManualResetEventSlim();
+                Exception error = null;
+                cam.AsyncCallException += (sender, description) => { error = description.Exception; failed.Set(); };
+                try
+                {
+                    cam.conString.password = "wrong";
+                    cam.ConnectWithAdditionalFunction(ConnectAdditionalFunction.None, TimeSpan.FromSeconds(15));
+                    Assert.True(failed.Wait(TimeSpan.FromSeconds(30)), "no error reported");
+                    var chain = new List<Exception>();
+                    for (var ex = error; ex != null; ex = ex.InnerException)
+                        chain.Add(ex);
+                    Assert.Contains(chain, ex => ex is CameraUnauthorizedResponseException);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
         // The SDK logon (063 SDKDeviceConnection) sends the credentials first through SDKUtils.EncryptString; a device
         // that refuses them (HHERR_SDK_ERR_VERIFYNOPASS) is logged on in plain text on the same connection.
         [Fact]
