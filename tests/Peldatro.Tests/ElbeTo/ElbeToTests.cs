@@ -24,6 +24,8 @@ namespace Peldatro.Tests.ElbeTo
             using (var standIn = new StandIn(Model, "", DeviceFinder.SearchPort, "0.0.0.0"))
             using (var form = new MainForm())
             {
+                // as Program.Main: the search reads a found device's model with ElbeTo's default login
+                DeviceFinder.Login = DeviceFinder.Password = "admin";
                 try
                 {
                     standIn.Device.Store("network_cgi").Set("HostName", "Gate");
@@ -46,6 +48,7 @@ namespace Peldatro.Tests.ElbeTo
                 finally
                 {
                     form.Close();
+                    DeviceFinder.Login = DeviceFinder.Password = "";
                     // the plug-ins' searches still under way hold their fixed search ports until their 30 s time-out,
                     // and would take the replies of the finder tests that follow
                     Thread.Sleep(TimeSpan.FromSeconds(31));
