@@ -275,7 +275,7 @@ namespace Peldatro.Intercom
                 }
                 // desired format
                 _outStreamInfo = new StreamInfo();
-                _outStreamInfo.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCM;
+                _outStreamInfo.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMU;
                 _outStreamInfo.AudioBitrate = (uint)(desiredBitsPerSample * desiredSamplesPerSec);
                 _outStreamInfo.AudioBitsPerSample = desiredBitsPerSample;
                 _outStreamInfo.AudioChannels = desiredChannels;
@@ -301,14 +301,14 @@ namespace Peldatro.Intercom
                         Marshal.Copy(inFrame.Content, 0, inFrame.ContentPtr, inFrame.Frame_Length);
                     }
                     // One input frame can produce zero, one or several encoded frames. Each row of
-                    // Frames holds a start offset and an end offset into Content.
+                    // Frames holds a start offset into Content and a length.
                     if (pipe.PrepareFrame(inFrame.Frame_Ptr, inFrame.Frame_Length) && pipe.EncodedFrames != null)
                     {
                         byte[] preparedFrame = pipe.EncodedFrames.Content;
                         for (int i = 0; i < pipe.EncodedFrames.FramesCount; i++)
                         {
                             int start = pipe.EncodedFrames.Frames[i, 0];
-                            int stop = pipe.EncodedFrames.Frames[i, 1];
+                            int stop = start + pipe.EncodedFrames.Frames[i, 1];
                             RawFrame outputFrame = new RawFrame();
                             int length = stop - start;
                             // A stop at or before start yields an empty frame instead of a
@@ -514,16 +514,15 @@ namespace Peldatro.Intercom
 
         public Int16[] GetPreparedAudio_short()
         {
-            int accByte = 0;
-            // The count is in samples, not bytes. BlockCopy offsets stay in bytes, so accByte is a
-            // byte offset into the short array.
-            Int16[] audio = new Int16[_outAudioByteNum / 2];
+            int accSample = 0;
+            // The prepared audio is µ-law, one byte a sample; the caller gets it decoded to 16 bits.
+            Int16[] audio = new Int16[_outAudioByteNum];
             foreach (RawFrame audioFrame in _outAudioFrames)
             {
                 if (audioFrame.Content != null && audioFrame.Length > 0)
                 {
-                    Buffer.BlockCopy(audioFrame.Content, 0, audio, accByte, audioFrame.Length);
-                    accByte += audioFrame.Length;
+                    for (int i = 0; i < audioFrame.Length; i++)
+                        audio[accSample++] = NAudio.Codecs.MuLawDecoder.MuLawToLinearSample(audioFrame.Content[i]);
                 }
             }
             return audio;
@@ -557,10 +556,9 @@ namespace Peldatro.Intercom
             }
             else
             {
-                // Milliseconds are turned into bytes by multiplying by 2 (example: 500 ms gives
-                // byte 1000). This matches BytesPerMillisec only when that value is 2.
-                _selectedStartIdx = startIdx * 2;
-                _selectedStopIdx = stopIdx * 2;
+                // The wave view gives sample positions; a prepared µ-law sample is one byte.
+                _selectedStartIdx = startIdx;
+                _selectedStopIdx = stopIdx;
             }
             return true;
         }

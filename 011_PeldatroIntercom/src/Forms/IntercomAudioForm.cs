@@ -427,7 +427,7 @@ namespace Peldatro.Intercom.Forms
 			// waveView
 			// 
 			resources.ApplyResources(this.waveView, "waveView");
-			this.waveView.BytesPerSample = 2;
+			this.waveView.BytesPerSample = 1;
 			this.waveView.MaxAudioSize = 102400;
 			this.waveView.Name = "waveView";
 			this.waveView.SamplesPerSecond = 8000;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Peldatro.Intercom;
 using Xunit;
 
@@ -7,7 +8,8 @@ namespace Peldatro.Tests.Intercom
 {
     /// <summary>
     /// The ring-tone preparation (settings window: ring file, IntercomAudioForm, upload): a sound file turned
-    /// into the intercom's 8 kHz 16-bit mono, then saved whole or as the fragment the wave view selects.
+    /// into the intercom's 8 kHz mono µ-law, then saved whole or as the fragment the wave view selects (the file
+    /// writer decodes it into a 16-bit WAV).
     /// </summary>
     public class IntercomAudioTests : IDisposable
     {
@@ -55,18 +57,18 @@ namespace Peldatro.Tests.Intercom
         }
 
         [Fact]
-        public void PrepairFile_StereoTone_SavesWholeTone_8kHz16BitMono()
+        public void PrepairFile_StereoTone_SavesWholeTone_8kHzMuLawMono()
         {
             using (var prepair = new IntercomAudioPrepair())
             {
                 Assert.True(prepair.PrepairFile(StereoTone(2), 1, 16, 8000));
-                // 2 s of 16-bit samples at 8 kHz (the resampler may keep back a few samples)
-                Assert.InRange(prepair.TotalBytes, 31000, 32000);
+                // 2 s of µ-law at 8 kHz, one byte a sample (the resampler may keep back a few samples)
+                Assert.InRange(prepair.TotalBytes, 15900, 16000);
 
                 string saved = Path.Combine(dir, "bells1.wav");
                 prepair.Save(saved);
                 int channels, rate, bits;
-                Assert.Equal(prepair.TotalBytes, WavData(saved, out channels, out rate, out bits));
+                Assert.Equal(prepair.TotalBytes * 2, WavData(saved, out channels, out rate, out bits));
                 Assert.Equal(new[] { 1, 8000, 16 }, new[] { channels, rate, bits });
             }
         }
@@ -78,6 +80,10 @@ namespace Peldatro.Tests.Intercom
             using (var prepair = new IntercomAudioPrepair())
             {
                 prepair.PrepairFile(StereoTone(2), 1, 16, 8000);
+                // the view draws one 16-bit sample a prepared sample, the tone's own (peak 8000)
+                short[] samples = prepair.GetPreparedAudio_short();
+                Assert.Equal(prepair.TotalBytes, samples.Length);
+                Assert.InRange(samples.Max(), (short)7500, (short)8500);
                 Assert.True(prepair.SelectFragment(1001, 9001, false));
 
                 string fragment = Path.Combine(dir, "fragment.wav");
