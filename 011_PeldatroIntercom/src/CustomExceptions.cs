@@ -241,8 +241,11 @@ namespace Peldatro.Intercom
     /// A port the device connection needs is not available.
     /// </summary>
     [Serializable]
-    public class AvailablePortException : Exception
+    public class AvailablePortException : DifferentPublishException
     {
+        protected AvailablePortException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
     }
 
     [Serializable]

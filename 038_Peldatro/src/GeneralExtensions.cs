@@ -41,6 +41,13 @@ public static class GeneralExtensions
             chars[count++] = original[i];
         return new string(chars, 0, count);
     }
+    /// <summary>
+    /// The whole part, rounded down (a timer interval or time-out in milliseconds).
+    /// </summary>
+    public static int Floor(this double value)
+    {
+        return (int)Math.Floor(value);
+    }
     public static TimeSpan ClearMilliseconds(this TimeSpan ts)
     {
         return new TimeSpan(ts.Days, ts.Hours, ts.Minutes, ts.Seconds);

@@ -1,4 +1,3 @@
-using System;
 using Peldatro.AudioVideoFormats;
 
 namespace Peldatro.BDSeries
@@ -61,14 +60,6 @@ namespace Peldatro.BDSeries
         public static bool IsNotNullOrEmpty(this string value)
         {
             return !string.IsNullOrEmpty(value);
-        }
-
-        /// <summary>
-        /// Целая часть (округление вниз), например для интервала таймера в миллисекундах
-        /// </summary>
-        public static int Floor(this double value)
-        {
-            return (int)Math.Floor(value);
         }
 
         /// <summary>

@@ -416,7 +416,7 @@ namespace Peldatro.Intercom.Settings
         {
             try
             {
-                using (RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+                using (RegistryKey runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false))
                 {
                     string[] valueNames = runKey.GetValueNames();
                     if (valueNames.Contains(_appName))
