@@ -1252,8 +1252,8 @@ namespace Peldatro.Intercom.Components
                                     StopOutAudio_worker(null, new DoWorkEventArgs(null));
                                     IntercomManager.Instance.IsTalkOn = false;
                                 }
-                                // Stream and SDK disconnect calls are made only while online. An
-                                // offline camera is just unhooked and disposed.
+                                // The SDK disconnect is made only while online. The stream is
+                                // closed in any state: its Stopped event stops the player.
                                 if (_camera.status == ConStatus.Connected)
                                 {
                                     SetAudioState(false);
@@ -1261,6 +1261,8 @@ namespace Peldatro.Intercom.Components
                                     if (_camera.Disconnect() != HHERR_CODE.HHERR_NOERROR)
                                         WriteDebug("!!! Intercom.Disconnect(): _camera.Disconnect() failed.");
                                 }
+                                else
+                                    _camera.CloseVideoStream();
                                 // Handlers are removed before disposal, so late SDK callbacks
                                 // cannot reach a camera that is being torn down.
                                 _camera.FrameRecived -= Camera_FrameRecived;

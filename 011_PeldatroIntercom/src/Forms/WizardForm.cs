@@ -507,6 +507,12 @@ namespace Peldatro.Intercom.Forms
                                 settings.Name = settings.IPorURL = deviceInfo.IPAddress;
                                 settings.DataPort = (ushort)deviceInfo.DataPort;
                                 settings.WebPort = (ushort)deviceInfo.WebPort;
+                                // The search reply carries the network values that the network CGI
+                                // gives an intercom added by hand.
+                                settings.MacAddress = Peldatro.Core.HexConvert.ByteArrayToString(deviceInfo.MacAddress, "-");
+                                settings.Mask = deviceInfo.Mask;
+                                settings.Gate = deviceInfo.Gateway;
+                                settings.PreferredDns = deviceInfo.DNS;
                                 _newSettings.Add(settings);
                                 break;
                             }

@@ -141,6 +141,62 @@ namespace Peldatro.Tests.Intercom
             }
         }
 
+        // An intercom gone offline mid-session: its disconnect (at exit, or the online check's) still stops the player,
+        // whose decoding threads would otherwise keep the process alive.
+        [Fact]
+        public void Disconnect_OfflineIntercom_StopsThePlayer()
+        {
+            var standIn = new StandIn("DKS15374");
+            var settings = new IntercomSettings
+            {
+                Name = "Gate",
+                IPorURL = "127.0.0.1",
+                WebPort = (ushort)standIn.Device.HttpPort,
+                DataPort = (ushort)standIn.Device.DataPort,
+                RtspPort = (ushort)standIn.Device.RtspPort,
+                ShowWindowOnIncomingCall = false,
+                IsCallLogEnabled = false,
+            };
+            var intercom = program.Invoke(() => IntercomManager.Instance.AddIntercom(settings));
+            Func<object> player = () => typeof(Peldatro.Intercom.Components.Intercom).GetField("_player", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(intercom);
+            intercom.Connect();
+            Assert.True(WaitFor(() => intercom.ConnectionState == Peldatro.Intercom.Components.Intercom.ConnectionStates.Normal && player() != null, 30000), "not playing");
+
+            standIn.Dispose();
+            Assert.True(WaitFor(() => intercom.Camera == null || intercom.Camera.status != global::VideoSource.ConStatus.Connected, 30000), "still online");
+            intercom.Disconnect();
+            Assert.True(WaitFor(() => player() == null, 15000), "player left running");
+        }
+
+        // Settings -> Add -> Search: a found intercom is added with the MAC and network values its search reply carries,
+        // as one added by hand gets them from the device.
+        [Fact]
+        public void WizardSearch_FoundIntercom_KeepsTheDevicesMacAndNetwork()
+        {
+            using (var standIn = new StandIn("DKS15374", "", Peldatro.BSeries.DeviceFinder.SearchPort))
+            {
+                var network = standIn.Device.Store("network_cgi");
+                var wizard = program.Invoke(() => { var w = new WizardForm(null, WizardRunMode.AddIntercomWizard); w.Show(); return w; });
+                void Click(string handler) => program.Invoke(() => typeof(WizardForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(wizard, new object[] { null, EventArgs.Empty }));
+                var list = (ListView)typeof(WizardForm).GetField("cam_listview", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard);
+                try
+                {
+                    Click("btSearch_Click");
+                    Assert.True(WaitFor(() => program.Invoke(() => list.Items.Count) > 0, 20000), "not found");
+                    program.Invoke(() => list.Items[0].Selected = true);
+                    Click("btAddSelectedCam_Click");
+
+                    var added = wizard.NewSettings.Single();
+                    Assert.Equal(new[] { network["MACAddress"], network["SubnetMask"], network["DefaultRouter"], network["DNSServer1"] },
+                        new[] { added.MacAddress, added.Mask, added.Gate, added.PreferredDns });
+                }
+                finally
+                {
+                    program.Invoke(() => { wizard.Close(); return 0; });
+                }
+            }
+        }
+
         // The call log reads the calls recorded in the archive folder and shows those its filters let through.
         [Fact]
         public void CallLog_FindsAndFiltersRecordedCalls()
