@@ -69,6 +69,14 @@ namespace Peldatro.SharpAviExtension
             }
             else
             {
+                // G.711 (A-law, µ-law) is one 8-bit sample a channel, whatever sample size the
+                // stream reports.
+                if (Format == (short)AudioFormatTag.WAVE_FORMAT_ALAW || Format == (short)AudioFormatTag.WAVE_FORMAT_MULAW)
+                {
+                    BitsPerSample = 8;
+                    Granularity = ChannelCount;
+                    BytesPerSecond = SamplesPerSecond * ChannelCount;
+                }
                 // For other formats one block is one aligned sample frame, so Rate/Scale gives
                 // blocks per second.
                 Scale = Granularity;

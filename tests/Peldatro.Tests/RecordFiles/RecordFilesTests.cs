@@ -93,6 +93,30 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
+        // A call's A-law track comes with the sample size the device stream reports (0 bits); its header still gives
+        // G.711's 8 bits and one-byte blocks, so any player reads the track's own length (here 1 s).
+        [Fact]
+        public void AviFileWriter_ALawWithoutSampleSize_HeaderGivesG711Values()
+        {
+            string file = Path.Combine(dir, "call.avi");
+            var alaw = new Peldatro.CameraStream.AudioVideoStreamParameters { audioFormatTag = AudioFormatTag.WAVE_FORMAT_ALAW, audioChannels = 1, audioSamplesPerSec = 8000, audioBitrate = 64000 };
+            using (var writer = new AviFileWriter(file))
+            {
+                writer.AddVideoStream(320, 240, Formats.FOURCC_H264, 25);
+                writer.AddAudioStream(alaw.WaveFormat);
+                writer.WriteVideoFrame(Payload(0, 100), 100, 0, true, 0, Start);
+                for (int i = 0; i < 50; i++)
+                    writer.WriteAudioFrame(Payload(i, 160), 160, 0, 0, 0, Start.AddMilliseconds(20 * i));
+                writer.CloseFile();
+            }
+            byte[] avi = File.ReadAllBytes(file);
+            int strh = System.Text.Encoding.ASCII.GetString(avi).IndexOf("auds");    // the audio stream header's fccType
+            int strf = System.Text.Encoding.ASCII.GetString(avi).IndexOf("strf", strh) + 8;
+            int scale = BitConverter.ToInt32(avi, strh + 20), rate = BitConverter.ToInt32(avi, strh + 24), length = BitConverter.ToInt32(avi, strh + 32);
+            Assert.Equal(new[] { 1, 1, 8 }, new int[] { BitConverter.ToInt32(avi, strh + 44), BitConverter.ToInt16(avi, strf + 12), BitConverter.ToInt16(avi, strf + 14) });
+            Assert.Equal(1.0, (double)length * scale / rate);
+        }
+
         [Fact]
         public void AviFileManager_FileReadBackThroughFrameStreamAVI()
         {
