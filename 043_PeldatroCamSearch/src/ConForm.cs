@@ -752,14 +752,15 @@ namespace Peldatro.CamSearch
 
         /// <summary>
         /// Typed digits do not raise ValueChanged until the value is committed, so key presses
-        /// invalidate the result here as well.
+        /// invalidate the result here as well. The port boxes' Value is not read here: reading it
+        /// commits the text typed so far, without the pending key.
         /// </summary>
         private void controlNUD_KeyPress(object sender, KeyPressEventArgs e)
         {
             if (initMode) { return; }
             setDescriptionDevice();
             сonnectMessageLabel.Text = String.Empty;
-            setControlsEnabled();
+            okButton.Enabled = false;
             this.defaultSettingsCheckBox.Checked = false;
         }
 

@@ -147,7 +147,7 @@ namespace Peldatro.CamSearch {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Вы ввели некорректные параметры..
+        ///   Ищет локализованную строку, похожую на Вы ввели некорректные параметры: {0}..
         /// </summary>
         internal static string EnteredIncorrectlyParams {
             get {

@@ -115,14 +115,42 @@ namespace Peldatro.Tests.CamSearch
     // ports, connects the device and says so naming the address it was given; OK is offered only after that.
     public class ConFormTests
     {
-        private static T Field<T>(ConForm form, string name) =>
-            (T)typeof(ConForm).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+        private static T Field<T>(object owner, string name, Type type = null) =>
+            (T)(type ?? owner.GetType()).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
+        // Types over the box's text key by key, as a user does: each key reaches the box's edit as a WM_CHAR and the
+        // window thread handles what the key posted before the next one comes.
+        private static void Type(ConForm form, string box, int value)
+        {
+            var upDown = Field<System.Windows.Forms.NumericUpDown>(form, box);
+            upDown.Select(0, upDown.Text.Length);
+            var edit = Field<System.Windows.Forms.Control>(upDown, "txtView", typeof(System.Windows.Forms.UpDownBase));
+            var wndProc = typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (char key in value.ToString())
+            {
+                wndProc.Invoke(edit, new object[] { System.Windows.Forms.Message.Create(edit.Handle, 0x0102, (IntPtr)key, IntPtr.Zero) });
+                System.Windows.Forms.Application.DoEvents();
+            }
+        }
+
+        // The ports are typed over the 80 and 0 the boxes show. A data port nothing listens on (19) gets a warning
+        // that names that field; typed right, the device connects.
         [Fact]
-        public void Connect_NamesTheAddressAndOffersOk()
+        public void Connect_TypedPorts_WarnsOfTheWrongFieldThenNamesTheAddressAndOffersOk()
         {
             using (var standIn = new StandIn("B2230"))
             {
+                // the HTTP port typed has four digits, as 8080 has
+                int httpPort = Enumerable.Range(8080, 1000).First(p =>
+                {
+                    try { var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, p); listener.Start(); listener.Stop(); return true; }
+                    catch (System.Net.Sockets.SocketException) { return false; }
+                });
+                standIn.Device.Stop();
+                standIn.Device.Store("network_cgi").Set("WebPort", httpPort.ToString());
+                standIn.Device.Start();
+                var warnings = new List<string>();
+                bool retyped = false;
                 string message = null;
                 bool okEnabled = false;
                 Peldatro.Camera.IAMCamera device = null;
@@ -131,17 +159,34 @@ namespace Peldatro.Tests.CamSearch
                 {
                     try
                     {
+                        var conString = standIn.ConString();
+                        conString.HttpPort = 80;
+                        conString.port = 0;
                         // the connection's end comes back to the window thread through a BackgroundWorker
                         using (new OwnSendControl())
-                        using (var form = new ConForm(standIn.ConString()))
+                        using (var form = new ConForm(conString))
                         {
                             var label = Field<System.Windows.Forms.Label>(form, "сonnectMessageLabel");
+                            var connect = Field<System.Windows.Forms.Button>(form, "connectButton");
                             var deadline = DateTime.UtcNow.AddSeconds(60);
                             var timer = new System.Windows.Forms.Timer { Interval = 100 };
-                            // the connection ends with the device (blue text) or without one (red text)
+                            // a warning (a message box the dialog owns) is read and closed; the first connection ends
+                            // without the device (red text), then the data port is typed right and the second ends with it
                             timer.Tick += (s, e) =>
                             {
-                                if (form.Device == null && label.ForeColor != System.Drawing.Color.Red && DateTime.UtcNow < deadline)
+                                foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Owner == form).ToList())
+                                {
+                                    warnings.Add(Field<string>(box, "msgbox_text"));
+                                    box.Close();
+                                }
+                                if (!retyped && form.Device == null && label.ForeColor == System.Drawing.Color.Red)
+                                {
+                                    retyped = true;
+                                    Type(form, "dataPortNUD", standIn.Device.DataPort);
+                                    connect.PerformClick();
+                                    return;
+                                }
+                                if (form.Device == null && DateTime.UtcNow < deadline)
                                     return;
                                 timer.Stop();
                                 message = label.Text;
@@ -151,7 +196,9 @@ namespace Peldatro.Tests.CamSearch
                             };
                             form.Shown += (s, e) =>
                             {
-                                Field<System.Windows.Forms.Button>(form, "connectButton").PerformClick();
+                                Type(form, "httpPortNUD", httpPort);
+                                Type(form, "dataPortNUD", 19);
+                                connect.PerformClick();
                                 timer.Start();
                             };
                             System.Windows.Forms.Application.Run(form);
@@ -168,6 +215,8 @@ namespace Peldatro.Tests.CamSearch
                 device?.Dispose();
 
                 Assert.Null(error);
+                var fieldNames = new System.Resources.ResourceManager("Peldatro.CamSearch.Messages", typeof(ConForm).Assembly);
+                Assert.Contains(fieldNames.GetString("DataPort"), Assert.Single(warnings));
                 Assert.NotNull(device);
                 Assert.Contains("'127.0.0.1'", message);
                 Assert.True(okEnabled);
