@@ -174,11 +174,15 @@ namespace VideoSource
         }
 
         /// <summary>
-        /// Opens a PDF given relative to the program folder with the program the system uses for it.
+        /// Opens a PDF given relative to the program folder with the program the system uses for it;
+        /// outside Windows that is the desktop's xdg-open (Mono's shell would start the PDF itself).
         /// </summary>
         public static void OpenPdfHelp(string relativePath)
         {
-            Process.Start(Application.StartupPath + relativePath);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + (Application.StartupPath + relativePath).Replace('\\', '/') + "\"");
+            else
+                Process.Start(Application.StartupPath + relativePath);
         }
 
         /// <summary>
