@@ -130,10 +130,10 @@ namespace Peldatro.JoystickManagement
                 this.currentAxisX = state.X;
                 this.currentAxisY = state.Y;
                 // Offsets are tracked only after a centre exists (not -1). The maximum only grows
-                // and records positive travel from the centre.
+                // and records travel from the centre either way.
                 if (this.zeroAxisX != -1)
                 {
-                    int offx = this.currentAxisX - this.zeroAxisX;
+                    int offx = Math.Abs(this.currentAxisX - this.zeroAxisX);
                     if (this.maxOffsetX < offx)
                     {
                         this.maxOffsetX = offx;
@@ -141,7 +141,7 @@ namespace Peldatro.JoystickManagement
                 }
                 if (this.zeroAxisY != -1)
                 {
-                    int offy = this.currentAxisY - this.zeroAxisY;
+                    int offy = Math.Abs(this.currentAxisY - this.zeroAxisY);
                     if (this.maxOffsetY < offy)
                     {
                         this.maxOffsetY = offy;

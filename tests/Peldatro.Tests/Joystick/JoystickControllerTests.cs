@@ -80,5 +80,30 @@ namespace Peldatro.Tests.Joystick
                 JoystickController.instance.JoystickMove -= move;
             }
         }
+
+        // The first move left and up, before any move right or down, gives speed on both axes as 086 MainApp asks
+        // for it (the largest travel from the centre either way is the speed range).
+        [Fact]
+        public void StickMovedLeftAndUpFirst_GivesFullSpeed()
+        {
+            var moved = new BlockingCollection<Tuple<int, int>>();
+            JoystickMoveEventHandler move = (x, y) => { if (x < 0 && y < 0) moved.Add(Tuple.Create(x, y)); };
+            JoystickController.instance.ConnectJoystick();
+            JoystickController.instance.JoystickMove += move;
+            try
+            {
+                Move("x 0", "y 0");
+
+                Assert.True(moved.TryTake(out Tuple<int, int> offset, 3000));
+                Assert.Equal(JoystickSettings.instance.JoystickMaxVelocityH, VelocityIntervals.GetCurVelocityX((uint)Math.Abs(offset.Item1),
+                    (uint)JoystickController.joystick.MaxOffsetX, (uint)JoystickSettings.instance.JoystickMaxVelocityH));
+                Assert.Equal(JoystickSettings.instance.JoystickMaxVelocityV, VelocityIntervals.GetCurVelocityY((uint)Math.Abs(offset.Item2),
+                    (uint)JoystickController.joystick.MaxOffsetY, (uint)JoystickSettings.instance.JoystickMaxVelocityV));
+            }
+            finally
+            {
+                JoystickController.instance.JoystickMove -= move;
+            }
+        }
     }
 }
