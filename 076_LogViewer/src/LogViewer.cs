@@ -440,6 +440,8 @@ namespace LogViewer
 					LogView.Columns["colEVID"].DataPropertyName = "EVNAME";
 					// Bound after the names are set: Mono reads cell values only when the source is set.
 					LogView.DataSource = bs;
+					// Mono raises no RowsAdded for rows that come through DataSource.
+					btExport.Enabled = LogView.Rows.Count > 0;
 					
 					this.dMan.TransactCommit();
 					this.btSearch.Enabled = true;

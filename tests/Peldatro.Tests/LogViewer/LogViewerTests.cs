@@ -81,6 +81,8 @@ namespace Peldatro.Tests.LogViewerTests
             Assert.Equal(new[] { "motion at the gate", "motion in the hall" }, Search(motion, allCameras));
             Assert.Equal(new[] { "motion at the gate", "video lost at the gate" }, Search(allEvents, "Gate(10.0.0.5)"));
             Assert.Equal(4, Search(allEvents, allCameras).Length);
+            // a search that lists rows offers their export
+            Assert.True(Field<Button>("btExport").Enabled);
         }
 
         [Fact]
