@@ -1875,9 +1875,9 @@ namespace Peldatro.Player
                         {
                             continue;
                         }
-                        if (incomingAudioQueue.Count > 0)
+                        lock (incomingAudioQueue)
                         {
-                            lock (incomingAudioQueue)
+                            if (incomingAudioQueue.Count > 0)
                             {
                                 incomingAudioFrame = incomingAudioQueue.Dequeue();
                                 if (isAudioOn && isVisible)

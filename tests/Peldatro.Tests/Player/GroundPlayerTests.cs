@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
 using Peldatro.CameraStream;
@@ -39,6 +43,40 @@ namespace Peldatro.Tests.Player
             {
                 player.Dispose();
             }
+        }
+
+        // Ctrl+T on an intercom: the audio thread takes a frame only under the queue's lock, so the drop path
+        // (ClearIncomingQueues) emptying the queue while the thread waits for that lock publishes no error.
+        [Fact]
+        public void GroundPlayer_AudioQueueEmptiedWhileTheAudioThreadWaits_PublishesNoError()
+        {
+            var streamInfo = new StreamInfo(new VideoResolution(320, 240)) { VideoFormat = StreamFormat.H264, AudioFormat = StreamFormat.PCMA, AudioSamplesPerSec = 8000 };
+            var player = new GroundPlayer(new ConString { ip = "127.0.0.1" }, streamInfo, true);
+            var published = new StringWriter();
+            var listener = new TextWriterTraceListener(published);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                player.Start();
+                var queue = (Queue<CoreFrame>)typeof(GroundPlayer).GetField("incomingAudioQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+                var semaphore = (Semaphore)typeof(GroundPlayer).GetField("incomingAudioSemaphore", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+                lock (queue)
+                {
+                    // a frame comes in and wakes the audio thread, which waits for the queue ...
+                    queue.Enqueue(new CoreFrame());
+                    semaphore.Release();
+                    Thread.Sleep(500);
+                    // ... while the drop path empties it
+                    queue.Clear();
+                }
+                Thread.Sleep(500);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+                player.Dispose();
+            }
+            Assert.DoesNotContain(typeof(AudioFramePlayException).FullName, published.ToString());
         }
     }
 }
