@@ -197,6 +197,40 @@ namespace Peldatro.Tests.Intercom
             }
         }
 
+        // Settings -> Network settings of an intercom reached by its IP address: its fields can be edited, so neither
+        // read-only warning (ZenroRel on, connected by a host name) shows.
+        [Fact]
+        public void NetworkSettings_IntercomByIp_ShowsNoReadOnlyWarning()
+        {
+            using (var standIn = new StandIn("DKS15374"))
+            {
+                var settings = new IntercomSettings
+                {
+                    Name = "Porch",
+                    IPorURL = "127.0.0.1",
+                    WebPort = (ushort)standIn.Device.HttpPort,
+                    DataPort = (ushort)standIn.Device.DataPort,
+                    RtspPort = (ushort)standIn.Device.RtspPort,
+                    ShowWindowOnIncomingCall = false,
+                    IsCallLogEnabled = false,
+                };
+                var intercom = program.Invoke(() => IntercomManager.Instance.AddIntercom(settings));
+                intercom.Connect();
+                Assert.True(WaitFor(() => intercom.ConnectionState == Peldatro.Intercom.Components.Intercom.ConnectionStates.Normal, 30000), "not connected");
+                var form = program.Invoke(() => { var f = new NetworkSettingsForm(intercom.Camera, intercom.Settings); f.Show(); return f; });
+                try
+                {
+                    Assert.Equal(new[] { false, false }, program.Invoke(() => new[] { "lblZenroRelWarning", "lblConnectionMethodWarning" }
+                        .Select(n => ((Label)typeof(NetworkSettingsForm).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Visible).ToArray()));
+                }
+                finally
+                {
+                    program.Invoke(() => { form.Close(); return 0; });
+                    intercom.Disconnect();
+                }
+            }
+        }
+
         // The call log reads the calls recorded in the archive folder and shows those its filters let through.
         [Fact]
         public void CallLog_FindsAndFiltersRecordedCalls()
