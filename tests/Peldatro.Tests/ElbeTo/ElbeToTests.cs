@@ -57,7 +57,8 @@ namespace Peldatro.Tests.ElbeTo
         }
 
         // Settings → Language → Русский, then a restart: the program starts in ru-RU, and its windows take their texts
-        // from the ru satellite assembly (bin/ru/ElbeTo.resources.dll).
+        // from the ru satellite assemblies (bin/ru/ElbeTo.resources.dll; the errors journal's from
+        // bin/ru/Peldatro.ErrorHandling.resources.dll).
         [Fact]
         public void RussianCulture_WindowsTakeTheRussianTexts()
         {
@@ -67,6 +68,8 @@ namespace Peldatro.Tests.ElbeTo
             {
                 using (var form = new ApplicationConfigForm())
                     Assert.Equal("Настройки", form.Text);
+                using (var form = new Peldatro.ErrorHandling.ErrorLogForm())
+                    Assert.Equal("Журнал ошибок", form.Text);
             }
             finally
             {
