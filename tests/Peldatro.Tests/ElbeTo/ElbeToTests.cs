@@ -58,7 +58,7 @@ namespace Peldatro.Tests.ElbeTo
 
         // Settings → Language → Русский, then a restart: the program starts in ru-RU, and its windows take their texts
         // from the ru satellite assemblies (bin/ru/ElbeTo.resources.dll; the errors journal's from
-        // bin/ru/Peldatro.ErrorHandling.resources.dll).
+        // bin/ru/Peldatro.ErrorHandling.resources.dll, the event types' from bin/ru/VideoSource.resources.dll).
         [Fact]
         public void RussianCulture_WindowsTakeTheRussianTexts()
         {
@@ -70,6 +70,8 @@ namespace Peldatro.Tests.ElbeTo
                     Assert.Equal("Настройки", form.Text);
                 using (var form = new Peldatro.ErrorHandling.ErrorLogForm())
                     Assert.Equal("Журнал ошибок", form.Text);
+                // the events journal's type names; its "all events" choice must equal 076's Messages.AllEventType
+                Assert.Equal("Все события", global::VideoSource.EnumToStr.TypeToString(Peldatro.ApplicationLog.EventType.All));
             }
             finally
             {
