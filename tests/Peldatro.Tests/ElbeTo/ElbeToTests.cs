@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -21,6 +22,8 @@ namespace Peldatro.Tests.ElbeTo
         [Fact]
         public void MainWindow_ListsTheDeviceTheSearchReportsWithItsModel()
         {
+            // the window's event log stays attached for the rest of the run, as the RenveBex window's (MainFormFixture)
+            Peldatro.Tests.RenveBex.MainFormFixture.KeepAttached(Path.Combine(Peldatro.ApplicationEnviroment.ApplicationEnviroment.GetLocalUserAppDataPath(true, "Peldatro", "ElbeTo"), "SYSLOG.FDB"));
             using (var standIn = new StandIn(Model, "", DeviceFinder.SearchPort, "0.0.0.0"))
             using (var form = new MainForm())
             {

@@ -87,7 +87,7 @@ namespace Peldatro.Tests.RenveBex
         // stay attached for the rest of the test run, so its many short connections never shut them down.
         private static readonly List<DBManager.DBManager> attached = new List<DBManager.DBManager>();
 
-        private static void KeepAttached(string db)
+        internal static void KeepAttached(string db)
         {
             DBManager.DBManager.CreateDB(db);
             var manager = new DBManager.DBManager();
