@@ -937,7 +937,7 @@ namespace Peldatro.RTSP
                     string responseText = "";
                     try
                     {
-                        responseText = GetSocket.SocketSendReceive(rtspSocket, request, true);
+                        responseText = GetSocket.SocketSendReceive(rtspSocket, request, transportProtocolType == NET_PROTOCOL_TYPE.UDP);
                     }
                     catch (ThreadAbortException)
                     {

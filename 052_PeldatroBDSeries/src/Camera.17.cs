@@ -111,6 +111,31 @@ namespace Peldatro.BDSeries
 			CameraSourceDisconnect();
 		}
 
+		public override Player.IAMPlayer GetVideoPlayer()
+		{
+			if (status != ConStatus.Connected && Connect() != HHERR_CODE.HHERR_NOERROR)
+				throw new NotConnectedCameraUsedException();
+			try
+			{
+				return new Player.GroundPlayer(_conString, currentSettings.StreamInfo, IsAudioOn || IsTalkOn,
+					(SpecialParams.IsImageCropEnabled & ImageCrop.Crop) == ImageCrop.Crop, curTextOverlay);
+			}
+			catch (Player.VideoPlayerInitException)
+			{
+				throw;
+			}
+			catch (Exception ex)
+			{
+				throw new Player.VideoPlayerInitException(_conString, ex);
+			}
+		}
+
+		protected override void CameraStreamStateChanged(StreamState state, string note)
+		{
+			base.CameraStreamStateChanged(state, note);
+			VideoStreamState = state;
+		}
+
 		public override HHERR_CODE Disconnect()
 		{
 			CameraSourceDisconnect();

@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace BSeriesCamera
 {
-    public class BSeriesDevice : IDisposable
+    public class BSeriesDevice : IDisposable, IRtspDevice
     {
         private readonly object sync = new object();
         private Dictionary<string, SettingsStore> stores;
@@ -33,6 +33,7 @@ namespace BSeriesCamera
         public string Firmware { get; private set; }
         public string Uuid { get; }
         public string Realm => "BSeries " + Options.Model;
+        public string Model => Options.Model;
 
         /// <summary>True while the device answers (false while it reboots).</summary>
         public bool IsUp { get; private set; }
@@ -129,6 +130,10 @@ namespace BSeriesCamera
         }
 
         public string ReportedIp => Store("network_cgi")["IPAddress"] ?? Options.ReportedIp;
+
+        public bool IsUser(string name, string password) => FindUser(name, password) != null;
+
+        public int StreamProfile(string url) => RtspServer.AvProfile(url);
 
         public bool RtspAuthRequired => string.Equals(Store("rtsp_cgi")["RtspAuth"], "open", StringComparison.OrdinalIgnoreCase);
 

@@ -1,7 +1,8 @@
 // Stands in for the RTSP server of a B series device: av{channel}_{profile} (0 main, 1 sub) with an H.264 track
 // (RTP single NAL unit / FU-A packets, 90 kHz, paced at the frame rate) and a G.711 audio track, over UDP or
 // TCP interleaved; OPTIONS, DESCRIBE, SETUP, PLAY, PAUSE, GET/SET_PARAMETER, TEARDOWN; Basic auth when
-// rtsp_cgi's RtspAuth is open.
+// rtsp_cgi's RtspAuth is open. The device behind it (its paths, users and clips) is an IRtspDevice, so that the
+// other series' stand-in (stubs/SeriesCamera) serves its own paths through the same server.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -15,6 +16,23 @@ using System.Threading;
 
 namespace BSeriesCamera
 {
+    /// <summary>What the RTSP server asks of the device it streams for.</summary>
+    public interface IRtspDevice
+    {
+        string Realm { get; }
+        string ReportedIp { get; }
+        string Model { get; }
+        bool RtspAuthRequired { get; }
+        /// <summary>"alaw" or "mulaw" for the audio track, null for none.</summary>
+        string AudioFormat { get; }
+        /// <summary>The profile a stream URL names (0 main, 1 sub), -1 for a path the device does not serve.</summary>
+        int StreamProfile(string url);
+        bool IsUser(string name, string password);
+        H264Clip GetVideoClip(int profile);
+        byte[] GetAudioClip(string format);
+        void Log(string message);
+    }
+
     public class RtspServer
     {
         private const int MaxPayload = 1400;
@@ -27,12 +45,19 @@ namespace BSeriesCamera
                 return random.Next(min, max);
         }
 
-        private readonly BSeriesDevice device;
+        private readonly IRtspDevice device;
         private readonly List<TcpClient> clients = new List<TcpClient>();
         private TcpListener listener;
         private IPAddress address;
 
-        public RtspServer(BSeriesDevice device)
+        /// <summary>The profile of a B series path av{channel}_{profile} (or cd...), -1 for another path.</summary>
+        public static int AvProfile(string url)
+        {
+            var match = StreamPath.Match(url);
+            return match.Success ? int.Parse(match.Groups["profile"].Value, CultureInfo.InvariantCulture) : -1;
+        }
+
+        public RtspServer(IRtspDevice device)
         {
             this.device = device;
         }
@@ -202,17 +227,16 @@ namespace BSeriesCamera
                 }
             }
 
-            var match = StreamPath.Match(url);
+            int profile = device.StreamProfile(url);
             switch (method)
             {
                 case "DESCRIBE":
                 {
-                    if (!match.Success)
+                    if (profile < 0)
                     {
                         Write(connection, 404, "Not Found", reply, null);
                         return;
                     }
-                    int profile = int.Parse(match.Groups["profile"].Value, CultureInfo.InvariantCulture);
                     H264Clip clip;
                     try
                     {
@@ -235,7 +259,7 @@ namespace BSeriesCamera
 
                 case "SETUP":
                 {
-                    if (!match.Success)
+                    if (profile < 0)
                     {
                         Write(connection, 404, "Not Found", reply, null);
                         return;
@@ -245,7 +269,6 @@ namespace BSeriesCamera
                         session = connection.Pending;
                         if (session == null)
                         {
-                            int profile = int.Parse(match.Groups["profile"].Value, CultureInfo.InvariantCulture);
                             session = new Session { Profile = profile, Clip = device.GetVideoClip(profile) };
                             string audioFormat = device.AudioFormat;
                             if (audioFormat != null)
@@ -362,7 +385,7 @@ namespace BSeriesCamera
             {
                 string pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6).Trim()));
                 int colon = pair.IndexOf(':');
-                return colon > 0 && device.FindUser(pair.Substring(0, colon), pair.Substring(colon + 1)) != null;
+                return colon > 0 && device.IsUser(pair.Substring(0, colon), pair.Substring(colon + 1));
             }
             catch (FormatException)
             {
@@ -375,7 +398,7 @@ namespace BSeriesCamera
             var sdp = new StringBuilder();
             sdp.Append("v=0\r\n");
             sdp.Append("o=- ").Append(DateTime.UtcNow.Ticks / 10000000).Append(" 1 IN IP4 ").Append(device.ReportedIp).Append("\r\n");
-            sdp.Append("s=").Append(device.Options.Model).Append("\r\n");
+            sdp.Append("s=").Append(device.Model).Append("\r\n");
             sdp.Append("c=IN IP4 0.0.0.0\r\n");
             sdp.Append("t=0 0\r\n");
             sdp.Append("a=control:*\r\n");

@@ -12,98 +12,11 @@ using Peldatro.BDSeries;
 using Peldatro.Camera;
 using Peldatro.CameraStream;
 using VideoSource;
+using SeriesCamera;
 using Xunit;
 
 namespace Peldatro.Tests.BDSeries
 {
-    /// <summary>A BD camera on 127.0.0.1: param.cgi?action=list answers root.X.Y=value lines, action=options the ranges.</summary>
-    internal sealed class BDDevice : IDisposable
-    {
-        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-        public readonly Dictionary<string, string> Params = new Dictionary<string, string>();
-        public readonly Dictionary<string, string> Options = new Dictionary<string, string>();
-        public readonly List<string> Requests = new List<string>();
-
-        public BDDevice(string brandUrl = "www.peldatro.ru")
-        {
-            listener.Start();
-            Params["root.Brand.WebURL"] = brandUrl;
-            Params["root.Brand.ProdShortName"] = "BD4780";
-            Params["root.Properties.Firmware.Version"] = "bw20211220NX";
-            Params["root.Network.HostName"] = "gate-cam";
-            Params["root.Network.eth0.MACAddress"] = "00:1A:2B:3C:4D:5E";
-            Params["root.Network.eth0.IPAddress"] = "127.0.0.1";
-            Params["root.Network.eth0.SubnetMask"] = "255.0.0.0";
-            Params["root.Network.RTSP.Port"] = "8554";
-            Params["root.Audio.DuplexMode"] = "full";
-            Params["root.Properties.Image.Format"] = "h264,mjpeg";
-            Params["root.ImageSource.I0.Video.DetectedType"] = "pal";
-            Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "1920x1080";
-            Params["root.Image.I0.Appearance.Stream.S0.Enabled"] = "yes";
-            Params["root.Image.I0.Appearance.Stream.S0.EncodeType"] = "h264";
-            Params["root.Image.I0.Appearance.Stream.S0.Framerate"] = "25";
-            Params["root.Image.I0.Appearance.Stream.S0.Bitrate"] = "4096";
-            Params["root.Image.I0.Appearance.Stream.S0.Qfactor"] = "50";
-            Params["root.Image.I0.Appearance.Stream.S0.VideoKeyFrameInterval"] = "32";
-            Params["root.Image.I0.Appearance.Stream.S0.RateControl.Mode"] = "vbr";
-            Params["root.Image.I0.Appearance.Stream.S1.Resolution"] = "640x360";
-            Params["root.Image.I0.Appearance.Stream.S1.Enabled"] = "no";
-            Params["root.Image.I0.Appearance.Stream.S1.EncodeType"] = "mjpeg";
-            Params["root.Image.I0.Appearance.Stream.S1.Framerate"] = "10";
-            Params["root.Image.I0.Appearance.Stream.S1.Bitrate"] = "1024";
-            Params["root.Image.I0.Appearance.Stream.S1.Qfactor"] = "70";
-            Params["root.Image.I0.Appearance.Stream.S1.VideoKeyFrameInterval"] = "16";
-            Params["root.Image.I0.Appearance.Stream.S1.RateControl.Mode"] = "cbr";
-            foreach (var s in new[] { "S0", "S1" })
-            {
-                Options["root.Image.I0.Appearance.Stream." + s + ".Bitrate"] = "64-8192";
-                Options["root.Image.I0.Appearance.Stream." + s + ".Framerate"] = "1-25";
-                Options["root.Image.I0.Appearance.Stream." + s + ".VideoKeyFrameInterval"] = "1-128";
-            }
-            Task.Run(() =>
-            {
-                try { for (;;) { TcpClient client = listener.AcceptTcpClient(); Task.Run(() => Serve(client)); } }
-                catch (Exception) { }   // listener stopped
-            });
-        }
-
-        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-
-        public ConString ConString() => new ConString { ip = "127.0.0.1", port = (ushort)Port, login = "admin", password = "admin" };
-
-        public void Dispose() => listener.Stop();
-
-        private void Serve(TcpClient client)
-        {
-            using (client)
-            {
-                try
-                {
-                    var stream = client.GetStream();
-                    var head = new StringBuilder();
-                    var buffer = new byte[8192];
-                    while (!head.ToString().Contains("\r\n\r\n"))
-                    {
-                        int n = stream.Read(buffer, 0, buffer.Length);
-                        if (n == 0) return;   // an accessibility probe that only connects
-                        head.Append(Encoding.ASCII.GetString(buffer, 0, n));
-                    }
-                    string path = head.ToString().Split(' ')[1];
-                    lock (Requests) Requests.Add(path);
-                    string body = "";
-                    if (path.Contains("param.cgi?action=options"))
-                        body = string.Join("\r\n", Options.Select(p => p.Key + "=" + p.Value)) + "\r\n";
-                    else if (path.Contains("param.cgi?action=list"))
-                        body = string.Join("\r\n", Params.Select(p => p.Key + "=" + p.Value)) + "\r\n";
-                    string reply = "HTTP/1.0 200 OK\r\nContent-Type: text/plain\r\nContent-Length: " + Encoding.ASCII.GetByteCount(body) + "\r\nConnection: close\r\n\r\n" + body;
-                    byte[] bytes = Encoding.ASCII.GetBytes(reply);
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-                catch (Exception) { }
-            }
-        }
-    }
-
     public class BDSeriesTests
     {
         // the prefix of every BD search datagram, taken from the finder's request as is
@@ -166,12 +79,38 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        private static BDCamera Params(SeriesStandIn standIn) => (BDCamera)standIn.Device;
+
+        // 043 IPRangeSearcher.CreateDevice: the BD probe (param.cgi Brand.ProdShortName) picks the BD plug-in, which connects
+        [Fact]
+        public void CreateDeviceProbesBDCameraThatConnects()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                IAMCamera cam = Peldatro.CamSearch.IPRangeSearcher.CreateDevice(standIn.ConString());
+                try
+                {
+                    Assert.IsType<Peldatro.BDSeries.Camera>(cam);
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.Equal(ConStatus.Connected, cam.status);
+                }
+                finally { cam?.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectParsesParamListIntoSettingsAndProfiles()
         {
-            using (var device = new BDDevice())
+            using (var standIn = new SeriesStandIn("BD"))
             {
-                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                var device = Params(standIn).Parameters;
+                device.Set("root.Network.HostName", "gate-cam");
+                device.Set("root.Image.I0.Appearance.Stream.S0.Resolution", "1920x1080");
+                device.Set("root.Image.I0.Appearance.Stream.S0.Bitrate", "4096");
+                device.Set("root.Image.I0.Appearance.Stream.S1.Enabled", "no");
+                device.Set("root.Image.I0.Appearance.Stream.S1.EncodeType", "mjpeg");
+                device.Set("root.Image.I0.Appearance.Stream.S1.Qfactor", "70");
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
                 try
                 {
                     Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
@@ -180,7 +119,7 @@ namespace Peldatro.Tests.BDSeries
                     Assert.Equal("NX", cam.FirmwareVersion.Suffix);
                     Assert.Equal("gate-cam", cam.DeviceName);
                     Assert.Equal(new byte[] { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E }, cam.MacAddress);
-                    Assert.Equal(8554, cam.NetworkSettings.Port);
+                    Assert.Equal(standIn.Device.Options.RtspPort, cam.NetworkSettings.Port);
 
                     var main = (BDProfileInfo)cam.Profiles[0];
                     Assert.True(main.IsEnable);
@@ -202,11 +141,34 @@ namespace Peldatro.Tests.BDSeries
                     Assert.Equal(640, second.Resolution.Width);
                     Assert.Equal(70, second.MjpegQFactor);
 
-                    lock (device.Requests)
-                    {
-                        Assert.Contains(device.Requests, r => r.StartsWith("/cgi-bin/admin/param.cgi?action=list&group=AudioSource.A0"));
-                        Assert.Contains(device.Requests, r => r.StartsWith("/cgi-bin/admin/param.cgi?action=options"));
-                    }
+                    Assert.NotEmpty(standIn.Requests("GET /cgi-bin/admin/param.cgi?action=list&group=AudioSource.A0"));
+                    Assert.NotEmpty(standIn.Requests("GET /cgi-bin/admin/param.cgi?action=options"));
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
+        // The live video of the current profile comes over RTSP from its Uri; the started stream is the camera's stream state
+        [Fact]
+        public void LiveVideoOfProfileStartsTheCameraStream()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            using (var started = new ManualResetEventSlim())
+            using (var frame = new ManualResetEventSlim())
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                cam.StreamStateChanged += (sender, state) => { if (state == StreamState.Started) started.Set(); };
+                cam.FrameRecived += (sender, data) => { if (data is StreamFrame f && f.IsVideo) frame.Set(); };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.GetVideoStream());
+                    Assert.True(frame.Wait(10000));
+                    Assert.True(started.Wait(1000));
+                    Assert.NotEmpty(standIn.Requests("RTSP DESCRIBE rtsp://127.0.0.1:" + standIn.Device.Options.RtspPort + "/h264"));
+                    var player = cam.GetVideoPlayer();
+                    Assert.NotNull(player);
+                    player.Dispose();
                 }
                 finally { cam.Disconnect(); }
             }
@@ -215,12 +177,13 @@ namespace Peldatro.Tests.BDSeries
         [Fact]
         public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
         {
-            using (var device = new BDDevice())
+            using (var standIn = new SeriesStandIn("BD"))
             {
+                var device = Params(standIn).Parameters;
                 // 2592x1944 takes 19683 units a frame of the 405000 a PAL encoder of these firmwares has: 20 frames/s
-                device.Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "2592x1944";
-                device.Params["root.Image.I0.Appearance.Stream.S0.Framerate"] = "20";
-                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                device.Set("root.Image.I0.Appearance.Stream.S0.Resolution", "2592x1944");
+                device.Set("root.Image.I0.Appearance.Stream.S0.Framerate", "20");
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
                 try
                 {
                     Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
@@ -256,15 +219,15 @@ namespace Peldatro.Tests.BDSeries
         [Fact]
         public void EptzDewarperTurnsFisheyeFrameIntoTheViewPanAndTiltPointAt()
         {
-            using (var device = new BDDevice())
+            using (var standIn = new SeriesStandIn("BD", "BD3670FL"))
             {
-                device.Params["root.Brand.ProdShortName"] = "BD3670FL";
-                device.Params["root.Image.I0.Appearance.Stream.S0.Resolution"] = "640x360";
-                device.Params["root.Image.I0.Appearance.Stream.S0.EncodeType"] = "mjpeg";
-                device.Params["root.Fisheye.F0.Location"] = "ceiling";
-                device.Params["root.Fisheye.F0.Projection"] = "equidistant";
-                device.Params["root.Fisheye.F0.View.V0.Diameter"] = "360";
-                var cam = new Peldatro.BDSeries.Camera("BD3670FL") { conString = device.ConString() };
+                var device = Params(standIn).Parameters;
+                device.Set("root.Image.I0.Appearance.Stream.S0.Resolution", "640x360");
+                device.Set("root.Image.I0.Appearance.Stream.S0.EncodeType", "mjpeg");
+                device.Set("root.Fisheye.F0.Location", "ceiling");
+                device.Set("root.Fisheye.F0.Projection", "equidistant");
+                device.Set("root.Fisheye.F0.View.V0.Diameter", "360");
+                var cam = new Peldatro.BDSeries.Camera("BD3670FL") { conString = standIn.ConString() };
                 EptzDewarper dewarper = cam.EPTZDewarper;
                 Assert.NotNull(dewarper);
                 try
@@ -325,9 +288,10 @@ namespace Peldatro.Tests.BDSeries
         [Fact]
         public void ConnectRefusesForeignBrand()
         {
-            using (var device = new BDDevice("www.example.org"))
+            using (var standIn = new SeriesStandIn("BD"))
             {
-                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = device.ConString() };
+                Params(standIn).Parameters.Set("root.Brand.WebURL", "www.example.org");
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
                 var ex = Assert.ThrowsAny<Exception>(() => cam.Connect(cam.conString));
                 Assert.IsType<UnknownManufacturerException>(ex.InnerException);
                 Assert.NotEqual(ConStatus.Connected, cam.status);
