@@ -16,7 +16,7 @@ namespace Peldatro.NSeries
 		{
 			get
 			{
-				if(Assembly.GetEntryAssembly().FullName.ToLower().Contains("ipvisor"))
+				if (Assembly.GetEntryAssembly()?.FullName.ToLower().Contains("ipvisor") ?? false)
 					return int.MaxValue;
 				return 0;
 			}

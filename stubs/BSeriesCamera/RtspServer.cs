@@ -83,6 +83,12 @@ namespace BSeriesCamera
             }) { IsBackground = true, Name = "RTSP accept " + port }.Start();
         }
 
+        /// <summary>The RTSP connections open now (the viewers).</summary>
+        public int ClientCount
+        {
+            get { lock (clients) return clients.Count; }
+        }
+
         public void Stop()
         {
             try { listener?.Stop(); } catch (Exception) { }

@@ -96,34 +96,11 @@ namespace SeriesCamera
                 case "options":
                     return Text(request, Lines(ranges, Groups(request)));
                 case "update":
-                    foreach (var pair in request.Query.Where(p => !string.Equals(p.Key, "action", StringComparison.OrdinalIgnoreCase)))
-                        parameters.Set(pair.Key.StartsWith("root.", StringComparison.OrdinalIgnoreCase) ? pair.Key : "root." + pair.Key, pair.Value);
+                    Update(parameters, request);
                     return Text(request, "OK\r\n");
                 default:
                     return NotFound(request);
             }
-        }
-
-        /// <summary>The groups a request names (each group= value, comma-separated); empty for all.</summary>
-        private static List<string> Groups(HttpRequest request) =>
-            request.Query.Where(p => string.Equals(p.Key, "group", StringComparison.OrdinalIgnoreCase))
-                .SelectMany(p => p.Value.Split(',')).Select(g => g.Trim()).Where(g => g.Length > 0).ToList();
-
-        /// <summary>The root.X=value lines of the keys inside the groups.</summary>
-        private static string Lines(SettingsStore store, List<string> groups)
-        {
-            var text = new StringBuilder();
-            foreach (var item in store.Items)
-                if (groups.Count == 0 || groups.Any(g => InGroup(item.Key, g)))
-                    text.Append(item.Key).Append('=').Append(item.Value).Append("\r\n");
-            return text.ToString();
-        }
-
-        private static bool InGroup(string key, string group)
-        {
-            string prefix = "root." + group;
-            return key.Equals(prefix, StringComparison.OrdinalIgnoreCase) ||
-                key.StartsWith(prefix + ".", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -73,12 +73,16 @@ namespace SeriesCamera
         public bool Quiet;
         public event Action<string> Logged;
 
+        /// <summary>The RTSP connections open now.</summary>
+        public int Viewers => rtsp?.ClientCount ?? 0;
+
         /// <summary>The device for a series name (BD, N, NVR, BS, SV, SM).</summary>
         public static SeriesDevice Create(SeriesOptions options)
         {
             switch (options.Series)
             {
                 case "BD": return new BDCamera(options);
+                case "N": return new NCamera(options);
                 default: throw new ArgumentException("Unknown series '" + options.Series + "' (BD, N, NVR, BS, SV, SM)");
             }
         }
@@ -261,6 +265,39 @@ namespace SeriesCamera
             byte[] bytes = Encoding.ASCII.GetBytes(text);
             request.Stream.Write(bytes, 0, bytes.Length);
             request.Stream.Flush();
+        }
+
+        #endregion
+
+        #region param trees (BD, N)
+
+        /// <summary>The groups a request names (each group= value, comma-separated); empty for all.</summary>
+        protected static List<string> Groups(HttpRequest request) =>
+            request.Query.Where(p => string.Equals(p.Key, "group", StringComparison.OrdinalIgnoreCase))
+                .SelectMany(p => p.Value.Split(',')).Select(g => g.Trim()).Where(g => g.Length > 0).ToList();
+
+        /// <summary>The root.X=value lines of the keys inside the groups.</summary>
+        protected static string Lines(SettingsStore store, List<string> groups)
+        {
+            var text = new StringBuilder();
+            foreach (var item in store.Items)
+                if (groups.Count == 0 || groups.Any(g => InGroup(item.Key, g)))
+                    text.Append(item.Key).Append('=').Append(item.Value).Append("\r\n");
+            return text.ToString();
+        }
+
+        private static bool InGroup(string key, string group)
+        {
+            string prefix = "root." + group;
+            return key.Equals(prefix, StringComparison.OrdinalIgnoreCase) ||
+                key.StartsWith(prefix + ".", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Sets the root.X=value pairs of an action=update request (the root. may be left out).</summary>
+        protected static void Update(SettingsStore store, HttpRequest request)
+        {
+            foreach (var pair in request.Query.Where(p => !string.Equals(p.Key, "action", StringComparison.OrdinalIgnoreCase)))
+                store.Set(pair.Key.StartsWith("root.", StringComparison.OrdinalIgnoreCase) ? pair.Key : "root." + pair.Key, pair.Value);
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace Peldatro.Tests
     {
         public readonly SeriesDevice Device;
 
-        public SeriesStandIn(string series, string model = "", int httpPort = 0, int rtspPort = 0, string password = "admin")
+        public SeriesStandIn(string series, string model = "", int httpPort = 0, int rtspPort = 0, string password = "admin", string name = "")
         {
             var options = new SeriesOptions
             {
@@ -23,6 +23,7 @@ namespace Peldatro.Tests
                 RtspPort = rtspPort > 0 ? rtspPort : FreeTcpPort(),
                 Model = model,
                 Password = password,
+                Name = name,
                 ClipSeconds = 2,
                 // the clips made with ffmpeg are kept between runs
                 WorkFolder = Path.Combine(Path.GetTempPath(), "Peldatro.Tests.Series"),
