@@ -252,13 +252,11 @@ namespace Peldatro.BDRSeries
 							_networkOptions.ParseDdnsInfo(((Dictionary<String, Object>)response)["DDNS_Setting"] as Dictionary<String, Object>);
 						}
 
-						// Mirrors the parsed options into the shared context settings under that
-						// context's own lock.
-						lock (nvrDeviceContext.SyncObject)
-						{
-							_networkOptions.CopyTo(nvrDeviceContext.NetworkSettings);
-							nvrDeviceContext.NetworkSettings.networkFilled = true;
-						}
+						// Mirrors the parsed options into the shared context settings under this
+						// lock alone, as FillNetworkSettings does: the context takes its own lock
+						// before this one, so taking it here would deadlock.
+						_networkOptions.CopyTo(nvrDeviceContext.NetworkSettings);
+						nvrDeviceContext.NetworkSettings.networkFilled = true;
 					}
 				}
 			}

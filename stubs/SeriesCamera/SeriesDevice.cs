@@ -83,6 +83,7 @@ namespace SeriesCamera
             {
                 case "BD": return new BDCamera(options);
                 case "N": return new NCamera(options);
+                case "NVR": return new BDRRecorder(options);
                 default: throw new ArgumentException("Unknown series '" + options.Series + "' (BD, N, NVR, BS, SV, SM)");
             }
         }

@@ -17,70 +17,34 @@ namespace Peldatro.Tests.NVRPlugins
 {
     public class BDRSeriesTests
     {
-        // The recorder's JSON web API as a BDR24V answers it, path -> body.
-        private static readonly Dictionary<string, string> Api = new Dictionary<string, string>
-        {
-            ["/auth/login"] = "{\"Code\":\"success\",\"VERSION\":\"2.1.0\",\"CH\":\"2\"}",
-            ["/information/sys_info_get"] = "{\"Code\":\"success\",\"MODEL\":\"BDR24V\",\"SW\":\"3.0.1\"}",
-            ["/information/network_info_get2"] = "{\"Code\":\"success\"}",
-            ["/config_file/ddns_config.json"] = "{}",
-            ["/config_file/connection_config.json"] = "{\"Camera_Connect_Setting\":{\"CH0-Main\":{\"Host\":\"10.0.0.11\"},\"CH0-Dual\":{\"Host\":\"10.0.0.11\"},\"CH1-Main\":{\"Host\":\"10.0.0.12\"}}}",
-            ["/camera/camera_info_get"] = "{\"Code\":\"success\",\"camera\":[{\"Channel\":\"CH0\",\"Name\":\"Gate\",\"IP\":\"10.0.0.11\",\"State\":\"Y\"},{\"Channel\":\"CH1\",\"Name\":\"Yard\",\"IP\":\"10.0.0.12\",\"State\":\"N\"}]}",
-            ["/information/stream_info_get"] = "{\"Code\":\"success\",\"Main_Stream\":[{\"Width\":1920,\"Height\":1080,\"FPS\":25,\"Bitrate\":4096},{\"Width\":1280,\"Height\":720,\"FPS\":15,\"Bitrate\":2048}],\"Sub_Stream\":[{\"Width\":640,\"Height\":360,\"FPS\":10,\"Bitrate\":512}]}",
-        };
+        private static ConString ConString(SeriesStandIn recorder, string password = "admin") => recorder.ConString(password: password);
 
-        /// <summary>A BDR recorder on 127.0.0.1: one HTTP request per connection; connections that send nothing (port probes) are dropped.</summary>
-        private sealed class Recorder : IDisposable
-        {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private static IAMNVR Channel(SeriesStandIn recorder, string model = "BDR24V") =>
+            NVRProvider.CreateNvr(ConString(recorder), 0, new CameraNetworkSettings { CameraModel = model, CameraName = "NVR" });
 
-            public Recorder(List<string> requests, Func<string, string> answer = null)
+        // 043 IPRangeSearcher.CreateDevice: the NVR probe (sys_info_get) picks the BDR plug-in's channel, which connects
+        [Fact]
+        public void CreateDeviceProbesRecorderChannelThatConnects()
+        {
+            using (var recorder = new SeriesStandIn("NVR"))
             {
-                listener.Start();
-                Task.Run(() =>
+                IAMCamera channel = Peldatro.CamSearch.IPRangeSearcher.CreateDevice(ConString(recorder));
+                try
                 {
-                    while (true)
-                    {
-                        TcpClient client;
-                        try { client = listener.AcceptTcpClient(); }
-                        catch (Exception) { return; }   // listener stopped
-                        using (client)
-                        using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
-                        {
-                            try
-                            {
-                                string line = reader.ReadLine();
-                                if (string.IsNullOrEmpty(line)) continue;
-                                while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                                string path = line.Split(' ')[1];
-                                lock (requests) requests.Add(path);
-                                string body = answer?.Invoke(path) ?? (Api.TryGetValue(path, out string b) ? b : null);
-                                string reply = body == null ? "HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
-                                    : $"HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}";
-                                byte[] bytes = Encoding.ASCII.GetBytes(reply);
-                                client.GetStream().Write(bytes, 0, bytes.Length);
-                            }
-                            catch (IOException) { }
-                        }
-                    }
-                });
+                    Assert.Equal("Peldatro.BDRSeries.Device", channel.GetType().FullName);
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, channel.Connect(channel.conString));
+                    Assert.Equal(ConStatus.Connected, channel.status);
+                }
+                finally { channel?.Disconnect(); }
             }
-
-            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-
-            public void Dispose() => listener.Stop();
         }
-
-        private static ConString ConString(Recorder device) =>
-            new ConString { ip = "127.0.0.1", port = (ushort)device.Port, login = "admin", password = "12345", channel = 0 };
 
         [Fact]
         public void ModelIsReadFromRecorderThroughNVRProvider()
         {
-            var requests = new List<string>();
-            using (var device = new Recorder(requests))
+            using (var recorder = new SeriesStandIn("NVR"))
             {
-                string model = NVRProvider.GetDeviceModel(ConString(device));
+                string model = NVRProvider.GetDeviceModel(ConString(recorder));
 
                 Assert.Equal("BDR24V", model);
                 Assert.True(NVRProvider.IsNVRModel(model));
@@ -90,9 +54,8 @@ namespace Peldatro.Tests.NVRPlugins
         [Fact]
         public void ChannelConnectsAndReadsChannelsAndProfiles()
         {
-            var requests = new List<string>();
-            using (var device = new Recorder(requests))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = Channel(recorder))
             {
                 Assert.Equal("Peldatro.BDRSeries.Device", nvr.GetType().FullName);
 
@@ -100,26 +63,24 @@ namespace Peldatro.Tests.NVRPlugins
 
                 Assert.Equal(ConStatus.Connected, nvr.status);
                 Assert.Equal(2u, nvr.ChannelNum);
-                var active = Assert.Single(nvr.ConnectedChannels);
-                Assert.Equal(0, active.SequenceNumber);
-                Assert.Equal("NVR, Gate (10.0.0.11)", nvr.ChannelName);
+                Assert.Equal(new[] { 0, 1 }, nvr.ConnectedChannels.Select(c => c.SequenceNumber).ToArray());
+                Assert.Equal("NVR, Cam1 (127.0.0.1)", nvr.ChannelName);
                 Assert.Equal(new[] { "CH00M", "CH00D" }, nvr.Profiles.Select(p => p.Uri).ToArray());
-                Assert.Contains("/config_file/connection_config.json", requests);
+                Assert.NotEmpty(recorder.Requests("GET /config_file/connection_config.json"));
             }
         }
 
         [Fact]
         public void TemplateHoldsStreamSettingsOfChannels()
         {
-            var requests = new List<string>();
-            using (var device = new Recorder(requests))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = Channel(recorder))
             {
                 nvr.Connect(nvr.conString);
 
                 var template = ((BaseCamera)nvr).GetTemplate();
 
-                Assert.Equal(new[] { "1920x1080" }, template.Single(i => i.name == "Profile_Main.0.Resolution").values);
+                Assert.Equal(new[] { "1280x720" }, template.Single(i => i.name == "Profile_Main.0.Resolution").values);
                 Assert.Equal(25, template.Single(i => i.name == "Profile_Main.0.Framerate").multiVal[0]);
                 Assert.Equal(512, template.Single(i => i.name == "Profile_Sub.0.Bitrate").multiVal[0]);
                 Assert.Equal("NVR", template.Single(i => i.name == "CameraTitle").defstrval);
@@ -129,9 +90,8 @@ namespace Peldatro.Tests.NVRPlugins
         [Fact]
         public void VideoSettingsFormOpensForChannel()
         {
-            var requests = new List<string>();
-            using (var device = new Recorder(requests))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = Channel(recorder))
             {
                 nvr.Connect(nvr.conString);
 
@@ -142,108 +102,61 @@ namespace Peldatro.Tests.NVRPlugins
             }
         }
 
-        /// <summary>The recorder's RTSP server on 127.0.0.1: answers OPTIONS, DESCRIBE (H.264), SETUP and PLAY, one session a connection;
-        /// with dropFirstSession it closes the first connection after PLAY, as a recorder that loses the channel.</summary>
-        private sealed class RtspServer : IDisposable
-        {
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            public readonly List<string> Requests = new List<string>();
-
-            public RtspServer(bool dropFirstSession = false)
-            {
-                listener.Start();
-                Task.Run(() =>
-                {
-                    try
-                    {
-                        for (int session = 0; ; session++)
-                        using (var client = listener.AcceptTcpClient())
-                        using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
-                            for (string line; (line = reader.ReadLine()) != null;)
-                            {
-                                if (!line.Contains(" rtsp://")) continue;
-                                string cseq = "", transport = "";
-                                for (string h; !string.IsNullOrEmpty(h = reader.ReadLine());)
-                                {
-                                    if (h.StartsWith("CSeq:")) cseq = h.Substring(5).Trim();
-                                    if (h.StartsWith("Transport:")) transport = h + "\r\n";
-                                }
-                                lock (Requests) Requests.Add(line);
-                                string sdp = "v=0\r\no=- 1 1 IN IP4 127.0.0.1\r\ns=Live\r\nt=0 0\r\nm=video 0 RTP/AVP 96\r\na=rtpmap:96 H264/90000\r\na=control:trackID=1\r\n";
-                                string reply = "RTSP/1.0 200 OK\r\nCSeq: " + cseq + "\r\nSession: 4F5A1B;timeout=60\r\n" + transport +
-                                    (line.StartsWith("DESCRIBE") ? "Content-Type: application/sdp\r\nContent-Length: " + sdp.Length + "\r\n\r\n" + sdp : "Public: OPTIONS, DESCRIBE, SETUP, PLAY, TEARDOWN\r\n\r\n");
-                                byte[] bytes = Encoding.ASCII.GetBytes(reply);
-                                client.GetStream().Write(bytes, 0, bytes.Length);
-                                if (dropFirstSession && session == 0 && line.StartsWith("PLAY"))
-                                    break;
-                            }
-                    }
-                    catch (Exception) { }   // listener stopped
-                });
-            }
-
-            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
-
-            public void Dispose() => listener.Stop();
-        }
-
         [Fact]
         public void LiveVideoOfChannelIsRequestedFromRecorderRtspPort()
         {
-            var requests = new List<string>();
-            using (var rtsp = new RtspServer())
-            using (var device = new Recorder(requests, path => path == "/information/network_info_get2"
-                ? "{\"Code\":\"success\",\"Network\":[{\"NAME\":\"LAN (eth0)\",\"IP\":\"127.0.0.1\",\"RTSP_PORT\":\"" + rtsp.Port + "\"}]}" : null))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = Channel(recorder))
+            using (var frame = new ManualResetEventSlim())
             {
+                nvr.FrameRecived += (sender, data) => { if (data is Peldatro.CameraStream.StreamFrame f && f.IsVideo) frame.Set(); };
                 nvr.Connect(nvr.conString);
                 nvr.Profiles.Current = nvr.Profiles[0];
 
                 Assert.Equal(HHERR_CODE.HHERR_NOERROR, nvr.GetVideoStream());
 
                 Assert.Equal(StreamFormat.H264, nvr.StreamInfo.VideoFormat);
-                Assert.Contains(rtsp.Requests, r => r.StartsWith("DESCRIBE rtsp://127.0.0.1:" + rtsp.Port + "/CH00M "));
-                Assert.True(SpinWait.SpinUntil(() => { lock (rtsp.Requests) return rtsp.Requests.Any(r => r.StartsWith("PLAY")); }, 5000));
+                Assert.NotEmpty(recorder.Requests("RTSP DESCRIBE rtsp://127.0.0.1:" + recorder.Device.Options.RtspPort + "/CH00M"));
+                Assert.True(frame.Wait(10000));
             }
         }
 
-        // A recorder that drops the channel's stream: the source ends with StreamState.Error and the channel opens the stream again.
+        // A recorder that drops the channel's stream (it restarts): the source ends with StreamState.Error and the channel opens the stream again.
         [Fact]
         public void LostStreamOfChannelIsRequestedAgain()
         {
-            var requests = new List<string>();
-            using (var rtsp = new RtspServer(dropFirstSession: true))
-            using (var device = new Recorder(requests, path => path == "/information/network_info_get2"
-                ? "{\"Code\":\"success\",\"Network\":[{\"NAME\":\"LAN (eth0)\",\"IP\":\"127.0.0.1\",\"RTSP_PORT\":\"" + rtsp.Port + "\"}]}" : null))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR24V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = Channel(recorder))
             {
                 nvr.Connect(nvr.conString);
                 nvr.Profiles.Current = nvr.Profiles[0];
                 nvr.GetVideoStream();
+                Assert.True(SpinWait.SpinUntil(() => recorder.Requests("RTSP PLAY").Any(), 5000));
 
-                Assert.True(SpinWait.SpinUntil(() => { lock (rtsp.Requests) return rtsp.Requests.Count(r => r.StartsWith("DESCRIBE")) == 2; }, 30000));
+                recorder.Device.Stop();
+                recorder.Device.Start();
+
+                Assert.True(SpinWait.SpinUntil(() => recorder.Requests("RTSP DESCRIBE").Count == 2, 30000));
             }
         }
 
         [Fact]
         public void LostSessionPageMakesChannelLogInAgain()
         {
-            var requests = new List<string>();
-            int infoCalls = 0;
-            // The first information request finds the session gone: the recorder answers its login page.
-            using (var device = new Recorder(requests, path => path == "/information/sys_info_get" && infoCalls++ == 0 ? "<html><body>login</body></html>" : null))
+            using (var recorder = new SeriesStandIn("NVR"))
             {
-                Assert.Equal("BDR24V", NVRProvider.GetDeviceModel(ConString(device)));
-                Assert.Equal(new[] { "/information/sys_info_get", "/auth/login", "/information/sys_info_get" }, requests.ToArray());
+                // The first information request has no session: the recorder answers its login page.
+                Assert.Equal("BDR24V", NVRProvider.GetDeviceModel(ConString(recorder)));
+                Assert.Equal(new[] { "HTTP GET /information/sys_info_get", "HTTP login page for /information/sys_info_get", "HTTP GET /auth/login", "HTTP 401 /auth/login",
+                    "HTTP GET /auth/login", "HTTP GET /information/sys_info_get" }, recorder.Requests("HTTP").ToArray());
             }
         }
 
         [Fact]
         public void LoginRefusedLeavesChannelInConnectionError()
         {
-            var requests = new List<string>();
-            using (var device = new Recorder(requests, path => path == "/auth/login" ? "{\"Code\":\"fail\"}" : null))
-            using (var nvr = NVRProvider.CreateNvr(ConString(device), 0, new CameraNetworkSettings { CameraModel = "BDR16V", CameraName = "NVR" }))
+            using (var recorder = new SeriesStandIn("NVR"))
+            using (var nvr = NVRProvider.CreateNvr(ConString(recorder, "wrong"), 0, new CameraNetworkSettings { CameraModel = "BDR16V", CameraName = "NVR" }))
             {
                 Assert.Throws<CameraConnectionException>(() => nvr.Connect(nvr.conString));
                 Assert.Equal(ConStatus.ConnectionError, nvr.status);
