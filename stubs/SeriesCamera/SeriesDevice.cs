@@ -84,6 +84,7 @@ namespace SeriesCamera
                 case "BD": return new BDCamera(options);
                 case "N": return new NCamera(options);
                 case "NVR": return new BDRRecorder(options);
+                case "BS": return new BSCamera(options);
                 default: throw new ArgumentException("Unknown series '" + options.Series + "' (BD, N, NVR, BS, SV, SM)");
             }
         }
