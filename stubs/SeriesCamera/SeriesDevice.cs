@@ -85,6 +85,7 @@ namespace SeriesCamera
                 case "N": return new NCamera(options);
                 case "NVR": return new BDRRecorder(options);
                 case "BS": return new BSCamera(options);
+                case "SV": return new SVCamera(options);
                 default: throw new ArgumentException("Unknown series '" + options.Series + "' (BD, N, NVR, BS, SV, SM)");
             }
         }
