@@ -86,6 +86,7 @@ namespace SeriesCamera
                 case "NVR": return new BDRRecorder(options);
                 case "BS": return new BSCamera(options);
                 case "SV": return new SVCamera(options);
+                case "SM": return new SMDevice(options);
                 default: throw new ArgumentException("Unknown series '" + options.Series + "' (BD, N, NVR, BS, SV, SM)");
             }
         }
