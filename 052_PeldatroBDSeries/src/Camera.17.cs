@@ -655,6 +655,16 @@ namespace Peldatro.BDSeries
 
 		#region Тревоги
 
+		protected override void MotionAlarmConnect(MotionDetectorConfig motionConfig = null, bool throwException = false)
+		{
+			AlarmConnect();
+		}
+
+		protected override void InputAlarmConnect(PinOptions sensorConfig = null, bool throwException = false)
+		{
+			AlarmConnect();
+		}
+
 		private void AlarmReconnect()
 		{
 			AlarmDisconnect();

@@ -1,12 +1,16 @@
 // Stands in for a BD series camera (052): the param.cgi tree (root.Group.Name=value lines; list by groups, options
-// with the value ranges, update keeps what it sets) under /cgi-bin/admin and /cgi-bin/operator with Basic auth, and
-// the H.264 streams h264 (S0) and h264_2 (S1) over RTSP.
+// with the value ranges, update keeps what it sets) under /cgi-bin/admin and /cgi-bin/operator with Basic auth, the
+// motion and input feed on the detector port (TCP: the motion level as "HH$", the inputs as 14 hex digits and "#", at
+// each change and every second) and the H.264 streams h264 (S0) and h264_2 (S1) over RTSP.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using BSeriesCamera;
 
 namespace SeriesCamera
@@ -34,7 +38,14 @@ namespace SeriesCamera
                 "root.Network.HTTP.MjpegPort=" + Options.HttpPort.ToString(CultureInfo.InvariantCulture),
                 "root.Audio.DuplexMode=full",
                 "root.Properties.Image.Format=h264,mjpeg",
-                "root.ImageSource.I0.Video.DetectedType=pal");
+                "root.ImageSource.I0.Video.DetectedType=pal",
+                "root.Motion.Sensitivity=50",
+                "root.Motion.DetectionLevel=50",
+                "root.Motion.Block=w4,h4,F_F_F_F",
+                "root.Event.E1.Enabled=yes",
+                "root.Input.NbrOfInputs=1",
+                "root.Input.I0.Trig=open",
+                "root.Event.E0.Enabled=yes");
             foreach (var stream in new[] { Tuple.Create("S0", "1280x720", "25"), Tuple.Create("S1", "640x360", "15") })
             {
                 string key = "root.Image.I0.Appearance.Stream." + stream.Item1 + ".";
@@ -52,7 +63,64 @@ namespace SeriesCamera
             }
         }
 
-        protected override string StreamPaths => "(h264, h264_2)";
+        private TcpListener detector;
+
+        protected override string StreamPaths => "(h264, h264_2), detector " + Options.DetectorPort;
+
+        protected override void StartMore(IPAddress address)
+        {
+            detector = new TcpListener(address, Options.DetectorPort);
+            detector.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            detector.Start();
+            var listener = detector;
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try { client = listener.AcceptTcpClient(); }
+                    catch (Exception) { return; }
+                    new Thread(() => Feed(client)) { IsBackground = true, Name = "BD detector feed" }.Start();
+                }
+            }) { IsBackground = true, Name = "BD detector accept" }.Start();
+        }
+
+        public override void Stop()
+        {
+            try { detector?.Stop(); } catch (Exception) { }
+            base.Stop();
+        }
+
+        /// <summary>The motion level (100 while motion 0 is on) and the inputs (event bits under their enable bits) until the client leaves.</summary>
+        private void Feed(TcpClient client)
+        {
+            Log("DETECTOR connected");
+            try
+            {
+                using (client)
+                {
+                    var stream = client.GetStream();
+                    long seq = AlarmSeq;
+                    while (true)
+                    {
+                        int inputs = int.TryParse(parameters["root.Input.NbrOfInputs"], out int n) ? Math.Min(n, 8) : 0;
+                        ulong enabled = (ulong)((1 << inputs) - 1), events = 0;
+                        for (int i = 0; i < inputs; i++)
+                            if (IsAlarmOn("input", i))
+                                events |= 1UL << i;
+                        string frames = (IsAlarmOn("motion", 0) ? "64" : "00") + "$" +
+                            ((enabled << 48) | (events << 8)).ToString("X14", CultureInfo.InvariantCulture) + "#";
+                        byte[] bytes = Encoding.ASCII.GetBytes(frames);
+                        stream.Write(bytes, 0, bytes.Length);
+                        seq = WaitAlarm(seq, 1000);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                Log("DETECTOR disconnected");
+            }
+        }
 
         protected override string[] AlarmKinds => new[] { "input", "motion" };
 

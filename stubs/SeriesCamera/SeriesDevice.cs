@@ -19,6 +19,8 @@ namespace SeriesCamera
         public string Ip = "127.0.0.1";
         public int HttpPort = 8080;
         public int RtspPort = 8554;
+        /// <summary>TCP port of the BD motion and input feed (the plug-in's default).</summary>
+        public int DetectorPort = 5656;
         public string Model = "";
         public string Login = "admin";
         public string Password = "admin";
@@ -44,6 +46,7 @@ namespace SeriesCamera
                     case "--ip": options.Ip = IPAddress.Parse(value).ToString(); break;
                     case "--http": options.HttpPort = int.Parse(value, CultureInfo.InvariantCulture); break;
                     case "--rtsp": options.RtspPort = int.Parse(value, CultureInfo.InvariantCulture); break;
+                    case "--detector": options.DetectorPort = int.Parse(value, CultureInfo.InvariantCulture); break;
                     case "--model": options.Model = value; break;
                     case "--login": options.Login = value; break;
                     case "--password": options.Password = value; break;

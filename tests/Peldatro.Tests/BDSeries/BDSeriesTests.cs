@@ -174,6 +174,28 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // The camera's motion feed on its detector port (TCP) raises the motion alarm over the detector's threshold; the
+        // feed is opened when the alarm is asked for on a connected camera, as the event manager does
+        [Fact]
+        public void MotionFeedRaisesMotionAlarm()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            using (var raised = new ManualResetEventSlim())
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    cam.MotionDetectorAlarm += (sender, args) => { if (args.IsAlarmOn) raised.Set(); };
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Requests("DETECTOR connected").Any(), 5000));
+                    Assert.False(raised.Wait(500));
+                    standIn.Device.Execute("motion 0 on");
+                    Assert.True(raised.Wait(10000));
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
         {
