@@ -112,7 +112,6 @@ namespace Peldatro.Tests.SVSeries
                 try
                 {
                     cam.Connect(standIn.ConString());
-                    cam.Protocol = NET_PROTOCOL_TYPE.UDP;
                     Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.GetVideoStream());
                     Assert.True(frame.Wait(10000));
                     Assert.NotEmpty(standIn.Requests("RTSP DESCRIBE rtsp://127.0.0.1:" + standIn.Device.Options.RtspPort + "/main"));
