@@ -765,7 +765,8 @@ namespace Peldatro.CamSearch
         }
 
         /// <summary>
-        /// An emptied numeric box is refilled with its Minimum so it never shows a blank value.
+        /// An emptied numeric box is refilled with its Minimum so it never shows a blank value; the
+        /// refill is selected, so the digits typed next replace it.
         /// </summary>
         private void controlNUD_TextChanged(object sender, EventArgs e)
         {
@@ -774,6 +775,7 @@ namespace Peldatro.CamSearch
             if (nud.Text == String.Empty)
             {
                 nud.Text = nud.Minimum.ToString();
+                nud.Select(0, nud.Text.Length);
             }
         }
 

@@ -593,7 +593,8 @@ namespace VisualComponents
 				next = boxes[index + 1];
 
 			// Dot and space act as separators: they move to the next box only when the current one
-			// is non-empty and 0..255, and are never inserted.
+			// holds typed text (not empty, not wholly selected as after a move from a full box) and
+			// is 0..255, and are never inserted.
 			if (e.KeyChar.ToString() == "."
 				|| Char.IsDigit(e.KeyChar)
 				|| e.KeyChar == 8
@@ -604,7 +605,7 @@ namespace VisualComponents
 					|| e.KeyChar.ToString() == " ")
 				{
 					//	текущий не пустой
-					if (current.Text != "")
+					if (current.Text != "" && current.SelectionLength < current.Text.Length)
 					{
 						//	текущая валидна
 						if (IsValid(current.Text) && next != null)
@@ -804,6 +805,9 @@ namespace VisualComponents
 			if (tb != null)
 			{
 				tb.SelectAll();
+				// Under Mono a click sets its caret after the box took the focus: select again after it.
+				if (Control.MouseButtons != MouseButtons.None)
+					tb.BeginInvoke(new MethodInvoker(tb.SelectAll));
 			}
 
 			OnGotFocus(e);

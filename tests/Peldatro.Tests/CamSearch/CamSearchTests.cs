@@ -118,23 +118,27 @@ namespace Peldatro.Tests.CamSearch
         private static T Field<T>(object owner, string name, Type type = null) =>
             (T)(type ?? owner.GetType()).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 
-        // Types over the box's text key by key, as a user does: each key reaches the box's edit as a WM_CHAR and the
-        // window thread handles what the key posted before the next one comes.
-        private static void Type(ConForm form, string box, int value)
+        // Types over the box's text key by key, as a user does: the box takes the focus with its text selected, each
+        // key reaches the focused edit (the address box moves it from octet to octet) as a WM_CHAR and the window
+        // thread handles what the key posted before the next one comes.
+        private static void Type(ConForm form, string box, object value)
         {
-            var upDown = Field<System.Windows.Forms.NumericUpDown>(form, box);
-            upDown.Select(0, upDown.Text.Length);
-            var edit = Field<System.Windows.Forms.Control>(upDown, "txtView", typeof(System.Windows.Forms.UpDownBase));
+            var control = Field<System.Windows.Forms.Control>(form, box);
+            var edits = control is global::VisualComponents.IPTextBox ? Field<List<System.Windows.Forms.TextBox>>(control, "boxes").ToArray()
+                : new[] { Field<System.Windows.Forms.TextBox>(control, "txtView", typeof(System.Windows.Forms.UpDownBase)) };
+            edits[0].Focus();
+            edits[0].SelectAll();
             var wndProc = typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             foreach (char key in value.ToString())
             {
+                var edit = edits.FirstOrDefault(e => e.Focused) ?? edits[0];
                 wndProc.Invoke(edit, new object[] { System.Windows.Forms.Message.Create(edit.Handle, 0x0102, (IntPtr)key, IntPtr.Zero) });
                 System.Windows.Forms.Application.DoEvents();
             }
         }
 
-        // The ports are typed over the 80 and 0 the boxes show. A data port nothing listens on (19) gets a warning
-        // that names that field; typed right, the device connects.
+        // The address is typed over another device's, the ports over the 80 and 0 the boxes show. A data port nothing
+        // listens on (19) gets a warning that names that field; typed right, the device connects.
         [Fact]
         public void Connect_TypedPorts_WarnsOfTheWrongFieldThenNamesTheAddressAndOffersOk()
         {
@@ -160,6 +164,7 @@ namespace Peldatro.Tests.CamSearch
                     try
                     {
                         var conString = standIn.ConString();
+                        conString.ip = "198.51.100.7";
                         conString.HttpPort = 80;
                         conString.port = 0;
                         // the connection's end comes back to the window thread through a BackgroundWorker
@@ -196,6 +201,7 @@ namespace Peldatro.Tests.CamSearch
                             };
                             form.Shown += (s, e) =>
                             {
+                                Type(form, "ipAddressTextBox", "127.0.0.1");
                                 Type(form, "httpPortNUD", httpPort);
                                 Type(form, "dataPortNUD", 19);
                                 connect.PerformClick();
