@@ -185,6 +185,26 @@ namespace BSeriesCamera
             }
         }
 
+        /// <summary>RTP on an even port and RTCP on the next one: server_port names them as a range, as a device does.</summary>
+        private void BindPortPair(Track track)
+        {
+            while (track.Rtcp == null)
+            {
+                track.Rtp = new UdpClient(new IPEndPoint(address, 0));
+                int port = ((IPEndPoint)track.Rtp.Client.LocalEndPoint).Port;
+                try
+                {
+                    if (port % 2 == 0)
+                        track.Rtcp = new UdpClient(new IPEndPoint(address, port + 1));
+                }
+                catch (SocketException)
+                {
+                }
+                if (track.Rtcp == null)
+                    track.Rtp.Close();
+            }
+        }
+
         private static void Skip(Stream stream, int count)
         {
             var buffer = new byte[Math.Max(1, Math.Min(count, 65536))];
@@ -304,8 +324,7 @@ namespace BSeriesCamera
                     {
                         int rtpPort = int.Parse(clientPort.Groups[1].Value, CultureInfo.InvariantCulture);
                         int rtcpPort = clientPort.Groups[3].Success ? int.Parse(clientPort.Groups[3].Value, CultureInfo.InvariantCulture) : rtpPort + 1;
-                        track.Rtp = new UdpClient(new IPEndPoint(address, 0));
-                        track.Rtcp = new UdpClient(new IPEndPoint(address, 0));
+                        BindPortPair(track);
                         track.RtpTarget = new IPEndPoint(connection.Remote, rtpPort);
                         track.RtcpTarget = new IPEndPoint(connection.Remote, rtcpPort);
                         answer = string.Format(CultureInfo.InvariantCulture, "RTP/AVP;unicast;client_port={0}-{1};server_port={2}-{3};ssrc={4:X8}",

@@ -123,6 +123,29 @@ namespace Peldatro.Tests.SVSeries
             }
         }
 
+        // RTP over UDP, which the plug-in offers beside TCP: the client ports of SETUP, the device's server_port pair
+        [Fact]
+        public void LiveVideoIsReceivedOverRtpUdp()
+        {
+            using (var standIn = new SeriesStandIn("SV"))
+            using (var frame = new System.Threading.ManualResetEventSlim())
+            {
+                IAMCamera cam = Factory().CreateDevice(standIn.ConString());
+                cam.FrameRecived += (sender, data) => { if (data is Peldatro.CameraStream.StreamFrame f && f.IsVideo) frame.Set(); };
+                try
+                {
+                    cam.Connect(standIn.ConString());
+                    cam.Protocol = NET_PROTOCOL_TYPE.UDP;
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.GetVideoStream());
+                    Assert.True(frame.Wait(10000));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                }
+            }
+        }
+
         [Fact]
         public void SettingsFormReadsDeviceDateTime()
         {
