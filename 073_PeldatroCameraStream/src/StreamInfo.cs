@@ -29,7 +29,10 @@ namespace Peldatro.CameraStream
 
         public StreamFormat AudioFormat { get; set; }
         public int AudioSamplesPerSec { get; set; }
-        public int AudioChannels { get; set; }
+        /// <summary>
+        /// Каналов звука; поток, описанный без их числа, моно.
+        /// </summary>
+        public int AudioChannels { get; set; } = 1;
         public int AudioBitsPerSample { get; set; }
         public int AudioFrameLength { get; set; }
         public uint AudioBitrate { get; set; }

@@ -17,9 +17,6 @@ namespace SeriesCamera
     {
         private readonly SettingsStore parameters;
 
-        /// <summary>The param tree (root.Group.Name keys).</summary>
-        public SettingsStore Parameters => parameters;
-
         public NCamera(SeriesOptions options) : base(options, "N35110")
         {
             string port = Options.HttpPort.ToString(CultureInfo.InvariantCulture);
@@ -126,20 +123,24 @@ namespace SeriesCamera
             }
         }
 
-        /// <summary>detection?type=motion&amp;group=0,1: a line a motion area (group=N;level=L;threshold=T), again at each
-        /// change and every 2 s, until the client leaves; an area in alarm has level 100.</summary>
+        /// <summary>detection?type=motion&amp;group=0,1: a multipart stream (its header block repeated at the start of the body,
+        /// as in the input feed) whose parts, each closed by the next boundary (--myboundary, the one the plug-in's
+        /// listener takes as fixed for the N35110 group), give a line a motion area (group=N;level=L;threshold=T), again at
+        /// each change and every 2 s, until the client leaves; an area in alarm has level 100.</summary>
         private bool MotionMonitor(HttpRequest request)
         {
+            const string boundary = "myboundary";
             var areas = request["group"].Split(',').Select(p => int.TryParse(p, out int n) ? n : -1).Where(n => n >= 0).ToList();
-            StartStream(request);
+            StartStream(request, "multipart/x-mixed-replace;boundary=" + boundary);
+            Write(request, "Content-Type: multipart/x-mixed-replace;boundary=" + boundary + "\r\n\r\n--" + boundary + "\r\n");
             long seq = AlarmSeq;
             while (true)
             {
-                var lines = new StringBuilder();
+                var part = new StringBuilder("Content-Type: text/plain\r\n\r\n");
                 foreach (int area in areas)
-                    lines.Append("group=").Append(area).Append(";level=").Append(IsAlarmOn("motion", area) ? 100 : 0)
+                    part.Append("group=").Append(area).Append(";level=").Append(IsAlarmOn("motion", area) ? 100 : 0)
                         .Append(";threshold=").Append(parameters["root.Motion.M" + area + ".Threshold"] ?? "50").Append("\r\n");
-                Write(request, lines.ToString());
+                Write(request, part.Append("--" + boundary + "\r\n").ToString());
                 seq = WaitAlarm(seq, 2000);
             }
         }

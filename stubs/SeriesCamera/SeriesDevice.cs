@@ -74,7 +74,6 @@ namespace SeriesCamera
         /// <summary>Requests served, in the form they are logged.</summary>
         public readonly List<string> Requests = new List<string>();
         public bool Quiet;
-        public event Action<string> Logged;
 
         /// <summary>The RTSP connections open now.</summary>
         public int Viewers => rtsp?.ClientCount ?? 0;
@@ -144,7 +143,6 @@ namespace SeriesCamera
                 Requests.Add(message);
             if (!Quiet)
                 Console.WriteLine(line);
-            Logged?.Invoke(line);
         }
 
         public void Start()

@@ -207,6 +207,7 @@ namespace Peldatro.Tests.SVSeries
                     cam.Connect(standIn.ConString());
                     Assert.Equal(0, cam.StartOutAudio(microphone));
                     Assert.Equal(Peldatro.AudioVideoFormats.StreamFormat.PCMU, microphone.Asked.audioFormat);
+                    Assert.Equal(1, microphone.Asked.audioChannels);   // the talk stream is mono: a sound card captures no 0 channels
                     byte[] frame = new byte[640];   // 320 samples of silence
                     for (int i = 0; i < 3; i++)
                         microphone.Speak(frame);
