@@ -80,6 +80,7 @@ namespace Peldatro.Security
             // 
             resources.ApplyResources(this.clmnValue, "clmnValue");
             this.clmnValue.Name = "clmnValue";
+            this.clmnValue.ReadOnly = true;
             // 
             // clmnValueName
             // 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Peldatro.Security;
 using Xunit;
@@ -220,6 +222,39 @@ namespace Peldatro.Tests.Security
             Assert.False(SecuritySettings.GetRight(UserFunctions.IsEnableMinMainForm));
             Assert.False(SecuritySettings.GetRight(UserFunctions.IsEnableMinPlayer));
             Assert.True(SecuritySettings.GetRight(UserFunctions.ViewLog));
+        }
+
+        // Options -> Security: a right's check box clicked in the rights grid (the press and release sent to the grid
+        // as the window system sends them) stores the right and shows it; a second click takes both back.
+        [Fact]
+        public void ARightClickedInTheGridShowsAsItIsStored()
+        {
+            SecuritySettings.IsEnable = true;
+            using (var form = new Form())
+            {
+                form.Controls.Add(new SecuritySettingsTabControl());
+                form.Show();
+                Application.DoEvents();
+                var grid = Find<DataGridView>(form, "dgViewFunctions");
+                int row = (int)UserFunctions.ViewLog;
+                Rectangle box = grid.GetCellDisplayRectangle(0, row, false);
+                var at = (IntPtr)((box.Y + 10) << 16 | (box.X + 12));
+                var wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+                Action click = () =>
+                {
+                    wndProc.Invoke(grid, new object[] { Message.Create(grid.Handle, 0x0201, (IntPtr)1, at) });
+                    wndProc.Invoke(grid, new object[] { Message.Create(grid.Handle, 0x0202, IntPtr.Zero, at) });
+                    Application.DoEvents();
+                };
+
+                click();
+                Assert.True(SecuritySettings.GetRight(UserFunctions.ViewLog));
+                Assert.Equal(true, grid[0, row].EditedFormattedValue);
+
+                click();
+                Assert.False(SecuritySettings.GetRight(UserFunctions.ViewLog));
+                Assert.Equal(false, grid[0, row].EditedFormattedValue);
+            }
         }
     }
 }
