@@ -198,9 +198,9 @@ namespace Peldatro.Tests.Intercom
         }
 
         // Settings -> Network settings of an intercom reached by its IP address: its fields can be edited, so neither
-        // read-only warning (ZenroRel on, connected by a host name) shows.
+        // read-only warning (ZenroRel on, connected by a host name) shows, and each port box shows its port, no label over it.
         [Fact]
-        public void NetworkSettings_IntercomByIp_ShowsNoReadOnlyWarning()
+        public void NetworkSettings_IntercomByIp_ShowsNoReadOnlyWarningAndItsPorts()
         {
             using (var standIn = new StandIn("DKS15374"))
             {
@@ -222,6 +222,9 @@ namespace Peldatro.Tests.Intercom
                 {
                     Assert.Equal(new[] { false, false }, program.Invoke(() => new[] { "lblZenroRelWarning", "lblConnectionMethodWarning" }
                         .Select(n => ((Label)typeof(NetworkSettingsForm).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Visible).ToArray()));
+                    Assert.Equal(new[] { settings.WebPort, settings.DataPort, settings.RtspPort }.Select(p => p.ToString()), program.Invoke(() => new[] { "httpPortTb", "dataPortTb", "rtspPortTb" }
+                        .Select(n => (TextBox)typeof(NetworkSettingsForm).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form))
+                        .Select(box => box.Text + (form.Controls.OfType<Label>().Any(l => l.Visible && l.Bounds.IntersectsWith(box.Bounds)) ? " under a label" : "")).ToArray()));
                 }
                 finally
                 {
