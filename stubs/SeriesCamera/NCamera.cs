@@ -38,6 +38,7 @@ namespace SeriesCamera
                 "root.Properties.Image.Format=mjpeg,h264",
                 "root.Audio.AudioSource.A0.AudioEncoding=g711",
                 "root.Image.MaxViewers=10",
+                "root.Motion.M0.Enabled=yes",
                 "root.Motion.M0.Threshold=50",
                 "root.Input.NbrOfInputs=1",
                 "root.Input.I0.DI=H",

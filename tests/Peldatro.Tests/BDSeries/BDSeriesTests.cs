@@ -196,6 +196,33 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // An input of the camera reaches the program's event log as a sensor alarm: 072's CamConnection takes the input
+        // alarm of a connected camera whose model has one (IsSensorSupport)
+        [Fact]
+        public void InputAlarmReachesTheEventLog()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            using (var logged = new ManualResetEventSlim())
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                Peldatro.ApplicationLog.AppEvent onEvent = e => { if (e.Param == cam && e.Name == EventName.CamSensorAlarmOn) logged.Set(); };
+                new Peldatro.CamManager.CamConnection(cam);
+                AppEvents.AppEventOccur += onEvent;
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Requests("DETECTOR connected").Any(), 5000));
+                    standIn.Device.Execute("input 0 on");
+                    Assert.True(logged.Wait(10000));
+                }
+                finally
+                {
+                    AppEvents.AppEventOccur -= onEvent;
+                    cam.Disconnect();
+                }
+            }
+        }
+
         [Fact]
         public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
         {

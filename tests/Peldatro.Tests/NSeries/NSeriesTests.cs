@@ -95,6 +95,27 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // The motion feed of an N35110 (detection?type=motion, split on its fixed boundary) raises the camera's motion alarm
+        [Fact]
+        public void MotionFeedRaisesMotionAlarm()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            using (var raised = new ManualResetEventSlim())
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                cam.MotionDetectorAlarm += (sender, args) => { if (args.IsAlarmOn) raised.Set(); };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Requests("GET /cgi-bin/admin/detection?type=motion").Any(), 5000));
+                    Assert.False(raised.Wait(500));
+                    standIn.Device.Execute("motion 0 on");
+                    Assert.True(raised.Wait(10000));
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectRefusesModelOutsideWhitelist()
         {
