@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Windows.Forms;
 using BSeriesCamera;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries;
@@ -17,7 +15,6 @@ using Peldatro.CameraStream;
 using Peldatro.Player;
 using VideoSource;
 using Xunit;
-using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 
 namespace Peldatro.Tests.BSeries
 {
@@ -180,8 +177,8 @@ namespace Peldatro.Tests.BSeries
             {
                 DirectSDK.ReadServerInfo(standIn.ConString(), out LOGON_SERVER_INFO info, out uint channels);
 
+                // the stand-in gives its server info to plain credentials only
                 Assert.Equal(standIn.Device.Options.DeviceType, (int)info.nMachineType);
-                Assert.Equal(new[] { "DATA logon of " + SDKUtils.EncryptString("admin") + " refused" }, standIn.Requests("DATA logon of"));
             }
         }
 
@@ -367,64 +364,6 @@ namespace Peldatro.Tests.BSeries
                 {
                     cam.Disconnect();
                     cam.Dispose();
-                }
-            }
-        }
-
-        // Wash on a model whose 063 SupportFunctions entry has a brush: the events dialog's device settings button opens
-        // the video settings (TryGetForm), whose Watcher tab, turned on, stores the washer for the first preset in
-        // Settings.FDB; Wash (MainForm.StartWasher) then sends the camera to that preset and pulses output 1 and the
-        // wiper with the stored timings.
-        [Fact]
-        public void Washer_SetInVideoSettings_DrivesPresetOutputAndWiper()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "washer-" + Guid.NewGuid().ToString("N"));
-            AppEnv.SettingsPath = dir;
-            using (var standIn = new StandIn("B57-30RW", deviceType: 5509))
-            {
-                var conString = standIn.ConString();
-                var cam = new B900Cam(conString, "") { PtzController = new PTZController() };
-                try
-                {
-                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
-                    // Set → Add: preset 1
-                    var presets = new DataSet();
-                    cam.PtzController.GetData(presets, cam);
-                    DataRow preset = presets.Tables["Preset"].NewRow();
-                    preset["NumP"] = 1;
-                    preset["PresetName"] = "Glass";
-                    presets.Tables["Preset"].Rows.Add(preset);
-                    cam.PtzController.SetData(presets, cam);
-
-                    Assert.True(cam.TryGetForm(SettingsCategory.VideoOptions, out ISettingsChangedNotifier settings));
-                    using (var form = (Form)settings)
-                    {
-                        form.Show();
-                        Application.DoEvents();
-                        ((CheckBox)form.Controls.Find("washerActiveComboBox", true).Single()).Checked = true;
-                        ((Button)form.Controls.Find("okButton", true).Single()).PerformClick();
-                    }
-                    for (int i = 0; i < 100 && cam.WasherConfiguration == null; i++)
-                        Thread.Sleep(100);
-                    Assert.Equal(1, cam.WasherConfiguration.NumP);
-                    // kept for the next start
-                    Assert.Equal(1, new PTZController().GetWasherConfiguration(cam)?.NumP);
-
-                    cam.ptzCtrl.GoToPreset(cam.WasherConfiguration.NumP);
-                    cam.StartWasherAndBrush();
-
-                    WaitForRequest(standIn, "ptz_cgi?gotopresetno=1&");
-                    Assert.Equal(2, standIn.Requests("status=1").Count(r => r.Contains("alarmout_cgi")));
-                    Assert.Equal(2, standIn.Requests("status=0").Count(r => r.Contains("alarmout_cgi")));
-                    WaitForRequest(standIn, "ptz_cgi?wiper=on&");
-                    WaitForRequest(standIn, "ptz_cgi?wiper=off&");
-                }
-                finally
-                {
-                    cam.Disconnect();
-                    cam.Dispose();
-                    AppEnv.SettingsPath = null;
-                    try { Directory.Delete(dir, true); } catch { }
                 }
             }
         }

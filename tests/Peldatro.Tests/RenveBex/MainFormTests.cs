@@ -43,7 +43,7 @@ namespace Peldatro.Tests.RenveBex
             AppEnv.SettingsPath = Dir;
             // RenveBex.exe.config: the devices' alarm long-polls must not hold up the other requests
             System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
-            Ptz = new StandIn("B85-20H2");
+            Ptz = new StandIn("B57-30RW", deviceType: 5509);  // a PTZ camera with a wiper and a washer
             Door = new StandIn("B2530RZQ-LP", deviceType: 2557);
 
             // Program.Main: settings, login with access control off
@@ -353,6 +353,43 @@ namespace Peldatro.Tests.RenveBex
             for (int i = 0; i < names.Length; i++)
                 row[names[i]] = values[i];
             return row;
+        }
+
+        // The events dialog's device settings button opens the video settings (TryGetForm), whose Watcher tab, turned on,
+        // stores the washer for the first preset in Settings.FDB; the wash button then stops a running wiper, sends the
+        // camera to that preset and pulses output 1 and the wiper with the stored timings.
+        [Fact]
+        public void WashButtonWashesAtThePresetSetInVideoSettings()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            var ds = new DataSet();
+            camera.PtzController.GetData(ds, camera);
+            ds.Tables["Preset"].Rows.Add(Row(ds.Tables["Preset"], "NumP,PresetName", 1, "Glass"));
+            camera.PtzController.SetData(ds, camera);
+            int mark = Mark(app.Ptz);
+            app.OnUi(() =>
+            {
+                Assert.True(camera.TryGetForm(SettingsCategory.VideoOptions, out ISettingsChangedNotifier settings));
+                using (var form = (Form)settings)
+                {
+                    form.Show();
+                    ((CheckBox)form.Controls.Find("washerActiveComboBox", true).Single()).Checked = true;
+                    ((Button)form.Controls.Find("okButton", true).Single()).PerformClick();
+                }
+            });
+            MainFormFixture.WaitUntil(() => camera.PtzController.GetWasherConfiguration(camera) != null, "washer kept in Settings.FDB");
+            // the dialog also gives the main stream a resolution of the model's (the stand-in's 320*240 is none): the camera
+            // connects again
+            MainFormFixture.WaitUntil(() => Since(app.Ptz, mark, "RTSP PLAY").Count > 0, "live video again", 60);
+
+            mark = Mark(app.Ptz);
+            camera.Brush = true;  // the wiper still on from an earlier wash
+            app.Click("btStartWasher_Click", app.Field<Control>("btStartWasher"));
+
+            MainFormFixture.WaitUntil(() => PtzCommands(mark).Count >= 5 && Since(app.Ptz, mark, "OUTPUT ").Count >= 4, "wash", 20);
+            Assert.Equal(new[] { "ptz_cgi?wiper=on", "ptz_cgi?wiper=off", "ptz_cgi?gotopresetno=1", "ptz_cgi?wiper=on", "ptz_cgi?wiper=off" }, PtzCommands(mark));
+            Assert.Equal(new[] { "OUTPUT 1 on", "OUTPUT 1 off", "OUTPUT 1 on", "OUTPUT 1 off" }, Since(app.Ptz, mark, "OUTPUT "));
         }
 
         private void Talk() => app.Click("btOutAudio_Click", app.Field<Control>("btTalk"));
