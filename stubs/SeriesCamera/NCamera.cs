@@ -1,7 +1,7 @@
 // Stands in for an N series camera (044): the param tree (root.Group.Name=value lines; list by groups, update keeps
 // what it sets) under /cgi-bin/admin, /cgi-bin/operator and /cgi-bin/view with Basic auth, the user list the device
 // probe reads (root.General.UserID.<login> = base64 of login:password), the input monitor (inputN:0|1 lines), the
-// motion feed (group=N;level=L;threshold=T lines) and the H.264 stream video.h264 (with G.711 mu-law audio) over RTSP.
+// motion feed (multipart, group=N;level=L;threshold=T lines) and the H.264 stream video.h264 (with G.711 mu-law audio) over RTSP.
 // By default an N35110, a megapixel camera with an input; another model's full product name (--name) makes it a
 // megapixel H.264 camera to the plug-in when it says "H.264" or "megapixel".
 using System;
