@@ -89,7 +89,8 @@ namespace b900Decoder
                 }
                 else
                 {
-                    this.colorSpaceConvertor = new ColorSpaceConverter(new VideoResolution(DstWidth, DstHeight), FFmpeg52.PixelFormat.PIX_FMT_YUV420P, dstPixFormat);
+                    this.colorSpaceConvertor = new ColorSpaceConverter(this.resolution, FFmpeg52.PixelFormat.PIX_FMT_YUV420P, dstPixFormat);
+                    this.colorSpaceConvertor.InitSwsScale(new VideoResolution(DstWidth, DstHeight), dstPixelFormat);
                 }
             }
         }
@@ -147,7 +148,10 @@ namespace b900Decoder
                         // being set whenever this branch was taken.
                         this._nativeDecoder = new Decoder(this.resolution.Width, this.resolution.Height, (int)ENCODE_VIDEO_TYPE.NORMAL_CMP_VBR);
 
-                        this.rgbToYuvConvertor = new ColorSpaceConverter(this.resolution, FFmpeg52.PixelFormat.PIX_FMT_RGB24, FFmpeg52.PixelFormat.PIX_FMT_YUV420P);
+                        if (this.rgbToYuvConvertor == null)
+                        {
+                            this.rgbToYuvConvertor = new ColorSpaceConverter(this.resolution, FFmpeg52.PixelFormat.PIX_FMT_RGB24, FFmpeg52.PixelFormat.PIX_FMT_YUV420P);
+                        }
                         
                         this.rgbFrameData = new IntPtr[] { IntPtr.Zero/*rgb*/, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero };
                         this.rgbFrameLinesize = new int[] { rgbToYuvConvertor.Src_Stride, 0, 0, 0 };
@@ -320,7 +324,13 @@ namespace b900Decoder
                     // re-arms it. Frames too short to hold both headers never trigger the read.
                     if (!this.isExtensionCompleted && HasExtensionHeader(encodeFrameSize))
                     {
+                        bool viaRgb = IntermediateConversionViaRgbRequires();
                         ExtensionExecute(ptrEncodeFrame);
+                        if (viaRgb != IntermediateConversionViaRgbRequires())
+                        {
+                            this.Reset();
+                            this.isExtensionCompleted = true;
+                        }
                     }
 
                     if (this.nativeDecoder != null)
@@ -347,10 +357,10 @@ namespace b900Decoder
                                 this.capturedFrame[2] = new IntPtr(this.capturedFrame[0].ToInt64() + this.resolution.Width * this.resolution.Height * 5 / 4);
                             }
 
-                            // Linesizes are Width, Width/2 and Width/2, so the sum times Height
-                            // gives 2*Width*Height. For 704x576 that is 810816 bytes, which is the
-                            // size reported when no colour conversion follows.
-                            decodedFrameSize = ((capturedFrameLinesize[0] + capturedFrameLinesize[1] + capturedFrameLinesize[2]) * this.resolution.Height);
+                            // Linesizes are Width, Width/2 and Width/2; the chroma planes have
+                            // Height/2 rows, giving 1.5*Width*Height. For 704x576 that is 608256
+                            // bytes, which is the size reported when no colour conversion follows.
+                            decodedFrameSize = (capturedFrameLinesize[0] * this.resolution.Height) + ((capturedFrameLinesize[1] + capturedFrameLinesize[2]) * (this.resolution.Height / 2));
 
                             if (this.colorSpaceConvertor != null)
                             {
@@ -362,6 +372,8 @@ namespace b900Decoder
                 }
                 catch (Exception e)
                 {
+                    decodedFramePtr = IntPtr.Zero;
+                    decodedFrameSize = 0;
                     if (this.lastException == null || this.lastException.GetType() != e.GetType() || (DateTime.Now - this.lastExceptionTime).TotalMinutes > 1)
                     {
                         this.lastExceptionTime = DateTime.Now;

@@ -47,6 +47,49 @@ namespace Peldatro.Tests.B900Decoder
             Assert.True(pictures >= 5, pictures + " pictures");
         }
 
+        // A record whose first frame is too short for an extension head, then frames whose extension head names the
+        // normal codec (decoded through RGB): the decoder made for the first frame is replaced, so pictures still come.
+        [Fact]
+        public void BSeriesVideoDecoder_ExtensionHeadAfterShortFirstFrame_StillGivesPictures()
+        {
+            int pictures = 0;
+            using (var decoder = new BSeriesVideoDecoder((int)ENCODE_VIDEO_TYPE.H264_CMP, new VideoResolution(320, 240), PixelFormat.Format32bppRgb))
+            {
+                var frames = FFmpegWrapperTests.EncodeTestStream("color=c=0x2040C0");
+                frames.Insert(0, (new byte[] { 0, 0, 0, 1, 9, 0xF0 }, false));   // an access unit delimiter alone
+                for (int n = 0; n < frames.Count; n++)
+                {
+                    byte[] data = frames[n].Data;
+                    int ext = n == 0 ? 0 : 32;
+                    byte[] frame = new byte[12 + ext + data.Length];
+                    frame[2] = 1;
+                    frame[3] = (byte)(frames[n].IsKey ? 0x0E : 0x0B);
+                    BitConverter.GetBytes(ext + data.Length).CopyTo(frame, 4);
+                    if (ext > 0)
+                    {
+                        BitConverter.GetBytes(0x06070809).CopyTo(frame, 12);
+                        BitConverter.GetBytes((ushort)ENCODE_VIDEO_TYPE.NORMAL_CMP_VBR).CopyTo(frame, 20);
+                        BitConverter.GetBytes((ushort)320).CopyTo(frame, 22);
+                        BitConverter.GetBytes((ushort)240).CopyTo(frame, 24);
+                        BitConverter.GetBytes(0x0A0B0C0D).CopyTo(frame, 40);
+                    }
+                    data.CopyTo(frame, 12 + ext);
+                    GCHandle pin = GCHandle.Alloc(frame, GCHandleType.Pinned);
+                    using (Bitmap picture = decoder.DecodeFrame(pin.AddrOfPinnedObject(), frame.Length, frames[n].IsKey))
+                    {
+                        if (picture != null)
+                        {
+                            pictures++;
+                            Color centre = picture.GetPixel(160, 120);
+                            Assert.InRange(centre.B, 0xC0 - 8, 0xC0 + 8);
+                        }
+                    }
+                    pin.Free();
+                }
+            }
+            Assert.True(pictures >= 5, pictures + " pictures");
+        }
+
         // Intercom remote record of a B-series camera (011 RemoteRecord, g711B audio): packets are taken from the
         // caller's array at the given offset, and the caller's sample buffer grows when a packet needs more room.
         [Fact]
