@@ -204,7 +204,14 @@ namespace b900Decoder
                 catch (VideoDecoderInitException ex)
                 { throw ex; }
                 catch (Exception ex)
-                { throw new VideoDecoderInitException(ex); }
+                {
+                    if (ptrVideoDecoder != IntPtr.Zero)
+                    {
+                        Decoder.HHVideo_ReleaseDecoder(ptrVideoDecoder);
+                        ptrVideoDecoder = IntPtr.Zero;
+                    }
+                    throw new VideoDecoderInitException(ex);
+                }
                 // конвертируем выходной формат
                 int out_format = 0;
                 // Maps the caller's format code to a per-pixel factor for the stride. For example,
@@ -231,10 +238,16 @@ namespace b900Decoder
                 }
                 catch (Exception ex)
                 {
+                    Decoder.HHVideo_ReleaseDecoder(ptrVideoDecoder);
+                    ptrVideoDecoder = IntPtr.Zero;
                     throw new SetVideoDecoderModeException(ex);
                 }
                 if (res != 0)
+                {
+                    Decoder.HHVideo_ReleaseDecoder(ptrVideoDecoder);
+                    ptrVideoDecoder = IntPtr.Zero;
                     throw new SetVideoDecoderModeException();
+                }
             }
 
             int outBufferLength = 0;
