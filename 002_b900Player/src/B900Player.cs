@@ -55,6 +55,7 @@ namespace b900Player
         /// </summary>
         private bool _isInit;
         private bool _channelOpened;
+        private bool _streamPaused;
 
         /// <summary>
         /// Stays true after the first frame with streamFlag 14, so frame counting starts there and
@@ -118,12 +119,9 @@ namespace b900Player
         {
             try
             {
-                // The id is returned to the pool before the native player is torn down, so the
-                // slot can be handed out again while release is still running.
-                InitPlayerSDK.Instance.ReleasePlayerID(_playerId);
-                // Stop and close are called only while the stream is open; after Pause the flag is
-                // false and both are skipped.
-                if (_channelOpened)
+                // Stop and close are called while the stream is open, including while it is
+                // paused.
+                if (_channelOpened || _streamPaused)
                 {
                     ExecPlayer.HH5PLAYER_StopStream((ushort)_playerId);
                     ExecPlayer.HH5PLAYER_CloseStream((ushort)_playerId);
@@ -146,7 +144,8 @@ namespace b900Player
             finally
             {
                 // Runs even when an access violation is rethrown, so the base cleanup always
-                // happens.
+                // happens. The id is returned to the pool only after the native player is torn down.
+                InitPlayerSDK.Instance.ReleasePlayerID(_playerId);
                 base.Dispose();
             }
         }
@@ -201,6 +200,7 @@ namespace b900Player
                     ExecPlayer.HH5PLAYER_Pause((ushort)_playerId);
                     // The open flag is cleared so Resume knows to call the native resume again.
                     _channelOpened = false;
+                    _streamPaused = true;
                 }
 
                 _status = PlayerStatus.Pause;
@@ -239,6 +239,7 @@ namespace b900Player
                     // are not shown.
                     ExecPlayer.HH5PLAYER_ClearAllBuffer((ushort)_playerId);
                     _channelOpened = true;
+                    _streamPaused = false;
                 }
                 ExecPlayer.HH5PLAYER_UpDateImage((ushort)_playerId);
                 _status = PlayerStatus.Play;
@@ -364,9 +365,12 @@ namespace b900Player
                     System.Runtime.InteropServices.Marshal.Copy(dataOfImagePtr, dataOfImage, 0, dataOfImage.Length);
                     using (MemoryStream ms = new MemoryStream(dataOfImage, 0, dataOfImage.Length))
                     {
-                        // The stream is disposed once FromStream returns, while GDI+ normally
-                        // needs the source stream kept open for the bitmap's whole lifetime.
-                        bitmap = (Bitmap)Image.FromStream(ms);
+                        // The decoded image is copied into a bitmap that does not depend on the
+                        // stream, so the stream can be disposed here.
+                        using (Image img = Image.FromStream(ms))
+                        {
+                            bitmap = new Bitmap(img);
+                        }
                     }
 
                 } 
