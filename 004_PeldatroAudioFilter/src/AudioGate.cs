@@ -161,8 +161,8 @@ namespace Peldatro.AudioFilter
             }
 
             this.AverageVolumePerSecond = lenner > 0 ? this.totalPacketVolume / lenner : 0;
-            // Unlike the line above, there is no lenner guard: an empty packet gives 0/0 = NaN.
-            lastFrameVol = totalPacketVolume / lenner;
+            // As in the line above, an empty packet gives a volume of 0.
+            lastFrameVol = lenner > 0 ? totalPacketVolume / lenner : 0;
             return IsOpen;
         }
 
@@ -188,7 +188,7 @@ namespace Peldatro.AudioFilter
             }
 
             this.AverageVolumePerSecond = lenner > 0 ? this.totalPacketVolume / lenner : 0;
-            lastFrameVol = totalPacketVolume / lenner;
+            lastFrameVol = lenner > 0 ? totalPacketVolume / lenner : 0;
             return IsOpen;
         }
         #endregion
@@ -244,7 +244,7 @@ namespace Peldatro.AudioFilter
             if (this.totalSamples == (int)samplesPerSec)
             {
                 // считаем среднее значение громкости
-                AverageVolumePerSecond = (short)(this.totalSecondVolume / this.totalSamples);
+                AverageVolumePerSecond = this.totalSecondVolume / this.totalSamples;
 
                 // обнуляем счетчик образцов и накопленной громкости
                 totalSamples = 0;
