@@ -220,7 +220,7 @@ namespace Peldatro.AudioFilter
 
             // minInVol starts at 0, so it only moves once a packet comes in below 0 dBFS. Every
             // real packet does that, so it ends up as the quietest packet seen.
-            minInVol = minInVol > sum ? sum : minInVol;
+            minInVol = minInVol > sum && !double.IsInfinity(sum) ? sum : minInVol;
 
             return sum;
         }
@@ -250,7 +250,7 @@ namespace Peldatro.AudioFilter
 
             double sum = Math.Log10(AverageOutVolumePerSecond) * 20;
 
-            minOutVol = minOutVol > sum ? sum : minOutVol;
+            minOutVol = minOutVol > sum && !double.IsInfinity(sum) ? sum : minOutVol;
 
             return sum;
         }
@@ -279,7 +279,7 @@ namespace Peldatro.AudioFilter
             if (this.totalInSamples == samplesPerSec)
             {
                 // считаем среднее значение громкости
-                AverageInVolumePerSecond = (short)(this.totalSecondInVolume / this.totalInSamples);
+                AverageInVolumePerSecond = this.totalSecondInVolume / this.totalInSamples;
 
                 // обнуляем счетчик образцов и накопленной громкости
                 totalInSamples = 0;
@@ -316,7 +316,7 @@ namespace Peldatro.AudioFilter
             if (this.totalOutSamples == (int)samplesPerSec)
             {
                 // считаем среднее значение громкости
-                AverageOutVolumePerSecond = (short)(this.totalSecondOutVolume / this.totalOutSamples);
+                AverageOutVolumePerSecond = this.totalSecondOutVolume / this.totalOutSamples;
 
                 // обнуляем счетчик образцов и накопленной громкости
                 totalOutSamples = 0;
