@@ -44,7 +44,7 @@ namespace Peldatro.AudioFilter
 
         /// <summary>
         /// Smallest nonzero peak seen so far, starting at 10.0; it stands in for a silent buffer so
-        /// Log10 never sees zero.
+        /// Log10 never sees zero. Before any peak is seen, silence reads as one 16-bit step.
         /// </summary>
         double min_energy = 10.0;
 
@@ -66,9 +66,8 @@ namespace Peldatro.AudioFilter
         {
             double samp, val, db;
 
-            // Any real peak is 0 or more, so it replaces this start value unless the buffer holds
-            // no samples, which gives Log10(-100) = NaN.
-            double max = -100;
+            // Any real peak is 0 or more, so a buffer that holds no samples reads as silence.
+            double max = 0;
 
             // Two bytes per 16-bit sample; an odd trailing byte is skipped.
             int len = length / 2;
@@ -95,7 +94,7 @@ namespace Peldatro.AudioFilter
             }
 
             // Peak in dBFS: a peak of 0.5 gives 20*log10(0.5), about -6 dB; full scale gives 0 dB.
-            db = Math.Log10(max == 0 ? min_energy : max) * 20;
+            db = Math.Log10(max == 0 ? (min_energy > 1 ? 1.0 / 32768 : min_energy) : max) * 20;
 
             // Despite its name, min_volume keeps the highest level returned so far.
             if (min_volume < db)
