@@ -75,6 +75,7 @@ namespace Peldatro.DirectDraw
             }
 
             deviceReseted.Reset();
+            lastException = null;
 
             // The operation is set before releasing the semaphore, so the worker sees it when it
             // wakes.
@@ -83,8 +84,8 @@ namespace Peldatro.DirectDraw
 
             deviceReseted.WaitOne(-1, true);
 
-            // lastException is never cleared, so a past creation or reset error is thrown again by
-            // every later reset.
+            // lastException is cleared before each reset, so only an error from this reset is
+            // thrown.
             if (lastException != null)
             {
                 throw lastException;
