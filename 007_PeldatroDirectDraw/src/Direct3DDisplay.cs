@@ -399,7 +399,7 @@ namespace Peldatro.DirectDraw
             }
             //создание поверхности
 
-            Microsoft.DirectX.Direct3D.Format sourceFormat = GetSupportedSourceFormat(0);
+            Microsoft.DirectX.Direct3D.Format sourceFormat = presentParameters.BackBufferFormat;
 
             if (sourceFormat == Microsoft.DirectX.Direct3D.Format.Unknown)
                 throw new UnknownSourceFormat();
@@ -706,6 +706,7 @@ namespace Peldatro.DirectDraw
                                     }
 
                                     isSurfaceLost = true;
+                                    EndOpenScene(backBuffer);
                                     return;
                                 }
 
@@ -768,10 +769,13 @@ namespace Peldatro.DirectDraw
                             }
 
 
-                            // This return comes before EndScene and Present, so a frame whose
+                            // This return closes the scene and skips Present, so a frame whose
                             // surface or device was just lost is never shown.
                             if (isDeviceLost || isSurfaceLost)
+                            {
+                                EndOpenScene(backBuffer);
                                 return;
+                            }
                             if (fs != null)
                             {
                                 string log = "Display" + displayID.ToString() + " BeginScene.\r\n";
@@ -792,7 +796,6 @@ namespace Peldatro.DirectDraw
                         }
                         else if (!isVisible)
                         {
-                            device.BeginScene();
                             device.ColorFill(backBuffer, dstRect, fillColor);
                         }
                         if (fs != null)
@@ -917,7 +920,7 @@ namespace Peldatro.DirectDraw
                 fs.Write(System.Text.Encoding.Default.GetBytes(log), 0, log.Length);
                 fs.Flush();
             }
-            Microsoft.DirectX.Direct3D.Format sourceFormat = GetSupportedSourceFormat(0);
+            Microsoft.DirectX.Direct3D.Format sourceFormat = presentParameters.BackBufferFormat;
 
             if (sourceFormat == Microsoft.DirectX.Direct3D.Format.Unknown)
                 throw new UnknownSourceFormat();
@@ -988,6 +991,16 @@ namespace Peldatro.DirectDraw
             }
         }
 
+        private void EndOpenScene(Surface backBuffer)
+        {
+            lock (sizeLockObj)
+            {
+                if (backBuffer != null)
+                    backBuffer.Dispose();
+                device.EndScene();
+            }
+        }
+
         /// <summary>
         /// Copies resolution.Height rows of src_stride bytes into rows spaced dst_stride apart.
         /// Each destination row must hold at least src_stride bytes.
@@ -1036,6 +1049,12 @@ namespace Peldatro.DirectDraw
                 {
                     mody_buffer_ptr = IntPtr.Zero;
                 }
+            }
+
+            if (fs != null)
+            {
+                fs.Close();
+                fs = null;
             }
         }
     }
