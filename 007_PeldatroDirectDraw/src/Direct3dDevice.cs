@@ -46,6 +46,7 @@ namespace Peldatro.DirectDraw
         public static void RegisterDisplayObjSavingMemory(uint displayID, Control parent, bool isVisible)
         {
             int adapter = 0;
+            int oldAdapter = -1;
 
             try
             {
@@ -60,6 +61,7 @@ namespace Peldatro.DirectDraw
                     if (displayTable.ContainsKey(displayID))
                     {
                         displayContaner = (DisplayContainer)displayTable[displayID];
+                        oldAdapter = displayContaner.adapter;
                         lock (displayContaner.displayOperationLockObject)
                         {
                             //Устанавливаем видимость дисплея
@@ -134,6 +136,21 @@ namespace Peldatro.DirectDraw
                                 
                             }
                         }
+                        if (oldAdapter != -1 && oldAdapter != adapter)
+                        {
+                            bool isDisplayLeave = false;
+                            foreach (DisplayContainer other in displayTable.Values)
+                            {
+                                if (other.adapter == oldAdapter)
+                                {
+                                    isDisplayLeave = true;
+                                }
+                            }
+                            if (!isDisplayLeave)
+                            {
+                                DestroyDevice(oldAdapter);
+                            }
+                        }
                     }
                 }
             }
@@ -158,6 +175,7 @@ namespace Peldatro.DirectDraw
         public static void RegisterDisplayObj(uint displayID, Control parent, bool isVisible)
         {
             int adapter = 0;
+            int oldAdapter = -1;
             try
             {
                 lock (displayTable)
@@ -170,6 +188,7 @@ namespace Peldatro.DirectDraw
                     if (displayTable.ContainsKey(displayID))
                     {
                         displayContaner = (DisplayContainer)displayTable[displayID];
+                        oldAdapter = displayContaner.adapter;
                         lock (displayContaner.displayOperationLockObject)
                         {
                             if (parent != null)
@@ -221,6 +240,21 @@ namespace Peldatro.DirectDraw
                             lock (displayContaner.displayOperationLockObject)
                             {
                                 displayContaner.deviceContainer = deviceContainer;
+                            }
+                        }
+                        if (oldAdapter != -1 && oldAdapter != adapter)
+                        {
+                            bool isDisplayLeave = false;
+                            foreach (DisplayContainer other in displayTable.Values)
+                            {
+                                if (other.adapter == oldAdapter)
+                                {
+                                    isDisplayLeave = true;
+                                }
+                            }
+                            if (!isDisplayLeave)
+                            {
+                                DestroyDevice(oldAdapter);
                             }
                         }
                     }
