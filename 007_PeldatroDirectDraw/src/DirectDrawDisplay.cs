@@ -157,9 +157,9 @@ namespace Peldatro.DirectDraw
 		{
 			try
 			{
-				// Detaches from the old control before attaching the new one. A disposed control
-				// is skipped, because its events and surfaces can no longer be touched.
-				if (displayControl != null && !displayControl.Disposing && !displayControl.IsDisposed) DisconnectedFromParentControlMethod(displayControl);
+				// Detaches from the old control before attaching the new one. The events of a
+				// disposed control are left alone, but the surfaces are still released.
+				if (displayControl != null) DisconnectedFromParentControlMethod(displayControl);
 			}
 			catch (Exception exc)
 			{
@@ -258,6 +258,7 @@ namespace Peldatro.DirectDraw
 				// Unhooks the same ancestor chain that was hooked on connect. If the chain changed
 				// in between, handlers stay attached.
 				for (Control parent_parent = parent.Parent; parent_parent != null; parent_parent = parent_parent.Parent) parent_parent.Move -= parent_Move;
+			}
 
 				if (frontSurface != null)
 				{
@@ -270,7 +271,6 @@ namespace Peldatro.DirectDraw
 					backSurface.Dispose();
 					backSurface = null;
 				}
-			}
 		}
 
 		protected void parent_Resize(object sender, EventArgs e)
@@ -345,7 +345,7 @@ namespace Peldatro.DirectDraw
 				else if (tmp_x + displayWidth < displayRectangle.Width)
 				{
 					presetOffsetX += (int)(displayRectangle.Width - tmp_x - displayWidth);
-					tmp_x = (int)(displayWidth - displayRectangle.Width);
+					tmp_x = (int)(displayRectangle.Width - displayWidth);
 				}
 
 				tmp_x -= (int)(diff_width * this.videoScale / 2);
@@ -359,7 +359,7 @@ namespace Peldatro.DirectDraw
 				else if (tmp_y + displayHeight < displayRectangle.Height)
 				{
 					presetOffsetY += (int)(displayRectangle.Height - tmp_y - displayHeight);
-					tmp_y = (int)(displayHeight - displayRectangle.Height);
+					tmp_y = (int)(displayRectangle.Height - displayHeight);
 				}
 
 				displayRectangle = new Rectangle(displayRectangle.Left + tmp_x, displayRectangle.Top + tmp_y, (int)Math.Round(displayWidth + diff_width * this.videoScale, 0), (int)Math.Round(displayHeight, 0));
