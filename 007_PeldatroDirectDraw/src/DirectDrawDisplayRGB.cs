@@ -250,6 +250,8 @@ namespace Peldatro.DirectDraw
 		protected virtual void CreateOsdBitmap()
 		{
 			// Font size is one fortieth of the frame width, e.g. 704 pixels give 17 pixels.
+			if ( this.osdFont != null )
+				this.osdFont.Dispose();
 			this.osdFont = new Font( "Areal", (float)( this.resolution.Width / 40 ), FontStyle.Bold, GraphicsUnit.Pixel );
 			// The temporary bitmap only supplies a Graphics to measure line height.
 			using ( Bitmap bitmap = new Bitmap( this.resolution.Width, this.resolution.Height, PixelFormat.Format32bppArgb ) ) {
@@ -275,8 +277,8 @@ namespace Peldatro.DirectDraw
 			int nStringsCount = 0;
 			for ( int i = 0; i < this.osdStrings.Length; i++ ) {
 				// Counting stops at the first empty string, so captions after a gap are never
-				// drawn. Entries must not be null.
-				if ( this.osdStrings[i].Length <= 0 ) {
+				// drawn. Null entries count as empty.
+				if ( this.osdStrings[i] == null || this.osdStrings[i].Length <= 0 ) {
 					break;
 				}
 				nStringsCount++;
@@ -285,12 +287,14 @@ namespace Peldatro.DirectDraw
 				return;
 			}
 			#endregion
+			bool grown = false;
 			if ( this.osdBitmapLock.WaitOne( 25, false ) ) {
 				try {
 					// The bitmap only grows to fit more lines; it never shrinks.
 					if ( this.osdLineCount < nStringsCount ) {
 						this.osdLineCount = nStringsCount;
 						this.CreateOsdBitmap();
+						grown = true;
 					}
 					if ( this.osdGraphics != null ) {
 						// Clearing to the transparent colour makes everything but the text key out
@@ -305,14 +309,22 @@ namespace Peldatro.DirectDraw
 									// the fill text sits on a dark shadow.
 									borderPath.AddString( this.osdStrings[i], this.osdFont.FontFamily, (int)this.osdFont.Style, this.osdFont.Size - 4.0f, new Point( 1, (int)( i * textheight ) + 1 ), this.osdFormat );
 								}
-								this.osdGraphics.FillPath( this.osdBorderPen.Brush, borderPath );
-								this.osdGraphics.FillPath( this.osdFillPen.Brush, stringPath );
+								using ( Brush borderBrush = this.osdBorderPen.Brush ) {
+									this.osdGraphics.FillPath( borderBrush, borderPath );
+								}
+								using ( Brush fillBrush = this.osdFillPen.Brush ) {
+									this.osdGraphics.FillPath( fillBrush, stringPath );
+								}
 							}
 						}
 					}
 				} finally {
 					this.osdBitmapLock.Set();
 				}
+			}
+			if ( grown && this.osdSurface != null && this.osdBufferLock.WaitOne( Timeout.Infinite, false ) ) {
+				try	{ this.CreateOsdSurface(); }
+				finally	{ this.osdBufferLock.Set(); }
 			}
 		}
 		public void ShowOSD()
