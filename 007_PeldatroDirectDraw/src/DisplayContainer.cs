@@ -65,10 +65,13 @@ namespace Peldatro.DirectDraw
             set
             {
 
-                if (srcRect != value)
+                lock (displayOperationLockObject)
                 {
-                    srcRect = value;
-                    CreateSwapChain();
+                    if (srcRect != value)
+                    {
+                        srcRect = value;
+                        CreateSwapChain();
+                    }
                 }
             }
         }
@@ -249,6 +252,7 @@ namespace Peldatro.DirectDraw
 
                     //Создаем цепечки для отображения Direct3d 9
                     displayChain = new SwapChain(deviceContainer.device, pParams);
+                    bytePerPixel = -1;
                 }
             }
             catch (Direct3D9Exception ex)
