@@ -285,9 +285,9 @@ namespace Peldatro.DirectDraw
 
                         renderTarget = displayChain.GetBackBuffer(0);
 
-                        // The back buffer must hold the whole source rectangle, otherwise the row
-                        // copy would run past it.
-                        if (renderTarget.Description.Width < srcRect.Width || renderTarget.Description.Height < srcRect.Height)
+                        // The back buffer must hold the whole source rectangle at its destination
+                        // offset, otherwise the row copy would run past it.
+                        if (renderTarget.Description.Width < Math.Max(dstRect.X, 0) + srcRect.Width || renderTarget.Description.Height < Math.Max(dstRect.Y, 0) + srcRect.Height)
                         {
                             return;
                         }
