@@ -71,10 +71,10 @@ namespace Peldatro.DirectDraw
 					return PixelFormat.RGBX32;
 				}
 				// These cases are raw Direct3D format codes, named by the trailing comments.
-				case (Format)844715353: { //YV12
+				case (Format)842094169: { //YV12
 					return PixelFormat.YUV420P;
 				}
-				case (Format)1498831189: { //NV12
+				case (Format)842094158: { //NV12
 					return PixelFormat.NV12;
 				}
 				default: {
