@@ -92,9 +92,8 @@ namespace Peldatro.DirectDraw
 							}
 							if ( drawParameters.titleStrings[2].Length > 0 ) {
 								x = drawParameters.frameResolution.Width - g.MeasureString( drawParameters.titleStrings[2], font ).Width - drawParameters.right - 5;
-								// Line 2 is always lifted one row above line 3, because its own
-								// length test is always true here.
-								y = drawParameters.frameResolution.Height - drawParameters.bottom - font.Size - 9 - 5 - ( drawParameters.titleStrings[2].Length > 0 ? font.Size + 4 : 0 );
+								// Line 2 is lifted one row above line 3 when line 3 is present.
+								y = drawParameters.frameResolution.Height - drawParameters.bottom - font.Size - 9 - 5 - ( drawParameters.titleStrings[3].Length > 0 ? font.Size + 4 : 0 );
 								g.DrawString( drawParameters.titleStrings[2], font, shadowBrush, x, y );
 								g.DrawString( drawParameters.titleStrings[2], font, brush, x - 1, y - 1 );
 							}
@@ -195,6 +194,9 @@ namespace Peldatro.DirectDraw
 						this.shadowBrush.Dispose();
 						this.shadowBrush = null;
 					}
+					this.font.Dispose();
+					this.borderPen.Dispose();
+					this.fillPen.Dispose();
 				} finally {
 					bitmapLock.Set();
 				}
