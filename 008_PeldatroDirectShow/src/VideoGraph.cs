@@ -585,6 +585,10 @@ namespace Peldatro.DirectShow
                 // renderer and one more (decoder or audio renderer) pass, while source, OSD and
                 // renderer alone fail.
                 List<IBaseFilter> curFilterList = GetFilterList();
+                foreach (IBaseFilter curFilter in curFilterList)
+                {
+                    Marshal.ReleaseComObject(curFilter);
+                }
 				if (curFilterList.Count < 4)
 				{
 					throw new IncompleteDirectShowGraphException(4);
@@ -794,6 +798,10 @@ namespace Peldatro.DirectShow
                 {
                     control.Invoke(connectedToParentControl, new object[] { control });
                 }
+                else
+                {
+                    parentControl = null;
+                }
 			}
 			catch(Exception e)
 			{
@@ -829,6 +837,7 @@ namespace Peldatro.DirectShow
 
             try
             {
+                parentControl = null;
                 if (controlHandle != IntPtr.Zero)
                 {
                     Control control = Control.FromHandle(controlHandle);
@@ -1442,6 +1451,10 @@ namespace Peldatro.DirectShow
             {
                 FilterInfo filterInfo;
                 filters[0].QueryFilterInfo(out filterInfo);
+                if (filterInfo.pGraph != null)
+                {
+                    Marshal.ReleaseComObject(filterInfo.pGraph);
+                }
                 filterList.Add(filters[0]);
             }
 
@@ -1538,10 +1551,10 @@ namespace Peldatro.DirectShow
         {
             if (!disposing)
             {
-                disposing = true;
                 try
                 {
                     Stop();
+                    disposing = true;
                     if ((parentControl != null) && !parentControl.Disposing && !parentControl.IsDisposed)
                     {
                         DisconnectedFromParentControlMethod(parentControl);
@@ -1551,7 +1564,7 @@ namespace Peldatro.DirectShow
                         base.Dispose();
                     else
                     {
-                        if (!Disposing && !IsDisposed) 
+                        if (!IsDisposed) 
                             Invoke(new InvokeDelegate(BaseDispose));
                     }
                 }
@@ -1565,6 +1578,14 @@ namespace Peldatro.DirectShow
         private void BaseDispose()
         {
             base.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && !this.disposing)
+                Dispose();
+            else
+                base.Dispose(disposing);
         }
 
         #endregion
