@@ -92,6 +92,7 @@ namespace Peldatro.DirectShowFilter
 					lock (stream)
 					{
 						long prevFramePos = stream.Position;
+						long prevNextVideoPos = this.nextVideoFramePosition;
 						
 						try
 						{
@@ -99,6 +100,7 @@ namespace Peldatro.DirectShowFilter
 
 							if (frame != null)
 							{
+								this.nextVideoFramePosition = stream.Position;
 								MP6Frame nextFrame = GetFrameByType(FrameRequestType.NextVideo);
 
 								// The two timestamps are unsigned, so their difference is used
@@ -117,6 +119,7 @@ namespace Peldatro.DirectShowFilter
 							// The stream position is restored so the probe does not move the
 							// playback cursor.
 							stream.Seek(prevFramePos, SeekOrigin.Begin);
+							this.nextVideoFramePosition = prevNextVideoPos;
 						}
 					}
 				}
@@ -645,7 +648,7 @@ namespace Peldatro.DirectShowFilter
 					handle = IntPtr.Zero;
 
 					int extHeaderLength = Marshal.SizeOf(frame.extAudioFrameHead);
-					if (frame.frameHead.nByteNum > headerLength)
+					if (frame.frameHead.nByteNum > extHeaderLength)
 					{
 						handle = Marshal.AllocHGlobal(extHeaderLength);
 						Marshal.Copy(frame.content, 0, handle, extHeaderLength);
@@ -863,7 +866,8 @@ namespace Peldatro.DirectShowFilter
 			{
 				// Example: pCurrent 400,000,000 (40 s), duration 100 s and 2500 frames give frame
 				// 1000.
-				frame = (int)((double)pCurrent / this.GetDuration() * this.videoFramesTotal);
+				long durationValue = this.GetDuration();
+				frame = durationValue > 0 ? (int)((double)pCurrent / durationValue * this.videoFramesTotal) : 0;
 
 				if (frame == 0)
 				{
