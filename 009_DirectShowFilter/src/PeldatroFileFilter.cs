@@ -697,9 +697,9 @@ public class PeldatroFileFilter : IFileSourceProperty, IPeldatroFileSourceSettin
 
             AllocatorProperties actualAllocatorProperties = new AllocatorProperties();
             memAllocator.SetProperties(requestAllocatorProperties, actualAllocatorProperties);
-            // SetProperties may grant a different size; a result larger than requested is treated
+            // SetProperties may grant a different size; a result smaller than requested is treated
             // as a failure.
-            if (requestAllocatorProperties.cbBuffer < actualAllocatorProperties.cbBuffer)
+            if (actualAllocatorProperties.cbBuffer < requestAllocatorProperties.cbBuffer)
                 ret = E_FAIL;
         }
         catch (Exception ex)
@@ -732,7 +732,7 @@ public class PeldatroFileFilter : IFileSourceProperty, IPeldatroFileSourceSettin
         AllocatorProperties actualAllocatorProperties = new AllocatorProperties();
         memAllocator.SetProperties(requestAllocatorProperties, actualAllocatorProperties);
         Marshal.ReleaseComObject(memAllocator);
-        if (requestAllocatorProperties.cbBuffer < actualAllocatorProperties.cbBuffer)
+        if (actualAllocatorProperties.cbBuffer < requestAllocatorProperties.cbBuffer)
             ret = E_FAIL;
         return ret;
     }
