@@ -104,6 +104,8 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 		// Setting the stop signal ends any wait in progress in the fill methods at once.
 		stopSignal.Set();
 		this.filterState = FilterState.Stopped;
+		// Stream time starts again at 0 on the next run, and so do the audio sample times.
+		this.countAudioSamples = 0;
 		if (videoFrameRateTimer != null)
 			videoFrameRateTimer.Stop();
 		if (audioFrameRateTimer != null)
@@ -114,6 +116,7 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 		this.filterState = FilterState.Paused;
 		// A silence byte is queued so that the first audio fill after a pause has data to send.
 		stopSignal.Reset();
+		lock (this.audioQueue)
 		if (audioQueue.Count == 0)
 		{
 			audioQueue.Enqueue(new Frame(silenceContent, "A"));
@@ -229,9 +232,9 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 		AllocatorProperties properties_actual = new AllocatorProperties();
 		alloc.SetProperties(properties, properties_actual);
 		Marshal.ReleaseComObject(alloc);
-		// This fails with E_FAIL when the allocator granted a buffer larger than the one
+		// This fails with E_FAIL when the allocator granted a buffer smaller than the one
 		// requested.
-		if (properties.cbBuffer < properties_actual.cbBuffer)
+		if (properties_actual.cbBuffer < properties.cbBuffer)
 		{
 			//Can't use the specified properties
 			return unchecked((int)0x80004005L);
@@ -251,7 +254,7 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 		AllocatorProperties properties_actual = new AllocatorProperties();
 		alloc.SetProperties(properties, properties_actual);
 		Marshal.ReleaseComObject(alloc);
-		if (properties.cbBuffer < properties_actual.cbBuffer)
+		if (properties_actual.cbBuffer < properties.cbBuffer)
 		{
 			//Can't use the specified properties
 			return unchecked((int)0x80004005L);
@@ -403,6 +406,7 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 						if (audioFrameRateTimer != null)
 							audioFrameRateTimer.Enabled = true;
 					}
+					lock (this.audioQueue)
 					while (true)
 					{
 						if (audioQueueLength <= 0 || audioQueue.Count == 0)
@@ -445,11 +449,11 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 				{
 					mediaSample.SetActualDataLength(audio_cur_size);
 					this.audioFrameProcessingTotalCount++;
-					DsLong countDsLong = new DsLong(this.countAudioSamples);
-					// Times are counted in samples rather than bytes. For example, 1000 bytes at
-					// 16 bits advance the count by 500.
+					DsLong countDsLong = new DsLong(this.countAudioSamples * 10000000 / waveFormatEx.nSamplesPerSec);
+					// The count advances in samples rather than bytes, and times are derived from it
+					// in 100-nanosecond units. For example, 1000 bytes at 16 bits advance the count by 500.
 					this.countAudioSamples += audio_cur_size * 8 / waveFormatEx.wBitsPerSample;
-					mediaSample.SetTime(countDsLong, new DsLong(this.countAudioSamples));
+					mediaSample.SetTime(countDsLong, new DsLong(this.countAudioSamples * 10000000 / waveFormatEx.nSamplesPerSec));
 					mediaSample.SetSyncPoint(true);
 				}
 				else
