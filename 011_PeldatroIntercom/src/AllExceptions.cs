@@ -540,7 +540,7 @@ namespace Peldatro.Intercom
             : base(
            string.Format(
                ErrorMessages.FileAudioPlayerGetFileDurationException + " DirectXEception.ErrorString = " + dxExceptionString,
-               place, file), inner)
+               file, place), inner)
         {
             publishVariant = Peldatro.DifferentPublishExceptions.PublishVariants.user_mode;
         }
