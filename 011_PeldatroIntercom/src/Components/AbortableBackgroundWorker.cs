@@ -26,6 +26,10 @@ namespace Peldatro.Intercom.Components
                 // cancelled.
                 Thread.ResetAbort();
             }
+            finally
+            {
+                workerThread = null;
+            }
         }
 
         public void Abort()
