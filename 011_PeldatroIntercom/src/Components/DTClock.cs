@@ -148,9 +148,9 @@ namespace Peldatro.Intercom.Components
                         WeekDay = this.D_Sunday;
                         break;
                 }
-                // Disposing is only true during disposal, so a tick already running after disposal
-                // can still post to a control that no longer exists.
-                if (!this.Disposing)
+                // Disposing is only true during disposal, so IsDisposed is also checked to avoid
+                // posting to a control that no longer exists.
+                if (!this.Disposing && !this.IsDisposed)
                     syncContext.Post(new SendOrPostCallback((z) =>
                         {
                             try
@@ -209,7 +209,7 @@ namespace Peldatro.Intercom.Components
             };
             // Then grows in 0.1 point steps while there is room; a zero preferred width, as with
             // empty text, would otherwise grow the font forever.
-            while (time_lbl.PreferredWidth < time_lbl.Width && time_lbl.PreferredWidth != 0 && time_lbl.Width > 20)
+            while (time_lbl.PreferredWidth + 8 < time_lbl.Width && time_lbl.PreferredWidth != 0 && time_lbl.Width > 20)
                 time_lbl.Font = new Font(time_lbl.Font.FontFamily, Math.Abs((float)(time_lbl.Font.Size + 0.1)), time_lbl.Font.Style);
         }
 
@@ -222,7 +222,7 @@ namespace Peldatro.Intercom.Components
                 if (date_lbl.Width <= 20) break;
                 date_lbl.Font = new Font(date_lbl.Font.FontFamily, Math.Abs((float)(date_lbl.Font.Size - 0.1)), date_lbl.Font.Style);
             };
-            while (date_lbl.PreferredWidth < date_lbl.Width && date_lbl.PreferredWidth != 0 && date_lbl.Width > 20)
+            while (date_lbl.PreferredWidth + 3 < date_lbl.Width && date_lbl.PreferredWidth != 0 && date_lbl.Width > 20)
                 date_lbl.Font = new Font(date_lbl.Font.FontFamily, Math.Abs((float)(date_lbl.Font.Size + 0.1)), date_lbl.Font.Style);
         }
 
