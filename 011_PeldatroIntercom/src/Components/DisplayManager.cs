@@ -783,7 +783,10 @@ namespace Peldatro.Intercom.Components
 					}
 					else
 					{
-						_intercomForms.Remove(intercomForm);
+						lock (_intercomFormsLock)
+						{
+							_intercomForms.Remove(intercomForm);
+						}
 						object shownFormsLock = _shownFormsLock;
 						bool lockTaken2 = false;
 						try
