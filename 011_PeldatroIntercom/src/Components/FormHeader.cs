@@ -255,29 +255,31 @@ namespace Peldatro.Intercom.Components
             {
                 // MaximumSize caps the icon at the image's own size, so a tall header cannot
                 // stretch the icon past it.
+                iconDeltaWidth = btIcon.Width;
                 btIcon.MaximumSize = btIcon.ImageNormal.Size;
 
                 // The icon is resized to a square of Height minus twice its left margin.
                 // iconDeltaWidth moves the caption by the change in icon width. Example: Height
                 // 30, margin 4 and a previous width of 24 give a 22-pixel icon, a delta of -2, and
                 // a caption at 32 - 2 = 30.
-                iconDeltaWidth = (Height - btIcon.Margin.Left*2) - btIcon.Width;
                 btIcon.Size = new Size(Height - btIcon.Margin.Left*2, Height - btIcon.Margin.Left*2);
+                iconDeltaWidth = btIcon.Width - iconDeltaWidth;
+                _lblCaptionLeft += iconDeltaWidth;
             }
 
             // Vertical centring uses Width because the icon is kept square. With Height 30 and a
             // 22-pixel icon, y = 4.
             btIcon.Location = new Point(btIcon.Margin.Left, (Height - btIcon.Width)/2);
 
-            lblCaption.Location = new Point(_lblCaptionLeft + iconDeltaWidth, (Height - lblCaption.Height)/2);
+            lblCaption.Location = new Point(_lblCaptionLeft, (Height - lblCaption.Height)/2);
 
             foreach (Control ctrl in flpRight.Controls)
             {
                 // Each button is centred vertically in flpRight, and the rest of the height goes
-                // to the bottom margin. The old Margin.Top is still read here. Example: panel
-                // height 30, button 20 and top margin 5 give a top of 5 and a bottom of 5.
+                // to the bottom margin. Example: panel height 30 and button 20 give a top of 5
+                // and a bottom of 5.
                 ctrl.Margin = new Padding(ctrl.Margin.Left, (flpRight.Height - ctrl.Height)/2, ctrl.Margin.Right,
-                                          flpRight.Height - ctrl.Height - ctrl.Margin.Top);
+                                          flpRight.Height - ctrl.Height - (flpRight.Height - ctrl.Height)/2);
             }
         }
 
