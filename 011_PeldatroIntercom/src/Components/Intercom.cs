@@ -114,9 +114,8 @@ namespace Peldatro.Intercom.Components
             if (_log.IsDebugEnabled)
             {
                 var now = DateTime.Now;
-                // When settings are null, only the "unknown" prefix is logged and the message text
-                // is dropped.
-                string message = _settings == null ? "unknown: " : _settings.IPorURL + ": " + msg;
+                // When settings are null, the "unknown" prefix is logged before the message text.
+                string message = (_settings == null ? "unknown: " : _settings.IPorURL + ": ") + msg;
                 _log.Debug(message);
                 Console.WriteLine(now.ToString("yyyy-MM-dd HH:mm:ss,fff") + " " + ((log4net.Core.ILoggerWrapper)_log).Logger.Name + " - " + message);
             }
@@ -527,7 +526,7 @@ namespace Peldatro.Intercom.Components
             if (_settings == null)
                 return false;
 
-            bool isInvalid = true;
+            bool isInvalid = false;
             Exception ex;
 
             // With runIdle the device is not queried. Only the current _authValidated value is
@@ -958,7 +957,7 @@ namespace Peldatro.Intercom.Components
                     tcContext.ReportProgress(string.Format(Messages.IntercomIsRebooting, _settings.IPorURL));
                 OnStatusStringChanged(string.Format(Messages.IntercomIsRebooting_, _settings.IPorURL));
                 OnConnectionStateChanged(ConnectionStates.Rebooting);
-                if (!_camera.AwaitReconnectEvent.Wait((int)(tcContext.TimeoutMs - (DateTime.Now - operationStart).TotalMilliseconds)))
+                if (!_camera.AwaitReconnectEvent.Wait(tcContext == null ? Timeout.Infinite : (int)(tcContext.TimeoutMs - (DateTime.Now - operationStart).TotalMilliseconds)))
                 {
                     if (tcContext != null)
                         tcContext.JobFinishedMessage = Messages.IntercomIsRebootingTimeout;
@@ -1071,7 +1070,8 @@ namespace Peldatro.Intercom.Components
                             try
                             {
                                 System.Threading.Thread.CurrentThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-                                Thread.CurrentThread.Name = $"Intercom {_settings}" == null ? "unknown" : _settings.IPorURL + " Connect thread";
+                                if (Thread.CurrentThread.Name == null)
+                                    Thread.CurrentThread.Name = $"Intercom {_settings}" == null ? "unknown" : _settings.IPorURL + " Connect thread";
 
                                 OnStatusStringChanged(Messages.ImageLoading);
                                 // All three ports must answer within 20 s. Otherwise the
@@ -1537,7 +1537,7 @@ namespace Peldatro.Intercom.Components
                     lock (_outAudioLock)
                     {
                         _camera.StartOutAudio();
-                        if (!_player.IsAudioOn)
+                        if (_player == null || !_player.IsAudioOn)
                             SetAudioState(true);
                     }
                 }
@@ -2164,7 +2164,6 @@ namespace Peldatro.Intercom.Components
                         ExceptionManager.Publish(new Exception("Intercom.EndGetSnapshot_HttpApi: ", ex));
                     }
                 }
-                ExceptionManager.Publish(new Exception("Intercom.EndGetSnapshot_HttpApi: ", ex));
             }
             finally
             {

@@ -168,6 +168,42 @@ namespace Peldatro.Tests.Intercom
             Assert.True(WaitFor(() => player() == null, 15000), "player left running");
         }
 
+        // An intercom that doesn't answer: its snapshot request can't connect, which the panel shows as no signal;
+        // that is no error to report.
+        [Fact]
+        public void Snapshot_IntercomNotAnswering_ReportsNoError()
+        {
+            var standIn = new StandIn("DKS15374");
+            var settings = new IntercomSettings
+            {
+                Name = "Porch",
+                IPorURL = "127.0.0.1",
+                WebPort = (ushort)standIn.Device.HttpPort,
+                DataPort = (ushort)standIn.Device.DataPort,
+                RtspPort = (ushort)standIn.Device.RtspPort,
+                ShowWindowOnIncomingCall = false,
+                IsCallLogEnabled = false,
+            };
+            standIn.Dispose();
+            var reports = new StringWriter();
+            var listener = new System.Diagnostics.TextWriterTraceListener(reports);
+            System.Diagnostics.Trace.Listeners.Add(listener);
+            var intercom = program.Invoke(() => IntercomManager.Instance.AddIntercom(settings));
+            try
+            {
+                var answered = new ManualResetEventSlim();
+                intercom.GotSnapshot += (sender, snapshot) => answered.Set();
+                intercom.BeginGetSnapshot();
+                Assert.True(answered.Wait(30000), "snapshot request not ended");
+                Assert.DoesNotContain("EndGetSnapshot_HttpApi", reports.ToString());
+            }
+            finally
+            {
+                System.Diagnostics.Trace.Listeners.Remove(listener);
+                intercom.Disconnect();
+            }
+        }
+
         // Settings -> Add -> Search: a found intercom is added with the MAC and network values its search reply carries,
         // as one added by hand gets them from the device.
         [Fact]
