@@ -453,9 +453,11 @@ namespace Peldatro.Intercom.Components
         /// </summary>
         public bool LoadSettings()
         {
+            DBManager.DBManager db = null;
+
             try
             {
-                DBManager.DBManager db = AppEnv.GetSettingsDBManager("");
+                db = AppEnv.GetSettingsDBManager("");
                 // This one object serves for TableName and as a read buffer. A skipped row leaves
                 // it in place to be overwritten by the next Read.
                 IntercomSettings settings = new IntercomSettings(-1);
@@ -490,12 +492,16 @@ namespace Peldatro.Intercom.Components
                     }
                 }
 
-                db.Dispose();
             }
 
             catch (Exception er)
             {
                 ExceptionManager.Publish(new Exception(ErrorMessages.LoadCamDataError, er));
+            }
+
+            finally
+            {
+                if (db != null) db.Dispose();
             }
 
             try
@@ -1128,7 +1134,7 @@ namespace Peldatro.Intercom.Components
 
             // в этом контроллере не нужны ReportsPerSecond, AllowCancel, CanPauseAndResume
             ThreadController ctrl = new ThreadController(
-                new TimeSpan(0, 0, estimatedTimePerIntercomMs * interList.Count),
+                new TimeSpan(0, 0, 0, 0, estimatedTimePerIntercomMs * interList.Count),
                 new DoWorkEventHandler(
             (sender, eventArgs) =>
             {
