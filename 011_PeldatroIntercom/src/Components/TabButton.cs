@@ -120,6 +120,7 @@ namespace Peldatro.Intercom.Components
             // The label is docked to fill the whole control, so it receives the pointer events;
             // these forward them to the control's own handlers so hover styling still happens.
             this.text_lbl.MouseClick       += (s, e) => this.OnMouseClick(e);
+            this.text_lbl.Click            += (s, e) => this.OnClick(e);
             this.text_lbl.MouseEnter       += (s, e) => this.OnMouseEnter(e);
             this.text_lbl.MouseLeave       += (s, e) => this.OnMouseLeave(e);
             this.Padding                    = new Padding(0);
