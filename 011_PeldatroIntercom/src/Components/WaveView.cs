@@ -190,6 +190,7 @@ namespace Peldatro.Intercom.Components {
                                     );
                 }
                 computedStartIndex = (_displayStartIndex + _slideWindow.Left - _windowPadding.Left) * _samplesPerPixel;
+                copmutedEndIndex = (_displayStartIndex + _slideWindow.Right - _windowPadding.Left) * _samplesPerPixel;
                 _controlError = !(_audioData.SelectFragment(
                                     computedStartIndex,
                                     copmutedEndIndex,
@@ -214,6 +215,7 @@ namespace Peldatro.Intercom.Components {
             {
                 Pen framePen = new Pen(_frameColor);
                 e.Graphics.DrawRectangle(framePen, 0, _scalePadding.Bottom, Width - 1, Height - 1);
+                framePen.Dispose();
 
                 // While _controlError is set, only the message is drawn. It is cleared only by a
                 // later successful selection in AudioData, CheckSlideWindowPosition or scrolling.
@@ -236,6 +238,8 @@ namespace Peldatro.Intercom.Components {
                         wvDisplayErrorRect,
                         wvErrorStringFormat);
 
+                    wvDisplayErrorBrush.Dispose();
+                    wvDisplayErrorFont.Dispose();
                     return;
                 }
 
@@ -259,6 +263,7 @@ namespace Peldatro.Intercom.Components {
 
                         e.Graphics.DrawLine(axeAndWavePen, p1, p2);
                     }
+                    axeAndWavePen.Dispose();
 
                     Pen windowBorderPen = new Pen(_windowColor);
                     Brush windowBorderBrush = new SolidBrush(_windowColor);
@@ -324,6 +329,9 @@ namespace Peldatro.Intercom.Components {
                         windowBorderBrush,
                         cwp_r_r,
                         scaleStringFormat);
+                    windowBorderPen.Dispose();
+                    windowBorderBrush.Dispose();
+                    windowFillBrush.Dispose();
 
 
                     Pen scalePen = new Pen(_scaleColor);
@@ -385,6 +393,8 @@ namespace Peldatro.Intercom.Components {
                         startSec++;
                         StartX += _pixelsInSecond;
                     }
+                    scalePen.Dispose();
+                    scaleBrush.Dispose();
                 }
             }
             catch (Exception wvopExc)
@@ -481,6 +491,8 @@ namespace Peldatro.Intercom.Components {
                 }
 
                 scroll.Minimum = 0;
+                scroll.Value = 0;
+                _displayStartIndex = 0;
                 // Scroll units are columns. Example: 60 s of audio needs 891 columns, giving
                 // Maximum 446 and LargeChange min(446, 222) = 222.
                 scroll.Maximum = samplesDataCount - _displaySampleCount;
@@ -685,7 +697,7 @@ namespace Peldatro.Intercom.Components {
                                     _slideWindow = new Rectangle(
                                         _slideWindow.Left,
                                         _slideWindow.Top,
-                                        _slideWindow.Right - shiftX,
+                                        _slideWindow.Width - shiftX,
                                         _slideWindow.Height);
                                 }
                             }
