@@ -49,6 +49,8 @@ namespace Peldatro.Intercom.Controls
                 // anyway.
                 gp.AddLine(pt2, pt3);
                 gr.FillPath(_buttonGlyphBrush, gp);
+                gp.Dispose();
+                gr.Dispose();
             }
         }
 
@@ -66,6 +68,7 @@ namespace Peldatro.Intercom.Controls
             // Setting the border colour also recolours the drop-down button, replacing any earlier
             // ButtonColor.
             set { _borderColor = value;
+            _dropButtonBrush.Dispose();
             _dropButtonBrush = new SolidBrush(_borderColor);
                 this.Invalidate(); }
         }
@@ -92,6 +95,7 @@ namespace Peldatro.Intercom.Controls
             {
                 _buttonColor = value;
                 // ButtonColor only changes the button brush; the border keeps its own colour.
+                _dropButtonBrush.Dispose();
                 _dropButtonBrush = new SolidBrush(ButtonColor);
                 this.Invalidate();
             }
@@ -111,6 +115,7 @@ namespace Peldatro.Intercom.Controls
             set
             {
                 _buttonGlyphColor = value;
+                _buttonGlyphBrush.Dispose();
                 _buttonGlyphBrush = new SolidBrush(_buttonGlyphColor);
                 this.Invalidate();
             }
@@ -129,6 +134,8 @@ namespace Peldatro.Intercom.Controls
           {
             components.Dispose();
           }
+          _dropButtonBrush.Dispose();
+          _buttonGlyphBrush.Dispose();
         }
         base.Dispose( disposing );
       }
