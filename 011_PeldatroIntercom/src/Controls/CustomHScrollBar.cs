@@ -238,8 +238,8 @@ namespace Peldatro.Intercom.Controls
                 if (this._value != value)
                 {
                     // An in-range value repositions the slider and raises ThumbPosition through
-                    // UpdateScrollInfo. An out-of-range value is only clamped into _value, with no
-                    // repaint or event.
+                    // UpdateScrollInfo. An out-of-range value is clamped into _value and then
+                    // handled the same way.
                     if (value >= this._min && value <= this._max)
                     {
                         this._value = value;
@@ -250,10 +250,12 @@ namespace Peldatro.Intercom.Controls
                     if (value < this._min)
                     {
                         this._value = this._min;
+                        UpdateScrollInfo();
                     }
                     if (value > this._max)
                     {
                         this._value = this._max;
+                        UpdateScrollInfo();
                     }
                 }
             }
@@ -422,6 +424,7 @@ namespace Peldatro.Intercom.Controls
             pSlider.BackColor = _sliderColorNormal;
 
             _scrollTimer = new System.Timers.Timer();
+            _scrollTimer.SynchronizingObject = this;
             _scrollTimer.Elapsed += new ElapsedEventHandler(_scrollTimer_Elapsed);
 
             UpdateScrollInfo();
@@ -455,7 +458,7 @@ namespace Peldatro.Intercom.Controls
             // Must follow SetSliderWidthPix, which may widen the slider to its height, so the
             // travel uses the final width.
             this._moveSpaceWidthPix = this.pMoveSpace.Width - this.pSlider.Width;
-            _smallChangePix = _moveSpaceWidthPix / (double) _stepCount;
+            _smallChangePix = _stepCount == 0 ? 0 : _moveSpaceWidthPix / (double) _stepCount;
             MoveSlider(_value, ScrollEventType.ThumbPosition);
         }
 
@@ -489,10 +492,9 @@ namespace Peldatro.Intercom.Controls
         {
             if ((value >= _min) && (value <= _max))
             {
-                // The position is value times pixels per unit, e.g. 50 * 1.44 = 72 px.
-                int setPosition = (int)Math.Round(_smallChangePix * value);
-                // Elapsed runs on a thread-pool thread, so the move is marshalled synchronously to
-                // the UI thread through the captured context.
+                // The position is the offset from the minimum times pixels per unit, e.g. 50 * 1.44 = 72 px.
+                int setPosition = (int)Math.Round(_smallChangePix * (value - _min));
+                // The move is sent synchronously to the UI thread through the captured context.
                 _syncContext.Send(delegate(object obj)
                 {
                     this.pSlider.Left = setPosition;
@@ -527,7 +529,7 @@ namespace Peldatro.Intercom.Controls
             // Inverse of MoveSlider: a left edge of 72 px with travel 144 and 100 steps gives
             // round(72 * 100 / 144) = 50. Negative or overshooting positions are clamped later by
             // MoveSlider.
-            double value = Math.Round((double)(position * _stepCount) / _moveSpaceWidthPix);
+            double value = Math.Round((double)(position * _stepCount) / _moveSpaceWidthPix) + _min;
             int ii = (int)value;
             return ii;
         }
