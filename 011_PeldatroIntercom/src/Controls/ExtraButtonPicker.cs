@@ -141,8 +141,9 @@ namespace Peldatro.Intercom.Controls
             // application language.
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
             InitializeComponent();
-            _previewFont = new Font(new FontFamily("Segoe UI"), 10.5f, FontStyle.Regular);
+            _previewFont = new Font("Segoe UI", 10.5f, FontStyle.Regular);
             _stringFmt = new StringFormat();
+            Disposed += (s, e) => { _previewFont.Dispose(); _stringFmt.Dispose(); };
             _stringFmt.Alignment = StringAlignment.Center;
             _stringFmt.LineAlignment = StringAlignment.Center;
             // Captions and Images start with a single set and are indexed together, so any
