@@ -5,6 +5,7 @@ namespace Peldatro.Intercom.Controls
 	using System.Collections;
 	using System.Drawing;
 	using System.Drawing.Imaging;
+	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
 
 	using Peldatro.Intercom.Components;
@@ -198,6 +199,9 @@ namespace Peldatro.Intercom.Controls
 		/// </summary>
 		Point? _mouseDownCoord = null;
 
+		private IntPtr _dragIconHandle = IntPtr.Zero;
+		private Cursor _dragCursor;
+
 		#region Rendering
 
 		Bitmap _loadingGif = Properties.Resources.Loading;
@@ -260,7 +264,10 @@ namespace Peldatro.Intercom.Controls
 
 		void ParentIntercom_GotSnapshot(Intercom sender, Bitmap snapshot)
 		{
-			if (Snapshot != null) Snapshot.Dispose();
+			lock (_imgLockObj)
+			{
+				if (_snapshot != null) { _snapshot.Dispose(); _snapshot = null; }
+			}
 			Snapshot = snapshot;
 			this._displayLoadingAnimation = false;
 			Invalidate();
@@ -505,7 +512,8 @@ namespace Peldatro.Intercom.Controls
 						// further moves do not start a second drag.
 						_mouseDownCoord = null;
 						CreateDragDropPreview();
-						DoDragDrop(this, DragDropEffects.Move);
+						try { DoDragDrop(this, DragDropEffects.Move); }
+						finally { ReleaseDragDropPreview(); }
 					}
 				}
 				catch (Exception ex)
@@ -541,6 +549,18 @@ namespace Peldatro.Intercom.Controls
 			int distX = p2.X - p1.X;
 			int distY = p2.Y - p1.Y;
 			return distX * distX + distY * distY;
+		}
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr handle);
+
+		private void ReleaseDragDropPreview()
+		{
+			Cursor.Current = this.Cursor;
+			if (_dragCursor != null) { _dragCursor.Dispose(); _dragCursor = null; }
+			// No user32 (Mono): the handle is left to the runtime.
+			if (_dragIconHandle != IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Win32NT) DestroyIcon(_dragIconHandle);
+			_dragIconHandle = IntPtr.Zero;
 		}
 
 		private void IntercomPanel_QueryContinueDrag(object sender, QueryContinueDragEventArgs e)
@@ -629,8 +649,9 @@ namespace Peldatro.Intercom.Controls
 				//Create a reduced size version of the panelBitmap
 				Bitmap ddBackBitmap = new Bitmap(panelBitmap, (int)(this.Width * scale), (int)(this.Height * scale));
 
-				Cursor cursor = new Cursor(ddBackBitmap.GetHicon());
-				Cursor.Current = cursor;
+				_dragIconHandle = ddBackBitmap.GetHicon();
+				_dragCursor = new Cursor(_dragIconHandle);
+				Cursor.Current = _dragCursor;
 
 				panelBitmap.Dispose();
 				ddBackBitmap.Dispose();
