@@ -276,9 +276,9 @@ namespace Peldatro.Intercom.Controls
                 // Перед выводом строки для продолжения вывода текста установить следюющую
                 if (isConnectLine == true)
                 {
-                    // The continuation X adds the indent to the previous piece's location and
+                    // The continuation X follows the previous piece's location and
                     // measured width. Y stays on the current row.
-                    _curLocation = new Point(_textHorizontalIndent + _strings[_strings.Count - 1].Location.X + _strings[_strings.Count - 1].Size.Width, _curLocation.Y);
+                    _curLocation = new Point(_strings[_strings.Count - 1].Location.X + _strings[_strings.Count - 1].Size.Width, _curLocation.Y);
                 }
                 else
                 {
