@@ -53,12 +53,12 @@ namespace Peldatro.Intercom.Controls
 
                 brush = new SolidBrush(ForeColor);
 
-                // Measuring needs a Graphics from the owning control. The float size is truncated,
-                // e.g. 47.8 x 15.6 becomes 47 x 15.
+                // Measuring needs a Graphics from the owning control. The float size is rounded up,
+                // e.g. 47.8 x 15.6 becomes 48 x 16.
                 using (Graphics graph = parent.CreateGraphics())
                 {
                     SizeF size = graph.MeasureString(Text, Font);
-                    Size = new Size((int)size.Width, (int)size.Height);
+                    Size = new Size((int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height));
                 }
             }
             catch (Exception e)
