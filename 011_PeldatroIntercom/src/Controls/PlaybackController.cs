@@ -21,6 +21,8 @@ namespace Peldatro.Intercom.Controls
 
         private Dictionary<String, RuntimeButton> _buttons;
 
+        private RuntimeButton _clampedByPress;
+
         private void OnPlaybackControllerActionRequested(PlaybackControllerAction action)
         {
             if (ActionRequested != null)
@@ -326,6 +328,7 @@ namespace Peldatro.Intercom.Controls
             }
 
 
+            _clampedByPress = null;
             foreach (RuntimeButton button in _buttons.Values)
             {
                 if (button.ClientRectangle.Contains(e.Location))
@@ -333,6 +336,8 @@ namespace Peldatro.Intercom.Controls
                     // For play/pause, the first Pressed also clamps it through the State setter.
                     if (button.State != ButtonStateEx.Pressed)
                     {
+                        if (!button.IsClamped && button.ClampOnClick)
+                            _clampedByPress = button;
                         button.State = ButtonStateEx.Pressed;
                         Invalidate(button.ClientRectangle);
                     }
@@ -352,6 +357,14 @@ namespace Peldatro.Intercom.Controls
             {
                 return;
             }
+
+            if (_clampedByPress != null && !_clampedByPress.ClientRectangle.Contains(e.Location))
+            {
+                _clampedByPress.IsClamped = false;
+                _clampedByPress.State = ButtonStateEx.Normal;
+                Invalidate(_clampedByPress.ClientRectangle);
+            }
+            _clampedByPress = null;
 
             foreach(KeyValuePair<string, RuntimeButton> kvp in _buttons)
             {
