@@ -317,8 +317,8 @@ namespace Peldatro.Intercom.Controls
             _bwOverview.WorkerSupportsCancellation = true;
             // The overview worker runs for the control's whole lifetime and only waits on
             // _mreOverview while idle.
-            _bwOverview.RunWorkerAsync();
             _mreOverview = new ManualResetEventSlim();
+            _bwOverview.RunWorkerAsync();
 
             // One large change scrolls a whole screen of panels.
             scrollBar.LargeChange = _panels.Count;
@@ -608,6 +608,10 @@ namespace Peldatro.Intercom.Controls
                 if (_bwThumbPreparer.CancellationPending)
                     return;
 
+                // Puts the worker back to sleep until the next Set. A Set made during the pass
+                // wakes it again.
+                _mreThumbPreparer.Reset();
+
                 // Prepares thumbnails from one screen before to one screen after the visible
                 // records. For example, with start 10 and 5 panels, indices 5 to 19 are prepared,
                 // clamped to the list bounds.
@@ -625,8 +629,6 @@ namespace Peldatro.Intercom.Controls
                         _records[i].GetThumbnail();
                 }
 
-                // Puts the worker back to sleep until the next Set.
-                _mreThumbPreparer.Reset();
             }
         }
 
@@ -821,11 +823,12 @@ namespace Peldatro.Intercom.Controls
                 return;
 
             _scrollRight = e.Delta < 0;
-            if (_scrollRight && scrollBar.Value <= scrollBar.Maximum)
+            if (_scrollRight)
             {
-                scrollBar.Value++;
+                if (scrollBar.Value < scrollBar.Maximum)
+                    scrollBar.Value++;
             }
-            else
+            else if (scrollBar.Value > scrollBar.Minimum)
             {
                 scrollBar.Value--;
             }
@@ -981,7 +984,7 @@ namespace Peldatro.Intercom.Controls
                 Thread.Sleep(_overviewIntervalMs);
                 if (!IsOverviewPaused && !_bwOverview.CancellationPending && _mreOverview.IsSet)
                 {
-                    OverviewNextRecord();
+                    _syncContext.Send(obj => OverviewNextRecord(), null);
                 }
             }
         }
