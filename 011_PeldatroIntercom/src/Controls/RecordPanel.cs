@@ -181,18 +181,20 @@ namespace Peldatro.Intercom.Controls
                     sCamName = "Имя домофона";
                 }
                 else
+                {
                     if (ParentRecord == null)
                         return;
 
-                sDate = ParentRecord.BeginDate.ToString("dd.MM.yyyy");
-                sTime = ParentRecord.BeginDate.ToString("HH:mm:ss");
-                sCamName = ParentRecord.Source.Settings.Name;
+                    sDate = ParentRecord.BeginDate.ToString("dd.MM.yyyy");
+                    sTime = ParentRecord.BeginDate.ToString("HH:mm:ss");
+                    sCamName = ParentRecord.Source.Settings.Name;
 
-                sDuration = Messages.Recording;
+                    sDuration = Messages.Recording;
+                }
 
                 // This relies on the status order: any status at or past WriteFinished shows a
                 // length or count, otherwise the recording text stays.
-                if (ParentRecord.Status >= RecordStatus.WriteFinished)
+                if (!DesignMode && ParentRecord.Status >= RecordStatus.WriteFinished)
                 {
                     // If reading the length fails, the error is logged and the recording text is
                     // kept, so the rest of the tile still draws.
