@@ -38,15 +38,14 @@ namespace Peldatro.Intercom
         }
 
         /// <summary>
-        /// Here the first argument is empty, so the address, port and line number sit one position
-        /// later than in the other overloads, and place is absent.
+        /// Here place is absent, so an empty place follows the address, port and line number.
         /// </summary>
         public StartAudioOutException(IAMCamera camera, Exception inner)
             : base(String.Format(Peldatro.Intercom.ErrorMessages.StartAudioOutException,
-                        String.Empty,
                         camera.conString.ip,
                         camera.conString.HttpPort,
-                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber()),
+                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber(),
+                        String.Empty),
                     inner)
         {
             this.publishVariant = PublishVariants.ManualPublish;
@@ -79,8 +78,7 @@ namespace Peldatro.Intercom
     }
 
     /// <summary>
-    /// Built like StartAudioOutException, including the shifted argument order in the overload that
-    /// takes only the camera.
+    /// Built like StartAudioOutException, with the same argument order in every overload.
     /// </summary>
     [Serializable]
     public class StopAudioOutException : DifferentPublishException
@@ -97,10 +95,10 @@ namespace Peldatro.Intercom
 
         public StopAudioOutException(IAMCamera camera, Exception inner)
             : base(String.Format(Peldatro.Intercom.ErrorMessages.StopAudioOutException,
-                        String.Empty,
                         camera.conString.ip,
                         camera.conString.HttpPort,
-                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber()),
+                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber(),
+                        String.Empty),
                     inner)
         {
             this.publishVariant = PublishVariants.ManualPublish;
@@ -132,8 +130,7 @@ namespace Peldatro.Intercom
     }
 
     /// <summary>
-    /// Built like StartAudioOutException, including the shifted argument order in the overload that
-    /// takes only the camera.
+    /// Built like StartAudioOutException, with the same argument order in every overload.
     /// </summary>
     [Serializable]
     public class StopAudioException : DifferentPublishException
@@ -150,10 +147,10 @@ namespace Peldatro.Intercom
 
         public StopAudioException(IAMCamera camera, Exception inner)
             : base(String.Format(Peldatro.Intercom.ErrorMessages.StopAudioException,
-                        String.Empty,
                         camera.conString.ip,
                         camera.conString.HttpPort,
-                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber()),
+                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber(),
+                        String.Empty),
                     inner)
         {
             this.publishVariant = PublishVariants.ManualPublish;
@@ -185,8 +182,7 @@ namespace Peldatro.Intercom
     }
 
     /// <summary>
-    /// Built like StartAudioOutException, including the shifted argument order in the overload that
-    /// takes only the camera.
+    /// Built like StartAudioOutException, with the same argument order in every overload.
     /// </summary>
     [Serializable]
     public class StartAudioException : DifferentPublishException
@@ -203,10 +199,10 @@ namespace Peldatro.Intercom
 
         public StartAudioException(IAMCamera camera, Exception inner)
             : base(String.Format(Peldatro.Intercom.ErrorMessages.StartAudioException,
-                        String.Empty,
                         camera.conString.ip,
                         camera.conString.HttpPort,
-                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber()),
+                        new StackTrace(inner, true).GetFrame(0).GetFileLineNumber(),
+                        String.Empty),
                     inner)
         {
             this.publishVariant = PublishVariants.ManualPublish;
