@@ -131,6 +131,7 @@ namespace Peldatro.Intercom.EventManagement
 		}
 		
 		private static NotificationForm notificationForm;
+		private static object notificationFormLock = new object();
 		
 		public enum NotificationFormDisplayedEvents { AllEvents, MissedCallsPublished, MissedCallsAll, }
 		public static NotificationFormDisplayedEvents DisplayedEvents { get; private set; }
@@ -177,6 +178,7 @@ namespace Peldatro.Intercom.EventManagement
 					// The form is created on the UI thread with Send, so it exists before the pump
 					// starts and before the Post below uses it. Only the first notification event
 					// creates the form and starts the pump.
+					lock (notificationFormLock)
 					if (notificationForm == null)
 					{
 						syncContext.Send(delegate
@@ -276,9 +278,11 @@ namespace Peldatro.Intercom.EventManagement
 								// event isn't published by standard way, but only on "Missed calls" button is pushed
 								if (notifEvt is MissedCallEvent)
 								{
-									// This reads eventList on the UI thread without taking
+									// This reads eventList on the UI thread under
 									// eventListLock.
-									MissedCallsEvent missLstEvt = (MissedCallsEvent)eventList.ContainsExt(typeof(MissedCallsEvent));
+									MissedCallsEvent missLstEvt;
+									lock (eventListLock)
+										missLstEvt = (MissedCallsEvent)eventList.ContainsExt(typeof(MissedCallsEvent));
 									if (missLstEvt != null && missLstEvt.ShowInAllEventsMode)
 									{
 										if (missLstEvt.NotificationPanel == null)
@@ -315,9 +319,10 @@ namespace Peldatro.Intercom.EventManagement
 					}
 					
 					// Missed calls that NeedToAddToForm moved out of the group go back into the
-					// list. This runs outside eventListLock.
+					// list. This runs under eventListLock.
 					if (missedToEventList != null)
-						eventList.AddRange(missedToEventList);
+						lock (eventListLock)
+							eventList.AddRange(missedToEventList);
 					
 				}
 				
@@ -871,21 +876,24 @@ namespace Peldatro.Intercom.EventManagement
 					List<MissedCallEvent> missedToEventList = new List<MissedCallEvent>();
 					// The cast in this foreach fails if eventList holds an event that is not an
 					// INotificationEvent.
-					foreach (INotificationEvent evt in eventList)
+					lock (eventListLock)
 					{
-						List<MissedCallEvent> missedToEventListIter;
-						if (NeedToAddToForm(evt, out missedToEventListIter))
+						foreach (INotificationEvent evt in eventList)
 						{
-							notificationForm.Publish(evt);
-							count++;
+							List<MissedCallEvent> missedToEventListIter;
+							if (NeedToAddToForm(evt, out missedToEventListIter))
+							{
+								notificationForm.Publish(evt);
+								count++;
+							}
+							
+							if (missedToEventListIter != null)
+								missedToEventList.AddRange(missedToEventListIter);
 						}
-						
-						if (missedToEventListIter != null)
-							missedToEventList.AddRange(missedToEventListIter);
+						// The missed calls are added after the loop, because changing eventList while
+						// iterating it throws.
+						eventList.AddRange(missedToEventList);
 					}
-					// The missed calls are added after the loop, because changing eventList while
-					// iterating it throws.
-					eventList.AddRange(missedToEventList);
 					break;
 					
 				case NotificationFormDisplayedEvents.MissedCallsPublished :
