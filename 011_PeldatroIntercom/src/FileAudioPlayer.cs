@@ -171,21 +171,25 @@ namespace Peldatro.Intercom
 
             if (ignoreOwner || _trackOwner == trackOwner)
             {
+                var fadeAudio = _audio;
                 ThreadPool.QueueUserWorkItem(obj =>
                 {
                     Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture =
                         Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
                     if (_audio != null && !_audio.Disposed)
                     {
+                        Monitor.Enter(_audioLock);
                         try
                         {
+                            if (_audio != fadeAudio || _audio.Disposed)
+                                return;
                             _audioChanged = false;
                             int volumeLevel = _audio.Volume;
                             // DirectX volume runs from 0 down to -10000 (silence). The distance to
                             // silence is split into fadeTime steps, about 1 ms each. Example:
-                            // volume 0 with fadeTime 500 gives steps of 20. A fadeTime above 10000
-                            // + volume makes the step 0, and a fadeTime of 0 divides by zero.
-                            int volumeStep = (volumeLevel + 10000) / fadeTime; //from volume to -inf
+                            // volume 0 with fadeTime 500 gives steps of 20. The step is at least 1,
+                            // and a fadeTime below 1 counts as 1.
+                            int volumeStep = Math.Max(1, (volumeLevel + 10000) / Math.Max(1, fadeTime)); //from volume to -inf
                             for (int i = volumeLevel; i > -10000; i -= volumeStep)
                             {
                                 // A new StartPlaying, a timeout or Dispose sets this flag, which
@@ -204,7 +208,10 @@ namespace Peldatro.Intercom
                                 }
                             }
                             if (!_audioChanged)
+                            {
                                 _audio.Stop();
+                                _timer.Stop();
+                            }
                         }
                         catch (Microsoft.DirectX.DirectXException e)
                         {
@@ -217,6 +224,7 @@ namespace Peldatro.Intercom
                         }
                         finally
                         {
+                            Monitor.Exit(_audioLock);
                             OnAudioFilePlayingFinished(PlayingFinishedReason.FadeOut);
                         }
                     }
@@ -232,10 +240,13 @@ namespace Peldatro.Intercom
         {
             try
             {
-                if (_audio != null && !_audio.Disposed)
+                _audioChanged = true;
+                lock (_audioLock)
                 {
-                    _audioChanged = true;
-                    _audio.Stop();
+                    if (_audio != null && !_audio.Disposed)
+                    {
+                        _audio.Stop();
+                    }
                 }
             }
             catch (Microsoft.DirectX.DirectXException e)
@@ -317,10 +328,13 @@ namespace Peldatro.Intercom
             {
                 // Stops any fade-out loop before the audio object is released.
                 _audioChanged = true;
-                if (_audio != null && !_audio.Disposed)
+                lock (_audioLock)
                 {
-                    _audio.Stop();
-                    _audio.Dispose();
+                    if (_audio != null && !_audio.Disposed)
+                    {
+                        _audio.Stop();
+                        _audio.Dispose();
+                    }
                 }
                 _timer.Stop();
                 _timer.Dispose();
