@@ -28,6 +28,15 @@ namespace Peldatro.Intercom
             this.sw.Write(value);
         }
 
+        public override void Flush()
+        {
+            if (sw != null)
+            {
+                sw.Flush();
+            }
+            base.Flush();
+        }
+
         /// <summary>
         /// Reports UTF-8, while the inner StreamWriter is created without an explicit encoding and
         /// keeps its own default.
