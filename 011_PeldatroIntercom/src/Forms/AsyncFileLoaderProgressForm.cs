@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Peldatro.Intercom.Forms
@@ -12,12 +13,19 @@ namespace Peldatro.Intercom.Forms
         Color _normalForeColor = SystemColors.Control;
         Color _errorForeColor = Color.FromArgb(120,0,0);
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
 #region AsyncFileLoaderProgressForm Initialization
         public AsyncFileLoaderProgressForm(List<Peldatro.IPVisorMultiplayer.SearchRecordRequest> searchTaskList)
         {
             InitializeComponent();
             Text = header.Caption = Messages.LoadRecordsHeader;
-            Icon = Icon.FromHandle(Properties.Resources.SettingsNormal.GetHicon());
+            IntPtr hIcon = Properties.Resources.SettingsNormal.GetHicon();
+            using (Icon tmpIcon = Icon.FromHandle(hIcon))
+                Icon = (Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
 
             controller = new Peldatro.IPVisorMultiplayer.AsyncFileLoaderController(this, searchTaskList);
         }
