@@ -188,25 +188,27 @@ namespace Peldatro.Intercom.Forms
                     _presenterController = null;
                 }
 
+                var tmpMissedRecords = _missedRecords;
+                var tmpAllRecords = _allRecords;
+                var tmpStreams = _sourceStreams;
+                _missedRecords = null;
+                _allRecords = null;
+                _sourceStreams = null;
                 ThreadPool.QueueUserWorkItem(obj =>
                 {
                     try
                     {
-                        if (_missedRecords != null)
+                        if (tmpMissedRecords != null)
                         {
-                            _missedRecords.Clear();
-                            _missedRecords = null;
+                            tmpMissedRecords.Clear();
                         }
-                        if (_allRecords != null)
+                        if (tmpAllRecords != null)
                         {
-                            _allRecords.Clear();
-                            _allRecords = null;
+                            tmpAllRecords.Clear();
                         }
                         if (tmpPresentController != null) tmpPresentController.Dispose();
-                        if (_sourceStreams != null)
+                        if (tmpStreams != null)
                         {
-                            var tmpStreams = _sourceStreams;
-                            _sourceStreams = null;
                             tmpStreams.Dispose();
                         }
                     }
@@ -222,6 +224,8 @@ namespace Peldatro.Intercom.Forms
                     recordList.CancelThumbnailPreparationAndOverview();
                     _updateTimeScaleTimer.Stop();
                     _updateTimeScaleTimer.Dispose();
+                    _asyncPresentationWorker.CancelAsync();
+                    _asyncPresentationEvent.Set();
                 }
                 else
                 {
@@ -238,6 +242,11 @@ namespace Peldatro.Intercom.Forms
         public void ShowUp(List<BaseRecord> records = null, string interName = null)
         {
             if (instance.IsDisposed) instance = new CallLogForm();
+            if (instance != this)
+            {
+                instance.ShowUp(records, interName);
+                return;
+            }
             if (!instance.Visible)
             {
                 cbSDCard.Checked = btLoadRemoteRecords.Visible = false;
@@ -702,7 +711,7 @@ namespace Peldatro.Intercom.Forms
             if (m.Msg == 0x0084 && WindowState == FormWindowState.Normal)
             {
                 // hit test
-                Point pos = new Point(m.LParam.ToInt32() & 0xffff, m.LParam.ToInt32() >> 16);
+                Point pos = new Point((short)(m.LParam.ToInt32() & 0xffff), (short)((m.LParam.ToInt32() >> 16) & 0xffff));
                 pos = PointToClient(pos);
 
                 if (R9.Contains(pos))
@@ -841,7 +850,7 @@ namespace Peldatro.Intercom.Forms
         {
             if (_newAppSettings != null)
             {
-                _newAppSettings.CallLogAutocleanMaxSize = (int)nudDeleteMaxSize.Value;
+                _newAppSettings.CallLogAutocleanMaxSize = cbDeleteBySize.Checked ? (int)nudDeleteMaxSize.Value : -(int)nudDeleteMaxSize.Value;
                 btSaveSettings.Enabled = _newAppSettings.IsWriteNeeded || IsCallLogEnabledStatesWriteNeeded();
             }
         }
@@ -850,7 +859,7 @@ namespace Peldatro.Intercom.Forms
         {
             if (_newAppSettings != null)
             {
-                _newAppSettings.CallLogAutocleanMaxTime = (int)nudDeleteMaxTime.Value;
+                _newAppSettings.CallLogAutocleanMaxTime = cbDeleteByTime.Checked ? (int)nudDeleteMaxTime.Value : -(int)nudDeleteMaxTime.Value;
                 btSaveSettings.Enabled = _newAppSettings.IsWriteNeeded || IsCallLogEnabledStatesWriteNeeded();
             }
         }
@@ -1314,7 +1323,7 @@ namespace Peldatro.Intercom.Forms
 
                     foreach (Peldatro.IPVisorMultiplayer.CameraRecordList cameraRecordList in loader.FoundRecords)
                     {
-                        _log.DebugFormat(LogMessages.SDCardSearchResults, cameraRecordList.Camera.conString.HttpHost);
+                        _log.DebugFormat(LogMessages.SDCardSearchResults, cameraRecordList?.Camera.conString.HttpHost);
                         if (cameraRecordList != null &&
                             cameraRecordList.Streams != null)
                             foreach (FrameStream newRecord in cameraRecordList.Streams)
@@ -1837,6 +1846,7 @@ namespace Peldatro.Intercom.Forms
                 }
                 _asyncPresentationEvent.Reset();
             }
+            _asyncPresentationEvent.Close();
         }
 
         private void PresentRecordFirstFile(BaseRecord rec)
@@ -1848,16 +1858,18 @@ namespace Peldatro.Intercom.Forms
                     {
                         HideLoadingAnimation();
                         if (rec != null) recName = rec.ToString();
-                        Graphics g = Graphics.FromHwnd(pnlVideo.Handle);
-                        Bitmap image = new Bitmap(rec.FirstFileFullName);
-                        double imgAspect = (double)image.Width / (double)image.Height;
-                        int imgDisplayWidth = Math.Min((int)(pnlVideo.Height * imgAspect), pnlVideo.Width);
-                        int imgDisplayHeight = Math.Min((int)(pnlVideo.Width / imgAspect), pnlVideo.Height);
-                        int imgDisplayX = (pnlVideo.Width - imgDisplayWidth) / 2;
-                        int imgDisplayY = (pnlVideo.Height - imgDisplayHeight) / 2;
-                        Rectangle displayRect = new Rectangle(imgDisplayX, imgDisplayY, imgDisplayWidth, imgDisplayHeight);
-                        g.DrawImage(image, displayRect);
-                        image.Dispose();
+                        using (Graphics g = Graphics.FromHwnd(pnlVideo.Handle))
+                        using (Bitmap image = new Bitmap(rec.FirstFileFullName))
+                        {
+                            double imgAspect = (double)image.Width / (double)image.Height;
+                            int imgDisplayWidth = Math.Min((int)(pnlVideo.Height * imgAspect), pnlVideo.Width);
+                            int imgDisplayHeight = Math.Min((int)(pnlVideo.Width / imgAspect), pnlVideo.Height);
+                            int imgDisplayX = (pnlVideo.Width - imgDisplayWidth) / 2;
+                            int imgDisplayY = (pnlVideo.Height - imgDisplayHeight) / 2;
+                            Rectangle displayRect = new Rectangle(imgDisplayX, imgDisplayY, imgDisplayWidth, imgDisplayHeight);
+                            g.DrawImage(image, displayRect);
+                            image.Dispose();
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -1949,7 +1961,7 @@ namespace Peldatro.Intercom.Forms
             }
             else
             {
-                _newAppSettings.CallLogActionSettings = new CallLogVideoSettings((int)nudVideoLength.Value, (int)nudPrebufferLength.Value);
+                _newAppSettings.CallLogActionSettings = new CallLogVideoSettings((int)nudVideoLength.Value, cbEnablePrebuffer.Checked ? (int)nudPrebufferLength.Value : -1);
             }
             btSaveSettings.Enabled = _newAppSettings.IsWriteNeeded || IsCallLogEnabledStatesWriteNeeded();
         }
@@ -1967,7 +1979,7 @@ namespace Peldatro.Intercom.Forms
         {
             if (_newAppSettings != null && _newAppSettings.CallLogActionSettings is CallLogVideoSettings)
             {
-                _newAppSettings.CallLogActionSettings.Param2 = ((int)nudPrebufferLength.Value).ToString();
+                _newAppSettings.CallLogActionSettings.Param2 = (cbEnablePrebuffer.Checked ? (int)nudPrebufferLength.Value : -1).ToString();
                 btSaveSettings.Enabled = _newAppSettings.IsWriteNeeded || IsCallLogEnabledStatesWriteNeeded();
             }
         }

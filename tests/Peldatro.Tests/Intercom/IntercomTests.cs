@@ -310,5 +310,26 @@ namespace Peldatro.Tests.Intercom
                 program.Invoke(() => { form.Close(true); return 0; });
             }
         }
+
+        // The call log's settings tab opened with autoclean by size and by time turned off: both stay off, as saving writes them.
+        [Fact]
+        public void CallLogSettings_AutocleanOff_StaysOffWhenOpened()
+        {
+            var settings = program.Invoke(() => MainSettingsForm.Instance.AppSettings);
+            int size = settings.CallLogAutocleanMaxSize, time = settings.CallLogAutocleanMaxTime;
+            settings.CallLogAutocleanMaxSize = -5;
+            settings.CallLogAutocleanMaxTime = -4;
+            try
+            {
+                var shown = program.Invoke(() => { CallLogForm.Instance.ShowUp(); return (AppSettings)typeof(CallLogForm).GetField("_newAppSettings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CallLogForm.Instance); });
+                Assert.Equal(new[] { -5, -4 }, new[] { shown.CallLogAutocleanMaxSize, shown.CallLogAutocleanMaxTime });
+            }
+            finally
+            {
+                settings.CallLogAutocleanMaxSize = size;
+                settings.CallLogAutocleanMaxTime = time;
+                program.Invoke(() => { CallLogForm.Instance.Close(false); return 0; });
+            }
+        }
     }
 }
