@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
+using System.Runtime.InteropServices;
 
 using XCtrls_i;
 using VisualComponents;
@@ -50,7 +51,10 @@ namespace Peldatro.Intercom.Forms
 
       InitializeComponent();
 
-      this.Icon = Icon.FromHandle(Resources.SettingsNormal.GetHicon());
+      IntPtr hIcon = Resources.SettingsNormal.GetHicon();
+      this.Icon = (Icon)Icon.FromHandle(hIcon).Clone();
+      if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+        DestroyIcon(hIcon);
 
       _currentSettingsCopy = new IntercomSettings(curSet);
 
@@ -63,6 +67,9 @@ namespace Peldatro.Intercom.Forms
       newPassErr.Text     = "";
       confirmPassErr.Text = "";
     }
+
+    [DllImport("user32.dll")]
+    private static extern bool DestroyIcon(IntPtr hIcon);
 
     private void ChangePasswordForm_Load(object sender, EventArgs e)
     {
@@ -168,13 +175,14 @@ namespace Peldatro.Intercom.Forms
       if (!_curPassOk || !_newPassOk || !_confirmPassOk)
         return;
 
-      // Only the settings object built in the constructor gets the new password. NewPassword is
+      // Only a copy of the settings object built in the constructor gets the new password. NewPassword is
       // read back from SelectedSettings once the update reports success.
-      _currentSettingsCopy.Pass = confirmPassTb.Text;
+      IntercomSettings updatedSettings = new IntercomSettings(_currentSettingsCopy);
+      updatedSettings.Pass = confirmPassTb.Text;
 
       bool success = false;
       ThreadController updateController =
-        IntercomManager.Instance.GetUpdateDeviceSettingsController(_currentSettingsCopy, true);
+        IntercomManager.Instance.GetUpdateDeviceSettingsController(updatedSettings, true);
 
       ProgressBox pBox = new ProgressBox("", Messages.Message);
       pBox.PogressCancelRequestHandler += delegate(bool isBusy)
