@@ -100,12 +100,12 @@ namespace Peldatro.Intercom.Forms
       // Sizes come from the form, not from tlp, so the frame follows the form's outer edge.
       Rectangle rect1 = new Rectangle(2, 2, this.Width - 4, this.Height - 4);
       Graphics grfx = e.Graphics;
-      Pen pen1 = new Pen(Color.FromArgb(81, 81, 81), 4);
-      grfx.DrawRectangle(pen1, rect1);
+      using (Pen pen1 = new Pen(Color.FromArgb(81, 81, 81), 4))
+        grfx.DrawRectangle(pen1, rect1);
 
       Rectangle rect2 = new Rectangle(0, 0, this.Width - 1, this.Height - 1);
-      Pen pen2 = new Pen(Color.FromArgb(32, 32, 32), 1);
-      grfx.DrawRectangle(pen2, rect2);
+      using (Pen pen2 = new Pen(Color.FromArgb(32, 32, 32), 1))
+        grfx.DrawRectangle(pen2, rect2);
     }
 
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
