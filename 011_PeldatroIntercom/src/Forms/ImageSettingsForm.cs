@@ -151,28 +151,28 @@ namespace Peldatro.Intercom.Forms
         private void setDefaultValue(object sender, System.EventArgs e)
         {
             IAMImageOptions defopt = camera.GetDefaultImageOptions();
-            if ((sender as Control).Name.Contains("Brightness"))
+            if ((sender as Control).Name.IndexOf("Brightness", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 opt.Brightness = defopt.Brightness;
                 brightness_trb.Value = (int)opt.Brightness;
                 brightness_txb.Text = opt.Brightness.ToString();
                 sendImgParamRequest(brightness_trb, new EventArgs());
             }
-            else if ((sender as Control).Name.Contains("Contrast"))
+            else if ((sender as Control).Name.IndexOf("Contrast", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 opt.Contrast = defopt.Contrast;
                 contrast_trb.Value = (int)opt.Contrast;
                 contrast_txb.Text = opt.Contrast.ToString();
                 sendImgParamRequest(contrast_trb, new EventArgs());
             }
-            else if ((sender as Control).Name.Contains("Hue"))
+            else if ((sender as Control).Name.IndexOf("Hue", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 opt.Hue = defopt.Hue;
                 hue_trb.Value = (int)opt.Hue;
                 hue_txb.Text = opt.Hue.ToString();
                 sendImgParamRequest(hue_trb, new EventArgs());
             }
-            else if ((sender as Control).Name.Contains("Saturation"))
+            else if ((sender as Control).Name.IndexOf("Saturat", StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 opt.Saturation = defopt.Saturation;
                 saturate_trb.Value = (int)opt.Saturation;
@@ -258,13 +258,14 @@ namespace Peldatro.Intercom.Forms
             t_ct.Cancel(true);
             Thread.Sleep(10);
             t_ct = new CancellationTokenSource();
+            CancellationToken token = t_ct.Token;
             Task.Factory.StartNew((requestUrl) =>
             {
                 try
                 {
                     while (send_sw.ElapsedMilliseconds < 500)
                     {
-                        if (t_ct.IsCancellationRequested)
+                        if (token.IsCancellationRequested)
                             return;
                         Thread.Sleep(1);
                     }
@@ -286,7 +287,7 @@ namespace Peldatro.Intercom.Forms
                 catch (Exception)
                 { }
             }, Request
-            , t_ct.Token);
+            , token);
 
             lock (theLock)
             {
@@ -323,10 +324,12 @@ namespace Peldatro.Intercom.Forms
             Graphics g = e.Graphics;
             Pen p = new Pen(Color.FromArgb(81, 81, 81), 4f);
             g.DrawRectangle(p, border);
+            p.Dispose();
 
             Rectangle border2 = new Rectangle(0, 0, this.Width - 1, this.Height - 1);
             Pen p2 = new Pen(Color.FromArgb(32, 32, 32), 1f);
             g.DrawRectangle(p2, border2);
+            p2.Dispose();
         }
 
         private void ImageSettings_FormClosed(object sender, FormClosedEventArgs e)
