@@ -22,6 +22,9 @@ namespace Peldatro.Intercom.Forms
 
 		private Size? _mouseGrabOffset;
 
+		[System.Runtime.InteropServices.DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
+
 		public int DesiredChannels { get; set; }
 		public int DesiredBitsPerSample { get; set; }
 		public int DesiredSamplesPerSecond { get; set; }
@@ -64,7 +67,11 @@ namespace Peldatro.Intercom.Forms
 			this._audioPrepair = audioPrepair;
 			this._player = audioPlayer;
 			InitializeComponent();
-			this.Icon = Icon.FromHandle(Peldatro.Intercom.Properties.Resources.SettingsNormal.GetHicon());
+			IntPtr hIcon = Peldatro.Intercom.Properties.Resources.SettingsNormal.GetHicon();
+			using (Icon tmpIcon = Icon.FromHandle(hIcon))
+				this.Icon = (Icon)tmpIcon.Clone();
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				DestroyIcon(hIcon);
 			this.header.Caption = Messages.IntercomAudioConfigHeader;
 			this.Text = Messages.IntercomAudioConfigHeader;
 		}
@@ -238,9 +245,11 @@ namespace Peldatro.Intercom.Forms
 			// The 4-pixel pen is centred on the path, so a rectangle at (3,3) draws from pixel 1
 			// to 5 inside the 1-pixel outer frame.
 			e.Graphics.DrawRectangle(p, new Rectangle(pSize / 2 + 1, pSize / 2 + 1, this.Width - pSize - 2, this.Height - pSize - 2));
+			p.Dispose();
 
 			p = new Pen(Color.FromArgb(32, 32, 32), 1);
 			e.Graphics.DrawRectangle(p, new Rectangle(0, 0, this.Width - 1, this.Height - 1));
+			p.Dispose();
 
 			if (this.waveView.HasError)
 				DisableButtons();
