@@ -921,10 +921,9 @@ namespace Peldatro.Intercom.Forms
                 _intercomPanels.Remove(panelToMove);
                 _intercomPanels.Insert(newNum, panelToMove);
 
-                // Only the positions between the old and new index change, so only those are
-                // renumbered and saved. Moving a panel from 3 to 1 rewrites indexes 1, 2 and 3.
-                // This relies on NumInList matching the list index beforehand.
-                for (int i = Math.Min(oldNum, newNum); i <= Math.Max(oldNum, newNum); i++)
+                // Every position is renumbered and saved, because earlier unsaved reorders may
+                // have left NumInList out of step with the list index.
+                for (int i = 0; i < _intercomPanels.Count; i++)
                 {
                     _intercomPanels[i].NumInList = _intercomPanels[i].ParentIntercom.Settings.NumInList = i;
                     _intercomPanels[i].ParentIntercom.SaveSettings(null);
