@@ -28,8 +28,7 @@ namespace Peldatro.Intercom.Forms
         /// </summary>
         private string _detailedMessage = "";
         /// <summary>
-        /// Holds only the most recently created box; CreateAndShow replaces it on every call, and
-        /// the error handler in Show reads its text.
+        /// Holds only the most recently created box; CreateAndShow replaces it on every call.
         /// </summary>
         private static MsgBox msgBox;
 
@@ -151,8 +150,11 @@ namespace Peldatro.Intercom.Forms
                     {
                         BugReporter.SendConfirmation conf = new BugReporter.SendConfirmation();
                         conf.ShowDialog();
+                        conf.Dispose();
                     }
+                    Rp.Dispose();
                 }
+            Gui.Dispose();
         }
 
         private void btOk_Click(object sender, EventArgs e)
@@ -239,7 +241,7 @@ namespace Peldatro.Intercom.Forms
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.MsgBoxCloseError, msgBox.lblContent.Text), ex));
+                ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.MsgBoxCloseError, msgText), ex));
             }
         }
 
@@ -366,17 +368,18 @@ namespace Peldatro.Intercom.Forms
             Graphics g = e.Graphics;
             Pen p = new Pen(System.Drawing.Color.FromArgb(81, 81, 81), 4.0f);
             g.DrawRectangle(p, rect);
+            p.Dispose();
         }
 
         /// <summary>
-        /// Enter always reports OK and Esc always Cancel, whatever the button set. Every key is
+        /// Enter reports OK, or Yes for a Yes/No set, and Esc reports Cancel, or No. Every key is
         /// still passed on to the base class.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             if (keyData == Keys.Return) // подтвержденяем сообщение по клавише "Enter"
             {
-                this.DialogResult = DialogResult.OK;
+                this.DialogResult = btOk.Text == Messages.Yes ? DialogResult.Yes : DialogResult.OK;
                 // The box is hidden before Close, and MsgBoxClosing fires afterwards.
                 Visible = false;
                 Close();
@@ -388,7 +391,7 @@ namespace Peldatro.Intercom.Forms
             }
             else if (keyData == Keys.Escape) // отменяем сообщение по клавише "Esc"
             {
-                this.DialogResult = DialogResult.Cancel;
+                this.DialogResult = btCancel.Text == Messages.No ? DialogResult.No : DialogResult.Cancel;
                 Visible = false;
                 Close();
                 if (MsgBoxClosing != null)
