@@ -221,8 +221,8 @@ namespace Peldatro.Intercom.Forms
             // covers 0..4.
             Rectangle rectangle = new Rectangle(2, -2, ((Control)sender).Width - 4, ((Control)sender).Height);
             Graphics graphics = e.Graphics;
-            Pen pen = new Pen(Color.FromArgb(81, 81, 81), 4.0f);
-            graphics.DrawRectangle(pen, rectangle);
+            using (Pen pen = new Pen(Color.FromArgb(81, 81, 81), 4.0f))
+                graphics.DrawRectangle(pen, rectangle);
         }
 
         /// <summary>
