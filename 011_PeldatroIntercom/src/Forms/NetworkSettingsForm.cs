@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
@@ -20,6 +21,10 @@ namespace Peldatro.Intercom.Forms {
 		private IntercomSettings _currentSettingsCopy = null;
 		private string _currentSettingsIPorURL;
 		private ConnectionMethods _connectionMethod;
+		private IntPtr _iconHandle = IntPtr.Zero;
+
+		[DllImport ("user32.dll")]
+		private static extern bool DestroyIcon (IntPtr hIcon);
 
 
 		public IntercomSettings NetworkSettings {
@@ -34,7 +39,8 @@ namespace Peldatro.Intercom.Forms {
 				Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
 
 				InitializeComponent();
-				Icon = Icon.FromHandle (Resources.SettingsNormal.GetHicon ());
+				_iconHandle = Resources.SettingsNormal.GetHicon ();
+				Icon = Icon.FromHandle (_iconHandle);
 				// сообщения в элементах формы
 				header.Caption = Messages.IntercomNetworkSettingsHeader;
 				Text = Messages.IntercomNetworkSettingsHeader;
@@ -244,8 +250,16 @@ namespace Peldatro.Intercom.Forms {
 			if (_currentSettingsCopy != null) {
 				// When the stored address is a host name and the entered IP is the one it resolves to,
 				// the host name is kept as the device address.
-				IPAddress[] ipHostAddresses = Dns.GetHostAddresses(_currentSettingsIPorURL);
-				string ipHostAddressString = (ipHostAddresses.FirstOrDefault (add => add.AddressFamily == AddressFamily.InterNetwork) ?? ipHostAddresses.FirstOrDefault()).ToString ();
+				string ipHostAddressString = null;
+				try {
+					IPAddress[] ipHostAddresses = Dns.GetHostAddresses(_currentSettingsIPorURL);
+					IPAddress ipHostAddress = ipHostAddresses.FirstOrDefault (add => add.AddressFamily == AddressFamily.InterNetwork) ?? ipHostAddresses.FirstOrDefault();
+					if (ipHostAddress != null) {
+						ipHostAddressString = ipHostAddress.ToString ();
+					}
+				}
+				catch (SocketException) {
+				}
 				if (ipHostAddressString != _currentSettingsIPorURL && ipHostAddressString == ipTb.Text) {
 					_currentSettingsCopy.IPorURL = _currentSettingsIPorURL;
 				}
@@ -369,6 +383,10 @@ namespace Peldatro.Intercom.Forms {
 				components.Dispose ();
 			}
 			base.Dispose (disposing);
+			if (_iconHandle != IntPtr.Zero && Environment.OSVersion.Platform == PlatformID.Win32NT) {
+				DestroyIcon (_iconHandle);
+				_iconHandle = IntPtr.Zero;
+			}
 		}
 
 		#endregion
