@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
@@ -134,9 +135,8 @@ namespace Peldatro.Intercom.Forms
                     else
                     {
                         _scrollDelta += (int)(e.Delta * x);
-                        vScroll.Value = -_scrollDelta;
 
-                        // The offset is clamped after the scrollbar value was set from it.
+                        // The offset is clamped before the scrollbar value is set from it.
                         if (_scrollDelta > min)
                         {
                             _scrollDelta = min;
@@ -145,6 +145,7 @@ namespace Peldatro.Intercom.Forms
                         {
                             _scrollDelta = max;
                         }
+                        vScroll.Value = -_scrollDelta;
                     }
 
                     UpdatePanelLocations();
@@ -201,7 +202,7 @@ namespace Peldatro.Intercom.Forms
                 }
                 else
                 {
-                    Location = new Point(Screen.PrimaryScreen.WorkingArea.Width - Width,
+                    Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - Width,
                         (isVisible && !IntercomManager.Instance.IntercomListForm.IsFullScreen ?
                         top : Screen.PrimaryScreen.WorkingArea.Bottom) - Height);
 
@@ -492,7 +493,7 @@ namespace Peldatro.Intercom.Forms
                     }
                 }
 
-                foreach (Control c in Controls)
+                foreach (Control c in Controls.Cast<Control>().ToArray())
                 {
                     if (c is NotificationPanel)
                     {
@@ -601,12 +602,12 @@ namespace Peldatro.Intercom.Forms
                         {
                             if (_windowState != FormWindowState.Minimized)
                             {
-                                // Keeps the scroll position in proportion to the new required
-                                // height. When the offset is 0 the ratio is 1, so an overflowing
+                                // Keeps the scroll position in proportion to the previous scroll
+                                // range. When the offset is 0 the ratio is 1, so an overflowing
                                 // list jumps to its bottom, where new panels are placed. Example:
                                 // Height 300 and required 500 give -200, so the newest panel is
                                 // visible.
-                                double ratio = _scrollDelta == 0 ? 1.0 : -((double)_scrollDelta / (double)_requiredRect.Height);
+                                double ratio = _scrollDelta == 0 ? 1.0 : ((double)_scrollDelta / (double)(Height - vScroll.Maximum));
 
                                 Size = _requiredRect.Size;
                                 Location = new Point(_requiredRect.Left, Math.Max(_requiredRect.Top, 0));
