@@ -10,6 +10,7 @@ using Peldatro.Intercom.Controls;
 using System.Threading;
 using Peldatro.Camera;
 using Peldatro.ApplicationEnviroment;
+using System.Runtime.InteropServices;
 
 namespace Peldatro.Intercom.Forms
 {
@@ -74,7 +75,11 @@ namespace Peldatro.Intercom.Forms
 				ebp3.ExtraButtonEnabledChanged += ebp_ExtraButtonEnabledChanged;
 				ebp3.ExtraButtonImageSetChanged += ebp_ExtraButtonImageSetChanged;
 
-				this.Icon = System.Drawing.Icon.FromHandle(Properties.Resources.SettingsNormal.GetHicon());
+				IntPtr hIcon = Properties.Resources.SettingsNormal.GetHicon();
+				using (Icon tmpIcon = System.Drawing.Icon.FromHandle(hIcon))
+					this.Icon = (Icon)tmpIcon.Clone();
+				if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					DestroyIcon(hIcon);
 			}
 			catch (Exception ex)
 			{
@@ -84,6 +89,9 @@ namespace Peldatro.Intercom.Forms
 			}
 		}
 		#endregion
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 
 		#region Extra buttons event handlers
 		private void ebp_ExtraButtonCaptionChanged(object sender, int pinNumber, string caption)
@@ -144,6 +152,8 @@ namespace Peldatro.Intercom.Forms
 		#region Event handlers
 		private void OutputPinsSettingsForm_Paint(object sender, PaintEventArgs e)
 		{
+			if (sender != this)
+				return;
 			try
 			{
 				// A 4-pixel pen centred on a 2-pixel inset fills the outer 4 pixels, standing in
