@@ -194,8 +194,10 @@ namespace Peldatro.Intercom.Forms
             // the side strokes cover about 1..5 and 395..399. A 1-pixel darker line is then drawn
             // along the outermost edge.
             e.Graphics.DrawRectangle(pen, new Rectangle(borderWidth / 2 + 1, borderWidth / 2 + 1, Width - borderWidth - 2, Height - borderWidth - 2));
+            pen.Dispose();
             pen = new Pen(Color.FromArgb(32, 32, 32), 1);
             e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, Width - 1, Height - 1));
+            pen.Dispose();
             
         }
 
