@@ -218,6 +218,7 @@ namespace Peldatro.Intercom.Forms
                 if (resRec == null)
                 {
                     Records.Remove(rec);
+                    rec.StatusChanged -= new RecordStatusChangedHandler(Record_StatusChanged);
                     return;
                 }
                 else
@@ -259,8 +260,9 @@ namespace Peldatro.Intercom.Forms
             // Replace records
             if (toRepl != null)
             {
-                // The old record is not unsubscribed here, so its later status changes may still
-                // reach this set.
+                // The old record is unsubscribed here, so its later status changes do not reach
+                // this set.
+                toRepl.StatusChanged -= new RecordStatusChangedHandler(Record_StatusChanged);
                 Records.Remove(toRepl);
                 Records.Insert(index, newRec);
 
