@@ -48,6 +48,9 @@ namespace Peldatro.Intercom.Forms
         int _displayCurrent = 0;//current selected cam
 
         private bool tbNameEdited = false;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
         
         public static bool IsSettingsChangeInProgress
         {
@@ -78,7 +81,10 @@ namespace Peldatro.Intercom.Forms
             IsSettingsChangeInProgress = true;
 
             TopMost = MainSettingsForm.Instance.TopMost;
-            this.Icon = System.Drawing.Icon.FromHandle(Peldatro.Intercom.Properties.Resources.SettingsNormal.GetHicon());
+            IntPtr hIcon = Peldatro.Intercom.Properties.Resources.SettingsNormal.GetHicon();
+            this.Icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
             try
             {
                 foreach (Control B in Controls)
@@ -150,15 +156,19 @@ namespace Peldatro.Intercom.Forms
             g.Clear(Color.Black);
             SolidBrush fontBrush = new SolidBrush(Color.FromArgb(142, 142, 142));
             Font f = new Font(new FontFamily("Segoe UI"), 10.5f, FontStyle.Regular);
+            StringFormat sf = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
             SizeF size = g.MeasureString(Messages.Unknown, f);
             g.DrawString(Messages.Unknown, f, fontBrush, new RectangleF(
                 new PointF((int)(imgSize.Width / 2 - size.Width / 2), (int)(imgSize.Height / 2 - size.Height)), size),
-                new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center });
+                sf);
             size = g.MeasureString(Messages.PasswordSm, f);
             g.DrawString(Messages.PasswordSm, f, fontBrush, new RectangleF(
                 new PointF((int)(imgSize.Width / 2 - size.Width / 2), (int)(imgSize.Height / 2)), size),
-                new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center });
+                sf);
             g.Dispose();
+            sf.Dispose();
+            f.Dispose();
+            fontBrush.Dispose();
         }
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
@@ -282,7 +292,10 @@ namespace Peldatro.Intercom.Forms
                     lock (lastFoundCamerasLock)
                     {
                         lastFoundDeviceInfos.Clear(); 
-                        _screenshotDict.Clear();
+                        lock (_screenshotDictLock)
+                        {
+                            _screenshotDict.Clear();
+                        }
 
                         cam_listview.LargeImageList = new ImageList();
                         cam_listview.Visible = false;
@@ -379,7 +392,9 @@ namespace Peldatro.Intercom.Forms
                 {
                     foreach (var c2 in lastFoundDeviceInfos)
                     {
-                        if (!object.ReferenceEquals(c1, c2) && c1.IsSameDevice(c2))
+                        if (!object.ReferenceEquals(c1, c2) && c1.IsSameDevice(c2) &&
+                            ((c1.MainNetworkInterfaceType == ConnectionType.WiFi) != (c2.MainNetworkInterfaceType == ConnectionType.WiFi) ||
+                             lastFoundDeviceInfos.IndexOf(c1) < lastFoundDeviceInfos.IndexOf(c2)))
                         {
                             lock (_screenshotDictLock)
                             {
@@ -442,10 +457,13 @@ namespace Peldatro.Intercom.Forms
                         int w = cam_listview.Width / 4;
                         img_list.ImageSize = new Size(w, (int)(w * 0.6));
                         img_list.Images.Clear();
-                        var groups = _screenshotDict.OrderBy(pair => pair.Key.Split(':')[0], new IPComparerASC());
-                        foreach (var group in groups)
+                        lock (_screenshotDictLock)
                         {
-                            img_list.Images.Add(group.Key, group.Value);
+                            var groups = _screenshotDict.OrderBy(pair => pair.Key.Split(':')[0], new IPComparerASC());
+                            foreach (var group in groups)
+                            {
+                                img_list.Images.Add(group.Key, group.Value);
+                            }
                         }
 
                         cam_listview.LargeImageList = img_list;
@@ -480,6 +498,7 @@ namespace Peldatro.Intercom.Forms
             Graphics graphics = e.Graphics;
             Pen pen = new Pen(Color.FromArgb(81, 81, 81), 4);
             graphics.DrawRectangle(pen, rectangle);
+            pen.Dispose();
         }
 
         private void SelectCameras(ListView.SelectedListViewItemCollection selectedCameras)
@@ -1152,7 +1171,7 @@ namespace Peldatro.Intercom.Forms
                             isPortsValidMRE.Set();
                             if (isPortsValid)
                             {
-                                _syncContext.Send(obj => {
+                                _syncContext.Post(obj => {
                                     pBox.Close();
                                 }, null);
                             }
@@ -1164,6 +1183,8 @@ namespace Peldatro.Intercom.Forms
                         catch (Exception ex)
                         {
                             ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.CheckAvailabilityEror, _newSettings[_newSettingsCurIdx].GetConString().HttpHost), ex));
+                            pBox.StopReportProgress(ErrorMessages.FalseConParam, Messages.Message);
+                            isPortsValidMRE.Set();
                             
                         }
                     });
@@ -1291,6 +1312,8 @@ namespace Peldatro.Intercom.Forms
             catch (Exception exp)
             {
                 ExceptionManager.Publish(new Exception(ErrorMessages.AddCameraError, exp));
+                MsgBox.Show(this, ErrorMessages.AddCameraError,
+                    MsgBoxLevel.Error, null, MessageBoxButtons.OK, exp);
             }
         }
 
