@@ -36,11 +36,14 @@ namespace Peldatro.Intercom
 
 				var request = HttpSource.GetWebRequest(url, curSet.GetConString(), true);
 				request.Timeout = NetworkTimeoutAggregator.Default.GetRequestTimeoutByIP(curSet.GetIp());
-				var response = request.GetResponse();
-				var stream = response.GetResponseStream();
-				var reader = new StreamReader(stream);
-				string answer = reader.ReadToEnd();
-				response.Close();
+				string answer;
+				using (var response = request.GetResponse())
+				{
+					var stream = response.GetResponseStream();
+					var reader = new StreamReader(stream);
+					answer = reader.ReadToEnd();
+					response.Close();
+				}
 				if (answer.Contains("OK"))
 				{
 					curSet.Login = newSet.Login;
@@ -113,11 +116,14 @@ namespace Peldatro.Intercom
 
 				var request = HttpSource.GetWebRequest(url, curSet.GetConString(), true);
 				request.Timeout = NetworkTimeoutAggregator.Default.GetRequestTimeoutByIP(curSet.GetIp());
-				var response = request.GetResponse();
-				var stream = response.GetResponseStream();
-				var reader = new StreamReader(stream);
-				string answer = reader.ReadToEnd();
-				response.Close();
+				string answer;
+				using (var response = request.GetResponse())
+				{
+					var stream = response.GetResponseStream();
+					var reader = new StreamReader(stream);
+					answer = reader.ReadToEnd();
+					response.Close();
+				}
 				if (answer.Contains("OK") && answer.Contains("rebooting"))
 				{
 					curSet.IPorURL = newSet.IPorURL;
@@ -172,11 +178,14 @@ namespace Peldatro.Intercom
 
 				var request = HttpSource.GetWebRequest(url, curSet.GetConString(), true);
 				request.Timeout = NetworkTimeoutAggregator.Default.GetRequestTimeoutByIP(curSet.GetIp());
-				var response = request.GetResponse();
-				var stream = response.GetResponseStream();
-				var reader = new StreamReader(stream);
-				string answer = reader.ReadToEnd();
-				response.Close();
+				string answer;
+				using (var response = request.GetResponse())
+				{
+					var stream = response.GetResponseStream();
+					var reader = new StreamReader(stream);
+					answer = reader.ReadToEnd();
+					response.Close();
+				}
 				if (answer.Contains("OK") && answer.Contains("rebooting"))
 				{
 					curSet.RtspPort = newSet.RtspPort;
@@ -226,11 +235,14 @@ namespace Peldatro.Intercom
 
 				var request = HttpSource.GetWebRequest(url, curSet.GetConString(), true);
 				request.Timeout = NetworkTimeoutAggregator.Default.GetRequestTimeoutByIP(curSet.GetIp());
-                var response = request.GetResponse();
-                var stream = response.GetResponseStream();
-                var reader = new StreamReader(stream);
-                string answer = reader.ReadToEnd();
-                response.Close();
+                string answer;
+                using (var response = request.GetResponse())
+                {
+                    var stream = response.GetResponseStream();
+                    var reader = new StreamReader(stream);
+                    answer = reader.ReadToEnd();
+                    response.Close();
+                }
 
                 var parms = answer.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 if (parms.Length > 1)
@@ -291,11 +303,14 @@ namespace Peldatro.Intercom
 
 				var request = HttpSource.GetWebRequest(url, curSet.GetConString(), true);
 				request.Timeout = NetworkTimeoutAggregator.Default.GetRequestTimeoutByIP(curSet.GetIp());
-                var response = request.GetResponse();
-                var stream = response.GetResponseStream();
-                var reader = new StreamReader(stream);
-                string answer = reader.ReadToEnd();
-                response.Close();
+                string answer;
+                using (var response = request.GetResponse())
+                {
+                    var stream = response.GetResponseStream();
+                    var reader = new StreamReader(stream);
+                    answer = reader.ReadToEnd();
+                    response.Close();
+                }
 
                 var parms = answer.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 if (parms.Length > 1)
@@ -345,12 +360,20 @@ namespace Peldatro.Intercom
 				var request = HttpSource.GetWebRequest(url, constr, true);
 				request.Timeout = request.ReadWriteTimeout = _largeDelay;
                 var result = request.BeginGetResponse(responseCallback, request);
-                ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, timeoutCallback, request, _largeDelay, true);
+                ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle,
+                    timeoutCallback ?? new WaitOrTimerCallback(AbortOnTimeout), request, _largeDelay, true);
             }
             catch (Exception ex)
             {
                 throw new Exception(ErrorMessages.HttpApiBeginGetImageException, ex);
             }
+        }
+
+        private static void AbortOnTimeout(object state, bool timedOut)
+        {
+            var request = state as WebRequest;
+            if (timedOut && request != null)
+                request.Abort();
         }
 
         /// <summary>
@@ -418,7 +441,7 @@ namespace Peldatro.Intercom
             try
             {
                 if (targetFileName == null)
-                    targetFileName = file;
+                    targetFileName = Path.GetFileName(file);
 				string url = string.Format("http://{0}:{1}/cgi-bin/upgrade_cgi?user={2}&pwd={3}", 
 					conString.ip, conString.HttpPort, conString.login, conString.password);
 
