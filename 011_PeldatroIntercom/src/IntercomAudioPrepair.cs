@@ -65,6 +65,14 @@ namespace Peldatro.Intercom
             _cancelled = true;
         }
 
+        private static ReadAudioFileException CreateReadException(string source, FrameStream stream, Exception ex)
+        {
+            if (stream == null) { return new ReadAudioFileException(source, null, default(StreamFormat), 0, ex); }
+            ReadAudioFileException error = new ReadAudioFileException(source, stream.WaveFormat, stream.AudioFormat, stream.TotalBytes, ex);
+            stream.Dispose();
+            return error;
+        }
+
         /// <summary>
         /// R端fen ob Audio-Datei konvertiert werden muss.
         /// </summary>
@@ -104,19 +112,21 @@ namespace Peldatro.Intercom
                 }
                 catch (Exception ex)
                 {
-                    // The stream may still be null here if creating it failed, and then building
-                    // this exception throws a NullReferenceException instead.
-                    throw new ReadAudioFileException("IntercomAudioPrepair.CheckPreparationNeeded", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes, ex);
+                    // The stream may still be null here if creating it failed; the error is then
+                    // reported without stream details.
+                    throw CreateReadException("IntercomAudioPrepair.CheckPreparationNeeded", stream, ex);
                 }
             }
             catch (Exception ex)
             {
-                throw new ReadAudioFileException("IntercomAudioPrepair.CheckPreparationNeeded", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes, ex);
+                throw CreateReadException("IntercomAudioPrepair.CheckPreparationNeeded", stream, ex);
             }
             // A stream without a wave format has no audio track to check or convert.
             if (stream.WaveFormat == null)
             {
-                throw new ReadAudioFileException("IntercomAudioPrepair.CheckPreparationNeeded", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes);
+                ReadAudioFileException error = new ReadAudioFileException("IntercomAudioPrepair.CheckPreparationNeeded", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes);
+                stream.Dispose();
+                throw error;
             }
             IsPreparationNeeded = false;
 
@@ -131,8 +141,8 @@ namespace Peldatro.Intercom
                 IsPreparationNeeded = true;
             }
 
-            // The stream is disposed only on the normal path. The exception paths above leave it
-            // undisposed.
+            // The stream is disposed here on the normal path. The exception paths above dispose
+            // it before throwing.
             stream.Dispose();
             stream = null;
             return IsPreparationNeeded;
@@ -177,9 +187,8 @@ namespace Peldatro.Intercom
                     channelsOut = "2 (stereo)";
                     break;
                 default:
-                    // For channel counts other than 1 or 2, this prints the input channel count on
-                    // the output side.
-                    channelsOut = _inStreamInfo.AudioChannels.ToString();
+                    // For channel counts other than 1 or 2, this prints the output channel count.
+                    channelsOut = _outStreamInfo.AudioChannels.ToString();
                     break;
             }
             FormatConversionInfo[0] = " " + _inStreamInfo.AudioFormat + " -> " + _outStreamInfo.AudioFormat;
@@ -209,6 +218,9 @@ namespace Peldatro.Intercom
             // Frames from an earlier run are dropped first, so a cancelled or failed run never
             // mixes with older output.
             _outAudioFrames.Clear();
+            _outAudioByteNum = 0;
+            IsFilePrepared = false;
+            _cancelled = false;
             FrameStream stream = null;
             try
             {
@@ -233,17 +245,19 @@ namespace Peldatro.Intercom
                 }
                 catch (Exception ex)
                 {
-                    throw new ReadAudioFileException("IntercomAudioPrepair.PrepairFile", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes, ex);
+                    throw CreateReadException("IntercomAudioPrepair.PrepairFile", stream, ex);
                 }
             }
             catch (Exception ex)
             {
-                throw new ReadAudioFileException("IntercomAudioPrepair.PrepairFile", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes, ex);
+                throw CreateReadException("IntercomAudioPrepair.PrepairFile", stream, ex);
             }
-            if (_cancelled) { return false; }
+            if (_cancelled) { stream.Dispose(); return false; }
             if (stream.WaveFormat == null)
             {
-                throw new ReadAudioFileException("IntercomAudioPrepair.PrepairFile", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes);
+                ReadAudioFileException error = new ReadAudioFileException("IntercomAudioPrepair.PrepairFile", stream.WaveFormat, stream.AudioFormat, stream.TotalBytes);
+                stream.Dispose();
+                throw error;
             }
             PrepareAudioPipe pipe = null;
             try
@@ -284,6 +298,7 @@ namespace Peldatro.Intercom
             }
             catch (Exception ex)
             {
+                stream.Dispose();
                 throw new AudioPipeInitException("IntercomAudioPrepair.PrepairFile", _inStreamInfo, _outStreamInfo, ex);
             }
             try
@@ -296,7 +311,7 @@ namespace Peldatro.Intercom
                     // through Frame_Ptr.
                     if (inFrame is MP4Frame)
                     {
-                        if (inFrame.ContentPtr != IntPtr.Zero) { Marshal.FreeHGlobal(inFrame.ContentPtr); }
+                        if (inFrame.ContentPtr != IntPtr.Zero) { Marshal.FreeHGlobal(inFrame.ContentPtr); inFrame.ContentPtr = IntPtr.Zero; }
                         if (inFrame.Content != null) { inFrame.ContentPtr = Marshal.AllocHGlobal(inFrame.Frame_Length); }
                         Marshal.Copy(inFrame.Content, 0, inFrame.ContentPtr, inFrame.Frame_Length);
                     }
@@ -343,6 +358,7 @@ namespace Peldatro.Intercom
                 {
                     // This runs on success, on failure and on cancellation. On a cancel return the
                     // pipe and stream are released here.
+                    if (inFrame is MP4Frame && inFrame.ContentPtr != IntPtr.Zero) { Marshal.FreeHGlobal(inFrame.ContentPtr); inFrame.ContentPtr = IntPtr.Zero; }
                     stream.Dispose();
                     stream = null;
                     pipe.Dispose();
@@ -379,7 +395,7 @@ namespace Peldatro.Intercom
                     for (int j = 0; j < frame500ms.Length; j++)
                     {
                         // Only positive samples set the peak. Negative samples are scaled by the
-                        // same factor but are not clamped.
+                        // same factor and only limited to the 16-bit range.
                         if (maxVal < frame500ms[j]) { maxVal = frame500ms[j]; }
                     }
                 }
@@ -395,7 +411,9 @@ namespace Peldatro.Intercom
                 {
                     for (int j = 0; j < frames500ms[i].Length; j++)
                     {
-                        frames500ms[i][j] = (short)(frames500ms[i][j] * maxCoeff);
+                        double scaled = frames500ms[i][j] * maxCoeff;
+                        if (scaled < short.MinValue) { scaled = short.MinValue; }
+                        frames500ms[i][j] = (short)scaled;
                         if (frames500ms[i][j] > userVolume) { frames500ms[i][j] = (short)userVolume; }
                     }
                     Buffer.BlockCopy(frames500ms[i], 0, _outAudioFrames[i].Content, 0, _outAudioFrames[i].Length);
@@ -448,12 +466,12 @@ namespace Peldatro.Intercom
                 int accByte = 0;
                 foreach (RawFrame audioFrame in _outAudioFrames)
                 {
-                    // This is the frame that straddles the start: only its tail from the start
-                    // index onward is written.
+                    // This is the frame that straddles the start: only the part from the start
+                    // index up to the frame end or the stop index is written.
                     if (accByte + audioFrame.Length > _selectedStartIdx && accByte < _selectedStartIdx)
                     {   // needs crop (first frame)
                         int copyStart = _selectedStartIdx - accByte;
-                        int copyLength = audioFrame.Length - copyStart;
+                        int copyLength = Math.Min(audioFrame.Length, _selectedStopIdx - accByte) - copyStart;
                         byte[] copiedFrame = new byte[copyLength];
                         Buffer.BlockCopy(audioFrame.Content, copyStart, copiedFrame, 0, copyLength);
                         RawFrame newAudioFrame = new RawFrame();

@@ -92,5 +92,21 @@ namespace Peldatro.Tests.Intercom
                 Assert.Equal(8000 * 2, WavData(fragment, out channels, out rate, out bits));
             }
         }
+
+        // A short selection that starts and ends inside the same prepared frame.
+        [Fact]
+        public void SaveFragment_SelectionInsideOneFrame_StopsAtTheSelectionEnd()
+        {
+            using (var prepair = new IntercomAudioPrepair())
+            {
+                prepair.PrepairFile(StereoTone(2), 1, 16, 8000);
+                Assert.True(prepair.SelectFragment(1001, 1011, false));
+
+                string fragment = Path.Combine(dir, "fragment.wav");
+                prepair.SaveFragment(fragment);
+                int channels, rate, bits;
+                Assert.Equal(10 * 2, WavData(fragment, out channels, out rate, out bits));
+            }
+        }
     }
 }
