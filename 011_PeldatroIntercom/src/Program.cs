@@ -166,10 +166,11 @@ namespace Peldatro.Intercom
                         }
                         catch (Exception ex)
                         {
-                            // After a launch error the message loop still starts with whatever was
-                            // initialized.
+                            // After a launch error the message loop is not started; the finally
+                            // below still runs the closing process.
                             MessageBox.Show(ErrorMessages.ApplicationLanuchError, "Peldatro Intercom");
                             ExceptionManager.Publish(new Exception(ErrorMessages.ApplicationLanuchError, ex));
+                            return;
                         }
 
                         // No main form is passed, so closing a window does not end the loop.
