@@ -22,6 +22,7 @@ namespace Peldatro.Intercom.Recording
 
         private static System.Timers.Timer midnightCheckTimer = null;
         private static System.Timers.Timer sizeCheckTimer = null;
+        private static readonly object archiveLock = new object();
 
         /// <summary>
         /// Sizes are kept in gigabytes, as returned by GetArchiveSize, and compared against the
@@ -232,6 +233,8 @@ namespace Peldatro.Intercom.Recording
         {
             try
             {
+                lock (archiveLock)
+                {
                 // Если наступила полночь, проверяем, есть ли записи, которые надо чистить
                 AutoCleanByTimeLimit();
 
@@ -243,6 +246,7 @@ namespace Peldatro.Intercom.Recording
                 archTodaySize = GetArchiveSize(Path.Combine(MainSettingsForm.Instance.AppSettings.CallLogArchivePath, GetDateString(DateTime.Today)));
                 // Sizes are recomputed after cleaning so the removed days are no longer counted.
                 archWOTodaySize = GetArchiveSize() - archTodaySize; 
+                }
             }
             catch (Exception ex)
             {
@@ -258,6 +262,8 @@ namespace Peldatro.Intercom.Recording
         {
             try
             {
+                lock (archiveLock)
+                {
                 // Если по размеру авточистка отключена, то выходим отсюда
                 if (MainSettingsForm.Instance.AppSettings.CallLogAutocleanMaxSize < 0)
                     return;
@@ -283,6 +289,7 @@ namespace Peldatro.Intercom.Recording
                 // nothing is deleted.
                 if (spaceToFree > 0)
                     AutoCleanBySizeLimit(spaceToFree);
+                }
             }
             catch (Exception ex)
             {
@@ -358,8 +365,8 @@ namespace Peldatro.Intercom.Recording
         {
             try
             {
-                // Если мы уже не используем свою квоту, то отсюда уходим
-                if (archWOTodaySize + archTodaySize < MainSettingsForm.Instance.AppSettings.CallLogAutocleanMaxSize)
+                // Если мы уже не используем свою квоту и на диске достаточно места, то отсюда уходим
+                if (archWOTodaySize + archTodaySize < MainSettingsForm.Instance.AppSettings.CallLogAutocleanMaxSize && GetFreeDiscSpace() >= 0.1)
                     return;
 
                 // 1. Отсортируем даты, оставим только DateTime до подходящего размера
@@ -511,6 +518,7 @@ namespace Peldatro.Intercom.Recording
                                 DeleteDirectory(datePath, true);
                                 continue;
                             }
+                            oldestDate = unsortedDatesArr[Array.IndexOf(datePathsArr, datePath)];
                             break;
                         }
                         // namePaths stays null only when there were no dated folders to scan.
@@ -519,14 +527,16 @@ namespace Peldatro.Intercom.Recording
 
                         for (int iname = 0; iname < namePaths.Count; iname++)
                         {
-                            // Records are stamped with oldestDate even if the loop above moved on
-                            // to a later folder after deleting empty ones.
+                            // Records are stamped with the date of the folder the loop above
+                            // settled on.
                             List<BaseRecord> records = GetRecordsFromDir(namePaths[iname], oldestDate, interNames[iname]);
                             foreach (BaseRecord rec in records)
                                 if (!_oldestRecords.Contains(rec))
                                     _oldestRecords.Add(rec);
                         }
                         _oldestRecords.Sort(new BaseRecordBeginDateComparer_ASC());
+                        if (_oldestRecords.Count == 0)
+                            return false;
                     }
                 }
             }

@@ -270,6 +270,25 @@ namespace Peldatro.Tests.Intercom
             }
         }
 
+        // A full disk with an oldest archive day that holds no record (only Explorer's Thumbs.db): freeing space gives up.
+        [Fact]
+        public void EnsureFreeBytes_OldestDayWithoutRecords_GivesUp()
+        {
+            string day = Path.Combine(program.Dir, "Archive", "2001-01-01");
+            Directory.CreateDirectory(Path.Combine(day, "Door"));
+            File.WriteAllText(Path.Combine(day, "Door", "Thumbs.db"), "");
+            try
+            {
+                var ensure = System.Threading.Tasks.Task.Run(() => ArchiveRecordManager.EnsureFreeBytes(long.MaxValue / 4));
+                Assert.True(ensure.Wait(20000), "still cleaning");
+                Assert.False(ensure.Result);
+            }
+            finally
+            {
+                Directory.Delete(day, true);
+            }
+        }
+
         // The call log reads the calls recorded in the archive folder and shows those its filters let through.
         [Fact]
         public void CallLog_FindsAndFiltersRecordedCalls()
