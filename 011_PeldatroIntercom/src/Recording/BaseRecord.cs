@@ -244,7 +244,7 @@ namespace Peldatro.Intercom.Recording
             if (inter != null && inter.Camera != null && inter.Camera.CamModel != null)
             {
                 BSeriesProfile profile = inter.Camera.Profiles.Current as BSeriesProfile;
-                if (!profile.ProfileOptions.Resolution.IsEmpty)
+                if (profile != null && !profile.ProfileOptions.Resolution.IsEmpty)
                 {
                     switch (inter.Camera.CamModel)
                     {
@@ -568,6 +568,7 @@ namespace Peldatro.Intercom.Recording
 
             FileStream fileStreamIn = null;
             FileStream fileStreamOut = null;
+            bool written = false;
             try
             {
                 fileStreamIn = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
@@ -604,6 +605,7 @@ namespace Peldatro.Intercom.Recording
                         break;
                 }
                 jpgEncoder.Save(fileStreamOut);
+                written = true;
             }
             catch (Exception ex)
             {
@@ -616,6 +618,7 @@ namespace Peldatro.Intercom.Recording
                     CloseStreams(fileStreamIn, fileStreamOut);
                     File.Delete(newFileName);
                     File.Move(fileName, newFileName); // пробуем хотя бы переименовывание в корректное
+                    written = true;
                 }
                 catch (Exception exx)
                 {
@@ -624,14 +627,14 @@ namespace Peldatro.Intercom.Recording
             }
             finally
             {
-                // The input, whether the temporary copy or the old-named file, is deleted here.
-                // After a successful fallback rename it no longer exists, so nothing is lost.
-                // FirstFileFullName takes the new name in every case.
+                // The input, whether the temporary copy or the old-named file, is deleted here
+                // only once the new file has been written or renamed into place.
+                // FirstFileFullName takes the new name then, otherwise it keeps the input file.
                 CloseStreams(fileStreamIn, fileStreamOut);
-                if (File.Exists(fileName))
+                if (written && File.Exists(fileName))
                     File.Delete(fileName); // Удаляем использованного входящим tmp файла
 
-                this.FirstFileFullName = newFileName;
+                this.FirstFileFullName = written ? newFileName : fileName;
             }
         }
         /// <summary>
