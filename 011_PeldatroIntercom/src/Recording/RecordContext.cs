@@ -102,7 +102,7 @@ namespace Peldatro.Intercom.Recording
 						}
 
 						// create new file in archive
-						_nextFile = recorder.OpenFile(
+						WrittenFile nextFile = recorder.OpenFile(
 							Record.GetNextChildFileName(),
                             ContainerFormat.Avi
 						);
@@ -117,7 +117,8 @@ namespace Peldatro.Intercom.Recording
 						};
 						// The reverse-audio stream index is replaced here, while the current file
 						// still uses the old value until the swap.
-						OptionalAudioStreamIndex = recorder.CreateOptionalAudioStream(_nextFile, apm);
+						OptionalAudioStreamIndex = recorder.CreateOptionalAudioStream(nextFile, apm);
+						_nextFile = nextFile;
 					}
 					catch(Exception exc)
 					{
