@@ -152,8 +152,8 @@ namespace Peldatro.Intercom.Recording
 			if (_frameBuffer != null)	// write optimized by pre-buffering
 			{
 				const int delayBeforeCancelMS = 200;
-				// The wait is bounded at 200 ms. A thread that has not ended is only reported, and
-				// the buffer is released anyway.
+				// The first wait is 200 ms. A thread that has not ended by then is reported and then
+				// waited for before the buffer is released.
 				if (_backgroundWriterThread != null && !_backgroundWriterThread.Join(delayBeforeCancelMS))
 				{
 					ExceptionManager.Publish(
@@ -165,6 +165,7 @@ namespace Peldatro.Intercom.Recording
 							)
 						)
 					);
+					_backgroundWriterThread.Join();
 				}
 				_backgroundWriterThread = null;
 				_frameBuffer.RecorderIsStoped(_recorder);
