@@ -650,9 +650,9 @@ namespace Peldatro.Intercom.Recording
                 if (ctx != null && ctx.Record != null && ctx.Record.Source != null)
                         name = ctx.Record.Source.ToString();
 
-                // This path never forces reverse audio off. While a talk is running it returns
-                // false and leaves the record active.
-                return StopRecording(recorder, ctx, writeMetadata, false);
+                // This path forces reverse audio off, so the record is finished even while a talk
+                // is running.
+                return StopRecording(recorder, ctx, writeMetadata, true);
             }
             catch (Exception ex)
             {
@@ -717,19 +717,19 @@ namespace Peldatro.Intercom.Recording
 
                 // Runs on every stop, even when nothing was removed. The loop breaks right after
                 // Remove because changing the list would break further enumeration.
-                foreach (IAMCamera cam in _delayedReinitRecorders)
+                lock (_reinitializeLock)
                 {
-                    lock (_recordersLock)
+                    foreach (IAMCamera cam in _delayedReinitRecorders)
                     {
-                        if (_recorders.ContainsKey(cam) && _recorders[cam] == recorderCtx)
+                        lock (_recordersLock)
                         {
-                            lock (_reinitializeLock)
+                            if (_recorders.ContainsKey(cam) && _recorders[cam] == recorderCtx)
                             {
                                 ReinitRecorder(cam);
-                            }
 
-                            _delayedReinitRecorders.Remove(cam);
-                            break;
+                                _delayedReinitRecorders.Remove(cam);
+                                break;
+                            }
                         }
                     }
                 }
