@@ -239,9 +239,9 @@ namespace Peldatro.Intercom.Recording
         public override Bitmap GetThumbnail()
         {
             // Until the stream is fully loaded or past 1 MiB, a static loading picture stands in
-            // for the real thumbnail. The check is strictly greater than, while the progress
-            // handler uses greater-or-equal.
-            if (_frameStream.IsLoaded || _frameStream.DownloadedBytes > minVideoSizeBytes)
+            // for the real thumbnail. The check uses greater-or-equal, as the progress handler
+            // does.
+            if (_frameStream.IsLoaded || _frameStream.DownloadedBytes >= minVideoSizeBytes)
                 return base.GetThumbnail();
             else
                 return Resources.SDLoading_130x100;
@@ -326,7 +326,8 @@ namespace Peldatro.Intercom.Recording
                             RawFrame frame = null;
                             try
                             {
-                                Thread.CurrentThread.Name = "Сохранение записи с SD-карты в архиве Intercom";
+                                if (Thread.CurrentThread.Name == null)
+                                    Thread.CurrentThread.Name = "Сохранение записи с SD-карты в архиве Intercom";
                                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
 
                                 BackgroundWorker worker = sender as BackgroundWorker;
@@ -402,7 +403,10 @@ namespace Peldatro.Intercom.Recording
 
                                     if (isBmpFrame)
                                     {
-                                        BmpFrameToBitmap(frame as BmpFrame).Save(fileName);
+                                        using (Bitmap bmp = BmpFrameToBitmap(frame as BmpFrame))
+                                        {
+                                            bmp.Save(fileName, ImageFormat.Jpeg);
+                                        }
                                     }
                                     else
                                     {
@@ -528,10 +532,12 @@ namespace Peldatro.Intercom.Recording
                                                 break;
                                             }
                                         }
-                                        // On cancel the partial file is deleted, but the AVI
-                                        // writer is closed later in finally.
+                                        // On cancel the AVI writer is closed and the partial
+                                        // file is deleted.
                                         if (worker.CancellationPending)
                                         {
+                                            aviWriter.Close();
+                                            aviWriter = null;
                                             if (File.Exists(fileName))
                                             {                                                
                                                 File.Delete(fileName);
