@@ -112,20 +112,29 @@ namespace Peldatro.Intercom.Recording
         /// </summary>
         private void EstimateRealDuration()
         {
-            // Every file is opened only to read its duration and is disposed at once. Files that
+            // Every file is opened only to read its duration and is disposed afterwards. Files that
             // are missing are dropped by GetFrameStreams.
             lock (_syncRoot)
             {
                 try
                 {
-                    _totalDurationMs = 0;
+                    long totalDurationMs = 0;
                     List<FrameStream> frameStreams = GetFrameStreams();
-                    foreach (FrameStream item in frameStreams)
+                    try
                     {
-                        item.Open();
-                        _totalDurationMs += item.Duration;
-                        item.Dispose();
+                        foreach (FrameStream item in frameStreams)
+                        {
+                            totalDurationMs += item.Duration;
+                        }
                     }
+                    finally
+                    {
+                        foreach (FrameStream item in frameStreams)
+                        {
+                            item.Dispose();
+                        }
+                    }
+                    _totalDurationMs = totalDurationMs;
                 }
                 catch (Exception ex)
                 {
