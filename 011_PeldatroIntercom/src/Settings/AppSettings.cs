@@ -374,7 +374,11 @@ namespace Peldatro.Intercom.Settings
             if (ht.ContainsKey("callLogParam2") && ht["callLogParam2"] != null)
                 CallLogActionSettings.Param2 = (string)ht["callLogParam2"];
             else
-                CallLogActionSettings.SetDefault();
+            {
+                var defaultAction = CallLogActionSettings.Clone();
+                defaultAction.SetDefault();
+                CallLogActionSettings.Param2 = defaultAction.Param2;
+            }
 
             if (ht.ContainsKey("callLogArchivePath") && ht["callLogArchivePath"] != null)
                 CallLogArchivePath = (string)ht["callLogArchivePath"];
