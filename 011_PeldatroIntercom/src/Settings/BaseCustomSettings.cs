@@ -47,6 +47,8 @@ namespace Peldatro.Intercom.Settings
                 needToDispose = true;
             }
 
+            try
+            {
             if (!settingsManager.ExistsTable(TableName))
             {
 				settingsManager.TransactBegin();
@@ -73,9 +75,13 @@ namespace Peldatro.Intercom.Settings
                 tableStructureChecked = true;
             }
 
+            }
+            finally
+            {
             if (needToDispose && settingsManager != null)
             {
                 settingsManager.Dispose();
+            }
             }
         }
 
