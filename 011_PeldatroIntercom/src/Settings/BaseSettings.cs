@@ -114,8 +114,11 @@ namespace Peldatro.Intercom.Settings
 					appSettings.ShowTopMost = Convert.ToBoolean(hashApp["top_most"]);
 
 					// Unlike the other values, the language is read through the single-argument
-					// ReadAppSettings overload rather than from hashApp.
-					appSettings.LanguageName = new CultureInfo((string)ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("languageName"));
+					// ReadAppSettings overload rather than from hashApp; an empty value keeps the
+					// AppSettings default.
+					string language = Convert.ToString(ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("languageName"));
+					if (!string.IsNullOrEmpty(language))
+						appSettings.LanguageName = new CultureInfo(language);
 
 					appSettings.RunOnWindowsStartUp = AppSettings.GetAutorunValue();
 
@@ -229,7 +232,7 @@ namespace Peldatro.Intercom.Settings
 			catch (Exception exc)
 			{
 				result = false;
-				ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.MigrateDBException, sourceDb, settingsManager.Database), exc));
+				ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.MigrateDBException, sourceDb, settingsManager == null ? null : (object)settingsManager.Database), exc));
 			}
 			finally
 			{
