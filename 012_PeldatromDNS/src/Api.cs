@@ -20,22 +20,23 @@ namespace Peldatro.mDNS
             while (chLen > 0 )
             {
                
-                if (chLen == 192)
+                if ((chLen & 0xC0) == 0xC0)
                 {//Имя уже существует, нужный домен находится по ссылке в массиве.
                     if (++jumps > buffer.Length)
                         throw new DataParseException(typeof(Api).ToString());
 
                     if (isReference)
                     {
-                        refOffset = buffer[refOffset++];
+                        refOffset = ((chLen & 0x3F) << 8) | buffer[refOffset++];
                     }
                     else
                     {
-                        refOffset = buffer[inOffset++];
+                        refOffset = ((chLen & 0x3F) << 8) | buffer[inOffset++];
                     }
 
                     chLen = buffer[refOffset++];
                     isReference = true; //по следующему адресу еще одна ссылка
+                    continue;
                 }
 
                                     
@@ -63,6 +64,8 @@ namespace Peldatro.mDNS
                 outOffset = inOffset;
 
             }
+
+            outOffset = inOffset;
 
             return result;
         }

@@ -93,6 +93,31 @@ namespace Peldatro.Tests.Mdns
             Assert.Equal(QueryStatus.QM, request.Status);
         }
 
+        // A reply longer than 256 bytes: the additional record's name points past offset 255.
+        [Fact]
+        public void NamePointerBeyondOffset255IsFollowed()
+        {
+            var p = new List<byte>(Header(2, 1));
+            Name(p, "_http", "_tcp", "local");
+            var txt = new List<byte> { 255 };
+            txt.AddRange(new byte[255]);
+            Record(p, 16, 0x8001, txt.ToArray());
+            p.Add(0xC0); p.Add(12);
+            string instance = "CAM-00:11:22:33:AA:BB";
+            var rdata = new List<byte> { (byte)instance.Length };
+            rdata.AddRange(Encoding.ASCII.GetBytes(instance)); rdata.Add(0xC0); rdata.Add(12);
+            int rdataOffset = p.Count + 10;
+            Record(p, 12, 0x0001, rdata.ToArray());
+            p.Add((byte)(0xC0 | rdataOffset >> 8)); p.Add((byte)rdataOffset);
+            Record(p, 1, 0x8001, new byte[] { 192, 0, 2, 10 });
+
+            var response = new Request();
+            response.Parse(p.ToArray());
+
+            Assert.Equal(instance, response.Answers[1].DomainName);
+            Assert.Equal(IPAddress.Parse("192.0.2.10"), response.Additions[0].Address);
+        }
+
         [Fact]
         public void TruncatedPacketThrowsDataParseException()
         {
