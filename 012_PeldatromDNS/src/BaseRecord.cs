@@ -14,7 +14,7 @@ namespace Peldatro.mDNS
         protected UInt16 queryClass = 1;
 
         public mDnsType RecordType { get { return type; } }
-        public UInt16 RecordClass { get { return Convert.ToUInt16(queryClass & 0x1111111); } set { queryClass = Convert.ToUInt16((int)value); } }
+        public UInt16 RecordClass { get { return Convert.ToUInt16(queryClass & 0x7FFF); } set { queryClass = Convert.ToUInt16((int)value); } }
         public QueryStatus Status
         {
             get
@@ -47,7 +47,7 @@ namespace Peldatro.mDNS
                 name = Api.BuildDomainName(buffer, inOffset, ref outOffset);
                 type = (mDnsType)System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt16(buffer, outOffset));
                 outOffset += 2;
-                queryClass = (UInt16)System.Net.IPAddress.NetworkToHostOrder((int)BitConverter.ToUInt16(buffer, outOffset));
+                queryClass = (UInt16)System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt16(buffer, outOffset));
                 outOffset += 2;
             }
             catch (Exception ex)
