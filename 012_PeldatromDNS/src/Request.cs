@@ -72,6 +72,7 @@ namespace Peldatro.mDNS
                 {
                     query = new RequestQuery();
                     query.Parse(buffer, offs, ref offs);
+                    queryes.Add(query);
                 }
 
                 RequestAnswer answer;
