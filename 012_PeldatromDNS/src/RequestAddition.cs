@@ -28,7 +28,7 @@ namespace Peldatro.mDNS
                 Int16 resourceDataLength = System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt16(buffer, outOffset));
                 outOffset += 2;
 
-                if ((short)type == (short)mDnsType.A || (short)type == (short)mDnsType.PTR) //В этом запросе нас интересуют адреса
+                if ((short)type == (short)mDnsType.A) //В этом запросе нас интересуют адреса
                 {
                     //Всегда 4 байта на адрес
 
