@@ -178,6 +178,8 @@ namespace Peldatro.RTSP
                             headerExtensionLength += packet.HeaderExtension.Length;
                         }
                     }
+                    if (headerExtensionLength == 0)
+                        headerExtension = null;
                 }
                 return headerExtension;
             }
@@ -299,12 +301,15 @@ namespace Peldatro.RTSP
             // biggest 65535 a packet numbered 0 is stored under key 65536, so order is kept.
             if (packet.SequenceNumber < BiggestSequenceNumber && BiggestSequenceNumber - packet.SequenceNumber > 1024) // sequence number overflow.
             {
-                key = BiggestSequenceNumber + 1;
-                BiggestSequenceNumber += 1;
+                key = packet.SequenceNumber + 65536u;
+                if (key > BiggestSequenceNumber)
+                    BiggestSequenceNumber = key;
             }
 
-            // A duplicate sequence number replaces the earlier packet, but its size is added to
-            // pushedBytes a second time.
+            // A duplicate sequence number replaces the earlier packet and its size in
+            // pushedBytes.
+            if (packetQueue.TryGetValue(key, out RTPPacket previous))
+                pushedBytes -= previous.DataSize;
             packetQueue[key] = packet;
             pushedBytes += packet.DataSize;
         }
