@@ -33,9 +33,8 @@ namespace Peldatro.RTSP
                     if (Check())
                     {
                         // Allocates on the assumption that each packet loses at least 4 header
-                        // bytes; a null content buffer throws here and is caught below, so the
-                        // frame is reported as failed.
-                        if (content.Length < pushedBytes - packetQueue.Count * 4)
+                        // bytes; a null content buffer is allocated here as well.
+                        if (content == null || content.Length < pushedBytes - packetQueue.Count * 4)
                             content = new byte[pushedBytes - packetQueue.Count * 4];
 
                         fH = 8;
@@ -47,9 +46,9 @@ namespace Peldatro.RTSP
                                 break;
                             default:
                                 frameError.Add(new UnknownAudioModeException(connParams, mode));
-                                // Returns 0 while still holding the lock; the finally clauses
-                                // still clear the queue, but the lost flag is not set here.
-                                return 0;
+                                // Leaves the switch; the packets below are still drained so
+                                // pushedBytes drops, and the recorded error marks the frame lost.
+                                break;
                         }
 
                         foreach (RTPPacket item in packetQueue.Values)
