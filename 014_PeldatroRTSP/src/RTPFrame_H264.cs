@@ -36,10 +36,10 @@ namespace Peldatro.RTSP
 						int stopBitsCount;
 
 						startBitsCount = stopBitsCount = type = 0;
-						// Each NAL unit gains a 4-byte start code, so payload bytes plus 4 per
-						// packet are reserved.
-						if (content == null || content.Length < pushedBytes + packetQueue.Count*4)
-							content = new byte[pushedBytes + packetQueue.Count*4];
+						// Each NAL unit gains a 4-byte start code; an aggregated unit may at most
+						// double its bytes, so twice the payload plus 4 per packet is reserved.
+						if (content == null || content.Length < pushedBytes*2 + packetQueue.Count*4)
+							content = new byte[pushedBytes*2 + packetQueue.Count*4];
 						foreach (RTPPacket packet in packetQueue.Values)
 						{
 							try
