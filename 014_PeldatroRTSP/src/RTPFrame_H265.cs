@@ -11,8 +11,8 @@ namespace Peldatro.RTSP
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(RTPFrame_H265));
         /// <summary>
-        /// When above zero, every payload carries two extra DON bytes, which are skipped and not
-        /// copied.
+        /// When above zero, every payload (only the first fragment of a fragmented unit) carries
+        /// two extra DON bytes, which are skipped and not copied.
         /// </summary>
         private int sprop_max_don_diff;
 
@@ -189,10 +189,10 @@ namespace Peldatro.RTSP
                 destinationArray[destinationIndex++] = data[1];
             }
 
-            // Skips the 2-byte payload header and the 1-byte FU header, plus 2 DON bytes when
-            // sprop_max_don_diff is above 0.
+            // Skips the 2-byte payload header and the 1-byte FU header, plus 2 DON bytes in the
+            // start fragment when sprop_max_don_diff is above 0.
             int p = 3;
-            if (sprop_max_don_diff > 0)
+            if (sprop_max_don_diff > 0 && fuStart)
                 p += 2;
 
             Buffer.BlockCopy(data, p, destinationArray, destinationIndex, dataLength - p);
