@@ -91,8 +91,7 @@ namespace Peldatro.RTP {
 		/// <remarks>This data should not include the RTP Header information and should only be the payload data.</remarks>
 		public virtual byte[] Data {
 			get { return data; }
-			// ToByteArray copies this array without a null check, so a packet with no payload
-			// cannot be serialized.
+			// ToByteArray treats a null array as an empty payload and writes only the header.
 			set { data = value; }
 		}
 
@@ -469,7 +468,7 @@ namespace Peldatro.RTP {
 
 			// This is the total size needed, header plus payload; with a 12-byte header and 100
 			// bytes of payload, that is 112.
-			var headerSize = data.Length + (int)offset;
+			var headerSize = (int)DataSize + (int)offset;
 
 			// Grows the caller's array through ref, so the caller may get back a different array
 			// from the one it passed in.
@@ -477,9 +476,10 @@ namespace Peldatro.RTP {
 				Array.Resize(ref buffer, headerSize);
 
 			// Copy in the data at the end
-			Buffer.BlockCopy(data, 0, buffer, (int)offset, data.Length);
+			if (data != null)
+				Buffer.BlockCopy(data, 0, buffer, (int)offset, data.Length);
 			// On return the offset points just past the written packet, ready for the next write.
-			offset += (uint)data.Length;
+			offset += DataSize;
 		}
 
 		/// <summary>
