@@ -31,25 +31,28 @@ namespace Peldatro.RTSP
 		{
 			if (rtp_socket != null && rtpServer != null)
 			{
-				packet.Data = content;
-				// The first packet carries sequence number 0.
-				packet.SequenceNumber = lastSequenceNumber++;
-				packet.PayloadType = payloadType;
-				totalByteCount += (uint)content.Length;
-				// The timestamp is the running total of payload bytes, so after sending 500 then
-				// 300 bytes it is 800.
-				packet.Timestamp = totalByteCount;
-				buffLength = 0;
-				packet.ToByteArray(ref buffer, ref buffLength);
 				// The shared buffer and packet allow one send at a time.
 				channelBussy.WaitOne();
 				try
 				{
-					rtp_socket.SendTo(buffer, (int) buffLength, SocketFlags.None, rtpServer);
-				}
-				catch (Exception ex)
-				{
-					throw new RTPPacketSendException(rtcpServer, ex);
+					packet.Data = content;
+					// The first packet carries sequence number 0.
+					packet.SequenceNumber = lastSequenceNumber++;
+					packet.PayloadType = payloadType;
+					totalByteCount += (uint)content.Length;
+					// The timestamp is the running total of payload bytes, so after sending 500 then
+					// 300 bytes it is 800.
+					packet.Timestamp = totalByteCount;
+					buffLength = 0;
+					packet.ToByteArray(ref buffer, ref buffLength);
+					try
+					{
+						rtp_socket.SendTo(buffer, (int) buffLength, SocketFlags.None, rtpServer);
+					}
+					catch (Exception ex)
+					{
+						throw new RTPPacketSendException(rtpServer, ex);
+					}
 				}
 				finally
 				{
