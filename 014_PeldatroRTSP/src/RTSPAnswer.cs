@@ -43,10 +43,10 @@ namespace Peldatro.RTSP {
 					if(line.Length <= 0)
 						break; //header finished
 
-					// A status line looks like "RTSP/1.0 200 OK". Splitting on spaces keeps only
-					// the first word of the reason text, so "Not Found" is stored as "Not".
+					// A status line looks like "RTSP/1.0 200 OK". Splitting into at most three parts
+					// keeps the whole reason text, so "Not Found" is stored as "Not Found".
 					if(line.IndexOf("HTTP") == 0 || line.IndexOf("RTSP") == 0) {
-						sT = line.Split(' ');
+						sT = line.Split(new char[] { ' ' }, 3);
 						if(sT.Length > 1)
 							this.returnCode.numValue = Convert.ToInt32(sT[1]); // Уровень ответа
 
