@@ -187,7 +187,7 @@ namespace Peldatro.RTSP
              {
                 if (videoMedia == null)
                     return null;
-                return videoMedia.Sprop_Sps_Content; 
+                return videoMedia.Sprop_Vps_Content; 
             }
         }
        
@@ -803,10 +803,12 @@ namespace Peldatro.RTSP
                     strRangeForRequest += string.Format("clock={0}-{1}",clockBegin, clockEnd);
                 else
                     strRangeForRequest += string.Format("clock={0}", clockBegin);
+            lock (isDisposed)
+            {
             string request = "PLAY " + sourceUri + " RTSP/1.0\r\n" + string.Format("CSeq: {0}\r\n", ++cseq) + userAgent + "\r\n" +
               (withoutRange ? "" : strRangeForRequest + "\r\n")
               + GetAuthorizationHead("PLAY")
-              + (scale == 0 ? "" : string.Format(new CultureInfo("en-US", true), "Scale: {0:#####.#######}\r\n", scale))
+              + (scale == 0 ? "" : string.Format(new CultureInfo("en-US", true), "Scale: {0:0.#######}\r\n", scale))
               + string.Format("Session: {0}\r\n", Session) + "\r\n";
             try
             {
@@ -823,6 +825,7 @@ namespace Peldatro.RTSP
                 //вызвать обработку исключения из функции SocketSendReceive  
                 throw new RTSPCommandSendException("PLAY", sourceUri, ex);
             }
+            }
 
         }
 
@@ -835,6 +838,8 @@ namespace Peldatro.RTSP
                 throw new Peldatro.Net.ConnectionNotExistsException(sourceUri);
             if (Session == string.Empty)
                 throw new RTSPSessionIdReceivingException(sourceUri); 
+            lock (isDisposed)
+            {
             cseq++;
             string request = "PAUSE " + sourceUri + " RTSP/1.0\r\nCSeq: " + cseq + "\r\nSession: " + Session + "\r\n" + GetAuthorizationHead("PAUSE") + userAgent + "\r\n\r\n";
             try
@@ -850,6 +855,7 @@ namespace Peldatro.RTSP
             catch (Exception ex)
             {                
                 throw new RTSPCommandSendException("PAUSE", sourceUri, ex);
+            }
             }
 
         }

@@ -264,6 +264,24 @@ namespace Peldatro.Tests.RTSP
             Assert.Contains(frame.FrameError, e => e is LogSequenceNumberMissingException);
         }
 
+        // An H.265 camera's parameter sets come out of the session as the SDP gives them.
+        [Fact]
+        public void Session_H265Describe_GivesVpsSpsPps()
+        {
+            byte[] vps = { 0x40, 0x01, 0x0C, 0x01, 0xFF, 0xFF }, sps = { 0x42, 0x01, 0x01, 0x01, 0x60 }, pps = { 0x44, 0x01, 0xC1, 0x72 };
+            string sdp = "v=0\r\no=- 1 1 IN IP4 127.0.0.1\r\ns=Live\r\nt=0 0\r\nm=video 0 RTP/AVP 96\r\na=rtpmap:96 H265/90000\r\n" +
+                         "a=fmtp:96 sprop-vps=" + Convert.ToBase64String(vps) + ";sprop-sps=" + Convert.ToBase64String(sps) +
+                         ";sprop-pps=" + Convert.ToBase64String(pps) + "\r\na=control:trackID=1\r\n";
+            using (var camera = new Camera(sdp, c => { }))
+            using (var stream = Open(camera, false))
+            {
+                Assert.Equal(StreamFormat.H265, stream.VideoFormat);
+                Assert.Equal(vps, stream.Sprop_Vps_Content);
+                Assert.Equal(sps, stream.Sprop_Sps_Content);
+                Assert.Equal(pps, stream.Sprop_Pps_Content);
+            }
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
