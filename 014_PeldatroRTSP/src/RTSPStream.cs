@@ -282,10 +282,9 @@ namespace Peldatro.RTSP
                 this.videoFrameItem.RegisterArrival(registerTime);
                 lock(arrivedVideoFrames)
                 {
-                    // Dictionary.Add throws on a duplicate key, so a repeated first sequence
-                    // number before FixedIntraVideoFrame trims the list raises ArgumentException
-                    // to the caller.
-                    arrivedVideoFrames.Add(sequenceNumber, registerTime);
+                    // The indexer overwrites an entry whose first sequence number repeats, for
+                    // example after the 16-bit sequence number wraps.
+                    arrivedVideoFrames[sequenceNumber] = registerTime;
                 }
             }
 
@@ -1191,10 +1190,11 @@ namespace Peldatro.RTSP
                 {
                     // Only packets that continue a known frame are counted as packet arrivals; the
                     // first packet of each frame is recorded as a frame arrival below instead.
-                    if (this.isStatisticAccumulation && this.Statistic != null)
+                    StreamStatistic statistic = this.Statistic;
+                    if (this.isStatisticAccumulation && statistic != null)
                     {
                         // регистрация полученного пакета
-                        this.Statistic.RegisterVideoPacketArrival(currentTime);
+                        statistic.RegisterVideoPacketArrival(currentTime);
                     }
 
                     videoFrame = this.videoQueue[packet.Timestamp];
@@ -1202,8 +1202,11 @@ namespace Peldatro.RTSP
 
                     if (videoFrame.IsComplete)
                     {
-                        if (ssrcRatio.ContainsKey(packet.SSRC))
-                            videoFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
+                        lock (lockObject)
+                        {
+                            if (ssrcRatio.ContainsKey(packet.SSRC))
+                                videoFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
+                        }
                         MoveVideoFrameToCompleteQueue();
                         // Cleared so that the next new timestamp does not try to flush a frame
                         // that has already been moved.
@@ -1213,16 +1216,17 @@ namespace Peldatro.RTSP
                 //если не найден, добавить предыдущий полностью заполненный и создать новый, в который и добавить полученный видеопакет
                 else
                 {
-                    if (this.isStatisticAccumulation && this.Statistic != null)
+                    StreamStatistic statistic = this.Statistic;
+                    if (this.isStatisticAccumulation && statistic != null)
                     {
                         // регистрация полученного видеофрейма
-                        this.Statistic.RegisterVideoFrameArrival(registerTime: currentTime, sequenceNumber: packet.SequenceNumber);
+                        statistic.RegisterVideoFrameArrival(registerTime: currentTime, sequenceNumber: packet.SequenceNumber);
 
                         // регистрация полученного пакета является отдельной операцией по отношению к регистрации видеофрейма, было бы
                         // неверно проигнорировать ситуацию, когда поток состоит из принятых видеофреймов, в состав которых не попали
                         // видеопакеты, но видеопакетов в этом случае будет в итоге зарегистрировано 0 из-за запрета одновременной
                         // регистрации ранее не принятого видеопакета в режиме регистрации видеофрейма
-                        this.Statistic.SetVideoPacketLastArrivalTime(currentTime);
+                        statistic.SetVideoPacketLastArrivalTime(currentTime);
                     }
 
                     // A new timestamp closes the previous frame: if it was complete it is flushed,
@@ -1554,10 +1558,11 @@ namespace Peldatro.RTSP
                     return true;
                 }
 
-                if (this.isStatisticAccumulation && this.Statistic != null)
+                StreamStatistic statistic = this.Statistic;
+                if (this.isStatisticAccumulation && statistic != null)
                 {
                     // регистрация полученного пакета
-                    this.Statistic.RegisterAudioPacketArrival(currentTime);
+                    statistic.RegisterAudioPacketArrival(currentTime);
                 }
 
                 if(log.IsDebugEnabled)
@@ -1594,12 +1599,15 @@ namespace Peldatro.RTSP
                     {
                         // The timing ratio is attached only once RTCP sender reports for this SSRC
                         // have produced one.
-                        if (ssrcRatio.ContainsKey(packet.SSRC))
-                            audioFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
-                        this.MoveAudioFrameToCompleteQueue(audioFrame);
-                        if(this.isStatisticAccumulation && this.Statistic != null)
+                        lock (lockObject)
                         {
-                            this.Statistic.RegisterAudioFrameArrival(currentTime);
+                            if (ssrcRatio.ContainsKey(packet.SSRC))
+                                audioFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
+                        }
+                        this.MoveAudioFrameToCompleteQueue(audioFrame);
+                        if(this.isStatisticAccumulation && statistic != null)
+                        {
+                            statistic.RegisterAudioFrameArrival(currentTime);
                         }
                     }
 
@@ -1615,12 +1623,15 @@ namespace Peldatro.RTSP
                 else if(this.lastAudioFrame != null)
                 {
 
-                    if (ssrcRatio.ContainsKey(packet.SSRC))
-                        lastAudioFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
-                    MoveAudioFrameToCompleteQueue(lastAudioFrame);
-                    if (this.isStatisticAccumulation && this.Statistic != null)
+                    lock (lockObject)
                     {
-                        this.Statistic.RegisterAudioFrameArrival(null);
+                        if (ssrcRatio.ContainsKey(packet.SSRC))
+                            lastAudioFrame.RatioTimestamp = ssrcRatio[packet.SSRC].CorrectRatioTimeStamp;
+                    }
+                    MoveAudioFrameToCompleteQueue(lastAudioFrame);
+                    if (this.isStatisticAccumulation && statistic != null)
+                    {
+                        statistic.RegisterAudioFrameArrival(null);
                     }
                     this.lastAudioFrame = null;
                 }
