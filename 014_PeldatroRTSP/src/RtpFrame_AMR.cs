@@ -95,8 +95,11 @@ namespace Peldatro.RTSP
                             case 7: //12.2
                                 frameLength = 31;
                                 break;
-                            // SID, no-data and reserved types are logged and skipped without
-                            // moving k, so the data of later frames is read at the wrong offset.
+                            case 8: //SID, its 5 data bytes are skipped
+                                k += 5;
+                                break;
+                            // No-data and reserved types are logged and skipped without
+                            // moving k.
                             default:
                                 log.Error(string.Format("Неожиданное значение FT-битов ({0}) для формата AMR аудио от устройства {1}", cmr, this.connParams.ip)); 
                                 break;
