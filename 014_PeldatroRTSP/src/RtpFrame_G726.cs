@@ -108,7 +108,7 @@ namespace Peldatro.RTSP
                                              ((b2 & 0x03) << 1) |
                                              ((b1 & 0x80) >> 7));
 
-                            outp[j + 1] = (byte)(((b1 & 0x60) << 2) |
+                            outp[j + 1] = (byte)(((b1 & 0x60) << 1) |
                                                  ((b2 & 0x7C) >> 1) |
                                                  ((b3 & 0x08) >> 3));
 
