@@ -144,6 +144,10 @@ namespace Peldatro.RTP
                 };
                 rtcpTimer.Elapsed += rtcpTimer_Elapsed;
             }
+            else
+            {
+                rtcpTimer.Interval = rtcpSendInterval;
+            }
         }
 
         private void RtcpSendTimerDisabled()
