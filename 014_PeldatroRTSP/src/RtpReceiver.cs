@@ -210,30 +210,30 @@ namespace Peldatro.RTSP
 				}
 				
 				// обнаруживаем потерянные  пакеты
+				uint delta = ((uint)packet.SequenceNumber - lastSequenceNumbers[packet.SSRC]) & 0xFFFF;
 				if (lastSequenceNumbers[packet.SSRC] > 0 &&
-					packet.SequenceNumber > lastSequenceNumbers[packet.SSRC])
+					delta > 0 && delta < 0x8000)
 				{
 					// Example: last 100, new 104 gives delta 4 and logs "101-103"; delta 2 logs
 					// the single number 101.
-					uint delta = packet.SequenceNumber - lastSequenceNumbers[packet.SSRC];
 					if (delta > 1)
 					{
 						string lostPackets;
 						if (delta == 2)
 						{
-							lostPackets = ((int)lastSequenceNumbers[packet.SSRC] + 1).ToString();
+							lostPackets = (((int)lastSequenceNumbers[packet.SSRC] + 1) & 0xFFFF).ToString();
 						}
 						else
 						{
-							lostPackets = ((int)(lastSequenceNumbers[packet.SSRC] + 1)).ToString() +
-								"-" + ((int)(packet.SequenceNumber - 1)).ToString();
+							lostPackets = (((int)lastSequenceNumbers[packet.SSRC] + 1) & 0xFFFF).ToString() +
+								"-" + (((int)packet.SequenceNumber - 1) & 0xFFFF).ToString();
 						}
 						log.WarnFormat(LogMessages.Log_SequenceNumberMissing, rtpServer, lostPackets);
 					}
 				}
 				// Older or repeated numbers never lower the stored value, so reordered packets are
 				// not reported as losses.
-				if (packet.SequenceNumber > lastSequenceNumbers[packet.SSRC])
+				if (lastSequenceNumbers[packet.SSRC] == 0 || (delta > 0 && delta < 0x8000))
 				{
 					lastSequenceNumbers[packet.SSRC] = packet.SequenceNumber;
 				}
@@ -386,6 +386,8 @@ namespace Peldatro.RTSP
 
 		protected virtual void Init()
 		{
+			try
+			{
 			rtp_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			// 512 KiB socket buffers give headroom for bursts of video packets between reads.
 			rtp_socket.ReceiveBufferSize = 524288;
@@ -400,6 +402,17 @@ namespace Peldatro.RTSP
 				rtcp_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 				rtcp_socket.Bind(rtcpClient);
 				rtcp_socket.Connect(rtcpServer); 
+			}
+			}
+			catch
+			{
+				if (rtp_socket != null)
+					rtp_socket.Close();
+				if (rtcp_socket != null)
+					rtcp_socket.Close();
+				rtp_socket = null;
+				rtcp_socket = null;
+				throw;
 			}
 
 		}
@@ -472,6 +485,7 @@ namespace Peldatro.RTSP
 			{
 				ReceiveState rtp_state = null;
 				int receivedDataLength = 0;
+				bool receiveFailed = false;
 				try
 				{
 					rtp_state = (ReceiveState)result.AsyncState;
@@ -498,15 +512,17 @@ namespace Peldatro.RTSP
 				}
 				catch (System.Threading.ThreadAbortException)
 				{}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					ExceptionManager.Publish(new NewRTPPacketProcessException(rtpServer, ex));
+					receiveFailed = true;
 				}
 
 				try
 				{
-					// Reception is re-armed only after a non-empty datagram while enabled and
-					// connected; otherwise this channel stops reading until restarted.
-					if (receivedDataLength > 0 && receiveEnabled && rtp_state.socket.Connected)
+					// Reception is re-armed after a non-empty datagram or a receive error while
+					// enabled and connected; otherwise this channel stops reading until restarted.
+					if ((receivedDataLength > 0 || receiveFailed) && receiveEnabled && rtp_state != null && rtp_state.socket.Connected)
 						// Иногда возникает разрыв соединения.
 						// Исключение Socket has not been connected
 						rtp_state.socket.BeginReceive(rtp_state.buffer, 0, rtp_state.buffer.Length, SocketFlags.None, rtpReceiveCallback, rtp_state);
