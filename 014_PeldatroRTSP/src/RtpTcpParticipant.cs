@@ -90,9 +90,9 @@ namespace Peldatro.RTSP
                     // Always passes true for the base, whatever isClient the caller gave.
                     base.StartReceive(extRTPReceiveCallback, extRTCPReceiveCallback, true);
 
-                    // The worker is created only once; a second start after a stop reuses the
-                    // existing thread object and does not start it again.
-                    if (thread == null)
+                    // A new worker is created when none exists or the previous one has ended
+                    // after a stop.
+                    if (thread == null || !thread.IsAlive)
                     {
                         stopEvent = new ManualResetEvent(false);
                         thread = new Thread(WorkerThread);
@@ -255,7 +255,7 @@ namespace Peldatro.RTSP
 
                         // Control text found before the first '$' is handled first; a '$' inside
                         // that text is not taken for a packet.
-                        if ((rtspMarkerIndex > -1) && (rtspMarkerIndex < startIndex))
+                        if ((rtspMarkerIndex > -1) && ((startIndex == -1) || (rtspMarkerIndex < startIndex)))
                         {
                             int rtspEndMarkerIndex = CollectionExtensions.Find(receiveBuffer, rtspEndMarker, rtspMarkerIndex + rtspMarker.Length, receivedBufferLength - rtspMarkerIndex - rtspMarker.Length);
 
@@ -282,7 +282,7 @@ namespace Peldatro.RTSP
                             {
                                 itemDataStart = startIndex + rtpDelimiter.Length;
                                 chunkId = receiveBuffer[itemDataStart++];
-                                chunkLen = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(receiveBuffer, itemDataStart));
+                                chunkLen = (ushort)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(receiveBuffer, itemDataStart));
                                 itemDataStart += 2;
 
                                 // Valid channels are 0 to 3, even for RTP and odd for RTCP; a bad
