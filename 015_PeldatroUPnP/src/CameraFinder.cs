@@ -33,6 +33,9 @@ namespace Peldatro.UPnP
       private DeviceFinder deviceFinder;
       
       private bool isDisposed;
+      
+      private Action endFindEvent;
+      private System.Threading.Timer asyncSearchTimer;
       public bool IsDisposed { get { return isDisposed; } }
       
       /// <summary>The device type to find.
@@ -63,6 +66,7 @@ namespace Peldatro.UPnP
         {
             this.modelNumbers = modelNumbers;
             this.isOnlyOur = isOnlyOur;
+            this.endFindEvent = endFindEvent;
 
             // A finder left from an earlier call is reused. Its handlers are removed first so that
             // each device is not reported twice.
@@ -77,7 +81,13 @@ namespace Peldatro.UPnP
             deviceFinder.SearchCompleted += SearchCompleted;
             // The search starts only when a CameraAdded handler is attached.
             if (CameraAdded != null)
+            {
+                System.Threading.Timer oldTimer = Interlocked.Exchange(ref asyncSearchTimer,
+                    new System.Threading.Timer(state => SearchCompleted(), null, oneSearchTimeOut, Timeout.Infinite));
+                if (oldTimer != null)
+                    oldTimer.Dispose();
                 deviceFinder.AsyncStart();
+            }
         }
       #endregion
 
@@ -86,6 +96,7 @@ namespace Peldatro.UPnP
       /// <returns>The list of found cameras</returns>
       public ArrayList SyncFind(string modelNumber)
       {
+          this.modelNumbers = new List<string> { modelNumber };
           cameras = new ArrayList();
           DeviceFinder df = new DeviceFinder();
           IUPnPDevices devices = df.SyncFind(deviceType);
@@ -112,11 +123,11 @@ namespace Peldatro.UPnP
 
           DeviceFinder finder = new DeviceFinder(deviceType);
           finder.DeviceAdded += DeviceAdded;
-          finder.SearchCompleted += SearchCompleted;
+          finder.SearchCompleted += () => stopEvents[0].Set();
           cameras = new ArrayList();
 
-          // A fresh unsignaled event on every call. SearchCompleted sets it, which ends the wait
-          // below.
+          // A fresh unsignaled event on every call. The finder's completion sets it, which ends
+          // the wait below.
           stopEvents[0] = new AutoResetEvent(false);
           finder.AsyncStart();
 
@@ -168,6 +179,11 @@ namespace Peldatro.UPnP
           if (stopEvents[0] != null)
               stopEvents[0].Set();
 
+          System.Threading.Timer timer = Interlocked.Exchange(ref asyncSearchTimer, null);
+          if (timer == null)
+              return;
+          timer.Dispose();
+
           if (deviceFinder != null)
           {
               try
@@ -183,6 +199,9 @@ namespace Peldatro.UPnP
                   deviceFinder = null;
               }
           }
+          Action endFind = endFindEvent;
+          if (endFind != null)
+              endFind();
           if (CameraSearchCompleted != null)
               try
               {
@@ -203,6 +222,9 @@ namespace Peldatro.UPnP
       public void Dispose()
         {
             this.isDisposed = true;
+            System.Threading.Timer timer = Interlocked.Exchange(ref asyncSearchTimer, null);
+            if (timer != null)
+                timer.Dispose();
             // Stop UPnP device finder 
             if (deviceFinder != null)
                 deviceFinder.Dispose();
