@@ -126,7 +126,9 @@ namespace Peldatro.UPnP
             { 
                 if (!string.IsNullOrEmpty(presentationURL))
                 {
-                    return presentationURL.Replace("http://", "");
+                    string ipandport = presentationURL.Replace("http://", "");
+                    int slash = ipandport.IndexOf("/");
+                    return slash > 0 ? ipandport.Substring(0, slash) : ipandport;
                 }
                 return "";
             }

@@ -57,6 +57,40 @@ namespace Peldatro.Tests.UPnPTests
         }
 
         [Fact]
+        public void GetCameraInfo_TakesAddressAndPortFromAPresentationPageLink()
+        {
+            string description = Description.Replace("http://192.168.1.20:8080/", "http://192.168.1.20:8080/index.html");
+            TcpListener http = new TcpListener(IPAddress.Loopback, 0);
+            http.Start();
+            using (UdpClient ssdp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 1900)))
+            {
+                Task device = Task.Run(() =>
+                {
+                    IPEndPoint from = null;
+                    ssdp.Receive(ref from);
+                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nST: upnp:rootdevice\r\nLOCATION: http://127.0.0.1:" +
+                        ((IPEndPoint)http.LocalEndpoint).Port + "/desc.xml\r\n\r\n");
+                    ssdp.Send(answer, answer.Length, from);
+                    using (TcpClient client = http.AcceptTcpClient())
+                    using (StreamReader reader = new StreamReader(client.GetStream()))
+                    using (StreamWriter writer = new StreamWriter(client.GetStream()))
+                    {
+                        while (reader.ReadLine() != "") { }
+                        writer.Write("HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: " + description.Length +
+                            "\r\nConnection: close\r\n\r\n" + description);
+                    }
+                });
+
+                UPnPDeviceInfo info = UPnPInformationGetter.GetCameraInfo("127.0.0.1", 5000, 60000, 15000);
+                device.Wait();
+                http.Stop();
+
+                Assert.Equal("192.168.1.20", info.IPAddress);
+                Assert.Equal(8080, info.WebPort);
+            }
+        }
+
+        [Fact]
         public void GetCameraInfo_GivesNullWhenNothingAnswers()
         {
             Assert.Null(UPnPInformationGetter.GetCameraInfo("127.0.0.1", 300, 60000, 15000));
