@@ -186,14 +186,21 @@ namespace Peldatro.VideoCamRecord {
 		/// Объект синхронизации для обеспечения согласованности операций.
 		/// </summary>
 		private Object operationLock;
+
+		/// <summary>
+		/// Объект синхронизации между добавлением кадров и сбросом буфера.
+		/// </summary>
+		private readonly Object frameLock = new Object();
 		#endregion
 
 		#region Private/Protected Methods
 		private void deviceManager_FrameRecived(object sender, BaseFrameEventArgs e) {
 			try {
 				// Frames that arrive while not recording are dropped without being counted.
-				if (IsRecording) {//Добавлять нужно только в случае разрешения записи
-					AddFrameToBuffer(e.Frame, e.FrameAssignment);
+				lock (frameLock) {
+					if (IsRecording) {//Добавлять нужно только в случае разрешения записи
+						AddFrameToBuffer(e.Frame, e.FrameAssignment);
+					}
 				}
 			} catch (Exception ex) {
 				// Keeps exceptions from going back into the device manager that raised the event.
@@ -288,13 +295,15 @@ namespace Peldatro.VideoCamRecord {
 				} finally {
 					// Done whatever the result of stopping: times go back to the "no frame yet"
 					// value, statistics are cleared and buffered frames are discarded.
-					IsRecording = false;
-					LastVideoFrameTime = DateTimeProvider.Instance.MinValue;
-					LastVideoFrameTimeRecieved = DateTimeProvider.Instance.MinValue;
-					if (VideoFramesStatistic != null) {
-						VideoFramesStatistic.Clear();
+					lock (frameLock) {
+						IsRecording = false;
+						LastVideoFrameTime = DateTimeProvider.Instance.MinValue;
+						LastVideoFrameTimeRecieved = DateTimeProvider.Instance.MinValue;
+						if (VideoFramesStatistic != null) {
+							VideoFramesStatistic.Clear();
+						}
+						frameBuffer.RemoveAllFrames();
 					}
-					frameBuffer.RemoveAllFrames();
 				}
 			}
 		}
