@@ -550,7 +550,7 @@ namespace Peldatro.VideoCamRecord
          return
             State == RecorderState.Stoping &&
              (isNeedForciblyStop ||
-            IsLastWrittenVideoFrameTimeExceedingInterval(10 * 1000) || 
+            IsLastWrittenVideoFrameTimeExceedingInterval(10) || 
             IsFormedGOPInPostbuffer(frame));
       }
 
@@ -1263,7 +1263,7 @@ namespace Peldatro.VideoCamRecord
             // CountNotClosedRecording and still announced as ready, with the last written video
             // frame time as its close time.
             fileStatus = FileStatus.Closed;
-            CountNotClosedRecording += 1;
+            lock (hungTaskIOManagers) CountNotClosedRecording += 1;
             exception = new NotClosedFileException(sourceId, currentFile.FullFileName, CountNotClosedRecording, exception);
             // The give-up message is always published, bypassing the 60 s duplicate filter,
             // because each one concerns a different file.
@@ -1303,7 +1303,7 @@ namespace Peldatro.VideoCamRecord
                   ThreadPool.QueueUserWorkItem(
                      state =>
                      {
-                        CountNotClosedRecording += 1;
+                        lock (hungTaskIOManagers) CountNotClosedRecording += 1;
                         ioManager.Dispose();
                      });
                   return;
@@ -1328,7 +1328,7 @@ namespace Peldatro.VideoCamRecord
                         // A close that succeeds after being given up on closes a file already
                         // counted in CountNotClosedRecording, so the count is lowered again.
                         if (e.Status == TaskIOStatus.RanToCompletion)
-                           CountNotClosedRecording -= 1;
+                           lock (hungTaskIOManagers) CountNotClosedRecording -= 1;
                      });
                   return;
                }
@@ -1693,6 +1693,8 @@ namespace Peldatro.VideoCamRecord
                try
                {
                   CreateTaskIOManager();
+                  if (taskIOManager == null)
+                     throw new StartRecordFatalException(sourceId, null);
                   CreateWorkTread();
                }
                catch
@@ -1733,6 +1735,7 @@ namespace Peldatro.VideoCamRecord
             // The post-buffer is measured in frame time from the last written video frame, not in
             // wall-clock time.
             startStoppingTime = lastWrittenVideoFrameTime;
+            operationResetEvent.Reset();
             State = RecorderState.Stoping;
          }
 
@@ -1750,7 +1753,6 @@ namespace Peldatro.VideoCamRecord
             }
 
             // Дать рабочему потоку записи завершиться.
-            operationResetEvent.Reset();
             // The work thread sets the event when it ends or when recording is resumed. After 60 s
             // without a signal, the thread is destroyed anyway.
             operationResetEvent.Wait(60 * 1000); //1 min
