@@ -135,10 +135,11 @@ namespace Peldatro.VideoCamRecord
         {
             // Share definitions are read from the LanmanServer registry key, which holds one
             // multi-string value per share name.
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\LanmanServer\Shares");
+            string[] storedRows;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\LanmanServer\Shares"))
             // The share name is taken as the last path segment, so for a network path ending in
             // Video the value named Video is read.
-            string[] storedRows = (string[])key.GetValue(new DirectoryInfo(networkPath).Name);
+                storedRows = (string[])key.GetValue(new DirectoryInfo(networkPath).Name);
 
             if (storedRows == null)
                 return false;
