@@ -86,6 +86,7 @@ namespace Peldatro.VideoCamRecord
                         workThread.Join(500);
                     }
                     workThread = null;
+                    cts.Dispose();
                 }
                 catch { }
             }
