@@ -131,7 +131,7 @@ namespace ElbeTo
             bool enable = false;
             if (lstbxActions.SelectedItem != null)
             {
-                enable = ((ShortKeyItem)lstbxActions.SelectedItem).Text != txtbxKeys.Text;
+                enable = ParseKeys(((ShortKeyItem)lstbxActions.SelectedItem).Keys) != txtbxKeys.Text;
             }
 
             btAccept.Enabled = enable;
