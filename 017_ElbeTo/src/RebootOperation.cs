@@ -113,9 +113,14 @@ namespace ElbeTo
 
                     device.Reboot(device.RebootInterval, device.ConnectInterval, true, true);
                     // The wait returns once the device is back online, or on an async error or
-                    // cancellation, and the success event below is recorded in each of these
-                    // cases.
+                    // cancellation; the status is checked before the success event is recorded.
                     deviceConnectEvent.Wait(operationWaitCancelToken);
+
+                    if (device.status != ConStatus.Connected)
+                    {
+                        operationState?.Invoke(Messages.Msg_OperationFailure);
+                        return;
+                    }
                 }
 
                 logEvent = new DeviceRebootSuccessful(device);
