@@ -29,8 +29,8 @@ namespace ElbeTo
       ManualResetEventSlim deviceConnectEvent = new ManualResetEventSlim(false);
       // Starts as failure, so any early return or exception logs a failure.
       IAMAppEvent resetEvent = new LogEvents.DeviceResetSettingsFailure(device);
-      // These handlers are attached on every call and never removed.
-      device.CamStatusChanged += delegate(object sender, object status)
+      // These handlers are attached for this call and removed in the finally block.
+      void OnCamStatusChanged(object sender, object status)
       {
         if (log.IsDebugEnabled)
         {
@@ -54,15 +54,18 @@ namespace ElbeTo
             deviceConnectEvent.Reset();
             break;
         }
-      };
+      }
 
-      device.AsyncCallException += delegate(IAMCamera sender, Peldatro.Camera.ExceptionDescription description)
+      void OnAsyncCallException(IAMCamera sender, Peldatro.Camera.ExceptionDescription description)
       {
         ExceptionManager.Publish(description.Exception);
         // Also released on an asynchronous error, so the wait does not block forever. The status
         // re-check after the wait then decides.
         deviceConnectEvent.Set();
-      };
+      }
+
+      device.CamStatusChanged += OnCamStatusChanged;
+      device.AsyncCallException += OnAsyncCallException;
 
       try
       {
@@ -187,6 +190,9 @@ namespace ElbeTo
       }
       finally
       {
+        device.CamStatusChanged -= OnCamStatusChanged;
+        device.AsyncCallException -= OnAsyncCallException;
+        deviceConnectEvent.Dispose();
         AppEvents.OnAppEvent(resetEvent);
       }
     }
