@@ -251,8 +251,9 @@ namespace ElbeTo
     {
       if (null == logViewer)
       {
-        // Subscribed only when a new viewer is created. Each reopen after a close adds another
-        // subscription.
+        // Subscribed only when a new viewer is created. Any earlier subscription is removed first,
+        // so a reopen after a close keeps a single subscription.
+        LogViewer.MainLogViewer.KillIntervalChanged -= new LogViewer.KillIntervalChangedHandler(this.MainLogViewer_KillIntervalChanged);
         LogViewer.MainLogViewer.KillIntervalChanged += new LogViewer.KillIntervalChangedHandler(this.MainLogViewer_KillIntervalChanged);
         logViewer = LogViewer.MainLogViewer.ShowViewerNotDialog(ConstantApp.SysLogDB);
         logViewer.FormClosed += new FormClosedEventHandler(logViewer_FormClosed);
@@ -360,7 +361,10 @@ namespace ElbeTo
           {
             // The App Paths "Path" value may end with ';', which is stripped before the file name
             // is appended.
-            strIEPath = ((string)(RegKey.GetValue("Path"))).Replace(";", "") + "\\iexplore.exe";
+            using (RegKey)
+            {
+              strIEPath = ((string)(RegKey.GetValue("Path"))).Replace(";", "") + "\\iexplore.exe";
+            }
           }
           else
           {
