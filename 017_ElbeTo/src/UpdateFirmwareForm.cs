@@ -315,6 +315,7 @@ namespace ElbeTo {
                 
                 // Runs on a pool thread. The form is reached only through syncContext from there
                 // on.
+                isFirmwareUpgradeInProgress = true;
                 var task = Task.Factory.StartNew(() => UpdateFirmware());
             }
             catch (Exception ex) {
@@ -359,7 +360,10 @@ namespace ElbeTo {
                     // state.
                     isDHCPOnAfterDefaultReset = networkConfig != null ? networkConfig.DefaultDHCPOn : false;
 
-                    UploadFirmware();
+                    if (!UploadFirmware()) {
+                        messageText = Messages.Msg_FirmwareUpgradeFailure;
+                        return;
+                    }
 
                     syncContext.Send(x => SetControlsEnabled(), null);
 
@@ -404,7 +408,7 @@ namespace ElbeTo {
                         }
 
                         if (log.IsDebugEnabled) {
-                            log.DebugFormat(LogMessages.Log_FirmwareUpgradeSuccess, networkConfig.IP, MACAddress.MacAddressToString(device.MacAddress, ":"));
+                            log.DebugFormat(LogMessages.Log_FirmwareUpgradeSuccess, networkConfig?.IP, MACAddress.MacAddressToString(device.MacAddress, ":"));
                         }
                     }                    
                 }
@@ -652,12 +656,12 @@ namespace ElbeTo {
         }
 
         private void device_FileUploadFinished(IAMCamera sender, string path, bool status) {
+            isUploadSuccess = status;
             syncContext.Send(x => {
                 // The bar is forced to full even if the last progress event reported less.
                 pBar.Value = pBar.Maximum;
                 fileUploadEvent.Set();
             }, null);
-            isUploadSuccess = status;
         }
 
         private void btFirmwareFileAdd_Click(object sender, EventArgs e) {
@@ -686,7 +690,7 @@ namespace ElbeTo {
 
                         foreach (string fwFile in fileDialog.FileNames) {
                             //#МБ.Примечание: Проверить, не добавлялся ли такой файл.
-                            if (!dgvFirmwareFiles.Rows.Cast<DataGridViewRow>().Any(dgvRow => (string)dgvRow.Cells[colFirmwareFileName.Name].Value == fwFile)) {
+                            if (!dgvFirmwareFiles.Rows.Cast<DataGridViewRow>().Any(dgvRow => ((string)dgvRow.Tag ?? (string)dgvRow.Cells[colFirmwareFileName.Name].Value) == fwFile)) {
                                 newRowIndex = dgvFirmwareFiles.Rows.Add();
                                 dgvFirmwareFiles.Rows[newRowIndex].Cells[colFirmwareFileName.Name].Value = fwFile;
                             }
@@ -902,7 +906,7 @@ namespace ElbeTo {
 
         private void SetControlsEnabled() {
             // Address selection is offered only when there is more than one address.
-            cbIPAddress.Enabled = cbIPAddress.Items.Count > 1;
+            cbIPAddress.Enabled = cbIPAddress.Items.Count > 1 && !isFirmwareUpgradeInProgress;
             btAuthenticationCheck.Enabled = !isAuthenticationChecked;
             btFirmwareFileAdd.Enabled = !isFirmwareUpgradeInProgress && device != null && device.status == ConStatus.Connected;
             btFirmwareFileRemove.Enabled = btFirmwareFileAdd.Enabled && dgvFirmwareFiles.Rows.Count > 0;
