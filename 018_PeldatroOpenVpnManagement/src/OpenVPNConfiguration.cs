@@ -144,17 +144,28 @@ namespace Peldatro.OpenVpnManagement
 
 			try
 			{
-				RegistryKey path = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).OpenSubKey("SOFTWARE");
-				if (path.GetSubKeyNames().Contains("OpenVPN"))
+				using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
+				using (RegistryKey path = baseKey.OpenSubKey("SOFTWARE"))
 				{
-					openvpn_path = (string) path.OpenSubKey("OpenVPN").GetValue("");
-				}
-				else if (path.GetSubKeyNames().Contains("Wow6432Node"))
-				{
-					RegistryKey wow6432node = path.OpenSubKey("Wow6432Node");
-					if (wow6432node.GetSubKeyNames().Contains("OpenVPN"))
+					if (path.GetSubKeyNames().Contains("OpenVPN"))
 					{
-						openvpn_path = (string) wow6432node.OpenSubKey("OpenVPN").GetValue("");
+						using (RegistryKey openvpnKey = path.OpenSubKey("OpenVPN"))
+						{
+							openvpn_path = (string) openvpnKey.GetValue("");
+						}
+					}
+					else if (path.GetSubKeyNames().Contains("Wow6432Node"))
+					{
+						using (RegistryKey wow6432node = path.OpenSubKey("Wow6432Node"))
+						{
+							if (wow6432node.GetSubKeyNames().Contains("OpenVPN"))
+							{
+								using (RegistryKey openvpnKey = wow6432node.OpenSubKey("OpenVPN"))
+								{
+									openvpn_path = (string) openvpnKey.GetValue("");
+								}
+							}
+						}
 					}
 				}
 			}
