@@ -194,7 +194,7 @@ namespace Peldatro.OpenVpnManagement
 				}
 				catch (Exception exc)
 				{
-					clientDisconnectSubscriberExceptionHandler?.HandleException(new ClientConnectionEventProcessingException(
+					clientConnectSubscriberExceptionHandler?.HandleException(new ClientConnectionEventProcessingException(
 						"connect",
 						$"{e.ClientInfo.realAddress}:{e.ClientInfo.realPort} (vpn-ip: {e.ClientInfo.address})",
 						e.ClientInfo.VpnServerID,
@@ -253,6 +253,8 @@ namespace Peldatro.OpenVpnManagement
 				return VPN_SERVER_DEFAULT_IP;
 			}
 			var ipSplit = deviceIp.Split('.');
+			if (ipSplit.Length != 4)
+				return VPN_SERVER_DEFAULT_IP;
 			ipSplit[3] = "1"; //сегмент .1 предназначен для интерфейса tap  openvpn
 			return string.Join(".", ipSplit);
 		}
@@ -311,7 +313,7 @@ namespace Peldatro.OpenVpnManagement
 		/// </summary>
 		public void AddDefaultInstancePlannedClient()
 		{
-			var defInstance = vpnServerInstances.Find(servInst => servInst.IsDefault) ?? vpnServerInstances[0];
+			var defInstance = vpnServerInstances.Find(servInst => servInst.IsDefault) ?? vpnServerInstances.FirstOrDefault();
 			defInstance?.AddPlannedClient();
 		}
 
@@ -361,6 +363,7 @@ namespace Peldatro.OpenVpnManagement
 			var instanceActiveClientsCountWithPlanned = 0;
 			OpenVpnManagerInstance instanceActiveClients=null;
 			OpenVpnManagerInstance defaultInstanceActiveClients = null;
+			var allIncremented = false;
 			try
 			{
 				#region Activating default\first instance detecting
@@ -379,6 +382,7 @@ namespace Peldatro.OpenVpnManagement
 					else
 					{
 						//возвращаем порт сервера с первым вхождением минимального количества активных клиентов
+						allIncremented = true;
 						foreach (var servInst in vpnServerInstances)
 						{
 							if (servInst.ID != defaultInstanceActiveClients.ID)//первый\default сервер уже проверили
@@ -423,7 +427,8 @@ namespace Peldatro.OpenVpnManagement
 			}
 			foreach (var serverInfo in vpnServerInstances)
 			{
-				Interlocked.Decrement(ref serverInfo.PortRequestsProcessedNumber);
+				if (allIncremented || serverInfo == defaultInstanceActiveClients)
+					Interlocked.Decrement(ref serverInfo.PortRequestsProcessedNumber);
 			}
 			return port;
 		}
