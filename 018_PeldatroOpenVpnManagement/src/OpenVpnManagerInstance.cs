@@ -148,7 +148,7 @@ namespace Peldatro.OpenVpnManagement
 
     private DateTime lastFailureClientFixationTime = DateTime.Now;
     private DateTime lastClientFixationTime = DateTime.MinValue;
-    private int clientCount = int.MinValue;
+    private int clientCount = 0;
     private readonly object syncObject = new object();
     private ManualResetEventSlim restoreConnectionEvent = new ManualResetEventSlim(true);
     private readonly List<DateTime> plannedClients = new List<DateTime>();
@@ -312,7 +312,7 @@ namespace Peldatro.OpenVpnManagement
 
       do
       {
-        restoreConnectionEvent.Wait();
+        restoreConnectionEvent?.Wait();
         if (IsDisposed)
           break;
 
@@ -511,7 +511,10 @@ namespace Peldatro.OpenVpnManagement
       {
         try
         {
-          await openVpnConnectorWriter.WriteLineAsync(command).ConfigureAwait(false);
+          lock (syncObject)
+          {
+            openVpnConnectorWriter?.WriteLine(command);
+          }
           sendCommandToOpenVpnServerExceptionHandler?.Reset();
         }
         catch (IOException) when (RestoreConnection())
@@ -543,13 +546,18 @@ namespace Peldatro.OpenVpnManagement
 
       while (!IsDisposed)
       {
-        restoreConnectionEvent.Wait();
+        restoreConnectionEvent?.Wait();
         if (openVpnConnectorWriter == null)
-          break;
+          return false;
 
         try
         {
-          await openVpnConnectorWriter.WriteLineAsync($"kill {clientId}").ConfigureAwait(false);
+          lock (syncObject)
+          {
+            if (openVpnConnectorWriter == null)
+              return false;
+            openVpnConnectorWriter.WriteLine($"kill {clientId}");
+          }
         }
         catch (IOException ex)
         {
@@ -569,10 +577,10 @@ namespace Peldatro.OpenVpnManagement
           return false;
         }
 
-        break;
+        return true;
       }
 
-      return true;
+      return false;
     }
 
     private void LoadActiveClientsFromFile()
@@ -846,6 +854,10 @@ namespace Peldatro.OpenVpnManagement
                     serviceResponse.Add(buf);
                   }
                 }
+              }
+              else
+              {
+                throw new EndOfStreamException();
               }
             }
             catch (ThreadAbortException)
