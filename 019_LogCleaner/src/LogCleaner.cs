@@ -16,6 +16,7 @@ namespace LogCleaner
         Timer _killTimer = new Timer();
         private TimeSpan _clearInterval = new TimeSpan(1,0,0);
         private bool _isStarted = false;
+        private readonly object _dbLock = new object();
 
         public const int KillIntervalDefault = 20;
 
@@ -43,7 +44,7 @@ namespace LogCleaner
         Regex RegexForForDatabaseFileAppearsCorrupt = new Regex(RegexPatternForDatabaseFileAppearsCorrupt, RegexOptions.IgnoreCase);
         const string RegexPatternForDatabaseFileAppearsCorrupt = @"database file appears corrupt \(.+.FBD\)";
 
-        Regex RegexForForFileName = new Regex(RegexPatternForDatabaseFileAppearsCorrupt, RegexOptions.IgnoreCase);
+        Regex RegexForForFileName = new Regex(RegexPatternForFileName, RegexOptions.IgnoreCase);
         const string RegexPatternForFileName = @"\(.+.FBD\)";
 
         #region CTOR & Singleton
@@ -97,6 +98,7 @@ namespace LogCleaner
 
         private void ClearRecords(object sender, ElapsedEventArgs e)
         {
+            lock (_dbLock)
             try
             {
                 dMan.Connect(_dbName, "");
@@ -131,6 +133,7 @@ namespace LogCleaner
 
         public void RefreshKillInterval()
         {
+            lock (_dbLock)
             try
             {
                 dMan.Connect(_dbName, "");
