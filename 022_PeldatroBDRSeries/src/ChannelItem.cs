@@ -73,10 +73,13 @@ namespace Peldatro.BDRSeries
             {
                 var stream = Streams.Find(s => s.Name == streamName);
                 if (stream != null)
+                {
                     stream.Update(streamInfo);
+                    return true;
+                }
             }
 
-            // Always returns false, whether or not a stream was found and updated.
+            // Returns false when no stream with that name was found.
             return false;
         }
     }
