@@ -436,9 +436,9 @@ namespace Peldatro.BDRSeries
                     storedPlaybackKey = props["KEY"];
                     lastPlaybackKeyRequestTime = DateTime.Now;
                 }
-            }
 
-            return storedPlaybackKey;
+                return storedPlaybackKey;
+            }
         }
 
         // INFO: Освобождаем доступ (запись времени в архиве)
@@ -918,6 +918,7 @@ namespace Peldatro.BDRSeries
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
