@@ -213,15 +213,17 @@ namespace Peldatro.BDRSeries
             List<FrameStream> frameStreams = null;
 
             try {
-                // The device expects local times as yyyyMMddHHmmss. A request or parse failure
-                // yields no rows and no error.
+                // The device expects local times as yyyyMMddHHmmss. A failed request or a missing
+                // body is passed on to the caller.
                 var response = nvrDeviceContext.GetResponse(string.Format("/datasearch/getpblist?startime={0}&endtime={1}&Channel={2}",
                     interval.lowBound.ToString("yyyyMMddHHmmss"), interval.highBound.ToString("yyyyMMddHHmmss"), channel), "GET");
 
                 //формирование времени начала видеопотоков
                 ParseFilesList(channel, response.BodyLinesStr, descriptor);
             }
-            catch { }
+            catch {
+                throw;
+            }
 
             return frameStreams;
         }
