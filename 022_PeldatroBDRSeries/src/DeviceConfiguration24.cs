@@ -58,7 +58,7 @@ namespace Peldatro.BDRSeries
 			{
 				lock (networkOptionsSyncObject)
 				{
-					return NetworkOptions != null ? _networkOptions.RtspPort : 80;
+					return NetworkOptions != null ? _networkOptions.WebPort : 80;
 				}
 			}
 		}
@@ -523,7 +523,7 @@ namespace Peldatro.BDRSeries
 				{
 					for (Int32 i = 7; i > -1; i--)
 					{
-						if (((*pData << (3 - i)) >> i) == 0)
+						if (((*pData >> i) & 1) == 0)
 						{
 							if (startSection != DateTime.MinValue)
 							{
