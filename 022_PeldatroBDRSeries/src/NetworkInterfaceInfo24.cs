@@ -206,7 +206,7 @@ namespace Peldatro.BDRSeries
 				}
 				else
 				{
-					hash ^= property.GetValue(this, null).GetHashCode();
+					hash ^= property.GetValue(this, null)?.GetHashCode() ?? 0;
 				}
 			}
 			return hash;
