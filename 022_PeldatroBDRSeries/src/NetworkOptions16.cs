@@ -67,6 +67,7 @@ namespace Peldatro.BDRSeries
                 XNode node = items.FirstNode;
                 while (node != null)
                 {
+                    if (node is XElement)
                     switch (((XElement)node).Name.ToString().ToLower())
                     {
                         case "http":
