@@ -321,9 +321,11 @@ namespace Peldatro.BDRSeries
           hashCode ^= MACAddress.MacAddressToString(MAC, "-").GetHashCode();
           continue;
         }
-        // Throws if a declared property returns null, e.g. a string property on an "eth0" entry
-        // that holds null.
-        hashCode ^= property.GetValue(this, null).GetHashCode();
+        // A declared property that returns null, e.g. a string property on an "eth0" entry
+        // that holds null, adds nothing to the hash.
+        object value = property.GetValue(this, null);
+        if (value != null)
+          hashCode ^= value.GetHashCode();
       }
 
       return hashCode;
