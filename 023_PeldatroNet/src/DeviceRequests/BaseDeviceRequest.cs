@@ -157,9 +157,9 @@ public abstract class BaseDeviceRequest
             {
                 // Identifier of a request that has already been executed can be assigned to a new request during app working or request object lifetime.
                 // When this occurs, it will be confusing in logs. Therefore, it is recommended to avoid zero value of ID that no wheel could have been.
-                requestID = ++requestIDCounter;
+                requestID = Interlocked.Increment(ref requestIDCounter);
                 if (requestID == 0)
-                    requestID = ++requestIDCounter;
+                    requestID = Interlocked.Increment(ref requestIDCounter);
 
                 runCounter++;
             }
