@@ -2,6 +2,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 
 namespace Peldatro.Net.DeviceRequests
 {
@@ -85,9 +86,9 @@ public abstract class SharedDeviceRequest : BaseDeviceRequest
 
     protected SharedDeviceRequest(DeviceRequestParams requestParams) : base(requestParams)
     {
-        objectID = ++objectIDCounter;
+        objectID = Interlocked.Increment(ref objectIDCounter);
         if (objectID == 0)
-            objectID = ++objectIDCounter;
+            objectID = Interlocked.Increment(ref objectIDCounter);
     }
 }
 
