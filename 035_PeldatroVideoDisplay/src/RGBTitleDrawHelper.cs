@@ -214,6 +214,8 @@ namespace Peldatro.VideoDisplay {
                     shadowBrush.Dispose();
                     shadowBrush = null;
                 }
+                borderPen.Dispose();
+                fillPen.Dispose();
             } finally {
                 bitmapLock.Set();
             }
