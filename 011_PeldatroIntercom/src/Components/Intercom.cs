@@ -698,7 +698,8 @@ namespace Peldatro.Intercom.Components
         {
             ThreadController.JobFinishedHandler onTalkModeTimedOut = null;
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            Thread.CurrentThread.Name = $"Intercom {_settings}" == null ? "unknown" : _settings.IPorURL + " OnlineCheck";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = $"Intercom {_settings}" == null ? "unknown" : _settings.IPorURL + " OnlineCheck";
 
             while (!_onlineCheckWorker.CancellationPending)
             {
