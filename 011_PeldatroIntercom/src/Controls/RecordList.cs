@@ -596,8 +596,9 @@ namespace Peldatro.Intercom.Controls
         private void bwThumbPreparer_DoWork(object sender, DoWorkEventArgs e)
         {
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            Thread.CurrentThread.Name =
-                "Подготовка превью списка записей журнала";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name =
+                    "Подготовка превью списка записей журнала";
 
             while (!_bwThumbPreparer.CancellationPending)
             {
@@ -973,8 +974,9 @@ namespace Peldatro.Intercom.Controls
         {
             // Worker threads otherwise use the system culture rather than the application culture.
             Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            Thread.CurrentThread.Name =
-                "Обзор записей журнала Intercom";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name =
+                    "Обзор записей журнала Intercom";
             
             while (!_bwOverview.CancellationPending)
             {
