@@ -639,7 +639,8 @@ namespace Peldatro.Intercom.EventManagement
 			SendOrPostCallback processEventsOnTimeout = null;
 			List<BaseEvent> timedOutEvents = new List<BaseEvent>();
 			Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-			Thread.CurrentThread.Name = "Intercom event pump";
+			if (Thread.CurrentThread.Name == null)
+				Thread.CurrentThread.Name = "Intercom event pump";
 			
 			while (!eventWorker.CancellationPending)
 			{
