@@ -66,11 +66,18 @@ namespace Peldatro.Intercom.Forms
             FirstStartSize = new Size(width, width * 3 / 4 + 90);
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         public IntercomForm()
         {
             InitializeComponent();
             UsedScreen = Screen.PrimaryScreen;
-            Icon = Icon.FromHandle(Resources.SettingsNormal.GetHicon());
+            IntPtr hIcon = Resources.SettingsNormal.GetHicon();
+            using (Icon tmpIcon = Icon.FromHandle(hIcon))
+                Icon = (Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyIcon(hIcon);
             TopMost = MainSettingsForm.Instance.AppSettings.ShowTopMost;
             tooltip.SetToolTip(btSnapshot, Messages.MakeSnapshot);
             tooltip.SetToolTip(btSettings, Messages.Settings);
