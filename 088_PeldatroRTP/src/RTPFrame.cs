@@ -160,6 +160,8 @@ namespace Peldatro.RTP
 							headerExtensionLength += p.HeaderExtension.Length;
 						}
 					}
+					if (headerExtensionLength == 0)
+						headerExtension = null;
 				}
 
 				return headerExtension;
@@ -259,10 +261,13 @@ namespace Peldatro.RTP
 			uint index = packet.SequenceNumber;
 			if (packet.SequenceNumber < BiggestSequenceNumber && BiggestSequenceNumber - packet.SequenceNumber > 1024)
 			{
-				index = BiggestSequenceNumber + 1;
-				BiggestSequenceNumber += 1;
+				index = packet.SequenceNumber + 65536u;
+				if (index > BiggestSequenceNumber)
+					BiggestSequenceNumber = index;
 			}
 
+			if (packetQueue.TryGetValue(index, out RTPPacket previous))
+				pushedBytes -= previous.DataSize;
 			packetQueue[index] = packet;
 
 			pushedBytes += packet.DataSize;

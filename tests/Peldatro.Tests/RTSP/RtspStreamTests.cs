@@ -282,6 +282,21 @@ namespace Peldatro.Tests.RTSP
             }
         }
 
+        // Fragments around the sequence number wrap, the last two swapped on the way, keep their order.
+        [Fact]
+        public void H264Frame_ReorderedAcrossSequenceWrap_IsReassembled()
+        {
+            var frame = new RTPFrame_H264(new ConString { ip = "127.0.0.1" });
+            frame.AddPacket(new RTPPacket(Rtp(65535, 90, false, 0x7C, 0x85, 1, 2)));
+            frame.AddPacket(new RTPPacket(Rtp(1, 90, true, 0x7C, 0x45, 5, 6)));
+            frame.AddPacket(new RTPPacket(Rtp(0, 90, false, 0x7C, 0x05, 3, 4)));
+
+            byte[] content = null;
+            int length = frame.GetFrameContent(ref content);
+            Assert.False(frame.IsLost);
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 0x65, 1, 2, 3, 4, 5, 6 }, content.Take(length));
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
