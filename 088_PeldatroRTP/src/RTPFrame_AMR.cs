@@ -80,6 +80,9 @@ namespace Peldatro.RTP
 							case 7:
 								frameSize = 31;
 								break;
+							case 8:
+								dataPos += 5;
+								break;
 							default:
 								log.Error(string.Format("Неожиданное значение FT-битов ({0}) для формата AMR аудио от устройства {1}", ftValue, connParams.ip));
 								break;
