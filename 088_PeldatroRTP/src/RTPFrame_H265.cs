@@ -208,7 +208,7 @@ namespace Peldatro.RTP
             }
 
             int offsetData = 3;
-            if (sprop_max_don_diff > 0)
+            if (sprop_max_don_diff > 0 && isStart)
                 offsetData += 2;
             Buffer.BlockCopy(data, offsetData, destinationArray, destinationIndex, dataLength - offsetData);
             destinationIndex += (dataLength - offsetData);
