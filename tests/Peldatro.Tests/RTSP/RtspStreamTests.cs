@@ -297,6 +297,21 @@ namespace Peldatro.Tests.RTSP
             Assert.Equal(new byte[] { 0, 0, 0, 1, 0x65, 1, 2, 3, 4, 5, 6 }, content.Take(length));
         }
 
+        // One STAP-A packet holding SPS, PPS and a small IDR slice is a whole frame.
+        [Fact]
+        public void H264Frame_StapAWithThreeUnits_IsReassembled()
+        {
+            byte[] idr = { 0x65, 0x88, 0x84, 0x21, 0xA0 };
+            var frame = new RTPFrame_H264(new ConString { ip = "127.0.0.1" });
+            frame.AddPacket(new RTPPacket(Rtp(20, 90, true, Cat(new byte[] { 0x78, 0, (byte)Sps.Length }, Sps,
+                new byte[] { 0, (byte)Pps.Length }, Pps, new byte[] { 0, (byte)idr.Length }, idr))));
+
+            byte[] content = null;
+            int length = frame.GetFrameContent(ref content);
+            Assert.False(frame.IsLost);
+            Assert.Equal(Cat(StartCode, Sps, StartCode, Pps, StartCode, idr), content.Take(length));
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
