@@ -46,6 +46,8 @@ namespace Peldatro.RTP
                         else
                         {
                             frameError.Add(new UnknownAudioModeException(connParams, mode));
+                            pushedBytes = 0;
+                            isLost = true;
                             return 0;
                         }
 
