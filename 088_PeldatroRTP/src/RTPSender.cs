@@ -36,22 +36,25 @@ namespace Peldatro.RTP
 		{
 			if (RtpParticipant.RtpSocket != null && RtpParticipant.RemoteRtpEndPoint != null)
 			{
-				packet.Data = content;
-				packet.SequenceNumber = lastSequenceNumber++;
-				packet.PayloadType = PayloadType;
-				packet.Marker = marker;
-				totalByteCount += (uint)content.Length;
-				packet.Timestamp = totalByteCount;
-				buffLength = 0;
-				packet.ToByteArray(ref buffer, ref buffLength);
 				channelBussy.WaitOne();
 				try
 				{
-					RtpParticipant.RtpSocket.SendTo(buffer, (int)buffLength, SocketFlags.None, RtpParticipant.RemoteRtpEndPoint);
-				}
-				catch (Exception e)
-				{
-					throw new RTPPacketSendException(RtpParticipant.RemoteRtpEndPoint, e);
+					packet.Data = content;
+					packet.SequenceNumber = lastSequenceNumber++;
+					packet.PayloadType = PayloadType;
+					packet.Marker = marker;
+					totalByteCount += (uint)content.Length;
+					packet.Timestamp = totalByteCount;
+					buffLength = 0;
+					packet.ToByteArray(ref buffer, ref buffLength);
+					try
+					{
+						RtpParticipant.RtpSocket.SendTo(buffer, (int)buffLength, SocketFlags.None, RtpParticipant.RemoteRtpEndPoint);
+					}
+					catch (Exception e)
+					{
+						throw new RTPPacketSendException(RtpParticipant.RemoteRtpEndPoint, e);
+					}
 				}
 				finally
 				{
@@ -64,22 +67,25 @@ namespace Peldatro.RTP
 		{
 			if (RtpParticipant.RtpSocket != null && RtpParticipant.RemoteRtpEndPoint != null)
 			{
-				packet.Data = content;
-				packet.SequenceNumber = lastSequenceNumber++;
-				packet.PayloadType = payloadType;
-                totalByteCount += (uint)content.Length;
-                packet.Timestamp = totalByteCount;
-				packet.SSRC = SSRC;
-				buffLength = 0;
-				packet.ToByteArray(ref buffer, ref buffLength);
 				channelBussy.WaitOne();
 				try
 				{
-					RtpParticipant.RtpSocket.SendTo(buffer, (int)buffLength, SocketFlags.None, RtpParticipant.RemoteRtpEndPoint);
-				}
-				catch (Exception e)
-				{
-					throw new RTPPacketSendException(RtpParticipant.RemoteRtpEndPoint, e);
+					packet.Data = content;
+					packet.SequenceNumber = lastSequenceNumber++;
+					packet.PayloadType = payloadType;
+					totalByteCount += (uint)content.Length;
+					packet.Timestamp = totalByteCount;
+					packet.SSRC = SSRC;
+					buffLength = 0;
+					packet.ToByteArray(ref buffer, ref buffLength);
+					try
+					{
+						RtpParticipant.RtpSocket.SendTo(buffer, (int)buffLength, SocketFlags.None, RtpParticipant.RemoteRtpEndPoint);
+					}
+					catch (Exception e)
+					{
+						throw new RTPPacketSendException(RtpParticipant.RemoteRtpEndPoint, e);
+					}
 				}
 				finally
 				{
