@@ -71,6 +71,8 @@ namespace  Peldatro.RTP
 
         protected virtual void Init()
         {
+            try
+            {
             // RTP
             rtp_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
             {
@@ -111,6 +113,15 @@ namespace  Peldatro.RTP
                 rtcp_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 rtcp_socket.Bind(localRtcpEndPoint);
                 rtcp_socket.Connect(RemoteRtcpEndPoint);
+            }
+            }
+            catch
+            {
+                rtp_socket?.Close();
+                rtcp_socket?.Close();
+                rtp_socket = null;
+                rtcp_socket = null;
+                throw;
             }
         }
 
