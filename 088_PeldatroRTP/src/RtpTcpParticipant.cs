@@ -40,7 +40,7 @@ namespace Peldatro.RTP
                 try
                 {
                     base.StartReceive(extRTPReceiveCallback, extRTCPReceiveCallback);
-                    if (thread == null)
+                    if (thread == null || !thread.IsAlive)
                     {
                         stopEvent = new ManualResetEvent(false);
                         thread = new Thread(WorkerThread)
@@ -200,7 +200,7 @@ namespace Peldatro.RTP
                             int offset = 0;
                             int offsetRTPStart = readBuffer.Find(rtpDelimiter, 0, readOffset);
                             int offsetRTSPStart = readBuffer.Find(rtspMarker, 0, readOffset);
-                            if (offsetRTSPStart > -1 && offsetRTSPStart < offsetRTPStart)
+                            if (offsetRTSPStart > -1 && (offsetRTPStart == -1 || offsetRTSPStart < offsetRTPStart))
                             {
                                 int offsetRTSPEnd = readBuffer.Find(rtspEndMarker, offsetRTSPStart + rtspMarker.Length,
                                     readOffset - offsetRTSPStart - rtspMarker.Length);
@@ -219,7 +219,7 @@ namespace Peldatro.RTP
                             {
                                 offset = offsetRTPStart + rtpDelimiter.Length;
                                 int interleaved = readBuffer[offset++];
-                                int packLen = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(readBuffer, offset));
+                                int packLen = (ushort)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(readBuffer, offset));
                                 offset += 2;
                                 if (interleaved < 0 || interleaved > 3 || packLen < 1)
                                 {
