@@ -98,7 +98,7 @@ namespace ElbeTo
             bool enabled = false;
             if (lstbxActions.SelectedItem != null)
             {
-                enabled = ((ShortKeyItem)lstbxActions.SelectedItem).Text != txtbxKeys.Text;
+                enabled = ParseKeys(((ShortKeyItem)lstbxActions.SelectedItem).Keys) != txtbxKeys.Text;
             }
             btAccept.Enabled = enabled;
         } //txtbxKeys_TextChanged
