@@ -224,6 +224,7 @@ namespace ElbeTo
     {
       if (logViewer == null)
       {
+        MainLogViewer.KillIntervalChanged -= new KillIntervalChangedHandler(MainLogViewer_KillIntervalChanged);
         MainLogViewer.KillIntervalChanged += new KillIntervalChangedHandler(MainLogViewer_KillIntervalChanged);
         logViewer = MainLogViewer.ShowViewerNotDialog(ConstantApp.SysLogDB);
         logViewer.FormClosed += new FormClosedEventHandler(logViewer_FormClosed);
