@@ -424,7 +424,7 @@ namespace Peldatro.BDRSeries
 						recordBounds) };
 				}
 			}
-			catch { }
+			catch { throw; }
 			return frameStreams;
 		}
 
