@@ -42,11 +42,11 @@ namespace Peldatro.BDRSeries
 
         private void ParseStreamConfig(XElement streamConfig)
         {
-            // Each child is cast to XElement, so non-element nodes would throw; unknown tags are
-            // ignored and absent numbers stay 0.
+            // Non-element children are skipped; unknown tags are ignored and absent numbers stay 0.
             XNode node = streamConfig.FirstNode;
             while (node != null)
             {
+                if (node is XElement)
                 switch (((XElement)node).Name.ToString().ToLower())
                 {
                     case "connect":
