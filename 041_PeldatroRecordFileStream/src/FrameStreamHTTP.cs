@@ -88,7 +88,8 @@ namespace Peldatro.RecordFileStream
             Thread.CurrentThread.CurrentCulture =
                         Thread.CurrentThread.CurrentUICulture =
                         ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            Thread.CurrentThread.Name = String.Format("загрузка копии файла {0}", fileFullName);
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = String.Format("загрузка копии файла {0}", fileFullName);
             if (log.IsDebugEnabled)
                 log.Debug(String.Format(Messages.Log_FileLoadStart, this.fileFullName));
 
