@@ -138,18 +138,7 @@ namespace Peldatro.DirectDraw
                         }
                         if (oldAdapter != -1 && oldAdapter != adapter)
                         {
-                            bool isDisplayLeave = false;
-                            foreach (DisplayContainer other in displayTable.Values)
-                            {
-                                if (other.adapter == oldAdapter)
-                                {
-                                    isDisplayLeave = true;
-                                }
-                            }
-                            if (!isDisplayLeave)
-                            {
-                                DestroyDevice(oldAdapter);
-                            }
+                            DestroyDeviceIfUnused(oldAdapter);
                         }
                     }
                 }
@@ -244,18 +233,7 @@ namespace Peldatro.DirectDraw
                         }
                         if (oldAdapter != -1 && oldAdapter != adapter)
                         {
-                            bool isDisplayLeave = false;
-                            foreach (DisplayContainer other in displayTable.Values)
-                            {
-                                if (other.adapter == oldAdapter)
-                                {
-                                    isDisplayLeave = true;
-                                }
-                            }
-                            if (!isDisplayLeave)
-                            {
-                                DestroyDevice(oldAdapter);
-                            }
+                            DestroyDeviceIfUnused(oldAdapter);
                         }
                     }
                 }
@@ -310,6 +288,25 @@ namespace Peldatro.DirectDraw
                     return (DeviceContainer)deviceTable[adapter];
                 }
             }            
+        }
+        /// <summary>
+        /// The device for an adapter is destroyed only when no remaining display uses that adapter.
+        /// </summary>
+        /// <param name="adapter">Номер адаптера</param>
+        private static void DestroyDeviceIfUnused(int adapter)
+        {
+            bool isDisplayLeave = false;
+            foreach (DisplayContainer displayContaner in displayTable.Values)
+            {
+                if (displayContaner.adapter == adapter)
+                {
+                    isDisplayLeave = true;
+                }
+            }
+            if (!isDisplayLeave)
+            {
+                DestroyDevice(adapter);
+            }
         }
         /// <summary>
         /// Уничтожение устройства Direct3D адаптера
@@ -423,20 +420,7 @@ namespace Peldatro.DirectDraw
                         }
                         displayTable.Remove(displayID);
 
-                        bool isDisplayLeave = false;
-                        // The device for an adapter is destroyed only when no remaining display
-                        // uses that adapter.
-                        foreach (DisplayContainer displayContaner in displayTable.Values)
-                        {
-                            if (displayContaner.adapter == adapter)
-                            {
-                                isDisplayLeave = true;
-                            }
-                        }
-                        if (!isDisplayLeave)
-                        {
-                            DestroyDevice(adapter);
-                        }
+                        DestroyDeviceIfUnused(adapter);
                     }
 
                     // The Direct3D object lives only while at least one display is registered; it
