@@ -54,13 +54,13 @@ public class TextTcpDeviceRequest : SharedDeviceRequest
                                 if (token.IsCancellationRequested)
                                     return false;
 
-                                if (count == 0)
-                                    break;
-
                                 end += count;
 
                                 while (index <= end - minSepLength)
                                 {
+                                    if (count > 0 && IsPartialSeparator(buffer, index, end))
+                                        break;
+
                                     string actualSeparator = ExtractAnySeparator(buffer, index, end);
                                     if (actualSeparator != null)
                                     {
@@ -74,6 +74,9 @@ public class TextTcpDeviceRequest : SharedDeviceRequest
                                     }
                                     else index++;
                                 }
+
+                                if (count == 0)
+                                    break;
 
                                 if (begin > 0)
                                 {
@@ -110,6 +113,28 @@ public class TextTcpDeviceRequest : SharedDeviceRequest
                 return sep;
 
         return null;
+    }
+
+    private bool IsPartialSeparator(char[] buffer, int index, int end)
+    {
+        foreach (var sep in RequestParams.LineSeparators)
+        {
+            if (sep.Length <= end - index)
+                continue;
+
+            bool prefix = true;
+            for (int i = 0; i < end - index; i++)
+                if (sep[i] != buffer[index + i])
+                {
+                    prefix = false;
+                    break;
+                }
+
+            if (prefix)
+                return true;
+        }
+
+        return false;
     }
 
     private bool ExtractSeparator(string separator, char[] buffer, int index, int end)

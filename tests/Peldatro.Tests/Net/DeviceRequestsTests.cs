@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Peldatro.Net.DeviceRequests;
 using Xunit;
 
@@ -20,6 +22,36 @@ namespace Peldatro.Tests.Net
 
                 Assert.Equal(RequestCompletionStatus.Success, result.Completed.CompletionStatus);
                 Assert.Equal(new object[] { "alarm=1", "motion=2", "input=3" }, result.Data);
+            }
+        }
+
+        // A camera whose CR/LF pair reaches the reader in two reads, the first ending with the CR.
+        [Fact]
+        public void TextTcp_CrLfSplitAcrossReads_GivesNoEmptyLine()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var camera = new Thread(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (NetworkStream stream = client.GetStream())
+                {
+                    stream.Write(new byte[] { (byte)'a', (byte)'=', (byte)'1', (byte)'\r' }, 0, 4);
+                    Thread.Sleep(300);
+                    stream.Write(new byte[] { (byte)'\n', (byte)'b', (byte)'=', (byte)'2', (byte)'\r', (byte)'\n' }, 0, 6);
+                }
+            }) { IsBackground = true };
+            camera.Start();
+            try
+            {
+                var result = LocalDevice.RunOnce(new TextTcpDeviceRequest(new IPEndPoint(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port),
+                    new TextTcpDeviceRequestParams()));
+
+                Assert.Equal(new object[] { "a=1", "b=2" }, result.Data);
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
