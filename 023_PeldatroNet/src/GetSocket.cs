@@ -22,9 +22,10 @@ namespace Peldatro.Net
         /// <returns>	The new connect socket. </returns>
         public static Socket ConnectSocket(IPEndPoint localEndpoint, string server, int port, int receiveBufferSize = 0)
         {
+            Socket socket = null;
             try
             {
-                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 /* Needed for Multiple Bewards. Do NOT comment. */
                 socket.Bind(localEndpoint);
 
@@ -36,6 +37,7 @@ namespace Peldatro.Net
             }
             catch (Exception ex)
             {
+                socket?.Close();
                 throw new ConnectionNotExistsException(server, ex);
             }
         }
