@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 
 namespace Peldatro.Net
 {
@@ -14,6 +15,8 @@ namespace Peldatro.Net
 		/// </returns>
 		public static bool IsMulticast(this IPAddress ip)
 		{
+			if (ip.AddressFamily == AddressFamily.InterNetworkV6)
+				return ip.IsIPv6Multicast;
 			byte[] bytes = ip.GetAddressBytes();
 			return (bytes[0] >= 224 && bytes[0] <= 239);
 		}
