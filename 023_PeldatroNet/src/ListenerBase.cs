@@ -101,7 +101,15 @@ namespace Peldatro.Net
             TcpListener tcpListener = new TcpListener(host, port);
 
             // Start listening for client requests
-            tcpListener.Start();
+            try
+            {
+                tcpListener.Start();
+            }
+            catch
+            {
+                try { tcpListener.Server.Close(); } catch { }
+                throw;
+            }
 
             // Accept the connection.  
             // BeginAcceptTcpClient() creates the accepted client.
