@@ -28,7 +28,8 @@ namespace Peldatro.Net
             IPAddress address = null;
             try
             {
-                address = IPAddress.Parse(hostAddress);
+                if (!IPAddress.TryParse(hostAddress, out address))
+                    address = Dns.GetHostAddresses(hostAddress)[0];
                 return Send(address, timeout, pingTimeout);
             }
             catch (System.Threading.ThreadAbortException) { throw; }
@@ -90,7 +91,8 @@ namespace Peldatro.Net
             IPAddress address = null;
             try
             {
-                address = IPAddress.Parse(hostAddress);
+                if (!IPAddress.TryParse(hostAddress, out address))
+                    address = (await Dns.GetHostAddressesAsync(hostAddress).ConfigureAwait(false))[0];
                 return await SendAsync(address, timeout, pingTimeout).ConfigureAwait(false);
             }
             catch (System.Threading.ThreadAbortException) { throw; }
