@@ -142,11 +142,17 @@ namespace Peldatro.Net
             {
                 return false;
             }
-            string subIP = ip.Substring( 0, ip.LastIndexOf( "." ) );
+            int dotIndex = ip.LastIndexOf( "." );
+            if ( dotIndex < 0 )
+            {
+                return false;
+            }
+            string subIP = ip.Substring( 0, dotIndex );
             foreach ( IPAddress netAddress in subnets )
             {
                 string temp = netAddress.ToString();
-                if ( subIP == temp.Substring( 0, temp.LastIndexOf( "." ) ) )
+                int tempDotIndex = temp.LastIndexOf( "." );
+                if ( tempDotIndex >= 0 && subIP == temp.Substring( 0, tempDotIndex ) )
                 {
                     return true;
                 }
@@ -229,6 +235,7 @@ namespace Peldatro.Net
             {
                 startSearchPort = (int)Math.Ceiling( (double)startSearchPort / firstPortMultiple ) * firstPortMultiple;
             }
+            bool found = false;
             // цикл пока не найдем нужное количество свободных портов
             while ( startSearchPort < stopSearchPort )
             {
@@ -270,8 +277,13 @@ namespace Peldatro.Net
                     {
                         busyPorts.Add( i, DateTime.Now );
                     }
+                    found = true;
                     break;
                 }
+            }
+            if ( !found )
+            {
+                throw new NotFreePortException();
             }
 
             // Ошибки получения UDP порта могут появляться каждый раз и часто.
@@ -342,10 +354,6 @@ namespace Peldatro.Net
         /// <returns>True - данный порт никем не занят</returns>
         public static bool CapturePort( int port)
         {
-            if ( busyPorts.ContainsKey( port ) )
-            {
-                return false;
-            }
              // Ждем освобождения общего ресурса
             if ( !busyPortListFree.WaitOne( 20000, false ) )
             {
@@ -354,6 +362,10 @@ namespace Peldatro.Net
             }
             try
             {
+                if ( busyPorts.ContainsKey( port ) )
+                {
+                    return false;
+                }
                 busyPorts.Add( port, DateTime.Now );
             }
             finally
@@ -372,33 +384,33 @@ namespace Peldatro.Net
         /// <param name="port">Освобождаемы порт</param>
         public static void ReleasePort( int port )
         {
-             // проверим что порт не относится к занятым
-             if ( busyPorts.ContainsKey( port ) )
+             if ( busyPortListFree.WaitOne( 20000, false ) )
              {
-                 if ( busyPortListFree.WaitOne( 20000, false ) )
+                 try
                  {
-                     try
+                     // проверим что порт не относится к занятым
+                     if ( busyPorts.ContainsKey( port ) )
                      {
                          busyPorts.Remove( port );
                      }
-                     finally
+                     else
                      {
-                         busyPortListFree.Set();
+                         // If i see this error in the log, I'll find out how it was possible that this port was free
+                         if ( log.IsDebugEnabled )
+                         {
+                             log.Debug( string.Format( LogMessages.Log_ReleaseNonBusyPort, port, busyPorts.Count ) );
+                         }
                      }
                  }
-                 else
+                 finally
                  {
-                     // Основной процесс завис по TimeOut - высылаем эксэпшн и работаем дальше
-                     Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish( new ReleasePortTimeoutException( busyPorts.Count ) );
+                     busyPortListFree.Set();
                  }
              }
              else
              {
-                 // If i see this error in the log, I'll find out how it was possible that this port was free
-                 if ( log.IsDebugEnabled )
-                 {
-                     log.Debug( string.Format( LogMessages.Log_ReleaseNonBusyPort, port, busyPorts.Count ) );
-                 }
+                 // Основной процесс завис по TimeOut - высылаем эксэпшн и работаем дальше
+                 Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish( new ReleasePortTimeoutException( busyPorts.Count ) );
              }
         }
 

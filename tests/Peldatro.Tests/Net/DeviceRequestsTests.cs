@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Peldatro.Net;
 using Peldatro.Net.DeviceRequests;
 using Xunit;
 
@@ -64,6 +65,20 @@ namespace Peldatro.Tests.Net
                     new TextTcpDeviceRequestParams(lineSeparators: new List<string> { ";" }, returnSeparators: true)));
 
                 Assert.Equal(new object[] { "a;", "b;" }, result.Data);
+            }
+        }
+
+        // The RTSP (UDP) and talk sessions take their client ports here; a range where every port is taken has none.
+        [Fact]
+        public void GetFreePorts_EveryPortOfTheRangeTaken_Throws()
+        {
+            using (var taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                taken.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);   // as another program holds it
+                taken.Bind(new IPEndPoint(IPAddress.Any, 0));
+                int port = ((IPEndPoint)taken.LocalEndPoint).Port;
+
+                Assert.Throws<GetFreePortException>(() => NetUtils.GetFreePorts(port, port + 1));
             }
         }
 
