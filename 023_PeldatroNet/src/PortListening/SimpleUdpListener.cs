@@ -71,6 +71,7 @@ namespace Peldatro.Net.PortListening {
                 }
 
             } catch (Exception e) {
+                Dispose();
                 throw new ObjectCreatingException(MethodBase.GetCurrentMethod().DeclaringType.Name, e);
             }
         }
