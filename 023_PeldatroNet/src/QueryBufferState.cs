@@ -11,7 +11,7 @@ namespace Peldatro.Net
         {
             if(bufferLength <= 0)
             {
-                throw new ArgumentOutOfRangeException(string.Format(ErrorMessages.ArgumentOutOfRange, nameof(bufferLength), bufferLength, 0, int.MaxValue));
+                throw new ArgumentOutOfRangeException(nameof(bufferLength), bufferLength, string.Format(ErrorMessages.ArgumentOutOfRange, nameof(bufferLength), bufferLength, 0, int.MaxValue));
             }
             else
             {
