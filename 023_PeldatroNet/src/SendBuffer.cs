@@ -52,7 +52,8 @@ namespace Peldatro.Net
 
         public SendBuffer(uint size, uint getUnusedChunkTimeout)
         {
-            bufferId = random.Next();
+            lock (random)
+                bufferId = random.Next();
             content = new byte[size];
             this.getUnusedChunkTimeout = getUnusedChunkTimeout;            
         }
@@ -65,11 +66,11 @@ namespace Peldatro.Net
         public int Fill(IntPtr bufferPtr, int fragmentLength, int operationId)
         {
             int usedBeg = -1;
+            usedBeg = GetUnusedChunk(fragmentLength, operationId);
             lock (isDisposed)
             {
                 if ((bool)isDisposed)
                     return -1;
-                usedBeg = GetUnusedChunk(fragmentLength, operationId);
                 Marshal.Copy(bufferPtr, content, usedBeg, fragmentLength);
                 if (operationId != defaultOperationId && OnFillFreeSendBuffer != null)
                 {
@@ -91,11 +92,11 @@ namespace Peldatro.Net
         public int Fill(byte[] buffer, int fragmentOffset, int fragmentLength, int fragmentId)
         {
             int usedBeg = -1;
+            usedBeg = GetUnusedChunk(fragmentLength, fragmentId);
             lock (isDisposed)
             {
                 if ((bool)isDisposed)
                     return -1;
-                usedBeg = GetUnusedChunk(fragmentLength, fragmentId);
                 Buffer.BlockCopy(buffer, fragmentOffset, content, usedBeg, fragmentLength);
                 if (fragmentId != defaultOperationId && OnFillFreeSendBuffer != null)
                 {
