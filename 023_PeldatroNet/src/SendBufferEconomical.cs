@@ -38,9 +38,14 @@ namespace Peldatro.Net
         {
             get
             {
-                lock ( this.usedFragments )
+                SortedList<int, BufferFragment> fragments = this.usedFragments;
+                if ( fragments == null )
                 {
-                    return this.usedFragments.Values.Sum( f => f.Length );
+                    return 0;
+                }
+                lock ( fragments )
+                {
+                    return fragments.Values.Sum( f => f.Length );
                 }
             }
         }
@@ -120,13 +125,13 @@ namespace Peldatro.Net
             }
             BufferFragment segment = null;
             int contentLength = contentFragments.Sum( f => f.Length );
+            segment = GetUnusedFragment( contentLength, true, operationId);
             lock ( isDisposed )
             {
                 if ( (bool)isDisposed )
                 {
                     return null;
                 }
-                segment = GetUnusedFragment( contentLength, true, operationId);
                 if ( segment != null )
                 {
                     // filling buffer
