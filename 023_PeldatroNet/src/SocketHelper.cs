@@ -64,10 +64,10 @@ namespace Peldatro.Net {
             SocketAsyncEventArgs argument;
             if (!argsPool.TryDequeue(out argument)) {
 
-                if (argsTotal < Math.Max(ArgsPoolCapacity, 2)) {
+                if (Interlocked.Increment(ref argsTotal) <= Math.Max(ArgsPoolCapacity, 2)) {
                     argument = new SocketAsyncEventArgs();
-                    Interlocked.Increment(ref argsTotal);
                 } else {
+                    Interlocked.Decrement(ref argsTotal);
                     throw new ObjectNumberLimitException($"{nameof(SocketAsyncEventArgs)}", Math.Max(ArgsPoolCapacity, 2));
                 }
             }
