@@ -41,7 +41,7 @@ namespace Peldatro.Net
             clientStream = tcpClient.GetStream();
 
             Receiver = new TcpClientReceiver(clientEndPoint, clientStream);
-            Sender = new TcpClientSender(clientEndPoint, clientStream, 120000);
+            Sender = new TcpClientSender(clientEndPoint, clientStream, sendTimeoutMs > 0 ? sendTimeoutMs : 120000);
 
         }
 
