@@ -250,8 +250,12 @@ namespace Peldatro.Net
             {               
                 QueryBufferState bufferState = new QueryBufferState( contentLength );
                 do {
-                    bufferState.Offset += stream.Read( bufferState.Buffer, bufferState.Offset, bufferState.RemainLength );
-                } while( stream.DataAvailable && bufferState.RemainLength > 0 );
+                    int read = stream.Read( bufferState.Buffer, bufferState.Offset, bufferState.RemainLength );
+                    if ( read <= 0 ) {
+                        break;
+                    }
+                    bufferState.Offset += read;
+                } while( bufferState.RemainLength > 0 );
 
                 if ( log.IsWarnEnabled ) {
                     try {
@@ -340,6 +344,10 @@ namespace Peldatro.Net
                                     T requestInfo = ParseRequest<T>( bufferStateAsyncRead.Buffer );
                                     // extracted data are allocated
                                     bufferStateAsyncRead.Offset -= contentLength;
+                                    System.Buffer.BlockCopy( bufferStateAsyncRead.Buffer, contentLength, bufferStateAsyncRead.Buffer, 0, bufferStateAsyncRead.Offset );
+                                    if ( exceptionPosition > -1 ) {
+                                        exceptionPosition -= contentLength;
+                                    }
                                     OnAsyncRequestReceived( new RequestReceivedEventArgs<IBufferObject>( requestInfo ) );
                                 }                               
                             }
@@ -347,6 +355,7 @@ namespace Peldatro.Net
                             if ( exceptionPosition > -1 ) {
                                 ExceptionWrapper errorMessage = new ExceptionWrapper( bufferStateAsyncRead.Buffer, exceptionPosition, bufferStateAsyncRead.BufferLength - exceptionPosition );
                                 // calculate the buffer fill status
+                                System.Buffer.BlockCopy( bufferStateAsyncRead.Buffer, exceptionPosition + errorMessage.PackedSize, bufferStateAsyncRead.Buffer, exceptionPosition, bufferStateAsyncRead.Offset - exceptionPosition - errorMessage.PackedSize );
                                 bufferStateAsyncRead.Offset -= errorMessage.PackedSize;
                                 OnAsyncExceptionReceived( new ExceptionReceivedEventArgs( errorMessage ) );
                             }
