@@ -36,13 +36,14 @@ namespace Peldatro.Net
 
         private void WriteTimeoutTimerCallBack(object state)
         {
-            if (!IsDisposed && writeTimeoutCancellationTokenSource != null && writeEndTime != DateTime.MaxValue)
+            CancellationTokenSource cts = writeTimeoutCancellationTokenSource;
+            if (!IsDisposed && cts != null && writeEndTime != DateTime.MaxValue)
             {
                 try
                 {
                     double ms = (writeEndTime - DateTime.Now).TotalMilliseconds;
                     if(ms <= 0)
-                        writeTimeoutCancellationTokenSource.Cancel();
+                        cts.Cancel();
                     else
                         writeTimeoutTimer.Change((int)ms, Timeout.Infinite);
                 }
@@ -95,7 +96,7 @@ namespace Peldatro.Net
                         writeTimeoutCancellationTokenSource = cts;
                         writeEndTime = DateTime.Now.AddMilliseconds(stream.WriteTimeout);
                         writeTimeoutTimer.Change(stream.WriteTimeout, Timeout.Infinite);
-                        int c = 0 < contentLength ? contentLength : buffer.Length;
+                        int c = contentLength > -1 ? contentLength : buffer.Length;
                         await stream.WriteAsync(buffer, 0, c, cts.Token).ConfigureAwait(false);
                         writeTimeoutCancellationTokenSource = null;
                         writeEndTime = DateTime.MaxValue;
@@ -103,6 +104,8 @@ namespace Peldatro.Net
                 }
                 catch (OperationCanceledException)
                 {
+                    if (cancelToken.IsCancellationRequested)
+                        throw;
                     if(!IsDisposed)
                         throw new TimeoutException(string.Format(Peldatro.Net.ErrorMessages.SendFromBufferTimeoutException,
                             ClientEndPoint, stream.WriteTimeout));
