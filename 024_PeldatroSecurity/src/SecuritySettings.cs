@@ -131,7 +131,7 @@ namespace Peldatro.Security
             }
             if (successen)
             {
-                successen = Аuthentication(true);
+                successen = Аuthentication(needOperatorAuth);
             }
             return successen;
         }
