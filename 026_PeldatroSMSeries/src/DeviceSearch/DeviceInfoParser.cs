@@ -101,9 +101,8 @@ namespace Peldatro.SMSeries.DeviceSearch
 				if (requiredKey == availableKey)
 				{
 					int startIndex = keyPosition + availableKey.Length;
-					int valueLength = (keyPositionIndex != keyPositionsCount - 1)
-						? keyPositions.ElementAt(keyPositionIndex + 1).Value - startIndex
-						: response.Length - startIndex;
+					int nextPosition = keyPositions.Values.Where(p => p >= startIndex).DefaultIfEmpty(response.Length).Min();
+					int valueLength = nextPosition - startIndex;
 
 					foundValue = response.Substring(startIndex, valueLength).Trim();
 					return !string.IsNullOrEmpty(foundValue);
