@@ -54,7 +54,7 @@ namespace Peldatro.SMSeries.Requests
                     }
                 }
             }
-            catch (OperationCanceledException) { } catch (Exception e) { throw new CameraParamsReceptionException(conString, "GetAuthNonceAsync", e); }
+            catch (OperationCanceledException) when (token.IsCancellationRequested) { throw; } catch (Exception e) { throw new CameraParamsReceptionException(conString, "GetAuthNonceAsync", e); }
 
             return new Tuple<string, DateTime>(nonce, deviceDateTime);
         }
@@ -89,7 +89,7 @@ namespace Peldatro.SMSeries.Requests
                     response.EnsureSuccessStatusCode();
                 }
             }
-            catch (OperationCanceledException){} catch (Exception e) { throw new CameraParamsSetException(conString, "AuthOnDeviceAsync", e); }
+            catch (OperationCanceledException) when (token.IsCancellationRequested) { throw; } catch (Exception e) { throw new CameraParamsSetException(conString, "AuthOnDeviceAsync", e); }
         }
 
         #endregion Methods
