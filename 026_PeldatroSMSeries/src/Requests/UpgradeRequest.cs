@@ -64,7 +64,7 @@ namespace Peldatro.SMSeries.Requests
                     }
                 }
             }
-            catch (OperationCanceledException) { }
+            catch (OperationCanceledException) when (token.IsCancellationRequested) { throw; }
             catch (Exception e) { throw new CameraUploadFileException(file?.Name, conString, e); }
         }
         #endregion Methods
