@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Security;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -85,8 +86,9 @@ namespace Peldatro.SMSeries.Requests
                     }
                 }
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (token.IsCancellationRequested)
             {
+                throw;
             }
             catch (CameraUnauthorizedResponseException)
             {
@@ -132,6 +134,7 @@ namespace Peldatro.SMSeries.Requests
             }
             catch (OperationCanceledException)
             {
+                throw;
             }
             catch (CameraUnauthorizedResponseException)
             {
@@ -168,8 +171,9 @@ namespace Peldatro.SMSeries.Requests
                     }
                 }
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (token.IsCancellationRequested)
             {
+                throw;
             }
             catch (CameraUnauthorizedResponseException)
             {
@@ -272,13 +276,13 @@ namespace Peldatro.SMSeries.Requests
             xmlContent.AppendFormat(parametr, "web.WebPort", nSet.EthernetSettings.WebPort);
 
             xmlContent.AppendFormat(parametr, "net.pppoe.Enabled", nSet.EthernetPppoeSettings.Enabled ? "1" : "0");
-            xmlContent.AppendFormat(parametr, "net.pppoe.User", nSet.EthernetPppoeSettings.UserName);
-            xmlContent.AppendFormat(parametr, "net.pppoe.Password", nSet.EthernetPppoeSettings.Password);
+            xmlContent.AppendFormat(parametr, "net.pppoe.User", SecurityElement.Escape(nSet.EthernetPppoeSettings.UserName));
+            xmlContent.AppendFormat(parametr, "net.pppoe.Password", SecurityElement.Escape(nSet.EthernetPppoeSettings.Password));
 
             xmlContent.AppendFormat(parametr, "vpn.Enabled", nSet.VpnSettings.Enabled ? "1" : "0");
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.ServerAddress", nSet.VpnSettings.ServerURL);
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.UserName", nSet.VpnSettings.UserName);
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.Password", nSet.VpnSettings.Password);
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.ServerAddress", SecurityElement.Escape(nSet.VpnSettings.ServerURL));
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.UserName", SecurityElement.Escape(nSet.VpnSettings.UserName));
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.Password", SecurityElement.Escape(nSet.VpnSettings.Password));
             xmlContent.Append(tagEnd);
             return xmlContent.ToString();
         }
@@ -300,15 +304,15 @@ namespace Peldatro.SMSeries.Requests
             xmlContent.AppendFormat(parametr, "net.wifi.EnableDHCP", nSet.WifiSettings.DHCPOn.GetValueOrDefault() ? "1" : "0");
 
             xmlContent.AppendFormat(parametr, "net.wifi.EnablePPPoE", nSet.WifiPppoeSettings.Enabled ? "1" : "0");
-            xmlContent.AppendFormat(parametr, "net.wifi.PPPoEUser", nSet.WifiPppoeSettings.UserName);
-            xmlContent.AppendFormat(parametr, "net.wifi.PPPoEPassword", nSet.WifiPppoeSettings.Password);
+            xmlContent.AppendFormat(parametr, "net.wifi.PPPoEUser", SecurityElement.Escape(nSet.WifiPppoeSettings.UserName));
+            xmlContent.AppendFormat(parametr, "net.wifi.PPPoEPassword", SecurityElement.Escape(nSet.WifiPppoeSettings.Password));
 
             xmlContent.AppendFormat(parametr, "web.WebPort", nSet.EthernetSettings.WebPort);
 
             xmlContent.AppendFormat(parametr, "vpn.Enabled", nSet.VpnSettings.Enabled ? "1" : "0");
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.ServerAddress", nSet.VpnSettings.ServerURL);
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.UserName", nSet.VpnSettings.UserName);
-            xmlContent.AppendFormat(parametr, "vpn.l2tp.Password", nSet.VpnSettings.Password);
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.ServerAddress", SecurityElement.Escape(nSet.VpnSettings.ServerURL));
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.UserName", SecurityElement.Escape(nSet.VpnSettings.UserName));
+            xmlContent.AppendFormat(parametr, "vpn.l2tp.Password", SecurityElement.Escape(nSet.VpnSettings.Password));
             xmlContent.Append(tagEnd);
             return xmlContent.ToString();
         }
