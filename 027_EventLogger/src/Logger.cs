@@ -71,13 +71,13 @@ namespace EventLogger
             // The generator supplies LOG IDs through GEN_ID in the insert, so it must exist before
             // any event is written.
             querry = "CREATE GENERATOR GEN_LOG";
-            // A nonzero result leaves early without commit; the finally still disconnects.
+            // A nonzero result throws before commit; the finally still disconnects.
             if (dbManager.QuerryExecuteVoid(querry, null, -1) != 0)
-              return;
+              throw new InvalidOperationException(querry);
 
             querry = "SET GENERATOR GEN_LOG TO 0";
             if (dbManager.QuerryExecuteVoid(querry, null, -1) != 0)
-              return;
+              throw new InvalidOperationException(querry);
 
             querry = string.Format("create table LOG(" +
               "ID INTEGER NOT NULL PRIMARY KEY," +
@@ -88,15 +88,15 @@ namespace EventLogger
               "EVIP VARCHAR(30)," +
               "EVCAMNAME VARCHAR(100))", msgMaxLength);
             if (dbManager.QuerryExecuteVoid(querry, null, -1) != 0)
-              return;
+              throw new InvalidOperationException(querry);
 
             querry = "create index idxEVIP on LOG(EVIP)";
             if (dbManager.QuerryExecuteVoid(querry, null, -1) != 0)
-              return;
+              throw new InvalidOperationException(querry);
 
             querry = "create index idxEVCAMNAME on LOG(EVCAMNAME)";
             if (dbManager.QuerryExecuteVoid(querry, null, -1) != 0)
-              return;
+              throw new InvalidOperationException(querry);
 
             dbManager.TransactCommit();
           }
@@ -268,6 +268,7 @@ namespace EventLogger
     {
       if (disposing)
       {
+        AppEvents.AppEventOccur -= new AppEvent(AppEvents_AppEventOccur);
         // Cleaner is stopped before the worker; cancel then waits so the worker disconnects the
         // database before Dispose returns.
         LogCleaner.LogCleaner.instance.Dispose();
