@@ -32,7 +32,9 @@ public class SVSeriesProfile: VideoProfileInfo
 	}
 
 	private SVSeriesProfile(SVSeriesProfile original) : base(original)
-	{ }
+	{
+		deviceLogIdentifier = original.deviceLogIdentifier;
+	}
 
 	public override bool CanBeTurnedOn
 	{
