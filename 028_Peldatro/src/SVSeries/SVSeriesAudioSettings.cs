@@ -444,7 +444,7 @@ namespace Peldatro.SVSeries
             this.AudioMode?.Reset();
             this.AudioCodec?.Reset();
             this.SampleRate?.Reset();
-
+            this.Bitrate?.Reset();
             this.AudioInputGain?.Reset();
             this.AudioOutputGain?.Reset();
         }
@@ -462,7 +462,7 @@ namespace Peldatro.SVSeries
             this.AudioMode?.RejectChanges();
             this.AudioCodec?.RejectChanges();
             this.SampleRate?.RejectChanges();
-
+            this.Bitrate?.RejectChanges();
             this.AudioInputGain?.RejectChanges();
             this.AudioOutputGain?.RejectChanges();
         }
@@ -742,10 +742,12 @@ namespace Peldatro.SVSeries
                     return "1";
                 case StreamFormat.ADPCM:
                     return "2";
-                case StreamFormat.MP3:
+                case StreamFormat.PCMA:
                     return "3";
-                case StreamFormat.G7221:
+                case StreamFormat.MP3:
                     return "4";
+                case StreamFormat.G7221:
+                    return "5";
                 default:
                     return string.Empty;
             }
