@@ -21,6 +21,7 @@ public class SVSeriesVideoSettings : BaseVideoSettings
 	public SVSeriesVideoSettings(SVSeriesVideoSettings original)
 		: base(original)
 	{
+		TVSystem = original.TVSystem;
 	}
 
     public override bool IsVideoAdvancedSettingsAvailable
