@@ -354,6 +354,7 @@ namespace Peldatro.SVSeries
             SV5017R36,
             SV5017RBZ,
             SV5018RBZ,
+            SV5018R36,
             B89R5020Z36,
             B89R5020Z36F,
             SV5020R36,
