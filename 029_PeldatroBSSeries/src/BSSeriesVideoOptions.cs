@@ -351,6 +351,10 @@ namespace Peldatro.BSSeries
 			storage.AudioMode = this.AudioMode;
 			storage.RateControl = this.RateControl;
 			storage.ImageQuality = this.ImageQuality;
+			storage.maxVideoBitrate = this.maxVideoBitrate;
+			storage.BitflowType = this.BitflowType;
+			storage.Quality = this.Quality;
+			storage.FwVersion = this.FwVersion;
 
 			storage.PossibleResolution = this.PossibleResolution;
 		}
