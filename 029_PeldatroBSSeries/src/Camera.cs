@@ -270,7 +270,7 @@ namespace Peldatro.BSSeries
                         if (_conString.login.Length > key.Length)
                             continue;
 
-                        if (key.Substring(0, _conString.login.Length) == _conString.login)
+                        if (key.Split(':')[0] == _conString.login)
                         {
                             string[] lines = key.Split(':');
 
@@ -1199,7 +1199,7 @@ namespace Peldatro.BSSeries
                 var res =
                     HttpSource.SendRequestOverSocket(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "network_cgi",
-                            "set", _conString.login, _conString.password) + "&HostName=" + options.SysName, conString,
+                            "set", _conString.login, _conString.password) + "&HostName=" + Uri.EscapeDataString(options.SysName), conString,
                         NetworkTimeouts);
 
                 if (!res.Contains("OK"))
@@ -2077,7 +2077,7 @@ namespace Peldatro.BSSeries
                             curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelay;
                             if (ProgramMotionDetectionDelayList.Count > delayIndex)
                                 curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelayList[delayIndex];
-                            else curMonArea.AlarmDelay = 2;
+                            else curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelay;
 
                             curMonArea.Sensitivity = this.SensivityScale.Scale(curMonArea.Sensitivity);
                             curConf.MonitoredAreas.Add((MonitoredArea)curMonArea.Clone());
@@ -2121,8 +2121,9 @@ namespace Peldatro.BSSeries
                 int j = 0;
                 foreach (MonitoredArea monitoredArea in detConfig.MonitoredAreas)
                 {
-                    monitoredArea.Sensitivity = this.SensivityScale.ReverseScale(monitoredArea.Sensitivity);
-                    curMoveDet.MonitoredAreas.Add((MonitoredArea)monitoredArea.Clone());
+                    MonitoredArea areaCopy = (MonitoredArea)monitoredArea.Clone();
+                    areaCopy.Sensitivity = this.SensivityScale.ReverseScale(areaCopy.Sensitivity);
+                    curMoveDet.MonitoredAreas.Add(areaCopy);
                     j++;
                 }
 
@@ -2164,7 +2165,7 @@ namespace Peldatro.BSSeries
             }
             catch (Exception exc)
             {
-                ExceptionManager.Publish(exc);
+                throw new CameraParamsSetException(conString, "MotionDetector", exc);
             }
             finally
             {
@@ -2552,21 +2553,25 @@ namespace Peldatro.BSSeries
                 request.KeepAlive = true;
 
                 // create request
-                Stream requestStream = request.GetRequestStream();
-
+                using (Stream requestStream = request.GetRequestStream())
                 // Поток на чтение файла
-                FileStream fileReader = new FileStream(info.FullName, FileMode.Open, FileAccess.Read);
-                byte[] readBuffer = new byte[4096];
-
-                int readedBytes = fileReader.Read(readBuffer, 0, readBuffer.Length);
-
-                while (readedBytes > 0)
+                using (FileStream fileReader = new FileStream(info.FullName, FileMode.Open, FileAccess.Read))
                 {
-                    requestStream.Write(readBuffer, 0, readedBytes);
-                    readedBytes = fileReader.Read(readBuffer, 0, readBuffer.Length);
+                    byte[] readBuffer = new byte[4096];
+
+                    int readedBytes = fileReader.Read(readBuffer, 0, readBuffer.Length);
+
+                    while (readedBytes > 0)
+                    {
+                        requestStream.Write(readBuffer, 0, readedBytes);
+                        readedBytes = fileReader.Read(readBuffer, 0, readBuffer.Length);
+                    }
                 }
 
                 request.Timeout = 240000;
+                using (WebResponse response = request.GetResponse())
+                {
+                }
                 awaitReconnectEvent.Set();
             }
             catch (Exception exc)
