@@ -66,12 +66,14 @@ namespace Peldatro.BSSeries
             if (buffer != null && buffer.Length > 0)
             {
                 // размещаем в памяти
-                IntPtr allocatedMemory = Marshal.AllocHGlobal(buffer.Length);
+                int allocatedSize = Math.Max(buffer.Length, Marshal.SizeOf(typeof(JBNV_SERVER_MSG_DATA)));
+                IntPtr allocatedMemory = Marshal.AllocHGlobal(allocatedSize);
                 // Any failure while reading the structure is swallowed, so a short or malformed
                 // reply yields a partly filled object instead of an exception.
                 try
                 {
                     // копируем буфер в размещенную память 
+                    Marshal.Copy(new byte[allocatedSize], 0, allocatedMemory, allocatedSize);
                     Marshal.Copy(buffer, 0, allocatedMemory, buffer.Length);
 
                     // читаем структуру из буфера
