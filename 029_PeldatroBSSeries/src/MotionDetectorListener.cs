@@ -72,6 +72,8 @@ namespace Peldatro.BSSeries
 
 		private System.Timers.Timer workThreadTimer = new System.Timers.Timer();
 
+		private readonly object workLock = new object();
+
 		#region Public methods
 
 		/// <summary>
@@ -95,6 +97,7 @@ namespace Peldatro.BSSeries
 		{
 			stopEvent.Reset();
 			workThreadTimer.Interval = 1000;
+			workThreadTimer.Elapsed -= WorkerThread;
 			workThreadTimer.Elapsed += WorkerThread;
 			workThreadTimer.Start();
 		}
@@ -106,6 +109,7 @@ namespace Peldatro.BSSeries
 		public void SignalToStop()
 		{
 			stopEvent.Set();
+			workThreadTimer.Stop();
 		}
 
 		public void Stop()
@@ -118,6 +122,10 @@ namespace Peldatro.BSSeries
 		/// </summary>
 		public virtual void WorkerThread(object sender, ElapsedEventArgs e)
 		{
+			if (!Monitor.TryEnter(workLock))
+			{
+				return;
+			}
 			try
 			{
 				ALARM_MSG_NOTIFY alarmMessage = new ALARM_MSG_NOTIFY();
@@ -142,7 +150,7 @@ namespace Peldatro.BSSeries
 						var currentDateTime = DateTime.Now;
 						alarmMessage.alarmStatus.year = (byte)(currentDateTime.Year & 0xF);
 						alarmMessage.alarmStatus.month = (byte)currentDateTime.Month;
-						alarmMessage.alarmStatus.week = (byte)(((byte)currentDateTime.DayOfWeek) - 1);
+						alarmMessage.alarmStatus.week = (byte)((((int)currentDateTime.DayOfWeek) + 6) % 7);
 						alarmMessage.alarmStatus.day = (byte)currentDateTime.Day;
 						alarmMessage.alarmStatus.hour = (byte)currentDateTime.Hour;
 						alarmMessage.alarmStatus.minute = (byte)currentDateTime.Minute;
@@ -159,11 +167,12 @@ namespace Peldatro.BSSeries
 										thresholds[0].isRaised = true;
 									}
 
-									if (motionDetectionOnHandlers != null)
+									var motionOnHandlers = motionDetectionOnHandlers;
+									if (motionOnHandlers != null)
 									{
 										alarmMessage.alarmStatus.statusMotionAlarm = 1;
 										alarmMessage.alarmStatus.SensorAlarmRec = new byte[] { 2 };
-										motionDetectionOnHandlers(this, alarmMessage);
+										motionOnHandlers(this, alarmMessage);
 									}
 
 									isDetectionRaised = true;
@@ -177,11 +186,12 @@ namespace Peldatro.BSSeries
 											thresholds[0].isRaised = false;
 										}
 
-										if (motionDetectionOffHandlers != null)
+										var motionOffHandlers = motionDetectionOffHandlers;
+										if (motionOffHandlers != null)
 										{
 											alarmMessage.alarmStatus.statusMotionAlarm = 2;
 											alarmMessage.alarmStatus.SensorAlarmRec = new byte[] { 2 };
-											motionDetectionOffHandlers(this, alarmMessage);
+											motionOffHandlers(this, alarmMessage);
 										}
 
 										isDetectionRaised = false;
@@ -194,9 +204,10 @@ namespace Peldatro.BSSeries
 								if (sensor.state == AlarmState.Active && !isSensorRaised)
 								{
 									alarmMessage.alarmStatus.statusSensorAlarm = 1;
-									if (motionDetectionOnHandlers != null)
+									var sensorOnHandlers = motionDetectionOnHandlers;
+									if (sensorOnHandlers != null)
 									{
-										motionDetectionOnHandlers(this, alarmMessage);
+										sensorOnHandlers(this, alarmMessage);
 									}
 
 									isSensorRaised = true;
@@ -207,9 +218,10 @@ namespace Peldatro.BSSeries
 									{
 										alarmMessage.alarmStatus.statusSensorAlarm = 2;
 
-										if (motionDetectionOffHandlers != null)
+										var sensorOffHandlers = motionDetectionOffHandlers;
+										if (sensorOffHandlers != null)
 										{
-											motionDetectionOffHandlers(this, alarmMessage);
+											sensorOffHandlers(this, alarmMessage);
 										}
 
 										isSensorRaised = false;
@@ -225,6 +237,10 @@ namespace Peldatro.BSSeries
 			{
 				Console.WriteLine($@"Exception	{System.DateTime.Now:HH:mm:ss.ffffff}	{ex.Message}");
 				ExceptionManager.Publish(new CameraMotionDetectionSignalReceivingException(connectionParameters, ex));
+			}
+			finally
+			{
+				Monitor.Exit(workLock);
 			}
 		}
 
@@ -316,6 +332,10 @@ namespace Peldatro.BSSeries
 				for (int i = 1; i < 5; i++)
 				{
 					MonitoredArea monitoredArea = new MonitoredArea();
+					Area_X = 0;
+					Area_Y = 0;
+					Area_W = 0;
+					Area_H = 0;
 					foreach (Match match in MonitoredArea_matches)
 					{
 						var Parametr = match.Groups[1].Value.ToString();
@@ -420,6 +440,7 @@ namespace Peldatro.BSSeries
 		/// <param name="definitionList">Список ThresholdDefinition</param>
 		internal void SaveMotionDetectionParamsToCamera(List<ThresholdDefinition> definitionList)
 		{
+			isSaveInProgress = true;
 			try
 			{
 				string Setting_url = string.Format("http://" + Camera.IpAddPort + "/cgi-bin/{0}?action={1}&user={2}&pwd={3}&channel={4}", "motion_cgi", "set", Camera.conString.login, Camera.conString.password, Camera.conString.channel);
@@ -682,6 +703,7 @@ namespace Peldatro.BSSeries
 			cloned.isRaised = isRaised;
 			cloned.isSheduleEnabled = isSheduleEnabled;
 			cloned.monitoredAreaMaxCount = monitoredAreaMaxCount;
+			cloned.ScheduleIntervals = ScheduleIntervals == null ? null : new List<ScheduleInterval>(ScheduleIntervals);
 			for (int i = 0; i < monitoredAreas.Count; i++)
 			{
 				cloned.monitoredAreas.Add(monitoredAreas[i].Clone() as MonitoredArea);
