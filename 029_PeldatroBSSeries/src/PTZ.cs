@@ -40,9 +40,9 @@ namespace Peldatro.BSSeries
 		{
 			get
 			{
-				// Returns the stored raw value multiplied by MaxSpeed/100 and truncated. For
-				// example, a stored 32 with MaxSpeed 64 reads as 20.
-				return (int)(tiltSpeed * MaxSpeed / 100.0);
+				// Returns the stored raw value multiplied by 100/MaxSpeed and truncated. For
+				// example, a stored 32 with MaxSpeed 64 reads as 50.
+				return (int)(tiltSpeed * 100.0 / MaxSpeed);
 			}
 			private set
 			{
@@ -207,7 +207,7 @@ namespace Peldatro.BSSeries
 		{
 			// The speed argument is not part of the request; only SetSpeed sends speed values.
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=Up&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.StartMoveCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.StartMoveCommand);
 
 			// The lock pairs with the worker's dequeue, and the Release after it lets the worker
 			// take exactly this one command.
@@ -226,7 +226,7 @@ namespace Peldatro.BSSeries
 		public void Down(int speed)
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=Down&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.StartMoveCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.StartMoveCommand);
 
 			lock (ptzCommands)
 			{
@@ -243,7 +243,7 @@ namespace Peldatro.BSSeries
 		public void Left(int speed)
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=Left&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.StartMoveCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.StartMoveCommand);
 
 			lock (ptzCommands)
 			{
@@ -261,7 +261,7 @@ namespace Peldatro.BSSeries
 		public void Right(int speed)
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=Right&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.StartMoveCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.StartMoveCommand);
 
 			lock (ptzCommands)
 			{
@@ -311,7 +311,7 @@ namespace Peldatro.BSSeries
 			// Stop commands have the type StopMoveCommand, the only type the worker still sends
 			// after the three-second lifetime runs out, so a stop is never dropped as stale.
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=Stop&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.StopMoveCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.StopMoveCommand);
 
 			lock (ptzCommands)
 			{
@@ -333,7 +333,7 @@ namespace Peldatro.BSSeries
 			// Zoom and focus commands expire like moves: one that waits in the queue for more than
 			// three seconds is dropped.
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=ZoomAdd&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.ZoomFocusCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.ZoomFocusCommand);
 
 			lock (ptzCommands)
 			{
@@ -349,7 +349,7 @@ namespace Peldatro.BSSeries
 		public void ZoomMinus()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=ZoomSub&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.ZoomFocusCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.ZoomFocusCommand);
 
 			lock (ptzCommands)
 			{
@@ -379,7 +379,7 @@ namespace Peldatro.BSSeries
 		public void FocusPlus()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=FocusAdd&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.ZoomFocusCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.ZoomFocusCommand);
 
 			lock (ptzCommands)
 			{
@@ -395,7 +395,7 @@ namespace Peldatro.BSSeries
 		public void FocusMinus()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=FocusSub&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.ZoomFocusCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.ZoomFocusCommand);
 
 			lock (ptzCommands)
 			{
@@ -467,7 +467,7 @@ namespace Peldatro.BSSeries
 			// {3} appears twice, so id 5 produces Title=preset5&PresetNum=5. The request runs
 			// synchronously on the caller's thread, outside the queue and its spacing.
 			ExecutePresetRequery(device.conString, device.NetworkTimeouts, String.Format("action=PresetSet&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-				  device.conString.login, device.conString.password, device.conString.channel, id));
+				  Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), device.conString.channel, id));
 		}
 
 		/// <summary>
@@ -478,7 +478,7 @@ namespace Peldatro.BSSeries
 		{
 			// A failure is published, not thrown, and the caller gets no result.
 			ExecutePresetRequery(device.conString, device.NetworkTimeouts, String.Format("action=PresetClear&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-				  device.conString.login, device.conString.password, device.conString.channel, id));
+				  Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), device.conString.channel, id));
 		}
 
 		/// <summary>
@@ -490,7 +490,7 @@ namespace Peldatro.BSSeries
 			// goPresetHandler is raised on the caller's thread, and only when the request
 			// completed without an exception.
 			if (ExecutePresetRequery(device.conString, device.NetworkTimeouts, String.Format("action=PresetCall&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-				  device.conString.login, device.conString.password, device.conString.channel, id)))
+				  Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), device.conString.channel, id)))
 			{
 				if (goPresetHandler != null) goPresetHandler(this, id);
 			}
@@ -506,7 +506,7 @@ namespace Peldatro.BSSeries
 			// Queued like move commands, with the type BrushCommand, so it is dropped if it waits
 			// more than three seconds.
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=BrushOn&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.BrushCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.BrushCommand);
 
 			lock (ptzCommands)
 			{
@@ -522,7 +522,7 @@ namespace Peldatro.BSSeries
 		public void BrushOff()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=BrushOff&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.BrushCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.BrushCommand);
 
 			lock (ptzCommands)
 			{
@@ -538,7 +538,7 @@ namespace Peldatro.BSSeries
 		public void LampOn()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=LampOn&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.LampCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.LampCommand);
 
 			lock (ptzCommands)
 			{
@@ -554,7 +554,7 @@ namespace Peldatro.BSSeries
 		public void LampOff()
 		{
 			PTZCommandDescription commandDesc = CreatePTZCommand(String.Format("action=LampOff&channel={0}&user={1}&pwd={2}",
-				device.conString.channel, device.conString.login, device.conString.password), PTZCommandType.LampCommand);
+				device.conString.channel, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password)), PTZCommandType.LampCommand);
 
 			lock (ptzCommands)
 			{
@@ -579,7 +579,7 @@ namespace Peldatro.BSSeries
 			PanSpeed = panSpeed;
 
 			string requestStr = String.Format("/cgi-bin/ptzsetting_cgi?action=set&user={0}&pwd={1}&HSpeed={2}&VSpeed={3}&channel={4}",
-				device.conString.login, device.conString.password, this.panSpeed, this.tiltSpeed, device.conString.channel);
+				Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), this.panSpeed, this.tiltSpeed, device.conString.channel);
 
 			// Runs synchronously outside the queue, so MinCommandTime does not space it. The port
 			// is added to the URL only when it is positive, so port 0 leaves it out.
