@@ -119,6 +119,10 @@ namespace Peldatro.BSSeries
         /// Локальный порт для приема аудиопотока от клиента
         /// </summary>
         private int clientTalkPort = 0;
+        /// <summary>
+        /// Синхронизация доступа к кодировщику
+        /// </summary>
+        private readonly object encoderLock = new object();
         #endregion
 
         #region Открытые свойства
@@ -157,7 +161,15 @@ namespace Peldatro.BSSeries
                     else
                         throw new UnknownEncodeAudioFormatException(camera.StreamInfo.AudioFormat.ToString(), camera.conString);
                     // созаем кодировщика
-                    audioEncoder = new AudioEncoder(codecId, camera.StreamInfo.GetWaveFormat());
+                    var newEncoder = new AudioEncoder(codecId, camera.StreamInfo.GetWaveFormat());
+                    AudioEncoder oldEncoder;
+                    lock (encoderLock)
+                    {
+                        oldEncoder = audioEncoder;
+                        audioEncoder = newEncoder;
+                    }
+                    if (oldEncoder != null)
+                        oldEncoder.Dispose();
                 }
             }
         }
@@ -315,11 +327,17 @@ namespace Peldatro.BSSeries
                         {
                             if (stopCapture) break;
                             // кодируем
-                            if (audioEncoder.EncodeFrame(audioData, ref encodeBuffer) > 0)
+                            bool encoded;
+                            lock (encoderLock)
+                            {
+                                encoded = audioEncoder.EncodeFrame(audioData, ref encodeBuffer) > 0;
+                            }
+                            if (encoded)
                             {
                                 // A copy is queued because encodeBuffer is reused on the next
                                 // pass.
-                                this.sendSamples.Enqueue((byte[])encodeBuffer.Clone());
+                                lock (this.sendSamples)
+                                    this.sendSamples.Enqueue((byte[])encodeBuffer.Clone());
                                 // One release per queued frame keeps the semaphore count equal to
                                 // the queue length, which is capped at 2500.
                                 sendSemaphore.Release();
@@ -353,16 +371,19 @@ namespace Peldatro.BSSeries
                     if (stopSending) break;
 
                     // The check skips the extra wakeup Dispose gives, when the queue may be empty.
-                    if (this.sendSamples.Count > 0)
+                    lock (this.sendSamples)
                     {
-                        if (sender != null)
+                        if (this.sendSamples.Count > 0)
                         {
-                            sender.SendData(this.sendSamples.Dequeue());
-                        }
-                        else
-                        {
-                            // With no sender the frame is still dequeued so the queue cannot grow.
-                            this.sendSamples.Dequeue();
+                            if (sender != null)
+                            {
+                                sender.SendData(this.sendSamples.Dequeue());
+                            }
+                            else
+                            {
+                                // With no sender the frame is still dequeued so the queue cannot grow.
+                                this.sendSamples.Dequeue();
+                            }
                         }
                     }
                 }
@@ -473,6 +494,8 @@ namespace Peldatro.BSSeries
             // освобождаем используемые клиенсткие порты
             if (clientTalkPort != 0)
                 NetUtils.ReleasePort(clientTalkPort);
+            captureSemaphore.Close();
+            sendSemaphore.Close();
         }
 
         #endregion
