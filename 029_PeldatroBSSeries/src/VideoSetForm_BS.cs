@@ -94,8 +94,8 @@ namespace Peldatro.BSSeries
 
             cbResolution.SelectedItem = videoOptions.ResolutionRepresentation;
             numIFrameRate.Value = videoOptions.KeyInterval;
-            numFrameRate.Value = (decimal)videoOptions.FrameRate;
             numFrameRate.Maximum = videoOptions.MaxFrameRate;
+            numFrameRate.Value = (decimal)videoOptions.FrameRate;
             numBitrate.Maximum = videoOptions.MaxVideoBitrate;
             numBitrate.Value = videoOptions.Bitrate;
             foreach (RateControl val in Enum.GetValues(typeof(RateControl)))
@@ -258,6 +258,12 @@ namespace Peldatro.BSSeries
       {
          camera.Profiles.Current = oldProfile;
          oldProfile.ProfileOptions.RateControl = oldIAMVideoOptions.RateControl;
+         oldProfile.ProfileOptions.VideoFormat = oldIAMVideoOptions.VideoFormat;
+         oldProfile.ProfileOptions.ResolutionRepresentation = oldIAMVideoOptions.ResolutionRepresentation;
+         oldProfile.ProfileOptions.KeyInterval = oldIAMVideoOptions.KeyInterval;
+         oldProfile.ProfileOptions.FrameRate = oldIAMVideoOptions.FrameRate;
+         oldProfile.ProfileOptions.Bitrate = oldIAMVideoOptions.Bitrate;
+         oldProfile.ProfileOptions.ImageQuality = oldIAMVideoOptions.ImageQuality;
       }
 
       private void btOk_Click(object sender, EventArgs e)
