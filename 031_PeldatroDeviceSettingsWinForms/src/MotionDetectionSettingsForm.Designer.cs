@@ -316,7 +316,7 @@ namespace Peldatro.DeviceSettings.WinForms
             // 
             // sharedToolTip
             // 
-            this.sharedToolTip.AutoPopDelay = 500;
+            this.sharedToolTip.AutoPopDelay = 5000;
             this.sharedToolTip.InitialDelay = 500;
             this.sharedToolTip.ReshowDelay = 100;
             // 
