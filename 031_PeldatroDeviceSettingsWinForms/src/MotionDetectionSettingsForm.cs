@@ -20,6 +20,7 @@ namespace Peldatro.DeviceSettings.WinForms
         private delegate void AddControlHandler(List<Control> bordersList);
         private bool isClosePending = false;
         private bool isInvokePerform = false;
+        private readonly object closeSync = new object();
         private bool isInitMode = true;
         private bool isProgrammSet = false;
 
@@ -386,7 +387,10 @@ namespace Peldatro.DeviceSettings.WinForms
                         deleteControls.Add(border);
                 }
                 foreach (Control bControl in deleteControls)
+                {
                     PlayPanel.Controls.Remove(bControl);
+                    bControl.Dispose();
+                }
 
                 deleteControls.Clear();
 
@@ -830,8 +834,8 @@ namespace Peldatro.DeviceSettings.WinForms
         }
 
         /// <summary>
-        /// Clips a border to the panel's display rectangle. Only one of a negative Left and a
-        /// negative Top is corrected per call.
+        /// Clips a border to the panel's display rectangle. A negative Left or Top is moved to
+        /// zero.
         /// </summary>
         private void CutBorder(BorderControl border)
         {
@@ -841,7 +845,7 @@ namespace Peldatro.DeviceSettings.WinForms
                 border.Width = PlayPanel.DisplayRectangle.Right - border.Left;
             if (border.Left < 0)
                 border.Location = new Point(0, border.Location.Y);
-            else if (border.Top < 0)
+            if (border.Top < 0)
                 border.Location = new Point(border.Location.X, 0);
         }
 
@@ -942,6 +946,9 @@ namespace Peldatro.DeviceSettings.WinForms
                 if (!CheckBorder(border))
                 {
                     e.Effect = DragDropEffects.None;
+                }
+                else
+                {
                     e.Effect = DragDropEffects.Move;
                 }
             }
@@ -1087,23 +1094,34 @@ namespace Peldatro.DeviceSettings.WinForms
         {
             // isInvokePerform marks the marshalled call in progress. If the form is closed
             // meanwhile, OnClosing defers the close and it is done here once the call returns.
-            if (isClosePending) return;
-            isInvokePerform = true;
+            lock (closeSync)
+            {
+                if (isClosePending) return;
+                isInvokePerform = true;
+            }
 
             List<Control> borders = new List<Control>();
-            foreach (Control control in PlayPanel.Controls)
+            PlayPanel.Invoke(new Action(() =>
             {
-                if (control is BorderControl)
-                    borders.Add(control);
-            }
+                foreach (Control control in PlayPanel.Controls)
+                {
+                    if (control is BorderControl)
+                        borders.Add(control);
+                }
+            }));
 
             // The border controls are re-added on the UI thread and brought to the front, so they
             // are drawn above the video, and then the controls are reloaded.
             PlayPanel.Invoke(new AddControlHandler(AddControlMethod), borders);
 
-            isInvokePerform = false;
-            if (isClosePending)
-                this.Close();
+            bool closeNow;
+            lock (closeSync)
+            {
+                isInvokePerform = false;
+                closeNow = isClosePending;
+            }
+            if (closeNow)
+                this.BeginInvoke(new Action(this.Close));
         }
 
         private void AddControlMethod(List<Control> borders)
@@ -1124,7 +1142,10 @@ namespace Peldatro.DeviceSettings.WinForms
         /// </summary>
         private void CreateAreas(int count)
         {
+            List<Control> oldAreas = panelAreas.Controls.Cast<Control>().ToList();
             panelAreas.Controls.Clear();
+            foreach (Control oldArea in oldAreas)
+                oldArea.Dispose();
 
             for (int i = 0; i < count; i++)
             {
@@ -1139,10 +1160,16 @@ namespace Peldatro.DeviceSettings.WinForms
         {
             // A close requested during UpdateBorders is cancelled and remembered, and the form is
             // disabled until UpdateBorders finishes and closes it.
-            if (!isClosePending && isInvokePerform)
+            bool defer;
+            lock (closeSync)
+            {
+                defer = !isClosePending && isInvokePerform;
+                if (defer)
+                    isClosePending = true;
+            }
+            if (defer)
             {
                 this.Enabled = false;
-                isClosePending = true;
                 e.Cancel = true;
             }
             else
