@@ -462,16 +462,16 @@ namespace Peldatro.DeviceSettings.WinForms
                 return;
             PresetForm pf = new PresetForm();
             DataGridView dg = (DataGridView)sender;
-            // Reads the row by the selected row's index in the Preset table. This relies on the
-            // grid showing the Preset table unsorted.
-            pf.PresetName = (string)(presetDataSet.Tables["Preset"].Rows[dg.SelectedRows[0].Index]["PresetName"]);
-            pf.PresetNumber = (int)(presetDataSet.Tables["Preset"].Rows[dg.SelectedRows[0].Index]["NUMP"]);
+            // Reads the Preset table row bound to the selected grid row.
+            DataRow presetRow = ((DataRowView)dg.SelectedRows[0].DataBoundItem).Row;
+            pf.PresetName = (string)(presetRow["PresetName"]);
+            pf.PresetNumber = (int)(presetRow["NUMP"]);
             // The preset number cannot be changed here, only the name.
             pf.PresetNumberEnabled = false;
 
             if (pf.ShowDialog(this) == DialogResult.OK)
             {
-                presetDataSet.Tables["Preset"].Rows[dg.SelectedRows[0].Index]["PresetName"] = pf.PresetName;
+                presetRow["PresetName"] = pf.PresetName;
                 camera.PtzController.SetData(presetDataSet, camera);
                 presetDataSet.AcceptChanges();
             }
@@ -561,6 +561,13 @@ namespace Peldatro.DeviceSettings.WinForms
 
             if (dgv.CurrentRow != null)
             {
+                // Closes any gaps in the orders first, so that grid index i holds order i + 1.
+                int orderIdx = 0;
+                foreach (DataGridViewRow row in dgv.Rows)
+                {
+                    UpdatePresetTourTable((int)row.Cells["PresetTourNUMT"].Value, (int)row.Cells["PresetTourNUMP"].Value, (int)row.Cells["PresetOrder"].Value, ++orderIdx, (int)row.Cells["WaitTime"].Value);
+                }
+
                 int curPresetOrder = (int)dgv.CurrentRow.Cells["PresetOrder"].Value;
 
                 PresetTourForm ptForm = new PresetTourForm();
@@ -873,7 +880,7 @@ namespace Peldatro.DeviceSettings.WinForms
             // in use, it opens on 3.
             if (dataGridView.CurrentCell.OwningColumn.DataPropertyName == "ButtonNumView")
             {
-                editPresetRowNum = dataGridView.Rows.IndexOf(dataGridView.CurrentRow);
+                editPresetRowNum = presetDataSet.Tables["Preset"].Rows.IndexOf(((DataRowView)dataGridView.CurrentRow.DataBoundItem).Row);
 
                 Rectangle rect = dataGridView.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, true);
 
@@ -929,8 +936,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
             if (numberUpDown.Visible == false && editPresetRowNum != -1 && dataGridViewPreset.Rows.Count > 0)
             {
-                // editPresetRowNum is a grid row index used as a Preset table row index. This
-                // relies on the grid being unsorted.
+                // editPresetRowNum is the Preset table row index of the edited grid row.
                 DataRow presetDataRow = presetDataSet.Tables["Preset"].Rows[editPresetRowNum];
 
                 int ButtonNumView = Convert.ToInt32(numberUpDown.Value);
@@ -1008,7 +1014,8 @@ namespace Peldatro.DeviceSettings.WinForms
         {
             // Adds the preset to the tour selected on the other tab, without checking whether the
             // tour already holds it. The Opening handler disables this item when no tour exists.
-            this.AddPresetToTour((int)dataGridViewPreset.SelectedRows[0].Cells["PresetNUMP"].Value, (int)((Tour)cmbTour.SelectedItem).Content["NUMT"]);
+            if (dataGridViewPreset.SelectedRows.Count > 0)
+                this.AddPresetToTour((int)dataGridViewPreset.SelectedRows[0].Cells["PresetNUMP"].Value, (int)((Tour)cmbTour.SelectedItem).Content["NUMT"]);
         }
         private void toolStripMenuEditTour_Click(object sender, EventArgs e)
         {
@@ -1134,7 +1141,7 @@ namespace Peldatro.DeviceSettings.WinForms
                 }
 
                 //Удаление из редактируемой таблицы и сохранение её в информацию камеры
-                presetDataSet.Tables["Preset"].Rows[dataGridViewPreset.SelectedRows[0].Index].Delete();
+                ((DataRowView)dataGridViewPreset.CurrentRow.DataBoundItem).Row.Delete();
                 camera.PtzController.SetData(presetDataSet, camera);
                 presetDataSet.AcceptChanges();
                 ControlsEnabledUpdate();
@@ -1466,6 +1473,12 @@ namespace Peldatro.DeviceSettings.WinForms
             if (buttonNumUpDown.Visible)
             {
                 buttonNumUpDown.Visible = false;
+            }
+
+            if (camera != null)
+            {
+                camera.TourStartedHandlers -= OnCameraTourStarted;
+                camera.TourStopedHandlers -= OnCameraTourStoped;
             }
 
             if ((camera != null) && (camera.PresetConfig != null))
