@@ -363,6 +363,7 @@ namespace Schedule
             { dgvr.Height = tmp; }
             foreach (DataGridViewRow dgvr in dgvHeader.Rows)
             { dgvr.Height = tmp; }
+            dgvHeader.Rows[0].Height = picScale.Height;
             size.Height = tmp * 7;
 
             tmp = (int)Decimal.Floor((dgvSchedule.Width - dgvSchedule.RowHeadersWidth) / 96);
@@ -518,7 +519,7 @@ namespace Schedule
             }
             else
             {
-                ischedule = new List<Interval>();
+                if (ischedule == null) ischedule = new List<Interval>();
                 return false;
             }
             return true;
@@ -561,6 +562,7 @@ namespace Schedule
             if (addInt.ShowDialog() == DialogResult.OK)
             {
                 interval = new Interval(this, dgvSchedule, addInt.scheduleTask, lInterval, size);
+                addInt.Dispose();
                 if (!TryAddInterval(interval, false))
                 {
                     interval.Dispose();
@@ -574,6 +576,7 @@ namespace Schedule
 
                 OnIntervalAdded(interval.st);
             }
+            else addInt.Dispose();
         }
         public void AddInterval(int dow, DateTime startTime, DateTime endTime)
         {
@@ -658,6 +661,7 @@ namespace Schedule
                                 TimeSpan end2 = ischedule[i].st.EndTime.TimeOfDay;
                                 if (st2 < st1 && end2 > end1)
                                 {
+                                    OnIntervalRemoved((ScheduleTask)ischedule[j].st.Clone());
                                     ischedule[j].iLabel.BackColor = Color.Red;
                                     ischedule[j].Dispose();
                                     ischedule.RemoveAt(j);
@@ -672,6 +676,8 @@ namespace Schedule
                                     ischedule[i].TimeToCoord();
                                     ischedule[j].Dispose();
                                     ischedule.RemoveAt(j);
+                                    restart = true;
+                                    break;
                                 }
                             }
                         }
@@ -710,7 +716,7 @@ namespace Schedule
                     CreateInterval(i, fCol, lCol);
                 }
             else
-                for (int i = 0; i < dgvSchedule.Rows.Count; i++)
+                for (int i = 0; i < dgvSchedule.Rows.Count && lCol >= 0; i++)
                 {
                     CreateInterval(i, fCol, lCol);
                 }
@@ -752,6 +758,7 @@ namespace Schedule
                     foreach (Interval ins in ischedule)
                         if (ins.st.DOW != dow)
                             ins.Dispose();
+                    ischedule.RemoveAll(x => x.st.DOW != dow);
                     foreach (Interval ins in ischedule)
                         if (ins.st.DOW == dow)
                         {
