@@ -53,8 +53,9 @@ namespace Schedule
 
         public override bool Equals(object obj)
         {
-            if (obj == null) return false;
-            return GetHashCode() == obj.GetHashCode();
+            var other = obj as ScheduleTask;
+            if ((object)other == null) return false;
+            return IsUsed == other.IsUsed && DOW == other.DOW && StartTime == other.StartTime && EndTime == other.EndTime;
         }
 
         public object Clone()
