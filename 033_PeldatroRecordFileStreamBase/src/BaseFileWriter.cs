@@ -143,7 +143,7 @@ namespace Peldatro.RecordFileStreamBase
             if (width <= 0) throw new ArgumentOutOfRangeException($"{nameof(width)}", $"{nameof(width)}={width}");
             if (height <= 0) throw new ArgumentOutOfRangeException($"{nameof(height)}", $"{nameof(height)}={height}");
             if (compression.ToStreamFormat() == StreamFormat.NONE) throw new ArgumentException($"{nameof(compression)}.{nameof(AudioVideoFormats.ExtensionMethods.ToStreamFormat)}()={compression.ToStreamFormat()}", nameof(compression));
-            if (frameRate <= 0) throw new ArgumentOutOfRangeException($"{nameof(frameRate)}", $"{nameof(frameRate)}={frameRate}");
+            if (frameRate < 0) throw new ArgumentOutOfRangeException($"{nameof(frameRate)}", $"{nameof(frameRate)}={frameRate}");
 
             lock (writerSyncObject)
             {
@@ -188,6 +188,8 @@ namespace Peldatro.RecordFileStreamBase
             {
                 CheckNotStartedWriting();
 
+                fileStream?.Dispose();
+                fileStream = null;
                 fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, bufferSize: 1024 * 1024);
                 FileName = fileName;
             }
