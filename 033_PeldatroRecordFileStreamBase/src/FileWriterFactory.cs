@@ -131,7 +131,7 @@ namespace Peldatro.RecordFileStreamBase
 
             if (creators != null)
             {
-                var items = creators.Where(c => c.Key == fileInfo.Extension);
+                var items = creators.Where(c => string.Equals(c.Key, fileInfo.Extension, StringComparison.OrdinalIgnoreCase));
                 if (items.Count() > 0)
                 {
                     writer = items.First().Value.CreateFileWriter(fileInfo);
