@@ -776,7 +776,7 @@ namespace Peldatro.RecordFileStreamBase
                 return false;
             }
 
-            string fileName = fileInfo.Name.Replace(fileInfo.Extension, "").Replace("_", "-");
+            string fileName = (fileInfo.Extension.Length > 0 ? fileInfo.Name.Replace(fileInfo.Extension, "") : fileInfo.Name).Replace("_", "-");
 
             DateTime fileDate = DateTime.MinValue;
             try
@@ -916,7 +916,7 @@ namespace Peldatro.RecordFileStreamBase
 
                                             if ((curResolution != null) && (videoResolution != curResolution))
                                             {
-                                                changes.Append((changes.Length == 0 ? "" : ", ") + string.Format("resolution: {0} -> {1}", videoResolution.Representation, curResolution.Representation));
+                                                changes.Append((changes.Length == 0 ? "" : ", ") + string.Format("resolution: {0} -> {1}", videoResolution?.Representation, curResolution.Representation));
                                                 videoResolution = curResolution;
                                             }
                                         }
@@ -933,7 +933,7 @@ namespace Peldatro.RecordFileStreamBase
 
                                                 if (videoResolution != mpeg4StreamParameters.Resolution)
                                                 {
-                                                    changes.Append((changes.Length == 0 ? "" : ", ") + string.Format("resolution: {0} -> {1}", videoResolution.Representation, mpeg4StreamParameters.Resolution.Representation));
+                                                    changes.Append((changes.Length == 0 ? "" : ", ") + string.Format("resolution: {0} -> {1}", videoResolution?.Representation, mpeg4StreamParameters.Resolution.Representation));
                                                     videoResolution = (VideoResolution)mpeg4StreamParameters.Resolution.Clone();
                                                 }
                                             }
