@@ -120,7 +120,7 @@ namespace Peldatro.RecordFileStreamBase
 
             if (creators != null)
             {
-                var foundCreators = from c in creators where c.Key == fileInfo.Extension select c;
+                var foundCreators = from c in creators where string.Equals(c.Key, fileInfo.Extension, StringComparison.OrdinalIgnoreCase) select c;
                 if (foundCreators.Count() > 0)
                 {
                     frameStream = foundCreators.First().Value.CreateFrameStream(fileInfo, registrationTime);

@@ -218,5 +218,16 @@ namespace Peldatro.Tests.RecordFiles
             }
             Assert.Null(FrameStreamFactory.CreateFrameStream(Path.Combine(dir, "x.mkv"), Start, CultureInfo.InvariantCulture));
         }
+
+        // A record copied from a drive that stores names in capitals.
+        [Fact]
+        public void FrameStreamFactory_OpensARecordWhoseExtensionIsUpperCase()
+        {
+            string avi = Path.Combine(dir, "A.AVI");
+            File.WriteAllBytes(avi, new byte[0]);
+
+            using (FrameStream aviStream = FrameStreamFactory.CreateFrameStream(avi, Start, CultureInfo.InvariantCulture))
+                Assert.IsType<FrameStreamAVI>(aviStream);
+        }
     }
 }
