@@ -49,6 +49,8 @@ namespace Peldatro.RecordFileStreamBase
             CheckStreamParametersDuration = default(TimeSpan);
             AnalizeMetadataDuration = default(TimeSpan);
             CreateFrameStatisticDuration = default(TimeSpan);
+            ProcessingFrameStatisticDuration = default(TimeSpan);
+            LockDuration = default(TimeSpan);
         }
     }
 }
