@@ -220,7 +220,7 @@ namespace Peldatro.RecordFileStreamBase {
         /// <param name="content">содержимое заполняемого кадра</param>
         public virtual void Fill(byte[] content, FrameStream frameStream, long streamPosition, FrameType frameType, DateTime frameTime, int contentLength = -1, int contentOffset = 0, uint timestamp = 0)
         {
-            Fill(content, contentLength == -1 ? content.Length : contentLength, frameStream, streamPosition, false, contentOffset);
+            Fill(content, contentLength == -1 ? content.Length - contentOffset : contentLength, frameStream, streamPosition, false, contentOffset);
             type = frameType;
             this.frameTime = frameTime;
             timeStamp = timestamp;
@@ -414,7 +414,7 @@ namespace Peldatro.RecordFileStreamBase {
                     }
 
                     //копируем содержимое массива в новый кадр
-                    if (contentPtr != IntPtr.Zero)
+                    if (contentPtr != IntPtr.Zero && !isByteArrValid)
                     {
                         ToolsClass.memcpy(destFrame.contentPtr, contentPtr, length);
                     }
