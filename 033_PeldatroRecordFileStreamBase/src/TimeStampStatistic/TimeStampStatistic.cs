@@ -225,20 +225,23 @@ namespace Peldatro.RecordFileStreamBase.TimeStampStatistic
 
 
             // вычисление статистической погрешности интервала
-            calculatedRatioTimeStamp = 0;
+            float sumRatioTimeStamp = 0;
             uint numbers = 0;
             uint maxIntervalTimeStamp = MaxIntervalTimeStamp;
 
             foreach (var item in intervalTimeStampDict)
             {
-                if (item.Key <= maxIntervalTimeStamp)
+                if (item.Key != 0 && item.Key <= maxIntervalTimeStamp)
                 {
                     numbers += item.Value;
-                    calculatedRatioTimeStamp += (frameDuration / item.Key) * item.Value;
+                    sumRatioTimeStamp += (frameDuration / item.Key) * item.Value;
                 }
             }
             // умножение интервала на 0.5 даёт среднее число
-            calculatedRatioTimeStamp = (calculatedRatioTimeStamp / numbers + (frameDuration / intervalTimeStamp)) * 0.5f;
+            if (numbers != 0)
+            {
+                calculatedRatioTimeStamp = (sumRatioTimeStamp / numbers + (frameDuration / intervalTimeStamp)) * 0.5f;
+            }
         }
 
         /// <summary>

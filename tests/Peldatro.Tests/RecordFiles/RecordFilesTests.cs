@@ -229,5 +229,21 @@ namespace Peldatro.Tests.RecordFiles
             using (FrameStream aviStream = FrameStreamFactory.CreateFrameStream(avi, Start, CultureInfo.InvariantCulture))
                 Assert.IsType<FrameStreamAVI>(aviStream);
         }
+
+        // A camera that sends one frame twice with the same time stamp (as the recorder sets the statistic up for
+        // 25 fps); a second of frames after it is still written as a second at the fixed frame rate.
+        [Fact]
+        public void TimeStampStatistic_ARepeatedTimeStampKeepsTheFrameCountsOfTheFollowingSecond()
+        {
+            var statistic = new Peldatro.RecordFileStreamBase.TimeStampStatistic.TimeStampStatistic(25, 5, false, 25);
+            statistic.GetCountFrames(1000, null);
+            statistic.GetCountFrames(1000, null);
+
+            long frames = 0;
+            for (uint timeStamp = 1040; timeStamp <= 2000; timeStamp += 40)
+                frames += statistic.GetCountFrames(timeStamp, null);
+
+            Assert.InRange(frames, 45, 55);
+        }
     }
 }
