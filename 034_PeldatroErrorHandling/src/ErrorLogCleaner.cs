@@ -169,7 +169,7 @@ namespace Peldatro.ErrorHandling
             /// </summary>            
             /// <param name="errorText">Описание ошибки.</param>            
             public ErrorLogArchivationError(string errorText)
-                : base(string.Format(Messages.ErrorLogArchivationErrorMessage), EventType.ErrorLogArchivationEvent, "")
+                : base(string.Format(Messages.ErrorLogArchivationErrorMessage, errorText), EventType.ErrorLogArchivationEvent, "")
             {
             }
         }
