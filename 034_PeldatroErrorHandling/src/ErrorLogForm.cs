@@ -87,11 +87,17 @@ namespace Peldatro.ErrorHandling
             if (sfdExportLog.ShowDialog() == DialogResult.OK)
             {
                 StreamWriter srWwriteToFile = new StreamWriter(sfdExportLog.FileName);
-                foreach (DataGridViewRow row in dgvMain.Rows)
+                try
                 {
-                    srWwriteToFile.WriteLine(row.Cells[colDateTime.Name].Value.ToString() + "\t" + row.Cells[colDetails.Name].Value.ToString());
+                    foreach (DataGridViewRow row in dgvMain.Rows)
+                    {
+                        srWwriteToFile.WriteLine(row.Cells[colDateTime.Name].Value.ToString() + "\t" + row.Cells[colDetails.Name].Value.ToString());
+                    }
                 }
-                srWwriteToFile.Close();
+                finally
+                {
+                    srWwriteToFile.Close();
+                }
             }
         }
         private void btErrorLogCleanUp_Click(object sender, EventArgs e)
@@ -274,9 +280,12 @@ namespace Peldatro.ErrorHandling
                                         dtFirstDate = dtDate;
                                         syncContext.Send(delegate
                                         {
-                                            isDateProgramChange = true;
-                                            dtpFrom.Value = dtFirstDate;
-                                            isDateProgramChange = false;
+                                            if (this.chkbxFilter.Checked == false)
+                                            {
+                                                isDateProgramChange = true;
+                                                dtpFrom.Value = dtFirstDate;
+                                                isDateProgramChange = false;
+                                            }
                                         }, null);
                                     }
                                 }
