@@ -25,7 +25,18 @@ namespace Peldatro.ErrorHandling
                             System.Reflection.BindingFlags.GetField,
                             null, streamReader, null);
 
-            return (int)streamReader.BaseStream.Position - charLen + charPos;
+            var charBuffer = (char[])typeof(StreamReader)
+                        .InvokeMember("charBuffer",
+                            System.Reflection.BindingFlags.DeclaredOnly |
+                            System.Reflection.BindingFlags.Public |
+                            System.Reflection.BindingFlags.NonPublic |
+                            System.Reflection.BindingFlags.Instance |
+                            System.Reflection.BindingFlags.GetField,
+                            null, streamReader, null);
+
+            var bytesRemaining = streamReader.CurrentEncoding.GetByteCount(charBuffer, charPos, charLen - charPos);
+
+            return (int)streamReader.BaseStream.Position - bytesRemaining;
         }
     }
 }
