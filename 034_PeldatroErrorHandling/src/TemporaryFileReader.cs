@@ -10,7 +10,7 @@ namespace Peldatro.ErrorHandling
         private int position = 0;
         private string fileName;
 
-        public TemporaryFileReader() : base("")
+        public TemporaryFileReader() : base(Stream.Null)
         {
         }
         public TemporaryFileReader(string fileName, Encoding encoding) : base(fileName, encoding)
@@ -21,7 +21,10 @@ namespace Peldatro.ErrorHandling
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            File.Delete(this.fileName);
+            if (this.fileName != null)
+            {
+                File.Delete(this.fileName);
+            }
         }
 
         public override string ReadLine()
@@ -37,7 +40,10 @@ namespace Peldatro.ErrorHandling
         public override int Read()
         {
             int result = base.Read();
-            position += result;
+            if (result != -1)
+            {
+                position += 1;
+            }
             return result;
         }
 
