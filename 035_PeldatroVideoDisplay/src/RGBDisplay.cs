@@ -66,8 +66,8 @@ namespace Peldatro.VideoDisplay {
 
             if (displayControl != null) {
                 displayedRegion = VideoDisplayFactory.CreateDisplayedRegion(displayControl.Handle, displayControl.ClientSize);
+                displayedRegion.BackgroundColor = FillColor;
             }
-            displayedRegion.BackgroundColor = FillColor;
 
             SetDisplayArea();
         }
@@ -75,6 +75,7 @@ namespace Peldatro.VideoDisplay {
         protected override void DisconnectedFromParentControl(Control parent) {
             base.DisconnectedFromParentControl(parent);
             displayedRegion?.Dispose();
+            displayedRegion = null;
         }
 
         public void ShowFrame(IntPtr framePtr, int frameSize, int stride) {
