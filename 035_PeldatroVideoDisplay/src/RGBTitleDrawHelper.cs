@@ -70,8 +70,12 @@ namespace Peldatro.VideoDisplay {
                     // example, a 640×480 frame needs a stride of 2560 when rows are packed.
                     using (Bitmap overlayBitmap = new Bitmap(drawParameters.frameResolution.Width, drawParameters.frameResolution.Height, drawParameters.stride, PixelFormat.Format32bppPArgb, drawParameters.frameData)) {
                         using (var g = Graphics.FromImage(overlayBitmap)) {
-                            // The caption brush takes titleColor at the moment it is created and
-                            // keeps that colour until Dispose.
+                            // The caption brush is rebuilt whenever titleColor no longer matches
+                            // its colour.
+                            if (brush != null && ((SolidBrush)brush).Color != titleColor) {
+                                brush.Dispose();
+                                brush = null;
+                            }
                             if (brush == null) {
                                 brush = new SolidBrush(titleColor);
                             }
