@@ -169,7 +169,7 @@ Log(ThisDeclaringType, m_levelVerbose, message, null);
         /// </remarks>
         public void VerboseFormat(string format, params object[] args)
         {
-            if (IsTraceEnabled)
+            if (IsVerboseEnabled)
             {
                 // SystemStringFormat keeps format and args and formats them with the invariant
                 // culture only when rendered, so a value such as 1.5 prints as "1.5" whatever the
@@ -202,7 +202,7 @@ Log(ThisDeclaringType, m_levelVerbose, new SystemStringFormat(CultureInfo.Invari
         /// </remarks>
         public void VerboseFormat(IFormatProvider provider, string format, params object[] args)
         {
-            if (IsTraceEnabled)
+            if (IsVerboseEnabled)
             {
                 // Same as the overload above, except that the caller's provider controls
                 // formatting; with a German culture, 1.5 would render as "1,5".
