@@ -25,13 +25,13 @@ namespace Peldatro.Log4net.Extensions
 
         public bool IsEnabled(LogLevel logLevel)
         {
-            return logger.IsEnabledFor(ConvertToLog4NetLevel(logLevel));
+            return logLevel != LogLevel.None && logger.IsEnabledFor(ConvertToLog4NetLevel(logLevel));
         }
 
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
         {
             var log4NetLevel = ConvertToLog4NetLevel(logLevel);
-            if (!logger.IsEnabledFor(log4NetLevel))
+            if (logLevel == LogLevel.None || !logger.IsEnabledFor(log4NetLevel))
             {
                 return;
             }
