@@ -22,15 +22,21 @@ namespace BugReporterApp
 
         private void button1_Click(object sender, System.EventArgs e)
         {
-            BugReporterGUI mainWindow = new BugReporterGUI();
-            if(mainWindow.ShowDialog() == DialogResult.OK)
+            using (BugReporterGUI mainWindow = new BugReporterGUI())
             {
-                ReporterProcess uploadControl = new ReporterProcess();
-                uploadControl.LoadErrors("No errors", "Report created on user demand");
-                if (uploadControl.ShowDialog() == DialogResult.OK)
+                if(mainWindow.ShowDialog() == DialogResult.OK)
                 {
-                    SendConfirmation confirmation = new SendConfirmation();
-                    confirmation.ShowDialog();
+                    using (ReporterProcess uploadControl = new ReporterProcess())
+                    {
+                        uploadControl.LoadErrors("No errors", "Report created on user demand");
+                        if (uploadControl.ShowDialog() == DialogResult.OK)
+                        {
+                            using (SendConfirmation confirmation = new SendConfirmation())
+                            {
+                                confirmation.ShowDialog();
+                            }
+                        }
+                    }
                 }
             }
 
