@@ -16,6 +16,13 @@ namespace Peldatro.DifferentPublishExceptions {
         public DifferentPublishException() : base() { }
         public DifferentPublishException(string message) : base(message) { }
         public DifferentPublishException(string message, Exception inner) : base(message, inner) { }
-        protected DifferentPublishException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        protected DifferentPublishException(SerializationInfo info, StreamingContext context) : base(info, context) {
+            publishVariant = (PublishVariants)info.GetInt32("PublishVariant");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context) {
+            info.AddValue("PublishVariant", (int)publishVariant);
+            base.GetObjectData(info, context);
+        }
     }
 }
