@@ -130,7 +130,7 @@ namespace Peldatro {
 
                 var gch = GCHandle.Alloc(array.Array, GCHandleType.Pinned);
                 try {
-                    Marshal.StructureToPtr(structure, Marshal.UnsafeAddrOfPinnedArrayElement(array.Array, array.Offset), true);
+                    Marshal.StructureToPtr(structure, Marshal.UnsafeAddrOfPinnedArrayElement(array.Array, array.Offset), false);
                     return structSize;
                 }
                 finally {
