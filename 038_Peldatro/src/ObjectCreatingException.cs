@@ -5,6 +5,7 @@ using Peldatro.DifferentPublishExceptions;
 
 namespace Peldatro
 {
+    [Serializable]
     public class ObjectCreatingException : DifferentPublishException
     {
         public ObjectCreatingException(string objName, Exception inner = null)
