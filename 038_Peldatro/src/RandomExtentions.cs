@@ -13,7 +13,7 @@ namespace Peldatro {
         }
 
         public static string NextIPv4String(this Random randomContext) {
-            return $"{randomContext.Next(0, 255)}.{randomContext.Next(0, 255)}.{randomContext.Next(0, 255)}.{randomContext.Next(0, 255)}";
+            return $"{randomContext.Next(0, 256)}.{randomContext.Next(0, 256)}.{randomContext.Next(0, 256)}.{randomContext.Next(0, 256)}";
         }
 
         public static string NextIPv6String(this Random randomContext) {
