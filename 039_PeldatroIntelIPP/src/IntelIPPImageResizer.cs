@@ -118,6 +118,7 @@ namespace Peldatro.IntelIPP
 					// length but holds only nulls, and Resize returns the source image itself.
 					if(srcSize == dstSize)
 					{
+						dstImage = new PlanarImage(numPlanes);
 						isInitialized = true;
 						return;
 					}
