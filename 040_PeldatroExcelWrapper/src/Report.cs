@@ -154,6 +154,10 @@ namespace Peldatro.ExcelWrapper
             }
             catch (Exception ex)
             {
+                this.excelApp.Quit();
+                Marshal.ReleaseComObject(this.excelApp);
+                this.excelApp = null;
+                this.excelBook = null;
                 throw new ReportTemplateOpenException(templateName, ex);
             }
 		}
@@ -188,6 +192,10 @@ namespace Peldatro.ExcelWrapper
 			}
 			catch(Exception ex)
 			{
+				this.excelApp.Quit();
+				Marshal.ReleaseComObject(this.excelApp);
+				this.excelApp = null;
+				this.excelBook = null;
 				throw new ExcelFileOpenException(reportName, ex);
 			}
 		}
@@ -328,7 +336,7 @@ namespace Peldatro.ExcelWrapper
             if (range.Trim().Length > 0)
             {
                 Microsoft.Office.Interop.Excel.Range r = excelWorksheet.get_Range(range, missing);
-                r.Delete(XlInsertShiftDirection.xlShiftDown);
+                r.Delete(XlDeleteShiftDirection.xlShiftUp);
             }
         }
 
@@ -371,20 +379,47 @@ namespace Peldatro.ExcelWrapper
 			// Закрываем книгу Excel 
 			// при этом приложение не завершается
 			// и оболочка Excel остается доступной
+			try
+			{
 			if (!readOnly && excelBook != null && reportName.Trim().Length > 0)
 			{
 				// Any earlier file at the report path is removed first, so SaveAs writes a new
-				// file in Excel 97–2003 format (xlExcel8) with shared access.
+				// file in Excel 97–2003 format (xlExcel8) with shared access. A copy of the
+				// earlier file is kept until the save succeeds.
+				string backupName = null;
 				if (File.Exists(reportName))
 				{
+					backupName = Path.GetTempFileName();
+					File.Copy(reportName, backupName, true);
 					File.Delete(reportName);
 				}
 
+				try
+				{
                 excelBook.SaveAs(reportName,
                     Microsoft.Office.Interop.Excel.XlFileFormat.xlExcel8,
                     string.Empty, string.Empty, false, false, 
                     Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlShared, false, false, missing, missing, missing);
+				}
+				catch
+				{
+					if (backupName != null)
+					{
+						File.Copy(backupName, reportName, true);
+					}
+					throw;
+				}
+				finally
+				{
+					if (backupName != null)
+					{
+						File.Delete(backupName);
+					}
+				}
 			}
+			}
+			finally
+			{
 
 			// The worksheet is released before Excel quits. Passing true to GetTotalMemory forces
 			// a full garbage collection, which frees the remaining runtime wrappers so the Excel
@@ -409,6 +444,7 @@ namespace Peldatro.ExcelWrapper
 				GC.GetTotalMemory(true);
 				excelBook = null;
 				excelApp = null;
+			}
 			}
         }
 
