@@ -291,6 +291,11 @@ namespace Peldatro.ExcelWrapper
         /// </summary>
         public override void SetCellAutoFilter(string range, bool filterSwitch)
         {
+            if (this.excelWorksheet == null)
+            {
+                Open();
+            }
+
             excelWorksheet.Cells[range].AutoFilter = filterSwitch;
         }
 
@@ -308,7 +313,7 @@ namespace Peldatro.ExcelWrapper
             if (range.Trim().Length > 0)
             {
                 ExcelRange excelRange = this.excelWorksheet.Cells[range];
-                this.excelWorksheet.InsertRow(excelRange.End.Row,
+                this.excelWorksheet.InsertRow(excelRange.Start.Row,
                                               excelRange.End.Row - excelRange.Start.Row + 1,
                                               excelRange.Start.Row - 1);
             }
