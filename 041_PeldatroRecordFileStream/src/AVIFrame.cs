@@ -84,9 +84,8 @@ namespace Peldatro.RecordFileStream
         {
             base.Fill(content, frameStream, streamPosition, frameType, frameTime, contentLength, contentOffset);
             this.isByteArrValid = true;
-            // Sized from content.Length, not contentLength, so it only matches the data when the
-            // whole array is the frame.
-            this.dataChunk = new DataCHUNK(type, content.Length);
+            // Sized from Length, the amount of frame data actually taken from the array.
+            this.dataChunk = new DataCHUNK(type, Length);
         }
     }
 }
