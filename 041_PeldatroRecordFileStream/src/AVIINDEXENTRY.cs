@@ -33,7 +33,8 @@ namespace Peldatro.RecordFileStream
 		public static AVIINDEXENTRY Parse(Stream stream)
 		{
 			Byte[] buffer = new Byte[Length];
-			stream.Read(buffer, 0, Length);
+			Int32 read = 0, n;
+			while (read < Length && (n = stream.Read(buffer, read, Length - read)) > 0) read += n;
 			return new AVIINDEXENTRY(Encoding.Default.GetString(buffer, 0, 4), BitConverter.ToInt32(buffer, 4), BitConverter.ToInt32(buffer, 8), BitConverter.ToInt32(buffer, 12));
 		}
 		/// <summary>
