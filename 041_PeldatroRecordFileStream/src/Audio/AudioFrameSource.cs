@@ -105,7 +105,7 @@ namespace Peldatro.RecordFileStream.Audio
             if (null == localRef)
                 return;
 		
-		    AudioFrameRecivedEvent(audioFramePtr, framelength, in_WaveFormat.nChannels, in_WaveFormat.nSamplesPerSec);
+		    localRef(audioFramePtr, framelength, in_WaveFormat.nChannels, in_WaveFormat.nSamplesPerSec);
         }
 
         /// <summary>
