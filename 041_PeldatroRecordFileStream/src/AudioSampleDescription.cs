@@ -121,6 +121,13 @@ namespace Peldatro.RecordFileStream
             ByteController.WriteBytes(this.compression_ID, data, ref offset, 2);
             ByteController.WriteBytes(this.packet_size, data, ref offset, 2);
             ByteController.WriteBytes(this.sample_rate, data, ref offset, 4);
+            if (this.version == 1)
+            {
+                ByteController.WriteBytes(this.samples_per_packet, data, ref offset, 4);
+                ByteController.WriteBytes(this.bytes_per_packet, data, ref offset, 4);
+                ByteController.WriteBytes(this.bytes_per_frame, data, ref offset, 4);
+                ByteController.WriteBytes(this.bytes_per_sample, data, ref offset, 4);
+            }
 
             using (MemoryStream mstream = new MemoryStream())
             {
