@@ -101,6 +101,7 @@ namespace Peldatro.RecordFileStream
             int startPositions = 0;
             //получем число типов видеопотока. Нам обычно нужен один        
             if (Avi.AVIStreamReadFormat(Stream, 0, 0, ref startPositions) == Avi.AVIERR_OK  //точек старта формата 0, берём первую
+                        && (startPositions = Math.Min(startPositions, Marshal.SizeOf(typeof(Avi.BITMAPINFOHEADEREXTRADATA)))) >= 0
                         && Avi.AVIStreamReadFormat(Stream, 0, ref aviFormat, ref startPositions) == Avi.AVIERR_OK)
             {
                 this.BitmapInfoHeader = aviFormat.BitmapInfoHeader;
@@ -142,9 +143,9 @@ namespace Peldatro.RecordFileStream
                     return StreamFormat.MP3;
                 else if (WaveFormat.wFormatTag == 1)
                     return StreamFormat.PCM;
-                else if (WaveFormat.wFormatTag == 352)
+                else if (WaveFormat.wFormatTag == 2)
                     return StreamFormat.MSADPCM;
-                else if (WaveFormat.wFormatTag == 353)
+                else if (WaveFormat.wFormatTag == 17)
                     return StreamFormat.IMAADPCM;
                 else
                     return StreamFormat.NONE;
@@ -180,6 +181,7 @@ namespace Peldatro.RecordFileStream
             // We assume here that we need only the very first format.
             // Then we read the format via AVIStreamReadFormat.
             if (Avi.AVIStreamReadFormat(Stream, 0, 0, ref startPositions) == Avi.AVIERR_OK
+                    && (startPositions = Math.Min(startPositions, Marshal.SizeOf(typeof(Avi.WAVEFORMATEXTRADATA)))) >= 0
                     && Avi.AVIStreamReadFormat(Stream, 0, ref aviFormat, ref startPositions) == Avi.AVIERR_OK)
             {
                 // Each field is cast down to the width DirectShowLib's WaveFormatEx uses.
