@@ -63,8 +63,6 @@ namespace Peldatro.RecordFileStream
                 Reserver[i] = BitConverter.ToInt32(buffer, pos);
                 pos += 4;
             }
-            contentSize = size;
-            Size += contentSize;
         }
         public override byte[] ToByteArray()
         {
