@@ -150,7 +150,7 @@ namespace Peldatro.RecordFileStream
             {
                 // Stored header (PreviousTagSize plus the 11-byte tag header), then the tag data
                 // byte, then the payload.
-                return (tag != null ? tag.StoredFrameHead.Length : 0) + 1 + Frame_Length;
+                return (tag != null ? tag.StoredFrameHead.Length : 0) + 1 + Frame_Length + ((IsAudio && audioFormat == StreamFormat.AAC) ? 1 : 0);
             }
         }
 
@@ -243,8 +243,11 @@ namespace Peldatro.RecordFileStream
                 format == StreamFormat.PCM ||
                 format == StreamFormat.MP3)
             {
-                if (tag == null)
-                    tag = new FLV_FRAME_HEAD();
+                tag = new FLV_FRAME_HEAD();
+
+                type = FrameType.Unknown;
+                audioFormat = StreamFormat.NONE;
+                videoFormat = StreamFormat.NONE;
 
                 // H264 and AVC are written as video tags, Undefined as script data, and everything
                 // else as audio, AVCPacket included.
@@ -366,8 +369,7 @@ namespace Peldatro.RecordFileStream
                 format == StreamFormat.AVCPacket ||
                 format == StreamFormat.AAC)
             {
-                if (tag == null)
-                    tag = new FLV_FRAME_HEAD();
+                tag = new FLV_FRAME_HEAD();
 
                 int head_offset = 0;
                 byte[] buff = format == StreamFormat.AVC ? CreateAVCVideoPacketHead(frameType) : null;
@@ -575,6 +577,7 @@ namespace Peldatro.RecordFileStream
             if (destFrame is FLVFrame)
             {
                 ((FLVFrame)destFrame).tag = tag;
+                ((FLVFrame)destFrame).tag_data = tag_data;
             }
         }
 
@@ -635,6 +638,9 @@ namespace Peldatro.RecordFileStream
             else if (isByteArrValid && this.Content != null && this.Content.Length > 0)
             {
                 buffer[offset++] = tag_data;
+
+                if (IsAudio && audioFormat == StreamFormat.AAC)
+                    buffer[offset++] = CreateAACPacketHead(Type)[0];
 
                 System.Buffer.BlockCopy(this.Content, 0, buffer, offset, this.Frame_Length);
                 offset += this.Frame_Length;
