@@ -107,9 +107,9 @@ namespace Peldatro.RecordFileStream
             if (dgvFrames.Rows.Count > 0)
             {
                 ((IEnumerable<DataGridViewRow>)dgvFrames.Rows
-                    .Cast<DataGridViewRow>()
-                    .AsParallel())
-                    .ForAll(r =>
+                    .Cast<DataGridViewRow>())
+                    .ToList()
+                    .ForEach(r =>
                     {
                         if (r.Cells[colDecodingResult.Name].Tag != null)
                         {
@@ -517,7 +517,7 @@ namespace Peldatro.RecordFileStream
             // Each lookup scans every row. If positions repeat, the first matching row is
             // returned.
             return dgvFrames.Rows.Cast<System.Windows.Forms.DataGridViewRow>()
-                .FirstOrDefault(r => Convert.ToInt32(r.Cells[colPosition.Name].Value) == frameStreamPosition);
+                .FirstOrDefault(r => Convert.ToInt64(r.Cells[colPosition.Name].Value) == frameStreamPosition);
         }
 
         /// <summary>
@@ -575,6 +575,10 @@ namespace Peldatro.RecordFileStream
         {
             if (row.Cells[colImage.Name].Tag is bool)
             {
+                if (pbVideoFrameImage.Image == row.Cells[colImage.Name].Value)
+                {
+                    pbVideoFrameImage.Image = null;
+                }
                 try
                 {
                     (row.Cells[colImage.Name].Value as IDisposable).Dispose();
