@@ -549,7 +549,7 @@ namespace Peldatro.RecordFileStream
             this.fileInfo = fileInfo;
             FileName = fileInfo.Name;
             FileFullName = fileInfo.FullName;
-            // The open time is recorded in AnalizeMetadataDuration, not OpenStreamDuration.
+            // The open time is recorded in OpenStreamDuration.
             DateTime openStreamBeginTime = DateTime.UtcNow;
             try
             {
@@ -568,7 +568,7 @@ namespace Peldatro.RecordFileStream
             }
             finally
             {
-                OperationStatistic.AnalizeMetadataDuration = DateTime.UtcNow - openStreamBeginTime;
+                OperationStatistic.OpenStreamDuration = DateTime.UtcNow - openStreamBeginTime;
             }
         }
 
@@ -729,8 +729,10 @@ namespace Peldatro.RecordFileStream
         {
             try
             {
-                FileStatisticForm fileStatisticForm = new FileStatisticForm();
-                fileStatisticForm.ShowDialog(this);
+                using (FileStatisticForm fileStatisticForm = new FileStatisticForm())
+                {
+                    fileStatisticForm.ShowDialog(this);
+                }
             }
             catch (Exception exception)
             {
@@ -866,7 +868,7 @@ namespace Peldatro.RecordFileStream
                 VideoSource.ConString constring = new VideoSource.ConString();
                 DateTime dateTime = DateTime.MinValue;
                 string msg = "";
-                if (ParseFileName(fileInfo, ref constring, ref msg, ref deviceName, ref dateTime))
+                if (ParseFileName(fileInfo, ref constring, ref deviceName, ref msg, ref dateTime))
                 {
                     ip = constring.ip;
                     channel = (int)constring.channel;
@@ -1119,12 +1121,10 @@ namespace Peldatro.RecordFileStream
                                         }
                                         Peldatro.AudioVideoFormats.VideoResolution videoResolution = h264SeqParameter.Resolution;
                                         // != here is a reference compare unless VideoResolution
-                                        // overloads it. Representation is read from the old value,
-                                        // so a null old resolution throws and the check fails with
-                                        // CheckStreamParametersException.
+                                        // overloads it. A null old resolution is logged as empty.
                                         if (videoResolution != null && this.videoResolution != videoResolution)
                                         {
-                                            changedParameters += (string.IsNullOrEmpty(changedParameters) ? "" : ", ") + string.Format("resolution: {0} -> {1}", this.videoResolution.Representation, videoResolution.Representation);
+                                            changedParameters += (string.IsNullOrEmpty(changedParameters) ? "" : ", ") + string.Format("resolution: {0} -> {1}", this.videoResolution != null ? this.videoResolution.Representation : "", videoResolution.Representation);
                                             this.videoResolution = videoResolution;
                                         }
                                     }
@@ -1144,7 +1144,7 @@ namespace Peldatro.RecordFileStream
                                             {
                                                 changedParameters += (string.IsNullOrEmpty(changedParameters) ? ""
                                                     : ", ") + string.Format("resolution: {0} -> {1}", 
-                                                        this.videoResolution.Representation,
+                                                        this.videoResolution != null ? this.videoResolution.Representation : "",
                                                         mpeg4StreamParameter.Resolution.Representation);
                                                 this.videoResolution =
                                                     (Peldatro.AudioVideoFormats.VideoResolution)mpeg4StreamParameter.Resolution.Clone();
