@@ -145,7 +145,7 @@ namespace Peldatro.RecordFileStream
 						waveFormatEx = new WaveFormatEx(AudioFormat);
 						waveFormatEx.wBitsPerSample = Convert.ToInt16(metaData["audiosamplesize"]);
 						waveFormatEx.nChannels = (short)(Convert.ToBoolean(metaData["stereo"]) ? 2 : 1);
-						waveFormatEx.nSamplesPerSec = Convert.ToInt32(metaData["audiosamplerate"]) * waveFormatEx.nChannels;
+						waveFormatEx.nSamplesPerSec = Convert.ToInt32(metaData["audiosamplerate"]);
 						waveFormatEx.nBlockAlign = (short)(Math.Ceiling(waveFormatEx.wBitsPerSample / 8.0) * waveFormatEx.nChannels);
 					}
 				}
@@ -248,7 +248,7 @@ namespace Peldatro.RecordFileStream
 
 							if (metaData.ContainsKey("duration"))
 							{
-								duration = Convert.ToInt64(metaData["duration"]) * 1000;
+								duration = Convert.ToInt64(Convert.ToDouble(metaData["duration"]) * 1000);
 							}
 
 							if (metaData.ContainsKey("framerate"))
@@ -259,7 +259,8 @@ namespace Peldatro.RecordFileStream
 							if (metaData.ContainsKey("times"))
 							{
 								object[] times = ((object[])metaData["times"]);
-								lastFrameTime = firstFrameTime.AddMilliseconds(Convert.ToInt64(times[times.Length - 1]));
+								if (times.Length > 0)
+									lastFrameTime = firstFrameTime.AddMilliseconds(Convert.ToInt64(times[times.Length - 1]));
 							}
 
 							isIndexEntriesExists = (metaData.ContainsKey("times")) && (metaData.ContainsKey("filepositions"));
@@ -548,6 +549,21 @@ namespace Peldatro.RecordFileStream
 					byte three = content[offset++];
 					byte four = content[offset++];
 					break;
+				case 3://OBJECT
+					while (!(content[offset] == scriptDataObjectEnd[0] && content[offset + 1] == scriptDataObjectEnd[1] && content[offset + 2] == scriptDataObjectEnd[2]))
+					{
+						int objectKeyLength = content[offset++] << 8 | content[offset++];
+						offset += objectKeyLength;
+						ReadParamValue(content, ref offset);
+					}
+					offset += scriptDataObjectEnd.Length;
+					break;
+				case 5://NULL
+				case 6://UNDEFINED
+					break;
+				case 11://DATE
+					offset += 10;
+					break;
 				case 10://STRICTARRAY
 					int lengthStrictArray = content[offset++] << 24 | content[offset++] << 16 | content[offset++] << 8 | content[offset++];
 					if (lengthStrictArray < 0 || lengthStrictArray > content.Length - offset)
@@ -561,6 +577,8 @@ namespace Peldatro.RecordFileStream
 					}
 					keyValue = values;
 					break;
+				default:
+					throw new InvalidDataException("Unsupported value type in FLV metadata: " + parameterDataType);
 			}
 
 			return keyValue;
@@ -585,7 +603,7 @@ namespace Peldatro.RecordFileStream
 				//0x08 - смешанный массив, обязательно после onMetaData
 				//после 0x08 записываются 4 байта с длинной.
 				byte[] strictArrayCountBytes = new byte[4];
-				ByteController.WriteBytes(metaDataParams.Count, strictArrayCountBytes, 2);
+				ByteController.WriteBytes(metaDataParams.Count, strictArrayCountBytes, 4);
 				metaDataTagBytes.Add(0x08);
 				metaDataTagBytes.AddRange(strictArrayCountBytes);
 			}
@@ -683,7 +701,7 @@ namespace Peldatro.RecordFileStream
 				while (rightIndex - leftIndex > 1)
 				{
 					centerIndex = (leftIndex + rightIndex) >> 1;
-					currentValue = Convert.ToDouble(times[centerIndex]) * 1000;
+					currentValue = Convert.ToDouble(times[centerIndex]);
 
 					if (currentValue == wantedTimeMs)
 					{
@@ -708,7 +726,9 @@ namespace Peldatro.RecordFileStream
 					return Convert.ToInt64(filepositions[centerIndex]) - 4;
 				}
 
-				return Convert.ToInt64((filepositions[type == VideoSource.PositionSeekType.Previous ? leftIndex : rightIndex])) - 4;
+				int seekIndex = type == VideoSource.PositionSeekType.Previous ? leftIndex : rightIndex;
+				seekIndex = Math.Max(0, Math.Min(seekIndex, filepositions.Length - 1));
+				return Convert.ToInt64(filepositions[seekIndex]) - 4;
 			}
 			else
 			{
