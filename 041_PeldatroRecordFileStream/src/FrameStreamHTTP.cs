@@ -182,10 +182,9 @@ namespace Peldatro.RecordFileStream
                             }
                             else
                             {
-                                // A zero-byte read means this response is used up; the short sleep
-                                // keeps the loop from spinning while it keeps checking the part
-                                // length and the token.
-                                Thread.Sleep(5);
+                                // A zero-byte read means this response is used up, so the load
+                                // ends with the bytes fetched so far.
+                                return;
                             }
                         }
                         else
@@ -294,7 +293,7 @@ namespace Peldatro.RecordFileStream
 
                     readBytes = 0;
                     // At most metaDataSize bytes are read, fewer if the file is shorter.
-                    byte[] resultBuffer = new byte[Math.Min(fileLength, metaDataSize)];
+                    byte[] resultBuffer = new byte[fileLength < 0 ? metaDataSize : Math.Min(fileLength, metaDataSize)];
 
                     DateTime startLoading = DateTime.Now;
 
@@ -303,7 +302,7 @@ namespace Peldatro.RecordFileStream
                     {
                         IAsyncResult ar = this.httpFileStream.BeginRead(resultBuffer, readBytes, Math.Min(20480, resultBuffer.Length - readBytes), null, null);
 
-                        if (WaitHandle.WaitAny(new WaitHandle[] { ar.AsyncWaitHandle }) == 0)
+                        if (WaitHandle.WaitAny(new WaitHandle[] { ar.AsyncWaitHandle }, (int)Math.Max(0, 60000 - (DateTime.Now - startLoading).TotalMilliseconds)) == 0)
                         {
                             if (!IsDisposed)
                             {
@@ -316,6 +315,8 @@ namespace Peldatro.RecordFileStream
                                     Thread.Sleep(5);
                             }
                         }
+                        else
+                            break;
                     }
 
                     if (readBytes > 0)
@@ -375,7 +376,7 @@ namespace Peldatro.RecordFileStream
             if (!String.IsNullOrEmpty(this.UserSessionId))
                 uri = uri + "?session=" + this.UserSessionId;
             if (Path.GetExtension(this.fileFullName) == ".flv" && begPosition > -1)
-                uri += "&begin=" + begPosition.ToString();
+                uri += (String.IsNullOrEmpty(this.UserSessionId) ? "?" : "&") + "begin=" + begPosition.ToString();
 
             HttpWebResponse response = null;
             Dictionary<String, String> authParams = new Dictionary<String, String>();
@@ -442,7 +443,7 @@ namespace Peldatro.RecordFileStream
 
                             // If the server asks again with the same scheme as the cached one, the
                             // credentials were rejected, and retrying would fail the same way.
-                            if (authParams.ContainsKey(schemeHeadName) &&
+                            if (authParams != null && authParams.ContainsKey(schemeHeadName) &&
                                 newAuthParams.ContainsKey(schemeHeadName) &&
                                 authParams[schemeHeadName] == newAuthParams[schemeHeadName])
                                 throw exc;
