@@ -424,7 +424,8 @@ namespace Peldatro.RecordFileStream
                     return keyFrameTable[index].position;
                 }
 
-                return keyFrameTable[seekType == PositionSeekType.Previous && start != -1 ? start : end].position;
+                int found = seekType == PositionSeekType.Previous && start != -1 ? start : end;
+                return found < keyFrameTable.Length ? keyFrameTable[found].position : -1;
             }
             else
             {
@@ -461,7 +462,11 @@ namespace Peldatro.RecordFileStream
                     switch (type)
                     {
                         case FrameType.Unknown:
-                            if (audioTrack != null)
+                            if (audioTrack != null && (videoTrack == null || videoTrack.NextFrameTimestamp == -1))
+                            {
+                                _type = FrameType.Audio;
+                            }
+                            else if (audioTrack != null)
                             {
                                 DateTime lastVideoFrameTime = firstFrameTime.AddMilliseconds(videoTrack.NextFrameTimestamp);
                                 if (audioTrack.NextFrameTimestamp != -1)
