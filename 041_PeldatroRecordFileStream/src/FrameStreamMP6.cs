@@ -585,6 +585,10 @@ namespace Peldatro.RecordFileStream
 			{
 				this.videoTimestampPerSec = this.CalculateVideoTimestampPerSecOnFixedVideoFramerate(out fixedVideoFramerate);
 			}
+			else
+			{
+				this.CalculateVideoTimestampPerSecOnFixedVideoFramerate(out fixedVideoFramerate);
+			}
 
 			// Duration needs a full scan to the last frame; when it is 0 the fixed rate from the
 			// header path is used.
@@ -1107,9 +1111,9 @@ namespace Peldatro.RecordFileStream
 							if (readed > frameHeadLength)
 								stream.Seek(frameHeadLength - readed, SeekOrigin.Current);
 
-							// This is the position after the head, unlike the frame-start
-							// positions other scans record.
-							Int64 fileStreamPosition = stream.Position;
+							// This is the frame-start position, like the positions other scans
+							// record.
+							Int64 fileStreamPosition = stream.Position - frameHeadLength;
 
 							frame.FillHead(frame_content, this, fileStreamPosition, readed);
 
@@ -1136,7 +1140,9 @@ namespace Peldatro.RecordFileStream
 						}
 					}
 					catch
-					{ }
+					{
+						this.frameStatistic = null;
+					}
 					finally
 					{
 						frame.Dispose();
