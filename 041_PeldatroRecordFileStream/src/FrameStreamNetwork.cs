@@ -421,6 +421,12 @@ namespace Peldatro.RecordFileStream
                 // sleeps 5 ms.
                 System.Threading.Thread.Sleep(Math.Max(5, 100 - (int)System.DateTime.Now.Subtract(dtOpenBeginTime).TotalMilliseconds));
               } // if (this.firstFrameTime != System.DateTime.MinValue)
+              else if (!this.IsDisposed)
+              {
+                this.isOpen = true;
+                exThrow = null;
+                break;
+              }
             } // if (null != this.internalFrameStream)
           }
           catch (ThreadAbortException)
