@@ -186,7 +186,10 @@ namespace Peldatro.RecordFileStream
 
             lock (loadingSources)
             {
-                isLoadRequired = !loadingSources.ContainsKey(fileName) && !corruptedSources.Contains(fileName);
+                isLoadRequired = !loadingSources.ContainsKey(fileName);
+                if (isLoadRequired)
+                    lock (corruptedSources)
+                        isLoadRequired = !corruptedSources.Contains(fileName);
             }
             if (isLoadRequired)
                 lock (sources)
@@ -253,8 +256,9 @@ namespace Peldatro.RecordFileStream
             {
                 lock (loadingSources)
                 {
-                    if(loadingSources.ContainsKey(fileName) || corruptedSources.Contains(fileName))
-                        return;
+                    lock (corruptedSources)
+                        if(loadingSources.ContainsKey(fileName) || corruptedSources.Contains(fileName))
+                            return;
                 }
 
                 var unloadedSources = new Dictionary<string, PreloadPriority>();
@@ -367,7 +371,7 @@ namespace Peldatro.RecordFileStream
                         if (loadingSourcesKey == fileName)
                             loadingSources[loadingSourcesKey] = priority;
                         else if (loadingSources[loadingSourcesKey] < PreloadPriority.Normal)
-                            loadingSources[fileName] = PreloadPriority.Normal;
+                            loadingSources[loadingSourcesKey] = PreloadPriority.Normal;
                     }
                 }
                 return true;
@@ -386,8 +390,9 @@ namespace Peldatro.RecordFileStream
 
                 lock (loadingSources)
                 {
-                    if(loadingSources.ContainsKey(fileName) || corruptedSources.Contains(fileName))
-                        return;
+                    lock (corruptedSources)
+                        if(loadingSources.ContainsKey(fileName) || corruptedSources.Contains(fileName))
+                            return;
                 }
 
                 IPreloaded source = sources[fileName] as IPreloaded;
@@ -395,13 +400,21 @@ namespace Peldatro.RecordFileStream
                 // still reported.
                 source.LoadComplete += new LoadCompleteDelegate(preloaded_OnLoadComplete);
 
-
-                source.BeginLoad();
-
                 lock (loadingSources)
                 {
                     if (!loadingSources.ContainsKey(fileName))
                         loadingSources.Add(fileName, priority);
+                }
+
+                try
+                {
+                    source.BeginLoad();
+                }
+                catch
+                {
+                    lock (loadingSources)
+                        loadingSources.Remove(fileName);
+                    throw;
                 }
 
                 IEnumerable<IFrameStream> nextSources = null;
@@ -535,8 +548,11 @@ namespace Peldatro.RecordFileStream
                             if (priority > PreloadPriority.Low && loadingSourseCount >= preloadedSourcesCount)
                                 break;
                             
+                            bool isCorrupted;
+                            lock (corruptedSources)
+                                isCorrupted = corruptedSources.Contains(source.FileFullName);
                             if (!((IPreloaded)source).IsLoaded
-                                && !corruptedSources.Contains(source.FileFullName)
+                                && !isCorrupted
                                 )
                             {
                                 if (withoutDownloads
@@ -581,6 +597,7 @@ namespace Peldatro.RecordFileStream
                                 source = sources[kvp.Key];
                         if (source != null)
                         {
+                            ((IPreloaded)source).LoadComplete -= preloaded_OnLoadComplete;
                             ((IPreloaded)source).EndLoad(0);
                             OnPreloadEnded(new PreloadStatusChangedArgs(source, null, kvp.Value));
                         }
