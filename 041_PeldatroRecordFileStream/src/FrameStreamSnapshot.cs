@@ -145,7 +145,7 @@ namespace Peldatro.RecordFileStream
                         if (time == DateTime.MinValue)
                         {
                             FileInfo file = new FileInfo(fileName);
-                            if (file.Exists)
+                            if (file.Exists && !snapshotFiles.ContainsKey(file.CreationTime))
                                 snapshotFiles.Add(file.CreationTime, fileName);
                         }
                     }
@@ -293,10 +293,10 @@ namespace Peldatro.RecordFileStream
                     // After every read attempt, whether it succeeded or not, the position moves to
                     // the next later key, or to -1 after the last frame, so a file that fails to
                     // load is passed over on the next call.
-                    if (frameTime == snapshotFiles.Keys.Last())
+                    if (snapshotFiles.Count > 0 && frameTime >= snapshotFiles.Keys.Last())
                         streamPosition = -1;
 
-                    if (frameTime != DateTime.MinValue && frameTime != snapshotFiles.Keys.Last())
+                    if (frameTime != DateTime.MinValue && snapshotFiles.Count > 0 && frameTime < snapshotFiles.Keys.Last())
                     {
                         IEnumerable<DateTime> nextKeys = snapshotFiles.Keys.SkipWhile((keyValue, index) => keyValue <= frameTime);
                         if (nextKeys != null)
