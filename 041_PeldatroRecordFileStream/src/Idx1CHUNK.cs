@@ -300,7 +300,7 @@ namespace Peldatro.RecordFileStream
 				case AVI_INDEX.OF_INDEXES:
 					offset += 12; //dwReserved[3] - (12) dwReserved array must be set to zero.
 
-					ParseSuperIndex(buffer, ref offset, (size - offset) / Math.Max(this.wLongsPerEntry * 4, 16));
+					ParseSuperIndex(buffer, ref offset, Math.Min(Math.Max(this.nEntriesInUse, 0), (size - offset) / Math.Max(this.wLongsPerEntry * 4, 16)));
 					if (this.aSuperIndex != null && this.aSuperIndex.Length > 0)
 					{
 						for (Int32 index = 0; index < aSuperIndex.Length; index++)
@@ -388,7 +388,7 @@ namespace Peldatro.RecordFileStream
 			{
 				dataStream.Seek(streamOffset + 8, SeekOrigin.Begin);
 
-				IndxCHUNK indexChunk = new IndxCHUNK();
+				IndxCHUNK indexChunk = new IndxCHUNK(this.FileName);
 				indexChunk.Parse(dataStream, contentSize);
 
 				if (this.subIndexes == null)
