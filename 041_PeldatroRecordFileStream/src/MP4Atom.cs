@@ -151,7 +151,10 @@ namespace Peldatro.RecordFileStream
                             break;
                         case MP4MdatAtom.Id:
                             atom = new MP4MdatAtom(curId, curSize, curPos);
-                            stream.Seek(atom.ContentSize, SeekOrigin.Current);
+                            if (curSize == 0) // атом продолжается до конца файла
+                                stream.Seek(0, SeekOrigin.End);
+                            else
+                                stream.Seek(atom.ContentSize, SeekOrigin.Current);
                             break;
                         case MP4MoovAtom.Id:
                             atom = new MP4MoovAtom(curId, curSize, curPos);
@@ -304,7 +307,7 @@ namespace Peldatro.RecordFileStream
         {
             long end = stream.Position;
             MP4Atom childAtom = null;
-            while ((childAtom = Parse(stream)) != null)
+            while (stream.Position < end + atom.ContentSize && (childAtom = Parse(stream)) != null)
             {
                 atom.AddChild(childAtom);
                 if (stream.Position >= end + atom.ContentSize)
