@@ -226,21 +226,26 @@ namespace Peldatro.RecordFileStream
           // размер и смещение
 
           // находим чинк, в котором находится искомый индекс
-          int index = 0, first_sample_number = 0, end_sample_number = 0;
+          int index = 0, first_sample_number = 0, end_sample_number = 0, chunk_index = 0;
           for (index = 0; index < stscAtom.SampleToChunkTable.Count; index++)
           {
             if (index < (stscAtom.SampleToChunkTable.Count - 1))
               end_sample_number = (stscAtom.SampleToChunkTable[index + 1].first_chunk - stscAtom.SampleToChunkTable[index].first_chunk) * stscAtom.SampleToChunkTable[index].samples_per_chunk;
             else
-              end_sample_number = stscAtom.SampleToChunkTable[index].samples_per_chunk;
+              end_sample_number = key_index - first_sample_number;
 
             if (first_sample_number + end_sample_number >= key_index)
+            {
+              int chunk_offset = (key_index - 1 - first_sample_number) / stscAtom.SampleToChunkTable[index].samples_per_chunk;
+              chunk_index = stscAtom.SampleToChunkTable[index].first_chunk - 1 + chunk_offset;
+              first_sample_number += chunk_offset * stscAtom.SampleToChunkTable[index].samples_per_chunk;
               break;
+            }
             first_sample_number = first_sample_number + end_sample_number;
           }
 
 
-          long nextsamplepos = co64Atom != null ? co64Atom[index] : stcoAtom[index];
+          long nextsamplepos = co64Atom != null ? co64Atom[chunk_index] : stcoAtom[chunk_index];
 
           while (first_sample_number < key_index - 1)
             nextsamplepos += stszAtom[first_sample_number++];

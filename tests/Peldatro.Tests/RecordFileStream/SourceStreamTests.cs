@@ -59,6 +59,14 @@ namespace Peldatro.Tests.RecordFileStream
         }
 
         [Fact]
+        public void Mp4KeyFrameTable_KeyFrameInThirdChunkOfOneRunIsFoundAtThatChunk()
+        {
+            var keys = SampleTable().KeyFrameTableLoad(1000);
+
+            Assert.Equal(new long[] { 1000, 3000 }, keys.Select(k => k.position));
+        }
+
+        [Fact]
         public void ArchivePlayback_ReadsRecordedFilesInTimeOrderAcrossFiles()
         {
             DateTime second = Start.AddMinutes(1);
