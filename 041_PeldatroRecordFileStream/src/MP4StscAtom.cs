@@ -93,7 +93,7 @@ namespace Peldatro.RecordFileStream
           var fst = groups.First();
           result = fst.first_chunk;
           first_sample_number = fst.first_sample;
-          while (fst.samples_per_chunk > 0 && (first_sample_number + fst.samples_per_chunk) < sampleNumber)
+          while (fst.samples_per_chunk > 0 && (first_sample_number + fst.samples_per_chunk) <= sampleNumber)
           {
             result++;
             first_sample_number = first_sample_number + fst.samples_per_chunk;

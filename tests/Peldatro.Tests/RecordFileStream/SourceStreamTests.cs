@@ -58,6 +58,36 @@ namespace Peldatro.Tests.RecordFileStream
             return (frame.FrameTime, frame.Content.Take(frame.Length).ToArray());
         }
 
+        private static byte[] Be(params int[] values)
+        {
+            return values.SelectMany(v => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }).ToArray();
+        }
+
+        private static byte[] Box(string id, byte[] content)
+        {
+            return Be(8 + content.Length).Concat(System.Text.Encoding.ASCII.GetBytes(id)).Concat(content).ToArray();
+        }
+
+        /// <summary>An MP4 sample table of nine samples (sizes 10..90) in three chunks of three, at 1000, 2000 and 3000; samples 1 and 7 are key frames.</summary>
+        private MP4StblAtom SampleTable()
+        {
+            byte[] stbl = Box("stbl", Box("stts", Be(0, 1, 9, 1)).Concat(Box("stsc", Be(0, 1, 1, 3, 1)))
+                .Concat(Box("stsz", Be(new[] { 0, 0, 9 }.Concat(Enumerable.Range(1, 9).Select(i => 10 * i)).ToArray())))
+                .Concat(Box("stco", Be(0, 3, 1000, 2000, 3000))).Concat(Box("stss", Be(0, 2, 1, 7))).ToArray());
+            string file = Path.Combine(dir, "stbl.mp4");
+            File.WriteAllBytes(file, stbl);
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read))
+                return (MP4StblAtom)MP4Atom.Parse(stream);
+        }
+
+        [Fact]
+        public void Mp4FrameTable_SampleOpeningALaterChunkOfARunStartsAtThatChunk()
+        {
+            var frames = SampleTable().FrameTableLoad(1000, FrameType.Unknown);
+
+            Assert.Equal(new long[] { 1000, 1010, 1030, 2000, 2040, 2090, 3000, 3070, 3150 }, frames.Select(f => f.position));
+        }
+
         [Fact]
         public void Mp4KeyFrameTable_KeyFrameInThirdChunkOfOneRunIsFoundAtThatChunk()
         {
