@@ -158,6 +158,8 @@ namespace Peldatro.RecordFileStream
           catch (Exception ex)
           {
             ExceptionManager.Publish(new MP4SubatomParsingException("SampleDescription", this.id, streamName, ex));
+            number_of_entries = sampleDescriptions.Count;
+            break;
           }
         }
       }
