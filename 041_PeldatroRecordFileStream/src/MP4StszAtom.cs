@@ -82,7 +82,7 @@ namespace Peldatro.RecordFileStream
       int position = 0;
       ByteController.WriteBytes(sample_size, nbuffer, ref position, 4);
       ByteController.WriteBytes(number_of_entries, nbuffer, ref position, 4);
-      if (sample_size_table != null)
+      if (sample_size_table != null && sample_size <= 0)
       {
         foreach (var item in sample_size_table)
           ByteController.WriteBytes(item, nbuffer, ref position, 4);
