@@ -117,7 +117,7 @@ namespace Peldatro.RecordFileStream
             modification_time = (uint)ByteController.ReadBytes(buffer, ref offset, Version == 0 ? 4 : 8);
             track_ID = (int)ByteController.ReadBytes(buffer, ref offset, 4);
             ByteController.ReadBlock(buffer, ref offset, reserved);
-            duration = (int)ByteController.ReadBytes(buffer, ref offset, 4);
+            duration = (int)ByteController.ReadBytes(buffer, ref offset, Version == 0 ? 4 : 8);
             ByteController.ReadBlock(buffer, ref offset, reserved1);
             layer = (short)ByteController.ReadBytes(buffer, ref offset, 2);
             alternate_group = (short)ByteController.ReadBytes(buffer, ref offset, 2);
@@ -135,13 +135,13 @@ namespace Peldatro.RecordFileStream
             byte[] bufferData = new byte[(int)size - headerBuffer.Length];
             int offset = 0;
 
-            // The times are always written as 4 bytes, so the written layout is version 0.
-            ByteController.WriteBytes(creation_time, bufferData, ref offset, 4);
-            ByteController.WriteBytes(modification_time, bufferData, ref offset, 4);
+            // The times and duration are written as 4 bytes for version 0 and 8 bytes otherwise.
+            ByteController.WriteBytes(creation_time, bufferData, ref offset, Version == 0 ? 4 : 8);
+            ByteController.WriteBytes(modification_time, bufferData, ref offset, Version == 0 ? 4 : 8);
             ByteController.WriteBytes(track_ID, bufferData, ref offset, 4);
             Buffer.BlockCopy(reserved, 0, bufferData, offset, reserved.Length);
             offset += reserved.Length;
-            ByteController.WriteBytes(duration, bufferData, ref offset, 4);
+            ByteController.WriteBytes(duration, bufferData, ref offset, Version == 0 ? 4 : 8);
             Buffer.BlockCopy(reserved1, 0, bufferData, offset, reserved1.Length);
             offset += reserved1.Length;
             ByteController.WriteBytes(layer, bufferData, ref offset, 2);
