@@ -209,6 +209,15 @@ namespace Peldatro.RecordFileStream
                     }
                 }
 
+                if (trefAtom != null)
+                {
+                    headerBuffer = trefAtom.ToByteArray();
+                    if (headerBuffer != null)
+                    {
+                        mem.Write(headerBuffer, 0, headerBuffer.Length);
+                    }
+                }
+
                 if (mdiaAtom != null)
                 {
                     headerBuffer = mdiaAtom.ToByteArray();

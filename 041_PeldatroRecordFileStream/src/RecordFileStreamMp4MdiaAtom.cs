@@ -52,6 +52,11 @@ namespace Peldatro.RecordFileStream
             {
                 byte[] buffer = base.ToByteArray();
                 memoryStream.Write(buffer, 0, buffer.Length);
+                if (syncAtom != null)
+                {
+                    buffer = syncAtom.ToByteArray();
+                    memoryStream.Write(buffer, 0, buffer.Length);
+                }
                 return memoryStream.ToArray();
             }
         }
@@ -93,6 +98,9 @@ namespace Peldatro.RecordFileStream
 			{
 				byte[] buffer = base.ToByteArray();
 				memoryStream.Write(buffer, 0, buffer.Length);
+				if (this.trackIds != null)
+					foreach (int trackId in this.trackIds)
+						memoryStream.Write(ByteController.WriteBytes(trackId, 4), 0, 4);
 				return memoryStream.ToArray();
 			}
 		}
