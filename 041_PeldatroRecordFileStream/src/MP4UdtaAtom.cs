@@ -35,7 +35,7 @@ namespace Peldatro.RecordFileStream
             Buffer.BlockCopy(Encoding.Default.GetBytes("ilst"), 0, data, offset, 4);
             offset += 4;
             ByteController.WriteBytes(35, data, ref offset, 4);
-            Buffer.BlockCopy(Encoding.Default.GetBytes("©too"), 0, data, offset, 4);
+            Buffer.BlockCopy(new byte[] { 0xA9, (byte)'t', (byte)'o', (byte)'o' }, 0, data, offset, 4);
             offset += 4;
             ByteController.WriteBytes(27, data, ref offset, 4);
             Buffer.BlockCopy(Encoding.Default.GetBytes("data"), 0, data, offset, 4);
