@@ -285,13 +285,13 @@ namespace Peldatro.RecordFileStream
         /// Нижняя граница архива
         /// </summary>
         public DateTime LowTimeBound
-        { get { return Count == 0 ? DateTime.MinValue : files[0].Timetag; } }
+        { get { return Count == 0 ? DateTime.MinValue : files.Min(f => f.Timetag); } }
 
         /// <summary>
         /// Верхняя граница архива
         /// </summary>
         public DateTime HighTimeBound
-        { get { return Count == 0 ? DateTime.MinValue : files.Last().Timetag; } }
+        { get { return Count == 0 ? DateTime.MinValue : files.Max(f => f.Timetag); } }
 
 #region Инициализация
 
@@ -413,14 +413,18 @@ namespace Peldatro.RecordFileStream
         /// <returns></returns>
         public List<TimeSpanBound> GetTimeSpanBounds(TimeSpanBound outerBound)
         {
-            // Walks the files in list order and stops at the first file that starts after the
-            // upper bound. This assumes ascending order. Each overlapping file is clipped to the
+            // Walks the files in list order. In ascending order it stops at the first file that
+            // starts after the upper bound; in descending order such files are skipped. Each overlapping file is clipped to the
             // bounds: a file from 10:00 to 12:00 with bounds 11:00 to 13:00 gives 11:00 to 12:00.
             List<TimeSpanBound> retVal = new List<TimeSpanBound>();
             foreach (var f in files)
             {
                 if (f.Timetag > outerBound.highBound)
                 {
+                    if (this.isSortFilesDescending)
+                    {
+                        continue;
+                    }
                     break;
                 }
                 
@@ -469,7 +473,7 @@ namespace Peldatro.RecordFileStream
 
                     if (f.CloseTimetag == DateTime.MinValue)
                     {
-                        if (counter != this.files.Count) //Если последняя запись, значит время - максимальное возможное
+                        if (!ReferenceEquals(f, this.files[this.files.Count - 1])) //Если последняя запись, значит время - максимальное возможное
                         {
                             continue;
                         }

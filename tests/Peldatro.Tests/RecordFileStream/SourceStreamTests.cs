@@ -139,6 +139,22 @@ namespace Peldatro.Tests.RecordFileStream
         }
 
         [Fact]
+        public void GetFullFileNameOnTime_FindsTheFileStillBeingRecorded()
+        {
+            var files = new RecordFileList();
+            files.Fill(new[]
+            {
+                new RecordFileInfo("07-08-00.avi", Start, Start.AddMinutes(1)),
+                new RecordFileInfo("07-09-00.avi", Start.AddMinutes(1), DateTime.MinValue),
+            });
+
+            string name = files.GetFullFileNameOnTime(Start.AddMinutes(3), PositionSeekType.KeyFrame, out DateTime registrationTime);
+
+            Assert.Equal("07-09-00.avi", name);
+            Assert.Equal(Start.AddMinutes(1), registrationTime);
+        }
+
+        [Fact]
         public void GetNearIntraFrame_DamagedFileIsReportedOnceThenSkipped()
         {
             File.WriteAllBytes(Path.Combine(dir, "07-08-00.avi"), Enumerable.Repeat((byte)0x5A, 4096).ToArray());
