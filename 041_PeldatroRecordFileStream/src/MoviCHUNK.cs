@@ -97,6 +97,8 @@ namespace Peldatro.RecordFileStream
 				while (offset < (contentSize - xxxxLength))
 				{
 					Int32 readLength = stream.Read(buffer, 0, buffer.Length);
+					if (readLength < xxxxLength + 4)
+						break;
 					string chunkId = Encoding.Default.GetString(buffer, 0, xxxxLength);
 
 					if (chunkId.Substring(2, 2) != "dc" && chunkId.Substring(2, 2) != "wb" && chunkId.Substring(2, 2) != "db")
