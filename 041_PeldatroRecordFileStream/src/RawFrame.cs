@@ -418,9 +418,9 @@ namespace Peldatro.RecordFileStream
                 int nal_len;
                 int index = bufferOffset;
 
-                // buflen is measured from bufferOffset while index starts at bufferOffset, so the
-                // last bufferOffset bytes are not scanned.
-                while (index < buflen)
+                // buflen is measured from bufferOffset and index starts at bufferOffset, so the
+                // scan runs to the end of the buffer.
+                while (index < bufferOffset + buflen)
                 {
                     nal_len = (int)ByteController.ReadBytes(buffer, ref index, nalSizeFieldLength);
 
@@ -439,6 +439,8 @@ namespace Peldatro.RecordFileStream
                     {
                         if (ebsp_len > 0)
                         {
+                            if (content.Length < (this.length + ebsp_len))
+                                Array.Resize(ref content, this.length + ebsp_len);
                             Buffer.BlockCopy(sps_pps, 0, content, this.length, ebsp_len);
                             this.length += sps_pps.Length;
 
@@ -451,6 +453,8 @@ namespace Peldatro.RecordFileStream
                     //СТАРТОВЫЙ КОД В НАЧАЛЕ КАЖДОГО NAL
                     if (nal_type > 0 && nal_type < 24)
                     {
+                        if (content.Length < (this.length + 4))
+                            Array.Resize(ref content, this.length + 4);
                         if (isFirstFrame)
                         {
                             //{0,0,0,1} - заголовок первого NAL MPEG4-AVC
@@ -557,9 +561,14 @@ namespace Peldatro.RecordFileStream
                         destFrame.contentPtr = Marshal.AllocHGlobal(destFrame.frame_length_max);
                         destFrame.contentPtrLength = destFrame.frame_length_max;
                     }
-                    // Unmanaged data is preferred when contentPtr is set, even if the managed
-                    // array was filled after it. When neither is set, nothing is copied.
-                    if (contentPtr != IntPtr.Zero)
+                    if (destFrame.contentPtr == IntPtr.Zero)
+                    {
+                        destFrame.contentPtr = Marshal.AllocHGlobal(destFrame.frame_length_max);
+                        destFrame.contentPtrLength = destFrame.frame_length_max;
+                    }
+                    // Unmanaged data is used when contentPtr is set and the managed array does
+                    // not hold the current data. When neither is set, nothing is copied.
+                    if (contentPtr != IntPtr.Zero && !isByteArrValid)
                         ToolsClass.memcpy(destFrame.contentPtr, contentPtr, length);
                     else if (content != null)
                         Marshal.Copy(content, 0, destFrame.contentPtr, length);
