@@ -635,8 +635,8 @@ namespace Peldatro.RecordFileStream
             int position = 0;
             Parse(buffer, ref position);
             // Version 0 stores 32-bit times and duration, and other versions store 64-bit ones.
-            // The values are narrowed to uint/int here, and ToByteArray always writes 4-byte
-            // fields.
+            // The values are narrowed to uint/int here, and ToByteArray writes them back with the
+            // field widths of the same version.
             creation_time = (uint)ByteController.ReadBytes(buffer, ref position, Version == 0 ? 4 : 8);
             modification_time = (uint)ByteController.ReadBytes(buffer, ref position, Version == 0 ? 4 : 8);
             time_scale = (int)ByteController.ReadBytes(buffer, ref position, 4);
@@ -651,10 +651,10 @@ namespace Peldatro.RecordFileStream
             byte[] buffer = ToByteArrayWithFlags();
             byte[] destination = new byte[size - (long)buffer.Length];
             int dstIndex = 0;
-            ByteController.WriteBytes(creation_time, destination, ref dstIndex, 4);
-            ByteController.WriteBytes(modification_time, destination, ref dstIndex, 4);
+            ByteController.WriteBytes(creation_time, destination, ref dstIndex, Version == 0 ? 4 : 8);
+            ByteController.WriteBytes(modification_time, destination, ref dstIndex, Version == 0 ? 4 : 8);
             ByteController.WriteBytes(time_scale, destination, ref dstIndex, 4);
-            ByteController.WriteBytes(duration, destination, ref dstIndex, 4);
+            ByteController.WriteBytes(duration, destination, ref dstIndex, Version == 0 ? 4 : 8);
             ByteController.WriteBytes(language, destination, ref dstIndex, 2);
             ByteController.WriteBytes(quality, destination, ref dstIndex, 2);
             using (MemoryStream memoryStream = new MemoryStream())
@@ -792,7 +792,7 @@ namespace Peldatro.RecordFileStream
             int dstIndex = num2 + component_manufacturer.Length;
             ByteController.WriteBytes(component_flags, destination, ref dstIndex, 4);
             ByteController.WriteBytes(component_flags_mask, destination, ref dstIndex, 4);
-            byte[] bytes = Encoding.Default.GetBytes(component_name);
+            byte[] bytes = Encoding.Default.GetBytes(component_name ?? string.Empty);
             Buffer.BlockCopy(bytes, 0, destination, dstIndex, bytes.Length);
             int num3 = dstIndex + bytes.Length;
             destination[num3] = 0;
