@@ -118,11 +118,11 @@ namespace Peldatro.RecordFileStream
 		/// <exception cref="System.ArgumentNullException">Указан неверный аргумент.</exception>
 		public SharpAviReader(String fileFullName)
 		{
+			this.DisposeLockObject = new Object();
+
 			// An empty path is rejected with the same exception as null.
 			if (String.IsNullOrEmpty(fileFullName))
 				throw new ArgumentNullException("fileFullName");
-
-			this.DisposeLockObject = new Object();
 
 			this.FileName = fileFullName;
 		}
@@ -170,10 +170,14 @@ namespace Peldatro.RecordFileStream
 					if (this.fileStream != null && fileAccess != this.usedFileAccess)
 						this.CloseFile();
 
-					// Changing the index-table setting drops the parsed header, so it is parsed
-					// again with the new setting.
+					// Changing the index-table setting drops the parsed header and the cached streams,
+					// so they are built again with the new setting.
 					if (this.riffChunk != null && withoutIndexTable != this.usedIndexTableSetting)
+					{
 						this.riffChunk = null;
+						this.videoStream = null;
+						this.audioStreams = null;
+					}
 
 					if (this.fileStream == null)
 					{
@@ -426,9 +430,6 @@ namespace Peldatro.RecordFileStream
 					// read steps back to 1004 and treats those bytes as data.
 					Int64 dataPosition = aviStream.CurrentFramePosition + 4;
 
-					if (this.fileStream.Position != dataPosition)
-						this.fileStream.Seek(dataPosition, SeekOrigin.Begin);
-
 					// The size field is read into the buffer before the data, so the buffer needs
 					// at least 4 bytes even for a zero-length frame.
 					Int32 bufferMinSize = Math.Max(frameSize, 4);
@@ -443,6 +444,9 @@ namespace Peldatro.RecordFileStream
 					{
 						if (this.fileStream == null)
 							throw new NullReferenceException(String.Format(ErrorMessages.NullReferenceExceptionMessage, "fileStream"));
+
+						if (this.fileStream.Position != dataPosition)
+							this.fileStream.Seek(dataPosition, SeekOrigin.Begin);
 
 						this.fileStream.Read(buffer, 0, 4);
 
