@@ -248,10 +248,10 @@ namespace Peldatro.RecordFileStream
         if (result == 0)
         {
           if (WaveFormat.nBlockAlign > 0)
-            result = FrameSize/WaveFormat.nBlockAlign;
+            result = frameLength/WaveFormat.nBlockAlign;
           else 
             if (WaveFormat.wBitsPerSample > 0)
-              result = FrameSize * 8 / WaveFormat.wBitsPerSample;
+              result = frameLength * 8 / WaveFormat.wBitsPerSample;
         }
         return result;
       }
