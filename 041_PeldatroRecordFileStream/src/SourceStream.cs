@@ -130,6 +130,7 @@ namespace Peldatro.RecordFileStream
                 {
                     lock (frameBlanks)
                         frameBlanks.Add(type, template);
+                    frame.Dispose();
                     frame = null;
                     break;
                 }
@@ -202,7 +203,7 @@ namespace Peldatro.RecordFileStream
 
         /// <summary>
         /// This returns the nearest earlier non-corrupted file before fileName and sets
-        /// registrationTime to fileName's own time tag. An empty string is returned when fileName
+        /// registrationTime to that earlier file's time tag. An empty string is returned when fileName
         /// is first or not in the list.
         /// </summary>
         public string GetPreviousFileName(string fileName, out DateTime registrationTime)
@@ -219,18 +220,20 @@ namespace Peldatro.RecordFileStream
                 if (files != null)
                 {
                     var prev = string.Empty;
+                    var prevTime = DateTime.MinValue;
 
                     foreach (var file in files.RecordFiles)
                     {
                         if (file.Name == fileName)
                         {
-                            registrationTime = file.Timetag;
+                            registrationTime = prevTime;
                             return prev;
                         }
 						
                         if (!IsFileCorrupted(file.Name))
                         {
                             prev = file.Name;
+                            prevTime = file.Timetag;
                         }
                     }
                 }
@@ -1630,10 +1633,9 @@ namespace Peldatro.RecordFileStream
                             return null;
                         }
 
-                        // A file counts as last when it is the final entry of the whole list. The
-                        // Timetag test is always false here, because files past the upper bound
-                        // have already broken out of the loop.
-                        isLastFileAnalyze = counter == files.Count || file.Timetag > bound.highBound;
+                        // A file counts as last when it is the final entry of the whole list, or
+                        // when no later file starts at or before the upper bound.
+                        isLastFileAnalyze = counter == files.Count || !files.RecordFiles.Skip(counter).Any(f => f.Timetag <= bound.highBound);
                         IFrameStream fs = null;
 
                         try
@@ -1856,6 +1858,9 @@ namespace Peldatro.RecordFileStream
             lock (sourceLocked)
             {
                 files.Fill(archive);
+                totalDuration = 0;
+                totalBytes = 0;
+                totalVideoFrames = 0;
             }
 			
             videoFrameRate = 0.0;
@@ -1871,6 +1876,9 @@ namespace Peldatro.RecordFileStream
             lock (sourceLocked)
             {
                 files.Fill(loadedFiles);
+                totalDuration = 0;
+                totalBytes = 0;
+                totalVideoFrames = 0;
             }
 			
             videoFrameRate = 0.0;
@@ -1952,7 +1960,10 @@ namespace Peldatro.RecordFileStream
                                                 // The close time becomes the registration time plus
                                                 // the measured duration. Files that fail to open
                                                 // keep the estimate.
-                                                row["CLOSE_TIMETAG"] = rtime.AddMilliseconds(fs.Duration);
+                                                lock (archive)
+                                                {
+                                                    row["CLOSE_TIMETAG"] = rtime.AddMilliseconds(fs.Duration);
+                                                }
                                             }
                                         }
                                     }
@@ -1971,6 +1982,9 @@ namespace Peldatro.RecordFileStream
                     lock (sourceLocked)
                     {
                         files.Fill(archive);
+                        totalDuration = 0;
+                        totalBytes = 0;
+                        totalVideoFrames = 0;
                     }
 
                     videoFrameRate = 0.0;
