@@ -217,6 +217,7 @@ namespace Peldatro.RecordFileStream
                         // "D:\rec\cam1\", then 3 more characters, giving "D:\rec\ca...\f.avi".
                         string shorterMidline = pathToLog.Substring(0, pathToLog.Length - 3);
                         pathToLog = shorterMidline + "...\\" + parts[parts.Length - 1];
+                        maxPathLength = pathToLog.Length;
 
                         while (DataGridViewCell.MeasureTextWidth(graphics, pathToLog, listViewFiles.Font, listViewFiles.Font.Height, TextFormatFlags.Default) > pathLogWidth && shorterMidline.Length > 3)
                         {
@@ -241,6 +242,9 @@ namespace Peldatro.RecordFileStream
         {
             if (fillWorker != null)
                 fillWorker.Dispose();
+
+            if (e.Error != null)
+                ExceptionManager.Publish(e.Error);
 
             // -2 makes the last column fill the remaining width once the list is complete.
             listViewFiles.Columns[4].Width = -2;
@@ -279,8 +283,8 @@ namespace Peldatro.RecordFileStream
                         IFrameStream stream = sourceStream.GetFrameStream((string)hit.Item.SubItems[4].Tag);
                         if (stream != null)
                         {
-                            FileStatisticForm fileStatisticForm = new FileStatisticForm();
-                            fileStatisticForm.ShowDialog(stream);
+                            using (FileStatisticForm fileStatisticForm = new FileStatisticForm())
+                                fileStatisticForm.ShowDialog(stream);
                         }
                     }
                 }
@@ -354,6 +358,7 @@ namespace Peldatro.RecordFileStream
             this.colLastFrame,
             this.colFullName});
             this.listViewFiles.FullRowSelect = true;
+            this.listViewFiles.OwnerDraw = true;
             this.listViewFiles.GridLines = true;
             this.listViewFiles.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.Nonclickable;
             this.listViewFiles.HideSelection = false;
@@ -361,6 +366,7 @@ namespace Peldatro.RecordFileStream
             this.listViewFiles.Name = "listViewFiles";
             this.listViewFiles.UseCompatibleStateImageBehavior = false;
             this.listViewFiles.View = System.Windows.Forms.View.Details;
+            this.listViewFiles.DrawColumnHeader += (s, e) => e.DrawDefault = true;
             this.listViewFiles.DrawSubItem += new System.Windows.Forms.DrawListViewSubItemEventHandler(this.listViewFiles_DrawSubItem);
             this.listViewFiles.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.listViewFiles_MouseDoubleClick);
             // 
