@@ -50,7 +50,7 @@ namespace Peldatro.RecordFileStream
 					this.bitmapInfoHeader.biWidth = value.Width;
 					this.bitmapInfoHeader.biHeight = value.Height;
 					this.bitmapInfoHeader.biBitCount = 24;
-					this.bitmapInfoHeader.biSizeImage = this.bitmapInfoHeader.biWidth * this.bitmapInfoHeader.biHeight * this.bitmapInfoHeader.biBitCount;
+					this.bitmapInfoHeader.biSizeImage = this.bitmapInfoHeader.biWidth * this.bitmapInfoHeader.biHeight * this.bitmapInfoHeader.biBitCount / 8;
 				}
 			}
 		}
@@ -95,6 +95,7 @@ namespace Peldatro.RecordFileStream
 					this.waveFormat.nSamplesPerSec = (UInt32)value.nSamplesPerSec;
 					this.waveFormat.wBitsPerSample = (UInt16)value.wBitsPerSample;
 					this.waveFormat.wFormatTag = (UInt16)value.wFormatTag;
+					this.waveFormatEx = null;
 				}
 			}
 		}
@@ -239,6 +240,9 @@ namespace Peldatro.RecordFileStream
 						buf = new Byte[reserverBytes];
 						Marshal.Copy(hPtr, buf, 0, reserverBytes);
 						ms.Write(buf, 0, buf.Length);
+
+						if (this.ExtraData != null && this.contentSize > reserverBytes)
+							ms.Write(this.ExtraData, 0, Math.Min(this.ExtraData.Length, this.contentSize - reserverBytes));
 					}
 				}
 				finally
