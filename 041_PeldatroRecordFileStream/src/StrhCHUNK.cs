@@ -60,7 +60,14 @@ namespace Peldatro.RecordFileStream
 			DataStreamPosition = stream.Position;
 
 			Byte[] buf = new Byte[size];
-			stream.Read(buf, 0, buf.Length);
+			Int32 read = 0;
+			while (read < buf.Length)
+			{
+				Int32 n = stream.Read(buf, read, buf.Length - read);
+				if (n <= 0)
+					throw new EndOfStreamException();
+				read += n;
+			}
 
 			Int32 offset = 0;
 
@@ -104,7 +111,7 @@ namespace Peldatro.RecordFileStream
 			this.SampleSize = BitConverter.ToInt32(buf, offset);
 			offset += 4;
 
-			this.Frame = new System.Drawing.Rectangle(BitConverter.ToInt16(buf, offset), BitConverter.ToInt16(buf, offset + 2), BitConverter.ToInt16(buf, offset + 4), BitConverter.ToInt16(buf, offset + 6));
+			this.Frame = System.Drawing.Rectangle.FromLTRB(BitConverter.ToInt16(buf, offset), BitConverter.ToInt16(buf, offset + 2), BitConverter.ToInt16(buf, offset + 4), BitConverter.ToInt16(buf, offset + 6));
 
 			this.contentSize = size;
 
