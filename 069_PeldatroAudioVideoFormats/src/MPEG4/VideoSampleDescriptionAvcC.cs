@@ -64,6 +64,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                 if (value != null)
                 {
 
+                    nal_unit_head = null;
                     // Splits the input on start codes. The NAL type is the low 5 bits of the first
                     // byte after each code. Each unit runs to the next code or to the end of the
                     // input.
@@ -73,6 +74,10 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                     while (start != -1)
                     {
                         offset = start + start_code.Length;
+                        if (offset >= value.Length)
+                        {
+                            break;
+                        }
                         start = value.Find(start_code, offset, value.Length - offset);
                         nal_unit_type = value[offset] & 0x1f;
                         int count = (start > -1 ? start : value.Length) - offset;
@@ -91,7 +96,8 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                                 size += (UInt32)(sps_nal_unit_content.Length * sizeof(Byte) + 2);
                                 // Profile and level come from the parsed SPS; profile
                                 // compatibility keeps its earlier value.
-                                H264SeqParameter parameter = new H264SeqParameter(sps_nal_unit_content, sps_nal_unit_content.Length - 1, ref offset);
+                                int sps_offset = 1;
+                                H264SeqParameter parameter = new H264SeqParameter(sps_nal_unit_content, sps_nal_unit_content.Length - 1, ref sps_offset);
                                 if(parameter != null)
                                 {
                                     avcProfileIndication = parameter.profile_idc;
@@ -221,8 +227,8 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             // Written as the 2-bit value alone, with the upper bits zero.
             data[offset++] = (Byte)(this.lengthSizeMinusOne & 0x03);
             
-            // At most one SPS and one PPS are written, so each count is 0 or 1. A PPS is written
-            // only when an SPS exists; otherwise its count byte stays at the array's zero.
+            // At most one SPS and one PPS are written, so each count is 0 or 1. Each count byte
+            // is followed by its parameter set when one is stored.
             if (this.sps_nal_unit_content == null)
             {
                 data[offset++] = (Byte)0;
@@ -232,17 +238,17 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                 ByteController.WriteBytes(this.sps_nal_unit_content.Length, data, ref offset, 2);
                 Buffer.BlockCopy(this.sps_nal_unit_content, 0, data, offset, this.sps_nal_unit_content.Length);
                 offset += this.sps_nal_unit_content.Length;
+            }
 
-                if (this.pps_nal_unit_content == null)
-                {
-                    data[offset++] = (Byte)0;
-                }else
-                {
-                    data[offset++] = (Byte)(0x01);
-                    ByteController.WriteBytes(this.pps_nal_unit_content.Length, data, ref offset, 2);
-                    Buffer.BlockCopy(this.pps_nal_unit_content, 0, data, offset, this.pps_nal_unit_content.Length);
-                    offset += this.pps_nal_unit_content.Length;
-                }
+            if (this.pps_nal_unit_content == null)
+            {
+                data[offset++] = (Byte)0;
+            }else
+            {
+                data[offset++] = (Byte)(0x01);
+                ByteController.WriteBytes(this.pps_nal_unit_content.Length, data, ref offset, 2);
+                Buffer.BlockCopy(this.pps_nal_unit_content, 0, data, offset, this.pps_nal_unit_content.Length);
+                offset += this.pps_nal_unit_content.Length;
             }
 
             using (MemoryStream mstream = new MemoryStream())
