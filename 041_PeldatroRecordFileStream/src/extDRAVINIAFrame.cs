@@ -472,6 +472,11 @@ namespace Peldatro.RecordFileStream
                     currentFramePosition++;
                 }
 
+                if (streamPosition == -1)
+                {
+                    return false;
+                }
+
                 if (streamPosition != stream.Position)
                 {
                     stream.Seek(streamPosition, SeekOrigin.Begin);
@@ -578,6 +583,10 @@ namespace Peldatro.RecordFileStream
 
                             return true;
                         }
+                        else if (stream.Position == currentPosition)
+                        {
+                            return false;
+                        }
                     }
                 }
             }
@@ -648,9 +657,9 @@ namespace Peldatro.RecordFileStream
                     {
                         if (frame.frameHead.storeHead.title_data_length > 0)
                         {
+                            long end_position = stream.Position + frame.frameHead.storeHead.title_data_length;
                             try
                             {
-                                long end_position = stream.Position + frame.frameHead.storeHead.title_data_length;
 
                                 if (bf == null)
                                 {
@@ -667,6 +676,8 @@ namespace Peldatro.RecordFileStream
                             catch (Exception ex)
                             {
                                 ExceptionManager.Publish(new TitleDataReadException(ex));
+                                frame.TitleData = null;
+                                stream.Seek(end_position, SeekOrigin.Begin);
                             }
                         }
                         else
@@ -678,6 +689,7 @@ namespace Peldatro.RecordFileStream
                         if (stream.Position + frame.frameHead.storeHead.content_legth > stream.Length)
                         {
                             //Дошли до конца файла - файл не завершен
+                            stream.Seek(currentPosition, SeekOrigin.Begin);
                             return false;
                         }
 
@@ -854,7 +866,7 @@ namespace Peldatro.RecordFileStream
 
                                 DRAVINIA_FRAME_HEAD frameHead = new DRAVINIA_FRAME_HEAD((DRAVINIA_FRAME_HEAD_STORE)Marshal.PtrToStructure(frameHead_ptr, typeof(DRAVINIA_FRAME_HEAD_STORE)));
 
-                                frameStatistic.Add(new FrameStatisticItem(frameHead.Type, frameHead.Timestamp.Add(correctionTime), (int)framePosition, frameHead.storeHead.content_legth, 0, fileInfo.Name));
+                                frameStatistic.Add(new FrameStatisticItem(frameHead.Type, correctionTime != TimeSpan.MinValue ? frameHead.Timestamp.Add(correctionTime) : frameHead.Timestamp, (int)framePosition, frameHead.storeHead.content_legth, 0, fileInfo.Name));
 
                                 stream.Seek((long)(frameHead.storeHead.content_legth + frameHead.storeHead.title_data_length), SeekOrigin.Current);
                                 framePosition = stream.Position;
