@@ -522,6 +522,8 @@ namespace Peldatro.SharpAviExtension
         public override void CloseFile()
         {
             lock (writerSyncObject)
+            lock (videoStreamSyncObject)
+            lock (audioStreamsSyncObject)
             {
                 if (writer != null)
                 {
@@ -550,6 +552,8 @@ namespace Peldatro.SharpAviExtension
                         // Cleared in finally so a failed close never leaves a half-disposed writer
                         // reused.
                         writer = null;
+                        videoStream = null;
+                        audioStreams = null;
 
                         if (log.IsDebugEnabled)
                         {
@@ -561,8 +565,7 @@ namespace Peldatro.SharpAviExtension
                 }
             }
 
-            // Streams are cleared after the writer lock is released, each under its own lock, so a
-            // concurrent frame write may still hold a stream of the closed writer.
+            // Streams are also cleared when no writer is open, each under its own lock.
             lock (videoStreamSyncObject)
             {
                 videoStream = null;
