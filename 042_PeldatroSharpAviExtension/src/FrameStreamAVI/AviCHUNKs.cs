@@ -169,7 +169,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                             break;
 
                         default:
-                            stream.Seek(chunkSize, SeekOrigin.Current);
+                            stream.Seek(chunkSize + (chunkSize & 1), SeekOrigin.Current);
                             break;
                             #endregion
 
@@ -275,7 +275,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
         List<IndxCHUNK> subIndexes;
 
-        public IndxCHUNK(string fileName = "") : base("idnx", fileName, 0) { }
+        public IndxCHUNK(string fileName = "") : base("indx", fileName, 0) { }
 
         public override void Parse(Stream dataStream, int size)
         {
@@ -585,7 +585,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         {
             base.Fill(content, frameStream, streamPosition, frameType, frameTime, contentLength, contentOffset, timestamp);
             isByteArrValid = true;
-            this.dataChunk = new DataCHUNK(this.type, content.Length);
+            this.dataChunk = new DataCHUNK(this.type, this.Length);
         }
 
         /// формат для хранения в файле

@@ -202,6 +202,35 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
+        // A header chunk of odd size is followed by a pad byte (RIFF); the headers after it must still be read.
+        [Fact]
+        public void FrameStreamAVI_OddSizedChunkInHeaderList_FileStillOpens()
+        {
+            string file = Path.Combine(dir, "odd.avi");
+            var video = Enumerable.Range(0, 3).Select(i => Payload(i, 80 + i)).ToList();
+            using (var writer = new AviFileWriter(file))
+            {
+                writer.AddVideoStream(320, 240, Formats.FOURCC_H264, 25);
+                for (int i = 0; i < video.Count; i++)
+                    writer.WriteVideoFrame(video[i], video[i].Length, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                writer.CloseFile();
+            }
+            byte[] avi = File.ReadAllBytes(file);
+            int hdrl = System.Text.Encoding.ASCII.GetString(avi).IndexOf("hdrl") + 4;
+            byte[] junk = { (byte)'J', (byte)'U', (byte)'N', (byte)'K', 3, 0, 0, 0, 1, 2, 3, 0 };
+            byte[] patched = avi.Take(hdrl).Concat(junk).Concat(avi.Skip(hdrl)).ToArray();
+            BitConverter.GetBytes(BitConverter.ToInt32(patched, 4) + junk.Length).CopyTo(patched, 4);
+            BitConverter.GetBytes(BitConverter.ToInt32(patched, hdrl - 8) + junk.Length).CopyTo(patched, hdrl - 8);
+            File.WriteAllBytes(file, patched);
+
+            using (var stream = new FrameStreamAVI(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(new VideoResolution(320, 240), stream.Resolution);
+                Assert.Equal(video, ReadAll(stream, FrameType.Video).Select(f => f.data));
+            }
+        }
+
         [Fact]
         public void FrameStreamFactory_PicksReaderPlugInByExtension()
         {
