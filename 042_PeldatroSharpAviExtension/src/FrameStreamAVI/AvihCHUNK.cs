@@ -52,8 +52,13 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
             DataStreamPosition = dataStream.Position;
             byte[] buf = new byte[headerSize];
-            // The read count is not checked, so a short stream leaves trailing zeros in buf.
-            dataStream.Read(buf, 0, buf.Length);
+            // A stream that ends before the 56 header bytes are read is rejected.
+            int read = 0, n;
+            while (read < buf.Length && (n = dataStream.Read(buf, read, buf.Length - read)) > 0) read += n;
+            if (read < buf.Length)
+            {
+                throw new InvalidDataException("avih chunk is truncated: " + read);
+            }
             if (size > headerSize)
             {
                 // Bytes beyond the known 56 are skipped so the stream lands on the next chunk.
@@ -98,8 +103,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             }
             // DataStreamPosition, saved above, is where the Set* methods later patch fields in
             // place.
-            contentSize = size;
-            this.Size += contentSize;
+            this.Size += headerSize - contentSize;
+            contentSize = headerSize;
         }
 
         /// <summary>
