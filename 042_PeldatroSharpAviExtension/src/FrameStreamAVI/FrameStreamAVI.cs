@@ -1424,7 +1424,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
         private static void GetMetaDataFromRepairFile(string fileName, StreamInfo streamInfo)
         {
-            RiffCHUNK riff = CreateRiffChunk(fileName, FileAccess.ReadWrite, false);
+            RiffCHUNK riff = CreateRiffChunk(fileName, FileAccess.Read, false);
             if (riff == null)
                 return;
 
@@ -1455,6 +1455,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             string id = null;
             int frameOffset = 0;
             int dataLength = 0;
+            int frameLength = 0;
             byte[] data = null;
 
             FrameType frameType = FrameType.Unknown;
@@ -1462,7 +1463,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             // frameOffset (the header offset of the frame found). The value returned below is that
             // header offset of the first intra frame, which RepairFile then uses as its starting
             // scan offset.
-            while (GetNextFrameFromRepairFile(stream, FrameType.Video, ref frameOffset, ref data, out id, out dataLength) > 0)
+            while ((frameLength = GetNextFrameFromRepairFile(stream, FrameType.Video, ref frameOffset, ref data, out id, out dataLength)) > 0)
             {
                 // Header metadata is filled only when incomplete. Each video frame is probed first
                 // as H.264 SPS data, then as MPEG-4, until format, resolution and fps are all
@@ -1497,11 +1498,11 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 switch (streamInfo.VideoFormat)
                 {
                     case StreamFormat.MPEG4:
-                        frameType = MPEG4Core.GetFrameType(data, data.Length);
+                        frameType = MPEG4Core.GetFrameType(data, frameLength);
 
                         break;
                     case StreamFormat.H264:
-                        frameType = H264Core.GetFrameType(data, data.Length);
+                        frameType = H264Core.GetFrameType(data, frameLength);
 
                         break;
                 }
@@ -1616,10 +1617,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         }
                         else // wb аудио-фрейм
                         {
-                            // When audio is not requested, the payload is not skipped with Seek
-                            // here (unlike the video branch). The stream position then stays at
-                            // the payload start while streamOffset has moved past it; the next
-                            // call re-seeks because the two differ.
+                            // When audio is not requested, the payload is skipped with Seek, as
+                            // in the video branch, so the stream position matches streamOffset.
                             streamOffset += result;
                             if (requiredFrameType == FrameType.Audio || requiredFrameType == FrameType.Unknown)
                             {
@@ -1628,6 +1627,10 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
                                 if (stream.Read(frameBuffer, 0, result) == result)
                                     return result;
+                            }
+                            else
+                            {
+                                stream.Seek(result, SeekOrigin.Current);
                             }
                         }
                     }
