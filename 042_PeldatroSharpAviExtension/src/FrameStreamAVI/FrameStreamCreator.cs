@@ -45,7 +45,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 		{
 			// Only the lower-cased extension is compared, so ".AVI" and ".avi" are both accepted;
 			// the list holds lower-case entries only.
-			if (!supportedExtensions.Contains(fileInfo.Extension.ToLower()))
+			if (!supportedExtensions.Contains(fileInfo.Extension.ToLowerInvariant()))
 			{
 				throw new ExtensionNotSupportedException(GetType().FullName, fileInfo.Extension);
 			}
