@@ -463,18 +463,11 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 				throw new ArgumentNullException(nameof(buffer));
 			}
 
-			// Чтение всегда в режиме ReadOnly, поэтому без блокировок и проверки IsDisposed
+			// Чтение всегда в режиме ReadOnly, поэтому без проверки IsDisposed; доступ к файлу синхронизирован
 			int frameLength = GetFrameLength(aviStream);
 
 			if (0 < frameLength)
 			{
-				if (fileStream == null)
-				{
-					throw new NullReferenceException(
-						string.Format(ErrorMessages.NullReferenceExceptionMessage,
-						nameof(fileStream)));
-				}
-
 				int bufferLength = GetBufferLength(aviStream);
 
 				// Unlike the synchronous version, the buffer is not grown here; the caller must
@@ -484,24 +477,36 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 					throw new NotEnoughBufferLengthException(buffer.Length, bufferLength);
 				}
 
-				long sourcePosition = aviStream.CurrentFramePosition + 4;
+				cancelToken.ThrowIfCancellationRequested();
 
-				if (fileStream.Position != sourcePosition)
+				lock (fileStreamLockObject)
 				{
-					fileStream.Seek(sourcePosition, SeekOrigin.Begin);
+					if (fileStream == null)
+					{
+						throw new NullReferenceException(
+							string.Format(ErrorMessages.NullReferenceExceptionMessage,
+							nameof(fileStream)));
+					}
+
+					long sourcePosition = aviStream.CurrentFramePosition + 4;
+
+					if (fileStream.Position != sourcePosition)
+					{
+						fileStream.Seek(sourcePosition, SeekOrigin.Begin);
+					}
+
+					// Чтение первых четырех байт для проверки соответствия компоненту aviStream
+					fileStream.Read(buffer, 0, 4);
+					int dataChunkSize = BitConverter.ToInt32(buffer, 0);
+
+					// Если не соответствует компонету aviStream, то возвращаем указатель в начало
+					if (dataChunkSize != frameLength)
+					{
+						fileStream.Seek(-4, SeekOrigin.Current);
+					}
+
+					fileStream.Read(buffer, 0, frameLength);
 				}
-
-				// Чтение первых четырех байт для проверки соответствия компоненту aviStream
-				await fileStream.ReadAsync(buffer, 0, 4, cancelToken).ConfigureAwait(false);
-				int dataChunkSize = BitConverter.ToInt32(buffer, 0);
-
-				// Если не соответствует компонету aviStream, то возвращаем указатель в начало
-				if (dataChunkSize != frameLength)
-				{
-					fileStream.Seek(-4, SeekOrigin.Current);
-				}
-
-				await fileStream.ReadAsync(buffer, 0, frameLength, cancelToken).ConfigureAwait(false);
 			}
 
 			return frameLength;
