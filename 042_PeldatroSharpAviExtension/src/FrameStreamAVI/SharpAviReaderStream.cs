@@ -359,9 +359,9 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
                 if (AviChunk == null) throw new NullReferenceException(string.Format(ErrorMessages.NullReferenceExceptionMessage, "AviChunk"));
                 // Inverse of SamplesToMilliseconds without the Start clamp or rounding; for
-                // example 280 ms at Rate 25, Scale 1 gives 7. Scale zero makes the division
-                // infinite.
-                return (Int32)(milliseconds * AviChunk.Rate / 1000.0 / AviChunk.Scale);
+                // example 280 ms at Rate 25, Scale 1 gives 7. A Scale of zero or less is taken
+                // as 1, as in SamplesPerSecond.
+                return (Int32)(milliseconds * AviChunk.Rate / 1000.0 / ((AviChunk.Scale <= 0) ? 1 : AviChunk.Scale));
             }
         }
 
@@ -423,6 +423,13 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 if (IsDisposed) throw new ObjectDisposedException(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name);
 
                 if (aviReader == null) throw new NullReferenceException(string.Format(ErrorMessages.NullReferenceExceptionMessage, "aviReader"));
+                // A cursor that ran off the end restarts from this stream's first entry.
+                if (indexEntryPosition.Entry == null)
+                {
+                    String streamSequence = StreamIdToStrig();
+                    indexEntryPosition.Reset();
+                    indexEntryPosition.Entry = aviReader.IndexEntries?.FindEntry(e => e.Value.id.StartsWith(streamSequence));
+                }
                 IndexEntry indexEntry = indexEntryPosition.Entry;
 
                 // Returns early when the cursor already matches the sample, or when the stream has
@@ -460,8 +467,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         }
                         else
                         {
-                            indexEntryPosition.SamplesCount -= GetSamplesPerFrame(null, (Int32)indexEntry.ChunkLength);
                             indexEntry = indexEntry.Previous;
+                            indexEntryPosition.SamplesCount -= GetSamplesPerFrame(null, (Int32)(indexEntry?.ChunkLength ?? 0));
                         }
                     }
                 }

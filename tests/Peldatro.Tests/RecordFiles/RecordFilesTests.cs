@@ -202,6 +202,40 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
+        // Playback (065/083): the sound is played to its end, then the user goes back to the first picture; the sound
+        // must start again from there.
+        [Fact]
+        public void FrameStreamAVI_AudioPlayedToEnd_GoingBackToFirstPictureResumesAudio()
+        {
+            string file = Path.Combine(dir, "back.avi");
+            var audio = Enumerable.Range(0, 3).Select(i => Payload(70 + i, 640)).ToList();
+            using (var writer = new AviFileWriter(file))
+            {
+                writer.AddVideoStream(320, 240, Formats.FOURCC_H264, 25);
+                writer.AddAudioStream(MuLaw8k());
+                for (int i = 0; i < 6; i++)
+                {
+                    writer.WriteVideoFrame(Payload(i, 90), 90, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                    if (i % 2 == 0)
+                        writer.WriteAudioFrame(audio[i / 2], audio[i / 2].Length, 0, 0, 0, Start.AddMilliseconds(40 * i));
+                }
+                writer.CloseFile();
+            }
+
+            using (var stream = new FrameStreamAVI(file, Start))
+            using (RawFrame frame = stream.GetFrameBlank())
+            {
+                stream.Open();
+                Assert.True(stream.GetFirstFrame(frame, FrameType.Video));
+                long firstPicture = frame.StreamPosition;
+                Assert.Equal(audio, ReadAll(stream, FrameType.Audio).Select(f => f.data));
+
+                Assert.True(stream.GetFrame(firstPicture, frame));
+                Assert.True(stream.GetNextFrame(frame, FrameType.Audio), "no sound after going back");
+                Assert.Equal(audio[0], frame.Content.Take(frame.Length));
+            }
+        }
+
         // A header chunk of odd size is followed by a pad byte (RIFF); the headers after it must still be read.
         [Fact]
         public void FrameStreamAVI_OddSizedChunkInHeaderList_FileStillOpens()
