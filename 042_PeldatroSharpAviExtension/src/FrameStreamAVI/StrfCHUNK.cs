@@ -31,7 +31,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                     bitmapInfoHeader.biWidth = value.Width;
                     bitmapInfoHeader.biHeight = value.Height;
                     bitmapInfoHeader.biBitCount = 24;
-                    bitmapInfoHeader.biSizeImage = bitmapInfoHeader.biWidth * bitmapInfoHeader.biHeight * bitmapInfoHeader.biBitCount;
+                    bitmapInfoHeader.biSizeImage = bitmapInfoHeader.biWidth * bitmapInfoHeader.biHeight * bitmapInfoHeader.biBitCount / 8;
                 }
             }
         }
@@ -76,7 +76,9 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             try
             {
                 byte[] headerData = new byte[size];
-                stream.Read(headerData, 0, headerData.Length);
+                int read = 0, n;
+                while (read < headerData.Length && (n = stream.Read(headerData, read, headerData.Length - read)) > 0) read += n;
+                if (read < headerData.Length) throw new UnexpectedChunkSizeException(FourCC, read, size);
 
                 if (size >= sizeof(int) && size == BitConverter.ToInt32(headerData, 0))
                 {
@@ -166,6 +168,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         rawData = new byte[size];
                         Marshal.Copy(pointer, rawData, 0, size);
                         memoryStream.Write(rawData, 0, rawData.Length);
+                        if (this.ExtraData != null) memoryStream.Write(this.ExtraData, 0, this.ExtraData.Length);
                     }
                 }
                 finally
