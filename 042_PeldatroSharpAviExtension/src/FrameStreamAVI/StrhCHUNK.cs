@@ -79,7 +79,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             SuggestedBufferSize = BitConverter.ToInt32(rawData, offset); offset += 4;
             Quality = BitConverter.ToInt32(rawData, offset); offset += 4;
             SampleSize = BitConverter.ToInt32(rawData, offset); offset += 4;
-            Frame = new Rectangle(
+            Frame = Rectangle.FromLTRB(
                 BitConverter.ToInt16(rawData, offset),
                 BitConverter.ToInt16(rawData, offset + 2),
                 BitConverter.ToInt16(rawData, offset + 4),
