@@ -108,11 +108,8 @@ namespace Peldatro.SharpAviExtension
 			if (String.IsNullOrEmpty(fileName) || this.FileName == fileName)
 				throw new ArgumentInvalidException("fileName");
 
-			this.FileName = fileName;
-
-			// FileName is assigned before the lock and before the file opens, so if opening fails
-			// it still holds the new name, and calling OpenFile again with that name throws
-			// ArgumentInvalidException.
+			// FileName is assigned only after the file opens, so if opening fails a later call
+			// with the same name is accepted.
 			lock (this.writerSyncObject)
 				try
 				{
@@ -126,6 +123,8 @@ namespace Peldatro.SharpAviExtension
 						// Создавать индекс обязательно
 						EmitIndex1 = true
 					};
+
+					this.FileName = fileName;
 
 					// OpenedFilesCount is shared by all Writer instances and is changed only with
 					// Interlocked; CloseFile decrements it only when Dispose succeeds.
@@ -151,7 +150,7 @@ namespace Peldatro.SharpAviExtension
 					// Every other failure, including one from CloseFile or the AviWriter
 					// constructor, reaches the caller as FileOpeningException carrying the file
 					// name.
-					throw new FileOpeningException(this.FileName, ex);
+					throw new FileOpeningException(fileName, ex);
 				}
 		}
 		/// <summary>
@@ -204,7 +203,7 @@ namespace Peldatro.SharpAviExtension
 				IExtAviAudioStream audioStream = this.writer.AddEncodedAudioStream(waveFormat, codecSpecificParams);
 
 				// Taken inside writerSyncObject; the lock order is writer first, then audio, and
-				// CloseFile takes them one after another, never nested the other way.
+				// CloseFile nests them in the same order, never the other way.
 				lock (this.audioStreamsSyncObject)
 				{
 					if (this.audioStreams == null)
@@ -286,8 +285,9 @@ namespace Peldatro.SharpAviExtension
 		{
 			get
 			{
-				// Reads writer without a lock and returns 0 when no file is open.
-				return this.writer == null ? 0 : this.writer.CurrentFileSize;
+				// Reads writer under its lock and returns 0 when no file is open.
+				lock (this.writerSyncObject)
+					return this.writer == null ? 0 : this.writer.CurrentFileSize;
 			}
 		}
 		/// <summary>
@@ -520,6 +520,8 @@ namespace Peldatro.SharpAviExtension
 			// Safe to call repeatedly; the writer part is skipped when no file is open, but the
 			// streams are still cleared.
 			lock (this.writerSyncObject)
+			lock (this.videoStreamSyncObject)
+			lock (this.audioStreamsSyncObject)
 				if (this.writer != null)
 					try
 					{
@@ -545,8 +547,10 @@ namespace Peldatro.SharpAviExtension
 					finally
 					{
 						// Cleared even when Dispose fails, so a later OpenFile does not try to
-						// close the same writer again.
+						// close the same writer again; its streams go with it.
 						this.writer = null;
+						this.videoStream = null;
+						this.audioStreams = null;
 
 						if (log.IsDebugEnabled)
 							try
@@ -558,9 +562,7 @@ namespace Peldatro.SharpAviExtension
 							}
 					}
 
-			// The streams are released under their own locks after writer is cleared. A write that
-			// is already in progress finishes before this runs, and later writes fail the stream
-			// checks.
+			// The streams are also released when no writer is open, each under its own lock.
 			lock (this.videoStreamSyncObject)
 				this.videoStream = null;
 
