@@ -115,13 +115,22 @@ namespace Peldatro.CamSearch
                 try
                 {
                     device = null;
+                    SemaphoreSlim semaphore;
                     lock (syncObject)
                     {
                         if ((unmodelsDevicesSemaphore == null) || (disposeTokenSource == null)) break;
+                        semaphore = unmodelsDevicesSemaphore;
                     }
                     // Blocks without timeout until a device is queued or disposal cancels the
                     // token, which throws OperationCanceledException and ends the loop.
-                    unmodelsDevicesSemaphore.Wait(-1, disposeTokenSource.Token);
+                    try
+                    {
+                        semaphore.Wait(-1, disposeTokenSource.Token);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;
+                    }
                     lock (unmodelsDevices)
                     {
                         if (unmodelsDevices.Count > 0)
@@ -228,9 +237,9 @@ namespace Peldatro.CamSearch
             // semaphore is then disposed and nulled under syncObject so the worker's null check
             // sees it.
             base.Dispose();
-            if (unmodelsDevicesSemaphore != null)
+            lock (syncObject)
             {
-                lock (syncObject)
+                if (unmodelsDevicesSemaphore != null)
                 {
                     unmodelsDevicesSemaphore.Dispose();
                     unmodelsDevicesSemaphore = null;
