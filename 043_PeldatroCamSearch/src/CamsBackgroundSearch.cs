@@ -501,7 +501,7 @@ namespace Peldatro.CamSearch
 
                     foreach (DeviceSearcher s in searchersContexts.Keys)
                     {
-                        if (s != null && !searchersContexts[s].IsSearchStarted)
+                        if (s != null)
                         {
                             try
                             {
