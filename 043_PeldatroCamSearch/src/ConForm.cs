@@ -589,6 +589,7 @@ namespace Peldatro.CamSearch
             // When Cancel is set, RunWorkerCompleted must not read e.Result. The completed handler
             // checks Cancelled first.
             e.Cancel = worker.CancellationPending;
+            if (e.Cancel && e.Result is IAMCamera) { ((IAMCamera)e.Result).Dispose(); }
         }
 
         /// <summary>
@@ -616,6 +617,7 @@ namespace Peldatro.CamSearch
             }
             else // Finished without error
             {
+                if (Device != null && !ReferenceEquals(Device, e.Result)) { Device.Dispose(); }
                 Device = (IAMCamera)e.Result;
                 try
                 {
@@ -1002,7 +1004,7 @@ namespace Peldatro.CamSearch
             // dataPortNUD
             // 
             resources.ApplyResources(this.dataPortNUD, "dataPortNUD");
-            this.dataPortNUD.Maximum = new decimal(new int[] { 65536, 0, 0, 0 });
+            this.dataPortNUD.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
             this.dataPortNUD.Name = "dataPortNUD";
             this.dataPortNUD.ValueChanged += new System.EventHandler(this.control_Changed);
             this.dataPortNUD.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.controlNUD_KeyPress);
@@ -1010,7 +1012,7 @@ namespace Peldatro.CamSearch
             // httpPortNUD
             // 
             resources.ApplyResources(this.httpPortNUD, "httpPortNUD");
-            this.httpPortNUD.Maximum = new decimal(new int[] { 65536, 0, 0, 0 });
+            this.httpPortNUD.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
             this.httpPortNUD.Name = "httpPortNUD";
             this.httpPortNUD.ValueChanged += new System.EventHandler(this.control_Changed);
             this.httpPortNUD.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.controlNUD_KeyPress);
