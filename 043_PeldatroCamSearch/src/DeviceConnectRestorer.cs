@@ -131,6 +131,8 @@ namespace Peldatro.CamSearch
                         isConnected = false;
                         break;
                     }
+                    cancelToken.ThrowIfCancellationRequested();
+                    Thread.Sleep(1000);//wait a little, while device was rebooting
                     continue;
                 }
 
