@@ -80,6 +80,7 @@ namespace Peldatro.CamSearch
             try
             {
                 searchEvent.Reset();
+                searchDeviceInfo = null;
 #if DEBUG
                 System.Diagnostics.Debug.WriteLine(string.Format("DeviceFinderOnMacAddress.Find: {0:mm:ss.ff}", DateTime.Now));
 #endif
