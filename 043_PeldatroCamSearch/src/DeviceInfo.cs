@@ -55,19 +55,19 @@ namespace Peldatro.CamSearch
                 {
                 	return CamType.Unknown;
                 }
-                // A model shorter than two characters that is not blank makes Substring(0, 2)
-                // throw, even when it starts with N or B.
-                if (Model.Substring(0, 2).ToUpper() == "BS")
+                // A model shorter than two characters is padded before the two-letter tests, so
+                // it can still match the single-letter N or B rules.
+                if (Model.PadRight(2).Substring(0, 2).ToUpper() == "BS")
                 {
                     return CamType.BSSeries;
                 }
-                if (Model.Substring(0, 2).ToUpper() == "BD")
+                if (Model.PadRight(2).Substring(0, 2).ToUpper() == "BD")
                 {
                     return CamType.BDSeries;
                 }
                 // Order matters: the two-letter prefixes are tested before the single "B", so
                 // "BS..." and "BD..." never fall into BSeries.
-                if (Model.Substring(0, 2).ToUpper() == "CD" || Model.Substring(0, 1).ToUpper() == "N")
+                if (Model.PadRight(2).Substring(0, 2).ToUpper() == "CD" || Model.Substring(0, 1).ToUpper() == "N")
                 {
                     return CamType.NSeries;
                 }
