@@ -29,7 +29,11 @@ namespace Peldatro.CamSearch
 
         public override bool Equals(object obj)
         {
-            return obj == null ? false : (obj.GetHashCode() == GetHashCode());
+            var other = obj as DeviceRepresentation;
+            return other != null
+                && (Name ?? string.Empty) == (other.Name ?? string.Empty)
+                && (Model ?? string.Empty) == (other.Model ?? string.Empty)
+                && (Host ?? string.Empty) == (other.Host ?? string.Empty);
         }
 
         public DeviceRepresentation(string name, string model, string host)
