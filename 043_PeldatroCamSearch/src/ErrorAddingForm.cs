@@ -112,7 +112,10 @@ namespace Peldatro.CamSearch
             // 900×15: 60/15 − 1.5 = 2.5, and 900/2.5 = 360 > 300, so it shrinks again.
             while (lb.Width < (textSize.Width / ((double)lb.Height / textSize.Height - 1.5)))
             {
-                testFont = new System.Drawing.Font(testFont.FontFamily, (testFont.Size - 0.5f), testFont.Style);
+                Font smallerFont = new System.Drawing.Font(testFont.FontFamily, (testFont.Size - 0.5f), testFont.Style);
+                if (!ReferenceEquals(testFont, lb.Font))
+                    testFont.Dispose();
+                testFont = smallerFont;
                 textSize = TextRenderer.MeasureText(lb.Text, testFont);
             }
 
