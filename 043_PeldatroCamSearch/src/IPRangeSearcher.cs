@@ -80,7 +80,7 @@ namespace Peldatro.CamSearch
         /// <summary>
         /// семафор синхронизации ообработки очереди адресов
         /// </summary>
-        private SemaphoreSlim addressQueueSemaphore = new SemaphoreSlim(0, 500);
+        private SemaphoreSlim addressQueueSemaphore = new SemaphoreSlim(0);
 
         /// <summary>
         /// Поиск устройств в диапазоне IP-адресов
@@ -503,9 +503,9 @@ namespace Peldatro.CamSearch
                             int validLinesCount = 0;
                             foreach (string line in response.BodyLines.Keys)
                             {
-                                if (line == "Username:password:level")
+                                if (string.Equals(line, "Username:password:level", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    break;
+                                    continue;
                                 }
 
                                 string[] elems = line.Split(':');
