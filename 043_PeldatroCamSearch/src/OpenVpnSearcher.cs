@@ -34,7 +34,7 @@ namespace Peldatro.CamSearch
         private Exception fatalError;
         /// <summary>
         /// Holds "realAddress:realPort" keys. These lists are changed from the per-client tasks
-        /// without a lock.
+        /// under a lock on verifiedDevices.
         /// </summary>
         private List<string> defectiveDevices = new List<string>();
         private List<string> verifiedDevices = new List<string>();
@@ -180,10 +180,9 @@ namespace Peldatro.CamSearch
 
                     if (waitHandles.Count > 0)
                     {
-                        // WaitAll accepts at most 64 handles, so more than 64 probed clients makes
-                        // it throw. That exception is published by the outer catch, and completion
-                        // is still reported.
-                        WaitHandle.WaitAll(waitHandles.ToArray());
+                        // WaitAll accepts at most 64 handles, so each handle is waited on in turn.
+                        for (int i = 0; i < waitHandles.Count; i++)
+                            waitHandles[i].WaitOne();
                         for (int i = 0; i < waitHandles.Count; i++)
                             waitHandles[i].Dispose();
                         waitHandles.Clear();
@@ -310,7 +309,8 @@ namespace Peldatro.CamSearch
             if ((clientInfo.realAddress == null) && (clientInfo.realPort <= 0))
                 return true;
 
-            return verifiedDevices.Contains(CreateDeviceId(clientInfo));
+            lock (verifiedDevices)
+                return verifiedDevices.Contains(CreateDeviceId(clientInfo));
         }
 
         private bool IsDeviceDefective(ClientInfo clientInfo)
@@ -318,24 +318,31 @@ namespace Peldatro.CamSearch
             if ((clientInfo.realAddress == null) && (clientInfo.realPort <= 0))
                 return true;
 
-            return defectiveDevices.Contains(CreateDeviceId(clientInfo));
+            lock (verifiedDevices)
+                return defectiveDevices.Contains(CreateDeviceId(clientInfo));
         }
 
         private void MarkDeviceAsVerified(ClientInfo clientInfo)
         {
-            if (IsDeviceVerified(clientInfo))
-                return;
+            lock (verifiedDevices)
+            {
+                if (IsDeviceVerified(clientInfo))
+                    return;
 
-            verifiedDevices.Add(CreateDeviceId(clientInfo));
+                verifiedDevices.Add(CreateDeviceId(clientInfo));
+            }
         }
 
         private void MarkDeviceAsDefective(ClientInfo clientInfo)
         {
             // A verified device is never marked defective, and a key is never added twice.
-            if (IsDeviceVerified(clientInfo) || IsDeviceDefective(clientInfo))
-                return;
+            lock (verifiedDevices)
+            {
+                if (IsDeviceVerified(clientInfo) || IsDeviceDefective(clientInfo))
+                    return;
 
-            defectiveDevices.Add(CreateDeviceId(clientInfo));
+                defectiveDevices.Add(CreateDeviceId(clientInfo));
+            }
         }
 
         private String CreateDeviceId(ClientInfo clientInfo)
