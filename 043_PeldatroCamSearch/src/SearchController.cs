@@ -46,6 +46,11 @@ namespace Peldatro.CamSearch
         /// </summary> 
         private bool disposed;
 
+        /// <summary>
+        /// Synchronizes access to the found devices collection.
+        /// </summary>
+        private readonly object foundDevicesLock = new object();
+
     #endregion
 
     #region Properties
@@ -146,12 +151,15 @@ namespace Peldatro.CamSearch
         {
             // Duplicates are detected with DeviceCompare, not by reference. Saved logins are
             // filled in before the device is stored.
-            if (FindDeviceInFoundDevices(deviceInfo) != null)
-                return false;
+            lock (foundDevicesLock)
+            {
+                if (FindDeviceInFoundDevices(deviceInfo) != null)
+                    return false;
 
-            FillAuthParamsToDevice(deviceInfo);
+                FillAuthParamsToDevice(deviceInfo);
 
-            FoundDevices.Add(deviceInfo);
+                FoundDevices.Add(deviceInfo);
+            }
 
             return true;
         }
@@ -433,8 +441,8 @@ namespace Peldatro.CamSearch
             // consider adding found devices to found devices collection (do it in Task for fast return)
             if (result.Count > 0)
             {
-                // FoundDevices is updated on a pool task without a lock. This can overlap with
-                // ReceiveNewPortionDevices or with the Fill methods.
+                // FoundDevices is updated on a pool task under foundDevicesLock, which is shared
+                // with ReceiveNewPortionDevices, Start and FillFoundDevices.
                 Task.Factory.StartNew(state =>
                 {
                     foreach (DeviceInfo item in ((List<DeviceInfo>)state))
@@ -503,12 +511,15 @@ namespace Peldatro.CamSearch
             if (devices == null)
                 throw new ArgumentNullException("devices");
 
-            FoundDevices.Clear();
-
-            foreach (DeviceInfo device in devices)
+            lock (foundDevicesLock)
             {
-                if (device != null)
-                    FoundDevices.Add(device);
+                FoundDevices.Clear();
+
+                foreach (DeviceInfo device in devices)
+                {
+                    if (device != null)
+                        FoundDevices.Add(device);
+                }
             }
         }
 
@@ -522,7 +533,8 @@ namespace Peldatro.CamSearch
         {
             // Start clears FoundDevices, so duplicates are checked only against devices found
             // since this call.
-            FoundDevices.Clear();
+            lock (foundDevicesLock)
+                FoundDevices.Clear();
             searcher.Start(deviceAddingPolicy);
         }
 
