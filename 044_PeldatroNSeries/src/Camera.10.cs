@@ -314,7 +314,14 @@ namespace Peldatro.NSeries
                 #endregion
                 #region Режим работы освещения
 				if (response.BodyLines.ContainsKey("root.image.i0.appearance.lighting"))
-					videoOptions.Lighting = Convert.ToByte(response.BodyLines["root.image.i0.appearance.lighting"]);
+				{
+					string lighting = Convert.ToString(response.BodyLines["root.image.i0.appearance.lighting"]);
+					byte lightingValue;
+					if (byte.TryParse(lighting, out lightingValue))
+						videoOptions.Lighting = lightingValue;
+					else
+						videoOptions.Lighting_string = lighting;
+				}
                 else if (response.BodyLines.ContainsKey("root.imagesource.i0.sensor.lighting"))
                     videoOptions.Lighting_string = (string)response.BodyLines["root.imagesource.i0.sensor.lighting"];
                 //Судя по скриншоту на странице про N302 позволяет редактировать этот, а не imagesource\...\sensor:lighting. Что-то я не понял куда именно это ставится, хотя получится, наверное.
