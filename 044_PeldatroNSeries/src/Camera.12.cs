@@ -585,6 +585,10 @@ namespace Peldatro.NSeries
 							form = new VideoSetForm(nseriesVideoOptions, this);
 						}
 					}
+					if (form == null)
+					{
+						return false;
+					}
 					form.SaveSettingsNeeded += SaveSettingsNeeded;
 					return true;
 				}
