@@ -84,7 +84,7 @@ namespace Peldatro.NSeries
                     if (_connectionMethod == ConnectionMethods.WiFi)
                     {
                         this.MacAddress = MACAddress.StringToMacAddress(wifiMac);
-                        networkSettings.MACAddress = MACAddress.StringToMacAddress(eth0Mac);
+                        networkSettings.MACAddress = MACAddress.StringToMacAddress(wifiMac);
                     }
                 }
                 if (eth0Mac != "" && _connectionMethod == ConnectionMethods.Unknown)
@@ -258,7 +258,7 @@ namespace Peldatro.NSeries
         {
             return string.Format("&General.Time.ServerDate={0}&General.Time.ServerTime={1}",
                                                             dt.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo),
-                                                            dt.ToString("HH:mm:ss"));
+                                                            dt.ToString("HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo));
         }
 
         void DateTimeSetCallback(IAsyncResult asynchronousResult)
@@ -614,7 +614,7 @@ namespace Peldatro.NSeries
                 VideoSource.PTZProtocolConfig currentConfig = GetPTZProtocolConfig();
                 if (info.DeviceAddress != currentConfig.DeviceAddress)
                 {
-                    queryParams += "PTZ.CtrlParam.Address=" + info.DeviceAddress;
+                    queryParams += "&PTZ.CtrlParam.Address=" + info.DeviceAddress;
                 }
 
                 for (int i = 0; i < currentConfig.PortConfigurationList.Count; i++)
