@@ -104,7 +104,7 @@ namespace Peldatro.NSeries
 
                     if (top != bottom && left != right)
                     {
-                        item.Bounds = new Rectangle(left, top, right - left - 1, bottom - top - 1);
+                        item.Bounds = new Rectangle(left, top, right - left, bottom - top);
                     }
                     else
                     {

@@ -116,6 +116,26 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // A motion area written and read back keeps its bounds (the camera keeps right and bottom as given)
+        [Fact]
+        public void MotionAreaKeepsItsBoundsThroughSetAndGet()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var config = new Peldatro.MotionDetection.MotionDetectorConfig { MonitoredAreaMaxCount = 3 };
+                    config.MonitoredAreas.Add(new Peldatro.MotionDetection.MonitoredArea
+                        { Bounds = new System.Drawing.Rectangle(10, 20, 100, 50), Threshold = 50, Sensitivity = 80 });
+                    cam.SetMotionDetectorConfig(config);
+                    Assert.Equal(new System.Drawing.Rectangle(10, 20, 100, 50), cam.GetMotionDetectorConfig().MonitoredAreas[0].Bounds);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectRefusesModelOutsideWhitelist()
         {
