@@ -140,8 +140,10 @@ namespace Peldatro.NSeries
                     GetVideoStreamWithConnect(TimeSpan.Zero);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                status = ConStatus.Error;
+                ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
             }
 
         }
@@ -208,19 +210,22 @@ namespace Peldatro.NSeries
                 byte[] trailerBytes = enc.GetBytes(strTrailer);
 
                 request.ContentLength = dataBytes.Length + f.Length + trailerBytes.Length;
-                Stream stream = request.GetRequestStream();
-
-                stream.Write(dataBytes, 0, dataBytes.Length);
-
-                FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                byte[] buffer = new byte[1024];
-                int bytesRead = fileStream.Read(buffer, 0, buffer.Length);
-                while (bytesRead > 0)
+                using (Stream stream = request.GetRequestStream())
                 {
-                    stream.Write(buffer, 0, bytesRead);
-                    bytesRead = fileStream.Read(buffer, 0, buffer.Length);
+                    stream.Write(dataBytes, 0, dataBytes.Length);
+
+                    using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                    {
+                        byte[] buffer = new byte[1024];
+                        int bytesRead = fileStream.Read(buffer, 0, buffer.Length);
+                        while (bytesRead > 0)
+                        {
+                            stream.Write(buffer, 0, bytesRead);
+                            bytesRead = fileStream.Read(buffer, 0, buffer.Length);
+                        }
+                        stream.Write(trailerBytes, 0, trailerBytes.Length);
+                    }
                 }
-                stream.Write(trailerBytes, 0, trailerBytes.Length);
 
                 CameraResponse responce = new CameraResponse(request, null);
                 OnFileUploadFinished(this, f.FullName, true);
@@ -261,7 +266,17 @@ namespace Peldatro.NSeries
             HttpWebRequest request = null;
             AutoResetEvent autoEvent = (AutoResetEvent)state;
 
-            if (autoEvent.WaitOne(900))
+            bool acquired;
+            try
+            {
+                acquired = autoEvent.WaitOne(900);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+
+            if (acquired)
             {
                 try
                 {
