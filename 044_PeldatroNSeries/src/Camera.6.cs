@@ -250,7 +250,7 @@ namespace Peldatro.NSeries
                     if (cachedWifi.DNSAuto != options.DNSAuto)
                         requestString += "&General.Network.Wireless.DNSAuto=" + ((options.DNSAuto == true) ? "on" : "off");
                     if (cachedWifi.SSID != options.SSID)
-                        requestString += "&General.Network.Wireless.W0.SSID=" + options.SSID;
+                        requestString += "&General.Network.Wireless.W0.SSID=" + Uri.EscapeDataString(options.SSID ?? "");
                     if (cachedWifi.ManagedType != options.ManagedType)
                         requestString += "&General.Network.Wireless.W0.NetType=" + ((options.ManagedType == true) ? "Managed" : "Adhoc");
                     if (cachedWifi.AuthType != options.AuthType)
@@ -260,9 +260,9 @@ namespace Peldatro.NSeries
                     if (cachedWifi.WpaMethod != options.WpaMethod)
                         requestString += "&General.Network.Wireless.W0.WpaGenMethod=" + options.WpaMethod;
                     if (cachedWifi.WpaPhrase != options.WpaPhrase)
-                        requestString += "&General.Network.Wireless.W0.WpaPhrase=" + options.WpaPhrase;
+                        requestString += "&General.Network.Wireless.W0.WpaPhrase=" + Uri.EscapeDataString(options.WpaPhrase ?? "");
                     if (cachedWifi.WpaKey != options.WpaKey)
-                        requestString += "&General.Network.Wireless.W0.WpaKey=" + options.WpaKey;
+                        requestString += "&General.Network.Wireless.W0.WpaKey=" + Uri.EscapeDataString(options.WpaKey ?? "");
                     if (cachedWifi.WepEncr != options.WepEncr)
                         requestString += "&General.Network.Wireless.W0.WepDataEncrypt=" +
                             (cameraSubtype == CameraSubtype.Megapixel ? (options.WepEncr == true) ? "SharedKey" : "NoSecurity" : (options.WepEncr == true) ? "WEP" : "NoSecurity");
@@ -273,15 +273,15 @@ namespace Peldatro.NSeries
                     if (cachedWifi.WepActiveKey != options.WepActiveKey)
                         requestString += "&General.Network.Wireless.W0.WepActiveKey=" + options.WepActiveKey.ToString();
                     if (cachedWifi.WepPass != options.WepPass)
-                        requestString += "&General.Network.Wireless.W0.WepPassphrase=" + options.WepPass;
+                        requestString += "&General.Network.Wireless.W0.WepPassphrase=" + Uri.EscapeDataString(options.WepPass ?? "");
                     if (cachedWifi.WepKey0 != options.WepKey0)
-                        requestString += "&General.Network.Wireless.W0.WepKey0=" + options.WepKey0;
+                        requestString += "&General.Network.Wireless.W0.WepKey0=" + Uri.EscapeDataString(options.WepKey0 ?? "");
                     if (cachedWifi.WepKey1 != options.WepKey1)
-                        requestString += "&General.Network.Wireless.W0.WepKey1=" + options.WepKey1;
+                        requestString += "&General.Network.Wireless.W0.WepKey1=" + Uri.EscapeDataString(options.WepKey1 ?? "");
                     if (cachedWifi.WepKey2 != options.WepKey2)
-                        requestString += "&General.Network.Wireless.W0.WepKey2=" + options.WepKey2;
+                        requestString += "&General.Network.Wireless.W0.WepKey2=" + Uri.EscapeDataString(options.WepKey2 ?? "");
                     if (cachedWifi.WepKey3 != options.WepKey3)
-                        requestString += "&General.Network.Wireless.W0.WepKey3=" + options.WepKey3;
+                        requestString += "&General.Network.Wireless.W0.WepKey3=" + Uri.EscapeDataString(options.WepKey3 ?? "");
                 }
                 else
                 {
@@ -305,7 +305,7 @@ namespace Peldatro.NSeries
                     null
                 );
 
-                if (this._connectionMethod == ConnectionMethods.LAN)
+                if (this._connectionMethod == ConnectionMethods.WiFi)
                 {
                     //Menage Cache
                     if (IsIPValid(options.IP))
