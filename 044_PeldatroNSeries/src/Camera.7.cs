@@ -39,13 +39,13 @@ namespace Peldatro.NSeries
                 else return null;
                 //
                 if (response.BodyLines.ContainsKey("root.ftpclient.servername"))
-                    options.FtpUrl = ((string)response.BodyLines["root.ftpclient.servername"]).Replace("None", "");
+                    options.FtpUrl = NoneToEmpty((string)response.BodyLines["root.ftpclient.servername"]);
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpHost";
                 if (response.BodyLines.ContainsKey("root.ftpclient.usernam"))
-                    options.FtpUser = ((string)response.BodyLines["root.ftpclient.usernam"]).Replace("None", "");
+                    options.FtpUser = NoneToEmpty((string)response.BodyLines["root.ftpclient.usernam"]);
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpLogin";
                 if (response.BodyLines.ContainsKey("root.ftpclient.password"))
-                    options.FtpPsw = ((string)response.BodyLines["root.ftpclient.password"]).Replace("None", "");
+                    options.FtpPsw = NoneToEmpty((string)response.BodyLines["root.ftpclient.password"]);
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpPassword";
                 if (response.BodyLines.ContainsKey("root.ftpclient.passive"))
                 {
@@ -105,7 +105,7 @@ namespace Peldatro.NSeries
                 }
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpAlarmNet";
                 if (response.BodyLines.ContainsKey("root.ftpclient.alarm.remotepath"))
-                    options.FtpPath = ((string)response.BodyLines["root.ftpclient.alarm.remotepath"]).Replace("None", "");
+                    options.FtpPath = NoneToEmpty((string)response.BodyLines["root.ftpclient.alarm.remotepath"]);
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpAlarmRemotePath";
                 if (response.BodyLines.ContainsKey("root.ftpclient.alarm.imagename"))
                     options.FileName = ((string)response.BodyLines["root.ftpclient.alarm.imagename"]).Replace("None", "");
@@ -144,7 +144,7 @@ namespace Peldatro.NSeries
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpPeriodicImageName";
 
                 if (response.BodyLines.ContainsKey("root.ftpclient.periodical.remotepath"))
-                    options.PeriodPath = ((string)response.BodyLines["root.ftpclient.periodical.remotepath"]).Replace("None", "");
+                    options.PeriodPath = NoneToEmpty((string)response.BodyLines["root.ftpclient.periodical.remotepath"]);
                 else wrongNames += (wrongNames.Length == 0 ? "" : ",") + "FtpPeriodicPath";
 
                 if (response.BodyLines.ContainsKey("root.ftpclient.periodical.interval"))
@@ -175,6 +175,13 @@ namespace Peldatro.NSeries
             return options;
         }
         /// <summary>
+        /// Значение параметра, где "None" означает пустое значение
+        /// </summary>
+        private static string NoneToEmpty(string value)
+        {
+            return value == "None" ? "" : value;
+        }
+        /// <summary>
         /// Установить конфигурацию FTP
         /// </summary>
         /// <param name="options">Параметры конфигурации</param>
@@ -196,16 +203,16 @@ namespace Peldatro.NSeries
                 //
                 webRequest = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + conString.ip + (conString.port <= 0 || conString.port == 80 ? "" : ":" + conString.port) +
                     "/cgi-bin/admin/param?action=update&FtpClient.Enabled=" + (options.FTPOn ? "on" : "off") +
-                    "&FtpClient.ServerName=" + options.FtpUrl +
-                    "&FtpClient.UserNam=" + options.FtpUser +
-                    "&FtpClient.Password=" + options.FtpPsw +
+                    "&FtpClient.ServerName=" + Uri.EscapeDataString(options.FtpUrl ?? "") +
+                    "&FtpClient.UserNam=" + Uri.EscapeDataString(options.FtpUser ?? "") +
+                    "&FtpClient.Password=" + Uri.EscapeDataString(options.FtpPsw ?? "") +
                     "&FtpClient.ImageType=" + (options.FtpVideo ? "mpeg4" : "jpeg") +
                     "&FtpClient.Passive=" + (options.FtpPassive ? "on" : "off"), conString, NetworkTimeouts);
                 var response = new Peldatro.WebSourceView.CameraResponse(webRequest);
                 //
                 webRequest = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + conString.ip + (conString.port <= 0 || conString.port == 80 ? "" : ":" + conString.port) +
                     "/cgi-bin/admin/param?action=update&FtpClient.Alarm.Enabled=" + (options.FTPSave ? "on" : "off") +
-                    "&FtpClient.Alarm.RemotePath=" + options.FtpPath +
+                    "&FtpClient.Alarm.RemotePath=" + Uri.EscapeDataString(options.FtpPath ?? "") +
                     "&FtpClient.Alarm.ImageName=" + options.FileName +
                     "&FtpClient.Alarm.Suffix=" + options.FileSuffix +
                     "&ImageSource.RecordIndex=" + options.FtpStream.ToString(), conString, NetworkTimeouts);
@@ -219,14 +226,14 @@ namespace Peldatro.NSeries
                     (CameraSubtype == CameraSubtype.Megapixel ? "&FtpClient.Alarm.Audio=" + (options.AudioTrigger ? "on" : "off") : ""), conString, NetworkTimeouts);
                 response = new Peldatro.WebSourceView.CameraResponse(webRequest);
                 //
-                string strTime = options.SendInterval.ToString();
+                string strTime = ((int)options.SendInterval.TotalHours).ToString("00") + options.SendInterval.Minutes.ToString("00") + options.SendInterval.Seconds.ToString("00");
                 if (strTime.Contains(".")) strTime = strTime.Split(new Char[] { '.' })[1];
                 strTime = strTime.Replace(":", "");
                 webRequest = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + conString.ip + (conString.port <= 0 || conString.port == 80 ? "" : ":" + conString.port) +
                     "/cgi-bin/admin/param?action=update&FtpClient.Periodical.Enabled=" + (options.PeriodicEnabled ? "on" : "off") +
                     "&FtpClient.Periodical.Period=" + (options.ScheduledPeriod ? "schedule" : "always") +
                     "&FtpClient.Periodical.Suffix=" + options.PeriodSuffix +
-                    "&FtpClient.Periodical.RemotePath=" + options.PeriodPath +
+                    "&FtpClient.Periodical.RemotePath=" + Uri.EscapeDataString(options.PeriodPath ?? "") +
                     "&FtpClient.Periodical.Interval=" + strTime +
                     "&FtpClient.Periodical.ImageName=" + options.PeriodImageName, conString, NetworkTimeouts);
                 response = new Peldatro.WebSourceView.CameraResponse(webRequest);

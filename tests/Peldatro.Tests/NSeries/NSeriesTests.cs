@@ -136,6 +136,29 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // The FTP login and password reach the camera whole, whatever characters they hold
+        [Fact]
+        public void FtpLoginAndPasswordReachTheCameraWhole()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var ftp = new Peldatro.NSeries.FTPConfig { FTPOn = true, FtpUrl = "ftp.example.org", FtpUser = "rec+cam", FtpPsw = "p&ss w#rd" };
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.SetFTPConfig(ftp));
+                    using (var web = new WebClient { Credentials = new NetworkCredential("admin", "admin") })
+                    {
+                        string list = web.DownloadString("http://127.0.0.1:" + standIn.HttpPort + "/cgi-bin/admin/param?action=list&group=FtpClient");
+                        Assert.Contains("root.FtpClient.UserNam=rec+cam\r\n", list);
+                        Assert.Contains("root.FtpClient.Password=p&ss w#rd\r\n", list);
+                    }
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectRefusesModelOutsideWhitelist()
         {
