@@ -156,9 +156,9 @@ namespace Peldatro.NSeries
 				string prefix = (cameraSubtype == CameraSubtype.Normal) ? "&Image.I0.OSD." : "&Image.OSD.";
 
 				request = HttpSource.GetWebRequest( "http://" + conString.ip + (((conString.port > 0) && (conString.port != 80 )) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update" +
-													prefix + "Alias=" + options.Title 
-													+ prefix + "TextColor=" + options.TColor 
-													+ prefix + "BkColor=" + options.BColor 
+													prefix + "Alias=" + Uri.EscapeDataString( options.Title ?? "" ) 
+													+ prefix + "TextColor=" + Uri.EscapeDataString( options.TColor ?? "" ) 
+													+ prefix + "BkColor=" + Uri.EscapeDataString( options.BColor ?? "" ) 
 													+ prefix + "Date=" + (options.DateOn ? "on" : "off") 
 													+ ((options.OSDOn != null) ? (prefix + "Enabled=" + ((bool)options.OSDOn ? "on" : "off")) : "")
 													+ prefix + "Position=" + (options.PositionTop ? "top" : "bottom"), conString, NetworkTimeouts, true, true ); // "GET" is default method
@@ -358,7 +358,7 @@ namespace Peldatro.NSeries
 						adapterSettings.VideoRecord = false;
 				}
 				else
-					error = "VideoRecord";
+					error = ((error.Length == 0) ? "" : (error + ",")) + "VideoRecord";
 
 				key = "root.event.scheduled." + adapterSettings.SchedulePrifix.ToLower() + adapterSettings.ServerNumber.ToString() + ".enabled";
 				if( response.BodyLines.ContainsKey(key ) )
@@ -518,7 +518,7 @@ namespace Peldatro.NSeries
 					adapterSettings.VideoRecord = false;
 			}
 			else
-				error = "VideoRecord";
+				error = ((error.Length == 0) ? "" : (error + ",")) + "VideoRecord";
 
 			if( response.BodyLines.ContainsKey( "root.networkstorage.workgroup" ) )
 				adapterSettings.Workgroup = (string)response.BodyLines[ "root.networkstorage.workgroup" ];
