@@ -82,14 +82,12 @@ namespace Peldatro.SharpAviExtension
         public override void OpenFile(string fileName)
         {
             // Reopening the same name is rejected, so a file cannot be replaced by a fresh writer
-            // over itself; FileName is set before the lock and keeps the new name even if opening
-            // fails.
+            // over itself; FileName is set only once the file is open, so a failed open can be
+            // retried with the same name.
             if (string.IsNullOrEmpty(fileName) || FileName == fileName)
             {
                 throw new ArgumentInvalidException("fileName");
             }
-
-            FileName = fileName;
 
             lock (writerSyncObject)
             {
@@ -105,6 +103,7 @@ namespace Peldatro.SharpAviExtension
                     // EmitIndex1 makes the writer add an idx1 index table, which RiffCHUNK prefers
                     // over a movi-derived index when reading back.
                     this.writer = new AviWriter(fileName) { EmitIndex1 = true };
+                    FileName = fileName;
                     Interlocked.Increment(ref OpenedFilesCount); // Учитывем ссылку на открытый файл
                     if (log.IsDebugEnabled)
                     {
@@ -124,7 +123,7 @@ namespace Peldatro.SharpAviExtension
                 }
                 catch (Exception ex)
                 {
-                    throw new FileOpeningException(FileName, ex);
+                    throw new FileOpeningException(fileName, ex);
                 }
             }
         }
