@@ -299,6 +299,8 @@ namespace Peldatro.BSeries {
 				( (MP6Frame) destFrame ).firstFrameTime = firstFrameTime;
 				( (MP6Frame) destFrame ).firstVideoFrameTimestamp = firstVideoFrameTimestamp;
 				( (MP6Frame) destFrame ).videoTimestampPerSec = videoTimestampPerSec;
+				( (MP6Frame) destFrame ).firstAudioFrameTimestamp = firstAudioFrameTimestamp;
+				( (MP6Frame) destFrame ).audioTimestampPerSec = audioTimestampPerSec;
 				( (MP6Frame) destFrame ).TimeStamp = TimeStamp;
 				( (MP6Frame) destFrame ).frameStream = frameStream;
 			}
