@@ -472,6 +472,9 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                     currentFramePosition++;
                 }
 
+                if (position == -1)
+                    return false;
+
                 if (position != stream.Position)
                     stream.Seek(position, SeekOrigin.Begin);
                 return ReadFrame((DRAVINIAFrame)frame, type);
@@ -560,7 +563,10 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             position = stream.Position;
                         }
                     }
-                    while (!ReadFrame(targetFrame, type));
+                    while (!ReadFrame(targetFrame, type) && stream.Position != position);
+
+                    if (stream.Position == position)
+                        return false;
 
                     if (keyFrameIndex == null && draviniaFrameIndex == null)   // Только для файлов, записанных не с использованием индекса кадров
                         RegFramePosition(targetFrame.Type, targetFrame.frameHead.Timestamp, position);
@@ -633,10 +639,9 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                         // сначала считывается TitleData, если она есть
                         if (frame.frameHead.storeHead.title_data_length > 0)
                         {
+                            long pos = stream.Position + frame.frameHead.storeHead.title_data_length;
                             try
                             {
-                                long pos = stream.Position + frame.frameHead.storeHead.title_data_length;
-
                                 if (bf == null) 
                                     bf = new BinaryFormatter();
 
@@ -650,6 +655,8 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             catch (Exception ex)
                             {
                                 ExceptionManager.Publish(new TitleDataReadException(ex));
+                                frame.TitleData = null;
+                                stream.Seek(pos, SeekOrigin.Begin);
                             }
                         }
                         else
@@ -657,7 +664,10 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
 
                         
                         if (stream.Position + frame.frameHead.storeHead.content_legth > stream.Length)
+                        {
+                            stream.Seek(framePosition, SeekOrigin.Begin);
                             return false;
+                        }
 
                         // Для кадра формируется массив данных кадра
                         if (frame.frameHead.storeHead.content_legth > frame_length)
@@ -817,7 +827,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             {
                                 Marshal.Copy(frame_content, 0, frameHead_ptr, frameHead_length);
                                 DRAVINIA_FRAME_HEAD frame = new DRAVINIA_FRAME_HEAD((DRAVINIA_FRAME_HEAD_STORE)Marshal.PtrToStructure(frameHead_ptr, typeof(DRAVINIA_FRAME_HEAD_STORE)));
-                                frameStatistic.Add(new FrameStatisticItem(frame.Type, frame.Timestamp.Add(correctionTime), (int)frameHeadPosition, frame.storeHead.content_legth, 0, fileInfo.FullName));
+                                frameStatistic.Add(new FrameStatisticItem(frame.Type, correctionTime != TimeSpan.MinValue ? frame.Timestamp.Add(correctionTime) : frame.Timestamp, (int)frameHeadPosition, frame.storeHead.content_legth, 0, fileInfo.FullName));
                                 stream.Seek(frame.storeHead.content_legth + frame.storeHead.title_data_length, SeekOrigin.Current);
                                 frameHeadPosition = stream.Position;                               
                                 if(fileHead.storeHead.end_head.frame_index_position > 0 && frameHeadPosition >= fileHead.storeHead.end_head.frame_index_position)
