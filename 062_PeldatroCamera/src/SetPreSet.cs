@@ -302,15 +302,16 @@ namespace Peldatro.Camera
 
             PresetForm presetForm = new PresetForm();
             DataGridView dgv = (DataGridView)sender;
-            // The selected grid index is used directly as the Preset table row index, which
-            // assumes the grid is not re-sorted. The grid allows a single selection.
-            presetForm.PresetName = (string)(presetDataSet.Tables["Preset"].Rows[dgv.SelectedRows[0].Index]["PresetName"]);
-            presetForm.PresetNumber = (int)(presetDataSet.Tables["Preset"].Rows[dgv.SelectedRows[0].Index]["NUMP"]);
+            // Reads the Preset table row bound to the selected grid row. The grid allows a single
+            // selection.
+            DataRow presetRow = ((DataRowView)dgv.SelectedRows[0].DataBoundItem).Row;
+            presetForm.PresetName = (string)(presetRow["PresetName"]);
+            presetForm.PresetNumber = (int)(presetRow["NUMP"]);
             // The number is fixed when renaming; only the name can change.
             presetForm.PresetNumberEnabled = false;
             if (presetForm.ShowDialog(this) == DialogResult.OK)
             {
-                presetDataSet.Tables["Preset"].Rows[dgv.SelectedRows[0].Index]["PresetName"] = presetForm.PresetName;
+                presetRow["PresetName"] = presetForm.PresetName;
                 camera.PtzController.SetData(presetDataSet, camera);
                 presetDataSet.AcceptChanges();
             }
@@ -372,6 +373,13 @@ namespace Peldatro.Camera
             DataGridView dgv = (DataGridView)sender;
             if (dgv.CurrentRow != null)
             {
+                // Closes any gaps in the orders first, so that grid index i holds order i + 1.
+                int orderIdx = 0;
+                foreach (DataGridViewRow row in dgv.Rows)
+                {
+                    UpdatePresetTourTable((int)row.Cells["PresetTourNUMT"].Value, (int)row.Cells["PresetTourNUMP"].Value, (int)row.Cells["PresetOrder"].Value, ++orderIdx, (int)row.Cells["WaitTime"].Value);
+                }
+
                 int currentPresetOrder = (int)dgv.CurrentRow.Cells["PresetOrder"].Value;
 
                 PresetTourForm presetTourForm = new PresetTourForm();
@@ -655,7 +663,7 @@ namespace Peldatro.Camera
 
             if (dgv.CurrentCell.OwningColumn.DataPropertyName == "ButtonNumView")
             {
-                editPresetRowNum = dgv.Rows.IndexOf(dgv.CurrentRow);
+                editPresetRowNum = presetDataSet.Tables["Preset"].Rows.IndexOf(((DataRowView)dgv.CurrentRow.DataBoundItem).Row);
                 Rectangle dgRect = dgv.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, true);
                 buttonNumUpDown.Location = new Point(dgRect.Location.X + dgv.Location.X, dgRect.Location.Y + dgv.Location.Y);
                 buttonNumUpDown.Size = dgRect.Size;
@@ -697,8 +705,7 @@ namespace Peldatro.Camera
 
         /// <summary>
         /// Commits the button number typed into the floating editor when it is hidden.
-        /// editPresetRowNum is used as the row index in the Preset table, which assumes grid order
-        /// matches table order.
+        /// editPresetRowNum is the Preset table row index of the edited grid row.
         /// </summary>
         private void buttonNumUpDown_VisibleChanged(object sender, EventArgs e)
         {
@@ -781,7 +788,8 @@ namespace Peldatro.Camera
         {
             // Unlike the dialog path, this does not skip presets already in the tour. The key
             // includes PresetOrder, so a repeat entry is accepted.
-            AddPresetToTour((int)(dataGridViewPreset.SelectedRows[0].Cells["PresetNUMP"].Value), (int)(((Tour)cmbTour.SelectedItem).Content["NUMT"]));
+            if (dataGridViewPreset.SelectedRows.Count > 0)
+                AddPresetToTour((int)(dataGridViewPreset.SelectedRows[0].Cells["PresetNUMP"].Value), (int)(((Tour)cmbTour.SelectedItem).Content["NUMT"]));
         }
         
         private void toolStripMenuEditTour_Click(object sender, EventArgs e)
@@ -916,7 +924,7 @@ namespace Peldatro.Camera
                     // Deleting the preset cascades to its PresetTour rows and from there to
                     // PresetTourView, so tour entries that used it disappear too. Only a refresh
                     // of the tour grid is needed.
-                    presetDataSet.Tables["Preset"].Rows[dataGridViewPreset.SelectedRows[0].Index].Delete();
+                    ((DataRowView)dataGridViewPreset.CurrentRow.DataBoundItem).Row.Delete();
                     camera.PtzController.SetData(presetDataSet, camera);
                     presetDataSet.AcceptChanges();
                     ControlsEnabledUpdate();
@@ -1226,6 +1234,11 @@ namespace Peldatro.Camera
             if (buttonNumUpDown.Visible)
                 buttonNumUpDown.Visible = false;
 
+            if (camera != null)
+            {
+                camera.TourStartedHandlers -= OnCameraTourStarted;
+                camera.TourStopedHandlers -= OnCameraTourStoped;
+            }
 
             if ((camera != null) && (camera.PresetConfig != null))
             {
