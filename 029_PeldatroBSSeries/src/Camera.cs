@@ -255,7 +255,7 @@ namespace Peldatro.BSSeries
                 securityLevel = UserSecurityLevelType.Unknown;
 
                 request = HttpSource.GetWebRequest(
-                    string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "pwdgrp_cgi", "get", _conString.login, _conString.password),
+                    string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "pwdgrp_cgi", "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -425,7 +425,7 @@ namespace Peldatro.BSSeries
                 CameraResponse cameraResponse = new CameraResponse(
                     HttpSource.GetWebRequest(
                         String.Format("http://{0}/cgi-bin/{1}?&user={2}&pwd={3}", IpAddPort, "systeminfo_cgi",
-                            _conString.login, _conString.password),
+                            Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                         _conString,
                         NetworkTimeouts,
                         true,
@@ -740,7 +740,7 @@ namespace Peldatro.BSSeries
                 CameraResponse cameraResponse = new CameraResponse(
                     HttpSource.GetWebRequest(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", IpAddPort,
-                            "videoparameter_cgi", "get", _conString.login, _conString.password,
+                            "videoparameter_cgi", "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password),
                             _conString.channel),
                         _conString,
                         NetworkTimeouts,
@@ -799,7 +799,7 @@ namespace Peldatro.BSSeries
                 BSImageOptions newOptions = (BSImageOptions) options;
 
                 string ipAddPort = String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}",
-                    IpAddPort, "videoparameter_cgi", "set", _conString.login, _conString.password,
+                    IpAddPort, "videoparameter_cgi", "set", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password),
                     _conString.channel);
 
                 var changedSettings = string.Empty;
@@ -847,7 +847,7 @@ namespace Peldatro.BSSeries
             {
                 request = HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "network_cgi",
-                        "get", _conString.login, _conString.password),
+                        "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -936,7 +936,7 @@ namespace Peldatro.BSSeries
                 // ddns
                 request = HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "ddns_cgi",
-                        "get", _conString.login, _conString.password),
+                        "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -1016,7 +1016,7 @@ namespace Peldatro.BSSeries
                 {
                     var res = HttpSource.SendRequestOverSocket(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "network_cgi", "set",
-                            _conString.login, _conString.password) + chgNetSettings, conString, NetworkTimeouts);
+                            Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)) + chgNetSettings, conString, NetworkTimeouts);
 
                     if (!res.Contains("OK"))
                         throw new CameraParamsSetException(conString, "Saving fail:" + res);
@@ -1050,7 +1050,7 @@ namespace Peldatro.BSSeries
                 {
                     var res = HttpSource.SendRequestOverSocket(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "ddns_cgi", "set",
-                            _conString.login, _conString.password) + chgDDNSSettings, conString, NetworkTimeouts);
+                            Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)) + chgDDNSSettings, conString, NetworkTimeouts);
 
                     if (!res.Contains("OK"))
                         throw new CameraParamsSetException(conString, "Saving fail:" + res);
@@ -1199,7 +1199,7 @@ namespace Peldatro.BSSeries
                 var res =
                     HttpSource.SendRequestOverSocket(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "network_cgi",
-                            "set", _conString.login, _conString.password) + "&HostName=" + Uri.EscapeDataString(options.SysName), conString,
+                            "set", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)) + "&HostName=" + Uri.EscapeDataString(options.SysName), conString,
                         NetworkTimeouts);
 
                 if (!res.Contains("OK"))
@@ -1264,7 +1264,7 @@ namespace Peldatro.BSSeries
                 {
                     var res = HttpSource.SendRequestOverSocket(
                         String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", IpAddPort,
-                            "videocoding_cgi", "set", _conString.login, _conString.password, _conString.channel) +
+                            "videocoding_cgi", "set", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password), _conString.channel) +
                         setStream, conString, NetworkTimeouts);
 
                     if (!res.Contains("OK"))
@@ -1374,7 +1374,7 @@ namespace Peldatro.BSSeries
             try
             {
                 ipAddPort = String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "date_cgi",
-                    "set", conString.login, conString.password);
+                    "set", Uri.EscapeDataString(conString.login), Uri.EscapeDataString(conString.password));
 
                 changedSettings = String.Format("&year={0}&month={1}&day={2}&hour={3}&minute={4}&second={5}", dt.Year,
                     dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
@@ -1405,7 +1405,7 @@ namespace Peldatro.BSSeries
                 try
                 {
                     var responce = HttpSource.SendRequestOverSocket(
-                        $"http://{IpAddPort}/cgi-bin/{"restart_cgi"}?&user={_conString.login}&pwd={_conString.password}",
+                        $"http://{IpAddPort}/cgi-bin/{"restart_cgi"}?&user={Uri.EscapeDataString(_conString.login)}&pwd={Uri.EscapeDataString(_conString.password)}",
                         _conString, NetworkTimeouts);
                     if (!responce.Contains("OK"))
                     {
@@ -1527,7 +1527,7 @@ namespace Peldatro.BSSeries
                         request = HttpSource.GetWebRequest(
                             "http://" + _conString.ip + (_conString.port > 0 && _conString.port != 80
                                 ? ":" + _conString.port.ToString()
-                                : "") + $"/cgi-bin/ptzsetting_cgi?action=get&user={_conString.login}&pwd={_conString.password}&channel={_conString.channel}",
+                                : "") + $"/cgi-bin/ptzsetting_cgi?action=get&user={Uri.EscapeDataString(_conString.login)}&pwd={Uri.EscapeDataString(_conString.password)}&channel={_conString.channel}",
                             _conString,
                             NetworkTimeouts,
                             true
@@ -1566,7 +1566,7 @@ namespace Peldatro.BSSeries
             try
             {
                 string ipAddPort =
-                    $"http://{IpAddPort}/cgi-bin/{"hardfactorydefault_cgi"}?&user={_conString.login}&pwd={_conString.password}";
+                    $"http://{IpAddPort}/cgi-bin/{"hardfactorydefault_cgi"}?&user={Uri.EscapeDataString(_conString.login)}&pwd={Uri.EscapeDataString(_conString.password)}";
 
                 var res = HttpSource.SendRequestOverSocket(ipAddPort, conString, NetworkTimeouts);
                 awaitReconnectEvent.Set();
@@ -1765,7 +1765,7 @@ namespace Peldatro.BSSeries
             CameraResponse cameraResponse = new CameraResponse(
                 HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "videoformat_cgi",
-                        "get", _conString.login, _conString.password),
+                        "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -1801,7 +1801,7 @@ namespace Peldatro.BSSeries
             CameraResponse cameraResponse = new CameraResponse(
                 HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", IpAddPort,
-                        "videocoding_cgi", "get", _conString.login, _conString.password, _conString.channel),
+                        "videocoding_cgi", "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password), _conString.channel),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -1943,7 +1943,7 @@ namespace Peldatro.BSSeries
             CameraResponse cameraResponse = new CameraResponse(
                 HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", IpAddPort, "audio_cgi", "get",
-                        _conString.login, _conString.password),
+                        Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -2325,7 +2325,7 @@ namespace Peldatro.BSSeries
             {
                 request = HttpSource.GetWebRequest(
                     String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", IpAddPort, "com_cgi",
-                        "get", _conString.login, _conString.password, _conString.channel),
+                        "get", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password), _conString.channel),
                     _conString,
                     NetworkTimeouts,
                     true,
@@ -2418,7 +2418,7 @@ namespace Peldatro.BSSeries
             try
             {
                 string ipAddPort = String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}", IpAddPort,
-                    "com_cgi", "set", _conString.login, _conString.password, _conString.channel);
+                    "com_cgi", "set", Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password), _conString.channel);
 
                 string changedSettings = GetPTZProtocolChanges(newConfig);
                 request = HttpSource.GetWebRequest(ipAddPort + changedSettings, _conString, NetworkTimeouts, true, true
@@ -2537,7 +2537,7 @@ namespace Peldatro.BSSeries
             {
                 request = HttpSource.GetWebRequest(
                                        String.Format("http://{0}/cgi-bin/{1}?&user={2}&pwd={3}", IpAddPort, "upgrade_cgi",
-                                                     _conString.login, _conString.password),
+                                                     Uri.EscapeDataString(_conString.login), Uri.EscapeDataString(_conString.password)),
                                        _conString,
                                        NetworkTimeouts,
                                        true,

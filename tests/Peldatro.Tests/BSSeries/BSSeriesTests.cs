@@ -74,6 +74,26 @@ namespace Peldatro.Tests.BSSeries
         }
 
         [Fact]
+        public void ConnectsWithAPasswordHoldingAnAmpersand()
+        {
+            using (var standIn = new SeriesStandIn("BS", password: "gate&1"))
+            {
+                IAMCamera cam = new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114);
+                cam.conString = standIn.ConString();
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.Equal(ConStatus.Connected, cam.status);
+                    Assert.Equal(UserSecurityLevelType.Administrator, cam.SecurityLevel);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
         public void ImageSettingsFormShowsTheCameraImageParameters()
         {
             using (var standIn = new SeriesStandIn("BS"))
