@@ -135,8 +135,8 @@ namespace Peldatro.BSSeries
 									  Camera.IpAddPort,
 									  "alarmstate_cgi",
 									  "get",
-									  Camera.conString.login,
-									  Camera.conString.password));
+									  Uri.EscapeDataString(Camera.conString.login),
+									  Uri.EscapeDataString(Camera.conString.password)));
 
 				using (var response = request.GetResponse().GetResponseStream())
 				{
@@ -303,7 +303,7 @@ namespace Peldatro.BSSeries
 
 				httpWebRequest = HttpSource.GetWebRequestUseCredentionals(string.Format("http://"
 					+ Camera.IpAddPort
-					+ "/cgi-bin/{0}?action={1}&user={2}&pwd={3}&channel={4}", "motion_cgi", "get", Camera.conString.login, Camera.conString.password, Camera.conString.channel),
+					+ "/cgi-bin/{0}?action={1}&user={2}&pwd={3}&channel={4}", "motion_cgi", "get", Uri.EscapeDataString(Camera.conString.login), Uri.EscapeDataString(Camera.conString.password), Camera.conString.channel),
 													   Camera.conString, Camera.NetworkTimeouts
 					);
 				CameraResponse httpResponse = new CameraResponse(httpWebRequest, null, 0, true, null, new CancellationToken(),
@@ -443,7 +443,7 @@ namespace Peldatro.BSSeries
 			isSaveInProgress = true;
 			try
 			{
-				string Setting_url = string.Format("http://" + Camera.IpAddPort + "/cgi-bin/{0}?action={1}&user={2}&pwd={3}&channel={4}", "motion_cgi", "set", Camera.conString.login, Camera.conString.password, Camera.conString.channel);
+				string Setting_url = string.Format("http://" + Camera.IpAddPort + "/cgi-bin/{0}?action={1}&user={2}&pwd={3}&channel={4}", "motion_cgi", "set", Uri.EscapeDataString(Camera.conString.login), Uri.EscapeDataString(Camera.conString.password), Camera.conString.channel);
 
 				string str = GetStrFromArea(definitionList);
 				str += GetStrFromSchedule(definitionList);
