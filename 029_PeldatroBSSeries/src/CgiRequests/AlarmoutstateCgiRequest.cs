@@ -30,7 +30,7 @@ namespace Peldatro.BSSeries.CgiRequests
             var action = "alarmoutstate_cgi";
             resp = await Peldatro.WebSourceView.HttpSource.GetResponseAsync(
                  new Uri(string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}",
-                 conString.Host, action, "set", conString.login, conString.password, conString.channel) + "&state=" + (close ? "off" : "on")), conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
+                 conString.Host, action, "set", Uri.EscapeDataString(conString.login), Uri.EscapeDataString(conString.password), conString.channel) + "&state=" + (close ? "off" : "on")), conString, networkTimeouts, cancelToken: token).ConfigureAwait(false);
          }
          catch (OperationCanceledException)
          {
@@ -57,7 +57,7 @@ namespace Peldatro.BSSeries.CgiRequests
             var action = "alarmoutstate_cgi";
             resp = Peldatro.WebSourceView.HttpSource.GetCameraResponse(
                  string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}",
-                 conString.Host, action, "set", conString.login, conString.password, conString.channel) + "&state=" + (close ? "off" : "on"), conString, networkTimeouts, cancelToken: token);
+                 conString.Host, action, "set", Uri.EscapeDataString(conString.login), Uri.EscapeDataString(conString.password), conString.channel) + "&state=" + (close ? "off" : "on"), conString, networkTimeouts, cancelToken: token);
          }
          catch (OperationCanceledException)
          {
