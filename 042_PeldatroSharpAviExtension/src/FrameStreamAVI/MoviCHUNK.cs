@@ -64,6 +64,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 while (totalOffset < this.contentSize - sizeOfCode)
                 {
                     readCount = stream.Read(head_bytes, 0, head);
+                    if (readCount < sizeOfCode + sizeOfSize)
+                        break;
                     string code = Encoding.Default.GetString(head_bytes, 0, sizeOfCode);
 
                     if (code.Substring(2, 2) != "dc" && code.Substring(2, 2) != "wb" && code.Substring(2, 2) != "db")
