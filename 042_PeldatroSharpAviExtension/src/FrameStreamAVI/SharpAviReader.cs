@@ -1264,19 +1264,19 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 					throw new ObjectDisposedException(MethodBase.GetCurrentMethod().DeclaringType.Name);
 				}
 
-				// When the format parser cannot count samples, the count is derived from the first
-				// frame's size, using the block alignment first and the sample bit width next.
+				// When the format parser cannot count samples, the count is derived from the given
+				// frame's length, using the block alignment first and the sample bit width next.
 				int result = Audio.UnitSamples(Format, frameBuffer, frameLength, 0, ExtraData);
 
 				if (result == 0)
 				{
 					if (WaveFormat.nBlockAlign > 0)
 					{
-						result = FrameSize / WaveFormat.nBlockAlign;
+						result = frameLength / WaveFormat.nBlockAlign;
 					}
 					else if (WaveFormat.wBitsPerSample > 0)
 					{
-						result = FrameSize * 8 / WaveFormat.wBitsPerSample;
+						result = frameLength * 8 / WaveFormat.wBitsPerSample;
 					}
 				}
 
