@@ -49,14 +49,19 @@ namespace Peldatro.ErrorHandling
 
         private void btReport_Click(object sender, EventArgs e)
         {
-            BugReporterGUI reporter = new BugReporterGUI();
-            if (reporter.ShowDialog(this) == DialogResult.OK)
+            using (BugReporterGUI reporter = new BugReporterGUI())
             {
-                ReporterProcess uploadControl = new ReporterProcess();
-                uploadControl.LoadErrors(tbText.Text, lbCaption.Text);
-                if (uploadControl.ShowDialog(this) == DialogResult.OK)
+                if (reporter.ShowDialog(this) == DialogResult.OK)
                 {
-                    new SendConfirmation().ShowDialog(this);
+                    using (ReporterProcess uploadControl = new ReporterProcess())
+                    {
+                        uploadControl.LoadErrors(tbText.Text, lbCaption.Text);
+                        if (uploadControl.ShowDialog(this) == DialogResult.OK)
+                        {
+                            using (SendConfirmation confirmation = new SendConfirmation())
+                                confirmation.ShowDialog(this);
+                        }
+                    }
                 }
             }
         }
