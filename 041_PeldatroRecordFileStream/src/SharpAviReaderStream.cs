@@ -442,7 +442,7 @@ namespace Peldatro.RecordFileStream
                 if (this.IsDisposed) { throw new ObjectDisposedException(MethodInfo.GetCurrentMethod().DeclaringType.Name); }
                 if (this.AviChunk == null) { throw new NullReferenceException(string.Format(ErrorMessages.NullReferenceExceptionMessage, "AviChunk")); }
 				//Rate/Scale Equals samples per second
-				return (int)((long)milliseconds * AviChunk.Rate / 1000.0 / AviChunk.Scale);
+				return (int)((long)milliseconds * AviChunk.Rate / 1000.0 / ((AviChunk.Scale <= 0) ? 1 : AviChunk.Scale));
 			}
 		}
 
