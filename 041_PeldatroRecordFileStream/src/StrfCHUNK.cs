@@ -143,7 +143,9 @@ namespace Peldatro.RecordFileStream
 			try
 			{
 				Byte[] buf = new Byte[size];
-				stream.Read(buf, 0, buf.Length);
+				int read = 0, n;
+				while (read < buf.Length && (n = stream.Read(buf, read, buf.Length - read)) > 0) read += n;
+				if (read < buf.Length) throw new UnexpectedChunkSizeException(this.FourCC, read, size);
 
 				// Первые 4 байта BITMAPINFOHEADER - его размер, совпадающий с размером чанка
 				if (size == BitConverter.ToInt32(buf, 0))
