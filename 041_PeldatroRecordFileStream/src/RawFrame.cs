@@ -175,9 +175,9 @@ namespace Peldatro.RecordFileStream
 
         public virtual void Fill(byte[] content, FrameStream frameStream, long streamPosition, FrameType frameType, DateTime frameTime, int contentLength = -1, int contentOffset = 0)
         {
-            // A contentLength of -1 means the whole array from contentOffset 0. Type and time are
+            // A contentLength of -1 means the rest of the array from contentOffset. Type and time are
             // set after the base call because that call does not touch them.
-            Fill(content, contentLength == -1 ? content.Length : contentLength, frameStream, streamPosition, false, contentOffset);
+            Fill(content, contentLength == -1 ? content.Length - contentOffset : contentLength, frameStream, streamPosition, false, contentOffset);
             this.type = frameType;
             this.frameTime = frameTime;
         }
