@@ -244,7 +244,7 @@ namespace Peldatro.Net
         public QueryBufferState ReadInBuffer( Int32 contentLength ) {
             this.CheckDisposed();
             if ( contentLength <= 0 ) {
-                throw new ArgumentOutOfRangeException( string.Format( ErrorMessages.ArgumentOutOfRange, "contentLength", contentLength, 0, Int32.MaxValue ) );
+                throw new ArgumentOutOfRangeException( "contentLength", contentLength, string.Format( ErrorMessages.ArgumentOutOfRange, "contentLength", contentLength, 0, Int32.MaxValue ) );
             }
             try
             {               
