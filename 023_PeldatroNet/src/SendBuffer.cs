@@ -31,11 +31,14 @@ namespace Peldatro.Net
             get
             {
                 int usedSize = 0;
-                lock (usedChunks)
+                SortedList<int, UsedChunk> chunks = usedChunks;
+                if (chunks == null)
+                    return 0;
+                lock (chunks)
                 {
-                    foreach (int key in usedChunks.Keys)
+                    foreach (int key in chunks.Keys)
                     {
-                        usedSize += usedChunks[key].length;
+                        usedSize += chunks[key].length;
                     }
                 }
                 return usedSize;
