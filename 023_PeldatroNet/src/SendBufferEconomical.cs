@@ -75,7 +75,8 @@ namespace Peldatro.Net
         /// <param name="getUnusedFragmentTimeout">Maximum waiting time for a buffer segment (0 - no Timeout)</param>
         public SendBufferEconomical( Int32 maxBufferLength, Int32 chunkSize = 0, UInt32 getUnusedFragmentTimeout = 0 )
         {
-            this.bufferId =  random.Next();
+            lock ( random )
+                this.bufferId =  random.Next();
             this.MaxBufferLength = maxBufferLength;
             if ( chunkSize > 0 )
             {
