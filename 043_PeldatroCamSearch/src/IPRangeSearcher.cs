@@ -228,6 +228,7 @@ namespace Peldatro.CamSearch
                     try
                     {
                         address = null;
+                        SemaphoreSlim semaphore;
 
                         lock (syncObject)
                         {
@@ -236,10 +237,18 @@ namespace Peldatro.CamSearch
                             {
                                 return;
                             }
+                            semaphore = addressQueueSemaphore;
                         }
 
                         // блокируемся если нет данных, количество разртешенных потоков счетчик семафора
-                        addressQueueSemaphore.Wait(-1, disposeTokenSource.Token);
+                        try
+                        {
+                            semaphore.Wait(-1, disposeTokenSource.Token);
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                            return;
+                        }
 
                         lock (addressQueue)
                         {
@@ -855,9 +864,9 @@ namespace Peldatro.CamSearch
         {
             base.Dispose();
 
-            if (addressQueueSemaphore != null)
+            lock (syncObject)
             {
-                lock (syncObject)
+                if (addressQueueSemaphore != null)
                 {
                     addressQueueSemaphore.Dispose();
                     addressQueueSemaphore = null;
