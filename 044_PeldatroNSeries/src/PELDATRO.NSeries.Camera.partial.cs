@@ -39,7 +39,7 @@ namespace Peldatro.NSeries
                     return null;
 
                 if (resp.BodyLines.ContainsKey("root.smtp.servername"))
-                    cfg.SmtpServer = ((string)(resp.BodyLines["root.smtp.servername"])).Replace("None", "");
+                    cfg.SmtpServer = NoneToEmpty((string)(resp.BodyLines["root.smtp.servername"]));
                 else
                     emptyParams = (emptyParams.Length == 0 ? "" : emptyParams + ",") + "Host";
 
@@ -86,20 +86,20 @@ namespace Peldatro.NSeries
 
 
                 if (resp.BodyLines.ContainsKey("root.smtp.authentication.athpopservername"))
-                    cfg.Pop3Server = ((string)(resp.BodyLines["root.smtp.authentication.athpopservername"])).Replace("None", "");
+                    cfg.Pop3Server = NoneToEmpty((string)(resp.BodyLines["root.smtp.authentication.athpopservername"]));
                 else
                     emptyParams = (emptyParams.Length == 0 ? "" : emptyParams + ",") + "PopServer";
 
                 if (resp.BodyLines.ContainsKey("root.smtp.authentication.athusernam"))
                 {
-                    cfg.Pop3User = ((string)(resp.BodyLines["root.smtp.authentication.athusernam"])).Replace("None", "");
+                    cfg.Pop3User = NoneToEmpty((string)(resp.BodyLines["root.smtp.authentication.athusernam"]));
                     cfg.SmtpUser = cfg.Pop3User; //В камере общий параметр
                 }
                 else
                     emptyParams = (emptyParams.Length == 0 ? "" : emptyParams + ",") + "PopUser";
                 if (resp.BodyLines.ContainsKey("root.smtp.authentication.athpassword"))
                 {
-                    cfg.Pop3Password = ((string)(resp.BodyLines["root.smtp.authentication.athpassword"])).Replace("None", "");
+                    cfg.Pop3Password = NoneToEmpty((string)(resp.BodyLines["root.smtp.authentication.athpassword"]));
                     cfg.SmtpPassword = cfg.Pop3Password; //В камере общий параметр
                 }
                 else
@@ -296,7 +296,7 @@ namespace Peldatro.NSeries
             
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update"
                     + "&SMTP.Enabled=" + (options.MailEnabled ? "on" : "off")
-                    + "&SMTP.ServerName=" + options.SmtpServer
+                    + "&SMTP.ServerName=" + Uri.EscapeDataString(options.SmtpServer ?? "")
                     + "&SMTP.ServerPort=" + options.SmtpPort.ToString()
                     + "&SMTP.ServerSSL=" + (options.SSL ? "on" : "off")
                     + "&SMTP.RcptToAddr1=" + options.ToMailAddr, conString, NetworkTimeouts);
@@ -306,15 +306,15 @@ namespace Peldatro.NSeries
                     + "&SMTP.Subject=" + options.SubjectMail
                     + "&SMTP.Message=" + options.TextMail
                     + "&SMTP.Authentication.AuthenMode=" + options.AuthMode
-                    + "&SMTP.Authentication.AthPopServerName=" + options.Pop3Server, conString, NetworkTimeouts);
+                    + "&SMTP.Authentication.AthPopServerName=" + Uri.EscapeDataString(options.Pop3Server ?? ""), conString, NetworkTimeouts);
                 new CameraResponse(request);
 
                 string smtpuser = options.AuthMode == "smtp-pop" ? options.Pop3User : (options.AuthMode == "smtp" ? options.SmtpUser : "none");
                 string smtppass = options.AuthMode == "smtp-pop" ? options.Pop3Password : (options.AuthMode == "smtp" ? options.SmtpPassword : "none");
 
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update"
-                    + "&SMTP.Authentication.AthUserNam=" + smtpuser
-                    + "&SMTP.Authentication.AthPassword=" + smtppass
+                    + "&SMTP.Authentication.AthUserNam=" + Uri.EscapeDataString(smtpuser ?? "")
+                    + "&SMTP.Authentication.AthPassword=" + Uri.EscapeDataString(smtppass ?? "")
                     + "&SMTP.Alarm.Period=" + (options.ActionPeriod ? "schedule" : "always")
                     + "&SMTP.Alarm.Enabled=" + (options.MailOnAlarm ? "on" : "off")
                     + "&SMTP.Alarm.FileAttach=" + (options.FileAttach ? "on" : "off")
@@ -331,7 +331,7 @@ namespace Peldatro.NSeries
                     + "&SMTP.ImageType=" + (options.MailVideo ? "mpeg4" : "jpeg"), conString, NetworkTimeouts);
                 new CameraResponse(request);
 
-                string sendinterval = options.SendInterval.ToString();
+                string sendinterval = ((int)options.SendInterval.TotalHours).ToString("00") + options.SendInterval.Minutes.ToString("00") + options.SendInterval.Seconds.ToString("00");
                 if (sendinterval.Contains("."))
                     sendinterval = sendinterval.Split('.')[1];
                 sendinterval = sendinterval.Replace(":", "");
@@ -547,7 +547,7 @@ namespace Peldatro.NSeries
                     if ((modifiedTimeConfig.UpdateInterval.Hour == 23) && modifiedTimeConfig.UpdateInterval.Minute == 59 && modifiedTimeConfig.UpdateInterval.Second == 59)
                         updInterv = "24:00:00";
                     else
-                        updInterv = modifiedTimeConfig.UpdateInterval.ToString("HH:mm:ss");
+                        updInterv = modifiedTimeConfig.UpdateInterval.ToString("HH:mm:ss", DateTimeFormatInfo.InvariantInfo);
 
                     strSendCommand += "&General.Time.NTP.Update=" + updInterv;
 
