@@ -504,7 +504,7 @@ namespace Peldatro.CamSearch
 
                         clientRequest = GetWebRequest(
                             string.Format("http://{0}/cgi-bin/pwdgrp_cgi?action=get&user={1}&pwd={2}", tempConString4.ip,
-                            tempConString4.login, tempConString4.password), tempConString4);
+                            Uri.EscapeDataString(tempConString4.login), Uri.EscapeDataString(tempConString4.password)), tempConString4);
                         CameraResponse response = new CameraResponse(clientRequest, null, 0, true);
 
                         if (response.ResponseCode == HttpStatusCode.OK)
