@@ -360,6 +360,10 @@ namespace Peldatro.BSeries
             {
                 VideoTimestampPerSec = CalculateVideoTimestampPerSecOnFixedVideoFramerate(out fixedVideoFramerate);
             }
+            else
+            {
+                CalculateVideoTimestampPerSecOnFixedVideoFramerate(out fixedVideoFramerate);
+            }
             if (Duration > 0)
             {
                 double videoFramerate = VideoFramesTotalCount / (Duration / 1000.0);
@@ -742,7 +746,7 @@ namespace Peldatro.BSeries
                                 {
                                     stream.Seek((long)frameHeadLength - (long)pos, SeekOrigin.Current);
                                 }
-                                long framePosition = stream.Position;
+                                long framePosition = stream.Position - frameHeadLength;
                                 frame.FillHead(frame_content, this, framePosition, pos);
                                 stream.Seek(frame.frameHead.nByteNum, SeekOrigin.Current);
                                 time = frame.FrameTime;
@@ -753,7 +757,10 @@ namespace Peldatro.BSeries
                             }
                         }
                     }
-                    catch { }
+                    catch
+                    {
+                        frameStatistic = null;
+                    }
                     finally
                     {
                         stream.Seek(streamPosition, SeekOrigin.Begin);
