@@ -269,7 +269,7 @@ namespace Peldatro.RecordFileStream
 		private List<IndxCHUNK> subIndexes;
 
 		public IndxCHUNK(String fileName = "")
-			: base("idnx", fileName)
+			: base("indx", fileName)
 		{
 
 		}
