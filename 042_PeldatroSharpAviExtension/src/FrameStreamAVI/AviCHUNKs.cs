@@ -310,7 +310,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                 case AVI_INDEX.OF_INDEXES:
 
                     offset += 12;
-                    ParseSuperIndex(buffer, ref offset, EntryCount(size, offset));
+                    ParseSuperIndex(buffer, ref offset, Math.Min(Math.Max(this.nEntriesInUse, 0), EntryCount(size, offset)));
 
                     if (aSuperIndex != null)
                     {
@@ -407,7 +407,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             if (dataStream.Read(header, 0, header.Length) == header.Length && header[3] == (byte)AVI_INDEX.OF_CHUNKS)
             {
                 dataStream.Seek(-header.Length, SeekOrigin.Current);
-                var indx = new IndxCHUNK();
+                var indx = new IndxCHUNK(FileName);
                 indx.Parse(dataStream, ckSize);
 
                 if (subIndexes == null)
@@ -508,7 +508,8 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
         public static AVIINDEXENTRY Parse(Stream stream)
         {
             var buf = new byte[AVIINDEXENTRY.Length];
-            stream.Read(buf, 0, AVIINDEXENTRY.Length);
+            int read = 0, n;
+            while (read < AVIINDEXENTRY.Length && (n = stream.Read(buf, read, AVIINDEXENTRY.Length - read)) > 0) read += n;
             return new AVIINDEXENTRY(
                 /*id*/          Encoding.Default.GetString(buf, 0, 4),
                 /*flags*/       BitConverter.ToInt32(buf, 4),
