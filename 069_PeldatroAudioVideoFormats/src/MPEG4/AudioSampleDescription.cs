@@ -133,6 +133,13 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             ByteController.WriteBytes(compression_ID, bufferAudio, ref offset, 2);
             ByteController.WriteBytes(packet_size, bufferAudio, ref offset, 2);
             ByteController.WriteBytes(sample_rate, bufferAudio, ref offset, 4);
+            if (version == 1)
+            {
+                ByteController.WriteBytes(samples_per_packet, bufferAudio, ref offset, 4);
+                ByteController.WriteBytes(bytes_per_packet, bufferAudio, ref offset, 4);
+                ByteController.WriteBytes(bytes_per_frame, bufferAudio, ref offset, 4);
+                ByteController.WriteBytes(bytes_per_sample, bufferAudio, ref offset, 4);
+            }
 
             using (MemoryStream ms = new MemoryStream())
             {
