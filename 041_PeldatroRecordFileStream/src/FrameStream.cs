@@ -474,10 +474,6 @@ namespace Peldatro.RecordFileStream
                 set;
             }
 
-            /// <summary>
-            /// Clear leaves ProcessingFrameStatisticDuration and LockDuration untouched, so those
-            /// two keep adding up across ClearStatistic calls.
-            /// </summary>
             public FrameStreamOperationStatistic()
             {
                 Clear();
@@ -489,6 +485,8 @@ namespace Peldatro.RecordFileStream
                 CheckStreamParametersDuration = new TimeSpan(0L);
                 AnalizeMetadataDuration = new TimeSpan(0L);
                 CreateFrameStatisticDuration = new TimeSpan(0L);
+                ProcessingFrameStatisticDuration = new TimeSpan(0L);
+                LockDuration = new TimeSpan(0L);
             }
 
         }
