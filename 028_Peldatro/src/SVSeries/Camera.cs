@@ -2739,7 +2739,11 @@ namespace Peldatro.SVSeries
                     GetVideoStreamWithConnect(TimeSpan.Zero);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                status = ConStatus.Error;
+                ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
+            }
         }
 
         [NonSerialized]
