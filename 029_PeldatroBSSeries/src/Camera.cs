@@ -1509,8 +1509,10 @@ namespace Peldatro.BSSeries
                     GetVideoStreamWithConnect(TimeSpan.Zero);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                status = VideoSource.ConStatus.Error;
+                ExceptionManager.Publish(new CameraStreamFatalException(conString, ex));
             }
         }
 
