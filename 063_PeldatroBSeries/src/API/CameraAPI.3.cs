@@ -712,7 +712,11 @@ namespace Peldatro.BSeries.API
 				else
 					GetVideoStreamWithConnect(TimeSpan.Zero);
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				status = ConStatus.Error;
+				ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
+			}
 		}
 	}
 }
