@@ -766,7 +766,11 @@ namespace Peldatro.BSeries.ZenroRel
                     GetVideoStreamWithConnect(TimeSpan.Zero);
                 }
             }
-            catch { };
+            catch (Exception ex)
+            {
+                status = ConStatus.Error;
+                ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
+            };
         }
 
         private void cameraSourceDelete()
