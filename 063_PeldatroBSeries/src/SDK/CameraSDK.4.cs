@@ -555,8 +555,11 @@ namespace Peldatro.BSeries.SDK
 				else
 					GetVideoStreamWithConnect(TimeSpan.Zero);
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				status = ConStatus.Error;
+				ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
+			}
 		}
 
 		/// <summary>
