@@ -544,8 +544,10 @@ namespace Peldatro.BSeries.TFR
                                 this.GetVideoStreamWithConnect(TimeSpan.Zero);
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            this.status = ConStatus.Error;
+                            ExceptionManager.Publish(new CameraStreamFatalException(this._conString, ex));
                         }
                     });
                 }
