@@ -1480,9 +1480,10 @@ namespace Peldatro.BDRSeries
                 }
                 
             }
-            catch
+            catch (Exception ex)
             {
-                //empty
+                status = ConStatus.Error;
+                ExceptionManager.Publish(new CameraStreamFatalException(_conString, ex));
             }
         }
         public override FirmwareFileType[] GetFirmwareFileTypes() { return null; }
