@@ -49,22 +49,23 @@ namespace Peldatro.NSeries
                         str += "&" + "NetworkStorage.Type=" + options.FsType;
 
                     if (optionsOld == null || options.Path != optionsOld.Path)
-                        str += "&" + "NetworkStorage.Location=" + options.Path;
+                        str += "&" + "NetworkStorage.Location=" + Uri.EscapeDataString(options.Path ?? string.Empty);
 
                     if (optionsOld == null || options.Workgroup != optionsOld.Workgroup)
-                        str += "&" + "NetworkStorage.Workgroup=" + options.Workgroup;
+                        str += "&" + "NetworkStorage.Workgroup=" + Uri.EscapeDataString(options.Workgroup ?? string.Empty);
 
                     if (optionsOld == null || options.Password != optionsOld.Password)
-                        str += "&" + "NetworkStorage.Password=" + options.Password;
+                        str += "&" + "NetworkStorage.Password=" + Uri.EscapeDataString(options.Password ?? string.Empty);
 
                     if (optionsOld == null || options.Login != optionsOld.Login)
-                        str += "&" + "NetworkStorage.Username=" + options.Login;
+                        str += "&" + "NetworkStorage.Username=" + Uri.EscapeDataString(options.Login ?? string.Empty);
 
                     if (!string.IsNullOrWhiteSpace(str))
                     {
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                     "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
 
                     str = string.Empty;
@@ -89,6 +90,7 @@ namespace Peldatro.NSeries
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                     "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
 
                     str = string.Empty;
@@ -110,6 +112,7 @@ namespace Peldatro.NSeries
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                     "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
 
                     str = string.Empty;
@@ -143,6 +146,7 @@ namespace Peldatro.NSeries
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                     "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
                 }
                 else if (options.On)
@@ -155,22 +159,23 @@ namespace Peldatro.NSeries
                             str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Protocol=" + options.FsType;
 
                         if (optionsOld == null || options.Path != optionsOld.Path)
-                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Location=" + options.Path;
+                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Location=" + Uri.EscapeDataString(options.Path ?? string.Empty);
 
                         if (optionsOld == null || options.Workgroup != optionsOld.Workgroup)
-                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Workgroup=" + options.Workgroup;
+                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Workgroup=" + Uri.EscapeDataString(options.Workgroup ?? string.Empty);
 
                         if (optionsOld == null || options.Password != optionsOld.Password)
-                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Password=" + options.Password;
+                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Password=" + Uri.EscapeDataString(options.Password ?? string.Empty);
 
                         if (optionsOld == null || options.Login != optionsOld.Login)
-                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Username=" + options.Login;
+                            str += "&" + "Event.Server." + options.ServerPrifix + options.ServerNumber.ToString() + ".Username=" + Uri.EscapeDataString(options.Login ?? string.Empty);
 
                         if (!string.IsNullOrWhiteSpace(str))
                         {
                             requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                         "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                             responseObj = new CameraResponse(requestDur);
+                            if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                         }
                     }
                     else
@@ -180,16 +185,17 @@ namespace Peldatro.NSeries
                                         "&" + "Event.Server." + options.ServerPrifix + ".Name=" + "MediaServer" +
                                         "&" + "Event.Server." + options.ServerPrifix + ".Type=" + "ns" +
                                         "&" + "Event.Server." + options.ServerPrifix + ".Protocol=" + options.FsType +
-                                        "&" + "Event.Server." + options.ServerPrifix + ".Location=" + options.Path +
+                                        "&" + "Event.Server." + options.ServerPrifix + ".Location=" + Uri.EscapeDataString(options.Path ?? string.Empty) +
                                         "&" + "Event.Server." + options.ServerPrifix + ".Path=" + "none" +
-                                        "&" + "Event.Server." + options.ServerPrifix + ".Workgroup=" + options.Workgroup +
-                                        "&" + "Event.Server." + options.ServerPrifix + ".Username=" + options.Login +
-                                        "&" + "Event.Server." + options.ServerPrifix + ".Password=" + options.Password +
+                                        "&" + "Event.Server." + options.ServerPrifix + ".Workgroup=" + Uri.EscapeDataString(options.Workgroup ?? string.Empty) +
+                                        "&" + "Event.Server." + options.ServerPrifix + ".Username=" + Uri.EscapeDataString(options.Login ?? string.Empty) +
+                                        "&" + "Event.Server." + options.ServerPrifix + ".Password=" + Uri.EscapeDataString(options.Password ?? string.Empty) +
                                         "&group=Event.Media" +
                                         "&template=Media" +
                                         "&" + "group=" + "Seqno.Media" +
                                         "&" + "template=" + "Seqno", conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
 
                     str = string.Empty;
@@ -219,6 +225,7 @@ namespace Peldatro.NSeries
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                      "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
 
                         if (log.IsDebugEnabled) 
                             log.Debug(string.Format(Messages.Log_DeviceParamsUpdate, conString.ip, str, responseObj.ResponseCode));
@@ -248,6 +255,7 @@ namespace Peldatro.NSeries
                             requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                          "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                             responseObj = new CameraResponse(requestDur);
+                            if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                         }
                     }
                     else
@@ -258,13 +266,14 @@ namespace Peldatro.NSeries
                                      "&" + "template=" + "EvtScheduled" +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".Name=" + "Periodical" +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".Enabled=" + (options.RecordEnabled ? "on" : "off") +
-                                     "&" + "Event.Scheduled." + options.SchedulePrifix + options.ServerNumber.ToString() + ".Suffix=" + options.RecordSuffix +
+                                     "&" + "Event.Scheduled." + options.SchedulePrifix + ".Suffix=" + options.RecordSuffix +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".FileSize=" + options.RecordSize.ToString() +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".CyclicSize=" + options.RecordFullSize.ToString() +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".ServerType=" + "NS" +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".Period=" + (options.RecordPeriodical ? "period" : "always") +
                                      "&" + "Event.Scheduled." + options.SchedulePrifix + ".Schedule=" + "-1", conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
 
                     if (options.IsEventExist)
@@ -291,6 +300,7 @@ namespace Peldatro.NSeries
                             requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                         "/cgi-bin/admin/param?action=update" + str, conString, NetworkTimeouts, true, true);
                             responseObj = new CameraResponse(requestDur);
+                            if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                             if (IsCDModel)
                                 SetMotionDetectorEvents(options);
                         }
@@ -313,6 +323,7 @@ namespace Peldatro.NSeries
                                      "&" + "Event.List." + options.EventPrefix + ".Period=" + "schedule" +
                                      "&" + "Event.List." + options.EventPrefix + ".Schedule=" + "-1", conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
 
                         requestDur = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") +
                                      "/cgi-bin/admin/param?action=add" +
@@ -322,6 +333,7 @@ namespace Peldatro.NSeries
                                      "&" + "Event.List." + options.EventPrefix + options.ServerNumber.ToString() + ".Action.Server." + options.ServerPrifix + ".Server=" + options.ServerNumber.ToString() +
                                      "&" + "Event.List." + options.EventPrefix + options.ServerNumber.ToString() + ".Action.Server." + options.ServerPrifix + ".Media=" + options.ServerNumber.ToString(), conString, NetworkTimeouts, true, true);
                         responseObj = new CameraResponse(requestDur);
+                        if (responseObj.ResponseCode != HttpStatusCode.OK) result = HHERR_CODE.HHNET_COM_ERROR;
                     }
                 }
             }
