@@ -727,7 +727,7 @@ namespace Peldatro.NSeries
                         continue;
                     }
 
-                    days += se.Start.ToString("HH:mm", CultureInfo.InvariantCulture) + "-" + (se.Finish.Day > se.Start.Day ? "24:00" : se.Finish.ToString("HH:mm", CultureInfo.InvariantCulture)) + ",";
+                    days += se.Start.ToString("HH:mm", CultureInfo.InvariantCulture) + "-" + (se.Finish.Date > se.Start.Date ? "24:00" : se.Finish.ToString("HH:mm", CultureInfo.InvariantCulture)) + ",";
                 }
                 RequestString = "&Schedule." + paramSub + "." + dayOfWeekShortStr + "=" + days.Remove(days.Length - 1);
             }
@@ -740,7 +740,7 @@ namespace Peldatro.NSeries
                 else
                     days += "0" + ",";
                 days += singleDay.Start.ToString("HHmm", CultureInfo.InvariantCulture) + ",";
-                days += (singleDay.Finish.Day > singleDay.Start.Day ? "2400" : singleDay.Finish.ToString("HHmm", CultureInfo.InvariantCulture));
+                days += (singleDay.Finish.Date > singleDay.Start.Date ? "2400" : singleDay.Finish.ToString("HHmm", CultureInfo.InvariantCulture));
                 RequestString = "&Schedule." + paramSub + "." + dayOfWeekShortStr + "=" + days;
             }
 
