@@ -963,7 +963,7 @@ namespace Peldatro.NSeries
       try
       {
         string profileKey = this.conString.ProfileKey;
-        if (this.curVideoOptions != null)
+        if (this.curVideoOptions != null && !string.IsNullOrEmpty(profileKey))
           this.curVideoOptions.ProfileIndex = Convert.ToInt32(profileKey);
         this.profiles = this.GetAvaliableProfiles(bodyLines);
         this.profiles.Current = (NProfileInfo) this.profiles.GetProfileByKey(this.conString.ProfileKey);
