@@ -65,6 +65,9 @@ namespace Peldatro.NSeries
             result.isRTSPUsed = this.isRTSPUsed;
             result.transportProtocolType = this.transportProtocolType;
             result.detectorPort = this.detectorPort;
+            result.DetectorPortChanged = this.DetectorPortChanged;
+            result.sensorAlarmDelay = this.sensorAlarmDelay;
+            result.EnableProfiles = this.EnableProfiles == null ? null : new List<bool>(this.EnableProfiles);
             result.networkTimeouts = (INetworkTimeoutAggregator)this.networkTimeouts.Clone();
             return result;
         }
