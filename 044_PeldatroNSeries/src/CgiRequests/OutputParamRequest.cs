@@ -229,7 +229,7 @@ namespace Peldatro.NSeries.CgiRequests
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new CameraParamsSetException(conString, "OutputPinsConfig", ex));
+                throw new CameraParamsSetException(conString, "OutputPinsConfig", ex);
             }
         }   
         
@@ -253,7 +253,7 @@ namespace Peldatro.NSeries.CgiRequests
             }
             catch (Exception ex)
             {
-                ExceptionManager.Publish(new CameraParamsSetException(conString, "OutputPinsConfig", ex));
+                throw new CameraParamsSetException(conString, "OutputPinsConfig", ex);
             }
         }
     }
