@@ -64,7 +64,7 @@ namespace Peldatro.NSeries.CgiRequests {
                 result.DHCPOn = (bodyLines[key].ToString() == "dhcp");
             }
 
-            if ((bool) !result.DHCPOn) {
+            if (result.DHCPOn == false) {
                 key = "root.general.network.wireless.dnsauto";
                 if (bodyLines.Contains(key)) {
                     result.DHCPOn = (bodyLines[key].ToString() == "on");
