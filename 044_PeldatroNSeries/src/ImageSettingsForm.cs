@@ -175,6 +175,7 @@ namespace Peldatro.NSeries
                 this.Height = controlsHeight + 79;
 
                 this.updateImageSettingsTimer.Interval = 100;
+                this.updateImageSettingsTimer.SynchronizingObject = this;
                 this.updateImageSettingsTimer.Elapsed += new ElapsedEventHandler(updateImageSettingsTimer_Elapsed);
                 this.updateImageSettingsTimer.Start();
             }
