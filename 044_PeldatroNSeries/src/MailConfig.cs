@@ -426,7 +426,9 @@ namespace Peldatro.NSeries
 			       	periodicImageName = this.periodicImageName,
 			       	periodicSuffix    = this.periodicSuffix,
 			       	scheduledPeriod   = this.scheduledPeriod,
-			       	sendInterval      = this.sendInterval
+			       	sendInterval      = this.sendInterval,
+			       	authMode          = this.authMode,
+			       	mailOnAlarm       = this.mailOnAlarm
 			       };
 		}
 	}
