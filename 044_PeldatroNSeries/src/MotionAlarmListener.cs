@@ -126,8 +126,7 @@ namespace Peldatro.NSeries
                     {
                         throw new ArgumentNullException("MotionDetectorConfig");
                     }
-                    if (motionDetectorConfig.MonitoredAreas == null &&
-                        motionDetectorConfig.MonitoredAreas.Count == 0)
+                    if (value.MonitoredAreas == null)
                     {
                         throw new ArgumentNullException("MotionDetectorConfig.MonitoredAreas");
                     }
@@ -341,12 +340,22 @@ namespace Peldatro.NSeries
                             // Detecting Loop
                             while (isRunning)
                             {
+                                if (i == data.Length)
+                                {
+                                    Buffer.BlockCopy(data, readed, data, 0, i - readed);
+                                    i = (readed == 0) ? 0 : i - readed;
+                                    readed = 0;
+                                }
                                 if (stream.DataAvailable)
                                 {
-                                    read_cnt = stream.Read(data, i, cnt_buffer);
+                                    read_cnt = stream.Read(data, i, Math.Min(cnt_buffer, data.Length - i));
                                 }
                                 else
                                 {
+                                    if (tcpClient.Client.Poll(0, SelectMode.SelectRead) && tcpClient.Client.Available == 0)
+                                    {
+                                        throw new SocketException((int)SocketError.ConnectionReset);
+                                    }
                                     Thread.Sleep(250);
                                     continue;
                                 }
@@ -382,6 +391,7 @@ namespace Peldatro.NSeries
                                     if (ind_boundary == readed)
                                     {
                                         readed += cnt_boundary;
+                                        ind_boundary = (i - readed < cnt_boundary) ? -1 : data.Find(boundary, readed, i - readed);
                                         continue;
                                     }
 
@@ -409,7 +419,7 @@ namespace Peldatro.NSeries
                                     }
 
                                     readed = ind_boundary + cnt_boundary;
-                                    Buffer.BlockCopy(data, readed, data, 0, i - readed + 1);
+                                    Buffer.BlockCopy(data, readed, data, 0, i - readed);
                                     i -= readed;
                                     readed = 0;
                                     ind_boundary = (i - readed < cnt_boundary) ? -1 : data.Find(boundary, readed, i - readed);
@@ -427,7 +437,7 @@ namespace Peldatro.NSeries
                             ExceptionManager.Publish(new CameraMotionDetectionSignalReceivingException(conString, ex));
                         }
 
-                        if (ex is WebException)
+                        if (ex is WebException || ex is SocketException)
                         {
                             Thread.Sleep(2500);
                         }
@@ -456,8 +466,7 @@ namespace Peldatro.NSeries
             {
                 throw new ArgumentNullException("motionDetectorConfig");
             }
-            if (motionDetectorConfig.MonitoredAreas == null &&
-                motionDetectorConfig.MonitoredAreas.Count == 0)
+            if (motionDetectorConfig.MonitoredAreas == null)
             {
                 throw new ArgumentNullException("motionDetectorConfig.MonitoredAreas");
             }
