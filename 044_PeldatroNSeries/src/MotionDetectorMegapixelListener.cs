@@ -124,6 +124,7 @@ namespace Peldatro.NSeries
 							if (read == 0)
 							{
 								Thread.Sleep(5);
+								break;
 							}
 							else
 							{
@@ -242,7 +243,7 @@ namespace Peldatro.NSeries
 						if (lastException == null || lastException.GetType() != ex.GetType() || (DateTime.Now - lastExceptionTime).TotalMinutes > 1)
 						{
 							lastExceptionTime = DateTime.Now;
-							lastException = new CameraMotionDetectionSignalReceivingException(connectionParameters, ex);
+							lastException = ex;
 							ExceptionManager.Publish(new CameraMotionDetectionSignalReceivingException(connectionParameters, ex));
 						}
 
