@@ -904,6 +904,7 @@ namespace Peldatro.NSeries
             storage.PossibleQuant_MJPEG = PossibleQuant_MJPEG;
             storage.PossibleQuant_MPEG4 = PossibleQuant_MPEG4;
             storage.PossibleQuant_H264 = PossibleQuant_H264;      
+            storage.PossibleQuant_G3PP = PossibleQuant_G3PP;
             storage.BLC = BLC;
             storage.MPEGPort = MPEGPort;
             storage.MJPEGPort = MJPEGPort;
