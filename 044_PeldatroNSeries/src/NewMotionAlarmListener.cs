@@ -215,7 +215,7 @@ namespace Peldatro.NSeries
                                         ind_boundary = 0;
                                     }
 
-                                    ind_boundary = data.Find(boundary, cnt_boundary + 1, readed);
+                                    ind_boundary = data.Find(boundary, cnt_boundary, readed - cnt_boundary);
 
                                     if (ind_boundary < 0)
                                     {
