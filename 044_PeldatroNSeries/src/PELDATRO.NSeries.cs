@@ -210,10 +210,12 @@ namespace Peldatro.NSeries
         }
         catch (TalkInitException ex)
         {
+          try { StopOutAudio(); } catch (TalkStopException) { }
           throw ex;
         }
         catch (Exception ex)
         {
+          try { StopOutAudio(); } catch (TalkStopException) { }
           throw new TalkInitException(_conString, ex, false);
         }
       }
@@ -410,7 +412,7 @@ namespace Peldatro.NSeries
       {
         string url = "http://" + conString.ip + (conString.port > 0 && conString.port != 80 ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update";
 
-        url += "&General.UserID.Admin=" + Convert.ToBase64String(Encoding.Default.GetBytes(opt[0].Username + ":" + opt[0].Password));
+        url += "&General.UserID.Admin=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.Default.GetBytes(opt[0].Username + ":" + opt[0].Password)));
 
         for (int i = 0; i < opt.Count - 1; i++)
         {
@@ -425,7 +427,7 @@ namespace Peldatro.NSeries
               case 3: levelCode = "000007ff"; break;
             }
 
-            url += "&General.UserID.User" + (i + 1) + "=" + Convert.ToBase64String(Encoding.Default.GetBytes(opt[i + 1].Username + ":" + opt[i + 1].Password)) + "," + levelCode;
+            url += "&General.UserID.User" + (i + 1) + "=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.Default.GetBytes(opt[i + 1].Username + ":" + opt[i + 1].Password))) + "," + levelCode;
           }
         }
 
