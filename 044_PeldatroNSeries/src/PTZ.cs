@@ -97,10 +97,10 @@ namespace Peldatro.NSeries
         #region Left
         public void Left(int speed)
         {
-            if (speed != tiltSpeed)
+            if (speed != panSpeed)
             {
-                tiltSpeed = speed;
-                PTZCommandDescription pCommand = CreatePTZCommand("tiltSpeed=" + tiltSpeed.ToString(), PTZCommandType.SpeedChangeCommand);
+                panSpeed = speed;
+                PTZCommandDescription pCommand = CreatePTZCommand("panSpeed=" + panSpeed.ToString(), PTZCommandType.SpeedChangeCommand);
 			    lock (ptzCommands) //Исполнялось BeginInvoke => как минимум 2 потока
 				    ptzCommands.Enqueue(pCommand);
                 sendCommandSemaphore.Release();
@@ -115,10 +115,10 @@ namespace Peldatro.NSeries
         #region Right
         public void Right(int speed)
         {
-            if (speed != tiltSpeed)
+            if (speed != panSpeed)
             {
-                tiltSpeed = speed;
-                PTZCommandDescription pCommand = CreatePTZCommand("tiltSpeed=" + tiltSpeed.ToString(), PTZCommandType.SpeedChangeCommand);
+                panSpeed = speed;
+                PTZCommandDescription pCommand = CreatePTZCommand("panSpeed=" + panSpeed.ToString(), PTZCommandType.SpeedChangeCommand);
                 lock (ptzCommands) //Исполнялось BeginInvoke => как минимум 2 потока
 	                ptzCommands.Enqueue(pCommand);
                 sendCommandSemaphore.Release();
@@ -335,7 +335,7 @@ namespace Peldatro.NSeries
                 if (command != null)
                 {
                     if ((DateTime.Now - lastSendTime).TotalMilliseconds < intervalBetweenRequests)
-                        Thread.Sleep((int)(intervalBetweenRequests - (DateTime.Now - lastSendTime).TotalMilliseconds));
+                        Thread.Sleep(Math.Max(0, (int)(intervalBetweenRequests - (DateTime.Now - lastSendTime).TotalMilliseconds)));
                     if ((DateTime.Now - command.CommandTime).TotalMilliseconds > this.commandTimeLife * 1000)
                     {
                         if (command.Type != PTZCommandType.StopMoveCommand) continue;
