@@ -6,6 +6,7 @@ using System.Net;
 using System.IO;
 using System.Threading;
 using System.Linq;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using log4net;
@@ -30,6 +31,8 @@ namespace Peldatro.NSeries
         private PinOptions inputOptions;
 
         protected object inputConfigLocker = new object();
+
+        private readonly HashSet<int> activeInputs = new HashSet<int>();
 
         private AlarmEventHandler sensorOn;
         private AlarmEventHandler sensorOff;
@@ -109,7 +112,7 @@ namespace Peldatro.NSeries
 
                 //первичная проверка
                 // Сигнал по датчику включен
-                if ((inputState == "1") && (!IsInputActivated))
+                if ((inputState == "1") && activeInputs.Add(num) && (!IsInputActivated))
                 {
                     IsInputActivated = true;
 
@@ -132,7 +135,7 @@ namespace Peldatro.NSeries
                 }
 
                 // Сигнал по датчику выключен
-                if ((inputState == "0") && (IsInputActivated))
+                if ((inputState == "0") && activeInputs.Remove(num) && (activeInputs.Count == 0) && (IsInputActivated))
                 {
                     IsInputActivated = false;
                     alarmStatus.statusSensorAlarm = 2;
@@ -164,6 +167,7 @@ namespace Peldatro.NSeries
 
         protected virtual void ClearAlarmStatus()
         {
+            activeInputs.Clear();
             IsInputActivated = false;
         }
 
