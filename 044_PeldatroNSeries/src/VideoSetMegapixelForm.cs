@@ -287,6 +287,10 @@ namespace Peldatro.NSeries
                 {
                     options.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMA;
                 }
+                else if (rbAMR.Checked)
+                {
+                    options.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.AMR;
+                }
 
                 options.BLC = checkBoxBLC.Checked;
 
@@ -330,6 +334,7 @@ namespace Peldatro.NSeries
                         int counter = 0;
                         int nearest = -1;
                         int d = int.MaxValue;
+                        cbQuality.SelectedIndex = -1;
 
                         foreach (int val in vals.Select(q => Convert.ToInt32(q)))
                         {
@@ -653,7 +658,7 @@ namespace Peldatro.NSeries
 
             try
             {
-                return double.Parse(Bitrate.Substring(0, len - 1), new CultureInfo("en-US")) * mul;
+                return double.Parse(Bitrate.Substring(0, (c == 'K' || c == 'M') ? len - 1 : len), new CultureInfo("en-US")) * mul;
             }
             catch (Exception ex)
             {
@@ -691,7 +696,6 @@ namespace Peldatro.NSeries
             }
 
             double currentbitrate = 1.0F;
-            if (isLoad)
             {
                 string bitrateDelemetered = "";
                 if (cbVideoFormat.SelectedIndex == H264Index)
@@ -721,7 +725,7 @@ namespace Peldatro.NSeries
                     currentbitrate = vals[0];
                 }
             }
-            else
+            if (!isLoad)
             {
                 double d = Math.Abs(vals[0] - currentbitrate);
                 int nearest = 0;
@@ -951,7 +955,9 @@ namespace Peldatro.NSeries
             options.AudioFormat = Peldatro.AudioVideoFormats.StreamFormat.PCMU;
             rb711ulaw.Checked = true;
 
+            isLoad = true;
             cbVideoFormat_SelectedIndexChanged(cbVideoFormat, new EventArgs());
+            isLoad = false;
         }
 
         private void cbVideoFormat_SelectedIndexChanged(object sender, EventArgs e)
