@@ -148,7 +148,7 @@ namespace Peldatro.DeviceSettings.Wpf
 			// Profiles are refreshed only when the fisheye change actually altered dependent
 			// settings.
 			if (fLCorrection.UpdateDependentSettings?.Invoke() == true)
-				ProfilesVM.Update();
+				ProfilesVM?.Update();
 		}
 
 		void UpdateExposureBinding()
@@ -236,6 +236,8 @@ namespace Peldatro.DeviceSettings.Wpf
 
 		BaseVideoSettings settings;
 		bool updatingDependableProfiles = false;
+		readonly object refreshLock = new object();
+		int pendingRefreshes;
 		event Action updateDependableOptions;
 
 		ProfilesViewModel() { }
@@ -272,14 +274,23 @@ namespace Peldatro.DeviceSettings.Wpf
 
 		void UpdateAllPropDisplayAsync()
 		{
-			updatingDependableProfiles = true; // suppress ProfilePropertyChanged while values are refreshed in UpdateValuesDisplay,
-											   // otherwise the profiles would keep updating each other through the chain
-											   // of event handlers.
+			// suppress ProfilePropertyChanged while values are refreshed in UpdateValuesDisplay,
+			// otherwise the profiles would keep updating each other through the chain
+			// of event handlers.
+			lock (refreshLock)
+			{
+				pendingRefreshes++;
+				updatingDependableProfiles = true;
+			}
 			Task.Run(() =>
 			{
 				VmList.ForEach(p => p.UpdateValuesDisplay());
 				
-				updatingDependableProfiles = false;
+				lock (refreshLock)
+				{
+					if (--pendingRefreshes == 0)
+						updatingDependableProfiles = false;
+				}
 			});
 		}
 
