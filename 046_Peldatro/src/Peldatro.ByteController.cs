@@ -98,7 +98,7 @@ namespace Peldatro
                         throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", dstByte, buffer.Length));
                     }
                     // второй байт 
-                    buffer[dstByte] = (byte)((byte)(srcByte << srcBit) << dstShift);
+                    buffer[dstByte] |= (byte)((byte)(srcByte << srcBit) << dstShift);
                 }
                 // Both counters move by the bits written in this pass, so the ref offset ends just
                 // past the field. The loop stops when either the bits or the source bytes run out.
@@ -249,7 +249,7 @@ namespace Peldatro
                     if (position == -1)
                     {
                         index++;
-                        if (index > buffer.Length - 1) { break; }
+                        if (index > buffer.Length - 1) { ++offset; break; }
                         bits = new BitArray(new byte[] { buffer[index] });
                         position = 7;
                     }
