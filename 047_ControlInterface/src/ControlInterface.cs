@@ -348,15 +348,19 @@ namespace ControlInterface
         /// </summary>
         public override int GetHashCode()
         {
-            return beepUserNotify.GetHashCode() ^
-                messageUserNotify.GetHashCode() ^
-                dbServer.GetHashCode() ^
-                dbName.GetHashCode() ^
-                dbLogin.GetHashCode() ^
-                dbPass.GetHashCode() ^
-                AppCulture.GetHashCode() ^
-                restartSchedule.GetHashCode() ^
-                AutoSwitchCamerasMotionDetector.GetHashCode();
+            unchecked
+            {
+                int hash = beepUserNotify.GetHashCode();
+                hash = hash * 31 + messageUserNotify.GetHashCode();
+                hash = hash * 31 + dbServer.GetHashCode();
+                hash = hash * 31 + dbName.GetHashCode();
+                hash = hash * 31 + dbLogin.GetHashCode();
+                hash = hash * 31 + dbPass.GetHashCode();
+                hash = hash * 31 + AppCulture.GetHashCode();
+                hash = hash * 31 + restartSchedule.GetHashCode();
+                hash = hash * 31 + AutoSwitchCamerasMotionDetector.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
@@ -505,8 +509,8 @@ namespace ControlInterface
             {
                 // Wraps into next week. dtn2 continues from where the first loop stopped, which is
                 // Sunday after a full miss, so slot 1 lands on next Monday. Today's own slot is
-                // not tried for next week.
-                for (int i = 1; i < currdow; i++)
+                // tried last, for next week.
+                for (int i = 1; i <= currdow; i++)
                 {
                     dtn2 = dtn2.AddDays(1);
                     //ищем первый запуск в расписании запусках, если отмечена галочка наудачу, то подходим
@@ -1137,6 +1141,7 @@ namespace ControlInterface
             // ContainerFormatAvailable gets a new list with the same items.
             Schedule = value.Schedule.DeepClone();
             ContainerFormatAvailable = new List<ContainerFormat>(value.ContainerFormatAvailable);
+            ContainerFormatPrevious = value.ContainerFormatPrevious;
         }
 
         public override object Clone()
@@ -1175,17 +1180,21 @@ namespace ControlInterface
                 collectionHash ^= item.GetHashCode();
             }
 
-            return collectionHash ^
-                DiskFreeSpaceLimit.GetHashCode() ^
-                DirectoryPath.GetHashCode() ^
-                DirectoryLogin.GetHashCode() ^
-                DirectoryPassword.GetHashCode() ^
-                ContainerFormat.GetHashCode() ^
-                FileLength.GetHashCode() ^
-                FilePrefix.GetHashCode() ^
-                PredBufferLength.GetHashCode() ^
-                PostBufferLength.GetHashCode() ^
-                RecordType.GetHashCode();
+            unchecked
+            {
+                int hash = collectionHash;
+                hash = hash * 31 + DiskFreeSpaceLimit.GetHashCode();
+                hash = hash * 31 + DirectoryPath.GetHashCode();
+                hash = hash * 31 + DirectoryLogin.GetHashCode();
+                hash = hash * 31 + DirectoryPassword.GetHashCode();
+                hash = hash * 31 + ContainerFormat.GetHashCode();
+                hash = hash * 31 + FileLength.GetHashCode();
+                hash = hash * 31 + FilePrefix.GetHashCode();
+                hash = hash * 31 + PredBufferLength.GetHashCode();
+                hash = hash * 31 + PostBufferLength.GetHashCode();
+                hash = hash * 31 + RecordType.GetHashCode();
+                return hash;
+            }
         }
 
         /// <summary>
