@@ -43,12 +43,12 @@ namespace Peldatro
 
         public byte[] ToByteArray()
         {
+            Exception exception = Exception;
             try
             {
                 /// Create sending exception.
                 /// If you throw custom exception, it may cause some error when deserialize in client.
                 /// For that reason we use this.
-                Exception exception = Exception;
                 Exception = CreateSendingException(Exception);
 
                 string messageAsJson = JsonConvert.SerializeObject(this);
@@ -64,6 +64,10 @@ namespace Peldatro
             catch (Exception ex)
             {
                 throw new ExceptionWrapperToByteArrayException(ex);
+            }
+            finally
+            {
+                Exception = exception;
             }
         }
 
