@@ -138,8 +138,8 @@ namespace Peldatro.FFmpegWrapper
 
                     if ((value != null) && (value.Length > 0))
                     {
-                        codecContext->extradata_size = value.Length + 32;
-                        extradataPtr = Marshal.AllocHGlobal(codecContext->extradata_size);
+                        codecContext->extradata_size = value.Length;
+                        extradataPtr = Marshal.AllocHGlobal(value.Length + 32);
                         Marshal.Copy(value, 0, extradataPtr, value.Length);
                         ToolsClass.memset(extradataPtr + value.Length, 0, 32);
                     }
@@ -155,7 +155,7 @@ namespace Peldatro.FFmpegWrapper
 
         private unsafe AVCodecContext* codecContext = null;
         private unsafe AVPacket* packet = null;
-        private readonly unsafe AVFrame* frame = av_frame_alloc();
+        private unsafe AVFrame* frame = av_frame_alloc();
 
         public unsafe AudioDecoder57(StreamFormat format, int samplesPerSec, int bitsPerSample, int channels, int bitrate = 0, byte[] extradata = null)
         {
@@ -348,6 +348,7 @@ namespace Peldatro.FFmpegWrapper
                 }
             }
 
+            decodedDataLength = 0;
             return IntPtr.Zero;
         }
 
