@@ -331,8 +331,9 @@ namespace Peldatro.FFmpegWrapper
         }
         else
         {
-          // On timeout the pointer is cleared before throwing, so Dispose will not flush or free
-          // this context.
+          // On timeout the context is released here unless it is external, and the pointer is
+          // cleared before throwing, so Dispose will not flush or free it again.
+          if (!isCodecContextExternal) av_free(codecContextPtr);
           codecContextPtr = IntPtr.Zero;
           throw new OpenCodecTimeoutException(codecId.ToString());
         }
@@ -490,9 +491,10 @@ namespace Peldatro.FFmpegWrapper
 
         try
         {
-          // Unlike the byte-array overload, only PCM_S16LE is passed the byte count here;
-          // PCM_S16BE gets half.
-          int samples = codecContext.codec_id == CodecID.CODEC_ID_PCM_S16LE ? inBufferLength : (inBufferLength / 2);
+          // As in the byte-array overload, PCM_S16LE and PCM_S16BE are passed the byte count;
+          // other codecs get half.
+          int samples = (codecContext.codec_id == CodecID.CODEC_ID_PCM_S16LE ||
+                         codecContext.codec_id == CodecID.CODEC_ID_PCM_S16BE) ? inBufferLength : (inBufferLength / 2);
 
           encodedFrameLength = avcodec_encode_audio(codecContextPtr, outBufferPtr, samples, inBufferPtr);
           // Returned pointer is this object's output buffer, valid only until the next encode or
