@@ -129,8 +129,8 @@ namespace Peldatro.FFmpegWrapper
 
                     if ((value != null) && (value.Length > 0))
                     {
-                        codecContext->extradata_size = value.Length + 32;
-                        extradataPtr = Marshal.AllocHGlobal(codecContext->extradata_size);
+                        codecContext->extradata_size = value.Length;
+                        extradataPtr = Marshal.AllocHGlobal(value.Length + 32);
                         Marshal.Copy(value, 0, extradataPtr, value.Length);
                         ToolsClass.memset(extradataPtr + value.Length, 0, 32);
                     }
@@ -209,6 +209,14 @@ namespace Peldatro.FFmpegWrapper
                 codecContext->sample_fmt = AVSampleFormat.AV_SAMPLE_FMT_S16;
                 CoInitCodecContext(codecContext);
                 OpenCodec(codecId);
+
+                if (!codecContext->sample_fmt.In(AVSampleFormat.AV_SAMPLE_FMT_S16, AVSampleFormat.AV_SAMPLE_FMT_S16P))
+                {
+                    audioResampler = new AudioResampler57(
+                        codecContext->channels, codecContext->channels, codecContext->sample_rate, codecContext->sample_rate,
+                        AVSampleFormat.AV_SAMPLE_FMT_S16, codecContext->sample_fmt
+                    );
+                }
             }
             catch (Exception ex)
             {
@@ -223,6 +231,14 @@ namespace Peldatro.FFmpegWrapper
                 codecContext = avcodec_alloc_context3(GetEncoder(codecId));
                 CoInitCodecContext(codecContext);
                 OpenCodec(codecId);
+
+                if (!codecContext->sample_fmt.In(AVSampleFormat.AV_SAMPLE_FMT_S16, AVSampleFormat.AV_SAMPLE_FMT_S16P))
+                {
+                    audioResampler = new AudioResampler57(
+                        codecContext->channels, codecContext->channels, codecContext->sample_rate, codecContext->sample_rate,
+                        AVSampleFormat.AV_SAMPLE_FMT_S16, codecContext->sample_fmt
+                    );
+                }
             }
             catch (Exception ex)
             {
@@ -243,6 +259,14 @@ namespace Peldatro.FFmpegWrapper
             try
             {
                 OpenCodec(codecContext->codec_id);
+
+                if (!codecContext->sample_fmt.In(AVSampleFormat.AV_SAMPLE_FMT_S16, AVSampleFormat.AV_SAMPLE_FMT_S16P))
+                {
+                    audioResampler = new AudioResampler57(
+                        codecContext->channels, codecContext->channels, codecContext->sample_rate, codecContext->sample_rate,
+                        AVSampleFormat.AV_SAMPLE_FMT_S16, codecContext->sample_fmt
+                    );
+                }
             }
             catch (Exception ex)
             {
@@ -434,7 +458,7 @@ namespace Peldatro.FFmpegWrapper
 
             try
             {
-                int sampleCount = inDataLength / 2;
+                int sampleCount = inDataLength / (2 * codecContext->channels);
                 IntPtr encoderInPtr = inBufferPtr;
 
                 audioResampler?.ResampleFrame(inBufferPtr, sampleCount, out encoderInPtr, out var _);
@@ -491,7 +515,10 @@ namespace Peldatro.FFmpegWrapper
             {
                 try
                 {
-                    CodecExtraData = null;
+                    if ((IntPtr)codecContext->extradata == extradataPtr)
+                    {
+                        CodecExtraData = null;
+                    }
                     fixed (AVCodecContext** ctxPP = &codecContext)
                     {
                         avcodec_free_context(ctxPP);
