@@ -200,8 +200,17 @@ namespace Peldatro.FFmpegWrapper
 						return new Bitmap(DstWidth, DstHeight, Dst_Stride, PixelFormat.Format32bppRgb, decodedFrame);
 					}
 				}
-				catch
+				catch (ThreadAbortException)
 				{
+					throw;
+				}
+				catch (VideoFrameDecodingException)
+				{
+					throw;
+				}
+				catch (Exception ex)
+				{
+					throw new VideoFrameDecodingException(encodedFrameLength, 0, ex);
 				}
 			}
 
@@ -231,8 +240,17 @@ namespace Peldatro.FFmpegWrapper
                         return new Bitmap(this.DstWidth, this.DstHeight, this.Dst_Stride, PixelFormat.Format32bppRgb, decodedFrame);
                     }
                 }
-                catch
+                catch (ThreadAbortException)
                 {
+                    throw;
+                }
+                catch (VideoFrameDecodingException)
+                {
+                    throw;
+                }
+                catch (Exception ex)
+                {
+                    throw new VideoFrameDecodingException(encodedFrameLength, 0, ex);
                 }
             }
             return null;
