@@ -296,6 +296,10 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                 {
                     result.ExtensionSamplingFrequency = (int)ToolsClass.ReadBits(extradata, ref offset, 24);
                 }
+                else
+                {
+                    result.ExtensionSamplingFrequency = GetSamplingFrequencyBySamplingFrequencyIndex(result.ExtensionSamplingFrequencyIndex);
+                }
 
                 result.AudioObjectType = GetAudioObjectType(extradata, ref offset);
             }
@@ -587,7 +591,8 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         /// <param name="bitOffset"></param>
         private static void program_config_element(byte[] buffer, int byteOffset, ref int bitOffset)
         {
-            int bitInit = bitOffset;
+            // выравнивание относительно начала буфера (блоки данных начинаются с границы байта)
+            int bitInit = 0;
             ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 2);
             ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);// индекс частоты дискретизации
