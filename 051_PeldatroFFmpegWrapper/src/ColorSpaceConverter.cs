@@ -347,8 +347,9 @@ namespace Peldatro.FFmpegWrapper
                     // The first field of AVFrame is data[0], so this reads the address of the
                     // first destination plane.
                     IntPtr dstFramePixels_ptr = System.Runtime.InteropServices.Marshal.ReadIntPtr(dstFrame_ptr);
-                    byte[] dstFrameData = new byte[dstBufferSize];
-                    System.Runtime.InteropServices.Marshal.Copy(dstFramePixels_ptr, dstFrameData, 0, dstBufferSize);
+                    int dstFrameSize = FFmpeg52.avpicture_get_size((int)dstPixelFormat, dstResolution.Width, dstResolution.Height);
+                    byte[] dstFrameData = new byte[dstFrameSize];
+                    System.Runtime.InteropServices.Marshal.Copy(dstFramePixels_ptr, dstFrameData, 0, dstFrameSize);
                     
                     return dstFrameData;
                 }
