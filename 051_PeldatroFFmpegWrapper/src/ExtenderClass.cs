@@ -60,7 +60,8 @@ namespace Peldatro.FFmpegWrapper
                 StreamFormat.WMAV1      => AVCodecID.AV_CODEC_ID_WMAV1,
                 StreamFormat.WMAV2      => AVCodecID.AV_CODEC_ID_WMAV2,
                 StreamFormat.WMV1       => AVCodecID.AV_CODEC_ID_WMV1,
-                StreamFormat.WMV2       => AVCodecID.AV_CODEC_ID_VC1,
+                StreamFormat.WMV2       => AVCodecID.AV_CODEC_ID_WMV2,
+                StreamFormat.WVC1       => AVCodecID.AV_CODEC_ID_VC1,
                 StreamFormat.G722       => AVCodecID.AV_CODEC_ID_ADPCM_G722,
                 _                       => AVCodecID.AV_CODEC_ID_NONE,
             };
@@ -89,7 +90,8 @@ namespace Peldatro.FFmpegWrapper
                 AVCodecID.AV_CODEC_ID_WMAV1      => StreamFormat.WMAV1,
                 AVCodecID.AV_CODEC_ID_WMAV2      => StreamFormat.WMAV2,
                 AVCodecID.AV_CODEC_ID_WMV1       => StreamFormat.WMV1,
-                AVCodecID.AV_CODEC_ID_VC1        => StreamFormat.WMV2,
+                AVCodecID.AV_CODEC_ID_WMV2       => StreamFormat.WMV2,
+                AVCodecID.AV_CODEC_ID_VC1        => StreamFormat.WVC1,
                 AVCodecID.AV_CODEC_ID_ADPCM_G722 => StreamFormat.G722,
                 _                                => StreamFormat.NONE,
             };
