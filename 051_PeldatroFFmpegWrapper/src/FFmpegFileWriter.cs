@@ -418,7 +418,7 @@ namespace Peldatro.FFmpegWrapper
                         // определяем необходимый последнему энкодеру размер буфера для его очередного запуска: если в параметре размера фрейма нуль или единица, то кодирование возможно любым размером, иначе заданным в этот параметр
                         int encFrameSize = audioEncoder.FrameSize > 1 ? audioEncoder.FrameSize * encodeBitsPerSample / 8 * audioEncoder.Channels : audioQueue.Length;
 
-                        while (audioQueue.Length >= encFrameSize)
+                        while (encFrameSize > 0 && audioQueue.Length >= encFrameSize)
                         {
                             // извлекаем очередные данные для энкодера
                             bufferSize = audioQueue.Read(bufferPtr, encFrameSize);
