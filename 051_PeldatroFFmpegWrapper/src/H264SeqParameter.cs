@@ -145,10 +145,9 @@ namespace Peldatro.FFmpegWrapper
 					// в потоке отсутствуют параметры последовательности
 					return new VideoResolution();
 
-				// Subsampling factors are fixed at 2, so 4:2:2 and 4:4:4 streams get the 4:2:0
-				// crop units.
-				int SubWidthC = 2;
-				int SubHeightC = 2;
+				// Subsampling factors follow chroma_format_idc (4:2:0, 4:2:2 or 4:4:4).
+				int SubWidthC = chroma_format_idc == 3 ? 1 : 2;
+				int SubHeightC = chroma_format_idc == 1 ? 2 : 1;
 				int CropUnitX;
 				int CropUnitY;
 				
@@ -167,7 +166,7 @@ namespace Peldatro.FFmpegWrapper
 				// 1080.
 				return new VideoResolution(
 					(int)(pic_width_in_mbs_minus1 + 1) * 16 - CropUnitX * (int)frame_crop_right_offset
-					,(int)(pic_height_in_map_units_minus1 + 1) * 16 - CropUnitY * (int)frame_crop_bottom_offset
+					,(int)(pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - CropUnitY * (int)frame_crop_bottom_offset
 				);
 			}
 		}
