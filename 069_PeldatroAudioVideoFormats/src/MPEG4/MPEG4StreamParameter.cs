@@ -42,7 +42,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             {
                 // A zero increment returns 0 instead of dividing by zero. For example, resolution
                 // 25 with increment 1 gives 25 fps, and 30000 with 1001 gives about 29.97.
-                return videoObjectLayer == null || videoObjectLayer.fixed_vop_time_increment == 0 ? 0 : (float)videoObjectLayer.vop_time_increment_resolution / (float)videoObjectLayer.fixed_vop_time_increment;
+                return videoObjectLayer == null || videoObjectLayer.fixed_vop_time_increment == 0 ? 0 : (float)(ushort)videoObjectLayer.vop_time_increment_resolution / (float)(ushort)videoObjectLayer.fixed_vop_time_increment;
             }
         }
     }
@@ -127,6 +127,10 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                 video_object_layer_verid = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
                 video_object_layer_priority = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3);
             }
+            else
+            {
+                video_object_layer_verid = 1;
+            }
             aspect_ratio_info = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             if (aspect_ratio_info == 15)
             {
@@ -159,8 +163,8 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             // Enum.Parse on the numeric text gives the enum member with that value. The read is 2
             // bits, so the value is always 0 to 3.
             video_object_layer_shape = (MPEG4VideoObjectLayerShapeType)Enum.Parse(typeof(MPEG4VideoObjectLayerShapeType), ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2).ToString());
-            // A verid of 0, when is_object_layer_identifier was not set, also takes this branch,
-            // because the test is only against 1.
+            // A verid of 1 is assumed when is_object_layer_identifier was not set, so this branch
+            // then does not run.
             if (video_object_layer_shape == MPEG4VideoObjectLayerShapeType.Grayscale && video_object_layer_verid != 1)
             {
                 video_object_layer_shape_extension = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
@@ -171,26 +175,27 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             vop_time_increment_resolution = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 16);
             bitOffset++;
             fixed_vop_rate = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+            // Number of bits in vop_time_increment and fixed_vop_time_increment is the bit length of
+            // vop_time_increment_resolution - 1, at least 1. Low byte goes first, so BitArray index 0 is the
+            // least significant bit and the scan from the top stops at the highest set bit.
+            // For 30000 (29999) that is index 14, so 15 bits are read; for 25 (24 is binary 11000) it is
+            // index 4, so 5 bits. A resolution of 1 leaves highestBit at -1 and one bit is used.
+            var buf = new byte[] { (byte)(vop_time_increment_resolution - 1), (byte)((vop_time_increment_resolution - 1) >> 8) };
+            var bits = new System.Collections.BitArray(buf);
+            int highestBit;
+            for (highestBit = bits.Length - 1; highestBit > -1; highestBit--)
+            {
+                if (bits[highestBit])
+                {
+                    break;
+                }
+            }
+            vop_time_increment_resolution_bit_count = (short)Math.Max(highestBit + 1, 1);
             if (fixed_vop_rate > 0)
             {
-                // Number of bits in fixed_vop_time_increment is the bit length of
-                // vop_time_increment_resolution. Low byte goes first, so BitArray index 0 is the
-                // least significant bit and the scan from the top stops at the highest set bit.
-                // For 30000 that is index 14, so 15 bits are read; for 25 (binary 11001) it is
-                // index 4, so 5 bits. A resolution of 0 leaves i at -1 and reads zero bits.
-                var buf = new byte[] { (byte)vop_time_increment_resolution, (byte)(vop_time_increment_resolution >> 8) };
-                var bits = new System.Collections.BitArray(buf);
-                int i;
-                for (i = bits.Length - 1; i > -1; i--)
-                {
-                    if (bits[i])
-                    {
-                        break;
-                    }
-                }
-                // The bit width comes from i + 1, so this read is correct only if
-                // vop_time_increment_resolution was read first and kept its value.
-                fixed_vop_time_increment = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, i + 1);
+                // The bit width comes from vop_time_increment_resolution_bit_count, so this read is
+                // correct only if vop_time_increment_resolution was read first and kept its value.
+                fixed_vop_time_increment = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, vop_time_increment_resolution_bit_count);
             }
 
             if (video_object_layer_shape != MPEG4VideoObjectLayerShapeType.BinaryOnly)
@@ -257,37 +262,36 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                     load_intra_quant_mat = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
                     if (load_intra_quant_mat > 0)
                     {
-                        vop_time_increment_resolution_bit_count = 0;
+                        intra_quant_mat = new byte[64];
+                        int count = 0;
                         short CurrentByte;
                         // Reads up to 64 bytes and stops early at the first zero byte. The count
-                        // is kept in vop_time_increment_resolution_bit_count, which is the same
-                        // field the VOP parser uses as the time-increment width.
-                        while (vop_time_increment_resolution_bit_count < intra_quant_mat.Length)
+                        // is kept in a local counter.
+                        while (count < intra_quant_mat.Length)
                         {
                             CurrentByte = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
                             if (CurrentByte == 0)
                             {
                                 break;
                             }
-                            intra_quant_mat[vop_time_increment_resolution_bit_count] = (byte)CurrentByte;
-                            vop_time_increment_resolution_bit_count++;
+                            intra_quant_mat[count] = (byte)CurrentByte;
+                            count++;
                         }
-                        if (vop_time_increment_resolution_bit_count > 0)
+                        if (count > 0)
                         {
                             // The array shrinks to the number of non-zero bytes read. If the first
                             // byte is zero, nothing is stored and the array stays at 64 entries.
-                            Array.Resize(ref intra_quant_mat, vop_time_increment_resolution_bit_count);
+                            Array.Resize(ref intra_quant_mat, count);
                         }
                     }
                 }
-                load_nonintra_quant_mat = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
+                load_nonintra_quant_mat = quant_type > 0 ? (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) : (short)0;
                 if (load_nonintra_quant_mat > 0)
                 {
+                    nonintra_quant_mat = new byte[64];
                     int i;
                     short CurrentByte;
-                    // Same zero-terminated read as for the intra matrix, limited by the current
-                    // array length. That length can already be smaller after an earlier Parse on
-                    // this instance.
+                    // Same zero-terminated read as for the intra matrix, up to 64 bytes.
                     for (i = 0; i < nonintra_quant_mat.Length; i++)
                     {
                         CurrentByte = (short)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
