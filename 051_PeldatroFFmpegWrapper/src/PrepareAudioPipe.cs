@@ -207,6 +207,7 @@ namespace Peldatro.FFmpegWrapper
                 log.DebugFormat(Messages.Log_AudioPipeBeginReinit, newPipeParameters.PipeName, pipeParamsMsg, newPipeParamsMsg);
 
                 try {
+                    IAudioEncoder previousEncoder = encoder;
                     InitDecoder(newPipeParameters);
                     InitResampler(newPipeParameters);
                     InitEncoder(newPipeParameters);
@@ -214,20 +215,23 @@ namespace Peldatro.FFmpegWrapper
                     //контекст конвейера
                     PipeParameters = newPipeParameters;
 
-                    // The two buffers are made once, on the first init; later reinits reuse them
-                    // along with their grown Content.
-                    if (encodedFramesBuffers == null) {
+                    // The two buffers are made on the first init and again whenever the encoder
+                    // changes; otherwise later reinits reuse them along with their grown Content.
+                    if (encodedFramesBuffers == null || !ReferenceEquals(previousEncoder, encoder)) {
                         encodedFramesBuffers = new EncodedFramesBuffer[2] { 
-                            new EncodedFramesBuffer(encoder),
-                            new EncodedFramesBuffer(encoder)
+                            new EncodedFramesBuffer(encoder) { RequiredFrameLength = requiredFrameLength },
+                            new EncodedFramesBuffer(encoder) { RequiredFrameLength = requiredFrameLength }
                         };
                     }
 
-                    // Restarts the RTP clock and drops any published buffer, so output made under
-                    // the old parameters is not read against the new ones.
+                    // Restarts the RTP clock, drops any published buffer and any queued PCM, so
+                    // data made under the old parameters is not used with the new ones.
                     this.fractionalNumber.den = 0;
 
                     readyEncodedFramesBufferNumber = -1;
+
+                    encoderInAudioQueue.Dispose();
+                    encoderInAudioQueue = new VideoSource.UnmanagedByteQueue(0);
 
                     log.DebugFormat(Messages.Log_AudioPipeEndReinit, newPipeParameters.PipeName);
                 }
@@ -286,6 +290,8 @@ namespace Peldatro.FFmpegWrapper
                         frameCanBeUsed = true;
                     }
 
+                    // Length in the input format, used for the frame duration.
+                    int durationFrameLength = decodedFrameLength;
                     if (resampler != null && frameCanBeUsed) {
                         // The output pointer and length replace the decoded ones. The resampler
                         // works S16 to S16, so only rate and channel count change.
@@ -330,8 +336,8 @@ namespace Peldatro.FFmpegWrapper
                             int readed = encoderInAudioQueue.Read(encoderInBufferPtr, neededFrameSize);
 
                             decodedFramePtr = encoder.EncodeFrame(encoderInBufferPtr, readed, out decodedFrameLength);
-                            // frameCanBeUsed reflects only the last encode in the loop, and it
-                            // decides whether the buffer is published.
+                            // frameCanBeUsed reflects only the last encode in the loop; after the
+                            // loop it is set from the number of frames added.
                             frameCanBeUsed = decodedFramePtr != IntPtr.Zero && decodedFrameLength > 0;
                             if (frameCanBeUsed) {
                                 encodedFramesBuffers[encodedFramesBufferNumber].AddFrame(decodedFramePtr, decodedFrameLength);
@@ -346,6 +352,9 @@ namespace Peldatro.FFmpegWrapper
                             }
 
                         }
+                        if (EncodingDone) {
+                            frameCanBeUsed = encodedFramesBuffers[encodedFramesBufferNumber].FramesCount > 0;
+                        }
                     }
 
                     // Without an encoder, the PCM or pass-through data becomes a single frame.
@@ -353,7 +362,7 @@ namespace Peldatro.FFmpegWrapper
                         encodedFramesBuffers[encodedFramesBufferNumber].AddFrame(decodedFramePtr, decodedFrameLength);
                         // GetFrameDuration returns the stored value once it is positive, so the
                         // duration computed from the first frame stays for later frames.
-                        EncodedFrameDuration = GetFrameDuration(decodedFrameLength);
+                        EncodedFrameDuration = GetFrameDuration(durationFrameLength);
                     }
                 }
                 catch (System.Threading.ThreadAbortException) {
@@ -546,10 +555,8 @@ namespace Peldatro.FFmpegWrapper
             }
         }
         /// <summary>
-        /// The encoder is dropped when the output format or channel count changes, or when neither
-        /// decoding nor resampling is needed. With PCM input at the output rate and channels both
-        /// checks are false, so a kept encoder for that input is disposed and then rebuilt by the
-        /// create check on every ReInit.
+        /// The encoder is dropped when the output format, channel count or rate changes, or when
+        /// encoding is no longer needed; otherwise an existing one is kept.
         /// </summary>
         private void InitEncoder(PrepareAudioPipeParameters newPipeParams) {
             if (IsEncoderDisposeRequired(newPipeParams)) {
@@ -629,7 +636,7 @@ namespace Peldatro.FFmpegWrapper
         }
         private bool IsEncoderDisposeRequired(PrepareAudioPipeParameters newPipeParams) {
             return encoder != null && this.PipeParameters != null && 
-                   (PipeParameters.outStreamFormat != newPipeParams.outStreamFormat || PipeParameters.outChannels != newPipeParams.outChannels || (!IsDecoderCreateRequired(newPipeParams) && !IsResamplerCreateRequired(newPipeParams)));
+                   (PipeParameters.outStreamFormat != newPipeParams.outStreamFormat || PipeParameters.outChannels != newPipeParams.outChannels || PipeParameters.outSamplesPerSec != newPipeParams.outSamplesPerSec || !IsEncoderCreateRequired(newPipeParams));
         }
  
         /// <summary>
