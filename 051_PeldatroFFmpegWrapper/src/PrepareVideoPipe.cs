@@ -173,7 +173,7 @@ namespace Peldatro.FFmpegWrapper
             float fps = pipeParameters.outStreamInfo.Fps;
             if (fps == 0)
                 fps = pipeParameters.inStreamInfo.Fps;
-            if(fps > 0)
+            if((int)fps > 0)
                 ReferenceFrameDuration = CLOCK_RATE_DEFAULT / (int)fps;
         }
 
@@ -465,8 +465,10 @@ namespace Peldatro.FFmpegWrapper
             {
                 if (IsDisposed)
                     return;
-                if (newPipeParameters.inStreamFormat != newPipeParameters.outStreamFormat
-                    || newPipeParameters.inResolution != newPipeParameters.outResolution)
+                if (newPipeParameters.isForcedTranscode
+                    || newPipeParameters.inStreamFormat != newPipeParameters.outStreamFormat
+                    || newPipeParameters.inResolution != newPipeParameters.outResolution
+                    || ((newPipeParameters.inStreamInfo.VideoBitrate > 0) && (newPipeParameters.outStreamInfo.VideoBitrate > 0) && (newPipeParameters.inStreamInfo.VideoBitrate != newPipeParameters.outStreamInfo.VideoBitrate)))
                 {
                     //Проверяем, требуется ли пересоздать декодер
                     string decoderReinitReason = "";
@@ -477,13 +479,14 @@ namespace Peldatro.FFmpegWrapper
                         decoderReinitReason += (string.IsNullOrEmpty(decoderReinitReason) ? "" : ", ")
                             + string.Format("{0}: {1} -> {2}", Messages.Resolution, pipeParameters.inResolution.Representation,
                             newPipeParameters.inResolution.Representation);
-                    if (string.IsNullOrEmpty(decoderReinitReason) == false)
+                    if (string.IsNullOrEmpty(decoderReinitReason) == false || decoder == null)
                     {
                         try
                         {
                             if (log.IsDebugEnabled)
                                 log.DebugFormat(Messages.Log_VideoDecoderRecreated, pipeParameters.PipeName, decoderReinitReason);
                             decoder?.Dispose();
+                            decoder = null!;
                             decoder = new VideoDecoder57(newPipeParameters.inStreamFormat, newPipeParameters.inResolution.Width,
                                 newPipeParameters.inResolution.Height, false);
                             decoder.CodecExtraData = newPipeParameters.inStreamInfo.VideoCodecExtraData == null ?
