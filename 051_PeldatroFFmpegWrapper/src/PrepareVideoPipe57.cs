@@ -226,11 +226,11 @@ namespace Peldatro.FFmpegWrapper
             // may run in between.
             if ((bool)isDisposed) return;
 
-            lock (isDisposed)
+            lock (syncCodecObject)
             {
-                if ((bool)isDisposed) return;
-                lock (syncCodecObject)
+                lock (isDisposed)
                 {
+                    if ((bool)isDisposed) return;
                     if (decoder != null)
                     {
                         decoder.Reset();
@@ -297,6 +297,12 @@ namespace Peldatro.FFmpegWrapper
                                 if (frameDataLength == 0)
                                 {
                                     log.WarnFormat(Messages.Log_ZeroFrameLength, pipeParameters.PipeName);
+                                    lock (syncObject)
+                                    {
+                                        outFramePtr = IntPtr.Zero;
+                                        outFrameLength = 0;
+                                        outFrameKey = false;
+                                    }
                                     return false;                                                                        
                                 }
                                 else if (encoder != null)
@@ -438,7 +444,7 @@ namespace Peldatro.FFmpegWrapper
                         if (timestampDiff <= 0)
                         {
                             long buffTimestampDiff = timestampDiff;
-                            if (ReferenceFrameDuration > 0) timestampDiff = ReferenceFrameDuration * 90;
+                            if (ReferenceFrameDuration > 0) timestampDiff = ReferenceFrameDuration;
                             else timestampDiff = 1 * 90;
                             log.WarnFormat(Messages.Log_TimestampsIncreasingFailure, pipeParameters.PipeName,
                                 buffFrameTime.ToString("HH:mm:ss.fff"), previousPrepareTime.ToString("HH:mm:ss.fff"), buffTimestampDiff, timestampDiff);
@@ -485,7 +491,7 @@ namespace Peldatro.FFmpegWrapper
             }
             else if (attemptMaxNumber > 1 && attemptIndex == attemptMaxNumber)
             {
-                resultEx = RecreateCoderByError(exception);
+                resultEx = coderRecreatingByErrorCounter > 0 ? exception : RecreateCoderByError(exception);
             }
             else
             {
@@ -549,17 +555,18 @@ namespace Peldatro.FFmpegWrapper
         }
 
 		/// <summary>
-		/// Applies new parameters while no frame is in flight. The decoder is rebuilt only on an
-		/// input codec or resolution change. The encoder is rebuilt on an output codec, resolution
-		/// or GOP change, or when it is absent. Matching formats drop both and switch to
-		/// pass-through.
+		/// Applies new parameters while no frame is in flight. The decoder is rebuilt on an input
+		/// codec or resolution change, an output resolution change, or when it is absent. The
+		/// encoder is rebuilt on an output codec, resolution or GOP change, or when it is absent.
+		/// When no transcoding is needed, both are dropped and the pipe switches to pass-through.
 		/// </summary>
 		public void ReInit(PrepareVideoPipeParameters newPipeParameters)
 		{
 			lock (syncCodecObject)
 			{
 				// декодирование и кодирование
-                if (newPipeParameters.inStreamFormat != newPipeParameters.outStreamFormat || newPipeParameters.inResolution != newPipeParameters.outResolution)
+                if (newPipeParameters.isForcedTranscode || newPipeParameters.inStreamFormat != newPipeParameters.outStreamFormat || newPipeParameters.inResolution != newPipeParameters.outResolution
+                    || ((newPipeParameters.inStreamInfo.VideoBitrate > 0 && newPipeParameters.outStreamInfo.VideoBitrate > 0) && newPipeParameters.inStreamInfo.VideoBitrate != newPipeParameters.outStreamInfo.VideoBitrate))
 				{
 					// декодер проверяем со стороны входного формата
                     string changeParametersDescription = "";
@@ -570,12 +577,12 @@ namespace Peldatro.FFmpegWrapper
                         (string.IsNullOrEmpty(changeParametersDescription) ? "" : changeParametersDescription + ", ") +
                         string.Format("{0}: {1} -> {2}", Messages.Resolution, pipeParameters.inResolution.Representation, newPipeParameters.inResolution.Representation);
 
-                    if (!string.IsNullOrEmpty(changeParametersDescription))
+                    if (!string.IsNullOrEmpty(changeParametersDescription) || decoder == null || pipeParameters.outResolution != newPipeParameters.outResolution)
                     {
                         try
                         {
                             if (log.IsDebugEnabled) log.DebugFormat(Messages.Log_VideoDecoderRecreated, pipeParameters.PipeName, changeParametersDescription);
-                            if (decoder != null) decoder.Dispose();
+                            if (decoder != null) { decoder.Dispose(); decoder = null; }
                             this.decoder = new VideoDecoder57(newPipeParameters.inStreamFormat.ToFFmpeg57CodecID(), newPipeParameters.inResolution.Width,
                                                               newPipeParameters.inResolution.Height, false);                                    
                             ((VideoDecoder57)this.decoder).CodecExtraData = newPipeParameters.inStreamInfo.VideoCodecExtraData != null ? (byte[])newPipeParameters.inStreamInfo.VideoCodecExtraData.Clone() : null;   
