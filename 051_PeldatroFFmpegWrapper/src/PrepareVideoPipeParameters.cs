@@ -143,6 +143,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 gopGroupSize = gopGroupSize,
                 isCodecGlobalHeaderUsed = isCodecGlobalHeaderUsed,
+                isForcedTranscode = isForcedTranscode,
                 PipeName = PipeName
             };
         }
