@@ -222,9 +222,12 @@ namespace Peldatro.FFmpegWrapper
                     }
                     catch
                     {
-                        // When opening fails, the pointer is cleared here and the exception is not
-                        // rethrown. Init then continues with a zero context pointer.
+                        // When opening fails, the extradata and the context are freed, the pointer
+                        // is cleared and the exception is rethrown.
+                        CodecExtraData = null;
+                        FFmpeg52.av_free(codecContextPtr);
                         codecContextPtr = IntPtr.Zero;
+                        throw;
                     }
                     finally
                     {
@@ -233,6 +236,8 @@ namespace Peldatro.FFmpegWrapper
                 }
                 else
                 {
+                    CodecExtraData = null;
+                    FFmpeg52.av_free(codecContextPtr);
                     codecContextPtr = IntPtr.Zero;
                     throw new OpenCodecTimeoutException(this.srcCodecId.ToString());
                 }
@@ -302,12 +307,12 @@ namespace Peldatro.FFmpegWrapper
                         dstHeight == 0 || dstWidth == 0)
                         return;
 
-                    // This check reads the stored format rather than the new dstPixFormat
-                    // argument.
-                    if (this.dstPixelFormat == FFmpeg52.PixelFormat.PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
+                    // This check reads the new dstPixFormat argument rather than the stored
+                    // format.
+                    if (dstPixFormat == FFmpeg52.PixelFormat.PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
                     {
                         throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new VideoResolution(SrcWidth, SrcHeight),
-                                                        this.dstPixelFormat.ToString(), new VideoResolution(dstWidth, dstHeight));
+                                                        dstPixFormat.ToString(), new VideoResolution(dstWidth, dstHeight));
                     }
                     this.dstPixelFormat = dstPixFormat;
 
@@ -439,18 +444,19 @@ namespace Peldatro.FFmpegWrapper
 
                                 VideoResolution displayedRes = OverlayResolution;
                                 // The output bitmap wraps the native buffer as 32-bit pixels with
-                                // a stride of SrcWidth*4. For a 640-pixel-wide source that stride
-                                // is 2560 bytes.
-                                if (displayedRes.Width != SrcWidth || displayedRes.Height != SrcHeight)
+                                // the scaler's output size and stride. For a 640-pixel-wide output
+                                // that stride is 2560 bytes.
+                                if (displayedRes.Width != DstWidth || displayedRes.Height != DstHeight)
                                 {
                                     // The wrapping bitmap shares native memory that the next
                                     // decode overwrites. The resized copy returned here owns its
                                     // own pixels.
-                                    using (Bitmap originalBitmap = new Bitmap(SrcWidth, SrcHeight, SrcWidth * 4, PixelFormat.Format32bppRgb, Marshal.ReadIntPtr(decodedFramePtr)))
+                                    using (Bitmap originalBitmap = new Bitmap(DstWidth, DstHeight, resizedFrameLinesize[0], PixelFormat.Format32bppRgb, Marshal.ReadIntPtr(decodedFramePtr)))
                                         return new Bitmap(originalBitmap, displayedRes.Width, displayedRes.Height);
                                 }
                                 else
-                                    return new Bitmap(SrcWidth, SrcHeight, SrcWidth * 4, PixelFormat.Format32bppRgb, Marshal.ReadIntPtr(decodedFramePtr));
+                                    using (Bitmap originalBitmap = new Bitmap(DstWidth, DstHeight, resizedFrameLinesize[0], PixelFormat.Format32bppRgb, Marshal.ReadIntPtr(decodedFramePtr)))
+                                        return new Bitmap(originalBitmap);
                             }
 
                             return null;
@@ -460,8 +466,8 @@ namespace Peldatro.FFmpegWrapper
                     catch (Exception exc)
                     {
                         // Repeated errors of the same type within a minute are swallowed, so a
-                        // broken stream cannot flood callers with exceptions. The outer catch then
-                        // swallows even the errors that are thrown.
+                        // broken stream cannot flood callers with exceptions. The errors that are
+                        // thrown reach the caller.
                         if (this.lastException == null || this.lastException.GetType() != exc.GetType() ||
                             (DateTime.Now - this.lastExceptionTime).TotalMinutes > 1)
                         {
@@ -478,7 +484,7 @@ namespace Peldatro.FFmpegWrapper
                         betweenResetDecodedFrames++;
                     }
                 }
-                catch { }
+                catch (ThreadAbortException) { }
             }
 
             return null;
@@ -602,7 +608,7 @@ namespace Peldatro.FFmpegWrapper
                                         // The cropped plane pointers are written into the native
                                         // frame so that sws_scale reads from the displayed area.
                                         Marshal.StructureToPtr(picture, avFramePtr, true);
-                                        FFmpeg52.sws_scale(scaleCtx_ptr, avFramePtr, decodedFrameLinesize, 0, SrcHeight, decodedFramePtr, resizedFrameLinesize);
+                                        FFmpeg52.sws_scale(scaleCtx_ptr, avFramePtr, decodedFrameLinesize, 0, DisplayedAreaSize.Height, decodedFramePtr, resizedFrameLinesize);
                                         // The reported length is the first-plane stride times the
                                         // output height. For BGRA at 320x240 that is 1280*240 =
                                         // 307200 bytes.
