@@ -121,7 +121,7 @@ namespace Peldatro.FFmpegWrapper
 
         /// <summary>
         /// A boxed bool that also serves as the lock object; its value is read by unboxing and
-        /// never changed in this file.
+        /// is replaced by a boxed true once, in Dispose.
         /// </summary>
         protected object isDisposed = false;
         protected bool isMarshalDecodedFramePtr;
@@ -332,9 +332,10 @@ namespace Peldatro.FFmpegWrapper
                     }
                     catch
                     {
-                        // An open error is swallowed and leaves the pointer zero, so Dispose will
-                        // not try to close or free this context.
-                        codecContextPtr = IntPtr.Zero;
+                        // An open error frees the context and leaves the pointer zero, so Dispose will
+                        // not try to close or free this context again.
+                        FreeCodecContext();
+                        throw;
                     }
                     finally
                     {
@@ -344,7 +345,7 @@ namespace Peldatro.FFmpegWrapper
                 }
                 else
                 {
-                    codecContextPtr = IntPtr.Zero;
+                    FreeCodecContext();
                     throw new OpenCodecTimeoutException(srcCodecId.ToString());
                 }
             }
@@ -362,6 +363,16 @@ namespace Peldatro.FFmpegWrapper
                 // type.
                 throw new CodecOpeningException(srcCodecId.ToString(), 0, ex);
             }
+        }
+
+        private void FreeCodecContext()
+        {
+            // Extradata set by this class is released while the context pointer is still valid.
+            if (isCodecExtraDataForceSet)
+                CodecExtraData = null;
+
+            FFmpeg56.av_free(codecContextPtr);
+            codecContextPtr = IntPtr.Zero;
         }
 
         protected void InitSwsScale()
@@ -397,9 +408,10 @@ namespace Peldatro.FFmpegWrapper
                     return;
 
                 bool isLocked = false;
+                object lockObject = isDisposed;
                 try
                 {
-                    Monitor.Enter(isDisposed, ref isLocked);
+                    Monitor.Enter(lockObject, ref isLocked);
 
                     #region условия инициализации
 
@@ -417,7 +429,7 @@ namespace Peldatro.FFmpegWrapper
                         return;
                     }
 
-                    if (dstPixelFormat == FFmpeg56.AVPixelFormat.AV_PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
+                    if (dstPixFormat == FFmpeg56.AVPixelFormat.AV_PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
                         throw new SwsScaleInitException(codecContext.pix_fmt.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(SrcWidth, SrcHeight), dstPixelFormat.ToString(), new Peldatro.AudioVideoFormats.VideoResolution(dstWidth, dstHeight));
                     #endregion условия инициализации
 
@@ -472,7 +484,7 @@ namespace Peldatro.FFmpegWrapper
                 finally
                 {
                     if (isLocked)
-                        Monitor.Exit(isDisposed);
+                        Monitor.Exit(lockObject);
                 }
 
             }
@@ -493,9 +505,10 @@ namespace Peldatro.FFmpegWrapper
                 return;
 
             bool isLocked = false;
+            object lockObject = isDisposed;
             try
             {
-                Monitor.Enter(isDisposed, ref isLocked);
+                Monitor.Enter(lockObject, ref isLocked);
                 if ((bool)isDisposed)
                     return;
 
@@ -512,7 +525,7 @@ namespace Peldatro.FFmpegWrapper
             finally
             {
                 if (isLocked)
-                    Monitor.Exit(isDisposed);
+                    Monitor.Exit(lockObject);
             }
 
         }
@@ -648,7 +661,7 @@ namespace Peldatro.FFmpegWrapper
                                         // The moved pointers must be written back so sws_scale
                                         // reads from the crop origin.
                                         Marshal.StructureToPtr(picture, avFramePtr, true);
-                                        FFmpeg56.sws_scale(scaleCtx_ptr, avFramePtr, decodedFrameLinesize, 0, SrcHeight, decodedFramePtr, resizedFrameLinesize);
+                                        FFmpeg56.sws_scale(scaleCtx_ptr, avFramePtr, decodedFrameLinesize, 0, DisplayedAreaSize.Height, decodedFramePtr, resizedFrameLinesize);
                                         // Output size is stride × height, for example 2560 × 480 =
                                         // 1,228,800 bytes for BGRA at 640 wide.
                                         decodedFrameLength = resizedFrameLinesize[0] * DstHeight;
@@ -668,7 +681,8 @@ namespace Peldatro.FFmpegWrapper
                                 catch (Exception ex)
                                 {
                                     if (ex is AccessViolationException)
-                                        new FFmpegInternalException("AccessViolationException", ex.Message);
+                                        throw new FFmpegInternalException("AccessViolationException", ex.Message);
+                                    throw;
                                 }
                             }
                             return IntPtr.Zero;
@@ -748,7 +762,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 codecContext = (FFmpeg56.AVCodecContext)Marshal.PtrToStructure(codecContextPtr, typeof(FFmpeg56.AVCodecContext));
                 if (codecContext.coded_frame != IntPtr.Zero)
-                    FFmpeg56.av_freep(codecContext.coded_frame);
+                    FFmpeg56.av_freep(IntPtr.Add(codecContextPtr, Marshal.OffsetOf(typeof(FFmpeg56.AVCodecContext), "coded_frame").ToInt32()));
             }
 
             if (isCodecOpen)
@@ -781,6 +795,11 @@ namespace Peldatro.FFmpegWrapper
             // The base class is disposed first; after that each native block is freed in its own
             // try block, so one failure does not stop the others from being freed.
             base.Dispose(disposing);
+
+            lock (isDisposed)
+            {
+                isDisposed = true;
+            }
 
             lock (DisposeLockObject)
             {
