@@ -702,7 +702,7 @@ namespace Peldatro.FFmpegWrapper
                 }
 
                 // avcodec_open and avcodec_close are serialised across instances by this shared
-                // lock; on timeout the codec is silently left unopened.
+                // lock; on timeout opening fails with CodecOpeningException.
                 if (avcodec.CodecLock.WaitOne(avcodec.CodecLockTimeout, false))
                 {
                     try
@@ -718,6 +718,10 @@ namespace Peldatro.FFmpegWrapper
                     {
                         avcodec.CodecLock.Set();
                     }
+                }
+                else
+                {
+                    throw new CodecOpeningException(dstCodecId.ToString(), 0);
                 }
 
                 // Re-read after opening so extradata and other fields filled in by the encoder are
@@ -748,6 +752,8 @@ namespace Peldatro.FFmpegWrapper
         /// </summary>
         protected void FillCodecExtraData(AVCodecContext codecContext, IntPtr codecPtr)
         {
+            var codecContextPtr2 = IntPtr.Zero;
+            var isProbeOpen = false;
             if (codecContext.extradata_size == 0)
             {
                 if ((codecContext.flags & codecflag.CODEC_FLAG_GLOBAL_HEADER) != codecflag.CODEC_FLAG_GLOBAL_HEADER)
@@ -755,8 +761,8 @@ namespace Peldatro.FFmpegWrapper
                     codecContext.flags |= codecflag.CODEC_FLAG_GLOBAL_HEADER;
                 }
 
-                // The probe context is never closed or freed here.
-                var codecContextPtr2 = avcodec.avcodec_alloc_context();
+                // The probe context is closed and freed after its extradata has been copied.
+                codecContextPtr2 = avcodec.avcodec_alloc_context();
                 Marshal.StructureToPtr(codecContext, codecContextPtr2, false);
 
                 if (avcodec.CodecLock.WaitOne(avcodec.CodecLockTimeout, false))
@@ -765,6 +771,7 @@ namespace Peldatro.FFmpegWrapper
                     {
                         if (avcodec.avcodec_open(codecContextPtr2, codecPtr) >= 0)
                         {
+                            isProbeOpen = true;
                             // Only the local parameter copy is updated; the caller's codecContext
                             // stays unchanged.
                             codecContext = (AVCodecContext) Marshal.PtrToStructure(codecContextPtr2, typeof (AVCodecContext));
@@ -786,6 +793,25 @@ namespace Peldatro.FFmpegWrapper
             {
                 CodecExtraData = new byte[codecContext.extradata_size];
                 Marshal.Copy(codecContext.extradata, CodecExtraData, 0, codecContext.extradata_size);
+            }
+
+            if (codecContextPtr2 != IntPtr.Zero)
+            {
+                if (isProbeOpen && avcodec.CodecLock.WaitOne(avcodec.CodecLockTimeout, false))
+                {
+                    try
+                    {
+                        avcodec.avcodec_close(codecContextPtr2);
+                    }
+                    catch
+                    {
+                    }
+                    finally
+                    {
+                        avcodec.CodecLock.Set();
+                    }
+                }
+                avutil.av_free(codecContextPtr2);
             }
         }
 
