@@ -97,6 +97,7 @@ public sealed class BDSeriesAudioSettings : BaseAudioSettings, ICloneable
         this.firmWare = (BDFirmwareVersion)original.firmWare.Clone();
         this.availableCodecBitrates = new Dictionary<string, List<OptionRangeItem<string>>>(original.availableCodecBitrates);
         this.availableCodecSampleRates = new Dictionary<string, List<OptionRangeItem<string>>>(original.availableCodecSampleRates);
+        this.audioCodecRange = new List<OptionRangeItem<string>>(original.audioCodecRange);
 
         this.AudioOn.Value = original.AudioOn.Value;
         this.AudioMode.Value = original.AudioMode.Value;
