@@ -235,7 +235,7 @@ namespace Peldatro.BDSeries
         {
             publishVariant = default(PublishVariants);
         }
-        public DewarpFrameException(ConString connParams, Exception inner) : base(String.Format(ErrorMessages.DecodeAndDewarpFrameException, connParams.ip, inner))
+        public DewarpFrameException(ConString connParams, Exception inner) : base(String.Format(ErrorMessages.DecodeAndDewarpFrameException, connParams.ip), inner)
         {
             publishVariant = PublishVariants.Log;
         }
