@@ -23,6 +23,7 @@ namespace Peldatro.BDSeries
         private BDSeriesImageSettings(BDSeriesImageSettings original)
         {
             this.tables = original.tables;
+            this.isEv = original.isEv;
             if (original.brightness != null)
                 this.Brightness.Value = original.brightness.Value;
             if (original.contrast != null)
