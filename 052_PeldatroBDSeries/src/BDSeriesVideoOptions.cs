@@ -557,9 +557,9 @@ namespace Peldatro.BDSeries
                 storage.FunctionICR = FunctionICR;
 
                 storage.PortraitMode = PortraitMode;
-                // The audio codec list is assigned by reference. Both instances then share one
-                // list, and an Add on either one is visible in the other.
-                storage.AvailibleAudioCodecs = AvailibleAudioCodecs;
+                // The audio codec list is copied, so a change to either list is not visible in
+                // the other.
+                storage.AvailibleAudioCodecs = AvailibleAudioCodecs != null ? new List<string>(AvailibleAudioCodecs) : null;
                 storage.FisheyeCorrection = FisheyeCorrection;
 			}
 		}
@@ -1502,8 +1502,17 @@ namespace Peldatro.BDSeries
         /// </summary>
         public float[] GetAvailibleFPS(VideoResolution resolution)
         {
-            CalcMaxFPS(resolution);
-            FillAvailibleFPS();
+            VideoResolution current = Resolution;
+            Resolution = resolution;
+            try
+            {
+                CalcMaxFPS(resolution);
+                FillAvailibleFPS();
+            }
+            finally
+            {
+                Resolution = current;
+            }
             return availibleFPS;
         }
         /// <summary>
