@@ -165,6 +165,7 @@ namespace Peldatro.BDSeries
             {
                 width = resolution.Width;
                 height = resolution.Height;
+                name = null;
                 if (resolution is BDSeriesVideoResolutionFps fps)
                 {
                     MaxFrameRate = fps.MaxFrameRate;
@@ -398,7 +399,8 @@ namespace Peldatro.BDSeries
         {
             if (noFps)
             {
-                return str.Remove(str.IndexOf(' '));
+                int spaceIndex = str.IndexOf(' ');
+                return spaceIndex != -1 ? str.Remove(spaceIndex) : str;
             }
             char[] items = new []{ ' ', '(', ')'};
             StringBuilder builder = new StringBuilder();
