@@ -536,8 +536,11 @@ namespace Peldatro.BDSeries
 						{
 							if (IrActionByAlarm.Value)
 							{
-								irDeletedMods = functionIR.Range.Where(item => item.Option.In("auto", "lightsensor", "smart")).ToList();
-								irDeletedMods.ForEach(item => functionIR.Range.Remove(item));
+								if (irDeletedMods.Count == 0)
+								{
+									irDeletedMods = functionIR.Range.Where(item => item.Option.In("auto", "lightsensor", "smart")).ToList();
+									irDeletedMods.ForEach(item => functionIR.Range.Remove(item));
+								}
 							}
 							else
 							{
@@ -545,7 +548,11 @@ namespace Peldatro.BDSeries
 								{
 									irDeletedMods.ForEach(item => functionIR.Range.Add(item));
 									irDeletedMods.Clear();
-									functionIR.Range.OrderBy(x => x.Option);
+									functionIR.Range.OrderBy(x => x.Option).ToList().ForEach(item =>
+									{
+										functionIR.Range.Remove(item);
+										functionIR.Range.Add(item);
+									});
 								}
 							}
 						}
