@@ -72,6 +72,23 @@ namespace Peldatro.BDSeries
             videoSettings = (BDSeriesVideoSettings)original.videoSettings.Clone();
             dateTimeSettings = (BDSeriesDateTimeSettings)original.DateTimeSettings.Clone();
             TVSystemStr = original.TVSystemStr;
+            FrameSkip_H264 = original.FrameSkip_H264;
+            FrameSkip_MPEG4 = original.FrameSkip_MPEG4;
+            FrameSkip_MJPEG = original.FrameSkip_MJPEG;
+            Mpeg4Compression = original.Mpeg4Compression;
+            H264Compression = original.H264Compression;
+            MjpegQFactor = original.MjpegQFactor;
+            FrameRate_h264_1 = original.FrameRate_h264_1;
+            FrameRate_h264_2 = original.FrameRate_h264_2;
+            FrameRate_mjpeg = original.FrameRate_mjpeg;
+            Bitrate_H264 = original.Bitrate_H264;
+            Bitrate_MPEG4 = original.Bitrate_MPEG4;
+            ResolutionRepresentation_H264 = original.ResolutionRepresentation_H264;
+            ResolutionRepresentation_MPEG4 = original.ResolutionRepresentation_MPEG4;
+            ResolutionRepresentation_MJPEG = original.ResolutionRepresentation_MJPEG;
+            CompressionLevel = original.CompressionLevel;
+            RateControl = original.RateControl;
+            maxFramerate = original.maxFramerate;
         }
 
         /// <summary>
@@ -272,11 +289,11 @@ namespace Peldatro.BDSeries
         /// <param name="strValue">Строковое представление</param>
         public static TVSystem ParseTVSystem(string strValue)
         {
-            if (strValue.Contains("ntsc") == true)
+            if (strValue?.Contains("ntsc") == true)
             {
                 return TVSystem.NTSC;
             }
-            else if (strValue.Contains("pal") == true)
+            else if (strValue?.Contains("pal") == true)
             {
                 return TVSystem.PAL;
             }
