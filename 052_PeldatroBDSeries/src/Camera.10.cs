@@ -273,7 +273,7 @@ namespace Peldatro.BDSeries
             HHERR_CODE ret = HHERR_CODE.HHERR_NOERROR;
             try {
                 HttpSource.GetCameraResponse("/cgi-bin/admin/param.cgi?action=update"
-                                                + "&Network.UPnP.FriendlyName=" + options.FriendlyName
+                                                + "&Network.UPnP.FriendlyName=" + Uri.EscapeDataString(options.FriendlyName ?? "")
                                                 + "&Network.UPnP.Enabled=" + ((options.UPNPOn == true) ? cYes : cNo)
                                                 + "&Network.UPnP.NATTraversal.Enabled=" + ((options.NATTraversal == true) ? cYes : cNo),
                                             _conString, NetworkTimeouts,
