@@ -426,6 +426,12 @@ namespace Peldatro.BDSeries
                         nErrorParam += (nErrorParam.Length == 0 ? "" : ", ") + "InputOutTrigger2";
                     }
 
+                    // Запись на диск
+                    if (tResponse.BodyLines.ContainsKey("root.event.e3.actions.a6.enabled"))
+                    {
+                        tOptions.InputRecording2 = (string)tResponse.BodyLines["root.event.e3.actions.a6.enabled"] == cYes;
+                    }
+
                     // Имя файла
                     if (tResponse.BodyLines.ContainsKey("root.event.e3.filename"))
                     {
@@ -530,6 +536,12 @@ namespace Peldatro.BDSeries
                     else
                     {
                         nErrorParam += (nErrorParam.Length == 0 ? "" : ", ") + "InputOutTrigger3";
+                    }
+
+                    // Запись на диск
+                    if (tResponse.BodyLines.ContainsKey("root.event.e4.actions.a6.enabled"))
+                    {
+                        tOptions.InputRecording3 = (string)tResponse.BodyLines["root.event.e4.actions.a6.enabled"] == cYes;
                     }
 
                     // Имя файла
@@ -637,6 +649,12 @@ namespace Peldatro.BDSeries
                         nErrorParam += (nErrorParam.Length == 0 ? "" : ", ") + "InputOutTrigger5";
                     }
 
+                    // Запись на диск
+                    if (tResponse.BodyLines.ContainsKey("root.event.e5.actions.a6.enabled"))
+                    {
+                        tOptions.InputRecording4 = (string)tResponse.BodyLines["root.event.e5.actions.a6.enabled"] == cYes;
+                    }
+
                     // Имя файла
                     if (tResponse.BodyLines.ContainsKey("root.event.e5.filename"))
                     {
@@ -729,14 +747,14 @@ namespace Peldatro.BDSeries
                                 "&Input.I0.Trig=" + (options.HighInput ? "open" : "closed") +
                                 "&Event.E0.Enabled=" + (options.InputOn ? cYes : cNo) + "&Event.E0.Actions.A0.Enabled=" + (options.InputOutTrigger ? cYes : cNo) +
                                 "&Event.E0.Actions.A6.Enabled=" + (options.InputRecording ? cYes : cNo) + "&Event.E0.FileName=" +
-                                options.InputFile + "&Event.E0.Suffix=" + options.InputSuffix.ToString() +
+                                Uri.EscapeDataString(options.InputFile ?? string.Empty) + "&Event.E0.Suffix=" + options.InputSuffix.ToString() +
                                 "&Event.E0.MaxSequenceNumber=" + options.InputMaxNubmer.ToString());
 
                 if (CamModel != BD75_5)
                 {
                     vRequest.Append("&Event.E1.Enabled=" + (options.MotionOn ? cYes : cNo) + "&Event.E1.Actions.A0.Enabled=" +
                                                 (options.MotionOutTrigger ? cYes : cNo) + "&Event.E1.Actions.A6.Enabled=" + (options.MotionRecording ? cYes : cNo) +
-                                                "&Event.E1.FileName=" + options.MotionFile + "&Event.E1.Suffix=" + options.MotionSuffix.ToString() +
+                                                "&Event.E1.FileName=" + Uri.EscapeDataString(options.MotionFile ?? string.Empty) + "&Event.E1.Suffix=" + options.MotionSuffix.ToString() +
                                                 "&Event.E1.MaxSequenceNumber=" + options.MotionMaxNubmer.ToString());
                 }
                 else
@@ -745,15 +763,15 @@ namespace Peldatro.BDSeries
                                     "&Input.I2.Trig=" + (options.HighInput3 ? "open" : "closed") + "&Input.I3.Trig=" + (options.HighInput4 ? "open" : "closed") +
                                     "&Event.E3.Enabled=" + (options.InputOn2 ? cYes : cNo) + "&Event.E3.Actions.A0.Enabled=" +
                                     (options.InputOutTrigger2 ? cYes : cNo) + "&Event.E3.Actions.A6.Enabled=" + (options.InputRecording2 ? cYes : cNo) +
-                                    "&Event.E3.FileName=" + options.InputFile2 + "&Event.E3.Suffix=" + options.InputSuffix2.ToString() +
+                                    "&Event.E3.FileName=" + Uri.EscapeDataString(options.InputFile2 ?? string.Empty) + "&Event.E3.Suffix=" + options.InputSuffix2.ToString() +
                                     "&Event.E3.MaxSequenceNumber=" + options.InputMaxNubmer2.ToString() + "&Event.E4.Enabled=" +
                                     (options.InputOn3 ? cYes : cNo) + "&Event.E4.Actions.A0.Enabled=" + (options.InputOutTrigger3 ? cYes : cNo) +
                                     "&Event.E4.Actions.A6.Enabled=" + (options.InputRecording3 ? cYes : cNo) + "&Event.E4.FileName=" +
-                                    options.InputFile3 + "&Event.E4.Suffix=" + options.InputSuffix3.ToString() +
+                                    Uri.EscapeDataString(options.InputFile3 ?? string.Empty) + "&Event.E4.Suffix=" + options.InputSuffix3.ToString() +
                                     "&Event.E4.MaxSequenceNumber=" + options.InputMaxNubmer3.ToString() + "&Event.E5.Enabled=" +
                                     (options.InputOn4 ? cYes : cNo) + "&Event.E5.Actions.A0.Enabled=" + (options.InputOutTrigger4 ? cYes : cNo) +
                                     "&Event.E5.Actions.A6.Enabled=" + (options.InputRecording4 ? cYes : cNo) + "&Event.E5.FileName=" +
-                                    options.InputFile4 + "&Event.E5.Suffix=" + options.InputSuffix4.ToString() +
+                                    Uri.EscapeDataString(options.InputFile4 ?? string.Empty) + "&Event.E5.Suffix=" + options.InputSuffix4.ToString() +
                                     "&Event.E5.MaxSequenceNumber=" + options.InputMaxNubmer4.ToString());
                 }
 
@@ -850,6 +868,7 @@ namespace Peldatro.BDSeries
                     }
                 }
 
+                sysOptions = sysOptions ?? new SysOptions { SysVer = "" };
                 vParamName = "root.network.hostname";
                 if (vResponse.BodyLines.ContainsKey(vParamName))
                 {
@@ -877,12 +896,12 @@ namespace Peldatro.BDSeries
         {
             try
             {
-                CameraResponse vResponse = HttpSource.GetCameraResponse("/cgi-bin/date.cgi?system_hostname=" + options.SysName, _conString, NetworkTimeouts);
-                NetworkSettings.CameraName = options.SysName;
+                CameraResponse vResponse = HttpSource.GetCameraResponse("/cgi-bin/date.cgi?system_hostname=" + Uri.EscapeDataString(options.SysName ?? string.Empty), _conString, NetworkTimeouts);
                 if (vResponse.ResponseCode != HttpStatusCode.OK)
                 {
                     throw new CameraParamsSetException(conString, "Network.HostName");
                 }
+                NetworkSettings.CameraName = options.SysName;
 
                 DeviceName = options.SysName;
 
