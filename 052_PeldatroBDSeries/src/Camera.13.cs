@@ -134,24 +134,26 @@ namespace Peldatro.BDSeries
                                 Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(
                                     new CameraParamsSetException(_conString, "firmware", ex));
                             }
-
-                            token.ThrowIfCancellationRequested();
-
-                            //ждем пока камера подготовится к приему файла
-                            token.WaitHandle.WaitOne(5 * 1000);
-
-                            //запоминаем версию системы, чтобы обработать исключение "Connection reset by peer"
-                            string oldSystemFirmware = GetSysConfig().SysVer;
                             
-                            token.ThrowIfCancellationRequested();
                             HttpWebRequest request = null;
                             try
                             {
+                                token.ThrowIfCancellationRequested();
+
+                                //ждем пока камера подготовится к приему файла
+                                token.WaitHandle.WaitOne(5 * 1000);
+
+                                //запоминаем версию системы, чтобы обработать исключение "Connection reset by peer"
+                                string oldSystemFirmware = GetSysConfig().SysVer;
+
+                                token.ThrowIfCancellationRequested();
                                 CameraResponse response = null;
+                                bool unauthorized = false;
                                 for (int i = 0; ++i < 3;)
                                 {
                                     try
                                     {
+                                        unauthorized = false;
                                         token.ThrowIfCancellationRequested();
                                         request = CreateFirmwareUpgradeHttpRequest(fileinfo, fileType, token);
 
@@ -167,6 +169,7 @@ namespace Peldatro.BDSeries
 
                                                 AuthenticationCache.Instance.SetAuthParameters(base.conString.HttpHost, authparams);
                                             }
+                                            unauthorized = true;
                                             response = null;
                                             continue;
                                         }
@@ -188,6 +191,8 @@ namespace Peldatro.BDSeries
                                 }
 
                                 token.ThrowIfCancellationRequested();
+                                if (unauthorized)
+                                    throw new UnauthorizedAccessException();
                                 //if invalid file - camera HTTP server does not response
                                 if (response != null && response.BodyLines.ContainsKey("Invalid File"))
                                 {
@@ -675,6 +680,9 @@ namespace Peldatro.BDSeries
                         if (Enum.TryParse(item, true, out rc))
                             info.AvailableRateControl.Add(rc);
                     }
+                    RateControl currentMode;
+                    if (Enum.TryParse(values["root.image.i0.appearance.stream.s" + i + ".ratecontrol.mode"].ToString(), true, out currentMode))
+                        info.RateControl = currentMode;
                 }
                 info.MjpegQFactor = Convert.ToByte(values["root.image.i0.appearance.stream.s" + i + ".qfactor"]);
 
