@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Text;
+using System.Globalization;
 using VideoSource;
 using Peldatro.AudioVideoFormats;
 using System.Net.Http.Headers;
@@ -99,7 +100,7 @@ namespace Peldatro.BDSeries
 						{
 							fpsList = new List<double>();
 							foreach (var s in fpsStrings)
-								fpsList.Add(Convert.ToDouble(s.Replace('.',',')));
+								fpsList.Add(Convert.ToDouble(s.Replace(',', '.'), CultureInfo.InvariantCulture));
 							bdProfile.AvailableFps = fpsList;
                         }
 						bdProfile.MaxFramerate = Convert.ToInt32(fpsStrings.Last());
@@ -444,12 +445,12 @@ namespace Peldatro.BDSeries
 					var mpegProfile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MPEG4).FirstOrDefault();
 					if (mpegProfile != null)
 					{
-						resultRequestSb.Append("," + CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)mpegProfile.Resolution), mpegProfile.MaxFramerate));
+						resultRequestSb.Append((resultRequestSb.Length > 0 ? "," : string.Empty) + CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)mpegProfile.Resolution), mpegProfile.MaxFramerate));
 						count++;
 					}
 					else
 					{
-						resultRequestSb.Append(",disable");
+						resultRequestSb.Append((resultRequestSb.Length > 0 ? "," : string.Empty) + "disable");
 					}
 				}
 				BDProfileInfo h264Profile = null;
@@ -459,11 +460,11 @@ namespace Peldatro.BDSeries
 					if (i < Profiles.EditingProfiles.Where(p => p.IsEnable).Count() - count)
 					{
 						h264Profile = (BDProfileInfo)Profiles.EditingProfiles[i];
-						resultRequestSb.Append("," + CalculateResolutionForSaving(((BDSeriesVideoResolutionFps) h264Profile.Resolution), h264Profile.MaxFramerate));
+						resultRequestSb.Append((resultRequestSb.Length > 0 ? "," : string.Empty) + CalculateResolutionForSaving(((BDSeriesVideoResolutionFps) h264Profile.Resolution), h264Profile.MaxFramerate));
 					}
 					else
 					{
-						resultRequestSb.Append(",disable");
+						resultRequestSb.Append((resultRequestSb.Length > 0 ? "," : string.Empty) + "disable");
 					}
 				}
 				if (resultRequestSb.Length > 0)
