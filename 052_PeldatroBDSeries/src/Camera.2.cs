@@ -103,6 +103,8 @@ namespace Peldatro.BDSeries
                         case "BLC": // Компенсация фоновой засветки кадра
                         case "WDR": // Широкий динамический диапазон
                         case "TvStandart": // Телевизионный стандарт
+                        case "RateControl": // Режим битрейта CBR, VBR
+                        case "Resolution": // Разрешение
                             it.groupReal = "Video.";
                             break;
 
@@ -409,7 +411,7 @@ namespace Peldatro.BDSeries
             catch (Exception ex)
             {
                 err = HHERR_CODE.hherr_code_needpolling;
-                throw ex;
+                throw;
             }
 
 
@@ -423,6 +425,7 @@ namespace Peldatro.BDSeries
 
 				try
 				{
+                    err = HHERR_CODE.HHERR_NOERROR;
                     var settings_copy = (BDSettingsContainer)currentSettings.Clone();
                     var settings_video_copy = settings_copy.BDVideoSettings;
 
@@ -652,7 +655,7 @@ namespace Peldatro.BDSeries
                                                 settings_copy.RtspPort = Convert.ToUInt16(it.defval);
                                                 break;
                                             case "TvStandart": // Телевизионный стандарт
-                                                settings_video_copy.TVSystem = it.values[0].ToString().ToLower() == "pal" ? Peldatro.AudioVideoFormats.TVSystem.PAL : Peldatro.AudioVideoFormats.TVSystem.NTSC;
+                                                settings_video_copy.TVSystem = it.values[it.selvalIndex].ToString().ToLower() == "pal" ? Peldatro.AudioVideoFormats.TVSystem.PAL : Peldatro.AudioVideoFormats.TVSystem.NTSC;
                                                 break;
                                         }
                                     }
@@ -698,13 +701,13 @@ namespace Peldatro.BDSeries
                                     // Обработка случаев, когда в режиме настройки не передается режим, но передаются параметры
                                     // Для последующей обработки в камере
                                     if (fixedShutterSpeed != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("fixedshutter"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "fixedshutter" + fixedShutterSpeed;
+                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "fixedshutter" + ((CamModel.Contains(BD4070) || CamModel.Contains(BD2070)) ? "" : " ") + fixedShutterSpeed;
 
                                     if (fixedMaxShutterSpeed != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("manual"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "manual" + fixedMaxShutterSpeed;
+                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "manual" + " " + fixedMaxShutterSpeed;
 
                                     if (fixedMinGainValue != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("shutterpriority"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "shutterpriority" + fixedMinGainValue;
+                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "shutterpriority" + " " + fixedMinGainValue;
 
                                     if (WhiteBalance_Mode != "")
                                     {
@@ -1356,7 +1359,7 @@ namespace Peldatro.BDSeries
                     {
                         Peldatro.AudioVideoFormats.StreamFormat format = Peldatro.AudioVideoFormats.StreamFormat.H264;
 
-                        if (item.values[item.selvalIndex] == "H.264")
+                        if (item.values[item.selvalIndex].Contains("264"))
                             format = Peldatro.AudioVideoFormats.StreamFormat.H264;
                         else if (item.values[item.selvalIndex] == "MPEG4")
                             format = Peldatro.AudioVideoFormats.StreamFormat.MPEG4;
