@@ -254,7 +254,7 @@ namespace Peldatro.BDSeries
                         isInvalidProfiles = true;
                     }
 
-                    if (isInvalidProfiles)
+                    if (isInvalidProfiles && Profiles != null)
                     {//fallback - if platform videosource cannot detect resolutions for each profile
                         resolutions.Clear();
                         foreach (BDProfileInfo bdprofile in Profiles)
@@ -378,7 +378,7 @@ namespace Peldatro.BDSeries
                         template.Add(desc);
                     }
 
-                    if (CamModel == BD3070)
+                    if (CamModel == BD3070 && resolutions.ContainsKey("mpeg4"))
                     {
                         desc = new SettingsItemDescription();
                         desc.values = resolutions["mpeg4"];
@@ -405,7 +405,7 @@ namespace Peldatro.BDSeries
                     desc = new SettingsItemDescription();
                     desc.defval = cs.RtspPort;
                     desc.minval = 554;
-                    desc.maxval = 65536;
+                    desc.maxval = 65535;
                     desc.name = "RTSPPort";
                     desc.group = "Video.";
                     desc.ruPath = "Видео.RTSP-порт";
@@ -1083,13 +1083,15 @@ namespace Peldatro.BDSeries
                         {
                             int dw = Convert.ToInt32(curVS.Exposure.Value.Substring(13));
 
+                            desc.selvalIndex = 19;
                             for (int i = 0; i < 20; i++)
                             {
                                 if (dw.ToString() == desc.values[i])
                                 {
                                     desc.selvalIndex = i;
+                                    break;
                                 }
-                                else if (i != 19)
+                                else if (i != 19 && dw < Convert.ToInt32(desc.values[i + 1]))
                                 {
                                     int index3 = Convert.ToInt32(desc.values[i]);
 
@@ -1101,6 +1103,7 @@ namespace Peldatro.BDSeries
                                     {
                                         desc.selvalIndex = i + 1;
                                     }
+                                    break;
                                 }
                             }
                         }
@@ -1976,6 +1979,7 @@ namespace Peldatro.BDSeries
                     desc.values[0] = "Primary server";
                     desc.values[1] = "Secondary server";
                     desc.SetLocalizedValueNames(new string[] { "Primary", "Secondary" });
+                    desc.selvalIndex = ftp.InputServer;
                     desc.name = "InputServer";
                     desc.group = "FTP.";
                     desc.ruPath = "FTP.Сервер для загрузки записей по 1му входу";
@@ -2006,6 +2010,7 @@ namespace Peldatro.BDSeries
                         desc.values[0] = "Primary server";
                         desc.values[1] = "Secondary server";
                         desc.SetLocalizedValueNames(new string[] { "Primary", "Secondary" });
+                        desc.selvalIndex = ftp.InputServer2;
                         desc.name = "InputServer2";
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по 2му входу";
@@ -2018,6 +2023,7 @@ namespace Peldatro.BDSeries
                         desc.values[0] = "Primary server";
                         desc.values[1] = "Secondary server";
                         desc.SetLocalizedValueNames(new string[] { "Primary", "Secondary" });
+                        desc.selvalIndex = ftp.InputServer3;
                         desc.name = "InputServer3";
                         desc.group = "FTP.";
                         desc.ruPath = "FTP.Сервер для загрузки записей по 3му входу";
