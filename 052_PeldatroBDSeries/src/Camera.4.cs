@@ -202,7 +202,7 @@ namespace Peldatro.BDSeries
 
         public bool hasDuplexAudio
         {
-            get { return CamModel.Last() != 'D' && CamModel != BD4330DS;  }
+            get { return !CamModel.EndsWith("D", StringComparison.Ordinal) && CamModel != BD4330DS;  }
         }
 
         public override INetworkTimeoutAggregator NetworkTimeouts
