@@ -597,8 +597,9 @@ namespace Peldatro.BDSeries
 					}
 
 
-					var scheduleAr = cameraTypeSpecificParameters.motionDetectionScheduleList;
-					if (motion_id >= scheduleAr.Count)
+					var scheduleAr = cameraTypeSpecificParameters?.motionDetectionScheduleList;
+					ScheduleTask[] scheduleTasks = null;
+					if (scheduleAr == null || motion_id >= scheduleAr.Count)
 					{
 						var arrayToAdd = new ScheduleTask[8];
 						for (int i = 0; i < 8; i++)
@@ -608,12 +609,15 @@ namespace Peldatro.BDSeries
 								IsUsed = i == 7
 							};
 						}
-						scheduleAr.Add(arrayToAdd);
+						scheduleAr?.Add(arrayToAdd);
+						scheduleTasks = arrayToAdd;
 					}
-					result.WeeklySchedule = new Dictionary<Int32, ScheduleTask>(scheduleAr[motion_id].Length);
-					for (int i = 0; i < scheduleAr[motion_id].Length; i++)
+					if (scheduleTasks == null)
+						scheduleTasks = scheduleAr[motion_id];
+					result.WeeklySchedule = new Dictionary<Int32, ScheduleTask>(scheduleTasks.Length);
+					for (int i = 0; i < scheduleTasks.Length; i++)
 					{
-						result.WeeklySchedule[i] = (ScheduleTask)scheduleAr[motion_id][i].Clone();
+						result.WeeklySchedule[i] = (ScheduleTask)scheduleTasks[i].Clone();
 					}
 
 					for (int onDnum = 0; onDnum < monitoredAreaMaxCount; onDnum++)
