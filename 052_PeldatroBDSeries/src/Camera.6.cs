@@ -357,7 +357,7 @@ namespace Peldatro.BDSeries
 				for (int i = 0; i < configList.Count; i++)
 				{
 					var md = configList[i];
-					ScheduleTask[] weeklySchedule = new ScheduleTask[md.WeeklySchedule.Count];
+					ScheduleTask[] weeklySchedule = new ScheduleTask[Math.Max(md.WeeklySchedule.Count, 8)];
 					if (md.WeeklySchedule != null)
 					{
 						for (int k = 0; k < md.WeeklySchedule.Count; k++)
@@ -365,7 +365,7 @@ namespace Peldatro.BDSeries
 							weeklySchedule[k] = (ScheduleTask)md.WeeklySchedule.ElementAt(k).Value.Clone();
 						}
 					}
-					for (int k = weeklySchedule.Length; k < 8; k++)
+					for (int k = md.WeeklySchedule.Count; k < 8; k++)
 					{
 						weeklySchedule[k] = new ScheduleTask(k, new TimeSpan(0, 0, 0), new TimeSpan(23, 59, 59))
 						{ IsUsed = false };
