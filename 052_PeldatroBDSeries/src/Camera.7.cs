@@ -57,10 +57,12 @@ namespace Peldatro.BDSeries
             }
             catch (TalkInitException)
             {
+                try { StopOutAudio(); } catch (TalkStopException) { }
                 throw;
             }
             catch (Exception e)
             {
+                try { StopOutAudio(); } catch (TalkStopException) { }
                 throw new TalkInitException(_conString, e, false);
             }
 
@@ -155,8 +157,9 @@ namespace Peldatro.BDSeries
                 // and is moved to the top of the list.
                 foreach (UserOptions user in fakeConfigResult)
                 {
-                    if ((user.Username == "admin" || user.Username == "Admin") && user.Level == 7)
+                    if (user.Username == "admin" || user.Username == "Admin")
                     {
+                        user.Level = 7;
                         adminToInsert = user;
                         fakeConfigResult.Remove(user);
                         break;
@@ -192,7 +195,7 @@ namespace Peldatro.BDSeries
                         found = true;
                         if (dbByCamera[j].Password != opt[i].Password || dbByCamera[j].Level != opt[i].Level)
                         {
-                            req += "action=update&user=" + opt[i].Username + "&pwd=" + opt[i].Password;
+                            req += "action=update&user=" + Uri.EscapeDataString(opt[i].Username ?? string.Empty) + "&pwd=" + Uri.EscapeDataString(opt[i].Password ?? string.Empty);
                             if (dbByCamera[j].Level != opt[i].Level)
                             {
                                 req += GetUserLevelStringFromInt(opt[i].Level);
@@ -204,8 +207,9 @@ namespace Peldatro.BDSeries
                             catch (ThreadAbortException)
                             {
                             }
-                            catch (CameraErrorResponseException)
+                            catch (CameraErrorResponseException e)
                             {
+                                throw new CameraParamsSetException(conString, nameof(SetUserConfig), e);
                             }
                             catch (Exception e)
                             {
@@ -225,7 +229,7 @@ namespace Peldatro.BDSeries
                 {
                     if (!found)
                     {
-                        req += "action=add&user=" + opt[i].Username + "&pwd=" + opt[i].Password + GetUserLevelStringFromInt(opt[i].Level);
+                        req += "action=add&user=" + Uri.EscapeDataString(opt[i].Username ?? string.Empty) + "&pwd=" + Uri.EscapeDataString(opt[i].Password ?? string.Empty) + GetUserLevelStringFromInt(opt[i].Level);
                         CameraResponse response = HttpSource.GetCameraResponse(req, _conString, NetworkTimeouts);
                     }
                 }
@@ -260,7 +264,7 @@ namespace Peldatro.BDSeries
                 {
                     try
                     {
-                        CameraResponse response = HttpSource.GetCameraResponse("/cgi-bin/admin/pwdgrp.cgi?action=remove&user=" + dbByCamera[i].Username, _conString, NetworkTimeouts);
+                        CameraResponse response = HttpSource.GetCameraResponse("/cgi-bin/admin/pwdgrp.cgi?action=remove&user=" + Uri.EscapeDataString(dbByCamera[i].Username), _conString, NetworkTimeouts);
                     }
                     catch (ThreadAbortException)
                     {
