@@ -20,12 +20,18 @@ namespace Peldatro.BDSeries
                     else
                         ret.InputAlarm = false;
                 }
-                if (this.CamModel == Peldatro.BDSeries.Camera.BD4070)
+                if (this.CamModel != Peldatro.BDSeries.Camera.BD75_5)
                 {
                     if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.preframe") && (string)resp.BodyLines["root.event.e0.actions.a4.preframe"] != "")
                         ret.InputPreFrame = Convert.ToByte((string)resp.BodyLines["root.event.e0.actions.a4.preframe"]);
-                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.postframe"))
+                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.postframe") && (string)resp.BodyLines["root.event.e0.actions.a4.postframe"] != "")
                         ret.InputPostFrame = Convert.ToByte((string)resp.BodyLines["root.event.e0.actions.a4.postframe"]);
+                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.includebesteffort"))
+                        ret.InputBestEffort = (string)resp.BodyLines["root.event.e0.actions.a4.includebesteffort"] == cYes;
+                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.besteffortduration"))
+                        ret.InputEffortDuration = Convert.ToInt32((string)resp.BodyLines["root.event.e0.actions.a4.besteffortduration"]);
+                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.besteffortinterval"))
+                        ret.InputEffortInterval = Convert.ToByte((string)resp.BodyLines["root.event.e0.actions.a4.besteffortinterval"]);
                 }
                 if (this.CamModel != Peldatro.BDSeries.Camera.BD75_5)
                 {
@@ -167,12 +173,18 @@ namespace Peldatro.BDSeries
 
 
                     if (resp.BodyLines.ContainsKey("root.event.e1.actions.a4.preframe"))
-                        ret.MotionPreFrame = Convert.ToByte((string)resp.BodyLines["root.event.e1.actions.a4.preframe"]);
+                    {
+                        if ((string)resp.BodyLines["root.event.e1.actions.a4.preframe"] != "")
+                            ret.MotionPreFrame = Convert.ToByte((string)resp.BodyLines["root.event.e1.actions.a4.preframe"]);
+                    }
                     else
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "MotionPreFrame";
 
                     if (resp.BodyLines.ContainsKey("root.event.e1.actions.a4.postframe"))
-                        ret.MotionPostFrame = Convert.ToByte((string)resp.BodyLines["root.event.e1.actions.a4.postframe"]);
+                    {
+                        if ((string)resp.BodyLines["root.event.e1.actions.a4.postframe"] != "")
+                            ret.MotionPostFrame = Convert.ToByte((string)resp.BodyLines["root.event.e1.actions.a4.postframe"]);
+                    }
                     else
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "MotionPostFrame";
 
@@ -229,7 +241,7 @@ namespace Peldatro.BDSeries
                     if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.preframe") && (string)resp.BodyLines["root.event.e0.actions.a4.preframe"] != "")
                         ret.InputPreFrame = Convert.ToByte((string)resp.BodyLines["root.event.e0.actions.a4.preframe"]);
 
-                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.postframe"))
+                    if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.postframe") && (string)resp.BodyLines["root.event.e0.actions.a4.postframe"] != "")
                         ret.InputPostFrame = Convert.ToByte((string)resp.BodyLines["root.event.e0.actions.a4.postframe"]);
 
                     if (resp.BodyLines.ContainsKey("root.event.e0.actions.a4.besteffortduration"))
@@ -257,7 +269,10 @@ namespace Peldatro.BDSeries
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPreFrame2";
 
                     if (resp.BodyLines.ContainsKey("root.event.e3.actions.a4.postframe"))
-                        ret.InputPostFrame2 = Convert.ToByte((string)resp.BodyLines["root.event.e3.actions.a4.postframe"]);
+                    {
+                        if ((string)resp.BodyLines["root.event.e3.actions.a4.postframe"] != "")
+                            ret.InputPostFrame2 = Convert.ToByte((string)resp.BodyLines["root.event.e3.actions.a4.postframe"]);
+                    }
                     else
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPostFrame2";
 
@@ -290,7 +305,10 @@ namespace Peldatro.BDSeries
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPreFrame3";
 
                     if (resp.BodyLines.ContainsKey("root.event.e4.actions.a4.postframe"))
-                        ret.InputPostFrame3 = Convert.ToByte((string)resp.BodyLines["root.event.e4.actions.a4.postframe"]);
+                    {
+                        if ((string)resp.BodyLines["root.event.e4.actions.a4.postframe"] != "")
+                            ret.InputPostFrame3 = Convert.ToByte((string)resp.BodyLines["root.event.e4.actions.a4.postframe"]);
+                    }
                     else
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPostFrame3";
 
@@ -323,7 +341,10 @@ namespace Peldatro.BDSeries
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPreFrame4";
 
                     if (resp.BodyLines.ContainsKey("root.event.e5.actions.a4.postframe"))
-                        ret.InputPostFrame4 = Convert.ToByte((string)resp.BodyLines["root.event.e5.actions.a4.postframe"]);
+                    {
+                        if ((string)resp.BodyLines["root.event.e5.actions.a4.postframe"] != "")
+                            ret.InputPostFrame4 = Convert.ToByte((string)resp.BodyLines["root.event.e5.actions.a4.postframe"]);
+                    }
                     else
                         notGotValue += (notGotValue.Length == 0 ? "" : ", ") + "InputPostFrame4";
 
@@ -358,17 +379,17 @@ namespace Peldatro.BDSeries
             System.Text.StringBuilder strBuilder = new System.Text.StringBuilder();
             strBuilder.Append("/cgi-bin/admin/param.cgi?action=update");
             strBuilder.Append(
-                  "&SMTP.FromEmail=" + options.FromMailAddress
-                + "&SMTP.MailServer1=" + options.MailServer
+                  "&SMTP.FromEmail=" + Uri.EscapeDataString(options.FromMailAddress ?? "")
+                + "&SMTP.MailServer1=" + Uri.EscapeDataString(options.MailServer ?? "")
                 + "&SMTP.MailServer1port=" + options.MailPort.ToString()
-                + "&SMTP.MailServer1.EmailTo=" + options.ToMailAddress
-                + "&SMTP.Authentication.A1.UserName=" + options.MailLogin
-                + "&SMTP.Authentication.A1.Password=" + options.MailPwd
-                + "&SMTP.MailServer2=" + options.MailServer2
+                + "&SMTP.MailServer1.EmailTo=" + Uri.EscapeDataString(options.ToMailAddress ?? "")
+                + "&SMTP.Authentication.A1.UserName=" + Uri.EscapeDataString(options.MailLogin ?? "")
+                + "&SMTP.Authentication.A1.Password=" + Uri.EscapeDataString(options.MailPwd ?? "")
+                + "&SMTP.MailServer2=" + Uri.EscapeDataString(options.MailServer2 ?? "")
                 + "&SMTP.MailServer2port=" + options.MailPort2.ToString()
-                + "&SMTP.MailServer2.EmailTo=" + options.ToMailAddress2
-                + "&SMTP.Authentication.A2.UserName=" + options.MailLogin2
-                + "&SMTP.Authentication.A2.Password=" + options.MailPwd2
+                + "&SMTP.MailServer2.EmailTo=" + Uri.EscapeDataString(options.ToMailAddress2 ?? "")
+                + "&SMTP.Authentication.A2.UserName=" + Uri.EscapeDataString(options.MailLogin2 ?? "")
+                + "&SMTP.Authentication.A2.Password=" + Uri.EscapeDataString(options.MailPwd2 ?? "")
                 + "&Event.E0.Actions.A4.PreFrame=" + options.InputPreFrame.ToString()
                 + "&Event.E0.Actions.A4.PostFrame=" + options.InputPostFrame.ToString()
                 + "&Event.E0.Actions.A4.BestEffortDuration=" + options.InputEffortDuration.ToString()
