@@ -455,7 +455,8 @@ namespace Peldatro.BDSeries
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.preframe"))
 					{
-						options.MotionPreFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.preframe"]);
+						if ((string)answer.BodyLines["root.event.e1.actions.a3.preframe"] != "")
+							options.MotionPreFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.preframe"]);
 					}
 					else
 						notSetted+=(notSetted.Length==0?"":", ")+"MotionPreFrame";
@@ -521,8 +522,8 @@ namespace Peldatro.BDSeries
 				"&Event.E0.Actions.A3.BestEffortDuration="+options.InputEffortDuration.ToString()+
 				"&Event.E0.Actions.A3.BestEffortInterval="+options.InputEffortInterval.ToString()+
 				"&Event.E0.Actions.A3.IncludeBestEffort="+(options.InputBestEffort?cYes:cNo)+
-				"&Event.E0.Actions.A1.Server="+(options.InputServer==1?"F0":"F1")+
-				"&Event.E0.Actions.A3.Server="+(options.InputServer==1?"F0":"F1")+
+				"&Event.E0.Actions.A1.Server="+(options.InputServer==0?"F0":"F1")+
+				"&Event.E0.Actions.A3.Server="+(options.InputServer==0?"F0":"F1")+
 				"&EventServers.FTP.F1.Passive="+(options.FTPPassive2?cYes:cNo));
 
 			if (CamModel!=BD75_5)
@@ -533,8 +534,8 @@ namespace Peldatro.BDSeries
 					"&Event.E1.Actions.A3.BestEffortDuration="+options.MotionEffortDuration.ToString()+
 					"&Event.E1.Actions.A3.BestEffortInterval="+options.MotionEffortInterval.ToString()+
 					"&Event.E1.Actions.A3.IncludeBestEffort="+(options.MotionBestEffort?cYes:cNo)+
-					"&Event.E1.Actions.A1.Server="+(options.MotionServer==1?"F0":"F1")+
-					"&Event.E1.Actions.A3.Server="+(options.MotionServer==1?"F0":"F1")+
+					"&Event.E1.Actions.A1.Server="+(options.MotionServer==0?"F0":"F1")+
+					"&Event.E1.Actions.A3.Server="+(options.MotionServer==0?"F0":"F1")+
 
 					"&Event.E1.Enabled="+(options.MotionAlarm?cYes:cNo)+
 					"&Event.E1.Actions.A1.Enabled="+(options.MotionAlarm?cYes:cNo)+
@@ -559,20 +560,23 @@ namespace Peldatro.BDSeries
 					"&Event.E5.Actions.A3.BestEffortInterval="+options.InputEffortInterval4.ToString()+
 					"&Event.E5.Actions.A3.IncludeBestEffort="+(options.InputBestEffort4?cYes:cNo)+
 
+					"&Event.E3.Enabled="+(options.InputAlarm2?cYes:cNo)+
 					"&Event.E3.Actions.A1.Enabled="+(options.InputAlarm2?cYes:cNo)+
 					"&Event.E3.Actions.A3.Enabled="+(options.InputAlarm2?cYes:cNo)+
-					"&Event.E3.Actions.A1.Server="+(options.InputServer2==1?"F0":"F1")+
-					"&Event.E3.Actions.A3.Server="+(options.InputServer2==1?"F0":"F1")+
+					"&Event.E3.Actions.A1.Server="+(options.InputServer2==0?"F0":"F1")+
+					"&Event.E3.Actions.A3.Server="+(options.InputServer2==0?"F0":"F1")+
 
+					"&Event.E4.Enabled="+(options.InputAlarm3?cYes:cNo)+
 					"&Event.E4.Actions.A1.Enabled="+(options.InputAlarm3?cYes:cNo)+
 					"&Event.E4.Actions.A3.Enabled="+(options.InputAlarm3?cYes:cNo)+
-					"&Event.E4.Actions.A1.Server="+(options.InputServer3==1?"F0":"F1")+
-					"&Event.E4.Actions.A3.Server="+(options.InputServer3==1?"F0":"F1")+
+					"&Event.E4.Actions.A1.Server="+(options.InputServer3==0?"F0":"F1")+
+					"&Event.E4.Actions.A3.Server="+(options.InputServer3==0?"F0":"F1")+
 
+					"&Event.E5.Enabled="+(options.InputAlarm4?cYes:cNo)+
 					"&Event.E5.Actions.A1.Enabled="+(options.InputAlarm4?cYes:cNo)+
 					"&Event.E5.Actions.A3.Enabled="+(options.InputAlarm4?cYes:cNo)+
-					"&Event.E5.Actions.A1.Server="+(options.InputServer4==1?"F0":"F1")+
-					"&Event.E5.Actions.A3.Server="+(options.InputServer4==1?"F0":"F1"));
+					"&Event.E5.Actions.A1.Server="+(options.InputServer4==0?"F0":"F1")+
+					"&Event.E5.Actions.A3.Server="+(options.InputServer4==0?"F0":"F1"));
 			}
 			try 
 			{
@@ -636,8 +640,9 @@ namespace Peldatro.BDSeries
 					answer.BodyLines.Keys.CopyTo(ar, 0);
 
 					DateTime dtime;
-					DateTime.TryParseExact((string)ar[0], "MMM d, yyyy HH:mm:ss", new System.Globalization.CultureInfo("en-US"),
-						System.Globalization.DateTimeStyles.None, out dtime);
+					if (!DateTime.TryParseExact((string)ar[0], "MMM d, yyyy HH:mm:ss", new System.Globalization.CultureInfo("en-US"),
+						System.Globalization.DateTimeStyles.None, out dtime))
+						notSetted+=(notSetted.Length==0?"":", ")+"DateTime";
 					options.SysTime = dtime;
 				}
 				else
