@@ -64,18 +64,22 @@ namespace Peldatro.BDSeries
         public bool AsyncFind(uint oneSearchTimeOut, Action endFindEvent)
         {
             if (endFindEvent == null) throw new ArgumentNullException("endFindEvent");
-            // The callback is stored before the running check, so a rejected call still replaces
-            // the callback of a search in progress.
-            this.endFindEvent = endFindEvent;
-
+            // The callback is stored only after the running check passes, so a rejected call
+            // leaves the callback of a search in progress in place.
             lock (AsyncFindLockObject)
             {
                 if (IsRuning) return false;
+                IsRuning = true;
+                this.endFindEvent = endFindEvent;
             }
             if(CameraAdded != null)
             {
                 ThreadPool.QueueUserWorkItem(new WaitCallback(this.AsyncFind), oneSearchTimeOut);
                 return true;
+            }
+            lock (AsyncFindLockObject)
+            {
+                IsRuning = false;
             }
             return false;
         }
