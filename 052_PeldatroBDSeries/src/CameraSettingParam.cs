@@ -131,12 +131,12 @@ namespace Peldatro.BDSeries
         }
 
         /// <summary>
-        /// The clone shares the same values array and formats list, so writes through either object
-        /// show up in both.
+        /// The clone gets its own copies of the values array and formats list, so writes through
+        /// either object do not show up in the other.
         /// </summary>
         public object Clone()
         {
-            CameraSettingParam clone = new CameraSettingParam(values, formates);
+            CameraSettingParam clone = new CameraSettingParam((string[])values.Clone(), new List<string>(formates));
             return clone;
         }
     }
