@@ -148,6 +148,7 @@ namespace Peldatro.BDSeries
                     }
                     else
                     {
+                        isResolutionFpsChanged |= profile.MaxFramerate != profile.BDResolution.MaxFrameRate;
                         profile.MaxFramerate = profile.BDResolution.MaxFrameRate;
                     }
                 }
