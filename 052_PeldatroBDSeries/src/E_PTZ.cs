@@ -34,10 +34,11 @@ namespace Peldatro.BDSeries
 
         private EPTZCommandType currentCommand = EPTZCommandType.None;
         private Thread ptzCommandThread;
-        private bool isGeneralStop = false;
+        private volatile bool isGeneralStop = false;
         // If 0 then Stop
         int sleepTime;
         System.Threading.ManualResetEvent re = new System.Threading.ManualResetEvent(false);
+        private readonly object sync = new object();
 
         protected bool _isPanSupported = true;
 
@@ -71,12 +72,16 @@ namespace Peldatro.BDSeries
         {
             stop = new System.Action(() =>
                 {
-                    re.Reset();
-                    sleepTime = 0;
-                    currentCommand = EPTZCommandType.None;
+                    lock (sync)
+                    {
+                        re.Reset();
+                        sleepTime = 0;
+                        currentCommand = EPTZCommandType.None;
+                    }
                 });
 
             ptzCommandThread = new Thread(ExecutePTZCommand);
+            ptzCommandThread.IsBackground = true;
             ptzCommandThread.Start();
         }
 
@@ -88,8 +93,20 @@ namespace Peldatro.BDSeries
                 while (!isGeneralStop)
                 {
                     re.WaitOne();
+                    if (isGeneralStop)
+                        break;
 
-                    switch (currentCommand)
+                    EPTZCommandType command;
+                    int sleep;
+                    lock (sync)
+                    {
+                        command = currentCommand;
+                        sleep = sleepTime;
+                        if (sleep <= 0)
+                            re.Reset();
+                    }
+
+                    switch (command)
                     {
                         case EPTZCommandType.StartUpCommand:
                             OnDirectionChanged(-2, EPTZFunction.Tilt);
@@ -111,12 +128,10 @@ namespace Peldatro.BDSeries
                             break;
                     }
 
-                    if (sleepTime > 0)
+                    if (sleep > 0)
                     {
-                        Thread.Sleep(sleepTime);
+                        Thread.Sleep(sleep);
                     }
-                    else
-                        re.Reset();
                 }
             }
             catch (ThreadAbortException) { }
@@ -125,11 +140,14 @@ namespace Peldatro.BDSeries
         public void Dispose()
         {
             isGeneralStop = true;
+            re.Set();
             try
             {
                 if (ptzCommandThread != null)
                     if (!ptzCommandThread.Join(200))
                         ptzCommandThread.Abort();
+                    else
+                        re.Close();
             }
             catch { }
         }
@@ -139,9 +157,12 @@ namespace Peldatro.BDSeries
             if (speed == 0)
                 return;
 
-            sleepTime = 5000 / speed;
-            currentCommand = EPTZCommandType.StartUpCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 5000 / speed;
+                currentCommand = EPTZCommandType.StartUpCommand;
+                re.Set();
+            }
         }
 
         public void Down(int speed)
@@ -149,9 +170,12 @@ namespace Peldatro.BDSeries
             if (speed == 0)
                 return;
 
-            sleepTime = 5000 / speed;
-            currentCommand = EPTZCommandType.StartDownCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 5000 / speed;
+                currentCommand = EPTZCommandType.StartDownCommand;
+                re.Set();
+            }
         }
 
         public void Left(int speed)
@@ -159,9 +183,12 @@ namespace Peldatro.BDSeries
             if (speed == 0)
                 return;
 
-            sleepTime = 5000 / speed;
-            currentCommand = EPTZCommandType.StartLeftCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 5000 / speed;
+                currentCommand = EPTZCommandType.StartLeftCommand;
+                re.Set();
+            }
         }
 
         public void Right(int speed)
@@ -169,9 +196,12 @@ namespace Peldatro.BDSeries
             if (speed == 0)
                 return;
 
-            sleepTime = 5000 / speed;
-            currentCommand = EPTZCommandType.StartRightCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 5000 / speed;
+                currentCommand = EPTZCommandType.StartRightCommand;
+                re.Set();
+            }
         }
 
         public void StopUp()
@@ -196,9 +226,12 @@ namespace Peldatro.BDSeries
 
         public void ZoomPlus()
         {
-            sleepTime = 0;
-            currentCommand = EPTZCommandType.StartPlusZoomCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 0;
+                currentCommand = EPTZCommandType.StartPlusZoomCommand;
+                re.Set();
+            }
         }
 
         public void StopZoomPlus()
@@ -208,9 +241,12 @@ namespace Peldatro.BDSeries
 
         public void ZoomMinus()
         {
-            sleepTime = 0;
-            currentCommand = EPTZCommandType.StartMinusZoomCommand;
-            re.Set();
+            lock (sync)
+            {
+                sleepTime = 0;
+                currentCommand = EPTZCommandType.StartMinusZoomCommand;
+                re.Set();
+            }
         }
 
         public void StopZoomMinus()
