@@ -176,7 +176,8 @@ namespace Peldatro.BDSeries
 
                 lock (wrapList)
                 {
-                    wrapList[0].FrameSender = true;
+                    if (wrapList.Count > 0)
+                        wrapList[0].FrameSender = true;
                 }
             }
         }
@@ -327,12 +328,12 @@ namespace Peldatro.BDSeries
             try
             {
                 Queue<CoreFrame> tempQueue = new Queue<CoreFrame>(toRemove);
-                Queue<CoreFrame> framesToDecodeCopy = new Queue<CoreFrame>(framesToDecode);
+                Queue<CoreFrame> framesToDecodeCopy = new Queue<CoreFrame>();
 
                 CoreFrame frame = null;
-                while (framesToDecode.Count > 0)
+                while (framesToDecode.TryTake(out frame))
                 {
-                    framesToDecode.TryTake(out frame);
+                    framesToDecodeCopy.Enqueue(frame);
                 }
                 frame = null;
                 bool frameResolutionChanged = false;
@@ -527,7 +528,9 @@ namespace Peldatro.BDSeries
 
         public CoreFrame Take()
         {
-            return collection.Take();
+            CoreFrame frame = collection.Take();
+            Count--;
+            return frame;
         }
 
         public void Dispose()
