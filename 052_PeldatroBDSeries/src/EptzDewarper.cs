@@ -190,7 +190,7 @@ namespace Peldatro.BDSeries
             CreateDecoder();
             InitializationImageOptions();
 
-            if (dewrapThread == null || dewrapThread.ThreadState != ThreadState.Running)
+            if (dewrapThread == null || !dewrapThread.IsAlive)
             {
                 dewrapThread = new Thread(Dewarp_FishEyeImage);
                 dewrapThread.Name = string.Format("Поток деварпирования видеофреймов устройства {0} канал {1}", this.conString.HttpHost, conString.channel);
@@ -262,10 +262,7 @@ namespace Peldatro.BDSeries
                 Size maxSize = new Size();
                 foreach (Size playerSize in playerSizeList.Values)
                 {
-                    if (playerSize.Width > maxSize.Width && playerSize.Height > maxSize.Height)
-                    {
-                        maxSize = playerSize;
-                    }
+                    maxSize = new Size(Math.Max(maxSize.Width, playerSize.Width), Math.Max(maxSize.Height, playerSize.Height));
                 }
 
                 if (maxSize != this.MaxControlSize)
@@ -311,7 +308,7 @@ namespace Peldatro.BDSeries
                 else
                 {
                     this.Pan += rotate_value;
-                    if (Math.Abs(this.Pan) >= 360) this.Pan += ((this.Pan * -1) / this.Pan) * 360;
+                    if (Math.Abs(this.Pan) >= 360) this.Pan -= Math.Sign(this.Pan) * 360;
                 }
             if (direction == EPTZFunction.Tilt)
                 if (Math.Abs(this.Tilt + rotate_value) <= this.rotationLimit)
