@@ -618,6 +618,7 @@ namespace Peldatro.BDSeries
 
         // 100 ms polling plus the one-second quiet check means a change reaches the camera about
         // 1.0–1.1 s after the last slider move.
+        setImageOccupied.Set();
         updateImageSettingsTimer.Interval = 100;
         updateImageSettingsTimer.Elapsed += new ElapsedEventHandler( updateImageSettingsTimer_Elapsed );
         updateImageSettingsTimer.Start();
@@ -632,6 +633,7 @@ namespace Peldatro.BDSeries
     {
       updateImageSettingsTimer.Elapsed -= new ElapsedEventHandler( updateImageSettingsTimer_Elapsed );
       updateImageSettingsTimer.Stop();
+      setImageOccupied.WaitOne();
 
       // A revert is sent only if a compared field differs. SaveImageOptions runs on every close,
       // Cancel included.
@@ -647,6 +649,7 @@ namespace Peldatro.BDSeries
               initImageSettings.Sharpness != afterImageSettings.Sharpness ||
               initImageSettings.Contrast != afterImageSettings.Contrast ||
               initImageSettings.ColorLevel != afterImageSettings.ColorLevel ||
+              initImageSettings.Expcomp != afterImageSettings.Expcomp ||
               initImageSettings.Hue != afterImageSettings.Hue )
               camera.SetImageOptions( initImageSettings );
           }
@@ -672,7 +675,7 @@ namespace Peldatro.BDSeries
     private void trackBar_ValueChanged( object sender, System.EventArgs e )
     {
       TrackBar trackBar = sender as TrackBar;
-      if( trackBar != null )
+      if( trackBar != null && beforeImageSettings != null )
       {
         // Slider positions set from code while isInitMode is true still update
         // beforeImageSettings, but they don't restart the one-second quiet period.
