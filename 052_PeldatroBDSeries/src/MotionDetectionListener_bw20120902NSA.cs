@@ -86,9 +86,13 @@ namespace Peldatro.BDSeries
                   // loop can end between reports.
                   while (!stopEvent.WaitOne(0, true))
                   {
-                     // A null line does not end the loop, so a closed stream keeps this loop
-                     // spinning until stop is signalled.
+                     // A null line means the stream has closed, so the loop ends and the outer
+                     // loop reconnects.
                      string message = reader.ReadLine();
+                     if (message == null)
+                     {
+                        break;
+                     }
 
                      if (message != null)
                      {
@@ -112,15 +116,15 @@ namespace Peldatro.BDSeries
                               // The on notification fires only on a change from no raised zone to
                               // a raised zone. Further activations while any zone is raised only
                               // mark their own zone.
+                              // A detector index past the zone list is ignored for state
+                              // tracking, but it can still raise the notification.
+                              if (thresholds.Count > motionDetection.detector)
+                              {
+                                 thresholds[motionDetection.detector].isRaised = true;
+                              }
+
                               if (!isDetectionRaised)
                               {
-                                 // A detector index past the zone list is ignored for state
-                                 // tracking, but it can still raise the notification.
-                                 if (thresholds.Count > motionDetection.detector)
-                                 {
-                                    thresholds[motionDetection.detector].isRaised = true;
-                                 }
-
                                  if (motionDetectionOnHandlers != null)
                                  {
                                     packet.alarmStatus.statusMotionAlarm = 1; //detect on                                    
