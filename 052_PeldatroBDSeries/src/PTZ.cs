@@ -115,6 +115,7 @@ namespace Peldatro.BDSeries
 				}
 				sendCommandSemaphore.Release();
 				tiltSpeed = speed;
+				panSpeed = 0;
 			}
 		}
 
@@ -133,6 +134,7 @@ namespace Peldatro.BDSeries
 				}
 				sendCommandSemaphore.Release();
 				tiltSpeed = -speed;
+				panSpeed = 0;
 			}
 		}
 
@@ -151,6 +153,7 @@ namespace Peldatro.BDSeries
 				}
 				sendCommandSemaphore.Release();
 				panSpeed = -speed;
+				tiltSpeed = 0;
 			}
 		}
 
@@ -169,6 +172,7 @@ namespace Peldatro.BDSeries
 				}
 				sendCommandSemaphore.Release();
 				panSpeed = speed;
+				tiltSpeed = 0;
 			}
 		}
 
@@ -293,7 +297,7 @@ namespace Peldatro.BDSeries
 					isAutoFocused = false;
 				}
 
-				PTZCommandDescription focuspCommand = CreatePTZCommand("continuousfocusmove=10", PTZCommandType.FocusStopCommand);
+				PTZCommandDescription focuspCommand = CreatePTZCommand("continuousfocusmove=10", PTZCommandType.FocusStartCommand);
 				lock (ptzCommands)
 				{
 					ptzCommands.RemoveAll(c => c.Type == PTZCommandType.FocusStartCommand
@@ -317,7 +321,7 @@ namespace Peldatro.BDSeries
 				PTZCommandDescription autofocusCommand = null;
 				if (isAutoFocused)
 				{
-					autofocusCommand = CreatePTZCommand("autofocus=off", PTZCommandType.FocusStopCommand);
+					autofocusCommand = CreatePTZCommand("autofocus=off", PTZCommandType.FocusStartCommand);
 					isAutoFocused = false;
 				}
 
@@ -358,7 +362,7 @@ namespace Peldatro.BDSeries
 		{
 			if (_isZoomSupported)
 			{
-				PTZCommandDescription stopzoomCommand = CreatePTZCommand("continuouszoommove=0", PTZCommandType.ZoomStartCommand);
+				PTZCommandDescription stopzoomCommand = CreatePTZCommand("continuouszoommove=0", PTZCommandType.ZoomStopCommand);
 				lock (ptzCommands)
 				{
 					PTZCommandDescription firstZoomCommand = ptzCommands.FirstOrDefault(c => c.Type == PTZCommandType.ZoomStartCommand);
