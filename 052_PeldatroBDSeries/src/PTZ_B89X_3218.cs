@@ -1,3 +1,5 @@
+using Microsoft.ApplicationBlocks.ExceptionManagement;
+using Peldatro.Net;
 using Peldatro.WebSourceView;
 using System;
 using System.Threading;
@@ -26,8 +28,9 @@ namespace Peldatro.BDSeries
                 HttpSource.SendCameraWebRequest("/cgi-bin/preset.cgi?function=set&num=" + id, device.conString, device.NetworkTimeouts);
             }
             catch (ThreadAbortException) { }
-            catch (Exception)
+            catch (Exception exception)
             {
+                ExceptionManager.Publish(new SendRequestException("/cgi-bin/preset.cgi?function=set&num=" + id, device.conString.ip, exception));
             }
         }
 
