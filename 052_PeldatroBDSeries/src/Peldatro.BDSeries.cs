@@ -747,7 +747,10 @@ namespace Peldatro.BDSeries
 							string value = sr.ReadLine();
 
 							if (value == null)
-								continue;
+							{
+								exceptionOccured = true;
+								break;
+							}
 
 							MotionString motion = ParseMotionDetectionData(value);
 							if (motion.Detector >= 0 && motion.Detector < detectors.Length)
