@@ -73,19 +73,19 @@ namespace Peldatro.BDSeries
             bool result = this.Index == other.Index;
             if (this.IfAnotherMjpeg != null && other.IfAnotherMjpeg != null)
             {
-                result |= this.IfAnotherMjpeg == other.IfAnotherMjpeg;
+                result &= this.IfAnotherMjpeg == other.IfAnotherMjpeg;
             }
             if (this.Resolutions != null && other.Resolutions != null)
             {
-                result |= Resolutions.SequenceEqual(other.Resolutions);
+                result &= Resolutions.SequenceEqual(other.Resolutions);
             }
             if (this.Codec != StreamFormat.NONE && other.Codec != StreamFormat.NONE)
             {
-                result |= this.Codec == other.Codec;
+                result &= this.Codec == other.Codec;
             }
             if (this.FishEyeCorrection != FisheyeCorrection.Off && other.FishEyeCorrection != FisheyeCorrection.Off)
             {
-                result |= this.FishEyeCorrection != other.FishEyeCorrection;
+                result &= this.FishEyeCorrection == other.FishEyeCorrection;
             }
 
             return result;
