@@ -119,7 +119,7 @@ namespace Peldatro.BDSeries
         {
             int max = (PTZ.MinCommandTime_MaxValue - PTZ.MinCommandTime_MinValue) / MinIncrement;
             List<Item> res = new List<Item>();
-            foreach (int i in Enumerable.Range(0, max))
+            foreach (int i in Enumerable.Range(0, max + 1))
             {
                 ushort to = (ushort)(PTZ.MinCommandTime_MinValue + MinIncrement * i);
                 res.Add(new Item(to));
