@@ -116,7 +116,12 @@ namespace Peldatro.BDSeries
         public override bool UpdateAvailableResolutions(IEnumerable<VideoProfileInfo> profilesToUpdate)
         {
             List<BDProfileInfo> profiles = profilesToUpdate.Cast<BDProfileInfo>().ToList();
-            checkMjpeg = ((ProfileInfo)profiles[profiles.Count - 1]).IsEnable && profiles[profiles.Count - 1].VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
+            bool newCheckMjpeg = ((ProfileInfo)profiles[profiles.Count - 1]).IsEnable && profiles[profiles.Count - 1].VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
+            if (newCheckMjpeg != checkMjpeg)
+            {
+                rCache.Clear();
+            }
+            checkMjpeg = newCheckMjpeg;
 
             StreamType streamType = BDProfileInfo.GetAvailableStreamType(profiles);
             UpdateMultyStreamDescriptionsByStreamType(streamType);
