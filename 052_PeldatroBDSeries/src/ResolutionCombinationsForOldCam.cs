@@ -224,11 +224,10 @@ namespace Peldatro.BDSeries
 						// GetAvailableResolutions.
 						if (!availableDescriptions.Contains(profile.ResolutionDescription))
 						{
-							// Falls back to the first option in combination order. MaxFramerate
-							// here still holds the value the profile had before this pass, since
-							// the new maximum is written below.
+							// Falls back to the first option in combination order, at that
+							// option's maximum frame rate.
 							profile.Resolution = profile.AvailableResolutions.First();
-							profile.FrameRate = profile.MaxFramerate;
+							profile.FrameRate = ((BDSeriesVideoResolutionFps)profile.Resolution).MaxFrameRate;
 							isUpdated = true;
 						}
 
@@ -507,7 +506,7 @@ namespace Peldatro.BDSeries
                         {
                             if (this.groupCamera == GroupCamera.BD3070)
                             {
-                                availableVideoformats = new[] { "quadvga12,quadvga12", "720p25,720p25", "720p25,d125", "720p25,vga25", "720p25,qvga25", "720p25,cif25", "720p25,qcif25", "d125,720p25", "d125,d125", "d125,vga25", "d125,qvga25", "d125,cif25", "d125,qcif", "vga25,720p25", "vga25,d125", "vga25,vga25", "vga25,qvga25", "vga25,cif25", "vga25,qcif25", "qvga25,720p25", "qvga25,d125", "qvga25,vga25", "qvga25,qvga25", "qvga25,cif25", "qvga25,qcif25", "cif25,720p25", "cif25,d125", "cif25,vga25", "cif25,qvga25", "cif25,cif25", "cif25,qcif25", "qcif25,720p25", "qcif25,d125", "qcif25,vga25", "qcif25,qvga25", "qcif25,cif25", "qcif25,qcif25" };
+                                availableVideoformats = new[] { "quadvga12,quadvga12", "720p25,720p25", "720p25,d125", "720p25,vga25", "720p25,qvga25", "720p25,cif25", "720p25,qcif25", "d125,720p25", "d125,d125", "d125,vga25", "d125,qvga25", "d125,cif25", "d125,qcif25", "vga25,720p25", "vga25,d125", "vga25,vga25", "vga25,qvga25", "vga25,cif25", "vga25,qcif25", "qvga25,720p25", "qvga25,d125", "qvga25,vga25", "qvga25,qvga25", "qvga25,cif25", "qvga25,qcif25", "cif25,720p25", "cif25,d125", "cif25,vga25", "cif25,qvga25", "cif25,cif25", "cif25,qcif25", "qcif25,720p25", "qcif25,d125", "qcif25,vga25", "qcif25,qvga25", "qcif25,cif25", "qcif25,qcif25" };
                             }
 
                             break;
@@ -529,7 +528,7 @@ namespace Peldatro.BDSeries
                             }
                             else if (this.groupCamera == GroupCamera.BD3070)
                             {
-                                availableVideoformats = new[] { "quadvga12,quadvga12", "720p25,720p25", "720p25,d125", "720p25,vga25", "720p25,qvga25", "720p25,cif25", "720p25,qcif25", "d125,720p25", "d125,d125", "d125,vga25", "d125,qvga25", "d125,cif25", "d125,qcif25", "vga25,720p25", "vga25,d125", "vga25,vga25", "vga25,qvga25", "vga25,cif25", "vga25,qcif25", "qvga25,720p25", "qvga25,d125", "qvga25,vga25", "qvga25,qvga25", "qvga25,cif25", "qvga25,qcif25", "cif25,720p25", "cif25,d125", "cif25,vga25", "cif25,qvga25", "cif25,cif25", "cif25,qcif25", "qcif25,quadvga25", "qcif25,720p25", "qcif25,d125", "qcif25,vga25", "qcif25,qvga25", "qcif25,cif25", "qcif25,qcif25" };
+                                availableVideoformats = new[] { "quadvga12,quadvga12", "720p25,720p25", "720p25,d125", "720p25,vga25", "720p25,qvga25", "720p25,cif25", "720p25,qcif25", "d125,720p25", "d125,d125", "d125,vga25", "d125,qvga25", "d125,cif25", "d125,qcif25", "vga25,720p25", "vga25,d125", "vga25,vga25", "vga25,qvga25", "vga25,cif25", "vga25,qcif25", "qvga25,720p25", "qvga25,d125", "qvga25,vga25", "qvga25,qvga25", "qvga25,cif25", "qvga25,qcif25", "cif25,720p25", "cif25,d125", "cif25,vga25", "cif25,qvga25", "cif25,cif25", "cif25,qcif25", "qcif25,720p25", "qcif25,d125", "qcif25,vga25", "qcif25,qvga25", "qcif25,cif25", "qcif25,qcif25" };
                             }
 
                             break;
