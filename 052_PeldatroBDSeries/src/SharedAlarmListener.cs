@@ -325,12 +325,15 @@ namespace Peldatro.BDSeries
 					int threshold = 0;
 
 					tcpClient = new TcpClient(conString.ip, port);
+					tcpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 					networkStream = tcpClient.GetStream();
 					while (isRunning)
 					{
 						while (!networkStream.DataAvailable)
 						{
 							if (!isRunning)
+								break;
+							if (tcpClient.Client.Poll(0, SelectMode.SelectRead))
 								break;
 							Thread.Sleep(10);
 						}
@@ -355,6 +358,8 @@ namespace Peldatro.BDSeries
 						}
 
 						receivedLength = networkStream.Read(readBuffer, numberOfBytesReceived, bytesLeft);
+						if (receivedLength == 0)
+							throw new SocketException((int)SocketError.ConnectionReset);
 						numberOfBytesReceived += receivedLength;
 						int i = 0;
 						while (i < numberOfBytesReceived - 1)
