@@ -148,7 +148,12 @@ namespace Peldatro.BDSeries
 
         public object Clone()
         {
-            return new SumNetworkTimeoutAggregator(this.NetworkTimeouts);
+            return new SumNetworkTimeoutAggregator(this.NetworkTimeouts)
+            {
+                SummandICMPTimeout = this.SummandICMPTimeout,
+                SummandHostAccessibleTimeout = this.SummandHostAccessibleTimeout,
+                SummandRequestTimeout = this.SummandRequestTimeout
+            };
         }
 
         public static bool operator ==(SumNetworkTimeoutAggregator x, SumNetworkTimeoutAggregator y)
@@ -168,7 +173,13 @@ namespace Peldatro.BDSeries
 
         public override bool Equals(object obj)
         {
-            return (obj != null) && (obj.GetHashCode() == GetHashCode());
+            var other = obj as SumNetworkTimeoutAggregator;
+            return !object.ReferenceEquals(other, null)
+                && other.PingEnabled == PingEnabled && other.PingTimeout == PingTimeout
+                && other.LocalHostAccessibleTimeout == LocalHostAccessibleTimeout
+                && other.GlobalHostAccessibleTimeout == GlobalHostAccessibleTimeout
+                && other.LocalRequestTimeout == LocalRequestTimeout
+                && other.GlobalRequestTimeout == GlobalRequestTimeout;
         }
 
         public override int GetHashCode()
