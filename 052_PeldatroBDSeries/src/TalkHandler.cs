@@ -58,6 +58,7 @@ namespace Peldatro.BDSeries
       private List<Delegate> defaulterCapturedFramePreparedSubscribers = new List<Delegate>();
       
       private int samplesSize = 1024;
+      private readonly object encoderLock = new object();
       private AudioEncoder audioEncoder;
       private StreamFormat outAudioFormat = StreamFormat.PCMU;
       
@@ -70,22 +71,25 @@ namespace Peldatro.BDSeries
          {
             if (value != outAudioFormat)
             {
-               outAudioFormat = value;
-               if (audioEncoder != null)
+               lock (encoderLock)
                {
-                  try
+                  outAudioFormat = value;
+                  if (audioEncoder != null)
                   {
-                     audioEncoder.Dispose();
+                     try
+                     {
+                        audioEncoder.Dispose();
+                     }
+                     catch
+                     {
+                     }
+                     finally
+                     {
+                        audioEncoder = null;
+                     }
                   }
-                  catch
-                  {
-                  }
-                  finally
-                  {
-                     audioEncoder = null;
-                  }
+                  audioEncoder = new AudioEncoder(camera.StreamInfo.AudioFormat.ToFFmpeg52CodecID(), camera.StreamInfo.GetWaveFormat());
                }
-               audioEncoder = new AudioEncoder(camera.StreamInfo.AudioFormat.ToFFmpeg52CodecID(), camera.StreamInfo.GetWaveFormat());
             }
          }
       }
@@ -199,12 +203,18 @@ namespace Peldatro.BDSeries
                   {
                      break;
                   }
-                  if (audioEncoder.EncodeFrame(sample, ref encoded) > 0)
+                  lock (encoderLock)
                   {
-                     // Each queued frame is matched by one semaphore release, so the sender
-                     // dequeues exactly once per signal.
-                     sendSamples.Enqueue(encoded);
-                     sendSemaphore.Release();
+                     if (audioEncoder.EncodeFrame(sample, ref encoded) > 0)
+                     {
+                        // Each queued frame is matched by one semaphore release, so the sender
+                        // dequeues exactly once per signal.
+                        lock (sendSamples)
+                        {
+                           sendSamples.Enqueue(encoded);
+                        }
+                        sendSemaphore.Release();
+                     }
                   }
                }
 
@@ -233,7 +243,11 @@ namespace Peldatro.BDSeries
                }
                if (sendSamples.Count > 0)
                {
-                  byte[] packet = sendSamples.Dequeue();
+                  byte[] packet;
+                  lock (sendSamples)
+                  {
+                     packet = sendSamples.Dequeue();
+                  }
                   if (sender != null)
                   {
                      sender.SendData(packet);
@@ -244,9 +258,12 @@ namespace Peldatro.BDSeries
                   {
                      ((IEnumerable<Delegate>)temp.GetInvocationList().AsParallel()).ForAll( subscriber =>
                      {
-                        if (defaulterCapturedFramePreparedSubscribers.Contains(subscriber))
+                        lock (defaulterCapturedFramePreparedSubscribers)
                         {
-                           return;
+                           if (defaulterCapturedFramePreparedSubscribers.Contains(subscriber))
+                           {
+                              return;
+                           }
                         }
                         try
                         {
@@ -258,7 +275,10 @@ namespace Peldatro.BDSeries
                         catch (Exception ex)
                         {
                            // A subscriber that fails is marked so it is not called again.
-                           defaulterCapturedFramePreparedSubscribers.Add(subscriber);
+                           lock (defaulterCapturedFramePreparedSubscribers)
+                           {
+                              defaulterCapturedFramePreparedSubscribers.Add(subscriber);
+                           }
                            ExceptionManager.Publish(new CapturedFramePreparedSubscriberException(subscriber.Target, camera.conString, ex));
                         }
                      });
@@ -312,6 +332,10 @@ namespace Peldatro.BDSeries
             finally
             {
                captureThread.Abort();
+               if (captureThread.IsAlive)
+               {
+                  captureThread.Join();
+               }
                captureThread = null;
             }
          }
@@ -330,6 +354,10 @@ namespace Peldatro.BDSeries
             finally
             {
                sendThread.Abort();
+               if (sendThread.IsAlive)
+               {
+                  sendThread.Join();
+               }
                sendThread = null;
             }
          }
