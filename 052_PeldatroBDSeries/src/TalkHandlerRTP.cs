@@ -18,10 +18,19 @@ namespace Peldatro.BDSeries
             : base(conString, 640, 25)
         {
             clientTalkPort = Net.NetUtils.GetFreePorts(6001, 10000);
-            IPEndPoint local = new IPEndPoint(IPAddress.Any, clientTalkPort);
-            IPEndPoint remote = new IPEndPoint(IPAddress.Parse(conString.ip), serverTalkPort);
+            try
+            {
+                IPEndPoint local = new IPEndPoint(IPAddress.Any, clientTalkPort);
+                IPEndPoint remote = new IPEndPoint(IPAddress.Parse(conString.ip), serverTalkPort);
 
-            sender = new RTP.RTPSender(local, remote, payloadType);
+                sender = new RTP.RTPSender(local, remote, payloadType);
+            }
+            catch
+            {
+                Net.NetUtils.ReleasePort(clientTalkPort);
+                clientTalkPort = 0;
+                throw;
+            }
         }
 
         public override void Start(CameraStream.StreamInfo streamInfo)
