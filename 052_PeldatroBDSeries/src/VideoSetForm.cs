@@ -654,7 +654,7 @@ namespace Peldatro.BDSeries
                             // A manual exposure is "manual" followed by the camera value. If the
                             // rest does not parse as an integer, the radio button is still checked
                             // but the slider stays at position 1.
-                            if (value.Substring(0, 6) == "manual")
+                            if (value.Length >= 6 && value.Substring(0, 6) == "manual")
                             {
                                 rbExposManual.Checked = true;
                                 int manualShutterValue = 0;
@@ -666,7 +666,7 @@ namespace Peldatro.BDSeries
                                     trackExposManual.Enabled = true;
                                 }
                             }
-                            else if (value != "multipleshutter")
+                            else if (value != "multipleshutter" && value.Length > 12)
                             {
                                 rbExposFixShut.Checked = true;
                                 trackExposFixShutter.Value = (int)fixedShutterMappingTable.GetInValueByExtValue(Convert.ToInt32(value.Substring(12)));
