@@ -547,7 +547,7 @@ namespace Peldatro.BDSeries
             // DialogResult is set last. Options assigned before the failure keep their new values.
             try
             {
-                if( options.Rotation != "unsupported" )
+                if( options.Rotation != "unsupported" && cbImageRotate.Enabled )
                 {
                     switch( cbImageRotate.SelectedIndex )
                     {
@@ -720,9 +720,11 @@ namespace Peldatro.BDSeries
             trackExposShutPriority.Value = shutPriorityMappingTable.Count;
             trackExposFixShut.Value = 9;
             rbExposAutoShut.Checked       = true;
+            rbExposuse_CheckedChanged( sender, e );
             trackRedGain.Value            = 57;
             trackBlueGain.Value           = 54;
             rbWhiteBalAuto.Checked        = true;
+            rbWhiteBalans_Click( sender, e );
         }
 
         /// <summary>
