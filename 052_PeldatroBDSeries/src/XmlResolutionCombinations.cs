@@ -74,11 +74,12 @@ namespace Peldatro.BDSeries
             this.highResFps = 0;
             
             int capacity = 0;
-            if (IsCapacityVolatile(cam.FirmwareVersion))
+            if (!IsCapacityVolatile(cam.FirmwareVersion))
             {
-                capacity = Convert.ToInt32(XmlParser.Instance.GetCamInfo(cam.FirmwareVersion, cam.CamModel, XmlRequests.ProfileCapacity,
+                var capacityValue = XmlParser.Instance.GetCamInfo(cam.FirmwareVersion, cam.CamModel, XmlRequests.ProfileCapacity,
                 String.Concat((profiles.Any(p => p.IsEnable && (p.VideoFormat == StreamFormat.H265 || p.VideoFormat == StreamFormat.MJPEG_H265)) ? tvSystemStr + h265 : tvSystemStr),
-                "/", profiles.Count(p => p.IsEnable))));
+                "/", profiles.Count(p => p.IsEnable)));
+                capacity = String.IsNullOrEmpty(capacityValue) ? 1 : Convert.ToInt32(capacityValue);
             }
             
             profilesCapacity.ReInit(profiles.Count, capacity);
@@ -289,6 +290,7 @@ namespace Peldatro.BDSeries
                 if (profiles[i].AvailableResolutions == null || !profiles[i].AvailableResolutions.Any())
                     continue;
 
+                origFrate = profiles[i].FrameRate;
                 int res = profilesCapacity.GetRemainCapacityForProfile(i)/
                           profilesCapacity.GetResolutionCoefficient(profiles[i].AvailableResolutions[0]);
 
