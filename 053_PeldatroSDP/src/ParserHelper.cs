@@ -71,9 +71,9 @@ namespace Peldatro.SDP
 			}
 			int find = stringToSearch.IndexOf( key, offset);
 
-			// A key found at the very last character cannot be followed by "=value", so it counts
+			// A key ending at the very last character cannot be followed by "=value", so it counts
 			// as not found.
-			if (find == -1 || (find+1) == stringToSearch.Length)
+			if (find == -1 || (find + key.Length) >= stringToSearch.Length)
 			{
 				return "";
 			}
