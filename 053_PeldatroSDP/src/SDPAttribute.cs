@@ -118,13 +118,13 @@ namespace Peldatro.SDP
 			isProperty = field.IndexOf(":") == -1;
 			if( isProperty )
 			{
-				// This stores the unstripped input, so any trailing CR/LF stays in the key.
-				keyvalue.Key = stringToParse;
+				// This stores the stripped input, so no trailing CR/LF stays in the key.
+				keyvalue.Key = field;
 			}
 			else
 			{
 				keyvalue.Key = ParserHelper.NextStringByToken(field, ref offset, ":");
-				if( field.Substring(offset).IndexOf(";") == -1)
+				if( field.Substring(offset).IndexOf(";") == -1 && (field.Substring(offset).IndexOf("=") == -1 || field.Substring(offset).IndexOf(" ") == -1))
 				{
 					keyvalue.Value = field.Substring(offset);
 				}
@@ -196,13 +196,14 @@ namespace Peldatro.SDP
 			else
 			{
 				ret.AppendFormat("{0}:{1}", keyvalue.Key, keyvalue.Value);
-				if( optionalAttributes.Count > 0 )
+				if( optionalAttributes.Count > 0 && keyvalue.Key != "rtpmap" )
 				{ 
 					// Writes the single space that separates the main value from the optional
 					// key/value pairs.
 					ret.Append(" "); // der Trenner vor den optionalen Attributen
 				}
 				int i = 0;
+				if( keyvalue.Key != "rtpmap" )
 				foreach( AttributeKeyValue akv in optionalAttributes )
 				{
 					ret.AppendFormat("{0}", akv.Key);
