@@ -136,10 +136,10 @@ namespace Peldatro.SDP
 				if( sub is SDPAttribute )
 				{
 					SDPAttribute att = (SDPAttribute)sub;
-					// Compares the whole rtpmap value, such as "96 H264/90000", not just the
-					// payload number.
+					// Compares only the payload number at the start of the rtpmap value,
+					// such as "96" in "96 H264/90000".
 					if(!att.IsProperty && att.KeyValue.Key == "rtpmap" 
-						&& att.KeyValue.Value == mediaFormat)
+						&& att.KeyValue.Value.Split(' ')[0] == mediaFormat)
 					{
 						return att;
 					}
@@ -162,10 +162,10 @@ namespace Peldatro.SDP
                 }
                 if (offset < field.Length)
                 {
-                    // The first format goes to Format, and only the ones after it go to
-                    // MediaFormats. ToString writes only MediaFormats, so the first format is lost
-                    // on a parse-then-write round trip.
+                    // The first format goes to Format and also to MediaFormats, followed by
+                    // the ones after it. ToString writes only MediaFormats.
                     format = ParserHelper.NextStringByToken(field, ref offset, " ");
+                    this.fmtList.Add(format);
                 }
                 while (offset < field.Length)
                 {
