@@ -146,8 +146,12 @@ namespace Peldatro.SDP
 						else if (media != null)
 						{
 							// Attributes and bandwidths that appear before the first m= line are
-							// dropped, because only media lines collect sub-fields.
+							// kept at session level; later ones belong to the current media line.
 							media.SubFields.Add(field);
+						}
+						else
+						{
+							this.fields.Add(field);
 						}
 					}
 				}
