@@ -93,13 +93,11 @@ namespace VideoSource
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode() ^
-				(_ip != null ? _ip.GetHashCode() : 0) ^
+			return (_ip != null ? _ip.GetHashCode() : 0) ^
 				_port.GetHashCode() ^
 				(_login != null ? _login.GetHashCode() : 0) ^
 				(_password != null ? _password.GetHashCode() : 0) ^
-				_channel.GetHashCode() ^
-				_ProfileKey.GetHashCode();
+				_channel.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
@@ -134,8 +132,8 @@ namespace VideoSource
 		{
 			try
 			{
-				Ping ping = new Ping();
-				PingReply pingreply = ping.Send(ipOrUrl, timeout);
+				PingReply pingreply;
+				using (Ping ping = new Ping()) pingreply = ping.Send(ipOrUrl, timeout);
 				if (throwException && pingreply.Status != IPStatus.Success)
 				{
 					throw new PingException(pingreply.Status.ToString());
@@ -486,17 +484,18 @@ namespace VideoSource
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode() ^ Url.GetHashCode();
+			return base.GetHashCode() ^ (Url != null ? Url.GetHashCode() : 0);
 		}
 
 		public override bool Equals(object obj) 
 		{
+			if (obj is UrlConString u) return this == u;
 			return base.Equals(obj);
 		}
 
 		public static bool operator ==(UrlConString left, UrlConString right)
 		{
-			return (ConString)left == (ConString)right && left.Url == right.Url;
+			return (ConString)left == (ConString)right && (ReferenceEquals(left, null) || left.Url == right.Url);
 		}
 
 		public static bool operator !=(UrlConString left, UrlConString right)
