@@ -682,14 +682,14 @@ namespace VideoSource
         /// non-socket inner exception still yields a full message: the generic SocketError name,
         /// the code "-1" and its description. The inner exception is passed to String.Format as a
         /// fifth argument, so it appears in the text only if the format string has a slot for it;
-        /// it is not passed to the base constructor as InnerException.
+        /// it is also passed to the base constructor as InnerException.
         /// </summary>
         public WrapperSocketException(Exception inner)
             : base(String.Format(ErrorMessages.WrapperSocketException,
                                  inner is SocketException ? Enum.GetName(typeof(SocketError), (inner as SocketException).SocketErrorCode) : Enum.GetName(typeof(SocketError), SocketError.SocketError),
                                  inner is SocketException ? (inner as SocketException).ErrorCode.ToString() : "-1",
                                  GetDescription(inner is SocketException ? (inner as SocketException).ErrorCode : -1),
-                                 inner))
+                                 inner), inner)
         {
             // For a non-socket inner exception ErrorType is set to (SocketError)(-1), which is the
             // same value as SocketError.SocketError, so callers cannot tell "unknown socket error"
