@@ -204,6 +204,7 @@ namespace VideoSource
         float divisorY = ratioY * ( ( (float)e.MarginBounds.Height - titleHeight ) / (float)e.Graphics.DpiY );
         float ratio = Math.Min( divisorX, divisorY );
         e.Graphics.DrawImage( picture, e.MarginBounds.Left, ( (float)e.MarginBounds.Top ) + titleHeight, (float)picture.Width * ratio, (float)picture.Height * ratio );
+        font.Dispose();
       }
       // The frame always fits on one page.
       e.HasMorePages = false;
