@@ -299,11 +299,14 @@ namespace VideoSource
                 res.Add("scheme", m.Groups["scheme"].Value.Trim().ToLower());
 
                 const string delimiter = @",";
-                // Splitting on commas means a quoted value that contains a comma is cut into
-                // pieces. A piece without '=' at position 1 or later is dropped.
-                string[] authParam = m.Groups["parameters"].Value.Split(
-                    new string[] { delimiter, "\r", "\n" },
-                    StringSplitOptions.RemoveEmptyEntries);
+                // Parameters are split on commas outside quoted values, so a quoted value keeps
+                // its commas. A piece without '=' at position 1 or later is dropped.
+                string[] authParam = Regex.Matches(
+                    m.Groups["parameters"].Value,
+                    "(?:\"[^\"]*\"|[^" + delimiter + "\r\n])+")
+                    .Cast<Match>()
+                    .Select(x => x.Value)
+                    .ToArray();
 
                 foreach (string p in authParam)
                 {
