@@ -74,11 +74,17 @@ namespace VideoSource
 		}
 
 		/// <summary>
-		/// Equality is decided by comparing the XOR of the six settings, not by each value in turn.
+		/// Equality is decided by comparing each of the six settings in turn.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			return obj != null && obj.GetHashCode() == GetHashCode();
+			return obj is NetworkTimeoutAggregator other
+				&& PingEnabled == other.PingEnabled
+				&& PingTimeout == other.PingTimeout
+				&& LocalHostAccessibleTimeout == other.LocalHostAccessibleTimeout
+				&& GlobalHostAccessibleTimeout == other.GlobalHostAccessibleTimeout
+				&& LocalRequestTimeout == other.LocalRequestTimeout
+				&& GlobalRequestTimeout == other.GlobalRequestTimeout;
 		}
 	
 		public override int GetHashCode()
