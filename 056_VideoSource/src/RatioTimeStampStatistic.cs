@@ -43,9 +43,9 @@ namespace VideoSource
 
         public float UpdateRatioTimeStamp(float value)
         {
-            // An input equal to the previous one is not stored again, so a repeated outlier keeps
-            // returning the last accepted value.
-            if (previousRatioTimeStamp != value)
+            // An input equal to the previous one is not stored again once it is the returned value,
+            // so a repeated outlier is stored once more and then accepted.
+            if (previousRatioTimeStamp != value || CorrectRatioTimeStamp != value)
             {
                 isChangeRatioTimeStamp = true;
                 previousRatioTimeStamp = value;
