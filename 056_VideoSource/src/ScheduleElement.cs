@@ -167,9 +167,9 @@ namespace VideoSource {
     public override string ToString() {
       string tmpfinish;
       // A finish at midnight of a later day prints as "24:00" so a slot ending at day's end reads
-      // as e.g. "22:00 - 24:00" rather than "22:00 - 0:00". Only the day-of-month is compared, so
-      // a finish on the 1st of the next month gives a negative difference and prints "0:00".
-      if(finish.Day - start.Day > 0 && finish.ToString("H:mm") == "0:00") {
+      // as e.g. "22:00 - 24:00" rather than "22:00 - 0:00". Whole dates are compared, so a finish
+      // on the 1st of the next month also prints "24:00".
+      if(finish.Date > start.Date && finish.ToString("H:mm") == "0:00") {
         tmpfinish = start.ToString("H:mm") + " - " + "24:00";
       } else {
         tmpfinish = start.ToString("H:mm") + " - " + finish.ToString("H:mm");
@@ -198,9 +198,9 @@ namespace VideoSource {
     }
 
     public override int GetHashCode() {
-      // Reference-based hash while Equals is value-based, so two equal slots may hash differently
-      // in dictionaries and sets.
-      return base.GetHashCode();
+      // Value-based hash over the same fields Equals compares, so equal slots hash alike.
+      return start.GetHashCode() ^ finish.GetHashCode() ^ active.GetHashCode()
+        ^ (name == null ? 0 : name.GetHashCode());
     }
 
     public override bool Equals(object obj) {
