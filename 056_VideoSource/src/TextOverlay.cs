@@ -138,16 +138,15 @@ namespace VideoSource
 
         public override int GetHashCode()
         {
-            // These calls throw NullReferenceException when title is null. Their results are
-            // discarded, so only the base object hash is returned.
-            this.title.GetHashCode();
-            this.color.GetHashCode();
-            this.isVisibleTitle.GetHashCode();
-            this.isVisibleDate.GetHashCode();
-            this.isVisibleTime.GetHashCode();
-            this.isVisibleWeek.GetHashCode();
-            this.isVisibleBitrate.GetHashCode();
-            return base.GetHashCode();
+            // The hashes of all fields are combined; a null title contributes zero.
+            int hash = (this.title == null) ? 0 : this.title.GetHashCode();
+            hash = unchecked(hash * 31 + this.color.GetHashCode());
+            hash = unchecked(hash * 31 + this.isVisibleTitle.GetHashCode());
+            hash = unchecked(hash * 31 + this.isVisibleDate.GetHashCode());
+            hash = unchecked(hash * 31 + this.isVisibleTime.GetHashCode());
+            hash = unchecked(hash * 31 + this.isVisibleWeek.GetHashCode());
+            hash = unchecked(hash * 31 + this.isVisibleBitrate.GetHashCode());
+            return hash;
         }
 
         #region ICloneable Members
