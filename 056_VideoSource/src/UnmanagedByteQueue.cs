@@ -225,14 +225,14 @@ namespace VideoSource
         {
             if (!isDisposed)
             {
+                if (disposing && queueBusy != null) queueBusy.WaitOne();
                 isDisposed = true;
 
                 // On the finalizer path the event is left alone and only the native block is
                 // freed.
                 if (disposing && queueBusy != null)
                 {
-                    // Tries to take the lock without waiting, and the event is disposed whether or
-                    // not it was obtained.
+                    // The lock is already held at this point, and the event is then disposed.
                     queueBusy.WaitOne(0, true);
                     try
                     {
