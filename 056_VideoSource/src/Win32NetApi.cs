@@ -198,6 +198,7 @@ namespace VideoSource
             int retval = 0;
             int paramError = 0;
             IntPtr buffer = IntPtr.Zero;
+            bool marshaled = false;
             _USE_INFO_2 use_info2 = new _USE_INFO_2();
             use_info2.ui2_password = IntPtr.Zero;
             try
@@ -217,6 +218,7 @@ namespace VideoSource
                 use_info2.ui2_username = user; //连接共享系统的用户名
                 use_info2.ui2_domainname = domain;//用户账号所使用的域名
                 Marshal.StructureToPtr(use_info2, buffer, false);
+                marshaled = true;
 
                 //第二级结构数据
                 retval = NetUseAdd(null, 2, buffer, ref paramError);
@@ -259,6 +261,10 @@ namespace VideoSource
                 }
                 if (buffer != IntPtr.Zero)
                 {
+                    if (marshaled)
+                    {
+                        Marshal.DestroyStructure(buffer, typeof(_USE_INFO_2));
+                    }
                     Marshal.FreeHGlobal(buffer);
                 }
             }
@@ -382,9 +388,11 @@ namespace VideoSource
                 // The buffer returned by the dialog is packed and protected. It has to be unpacked
                 // here to get plain strings. The domain that is read is not returned to the
                 // caller.
-                if (CredUnPackAuthenticationBufferW(CRED_PACK_FLAGS.PROTECTED_CREDENTIALS, outCredBuffer,
+                bool unpacked = CredUnPackAuthenticationBufferW(CRED_PACK_FLAGS.PROTECTED_CREDENTIALS, outCredBuffer,
                        outCredSize, usernameBuf, ref maxUserName, domainBuf, ref maxDomain, passwordBuf,
-                       ref maxPassword))
+                       ref maxPassword);
+                FreeCredBuffer(outCredBuffer, outCredSize);
+                if (unpacked)
                 {
                     userName = usernameBuf.ToString();
                     password = passwordBuf.ToString();
@@ -397,6 +405,16 @@ namespace VideoSource
                 }
             }
             return result;
+        }
+
+        private static void FreeCredBuffer(IntPtr buffer, uint size)
+        {
+            if (buffer == IntPtr.Zero)
+            {
+                return;
+            }
+            Marshal.Copy(new byte[size], 0, buffer, (int)size);
+            Marshal.FreeCoTaskMem(buffer);
         }
 
         private static CredUIReturnCodes PromptForCredentialsXP(string targetName, ref string userName, ref string password, IntPtr parentHwnd)
@@ -554,41 +572,51 @@ namespace VideoSource
         {
             int rc = 0;
             System.Net.IPAddress ip = System.Net.IPAddress.Parse(ipAddress);
+            if (ip.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
+            {
+                throw new ArgumentException("ipAddress");
+            }
             // The 24-byte block follows the MIB_IPNETROW layout: index at 0, physical length at 4,
             // physical address at 8 to 15, IPv4 address at 16 and type at 20. Any offset written
             // below must stay inside it.
             IntPtr pArpEntry = System.Runtime.InteropServices.Marshal.AllocHGlobal(24);//ARP条目的内存大小是24字节
-            System.Runtime.InteropServices.Marshal.WriteInt32(pArpEntry, interfaceIndex);//接口索引
-            // Offset 4 holds the real MAC length, for example 6. The 8-byte address field is then
-            // filled with the MAC followed by zeros.
-            System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt32() + 4), macAddress.Length);//物理地址字节长度
-
-            //物理地址(MAC)
-            for (int i = 0; i < macAddress.Length; i++)
+            try
             {
-                System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt32() + 8 + i), macAddress[i]);
-            }
+                System.Runtime.InteropServices.Marshal.WriteInt32(pArpEntry, interfaceIndex);//接口索引
+                // Offset 4 holds the real MAC length, for example 6. The 8-byte address field is then
+                // filled with the MAC followed by zeros.
+                System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt64() + 4), macAddress.Length);//物理地址字节长度
 
-            //补0
-            for (int i = 0; i < 8 - macAddress.Length; i++)
+                //物理地址(MAC)
+                for (int i = 0; i < macAddress.Length; i++)
+                {
+                    System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt64() + 8 + i), macAddress[i]);
+                }
+
+                //补0
+                for (int i = 0; i < 8 - macAddress.Length; i++)
+                {
+                    System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt64() + 8 + i + macAddress.Length), 0);
+                }
+
+                byte[] bytes = ip.GetAddressBytes();
+
+                //逻辑地址(IP)
+                for (int i = 0; i < bytes.Length; i++)
+                {
+                    System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt64() + 16 + i), bytes[i]);
+                }
+
+                // Type 4 marks the entry as static, so the system will not age it out of the table.
+                System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt64() + 20), 4);//物理地址的类型，4代表静态类型
+                rc = CreateIpNetEntry(pArpEntry);
+            }
+            finally
             {
-                System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt32() + 8 + i + macAddress.Length), 0);
+                // The block is freed right after the call because the API only reads it during
+                // CreateIpNetEntry.
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(pArpEntry);
             }
-
-            byte[] bytes = ip.GetAddressBytes();
-
-            //逻辑地址(IP)
-            for (int i = 0; i < bytes.Length; i++)
-            {
-                System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt32() + 16 + i), bytes[i]);
-            }
-
-            // Type 4 marks the entry as static, so the system will not age it out of the table.
-            System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt32() + 20), 4);//物理地址的类型，4代表静态类型
-            rc = CreateIpNetEntry(pArpEntry);
-            // The block is freed right after the call because the API only reads it during
-            // CreateIpNetEntry.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(pArpEntry);
 
             return rc;
         }
