@@ -88,6 +88,7 @@ namespace Peldatro.Dravinia
                     IntraFramesTotalCount++;
                 }
                 curGopGroup++;
+                GopGroupSize = Math.Max(GopGroupSize, curGopGroup);
             }
 
             // DateTime.MinValue marks "not set yet", so a frame actually stamped MinValue would be
