@@ -1838,7 +1838,8 @@ namespace Peldatro.ViewManager
             {
                 // The continuation runs on a pool thread, so ViewListSwitching and SetListViewsT
                 // can change off the UI thread.
-                SetListViewsT.ContinueWith((x) => { this.ViewListSwitching = false; this.SetListViewsT = null; });
+                Task switchTask = SetListViewsT;
+                SetListViewsT.ContinueWith((x) => { if (Interlocked.CompareExchange(ref this.SetListViewsT, null, switchTask) == switchTask) { this.ViewListSwitching = false; } });
             }
 
             if (CamerasFromPrevGroup != null)
@@ -1849,8 +1850,8 @@ namespace Peldatro.ViewManager
                 Task.Factory.StartNew(() => {
                     foreach (DataRow row in CamerasFromPrevGroup)
                     {
-                        CamConnection connection = CamConnectionPool.instance.GetConnectionForCamera((int)row["CameraID"]);
-                        if (connection.Camera.IsNeedCloseVideoStream())
+                        CamConnection connection = CamConnectionPool.instance.GetConnectionForCamera(Convert.ToInt32(row["CameraID"]));
+                        if (connection != null && connection.Camera.IsNeedCloseVideoStream())
                         {
                             connection.Camera.CloseVideoStream();
                         }
@@ -1915,7 +1916,7 @@ namespace Peldatro.ViewManager
                             lock (this.playerTableLock)
                             {
                                 this.PlayerTableRemovePlayer(view.Connection);
-                                isSyncNeeded= ViewManager.instance.DeleteTableRows("CameraMonitorView", 
+                                isSyncNeeded |= ViewManager.instance.DeleteTableRows("CameraMonitorView", 
                                     string.Format("CameraID = {0} and PanelNum = {1} and MonitorViewListID = {2} and GroupID = {3}",
                                     view.Connection.Camera.CameraID, view.PanelNum, item.MonitorViewListID, GroupID));
                                 view.Connection = null;
@@ -2296,7 +2297,15 @@ namespace Peldatro.ViewManager
                             {
                                 LoadViewList(this.OldCurrentViewList);
                             }
+                            else
+                            {
+                                ViewListSwitching = false;
+                            }
                         }
+                    }
+                    else
+                    {
+                        ViewListSwitching = false;
                     }
                 }
             }
@@ -2425,7 +2434,7 @@ namespace Peldatro.ViewManager
             int GroupID = ViewManager.instance.GetCurrentGroupID();
             foreach (CamConnection item in corruptedConnections)
             {
-                ViewManager.instance.DeleteTableRows("CameraMonitor", "CameraID=" + item.Camera.CameraID +
+                isSyncNeeded |= ViewManager.instance.DeleteTableRows("CameraMonitor", "CameraID=" + item.Camera.CameraID +
                     " and MonitorID=" + this.MonitorID + " and GroupID=" + GroupID);
             }
 
@@ -2706,9 +2715,10 @@ namespace Peldatro.ViewManager
                 }
                 else
                 {
-                    // With NotOnCanceled a cancelled switch skips this action. ViewListSwitching
-                    // then stays true until the next switch clears it.
-                    SetListViewsT.ContinueWith((x) => { action(); }, TaskContinuationOptions.NotOnCanceled);
+                    // A switch that a later one replaced skips this action, so it neither drops
+                    // the later task nor clears ViewListSwitching while that one still runs.
+                    Task switchTask = SetListViewsT;
+                    SetListViewsT.ContinueWith((x) => { if (Interlocked.CompareExchange(ref this.SetListViewsT, null, switchTask) == switchTask) { action(); } }, TaskContinuationOptions.NotOnCanceled);
                 }
             }
             // Positions of the old list are saved only when the template really changes. Toggling
@@ -2745,9 +2755,11 @@ namespace Peldatro.ViewManager
             SaveCurrentView();
             lock (playerTableLock)
             {
-                foreach (IAMPlayer player in playerTable.Values)
+                foreach (var keyValue in playerTable)
                 {
-                    player.Dispose();
+                    keyValue.Key.Disposing -= Connection_Disposing;
+                    keyValue.Value.CriticalError -= Player_CriticalError;
+                    keyValue.Value.Dispose();
                 }
                 playerTable.Clear();
             }
