@@ -240,7 +240,8 @@ namespace Peldatro.ViewManager
                     MakeAvaliableCameraMenu(this.menuSetcamera, uncheckedList);
                 }
           }
-          // Stays hidden unless MakeGroupsMenu finds more than one group that has cameras.
+          // Stays hidden unless a disconnect is running or MakeGroupsMenu finds more than one
+          // group that has cameras.
           this.menuSetGroup.Visible = false;
           MakeGroupsMenu(this.menuSetGroup);
 
@@ -376,6 +377,7 @@ namespace Peldatro.ViewManager
               // caption to restore it.
               menuSetGroup.Text = Messages.DisconnectInProgress;
               menuSetGroup.Enabled = false;
+              menuSetGroup.Visible = true;
               menuSetGroup.DropDownItems.Clear();
               return;
           }
@@ -492,15 +494,17 @@ namespace Peldatro.ViewManager
               pictureToPrint=ParentView.Player.GetPicture(false);
               if (pictureToPrint == null)
                   return;
-              FrameCaptureForm frmCaptureForm = new FrameCaptureForm();
-              frmCaptureForm.Picture = new Bitmap(pictureToPrint);
-              frmCaptureForm.IsDefaultPrinterUsed = (Settings.instance.PrinterSelect == false);
-              frmCaptureForm.PictureDirectory = Settings.instance.FrameStoredFolder ;
-              // The file name uses the channel name and a time stamp with dashes instead of
-              // colons, e.g. Cam1_2024-01-31_14-05-09.jpg.
-              frmCaptureForm.FileName = ParentView.Connection.Camera.ChannelName + "_" + DateTime.Now.ToString("yyyy-MM-dd") + "_" + DateTime.Now.ToString("HH-mm-ss") + ".jpg";
-              frmCaptureForm.Title = Messages.Camera + ": " + ParentView.Connection.Camera.ChannelName + ",    " + Messages.PrintingDateTime + ": " + DateTime.Now.ToLongDateString() + ", " + DateTime.Now.ToLongTimeString();
-              frmCaptureForm.ShowDialog();
+              using (FrameCaptureForm frmCaptureForm = new FrameCaptureForm())
+              {
+                  frmCaptureForm.Picture = new Bitmap(pictureToPrint);
+                  frmCaptureForm.IsDefaultPrinterUsed = (Settings.instance.PrinterSelect == false);
+                  frmCaptureForm.PictureDirectory = Settings.instance.FrameStoredFolder ;
+                  // The file name uses the channel name and a time stamp with dashes instead of
+                  // colons, e.g. Cam1_2024-01-31_14-05-09.jpg.
+                  frmCaptureForm.FileName = ParentView.Connection.Camera.ChannelName + "_" + DateTime.Now.ToString("yyyy-MM-dd") + "_" + DateTime.Now.ToString("HH-mm-ss") + ".jpg";
+                  frmCaptureForm.Title = Messages.Camera + ": " + ParentView.Connection.Camera.ChannelName + ",    " + Messages.PrintingDateTime + ": " + DateTime.Now.ToLongDateString() + ", " + DateTime.Now.ToLongTimeString();
+                  frmCaptureForm.ShowDialog();
+              }
           }
           catch (Exception ex)
           {
