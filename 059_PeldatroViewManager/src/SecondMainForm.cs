@@ -184,7 +184,7 @@ namespace Peldatro.ViewManager
                     Thread.Sleep(800);
                 }
 
-                BindControls();
+                BeginInvoke(new Action(BindControls));
             });
         }
 
@@ -469,6 +469,10 @@ namespace Peldatro.ViewManager
             SelectedCamera.ptzCtrl.AutoFocus();
         }
 
+        private IAMCamera _focusPlusCamera;
+
+        private IAMCamera _focusMinusCamera;
+
         private void FocusPlusMenuItem_Click(object sender, EventArgs e)
         {
             if ((SelectedCamera == null) || (SelectedCamera.ptzCtrl == null)) return;
@@ -478,13 +482,15 @@ namespace Peldatro.ViewManager
             // cannot overlap.
             var timer = new System.Timers.Timer
             {
-                Interval = 200
+                Interval = 200,
+                SynchronizingObject = this
             };
             timer.Elapsed += FocusPlusTimer_Elapsed;
 
             // Control cammera make it active 
             this.SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
             SelectedCamera.ptzCtrl.FocusPlus();
+            _focusPlusCamera = SelectedCamera;
             FocusPlusMenuItem.Enabled = false;
             timer.Start();
         }
@@ -497,13 +503,15 @@ namespace Peldatro.ViewManager
             timer.Stop();
             timer.Dispose();
 
-            // If the selection was cleared during the pulse, no stop is sent and the menu item
-            // stays disabled until a later successful pulse.
-            if ((SelectedCamera == null) || (SelectedCamera.ptzCtrl == null)) return;
-            // Control cammera make it active 
-            this.SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
-            SelectedCamera.ptzCtrl.StopFocusPlus();
+            // The stop goes to the camera that started the pulse, even if the selection changed
+            // meanwhile, and the menu item is enabled again in every case.
+            var cam = _focusPlusCamera;
+            _focusPlusCamera = null;
             FocusPlusMenuItem.Enabled = true;
+            if ((cam == null) || (cam.ptzCtrl == null)) return;
+            // Control cammera make it active 
+            cam.UserPTZLastTimeAction = DateTime.Now;
+            cam.ptzCtrl.StopFocusPlus();
         }
 
         private void FocusMinusMenuItem_Click(object sender, EventArgs e)
@@ -513,13 +521,15 @@ namespace Peldatro.ViewManager
             // Same 200 ms single-pulse scheme as focus plus, in the other direction.
             var timer = new System.Timers.Timer
             {
-                Interval = 200
+                Interval = 200,
+                SynchronizingObject = this
             };
             timer.Elapsed += FocusMinusTimer_Elapsed;
 
             // Control cammera make it active 
             this.SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
             SelectedCamera.ptzCtrl.FocusMinus();
+            _focusMinusCamera = SelectedCamera;
             FocusMinusMenuItem.Enabled = false;
             timer.Start();
         }
@@ -531,11 +541,13 @@ namespace Peldatro.ViewManager
             timer.Stop();
             timer.Dispose();
 
-            if ((SelectedCamera == null) || (SelectedCamera.ptzCtrl == null)) return;
-            // Control cammera make it active 
-            this.SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
-            SelectedCamera.ptzCtrl.StopFocusMinus();
+            var cam = _focusMinusCamera;
+            _focusMinusCamera = null;
             FocusMinusMenuItem.Enabled = true;
+            if ((cam == null) || (cam.ptzCtrl == null)) return;
+            // Control cammera make it active 
+            cam.UserPTZLastTimeAction = DateTime.Now;
+            cam.ptzCtrl.StopFocusMinus();
         }
 
         private void SecondMainForm_EnabledChanged(object sender, EventArgs e)
