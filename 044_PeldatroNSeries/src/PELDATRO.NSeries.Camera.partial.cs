@@ -303,8 +303,8 @@ namespace Peldatro.NSeries
                 new CameraResponse(request);
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/param?action=update"
                     + "&SMTP.AdminAddr=" + options.FromMailAddr
-                    + "&SMTP.Subject=" + options.SubjectMail
-                    + "&SMTP.Message=" + options.TextMail
+                    + "&SMTP.Subject=" + Uri.EscapeDataString(options.SubjectMail ?? "")
+                    + "&SMTP.Message=" + Uri.EscapeDataString(options.TextMail ?? "")
                     + "&SMTP.Authentication.AuthenMode=" + options.AuthMode
                     + "&SMTP.Authentication.AthPopServerName=" + Uri.EscapeDataString(options.Pop3Server ?? ""), conString, NetworkTimeouts);
                 new CameraResponse(request);
@@ -345,13 +345,13 @@ namespace Peldatro.NSeries
 
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/filewrite"
                     + "?SAVE.filePath=/mnt/mtd/subject.txt"
-                    + "&SAVE.fileData=" + options.SubjectMail, conString, NetworkTimeouts);
+                    + "&SAVE.fileData=" + Uri.EscapeDataString(options.SubjectMail ?? ""), conString, NetworkTimeouts);
                 new CameraResponse(request);
 
 
                 request = HttpSource.GetWebRequest("http://" + conString.ip + ((conString.port > 0 && conString.port != 80) ? ":" + conString.port.ToString() : "") + "/cgi-bin/admin/filewrite"
                     + "?SAVE.filePath=/mnt/mtd/message.txt"
-                    + "&SAVE.fileData=" + options.TextMail, conString, NetworkTimeouts);
+                    + "&SAVE.fileData=" + Uri.EscapeDataString(options.TextMail ?? ""), conString, NetworkTimeouts);
                 new CameraResponse(request);
 
             }
