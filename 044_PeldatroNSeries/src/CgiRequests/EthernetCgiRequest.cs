@@ -58,7 +58,7 @@ namespace Peldatro.NSeries.CgiRequests {
                 result.DHCPOn = (bodyLines[key].ToString() == "dhcp");
             }
 
-            if ((bool) !result.DHCPOn) {
+            if (result.DHCPOn == false) {
                 key = "root.general.network.eth0.dnsauto";
                 if (bodyLines.Contains(key)) {
                     result.DHCPOn = (bodyLines[key].ToString() == "on");
