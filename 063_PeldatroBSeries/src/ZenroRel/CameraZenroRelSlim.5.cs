@@ -849,7 +849,7 @@ namespace Peldatro.BSeries.ZenroRel
         }
         else
         {
-          resChars += scheduleDay.Start.ToString("HH:mm", CultureInfo.InvariantCulture) + "-" + (scheduleDay.Finish.Day > scheduleDay.Start.Day ? "24:00" : scheduleDay.Finish.ToString("HH:mm", CultureInfo.InvariantCulture)) + ",";
+          resChars += scheduleDay.Start.ToString("HH:mm", CultureInfo.InvariantCulture) + "-" + (scheduleDay.Finish.Date > scheduleDay.Start.Date ? "24:00" : scheduleDay.Finish.ToString("HH:mm", CultureInfo.InvariantCulture)) + ",";
         }
       }
 
