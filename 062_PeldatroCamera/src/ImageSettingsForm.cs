@@ -165,6 +165,7 @@ namespace Peldatro.Camera
                 #endregion
 
                 UpdateImageSettingsTimer.Interval = 100;
+                UpdateImageSettingsTimer.SynchronizingObject = this;
                 UpdateImageSettingsTimer.Elapsed += new ElapsedEventHandler(UpdateImageSettingsTimer_Elapsed);
                 UpdateImageSettingsTimer.Start();
             }
