@@ -209,6 +209,7 @@ namespace Peldatro.BSSeries
 					throw new CameraParamsReceptionException(camera.conString, "ImageSettings", "");
 				}
 				UpdateImageSettingsTimer.Interval = 100.0;
+				UpdateImageSettingsTimer.SynchronizingObject = this;
 				UpdateImageSettingsTimer.Elapsed += UpdateImageSettingsTimer_Elapsed;
 				UpdateImageSettingsTimer.Start();
 			}
