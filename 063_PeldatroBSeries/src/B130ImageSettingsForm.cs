@@ -172,6 +172,7 @@ namespace Peldatro.BSeries
           CheckTrackAvaliable();
 
           UpdateImageSettingsTimer.Interval = 200;
+          UpdateImageSettingsTimer.SynchronizingObject = this;
           UpdateImageSettingsTimer.Elapsed += new System.Timers.ElapsedEventHandler(UpdateImageSettingsTimer_Elapsed);
           UpdateImageSettingsTimer.Start();
 
