@@ -159,6 +159,55 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // The network storage location, login and password reach the camera whole, whatever characters they hold
+        [Fact]
+        public void NetworkStorageLoginAndPasswordReachTheCameraWhole()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var storage = new Peldatro.NSeries.NetworkStorageConfig { On = true, FsType = "smb", Path = "//nas/records", Login = "rec+cam", Password = "p&ss w#rd" };
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.SetNetworkStorageConfig(storage));
+                    using (var web = new WebClient { Credentials = new NetworkCredential("admin", "admin") })
+                    {
+                        string list = web.DownloadString("http://127.0.0.1:" + standIn.HttpPort + "/cgi-bin/admin/param?action=list&group=NetworkStorage");
+                        Assert.Contains("root.NetworkStorage.Location=//nas/records\r\n", list);
+                        Assert.Contains("root.NetworkStorage.Username=rec+cam\r\n", list);
+                        Assert.Contains("root.NetworkStorage.Password=p&ss w#rd\r\n", list);
+                    }
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
+        // A camera whose network parameters hold no boot protocol still gives its Ethernet and Wi-Fi settings
+        [Fact]
+        public void NetworkSettingsAreReadWithoutBootProtocol()
+        {
+            using (var standIn = new SeriesStandIn("N", "N120"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N120") { conString = standIn.ConString() };
+                Assert.Equal("127.0.0.1", cam.Network.EthernetSettings.Get().IPAddress);
+                Assert.NotNull(cam.Network.WiFiSettings.Get());
+            }
+        }
+
+        // A connection stored with an empty profile key still gets the camera's profiles
+        [Fact]
+        public void ProfilesAreReadForEmptyProfileKey()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                cam.conString.ProfileKey = "";
+                cam.RefreshAvailableProfiles();
+                Assert.NotEmpty(cam.Profiles);
+            }
+        }
+
         [Fact]
         public void ConnectRefusesModelOutsideWhitelist()
         {
