@@ -159,8 +159,8 @@ namespace Peldatro.FFmpegWrapper
 
 					if (value != null && value.Length > 0)
 					{
-						(*codecContext).extradata_size = value.Length + 32;
-						extradataPtr = Marshal.AllocHGlobal((*codecContext).extradata_size);
+						(*codecContext).extradata_size = value.Length;
+						extradataPtr = Marshal.AllocHGlobal(value.Length + 32);
 						Marshal.Copy(value, 0, extradataPtr, value.Length);
 						ToolsClass.memset((IntPtr)extradataPtr + value.Length, 0, 32);
 					}
