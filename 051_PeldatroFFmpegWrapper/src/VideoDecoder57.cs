@@ -336,9 +336,9 @@ namespace Peldatro.FFmpegWrapper
 						return;
 					}
 
-					if (dstPixelFormat == AVPixelFormat.AV_PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
+					if (dstPixFormat == AVPixelFormat.AV_PIX_FMT_NONE || dstWidth <= 0 || dstHeight <= 0)
 						throw new SwsScaleInitException((*codecContext).pix_fmt.ToString(), new VideoResolution(SrcWidth, SrcHeight),
-													dstPixelFormat.ToString(), new VideoResolution(dstWidth, dstHeight));
+													dstPixFormat.ToString(), new VideoResolution(dstWidth, dstHeight));
 
 					dstPixelFormat = dstPixFormat;
 
