@@ -426,6 +426,7 @@ namespace Peldatro.FFmpegWrapper
 					}
 				}
 			}
+			decodedDataLength = 0;
 			return IntPtr.Zero;
 		}
 
