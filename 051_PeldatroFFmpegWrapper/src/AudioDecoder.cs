@@ -268,7 +268,10 @@ namespace Peldatro.FFmpegWrapper
 						catch
 						{
 							// If opening fails (no decoder for the codec, or parameters it refuses), the
-							// pointer is cleared, isCodecOpen stays false and the failure goes to the caller.
+							// extradata and the context are freed, the pointer is cleared, isCodecOpen stays
+							// false and the failure goes to the caller.
+							CodecExtraData = null;
+							FFmpeg52.av_free(codecContextPtr);
 							codecContextPtr = IntPtr.Zero;
 							throw;
 						}
@@ -280,6 +283,8 @@ namespace Peldatro.FFmpegWrapper
 				}
 				else
 				{
+					CodecExtraData = null;
+					FFmpeg52.av_free(codecContextPtr);
 					codecContextPtr = IntPtr.Zero;
 					throw new OpenCodecTimeoutException(codecId.ToString());
 				}
