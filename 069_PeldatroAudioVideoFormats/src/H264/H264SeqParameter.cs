@@ -112,8 +112,8 @@ namespace Peldatro.AudioVideoFormats.H264
                     return new VideoResolution();
                 }
 
-                int subWidthC = 2;
-                int subHeightC = 2;
+                int subWidthC = chroma_format_idc == 3 ? 1 : 2;
+                int subHeightC = chroma_format_idc == 1 ? 2 : 1;
 
                 int cropUnitX;
                 int cropUnitY;
@@ -130,7 +130,7 @@ namespace Peldatro.AudioVideoFormats.H264
                 }
 
                 return new VideoResolution(((int)pic_width_in_mbs_minus1 + 1) * 16 - cropUnitX * (int)frame_crop_right_offset,
-                    ((int)pic_height_in_map_units_minus1 + 1) * 16 - cropUnitY * (int)frame_crop_bottom_offset);
+                    ((int)pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - cropUnitY * (int)frame_crop_bottom_offset);
             }
         }
 
