@@ -220,6 +220,10 @@ namespace Peldatro.AudioVideoFormats.AAC
 					{
 						ExtensionSamplingFrequency = (int)ByteController.ReadBits(data, ref offset, 24);
 					}
+					else
+					{
+						ExtensionSamplingFrequency = AACCore.GetSamplingFrequencyBySamplingFrequencyIndex(ExtensionSamplingFrequencyIndex);
+					}
 					AudioObjectType = AACCore.GetAudioObjectType(data, ref offset);
 				}
 				switch (AudioObjectType)
@@ -513,7 +517,8 @@ namespace Peldatro.AudioVideoFormats.AAC
 		private static void program_config_element(byte[] buffer, int byteOffset, ref int bitOffset)
 		{
 			//ISO/IEC 14496-3-2005(E); page 32;
-			var prevOffset = bitOffset;
+			// выравнивание относительно начала буфера (блоки данных начинаются с границы байта)
+			var prevOffset = 0;
 			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 2);
 			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
