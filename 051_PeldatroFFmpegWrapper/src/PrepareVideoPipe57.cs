@@ -217,7 +217,7 @@ namespace Peldatro.FFmpegWrapper
             float buffFPS = pipeParameters.outStreamInfo.Fps;
             if (buffFPS == 0) buffFPS = pipeParameters.inStreamInfo.Fps;
             // Integer division on a truncated frame rate: 29.97 fps becomes 29, giving 3103 ticks.
-            if (buffFPS > 0) ReferenceFrameDuration = CLOCK_RATE_DEFAULT / (int)buffFPS;
+            if ((int)buffFPS > 0) ReferenceFrameDuration = CLOCK_RATE_DEFAULT / (int)buffFPS;
 		}
 
         public void Reset()
