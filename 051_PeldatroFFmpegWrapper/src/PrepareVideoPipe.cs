@@ -246,6 +246,12 @@ namespace Peldatro.FFmpegWrapper
                                 if (frameDataLength == 0)
                                 {
                                     log.WarnFormat(Messages.Log_ZeroFrameLength, pipeParameters.PipeName);
+                                    lock (syncObject)
+                                    {
+                                        this.outFramePtr = IntPtr.Zero;
+                                        this.outFrameLength = 0;
+                                        this.outFrameKey = false;
+                                    }
                                     return false;
                                 }
                                 if (encoder != null)
@@ -401,7 +407,7 @@ namespace Peldatro.FFmpegWrapper
             }
             else if (attemptMaxNumber > 1 && attemptIndex == attemptMaxNumber)
             {
-                result = RecreateCoderByError(exception);
+                result = coderRecreatingByErrorCounter > 0 ? exception : RecreateCoderByError(exception);
             }
             else
                 throw exception;
@@ -479,7 +485,7 @@ namespace Peldatro.FFmpegWrapper
                         decoderReinitReason += (string.IsNullOrEmpty(decoderReinitReason) ? "" : ", ")
                             + string.Format("{0}: {1} -> {2}", Messages.Resolution, pipeParameters.inResolution.Representation,
                             newPipeParameters.inResolution.Representation);
-                    if (string.IsNullOrEmpty(decoderReinitReason) == false || decoder == null)
+                    if (string.IsNullOrEmpty(decoderReinitReason) == false || decoder == null || pipeParameters.outResolution != newPipeParameters.outResolution)
                     {
                         try
                         {
