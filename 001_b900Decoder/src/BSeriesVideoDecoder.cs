@@ -411,8 +411,17 @@ namespace b900Decoder
                             return new Bitmap(this.DstWidth, this.DstHeight, this.DstWidth * Image.GetPixelFormatSize(this.outBitmapPixelFormat) / 8, this.outBitmapPixelFormat, decodedFramePtr);
                         }
                     }
-                    catch
+                    catch (System.Threading.ThreadAbortException)
                     {
+                        throw;
+                    }
+                    catch (VideoFrameDecodingException)
+                    {
+                        throw;
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new VideoFrameDecodingException(encodedFrameLength, ex);
                     }
                 }
             }
