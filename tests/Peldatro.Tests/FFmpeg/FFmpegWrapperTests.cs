@@ -81,6 +81,66 @@ namespace Peldatro.Tests.FFmpeg
             Assert.True(decoded >= 5, decoded + " frames decoded");
         }
 
+        // A WMV2 (Windows Media Video 8) stream as an AVI file holds it (a file opened through FFmpeg gives the same
+        // format and header): the codec's 4-byte header after the BITMAPINFOHEADER in strf, then one 00dc chunk a frame.
+        [Fact]
+        public void VideoDecoder57_Wmv2ToBgra_GivesFullSizeFrames()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".avi");
+            Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=10 -frames:v 10 -c:v wmv2 " + file)
+                { UseShellExecute = false }).WaitForExit();
+            byte[] avi = File.ReadAllBytes(file);
+            File.Delete(file);
+
+            string text = System.Text.Encoding.ASCII.GetString(avi);
+            int strf = text.IndexOf("strf"), movi = text.IndexOf("movi");
+            byte[] extradata = Slice(avi, strf + 8 + 40, strf + 8 + BitConverter.ToInt32(avi, strf + 4));
+            var frames = new List<byte[]>();
+            for (int i = movi + 4; i + 8 <= movi + BitConverter.ToInt32(avi, movi - 4); i += 8 + ((BitConverter.ToInt32(avi, i + 4) + 1) & ~1))
+                if (text.Substring(i, 4) == "00dc")
+                    frames.Add(Slice(avi, i + 8, i + 8 + BitConverter.ToInt32(avi, i + 4)));
+            Assert.Equal(10, frames.Count);
+
+            int decoded = 0;
+            using (var decoder = new VideoDecoder57(StreamFormat.WMV2, 320, 240, CommonPixelFormat.BGRA32, extradata))
+            {
+                for (int n = 0; n < frames.Count; n++)
+                {
+                    IntPtr picture = decoder.DecodeFrameToPtr(frames[n], frames[n].Length, n == 0, out int length);
+                    if (picture != IntPtr.Zero)
+                    {
+                        decoded++;
+                        Assert.Equal(decoder.Dst_Stride * 240, length);
+                    }
+                }
+            }
+            Assert.True(decoded >= 5, decoded + " frames decoded");
+            // VC-1 keeps its own stream format (WVC1, as AVI files name it).
+            Assert.Equal(StreamFormat.WVC1, FFmpeg57.AVCodecID.AV_CODEC_ID_VC1.ToStreamFormat());
+        }
+
+        // Talk and pipe audio (CodecFactory.CreateAudioEncoder): 16-bit stereo PCM of 160 sample pairs becomes 160 pairs
+        // of big-endian samples, each sample encoded once.
+        [Fact]
+        public void AudioEncoder57_Stereo16BitToS16BE_EncodesEachSampleOnce()
+        {
+            byte[] pcm = new byte[640];
+            for (int i = 0; i < pcm.Length; i += 4)
+            {
+                BitConverter.GetBytes((short)(i + 1)).CopyTo(pcm, i);      // left
+                BitConverter.GetBytes((short)-(i + 1)).CopyTo(pcm, i + 2); // right
+            }
+            using (var encoder = CodecFactory.CreateAudioEncoder(new AudioEncoderParams(StreamFormat.PCM_S16BE, 8000, 256000, 2)))
+            {
+                byte[] encoded = null;
+                int length = encoder.EncodeFrame(pcm, pcm.Length, ref encoded);
+
+                Assert.Equal(pcm.Length, length);
+                for (int i = 0; i < pcm.Length; i += 2)
+                    Assert.Equal(BitConverter.ToInt16(pcm, i), (short)(encoded[i] << 8 | encoded[i + 1]));
+            }
+        }
+
         // Intercom preview (011 PreviewFactory): the 0.5-era VideoDecoder over the FFmpeg52 calls, converting to 32-bit RGB.
         [Fact]
         public void VideoDecoder_H264ToRgb_GivesFullSizeFrames()
