@@ -294,7 +294,8 @@ namespace Peldatro.BDSeries
 
 				if (answer.BodyLines.ContainsKey("root.event.e0.actions.a3.postframe"))
 				{
-					options.InputPostFrame = Convert.ToByte((string)answer.BodyLines["root.event.e0.actions.a3.postframe"]);
+					if ((string)answer.BodyLines["root.event.e0.actions.a3.postframe"] != "")
+						options.InputPostFrame = Convert.ToByte((string)answer.BodyLines["root.event.e0.actions.a3.postframe"]);
 				}
 
 				if (answer.BodyLines.ContainsKey("root.event.e0.actions.a3.besteffortduration"))
@@ -332,7 +333,8 @@ namespace Peldatro.BDSeries
 
 					if (answer.BodyLines.ContainsKey("root.event.e3.actions.a3.postframe"))
 					{
-						options.InputPostFrame2 = Convert.ToByte((string)answer.BodyLines["root.event.e3.actions.a3.postframe"]);
+						if ((string)answer.BodyLines["root.event.e3.actions.a3.postframe"] != "")
+							options.InputPostFrame2 = Convert.ToByte((string)answer.BodyLines["root.event.e3.actions.a3.postframe"]);
 					}
 					else
 						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame2";
@@ -375,7 +377,8 @@ namespace Peldatro.BDSeries
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.postframe"))
 					{
-						options.InputPostFrame3 = Convert.ToByte((string)answer.BodyLines["root.event.e4.actions.a3.postframe"]);
+						if ((string)answer.BodyLines["root.event.e4.actions.a3.postframe"] != "")
+							options.InputPostFrame3 = Convert.ToByte((string)answer.BodyLines["root.event.e4.actions.a3.postframe"]);
 					}
 					else
 						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame3";
@@ -418,7 +421,8 @@ namespace Peldatro.BDSeries
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.postframe"))
 					{
-						options.InputPostFrame4 = Convert.ToByte((string)answer.BodyLines["root.event.e5.actions.a3.postframe"]);
+						if ((string)answer.BodyLines["root.event.e5.actions.a3.postframe"] != "")
+							options.InputPostFrame4 = Convert.ToByte((string)answer.BodyLines["root.event.e5.actions.a3.postframe"]);
 					}
 					else
 						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame4";
@@ -463,7 +467,8 @@ namespace Peldatro.BDSeries
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.postframe"))
 					{
-						options.MotionPostFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.postframe"]);
+						if ((string)answer.BodyLines["root.event.e1.actions.a3.postframe"] != "")
+							options.MotionPostFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.postframe"]);
 					}
 					else
 						notSetted+=(notSetted.Length==0?"":", ")+"MotionPostFrame";
