@@ -508,16 +508,16 @@ namespace Peldatro.BDSeries
 			StringBuilder cgi = new StringBuilder();
 			cgi.Append(
 				"/cgi-bin/admin/param.cgi?action=update"+
-				"&EventServers.FTP.F0.Address="+options.FTPAddress+
-				"&EventServers.FTP.F0.Login="+options.FTPLogin+
-				"&EventServers.FTP.F0.Password="+options.FTPPassword+
-				"&EventServers.FTP.F0.UploadPath="+options.FTPPath+
+				"&EventServers.FTP.F0.Address="+Uri.EscapeDataString(options.FTPAddress ?? string.Empty)+
+				"&EventServers.FTP.F0.Login="+Uri.EscapeDataString(options.FTPLogin ?? string.Empty)+
+				"&EventServers.FTP.F0.Password="+Uri.EscapeDataString(options.FTPPassword ?? string.Empty)+
+				"&EventServers.FTP.F0.UploadPath="+Uri.EscapeDataString(options.FTPPath ?? string.Empty)+
 				"&EventServers.FTP.F0.Port="+options.FTPPort.ToString()+
 				"&EventServers.FTP.F0.Passive="+(options.FTPPassive?cYes:cNo)+
-				"&EventServers.FTP.F1.Address="+options.FTPAddress2+
-				"&EventServers.FTP.F1.Login="+options.FTPLogin2+
-				"&EventServers.FTP.F1.Password="+options.FTPPassword2+
-				"&EventServers.FTP.F1.UploadPath="+options.FTPPath2+
+				"&EventServers.FTP.F1.Address="+Uri.EscapeDataString(options.FTPAddress2 ?? string.Empty)+
+				"&EventServers.FTP.F1.Login="+Uri.EscapeDataString(options.FTPLogin2 ?? string.Empty)+
+				"&EventServers.FTP.F1.Password="+Uri.EscapeDataString(options.FTPPassword2 ?? string.Empty)+
+				"&EventServers.FTP.F1.UploadPath="+Uri.EscapeDataString(options.FTPPath2 ?? string.Empty)+
 				"&EventServers.FTP.F1.Port="+options.FTPPort2.ToString()+
 				"&Event.E0.Enabled="+(options.InputAlarm?cYes:cNo)+
 				"&Event.E0.Actions.A1.Enabled="+(options.InputAlarm?cYes:cNo)+
