@@ -251,7 +251,7 @@ namespace Peldatro.BDSeries
                     + "&Image.I0.Text.Color="
                     + options.Color + "&Image.I0.Text.BGColor="
                     + options.BGColor + "&Image.I0.Text.String="
-                    + options.Text + "&Image.I0.Text.DateEnabled=" + (options.DateOn ? cYes : cNo)
+                    + Uri.EscapeDataString(options.Text ?? string.Empty) + "&Image.I0.Text.DateEnabled=" + (options.DateOn ? cYes : cNo)
                     + "&Image.I0.Text.ClockEnabled=" + (options.ClockOn ? cYes : cNo) +
                     "&Image.I0.Text.TextEnabled=" + (options.TextOn ? cYes : cNo),
                     _conString, NetworkTimeouts);
