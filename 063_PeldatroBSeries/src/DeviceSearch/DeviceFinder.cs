@@ -114,11 +114,11 @@ namespace Peldatro.BSeries
         /// <returns><c>false</c>, если предыдущий поиск ещё идёт.</returns>
         public bool AsyncFind(uint searchTimeOut, Action endFindEvent)
         {
-            if (endFindEvent != null)
-                this.endFindEvent = endFindEvent;
-
             if (Interlocked.CompareExchange(ref isAsyncFindRunning, 1, 0) != 0)
                 return false;
+
+            if (endFindEvent != null)
+                this.endFindEvent = endFindEvent;
 
             Task.Run(async () =>
             {
