@@ -334,6 +334,27 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // Saving the FTP options names the upload server the config read gives: 0 is the primary server F0, 1 the secondary F1
+        [Fact]
+        public void FtpSaveKeepsTheChosenUploadServer()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    cam.SetFTPConfig(new FtpOptions { InputAlarm = true, InputServer = 0, MotionAlarm = true, MotionServer = 1 });
+                    var device = Params(standIn).Parameters;
+                    Assert.Equal("F0", device["root.Event.E0.Actions.A1.Server"]);
+                    Assert.Equal("F0", device["root.Event.E0.Actions.A3.Server"]);
+                    Assert.Equal("F1", device["root.Event.E1.Actions.A1.Server"]);
+                    Assert.Equal("F1", device["root.Event.E1.Actions.A3.Server"]);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectRefusesForeignBrand()
         {
