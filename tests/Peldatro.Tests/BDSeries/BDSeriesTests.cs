@@ -355,6 +355,25 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // A name typed by the user reaches the camera whole, spaces and ampersand included
+        [Fact]
+        public void UPnPFriendlyNameReachesTheCameraWhole()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    cam.SetUPNPConfig(new UPNPOptions { FriendlyName = "Gate & Yard", UPNPOn = true });
+                    var device = Params(standIn).Parameters;
+                    Assert.Equal("Gate & Yard", device["root.Network.UPnP.FriendlyName"]);
+                    Assert.Equal("yes", device["root.Network.UPnP.Enabled"]);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         [Fact]
         public void ConnectRefusesForeignBrand()
         {
