@@ -438,6 +438,8 @@ namespace Peldatro.BSSeries
                 finally
                 {
                     captureThread.Abort();
+                    if (captureThread.IsAlive)
+                        captureThread.Join();
                     captureThread = null;
                 }
             }
@@ -456,6 +458,8 @@ namespace Peldatro.BSSeries
                 finally
                 {
                     sendThread.Abort();
+                    if (sendThread.IsAlive)
+                        sendThread.Join();
                     sendThread = null;
                 }
             }
