@@ -223,6 +223,55 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // The camera ends the detector feed (reboot, network restart): the listener connects again
+        [Fact]
+        public void DetectorFeedIsReopenedAfterTheCameraClosesIt()
+        {
+            var camera = new TcpListener(IPAddress.Loopback, 0);
+            camera.Start();
+            var conString = new ConString { ip = "127.0.0.1", port = 80, HttpPort = 80, login = "admin", password = "admin" };
+            var listener = new SharedAlarmListener(conString, (ushort)((IPEndPoint)camera.LocalEndpoint).Port, NetworkTimeoutAggregator.Default);
+            listener.Start();
+            try
+            {
+                Task<TcpClient> first = camera.AcceptTcpClientAsync();
+                Assert.True(first.Wait(5000));
+                first.Result.Close();
+
+                Task<TcpClient> second = camera.AcceptTcpClientAsync();
+                Assert.True(second.Wait(10000), "the listener did not connect again");
+                second.Result.Close();
+            }
+            finally
+            {
+                listener.Stop();
+                camera.Stop();
+            }
+        }
+
+        // Zoom released, then a pan pressed before the queue is sent: the zoom stop still reaches the camera
+        [Fact]
+        public void ZoomStopIsSentWhenAPanFollowsAtOnce()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                var ptz = new Peldatro.BDSeries.PTZ(cam, true, true, true, false);
+                try
+                {
+                    ptz.Up(5);
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Requests("ptz.cgi?continuouspantiltmove=0,5").Any(), 5000));
+                    // the next command waits out the minimum command time: the stop and the pan are queued meanwhile
+                    ptz.ZoomPlus();
+                    ptz.StopZoom();
+                    ptz.Left(5);
+                    Assert.True(SpinWait.SpinUntil(() => standIn.Requests("ptz.cgi?continuouspantiltmove=-5,0").Any(), 5000));
+                    Assert.NotEmpty(standIn.Requests("ptz.cgi?continuouszoommove=0"));
+                }
+                finally { ptz.Dispose(); }
+            }
+        }
+
         [Fact]
         public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
         {
