@@ -230,7 +230,7 @@ namespace Peldatro.Net
 			if (matchHeadTemplate.Success)
 			{
 				authParams.Add("scheme", matchHeadTemplate.Groups["scheme"].Value.Trim().ToLower());
-				foreach (string paramLine in matchHeadTemplate.Groups["parameters"].Value.Split(new char[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+				foreach (string paramLine in Regex.Matches(matchHeadTemplate.Groups["parameters"].Value, "(?:\"[^\"]*\"|[^,\r\n])+").Cast<Match>().Select(x => x.Value))
 				{
 					int separatorIndex = paramLine.IndexOf("=");
 					if (separatorIndex > 0)
