@@ -34,9 +34,9 @@ namespace Peldatro.Camera
             string displayStr;
 
             // A finish on a later day at midnight is shown as 24:00, so 22:00 to next-day 0:00
-            // reads "22:00 - 24:00". Only the day-of-month is compared, so a range crossing a
-            // month end is shown with its raw finish time.
-            if (finish.Day - start.Day > 0 && finish.ToString("H:mm") == "0:00")
+            // reads "22:00 - 24:00". Whole dates are compared, so a range crossing a month end is
+            // shown the same way.
+            if (finish.Date > start.Date && finish.ToString("H:mm") == "0:00")
                 displayStr =  start.ToString("H:mm") + " - 24:00";
             else
                 displayStr =  start.ToString("H:mm") + " - " + finish.ToString("H:mm");
@@ -88,9 +88,8 @@ namespace Peldatro.Camera
         /// <returns>A 32-bit signed integer hash code.</returns>
         public override int GetHashCode()
         {
-            // Uses the reference hash, so two elements equal by value can hash differently; keep
-            // this in mind before using them as dictionary or set keys.
-            return base.GetHashCode();
+            // Hashes the same fields that == compares, so elements equal by value hash alike.
+            return start.GetHashCode() ^ finish.GetHashCode() ^ active.GetHashCode();
         }
 
         /// <summary>
