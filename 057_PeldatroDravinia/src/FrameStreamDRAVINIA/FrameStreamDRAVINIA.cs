@@ -54,10 +54,11 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                     {
                         long currentStreamPosition = stream.Position;
 
-                        DRAVINIAFrame frame = new DRAVINIAFrame();
-                        
-                        if (GetFirstVideoFrame(frame))
-                            firstFrameTime = frame.frameHead.Timestamp;
+                        using (DRAVINIAFrame frame = new DRAVINIAFrame())
+                        {
+                            if (GetFirstVideoFrame(frame))
+                                firstFrameTime = frame.frameHead.Timestamp;
+                        }
 
                         stream.Seek(currentStreamPosition, SeekOrigin.Begin);
                     }
@@ -460,7 +461,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
 
                 long position = -1;
                 currentFramePosition = 0;
-                while (currentFramePosition < draviniaFrameIndex.Count - 1)
+                while (currentFramePosition < draviniaFrameIndex.Count)
                 {
                     if (type == FrameType.Unknown ||
                         (type == FrameType.Audio && draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio) ||
@@ -750,10 +751,10 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             break;
                         }
 
-                        if (stream.Position + frame.storeHead.content_legth > stream.Length) // Проверяем наличие полного кадра в файле
+                        if (stream.Position + frame.storeHead.content_legth + frame.storeHead.title_data_length > stream.Length) // Проверяем наличие полного кадра в файле
                             break;
 
-                        stream.Seek(frame.storeHead.content_legth, SeekOrigin.Current);
+                        stream.Seek(frame.storeHead.content_legth + frame.storeHead.title_data_length, SeekOrigin.Current);
                         frameHeadPosition = stream.Position;
                     }
 
