@@ -59,10 +59,12 @@ namespace Peldatro.RecordFileStream
                     {
                         long streamPosition = stream.Position;
 
-                        DRAVINIAFrame frame = (DRAVINIAFrame)FrameStreamDRAVINIA.GetEmptyFrame();
-                        if (GetFirstVideoFrame(frame))
+                        using (DRAVINIAFrame frame = (DRAVINIAFrame)FrameStreamDRAVINIA.GetEmptyFrame())
                         {
-                            firstFrameTime = frame.frameHead.Timestamp;
+                            if (GetFirstVideoFrame(frame))
+                            {
+                                firstFrameTime = frame.frameHead.Timestamp;
+                            }
                         }
 
                         stream.Seek(streamPosition, SeekOrigin.Begin);
@@ -460,7 +462,7 @@ namespace Peldatro.RecordFileStream
 
                 long streamPosition = -1;
                 currentFramePosition = 0;
-                while (currentFramePosition < draviniaFrameIndex.Count - 1)
+                while (currentFramePosition < draviniaFrameIndex.Count)
                 {
                     if ((type == FrameType.Unknown) ||
                         ((type == FrameType.Audio) && (draviniaFrameIndex[currentFramePosition].FrameType == FrameType.Audio)) ||
