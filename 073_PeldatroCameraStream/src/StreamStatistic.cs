@@ -30,7 +30,7 @@ namespace Peldatro.CameraStream
         public int AudioFramesTotalCount => FramesStatistic?.Cast<FrameStatisticItem>().Count(i => i.type == FrameType.Audio) ?? 0;
 
         /// <summary>
-        /// Largest number of video frames from one intra frame to the next.
+        /// Largest number of video frames from one intra frame to the next, or to the end.
         /// </summary>
         public int GopGroupSize
         {
@@ -46,7 +46,7 @@ namespace Peldatro.CameraStream
                     }
                     group++;
                 }
-                return result;
+                return Math.Max(result, group);
             }
         }
     }
