@@ -240,9 +240,9 @@ namespace Peldatro.Camera
         private IPAddress GetFreeIP()
         {
             IPAddress address = null;
-            Ping ping = new Ping();
             PingReply reply = null;
             uint start;
+            using (Ping ping = new Ping())
             do
             {
                 lock (addressSync)
@@ -274,10 +274,10 @@ namespace Peldatro.Camera
         public static IPAddress GetFreeIP(IPAddress from, IPAddress to)
         {
             IPAddress address = null;
-            Ping ping = new Ping();
             PingReply reply = null;
             uint start = GetUIntAddress(from);
             uint end = GetUIntAddress(to);
+            using (Ping ping = new Ping())
             do
             {
                 uint i = start++;
