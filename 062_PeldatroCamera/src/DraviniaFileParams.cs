@@ -62,14 +62,15 @@ namespace Peldatro.Camera
 
                 if (type == FrameType.VideoI)
                 {
-                    // A group is only measured when the next keyframe closes it, so the group
-                    // still open at the end is never counted in GopGroupSize.
+                    // A group is measured when the next keyframe closes it, and the group still
+                    // open is folded in after each frame below.
                     gopGroupSize = Math.Max(gopGroupSize, curGopGroup);
                     curGopGroup = 0;
                     intraFramesTotalCount++;
                 }
                 
                 curGopGroup++;
+                gopGroupSize = Math.Max(gopGroupSize, curGopGroup);
             }
 
             // MinValue marks "no frame yet"; the first timestamp seen is kept.
