@@ -70,6 +70,18 @@ namespace Peldatro.Tests.SDP
             Assert.Equal(64000, g726.Bitrate);
         }
 
+        // A camera whose fmtp line carries one parameter and so no semicolon.
+        [Fact]
+        public void FmtpWithOneParameter_GivesThePacketizationMode()
+        {
+            var video = new VideoMedia(Parse(
+                "m=video 0 RTP/AVP 96\n" +
+                "a=rtpmap:96 H264/90000\n" +
+                "a=fmtp:96 packetization-mode=1\n").FindMedia("video"));
+
+            Assert.Equal(1, video.PacketizationMode);
+        }
+
         [Fact]
         public void BrokenSpropParameterSets_ThrowsParsingException_AndDefaultsPacketizationMode()
         {
