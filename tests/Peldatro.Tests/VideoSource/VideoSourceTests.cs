@@ -186,4 +186,34 @@ namespace Peldatro.Tests.VideoSource
             }
         }
     }
+
+    public class RatioTimeStampStatisticTests
+    {
+        // RTSPStream: the camera's clock ratio moves to a new steady value; one outlier is not taken, the repeated
+        // value is.
+        [Fact]
+        public void NewValue_IsTakenOnceItRepeats()
+        {
+            var statistic = new RatioTimeStampStatistic();
+
+            Assert.Equal(40f, statistic.UpdateRatioTimeStamp(40f));
+            Assert.Equal(40f, statistic.UpdateRatioTimeStamp(20f));
+            Assert.Equal(20f, statistic.UpdateRatioTimeStamp(20f));
+            Assert.Equal(20f, statistic.UpdateRatioTimeStamp(20f));
+        }
+    }
+
+    public class HttpAuthenticationTests
+    {
+        // A camera whose digest realm holds a comma.
+        [Fact]
+        public void DigestChallenge_QuotedRealmWithAComma_IsKeptWhole()
+        {
+            var p = HttpAuthentication.ParseWWWAuthenticateHead("WWW-Authenticate: Digest realm=\"Cam, Hall 2\", qop=\"auth\", nonce=\"abc\"");
+
+            Assert.Equal("Cam, Hall 2", p["realm"]);
+            Assert.Equal("auth", p["qop"]);
+            Assert.Equal("abc", p["nonce"]);
+        }
+    }
 }
