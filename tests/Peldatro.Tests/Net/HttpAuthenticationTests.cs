@@ -84,6 +84,17 @@ namespace Peldatro.Tests.Net
             }
         }
 
+        // A camera whose digest realm holds a comma.
+        [Fact]
+        public void Challenge_QuotedRealmWithAComma_IsKeptWhole()
+        {
+            var p = HttpAuthentication.ParseWWWAuthenticateHead("WWW-Authenticate: Digest realm=\"Cam, Hall 2\", qop=\"auth\", nonce=\"abc\"");
+
+            Assert.Equal("Cam, Hall 2", p["realm"]);
+            Assert.Equal("auth", p["qop"]);
+            Assert.Equal("abc", p["nonce"]);
+        }
+
         [Fact]
         public void Challenge_WithEmptyNonce_GivesNoParameters()
         {
