@@ -188,6 +188,63 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
+        // One group of pictures (I P P P) with the sound written last: the finished head gives the group's size, and
+        // the sound is found.
+        [Fact]
+        public void DraviniaFile_OnlyGroupGivesTheGopSize_SoundWrittenLastIsFound()
+        {
+            string file = Path.Combine(dir, "last.dravinia");
+            byte[] sound = Payload(9, 160);
+            using (var writer = new DraviniaFileWriter(file))
+            {
+                writer.AddVideoStream(640, 480, Formats.FOURCC_H264, 25);
+                writer.AddAudioStream(MuLaw8k());
+                for (int i = 0; i < 4; i++)
+                    writer.WriteVideoFrame(Payload(i, 90), 90, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                writer.WriteAudioFrame(sound, sound.Length, 0, 0, 0, Start.AddMilliseconds(130));
+                writer.CloseFile();
+            }
+            int gopGroupSize = Marshal.SizeOf(typeof(DRAVINIA_FILE_HEAD_STORE_BEG)) + (int)Marshal.OffsetOf(typeof(DRAVINIA_FILE_HEAD_STORE_END), "gopGroupSize");
+            Assert.Equal(4, BitConverter.ToInt32(File.ReadAllBytes(file), gopGroupSize));
+
+            using (var stream = new FrameStreamDRAVINIA(file, Start))
+            using (RawFrame frame = stream.GetFrameBlank())
+            {
+                stream.Open();
+                Assert.True(stream.GetFirstFrame(frame, FrameType.Audio));
+                Assert.Equal(sound, frame.Content.Take(frame.Length));
+            }
+        }
+
+        // A record still being written (no end of head, no frame index yet) whose frames carry subtitles: its length
+        // and group size come from scanning the frames.
+        [Fact]
+        public void DraviniaFile_StillBeingWrittenWithSubtitles_GivesLengthAndGopSize()
+        {
+            string file = Path.Combine(dir, "open.dravinia");
+            using (var writer = new DraviniaFileWriter(file))
+            {
+                writer.AddVideoStream(640, 480, Formats.FOURCC_H264, 25);
+                writer.AddSubtitleStream();
+                writer.WriteSubtitle(new object[] { "gate 1" });
+                for (int i = 0; i < 4; i++)
+                    writer.WriteVideoFrame(Payload(i, 90), 90, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                writer.CloseFile();
+            }
+            byte[] data = File.ReadAllBytes(file);
+            int endHead = Marshal.SizeOf(typeof(DRAVINIA_FILE_HEAD_STORE_BEG));
+            long frameIndex = BitConverter.ToInt64(data, endHead + (int)Marshal.OffsetOf(typeof(DRAVINIA_FILE_HEAD_STORE_END), "frame_index_position"));
+            Array.Clear(data, endHead, Marshal.SizeOf(typeof(DRAVINIA_FILE_HEAD_STORE_END)));
+            File.WriteAllBytes(file, data.Take((int)frameIndex).ToArray());
+
+            using (var stream = new FrameStreamDRAVINIA(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(120, stream.Duration);
+                Assert.Equal(4, stream.GopGroupSize);
+            }
+        }
+
         [Fact]
         public void DraviniaFileWriter_RejectsSecondAudioStreamAndUnknownStreams()
         {
