@@ -86,10 +86,11 @@ namespace Peldatro
                     if (loffset == -1)
                     {
                         byteOffset++;
-                        // Running off the end stops early: offset is not advanced for the last bit
+                        // Running off the end stops early: offset still counts the last bit read
                         // and the result keeps only the bits read so far, unshifted.
                         if (byteOffset > buffer.Length - 1)
                         {
+                            offset++;
                             break;
                         }
 
@@ -174,8 +175,7 @@ namespace Peldatro
 
                 byte source = data[i--];
 
-                // The first target byte is ORed, so bits already in it are kept; the spill-over
-                // byte below is assigned, overwriting it.
+                // Both target bytes are ORed, so bits already in them are kept.
                 buffer[b1] |= (byte)(((byte)((byte)(source << bitOffsetToSetter) >> bitOffsetToBuffer)));
                 if (bitOffsetToBuffer + dataCount > 8)
                 {
@@ -190,7 +190,7 @@ namespace Peldatro
                         throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", b1, buffer.Length));
                     }
 
-                    buffer[b1] = (byte)((byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer));
+                    buffer[b1] |= (byte)((byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer));
                 }
 
                 count = count - dataCount;
