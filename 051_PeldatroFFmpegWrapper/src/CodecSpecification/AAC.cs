@@ -1243,7 +1243,7 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                         throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", byteOffsetTarget, buffer.Length));
                     }
 
-                    buffer[byteOffsetTarget] = (byte)(((byte)(temp << bitOffsetSource)) << bitOffsetTarget);
+                    buffer[byteOffsetTarget] |= (byte)(((byte)(temp << bitOffsetSource)) << bitOffsetTarget);
                 }
 
                 // уменьшаем счетчик
