@@ -260,17 +260,22 @@ namespace RenveBex
             SelectedCamera.ptzCtrl.AutoFocus();
         }
 
+        private IAMCamera focusPlusCamera;
+
+        private IAMCamera focusMinusCamera;
+
         private void FocusPlusMenuItem_Click(object sender, EventArgs e)
         {
             if (SelectedCamera == null || SelectedCamera.ptzCtrl == null)
                 return;
             // Focus steps are timed pulses, not hold-to-move: the click starts focusing and a
             // one-shot 200 ms System.Timers.Timer sends the matching stop, so each click focuses
-            // for about 0.2 s.
-            var timer = new Timer { Interval = 200 };
+            // for about 0.2 s. The timer fires on this form's thread.
+            var timer = new Timer { Interval = 200, SynchronizingObject = this };
             timer.Elapsed += FocusPlusTimer_Elapsed;
             SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
             SelectedCamera.ptzCtrl.FocusPlus();
+            focusPlusCamera = SelectedCamera;
             // The item stays disabled until the timer fires, so a second click cannot start
             // another pulse while one is running.
             FocusPlusMenuItem.Enabled = false;
@@ -284,25 +289,26 @@ namespace RenveBex
             var t = sender as Timer;
             t.Stop();
             t.Dispose();
-            // If the selection was cleared during the 200 ms, this returns before the stop call
-            // and before the item is enabled again.
-            if (SelectedCamera == null || SelectedCamera.ptzCtrl == null)
-                return;
-            // The stop goes to whatever camera is selected when the timer fires, which may differ
-            // from the one that started focusing if the selection changed in between.
-            SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
-            SelectedCamera.ptzCtrl.StopFocusPlus();
+            // The stop goes to the camera that started focusing, even if the selection changed
+            // in between, and the item is enabled again in every case.
+            var camera = focusPlusCamera;
+            focusPlusCamera = null;
             FocusPlusMenuItem.Enabled = true;
+            if (camera == null || camera.ptzCtrl == null)
+                return;
+            camera.UserPTZLastTimeAction = DateTime.Now;
+            camera.ptzCtrl.StopFocusPlus();
         }
 
         private void FocusMinusMenuItem_Click(object sender, EventArgs e)
         {
             if (SelectedCamera == null || SelectedCamera.ptzCtrl == null)
                 return;
-            var timer = new Timer { Interval = 200 };
+            var timer = new Timer { Interval = 200, SynchronizingObject = this };
             timer.Elapsed += FocusMinusTimer_Elapsed;
             SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
             SelectedCamera.ptzCtrl.FocusMinus();
+            focusMinusCamera = SelectedCamera;
             FocusMinusMenuItem.Enabled = false;
             timer.Start();
         }
@@ -312,11 +318,13 @@ namespace RenveBex
             var t = sender as Timer;
             t.Stop();
             t.Dispose();
-            if (SelectedCamera == null || SelectedCamera.ptzCtrl == null)
-                return;
-            SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
-            SelectedCamera.ptzCtrl.StopFocusMinus();
+            var camera = focusMinusCamera;
+            focusMinusCamera = null;
             FocusMinusMenuItem.Enabled = true;
+            if (camera == null || camera.ptzCtrl == null)
+                return;
+            camera.UserPTZLastTimeAction = DateTime.Now;
+            camera.ptzCtrl.StopFocusMinus();
         }
 
         private void btPresetOptions_Click(object sender, EventArgs e)
