@@ -1164,14 +1164,16 @@ namespace Peldatro.FilePlayerEx
                     capturedPicture = framePresenter.GetPicture(out title, out sourceName, out timeMark);
                     if (capturedPicture != null)
                     {
-                        FrameCaptureForm form = new FrameCaptureForm();
-                        form.Picture = (Bitmap)capturedPicture.Clone();
-                        // The form gets a clone because the captured bitmap is disposed in finally
-                        // right after the dialog.
-                        form.Title = title + (sourceName.Length > 0 ? " (" + sourceName + ")" : "") + ", " + timeMark.ToString("dd.MM.yyyy HH:mm:ss");
-                        form.PictureDirectory = captureFrameFolder;
-                        form.IsDefaultPrinterUsed = isDefaultPrinterUsed;
-                        form.ShowDialog();
+                        using (FrameCaptureForm form = new FrameCaptureForm())
+                        {
+                            form.Picture = (Bitmap)capturedPicture.Clone();
+                            // The form gets a clone because the captured bitmap is disposed in finally
+                            // right after the dialog.
+                            form.Title = title + (sourceName.Length > 0 ? " (" + sourceName + ")" : "") + ", " + timeMark.ToString("dd.MM.yyyy HH:mm:ss");
+                            form.PictureDirectory = captureFrameFolder;
+                            form.IsDefaultPrinterUsed = isDefaultPrinterUsed;
+                            form.ShowDialog();
+                        }
                     }
                 }
                 finally
