@@ -107,4 +107,35 @@ namespace Peldatro.Tests.ControlInterfaceTests
             RecordServiceContext.ReleaseInstance();
         }
     }
+
+    public class SettingsTests
+    {
+        // Today's restart slot alone, its time gone by today: the next restart is the same day next week.
+        [Fact]
+        public void TodaysRestartWhoseTimeHasPassedIsPlannedForNextWeek()
+        {
+            var schedule = new RestartSchedule();
+            int today = DateTime.Today.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)DateTime.Today.DayOfWeek;
+            schedule.SetEnabling(today, true);
+            schedule[today] = TimeSpan.Zero;
+
+            Assert.Equal(DateTime.Today.AddDays(7), schedule.GetNearStartTime());
+        }
+
+        // A beep changed for a message, or pre- and post-recording times swapped, is a change.
+        [Fact]
+        public void SettingsWithTwoValuesSwappedDiffer()
+        {
+            var beep = new AppSettings { beepUserNotify = true, messageUserNotify = false };
+            var message = new AppSettings(beep) { beepUserNotify = false, messageUserNotify = true };
+            Assert.True(beep != message);
+
+            var target = new BRCRecordDirectorySettings("/records", "", "", Peldatro.Camera.ContainerFormat.MP4, TimeSpan.FromMinutes(10), "",
+                RecordType.Permanent, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(10));
+            var swapped = (BRCRecordDirectorySettings)target.Clone();
+            swapped.PredBufferLength = TimeSpan.FromSeconds(10);
+            swapped.PostBufferLength = TimeSpan.FromSeconds(5);
+            Assert.True(target != swapped);
+        }
+    }
 }
