@@ -296,6 +296,29 @@ namespace Peldatro.Tests.RenveBex
             }, PtzCommands(mark));
         }
 
+        // The focus menu's pulse stops the camera it started on when another cell is selected during it, and its item
+        // is enabled again.
+        [Fact]
+        public void FocusPulseStopsItsCameraWhenTheSelectionMovesOn()
+        {
+            app.Select(app.PtzCamera);
+            var plus = app.Field<ToolStripItem>("FocusPlusMenuItem");
+            int mark = Mark(app.Ptz), doorMark = Mark(app.Door);
+
+            app.OnUi(() =>
+            {
+                typeof(MainForm).GetMethod("FocusPlusMenuItem_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(app.Form, new object[] { plus, EventArgs.Empty });
+                ViewList list = VM.instance.GetMonitorList[0].CurrentViewList;
+                list.SelectPanel(list.Views.First(v => v.Connection != null && v.Connection.Camera == app.DoorCamera).PanelNum);
+            });
+
+            MainFormFixture.WaitUntil(() => PtzCommands(mark).Count >= 2, "focus stop", 10);
+            Assert.Equal(new[] { "ptz_cgi?continuousfocus=1", "ptz_cgi?continuousfocus=0" }, PtzCommands(mark));
+            Assert.Empty(Since(app.Door, doorMark, "ptz_cgi?"));
+            Assert.True(app.OnUi(() => plus.Enabled));
+        }
+
         // A preset button sends the camera to the preset given that button in the preset dialog; the tour button's menu
         // starts a tour of the camera, which goes through its presets, and the button stops it again.
         [Fact]
@@ -497,6 +520,33 @@ namespace Peldatro.Tests.RenveBex
             Assert.Equal("VT2x2", app.OnUi(() => monitor.CurrentViewList.Template.Name));
             MainFormFixture.WaitUntil(() => app.OnUi(() => monitor.CurrentViewList.Views
                 .Any(v => v.Connection?.Camera == app.PtzCamera && v.Player?.GetPicture(false) != null)), "live video in the new grid");
+        }
+
+        // A double-click on a camera cell with the right button leaves the grid; one with the left button then still shows
+        // that camera alone, and another brings the grid back.
+        [Fact]
+        public void RightDoubleClickLeavesTheGridAndLeftDoubleClicksStillToggleTheSingleView()
+        {
+            Peldatro.ViewManager.Monitor monitor = VM.instance.GetMonitorList[0];
+            void DoubleClick(IAMView view, MouseEventArgs button) => app.OnUi(() =>
+                typeof(Peldatro.ViewManager.Monitor).GetMethod("ViewList_ViewDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(monitor, new object[] { view, button }));
+            void WaitForSwitch() => MainFormFixture.WaitUntil(() => !monitor.ViewListSwitching, "view switched");
+            string grid = app.OnUi(() => monitor.CurrentViewList.Template.Name);
+            IAMView cell = app.OnUi(() => monitor.CurrentViewList.Views.First(v => v.Connection?.Camera == app.PtzCamera));
+
+            DoubleClick(cell, Right);
+            Assert.False(monitor.ViewListSwitching);
+            Assert.Equal(grid, app.OnUi(() => monitor.CurrentViewList.Template.Name));
+
+            DoubleClick(cell, Left);
+            Assert.Equal("VT1x1", app.OnUi(() => monitor.CurrentViewList.Template.Name));
+            Assert.Same(app.PtzCamera, app.OnUi(() => monitor.CurrentViewList.Views[0].Connection?.Camera));
+            WaitForSwitch();
+
+            DoubleClick(app.OnUi(() => monitor.CurrentViewList.Views[0]), Left);
+            Assert.Equal(grid, app.OnUi(() => monitor.CurrentViewList.Template.Name));
+            WaitForSwitch();
         }
 
         // A camera cell's menu captures the cell's picture; the capture dialog saves it as a JPEG file named after the
