@@ -287,16 +287,26 @@ namespace Peldatro.BSeries
             try
             {
                 model = B900Cam.CalculateCamModel(deviceInfo.DeviceType.Value, conString, (uint)deviceInfo.ChannelTotal);
-                if (model == UnknownModel)
-                    model = B900Cam.GetSystemInfo(conString, true, args.CancelToken).SysModel;
             }
             catch (Exception)
             {
-                // устройство не ответило на запрос или не приняло учётные данные: модель остаётся неизвестной
+                // устройство не ответило на запрос: модель остаётся неизвестной
             }
-            deviceInfo.Model = string.IsNullOrEmpty(model) ? UnknownModel : model;
+            if (model != UnknownModel)
+            {
+                deviceInfo.Model = string.IsNullOrEmpty(model) ? UnknownModel : model;
+                base.ProcessDeviceFound(args);
+                return;
+            }
 
-            base.ProcessDeviceFound(args);
+            // модель называет само устройство: запрос асинхронный, как в поиске серии N, чтобы ответы с нескольких
+            // интерфейсов не занимали потоки пула ожиданием
+            B900Cam.GetSystemInfoAsync(conString, true, args.CancelToken).ContinueWith(t =>
+            {
+                // устройство не ответило на запрос или не приняло учётные данные: модель остаётся неизвестной
+                deviceInfo.Model = t.Exception == null && !t.IsCanceled && !string.IsNullOrEmpty(t.Result.SysModel) ? t.Result.SysModel : UnknownModel;
+                base.ProcessDeviceFound(args);
+            });
         }
 
         /// <summary>
