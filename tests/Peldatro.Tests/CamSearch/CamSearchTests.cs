@@ -68,8 +68,9 @@ namespace Peldatro.Tests.CamSearch
                 search.DeviceRemoved += (s, info) => removed.Set();
                 search.StartBackgroundSearch();
 
+                // a device found before Find subscribes is met again by the next search, 30 + 10 s later
                 IAMDeviceFinder finder = new DeviceFinderOnMacAddress(Mac(standIn));
-                DeviceInfo info = finder.Find(default(CancellationToken), search, 15000);
+                DeviceInfo info = finder.Find(default(CancellationToken), search, 50000);
                 Assert.NotNull(info);
                 Assert.Equal(standIn.Device.HttpPort, info.WebPort);
 
