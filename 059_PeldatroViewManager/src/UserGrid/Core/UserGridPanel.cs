@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
 using System.Drawing;
 
 namespace Peldatro.ViewManager.UserGrid.Core
@@ -43,6 +45,7 @@ namespace Peldatro.ViewManager.UserGrid.Core
         {
             MemoryStream mem = new MemoryStream(data);
             BinaryFormatter bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new UserGridDataBinder();
 
             _data = new List<UserGridData>();
             _data = (List<UserGridData>)bFormatter.Deserialize(mem);
@@ -108,6 +111,29 @@ namespace Peldatro.ViewManager.UserGrid.Core
         public List<UserGridData> GetData
         {
             get { return _data; }
+        }
+
+        private sealed class UserGridDataBinder : SerializationBinder
+        {
+            private static readonly Type[] AllowedTypes =
+            {
+                typeof(List<UserGridData>), typeof(UserGridData), typeof(UserGridData[]),
+                typeof(List<Point>), typeof(Point), typeof(Point[])
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                string name = StripVersionInfo(typeName);
+                Type type = AllowedTypes.FirstOrDefault(t => StripVersionInfo(t.FullName) == name);
+                if (type == null)
+                    throw new SerializationException("Unexpected type: " + typeName);
+                return type;
+            }
+
+            private static string StripVersionInfo(string name)
+            {
+                return Regex.Replace(name, @",\s*(Version|Culture|PublicKeyToken)=[^,\]]*", "");
+            }
         }
     }
 
