@@ -771,14 +771,14 @@ namespace Peldatro.ViewManager
         /// <returns></returns>
         public Hashtable GetUsedPlayerList()
         {
-            // Hashtable.Add throws on a duplicate key, so two panels sharing one connection object
-            // with players both set make this call fail.
+            // A connection shown by several panels with players is mapped to the player of the
+            // first such panel.
             Hashtable htbl = new Hashtable();
             if (!(views == null))
             {
                 foreach (IAMView view in views)
                 {
-                    if ((view.Connection != null) && (view.Player != null))
+                    if ((view.Connection != null) && (view.Player != null) && !htbl.ContainsKey(view.Connection))
                     {
                         htbl.Add(view.Connection, view.Player);
                     }
