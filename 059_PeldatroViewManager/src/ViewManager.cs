@@ -1761,11 +1761,11 @@ namespace Peldatro.ViewManager
                     var cameraGroupFK = new ForeignKeyConstraint(viewManagerSettings.Tables["Camera"].Columns["CameraID"],
                         viewManagerSettings.Tables["CameraGroup"].Columns["CameraID"]);
 
-                    if (csaFK != null)
+                    if (cameraGroupFK != null)
                     {
-                        csaFK.AcceptRejectRule = AcceptRejectRule.Cascade;
-                        csaFK.DeleteRule = Rule.Cascade;
-                        csaFK.UpdateRule = Rule.None;
+                        cameraGroupFK.AcceptRejectRule = AcceptRejectRule.Cascade;
+                        cameraGroupFK.DeleteRule = Rule.Cascade;
+                        cameraGroupFK.UpdateRule = Rule.None;
                     }
 
                     viewManagerSettings.Tables["CameraGroup"].BeginInit();
@@ -1803,11 +1803,11 @@ namespace Peldatro.ViewManager
                 viewManagerSettings.Tables["Groups"].Columns["GroupID"],
                 viewManagerSettings.Tables["CameraGroup"].Columns["GroupID"]);
 
-            if (csaFK != null)
+            if (cameraGroupGroupsFK != null)
             {
-                csaFK.AcceptRejectRule = AcceptRejectRule.Cascade;
-                csaFK.DeleteRule = Rule.Cascade;
-                csaFK.UpdateRule = Rule.None;
+                cameraGroupGroupsFK.AcceptRejectRule = AcceptRejectRule.Cascade;
+                cameraGroupGroupsFK.DeleteRule = Rule.Cascade;
+                cameraGroupGroupsFK.UpdateRule = Rule.None;
             }
 
             viewManagerSettings.Tables["CameraGroup"].BeginInit();
@@ -1818,11 +1818,11 @@ namespace Peldatro.ViewManager
                 viewManagerSettings.Tables["Groups"].Columns["GroupID"],
                 viewManagerSettings.Tables["CameraMonitor"].Columns["GroupID"]);
 
-            if (csaFK != null)
+            if (cameraMonitorGroupsFK != null)
             {
-                csaFK.AcceptRejectRule = AcceptRejectRule.Cascade;
-                csaFK.DeleteRule = Rule.Cascade;
-                csaFK.UpdateRule = Rule.None;
+                cameraMonitorGroupsFK.AcceptRejectRule = AcceptRejectRule.Cascade;
+                cameraMonitorGroupsFK.DeleteRule = Rule.Cascade;
+                cameraMonitorGroupsFK.UpdateRule = Rule.None;
             }
 
             viewManagerSettings.Tables["CameraMonitor"].BeginInit();
@@ -1833,11 +1833,11 @@ namespace Peldatro.ViewManager
                 viewManagerSettings.Tables["Groups"].Columns["GroupID"],
                 viewManagerSettings.Tables["CameraMonitorView"].Columns["GroupID"]);
 
-            if (csaFK != null)
+            if (cameraMonitorViewGroupsFK != null)
             {
-                csaFK.AcceptRejectRule = AcceptRejectRule.Cascade;
-                csaFK.DeleteRule = Rule.Cascade;
-                csaFK.UpdateRule = Rule.None;
+                cameraMonitorViewGroupsFK.AcceptRejectRule = AcceptRejectRule.Cascade;
+                cameraMonitorViewGroupsFK.DeleteRule = Rule.Cascade;
+                cameraMonitorViewGroupsFK.UpdateRule = Rule.None;
             }
 
             viewManagerSettings.Tables["CameraMonitorView"].BeginInit();
@@ -1902,9 +1902,10 @@ namespace Peldatro.ViewManager
         public void ChangeViewList(int monitorNum, string TemplateName)
         {
             // Если от такого монитора существует
-            if (monitorList != null && monitorList.Count > monitorNum)
+            Monitor monitor = monitorList?.FirstOrDefault(m => m.MonitorID == monitorNum);
+            if (monitor != null)
             {
-                monitorList[monitorNum].SetViewListFromTemplate(TemplateName);
+                monitor.SetViewListFromTemplate(TemplateName);
                 SelectAvailablePanel();
             }
             else
@@ -2836,10 +2837,12 @@ namespace Peldatro.ViewManager
             List<CamManager.CamConnection> rez = new List<CamManager.CamConnection>();
             DataTable cameraMonitor = viewManagerSettings.Tables["CameraMonitor"];
 
-            // All CameraMonitor rows across every group are read here, including rows marked
+            // All CameraMonitor rows across every group are read here, except rows marked
             // Deleted. Cameras with no connection in the pool are left out.
             foreach (DataRow row in cameraMonitor.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 CamManager.CamConnection con = CamManager.CamConnectionPool.instance.GetConnectionForCamera(Convert.ToInt32(row["CameraID"]));
                 if (con != null && !rez.Contains(con))
                 {
@@ -2864,7 +2867,7 @@ namespace Peldatro.ViewManager
 
             foreach (DataRow row in cameraMonitor.Rows)
             {
-                if (Convert.ToInt32(row["GroupID"]) == groupId)
+                if (row.RowState != DataRowState.Deleted && Convert.ToInt32(row["GroupID"]) == groupId)
                 {
                     CamManager.CamConnection con = CamManager.CamConnectionPool.instance.GetConnectionForCamera(Convert.ToInt32(row["CameraID"]));
                     if (con != null && !rez.Contains(con))
@@ -2891,7 +2894,7 @@ namespace Peldatro.ViewManager
 
             foreach (DataRow row in cameraGroup.Rows)
             {
-                if (Convert.ToInt32(row["GroupID"]) == groupId)
+                if (row.RowState != DataRowState.Deleted && Convert.ToInt32(row["GroupID"]) == groupId)
                 {
                     CamManager.CamConnection con = CamManager.CamConnectionPool.instance.GetConnectionForCamera(Convert.ToInt32(row["CameraID"]));
                     if (con != null && !rez.Contains(con.Camera))
@@ -3433,6 +3436,7 @@ namespace Peldatro.ViewManager
         /// <summary>
         /// Call profile changer in another thread
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void UpdateCurrentProfilesAsync()
         {
             // At most one update runs at a time. Further requests while one is running collapse
@@ -3449,7 +3453,7 @@ namespace Peldatro.ViewManager
                 needProfileUpdate = true;
                 // The flag is cleared only after the follow-up run, so requests arriving during
                 // that run are not queued again.
-                profileUpdate.ContinueWith(x => { UpdateCurrentProfiles(); needProfileUpdate = false; });
+                profileUpdate = profileUpdate.ContinueWith(x => { UpdateCurrentProfiles(); lock (this) { needProfileUpdate = false; } });
             }
         }
 
