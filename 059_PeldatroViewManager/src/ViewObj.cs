@@ -231,7 +231,10 @@ namespace Peldatro.ViewManager
             this.ClearOldConnection();
             lock (this.playerSync)
               if (this.player != null)
+              {
+                this.Subscribe2Player(false);
                 this.player = null;
+              }
           }
 
           lock (this.connectionSync)
@@ -319,8 +322,9 @@ namespace Peldatro.ViewManager
         {
           if (value)
           {
-            // FrameRecived is added here without being removed first, so setting true twice
-            // subscribes the handler twice.
+            // FrameRecived is removed before it is added, so setting true twice still leaves a
+            // single subscription.
+            this.connection.Camera.FrameRecived -= this.Camera_FrameRecived;
             this.connection.Camera.FrameRecived += this.Camera_FrameRecived;
             if (this.player == null)
             {
@@ -402,6 +406,7 @@ namespace Peldatro.ViewManager
 
     public ViewObj(bool isPreviewMode)
     {
+      this.isPreviewMode = isPreviewMode;
       this.visualControl = new VideoPanel();
       // Preview panels get no mouse or drag handlers and keep the default colours.
       if (!isPreviewMode)
@@ -1224,6 +1229,15 @@ namespace Peldatro.ViewManager
       // Waits at most 10 s for a status update still running before unsubscribing. After the
       // timeout, disposal goes on anyway.
       this.disposeEvent.WaitOne(10000);
+
+      System.Timers.Timer timer = this.updateStatusTimer;
+      if (timer != null)
+      {
+        timer.Elapsed -= this.updateStatusTimer_Elapsed;
+        timer.Stop();
+        timer.Dispose();
+        this.updateStatusTimer = null;
+      }
 
       if (this.connection != null)
         this.ClearOldConnection();
