@@ -489,7 +489,7 @@ namespace Peldatro.ViewManager
             {
                 if ((i % 6 == 0) && (i != 0))
                     ii++;
-                panels6x4[i] = new PanelDescription(16.6f, (100.0f / 4),
+                panels6x4[i] = new PanelDescription(16.66f, (100.0f / 4),
                     16.66f * (i - 6 * ii), (100.0f / 4) * ii);
             }
             ViewTemplate template6x4_W = new ViewTemplate("VT6x4Wide", 24,
