@@ -118,10 +118,10 @@ namespace Peldatro.UIGroupProfileManager
             return new ObservableCollection<ContentCell> { ProfilesCellCollection[profileNumber] };
         }
         /// <summary>
-        /// Writes into the fresh copy made by ProfilesCellCollection, so the change is not kept in
-        /// CellCollection.
+        /// Writes into the matching profile slot of CellCollection, after the name and model
+        /// cells.
         /// </summary>
-        void SetProfileCell(ObservableCollection<ContentCell> value, int profileNumber) => ProfilesCellCollection[profileNumber] = value.FirstOrDefault();
+        void SetProfileCell(ObservableCollection<ContentCell> value, int profileNumber) => CellCollection[profileNumber + 2] = value.FirstOrDefault();
 
         public ObservableCollection<ContentCell> CellCollection { get; set; } = new ObservableCollection<ContentCell>();
         #endregion
@@ -205,11 +205,10 @@ namespace Peldatro.UIGroupProfileManager
                     contentCell.IsProfileSelected = false;
                 }
 
-                // Height is only raised when a cell exceeds the current maximum; the stored value
-                // is 3 above that cell, and each cell is later set 5 below the stored value, so a
-                // tallest cell of 40 yields 38.
+                // Height is only raised when a cell exceeds the current maximum; each cell is
+                // later set to the height of the tallest cell plus its border above and below.
                 if (contentCell.ActualHeight > maxHeight)
-                    maxHeight = contentCell.ActualHeight + 3;
+                    maxHeight = contentCell.ActualHeight;
 
                 cells.Add(contentCell);
 
@@ -220,7 +219,7 @@ namespace Peldatro.UIGroupProfileManager
                     contentCell.MouseDoubleClick += ProfileCell_MouseDoubleClick;
                 }
             }
-            cells.ForEach(p => p.Height = maxHeight - 5);
+            cells.ForEach(p => p.Height = maxHeight + p.bCellBorder.BorderThickness.Top + p.bCellBorder.BorderThickness.Bottom);
 
             for (int i = 1; i <= countEmptyCell; i++)
             {
@@ -238,7 +237,9 @@ namespace Peldatro.UIGroupProfileManager
 
             // Clears the current mark before the new one is set, so at most one profile cell is
             // marked.
-            GetSelectedProfileCell(CellCollection.ToList()).IsProfileSelected = false;
+            var currentCell = GetSelectedProfileCell(CellCollection.ToList());
+            if (currentCell != null)
+                currentCell.IsProfileSelected = false;
             SetSelectProfileForCell(sender as ContentCell);
         }
 
@@ -294,7 +295,8 @@ namespace Peldatro.UIGroupProfileManager
                             selectedCell = GetSelectedProfileCell(CellCollection.ToList());
                             if (CellCollection.IndexOf(activeCells.LastOrDefault()) > CellCollection.IndexOf(selectedCell))
                             {
-                                selectedCell.IsProfileSelected = false;
+                                if (selectedCell != null)
+                                    selectedCell.IsProfileSelected = false;
                                 SetSelectProfileForCell(activeCells.LastOrDefault());
                             }
                         }
@@ -313,6 +315,8 @@ namespace Peldatro.UIGroupProfileManager
                         else
                         {
                             selectedCell = GetSelectedProfileCell(CellCollection.ToList());
+                            if (selectedCell == null)
+                                break;
                             // Picks the first enabled cell with a larger key; keys must parse as
                             // integers or this throws.
                             var cell = activeCells.FirstOrDefault(c => int.Parse(c.ProfileKey) > int.Parse(selectedCell.ProfileKey));
@@ -335,8 +339,10 @@ namespace Peldatro.UIGroupProfileManager
                         else
                         {
                             selectedCell = GetSelectedProfileCell(CellCollection.ToList());
-                            // Takes the first, not the nearest, enabled cell with a smaller key.
-                            var cell = activeCells.FirstOrDefault(c => int.Parse(c.ProfileKey) < int.Parse(selectedCell.ProfileKey));
+                            if (selectedCell == null)
+                                break;
+                            // Takes the nearest enabled cell with a smaller key.
+                            var cell = activeCells.LastOrDefault(c => int.Parse(c.ProfileKey) < int.Parse(selectedCell.ProfileKey));
                             if (cell != null)
                             {
                                 SetSelectProfileForCell(cell);
@@ -361,7 +367,9 @@ namespace Peldatro.UIGroupProfileManager
 
             // Updates only the cell flags; unlike SetSelectProfileForCell it does not change the
             // camera's current profile.
-            GetSelectedProfileCell(ProfilesCellCollection.ToList()).IsProfileSelected = false;
+            var currentCell = GetSelectedProfileCell(ProfilesCellCollection.ToList());
+            if (currentCell != null)
+                currentCell.IsProfileSelected = false;
             ProfilesCellCollection[numOfProfile].IsProfileSelected = true;
         }
 
