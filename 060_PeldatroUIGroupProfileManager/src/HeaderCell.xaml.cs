@@ -2,6 +2,7 @@ using Peldatro.UIGroupProfileManager.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -164,29 +165,39 @@ namespace Peldatro.UIGroupProfileManager
             }
             throw new KeyNotFoundException("(" + str + ") not found in SortingParameters");
         }
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         private void UpdateSortButtonState(SortDirection value)
         {
+            IntPtr hBitmap = IntPtr.Zero;
             switch (value)
             {
                 case SortDirection.Decrease:           
                     // Each call converts a GDI bitmap into a WPF image source.
-                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.downSort.GetHbitmap(),
+                    hBitmap = Properties.Resources.downSort.GetHbitmap();
+                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                                     IntPtr.Zero,
                                     System.Windows.Int32Rect.Empty,
                                     BitmapSizeOptions.FromEmptyOptions());
                     break;
                 case SortDirection.Increase:  
-                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.upSort.GetHbitmap(),
+                    hBitmap = Properties.Resources.upSort.GetHbitmap();
+                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                                    IntPtr.Zero,
                                    System.Windows.Int32Rect.Empty,
                                    BitmapSizeOptions.FromEmptyOptions());
                     break;
                 case SortDirection.None:               
-                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.noneSort.GetHbitmap(),                                    
+                    hBitmap = Properties.Resources.noneSort.GetHbitmap();
+                    imgUpDownSort.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                                     IntPtr.Zero,
                                     System.Windows.Int32Rect.Empty,
                                     BitmapSizeOptions.FromEmptyOptions());
                     break;
+            }
+            if (hBitmap != IntPtr.Zero)
+            {
+                DeleteObject(hBitmap);
             }
         }
         private void ShowContextMenu()
