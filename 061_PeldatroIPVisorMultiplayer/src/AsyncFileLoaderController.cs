@@ -82,9 +82,13 @@ namespace Peldatro.IPVisorMultiplayer
         /// </summary>
         private void fileLoader_Complete(AsyncFileLoader sender, List<CameraRecordList> args)
         {
-            // A Complete arriving after close is ignored before any marshalling.
+            // A Complete arriving after close only detaches the handlers, before any marshalling.
             if (isWaitingForClose)
+            {
+                fileLoader.Progress -= new ProgressHandler(fileLoader_Progress);
+                fileLoader.Complete -= new CompleteHandler(fileLoader_Complete);
                 return;
+            }
 
             if (progressForm.InvokeRequired)
             {
@@ -96,7 +100,10 @@ namespace Peldatro.IPVisorMultiplayer
             
             try
             {
-                operationInProgress.WaitOne();
+                // Messages are pumped while waiting, so a progress handler holding the event can
+                // finish its Invoke to this thread.
+                while (!operationInProgress.WaitOne(10))
+                    Application.DoEvents();
                 #region # Форма закроется дождавшись истечения таймаута обращения к камерам
                 if(isWaitingForClose)
                     return;
@@ -131,8 +138,11 @@ namespace Peldatro.IPVisorMultiplayer
                 // В случае ошибок при поиске - оставляем пользователю визуальные индикаторы ошибок поиска по камерам
                 if (isHaveErrors)
                     progressForm.SetBtnCancelText(Messages.MSG_Close);
-                // Set on every completed path, so the finally block closes the form.
-                isWaitingForClose = true; 
+                else
+                {
+                    // Set on an error-free completion, so the finally block closes the form.
+                    isWaitingForClose = true;
+                }
             }
             finally
             {
@@ -161,28 +171,32 @@ namespace Peldatro.IPVisorMultiplayer
         /// </summary>
         private void fileLoader_Progress(AsyncFileLoader sender, AsyncFileLoaderProgressArgs args)
         {
+            // Checked before waiting so a closed form does not block, and checked again
+            // afterwards because EndTask may set it meanwhile.
+            if (isWaitingForClose)
+                return;
+
+            operationInProgress.WaitOne();
+            if (isWaitingForClose)
+            {
+                operationInProgress.Set();
+                return;
+            }
             try
             {
-                // Checked before waiting so a closed form does not block, and checked again
-                // afterwards because EndTask may set it meanwhile.
-                if (isWaitingForClose)
-                    return;
-
-                operationInProgress.WaitOne();
-                if (isWaitingForClose)
-                    return;
                 
                 FillGridRowFromProgressArgs(args);
                 
-                // Each event overwrites the flag, so it reflects only the last progress; missing
+                // Once set, the flag stays set for the rest of the search; missing
                 // CameraInProgressArgs means the camera failed.
-                isHaveErrors = args.CameraInProgressArgs == null;                
+                if (args.CameraInProgressArgs == null)
+                    isHaveErrors = true;
             }
             finally
             {
                 operationInProgress.Set();
-                // Also runs on early return, so a close that FormClosing cancelled while this
-                // handler held the lock is repeated here.
+                // A close that FormClosing cancelled while this handler held the lock is
+                // repeated here.
                 if (isWaitingForClose)
                 {
                     if (progressForm.InvokeRequired)
