@@ -51,6 +51,7 @@ namespace Peldatro.IPVisorMultiplayer
         TimeSpanBound backupTimeSpan = new TimeSpanBound(DateTime.MinValue, DateTime.Now);
 
         List<IAMCamera> allCameras;     // все точки (камеры)
+        List<IAMCamera> shownCameras = new List<IAMCamera>();  // cameras in combo box order
         IAMCamera curCamera;            // текущая камера
         BackupProgressForm progForm;    // форма показа прогресса копирования
         FrameStream currentStream;      // Текущая Запись, с которой ведется копирование
@@ -131,6 +132,10 @@ namespace Peldatro.IPVisorMultiplayer
                     if (item is FrameStreamMP6onDevice)
                     {
                         minute = path[path.Length - 1];
+                    }
+                    else if (item is FrameStreamSnapshotOnBSeries)
+                    {
+                        minute = item.FileFullName;
                     }
 
 
@@ -378,6 +383,7 @@ namespace Peldatro.IPVisorMultiplayer
             try
             {
                 allStreams.Clear();
+                errorOccured = false;
 
                 if (curCamera == null)
                 {
@@ -386,10 +392,13 @@ namespace Peldatro.IPVisorMultiplayer
 
                 //----- формирование списка Записей
 
-                foreach (TreeNode node in tvMainTree.Nodes)
+                this.Invoke(new InvokeHandler(delegate
                 {
-                    allStreams.AddRange(CheckedFrameStreamxExtractor(node, false).ToArray());
-                }
+                    foreach (TreeNode node in tvMainTree.Nodes)
+                    {
+                        allStreams.AddRange(CheckedFrameStreamxExtractor(node, false).ToArray());
+                    }
+                }));
 
                 (sender as BackgroundWorker).ReportProgress(0, true);
                 //-----
@@ -501,15 +510,12 @@ namespace Peldatro.IPVisorMultiplayer
                         item.SavingProgress += new FrameStream.SavingProgressHandler(stream_SavingProgress);
                         item.SaveFile(pathToSave, motion);
                         result.Add(pathToSave);
-                        // A later successful file clears the flag again, so the final message
-                        // depends on the last file copied.
-                        errorOccured = false;
                     }
                     catch (NotEnoughSpaceOnDriveException ex)
                     {
                         // The exception arrives on the worker thread, so the message box is sent
-                        // to the UI thread. The return stops the copy and leaves errorOccured as
-                        // it was.
+                        // to the UI thread. The return stops the copy and marks the run as
+                        // failed.
                         if (this.InvokeRequired)
                         {
                             this.Invoke(new InvokeHandler(ShowNoSpace));
@@ -519,6 +525,7 @@ namespace Peldatro.IPVisorMultiplayer
                             ShowNoSpace();
                         }
 
+                        errorOccured = true;
                         ExceptionManager.Publish(ex);
                         return;
                     }
@@ -681,7 +688,7 @@ namespace Peldatro.IPVisorMultiplayer
         /// <param name="e">Параметры события</param>
         private void cbDevice_SelectedIndexChanged(object sender, EventArgs e)
         {
-            curCamera = allCameras[cbDevice.SelectedIndex];
+            curCamera = shownCameras[cbDevice.SelectedIndex];
 
             lbIP.Text = curCamera.conString.ip;
             lbChannel.Text = curCamera.conString.channel.ToString();
@@ -793,6 +800,7 @@ namespace Peldatro.IPVisorMultiplayer
                 }
             }
 
+            g.Dispose();
             cb.DropDownWidth = maxWidth;
         }
 
@@ -858,6 +866,7 @@ namespace Peldatro.IPVisorMultiplayer
                     }
 
                     cbDevice.Items.Add(cam.DeviceName);
+                    shownCameras.Add(cam);
                 }
                 catch (Exception ex)
                 {
@@ -870,7 +879,7 @@ namespace Peldatro.IPVisorMultiplayer
             {
                 // Setting SelectedIndex raises SelectedIndexChanged, which loads the first list.
                 // -1 selects the first camera.
-                cbDevice.SelectedIndex = (startIndex != -1) ? startIndex : 0;
+                cbDevice.SelectedIndex = (startIndex != -1) ? shownCameras.IndexOf(allCameras[startIndex]) : 0;
             }
         }
     }
