@@ -24,15 +24,20 @@ namespace Peldatro.IPVisorMultiplayer
             get
             {
                 if (!IsSqlAuthorization)
-                    return String.Format(windowsConnectionStringPattern,
-                                         Server,
-                                         Database);
+                    return new SqlConnectionStringBuilder
+                    {
+                        DataSource = Server,
+                        InitialCatalog = Database,
+                        IntegratedSecurity = true
+                    }.ConnectionString;
                 else
-                    return String.Format(sqlConnectionStringPattern,
-                                         Server,
-                                         Database,
-                                         SqlUser,
-                                         SqlPassword);
+                    return new SqlConnectionStringBuilder
+                    {
+                        DataSource = Server,
+                        InitialCatalog = Database,
+                        UserID = SqlUser,
+                        Password = SqlPassword
+                    }.ConnectionString;
             }
         }
 
@@ -196,9 +201,9 @@ namespace Peldatro.IPVisorMultiplayer
         {
             ThreadPool.QueueUserWorkItem(x =>
             {
+                var beforeCursor = this.Cursor;
                 try
                 {
-                    var beforeCursor = this.Cursor;
                     // The scan runs on a pool thread, so every control change is sent back through
                     // the captured UI context; Send waits until the UI thread has run the
                     // delegate.
@@ -237,7 +242,7 @@ namespace Peldatro.IPVisorMultiplayer
                     {
                         Cursor = beforeCursor;
                         // Picks the first found server only when nothing is selected yet.
-                        if (cbInstance.SelectedIndex == -1 && cbInstance.Items.Count > 0)
+                        if (String.IsNullOrEmpty(cbInstance.Text) && cbInstance.Items.Count > 0)
                             cbInstance.SelectedIndex = 0;
                     }, null);
                 }
@@ -248,7 +253,11 @@ namespace Peldatro.IPVisorMultiplayer
                 finally
                 {
                     // Runs even when the scan throws, so the button and list do not stay disabled.
-                    syncContext.Send(p => btRefresh.Enabled = cbInstance.Enabled = true, null);
+                    syncContext.Send(p =>
+                    {
+                        Cursor = beforeCursor;
+                        btRefresh.Enabled = cbInstance.Enabled = true;
+                    }, null);
                 }
             });
         }
