@@ -799,21 +799,27 @@ namespace Peldatro.Camera
 
         void PTZ_Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            lock (PTZ_Timer)
+            var timer = PTZ_Timer;
+            if (timer == null)
             {
-                if (curPresetNum >= inTourInfo.Length)
+                return;
+            }
+            lock (timer)
+            {
+                var tourInfo = inTourInfo;
+                if (tourInfo == null)
+                {
+                    timer.Stop();
+                    return;
+                }
+                if (curPresetNum >= tourInfo.Length)
                 {
                     BreakTour();
                     curPresetNum = 0;
                     return;
                 }
-                if (inTourInfo == null && PTZ_Timer != null)
-                {
-                    PTZ_Timer.Stop();
-                    return;
-                }
 
-                System.Data.DataRow curPresetData = inTourInfo[curPresetNum];
+                System.Data.DataRow curPresetData = tourInfo[curPresetNum];
                 try
                 {
                     var presetNum = (int)curPresetData["NumP"];
@@ -824,14 +830,17 @@ namespace Peldatro.Camera
                     }
 
                     curPresetNum++;
-                    PTZ_Timer.Interval = (int)curPresetData["waitTime"] * 1000;
+                    timer.Interval = (int)curPresetData["waitTime"] * 1000;
                 }
                 catch (ThreadAbortException) { /*ignore*/ }
                 catch (System.Exception ex)
                 {
                     throw new PresetCallException(ex);
                 }
-                PTZ_Timer.Start();
+                if (PTZ_Timer == timer)
+                {
+                    timer.Start();
+                }
             }
         }
 
@@ -925,7 +934,7 @@ namespace Peldatro.Camera
 			}
             });
 			
-		var startWasher = Task.Factory.StartNew(async () => {
+		var startWasher = Task.Run(async () => {
             try
             {
                 if (this.WasherConfiguration == null)
@@ -2001,6 +2010,12 @@ namespace Peldatro.Camera
                     this.pictureBuffer.Clear();
                 }
 
+                if (this.videoDecoder != null)
+                {
+                    ((IDisposable)this.videoDecoder).Dispose();
+                    this.videoDecoder = null;
+                }
+
 
                 if (this.checkMotionDetectionAlarmTimer != null)
                 {
@@ -2349,7 +2364,7 @@ namespace Peldatro.Camera
         [NonSerialized]
         public DateTime groupStart = DateTime.MinValue;
 
-        public float goPPS { get { return this.FPS != 0 ? (this.lastGop / this.FPS) : 1; } }
+        public float goPPS { get { return this.FPS != 0 ? ((float)this.lastGop / this.FPS) : 1; } }
 
         private void EnqueueFrame(BaseFrame frame)
         {
@@ -2632,6 +2647,7 @@ namespace Peldatro.Camera
 
                     try
                     {
+                            frame = null;
                             lock (this.preBuffer)
                             {
                                 if (this.preBuffer.Count > 0)
@@ -3824,6 +3840,7 @@ namespace Peldatro.Camera
                 {
                     if (this.connectThread == null)
                     {
+                        this.connectAdditionalFunction = functions;
                         this.connectThread = new Thread(this.TreadConnectWithTimeout)
                         {
                             CurrentCulture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture,
