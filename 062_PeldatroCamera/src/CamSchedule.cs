@@ -488,7 +488,16 @@ namespace Peldatro.Camera
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = Enabled ? 1 : 0;
+            hash = hash * 31 + Everyday.Count;
+            hash = hash * 31 + Monday.Count;
+            hash = hash * 31 + Tuesday.Count;
+            hash = hash * 31 + Wednesday.Count;
+            hash = hash * 31 + Thursday.Count;
+            hash = hash * 31 + Friday.Count;
+            hash = hash * 31 + Saturday.Count;
+            hash = hash * 31 + Sunday.Count;
+            return hash;
         }
 
         public override bool Equals(Object obj)
