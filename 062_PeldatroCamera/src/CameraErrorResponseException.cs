@@ -50,6 +50,13 @@ namespace Peldatro.Camera
 
 		protected CameraErrorResponseException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
+			ErrorCode = info.GetInt32("ErrorCode");
 		} 
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			info.AddValue("ErrorCode", ErrorCode);
+			base.GetObjectData(info, context);
+		}
 	}
 }
