@@ -97,6 +97,10 @@ namespace Peldatro.Camera
             {
                 conStr = new ConString() { ip = Convert.ToString(camInfo["IP"]) };
             }
+            else
+            {
+                conStr = new ConString();
+            }
             if (columns.Contains("PORT"))
             {
                 conStr.port = camInfo.GetValueOrDefault<ushort>("PORT", 80);
