@@ -96,9 +96,12 @@ namespace Peldatro.Camera
                 {
                     if( log.IsDebugEnabled )
                     {
-                        log.DebugFormat(LogMessages.Log_ProfileIsUsed, ConString.Host, current.GetDetailedInformation());
+                        log.DebugFormat(LogMessages.Log_ProfileIsUsed, ConString?.Host, current.GetDetailedInformation());
                     }
-                    ConString.ProfileKey = current.ProfileKey;
+                    if (ConString != null)
+                    {
+                        ConString.ProfileKey = current.ProfileKey;
+                    }
                 }
 
                 CurrentProfileChanged?.Invoke();
@@ -132,7 +135,7 @@ namespace Peldatro.Camera
             {
                 if (null != value && value.Count > 0)
                 {
-                    if (null != editingProfiles && editingProfiles.Count > 0)
+                    if (null != editingProfiles && editingProfiles.Count > 0 && !ReferenceEquals(editingProfiles, value))
                     {
                         editingProfiles.Clear();
                     }
@@ -283,11 +286,11 @@ namespace Peldatro.Camera
             {
                 if(null == firstProfile)
                 {
-                    log.DebugFormat(LogMessages.Log_ProfileNotFound, ConString.HttpHost);
+                    log.DebugFormat(LogMessages.Log_ProfileNotFound, ConString?.HttpHost);
                 }
                 else
                 {
-                    log.DebugFormat(LogMessages.Log_ProfileFound, ConString.HttpHost, firstProfile.GetDetailedInformation());
+                    log.DebugFormat(LogMessages.Log_ProfileFound, ConString?.HttpHost, firstProfile.GetDetailedInformation());
                 }
             }
 
