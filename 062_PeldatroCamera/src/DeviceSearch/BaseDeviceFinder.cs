@@ -24,6 +24,7 @@ namespace Peldatro.Camera.DeviceSearch
 
         protected ConcurrentDictionary<string, DeviceInfo> currentFoundDevices;
         private Task currentFindTask;
+        private readonly object findLock = new object();
 
         /// <inheritdoc />
         public event EventHandler<DeviceInfoEventArgs> DeviceFound;
@@ -65,25 +66,33 @@ namespace Peldatro.Camera.DeviceSearch
                 throw new ArgumentInvalidException(nameof(timeoutMs), timeoutMs);
             }
 
-            if (currentFindTask == null || currentFindTask.IsCompleted)
+            Task findTask;
+            ConcurrentDictionary<string, DeviceInfo> foundDevices;
+            lock (findLock)
             {
-                if (log.IsDebugEnabled)
+                if (currentFindTask == null || currentFindTask.IsCompleted)
                 {
-                    log.DebugFormat(LogMessages.Log_BeginSearch, deviceSeries);
+                    if (log.IsDebugEnabled)
+                    {
+                        log.DebugFormat(LogMessages.Log_BeginSearch, deviceSeries);
+                    }
+
+                    currentFoundDevices = new ConcurrentDictionary<string, DeviceInfo>();
+
+                    // Создадим токен, реагирующий на отмену по таймауту и внешней отмене
+                    var cts = CancellationTokenSource.CreateLinkedTokenSource(cancelToken);
+                    cts.CancelAfter(timeoutMs);
+
+                    currentFindTask = DoFindAsync(cts.Token);
+                    currentFindTask.ContinueWith(_ => cts.Dispose(), TaskScheduler.Default);
                 }
-
-                currentFoundDevices = new ConcurrentDictionary<string, DeviceInfo>();
-
-                // Создадим токен, реагирующий на отмену по таймауту и внешней отмене
-                var cts = CancellationTokenSource.CreateLinkedTokenSource(cancelToken);
-                cts.CancelAfter(timeoutMs);
-
-                currentFindTask = DoFindAsync(cts.Token);
+                findTask = currentFindTask;
+                foundDevices = currentFoundDevices;
             }
 
             try
             {
-                await currentFindTask.ConfigureAwait(false);
+                await findTask.ConfigureAwait(false);
             }
             catch (OperationCanceledException)
             {
@@ -98,11 +107,11 @@ namespace Peldatro.Camera.DeviceSearch
             {
                 if (log.IsDebugEnabled)
                 {
-                    log.DebugFormat(LogMessages.Log_EndSearch, deviceSeries, currentFoundDevices.Count);
+                    log.DebugFormat(LogMessages.Log_EndSearch, deviceSeries, foundDevices.Count);
                 }
             }
 
-            return currentFoundDevices.Values.ToList();
+            return foundDevices.Values.ToList();
         }
 
         protected abstract Task DoFindAsync(CancellationToken cancelToken);
