@@ -87,6 +87,7 @@ namespace Peldatro.Camera.DeviceSearch
                                     if (log.IsVerboseEnabled)
                                         log.VerboseFormat("<<== [{0}] {1}", deviceInfo.IPAddress, deviceInfo);
 
+                                    result.Add(deviceInfo);
                                     InvokeDeviceFound(deviceInfo, cancelToken);
                                 }
                             }
