@@ -98,6 +98,7 @@ namespace Peldatro.Camera.DeviceSearch
                     break;
             }
             finder.DeviceFound -= DeviceFound;
+            tokenSource.Dispose();
 
             return result;
         }
