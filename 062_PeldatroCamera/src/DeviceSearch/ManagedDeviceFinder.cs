@@ -64,7 +64,7 @@ namespace Peldatro.Camera.DeviceSearch
                 .AddressList
                 .Where(address => address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
 
-            var adapters = NetworkInterfaceCache?.GetAllNetworkInterfaces() ?? NetworkInterface.GetAllNetworkInterfaces()
+            var adapters = (NetworkInterfaceCache?.GetAllNetworkInterfaces() ?? NetworkInterface.GetAllNetworkInterfaces().AsEnumerable())
                 .Where(adapter => adapter.OperationalStatus == OperationalStatus.Up &&
                                   adapter.NetworkInterfaceType.In(NetworkInterfaceType.Ethernet,
                                                                   NetworkInterfaceType.FastEthernetT,
