@@ -7,7 +7,7 @@ namespace Peldatro.Camera
 	public class FirmwareIsNotComparableException : DifferentPublishException
 	{
 		public FirmwareIsNotComparableException(FirmwareVersion firmware1, FirmwareVersion firmware2, PublishVariants publishVariant = PublishVariants.Global)
-			: base(string.Format(ErrorMessages.FirmwareVersionIsNotComparableException, firmware1.GetType().FullName, firmware2.GetType().FullName, firmware1.String, firmware2.String))
+			: base(string.Format(ErrorMessages.FirmwareVersionIsNotComparableException, firmware1.GetType().FullName, firmware2?.GetType().FullName, firmware1.String, firmware2?.String))
 		{
 			this.publishVariant = publishVariant;
 		}
