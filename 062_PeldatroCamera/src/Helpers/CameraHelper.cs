@@ -89,6 +89,7 @@ namespace Peldatro.Camera.Helpers
       {
         ExceptionManager.Publish(ex);
         MessageBox.Show(ErrorMessages.CameraHelper_ChangePasswordForCamera_ErrorSetUserConfig);
+        return false;
       }
       return true;
     }
