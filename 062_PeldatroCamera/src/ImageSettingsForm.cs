@@ -14,6 +14,7 @@ namespace Peldatro.Camera
 
         private bool InitMode = false;
         private bool ValuesChanged = false;
+        private volatile bool closing = false;
         private DialogResult dr = DialogResult.Cancel;
 
         private IAMImageOptions initImageSettings;
@@ -182,23 +183,29 @@ namespace Peldatro.Camera
                 if (System.DateTime.Now - lastChangeTime < new TimeSpan(0, 0, 0, 0, 200))
                     return;
 
-                if (ValuesChanged)
+                if (ValuesChanged && !closing)
                 {
-                    if (OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, SaveSettingsFinish))
+                    ValuesChanged = false;
+                    if (!OnSaveSettingsNeeded((IAMImageOptions)currentImageSettings.Clone(), SettingsCategory.ImageOptions, null, SaveSettingsFinish))
                     {
-                        ValuesChanged = false;
+                        ValuesChanged = true;
                     }
                 }
             }
             catch (Exception Ex)
             {
+                ValuesChanged = true;
                 ExceptionManager.Publish(new CameraParamsSetException(camera.conString,
                     "ImageSettings", Ex));
             }
             finally
             {
                 // восстановим уведомление
-                UpdateImageSettingsTimer.Start();
+                lock (UpdateImageSettingsTimer)
+                {
+                    if (!closing)
+                        UpdateImageSettingsTimer.Start();
+                }
             }
         }
 
@@ -227,7 +234,11 @@ namespace Peldatro.Camera
 
         private void ImageSettingsForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            UpdateImageSettingsTimer.Stop();
+            lock (UpdateImageSettingsTimer)
+            {
+                closing = true;
+                UpdateImageSettingsTimer.Stop();
+            }
             if (dr == DialogResult.Cancel)
             {
                 try
@@ -298,7 +309,7 @@ namespace Peldatro.Camera
                 {
                     InitMode = true;
                     numBrightnes.Value = currentImageSettings.Brightness;
-                    numContrast.Value = currentImageSettings.Contrast;
+                    numContrast.Value = Math.Min((int)currentImageSettings.Contrast, 100);
                     numHue.Value = currentImageSettings.Hue;
                     numSaturation.Value = currentImageSettings.Saturation;
                     InitMode = false;
