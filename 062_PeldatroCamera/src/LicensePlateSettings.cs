@@ -54,7 +54,7 @@ namespace Peldatro.Camera
         public bool Equals(LicensePlateSettings other)
         {
             if (!object.Equals(other, null)
-                && this.Number.ToUpper() == other.Number.ToUpper()
+                && this.Number?.ToUpper() == other.Number?.ToUpper()
                 && this.Begin == other.Begin
                 && this.End == other.End)
             {
