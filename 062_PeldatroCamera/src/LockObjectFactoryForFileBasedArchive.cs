@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Peldatro.Camera
 {
@@ -17,6 +18,11 @@ namespace Peldatro.Camera
         {
             lock (collectionObjectsForLock) 
             {
+                while (collectionObjectsForLock.FindAll(q => q.Path.StartsWith(key)).Count > 1)
+                {
+                    Monitor.Wait(collectionObjectsForLock);
+                }
+
                 var obj = collectionObjectsForLock.Find(q => q.Path.StartsWith(key));
                 if (obj != null) 
                 {
@@ -51,6 +57,7 @@ namespace Peldatro.Camera
                 if (objectForLock.Count == 0) 
                 {
                     collectionObjectsForLock.Remove(objectForLock);
+                    Monitor.PulseAll(collectionObjectsForLock);
                 }
             }
         }
