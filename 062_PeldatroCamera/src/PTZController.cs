@@ -72,7 +72,7 @@ namespace Peldatro.Camera
         protected static DBManager.DBManager dbMan = null;
 		// data base manager object
 
-        private object ptzControllerLockObject = new object();
+        private static object ptzControllerLockObject = new object();
 
         private static bool isChangeWasherConfigurations = true;
         private static ICollection<WasherConfiguration> washerConfigurations = new List<WasherConfiguration>();
@@ -88,6 +88,8 @@ namespace Peldatro.Camera
             dbPath = Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath ?? System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             dbPath = System.IO.Path.Combine(dbPath, "DB", "Settings.FDB");
 
+            lock (ptzControllerLockObject)
+            {
             dbMan = new DBManager.DBManager(dbPath);
 
 			try
@@ -149,6 +151,7 @@ namespace Peldatro.Camera
                 if (dbMan != null)
                     dbMan.Disconnect();
             }
+            }
 
 		}
 
@@ -183,6 +186,7 @@ namespace Peldatro.Camera
                 if (inDS == null || cam.MacAddress == null || MAC == "")
                     throw new PTZControllerGetDataException(new WrongDataException(inDS == null ? "inDS" : "cam.MacAddress", "PTZController.GetData"));
 
+                lock (ptzControllerLockObject)
                 {
                     // select a Preset table and clone its structure into inDS.Tables
                     DataSet result = dbMan.QuerryExecuteSellectWithConnect("select * from Preset where (MACADDRESS=? and CHANNEL=?) order by NumP", new object[] {MAC, cam.conString.channel});
@@ -236,7 +240,9 @@ namespace Peldatro.Camera
 	        if(querry == null) throw new ArgumentNullException("querry");
             if(inDS == null) throw new ArgumentNullException("inDS");
 
-            DataSet result = dbMan.QuerryExecuteSellectWithConnect(querry, querryParam);
+            DataSet result;
+            lock (ptzControllerLockObject)
+                result = dbMan.QuerryExecuteSellectWithConnect(querry, querryParam);
             if (result != null)
             {
                 result.Tables[0].TableName = tableName;
@@ -343,7 +349,9 @@ namespace Peldatro.Camera
 
         private ICollection<WasherConfiguration> GetWasherConfiguration()
         {
-            DataSet ds = dbMan.QuerryExecuteSellectWithConnect(string.Format("select * from {0}", washerTableName), new object[0]);
+            DataSet ds;
+            lock (ptzControllerLockObject)
+                ds = dbMan.QuerryExecuteSellectWithConnect(string.Format("select * from {0}", washerTableName), new object[0]);
             var washerConfigs = new List<WasherConfiguration>(ds.Tables["Table"].Rows.Count);
             for (int i = 0; i < ds.Tables["Table"].Rows.Count; i++)
             {
@@ -356,14 +364,17 @@ namespace Peldatro.Camera
         {
             if(cam == null) throw new ArgumentNullException("cam");
 
-            if (isChangeWasherConfigurations)
+            lock (ptzControllerLockObject)
             {
-                washerConfigurations = GetWasherConfiguration();
-                isChangeWasherConfigurations = false;
-            }
+                if (isChangeWasherConfigurations)
+                {
+                    washerConfigurations = GetWasherConfiguration();
+                    isChangeWasherConfigurations = false;
+                }
 
-            return washerConfigurations.FirstOrDefault(
-                o => o.MACADDRESS == MACAddress.MacAddressToString(cam.MacAddress, "-") && o.CHANNEL == cam.conString.channel);
+                return washerConfigurations.FirstOrDefault(
+                    o => o.MACADDRESS == MACAddress.MacAddressToString(cam.MacAddress, "-") && o.CHANNEL == cam.conString.channel);
+            }
         }
 
 		public virtual void DellWasherOptions(WasherConfiguration opt)
@@ -419,7 +430,7 @@ namespace Peldatro.Camera
 		                }, -1);
 
 		            return WasherConfiguration.CreateWasherOptionsFromRow(((DataSet)dbMan.QuerryExecuteSellect(
-		                string.Format("select * from {0} where (MACADDRESS=? and CHANNEL=?)", washerTableName),
+		                string.Format("select * from {0} where (MACADDRESS=? and CHANNEL=?) order by WID desc", washerTableName),
 		                new object[] { MACAddress.MacAddressToString(cam.MacAddress, "-"), cam.conString.channel })).Tables["Table"].Rows[0], options);
 		        }
 		        finally
@@ -687,7 +698,7 @@ namespace Peldatro.Camera
 					{
 						if(row.RowState != System.Data.DataRowState.Deleted & row.RowState != System.Data.DataRowState.Detached)
 						{
-							result.Add (new PresetDescription((int)row["NumP"],(string)row["PresetName"]));
+							result.Add (new PresetDescription((int)row["NumP"], row["PresetName"] as string));
 						}
 					}
 				return result;
@@ -812,7 +823,7 @@ namespace Peldatro.Camera
 
 					foreach(DataRow row in cam.PresetConfig.Tables["Preset"].Rows)
 					{
-						if(row.RowState != System.Data.DataRowState.Deleted)
+						if(row.RowState != System.Data.DataRowState.Deleted && !row.IsNull("ButtonNum"))
 						{
 							buttons.Add ((int)row ["ButtonNum"]);
 						}
