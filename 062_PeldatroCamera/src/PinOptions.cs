@@ -95,7 +95,17 @@ namespace Peldatro.Camera
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                var hash = 17;
+                hash = hash * 31 + Enabled.GetHashCode();
+                hash = hash * 31 + NormalState.GetHashCode();
+                hash = hash * 31 + Index;
+                hash = hash * 31 + Triggered.GetHashCode();
+                hash = hash * 31 + TriggerDurationMs.GetHashCode();
+                hash = hash * 31 + KeepTriggered.GetHashCode();
+                return hash;
+            }
         }
     }
 }
