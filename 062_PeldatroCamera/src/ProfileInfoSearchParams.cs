@@ -48,7 +48,9 @@ namespace Peldatro.Camera
 
             public override bool Equals(object obj)
             {
-                return !Object.Equals(obj, null) && ((obj.GetHashCode() == GetHashCode()));
+                var other = obj as PriorityFields;
+                return !Object.Equals(other, null) && obj.GetType() == GetType() &&
+                    other.ProfileKey == ProfileKey && other.VideoFormat == VideoFormat && other.Resolution == Resolution;
             }
 
 			#endregion
@@ -119,7 +121,13 @@ namespace Peldatro.Camera
 
         public override bool Equals(object obj)
         {
-            return !Object.Equals(obj, null) && ((obj.GetHashCode() == GetHashCode()));
+            var other = obj as ProfileInfoSearchParams;
+            return !Object.Equals(other, null) && obj.GetType() == GetType() &&
+                obj.GetHashCode() == GetHashCode() &&
+                String.Equals(ProfileKey, other.ProfileKey) &&
+                VideoFormat == other.VideoFormat &&
+                Object.Equals(Resolution, other.Resolution) &&
+                Object.Equals(Priority, other.Priority);
         }
 
 		#endregion
