@@ -33,8 +33,8 @@ namespace Peldatro.Camera
 		private void ProfileProperty_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
 		{
 			ProfileProperty.Refresh();
-			ProfileChanged = profiles.UpdateAvailableResolutions(true);
-			ProfileChanged = ProfileChanged || profiles.UpdateMaxFrameRates(true);
+			ProfileChanged |= profiles.UpdateAvailableResolutions(true);
+			ProfileChanged |= profiles.UpdateMaxFrameRates(true);
 		}
 
 		private void ProfileSettingForm_FormClosing(object sender, FormClosingEventArgs e)
