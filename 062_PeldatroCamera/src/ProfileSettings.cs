@@ -145,6 +145,7 @@ namespace Peldatro.Camera
 					dgProfiles[1, id].Value = deviceProfiles.EditingProfiles[id].VideoFormat.ToString();
 
 				AvailableProfileChanged?.Invoke(AvailableProfileOperation.ResolutionChanged, frm.ProfileChanged);
+				frm.Dispose();
 			}
 
 		}
@@ -171,7 +172,7 @@ namespace Peldatro.Camera
 				{
 					for (int i = 1; i < deviceProfiles.Count; i++)
 					{
-						if (dgProfiles.SelectedRows[0].Index != i)
+						if (dgProfiles.SelectedRows[0].Index != i && deviceProfiles.EditingProfiles[i].IsEnable)
 						{
 							deviceProfiles.EditingProfiles[i].IsEnable = false;
 							enabled_profile_count--;
@@ -229,7 +230,7 @@ namespace Peldatro.Camera
 			}
 
 			var changed = deviceProfiles.UpdateAvailableResolutions(true);
-			changed = changed || deviceProfiles.UpdateMaxFrameRates(true);
+			changed = deviceProfiles.UpdateMaxFrameRates(true) || changed;
 			AvailableProfileChanged?.Invoke(AvailableProfileOperation.ProfileAdded, changed);
 		}
 
@@ -256,12 +257,15 @@ namespace Peldatro.Camera
 				if (canDisable)
 				{
 					deviceProfiles.EditingProfiles[ind].IsEnable = false;
+					enabled_profile_count--;
 					dgProfiles.Rows[ind].Selected = false;
 					groupChanged = true;
 
 					if (CanDoAutoSwitch() && this.deviceProfiles.Count == 3)
 					{
 						var ind_switch = GetIndexForSwitch(ind);
+						if (!deviceProfiles.EditingProfiles[ind_switch].IsEnable)
+							enabled_profile_count++;
 						deviceProfiles.EditingProfiles[ind_switch].IsEnable = true;
 					}
 				}
@@ -291,7 +295,7 @@ namespace Peldatro.Camera
 				}
 
 				var changed = deviceProfiles.UpdateAvailableResolutions(true);
-				changed = changed || deviceProfiles.UpdateMaxFrameRates(true);
+				changed = deviceProfiles.UpdateMaxFrameRates(true) || changed;
 				if (groupChanged)
 					AvailableProfileChanged?.Invoke(AvailableProfileOperation.ProfileDeleted, changed);
 			}
