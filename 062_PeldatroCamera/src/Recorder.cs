@@ -399,9 +399,11 @@ namespace Peldatro.Camera
         {
             try
             {
-                RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\GNU\\ffdshow_enc", true);
-                key.SetValue("fourcc", FourCC.MmioStringToFOURCC("MPG2", 0));
-                key.SetValue("quant_type", 1);
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\GNU\\ffdshow_enc", true))
+                {
+                    key.SetValue("fourcc", FourCC.MmioStringToFOURCC("MPG2", 0));
+                    key.SetValue("quant_type", 1);
+                }
             }
             catch { }
 
