@@ -23,14 +23,14 @@ namespace Peldatro.Camera.Settings {
 
 		public BaseDateTimeSettings(BaseDateTimeSettings original) {
 			this.model = original.model;
-			this.DeviceDateTime.Value = original.deviceDateTime.Value;
+			this.DeviceDateTime.Value = original.DeviceDateTime.Value;
 			this.DeviceDateTimeFilledAt = original.DeviceDateTimeFilledAt;
-			this.TimeZone.Value = original.timeZone.Value;
-			this.SyncMode.Value = original.syncMode.Value;
-			this.NtpServerSetManually.Value = original.ntpServerSetManually.Value;
-			this.NtpServerAddress.Value = original.ntpServerAddress.Value;
-			this.NtpServerPort.Value = original.ntpServerPort.Value;
-			this.NtpSyncInterval.Value = original.ntpSyncInterval.Value;
+			this.TimeZone.Value = original.TimeZone.Value;
+			this.SyncMode.Value = original.SyncMode.Value;
+			this.NtpServerSetManually.Value = original.NtpServerSetManually.Value;
+			this.NtpServerAddress.Value = original.NtpServerAddress.Value;
+			this.NtpServerPort.Value = original.NtpServerPort.Value;
+			this.NtpSyncInterval.Value = original.NtpSyncInterval.Value;
 		}
 
 		public virtual bool HasChanges => DeviceDateTime.IsValueChanged
