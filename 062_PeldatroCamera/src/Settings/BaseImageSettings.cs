@@ -10,7 +10,10 @@ namespace Peldatro.Camera.Settings {
 	[Serializable]
 	public abstract class BaseImageSettings : BaseSettingsChangeNotifier, ICloneable {
 		protected bool canApplySettings = true;
-		protected bool hasUnsavedChanges;
+		protected volatile bool hasUnsavedChanges;
+
+		[NonSerialized]
+		private int retryRunning;
 
 		protected SaveSettingsFinishCallBack supressedDelegate;
 
@@ -38,15 +41,20 @@ namespace Peldatro.Camera.Settings {
 				if (!saved) {
 					this.hasUnsavedChanges = true;
 
-					Task.Run(() => {
-						while (hasUnsavedChanges) {
-							Thread.Sleep(1500);
-							if (hasUnsavedChanges)
-								hasUnsavedChanges = !OnSaveSettingsNeeded(this, SettingsCategory.ImageOptions, null, supressedDelegate);
-						}
+					if (Interlocked.CompareExchange(ref retryRunning, 1, 0) == 0)
+						Task.Run(() => {
+							do {
+								while (hasUnsavedChanges) {
+									Thread.Sleep(1500);
+									if (hasUnsavedChanges)
+										hasUnsavedChanges = !OnSaveSettingsNeeded(this, SettingsCategory.ImageOptions, null, callBack);
+								}
 
-						supressedDelegate = null;
-					});
+								Interlocked.Exchange(ref retryRunning, 0);
+							} while (hasUnsavedChanges && Interlocked.CompareExchange(ref retryRunning, 1, 0) == 0);
+
+							supressedDelegate = null;
+						});
 				}
 			}
 			else
