@@ -10,7 +10,7 @@ namespace Peldatro.Camera.Settings {
 		private event EventHandler<SaveSettingsNeededArgs> saveSettingsNeeded;
 		public event EventHandler<SaveSettingsNeededArgs> SaveSettingsNeeded {
 			add { this.saveSettingsNeeded += value; this.HasEvent = true; }
-			remove { this.saveSettingsNeeded -= value; this.HasEvent = false; }
+			remove { this.saveSettingsNeeded -= value; this.HasEvent = this.saveSettingsNeeded != null; }
 		}
 
 		public List<IAMCamera> DeviceChannels { get; set; }
