@@ -107,7 +107,7 @@ namespace Peldatro.Camera.Settings
         /// <remarks>Если нету доступного предыдущего значения для изменения или IsValueChanged==<c>false</c> то метод не выполняется.</remarks>
         public override void RejectChanges(bool leaveChangedState = false)
         {
-            if (IsValueChanged)
+            if (IsValueChanged && previousValue.HasValue)
             {
                 optionValue = (bool)previousValue;
                 previousValue = null;
