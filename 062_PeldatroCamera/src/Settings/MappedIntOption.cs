@@ -236,7 +236,7 @@ namespace Peldatro.Camera.Settings
                     {
                         optionValue = table.Count;
                     }
-                    else if (optionValue < Convert.ToInt32(table[0].InValue))
+                    else if (optionValue != int.MinValue && optionValue < Convert.ToInt32(table[0].InValue))
                     {
                         optionValue = Convert.ToInt32(table[0].InValue);
                     }
