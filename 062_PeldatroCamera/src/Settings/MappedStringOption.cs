@@ -244,9 +244,9 @@ namespace Peldatro.Camera.Settings
                 {
                     if (currentValue > table.Count)
                     {
-                        currentValue = table.Count;
+                        optionValue = table[table.Count - 1].InValue;
                     }
-                    else if (int.TryParse(table[0].InValue.Replace("dB", string.Empty), out int intValue) && currentValue < intValue)
+                    else if (optionValue != undefinedValue && int.TryParse(table[0].InValue.Replace("dB", string.Empty), out int intValue) && currentValue < intValue)
                     {
                         optionValue = table[0].InValue;
                     }
