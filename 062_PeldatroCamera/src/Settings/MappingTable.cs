@@ -177,7 +177,7 @@ namespace Peldatro.Camera.Settings
         /// <returns>Строковое значение для запроса к камере или null, если не определено.</returns>
         public string GetExtValueByInValue(string inValue)
         {
-            if (items.Count == 2)
+            if (items.Count == 2 && items.All(i => i.InValue != inValue))
             {
                 return inValue;
             }
