@@ -39,7 +39,7 @@ namespace Peldatro.Camera.Settings
             Patronymic = other.Patronymic;
             StaffNumber = other.StaffNumber;
 
-            AccessSettings = (AccessSettings)other.AccessSettings.Clone();
+            AccessSettings = (AccessSettings)other.AccessSettings?.Clone();
 
             Portrait = other.Portrait;
 
