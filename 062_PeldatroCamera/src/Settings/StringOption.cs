@@ -77,7 +77,7 @@ namespace Peldatro.Camera.Settings
         {
             get
             {
-                return Range.FindIndex(value => value.Option == Value);
+                return Range == null ? -1 : Range.FindIndex(value => value.Option == Value);
             }
         }
 
