@@ -350,6 +350,7 @@ namespace Peldatro.Camera.Settings
             configuration.WasherInterval = options.WasherIntervalDefault;
             configuration.BrushDelay = options.BrushDelayDefault;
             configuration.BrushDuration = options.BrushDurationDefault;
+            configuration.isChanged = true;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
     }
