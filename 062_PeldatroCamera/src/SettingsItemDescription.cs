@@ -212,7 +212,7 @@ namespace Peldatro.Camera
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return type.GetHashCode() ^ (group == null ? 0 : group.GetHashCode()) ^ (name == null ? 0 : name.GetHashCode());
         }
 
         public override bool Equals(object obj)
@@ -260,13 +260,13 @@ namespace Peldatro.Camera
                 }
                 if (this.type == SettingsItemTypes.Schedule)
                 {
-                    result.varObj = ((CamSchedule)this.varObj).Clone();
+                    result.varObj = this.varObj == null ? null : ((CamSchedule)this.varObj).Clone();
                 }
                 else if (this.type == SettingsItemTypes.MulSchedule)
                 {
                     result.multiVarObj = new object[this.multiVarObj.Length];
                     for (int i = 0; i < this.multiVarObj.Length; ++i)
-                        result.multiVarObj[i] = ((CamSchedule)this.multiVarObj[i]).Clone();
+                        result.multiVarObj[i] = this.multiVarObj[i] == null ? null : ((CamSchedule)this.multiVarObj[i]).Clone();
                 }
                 else
                     result.varObj = this.varObj;
