@@ -373,6 +373,7 @@ namespace Peldatro.Camera
       : base(index.ToString())
     {
       this.Index = index;
+      this.Resolution = new VideoResolution();
     }
 
     protected VideoProfileInfo(VideoProfileInfo profile)
@@ -458,10 +459,10 @@ namespace Peldatro.Camera
 
         if (!hasAttributes || ShouldShow)
         {
-          if (_prop.Name == "Framerate")
+          if (_prop.Name == "FrameRate")
           {
             object _framerateValue = _prop.GetValue(this);
-            if (_framerateValue is double && (double)_framerateValue == 0d)
+            if (_framerateValue is float && (float)_framerateValue == 0f)
               continue;
           }
           _filteredDescriptors.Add(_prop);
