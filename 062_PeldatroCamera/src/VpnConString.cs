@@ -197,7 +197,7 @@ namespace Peldatro.Camera
         {
             VpnConString vpnConString = base.Clone<VpnConString>();
             vpnConString.RegistrationIP = RegistrationIP;
-            vpnConString.LanMac = LanMac.ToArray();
+            vpnConString.LanMac = LanMac == null ? null : LanMac.ToArray();
             return vpnConString;
         }
 
