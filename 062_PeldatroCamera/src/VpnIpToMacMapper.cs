@@ -97,6 +97,10 @@ namespace Peldatro.Camera
                                 _isEnabled = false;
                                 log.Warn(LogMessages.Log_VpnIpMapper_Disabled);
                             }
+                            else
+                            {
+                                throw;
+                            }
                         }
                     }
                 }
@@ -259,7 +263,10 @@ namespace Peldatro.Camera
                             _addressCache[vpnIp].MAC = null;
 
                             // Добавляем в список клиентов, для которых нужно обновить MAC адреса 
-                            _clientsPendingMacUpdate.Add(client);
+                            lock (_clientsPendingMacUpdateLocker)
+                            {
+                                _clientsPendingMacUpdate.Add(client);
+                            }
                             log.InfoFormat(LogMessages.Log_VpnIpMapper_ClientEditStartedInCache,
                                 vpnIp, realIp, realPort);
                         }
@@ -274,7 +281,10 @@ namespace Peldatro.Camera
                             }
                         );
 
-                        _clientsPendingMacUpdate.Add(client);
+                        lock (_clientsPendingMacUpdateLocker)
+                        {
+                            _clientsPendingMacUpdate.Add(client);
+                        }
 
                         log.InfoFormat(LogMessages.Log_VpnIpMapper_ClientAddedToCache, vpnIp, realIp, realPort);
                     }
@@ -371,7 +381,7 @@ namespace Peldatro.Camera
                 }
                 if (blockedResources.Count > 0)
                 {
-                    WaitHandle[] allBlockedResources = blockedResources.ToArray();
+                    WaitHandle[] allBlockedResources = blockedResources.Take(64).ToArray();
                     WaitHandle.WaitAny(allBlockedResources);
                 }
             } while (blockedResources.Count > 0);
@@ -401,7 +411,13 @@ namespace Peldatro.Camera
                 }
 
                 // Ждём, пока обновится MAC
-                macBlocWaiter.WaitOne();
+                try
+                {
+                    macBlocWaiter.WaitOne();
+                }
+                catch (ObjectDisposedException)
+                {
+                }
 
                 if (_isDisposing || _isDisposed)
                 {
