@@ -156,7 +156,7 @@ namespace Peldatro.Camera
                 conf.BrushDuration = BrushDuration;
                 conf.isChanged = true;
             }
-            if (conf.NumP != WasherNumP)
+            if (preset_comboBox.SelectedItem != null && conf.NumP != WasherNumP)
             {
                 conf.NumP = WasherNumP;
                 conf.isChanged = true;
