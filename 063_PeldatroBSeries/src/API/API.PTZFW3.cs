@@ -255,8 +255,8 @@ namespace Peldatro.BSeries.API
 					"continuouspantilt=0,{0}&channel={1}&user={2}&pwd={3}",
 						speed,
 						device.conString.channel,
-						device.conString.login,
-						device.conString.password
+						Uri.EscapeDataString(device.conString.login),
+						Uri.EscapeDataString(device.conString.password)
 				), 
 				PTZCommandType.StartMoveCommand
 			);
@@ -284,8 +284,8 @@ namespace Peldatro.BSeries.API
 					"continuouspantilt=0,{0}&channel={1}&user={2}&pwd={3}",
 					-speed,
 					device.conString.channel, 
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -313,8 +313,8 @@ namespace Peldatro.BSeries.API
 					"continuouspantilt={0},0&channel={1}&user={2}&pwd={3}",
 					-speed,
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -342,8 +342,8 @@ namespace Peldatro.BSeries.API
 					"continuouspantilt={0},0&channel={1}&user={2}&pwd={3}",
 					speed,
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -368,8 +368,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuouspantilt=0,0&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StopMoveCommand
 			);
@@ -388,8 +388,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuouszoom=1&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -414,8 +414,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuouszoom=-1&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -441,8 +441,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuouszoom=0&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StopMoveCommand
 			);
@@ -471,8 +471,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuousfocus=1&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -497,8 +497,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuousfocus=-1&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -523,8 +523,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"continuousfocus=0&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StopMoveCommand
 			);
@@ -542,8 +542,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"light=on&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				), 
 				PTZCommandType.LampCommand
 			);
@@ -563,8 +563,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"light=off&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.LampCommand
 			);
@@ -584,8 +584,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"wiper=on&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				), 
 				PTZCommandType.BrushCommand
 			);
@@ -605,8 +605,8 @@ namespace Peldatro.BSeries.API
 				string.Format(
 					"wiper=off&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				), 
 				PTZCommandType.BrushCommand
 			);
@@ -647,7 +647,7 @@ namespace Peldatro.BSeries.API
 		public void FixedPreset(int id)
 		{
 			//Команда выполняется сразу, минуя очередь команд
-			ExecutePresetRequery(device.conString, device.NetworkTimeouts, string.Format("setpresetno={0}&user={1}&pwd={2}&channel={3}", id, device.conString.login, device.conString.password, device.conString.channel));
+			ExecutePresetRequery(device.conString, device.NetworkTimeouts, string.Format("setpresetno={0}&user={1}&pwd={2}&channel={3}", id, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), device.conString.channel));
 		}
 
 
@@ -658,7 +658,7 @@ namespace Peldatro.BSeries.API
 		public void RemovePreset(int id)
 		{
 			//Команда выполняется сразу, минуя очередь команд
-			ExecutePresetRequery(device.conString, device.NetworkTimeouts, string.Format("removepresetno={0}&user={1}&pwd={2}&channel={3}", id, device.conString.login, device.conString.password, device.conString.channel));
+			ExecutePresetRequery(device.conString, device.NetworkTimeouts, string.Format("removepresetno={0}&user={1}&pwd={2}&channel={3}", id, Uri.EscapeDataString(device.conString.login), Uri.EscapeDataString(device.conString.password), device.conString.channel));
 		}
 
 
@@ -673,8 +673,8 @@ namespace Peldatro.BSeries.API
 					"gotopresetno={0}&channel={1}&user={2}&pwd={3}",
 					id,
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					Uri.EscapeDataString(device.conString.login),
+					Uri.EscapeDataString(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
