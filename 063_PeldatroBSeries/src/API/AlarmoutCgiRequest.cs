@@ -97,7 +97,7 @@ namespace Peldatro.BSeries.API
             else
             {
                 requestStr =
-                    $"http://{conString.HttpHost}/cgi-bin/alarmout_cgi?user={conString.login}&pwd={conString.password}&channel={conString.channel}";
+                    $"http://{conString.HttpHost}/cgi-bin/alarmout_cgi?user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}&channel={conString.channel}";
             }
             if (isIntercom)
             {
