@@ -357,7 +357,7 @@ namespace Peldatro.BSeries.API
             bool allPhonesEmpty = true;
             for (int phoneIndex = 0; phoneIndex < phonesToSet; phoneIndex++)
             {
-                requestStr += string.Format("&Phone{0}={1}", phoneIndex + 1, options.Phones[phoneIndex]);
+                requestStr += string.Format("&Phone{0}={1}", phoneIndex + 1, Uri.EscapeDataString(options.Phones[phoneIndex] ?? string.Empty));
                 if (!string.IsNullOrEmpty(options.Phones[phoneIndex]) && !string.IsNullOrWhiteSpace(options.Phones[phoneIndex]))
                 {
                     allPhonesEmpty = false;
