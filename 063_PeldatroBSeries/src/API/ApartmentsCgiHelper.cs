@@ -71,7 +71,7 @@ namespace Peldatro.BSeries.API
         internal void GetExistingApartmentNumbersRange(int min, int max, out int first, out int last)
         {
             first = last = 0;
-            for (int i = min; i < max; i++)
+            for (int i = min; i <= max; i++)
             {
                 ApartmentOptions options = GetApartmentOptions(i);
                 if (!options.Equals(EmptyOptions, false))
