@@ -58,7 +58,7 @@ namespace Peldatro.BSeries.API
         internal void GetExistingApartmentNumbersRange(int min, int max, out int first, out int last)
         {
             first = last = 0;
-            for (int j = min; j < max; j++)
+            for (int j = min; j <= max; j++)
             {
                 ApartmentOptions opts = GetApartmentOptions(j);
                 if (!opts.Equals(EmptyOptions, compareNumber: false))
@@ -171,7 +171,7 @@ namespace Peldatro.BSeries.API
             bool allEmptyNumbers = true;
             for (var i = 0; i < phonesCount; i++)
             {
-                requestStr += $"&Phone{i + 1}={options.Phones[i]}";
+                requestStr += $"&Phone{i + 1}={Uri.EscapeDataString(options.Phones[i] ?? "")}";
                 if (!string.IsNullOrEmpty(options.Phones[i])
                     && !string.IsNullOrWhiteSpace(options.Phones[i]))
                 {
