@@ -81,7 +81,7 @@ namespace Peldatro.BSeries.API
                     requestStr,
                     conString, networkTimeouts);
                 ThrowExceptionIfErrorRespose(conString, requestStr, response.BodyLinesStr, response.ResponseCode);
-                res = ParseGetAudioInputResponse(response.BodyLines);
+                res = ParseGetAudioOutputResponse(response.BodyLines);
             }
             catch (ThreadAbortException) { }
             catch (Exception e)
@@ -121,6 +121,18 @@ namespace Peldatro.BSeries.API
         {
             string res = "";
             string key = "audioinput";
+            if (respBodyLines.Count > 0 && respBodyLines.Contains(key))
+                res = respBodyLines[key].ToString();
+            return res;
+        }
+
+        /// <summary>
+        /// разбор полученных хэштаблиц
+        /// </summary>
+        private string ParseGetAudioOutputResponse(Hashtable respBodyLines)
+        {
+            string res = "";
+            string key = "audiooutput";
             if (respBodyLines.Count > 0 && respBodyLines.Contains(key))
                 res = respBodyLines[key].ToString();
             return res;
