@@ -1,3 +1,4 @@
+using System;
 using Peldatro.Camera;
 using VideoSource;
 
@@ -40,7 +41,7 @@ namespace Peldatro.BSeries.API
         {
             if (legacyAuth)
             {
-                requestStr += "&user=" + conString.login + "&pwd=" + conString.password;
+                requestStr += "&user=" + Uri.EscapeDataString(conString.login ?? string.Empty) + "&pwd=" + Uri.EscapeDataString(conString.password ?? string.Empty);
             }
             return requestStr;
         }
