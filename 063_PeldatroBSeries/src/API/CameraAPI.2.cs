@@ -94,6 +94,27 @@ namespace Peldatro.BSeries.API
 						imageOptions.Gamma = Helper.Scaling(tempRes, optStandard.GammaMax, maxValueParamImageOptions);
 					}
 
+					key = "red";
+					if (response.BodyLines.Contains(key))
+					{
+						tempRes = Convert.ToByte(response.BodyLines[key].ToString());
+						imageOptions.WBRed = Helper.Scaling(tempRes, optStandard.WBRedMax, maxValueParamImageOptions);
+					}
+
+					key = "blue";
+					if (response.BodyLines.Contains(key))
+					{
+						tempRes = Convert.ToByte(response.BodyLines[key].ToString());
+						imageOptions.WBBlue = Helper.Scaling(tempRes, optStandard.WBBlueMax, maxValueParamImageOptions);
+					}
+
+					key = "green";
+					if (response.BodyLines.Contains(key))
+					{
+						tempRes = Convert.ToByte(response.BodyLines[key].ToString());
+						imageOptions.WBGreen = Helper.Scaling(tempRes, optStandard.WBGreenMax, maxValueParamImageOptions);
+					}
+
 					#endregion
 				}
 				catch (ThreadAbortException) { }
@@ -608,6 +629,9 @@ namespace Peldatro.BSeries.API
 				homeCmdRequest = HttpSource.GetWebRequest(url,
 																 _conString, NetworkTimeouts);
 				response = new CameraResponse(homeCmdRequest);
+
+				if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
+					throw new CameraErrorResponseException(_conString, response.BodyLinesStr.Replace('\n', ' '), response.ResponseCode);
 
 				#endregion
 
