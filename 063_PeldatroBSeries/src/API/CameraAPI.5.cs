@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Peldatro.Camera;
 using Peldatro.Camera.Settings;
@@ -57,6 +58,7 @@ namespace Peldatro.BSeries.API
 
             bool[,] isVideoDirty = new bool[currentProfile, channelNum];
             var isVideoOptionsDitry = false;
+            var isVideoTemplateFailed = false;
             Dictionary<int, BSeriesVideoOptions[]> videoOptions = null;
 
             bool[] isImageDirty = new bool[channelNum + 1];
@@ -76,10 +78,10 @@ namespace Peldatro.BSeries.API
             OnTemplateLoadingInProgress(this, 10);
             OnFileUploadInProgress(this, templateName, 10);
 
+            int progressParameter = 10;
+
             foreach (var cmplx in SettingsItems.Keys)
             {
-                int progressParameter = 10;
-
                 switch (cmplx)
                 {
                     #region Date
@@ -548,7 +550,11 @@ namespace Peldatro.BSeries.API
 
                                 progressParameter += 20;
                             }
-                            catch { }
+                            catch
+                            {
+                                _conString.channel = parameter;
+                                isVideoTemplateFailed = true;
+                            }
                             break;
                         }
                     #endregion
@@ -1076,7 +1082,7 @@ namespace Peldatro.BSeries.API
                                 {
                                     if (item.name == "UserList")
                                     {
-                                        for (int iterator = 0; iterator < users.Count; iterator++)
+                                        for (int iterator = 0; iterator < users.Count && iterator < item.values.Count(); iterator++)
                                         {
                                             string[] userContent = item.values[iterator].Split(':');
                                             users[iterator].Username = userContent[0];
@@ -1089,7 +1095,11 @@ namespace Peldatro.BSeries.API
                                 isUsersConfigDirty = true;
                                 progressParameter += 5;
                             }
-                            catch { }
+                            catch
+                            {
+                                users = null;
+                                isUsersConfigDirty = true;
+                            }
                             break;
                         }
                     #endregion
@@ -1286,8 +1296,8 @@ namespace Peldatro.BSeries.API
                         #endregion
                 }
 
-                OnTemplateLoadingInProgress(this, progressParameter);
-                OnFileUploadInProgress(this, templateName, progressParameter);
+                OnTemplateLoadingInProgress(this, Math.Min(progressParameter, 80));
+                OnFileUploadInProgress(this, templateName, Math.Min(progressParameter, 80));
             }
 
             #region Device parameter setting
@@ -1382,7 +1392,7 @@ namespace Peldatro.BSeries.API
 
                 try
                 {
-                    isVideoOptionsDitry = false;
+                    isVideoOptionsDitry = isVideoTemplateFailed;
                     if (videoOptions != null)
                     {
                         var parameterStr = _conString.ProfileKey;
@@ -1524,7 +1534,7 @@ namespace Peldatro.BSeries.API
 
                 try
                 {
-                    if (isUsersConfigDirty)
+                    if (isUsersConfigDirty && users != null)
                     {
                         isUsersConfigDirty = SetUserConfig(users) != HHERR_CODE.HHERR_NOERROR;
                         rebootDelay(reboot, "users");
