@@ -909,12 +909,18 @@ namespace Peldatro.BSeries.API
                     AudioOptionsStandart aoss1 = AudioOptionsStandart.Distribute(_camModel, FirmwareVersion as BSeriesFirmwareVersion, default(CloudType));
                     var aos = new BaseAudioSettings[channelNum];
                     if (Capabilities.Audio.AudioSettingsSupported == false) { throw new NotSupportedException("AudioSettings"); }
-                    for (uint channel = 0; channel < channelNum; channel++)
+                    try
                     {
-                        _conString.channel = channel;
-                        aos[channel] = AudioSettings.Get();
+                        for (uint channel = 0; channel < channelNum; channel++)
+                        {
+                            _conString.channel = channel;
+                            aos[channel] = AudioSettings.Get();
+                        }
                     }
-                    _conString.channel = channelBKP;
+                    finally
+                    {
+                        _conString.channel = channelBKP;
+                    }
                     pref = "Audio.";
 
                     if (aoss1.AudioOnSupported)
