@@ -352,7 +352,7 @@ namespace Peldatro.BSeries.API
             isReconnecting = (isClosingConnection && waitForAvialability);
             if (isReconnecting)
             {
-                DisconnectAndStartWaitingForAvialability(RebootInterval, ConnectInterval);
+                DisconnectAndStartWaitingForAvialability(rebootInterval, connectInterval);
             }
             else if (isClosingConnection)
             {
