@@ -328,7 +328,7 @@ namespace Peldatro.BSeries.API
                 
                 var cap = Support.TextOverlayStandart.Distribute(_camModel, "");
                 
-                if (cap.TitleSupported) { url += string.Format("&Title={0}", value.Title); }
+                if (cap.TitleSupported) { url += string.Format("&Title={0}", Uri.EscapeDataString(value.Title ?? string.Empty)); }
                 if (cap.IsVisibleTitleSupported) { url += string.Format("&TitleValue={0}", Convert.ToByte(value.IsVisibleTitle)); }
                 if (cap.IsVisibleDateSupported) { url += string.Format("&DateValue={0}", Convert.ToByte(value.IsVisibleDate)); }
                 if (cap.IsVisibleTimeSupported) { url += string.Format("&TimeValue={0}", Convert.ToByte(value.IsVisibleTime)); }
@@ -646,7 +646,7 @@ namespace Peldatro.BSeries.API
                     }
                     if (videocodingCaps.ResolutionSupported)
                     {
-                        if ((tmpOptions.AlternativePossibleResolutions != null && 
+                        if ((tmpOptions.AlternativePossibleResolutions != null && resIdx >= 0 &&
                              tmpOptions.AlternativePossibleResolutions.Count > resIdx) ?
                              tmpOptions.AlternativePossibleResolutions[resIdx].Contains(tmpOptions.Resolution) :
 
