@@ -27,9 +27,9 @@ namespace Peldatro.BSeries.API.CgiHelpers
             if (IsVersionSupportLegacyAuth(firmwareVersion))
             {
                 if (request.Contains("?"))
-                    request = request + string.Format("&user={0}&pass={1}", conString.UserName, conString.Password);
+                    request = request + string.Format("&user={0}&pass={1}", Uri.EscapeDataString(conString.UserName ?? string.Empty), Uri.EscapeDataString(conString.Password ?? string.Empty));
                 else
-                    request = request + string.Format("?user={0}&pass={1}", conString.UserName, conString.Password);
+                    request = request + string.Format("?user={0}&pass={1}", Uri.EscapeDataString(conString.UserName ?? string.Empty), Uri.EscapeDataString(conString.Password ?? string.Empty));
             }
             return request;
         }
