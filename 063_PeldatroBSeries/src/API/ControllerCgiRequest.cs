@@ -68,7 +68,7 @@ namespace Peldatro.BSeries.API
                                     if(outputContact.TriggerDurationMs.Value.IsValueValid(
                                         outputContactItem.DurationMin, outputContactItem.DurationMax))
                                     {
-                                        requestStr += $"&Delay{num + 1}={Math.Round(outputContact.TriggerDurationMs.Value / 1000.0, 1)}";
+                                        requestStr += $"&Delay{num + 1}={Math.Round(outputContact.TriggerDurationMs.Value / 1000.0, 1).ToString(CultureInfo.InvariantCulture)}";
                                     }
                                 }
                             }
@@ -161,7 +161,7 @@ namespace Peldatro.BSeries.API
                                     if(outputContact.TriggerDurationMs.Value.IsValueValid(
                                         outputContactItem.DurationMin, outputContactItem.DurationMax))
                                     {
-                                        requestStr += $"&Delay{num + 1}={Math.Round(outputContact.TriggerDurationMs.Value / 1000.0, 1)}";
+                                        requestStr += $"&Delay{num + 1}={Math.Round(outputContact.TriggerDurationMs.Value / 1000.0, 1).ToString(CultureInfo.InvariantCulture)}";
                                     }
                                 }
                             }
