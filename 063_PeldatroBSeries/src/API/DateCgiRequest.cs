@@ -227,7 +227,10 @@ namespace Peldatro.BSeries.API
 
             if (mtch.Success)
             {
-                parameters.TimeZone = Convert.ToInt32(mtch.Groups["timezone"].Value);
+                if (mtch.Groups["timezone"].Success)
+                {
+                    parameters.TimeZone = Convert.ToInt32(mtch.Groups["timezone"].Value);
+                }
                 parameters.ServerURL = mtch.Groups["server"].Value;
                 parameters.Enabled = true;
             }
