@@ -49,7 +49,7 @@ namespace Peldatro.BSeries.API
         {
             try
             {
-                var requestStr = "/cgi-bin/keyex_cgi?action=set&TalkKey="+key;
+                var requestStr = "/cgi-bin/keyex_cgi?action=set&TalkKey="+Uri.EscapeDataString(key ?? "");
                 CameraResponse response = HttpSource.GetCameraResponse(
                     requestStr,
                     conString, networkTimeouts);
