@@ -35,12 +35,12 @@ namespace Peldatro.BSeries.API
                 requestStr = $"{requestStr}&Number={set.Number}";
                 if (set.Begin != null)
                 {
-                    requestStr = $"{requestStr}&Begin={set.Begin.Value.ToString("yyyy-MM-dd")}";
+                    requestStr = $"{requestStr}&Begin={set.Begin.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}";
                 }
 
                 if (set.End != null)
                 {
-                    requestStr = $"{requestStr}&End={set.End.Value.ToString("yyyy-MM-dd")}";
+                    requestStr = $"{requestStr}&End={set.End.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}";
                 }
 
                 var resp = await HttpSource.GetResponseAsync(
@@ -80,12 +80,12 @@ namespace Peldatro.BSeries.API
                 requestStr = $"{requestStr}&Number={set.Number}";
                 if (set.Begin != null)
                 {
-                    requestStr = $"{requestStr}&Begin={set.Begin.Value.ToString("yyyy-MM-dd")}";
+                    requestStr = $"{requestStr}&Begin={set.Begin.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}";
                 }
 
                 if (set.End != null)
                 {
-                    requestStr = $"{requestStr}&End={set.End.Value.ToString("yyyy-MM-dd")}";
+                    requestStr = $"{requestStr}&End={set.End.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}";
                 }
 
                 var resp = await HttpSource.GetResponseAsync(
