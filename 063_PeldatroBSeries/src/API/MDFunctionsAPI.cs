@@ -39,7 +39,7 @@ namespace Peldatro.BSeries.API {
 			MotionDetectorConfig result = new MotionDetectorConfig();
 			try {
 				string requestStr = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}",
-									ConnectionString.HttpHost, "motion_cgi", "get", ConnectionString.login, ConnectionString.password, ConnectionString.channel);
+									ConnectionString.HttpHost, "motion_cgi", "get", ConnectionString.login, Uri.EscapeDataString(ConnectionString.password ?? string.Empty), ConnectionString.channel);
 				httpRequest = HttpSource.GetWebRequest(requestStr, ConnectionString, NetworkTimeouts);
 				response = new CameraResponse(httpRequest, null, 0);
 
@@ -148,7 +148,7 @@ namespace Peldatro.BSeries.API {
 
 			try {
 				string requestStr = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}&channel={5}",
-									ConnectionString.HttpHost, "motion_cgi", "set", ConnectionString.login, ConnectionString.password, ConnectionString.channel);
+									ConnectionString.HttpHost, "motion_cgi", "set", ConnectionString.login, Uri.EscapeDataString(ConnectionString.password ?? string.Empty), ConnectionString.channel);
 
 				// Detector On / Off
 				if (value.IsDetectorOn != null) {
