@@ -283,7 +283,7 @@ namespace Peldatro.BSeries.API
         }
         public void BindRfidKeyToApartment(string key, int apartmentNumber)
         {
-            if ((apartmentNumber > apartmentNumberMax) || (apartmentNumber < apartmentNumberMin && apartmentNumber >= 0))
+            if ((apartmentNumber > apartmentNumberMax) || (apartmentNumber < apartmentNumberMin && apartmentNumber > 0))
             {
                 throw new ArgumentOutOfRangeException(nameof(apartmentNumber));
             }
