@@ -35,8 +35,8 @@ namespace Peldatro.BSeries.API
 					ConnectionString.HttpHost,
 					"motion_cgi",
 					"set",
-					ConnectionString.login,
-					ConnectionString.password,
+					Uri.EscapeDataString(ConnectionString.login ?? string.Empty),
+					Uri.EscapeDataString(ConnectionString.password ?? string.Empty),
 					ConnectionString.channel);
 
 				cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn ? "open" : "close");
@@ -92,8 +92,8 @@ namespace Peldatro.BSeries.API
 					ConnectionString.HttpHost,
 					"motion_cgi",
 					"set",
-					ConnectionString.login,
-					ConnectionString.password,
+					Uri.EscapeDataString(ConnectionString.login ?? string.Empty),
+					Uri.EscapeDataString(ConnectionString.password ?? string.Empty),
 					ConnectionString.channel);
 
 				for (int i = 1; i < value.MonitoredAreaMaxCount; i++)
