@@ -87,8 +87,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=Up&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -107,8 +107,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=Down&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -127,8 +127,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=Left&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -147,8 +147,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=Right&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.StartMoveCommand
 			);
@@ -179,8 +179,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=AutoOff&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.StopMoveCommand
 			);
@@ -195,8 +195,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=ZoomAdd&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -211,8 +211,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=ZoomSub&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -231,8 +231,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=FocusAdd&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -247,8 +247,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=FocusSub&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.ZoomFocusCommand
 			);
@@ -291,7 +291,7 @@ namespace Peldatro.BSeries.API {
 				device.NetworkTimeouts,
 				string.Format(
 					"action=PresetSet&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-					device.conString.login, device.conString.password, device.conString.channel, id
+					EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password), device.conString.channel, id
 				)
 			);
 		}
@@ -302,7 +302,7 @@ namespace Peldatro.BSeries.API {
 				device.NetworkTimeouts,
 				string.Format(
 					"action=PresetClear&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-					device.conString.login, device.conString.password, device.conString.channel, id
+					EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password), device.conString.channel, id
 				)
 			);
 		}
@@ -314,7 +314,7 @@ namespace Peldatro.BSeries.API {
 					device.NetworkTimeouts,
 					string.Format(
 						"action=PresetCall&user={0}&pwd={1}&channel={2}&Title=preset{3}&PresetNum={3}",
-						device.conString.login, device.conString.password, device.conString.channel, id
+						EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password), device.conString.channel, id
 					)
 				);
 			} finally {
@@ -329,8 +329,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=BrushOn&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.BrushCommand
 			);
@@ -345,8 +345,8 @@ namespace Peldatro.BSeries.API {
 				string.Format(
 					"action=BrushOff&channel={0}&user={1}&pwd={2}",
 					device.conString.channel,
-					device.conString.login,
-					device.conString.password
+					EscapeQueryValue(device.conString.login),
+					EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.BrushCommand
 			);
@@ -360,7 +360,7 @@ namespace Peldatro.BSeries.API {
 			PTZCommandDescription newCommand = CreatePTZCommand(
 				string.Format(
 					"action=LampOn&channel={0}&user={1}&pwd={2}",
-					device.conString.channel, device.conString.login, device.conString.password
+					device.conString.channel, EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.LampCommand
 			);
@@ -374,7 +374,7 @@ namespace Peldatro.BSeries.API {
 			PTZCommandDescription newCommand = CreatePTZCommand(
 				string.Format(
 					"action=LampOff&channel={0}&user={1}&pwd={2}",
-					device.conString.channel, device.conString.login, device.conString.password
+					device.conString.channel, EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password)
 				),
 				PTZCommandType.LampCommand
 			);
@@ -389,7 +389,7 @@ namespace Peldatro.BSeries.API {
 			PanSpeed = newPanSpeed;
 			string requestStr = string.Format(
 				"/cgi-bin/ptzsetting_cgi?action=set&user={0}&pwd={1}&HSpeed={2}&VSpeed={3}&channel={4}",
-				device.conString.login, device.conString.password, (int)Math.Round(panSpeed),  (int)Math.Round(tiltSpeed), device.conString.channel
+				EscapeQueryValue(device.conString.login), EscapeQueryValue(device.conString.password), (int)Math.Round(panSpeed),  (int)Math.Round(tiltSpeed), device.conString.channel
 			);
 			try {
 				HttpSource.SendRequestOverSocket("http://" + device.conString.HttpHost + requestStr, device.conString, device.NetworkTimeouts);
@@ -403,7 +403,11 @@ namespace Peldatro.BSeries.API {
 			if (string.IsNullOrEmpty(requestText) || string.IsNullOrEmpty(password)) {
 				return requestText;
 			}
-			return requestText.Replace("pwd=" + password, "pwd=***");
+			return requestText.Replace("pwd=" + Uri.EscapeDataString(password), "pwd=***");
+		}
+
+		private static string EscapeQueryValue(string value) {
+			return Uri.EscapeDataString(value ?? string.Empty);
 		}
 
 		private void CreatePTZExecuteCommandThread() {
