@@ -73,7 +73,7 @@ namespace Peldatro.BSeries.API
 
         /// <summary>
         /// The requested list is sorted by username, then compared with the device list position by
-        /// position. A user whose name changed is handled as a remove followed by an add.
+        /// position. A user whose name changed is handled as an add followed by a remove.
         /// </summary>
         public void SetUserOptions(List<UserOptions> options)
         {
@@ -120,8 +120,8 @@ namespace Peldatro.BSeries.API
 
                         for (int i = 0; i < usersToAdd.Count; i++)
                         {
-                            // remove
-                            string request = CreateRemoveRequest(usersToRemove[i], requestBegin);
+                            // add
+                            string request = CreateAddRequest(usersToAdd[i], requestBegin);
                             request = AppendLegacyAuthIfNeeded(request);
 
                             CameraResponse response = HttpSource.GetCameraResponse(
@@ -130,8 +130,8 @@ namespace Peldatro.BSeries.API
                                 networkTimeouts);
                             ThrowExceptionIfErrorAddRemoveUpdateRespose(conString, request, response.BodyLinesStr, response.ResponseCode);
 
-                            // add
-                            request = CreateAddRequest(usersToAdd[i], requestBegin);
+                            // remove
+                            request = CreateRemoveRequest(usersToRemove[i], requestBegin);
                             request = AppendLegacyAuthIfNeeded(request);
 
                             response = HttpSource.GetCameraResponse(
@@ -301,8 +301,8 @@ namespace Peldatro.BSeries.API
                 password = Convert.ToBase64String(Encoding.Default.GetBytes(password));
             }
 
-            request += "&username=" + username;
-            request += "&password=" + password;
+            request += "&username=" + Uri.EscapeDataString(username);
+            request += "&password=" + Uri.EscapeDataString(password);
 
             // The level parameter is sent only for the username:password:level format.
             if (_dataFormat == DataFormat.UsernamePasswordLevel)
@@ -323,8 +323,8 @@ namespace Peldatro.BSeries.API
                 password = Convert.ToBase64String(Encoding.Default.GetBytes(password));
             }
 
-            request += "&username=" + username;
-            request += "&password=" + password;
+            request += "&username=" + Uri.EscapeDataString(username);
+            request += "&password=" + Uri.EscapeDataString(password);
 
             return request;
         }
@@ -339,7 +339,7 @@ namespace Peldatro.BSeries.API
                 username = Convert.ToBase64String(Encoding.Default.GetBytes(username));
             }
 
-            request += "&username=" + username;
+            request += "&username=" + Uri.EscapeDataString(username);
 
             return request;
         }
