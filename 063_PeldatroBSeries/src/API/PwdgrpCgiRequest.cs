@@ -86,9 +86,6 @@ namespace Peldatro.BSeries.API
 
         List<UserOptions> addUsers = GetUsersToAddRemove(deviceOpts, options, out var removeUsers);
 
-        if (addUsers.Count != removeUsers.Count)
-          throw new System.ArgumentException(nameof(options));
-
         int iterations = 2; // UserPassEncodingBase64 scenario exists for causiton - iterations must be equal or more than 2
 
 
@@ -110,21 +107,29 @@ namespace Peldatro.BSeries.API
                 conString.password = user.Password;
             }
 
-            for (int userIndex = 0; userIndex < removeUsers.Count; userIndex++)
+            for (int userIndex = 0; userIndex < System.Math.Max(addUsers.Count, removeUsers.Count); userIndex++)
             {
-              var request = AppendAuthIfNeeded(CreateRemoveRequest(removeUsers[userIndex], requestBegin));
-              CameraResponse resp = HttpSource.GetCameraResponse(request, conString, networkTimeouts, 0);
-              ThrowExceptionIfErrorAddRemoveUpdateRespose(conString, request, resp.BodyLinesStr, resp.ResponseCode);
+              string request;
+              CameraResponse resp;
+              if (userIndex < addUsers.Count)
+              {
+                request = AppendAuthIfNeeded(CreateAddRequest(addUsers[userIndex], requestBegin));
+                resp = HttpSource.GetCameraResponse(request, conString, networkTimeouts, 0);
+                ThrowExceptionIfErrorAddRemoveUpdateRespose(conString, request, resp.BodyLinesStr, resp.ResponseCode);
+              }
 
-              request = AppendAuthIfNeeded(CreateAddRequest(addUsers[userIndex], requestBegin));
-              resp = HttpSource.GetCameraResponse(request, conString, networkTimeouts, 0);
-              ThrowExceptionIfErrorAddRemoveUpdateRespose(conString, request, resp.BodyLinesStr, resp.ResponseCode);
+              if (userIndex >= removeUsers.Count)
+                continue;
 
-              if (conString.login == removeUsers[userIndex].Username)
+              if (userIndex < addUsers.Count && conString.login == removeUsers[userIndex].Username)
               {
                 conString.login = addUsers[userIndex].Username;
                 conString.password = addUsers[userIndex].Password;
               }
+
+              request = AppendAuthIfNeeded(CreateRemoveRequest(removeUsers[userIndex], requestBegin));
+              resp = HttpSource.GetCameraResponse(request, conString, networkTimeouts, 0);
+              ThrowExceptionIfErrorAddRemoveUpdateRespose(conString, request, resp.BodyLinesStr, resp.ResponseCode);
             }
             iterations = 0;
           }
@@ -279,6 +284,11 @@ namespace Peldatro.BSeries.API
         username = ToBase64EscapedString(username);
         password = ToBase64EscapedString(password);
       }
+      else
+      {
+        username = System.Uri.EscapeDataString(username);
+        password = System.Uri.EscapeDataString(password);
+      }
 
       request += "&username=" + username;
       request += "&password=" + password;
@@ -300,6 +310,11 @@ namespace Peldatro.BSeries.API
       {
         username = ToBase64EscapedString(username);
         password = ToBase64EscapedString(password);
+      }
+      else
+      {
+        username = System.Uri.EscapeDataString(username);
+        password = System.Uri.EscapeDataString(password);
       }
 
       request += "&username=" + username;
@@ -346,9 +361,13 @@ namespace Peldatro.BSeries.API
       List<UserOptions> list = new List<UserOptions>();
       usersToRemove = new List<UserOptions>();
 
-      for (int i = 0; i < System.Math.Min(deviceOpts.Count, requestedOpts.Count); i++)
+      for (int i = 0; i < System.Math.Max(deviceOpts.Count, requestedOpts.Count); i++)
       {
-        if (deviceOpts[i].Username != requestedOpts[i].Username)
+        if (i >= deviceOpts.Count)
+          list.Add(requestedOpts[i]);
+        else if (i >= requestedOpts.Count)
+          usersToRemove.Add(deviceOpts[i]);
+        else if (deviceOpts[i].Username != requestedOpts[i].Username)
         {
           list.Add(requestedOpts[i]);
           usersToRemove.Add(deviceOpts[i]);
