@@ -182,7 +182,7 @@ namespace Peldatro.BSeries.API
             }
 
             // 2. Если устройство не поддерживает установку контактов, то бросаем исключение.
-            if (_canSetCallees != null && _canSetCallees == false)
+            if (canSetCallees && _canSetCallees != null && _canSetCallees == false)
             {
                 throw new ParameterNotSupportedException("Callees");
             }
@@ -223,7 +223,7 @@ namespace Peldatro.BSeries.API
             }
 
             // 3. Если устройство не поддерживает установку, то бросаем исключение.
-            if (_canSetDtmfBreakCall != null && _canSetDtmfBreakCall == false)
+            if (isSetingRequireGetting && _canSetDtmfBreakCall != null && _canSetDtmfBreakCall == false)
             {
                 throw new ParameterNotSupportedException("BreakCall");
             }
@@ -461,12 +461,12 @@ namespace Peldatro.BSeries.API
                     continue;
 
                 requestStr += $"&AccountEnable{accIndex}={(opt.IsAccountEnabled ? "on" : "off")}";
-                requestStr += $"&AccName{accIndex}={opt.DisplayName}";
+                requestStr += $"&AccName{accIndex}={ToEscapedString(opt.DisplayName ?? string.Empty)}";
                 requestStr += $"&AccNumber{accIndex}={opt.Login}";
                 requestStr += $"&AccUser{accIndex}={opt.AuthLogin}";
                 if (opt.Password != null)
                 {
-                    requestStr += $"&AccPassword{accIndex}={opt.Password}";
+                    requestStr += $"&AccPassword{accIndex}={ToEscapedString(opt.Password)}";
                 }
 
                 requestStr += $"&AccPort{accIndex}={opt.ClientSipPort}";
