@@ -25,7 +25,7 @@ namespace Peldatro.BSeries.API
         {
             if (appendAuthToRequestUrl)
             {
-                requestStr = $"{requestStr}&user={conString.login}&pwd={conString.password}";
+                requestStr = $"{requestStr}&user={System.Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={System.Uri.EscapeDataString(conString.password ?? string.Empty)}";
             }
             return requestStr;
         }
