@@ -79,7 +79,7 @@ namespace Peldatro.BSeries
             int persCount = personRange.Count();
             if (persCount > MaxAddPersonsPerRequestBase64)
             {
-                for (int i = 0; i <= persCount; i += MaxAddPersonsPerRequestBase64)
+                for (int i = 0; i < persCount; i += MaxAddPersonsPerRequestBase64)
                 {
                     IEnumerable<PersonSettings> curRange = null;
                     if (persCount - i < MaxAddPersonsPerRequestBase64)
@@ -265,7 +265,7 @@ namespace Peldatro.BSeries
                 List<PersonSettings> result = new List<PersonSettings>(firstSearchResult.PersonSettings);
                 if (firstSearchResult.TotalCountPersonsOnDevice > maxCountPersonByRequest)
                 {
-                    for (int i = result.Count + beginIndex; i <= firstSearchResult.TotalCountPersonsOnDevice; i += maxCountPersonByRequest)
+                    for (int i = result.Count + beginIndex; i < firstSearchResult.TotalCountPersonsOnDevice; i += maxCountPersonByRequest)
                     {
                         if (cancelToken.IsCancellationRequested)
                         {
@@ -293,7 +293,7 @@ namespace Peldatro.BSeries
             var result = new List<PersonIdentifierPair>(firstResult.PersonIDs);
             if (firstResult.TotalCountPersonsOnDevice > maxCountPersonByRequest)
             {
-                for (int i = result.Count; i <= firstResult.TotalCountPersonsOnDevice; i += maxCountPersonByRequest)
+                for (int i = result.Count; i < firstResult.TotalCountPersonsOnDevice; i += maxCountPersonByRequest)
                 {
                     if (cancelToken.IsCancellationRequested)
                     {
