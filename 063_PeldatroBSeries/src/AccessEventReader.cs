@@ -91,6 +91,10 @@ namespace Peldatro.BSeries
                     count += index;
                     index = 0;
                 }
+                if (count <= 0)
+                {
+                    return Enumerable.Empty<AccessEvent>();
+                }
             }
             var result = await helper.GetSearchControlAsync(Begin, End, index, count,
                 getActualPicture, getRegistrationPicture, cancelToken).ConfigureAwait(false);
