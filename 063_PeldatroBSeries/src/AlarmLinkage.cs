@@ -49,7 +49,7 @@ namespace Peldatro.BSeries
 
         public bool Equals(AlarmLinkage other)
         {
-            return this.OutputSwitch == other.OutputSwitch && this.OutputDuration == other.OutputDuration;
+            return other != null && this.OutputSwitch == other.OutputSwitch && this.OutputDuration == other.OutputDuration;
         }
 
         #endregion Public Methods 
