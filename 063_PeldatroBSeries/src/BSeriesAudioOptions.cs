@@ -280,12 +280,12 @@ namespace Peldatro.BSeries
                 requestStr += string.Format("&AudioOutVol={0}", AudioOutVolume.ToString());
             }
 
-            if (aOptSup.TalkInVolumeSupported)
+            if (aOptSup.TalkInVolumeSupported && TalkInVolume.HasValue)
             {
                 requestStr += string.Format("&AudioInVolTalk={0}", TalkInVolume.ToString());
             }
 
-            if (aOptSup.TalkOutVolumeSupported)
+            if (aOptSup.TalkOutVolumeSupported && TalkOutVolume.HasValue)
             {
                 requestStr += string.Format("&AudioOutVolTalk={0}", TalkOutVolume.ToString());
             }
