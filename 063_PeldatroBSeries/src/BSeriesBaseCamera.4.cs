@@ -751,7 +751,7 @@ namespace Peldatro.BSeries
             currentOutput.Closure = false;
             currentOutput.DurationClosure = Convert.ToUInt32(
                 (sensorConfig.Type.SupportsSimultaneousClosure() ? output.TriggerDurationMs : daisyChainTimeout) + 6000);
-            if (dynamicDefaults[i].AutoDeactivetedByTimeout)
+            if (i < dynamicDefaults.Length && dynamicDefaults[i].AutoDeactivetedByTimeout)
             {
                 currentOutput.DurationClosureOnDevice = (uint)output.TriggerDurationMs.GetValueOrDefault();
             }
