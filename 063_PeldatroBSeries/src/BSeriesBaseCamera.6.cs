@@ -147,6 +147,8 @@ namespace Peldatro.BSeries
                         {
                             int pos = strLine.IndexOf(serchString.Value);
                             int length = strLine.IndexOf("\\", pos) - pos;
+                            if (length < 0)
+                                continue;
                             BSeriesFirmwareVersion activexVer = new BSeriesFirmwareVersion(strLine.Substring(pos, length));
                             if (activexVer.IsParseSuccess)
                             {
@@ -156,6 +158,7 @@ namespace Peldatro.BSeries
                             }
                         }
                     }
+                    lastException = null;
                     break;
                 }
                 catch (Exception ex)
