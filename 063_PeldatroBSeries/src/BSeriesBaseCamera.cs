@@ -958,7 +958,7 @@ namespace Peldatro.BSeries
 
             if(BCamModels.IsTFRSeries(_camModel) || BCamModels.IsSMSeries(_camModel))
             {
-              _conString.port = (ushort)nwOptions.WebPort;
+              _conString.port = nwOptions.WebPort != 0 ? (ushort)nwOptions.WebPort : _conString.port;
             }
             else if(nwOptions.DataPort != null)
             {
