@@ -255,10 +255,10 @@ namespace Peldatro.BSeries
     public class SocketCreateException : Microsoft.ApplicationBlocks.ExceptionManagement.BaseApplicationException
     {
         public SocketCreateException(string ip, int port) : base(String.Format(
-            ErrorMessages.ListenerCreateException, ip, port)) { }
+            ErrorMessages.ListenerCreateException, ip, ip, port)) { }
 
         public SocketCreateException(string ip, int port, Exception inner) : base(String.Format(
-            ErrorMessages.ListenerCreateException, ip, port), inner) { }
+            ErrorMessages.ListenerCreateException, ip, ip, port), inner) { }
 
         protected SocketCreateException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
