@@ -157,7 +157,7 @@ namespace Peldatro.BSeries
       set { awbFlag = value; }
     }
 
-    public object Clone()
+    public override object Clone()
     {
       return new B130ImageOptions
       {
