@@ -24,6 +24,7 @@ namespace Peldatro.BSeries {
 					imageCrop = value;
 					imageCropChanged = true;
 				} else {
+					imageCrop = value;
 					imageCropChanged = false;
 				}
 			}
@@ -45,6 +46,7 @@ namespace Peldatro.BSeries {
 					videoStreamDisplayState = value;
 					videoStreamDisplayStateChanged = true;
 				} else {
+					videoStreamDisplayState = value;
 					videoStreamDisplayStateChanged = false;
 				}
 			}
