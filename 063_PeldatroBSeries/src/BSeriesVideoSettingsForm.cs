@@ -517,9 +517,11 @@ namespace Peldatro.BSeries
 
                 if (videoCodingParams.ContainsKey(tvSystem))
                 {
+                    VideoResolution mainResolution =
+                          videoCodingParams[tvSystem].Any(item => item.MainProfileResolution == curMainProfileResolution) ? curMainProfileResolution : newResolution;
+
                     vcsList = videoCodingParams[tvSystem].Where(item => item.MainProfileResolution == null ||
-                                                                        item.MainProfileResolution == curMainProfileResolution ||
-                                                                        item.MainProfileResolution == newResolution)
+                                                                        item.MainProfileResolution == mainResolution)
                                                          .Select(item => item.VideoCodingStandart)
                                                          .ToList();
                 }
@@ -773,6 +775,10 @@ namespace Peldatro.BSeries
             catch (Exception ex)
             {
                 ExceptionManager.Publish(ex);
+            }
+            finally
+            {
+                initMode = false;
             }
         }
 
@@ -1083,6 +1089,10 @@ namespace Peldatro.BSeries
             {
                 ExceptionManager.Publish(ex);
             }
+            finally
+            {
+                initMode = false;
+            }
         }
 
         #endregion Change options
@@ -1158,7 +1168,7 @@ namespace Peldatro.BSeries
             {
                 curProfile.ProfileOptions.VideoFormat = StreamFormat.H264;
 
-                iFrameRatePanel.Visible = curVideoCodingParams.FramerateSupported;
+                iFrameRatePanel.Visible = curVideoCodingParams.KeyIntervalSupported;
                 rateControlPanel.Visible = curVideoCodingParams.RateControlSupported;
 
                 var rateControlSettings = rateControlSettingsForVideoFormat(curProfile.ProfileOptions.RateControl);
@@ -1169,7 +1179,7 @@ namespace Peldatro.BSeries
             {
                 curProfile.ProfileOptions.VideoFormat = StreamFormat.H265;
 
-                iFrameRatePanel.Visible = curVideoCodingParams.FramerateSupported;
+                iFrameRatePanel.Visible = curVideoCodingParams.KeyIntervalSupported;
                 rateControlPanel.Visible = curVideoCodingParams.RateControlSupported;
 
                 var rateControlSettings = rateControlSettingsForVideoFormat(curProfile.ProfileOptions.RateControl);
