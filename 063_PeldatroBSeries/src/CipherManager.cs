@@ -26,14 +26,24 @@ namespace Peldatro.BSeries
                 // some devices reject posting a cipher when a cipher already exists at that index
 
                 bool retried = false;
+                bool deleted = false;
                 try
                 {
                     if (request.ListCipherAsync(cancelToken).Result.ContainsKey(index))
                     {
                         request.DeleteCipherAsync(index, cancelToken).Wait();
+                        deleted = true;
                         request.SetCipherAsync(set, index, cancelToken).Wait();
                         retried = true;
                     }
+                }
+                catch (AggregateException retryEx) when (deleted)
+                {
+                    if (retryEx.InnerExceptions.Count > 1)
+                    {
+                        throw;
+                    }
+                    throw retryEx.InnerException;
                 }
                 catch
                 {
