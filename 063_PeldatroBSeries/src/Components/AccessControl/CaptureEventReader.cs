@@ -77,6 +77,10 @@ namespace Peldatro.BSeries.Components.AccessControl
                 {
                     count += index;
                     index = 0;
+                    if (count <= 0)
+                    {
+                        return Enumerable.Empty<AccessEvent>();
+                    }
                 }
             }
 
