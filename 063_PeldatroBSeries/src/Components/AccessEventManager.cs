@@ -50,7 +50,7 @@ namespace Peldatro.BSeries.Components
             bool getActualPicture = false, bool getRegistrationPicture = false)
         {
             if (end == default(DateTime))
-                end = DateTime.MaxValue;
+                end = DateTime.Now;
 
             if (end <= begin)
                 throw new ArgumentInvalidException(nameof(begin));
@@ -62,7 +62,7 @@ namespace Peldatro.BSeries.Components
         public IAccessEventReader GetCaptureEventReader(DateTime begin = default(DateTime), DateTime end = default(DateTime))
         {
             if (end == default(DateTime))
-                end = DateTime.MaxValue;
+                end = DateTime.Now;
 
             if (end <= begin)
                 throw new ArgumentInvalidException(nameof(begin));
