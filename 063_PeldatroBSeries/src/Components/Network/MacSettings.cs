@@ -84,6 +84,10 @@ namespace Peldatro.BSeries.Components.Network
                     }
                 }
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (Exception e)
             {
                 throw new FillCamMACException(camera.conString, e);
