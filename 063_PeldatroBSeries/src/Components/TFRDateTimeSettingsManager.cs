@@ -37,7 +37,7 @@ namespace Peldatro.BSeries.Components
 			var ntpRequest = new SysNtpTFRRequest(this.camera.conString, camera.NetworkTimeouts);
 			var dateTimeHelper = new SysTimeTFRRequest(this.camera.conString, camera.NetworkTimeouts);
 			await ntpRequest.SetNtpConfigAsync(tfrSet, cancelToken).ConfigureAwait(false);
-			await dateTimeHelper.SetSysTimeAsync(set.DeviceDateTime.Value, default).ConfigureAwait(false);
+			await dateTimeHelper.SetSysTimeAsync(set.DeviceDateTime.Value, cancelToken).ConfigureAwait(false);
 		}
 	}
 }
