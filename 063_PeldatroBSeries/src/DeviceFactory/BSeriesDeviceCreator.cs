@@ -88,7 +88,7 @@ namespace Peldatro.BSeries.DeviceFactory
                     try
                     {
                         deviceType = GetDeviceTypeByRequest(conString, out sysOpts);
-                        if (deviceType != DeviceType.Unknown)
+                        if (deviceType != DeviceType.Unknown && sysOpts != null)
                             return deviceType;
                     }
                     catch (ThreadAbortException ex)
@@ -149,7 +149,7 @@ namespace Peldatro.BSeries.DeviceFactory
                     try
                     {
                         var res = await GetDeviceTypeByRequestAsync(conString, token).ConfigureAwait(false);
-                        if (res.Item1 != DeviceType.Unknown)
+                        if (res.Item1 != DeviceType.Unknown && res.Item2 != null)
                             return res;
                     }
                     catch (ThreadAbortException ex)
