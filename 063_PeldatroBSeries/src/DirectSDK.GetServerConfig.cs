@@ -28,7 +28,7 @@ namespace Peldatro.BSeries
 
       if(log.IsDebugEnabled)
         log.DebugFormat("{0}({1}=\"{2}\", {3}={4}, {5}={6}, sizeof({7})={8})",
-          MethodBase.GetCurrentMethod().Name,
+          nameof(GetServerConfigAsync),
           nameof(conString), conString,
           nameof(nConfigCommand), nConfigCommand,
           nameof(channel), channel,
@@ -65,7 +65,7 @@ namespace Peldatro.BSeries
           var err_code = SDKResponse.LastHeader.nErrorCode;
           if(err_code != HHERR_CODE.HHERR_NOERROR)
             throw new SDKFunctionCallException(
-              $"{MethodBase.GetCurrentMethod().Name}({nConfigCommand})",
+              $"{nameof(GetServerConfigAsync)}({nConfigCommand})",
               conString.ip,
               err_code.ToString());
 
@@ -91,7 +91,7 @@ namespace Peldatro.BSeries
       {
         if(ex is SDKFunctionCallException == false)
           ex = new SDKFunctionCallException(
-            $"{MethodBase.GetCurrentMethod().Name}({nConfigCommand})",
+            $"{nameof(GetServerConfigAsync)}({nConfigCommand})",
             conString.ip,
             innerException: ex);
         throw ex;
