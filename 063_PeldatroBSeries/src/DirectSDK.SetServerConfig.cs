@@ -26,7 +26,7 @@ namespace Peldatro.BSeries
       if(log.IsDebugEnabled)
       {
         log.DebugFormat("{0}({1}=\"{2}\", {3}={4}, sizeof({5})={6}, {7}={8})",
-          MethodBase.GetCurrentMethod().Name,
+          nameof(SetServerConfigAsync),
           nameof(conString), conString,
           nameof(nConfigCommand), nConfigCommand,
           typeof(T).Name, Marshal.SizeOf(typeof(T)),
@@ -53,7 +53,7 @@ namespace Peldatro.BSeries
           var err_code = SDKResponse.LastHeader.nErrorCode;
           if(err_code != HHERR_CODE.HHERR_NOERROR)
             throw new SDKFunctionCallException(
-              $"{MethodBase.GetCurrentMethod().Name}({nConfigCommand})",
+              $"{nameof(SetServerConfigAsync)}({nConfigCommand})",
               conString.ip,
               err_code.ToString());
         }
@@ -74,7 +74,7 @@ namespace Peldatro.BSeries
       {
         if(ex is SDKFunctionCallException == false)
           ex = new SDKFunctionCallException(
-            $"{MethodBase.GetCurrentMethod().Name}({nConfigCommand})",
+            $"{nameof(SetServerConfigAsync)}({nConfigCommand})",
             conString.ip,
             innerException: ex);
         throw ex;
