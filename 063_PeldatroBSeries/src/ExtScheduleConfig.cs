@@ -345,7 +345,8 @@ namespace Peldatro.BSeries
             configClone.secondChannel = this.secondChannel;
             configClone.shootOverwrite = this.shootOverwrite;
 
-            configClone.shootInterval = this.shootInterval;
+            configClone.shootInterval = new float[this.shootInterval.Length];
+            Array.Copy(this.shootInterval, configClone.shootInterval, this.shootInterval.Length);
 
             configClone.recordEmail = new bool[this.recordEmail.Length];
             Array.Copy(this.recordEmail, configClone.recordEmail, this.recordEmail.Length);
