@@ -306,25 +306,25 @@ namespace Peldatro.BSeries
         {
             Encoding encoding = Encoding.ASCII;
 
-            ftpPath = encoding.GetString(startData.ftpPath);
+            ftpPath = encoding.GetString(startData.ftpPath).TrimEnd('\0');
 
-            ftpPath2 = encoding.GetString(startData.ftpPath2);
+            ftpPath2 = encoding.GetString(startData.ftpPath2).TrimEnd('\0');
 
             ftpPort = startData.ftpPort;
 
             ftpPort2 = startData.ftpPort2;
 
-            ftpPsw = encoding.GetString(startData.ftpPsw);
+            ftpPsw = encoding.GetString(startData.ftpPsw).TrimEnd('\0');
 
-            ftpPsw2 = encoding.GetString(startData.ftpPsw2);
+            ftpPsw2 = encoding.GetString(startData.ftpPsw2).TrimEnd('\0');
 
-            ftpURL = encoding.GetString(startData.ftpURL);
+            ftpURL = encoding.GetString(startData.ftpURL).TrimEnd('\0');
 
-            ftpURL2 = encoding.GetString(startData.ftpURL2);
+            ftpURL2 = encoding.GetString(startData.ftpURL2).TrimEnd('\0');
 
-            ftpUser = encoding.GetString(startData.ftpUser);
+            ftpUser = encoding.GetString(startData.ftpUser).TrimEnd('\0');
 
-            ftpUser2 = encoding.GetString(startData.ftpUser2);
+            ftpUser2 = encoding.GetString(startData.ftpUser2).TrimEnd('\0');
 
             res = startData.res;
 
@@ -347,8 +347,11 @@ namespace Peldatro.BSeries
             clone.ftpURL2 = this.ftpURL2;
             clone.ftpUser = this.ftpUser;
             clone.ftpUser2 = this.ftpUser2;
-            clone.res = new byte[this.res.Length];
-            Array.Copy(this.res, clone.res, this.res.Length);
+            if (this.res != null)
+            {
+                clone.res = new byte[this.res.Length];
+                Array.Copy(this.res, clone.res, this.res.Length);
+            }
             return clone;
         }
     }
