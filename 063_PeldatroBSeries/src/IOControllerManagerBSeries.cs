@@ -75,16 +75,20 @@ namespace Peldatro.BSeries
             }
 
             var processingPin = new ProcessingPin(outputIndex, controllerIndex, controller.Outputs.ElementAt(outputIndex).TriggerDurationMs ?? 1000);
+            CancellationTokenSource cancellationTokenSource = null;
 
             try
             {
-                if (closeOutputContactProcessing.ContainsKey(processingPin))
+                lock (closeOutputContactProcessing)
                 {
-                    throw new OutputContactAlreadyProcessingException(camera.conString, outputIndex);
-                }
+                    if (closeOutputContactProcessing.ContainsKey(processingPin))
+                    {
+                        throw new OutputContactAlreadyProcessingException(camera.conString, outputIndex);
+                    }
 
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
-                closeOutputContactProcessing.Add(processingPin, new Tuple<DateTime, CancellationTokenSource>(DateTime.UtcNow, cancellationTokenSource));
+                    cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
+                    closeOutputContactProcessing.Add(processingPin, new Tuple<DateTime, CancellationTokenSource>(DateTime.UtcNow, cancellationTokenSource));
+                }
 
                 if (BCamModels.IsIntercom(camera.CamModel))
                 {
@@ -97,7 +101,11 @@ namespace Peldatro.BSeries
             }
             finally
             {
-                closeOutputContactProcessing.Remove(processingPin);
+                lock (closeOutputContactProcessing)
+                {
+                    closeOutputContactProcessing.Remove(processingPin);
+                }
+                cancellationTokenSource?.Dispose();
             }
         }
 
@@ -116,16 +124,20 @@ namespace Peldatro.BSeries
             }
 
             var processingPin = new ProcessingPin(outputIndex, controllerIndex, controller.Outputs.ElementAt(outputIndex).TriggerDurationMs ?? 1000);
+            CancellationTokenSource cancellationTokenSource = null;
 
             try
             {
-                if (closeOutputContactProcessing.ContainsKey(processingPin))
+                lock (closeOutputContactProcessing)
                 {
-                    throw new OutputContactAlreadyProcessingException(camera.conString, outputIndex);
-                }
+                    if (closeOutputContactProcessing.ContainsKey(processingPin))
+                    {
+                        throw new OutputContactAlreadyProcessingException(camera.conString, outputIndex);
+                    }
 
-                var cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
-                closeOutputContactProcessing.Add(processingPin, new Tuple<DateTime, CancellationTokenSource>(DateTime.UtcNow, cancellationTokenSource));
+                    cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
+                    closeOutputContactProcessing.Add(processingPin, new Tuple<DateTime, CancellationTokenSource>(DateTime.UtcNow, cancellationTokenSource));
+                }
 
                 if (BCamModels.IsIntercom(camera.CamModel))
                 {
@@ -138,7 +150,11 @@ namespace Peldatro.BSeries
             }
             finally
             {
-                closeOutputContactProcessing.Remove(processingPin);
+                lock (closeOutputContactProcessing)
+                {
+                    closeOutputContactProcessing.Remove(processingPin);
+                }
+                cancellationTokenSource?.Dispose();
             }
         }
 
@@ -179,12 +195,15 @@ namespace Peldatro.BSeries
                 else
                 {
                     var dateTimeMinimalProcessing = DateTime.MaxValue;
-                    foreach (var processing in closeOutputContactProcessing)
+                    lock (closeOutputContactProcessing)
                     {
-                        requestTimeout += processing.Key.TriggeredDurationOnDeviceMs;
-                        if (dateTimeMinimalProcessing > processing.Value.Item1)
+                        foreach (var processing in closeOutputContactProcessing)
                         {
-                            dateTimeMinimalProcessing = processing.Value.Item1;
+                            requestTimeout += processing.Key.TriggeredDurationOnDeviceMs;
+                            if (dateTimeMinimalProcessing > processing.Value.Item1)
+                            {
+                                dateTimeMinimalProcessing = processing.Value.Item1;
+                            }
                         }
                     }
                     if (dateTimeMinimalProcessing != DateTime.MaxValue)
@@ -290,12 +309,15 @@ namespace Peldatro.BSeries
                 else
                 {
                     var dateTimeMinimalProcessing = DateTime.MaxValue;
-                    foreach (var processing in closeOutputContactProcessing)
+                    lock (closeOutputContactProcessing)
                     {
-                        requestTimeout += processing.Key.TriggeredDurationOnDeviceMs;
-                        if (dateTimeMinimalProcessing > processing.Value.Item1)
+                        foreach (var processing in closeOutputContactProcessing)
                         {
-                            dateTimeMinimalProcessing = processing.Value.Item1;
+                            requestTimeout += processing.Key.TriggeredDurationOnDeviceMs;
+                            if (dateTimeMinimalProcessing > processing.Value.Item1)
+                            {
+                                dateTimeMinimalProcessing = processing.Value.Item1;
+                            }
                         }
                     }
                     if (dateTimeMinimalProcessing != DateTime.MaxValue)
@@ -312,7 +334,7 @@ namespace Peldatro.BSeries
                         outputContactProgram.Closure = status;
                     }
                     OnOutputContactStateChanged(new OutputContactStateChangedEventArgs(camera, outputIndex, status, null, false));
-                    ChangeTriggerStateAsync(status, outputIndex, controllerIndex, requestTimeout, token).ConfigureAwait(false);
+                    ChangeTriggerState(status, outputIndex, controllerIndex, requestTimeout, token);
                 }
 
                 if (triggeredDurationMs == 0)
