@@ -186,6 +186,10 @@ namespace Peldatro.BSeries
                                    UserSecurityLevelType.Administrator.ToString(),
                                    intercom.Outputs?.First()?.TriggerDurationMs);
                 }
+                else
+                {
+                    throw;
+                }
             }
 
             return intercom;
@@ -223,6 +227,10 @@ namespace Peldatro.BSeries
                                    camera.SecurityLevel.ToString(),
                                    UserSecurityLevelType.Administrator.ToString(),
                                    intercom.Outputs?.First()?.TriggerDurationMs);
+                }
+                else
+                {
+                    throw;
                 }
             }
 
@@ -499,7 +507,7 @@ namespace Peldatro.BSeries
 
                 var rs485 = new Rs485CgiRequest(camera.conString, camera.NetworkTimeouts);
                 
-                rs485.SetIOControllerSettingsAsync(newControllerOption, token).ConfigureAwait(false);
+                rs485.SetIOControllerSettingsAsync(newControllerOption, token).ConfigureAwait(false).GetAwaiter().GetResult();
             }
             else if (!string.IsNullOrEmpty(camera.CamModel))
             {
