@@ -32,20 +32,16 @@ namespace Peldatro.BSeries
                 await base.TriggerOutputAsync(status, outputIndex, controllerIndex, triggeredDurationMs, token).ConfigureAwait(false);
             
                 isClosingMultidoorOutputContact = false;
+            }
+            finally
+            {
+                isClosingMultidoorOutputContact = false;
 
                 if (isItFakeTrigger)
                 {
                     deviceDK103M.StopOutAudio();
-                }
-            }
-            finally
-            {
-                if (isItFakeTrigger)
-                {
                     deviceDK103M.IsMultiUserMode = false;
                 }
-
-                isClosingMultidoorOutputContact = false;
             }
         }
 
@@ -64,20 +60,16 @@ namespace Peldatro.BSeries
                 base.TriggerOutput(status, outputIndex, controllerIndex, triggeredDurationMs, token);
 
                 isClosingMultidoorOutputContact = false;
-
-                if(isItFakeTrigger)
-                {
-                    deviceDK103M.StopOutAudio();
-                }
             }
             finally
             {
+                isClosingMultidoorOutputContact = false;
+
                 if (isItFakeTrigger)
                 {
+                    deviceDK103M.StopOutAudio();
                     deviceDK103M.IsMultiUserMode = false;
                 }
-
-                isClosingMultidoorOutputContact = false;
             }
         }
     }
