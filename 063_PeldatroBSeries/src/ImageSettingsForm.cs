@@ -126,44 +126,44 @@ namespace Peldatro.BSeries
 				{
 					case "numBrightnes":
 						trackValueSet = true;
-						this.trackBrightness.Value = (int)Snder.Value;
+						this.trackBrightness.Value = Math.Min((int)Snder.Value, trackBrightness.Maximum);
 						this.currentImageSettings.Brightness = (byte)Snder.Value;
 						trackValueSet = false;
 						break;
 					case "numContrast":
 						trackValueSet = true;
-						this.trackContrast.Value = (int)Snder.Value;
+						this.trackContrast.Value = Math.Min((int)Snder.Value, trackContrast.Maximum);
 						currentImageSettings.Contrast = (byte)Snder.Value;
 						trackValueSet = false;
 						break;
 					case "numSaturation":
 						trackValueSet = true;
-						trackSaturation.Value = (int)Snder.Value;
+						trackSaturation.Value = Math.Min((int)Snder.Value, trackSaturation.Maximum);
 						currentImageSettings.Saturation = (byte)Snder.Value;
 						trackValueSet = false;
 						break;
 					case "numAcutance":
 						trackValueSet = true;
-						trackAcutance.Value = (int)Snder.Value;
+						trackAcutance.Value = Math.Min((int)Snder.Value, trackAcutance.Maximum);
 						currentImageSettings.Acutance = (byte)Snder.Value;
 						trackValueSet = false;
 						break;
 					case "numHue":
 						trackValueSet = true;
-						trackHue.Value = (int)Snder.Value;
+						trackHue.Value = Math.Min((int)Snder.Value, trackHue.Maximum);
 						currentImageSettings.Hue = (byte)Snder.Value;
 						trackValueSet = false;
 						break;
 					case "numMESpeed":
 						trackValueSet = true;
-						trackMESpeed.Value = (int)Snder.Value;
+						trackMESpeed.Value = Math.Min((int)Snder.Value, trackMESpeed.Maximum);
 						curLensConfig.MESpeed = (byte)Snder.Value;
 						trackValueSet = false;
 						LensValuesChanged = true;
 						break;
 					case "numSlowShutterSpeed":
 						trackValueSet = true;
-						trackSlowShutterSpeed.Value = (int)Snder.Value;
+						trackSlowShutterSpeed.Value = Math.Min((int)Snder.Value, trackSlowShutterSpeed.Maximum);
 						curLensConfig.SlowShutterSpeed = (byte)Snder.Value;
 						trackValueSet = false;
 						LensValuesChanged=true;
@@ -287,18 +287,17 @@ namespace Peldatro.BSeries
 				{
 					InitMode = true;
 					//установка настроек в контролы
+                    var initNums = new NumericUpDown[] { numBrightnes, numContrast, this.numAcutance, numHue, numSaturation };
+                    var initValues = new decimal[] { currentImageSettings.Brightness, currentImageSettings.Contrast, currentImageSettings.Acutance, currentImageSettings.Hue, currentImageSettings.Saturation };
+                    for (int i = 0; i < initNums.Length; i++)
                     try
                     {
-						numBrightnes.Value = currentImageSettings.Brightness;
-						numContrast.Value = currentImageSettings.Contrast;
-						this.numAcutance.Value = currentImageSettings.Acutance;
-						numHue.Value = currentImageSettings.Hue;
-						numSaturation.Value = currentImageSettings.Saturation;
+						initNums[i].Value = initValues[i];
                     }
                     catch (ArgumentOutOfRangeException rngExc)
                     {
                         var paramname = "";
-                        switch (rngExc.Source)
+                        switch (initNums[i].Name)
                         {
                             case "numBrightnes":
                                 paramname = brightnessLabel.Text;
@@ -338,9 +337,15 @@ namespace Peldatro.BSeries
 					acutancePanel.Visible = false;
 					
 				}
+				UpdateImageSettingsTimer.SynchronizingObject = this;
 				UpdateImageSettingsTimer.Interval=250;
 				UpdateImageSettingsTimer.Elapsed+=new ElapsedEventHandler(UpdateImageSettingsTimer_Elapsed);
 				UpdateImageSettingsTimer.Start();
+			}
+			else
+			{
+				DisableInput(false);
+				MainTabControl.TabPages.RemoveAt(1);
 			}
 		}
 		private void UpdateImageSettingsTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -394,10 +399,13 @@ namespace Peldatro.BSeries
 		private void ImageSettingsForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 
+			UpdateImageSettingsTimer.Stop();
 			if (this.dr == DialogResult.Cancel)
 			{
 				try
 				{
+					if (backLensConfig != null)
+						camera.SetLensControlConfig(backLensConfig);
 					if (initImageSettings != null && currentImageSettings != null)
 					{
 						if (initImageSettings.Acutance != currentImageSettings.Acutance ||
@@ -593,9 +601,9 @@ namespace Peldatro.BSeries
 				numSlowShutterSpeed.Enabled = false;
 			}
 
-			trackMESpeed.Enabled = numMESpeed.Enabled = rbME.Checked;
-			trackSlowShutterSpeed.Enabled = numSlowShutterSpeed.Enabled = cbSlowShutter.Checked;
-			cbExpositionTime.Enabled = rbFixedShutter.Checked;
+			trackMESpeed.Enabled = numMESpeed.Enabled = rbME.Checked && curLensConfig.MESpeed != -1;
+			trackSlowShutterSpeed.Enabled = numSlowShutterSpeed.Enabled = cbSlowShutter.Checked && curLensConfig.SlowShutterSpeed != -1;
+			cbExpositionTime.Enabled = rbFixedShutter.Checked && curLensConfig.FixedShutterValue != -1;
 		}
 
 
@@ -617,6 +625,8 @@ namespace Peldatro.BSeries
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				UpdateImageSettingsTimer.Dispose();
 			if (disposing && components != null)
 			{
 				components.Dispose();
