@@ -72,7 +72,8 @@ namespace Peldatro.BSeries
       fixedShutterValue = fixedShutterValue,
       slowShutter = slowShutter,
       slowShutterSpeed = slowShutterSpeed,
-      autoIrisConfig = autoIrisConfig
+      autoIrisConfig = autoIrisConfig,
+      colorConvertion = colorConvertion
     };
   }
 }
