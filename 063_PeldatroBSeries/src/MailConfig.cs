@@ -616,19 +616,19 @@ namespace Peldatro.BSeries
         {
             Encoding encoding = Encoding.ASCII;
 
-            ccMailAddr = encoding.GetString(initData.ccMailAddr);
+            ccMailAddr = encoding.GetString(initData.ccMailAddr).TrimEnd('\0');
 
-            fromMailAddr = encoding.GetString(initData.fromMailAddr);
+            fromMailAddr = encoding.GetString(initData.fromMailAddr).TrimEnd('\0');
 
             MotionMail = initData.motionMail;
 
             MotionMailOpen = initData.motionMailOpen;
 
-            pop3Password = encoding.GetString(initData.pop3Password);
+            pop3Password = encoding.GetString(initData.pop3Password).TrimEnd('\0');
 
-            pop3Server = encoding.GetString(initData.pop3Server);
+            pop3Server = encoding.GetString(initData.pop3Server).TrimEnd('\0');
 
-            pop3User = encoding.GetString(initData.pop3User);
+            pop3User = encoding.GetString(initData.pop3User).TrimEnd('\0');
 
             popPort = initData.popPort;
 
@@ -644,23 +644,23 @@ namespace Peldatro.BSeries
 
             SensorMailOpen = initData.sensorMailOpen;
 
-            smtpPassword = encoding.GetString(initData.smtpPassword);
+            smtpPassword = encoding.GetString(initData.smtpPassword).TrimEnd('\0');
 
             smtpPort = initData.smtpPort;
 
-            SmtpServer = encoding.GetString(initData.smtpServer);
+            SmtpServer = encoding.GetString(initData.smtpServer).TrimEnd('\0');
 
-            SmtpUser = encoding.GetString(initData.smtpUser);
+            SmtpUser = encoding.GetString(initData.smtpUser).TrimEnd('\0');
 
-            subjectMail = encoding.GetString(initData.subjectMail);
+            subjectMail = encoding.GetString(initData.subjectMail).TrimEnd('\0');
 
-            textMail = encoding.GetString(initData.textMail);
+            textMail = encoding.GetString(initData.textMail).TrimEnd('\0');
 
             timeMailOpen = initData.timeMailOpen;
 
             timeVideoMail = initData.timeVideoMail;
 
-            toMailAddr = encoding.GetString(initData.toMailAddr);
+            toMailAddr = encoding.GetString(initData.toMailAddr).TrimEnd('\0');
 
             viloseMailOpen = initData.viloseMailOpen;
         }
@@ -681,20 +681,29 @@ namespace Peldatro.BSeries
             MailConfig clone = new MailConfig();
             clone.ccMailAddr = this.ccMailAddr;
             clone.fromMailAddr = this.fromMailAddr;
-            clone.motionMail = new int[this.motionMail.Length];
-            Array.Copy(this.motionMail, clone.motionMail, clone.motionMail.Length);
+            if (this.motionMail != null)
+            {
+                clone.motionMail = new int[this.motionMail.Length];
+                Array.Copy(this.motionMail, clone.motionMail, clone.motionMail.Length);
+            }
             clone.motionMailOpen = this.motionMailOpen;
             clone.pop3Password = this.pop3Password;
             clone.pop3Server = this.pop3Server;
             clone.pop3User = this.pop3User;
             clone.popPort = this.popPort;
             clone.protocolType = this.protocolType;
-            clone.res = new byte[this.res.Length];
-            Array.Copy(this.res, clone.res, clone.res.Length);
+            if (this.res != null)
+            {
+                clone.res = new byte[this.res.Length];
+                Array.Copy(this.res, clone.res, clone.res.Length);
+            }
             clone.sendMailCount = this.sendMailCount;
             clone.sendNow = this.sendNow;
-            clone.sensorMail = new int[this.sensorMail.Length];
-            Array.Copy(this.sensorMail, clone.sensorMail, clone.sensorMail.Length);
+            if (this.sensorMail != null)
+            {
+                clone.sensorMail = new int[this.sensorMail.Length];
+                Array.Copy(this.sensorMail, clone.sensorMail, clone.sensorMail.Length);
+            }
             clone.sensorMailOpen = this.sensorMailOpen;
             clone.smtpPassword = this.smtpPassword;
             clone.smtpPort = this.smtpPort;
@@ -703,8 +712,11 @@ namespace Peldatro.BSeries
             clone.subjectMail = this.subjectMail;
             clone.textMail = this.textMail;
             clone.timeMailOpen = this.timeMailOpen;
-            clone.timeVideoMail = new int[this.timeVideoMail.Length];
-            Array.Copy(this.timeVideoMail, clone.timeVideoMail, clone.timeVideoMail.Length);
+            if (this.timeVideoMail != null)
+            {
+                clone.timeVideoMail = new int[this.timeVideoMail.Length];
+                Array.Copy(this.timeVideoMail, clone.timeVideoMail, clone.timeVideoMail.Length);
+            }
             clone.toMailAddr = this.toMailAddr;
             clone.viloseMailOpen = this.viloseMailOpen;
             return clone;
