@@ -105,7 +105,7 @@ namespace Peldatro.BSeries
 
                         if (value != timeShifts[timeZoneId])
                         {
-                            log.WarnFormat(LogMessages.Log_RoundingWarning, value.ToString("\\-hh\\:mm"), "UtcDiffering", timeShifts[timeZoneId]);
+                            log.WarnFormat(LogMessages.Log_RoundingWarning, value.ToString(value < TimeSpan.Zero ? "\\-hh\\:mm" : "\\+hh\\:mm"), "UtcDiffering", timeShifts[timeZoneId]);
                         }
                         
                         break;
