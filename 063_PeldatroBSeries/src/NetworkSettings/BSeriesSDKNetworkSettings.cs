@@ -162,7 +162,7 @@ namespace Peldatro.BSeries.NetworkSettings
                 var arr = ToolsClass.StrToByte( value.SSID.Substring( 0, Math.Min( value.SSID.Length, 34 ) ) );
                 Array.Copy( arr, config.ssidName, arr.Length );
 
-                config.pswLen = Convert.ToByte( value.Password.Length );
+                config.pswLen = Convert.ToByte( Math.Min( value.Password.Length, 34 ) );
                 config.pswText = new byte[34];
                 arr = ToolsClass.StrToByte( value.Password.Substring( 0, Math.Min( value.Password.Length, 34 ) ) );
                 Array.Copy( arr, config.pswText, arr.Length );
