@@ -73,7 +73,7 @@ namespace Peldatro.BSeries
         }
 
         [Browsable(true)]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool ConfirmClosureContact
         {
             get
