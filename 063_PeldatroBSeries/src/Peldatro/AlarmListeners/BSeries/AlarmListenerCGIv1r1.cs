@@ -169,7 +169,8 @@ namespace Peldatro.AlarmListeners.BSeries
             runDelay ??= TimeSpan.Zero;
 
             var cgiName = "alarmstate_cgi";
-            var url = $@"http://{conString.HttpHost}/cgi-bin/{cgiName}?action=get&user={conString.login}&pwd={conString.password}";
+            var baseUrl = $@"http://{conString.HttpHost}/cgi-bin/{cgiName}?action=get";
+            var url = baseUrl + $"&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}";
 
             IRequestTimeout timeout = new NetworkTimeoutAggregator();
             var httpDeviceRequestParams = new HttpDeviceRequestParams
@@ -177,7 +178,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 conString.login, conString.password,
                 connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
                 readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
-                description: GetRequestDescription(new Uri(url)));
+                description: GetRequestDescription(new Uri(baseUrl)));
             return FullHttpDeviceRequest.GetShared(new Uri(url), httpDeviceRequestParams);
         }
 
