@@ -31,7 +31,7 @@ namespace Peldatro.Net.DeviceRequests
 		{
 			StringBuilder mods = new StringBuilder();
 			mods.AppendFormat(", {0}={1}", nameof(Login), Login);
-			mods.AppendFormat(", {0}={1}", nameof(Password), Password);
+			mods.AppendFormat(", {0}={1}", nameof(Password), string.IsNullOrEmpty(Password) ? Password : "#" + Password.GetHashCode().ToString("X8"));
 			mods.AppendFormat(", {0}={1}", nameof(EncryptCredentials), EncryptCredentials);
 
 			string ToStringBase = base.ToString();
