@@ -324,7 +324,7 @@ namespace Peldatro.Net.DeviceRequests
                             if ((iArgs.Error is RequestAuthErrorException) ||
                                 (iArgs.Error is Peldatro.BSeries.SDKResponseCodeException))
                             {
-                                requestCompleted.SetException(iArgs.Error);
+                                requestCompleted.TrySetException(iArgs.Error);
                             }
                         }
                     }
@@ -348,7 +348,7 @@ namespace Peldatro.Net.DeviceRequests
 
                     if (logonServerInfo != null)
                     {
-                        requestCompleted.SetResult(true);
+                        requestCompleted.TrySetResult(true);
                     }
                 }
                 
@@ -556,7 +556,7 @@ namespace Peldatro.Net.DeviceRequests
                         filePosition += bufferSize;
                         remainingFileSize -= bufferSize;
 
-                        progress.Report((int)((filePosition * 100L) / fileSize));
+                        progress.Report(fileSize > 0 ? (int)((filePosition * 100L) / fileSize) : 100);
 
                         if ((packetCount % 8) == 0)
                         {
