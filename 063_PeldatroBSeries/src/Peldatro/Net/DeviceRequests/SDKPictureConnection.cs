@@ -22,7 +22,7 @@ public class SDKPictureConnection : SDKDeviceConnection
 
 	protected override async Task ReadFromSocketAsync(SDKDeviceConnectionState state, Socket socket, CancellationToken ct)
 	{
-		SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
+		using SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
 		byte[] nullBuffer = new byte[0];
 		while (!ct.IsCancellationRequested)
 		{
@@ -137,6 +137,10 @@ public class SDKPictureConnection : SDKDeviceConnection
                         if (packet.Header.nPacketNo == 0)
                         {
                             responseSequence.Add(packet);
+                            if (packet.Header.nPacketCount == 1)
+                            {
+                                requestCompleted.SetResult(result: true);
+                            }
                         }
                     }
                     else
