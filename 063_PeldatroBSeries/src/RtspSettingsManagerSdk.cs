@@ -100,7 +100,7 @@ namespace Peldatro.BSeries
 
         private void FillConfig(RtspSettings rtspSettings, ref EXTINFO_CONFIG_NEW config)
             {
-            config.mediaServer.bMmsOpen = Convert.ToByte(rtspSettings.Enabled);
+            config.mediaServer.bRtspOpen = Convert.ToByte(rtspSettings.Enabled);
 
             if (rtspSettings.Port.HasValue)
                 {
