@@ -55,7 +55,7 @@ namespace Peldatro.BSeries.SDCard
 
 		protected void OnLoadProgressChanged(Exception ex = null)
 		{
-			ProgressChanged?.Invoke(this, new SDFileLoadArgs(tmpFileWriteStream == null ? 0 : (int)tmpFileWriteStream.Position, ex));
+			ProgressChanged?.Invoke(this, new SDFileLoadArgs(tmpFileWriteStream == null ? 0 : tmpFileWriteStream.Position, ex));
 		}
 
 		protected void OnLoadComplete(long downloadedBytes, Exception ex = null)
@@ -168,7 +168,9 @@ namespace Peldatro.BSeries.SDCard
 						return;
 					}
 
-					tmpFileWriter.Write(bytesToWrite, 0, length);
+					int alreadyWritten = (int)(tmpFileWriteStream.Position - (currentlyDownloadedBytes - length));
+
+					tmpFileWriter.Write(bytesToWrite, alreadyWritten, length - alreadyWritten);
 					DownloadedBytes = currentlyDownloadedBytes;
 
 					if (log.IsTraceEnabled)
@@ -301,6 +303,14 @@ namespace Peldatro.BSeries.SDCard
 			{
 				EndLoad();
 			}
+
+			if (disposing && remoteFileLoadingEvent != null)
+			{
+				remoteFileLoadingEvent.Dispose();
+				remoteFileLoadingEvent = null;
+			}
+
+			base.Dispose(disposing);
 		}
 	}
 }
