@@ -103,6 +103,7 @@ namespace Peldatro.BSeries.SDCard
 			catch (Exception e)
 			{
 				ExceptionManager.Publish(new TmpFileStreamReadException(sdFileName, GetType().Name, currentlyDownloadedBytes, TotalBytes, e));
+				cts.Cancel();
 			}
 		}
 
