@@ -391,10 +391,10 @@ namespace Peldatro.BSeries.SDK
                         (byte)Math.Round(((float)value.Contrast / 100f) * 6f + 1f, 0);
 
                     if(value2.Contrast > 7)
-                        value.Contrast = 7;
+                        value2.Contrast = 7;
                     
                     if(value2.Contrast < 1)
-                        value.Contrast = 1;
+                        value2.Contrast = 1;
 
                     value2.Saturation =
                         (byte)Math.Round(((float)value.Saturation / 100f) * 2f + 1f, 0);
@@ -540,7 +540,7 @@ namespace Peldatro.BSeries.SDK
                     if (value.SlowShutterSpeed != -1)
                     {
                         config2.Brightness = Convert.ToByte(value.SlowShutter);
-                        config2.Hue = (byte)(value.SlowShutterSpeed);
+                        config2.Hue = (byte)Math.Round((value.SlowShutterSpeed / 100f) * 255f, 0);
                         DirectSDK.SetServerConfig(_conString, HHCMD_NET.HHCMD_SET_VIDEO_SIGNAL_CONFIG,
                             config2, (uint)80 + _conString.channel);
                     }
