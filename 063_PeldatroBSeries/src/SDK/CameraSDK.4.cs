@@ -388,6 +388,7 @@ namespace Peldatro.BSeries.SDK
 							Com_Para.Flowctrl = 2;
 							break;
 					}
+					DirectSDK.SetServerConfig(_conString, HHCMD_NET.HHCMD_SET_COM_CONFIG, Com_Para, 1);
 				}
 				DirectSDK.SetServerConfig(_conString, HHCMD_NET.HHCMD_SET_COM_CONFIG, Com_Para2);
 			}
