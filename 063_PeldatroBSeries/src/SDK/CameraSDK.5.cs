@@ -1856,7 +1856,7 @@ namespace Peldatro.BSeries.SDK
 							                            extSchConf.ShootInterval[i] = (item.multiVal[i] / 100f);
 							                    else
 							                        extSchConf.ShootInterval[0] = (item.defval / 100f);
-							                    serverScheduleSet = true;
+							                    shootScheduleSet = true;
 							                    break;
 							                case ("ShootScheduleKeepTime"):
 							                    if (channelNum > 1)
@@ -2137,8 +2137,8 @@ namespace Peldatro.BSeries.SDK
 						lensControlSet = true;
 					}
 
-					OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+					OnTemplateLoadingInProgress(this, 92);
+					OnFileUploadInProgress(this, templateName, 92);
 
 					try //Setting image settings
 					{
@@ -2262,8 +2262,8 @@ namespace Peldatro.BSeries.SDK
 						emailSet = true;
 					}
 
-					OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+					OnTemplateLoadingInProgress(this, 100);
+					OnFileUploadInProgress(this, templateName, 100);
 
 					try
 					{
@@ -2278,8 +2278,8 @@ namespace Peldatro.BSeries.SDK
 						txtFTPSet = true;
 					}
 
-					OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+					OnTemplateLoadingInProgress(this, 100);
+					OnFileUploadInProgress(this, templateName, 100);
 
 					try //Setting upnp
 					{
@@ -2294,8 +2294,8 @@ namespace Peldatro.BSeries.SDK
 					    upnpSet = true;
 					}
 
-                    OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+                    OnTemplateLoadingInProgress(this, 100);
+					OnFileUploadInProgress(this, templateName, 100);
 
 					try
 					{
@@ -2310,8 +2310,8 @@ namespace Peldatro.BSeries.SDK
 						comPortSet = true;
 					}
 
-					OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+					OnTemplateLoadingInProgress(this, 100);
+					OnFileUploadInProgress(this, templateName, 100);
 
 					try //Setting schedules
 					{
@@ -2354,14 +2354,18 @@ namespace Peldatro.BSeries.SDK
 							serverScheduleSet = SetSchedule(serverSchedules, ScheduleTypes.TimerVideoSchedule) != HHERR_CODE.HHERR_NOERROR;
 							rebootDelay(isReconnect, "serverSchedule");
 						}
+						else if (!_camModel.In(BCamModels.B1000Server))
+						{
+							serverScheduleSet = false;
+						}
 					}
 					catch
 					{
 						serverScheduleSet = true;
 					}
 
-					OnTemplateLoadingInProgress(this, 90);
-					OnFileUploadInProgress(this, templateName, 90);
+					OnTemplateLoadingInProgress(this, 100);
+					OnFileUploadInProgress(this, templateName, 100);
 
 					if (!sysSet && !dateTimeSet && !NTPConfigSet && !networkSet && !wifiSet && !rtspSet && !videoSet && !lensControlSet && !imageParamsSet[channelNum] && !txtOverlaySet[channelNum] &&
 							!audioParamsSet[channelNum] && !usersSet && !emailSet && !txtFTPSet && !upnpSet && !comPortSet && !genScheduleSet && !serverScheduleSet && !shootScheduleSet)
