@@ -73,14 +73,15 @@ namespace Peldatro.BSeries.SDK
                                 // day while table 2 takes the second.
                                 configOfChannel = config.recordConfig.ChRecordCfg[c];
                                 // The number of windows in a day list decides what happens to that
-                                // day's slot. Exactly two windows are written, zero or one switch
-                                // slots off, and more than two leave the slot exactly as the
+                                // day's slot. Exactly two windows are written, one window goes to
+                                // table 1 with table 2 switched off, zero switch both slots off,
+                                // and more than two leave the slot exactly as the
                                 // device reported it. Slot 0 belongs to Everyday.
                                 int tableShcedCount = channelSchedule.Everyday.Count;
                                 // Trace for count 0: table 1 slot 0 is disabled, the count becomes
                                 // 1, and the next test then disables table 2 slot 0 as well. Trace
-                                // for count 1: only table 2 slot 0 is disabled, and the times and
-                                // flag of table 1 slot 0 stay as read from the device.
+                                // for count 1: table 2 slot 0 is disabled here, and table 1 slot 0
+                                // takes the single window in the loop after the day blocks.
                                 if (tableShcedCount == 0 || tableShcedCount == 1)
                                 {
                                     if (tableShcedCount == 0)
@@ -97,7 +98,7 @@ namespace Peldatro.BSeries.SDK
                                         configOfChannel.tSchTable2[0].bDetectOpen = 0;
                                     }
                                 }
-                                // Only a day with exactly two windows gets explicit times. With
+                                // Here only a day with exactly two windows gets both tables. With
                                 // three or more windows neither test matches, and both slots keep
                                 // the device's current values for hours, minutes and enable flag.
                                 if (tableShcedCount == 2)
@@ -397,6 +398,24 @@ namespace Peldatro.BSeries.SDK
                                         configOfChannel.tSchTable2[7].bDetectOpen = 0;
                                 }
 
+                                // A day with a single window writes it to table 1 at that day's
+                                // slot, using the same hour, minute and flag conversion.
+                                var days = new[] { channelSchedule.Everyday, channelSchedule.Sunday, channelSchedule.Monday, channelSchedule.Tuesday, channelSchedule.Wednesday, channelSchedule.Thursday, channelSchedule.Friday, channelSchedule.Saturday };
+                                for (int d = 0; d < days.Length; d++)
+                                {
+                                    if (days[d].Count == 1)
+                                    {
+                                        configOfChannel.tSchTable1[d].nBgnHour = Convert.ToByte(days[d][0].Start.Hour);
+                                        configOfChannel.tSchTable1[d].nBgnMinute = Convert.ToByte(days[d][0].Start.Minute);
+                                        configOfChannel.tSchTable1[d].nEndHour = Convert.ToByte(days[d][0].Finish.Hour);
+                                        configOfChannel.tSchTable1[d].nEndMinute = Convert.ToByte(days[d][0].Finish.Minute);
+                                        if (days[d][0].Active)
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 1;
+                                        else
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 0;
+                                    }
+                                }
+
                                 // Retention for channel c comes from extSchConf.KeepRecord at the
                                 // same index c. It is assigned on the channel entry inside config
                                 // itself rather than through configOfChannel.
@@ -497,8 +516,8 @@ namespace Peldatro.BSeries.SDK
                                         configOfChannel.tSchTable2[0].bDetectOpen = 0;
                                 }
 
-                                // Sunday, slot 1. For a one-window Sunday, table 1 slot 1 keeps
-                                // the device's values and only table 2 slot 1 is switched off.
+                                // Sunday, slot 1. For a one-window Sunday, table 2 slot 1 is switched
+                                // off here and table 1 slot 1 is written after the day blocks.
                                 tableShcedCount = channelSchedule.Sunday.Count;
                                 if (tableShcedCount == 0 || tableShcedCount == 1)
                                 {
@@ -748,6 +767,24 @@ namespace Peldatro.BSeries.SDK
                                         configOfChannel.tSchTable2[7].bDetectOpen = 1;
                                     else
                                         configOfChannel.tSchTable2[7].bDetectOpen = 0;
+                                }
+
+                                // A day with a single window writes it to table 1 at that day's
+                                // slot, using the same hour, minute and flag conversion.
+                                var days = new[] { channelSchedule.Everyday, channelSchedule.Sunday, channelSchedule.Monday, channelSchedule.Tuesday, channelSchedule.Wednesday, channelSchedule.Thursday, channelSchedule.Friday, channelSchedule.Saturday };
+                                for (int d = 0; d < days.Length; d++)
+                                {
+                                    if (days[d].Count == 1)
+                                    {
+                                        configOfChannel.tSchTable1[d].nBgnHour = Convert.ToByte(days[d][0].Start.Hour);
+                                        configOfChannel.tSchTable1[d].nBgnMinute = Convert.ToByte(days[d][0].Start.Minute);
+                                        configOfChannel.tSchTable1[d].nEndHour = Convert.ToByte(days[d][0].Finish.Hour);
+                                        configOfChannel.tSchTable1[d].nEndMinute = Convert.ToByte(days[d][0].Finish.Minute);
+                                        if (days[d][0].Active)
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 1;
+                                        else
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 0;
+                                    }
                                 }
 
                                 // Timer video retention for channel c comes from
@@ -1107,6 +1144,24 @@ namespace Peldatro.BSeries.SDK
                                         configOfChannel.tSchTable2[7].bDetectOpen = 1;
                                     else
                                         configOfChannel.tSchTable2[7].bDetectOpen = 0;
+                                }
+
+                                // A day with a single window writes it to table 1 at that day's
+                                // slot, using the same hour, minute and flag conversion.
+                                var days = new[] { channelSchedule.Everyday, channelSchedule.Sunday, channelSchedule.Monday, channelSchedule.Tuesday, channelSchedule.Wednesday, channelSchedule.Thursday, channelSchedule.Friday, channelSchedule.Saturday };
+                                for (int d = 0; d < days.Length; d++)
+                                {
+                                    if (days[d].Count == 1)
+                                    {
+                                        configOfChannel.tSchTable1[d].nBgnHour = Convert.ToByte(days[d][0].Start.Hour);
+                                        configOfChannel.tSchTable1[d].nBgnMinute = Convert.ToByte(days[d][0].Start.Minute);
+                                        configOfChannel.tSchTable1[d].nEndHour = Convert.ToByte(days[d][0].Finish.Hour);
+                                        configOfChannel.tSchTable1[d].nEndMinute = Convert.ToByte(days[d][0].Finish.Minute);
+                                        if (days[d][0].Active)
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 1;
+                                        else
+                                            configOfChannel.tSchTable1[d].bDetectOpen = 0;
+                                    }
                                 }
 
                                 // Snapshot retention for channel c comes from extSchConf.KeepShoot
