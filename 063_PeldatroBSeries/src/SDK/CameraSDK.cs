@@ -463,7 +463,7 @@ namespace Peldatro.BSeries.SDK
 
         private HHERR_CODE setExtInfoConfigNew(EXTINFO_CONFIG_NEW value)
         {
-            DirectSDK.SetServerConfig<EXTINFO_CONFIG_NEW>(_conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, value, 0);
+            DirectSDK.SetServerConfig<EXTINFO_CONFIG_NEW>(_conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, value, _conString.channel);
             return (HHERR_CODE)0;
         }
 
