@@ -347,6 +347,7 @@ namespace Peldatro.BSeries.SDK {
                         videoSettingsAll.Add(i, new BSeriesVideoOptions[channelNum]);
                     }
 
+					try {
 					for (uint ch = 0; ch < channelNum; ch++) {
 						_conString.channel = ch;
                         DeviceProfiles videoChSettings = (DeviceProfiles)this.GetAvaliableProfiles();
@@ -354,8 +355,9 @@ namespace Peldatro.BSeries.SDK {
                             videoSettingsAll[p][ch] = (videoChSettings[p] as BSeriesProfile).ProfileOptions;
 						}
 					}
-
+					} finally {
 					_conString.channel = channel;
+					}
 
 					for (int i = 0; i < profilesNum; i++) {
 						groupID = "Video." + "Profile" + (i + 1).ToString() + ".";
@@ -767,12 +769,14 @@ namespace Peldatro.BSeries.SDK {
                     Support.ImageOptionsStandart imageSupport = Support.ImageOptionsStandart.Distribute(_camModel, this.FirmwareVersion as BSeriesFirmwareVersion);
 
                     BSeriesImageOptions[] imageSettings = new BSeriesImageOptions[channelNum];
+                    try {
                     for (uint ch = 0; ch < channelNum; ch++) {
                         _conString.channel = ch;
                         imageSettings[ch] = (BSeriesImageOptions)this.GetImageOptions();
                     }
-
+                    } finally {
                     _conString.channel = channel;
+                    }
 
                     groupID = "Image.";
 
@@ -1111,12 +1115,14 @@ namespace Peldatro.BSeries.SDK {
 
                     Support.AudioOptionsStandart audioSupport = Support.AudioOptionsStandart.Distribute(_camModel, this.FirmwareVersion as BSeriesFirmwareVersion);
                     Peldatro.Camera.Settings.BaseAudioSettings[] audioChSettings = new Peldatro.Camera.Settings.BaseAudioSettings[channelNum];
+                    try {
                     for (uint ch = 0; ch < channelNum; ch++) {
                         _conString.channel = ch;
                         audioChSettings[ch] = AudioSettings.Get();
                     }
-
+                    } finally {
                     _conString.channel = channel;
+                    }
                     groupID = "Audio.";
 
                     if (audioSupport.AudioOnSupported) {
