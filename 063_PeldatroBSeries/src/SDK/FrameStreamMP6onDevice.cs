@@ -408,11 +408,11 @@ namespace Peldatro.BSeries.SDK
 
         private void UnRegisterFile()
         {
-            if (IsDisposed)
+            if (IsDisposed && directSDKFile == null)
                 return;
             lock (fileLocker)
             {
-                directSDKFile.Dispose();
+                directSDKFile?.Dispose();
                 directSDKFile = null;
             }
             lock (openFileTracker[ip])
@@ -501,6 +501,7 @@ namespace Peldatro.BSeries.SDK
                             if (frame.Type == FrameType.Audio)
                             {
                                 firstAudioFrameTimestamp = mp6Frame.frameHead.nTimestamp;
+                                Array.Copy(frame_content, frameHeadLength, framedata, 0, (long) mp6Frame.frameHead.nByteNum);
                                 mp6Frame.Fill(framedata);
                                 ExtAudioFrameHead = mp6Frame.ExtAudioFrameHead;
                             }
@@ -683,7 +684,10 @@ namespace Peldatro.BSeries.SDK
 				{
 					long startPosition = filePosition;
 					if (!Seek(firstFramePosition))
+					{
+						frameStatistic = null;
 						return null;
+					}
 					MP6Frame frame = new MP6Frame();
 					try
 					{
@@ -707,7 +711,10 @@ namespace Peldatro.BSeries.SDK
 								break;
                             p = filePosition;
                             if (IsDisposed)
+                            {
+                                frameStatistic = null;
                                 return null;
+                            }
 						}
 					}
 					catch (ThreadAbortException)
@@ -756,6 +763,11 @@ namespace Peldatro.BSeries.SDK
 			{
 				if (lastKeyFrameTime == DateTime.MinValue)
 					lastKeyFrameTime = SeekTime(lastFrameTime);// методом дихотомии - на самом деле работает очень плохо 
+				if (!intraVideoFramesPositions.ContainsKey(lastKeyFrameTime))
+				{
+					lastKeyFrameTime = DateTime.MinValue;
+					return -1;
+				}
 				return intraVideoFramesPositions[lastKeyFrameTime];
 			}
 			if (type == PositionSeekType.After && wantedTime > lastFrameTime)
@@ -827,7 +839,7 @@ namespace Peldatro.BSeries.SDK
             MP6Frame frame = new MP6Frame();
 			lock (fileLocker)
 			{
-				if (fileHandle != IntPtr.Zero && fileLength != -1)
+				if (directSDKFile != null && fileLength != -1)
 				{	
 					curPos = (int)filePosition;
 					try
@@ -902,12 +914,12 @@ namespace Peldatro.BSeries.SDK
 		#region IDisposable implelemtation
 		protected override void Dispose(bool disposing)
 		{
-            base.Dispose(disposing);
 			if (disposing)
 			{
-        		if ((fileHandle != IntPtr.Zero && !tempFileMode) || (tempFileMode && stream == null))
+        		if ((directSDKFile != null && !tempFileMode) || (tempFileMode && stream != null))
 					CloseFile();
 			}
+            base.Dispose(disposing);
 		}
 		#endregion
 
