@@ -232,7 +232,7 @@ namespace Peldatro.BSeries.SDK
 			
 			if (string.IsNullOrEmpty(storageDir))
 			{
-				storageDir = Path.GetTempPath() + ( _isNewSdk? "" : storageDirSuffix);
+				storageDir = Path.GetTempPath() + storageDirSuffix;
 			}
 			if (this._isNewSdk)
 			{
@@ -322,7 +322,7 @@ namespace Peldatro.BSeries.SDK
 						File.Delete(file);
 				}
 
-				if (!_isNewSdk)
+				if (!_isNewSdk && Directory.Exists(storageDir))
 				{
 
 					DirectoryInfo dirInfo = new DirectoryInfo(storageDir);
