@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Peldatro.Camera;
 using Peldatro.IPVisorMultiplayer;
 using Peldatro.RecordFileStreamBase;
@@ -171,6 +172,34 @@ namespace Peldatro.Tests.IPVisorMultiplayer
             {
                 door.Release.Set();
                 AsyncFileLoader.Instance.Complete -= onComplete;
+            }
+        }
+
+        // The progress window of a search where one device failed stays open with the failure
+        // shown after the search completes, though a later device reported its records.
+        [Fact]
+        public void ProgressForm_SearchWithAFailedDevice_StaysOpenAfterComplete()
+        {
+            var door = new SearchedDevice("10.0.0.1", 1) { Failure = new TimeoutException("no answer") };
+            var gate = new SearchedDevice("10.0.0.2", 2) { Video = { "07-10-00.264", "07-20-00.264" } };
+            using (var form = new AsyncFileLoaderProgressForm(new List<SearchRecordRequest>
+            {
+                new SearchRecordRequest(door, Hour, StorageType.SDCard),
+                new SearchRecordRequest(gate, Hour, StorageType.SDCard),
+            }))
+            {
+                form.Show();
+                for (int i = 0; i < 200 && form.FoundRecords.Count == 0; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Application.DoEvents();
+
+                Assert.Equal(2, form.FoundRecords.Count);
+                Assert.False(form.IsDisposed);
+                Assert.True(form.Visible);
+                form.Close();
             }
         }
     }
