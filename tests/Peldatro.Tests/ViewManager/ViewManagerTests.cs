@@ -174,6 +174,30 @@ namespace Peldatro.Tests.ViewManager
             Assert.Equal(new[] { cameraId }, reloaded.GetCamerasIDsByGroup(reloaded.GetCurrentGroupID()));
         }
 
+        // A camera taken off the monitors (Options) before the settings are written: the cameras shown on the monitors,
+        // of all groups and of the group, leave it out.
+        [Fact]
+        public void CameraTakenOffTheMonitorsIsLeftOutOfTheDisplayedCamerasBeforeTheWrite()
+        {
+            File.Copy(templates.Value, Db);
+            CamConnectionPool.instance.LoadSettings(Db);
+            DataRow camera = CamConnectionPool.instance.CameraListData.NewRow();
+            camera["CameraID"] = CameraListSerialization.GetCameraID(Db);
+            camera["Name"] = "Gate";
+            camera["IP"] = "127.0.0.1";
+            camera["CamType"] = CamType.BSeries.ToString();
+            camera["CamModel"] = "B2230";
+            CamConnectionPool.instance.CameraListData.Rows.Add(camera);
+            CameraListSerialization.WriteCameraInfoList(Db, CamConnectionPool.instance.CameraListData);
+
+            VM manager = StartProgram(Db);
+            Assert.Single(manager.GetDisplayedConnectionList());
+            Assert.True(manager.DeleteTableRows("CameraMonitor", "CameraID = " + camera["CameraID"]));
+
+            Assert.Empty(manager.GetDisplayedConnectionList());
+            Assert.Empty(manager.GetDisplayedConnectionList(manager.GetCurrentGroupName()));
+        }
+
         // A camera given the second monitor (Options) while that monitor's screen is gone (here the one Xvfb screen): the
         // view is rebuilt (a device added, a group chosen) without that monitor, as a start leaves it out.
         [Fact]
