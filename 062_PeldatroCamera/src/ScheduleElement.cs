@@ -150,10 +150,9 @@ namespace Peldatro.Camera
         public object Clone()
         {
             ScheduleElement newElement = new ScheduleElement();
-            // The round trip through ToString and Convert.ToDateTime uses the current culture and
-            // drops precision below seconds, so a clone may not compare equal to its source.
-            newElement.start = Convert.ToDateTime(start.ToString());
-            newElement.finish = Convert.ToDateTime(finish.ToString());
+            // DateTime is a value type, so copying the fields keeps full precision and kind.
+            newElement.start = start;
+            newElement.finish = finish;
             newElement.active = active;
 
             return newElement;
