@@ -250,12 +250,11 @@ namespace VideoSource {
     }
 
     public object Clone() {
-      // Times go through a culture-formatted string round trip, which drops sub-second precision
-      // and Kind. Only "changed" subscribers are copied; the copy starts with no "changing"
-      // handlers, so nothing can veto its edits.
+      // Times are copied as values, keeping full precision and Kind. Only "changed" subscribers
+      // are copied; the copy starts with no "changing" handlers, so nothing can veto its edits.
       return new ScheduleElement {
-        start = Convert.ToDateTime(start.ToString()),
-        finish = Convert.ToDateTime(finish.ToString()),
+        start = this.start,
+        finish = this.finish,
         active = this.active,
         name = this.name,
         nameChanged = this.nameChanged,
