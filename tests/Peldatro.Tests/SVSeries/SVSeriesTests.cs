@@ -185,6 +185,18 @@ namespace Peldatro.Tests.SVSeries
             }
         }
 
+        // SVSettingsContainer copies its date-time settings; options not yet read are copied too
+        [Fact]
+        public void DateTimeSettingsCopyBeforeEveryOptionWasRead()
+        {
+            var settings = new SVSeriesDateTimeSettings(null, "SV2012DM");
+            settings.TimeZone.Value = TimeSpan.FromHours(3);
+
+            var copy = (SVSeriesDateTimeSettings)settings.Clone();
+
+            Assert.Equal(TimeSpan.FromHours(3), copy.TimeZone.Value);
+        }
+
         [Fact]
         public void FirmwareFileMustBeMsfImageOfSvPlatform()
         {
