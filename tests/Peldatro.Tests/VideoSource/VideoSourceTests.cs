@@ -187,6 +187,18 @@ namespace Peldatro.Tests.VideoSource
         }
     }
 
+    public class ScheduleElementTests
+    {
+        // 063 BSeriesInputPin.Clone deep-clones the sensor's daily schedule, element by element
+        [Fact]
+        public void Clone_KeepsTimesBelowTheSecond()
+        {
+            var element = new ScheduleElement(new DateTime(2024, 5, 6, 8, 0, 0, 250), new DateTime(2024, 5, 6, 17, 30, 0, 500), true);
+
+            Assert.True(element == (ScheduleElement)element.Clone());
+        }
+    }
+
     public class RatioTimeStampStatisticTests
     {
         // RTSPStream: the camera's clock ratio moves to a new steady value; one outlier is not taken, the repeated
