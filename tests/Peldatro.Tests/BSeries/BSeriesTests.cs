@@ -368,6 +368,34 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // A password with an ampersand: each PTZ command (sent once, without answering a challenge) keeps it as one
+        // pwd value, so the device takes the move.
+        [Fact]
+        public void Ptz_PasswordWithAmpersand_MoveReachesCamera()
+        {
+            using (var standIn = new StandIn("B85-20H2"))
+            {
+                standIn.Device.Users[0].Password = "adm&n";
+                var conString = standIn.ConString(password: "adm&n");
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    cam.ptzCtrl.Up(50);
+
+                    var state = standIn.Device.Store("ptz_cgi");
+                    for (int i = 0; i < 50 && state["Move"] != "pantilt"; i++)
+                        Thread.Sleep(100);
+                    Assert.Equal("pantilt", state["Move"]);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
         // An alarm input switched on at the device reaches the program as InputAlarm (io/iodata.cgi?monitor).
         [Fact]
         public void InputSwitchedOn_RaisesInputAlarm()
