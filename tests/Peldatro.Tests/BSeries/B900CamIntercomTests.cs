@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries;
@@ -39,6 +41,36 @@ namespace Peldatro.Tests.BSeries
                 }
                 finally
                 {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
+        // The door lock time saved on a Windows with a decimal comma (ru-RU): controller_cgi gets the seconds with a
+        // dot, as the device and the reading side (invariant culture) expect.
+        [Fact]
+        public void ControllerSettings_LockTimeUnderCommaCulture_GoesWithDot()
+        {
+            using (var standIn = new StandIn("DS06"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                var culture = Thread.CurrentThread.CurrentCulture;
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var controller = cam.IOControllerManager.GetIOControllerSettings().First(c => c.Outputs.Any());
+                    controller.Outputs.First().TriggerDurationMs = 1500;
+
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+                    cam.IOControllerManager.SetIOControllerSettings(controller);
+
+                    Assert.Equal("1.5", standIn.Device.Store("controller_cgi")["Delay1"]);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
                     cam.Disconnect();
                     cam.Dispose();
                 }
