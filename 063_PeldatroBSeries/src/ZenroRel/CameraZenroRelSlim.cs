@@ -465,7 +465,7 @@ namespace Peldatro.BSeries.ZenroRel
 
 				if (textoverlayStandart.TitleSupported)
 				{
-					urlSetOption += string.Format("&Title={0}", value.Title);
+					urlSetOption += string.Format("&Title={0}", Uri.EscapeDataString(value.Title ?? string.Empty));
 				}
 
 				if (textoverlayStandart.IsVisibleTitleSupported)
