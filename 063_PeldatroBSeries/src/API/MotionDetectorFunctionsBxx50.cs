@@ -58,7 +58,7 @@ namespace Peldatro.BSeries.API
 				#region Сохраняем первую маску
 				for (int i = 0; i < 1; i++)
 				{
-					if (i < value.MonitoredAreas.Count)
+					if (i < value.MonitoredAreas.Count && value.MonitoredAreas[i].IsEnabled)
 					{
 						MonitoredArea res = value.MonitoredAreas[i];
 						cgiCommandGET += string.Format("&DetectArea{0}_x={1}", i, res.Bounds.X);
@@ -98,7 +98,7 @@ namespace Peldatro.BSeries.API
 
 				for (int i = 1; i < value.MonitoredAreaMaxCount; i++)
 				{
-					if (i < value.MonitoredAreas.Count)
+					if (i < value.MonitoredAreas.Count && value.MonitoredAreas[i].IsEnabled)
 					{
 						MonitoredArea res = value.MonitoredAreas[i];
 						cgiCommandGET += string.Format("&DetectArea{0}_x={1}", i, res.Bounds.X);
