@@ -213,7 +213,7 @@ namespace Peldatro.BSeries.API
 				int maxSens = 0;
 				for (int i = 0; i < value.MonitoredAreaMaxCount; i++)
 				{
-					if (i < value.MonitoredAreas.Count)
+					if (i < value.MonitoredAreas.Count && value.MonitoredAreas[i].IsEnabled)
 					{
 						MonitoredArea res = value.MonitoredAreas[i];
 						cgiCommandGET += string.Format("&DetectArea{0}_x={1}", i, res.Bounds.X);
