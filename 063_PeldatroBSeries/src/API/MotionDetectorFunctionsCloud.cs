@@ -247,7 +247,7 @@ namespace Peldatro.BSeries.API
 
                 for (int i = 0; i < configEx.MonitoredAreaMaxCount; i++)
                 {
-                    if (i < configEx.MonitoredAreas.Count)
+                    if (i < configEx.MonitoredAreas.Count && configEx.MonitoredAreas[i].IsEnabled)
                     {
                         MonitoredArea area = configEx.MonitoredAreas[i];
                         httpReqStr += string.Format("&DetectArea{0}_x={1}", i, area.Bounds.X > 0 ? area.Bounds.X : 0);
