@@ -35,8 +35,8 @@ namespace Peldatro.BSeries.API
 						ConnectionString.HttpHost,
 						"motion_cgi",
 						"get",
-						ConnectionString.login,
-						ConnectionString.password,
+						Uri.EscapeDataString(ConnectionString.login ?? string.Empty),
+						Uri.EscapeDataString(ConnectionString.password ?? string.Empty),
 						ConnectionString.channel),
 					ConnectionString, NetworkTimeouts);
 
@@ -192,8 +192,8 @@ namespace Peldatro.BSeries.API
 					ConnectionString.HttpHost,
 					"motion_cgi",
 					"set",
-					ConnectionString.login,
-					ConnectionString.password,
+					Uri.EscapeDataString(ConnectionString.login ?? string.Empty),
+					Uri.EscapeDataString(ConnectionString.password ?? string.Empty),
 					ConnectionString.channel);
 
 				cgiCommandGET += string.Format("&MotionSwitch={0}", value.IsDetectorOn ? "open" : "close");
