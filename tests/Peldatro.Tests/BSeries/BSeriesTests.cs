@@ -210,6 +210,33 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // pwdgrp_cgi users: a list with one user more than the device holds adds that user.
+        [Fact]
+        public void SetUserConfig_OneUserMore_AddsUser()
+        {
+            using (var standIn = new StandIn())
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var users = cam.GetUserConfig();
+                    users.Add(new UserOptions { Username = "zed", Password = "zed1", Level = 3 });
+
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.SetUserConfig(users));
+
+                    lock (standIn.Device.Users)
+                        Assert.Contains(standIn.Device.Users, u => u.Name == "zed" && u.Password == "zed1");
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
         // Settings backup and restore (IMaintenanceManager): the restore is a multipart POST that the device first
         // answers with a login challenge; the body goes again with the login and the device takes the settings.
         [Fact]
