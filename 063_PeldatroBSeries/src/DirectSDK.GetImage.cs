@@ -24,7 +24,7 @@ namespace Peldatro.BSeries
 
       if(log.IsDebugEnabled)
         log.DebugFormat("{0}({1}=\"{2}/ch{3}\")",
-          MethodBase.GetCurrentMethod().Name,
+          nameof(GetImageAsync),
           nameof(conString), conString, conString.channel);
 
       try
@@ -48,7 +48,7 @@ namespace Peldatro.BSeries
 
           if(log.IsDebugEnabled)
             log.DebugFormat("{0}({1}=\"{2}/ch{3}\") <<== size={4}, resolution={5}x{6}",
-              MethodBase.GetCurrentMethod().Name,
+              nameof(GetImageAsync),
               nameof(conString), conString, conString.channel,
               picture.Length, pictPackets.Last().Header.frameHead.picWidth, pictPackets.Last().Header.frameHead.picHeight);
 
@@ -71,7 +71,7 @@ namespace Peldatro.BSeries
       {
         if(ex is SDKFunctionCallException == false)
           ex = new SDKFunctionCallException(
-            MethodBase.GetCurrentMethod().Name,
+            nameof(GetImageAsync),
             conString.ip,
             innerException: ex);
         throw ex;
