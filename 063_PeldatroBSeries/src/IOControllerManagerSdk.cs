@@ -34,7 +34,7 @@ namespace Peldatro.BSeries
             catch (ThreadAbortException) { }
             catch (Exception err)
             {
-                throw new CameraParamsSetException(camera.conString, MethodBase.GetCurrentMethod().Name, err);
+                throw new CameraParamsSetException(camera.conString, nameof(ChangeTriggerStateAsync), err);
             }
         }
 
