@@ -276,6 +276,7 @@ namespace Peldatro.BSeries
 
     private void B130ImageSettingsForm_FormClosing(object sender, FormClosingEventArgs e)
     {
+      UpdateImageSettingsTimer.Stop();
       if (dr == DialogResult.Cancel)
       {
         try
