@@ -527,5 +527,20 @@ namespace Peldatro.Tests.BSeries
             Assert.False(unreadable.Equals(BCamModels.FirmwareEmpty));
             Assert.True(BCamModels.FirmwareEmpty.Equals(new BSeriesFirmwareVersion("")));
         }
+
+        // A face terminal's event readers asked for without an end time read up to now (a reader refuses an end
+        // later than now).
+        [Fact]
+        public void AccessEventReaders_WithoutEndTime_ReadUpToNow()
+        {
+            var terminal = new Peldatro.BSeries.TFR.DeviceTFR(new ConString { ip = "127.0.0.1", login = "admin", password = "admin" })
+            {
+                CamModel = "TFR50-202",
+                FirmwareVersion = new Peldatro.BSeries.TFR.TFRFirmwareVersion("TFR50-202 - 4.1.7.0"),
+            };
+            var events = new Peldatro.BSeries.Components.AccessEventManager(terminal);
+            Assert.NotNull(events.GetCaptureEventReader(DateTime.Now.AddDays(-1)));
+            Assert.NotNull(events.GetAccessEventReader(DateTime.Now.AddDays(-1)));
+        }
     }
 }
