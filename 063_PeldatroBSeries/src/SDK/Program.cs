@@ -422,7 +422,7 @@ namespace Peldatro.BSeries.SDK
                 net_conf.ssidName = new byte[34];
                 byte[] temp = ToolsClass.StrToByte(settings.SSID.Substring(0, Math.Min(settings.SSID.Length, 34)), -1);
                 Array.Copy(temp, net_conf.ssidName, temp.Length);
-                net_conf.pswLen = Convert.ToByte(settings.Password.Length);
+                net_conf.pswLen = Convert.ToByte(Math.Min(settings.Password.Length, 34));
                 net_conf.pswText = new byte[34];
                 temp = ToolsClass.StrToByte(settings.Password.Substring(0, Math.Min(settings.Password.Length, 34)), -1);
                 Array.Copy(temp, net_conf.pswText, temp.Length);
