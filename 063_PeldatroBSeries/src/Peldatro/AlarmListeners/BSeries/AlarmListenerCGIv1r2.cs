@@ -246,7 +246,8 @@ namespace Peldatro.AlarmListeners.BSeries
                 this.alarmType = alarmType;
                 this.InputPinCount = inputPinCount;
 
-                var uri = new Uri($"http://{conString.HttpHost}/cgi-bin/{generalCgiFilename}?action=get&user={conString.login}&pwd={conString.password}");
+                var baseUrl = $"http://{conString.HttpHost}/cgi-bin/{generalCgiFilename}?action=get";
+                var uri = new Uri(baseUrl + $"&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}");
                 VideoSource.IRequestTimeout timeout = new VideoSource.NetworkTimeoutAggregator();
                 var requestParams = new Peldatro.Net.DeviceRequests.HttpDeviceRequestParams(
                     restartOnError: true,
@@ -255,7 +256,7 @@ namespace Peldatro.AlarmListeners.BSeries
                     password: conString.password,
                     connectTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip)),
                     readWriteTimeout: TimeSpan.FromMilliseconds(timeout.GetRequestTimeoutByIP(conString.ip) + 10000),
-                    description: GetRequestDescription(uri));
+                    description: GetRequestDescription(new Uri(baseUrl)));
 
                 this.request = isSharingAllowed
                     ? Peldatro.Net.DeviceRequests.HttpDeviceRequest.GetShared(uri, requestParams)
