@@ -57,7 +57,7 @@ namespace Peldatro.Net.DeviceRequests
             if (UseAuthenticationCache || UseBasicAuth)
             {
                 stringBuilder.AppendFormat(", {0}={1}", nameof(Login), Login);
-                stringBuilder.AppendFormat(", {0}={1}", nameof(Password), Password);
+                stringBuilder.AppendFormat(", {0}={1}", nameof(Password), string.IsNullOrEmpty(Password) ? Password : "#" + Password.GetHashCode().ToString("X8"));
             }
             stringBuilder.AppendFormat(", {0}={1}", nameof(ConnectTimeout), ConnectTimeout);
             stringBuilder.AppendFormat(", {0}={1}", nameof(ReadWriteTimeout), ReadWriteTimeout);
