@@ -182,6 +182,81 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // A file sent over the SDK data port (DirectSDK.UpdateFile, 063 SDKDeviceRequest.UpdateFileAsync) goes in data
+        // packets of up to 1024 bytes with the progress in per cent; an empty file goes as one empty data packet.
+        [Fact]
+        public void UpdateFile_EmptyFile_IsSent()
+        {
+            using (var standIn = new StandIn())
+            {
+                string file = Path.Combine(Path.GetTempPath(), "Peldatro.Tests.BSeries.empty.udx");
+                File.WriteAllBytes(file, new byte[0]);
+                try
+                {
+                    DirectSDK.UpdateFile(standIn.ConString(), UPDATE_TYPE.UPDATE_KERNEL, file, new Progress<int>());
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        // A snapshot over the SDK picture socket (DirectSDK.GetImageAsync, 063 SDKPictureConnection) comes in NET_PIC_HEAD
+        // packets of up to 1024 bytes; a small picture is one packet (packet count 1). The stand-in has no picture
+        // socket, so a listener here plays the device: it takes the logon and answers HHNET_REQUEST_PIC.
+        [Fact]
+        public void GetImage_SinglePacketPicture_IsReturned()
+        {
+            var picture = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        ReadFully(stream, 104);
+                        var logon = new byte[28 + 132];
+                        BitConverter.GetBytes(0x4567).CopyTo(logon, 0);
+                        BitConverter.GetBytes(132).CopyTo(logon, 24);
+                        stream.Write(logon, 0, logon.Length);
+                        ReadFully(stream, BitConverter.ToInt32(ReadFully(stream, 28), 24));
+                        var head = new byte[32];
+                        BitConverter.GetBytes(0x4567).CopyTo(head, 0);
+                        BitConverter.GetBytes(1).CopyTo(head, 12);
+                        BitConverter.GetBytes(picture.Length).CopyTo(head, 28);
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(picture, 0, picture.Length);
+                        ReadFully(stream, 1);
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var conString = new ConString { ip = "127.0.0.1", port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port, login = "admin", password = "admin" };
+                Assert.Equal(picture, DirectSDK.GetImageAsync(conString, TimeSpan.FromSeconds(5)).GetAwaiter().GetResult());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        private static byte[] ReadFully(NetworkStream stream, int count)
+        {
+            var data = new byte[count];
+            for (int read, done = 0; done < count; done += read)
+                if ((read = stream.Read(data, done, count - done)) <= 0)
+                    throw new EndOfStreamException();
+            return data;
+        }
+
         // pwdgrp_cgi gives the connecting user's level: a viewer connects, but a firmware update is refused before
         // anything is sent to the device.
         [Fact]
