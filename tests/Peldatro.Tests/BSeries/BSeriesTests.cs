@@ -182,6 +182,28 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // SDK connections are shared by a key made of their parameters' text: one still held with an old password
+        // (a view of the device before its password changed) is not the one a logon with the new password gets.
+        [Fact]
+        public void ReadServerInfo_WhileConnectionWithOldPasswordHeld_LogsOnWithNewPassword()
+        {
+            using (var standIn = new StandIn())
+            {
+                var old = Peldatro.Net.DeviceRequests.SDKDeviceConnection.GetShared(
+                    new IPEndPoint(IPAddress.Loopback, standIn.Device.DataPort),
+                    new Peldatro.Net.DeviceRequests.SDKDeviceConnectionParams("admin", "old"));
+                try
+                {
+                    DirectSDK.ReadServerInfo(standIn.ConString(), out LOGON_SERVER_INFO info, out uint channels);
+                    Assert.Equal(standIn.Device.Options.DeviceType, (int)info.nMachineType);
+                }
+                finally
+                {
+                    old.ReleaseShared();
+                }
+            }
+        }
+
         // A file sent over the SDK data port (DirectSDK.UpdateFile, 063 SDKDeviceRequest.UpdateFileAsync) goes in data
         // packets of up to 1024 bytes with the progress in per cent; an empty file goes as one empty data packet.
         [Fact]
