@@ -61,7 +61,7 @@ namespace Peldatro.BSeries
 
                 FillConfig(settings, ref config);
 
-                DirectSDK.SetServerConfig(camera.conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, config);
+                DirectSDK.SetServerConfig(camera.conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, config, camera.conString.channel);
                 }
             catch (Exception ex)
                 {
@@ -78,7 +78,7 @@ namespace Peldatro.BSeries
 
                 FillConfig(settings, ref config);
 
-                await DirectSDK.SetServerConfigAsync(camera.conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, config, 0)
+                await DirectSDK.SetServerConfigAsync(camera.conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, config, camera.conString.channel)
                     .ConfigureAwait(continueOnCapturedContext: false);
                 }
             catch (Exception ex)
