@@ -640,4 +640,27 @@ namespace Peldatro.Tests.BSeries
             Assert.NotNull(events.GetAccessEventReader(DateTime.Now.AddDays(-1)));
         }
     }
+
+    public class BSeriesSnapshotStreamTests
+    {
+        // An old-format snapshot stream made after a new-format one keeps its own storage folder: disposing it
+        // leaves the other folders of the temp folder alone.
+        [Fact]
+        public void SnapshotStream_OldFormatAfterNewFormat_DisposeKeepsOtherTempFolders()
+        {
+            var conString = new ConString { ip = "127.0.0.1", login = "admin", password = "admin" };
+            var other = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "Peldatro.Tests.Snapshot." + Guid.NewGuid().ToString("N")));
+            try
+            {
+                new Peldatro.BSeries.SDK.FrameStreamSnapshotOnBSeries(conString, "B2230", new List<string> { Path.Combine(other.FullName, "none.jpg") }, true).Dispose();
+                new Peldatro.BSeries.SDK.FrameStreamSnapshotOnBSeries(conString, "B2230", new List<string>()).Dispose();
+                Assert.True(Directory.Exists(other.FullName), "a folder of the temp folder was deleted");
+            }
+            finally
+            {
+                if (Directory.Exists(other.FullName))
+                    other.Delete(true);
+            }
+        }
+    }
 }
