@@ -104,6 +104,7 @@ namespace Peldatro.Camera
         /// </summary>
         void OnProgressChanged(AssignState state, IAMCamera camera, string ip, Exception ex = null)
         {
+            bool completed = false;
             lock (syncObj)
             {
                 if (state == AssignState.Started) totalProgress += (int)(10.0 / totalCount);// start work
@@ -113,6 +114,7 @@ namespace Peldatro.Camera
                     if (totalCount == proceedCount)
                     {
                         totalProgress = percentsMax;
+                        completed = true;
                     }
                     else totalProgress += (int)(90.0 / totalCount);                    
                 }
@@ -120,15 +122,16 @@ namespace Peldatro.Camera
                 var handler = ProgressChanged;
                 if (handler != null) handler(this, new AssignIPProgressChangedArgs(totalProgress, state, camera, ip, ex));
             }
-            // This runs outside the lock, so WorkCompleted fires once the percent reaches 100, and
+            // This runs outside the lock, so WorkCompleted fires once, when the last camera finishes, and
             // it does not block other progress reports.
-            if (totalProgress == percentsMax) OnWorkCompleted(exception);
+            if (completed) OnWorkCompleted(exception);
         }
 
         public event AssignIPCompletedEventHandler WorkCompleted;
         void OnWorkCompleted(Exception ex)
         {
             var handler = WorkCompleted;
+            isWorkInProgress = false;
             // Cancelled is taken from the token source, so a run stopped with Stop reports as
             // cancelled.
             if (handler != null) handler(this, new AsyncCompletedEventArgs(ex, cancelTokenSource.IsCancellationRequested, null));
@@ -161,6 +164,7 @@ namespace Peldatro.Camera
         {
             // The work runs on a pool thread, and results arrive only through the ProgressChanged
             // and WorkCompleted events.
+            isWorkInProgress = true;
             ThreadPool.QueueUserWorkItem(x => RunWork());
         }
 
@@ -227,8 +231,9 @@ namespace Peldatro.Camera
             catch (Exception e)
             {
                 // Only an exception outside the per-camera handling is stored; it is passed to
-                // WorkCompleted when the progress reaches 100.
+                // WorkCompleted at once.
                 exception = e;
+                OnWorkCompleted(e);
             }
         }
 
@@ -484,7 +489,7 @@ namespace Peldatro.Camera
         {
             // Dispose clears the caller's list, because the assigner holds the same list instance.
             if (isWorkInProgress && !cancelTokenSource.IsCancellationRequested) Stop();
-            camerasList.Clear();
+            if (camerasList != null) camerasList.Clear();
         }
     }
 
