@@ -171,7 +171,7 @@ namespace Peldatro.DeviceSettings.WinForms
                                     // 0 means no quick button, so it is shown as an empty cell.
                                     // For example, ButtonNum 3 is shown as "3" and ButtonNum 0 as
                                     // "".
-                                    preset["ButtonNumView"] = ((int)preset["ButtonNum"] == 0) ? "" : preset["ButtonNum"].ToString();
+                                    preset["ButtonNumView"] = (preset.IsNull("ButtonNum") || (int)preset["ButtonNum"] == 0) ? "" : preset["ButtonNum"].ToString();
                                 }
 
                                 // Если в камере были туры
@@ -464,7 +464,7 @@ namespace Peldatro.DeviceSettings.WinForms
             DataGridView dg = (DataGridView)sender;
             // Reads the Preset table row bound to the selected grid row.
             DataRow presetRow = ((DataRowView)dg.SelectedRows[0].DataBoundItem).Row;
-            pf.PresetName = (string)(presetRow["PresetName"]);
+            pf.PresetName = presetRow["PresetName"] as string;
             pf.PresetNumber = (int)(presetRow["NUMP"]);
             // The preset number cannot be changed here, only the name.
             pf.PresetNumberEnabled = false;
@@ -886,7 +886,7 @@ namespace Peldatro.DeviceSettings.WinForms
 
                 buttonNumUpDown.Location = new Point(rect.Location.X + dataGridView.Location.X, rect.Location.Y + dataGridView.Location.Y);
                 buttonNumUpDown.Size = rect.Size;
-                if ((int)dataGridView.CurrentRow.Cells["ButtonNum"].Value > 0)
+                if (dataGridView.CurrentRow.Cells["ButtonNum"].Value as int? > 0)
                 {
                     buttonNumUpDown.Value = Convert.ToDecimal(dataGridView.CurrentRow.Cells["ButtonNum"].Value);
                 }
@@ -895,7 +895,7 @@ namespace Peldatro.DeviceSettings.WinForms
                     List<int> free = new List<int> { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
                     foreach (DataGridViewRow row in dataGridView.Rows)
                     {
-                        if ((int)row.Cells["ButtonNum"].Value > 0)
+                        if (row.Cells["ButtonNum"].Value as int? > 0)
                         {
                             free.Remove((int)row.Cells["ButtonNum"].Value);
                         }
@@ -944,7 +944,7 @@ namespace Peldatro.DeviceSettings.WinForms
                 {
                     foreach (DataRow otherDataRow in presetDataSet.Tables["Preset"].Rows)
                     {
-                        if (otherDataRow != presetDataRow && (int)otherDataRow["ButtonNum"] == ButtonNumView)
+                        if (otherDataRow != presetDataRow && otherDataRow["ButtonNum"] as int? == ButtonNumView)
                         {
                             otherDataRow["ButtonNum"] = 0;
                             otherDataRow["ButtonNumView"] = "";
@@ -1083,7 +1083,7 @@ namespace Peldatro.DeviceSettings.WinForms
             foreach (DataRow row in presetDataSet.Tables["Preset"].Rows)
             {
                 uNumbers.Add((int)row["NUMP"]);
-                uNames.Add((string)row["PresetName"]);
+                uNames.Add(row["PresetName"] as string);
             }
             // Finds the lowest free number from 1 upward. For example, with 1, 2 and 5 in use it
             // gives 3, and with none in use it gives 1.
