@@ -74,6 +74,21 @@ namespace Peldatro.Tests.CameraDevice
         }
 
         [Fact]
+        public void PresetStoredWithoutNameOrButtonIsListed()
+        {
+            TestDevice cam = Device();
+            var ds = new DataSet();
+            cam.PtzController.GetData(ds, cam);
+            Add(ds.Tables["Preset"], "NumP,WaitTime,PresetByDefault", 3, 1, 0);
+            Add(ds.Tables["Preset"], "NumP,PresetName,WaitTime,PresetByDefault,ButtonNum", 4, "Gate", 1, 0, 6);
+            cam.PtzController.SetData(ds, cam);
+
+            TestDevice again = Device();
+            Assert.Equal(new int?[] { 3, 4 }, again.PtzController.GetPresetNameList(again).Select(p => p.NumP));
+            Assert.Equal(new[] { 6 }, again.PtzController.GetAvalibleButtonForCamera(again));
+        }
+
+        [Fact]
         public void DeviceGoesToDefaultAndButtonPresetsAndThroughTheTourInOrder()
         {
             SavePresetsAndTour(Device());
