@@ -74,7 +74,7 @@ namespace Peldatro.BSeries
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return (Enabled.GetHashCode() * 31 + NormalState.GetHashCode()) * 31 + ProgramSensorDelay;
     }
   }
 }
