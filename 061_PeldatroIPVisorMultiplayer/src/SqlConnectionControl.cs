@@ -12,9 +12,6 @@ namespace Peldatro.IPVisorMultiplayer
     // ReSharper disable once InconsistentNaming
     public partial class SqlConnectionControl : UserControl
     {
-        private const string sqlConnectionStringPattern = @"Data Source={0};Initial Catalog={1};User ID={2};Password={3}";
-        private const string windowsConnectionStringPattern = @"Data Source={0};Initial Catalog={1};Integrated Security=True";
-
         private readonly SynchronizationContext syncContext;
         private bool _sucess;
         private List<string> serverInstances;

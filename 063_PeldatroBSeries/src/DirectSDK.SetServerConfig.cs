@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using VideoSource;
