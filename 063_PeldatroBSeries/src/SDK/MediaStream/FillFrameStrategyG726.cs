@@ -55,7 +55,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
         {
             for (int i = 0; parser.MoveNext() && i < frameContent.Length; i += 2)
             {
-                frameContent[i + 1] = parser.Current;
+                frameContent[i + 1 < frameContent.Length ? i + 1 : i] = parser.Current;
                 if (parser.MoveNext())
                 {
                     frameContent[i] = parser.Current;
