@@ -35,6 +35,7 @@ namespace Peldatro.BSeries.SDK
 		{}
 
 		private DateTime lastGoToPresetTime = DateTime.MinValue;
+		private readonly object goToPresetLock = new object();
 		public void GoToPreset(int id)
 		{
 			ArrayList parameters = new ArrayList();
@@ -54,6 +55,8 @@ namespace Peldatro.BSeries.SDK
 				PAN_CTRL panCtrl = new PAN_CTRL{ChannelNo = (byte)device.conString.channel,
 					COMMNo = 0, PanType = 0xff, PanCmd = YT.YT_CALL, Data1 = Convert.ToByte(goToPresetParameters[1]), Data2 = 10};
 
+				lock (goToPresetLock)
+				{
 				int _toSleepMs = (int)Math.Ceiling(2500 - (DateTime.Now - lastGoToPresetTime).TotalMilliseconds);
 				if (_toSleepMs > 0)
 					Thread.Sleep(_toSleepMs); // пауза чтобы выполнить параллельные комманды зумирования и фокусировки
@@ -66,6 +69,7 @@ namespace Peldatro.BSeries.SDK
 				catch
 				{}
 				lastGoToPresetTime = DateTime.Now;
+				}
 			}
 			catch(ThreadAbortException)
 			{ }
