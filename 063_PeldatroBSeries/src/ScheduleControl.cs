@@ -230,32 +230,32 @@ namespace Peldatro.BSeries
         private void dayControlEnabled(bool value)
         {
             mondayCheckBox.Enabled = value;
-            mondayStartDTP.Enabled = value;
-            mondayEndDTP.Enabled = value;
+            mondayStartDTP.Enabled = value && mondayCheckBox.Checked;
+            mondayEndDTP.Enabled = value && mondayCheckBox.Checked;
 
             tuesdayCheckBox.Enabled = value;
-            tuesdayStartDTP.Enabled = value;
-            tuesdayEndDTP.Enabled = value;
+            tuesdayStartDTP.Enabled = value && tuesdayCheckBox.Checked;
+            tuesdayEndDTP.Enabled = value && tuesdayCheckBox.Checked;
 
             wednesdayCheckBox.Enabled = value;
-            wednesdayStartDTP.Enabled = value;
-            wednesdayEndDTP.Enabled = value;
+            wednesdayStartDTP.Enabled = value && wednesdayCheckBox.Checked;
+            wednesdayEndDTP.Enabled = value && wednesdayCheckBox.Checked;
 
             thursdayCheckBox.Enabled = value;
-            thursdayStartDTP.Enabled = value;
-            thursdayEndDTP.Enabled = value;
+            thursdayStartDTP.Enabled = value && thursdayCheckBox.Checked;
+            thursdayEndDTP.Enabled = value && thursdayCheckBox.Checked;
 
             fridayCheckBox.Enabled = value;
-            fridayStartDTP.Enabled = value;
-            fridayEndDTP.Enabled = value;
+            fridayStartDTP.Enabled = value && fridayCheckBox.Checked;
+            fridayEndDTP.Enabled = value && fridayCheckBox.Checked;
 
             saturdayCheckBox.Enabled = value;
-            saturdayStartDTP.Enabled = value;
-            saturdayEndDTP.Enabled = value;
+            saturdayStartDTP.Enabled = value && saturdayCheckBox.Checked;
+            saturdayEndDTP.Enabled = value && saturdayCheckBox.Checked;
 
             sundayCheckBox.Enabled = value;
-            sundayStartDTP.Enabled = value;
-            sundayEndDTP.Enabled = value;
+            sundayStartDTP.Enabled = value && sundayCheckBox.Checked;
+            sundayEndDTP.Enabled = value && sundayCheckBox.Checked;
         }
 
         private void setDataControl(VideoSource.ScheduleElement item, bool isStart, bool isEnd, bool isSupport)
