@@ -24,6 +24,15 @@ namespace Peldatro.BSeries
 
         protected SetPersonSettingsException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+            ErrorCode = (UpdatePersonErrors)info.GetValue("SetPersonSettingsException.ErrorCode", typeof(UpdatePersonErrors));
+            PersonID = info.GetInt32("SetPersonSettingsException.PersonID");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("SetPersonSettingsException.ErrorCode", ErrorCode, typeof(UpdatePersonErrors));
+            info.AddValue("SetPersonSettingsException.PersonID", PersonID);
         }
 
         private static string FormatMessage(int code, string detail, string personDescription)
