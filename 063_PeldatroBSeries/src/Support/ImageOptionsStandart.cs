@@ -1257,7 +1257,7 @@ namespace Peldatro.BSeries.Support
                                                acutance: 180,
                                                gamma: 109);
 
-                    if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_0_5_18)
+                    else if (firmwareVersion == null || firmwareVersion >= BCamModels.FirmwareVersion3_1_0_0_5_18)
                         rezult.SetDefaultValue(brightness: 151,
                                                hue: 130,
                                                saturation: 99,
