@@ -1171,12 +1171,12 @@ namespace Peldatro.BSeries.Support
 				if (profileIndex == 0)
 				{
 					videoCodingStandart.resolutionAvailable = "1920x1080;1280x720";
-					videoCodingStandart.SetDefaultValue(0, 0, (int) VideoSource.RateControl.VBR, 0, 6144, 60, 120);
+					videoCodingStandart.SetDefaultValue(0, 0, (int) VideoSource.RateControl.VBR, 0, 6144, 25, 120);
 				}
 				else
 				{
 					videoCodingStandart.resolutionAvailable = "960x528;640x352;480x256";
-					videoCodingStandart.SetDefaultValue(0, 1, (int) VideoSource.RateControl.VBR, 0, 512, 60, 120);
+					videoCodingStandart.SetDefaultValue(0, 1, (int) VideoSource.RateControl.VBR, 0, 512, 25, 120);
 				}
 			}
 			else if (camModel == "DS03M(P)")
