@@ -72,17 +72,17 @@ namespace Peldatro.BSeries.TFR.Requests
             {
                 if(TryGetParameterValue(bodyLinesStr, "code", out int respApiCode) && respApiCode != 200)
                 {
+                    StringBuilder messageBuilder = new StringBuilder();
+                    messageBuilder.AppendFormat("Code={0}", respApiCode);
                     if (TryGetParameterValue(JObject.Parse(bodyLinesStr)["info"], "Detail", out string respApiDetail))
                     {
-                        StringBuilder messageBuilder = new StringBuilder();
-                        messageBuilder.AppendFormat("Code={0}", respApiCode);
                         messageBuilder.AppendFormat(", Detail=\"{0}\"", respApiDetail);
-
-                        if (additionalMessage != "")
-                            messageBuilder.AppendFormat(", {0}", additionalMessage);
-
-                        throw new CameraResponseException(conString, messageBuilder.ToString());
                     }
+
+                    if (additionalMessage != "")
+                        messageBuilder.AppendFormat(", {0}", additionalMessage);
+
+                    throw new CameraResponseException(conString, messageBuilder.ToString());
                 }
             }
         }
@@ -97,7 +97,7 @@ namespace Peldatro.BSeries.TFR.Requests
             {
                 if (receiveStream != null)
                 {
-                    using (StreamReader sr = new StreamReader(receiveStream, Encoding.Default))
+                    using (StreamReader sr = new StreamReader(receiveStream, Encoding.UTF8))
                     {
                         result = sr.ReadToEnd();
                     }
