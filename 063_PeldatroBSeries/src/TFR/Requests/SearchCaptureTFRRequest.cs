@@ -119,6 +119,11 @@ namespace Peldatro.BSeries.TFR.Requests
 				foreach (var ev in events)
 				{
 					var data = new AccessEvent();
+					mask = null;
+					pic = null;
+					temperature = null;
+					alarmTemperature = null;
+					temperatureUnit = TemperatureUnit.Undefined;
 
 					foreach (JProperty prop in ev)
 					{
