@@ -58,6 +58,8 @@ namespace Peldatro.BSeries.TFR.Requests
                 {
                     var ae = new AccessEvent();
                     var ps = pa.ToPersonSettings(info);
+                    closeContact = null; verifyType = null; passAllowed = null; maskDetected = null; currentPhoto = null;
+                    temperature = null; temperatureAlarm = null; temperatureUnit = TemperatureUnit.Undefined; alarmType = AlarmType.unknown;
                     foreach (JProperty p in info)
                     {
                         switch (p.Name)
