@@ -57,6 +57,7 @@ namespace Peldatro.BSeries
                     }
 
                     ++successfullSendSoundCount;
+                    sendSoundErrorCount = 0;
                 }
                 catch (Exception ex)
                 {
