@@ -140,7 +140,7 @@ namespace Peldatro.BSeries
 					throw new InvalidOperationException();
 				}
 
-				for (int i = 0; i < newOptions.Count && i < 5; i++)
+				for (int i = 0; (i < newOptions.Count || i < storedOptions.Count) && i < 5; i++)
 				{
 					UserOptions user = storedOptions.Count > i ? storedOptions[i] : null;
 					UserOptions new_ = newOptions.Count > i ? newOptions[i] : null;
