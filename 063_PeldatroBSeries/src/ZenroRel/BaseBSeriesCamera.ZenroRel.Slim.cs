@@ -530,7 +530,7 @@ namespace Peldatro.BSeries.ZenroRel
                     }
 
                     item.ruPath = "Аудио.Звук вкл/выкл";
-                    item.enPath = "Аудио.Звук вкл/выкл";
+                    item.enPath = "Audio.Sound on/off";
                     rl.Add(item);
 
                     //ic: аудиокодек
@@ -967,7 +967,7 @@ namespace Peldatro.BSeries.ZenroRel
                     FillCamInfoSlim();
                 }
 
-                if (_conString.channel > channelNum)
+                if (_conString.channel >= channelNum)
                 {
                     status = ConStatus.Disconnected;
                     return HHERR_CODE.ERR_NOT_IMPL;
