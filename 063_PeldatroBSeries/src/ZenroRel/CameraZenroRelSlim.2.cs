@@ -528,8 +528,8 @@ namespace Peldatro.BSeries.ZenroRel
                 {
                     var pushOpt = value.PushNotificationOptions;
                     command += "&PushKitSwitch=" + (pushOpt.IsPushEnabled ? "open" : "close");
-                    command += "&PushKitMainServer=" + pushOpt.MainPushServerUrl;
-                    command += "&PushKitAltServer=" + pushOpt.AlternativePushServerUrl;
+                    command += "&PushKitMainServer=" + Uri.EscapeDataString(pushOpt.MainPushServerUrl ?? string.Empty);
+                    command += "&PushKitAltServer=" + Uri.EscapeDataString(pushOpt.AlternativePushServerUrl ?? string.Empty);
                     command += $"&PushKitCallRetryTimeout={pushOpt.CallRetryTimeout}";
                 }
 
@@ -555,9 +555,9 @@ namespace Peldatro.BSeries.ZenroRel
                 string command;
                 command = string.Format("http://{0}/cgi-bin/{1}?action={2}", _conString.HttpHost, "ddns_cgi", "set");
 
-                command += $"&Domain={value.DDNSDomainName}";
-                command += $"&DdnsName={value.DDNSRegname}";
-                command += $"&DdnsPass={value.DDNSPass}";
+                command += $"&Domain={Uri.EscapeDataString(value.DDNSDomainName ?? string.Empty)}";
+                command += $"&DdnsName={Uri.EscapeDataString(value.DDNSRegname ?? string.Empty)}";
+                command += $"&DdnsPass={Uri.EscapeDataString(value.DDNSPass ?? string.Empty)}";
                 command += $"&Provider={(value.DDNSOn == true ? value.DDNSProvider : "NULL")}";
                 command += $"&ServerPort={value.DDNSServerPort}";
 
