@@ -168,9 +168,13 @@ namespace Peldatro.BSeries.ZenroRel
 
                 request = HttpSource.GetWebRequest(String.Format("http://{0}/cgi-bin/{1}?action={2}",
                     _conString.HttpHost, "network_cgi", "set") +
-                    String.Format("&HostName={0}", options.SysName)
+                    String.Format("&HostName={0}", Uri.EscapeDataString(options.SysName ?? String.Empty))
                     , _conString, NetworkTimeouts);
                 response = new CameraResponse(request);
+                if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
+                {
+                    throw new CameraErrorResponseException(_conString, response.BodyLinesStr.Replace('\n', ' '), response.ResponseCode);
+                }
 
                 UpdateParams(options.Clone());
                 SendCameraSettingsChanged(options);
@@ -263,7 +267,7 @@ namespace Peldatro.BSeries.ZenroRel
                 requestText += String.Format("&ntpEnable={0}",
                     value.Enabled ? "open" : "close");
                 requestText += String.Format("&ntpHost={0}",
-                    value.ServerURL);
+                    Uri.EscapeDataString(value.ServerURL ?? String.Empty));
 
                 request = HttpSource.GetWebRequest(requestText, _conString, NetworkTimeouts);
 
@@ -354,6 +358,8 @@ namespace Peldatro.BSeries.ZenroRel
                     catch (Exception exc) when (exc.CheckInnerException(filterBy))
                     {
                         #region Exception part
+                        if (i == attemptsCount - 1)
+                            throw;
                         Thread.Sleep(10000);
                         #endregion
                     }
@@ -606,6 +612,8 @@ namespace Peldatro.BSeries.ZenroRel
             }
 
             bool videoStreamLockObjectTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
+            if (!videoStreamLockObjectTaken)
+                throw new CameraStreamReceivingException(_conString, new TimeoutException());
             try
             {
                 #region Обработка  в соответствии со статусом соединения
