@@ -315,7 +315,7 @@ namespace Peldatro.BSeries.ZenroRel
             {
                 throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
             }
-            if (CheckFirmwareModel(fInfo.FullName) != CheckFirmwareStates.OK)
+            if (checkFirmware && CheckFirmwareModel(fInfo.FullName) != CheckFirmwareStates.OK)
             {
                 throw new UnknownFirmwareTypeException("*." + fInfo.Extension);
             }

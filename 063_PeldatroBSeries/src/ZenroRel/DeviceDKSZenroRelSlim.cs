@@ -67,7 +67,7 @@ namespace Peldatro.BSeries.ZenroRel
                 _rebootInterval = TimeSpan.FromSeconds(80);
             try
             {
-                base.UpdateFirmware(fullPath, cancelSource, true);
+                base.UpdateFirmware(fullPath, cancelSource, checkFirmware);
             }
             finally { _rebootInterval = rebootInt; }
         }
