@@ -63,11 +63,11 @@ namespace Peldatro.BSeries.ZenroRel
 		{
 			get
 			{
-				return (int)(this.tiltSpeed * this.MaxSpeed / 100.0);
+				return this.tiltSpeed;
 			}
 			private set
 			{
-				this.tiltSpeed = (int)(value * this.MaxSpeed / 100.0);
+				this.tiltSpeed = value;
 			}
 		}
 
@@ -75,11 +75,11 @@ namespace Peldatro.BSeries.ZenroRel
 		{
 			get
 			{
-				return (int)(this.panSpeed * this.MaxSpeed / 100.0);
+				return this.panSpeed;
 			}
 			private set
 			{
-				this.panSpeed = (int)(value * this.MaxSpeed / 100.0);
+				this.panSpeed = value;
 			}
 		}
 
@@ -496,14 +496,15 @@ namespace Peldatro.BSeries.ZenroRel
 			var vScale = new ScaleValue(0, 100, 1, 20);
 			var hScale = new ScaleValue(0, 100, 1, 40);
 
+			panSpeed = hScale.Scale(panSpeed);
+			tiltSpeed = vScale.Scale(tiltSpeed);
+
 			string requestString = string.Format(
 				"/cgi-bin/ptzsetting_cgi?action=set&user={0}&pwd={1}&HSpeed={2}&VSpeed={3}&channel={4}",
 					device.conString.login, device.conString.password, panSpeed, tiltSpeed, device.conString.channel);
 
 			try
 			{
-				panSpeed = hScale.Scale(panSpeed);
-				tiltSpeed = vScale.Scale(tiltSpeed);
 				Console.WriteLine($"p{panSpeed}:t{tiltSpeed}");
 
 				HttpSource.SendRequestOverSocket("http://" + device.conString.HttpHost + requestString, device.conString, device.NetworkTimeouts);
