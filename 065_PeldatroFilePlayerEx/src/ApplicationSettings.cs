@@ -235,10 +235,8 @@ namespace Peldatro.FilePlayerEx
 
 		public override int GetHashCode()
 		{
-			// base.GetHashCode is the identity hash, so two equal instances usually hash
-			// differently and this type does not work as a Hashtable or Dictionary key.
-			return base.GetHashCode()					^
-				   this.CaptureFrameFolder.GetHashCode()^
+			// Built only from the values that == compares, so equal instances hash alike.
+			return this.CaptureFrameFolder.GetHashCode()^
                    this.MonitorNumber.GetHashCode()		^
 				   this.PrinterSelect.GetHashCode()		^
 				   this.OsdOn.GetHashCode()				^
