@@ -122,15 +122,16 @@ namespace Peldatro.FilePlayerEx
 		//В метод заполнения видео-кадра из общего буфера была разработана и добавлена перегрузка метода Fill.
 		public void Fill(IntPtr data, int lineSize, int dataSize)
 		{
-			// Plane 0 is reallocated only when the frame needs more than dataSize bytes. Smaller
-			// frames reuse the block.
-			if (this.dataSize < dataSize)
+			// Plane 0 is reallocated only when the frame needs more bytes than its block holds.
+			// Smaller frames reuse the block.
+			if (max_linesize[0] < dataSize)
 			{
 				if (content_ptr[0] != IntPtr.Zero)
 					Marshal.FreeHGlobal(content_ptr[0]);
 
 				this.dataSize = dataSize;
-				content_ptr[0] = Marshal.AllocHGlobal(this.dataSize);
+				content_ptr[0] = Marshal.AllocHGlobal(dataSize);
+				max_linesize[0] = dataSize;
 			}
 
 			ToolsClass.memcpy(content_ptr[0], data, dataSize);
