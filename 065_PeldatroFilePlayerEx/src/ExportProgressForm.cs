@@ -278,6 +278,7 @@ namespace Peldatro.FilePlayerEx
                                 newFileParam.videoWidth != aviParameters.videoWidth ||
                                 newFileParam.audioFormat != aviParameters.audioFormat ||
                                 newFileParam.audioFormatTag != aviParameters.audioFormatTag ||
+                                newFileParam.audioChannels != aviParameters.audioChannels ||
                                 newFileParam.audioSamplesPerSec != aviParameters.audioSamplesPerSec ||
                                 newFileParam.audioBitsPerSample != aviParameters.audioBitsPerSample)
                             {
