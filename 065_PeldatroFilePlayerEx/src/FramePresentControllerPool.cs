@@ -84,7 +84,7 @@ namespace Peldatro.FilePlayerEx
 					value;
 				this.switchPlayerMode += 
 					value;
-				if (this.switchPlayerMode.GetInvocationList().Length == 1)
+				if (this.switchPlayerMode.GetInvocationList().Length == 1 && this.allPlayersSwitchPlayerMode == null)
 				{
 					if (!this.poolAccessible.WaitOne(1000, false))
 					{
@@ -111,7 +111,7 @@ namespace Peldatro.FilePlayerEx
 			{
 				this.switchPlayerMode -= 
 					value;
-				if (this.switchPlayerMode == null)
+				if (this.switchPlayerMode == null && this.allPlayersSwitchPlayerMode == null)
 				{
 					if (!this.poolAccessible.WaitOne(1000, false))
 					{
@@ -206,7 +206,7 @@ namespace Peldatro.FilePlayerEx
 			{
 				this.allPlayersSwitchPlayerMode -= value;
 				this.allPlayersSwitchPlayerMode += value;
-				if (this.allPlayersSwitchPlayerMode.GetInvocationList().Length == 1)
+				if (this.allPlayersSwitchPlayerMode.GetInvocationList().Length == 1 && this.switchPlayerMode == null)
 				{
 					if (!this.poolAccessible.WaitOne(1000, false))
 					{
@@ -232,7 +232,7 @@ namespace Peldatro.FilePlayerEx
 			remove
 			{
 				this.allPlayersSwitchPlayerMode -= value;
-				if (this.allPlayersSwitchPlayerMode == null)
+				if (this.allPlayersSwitchPlayerMode == null && this.switchPlayerMode == null)
 				{
 					if (!this.poolAccessible.WaitOne(1000, false))
 					{
@@ -548,7 +548,10 @@ namespace Peldatro.FilePlayerEx
 
 				FramePresentControllerDescription controllerDescription = 
 					new FramePresentControllerDescription(new FramePresentController(hWnd, monitorNumber, this.poolContext) { AudioRenderDevice = this.AudioRenderDevice });
-				this.pool[playerId] = controllerDescription;
+				lock (this.pool)
+				{
+					this.pool[playerId] = controllerDescription;
+				}
 				this.pool[playerId].Controller.PlayRate = this.PlayRate;
 				this.pool[playerId].Controller.IsImageCropEnabled = false;
 				this.pool[playerId].Controller.IsAudioOn = false;
@@ -597,7 +600,19 @@ namespace Peldatro.FilePlayerEx
 			{
 				if (playerId != -1 && this.pool.ContainsKey(playerId))
 				{
-					this.pool.Remove(playerId);
+					FramePresentControllerDescription failedDescription = this.pool[playerId];
+					lock (this.pool)
+					{
+						this.pool.Remove(playerId);
+					}
+					if (failedDescription != null && failedDescription.Controller != null)
+					{
+						lock (this.deletedControllerQueue)
+						{
+							this.deletedControllerQueue.Enqueue(failedDescription.Controller);
+						}
+						this.deletedControllerQueueSemaphore.Release();
+					}
 				}
 				throw new CreationPlayerException(conString, exception);
 			}
@@ -1629,7 +1644,16 @@ namespace Peldatro.FilePlayerEx
 						}
 						this.deletedControllerQueueSemaphore.Release();
 					}
-					this.pool.Clear();
+					lock (this.pool)
+					{
+						this.pool.Clear();
+						if (!((bool) this.isDisposed))
+						{
+							FramePresentControllerDescription fake = new FramePresentControllerDescription(null);
+							fake.SetTimeCompleteTime = System.DateTime.MaxValue;
+							this.pool.Add(-1, fake);
+						}
+					}
 				}
 				finally
 				{
@@ -1669,7 +1693,10 @@ namespace Peldatro.FilePlayerEx
 						{
 							this.deletedControllerQueue.Enqueue(this.pool[playerId].Controller);
 						}
-						this.pool.Remove(playerId);
+						lock (this.pool)
+						{
+							this.pool.Remove(playerId);
+						}
 						this.deletedControllerQueueSemaphore.Release();
 					}
 				}
@@ -1692,6 +1719,7 @@ namespace Peldatro.FilePlayerEx
 		/// </summary>
 		private void deletedControllerThread_WorkMethod()
 		{
+			bool isThreadExiting = false;
 			while (true)
 			{
 				try
@@ -1706,6 +1734,7 @@ namespace Peldatro.FilePlayerEx
 								{
 									if (((bool) this.isDisposed))
 									{
+										isThreadExiting = true;
 										break;
 									}
 								}
@@ -1754,7 +1783,10 @@ namespace Peldatro.FilePlayerEx
 				}
 				finally
 				{
-					this.isDeletedControllerThreadEnded = true;
+					if (isThreadExiting)
+					{
+						this.isDeletedControllerThreadEnded = true;
+					}
 				}
 			}
 		}
