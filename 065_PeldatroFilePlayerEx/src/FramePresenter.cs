@@ -102,6 +102,8 @@ namespace Peldatro.FilePlayerEx
         private FramePipelineControl framePipelineControl = new FramePipelineControl();
 
         private IntPtr form_hWnd = IntPtr.Zero;
+        private Form audioClosingForm;
+        private FormClosingEventHandler audioFormClosingHandler;
         private volatile FramePresentControllerPool.PoolContext poolContext = null;
 
         private DecodingControl videoDecodingControl = new DecodingControl();
@@ -139,6 +141,7 @@ namespace Peldatro.FilePlayerEx
                 try
                 {
                     Rectangle oldZoomRect = ZoomRect;
+                    lock (decodedVideoQueue)
                     lock (framePipelineControl)
                     {
                         if (videoRenderer != null)
@@ -579,10 +582,12 @@ namespace Peldatro.FilePlayerEx
 		    audioRenderer = AudioDirectRenderer.GetInstance(form_hWnd);
             // The audio renderer is shared per window and is detached when the form closes. This
             // handler is added every time InitAudio runs.
-            parentControl.FindForm().FormClosing += (object c, FormClosingEventArgs e) => 
+            audioClosingForm = parentControl.FindForm();
+            audioFormClosingHandler = (object c, FormClosingEventArgs e) =>
             {
                 audioRenderer.ResetPlayWnd();
             };
+            audioClosingForm.FormClosing += audioFormClosingHandler;
 
 		    audioDecodedFrameQueue = new Queue<DecodedFrame>(1000);
 		    decodedAudioSemaphore = new Semaphore(0, 1000);
@@ -734,6 +739,13 @@ namespace Peldatro.FilePlayerEx
                         _top = 0;
                         _height = parentControl.ClientSize.Height - margins[0].Height - margins[1].Height;
                         _width = parentControl.ClientSize.Width;
+                    }
+
+                    // With no bars the picture fills the whole control.
+                    if (_width == 0 && _height == 0)
+                    {
+                        _width = parentControl.ClientSize.Width;
+                        _height = parentControl.ClientSize.Height;
                     }
 
                     _zoomRectTop = (_top * _stretchFactor);
@@ -1174,9 +1186,19 @@ namespace Peldatro.FilePlayerEx
                     }
 
                     VideoDecoderDescriptor videoDecoderDescriptor = null;
-                    IVideoDecoder videoDecoder = GetVideoDecoder(gopGroup[0].Resolution, gopGroup[0].VideoFormat, gopGroup[0].VideoEncodeType, null, out videoDecoderDescriptor);
+                    IVideoDecoder videoDecoder;
+                    lock (videoDecoders)
+                    {
+                        videoDecoder = GetVideoDecoder(gopGroup[0].Resolution, gopGroup[0].VideoFormat, gopGroup[0].VideoEncodeType, null, out videoDecoderDescriptor);
+                    }
                     if (videoDecoder != null)
                     {
+                        // The pooled frame is taken before the decoder lock, because taking it can
+                        // lock the decoded queue.
+                        DecodedFrame decodedFrame = GetVacantVideoDecodedFrame();
+                        bool isDecoded = false;
+                        lock (videoDecoder)
+                        {
                         List<FrameData> frameData = new List<FrameData>(gopGroup.Count);
                         foreach (var v in gopGroup)
                         {
@@ -1231,7 +1253,6 @@ namespace Peldatro.FilePlayerEx
 
                             // The frame's metadata comes from the group's first frame, except its
                             // time, which comes from the last frame.
-                            DecodedFrame decodedFrame = GetVacantVideoDecodedFrame();
                             decodedFrame.srcResolution.Width = gopGroup[0].Resolution.Width;
                             decodedFrame.srcResolution.Height = gopGroup[0].Resolution.Height;
                             decodedFrame.frameTime = gopGroup[gopGroup.Count - 1].FrameTime;
@@ -1245,15 +1266,9 @@ namespace Peldatro.FilePlayerEx
                     
 							decodedFrame.Fill(decodedFramePtr, videoDecoder.Dst_Stride, decodedFrameSize);
 				    
-                            lock (framePipelineControl)
-                            {
-                                // Same order as above: the decoding mark first, then the paint.
-                                framePipelineControl.decoding = decodedFrame.frameTime;
-                            }
-
                             decodedFrame.OverlayResolution = videoDecodingControl.lastDecodedVideoFrame.OverlayResolution;
 
-                            PaintFrame(decodedFrame);
+                            isDecoded = true;
                         }
                         else
                         {
@@ -1265,6 +1280,22 @@ namespace Peldatro.FilePlayerEx
                                 presentationControl.lastVideoFramePresentationTime = DateTime.Now;
                                 presentationControl.presentationCurTime = gopGroup[gopGroup.Count - 1].FrameTime;
                             }
+                        }
+                        }
+
+                        if (isDecoded)
+                        {
+                            lock (framePipelineControl)
+                            {
+                                // Same order as above: the decoding mark first, then the paint.
+                                framePipelineControl.decoding = decodedFrame.frameTime;
+                            }
+
+                            PaintFrame(decodedFrame);
+                        }
+                        else
+                        {
+                            SetVacantVideoDecodedFrame(decodedFrame);
                         }
                     }
                 }
@@ -2015,8 +2046,7 @@ namespace Peldatro.FilePlayerEx
                             if (decodedFrame != null)
                             {
                                 // A frame decoded across an incoming-queue reset is not queued.
-                                // Its buffer is left for the pool through
-                                // GetVacantVideoDecodedFrame's fallback.
+                                // Its buffer goes back to the vacant pool.
                                 if (framePipelineControl.isIncomingVideoQueueReset == false)
                                 {
                                     decodedFrame.isExtraordinary = frame.isExtraordinary;
@@ -2026,6 +2056,10 @@ namespace Peldatro.FilePlayerEx
                                         decodedVideoQueue.Enqueue(decodedFrame);
                                         decodedVideoSemaphore.Release();
                                     }
+                                }
+                                else
+                                {
+                                    SetVacantVideoDecodedFrame(decodedFrame);
                                 }
                             }
                         }
@@ -2324,7 +2358,7 @@ namespace Peldatro.FilePlayerEx
                     if (bgrImage != IntPtr.Zero)
                     {
                         decodedFrame = GetVacantVideoDecodedFrame();
-                        decodedFrame.srcResolution = capturedVideoFrame.srcResolution;
+                        decodedFrame.srcResolution = (VideoResolution)capturedVideoFrame.srcResolution.Clone();
                         decodedFrame.frameTime = capturedVideoFrame.frameTime;
                         decodedFrame.ip = capturedVideoFrame.ip;
                         decodedFrame.Fill(bgrImage, resizerConverter.DstStride[0], resizerConverter.DstStride[0] * resizerConverter.DstSize.Height);
@@ -2503,10 +2537,13 @@ namespace Peldatro.FilePlayerEx
             {
                 // The previous frame is pooled only when it is a different object. The same frame
                 // painted twice must not go into the pool while it is still on screen.
-                if (lastPresentVideoFrame != null && !ReferenceEquals(lastPresentVideoFrame, frame))
-                    SetVacantVideoDecodedFrame(lastPresentVideoFrame);
+                lock (videoDecodedVacantFrameQueue)
+                {
+                    if (lastPresentVideoFrame != null && !ReferenceEquals(lastPresentVideoFrame, frame))
+                        SetVacantVideoDecodedFrame(lastPresentVideoFrame);
 
-                lastPresentVideoFrame = frame;
+                    lastPresentVideoFrame = frame;
+                }
             }
 	    }
 
@@ -2701,7 +2738,7 @@ namespace Peldatro.FilePlayerEx
 
 	    /// <summary>
 	    /// Gets or creates the decoder for a resolution, format and encode type. Callers lock
-	    /// videoDecoders around the lookup, except PlayFrame(List), which takes no lock. H265Hi
+	    /// videoDecoders around the lookup. H265Hi
 	    /// uses HiVideoDecoder; every other format uses VideoDecoder57 with a variable actual
 	    /// resolution. A ThreadAbortException makes the method return null after the catch.
 	    /// </summary>
@@ -2946,6 +2983,11 @@ namespace Peldatro.FilePlayerEx
 
                                 }
                             }
+
+                            // A copy is returned so the picture does not depend on the converter's buffer.
+                            Bitmap ownedBitmap = returnValue.Clone(new Rectangle(0, 0, returnValue.Width, returnValue.Height), returnValue.PixelFormat);
+                            returnValue.Dispose();
+                            returnValue = ownedBitmap;
                         }
                     }
                 }
@@ -3017,6 +3059,12 @@ namespace Peldatro.FilePlayerEx
             }
 
             base.Dispose();
+
+            if (audioClosingForm != null)
+            {
+                audioClosingForm.FormClosing -= audioFormClosingHandler;
+                audioClosingForm = null;
+            }
 
             if (statisticForm != null)
             {
