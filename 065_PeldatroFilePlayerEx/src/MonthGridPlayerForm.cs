@@ -1971,7 +1971,7 @@ namespace Peldatro.FilePlayerEx
             int corrLeft = firstDMinLeft - 1;
             foreach (Label lb in minuteDLabels.Values)
             {
-              g.DrawLine(Pens.Black, new Point(corrLeft, initHourTop),
+              g.DrawLine(Pens.Black, new Point(corrLeft, initDMinTop),
                 new Point(corrLeft, pan.Height - 2));
               textCorr = (gridDColumnWidth - lb.Width) / 2;
               lb.Left = corrLeft + textCorr;
