@@ -36,41 +36,51 @@ namespace Peldatro.Browser.Windows {
 				return result;
 			}
 
-			RegistryKey startMenuInternetParentKey = root.OpenSubKey(@"SOFTWARE\WOW6432Node\Clients\StartMenuInternet") ?? root.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet");
+			foreach (string parentKeyPath in new[] { @"SOFTWARE\WOW6432Node\Clients\StartMenuInternet", @"SOFTWARE\Clients\StartMenuInternet" }) {
 
-			if (startMenuInternetParentKey == null) {
-				return result;
-			}
+				using (RegistryKey startMenuInternetParentKey = root.OpenSubKey(parentKeyPath)) {
 
-			string[] subKeyNames = startMenuInternetParentKey.GetSubKeyNames();
+					if (startMenuInternetParentKey == null) {
+						continue;
+					}
 
-			if (subKeyNames == null) {
-				return result;
-			}
+					string[] subKeyNames = startMenuInternetParentKey.GetSubKeyNames();
 
-			for (int i = 0; i < subKeyNames.Length; i++) {
+					if (subKeyNames == null) {
+						continue;
+					}
 
-				RegistryKey startMenuInternetChildKey = startMenuInternetParentKey.OpenSubKey(subKeyNames[i]);
+					for (int i = 0; i < subKeyNames.Length; i++) {
 
-				if (startMenuInternetChildKey == null) {
-					continue;
+						using (RegistryKey startMenuInternetChildKey = startMenuInternetParentKey.OpenSubKey(subKeyNames[i])) {
+
+							if (startMenuInternetChildKey == null) {
+								continue;
+							}
+
+							string name = (string) startMenuInternetChildKey.GetValue(null);
+
+							string exePath = null;
+
+							using (RegistryKey commandKey = startMenuInternetChildKey.OpenSubKey(@"shell\open\command")) {
+
+								if (commandKey != null) {
+									exePath = commandKey.GetValue(null)?.ToString().Trim('"');
+								}
+
+							}
+
+							if (string.IsNullOrEmpty(exePath) || !File.Exists(exePath)) {
+								continue;
+							}
+
+							result.Add(name == InternetExplorerWrapper.InternetExplorerName ? new InternetExplorerWrapper(exePath) : new BrowserWrapper(name, exePath));
+
+						}
+
+					}
+
 				}
-
-				string name = (string) startMenuInternetChildKey.GetValue(null);
-
-				string exePath = null;
-
-				RegistryKey commandKey = startMenuInternetChildKey.OpenSubKey(@"shell\open\command");
-
-				if (commandKey != null) {
-					exePath = commandKey.GetValue(null)?.ToString().Trim('"');
-				}
-
-				if (string.IsNullOrEmpty(exePath) || !File.Exists(exePath)) {
-					continue;
-				}
-
-				result.Add(name == InternetExplorerWrapper.InternetExplorerName ? new InternetExplorerWrapper(exePath) : new BrowserWrapper(name, exePath));
 
 			}
 
