@@ -84,9 +84,10 @@ namespace RenveBex.CompleteProcess
             }
             catch (Exception ex)
             {
-                // Any failure is only printed and leaves Model null. One example is a negative
-                // timer other than -1, which fails the unsigned conversion.
+                // Any failure is printed and the application shuts down, as Model stays null. One
+                // example is a negative timer other than -1, which fails the unsigned conversion.
                 Console.WriteLine(ex.Message);
+                this.Shutdown();
             }
         }
 
