@@ -19,7 +19,11 @@ namespace RenveBex.CompleteProcess
         {
             // GetHbitmap returns a GDI handle the caller must free. The BitmapSource copies the
             // pixels, so the handle is deleted right after.
-            IntPtr ptr = icon.ToBitmap().GetHbitmap();
+            IntPtr ptr;
+            using (Bitmap bitmap = icon.ToBitmap())
+            {
+                ptr = bitmap.GetHbitmap();
+            }
 
             ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(
                 ptr,
