@@ -341,13 +341,14 @@ namespace Peldatro.NVR
         }
 
         private static object isSearchInProgress = false;
+        private static readonly object searchLock = new object();
         /// <summary>
         /// Выполнение асинхронного поиска устройств Peldatro
         /// </summary>
         /// <param name="searchTimeOut">Таймаут поиска в мс</param>
         public static void AsyncFind(uint searchTimeOut)
         {
-            lock (isSearchInProgress)
+            lock (searchLock)
             {
                 if ((bool)isSearchInProgress)
                     return;
