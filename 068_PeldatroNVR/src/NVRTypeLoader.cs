@@ -35,7 +35,7 @@ namespace Peldatro.NVR
             public bool IsAssemblySuitable(string assemblyName)
             {
                 return (Path.GetFileName(assemblyName).StartsWith(Items.TradeMark + ".", StringComparison.InvariantCultureIgnoreCase) &&
-                        !assemblyName.Contains(Items.TradeMark + ".setupsupport.dll"));
+                        assemblyName.IndexOf(Items.TradeMark + ".setupsupport.dll", StringComparison.InvariantCultureIgnoreCase) < 0);
             }
         }
 
