@@ -86,7 +86,7 @@ namespace Peldatro.AudioVideoFormats.H264
                 {
                     return true;
                 }
-                startCodeOffset = frame.Find(NextNalStartCode, startCodeOffset + 1, frame.Length);
+                startCodeOffset = frame.Find(NextNalStartCode, startCodeOffset + 1, frame.Length - startCodeOffset - 1);
             }
             return false;
         }
@@ -111,7 +111,7 @@ namespace Peldatro.AudioVideoFormats.H264
                     case 7:
                     case 8:
                     case 9:
-                        index = content.Find(NextNalStartCode, startByte, length - index - 1);
+                        index = content.Find(NextNalStartCode, startByte, length - startByte);
                         if (index < 0)
                         {
                             return FrameType.VideoHead;
@@ -150,7 +150,7 @@ namespace Peldatro.AudioVideoFormats.H264
                 Buffer.BlockCopy(NextNalStartCode, 0, buffer, byteOffsetCopy, startCodeLen);
                 byteOffsetCopy += startCodeLen;
                 buffer[byteOffsetCopy] = 0x0C;
-                while (++byteOffsetCopy < byteTotal - 1)
+                while (++byteOffsetCopy < Math.Min(byteTotal, buffer.Length) - 1)
                 {
                     buffer[byteOffsetCopy] = 0xFF;
                 }
@@ -375,7 +375,7 @@ namespace Peldatro.AudioVideoFormats.H264
                 int nalUnitSize;
                 int nalUnitType;
 
-                for (int sourceByteOffset = srcOffset; sourceByteOffset < validSrcLength;)
+                for (int sourceByteOffset = srcOffset; sourceByteOffset < src.Length;)
                 {
                     nalUnitSize = (int)ByteController.ReadBytes(src, ref sourceByteOffset, nalSizeFieldLength);
 
