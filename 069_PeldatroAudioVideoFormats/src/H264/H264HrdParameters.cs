@@ -73,7 +73,7 @@ namespace Peldatro.AudioVideoFormats.H264
                 bit_rate_value_minus1[i] = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
                 cpb_size_value_minus1[i] = ByteController.Exp_Golomb_Coded_Value(buffer, byteOffset, ref bitOffset);
                 cbr_flag[i] = ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1);
-                if (byteOffset + bitOffset / 8 > buffer.Length - 1)
+                if (byteOffset + bitOffset / 8 > dataLength - 1)
                 {
                     return;
                 }
@@ -81,21 +81,21 @@ namespace Peldatro.AudioVideoFormats.H264
 
             initial_cpb_removal_delay_length_minus1 = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 5);
 
-            if (byteOffset + bitOffset / 8 > buffer.Length - 1)
+            if (byteOffset + bitOffset / 8 > dataLength - 1)
             {
                 return;
             }
 
             cpb_removal_delay_length_minus1 = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 5);
 
-            if (byteOffset + bitOffset / 8 > buffer.Length - 1)
+            if (byteOffset + bitOffset / 8 > dataLength - 1)
             {
                 return;
             }
 
             dpb_output_delay_length_minus1 = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 5);
 
-            if (byteOffset + bitOffset / 8 > buffer.Length - 1)
+            if (byteOffset + bitOffset / 8 > dataLength - 1)
             {
                 return;
             }

@@ -559,7 +559,7 @@ namespace Peldatro.AudioVideoFormats.H264
             vui_parameters_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             if (vui_parameters_present_flag == 1)
             {
-                vui_parameters = new H264VuiParameters(data, dataLength, ref byteOffset, ref bitOffset, log);
+                vui_parameters = new H264VuiParameters(data, System.Math.Min(validOffset + 1, data.Length), ref byteOffset, ref bitOffset, log);
             }
 
             byteOffset = byteOffset + bitOffset / 8;
