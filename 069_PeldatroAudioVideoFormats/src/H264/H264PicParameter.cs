@@ -273,6 +273,7 @@ namespace Peldatro.AudioVideoFormats.H264
             deblocking_filter_control_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             constrained_intra_pred_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
             redundant_pic_cnt_present_flag = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, 1);
+            byteOffset += (bitOffset + 7) / 8;
         }
 
         private static bool IsWithinData(byte[] data, int dataLength, int byteOffset, int bitOffset, long bitsNeeded)
