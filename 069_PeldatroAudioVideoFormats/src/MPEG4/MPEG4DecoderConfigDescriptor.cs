@@ -108,7 +108,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             int offset = 0;
             bufferDescriptor[offset++] = (byte)profileAndLevelIndication;
             // Stream type goes in the top six bits and upstream in bit 1.
-            bufferDescriptor[offset++] = (byte)((streamType << 2) | (upStream ? 0x02 : 0));
+            bufferDescriptor[offset++] = (byte)((streamType << 2) | (upStream ? 0x02 : 0) | (specificInfoFlag ? 0x01 : 0));
             ByteController.WriteBytes(bufferSizeDB, bufferDescriptor, ref offset, 3);
             ByteController.WriteBytes(maxBitrate, bufferDescriptor, ref offset, 4);
             ByteController.WriteBytes(avgBitrate, bufferDescriptor, ref offset, 4);
