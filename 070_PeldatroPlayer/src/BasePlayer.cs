@@ -575,7 +575,7 @@ namespace Peldatro.Player
                     }
                     else if (osdSettings.IsDateShow)
                     {
-                        osdStrings[3] = displayedTime.ToString("dd MMMM yyyy ");
+                        osdStrings[3] = displayedTime.ToString("dd MMMM yyyy ", ApplicationEnviroment.ApplicationEnviroment.AppCulture.DateTimeFormat);
                     }
                     titleParams.top = pictureOffsetTop;
                     titleParams.left = pictureOffsetLeft;
@@ -688,7 +688,7 @@ namespace Peldatro.Player
 				}
 				else if (osdSettings.IsDateShow)
 				{
-					osdStrings[3] = displayedTime.ToString("dd MMMM yyyy ");
+					osdStrings[3] = displayedTime.ToString("dd MMMM yyyy ", ApplicationEnviroment.ApplicationEnviroment.AppCulture.DateTimeFormat);
 				}
 
 				// The margins are kept in titleIndents for DrawTitles and change only when strings
