@@ -213,6 +213,9 @@ namespace Peldatro.Player
                 else
                     pictureOffsetX = pictureOffsetY = 0;
 
+                if (panel.DisplayRectangle.Width <= 0 || panel.DisplayRectangle.Height <= 0)
+                    return;
+
                 if (overlayBitmap != null)
                     overlayBitmap.Dispose();
 
@@ -223,7 +226,7 @@ namespace Peldatro.Player
 
                 // The font scales with panel width. For example, an 800-pixel-wide panel gives 20
                 // pt.
-                fontSize = panel.DisplayRectangle.Width / 40;                
+                fontSize = Math.Max(1, panel.DisplayRectangle.Width / 40);                
 
                 if (overlayFont != null)
                     overlayFont.Dispose();
@@ -306,7 +309,10 @@ namespace Peldatro.Player
 
         private void PaintOSD(Graphics frameGraphics)
         {
-            // Redraws the cached overlay only when no bitmap exists, before the first counted
+            if (overlayBitmap == null)
+                return;
+
+            // Redraws the cached overlay only before the first counted
             // paint, or once the paint counter exceeds the configured frame rate. Otherwise the
             // previously rendered bitmap is reused.
             if (overlayBitmap == null || 
@@ -373,8 +379,8 @@ namespace Peldatro.Player
 
             using (GraphicsPath textPath = new GraphicsPath())
             using (GraphicsPath borderPath = new GraphicsPath())
+            using (StringFormat format = StringFormat.GenericTypographic)
             {
-                StringFormat format = StringFormat.GenericTypographic;
                 format.FormatFlags = StringFormatFlags.NoClip;
                 format.Trimming = StringTrimming.Word;
 
@@ -383,8 +389,12 @@ namespace Peldatro.Player
                 // lands on top and the dark copy shows as an outline.
                 borderPath.AddString(text, font.FontFamily, (int)font.Style, font.Size, new Point(x + 1, y + 1), format);
 
-                g.FillPath(borderPen.Brush, borderPath);
-                g.FillPath(fillPen.Brush, textPath);
+                using (Brush borderBrush = borderPen.Brush)
+                using (Brush fillBrush = fillPen.Brush)
+                {
+                    g.FillPath(borderBrush, borderPath);
+                    g.FillPath(fillBrush, textPath);
+                }
             }
         }
 
