@@ -95,8 +95,9 @@ namespace Peldatro.Player
         {
             get
             {
-                if (videoGraph != null)
-                    return videoGraph.pictureOffsetX;
+                VideoGraph graph = videoGraph;
+                if (graph != null)
+                    return graph.pictureOffsetX;
                 return 0;
             }
         }
@@ -108,8 +109,9 @@ namespace Peldatro.Player
         {
             get
             {
-                if (videoGraph != null)
-                    return videoGraph.pictureOffsetY;
+                VideoGraph graph = videoGraph;
+                if (graph != null)
+                    return graph.pictureOffsetY;
                 return 0;
             }
         }
@@ -362,7 +364,7 @@ namespace Peldatro.Player
                                 #endregion
 
                                 #region Sending input frame to the graph
-                                if (_status == PlayerStatus.Play && videoGraph != null)
+                                if (_status == PlayerStatus.Play && videoGraph != null && !string.IsNullOrEmpty(frame.frameType))
                                     videoGraph.SendFrame(frame.Content, frame.frameType[0], frame.Length);
                                 #endregion
 
@@ -620,8 +622,9 @@ namespace Peldatro.Player
         /// <returns>Snapshot bitmap</returns>
         public override Bitmap GetPicture()
         {
-            if (videoGraph != null)
-                return videoGraph.NewestCapturedPictureWithoutTitle;
+            VideoGraph graph = videoGraph;
+            if (graph != null)
+                return graph.NewestCapturedPictureWithoutTitle;
             else
                 return null;
         }
