@@ -612,12 +612,12 @@ namespace Peldatro.Player
 
         /// <summary>
         /// Resets the zoom to the default for the current control size and mode, and centres the
-        /// picture. Requires parentControl to be set. Does nothing while OverlayResolution is
-        /// empty.
+        /// picture. Does nothing while parentControl is not set or OverlayResolution is empty;
+        /// attaching a window runs it again.
         /// </summary>
         public void SetBaseTransformParams()
         {
-            if (OverlayResolution.IsEmpty)
+            if (OverlayResolution.IsEmpty || parentControl == null)
             {
                 return;
             }
@@ -1284,7 +1284,10 @@ namespace Peldatro.Player
 
                 ClearIncomingQueues(1);
 
-                return incomingVideoVacantFrameQueue.Dequeue();
+                lock (incomingVideoVacantFrameQueue)
+                {
+                    return incomingVideoVacantFrameQueue.Dequeue();
+                }
             }
         }
 
@@ -2419,25 +2422,31 @@ namespace Peldatro.Player
                 decodeVacantFrameQueue.Clear();
             }
 
-            lock (incomingVideoVacantFrameQueue)
+            if (incomingVideoVacantFrameQueue != null)
             {
-                foreach (CoreFrame frame in incomingVideoVacantFrameQueue)
+                lock (incomingVideoVacantFrameQueue)
                 {
-                    frame.Dispose();
-                }
-                incomingVideoVacantFrameQueue.Clear();
-            }
-
-            lock (incomingVideoQueue)
-            {
-                foreach (CoreFrame frame in incomingVideoQueue)
-                {
-                    lock (frame)
+                    foreach (CoreFrame frame in incomingVideoVacantFrameQueue)
                     {
                         frame.Dispose();
                     }
+                    incomingVideoVacantFrameQueue.Clear();
                 }
-                incomingVideoQueue.Clear();
+            }
+
+            if (incomingVideoQueue != null)
+            {
+                lock (incomingVideoQueue)
+                {
+                    foreach (CoreFrame frame in incomingVideoQueue)
+                    {
+                        lock (frame)
+                        {
+                            frame.Dispose();
+                        }
+                    }
+                    incomingVideoQueue.Clear();
+                }
             }
 
             if (incomingAudioVacantFrameQueue != null)
