@@ -176,9 +176,9 @@ namespace Peldatro.HotKeysManagement
             {
                 str.Append("Enter");
             }
-            else if (key >= Key.NumPad4 && key <= Key.NumPad9 || key.ToString().StartsWith("Oem"))
+            else if (key >= Key.Multiply && key <= Key.Divide || key.ToString().StartsWith("Oem"))
             {
-                if (key >= Key.NumPad4 && key <= Key.NumPad9)
+                if (key >= Key.Multiply && key <= Key.Divide)
                 {
                     str.Append("NumPad");
                 }
