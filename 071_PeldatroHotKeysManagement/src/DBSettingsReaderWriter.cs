@@ -119,10 +119,10 @@ namespace Peldatro.HotKeysManagement
                     setting = changedCommands.SingleOrDefault(c => c.DbId == (long)row[id]);
                     if (setting != null)
                     {
-                        // The modifier is compared only when the stored value is not null, so a
-                        // null-to-value change alone does not update the row.
+                        // A null stored modifier is compared as -1, so a null-to-value change also
+                        // updates the row.
                         if ((int)row[virtualKey] != setting.VirtualKey ||
-                            row[modifierKeys] != DBNull.Value && (int)row[modifierKeys] != setting.ModifierKey)
+                            (row[modifierKeys] != DBNull.Value ? (int)row[modifierKeys] : -1) != setting.ModifierKey)
                         {
                             row[virtualKey] = setting.VirtualKey;
                             row[modifierKeys] = setting.ModifierKey;
@@ -162,12 +162,14 @@ namespace Peldatro.HotKeysManagement
                     com.DbId = (long)row[id];
                 }
                 dbMan.TransactCommit();
-                // AcceptChanges runs only after commit, so on failure the cached table keeps the
-                // pending changes.
+                // AcceptChanges runs only after commit; on failure the transaction is rolled back and
+                // the pending changes are rejected.
                 table.AcceptChanges();
             }
             catch (Exception ex)
             {
+                dbMan?.TransactRollBack();
+                table?.RejectChanges();
                 ExceptionManager.Publish(new SaveChangedCommandsException(ex));
             }
             finally
