@@ -41,7 +41,7 @@ namespace Peldatro.HotKeysManagement
                 return index >= 0 ? usKeyChars[index] : ch;
             }
 
-            uint scanCode = MapVirtualKey(virtualKey, MapType.MAPVK_VK_TO_CHAR);
+            uint scanCode = MapVirtualKey(virtualKey, MapType.MAPVK_VK_TO_VSC);
             // All 256 entries are zero, meaning no key counts as held down during the translation.
             byte[] keyboardState = new byte[256];
 
