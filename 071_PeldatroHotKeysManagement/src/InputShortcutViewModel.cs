@@ -192,6 +192,7 @@ namespace Peldatro.HotKeysManagement
 
             lastModifiers = modifierKeys;
             lastKey = key;
+            commandToClear = null;
 
             OnPropertyChanged("CurrentShortcut");
             // Must run after lastKey and lastModifiers are updated, since the check reads them.
