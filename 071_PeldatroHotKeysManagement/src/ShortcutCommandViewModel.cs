@@ -116,14 +116,14 @@ namespace Peldatro.HotKeysManagement
         }
 
         /// <summary>
-        /// A new shortcut with no modifiers also reads as None here and falls back to the stored
+        /// While a new key is pending its modifiers are used, even None; otherwise the stored
         /// modifiers.
         /// </summary>
         public int ModifierKey
         {
             get
             {
-                if (newModifier != ModifierKeys.None)
+                if (newKey != Key.None)
                     return (int)newModifier;
 
                 return command.ModifierKey;
@@ -387,8 +387,8 @@ namespace Peldatro.HotKeysManagement
             }
 
             // com.VirtualKey and com.ModifierKey already give that command's pending keys if it
-            // has any.
-            return command.IsSameShortcut(com.VirtualKey, com.ModifierKey);
+            // has any; a command cleared in the window has none.
+            return !com.IsCleared && command.IsSameShortcut(com.VirtualKey, com.ModifierKey);
         }
 
 
