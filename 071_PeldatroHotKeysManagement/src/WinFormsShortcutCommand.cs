@@ -119,7 +119,10 @@ namespace Peldatro.HotKeysManagement
             if (!cleared)
             {
                 ResetToDefault();
+                string oldShortcut = tip != null ? "(" + ShortCutString + ")" : null;
                 cleared = true;
+
+                UpdateBindedControl(oldShortcut);
             }
         }
 
