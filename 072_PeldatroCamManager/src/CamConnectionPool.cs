@@ -349,7 +349,10 @@ namespace Peldatro.CamManager
             try
             {
                 OnDisconnectStateChanged(true);
-                foreach (CamConnection con in connectionList)
+                List<CamConnection> snapshot;
+                lock (connectionList)
+                    snapshot = new List<CamConnection>(connectionList);
+                foreach (CamConnection con in snapshot)
                 {
                     if (con.Status != ConStatus.Disconnected)
                     {
@@ -653,7 +656,7 @@ namespace Peldatro.CamManager
                                 using (MemoryStream stream = new MemoryStream())
                                 {
                                     device.WriteCameraTypeParameters(stream);
-                                    row["CameraTypeParameters"] = stream.GetBuffer();
+                                    row["CameraTypeParameters"] = stream.ToArray();
                                     if (device.IsIntercom)
                                         row["Misc"] = "Intercom";
                                 }
@@ -736,7 +739,7 @@ namespace Peldatro.CamManager
                     byte[] temp = row.GetValueOrDefault<byte[]>(Keys, new byte[] { });
                     MemoryStream stream = new MemoryStream();
                     device.WriteCameraTypeParameters(stream);
-                    byte[] buffer = stream.GetBuffer();
+                    byte[] buffer = stream.ToArray();
                     row[Keys] = ((Enumerable.SequenceEqual(buffer, temp)) ? temp : buffer);
                 }
                 var conString = device.conString;
@@ -858,8 +861,10 @@ namespace Peldatro.CamManager
                 {
                     info["IP"] = info["IP"] == DBNull.Value ? "" : (string)info["IP"];
                     if (con.Camera.conString.ip != (string)info["IP"])
+                    {
                         con.Camera.conString.ip = (string)info["IP"];
-                    con.Camera.NeedReconnect = true;
+                        con.Camera.NeedReconnect = true;
+                    }
                 }
                 if (info.Table.Columns.Contains("URL"))
                 {
@@ -888,18 +893,19 @@ namespace Peldatro.CamManager
                     }
                     else if ((string)info["URL"] != string.Empty)
                     {
+                        ConString prevConString = con.Camera.conString;
                         con.Camera.conString = null;
                         con.Camera.conString = new UrlConString()
                         {
-                            ip = con.Camera.conString.ip,
-                            port = con.Camera.conString.port,
-                            RtspPort = con.Camera.conString.RtspPort,
-                            HttpPort = con.Camera.conString.HttpPort,
-                            login = con.Camera.conString.login,
-                            password = con.Camera.conString.password,
-                            channel = con.Camera.conString.channel,
-                            ConnectionChannel = con.Camera.conString.ConnectionChannel,
-                            ProfileKey = con.Camera.conString.ProfileKey,
+                            ip = prevConString.ip,
+                            port = prevConString.port,
+                            RtspPort = prevConString.RtspPort,
+                            HttpPort = prevConString.HttpPort,
+                            login = prevConString.login,
+                            password = prevConString.password,
+                            channel = prevConString.channel,
+                            ConnectionChannel = prevConString.ConnectionChannel,
+                            ProfileKey = prevConString.ProfileKey,
                             Url = (string)info["URL"]
                         };
                     }
