@@ -220,6 +220,10 @@ namespace Peldatro.CamManager
                 bool exists_Misc = info.Table.Columns.Contains("Misc");
                 bool exists_rtspPort = info.Table.Columns.Contains("RtspPort");
                 bool exists_httpPort = info.Table.Columns.Contains("Http");
+                bool exists_url = info.Table.Columns.Contains("URL");
+                bool exists_multyScreenProfile = info.Table.Columns.Contains("MultyScreenProfile");
+                bool exists_fullScreenProfile = info.Table.Columns.Contains("FullScreenProfile");
+                bool exists_registrationIP = info.Table.Columns.Contains("RegistrationIP");
 
                 int numberOfQueryParams = (exists_deviceID ? 1 : 0) + (exists_name ? 1 : 0) + (exists_macAddress ? 1 : 0) +
                     (exists_iP ? 1 : 0) + (exists_port ? 1 : 0) + (exists_login ? 1 : 0) + (exists_pass ? 1 : 0) +
@@ -229,7 +233,8 @@ namespace Peldatro.CamManager
                     (exists_userDisconnectedFlag ? 1 : 0) + (exists_camModel ? 1 : 0) + (exists_firmware ? 1 : 0) +
                     (exists_resolution ? 1 : 0) + (exists_frameRate ? 1 : 0) + (exists_videoFormat ? 1 : 0) +
                     (exists_transport ? 1 : 0) + (exists_profile ? 1 : 0) + (exists_Misc ? 1 : 0) + (exists_rtspPort ? 1 : 0) +
-                    (exists_httpPort ? 1 : 0);
+                    (exists_httpPort ? 1 : 0) + (exists_url ? 1 : 0) + (exists_multyScreenProfile ? 1 : 0) +
+                    (exists_fullScreenProfile ? 1 : 0) + (exists_registrationIP ? 1 : 0);
                 object[] tableFields = new object[numberOfQueryParams];
 
                 // ЗАГОТОВКА ДЛЯ ЗАПРОСА
@@ -369,6 +374,26 @@ namespace Peldatro.CamManager
                     tableFields[j++] = info["Http"];
                     queryExecuteText += ",Http=?";
                 }
+                if (exists_url)
+                {
+                    tableFields[j++] = info["URL"];
+                    queryExecuteText += ",URL=?";
+                }
+                if (exists_multyScreenProfile)
+                {
+                    tableFields[j++] = info["MultyScreenProfile"];
+                    queryExecuteText += ",MultyScreenProfile=?";
+                }
+                if (exists_fullScreenProfile)
+                {
+                    tableFields[j++] = info["FullScreenProfile"];
+                    queryExecuteText += ",FullScreenProfile=?";
+                }
+                if (exists_registrationIP)
+                {
+                    tableFields[j++] = info["RegistrationIP"];
+                    queryExecuteText += ",RegistrationIP=?";
+                }
 
                 #endregion
 
@@ -423,8 +448,15 @@ namespace Peldatro.CamManager
                         string questionMarks = "";
                         for (int i = 0; i < numberOfQueryParams; i++) questionMarks += ",?";
 
+                        DataSet maxIdSet = dbManager.MSSQL_QuerryExecuteSellect("select max(CameraID) from " + tableName, null);
+                        int newCameraID = 1;
+                        if (maxIdSet != null && maxIdSet.Tables.Count > 0 && maxIdSet.Tables[0].Rows.Count > 0 &&
+                            maxIdSet.Tables[0].Rows[0][0] != DBNull.Value)
+                            newCameraID = Convert.ToInt32(maxIdSet.Tables[0].Rows[0][0]) + 1;
+                        if (info.Table.Columns.Contains("CameraID")) info["CameraID"] = newCameraID;
+
                         queryExecuteText += ",CameraID";
-                        questionMarks += "," + ((int)info["CameraID"]).ToString();
+                        questionMarks += "," + newCameraID.ToString();
                         dbManager.MSSQL_QuerryExecuteVoid("insert into " + tableName + " ( " +
                             queryExecuteText.Replace("=?", "").Substring(1) + ") values (" + questionMarks.Substring(1) + ")",
                             tableFields);
@@ -626,7 +658,7 @@ namespace Peldatro.CamManager
 
                     dbManager.TransactBegin();
                     if (dbManager.QuerryExecuteVoid("create table " + tableName +
-                                                    " (" + fieldsList.Replace("CameraID INTEGER",
+                                                    " (" + fieldsList.Replace("CameraID Integer",
                                                                               "CameraID INTEGER NOT NULL PRIMARY KEY") + ")") == 0)
                         dbManager.TransactCommit();
                 }
