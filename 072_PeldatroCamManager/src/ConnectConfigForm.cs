@@ -257,20 +257,22 @@ namespace Peldatro.CamManager
 					MessageBox.Show(string.Format(Messages.InputError, "Web port"));
 					return;
 				}
-				opt.WebPort = port;
+				int webPort = port;
 				failed = testInt(tbMulticastPort.Text, out port);
 				if (failed)
 				{
 					MessageBox.Show(string.Format(Messages.InputError, "Multicast Port"));
 					return;
 				}
-				opt.MulticastPort = port;
+				int multicastPort = port;
 				failed = testInt(tbDDNSServerPort.Text, out port);
 				if (failed)
 				{
 					MessageBox.Show(string.Format(Messages.InputError, "DDNS server port"));
 					return;
 				}
+				opt.WebPort = webPort;
+				opt.MulticastPort = multicastPort;
 				opt.DDNSServerPort = port;
 
 				opt.Subnet = this.ipMask.Text;
@@ -320,7 +322,7 @@ namespace Peldatro.CamManager
               MessageBox.Show(string.Format(Messages.InputError, Messages.DetectorPort));
               return;
             }
-            // Only 1..65535 fits the ushort cast; other numbers are not applied.
+            // Only 1..65535 fits the ushort cast; other numbers are rejected.
             if (port > 0 && port < 65536)
             {
               if (camera is Peldatro.NSeries.Camera)
@@ -339,6 +341,11 @@ namespace Peldatro.CamManager
                 MessageBox.Show(string.Format(Messages.InputError, Messages.DetectorPort));
                 return;
               }
+            }
+            else
+            {
+              MessageBox.Show(string.Format(Messages.InputError, Messages.DetectorPort));
+              return;
             }
           }
 				}
@@ -436,7 +443,7 @@ namespace Peldatro.CamManager
 				try
 				{
 					Byte[i] = Convert.ToInt32(s);
-					if (Byte[i] == 255)
+					if (Byte[i] >= 255 || Byte[i] < 0)
 					{
 						return true;
 					}
