@@ -184,6 +184,7 @@ public class CamConnection
         }
         if (device.IsOutputSensorSupported && device.Capabilities.IOControllerManagerSupported)
         {
+            device.IOControllerManager.OutputContactStateChanged -= camera_ChangeStateOutputContact;
             device.IOControllerManager.OutputContactStateChanged += camera_ChangeStateOutputContact;
         }
 
