@@ -214,6 +214,8 @@ namespace Peldatro.CameraStream
                 {
                     try
                     {
+                        error = null;
+                        workThreadStopNote = "";
                         OnStreamStateChanged(StreamState.Starting, "");
                         ConnectDataProvider();
                         StartDataReceivingThread();
@@ -427,7 +429,7 @@ namespace Peldatro.CameraStream
                 ns.ReadTimeout = ns.WriteTimeout = 60000;
                 byte[] in_buffer = new byte[bufferLength];
                             
-                Interlocked.Add(ref this.acceptedPacketsTotal, this.acceptedPacketsTotal);
+                Interlocked.Exchange(ref this.acceptedPacketsTotal, 0);
                 pingTimer.Start();
                 while (!stopEvent.Wait(0))
                 {
@@ -437,6 +439,11 @@ namespace Peldatro.CameraStream
                         Buffer.BlockCopy(in_buffer, parse_point, in_buffer, 0, marker - parse_point);
                         marker -= parse_point;
                         parse_point = 0;
+                        if (marker + bytesToRead + 1 > bufferLength)
+                        {
+                            bufferLength *= 2;
+                            Array.Resize(ref in_buffer, bufferLength);
+                        }
                     }
 
                     readCount = ns.Read(in_buffer, marker, bytesToRead);
