@@ -411,7 +411,7 @@ namespace Peldatro.CameraStream
 
         /// <summary> Выполняет получение потока, распознавание кадров и передачу потока стороннему клиенту.
         /// </summary>
-        private async void ReceiveAndSendFrames()
+        private void ReceiveAndSendFrames()
         {
             DeviceStreamFrame streamFrame = null;
             NetworkStream networkStream = null;
@@ -473,7 +473,7 @@ namespace Peldatro.CameraStream
                     }
                     isBufferAddReserve = false;
 
-                    readSize = await networkStream.ReadAsync(buffer, buffEnd, buffSize).ConfigureAwait(false);
+                    readSize = networkStream.Read(buffer, buffEnd, buffSize);
                     if (readSize == 0)
                     {
                         if (this.stopEvent.Wait(250))
@@ -529,6 +529,8 @@ namespace Peldatro.CameraStream
                                         ExceptionManager.Publish(new DeviceStreamBufferException(conString, ex));
                                         buffBeg = buffEnd = 0;
                                         boundaryMarkerIndex = -1;
+                                        streamFrame.Clear();
+                                        break;
                                     }
                                     else
                                         throw;
@@ -540,7 +542,6 @@ namespace Peldatro.CameraStream
                                 else
                                 {
                                     this.streamInfo.IncompleteFrameCount++;
-                                    this.streamInfo.ByteCount += streamFrame.Length;
                                 }
                                 streamFrame.Clear();
                             }
