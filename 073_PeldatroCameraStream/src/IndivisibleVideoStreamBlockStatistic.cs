@@ -128,6 +128,8 @@ namespace Peldatro.CameraStream
             {
                 var ex = new ArgumentException(string.Format(ErrorMessages.IndivisibleStatisticChangedFormat, _format, format));
                 _format = format;
+                _sizes.Clear();
+                _currentGopGovSize = 0;
 
                 throw ex;
             }
