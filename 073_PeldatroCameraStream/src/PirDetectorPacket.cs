@@ -72,7 +72,7 @@ namespace Peldatro.CameraStream
         {
             try
             {
-                using (MemoryStream memoryStream = new MemoryStream(buffer, offset, bufferLength))
+                using (MemoryStream memoryStream = new MemoryStream(buffer, offset, bufferLength == -1 ? buffer.Length - offset : bufferLength))
                 {
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
                     binaryFormatter.Binder = new PacketOnlyBinder();
