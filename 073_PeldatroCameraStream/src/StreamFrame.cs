@@ -241,7 +241,8 @@ namespace Peldatro.CameraStream
 					else // Размер строки.
 					{
 						bool decriptorComplete = SetDescriptor(buffer, index, i - index);
-						index = i + this.lineDelimeterLength;
+						if (decriptorComplete)
+							index = i + this.lineDelimeterLength;
 
 						// Если описание кадра завершено,
 						// то проходим по циклу до
