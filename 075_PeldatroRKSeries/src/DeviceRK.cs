@@ -676,6 +676,8 @@ namespace Peldatro.RKSeries
                         }
                         catch
                         {
+                            no = null;
+                            needPostNetConfig = true;
                         }
                         break;
                     #endregion
@@ -853,6 +855,10 @@ namespace Peldatro.RKSeries
                         if (settings.DNS2Available)
                             settings.DNS2 = opt.DNS2;
                     }
+                }
+                else if (_connectionMethod == ConnectionMethods.WiFi)
+                {
+                    prevSettings.WifiSettings.IPAddress = opt.IP;
                 }
                 else if (_connectionMethod == ConnectionMethods.Mobile)
                 {
@@ -1179,8 +1185,11 @@ namespace Peldatro.RKSeries
 
         public override void Reboot(TimeSpan rebootInterval, TimeSpan connectInterval, bool sendRequestToDevice = true, bool waitForAvialability = true)
         {
-            var request = new DeviceRebootRKRequest(HttpAuthorizationContext, conString, networkTimeouts);
-            request.SendAsync().GetAwaiter().GetResult();
+            if (sendRequestToDevice)
+            {
+                var request = new DeviceRebootRKRequest(HttpAuthorizationContext, conString, networkTimeouts);
+                request.SendAsync().GetAwaiter().GetResult();
+            }
 
             base.Reboot(rebootInterval, connectInterval, sendRequestToDevice, waitForAvialability);
         }
@@ -1318,7 +1327,7 @@ namespace Peldatro.RKSeries
             target.cameraID = source.cameraID;
             try
             {
-                target._CamID = Convert.ToInt32(source._CamID);
+                target._CamID = source._CamID;
             }
             catch
             {
