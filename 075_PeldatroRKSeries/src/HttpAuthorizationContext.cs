@@ -139,10 +139,19 @@ namespace Peldatro.RKSeries
                 }
                 finally
                 {
-                    StopAuthSession();
+                    await mutex.WaitAsync().ConfigureAwait(false);
+                    try
+                    {
+                        if (stopSessionCts.Token == token)
+                            StopAuthSession();
 
-                    httpClient?.Dispose();
-                    httpClient = null;
+                        httpClient?.Dispose();
+                        httpClient = null;
+                    }
+                    finally
+                    {
+                        mutex.Release();
+                    }
                 }
             }
         }
