@@ -49,6 +49,7 @@ namespace Peldatro.RKSeries
             IsVPNSupported = other.IsVPNSupported;
             IsDDNSSupported = other.IsDDNSSupported;
             IsPPPoESupported = other.IsPPPoESupported;
+            DeviceNetworkInterfacePriority = (ConnectionMethods[])other.DeviceNetworkInterfacePriority?.Clone();
 
             //настройки Ethernet
             List<RKEthernetSettings> ethList = new List<RKEthernetSettings>();
