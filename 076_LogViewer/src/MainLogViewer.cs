@@ -62,6 +62,10 @@ namespace LogViewer
             {
                 ExceptionManager.Publish(new LogViewerShowException(ex));
             }
+            finally
+            {
+                viewer.Dispose();
+            }
         }
 
         /// <summary>
