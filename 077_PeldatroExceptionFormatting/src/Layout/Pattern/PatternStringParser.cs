@@ -55,7 +55,7 @@ namespace Peldatro.ExceptionFormatting.Layout.Pattern
 
             StringBuilder sb = new StringBuilder();
             //read the indent
-            for (i = 0; Char.IsWhiteSpace(pattern[i]); i++)
+            for (i = 0; i < pattern.Length && Char.IsWhiteSpace(pattern[i]); i++)
             {
                 sb.Append(pattern[i]);
             }
