@@ -102,16 +102,17 @@ namespace VisualComponents
 		public int ClampDelay
 		{
 			get { return _clampDelay; }
-			// A positive value also updates a running timer's interval, while zero or negative
-			// stops it. MakeClamped sets the interval again, with its +1, on each clamp.
+			// A zero or positive value also updates a running timer's interval, with the same +1
+			// as MakeClamped, while a negative value stops it. MakeClamped sets the interval
+			// again on each clamp.
 			set
 			{
 				_clampDelay = value;
 				if (_clampTimer != null)
 				{
-					if (_clampDelay > 0)
+					if (_clampDelay >= 0)
 					{
-						_clampTimer.Interval = _clampDelay;
+						_clampTimer.Interval = _clampDelay + 1;
 					}
 					else
 					{
@@ -378,8 +379,12 @@ namespace VisualComponents
 			{
 				// A white copy offset by one pixel sits under dark grey text, giving the disabled
 				// text an engraved look.
-				e.Graphics.DrawString(Text, Font, new SolidBrush(Color.White), ptTxt.X + 1, ptTxt.Y + 1);
-				e.Graphics.DrawString(Text, Font, new SolidBrush(Color.FromArgb(50, 50, 50)), ptTxt.X, ptTxt.Y);
+				Brush TextLightBrush = new SolidBrush(Color.White);
+				Brush TextDarkBrush = new SolidBrush(Color.FromArgb(50, 50, 50));
+				e.Graphics.DrawString(Text, Font, TextLightBrush, ptTxt.X + 1, ptTxt.Y + 1);
+				e.Graphics.DrawString(Text, Font, TextDarkBrush, ptTxt.X, ptTxt.Y);
+				TextLightBrush.Dispose();
+				TextDarkBrush.Dispose();
 			}
 			else
 			{
@@ -402,7 +407,9 @@ namespace VisualComponents
 					TextShadowBrush1.Dispose();
 					#endregion TextDropShadow
 				}
-				e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), ptTxt.X, ptTxt.Y);
+				Brush TextBrush = new SolidBrush(ForeColor);
+				e.Graphics.DrawString(Text, Font, TextBrush, ptTxt.X, ptTxt.Y);
+				TextBrush.Dispose();
 			}
 		}
 
@@ -486,9 +493,10 @@ namespace VisualComponents
 			{
 				if (_clampTimer == null)
 				{
-					// No SynchronizingObject is set, so Elapsed is raised on a thread-pool thread,
-					// not the UI thread.
+					// The control is the SynchronizingObject, so Elapsed is marshalled to the UI
+					// thread.
 					_clampTimer = new System.Timers.Timer();
+					_clampTimer.SynchronizingObject = this;
 					_clampTimer.Elapsed += new System.Timers.ElapsedEventHandler(_clampTimer_Elapsed);
 					// The timer fires once per Start; every clamp or cancelled release starts it
 					// again.
