@@ -191,14 +191,14 @@ namespace VisualComponents
             get { return _clampDelay; }
             set
             {
-                // Only a positive value is copied to a live timer, because an Interval of 0 or
-                // less is rejected. A non-positive value stops any pending timed release. A later
-                // MakeClamped applies the delay + 1 rule again.
+                // A zero or positive value is copied to a live timer as delay + 1, because an
+                // Interval of 0 or less is rejected. A negative value stops any pending timed
+                // release. A later MakeClamped applies the delay + 1 rule again.
                 _clampDelay = value;
                 if (_clampTimer != null)
-                    if (_clampDelay > 0)
+                    if (_clampDelay >= 0)
                     {
-                        _clampTimer.Interval = _clampDelay;
+                        _clampTimer.Interval = _clampDelay + 1;
                     }
                     else
                     {
@@ -402,8 +402,12 @@ namespace VisualComponents
             {
                 // Disabled text is drawn white one pixel down-right, then dark grey on top, for an
                 // etched look. The drop shadow setting is ignored in this state.
-                e.Graphics.DrawString(Text, Font, new SolidBrush(Color.White), pt.X + 1, pt.Y + 1);
-                e.Graphics.DrawString(Text, Font, new SolidBrush(Color.FromArgb(50, 50, 50)), pt.X, pt.Y);
+                using (var light = new SolidBrush(Color.White))
+                using (var dark = new SolidBrush(Color.FromArgb(50, 50, 50)))
+                {
+                    e.Graphics.DrawString(Text, Font, light, pt.X + 1, pt.Y + 1);
+                    e.Graphics.DrawString(Text, Font, dark, pt.X, pt.Y);
+                }
                 return;
             }
 
@@ -422,7 +426,8 @@ namespace VisualComponents
                 shadowLight.Dispose();
             }
 
-            e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), pt.X, pt.Y);
+            using (var foreBrush = new SolidBrush(ForeColor))
+                e.Graphics.DrawString(Text, Font, foreBrush, pt.X, pt.Y);
         }
 
         protected override void paint_Image(PaintEventArgs e)
@@ -516,7 +521,8 @@ namespace VisualComponents
                         // calls reuse it, and assigning the property replaces it. When there is no
                         // base image, nothing is generated and the base result, which may be null,
                         // is returned.
-                        ImageClampedInactive = ConvertToGrayscale(new Bitmap(img));
+                        using (var copy = new Bitmap(img))
+                            ImageClampedInactive = ConvertToGrayscale(copy);
                     }
 
                     if (ImageClampedInactive != null)
@@ -577,6 +583,7 @@ namespace VisualComponents
                     // Start again.
                     _clampTimer.Elapsed += _clampTimer_Elapsed;
                     _clampTimer.AutoReset = false;
+                    _clampTimer.SynchronizingObject = this;
                 }
 
                 // Timer.Interval must be greater than zero, so a ClampDelay of 0 becomes 1 ms. The
