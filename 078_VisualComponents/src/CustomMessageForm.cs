@@ -73,7 +73,9 @@ namespace VisualComponents {
                 // the check box text.
                 if(value > 1) {
                     panel3.Visible = true;
-                    chkbxManyCams.Text = chkbxManyCams.Text.Replace( "~", value.ToString() );
+                    chkbxManyCams.Text = chkbxManyCams.Text.Contains( "~" )
+                        ? chkbxManyCams.Text.Replace( "~", value.ToString() )
+                        : chkbxManyCams.Text.Replace( camerasCount.ToString(), value.ToString() );
                 } else {
                     // At 1 or less, the panel is hidden and the previous count in the text is
                     // swapped for the new value.
