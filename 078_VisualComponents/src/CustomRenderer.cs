@@ -110,18 +110,20 @@ namespace VisualComponents
 							// px margin these are columns 24 and 25, starting 2 px down.
 							Rectangle rectDivider = new Rectangle(e.AffectedBounds.Width, 2, 1, e.AffectedBounds.Height);
 							Rectangle rectWhite = new Rectangle(e.AffectedBounds.Width + 1, 2, 1, e.AffectedBounds.Height);
-							SolidBrush brushColor = new SolidBrush(CustomRenderer.ColorSubmenuBG);
-							Rectangle rect = new Rectangle(0, 0, e.ToolStrip.Width, e.ToolStrip.Height);
-							Pen pen = new Pen(CustomRenderer.ColorMenuBorder);
-							// Width - 1 and Height - 2 starting at y = 1 keep the one-pixel pen
-							// inside the strip. DrawRectangle covers width + 1 pixels, so a 100 px
-							// strip gets its right edge at column 99.
-							Rectangle rect2 = new Rectangle(0, 1, e.ToolStrip.Width - 1, e.ToolStrip.Height - 2);
-							e.Graphics.FillRectangle(brushColor, rect);
-							e.Graphics.FillRectangle(brush, e.AffectedBounds);
-							e.Graphics.FillRectangle(sbrDivider, rectDivider);
-							e.Graphics.FillRectangle(Brushes.White, rectWhite);
-							e.Graphics.DrawRectangle(pen, rect2);
+							using (SolidBrush brushColor = new SolidBrush(CustomRenderer.ColorSubmenuBG))
+							using (Pen pen = new Pen(CustomRenderer.ColorMenuBorder))
+							{
+								Rectangle rect = new Rectangle(0, 0, e.ToolStrip.Width, e.ToolStrip.Height);
+								// Width - 1 and Height - 2 starting at y = 1 keep the one-pixel pen
+								// inside the strip. DrawRectangle covers width + 1 pixels, so a 100 px
+								// strip gets its right edge at column 99.
+								Rectangle rect2 = new Rectangle(0, 1, e.ToolStrip.Width - 1, e.ToolStrip.Height - 2);
+								e.Graphics.FillRectangle(brushColor, rect);
+								e.Graphics.FillRectangle(brush, e.AffectedBounds);
+								e.Graphics.FillRectangle(sbrDivider, rectDivider);
+								e.Graphics.FillRectangle(Brushes.White, rectWhite);
+								e.Graphics.DrawRectangle(pen, rect2);
+							}
 						}
 					}
 				}
@@ -254,15 +256,18 @@ namespace VisualComponents
 							// Drawing here goes through a separate Graphics on the drop-down
 							// window, outside its own paint pass. The lines show only until that
 							// window next repaints.
-							Graphics g = toolStrip.CreateGraphics();
-							Rectangle rect5 = toolStrip.ClientRectangle;
-							// The top row is gray and the row below it is repainted in the
-							// drop-down's back color. Side lines use Right - 1 because
-							// ClientRectangle.Right is one past the last visible column.
-							g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Right, rect5.Top);
-							g.DrawLine(new Pen(toolStrip.BackColor), rect5.Left, rect5.Top + 1, rect5.Right, rect5.Top + 1);
-							g.DrawLine(Pens.Gray, rect5.Right - 1, rect5.Top, rect5.Right - 1, rect5.Bottom);
-							g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Left, rect5.Bottom);
+							using (Graphics g = toolStrip.CreateGraphics())
+							using (Pen backPen = new Pen(toolStrip.BackColor))
+							{
+								Rectangle rect5 = toolStrip.ClientRectangle;
+								// The top row is gray and the row below it is repainted in the
+								// drop-down's back color. Side lines use Right - 1 because
+								// ClientRectangle.Right is one past the last visible column.
+								g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Right, rect5.Top);
+								g.DrawLine(backPen, rect5.Left, rect5.Top + 1, rect5.Right, rect5.Top + 1);
+								g.DrawLine(Pens.Gray, rect5.Right - 1, rect5.Top, rect5.Right - 1, rect5.Bottom);
+								g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Left, rect5.Bottom);
+							}
 						}
 					}
 					catch (Exception)
@@ -351,9 +356,11 @@ namespace VisualComponents
 					// paint cycle, so it shows until that window repaints.
 					if (btn.DropDown.Visible)
 					{
-						Graphics g = btn.DropDown.CreateGraphics();
-						Rectangle rect2 = btn.DropDown.ClientRectangle;
-						g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+						using (Graphics g = btn.DropDown.CreateGraphics())
+						{
+							Rectangle rect2 = btn.DropDown.ClientRectangle;
+							g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+						}
 					}
 				}
 				catch (Exception)
@@ -463,7 +470,10 @@ namespace VisualComponents
 				e.Graphics.DrawRectangle(SystemPens.Window, 0, 0, e.ToolStrip.Width - 1, e.ToolStrip.Height - 2);
 				// The 2 px line in the strip's back color runs along the bottom edge to hide the
 				// lower edge of the system border.
-				e.Graphics.DrawLine(new Pen(e.ToolStrip.BackColor, 2f), 1, e.ToolStrip.Height - 1, e.ToolStrip.Width - 2, e.ToolStrip.Height - 1);
+				using (Pen bottomPen = new Pen(e.ToolStrip.BackColor, 2f))
+				{
+					e.Graphics.DrawLine(bottomPen, 1, e.ToolStrip.Height - 1, e.ToolStrip.Width - 2, e.ToolStrip.Height - 1);
+				}
 			}
 
 			protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
@@ -498,7 +508,7 @@ namespace VisualComponents
 				// drew.
 				using (Pen pen = new Pen(e.ToolStrip.BackColor))
 				{
-					e.Graphics.DrawRectangle(pen, e.ToolStrip.ClientRectangle);
+					e.Graphics.DrawRectangle(pen, 0, 0, e.ToolStrip.Width - 1, e.ToolStrip.Height - 1);
 				}
 			}
 		}
@@ -551,9 +561,11 @@ namespace VisualComponents
 					DrawArrow(new ToolStripArrowRenderEventArgs(e.Graphics, e.Item, btn.DropDownButtonBounds, Color.Black, ArrowDirection.Down));
 					if (btn.DropDown.Visible)
 					{
-						Graphics g = btn.DropDown.CreateGraphics();
-						Rectangle rect2 = btn.DropDown.ClientRectangle;
-						g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+						using (Graphics g = btn.DropDown.CreateGraphics())
+						{
+							Rectangle rect2 = btn.DropDown.ClientRectangle;
+							g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+						}
 					}
 				}
 				catch (Exception)
@@ -737,27 +749,29 @@ namespace VisualComponents
 		{
 			try
 			{
-				Pen pen = new Pen(color);
-				graphics.SmoothingMode = SmoothingMode.AntiAlias;
-				graphics.CompositingQuality = CompositingQuality.HighQuality;
-				RectangleF rectangle = new RectangleF((float)xAxis, (float)yAxis, (float)width, (float)height);
-				RectangleF arc = new RectangleF(rectangle.Location, new SizeF((float)diameter, (float)diameter));
-				// Arcs run clockwise from 180°: top-left, top-right, bottom-right, bottom-left.
-				// Each one is moved by changing only arc.X or arc.Y, so the order of these steps
-				// matters.
-				graphics.DrawArc(pen, arc, 180f, 90f);
-				graphics.DrawLine(pen, (float)xAxis + (float)diameter / 2f, (float)yAxis, (float)xAxis + (float)width - (float)diameter / 2f, (float)yAxis);
-				arc.X = rectangle.Right - (float)diameter;
-				graphics.DrawArc(pen, arc, 270f, 90f);
-				graphics.DrawLine(pen, (float)(xAxis + width), (float)yAxis + (float)diameter / 2f, (float)(xAxis + width), (float)yAxis + (float)height - (float)diameter / 2f);
-				arc.Y = rectangle.Bottom - (float)diameter;
-				graphics.DrawArc(pen, arc, 0f, 90f);
-				graphics.DrawLine(pen, (float)xAxis + (float)diameter / 2f, (float)(yAxis + height), (float)xAxis + (float)width - (float)diameter / 2f, (float)(yAxis + height));
-				arc.X = rectangle.Left;
-				graphics.DrawArc(pen, arc, 90f, 90f);
-				graphics.DrawLine(pen, (float)xAxis, (float)yAxis + (float)diameter / 2f, (float)xAxis, (float)yAxis + (float)height - (float)diameter / 2f);
-				graphics.SmoothingMode = SmoothingMode.Default;
-				graphics.CompositingQuality = CompositingQuality.Default;
+				using (Pen pen = new Pen(color))
+				{
+					graphics.SmoothingMode = SmoothingMode.AntiAlias;
+					graphics.CompositingQuality = CompositingQuality.HighQuality;
+					RectangleF rectangle = new RectangleF((float)xAxis, (float)yAxis, (float)width, (float)height);
+					RectangleF arc = new RectangleF(rectangle.Location, new SizeF((float)diameter, (float)diameter));
+					// Arcs run clockwise from 180°: top-left, top-right, bottom-right, bottom-left.
+					// Each one is moved by changing only arc.X or arc.Y, so the order of these steps
+					// matters.
+					graphics.DrawArc(pen, arc, 180f, 90f);
+					graphics.DrawLine(pen, (float)xAxis + (float)diameter / 2f, (float)yAxis, (float)xAxis + (float)width - (float)diameter / 2f, (float)yAxis);
+					arc.X = rectangle.Right - (float)diameter;
+					graphics.DrawArc(pen, arc, 270f, 90f);
+					graphics.DrawLine(pen, (float)(xAxis + width), (float)yAxis + (float)diameter / 2f, (float)(xAxis + width), (float)yAxis + (float)height - (float)diameter / 2f);
+					arc.Y = rectangle.Bottom - (float)diameter;
+					graphics.DrawArc(pen, arc, 0f, 90f);
+					graphics.DrawLine(pen, (float)xAxis + (float)diameter / 2f, (float)(yAxis + height), (float)xAxis + (float)width - (float)diameter / 2f, (float)(yAxis + height));
+					arc.X = rectangle.Left;
+					graphics.DrawArc(pen, arc, 90f, 90f);
+					graphics.DrawLine(pen, (float)xAxis, (float)yAxis + (float)diameter / 2f, (float)xAxis, (float)yAxis + (float)height - (float)diameter / 2f);
+					graphics.SmoothingMode = SmoothingMode.Default;
+					graphics.CompositingQuality = CompositingQuality.Default;
+				}
 			}
 			catch (Exception)
 			{
