@@ -18,6 +18,7 @@ namespace VisualComponents
         }
         private CheckBox chkBx = new CheckBox();
         private object syncObj = new object();
+        private DataGridView attachedGrid;
 
         private bool isChecking;
         private bool tempChecked;
@@ -129,6 +130,19 @@ namespace VisualComponents
             try
             {
                 base.OnDataGridViewChanged();
+                if (attachedGrid != null)
+                {
+                    chkBx.MouseDown -= new MouseEventHandler(chkBx_MouseDown);
+                    chkBx.Click -= new EventHandler(chkBx_Click);
+                    chkBx.CheckedChanged -= new EventHandler(chkBx_CheckedChanged);
+                    attachedGrid.ColumnWidthChanged -= new DataGridViewColumnEventHandler(DataGridView_ColumnWidthChanged);
+                    attachedGrid.VisibleChanged -= new EventHandler(DataGridView_VisibleChanged);
+                    attachedGrid.SizeChanged -= new EventHandler(DataGridView_SizeChanged);
+                    attachedGrid.CellValueChanged -= new DataGridViewCellEventHandler(DataGridView_CellValueChanged);
+                    attachedGrid.RowsAdded -= new DataGridViewRowsAddedEventHandler(DataGridView_RowsAdded);
+                    attachedGrid.RowsRemoved -= new DataGridViewRowsRemovedEventHandler(DataGridView_RowsRemoved);
+                }
+                attachedGrid = DataGridView;
                 if (DataGridView != null)
                 {
                     chkBx.Parent = DataGridView;
@@ -139,8 +153,8 @@ namespace VisualComponents
                     chkBx.Enabled = false;
                     chkBx.Visible = DataGridView.ColumnHeadersVisible;
                     // Centres the box in the header. A 60 px column gives (60 - 14) / 2 = 23 px
-                    // from the left. A 23 px header gives 1 + (23 - 14) / 2 = 5 px from the top.
-                    chkBx.Location = new Point(HeaderCell.ContentBounds.Location.X + (Width - chkBx.Width) / 2,
+                    // from the column's left edge. A 23 px header gives 1 + (23 - 14) / 2 = 5 px from the top.
+                    chkBx.Location = new Point(DataGridView.GetColumnDisplayRectangle(Index, false).Left + (Width - chkBx.Width) / 2,
                         HeaderCell.ContentBounds.Location.Y + 1 + (DataGridView.ColumnHeadersHeight - chkBx.Height) / 2);
                     chkBx.MouseDown += new MouseEventHandler(chkBx_MouseDown);
                     chkBx.Click += new EventHandler(chkBx_Click);
@@ -161,8 +175,9 @@ namespace VisualComponents
         {
             try
             {
-                // No mouse press happens here, so tempChecked and isFalseNeed keep the values left
-                // by the last press.
+                // No mouse press happens here, so tempChecked is set here; isFalseNeed keeps the
+                // value left by the last click.
+                tempChecked = !chkBx.Checked;
                 chkBx.Checked = !chkBx.Checked;
                 chkBx_Click(null, new EventArgs());
             }
@@ -253,7 +268,7 @@ namespace VisualComponents
 
         private void DataGridView_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
         {
-            if (DataGridView != null && checkedCount >= DataGridView.Rows.Count)
+            if (DataGridView != null)
             {
                 // Recounts from scratch rather than subtracting. With no rows left, the count
                 // becomes 0 and the header is unticked.
