@@ -20,7 +20,7 @@ namespace VisualComponents
 
         /// <summary>
         /// The grid resets ReadOnly when a row gets its index, so any outside write is ignored and
-        /// forced to false. Only Enabled locks the cell, through base.ReadOnly.
+        /// replaced by the Enabled state. Only Enabled locks the cell, through base.ReadOnly.
         /// </summary>
         public override bool ReadOnly
         {
@@ -31,7 +31,7 @@ namespace VisualComponents
             set
             {
                 //it's important, because ReadOnly changed when RowIndex changed 
-                base.ReadOnly = false;
+                base.ReadOnly = !enabledValue;
             }
         }
 
@@ -93,7 +93,7 @@ namespace VisualComponents
                     if (value != Checked)
                     {
                         // Writes coming from another thread are marshalled to the grid's thread.
-                        if (DataGridView.InvokeRequired)
+                        if (DataGridView != null && DataGridView.InvokeRequired)
                         {
                             DataGridView.Invoke(new Action<object>(SetValue), value ? TrueValue : FalseValue);
                         }
@@ -110,7 +110,7 @@ namespace VisualComponents
 
         private void SetValue(object val)
         {
-            if (!Value.Equals(val))
+            if (!Equals(Value, val))
                 Value = val;
         }
 
@@ -175,7 +175,7 @@ namespace VisualComponents
                 // the cell origin.
                 Point checkBoxLocation = new Point(cellBounds.X + (cellBounds.Width) / 2 - 6, cellBounds.Y + cellBounds.Height / 2 - 7);
 
-                if (Checked)
+                if (Equals(value, TrueValue))
                 {
                     CheckBoxRenderer.DrawCheckBox(graphics, checkBoxLocation, System.Windows.Forms.VisualStyles.CheckBoxState.CheckedDisabled);
                 }
