@@ -64,8 +64,9 @@ namespace VisualComponents {
                 if(FlatStyle == FlatStyle.Standard || FlatStyle == FlatStyle.System) {
                     var currentCell = DataGridView.CurrentCellAddress;
                     var isEditingCell = currentCell.X == ColumnIndex && currentCell.Y == rowIndex && DataGridView.EditingControl != null;
-                    var backgroundBrush = new SolidBrush( ( elementState & DataGridViewElementStates.Selected ) != 0 && !isEditingCell ? cellStyle.SelectionBackColor : cellStyle.BackColor );
-                    graphics.FillRectangle(backgroundBrush, cellBounds);
+                    using(var backgroundBrush = new SolidBrush( ( elementState & DataGridViewElementStates.Selected ) != 0 && !isEditingCell ? cellStyle.SelectionBackColor : cellStyle.BackColor )) {
+                        graphics.FillRectangle(backgroundBrush, cellBounds);
+                    }
                     // Cleared so the base paint does not draw its own background over this fill.
                     paintParts &= ~DataGridViewPaintParts.Background;
                 }
