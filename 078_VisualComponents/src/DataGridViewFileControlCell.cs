@@ -49,6 +49,7 @@ namespace VisualComponents
         private Timer toolTipTimer;
         private string toolTipText = "";
         private bool isRefreshToolTip;
+        private DataGridView ownerGrid;
 
         public override object DefaultNewRowValue
         {
@@ -141,7 +142,7 @@ namespace VisualComponents
             {
                 if (shortName.Length > 0 && DataGridView != null)
                 {
-                    Graphics gr = DataGridView.CreateGraphics();
+                    using (Graphics gr = DataGridView.CreateGraphics())
                    
                     // A path is shortened only when it is wider than the text area; 20 pixels are
                     // held back unless the row is checked. This first check measures with the
@@ -295,6 +296,7 @@ namespace VisualComponents
                 {                   
                     toolTipPos = DataGridView.GetCellDisplayRectangle(ColumnIndex, RowIndex, true).Location;
                     toolTipPos.Offset(e.Location);
+                    toolTipPos.Offset(DataGridView.Location);
                     toolTipPos.Y += 20;
                     // Locks on the current string object; the lock object changes each time the
                     // text is replaced.
@@ -347,6 +349,7 @@ namespace VisualComponents
                 if (checkValue is CheckState ? (CheckState)checkValue == CheckState.Checked : checkValue is bool && (bool)checkValue)
                 {                    
                         isChecked = true;
+                        currentFont = boldFont;
                 }
                 else
                 {
@@ -391,7 +394,19 @@ namespace VisualComponents
         {
             base.OnDataGridViewChanged();
             // Fonts, handlers, tooltip and timer are created each time the cell joins a grid.
-            // Handlers on any earlier grid are not removed.
+            // Handlers, fonts, tooltip and timer of any earlier grid are released first.
+            if (ownerGrid != null)
+            {
+                ownerGrid.ColumnWidthChanged -= DataGridView_ColumnWidthChanged;
+                ownerGrid.CellMouseClick -= DataGridView_CellMouseClick;
+                ownerGrid.CellMouseDoubleClick -= DataGridView_CellMouseDoubleClick;
+                ownerGrid.CellValueChanged -= DataGridView_CellValueChanged;
+                ownerGrid.CellMouseMove -= DataGridView_CellMouseMove;
+                ownerGrid.CellMouseLeave -= DataGridView_CellMouseLeave;
+                ownerGrid.CellMouseEnter -= DataGridView_CellMouseEnter;
+                ReleaseResources();
+            }
+            ownerGrid = DataGridView;
             if (DataGridView != null)
             {
                 boldFont = new System.Drawing.Font(DataGridView.Font, FontStyle.Bold);
@@ -451,8 +466,21 @@ namespace VisualComponents
         {                      
             return base.SetValue(rowIndex, value);
         }
+        private void ReleaseResources()
+        {
+            if (toolTipTimer != null)
+                toolTipTimer.Dispose();
+            if (toolTip != null)
+                toolTip.Dispose();
+            if (boldFont != null)
+                boldFont.Dispose();
+            if (regularFont != null)
+                regularFont.Dispose();
+        }
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                ReleaseResources();
             cellItem.Dispose();
             base.Dispose(disposing);
         }
@@ -701,6 +729,7 @@ namespace VisualComponents
             public void Draw(Graphics g, Point CellBounds, Font font, Color color)
             {
                 Location = CellBounds;
+                using (SolidBrush brush = new SolidBrush(color))
                 if (files.Count > 0)
                 {
                     // One file is drawn plainly without a glyph; two or more get a glyph, and
@@ -716,12 +745,12 @@ namespace VisualComponents
 
                             if (isDrawDeleteButtonNeed)
                                 g.DrawImage(deleteButtonImage, files[0].ButtonRectangle );
-                            g.DrawString(files[0].ShortName, font, new SolidBrush(color), files[0].TextRectangle);                           
+                            g.DrawString(files[0].ShortName, font, brush, files[0].TextRectangle);                           
                             for (int index = 1; index < files.Count; ++index)
                             {
                                 if (isDrawDeleteButtonNeed)
                                     g.DrawImage(deleteButtonImage, files[index].ButtonRectangle);
-                                g.DrawString(files[index].ShortName, font, new SolidBrush(color), files[index].TextRectangle);                              
+                                g.DrawString(files[index].ShortName, font, brush, files[index].TextRectangle);                              
                             }                          
                         }
                         else
@@ -730,18 +759,18 @@ namespace VisualComponents
                                 rClosed.DrawBackground(g, glyphRectangle);                            
                             else
                                 ControlPaint.DrawMenuGlyph(g, glyphRectangle, MenuGlyph.Arrow);
-                            g.DrawString(filesExtentions, font, new SolidBrush(color), files[0].TextRectangle);
+                            g.DrawString(filesExtentions, font, brush, files[0].TextRectangle);
                         }                           
                     }
                     else
                     {                      
                         if (isDrawDeleteButtonNeed)
                             g.DrawImage(deleteButtonImage, files[0].ButtonRectangle);
-                        g.DrawString(files[0].ShortName, font, new SolidBrush(color), files[0].TextRectangle);                      
+                        g.DrawString(files[0].ShortName, font, brush, files[0].TextRectangle);                      
                     }                                       
                 }
                 else               
-                    g.DrawString("-", font, new SolidBrush(color), new Point(Location.X + Indent, Location.Y + (ItemHeight - TextHeight)/2));                          
+                    g.DrawString("-", font, brush, new Point(Location.X + Indent, Location.Y + (ItemHeight - TextHeight)/2));                          
             }
 
 
@@ -897,6 +926,8 @@ namespace VisualComponents
 
             public bool DeleteFile(Point clickLocation)
             {
+                if (!isExpanded && files.Count > 1)
+                    return false;
                 for (int index = 0; index < files.Count; index++)
                 {
                     if ( files[index].ButtonRectangleLocal.Contains(clickLocation))
