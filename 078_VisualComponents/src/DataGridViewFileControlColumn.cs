@@ -7,16 +7,16 @@ namespace VisualComponents {
     public class DataGridViewFileControlColumn : DataGridViewColumn {
         /// <inheritdoc/>
         public override DataGridViewCell CellTemplate {
-            // Every read returns a new DataGridViewFileControlCell.
-            get => new DataGridViewFileControlCell();
+            // Returns the assigned cell template.
+            get => base.CellTemplate;
             set => base.CellTemplate = value;
         }
 
         /// <inheritdoc/>
         public new int MinimumWidth {
             get => base.MinimumWidth;
-            // Any assignment sets 50, whatever value is given.
-            set => base.MinimumWidth = 50;
+            // Sets the given value.
+            set => base.MinimumWidth = value;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace VisualComponents {
         /// </summary>
         protected override void OnDataGridViewChanged() {
             base.OnDataGridViewChanged();
-            // Goes through the setter above, so the minimum width becomes 50.
+            // Goes through the setter above, so the minimum width becomes 70.
             MinimumWidth = 70;
         }
 
