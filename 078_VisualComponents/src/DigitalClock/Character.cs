@@ -368,6 +368,9 @@ namespace DigitalClock
                     g.DrawLine(digitPen, this.realCoord[0], this.realCoord[1]);                   
                 }              
             }
+
+            digitPen.Dispose();
+            backDigitPen.Dispose();
         }
 
         private void CalculateRealCoord(Rectangle destRect)
