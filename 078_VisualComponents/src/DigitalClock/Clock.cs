@@ -44,12 +44,21 @@ namespace DigitalClock
             set
             {
                 displayMode = value;
-                // Only modes that show the time rebuild the time digits; the date digits are left
-                // as they are.
+                // Modes that show the time rebuild the time digits; date only drops them. The date
+                // digits are left as they are.
                 if (value == DisplayMode.OnlyTime || value == DisplayMode.TimeWithDate)
                 {
                     InitTime();
                 }
+                else
+                {
+                    lock (timeValues)
+                    {
+                        timeValues.Clear();
+                        colonValues.Clear();
+                    }
+                }
+                CalculateRectangles();
             }
         }
 
@@ -175,6 +184,7 @@ namespace DigitalClock
 			}
 			lastSize = this.Size;
 			InitializeComponent();
+			Clock_SizeChanged(this, EventArgs.Empty);
 			StartTimer();
 		}
 
@@ -240,8 +250,10 @@ namespace DigitalClock
 			}
 			else
 			{
-				SolidBrush backGround = new SolidBrush(BackColor);
-				e.Graphics.FillRectangle(backGround, this.ClientRectangle);
+				using (SolidBrush backGround = new SolidBrush(BackColor))
+				{
+					e.Graphics.FillRectangle(backGround, this.ClientRectangle);
+				}
 			}
 			invalidateBackGround = false;
 		}
@@ -288,7 +300,10 @@ namespace DigitalClock
             {
                 // The weekday text starts at the top left of its rectangle and is not centred in
                 // it.
-                e.Graphics.DrawString(dayOfWeekValue, dayOfWeekFont, new SolidBrush(this.digitDayOfWeekColor), new PointF(dayOfWeekRectangle.X, dayOfWeekRectangle.Y));
+                using (SolidBrush dayOfWeekBrush = new SolidBrush(this.digitDayOfWeekColor))
+                {
+                    e.Graphics.DrawString(dayOfWeekValue, dayOfWeekFont, dayOfWeekBrush, new PointF(dayOfWeekRectangle.X, dayOfWeekRectangle.Y));
+                }
             }
 
             e.Graphics.SmoothingMode = SmoothingMode.Default;
@@ -316,6 +331,7 @@ namespace DigitalClock
                     break;
                 case DisplayMode.OnlyDate:
 					dateRect = new Rectangle(destRectangle.X, destRectangle.Y, destRectangle.Width, destRectangle.Height);
+                    CalculateDateRectangles(dateRect);
                     break;
                 case DisplayMode.TimeWithDate:
                     // A 2 pixel gap separates the rows. The time gets 55% and the date 45% of the
@@ -465,15 +481,23 @@ namespace DigitalClock
         /// </summary>
         private void CalculateDateOfWeekFont()
         {
-            Graphics gr = Graphics.FromHwnd(this.Handle);
-            for (float i = 5f; i < 500f; i += 0.5f)
+            using (Graphics gr = Graphics.FromHwnd(this.Handle))
             {
-                SizeF vSize = gr.MeasureString(dayOfWeekValue, new Font(dayOfWeekFont.Name, i, dayOfWeekFont.Unit));
-
-                if ((vSize.Width) > (dayOfWeekRectangle.Width * 1.5) || (vSize.Height) > (dayOfWeekRectangle.Height * 1.5))
+                for (float i = 5f; i < 500f; i += 0.5f)
                 {
-                    dayOfWeekFont = new Font(dayOfWeekFont.Name, i, dayOfWeekFont.Unit);
-                    return;
+                    SizeF vSize;
+                    using (Font testFont = new Font(dayOfWeekFont.Name, i, dayOfWeekFont.Unit))
+                    {
+                        vSize = gr.MeasureString(dayOfWeekValue, testFont);
+                    }
+
+                    if ((vSize.Width) > (dayOfWeekRectangle.Width * 1.5) || (vSize.Height) > (dayOfWeekRectangle.Height * 1.5))
+                    {
+                        Font oldFont = dayOfWeekFont;
+                        dayOfWeekFont = new Font(dayOfWeekFont.Name, i, dayOfWeekFont.Unit);
+                        oldFont.Dispose();
+                        return;
+                    }
                 }
             }
         }
@@ -595,6 +619,11 @@ namespace DigitalClock
         #region IDisposable
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                invalidateTimer.Stop();
+                invalidateTimer.Dispose();
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
