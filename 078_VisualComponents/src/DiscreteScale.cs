@@ -172,7 +172,10 @@ namespace VisualComponents
             {
                 // The pixel height of one line of the current font; it sizes the tick and caption
                 // rows.
-                return (int)this.Font.GetHeight(this.CreateGraphics());
+                using (Graphics g = this.CreateGraphics())
+                {
+                    return (int)this.Font.GetHeight(g);
+                }
             }
         }
 
@@ -222,6 +225,10 @@ namespace VisualComponents
         {
             get
             {
+                if (this.scaleMarks == null)
+                {
+                    return -1;
+                }
                 List<string> list = new List<string>(this.scaleMarks);
                 // Gives -1 when the current mark is not in the list.
                 return list.IndexOf(this.currentMark);
@@ -436,9 +443,9 @@ namespace VisualComponents
         private void pbFinger_MouseLeave(object sender, EventArgs e)
         {
             if ((Control.MouseButtons != MouseButtons.Left) &&
-                (this.pbFinger.Image != Properties.Resources.SliderMouseOver))
+                (this.pbFinger.Image != Properties.Resources.SliderNormal))
             {
-                this.pbFinger.Image = Properties.Resources.SliderMouseOver;
+                this.pbFinger.Image = Properties.Resources.SliderNormal;
             }
         }
 
@@ -502,7 +509,7 @@ namespace VisualComponents
                         }
                         // The message sits 15 px right of the cursor unless it would pass the
                         // right edge; then it is pinned 2 px inside the control's right edge.
-                        this.lblMessage.Left = point.X + 15 + this.lblMessage.Width <= this.DisplayRectangle.Right ? point.X + 15 :
+                        this.lblMessage.Left = point.X + 15 + this.lblMessage.Width <= this.Right ? point.X + 15 :
                             this.Right - this.lblMessage.Width - 2;
                     }
                     Application.DoEvents();
