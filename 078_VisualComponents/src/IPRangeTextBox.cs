@@ -55,20 +55,22 @@ namespace VisualComponents
 				//если есть недопустимые символы
 				if (Text.Any(ch => !validCharacters.Contains(ch)))
 				{
+					string text = Text;
 					//для каждого отфильтрованного по недопустимым символам токена строки
-					foreach (string s in Text.Split(validCharacters.ToCharArray()).Where(s => s != string.Empty))
+					foreach (string s in text.Split(validCharacters.ToCharArray()).Where(s => s != string.Empty))
 					{
 						//скорректировать длину текста
 						textLength -= s.Length;
 						//если позиция недопустимого символа раньше позиции курсора
-						if (Text.IndexOf(s) < cursorPosition)
+						if (text.IndexOf(s) < cursorPosition)
 						{
 							//скорректировать позицию курсора
-							cursorPosition -= (cursorPosition - Text.IndexOf(s));
+							cursorPosition -= s.Length;
 						}
 						//удалить токен
-						Text = Text.Replace(s, string.Empty);
+						text = text.Replace(s, string.Empty);
 					}
+					Text = text;
 				}
 				//если длина строки от 4 символов
 				if(textLength > 3)
