@@ -88,7 +88,7 @@ namespace VisualComponents
 			get { return this.panel.BackColor; }
 			set
 			{
-				panel.BackColor = value;
+				panel.BackColor = backColor = value;
 
 				foreach (TextBox box in boxes)
 				{
@@ -121,7 +121,10 @@ namespace VisualComponents
 			get { return readOnlyColor; }
 			set
 			{
-				panel.BackColor = readOnlyColor = value;
+				readOnlyColor = value;
+				if (!ReadOnly)
+					return;
+				panel.BackColor = value;
 				foreach (TextBox box in boxes)
 				{
 					box.BackColor = value;
@@ -217,9 +220,9 @@ namespace VisualComponents
 				{
 					item.ReadOnly = value;
 				}
-				// Reads ReadOnlyColor or BackColor, which only reflect the panel and stored
-				// colour, so the panel's current colour can win over the stored one.
-				panel.BackColor = value ? this.ReadOnlyColor : this.BackColor;
+				// Uses ReadOnlyColor or the stored normal colour, independent of the panel's
+				// current colour.
+				panel.BackColor = value ? this.ReadOnlyColor : backColor;
 			}
 		}
 
@@ -357,6 +360,7 @@ namespace VisualComponents
 			Graphics currentGraphics = this.CreateGraphics();
 			float currentDpiX = currentGraphics.DpiX;
 			float currentDpiY = currentGraphics.DpiY;
+			currentGraphics.Dispose();
 			scaleX = 96f / currentDpiX;
 			scaleY = 96f / currentDpiY;
 		}
@@ -372,6 +376,7 @@ namespace VisualComponents
 		string lastTextValue = "";
 
 		Color readOnlyColor = SystemColors.Control;
+		Color backColor = SystemColors.Window;
 		#endregion
 
 		#region GUI
@@ -689,7 +694,7 @@ namespace VisualComponents
 				}
 
 				// Backspace at the start of a box deletes the last character of the previous box.
-				if (current.SelectionStart == 0 && e.KeyChar == 8 && prev != null)
+				if (current.SelectionStart == 0 && current.SelectionLength == 0 && e.KeyChar == 8 && prev != null)
 				{
 					prev.Focus();
 					prev.SelectionStart = prev.Text.Length;
