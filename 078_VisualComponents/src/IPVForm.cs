@@ -7,6 +7,7 @@ namespace VisualComponents
     {
         public IPVForm()
         {
+            Load += IPVForm_Load;
         }
 
         void DrawComponent()
