@@ -241,7 +241,14 @@ namespace VisualComponents
 				TopMost = true
 			};
 			//отобразить окно
-			return messageBox.ShowDialog(owner);
+			try
+			{
+				return messageBox.ShowDialog(owner);
+			}
+			finally
+			{
+				messageBox.Dispose();
+			}
 		}
 		/// <summary>
 		/// Метод, осуществляющий очистку ресурсов, 
