@@ -47,6 +47,7 @@ namespace VisualComponents
         public NotificationForm(Form mainform, string caption = "", string text = "", int timeout = defaultTimeout)
         {
             InitializeComponent();
+            Location = new Point((Screen.PrimaryScreen.WorkingArea.Right - this.Width), (Screen.PrimaryScreen.WorkingArea.Bottom - this.Height));
             mainForm = mainform;
             // Hiding or showing the main window closes the notification. The close method
             // unsubscribes, so the main form stops referencing this window once it is gone.
@@ -71,7 +72,7 @@ namespace VisualComponents
             // Puts the window flush against the bottom-right corner of the primary screen's
             // working area, above the taskbar. With a 1920x1040 working area and a 230x72 window,
             // the corner is at (1690, 968).
-            Location = new Point((Screen.PrimaryScreen.WorkingArea.Width - this.Width), (Screen.PrimaryScreen.WorkingArea.Height - this.Height));
+            Location = new Point((Screen.PrimaryScreen.WorkingArea.Right - this.Width), (Screen.PrimaryScreen.WorkingArea.Bottom - this.Height));
             mainForm = mainform;
             mainForm.VisibleChanged += close;
             Picture = img;
