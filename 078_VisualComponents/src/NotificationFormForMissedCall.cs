@@ -31,7 +31,7 @@ namespace VisualComponents
             // notifications close, so only one stays open.
             CloseOldNotification();
 
-            CloseNotification += (o, e) => { close(null, null); };
+            CloseNotification += close;
 
             Location = new System.Drawing.Point(
                             Screen.PrimaryScreen.WorkingArea.Width - this.Width, //X – правая граница экрана
@@ -77,6 +77,7 @@ namespace VisualComponents
             // Unsubscribe first so later visibility changes of the main form do not reach this
             // closed form.
             if (mainForm != null) mainForm.VisibleChanged -= close;
+            CloseNotification -= close;
             closeTimer.Stop();
             closeTimer.Dispose();
             this.Close();
