@@ -271,8 +271,8 @@ namespace VisualComponents
             }
             else
             {
-                rectangles.Add(new System.Drawing.Rectangle(x, y + 5, 3, 1));
-                rectangles.Add(new System.Drawing.Rectangle(x, y + 6, 1, 4));
+                rectangles.Add(new System.Drawing.Rectangle(x + 1, y + 5, 3, 1));
+                rectangles.Add(new System.Drawing.Rectangle(x + 4, y + 6, 1, 4));
             }
 
             rectangles.Add(new System.Drawing.Rectangle(x + 1, y + height - 1, 3, 1));
@@ -789,9 +789,9 @@ namespace VisualComponents
         protected override void CreateRectangles()
         {
             rectangles.Add(new System.Drawing.Rectangle(x + 3, y, 1, 1));
-            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 1, 1, (height - 1) / 2));
-            rectangles.Add(new System.Drawing.Rectangle(x + 1, y + 1 + (height - 1) / 2, 1, 1));
-            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 2 + (height - 1) / 2, 1, (height - 1) / 2));
+            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 1, 1, (height - 3) / 2));
+            rectangles.Add(new System.Drawing.Rectangle(x + 1, y + 1 + (height - 3) / 2, 1, 1));
+            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 2 + (height - 3) / 2, 1, (height - 3) / 2));
             rectangles.Add(new System.Drawing.Rectangle(x + 3, y + height - 1, 1, 1));
         }
     }
@@ -815,9 +815,9 @@ namespace VisualComponents
         protected override void CreateRectangles()
         {
             rectangles.Add(new System.Drawing.Rectangle(x + 1, y, 1, 1));
-            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 1, 1, (height - 1) / 2));
-            rectangles.Add(new System.Drawing.Rectangle(x + 3, y + 1 + (height - 1) / 2, 1, 1));
-            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 2 + (height - 1) / 2, 1, (height - 1) / 2));
+            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 1, 1, (height - 3) / 2));
+            rectangles.Add(new System.Drawing.Rectangle(x + 3, y + 1 + (height - 3) / 2, 1, 1));
+            rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 2 + (height - 3) / 2, 1, (height - 3) / 2));
             rectangles.Add(new System.Drawing.Rectangle(x + 1, y + height - 1, 1, 1));
         }
     }
