@@ -28,8 +28,8 @@ namespace VisualComponents
 			rectangles.Add(new Rectangle(x + 1, y + 3, 1, 2));
 			rectangles.Add(new Rectangle(x + 2, y + 5, 1, 2));
 			rectangles.Add(new Rectangle(x + 3, y + 7, 1, 2));
-			// Only height 1 adds this piece; its top, y - 1, is one row above the glyph.
-			if (height == 1)
+			// Heights above 9 add the last step, ending on the glyph's bottom row.
+			if (height > 9)
 			{
 				rectangles.Add(new Rectangle(x + 4, y + height - 2, 1, 2));
 			}
