@@ -28,9 +28,9 @@ namespace VisualComponents
 			rectangles.Add(new Rectangle(x + 3, y + 3, 1, 2));
 			rectangles.Add(new Rectangle(x + 2, y + 5, 1, 2));
 			rectangles.Add(new Rectangle(x + 1, y + 7, 1, 2));
-			// This extra piece is added only when height is 1, and y + height - 2 then lies one
-			// row above y.
-			if (height == 1)
+			// This extra piece is added only when height is above 9, as the fixed strokes
+			// already fill a 9-row glyph; it fills the bottom two rows.
+			if (height > 9)
 			{
 				rectangles.Add(new Rectangle(x, y + height - 2, 1, 2));
 			}
