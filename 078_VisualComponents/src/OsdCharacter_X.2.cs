@@ -31,10 +31,10 @@ namespace VisualComponents
             rectangles.Add(new System.Drawing.Rectangle(x + 2, y + 3 + (height - 2) / 3, 1, 1));
             rectangles.Add(new System.Drawing.Rectangle(x + 5, y + 4 + (height - 2) / 3, 1, 1));
             rectangles.Add(new System.Drawing.Rectangle(x + 1, y + 4 + (height - 2) / 3, 1, 1));
-            // The bottom arms start at height - 2 regardless of the arm length. For height 11 they
-            // cover rows 9–11.
-            rectangles.Add(new System.Drawing.Rectangle(x, y + height - 2, 1, (height - 2) / 3));
-            rectangles.Add(new System.Drawing.Rectangle(x + 6, y + height - 2, 1, (height - 2) / 3));
+            // The bottom arms start right after the crossing, at row 5 + (height - 2) / 3. For height 11 they
+            // cover rows 8–10.
+            rectangles.Add(new System.Drawing.Rectangle(x, y + 5 + (height - 2) / 3, 1, (height - 2) / 3));
+            rectangles.Add(new System.Drawing.Rectangle(x + 6, y + 5 + (height - 2) / 3, 1, (height - 2) / 3));
         }
         public override int Width
         {
