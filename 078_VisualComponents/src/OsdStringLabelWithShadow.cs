@@ -57,6 +57,8 @@ namespace VisualComponents {
                 } else {
                     textAlign = value;
                 }
+                RefreshRegions();
+                Invalidate();
             }
         }
         [Browsable(true)]
@@ -166,7 +168,10 @@ namespace VisualComponents {
             shadowPath.Reset();
             if (textAlign == ContentAlignment.BottomLeft ||
                 textAlign == ContentAlignment.MiddleLeft ||
-                textAlign == ContentAlignment.TopLeft)
+                textAlign == ContentAlignment.TopLeft ||
+                textAlign == ContentAlignment.BottomCenter ||
+                textAlign == ContentAlignment.MiddleCenter ||
+                textAlign == ContentAlignment.TopCenter)
             {
                 // Glyphs go left to right with a 1-pixel gap. Characters with no glyph (null) are
                 // skipped and take no width.
@@ -180,7 +185,12 @@ namespace VisualComponents {
                         xPos += ((int)osdChar.Width + 1);
                     }
                 }
-
+                if (textAlign != ContentAlignment.BottomLeft && textAlign != ContentAlignment.MiddleLeft && textAlign != ContentAlignment.TopLeft) {
+                    using (Matrix shift = new Matrix()) {
+                        shift.Translate((Width - xPos + 1) / 2, 0);
+                        textPath.Transform(shift);
+                    }
+                }
             }
             else if(textAlign == ContentAlignment.BottomRight  ||
                     textAlign == ContentAlignment.MiddleRight ||
@@ -210,6 +220,13 @@ namespace VisualComponents {
             // The lock keeps OnPaint and Dispose from seeing the regions while they are being
             // replaced.
             lock (lockRegionObj) {
+                if (textRegion != null) {
+                    textRegion.Dispose();
+                }
+                if (shadowRegion != null) {
+                    shadowRegion.Dispose();
+                    shadowRegion = null;
+                }
                 textRegion = new Region(textPath);
                 if (Text != "") {
                     shadowRegion = new Region(shadowPath);
@@ -234,9 +251,9 @@ namespace VisualComponents {
 
         public OsdStringLabelWithShadow() {
             ForeColor = Color.White;
-            brush = new SolidBrush(ForeColor);
+            brush = brush ?? new SolidBrush(ForeColor);
             BackColor = Color.Black;
-            shadowBrush = new SolidBrush(BackColor);
+            shadowBrush = shadowBrush ?? new SolidBrush(BackColor);
             this.Height = 11;
             SetDefaultStyle();
         }
@@ -247,6 +264,8 @@ namespace VisualComponents {
             this.Height = bounds.Height;
             this.ForeColor = foreColor;
             this.BackColor = backColor;
+            brush = brush ?? new SolidBrush(ForeColor);
+            shadowBrush = shadowBrush ?? new SolidBrush(BackColor);
             this.textAlign = textAlign;
             SetDefaultStyle();
         }
@@ -300,7 +319,7 @@ namespace VisualComponents {
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
                     Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.X << 16) + ParLocation.Y;
+                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
                     IntPtr lParam = new IntPtr(lowWord);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x00A1, 1, lParam);
@@ -309,8 +328,8 @@ namespace VisualComponents {
                         WinMessageApi.PostMessage(handle, 0x00A4, 2, lParam);
                     }
                 }
-                base.OnMouseDown(e);
             }
+            base.OnMouseDown(e);
         }
 
         /// <summary>
@@ -324,7 +343,7 @@ namespace VisualComponents {
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
                     Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.X << 16) + ParLocation.Y;
+                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
                     IntPtr lParam = new IntPtr(lowWord);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x200, 0, lParam);
@@ -346,7 +365,7 @@ namespace VisualComponents {
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
                     Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.X << 16) + ParLocation.Y;
+                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
                     IntPtr lParam = new IntPtr(lowWord);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x00A2, 0, lParam);
