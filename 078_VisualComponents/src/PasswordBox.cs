@@ -142,6 +142,7 @@ namespace VisualComponents
         public PasswordBox()
         {
             InitializeComponent();
+            _passwordChar = tb.PasswordChar;
             //Известить компонент об отключении автоматического рисования фона в событии Paint
             this.SetStyle(ControlStyles.UserPaint, true);
             //Создаем битмап с иконкой отображения пароля
@@ -177,7 +178,9 @@ namespace VisualComponents
                     (Height - glyphSize.Height) / 2, glyphSize.Width, glyphSize.Height);
 
                 //Создаем битмап
+                Bitmap oldGlyph = _revealPassGlyph;
                 _revealPassGlyph = new Bitmap(b, glyphSize);
+                if (oldGlyph != null) oldGlyph.Dispose();
 
                 // Only the scaled copy is kept; the source bitmap is no longer needed.
                 b.Dispose();
@@ -363,7 +366,7 @@ namespace VisualComponents
         {
             // Clears the control's own surface. The text box is a child control and keeps its
             // content.
-            this.CreateGraphics().Clear(tb.BackColor);
+            using (Graphics g = this.CreateGraphics()) g.Clear(tb.BackColor);
         }
 
         #endregion
