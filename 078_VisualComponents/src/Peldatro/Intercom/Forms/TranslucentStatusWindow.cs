@@ -15,6 +15,9 @@ namespace Peldatro.Intercom.Forms
         [DllImport("user32.dll", EntryPoint = "SetWindowLong")]
         public static extern int SetWindowLong(nint hWnd, int nIndex, long dwNewLong);
 
+        [DllImport("user32.dll", EntryPoint = "SetWindowLong")]
+        private static extern int SetWindowLong(nint hWnd, int nIndex, int dwNewLong);
+
         [DllImport("user32.dll", EntryPoint = "SetLayeredWindowAttributes")]
         public static extern bool SetLayeredWindowAttributes(nint hWnd, int crKey, byte alpha, UInt32 dwFlags);
 
@@ -62,9 +65,10 @@ namespace Peldatro.Intercom.Forms
             }
             catch
             {
-                // Any failure while building disposes the form, but the caller still holds the
-                // instance.
+                // Any failure while building disposes the form and is passed on to the
+                // caller.
                 base.Dispose();
+                throw;
             }
         }
 
