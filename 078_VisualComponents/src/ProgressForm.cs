@@ -148,7 +148,7 @@ namespace VisualComponents {
 		{
 			// Closing by the close box or Escape raises cancel once, with null EventArgs, if it
 			// was not raised already.
-			if(btCancel.Enabled){
+			if(btCancel.Enabled && !programCloseFlag){
 				btCancel.Enabled = false;
 				OnCancelButtonClick(btCancel, null);
 			}
