@@ -205,14 +205,15 @@ namespace VisualComponents.SettingsItems
                 }
                 if (this.MaxPartSizeArray.Length < sizeArray.Length)
                 {
+                    int[] oldMax = this.MaxPartSizeArray;
                     this.MaxPartSizeArray = new int[sizeArray.Length];
                     for (int i = 0; i < sizeArray.Length; i++)
                     {
-                        this.MaxPartSizeArray[i] = sizeArray[i];
+                        this.MaxPartSizeArray[i] = i < oldMax.Length ? Math.Max(oldMax[i], sizeArray[i]) : sizeArray[i];
                     }
                     foreach (ItemControl item in this.itemList)
                     {
-                        item.SetWidths(sizeArray);
+                        item.SetWidths(this.MaxPartSizeArray);
                     }
 
                 }
