@@ -169,7 +169,7 @@ namespace VisualComponents.SettingsItems
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (this.Name == null ? 0 : this.Name.GetHashCode()) ^ this.Type.GetHashCode();
         }
 
         public override bool Equals(object obj)
