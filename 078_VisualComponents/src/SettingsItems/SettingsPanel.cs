@@ -90,6 +90,8 @@ namespace VisualComponents.SettingsItems
             // Rebuilds the panel from scratch. A GroupControl is created and added even when there
             // are no items, after the "no settings" label.
             this.isValidValues = true;
+            for (int i = this.Controls.Count - 1; i >= 0; i--)
+                this.Controls[i].Dispose();
             this.Controls.Clear();
             this.settings = items;
             this.group = new GroupControl(headerText, items);
