@@ -38,7 +38,7 @@ namespace VisualComponents.ShadowedComponents
 		public Color ShadowColor
 		{
 			get{return shadowColor;}
-			set{shadowColor=value; shadowBrush  = new SolidBrush(shadowColor);}
+			set{shadowColor=value; if(shadowBrush!=null) shadowBrush.Dispose(); shadowBrush  = new SolidBrush(shadowColor);}
 		}
 		protected override void OnControlAdded(ControlEventArgs e)
 		{
@@ -184,6 +184,10 @@ namespace VisualComponents.ShadowedComponents
 				if(components != null)
 				{
 					components.Dispose();
+				}
+				if(shadowBrush != null)
+				{
+					shadowBrush.Dispose();
 				}
 			}
 			base.Dispose( disposing );
