@@ -118,6 +118,7 @@ namespace VisualComponents.ShadowedComponents
 			Graphics g = this.CreateGraphics();
 			if(g.DpiX != 96)
 				this.Font = new Font(this.Font.FontFamily, this.Font.Size*96/g.DpiX, this.Font.Style);
+			g.Dispose();
 		}
 
 		#endregion
