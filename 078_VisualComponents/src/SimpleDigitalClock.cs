@@ -93,6 +93,13 @@ namespace VisualComponents
             {
                 components.Dispose();
             }
+            if (disposing && updateTimer != null)
+            {
+                updateTimer.Stop();
+                updateTimer.Elapsed -= new ElapsedEventHandler(updateTimer_Elapsed);
+                updateTimer.Dispose();
+                updateTimer = null;
+            }
             base.Dispose(disposing);
         }
 
