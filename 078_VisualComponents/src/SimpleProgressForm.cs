@@ -52,6 +52,8 @@ namespace VisualComponents
 		System.Threading.Timer showFormTimer;
 		System.Threading.Timer progressTimer;
 		GetProgressValue _ProgressCallback;
+		readonly object teardownLock = new object();
+		bool tornDown;
 
 		/// <summary>
 		/// When this many ms pass after Shown, ShowFormTimer_Elapsed stops both timers and disposes
@@ -80,7 +82,7 @@ namespace VisualComponents
 				{
 				// The check uses the current ShowFormTimeout, so set ShowFormTimeout before this
 				// property.
-				if (value < _ShowFormTimeout)
+				if (_ShowFormTimeout <= 0 || value < _ShowFormTimeout)
 					_GetProgressValueInterval = value; else
 					throw new System.ArgumentException("GetProgressValueInterval must be less then ShowFormTimeout value");
 				}
@@ -181,7 +183,8 @@ namespace VisualComponents
 			}
 		private void ProgressTimer_Elapsed(object sender)
 			{
-			ProgressValue = _ProgressCallback(args);
+			int value = _ProgressCallback(args);
+			syncContext.Post(x => { if (!IsDisposed) ProgressValue = value; }, null);
 			// A close request from the callback takes the same teardown path as the timeout.
 			if (!args.Cancel) ShowFormTimer_Elapsed(null);
 			Application.DoEvents();
@@ -193,6 +196,11 @@ namespace VisualComponents
 		/// </summary>
 		private void ShowFormTimer_Elapsed(object sender)
 			{
+			lock (teardownLock)
+				{
+				if (tornDown) return;
+				tornDown = true;
+				}
 			if (progressTimer != null)
 				try
 					{
