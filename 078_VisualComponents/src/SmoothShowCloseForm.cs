@@ -85,7 +85,7 @@ namespace VisualComponents
 			{
 				if (g.DpiX != 96)
 				{
-					Font = new System.Drawing.Font(Font.FontFamily, Font.Size * 96 / g.DpiX);
+					Font = new System.Drawing.Font(Font.FontFamily, Font.Size * 96 / g.DpiX, Font.Style, Font.Unit);
 				}
 				
 			}
