@@ -162,13 +162,13 @@ namespace VisualComponents
 								// count is not capped at MaxLinesNum.
 								int currentWordsLenth = (int)Math.Round(textSize.Width / MaxLinesNum);
 								string tmpStr2 = "";
-								foreach (string word in words2)
+								for (int w = 0; w < words2.Length; w++)
 								  {
+									string word = words2[w];
 									// Every built line begins with a space.
 									tmpStr2 += " " + word;
-									// Compared by value, so an earlier word equal to the last word
-									// also ends a line.
-									if (g.MeasureString(tmpStr2, textFont).Width > currentWordsLenth || words2.Last() == word)
+									// The last word, found by its position, always ends a line.
+									if (g.MeasureString(tmpStr2, textFont).Width > currentWordsLenth || w == words2.Length - 1)
 									  {
 										tmparray.Add(tmpStr2);
 										tmpStr2 = "";
