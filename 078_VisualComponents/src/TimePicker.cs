@@ -202,7 +202,7 @@ namespace VisualComponents
 					// lies on a later day than the minimum. The seconds are copied from the
 					// maximum so that the result can equal it exactly.
 					if (dateTime.Day - minDateTime.Day == 0)
-						tempDateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.AddDays(1).Day, 0, 0, maxDateTime.Second);
+						tempDateTime = dateTime.Date.AddDays(1).AddSeconds(maxDateTime.Second);
 					else
 						tempDateTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, maxDateTime.Second);
 
@@ -267,11 +267,13 @@ namespace VisualComponents
 				int hour = 0;
 				if (int.TryParse(txtbxHours.Text, out hour))
 				{
+					if (txtbxHours.Text != "24")
+						IsValidHours(txtbxHours.Text);
+					hour = int.Parse(txtbxHours.Text);
 					// "24" is written as hour 0 on the current day; whether it then lies within
 					// range is decided by the clamping below.
 					if (txtbxHours.Text != "24")
 					{
-						IsValidHours(txtbxHours.Text);
 						newDateTime = new DateTime(dateTime.Year, dateTime.Month, minDateTime.Day,
 							hour, dateTime.Minute, dateTime.Second);
 					}
@@ -405,6 +407,7 @@ namespace VisualComponents
 					return;
 				}
 
+				if (e.KeyChar == 8) return;
 				string text;
 				if (txtbxHours.SelectionLength == 0)
 				{
@@ -444,7 +447,7 @@ namespace VisualComponents
 					if (txtbxHours.Text == "24")
 					{
 						if (dateTime.Day - minDateTime.Day == 0)
-							Value = new DateTime(dateTime.Year, dateTime.Month, dateTime.AddDays(1).Day, 0, 0, dateTime.Second);
+							Value = dateTime.Date.AddDays(1).AddSeconds(dateTime.Second);
 						else
 							Value = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, dateTime.Second);
 					}
@@ -474,6 +477,7 @@ namespace VisualComponents
 			{
 				string text = null;//новое строковое значение минут
 				int minute = 0;//Int32-значение минут, которое присвоится значению даты и времени
+				if (e.KeyChar == 8) return;
 				if (txtbxMinutes.SelectionLength == 0)//если не выделен текст
 				{
 					// MaxLength is 2, so with no selection a third digit is rejected.
