@@ -163,7 +163,7 @@ namespace VisualComponents
                         lock(pbFinger)
                         {
                             currentTime = Math.Round((double)(pbFinger.Left + pbFinger.Width / 2 -
-                                        lblScale.Left) * durationMilliseconds / lblScale.Width / 1000);
+                                        lblScale.Left) * durationMilliseconds / lblScale.Width);
                         }
                         return currentTime;
                     }
@@ -498,6 +498,10 @@ namespace VisualComponents
 
         public void Fill(List<TimeSpanBound> timeSpanBounds, DateTime leftTimeBound, DateTime rightTimeBound)
         {
+            // The finger's time is read before the bars are rebuilt and then written back. The
+            // finger therefore keeps its time, not its pixel, when the scale changes.
+            DateTime currentTime = TimeToScale;
+
             // The caller's list is kept and sorted in place; Refresh later edits and appends to
             // this same list.
             sourceTimeSpanBounds = timeSpanBounds;
@@ -511,10 +515,6 @@ namespace VisualComponents
                 this.leftTimeBound = leftTimeBound;
                 this.rightTimeBound = rightTimeBound;
             }
-
-            // The finger's time is read before the bars are rebuilt and then written back. The
-            // finger therefore keeps its time, not its pixel, when the scale changes.
-            DateTime currentTime = TimeToScale;
 
             ComputeContinuousTimePeriods();
 
@@ -538,6 +538,8 @@ namespace VisualComponents
             {
                 return;
             }
+
+            DateTime currentTime = TimeToScale;
 
             bool refreshFlag = false;
 
@@ -573,6 +575,7 @@ namespace VisualComponents
                             refreshFlag = true;
                         }
                     }
+                    sourceTimeSpanBounds.Sort(new TimeSpanBoundComparer());
                 } 
                 catch (ThreadAbortException)
                 {
@@ -599,8 +602,8 @@ namespace VisualComponents
 
             if (refreshFlag)
             {
-                DateTime currentTime = TimeToScale;
                 ComputeContinuousTimePeriods();
+                pbFinger.Visible = continuousTimePeriods.Count > 0;
 
                 if (currentTime != DateTime.MinValue)
                 {
@@ -616,10 +619,9 @@ namespace VisualComponents
             {
                 if (this.leftTimeBound != leftTimeBound || this.rightTimeBound != rightTimeBound)
                 {
+                    DateTime currentTime = TimeToScale;
                     this.leftTimeBound = leftTimeBound;
                     this.rightTimeBound = rightTimeBound;
-
-                    DateTime currentTime = TimeToScale;
                     ComputeContinuousTimePeriods();
 
                     if (currentTime != DateTime.MinValue)
@@ -644,6 +646,11 @@ namespace VisualComponents
 
         private void ComputeContinuousTimePeriods()
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(ComputeContinuousTimePeriods));
+                return;
+            }
             if (scaleAccessible.WaitOne(20, false))
             {
                 try
@@ -711,8 +718,20 @@ namespace VisualComponents
                         }
                         else
                         {
-                            continuousTimePeriods.Add(new TimeSpanBound(sourceTimeSpanBounds[i].lowBound, sourceTimeSpanBounds[i].highBound));
-                            index = i + 1;
+                            if (sourceTimeSpanBounds[i].lowBound > RightTimeBound)
+                            {
+                                index = sourceTimeSpanBounds.Count;
+                            }
+                            else if (sourceTimeSpanBounds[i].highBound > RightTimeBound)
+                            {
+                                continuousTimePeriods.Add(new TimeSpanBound(sourceTimeSpanBounds[i].lowBound, RightTimeBound));
+                                index = i + 1;
+                            }
+                            else
+                            {
+                                continuousTimePeriods.Add(new TimeSpanBound(sourceTimeSpanBounds[i].lowBound, sourceTimeSpanBounds[i].highBound));
+                                index = i + 1;
+                            }
                         }
                         break;
                     }
@@ -1137,7 +1156,10 @@ namespace VisualComponents
 
             // Keeps the finger at the same fraction of the scale. Example: width 185 to 370 moves
             // a finger at 50 to 100.
-            pbFinger.Left = (int)Math.Round((double)(lblScale.Width * oldFingerLeft) / (double)oldLblScaleWidth);
+            if (oldLblScaleWidth > 0)
+            {
+                pbFinger.Left = (int)Math.Round((double)(lblScale.Width * oldFingerLeft) / (double)oldLblScaleWidth);
+            }
         }
 
         private void lblScale_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -1154,7 +1176,10 @@ namespace VisualComponents
         {
             if (paintCentralLine)
             {
-                e.Graphics.DrawLine(new Pen(ScaleBackColor), e.ClipRectangle.Left, e.ClipRectangle.Height / 2, e.ClipRectangle.Right, e.ClipRectangle.Height / 2);
+                using (Pen pen = new Pen(ScaleBackColor))
+                {
+                    e.Graphics.DrawLine(pen, e.ClipRectangle.Left, panel.ClientRectangle.Height / 2, e.ClipRectangle.Right, panel.ClientRectangle.Height / 2);
+                }
             }
         }
 
