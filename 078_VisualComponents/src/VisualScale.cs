@@ -143,14 +143,16 @@ namespace VisualComponents
                     int left = (int)((lblScale.Left - (pbFinger.Width / 2)) + lblScale.Width * (value - minimum) / (maximum - minimum));
                     if (left != pbFinger.Left)
                     {
-                        lock (pbFinger)
+                        // Calls from another thread are marshalled to the UI thread through
+                        // the delegate created in Load.
+                        if (InvokeRequired)
+                            Invoke(setFingerPosition, left);
+                        else
                         {
-                            // Calls from another thread are marshalled to the UI thread through
-                            // the delegate created in Load.
-                            if (InvokeRequired)
-                                Invoke(setFingerPosition, left);
-                            else
+                            lock (pbFinger)
+                            {
                                 SetFingerPosition(left);
+                            }
                         }
                     }
                 }
@@ -294,8 +296,8 @@ namespace VisualComponents
         {
             // Меняем вид ползунка, если кнопка "мыши" не нажата
             if (MouseButtons != MouseButtons.Left)
-                if (pbFinger.Image != Resources.SliderMouseOver)
-                    pbFinger.Image = Resources.SliderMouseOver;
+                if (pbFinger.Image != Resources.SliderNormal)
+                    pbFinger.Image = Resources.SliderNormal;
         }
 
         private void pbFinger_MouseUp(object sender, MouseEventArgs e)
@@ -380,7 +382,7 @@ namespace VisualComponents
                         // The popup goes 15 px right of the cursor unless it would pass the right
                         // edge. Otherwise it is right-aligned 2 px inside this control's right
                         // edge.
-                        lblMessage.Left = cursorPoint.X + 15 + lblMessage.Width <= DisplayRectangle.Right ?
+                        lblMessage.Left = cursorPoint.X + 15 + lblMessage.Width <= Right ?
                             cursorPoint.X + 15 : Right - lblMessage.Width - 2;
 
                         // Генерируем событие о том, что позиция ползунка изменилась
@@ -413,7 +415,7 @@ namespace VisualComponents
             // Этот код здесь только для того, чтобы подстраховаться для случаев
             // перетаскивания, чтобы убедиться, что все сделано так, как надо
             if (pbFinger.RectangleToScreen(pbFinger.ClientRectangle).Contains(
-                panel.PointToScreen(new Point(e.X, e.Y))))
+                new Point(e.X, e.Y)))
             {
                 if (pbFinger.Image != Resources.SliderMouseOver)
                     pbFinger.Image = Resources.SliderMouseOver;
@@ -437,13 +439,13 @@ namespace VisualComponents
             if ((e.Button & MouseButtons.Left) == MouseButtons.Left &&
                     pbFinger.Left + pbFinger.Width < panel.Left + panel.Width)
             {
-                pbFinger.Left = e.X - pbFinger.Width / 2;
+                pbFinger.Left = Math.Max(lblScale.Left, Math.Min(e.X, lblScale.Right)) - pbFinger.Width / 2;
 
                 // Перемещение значения
                 lblMessage.Text = Value.ToString();
                 Point cursorPoint = e.Location;
                 if (Parent != null)
-                    cursorPoint = Parent.PointToClient(new Point(e.X, e.Y));
+                    cursorPoint = Parent.PointToClient(panel.PointToScreen(e.Location));
                 lblMessage.Left = cursorPoint.X + 15 + lblMessage.Width <= DisplayRectangle.Right ?
                     cursorPoint.X + 15 : Right - lblMessage.Width - 2;
 
