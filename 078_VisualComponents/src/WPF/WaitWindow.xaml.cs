@@ -31,6 +31,9 @@ namespace VisualComponents.WPF
             // alone would otherwise make OK visible.
             isButtonsSet = true;
             this.buttons = buttons;
+            // Reassign so the bindings read the button getters again now that they are set.
+            DataContext = null;
+            DataContext = this;
         }
         public WaitWindow(string message, MessageBoxButton buttons) : this(message, null, buttons) { }
 
