@@ -228,7 +228,7 @@ namespace DBManager
                 try
                 {
                     var path = Path.GetDirectoryName(databaseName);
-                    if (!Directory.Exists(path))
+                    if (!string.IsNullOrEmpty(path) && !Directory.Exists(path))
                     {
                         Directory.CreateDirectory(path);
                     }
@@ -350,8 +350,8 @@ namespace DBManager
             catch (ThreadAbortException) { }
             catch (Exception e)
             {
-                string connString = fCon.ConnectionString;
-                string dbName = fCon.Database;
+                string connString = fCon?.ConnectionString ?? "";
+                string dbName = fCon?.Database ?? "";
 
                 if (fCon != null && fCon.State != ConnectionState.Closed)
                 {
@@ -423,8 +423,8 @@ namespace DBManager
                     catch (ThreadAbortException) { }
                     catch (Exception e)
                     {
-                        string connString = fConMSSQL.ConnectionString;
-                        string dbName = fConMSSQL.Database;
+                        string connString = fConMSSQL?.ConnectionString ?? "";
+                        string dbName = fConMSSQL?.Database ?? "";
 
                         if (_fConMSSQL != null && _fConMSSQL.State != ConnectionState.Closed)
                         {
@@ -780,7 +780,7 @@ namespace DBManager
             // Если соединения нет, пробуем сделать реконнект.
             // Для содинения типа DP_MYSQL_NET в случае его недоступности происходит ошибка. Будет происходить реконнект
             // в репитере, но метод должен вернуть ошибку
-            if ((AutoReconnect && (DateTime.Now - LastAccessTime).Hours > 5) || _fConMSSQL == null)
+            if ((AutoReconnect && (DateTime.Now - LastAccessTime).TotalHours > 5) || _fConMSSQL == null)
             {
                 MSSQL_Reconnect();
             }
@@ -933,7 +933,7 @@ namespace DBManager
             // Если соединения нет, пробуем сделать реконнект.
             // Для содинения типа DP_MYSQL_NET в случае его недоступности происходит ошибка. Будет происходить реконнект
             // в репитере, но метод должен вернуть ошибку
-            if ((AutoReconnect && (DateTime.Now - LastAccessTime).Hours > 5) || _fConMSSQL == null)
+            if ((AutoReconnect && (DateTime.Now - LastAccessTime).TotalHours > 5) || _fConMSSQL == null)
             {
                 MSSQL_Reconnect();
             }
@@ -1080,7 +1080,7 @@ namespace DBManager
             // Если соединения нет, пробуем сделать реконнект.
             // Для содинения типа DP_MYSQL_NET в случае его недоступности происходит ошибка. Будет происходить реконнект
             // в репитере, но метод должен вернуть ошибку
-            if ((AutoReconnect && (DateTime.Now - LastAccessTime).Hours > 5) || _fConMSSQL == null)
+            if ((AutoReconnect && (DateTime.Now - LastAccessTime).TotalHours > 5) || _fConMSSQL == null)
             {
                 MSSQL_Reconnect();
             }
@@ -1919,7 +1919,7 @@ namespace DBManager
             // Если соединения нет, пробуем сделать реконнект.
             // Для содинения типа DP_MYSQL_NET в случае его недоступности происходит ошибка. Будет происходить реконнект
             // в репитере, но метод должен вернуть ошибку
-            if ((AutoReconnect && (DateTime.Now - LastAccessTime).Hours > 5) || _fConMSSQL == null)
+            if ((AutoReconnect && (DateTime.Now - LastAccessTime).TotalHours > 5) || _fConMSSQL == null)
             {
                 MSSQL_Reconnect();
             }
@@ -3191,6 +3191,8 @@ namespace DBManager
                             default:
                                 return;
                         }
+
+                        _fConMSSQL.Open();
                     }
 
                     // All changes run in one transaction and are rolled back if any step fails.
@@ -3876,7 +3878,7 @@ namespace DBManager
             {
                 // The index is left alone when it exists with the same columns in the same order.
                 // It is dropped and re-created when the columns differ. When the column count
-                // differs, it is created again without a drop.
+                // differs, it is also dropped and re-created.
                 bool isDropNeeded = false;
                 if (!isDropNeeded)
                 {
@@ -3899,6 +3901,10 @@ namespace DBManager
                                 }
 
                                 if (!isDropNeeded) return;
+                            }
+                            else
+                            {
+                                isDropNeeded = true;
                             }
                         }
                     }
@@ -4104,6 +4110,8 @@ namespace DBManager
                             default:
                                 return;
                         }
+
+                        _fConMSSQL.Open();
                     }
 
                     MSSQL_TransactBegin();
@@ -4704,13 +4712,16 @@ namespace DBManager
                     _com.Parameters.Add("p" + i, OdbcType.Image);
                 else if ((FieldType)_type[j] == FieldType.VARCHAR)
                 {
-                    // A VARCHAR value that is not a string adds no parameter, so the next line
-                    // looks up a name that was never added.
+                    // A VARCHAR value that is not a string adds no typed parameter here; one is
+                    // then added below with its type taken from the value.
                     if (_par[j] is string)
                         _com.Parameters.Add("p" + i, OdbcType.Char);
                 }
 
-                _com.Parameters["p" + i].Value = _par[j];
+                if (!_com.Parameters.Contains("p" + i))
+                    _com.Parameters.AddWithValue("p" + i, _par[j] ?? DBNull.Value);
+                else
+                    _com.Parameters["p" + i].Value = _par[j];
             }
         }
 
