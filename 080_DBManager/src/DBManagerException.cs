@@ -37,10 +37,10 @@ namespace DBManager {
     public class CommandExecuteException : BaseApplicationException {
         /// <summary>
         /// The resource text for this overload gets {0} as the command text and {1} as the
-        /// connection state. No {2} argument is passed, so the text must not reference {2} when
-        /// this overload is used.
+        /// connection state. An empty string fills {2}, so the same resource text can be used
+        /// without an extra message.
         /// </summary>
-        public CommandExecuteException(string commandText, ConnectionState connectionState) : base(string.Format(ErrorMessages.CommandExecuteException, commandText, connectionState)) { }
+        public CommandExecuteException(string commandText, ConnectionState connectionState) : base(string.Format(ErrorMessages.CommandExecuteException, commandText, connectionState, "")) { }
 
         /// <summary>
         /// Empty strings fill {1} and {2}, so the same resource text can be used without a
