@@ -276,7 +276,7 @@ namespace DBManager {
             return !(left == right);
         }
         public override int GetHashCode() {
-            return base.GetHashCode() ^ Name.ToUpper().GetHashCode() ^ Type.GetHashCode() ^ Length.GetHashCode() ^ CaseSensitive.GetHashCode();
+            return Name.ToUpper().GetHashCode() ^ Type.GetHashCode() ^ Length.GetHashCode() ^ CaseSensitive.GetHashCode();
         }
         public override bool Equals(object obj) {
             return obj is FieldDefinition && this == (FieldDefinition)obj;
