@@ -128,7 +128,19 @@ namespace WpfCommon.Controls
           SetValue(ValueProperty, value);
       }
     }
-    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(T), typeof(BaseUpDown<T, S>), new FrameworkPropertyMetadata(default(T), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertiesChangedCallback));
+    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(T), typeof(BaseUpDown<T, S>), new FrameworkPropertyMetadata(default(T), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertiesChangedCallback, CoerceValueToRange));
+
+    private static object CoerceValueToRange(DependencyObject d, object baseValue)
+    {
+      if (d is BaseUpDown<T, S> control && baseValue is T value)
+      {
+        if (0 < value.CompareTo(control.Maximum))
+          return control.Maximum;
+        if (0 > value.CompareTo(control.Minimum))
+          return control.Minimum;
+      }
+      return baseValue;
+    }
     #endregion
 
     #region CreateBinding
@@ -242,7 +254,11 @@ namespace WpfCommon.Controls
     private static void ValuePropertiesChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       if (d is BaseUpDown<T, S> control && control is not null)
+      {
+        if (e.Property != ValueProperty)
+          control.CoerceValue(ValueProperty);
         control.UpdateCanProperties();
+      }
     }
 
     /// <summary>
