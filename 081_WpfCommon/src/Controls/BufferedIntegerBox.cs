@@ -85,9 +85,11 @@ namespace WpfCommon.Controls
       if (IsInputValid(e.Text) && int.TryParse(e.Text, out int input))
       {
         // With Maximum 100 and buffer 45, typing 6 would give 456, so the buffer restarts at 6.
-        inputBuffer = inputBuffer * 10 + input;
-        if (inputBuffer > Maximum)
+        long next = (long)inputBuffer * 10 + input;
+        if (next > Maximum || next > int.MaxValue || next < int.MinValue)
           inputBuffer = input;
+        else
+          inputBuffer = (int)next;
 
         Text = inputBuffer.ToString(StringFormat);
       }
