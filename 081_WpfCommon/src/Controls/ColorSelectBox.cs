@@ -57,12 +57,12 @@ public abstract class BaseCompositeIntegerBox<V, T> : UserControl
     public T CurrentSelectedPartType
     {
         get => (T)GetValue(CurrentPartTypeProperty);
-        // Sets the property before resolving the box, so the change callback's UpdateText runs
-        // while currentSelectedBox still holds the earlier part.
+        // Resolves the box before setting the property, so the change callback's UpdateText runs
+        // with currentSelectedBox already holding the new part.
         set
         {
-            SetValue(CurrentPartTypeProperty, value);
             currentSelectedBox = GetPart(value);
+            SetValue(CurrentPartTypeProperty, value);
         }
     }
 
@@ -118,6 +118,10 @@ public abstract class BaseCompositeIntegerBox<V, T> : UserControl
         base.OnLostKeyboardFocus(e);
         // Leaving the control clears the selection to default(T), which raises
         // SelectedPartChanged.
+        if (e.NewFocus is Visual newFocus && IsAncestorOf(newFocus))
+        {
+            return;
+        }
         CurrentSelectedPartType = default;
     }
 
