@@ -395,6 +395,13 @@ namespace WpfCommon.Controls
         {
             if (d is DateTimeBox dateTimeBox)
             {
+                // Lifts the day limit to the longest month first, so the new day is not clamped by
+                // the previous month's length while the fields are written.
+                if (dateTimeBox.dayIntegerBox != null)
+                {
+                    dateTimeBox.dayIntegerBox.Maximum = 31;
+                }
+
                 dateTimeBox.UpdateText();
 
                 if (dateTimeBox.dayIntegerBox != null)
@@ -408,29 +415,29 @@ namespace WpfCommon.Controls
         {
             // Each handler keeps every other component and replaces one; the casts assume the box
             // holds whole numbers within the limits set above.
-            Value = new DateTime(Value.Year, Value.Month, Value.Day, Value.Hour, Value.Minute, Value.Second, (int)e.NewValue);
+            Value = ComposeValue(Value.Year, Value.Month, Value.Day, Value.Hour, Value.Minute, Value.Second, (int)e.NewValue);
         }
 
         private void SecondIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new DateTime(Value.Year, Value.Month, Value.Day, Value.Hour, Value.Minute, (int)e.NewValue, Value.Millisecond);
+            Value = ComposeValue(Value.Year, Value.Month, Value.Day, Value.Hour, Value.Minute, (int)e.NewValue, Value.Millisecond);
         }
 
         private void MinutesIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new DateTime(Value.Year, Value.Month, Value.Day, Value.Hour, (int)e.NewValue, Value.Second, Value.Millisecond);
+            Value = ComposeValue(Value.Year, Value.Month, Value.Day, Value.Hour, (int)e.NewValue, Value.Second, Value.Millisecond);
         }
 
         private void HourIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new DateTime(Value.Year, Value.Month, Value.Day, (int)e.NewValue, Value.Minute, Value.Second, Value.Millisecond);
+            Value = ComposeValue(Value.Year, Value.Month, Value.Day, (int)e.NewValue, Value.Minute, Value.Second, Value.Millisecond);
         }
 
         private void DayIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
             // The day box limit keeps the day within the current month, so this constructor gets a
             // valid day.
-            Value = new DateTime(Value.Year, Value.Month, (int)e.NewValue, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
+            Value = ComposeValue(Value.Year, Value.Month, (int)e.NewValue, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
         }
 
         private void MonthIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
@@ -444,7 +451,7 @@ namespace WpfCommon.Controls
                 actualDays = daysInMonth;
             }
 
-            Value = new DateTime(Value.Year, (int)e.NewValue, actualDays, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
+            Value = ComposeValue(Value.Year, (int)e.NewValue, actualDays, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
         }
 
         private void YearIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
@@ -458,7 +465,17 @@ namespace WpfCommon.Controls
                 actualDays = daysInMonth;
             }
 
-            Value = new DateTime((int)e.NewValue, Value.Month, actualDays, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
+            Value = ComposeValue((int)e.NewValue, Value.Month, actualDays, Value.Hour, Value.Minute, Value.Second, Value.Millisecond);
+        }
+
+        /// <summary>
+        /// Builds a value from the given components, keeping the kind and sub-millisecond ticks of
+        /// the current Value.
+        /// </summary>
+        private DateTime ComposeValue(int year, int month, int day, int hour, int minute, int second, int millisecond)
+        {
+            return new DateTime(year, month, day, hour, minute, second, millisecond, Value.Kind)
+                .AddTicks(Value.Ticks % TimeSpan.TicksPerMillisecond);
         }
     }
 }
