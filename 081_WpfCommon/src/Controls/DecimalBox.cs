@@ -130,12 +130,12 @@ namespace WpfCommon.Controls
     {
       if (d is DecimalBox box && box is not null)
       {
+        if (e.OldValue != e.NewValue)
+          box.ValueChanged?.Invoke(d, new DecimalBoxValueChanged((decimal)e.NewValue, (decimal)e.OldValue));
+
         // Only update displayed text if it doesn't have focus (otherwise it would loose its value while edited)
         if (!box.IsKeyboardFocusWithin)
         {
-          if (e.OldValue != e.NewValue)
-            box.ValueChanged?.Invoke(d, new DecimalBoxValueChanged((decimal)e.NewValue, (decimal)e.OldValue));
-
           box.UpdateText();
         }
       }
@@ -186,6 +186,7 @@ namespace WpfCommon.Controls
 
     protected override void OnTextChanged(TextChangedEventArgs e)
     {
+      base.OnTextChanged(e);
       // Text that no longer matches, such as a pasted letter, is replaced by the formatted current
       // value.
       if (IsInputValid(Text))
