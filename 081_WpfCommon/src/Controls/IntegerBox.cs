@@ -20,7 +20,9 @@ namespace WpfCommon.Controls
     public override void UpdateText()
     {
       // Value is truncated toward zero for display, e.g. 2.7 shows as 3 with F0 but here as 2.
-      Text = ((int)Value).ToString(StringFormat);
+      // StringFormat is an int format (BufferedIntegerBox formats its int buffer with it); a Value
+      // outside the int range is formatted as a decimal.
+      Text = Value < int.MinValue || Value > int.MaxValue ? decimal.Truncate(Value).ToString(StringFormat) : ((int)Value).ToString(StringFormat);
       CaretIndex = Text.Length;
     }
 
