@@ -384,7 +384,7 @@ namespace WpfCommon.Controls
             // Each handler rebuilds Value by keeping the other four components and replacing just
             // one. Setting Value may update the field text again and raise ValueChanged once more
             // with the same number, which produces the same TimeSpan.
-            Value = new TimeSpan(Value.Days, Value.Hours, Value.Minutes, Value.Seconds, (int)e.NewValue);
+            Value = ComposeValue(Value.Days, Value.Hours, Value.Minutes, Value.Seconds, (int)e.NewValue);
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace WpfCommon.Controls
         /// </summary>
         private void SecondsIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new TimeSpan(Value.Days, Value.Hours, Value.Minutes, (int)e.NewValue, Value.Milliseconds);
+            Value = ComposeValue(Value.Days, Value.Hours, Value.Minutes, (int)e.NewValue, Value.Milliseconds);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace WpfCommon.Controls
         /// </summary>
         private void MinutesIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new TimeSpan(Value.Days, Value.Hours, (int)e.NewValue, Value.Seconds, Value.Milliseconds);
+            Value = ComposeValue(Value.Days, Value.Hours, (int)e.NewValue, Value.Seconds, Value.Milliseconds);
         }
 
         /// <summary>
@@ -408,7 +408,7 @@ namespace WpfCommon.Controls
         /// </summary>
         private void HoursIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            Value = new TimeSpan(Value.Days, (int)e.NewValue, Value.Minutes, Value.Seconds, Value.Milliseconds);
+            Value = ComposeValue(Value.Days, (int)e.NewValue, Value.Minutes, Value.Seconds, Value.Milliseconds);
         }
 
         /// <summary>
@@ -416,9 +416,24 @@ namespace WpfCommon.Controls
         /// </summary>
         private void DayIntegerBox_ValueChanged(object sender, DecimalBoxValueChanged e)
         {
-            // The conversion to int truncates any fractional part. A day count large enough to
-            // pass TimeSpan's range makes the constructor throw.
-            Value = new TimeSpan((int)e.NewValue, Value.Hours, Value.Minutes, Value.Seconds, Value.Milliseconds);
+            // The conversion to int truncates any fractional part.
+            Value = ComposeValue((int)e.NewValue, Value.Hours, Value.Minutes, Value.Seconds, Value.Milliseconds);
+        }
+
+        /// <summary>
+        /// Builds a value from the given parts. Parts past TimeSpan's own range, such as a day count
+        /// above about ten million, give TimeSpan.MaxValue, which the Value setter clamps to Maximum.
+        /// </summary>
+        private static TimeSpan ComposeValue(int days, int hours, int minutes, int seconds, int milliseconds)
+        {
+            try
+            {
+                return new TimeSpan(days, hours, minutes, seconds, milliseconds);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                return TimeSpan.MaxValue;
+            }
         }
     }
 }
