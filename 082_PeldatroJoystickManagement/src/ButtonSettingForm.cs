@@ -115,7 +115,10 @@ namespace Peldatro.JoystickManagement
         private void waitPressButtonTimer_Tick(object sender, EventArgs e)
         {
             if (this.joystick == null)
-                this.waitPressButtonTimer.Enabled = false;
+            {
+                this.ButtonGridView_RowLeave(null, null);
+                return;
+            }
 
             this.joystick.UpdateStatus();
             Int32 pressedButton = -1;
@@ -146,6 +149,8 @@ namespace Peldatro.JoystickManagement
             // Double-clicking while a capture is running cancels it instead of starting a new one.
             if (this.currenrButtonKey == null)  // если не производится процесс назначения кнопок, то...
             {
+                if (e.RowIndex < 0)
+                    return;
                 if (this.joystick == null || !this.SettingImpossibleTest())
                 {
                     MessageBox.Show(EventMessages.MSG_SETTINGIMPOSSIIBLE, EventMessages.TERM_WARNING, MessageBoxButtons.OK);
