@@ -49,6 +49,8 @@ namespace Peldatro.JoystickManagement
         {
             this.hWnd = wHndl;
             AcquireJoystick(deviceName);
+            try
+            {
 // инициализируем джойстик, определяя центр осей
             for (int i = 0; i <= 99; ++i)
             {
@@ -64,6 +66,12 @@ namespace Peldatro.JoystickManagement
                 // stability against it.
                 this.zeroAxisX = currentAxisX;
                 this.zeroAxisY = currentAxisY;
+            }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
 // значение мертвой зоны в центре при простое джойстика
             this.deadZoneX = (int)(this.zeroAxisX * 0.05);
