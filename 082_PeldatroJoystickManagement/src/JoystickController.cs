@@ -20,6 +20,8 @@ namespace Peldatro.JoystickManagement
         public Timer joystickTimer; //  таймер слежения за состоянием джойстиком
         // состояние опроса джойстика 
         private static JoystickConnectionState joystickConnectionState = JoystickConnectionState.Disconnected;
+        // общий объект блокировки для доступа к устройству из разных потоков
+        private static readonly object syncRoot = new object();
         #endregion
 
         #region Events
@@ -112,20 +114,23 @@ namespace Peldatro.JoystickManagement
         {
             // With no device, tries to connect. Otherwise polls it, and treats a failed poll as
             // removal: the device is released and JoystickAbortedLogEvent is logged.
-            if (JoystickController.joystick == null)
+            lock (syncRoot)
             {
-                ConnectJoystick();
-            }
-            else
-            {
-                try
+                if (JoystickController.joystick == null)
                 {
-                    JoystickController.joystick.UpdateStatus();
+                    ConnectJoystick();
                 }
-                catch
+                else
                 {
-                    DisconnectJoystick();
-                    AppEvents.OnAppEvent(new JoystickAbortedLogEvent());
+                    try
+                    {
+                        JoystickController.joystick.UpdateStatus();
+                    }
+                    catch
+                    {
+                        DisconnectJoystick();
+                        AppEvents.OnAppEvent(new JoystickAbortedLogEvent());
+                    }
                 }
             }
         }
@@ -286,17 +291,37 @@ namespace Peldatro.JoystickManagement
             Boolean waslocked = joystickTimer.Enabled;
             int joyX = 0;
             int joyY = 0;
+            bool[] s;
+            bool aborted = false;
             joystickTimer.Stop();
-            if (JoystickController.joystick == null) return;
-            JoystickController.joystick.UpdateStatus();
-            joyX = JoystickController.joystick.OffsetX;
-            joyY = JoystickController.joystick.OffsetY;
+            lock (syncRoot)
+            {
+                if (JoystickController.joystick == null) return;
+                try
+                {
+                    JoystickController.joystick.UpdateStatus();
+                    joyX = JoystickController.joystick.OffsetX;
+                    joyY = JoystickController.joystick.OffsetY;
+                    s = (bool[])JoystickController.joystick.Buttons.Clone();
+                }
+                catch
+                {
+                    s = null;
+                    aborted = true;
+                    DisconnectJoystick();
+                }
+            }
+            if (aborted)
+            {
+                AppEvents.OnAppEvent(new JoystickAbortedLogEvent());
+                return;
+            }
             // Raised on every poll, even when the stick has not moved.
             this.OnJoystickMove(joyX, joyY);
 
             // lastItems holds the buttons seen down on the previous poll. Down and Up fire only on
             // a change, so a button held over ten polls raises one Down and, on release, one Up.
-            bool[] s = JoystickController.joystick.Buttons;
+
             for (int i = 0; i < s.Length; ++i)
             {
                 JoystickPressButtons joybutton = (JoystickPressButtons)i;
