@@ -434,22 +434,28 @@ namespace Peldatro.FilePlayer
             f.Username = username;
             f.Password = password;
             // The edit goes ahead only for a non-blank name that differs from the old one,
-            // ignoring case.
+            // ignoring case, or when the login or password changed.
             if (DialogResult.OK == f.ShowDialog(this) &&
-                f.FolderName.Trim().Length > 0 && f.FolderName.Trim().ToLower() != editFolder.ToLower())
+                f.FolderName.Trim().Length > 0 &&
+                (f.FolderName.Trim().ToLower() != editFolder.ToLower() || f.Username != username || f.Password != password))
             {
+                object[] editedValues = null;
                 foreach (DataRow row in rootFoldersDataSet.Tables["RootFolders"].Rows)
                 {
                     if (row.RowState != DataRowState.Deleted)
                     {
                         if ((String) row["dir"] == editFolder)
                         {
+                            // A change of login or password alone keeps the folder's auto-clean fields.
+                            if (f.FolderName.Trim().ToLower() == editFolder.ToLower())
+                                editedValues = row.ItemArray;
                             row.Delete();
                             isDirectoriesSettingsChanged = true;
                             break;
                         }
                     }
                 }
+                rootFoldersDataSet.AcceptChanges();
                 /* Поиск среди существующих корневых папок папки f.FolderName. Если такая найдена, то ее выделяем.
                  * Если нет - модифицируем node-ы rootFolderList */
                 DataGridViewRow rowWithSearchedFolder = null;
@@ -468,7 +474,7 @@ namespace Peldatro.FilePlayer
                 else
                 {
                     rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
-                        new object[] {f.FolderName, f.Username, f.Password} // здесь не нужно указывать остальные поля. 
+                        new object[] {f.FolderName, f.Username, f.Password, editedValues?[3], editedValues?[4]} // здесь не нужно указывать остальные поля. 
                         // Они берутся по умолчанию - эти поля 
                         // важны только при создании папки
                         );
