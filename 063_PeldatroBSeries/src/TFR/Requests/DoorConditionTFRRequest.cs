@@ -60,6 +60,7 @@ namespace Peldatro.BSeries.TFR.Requests
                 webRequest = HttpSource.GetWebRequest(GetRequestString("action/GetDoorCondition"),
                             this.conString, this.networkTimeouts, enableKeepAlive: true);
 
+                using (token.Register(webRequest.Abort))
                 using (var webResponse = (HttpWebResponse)webRequest.GetResponse())
                 {
                     CheckResponceStatusOK(webResponse);
