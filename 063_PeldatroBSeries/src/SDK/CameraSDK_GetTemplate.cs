@@ -1136,7 +1136,7 @@ namespace Peldatro.BSeries.SDK {
                             item.Check = audioChSettings[0].AudioOn.Value;
                         }
                         item.ruPath = "Аудио.Звук вкл/выкл";
-                        item.enPath = "Аудио.Звук вкл/выкл";
+                        item.enPath = "Audio.Sound on/off";
 						template.Add(item);
                     }
 
