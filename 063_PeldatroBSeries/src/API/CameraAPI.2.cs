@@ -624,7 +624,7 @@ namespace Peldatro.BSeries.API
 				#region URL и отправка запроса на камеру
 
 				String url = String.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", _conString.HttpHost, "network_cgi", "set", _conString.login, _conString.password)
-						   + String.Format("&HostName={0}", sysOptions.SysName);
+						   + String.Format("&HostName={0}", Uri.EscapeDataString(sysOptions.SysName ?? String.Empty));
 
 				homeCmdRequest = HttpSource.GetWebRequest(url,
 																 _conString, NetworkTimeouts);
