@@ -127,7 +127,7 @@ namespace Peldatro.BSeries.API
 			try
 			{
 				string reqString = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", _conString.HttpHost, "date_cgi", "set", _conString.login, _conString.password) + string.Format("&timezone={0}", value.TimeZone)
-											  + string.Format("&ntpHost={0}", value.ServerURL);
+											  + string.Format("&ntpHost={0}", Uri.EscapeDataString(value.ServerURL ?? string.Empty));
 				request = HttpSource.GetWebRequest(reqString, _conString, NetworkTimeouts, true);
 				response = new CameraResponse(request);
 				if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
