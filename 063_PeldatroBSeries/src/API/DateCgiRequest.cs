@@ -275,7 +275,7 @@ namespace Peldatro.BSeries.API
             string serverEnabled = opts.Enabled ? "open" : "close";
 
             requestStr += string.Format("&timezone={0}&ntpEnable={1}&ntpHost={2}",
-                opts.TimeZone, serverEnabled, opts.ServerURL);
+                opts.TimeZone, serverEnabled, Uri.EscapeDataString(opts.ServerURL ?? string.Empty));
         }
         private void FillNtpParameters(BSeriesDateTimeSettings set, ref string requestStr)
         {
@@ -287,7 +287,7 @@ namespace Peldatro.BSeries.API
             requestStr += "&ntpEnable=" + syncEnabled;
             if (set.NtpServerAddress.IsValueChanged)
             {
-                requestStr += "&ntpHost=" + set.NtpServerAddress.Value;
+                requestStr += "&ntpHost=" + Uri.EscapeDataString(set.NtpServerAddress.Value ?? string.Empty);
             }
         }
 
