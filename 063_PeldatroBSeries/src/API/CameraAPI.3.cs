@@ -598,6 +598,8 @@ namespace Peldatro.BSeries.API
 		public override HHERR_CODE GetVideoStream()
 		{
 			bool lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);	//10 sec
+			if (!lockTaken)
+				throw new CameraStreamReceivingException(_conString, new TimeoutException());
 			try
 			{
 				if (status == ConStatus.Reconnect)
