@@ -442,6 +442,8 @@ namespace Peldatro.BSeries.SDK
 		public override HHERR_CODE GetVideoStream()
 		{
 			Boolean isLockObjGot = Monitor.TryEnter(videoStreamLockObject, 10000);
+			if (!isLockObjGot)
+				throw new CameraStreamReceivingException(_conString, new TimeoutException());
 			try
 			{
 				if (status == ConStatus.Reconnect)
