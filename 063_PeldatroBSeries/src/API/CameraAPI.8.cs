@@ -697,7 +697,7 @@ namespace Peldatro.BSeries.API
             }
             try
             {
-                base.UpdateFirmware(fullPath, cancelSource, true);
+                base.UpdateFirmware(fullPath, cancelSource, checkFirmware);
             }
             finally
             {
