@@ -156,7 +156,7 @@ namespace Peldatro.BSeries.API
 			FileInfo fileInfo = new FileInfo(fullPath);
 			if (!fileInfo.Exists)
 				throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fullPath));
-			if (this.CheckFirmwareModel(fileInfo.FullName) != CheckFirmwareStates.OK)
+			if (checkFirmware && this.CheckFirmwareModel(fileInfo.FullName) != CheckFirmwareStates.OK)
 				throw new UnknownFirmwareTypeException("*." + fileInfo.Extension);
 			if (!string.IsNullOrEmpty(_uploadPath))
 				throw new BeingCurrentlyUpgradedException(_conString);
