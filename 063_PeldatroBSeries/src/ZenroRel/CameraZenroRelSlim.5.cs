@@ -220,13 +220,13 @@ namespace Peldatro.BSeries.ZenroRel
         const string cgi = "nas_cgi";
         var url = $"http://{_conString.HttpHost}/cgi-bin/{cgi}?action={"set"}";
         url += $"&Type={config.Type}";
-        url += $"&Host={config.Host}";
-        url += $"&Path={config.Path}";
-        url += $"&Password={config.Password}";
+        url += $"&Host={Uri.EscapeDataString(config.Host ?? string.Empty)}";
+        url += $"&Path={Uri.EscapeDataString(config.Path ?? string.Empty)}";
+        url += $"&Password={Uri.EscapeDataString(config.Password ?? string.Empty)}";
         if (config.Type.ToLower() == "cifs")
         {
-          url += $"&User={config.Login}";
-          url += $"&Workgroup={config.Workgroup}";
+          url += $"&User={Uri.EscapeDataString(config.Login ?? string.Empty)}";
+          url += $"&Workgroup={Uri.EscapeDataString(config.Workgroup ?? string.Empty)}";
         }
 
         req = HttpSource.GetWebRequest(url, _conString, NetworkTimeouts);
@@ -641,6 +641,11 @@ namespace Peldatro.BSeries.ZenroRel
               $"http://{_conString.ip}{(_conString.HttpPort > 0 ? ":" + _conString.HttpPort : "")}/cgi-bin/{cgi}?action={"get"}";
           req = HttpSource.GetWebRequest(url, _conString, NetworkTimeouts);
           var response = new CameraResponse(req, null);
+          if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
+          {
+            return null;
+          }
+
           var paramName = "schedmon";
           if (response.BodyLines.ContainsKey(paramName))
           {
@@ -824,6 +829,10 @@ namespace Peldatro.BSeries.ZenroRel
 
         var req = HttpSource.GetWebRequest(url, _conString, NetworkTimeouts);
         var rsp = new CameraResponse(req, null);
+        if (rsp.ResponseCode != HttpStatusCode.OK || rsp.BodyLinesStr.IndexOf("Request failed") >= 0)
+        {
+          throw new RequestFailedException(url);
+        }
       }
       catch (ThreadAbortException)
       {
