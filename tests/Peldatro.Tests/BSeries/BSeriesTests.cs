@@ -520,6 +520,32 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // A ZenroRel camera before the third firmware generation: a tilt at full speed (0-100) sets the device's
+        // vertical speed to the top of its 1-20 range.
+        [Fact]
+        public void Ptz_ZenroRelFullSpeed_SetsDeviceTopSpeed()
+        {
+            using (var standIn = new StandIn("DS06", "2.18.0.0.1.17.3"))
+            {
+                standIn.Device.Store("zenrorel_cgi").Set("Enable", "open");
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    cam.ptzCtrl.Up(100);
+
+                    WaitForRequest(standIn, "ptzsetting_cgi?action=set");
+                    Assert.Equal("20", standIn.Device.Store("ptzsetting_cgi")["VSpeed"]);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
+
         // An alarm input switched on at the device reaches the program as InputAlarm (io/iodata.cgi?monitor).
         [Fact]
         public void InputSwitchedOn_RaisesInputAlarm()
