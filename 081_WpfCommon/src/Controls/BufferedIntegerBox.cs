@@ -30,7 +30,7 @@ namespace WpfCommon.Controls
       base.OnGotKeyboardFocus(e);
 
       // Typing continues from the current value, e.g. value 12 then typing 3 gives 123.
-      inputBuffer = (int)Value;
+      inputBuffer = (int)System.Math.Max(int.MinValue, System.Math.Min(Value, int.MaxValue));
       SelectAll();
     }
 
@@ -108,7 +108,7 @@ namespace WpfCommon.Controls
     public override void UpdateText()
     {
       base.UpdateText();
-      inputBuffer = (int)Value;
+      inputBuffer = (int)System.Math.Max(int.MinValue, System.Math.Min(Value, int.MaxValue));
     }
 
     private static void ValuePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
