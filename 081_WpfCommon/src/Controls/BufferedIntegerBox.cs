@@ -98,11 +98,12 @@ namespace WpfCommon.Controls
     }
 
     /// <summary>
-    /// Empty on purpose: text here is written from the buffer and must not be parsed back into
-    /// Value while typing.
+    /// Only raises TextChanged: text here is written from the buffer and must not be parsed back
+    /// into Value while typing.
     /// </summary>
     protected override void OnTextChanged(TextChangedEventArgs e)
     {
+      RaiseEvent(e);
     }
 
     public override void UpdateText()
