@@ -115,8 +115,8 @@ namespace WpfCommon.Controls
       get { return (decimal)GetValue(ValueProperty); }
       set
       {
-        // Clamping happens only in this setter; SetValue calls made directly or through bindings
-        // are not clamped here.
+        // Clamped here and, for SetValue calls made directly or through bindings, by
+        // CoerceValueToRange.
         if (value < Minimum)
           SetValue(ValueProperty, Minimum);
         else if (value > Maximum)
@@ -125,7 +125,13 @@ namespace WpfCommon.Controls
           SetValue(ValueProperty, value);
       }
     }
-    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(decimal), typeof(DecimalBox), new FrameworkPropertyMetadata(0M, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertyChangedCallback));
+    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(decimal), typeof(DecimalBox), new FrameworkPropertyMetadata(0M, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertyChangedCallback, CoerceValueToRange));
+    private static object CoerceValueToRange(DependencyObject d, object baseValue)
+    {
+      if (d is DecimalBox box && baseValue is decimal value)
+        return value < box.Minimum ? box.Minimum : value > box.Maximum ? box.Maximum : value;
+      return baseValue;
+    }
     private static void ValuePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       if (d is DecimalBox box && box is not null)
