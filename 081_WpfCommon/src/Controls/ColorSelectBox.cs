@@ -36,7 +36,7 @@ public abstract class BaseCompositeIntegerBox<V, T> : UserControl
         typeof(bool), typeof(BaseCompositeIntegerBox<V, T>), new FrameworkPropertyMetadata(true));
 
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value",
-        typeof(V), typeof(BaseCompositeIntegerBox<V, T>), new FrameworkPropertyMetadata(default(V), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertyChangedCallback));
+        typeof(V), typeof(BaseCompositeIntegerBox<V, T>), new FrameworkPropertyMetadata(default(V), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, ValuePropertyChangedCallback, CoerceValueToRange));
 
     private IntegerBox currentSelectedBox;
 
@@ -89,8 +89,8 @@ public abstract class BaseCompositeIntegerBox<V, T> : UserControl
     }
 
     /// <summary>
-    /// Clamping happens only in this setter. A binding or SetValue writes past it, so Value can
-    /// still hold an out-of-range value until Maximum or Minimum next changes.
+    /// Clamped here and, for a binding or SetValue that writes past this setter, by
+    /// CoerceValueToRange.
     /// </summary>
     public V Value
     {
@@ -183,6 +183,18 @@ public abstract class BaseCompositeIntegerBox<V, T> : UserControl
                 @this.Value = @this.Minimum;
             }
         }
+    }
+
+    private static object CoerceValueToRange(DependencyObject d, object baseValue)
+    {
+        if (d is BaseCompositeIntegerBox<V, T> @this && baseValue is V value)
+        {
+            if (value.CompareTo(@this.Maximum) > 0)
+                return @this.Maximum;
+            if (value.CompareTo(@this.Minimum) < 0)
+                return @this.Minimum;
+        }
+        return baseValue;
     }
 
     private static void ValuePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
