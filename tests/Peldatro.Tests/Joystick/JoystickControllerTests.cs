@@ -105,5 +105,31 @@ namespace Peldatro.Tests.Joystick
                 JoystickController.instance.JoystickMove -= move;
             }
         }
+
+        // A poll that fails because the controller was pulled out releases it, so the next device
+        // notification connects the controller again and the stick is read once more.
+        [Fact]
+        public void UnpluggedController_IsReleasedAndReadAgainAfterReplugging()
+        {
+            var movedRight = new BlockingCollection<int>();
+            JoystickMoveEventHandler move = (x, y) => { if (x > 0) movedRight.Add(x); };
+            JoystickController.instance.ConnectJoystick();
+            Assert.NotNull(JoystickController.joystick);
+            JoystickController.instance.JoystickMove += move;
+            try
+            {
+                File.Delete(file);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => JoystickController.joystick == null, 3000));
+
+                Move("x 32767", "y 32767");
+                JoystickController.instance.OnDeviceNodesChangedEvent();
+                Move("x 65535", "y 32767");
+                Assert.True(movedRight.TryTake(out _, 3000));
+            }
+            finally
+            {
+                JoystickController.instance.JoystickMove -= move;
+            }
+        }
     }
 }
