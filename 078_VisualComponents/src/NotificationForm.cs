@@ -91,7 +91,7 @@ namespace VisualComponents
         public NotificationForm(Image img = null, string caption = "", string text = "", int timeout = defaultTimeout)
         {
             InitializeComponent();
-            Location = new Point((Screen.PrimaryScreen.WorkingArea.Width - this.Width), (Screen.PrimaryScreen.WorkingArea.Height - this.Height));
+            Location = new Point((Screen.PrimaryScreen.WorkingArea.Right - this.Width), (Screen.PrimaryScreen.WorkingArea.Bottom - this.Height));
             Picture = img;
             caption_lbl.Text = caption;
             text_lbl.Text = text;
