@@ -34,8 +34,8 @@ namespace VisualComponents
             CloseNotification += close;
 
             Location = new System.Drawing.Point(
-                            Screen.PrimaryScreen.WorkingArea.Width - this.Width, //X – правая граница экрана
-                            Screen.PrimaryScreen.WorkingArea.Height - this.Height); //Y – нижняя граница экрана
+                            Screen.PrimaryScreen.WorkingArea.Right - this.Width, //X – правая граница экрана
+                            Screen.PrimaryScreen.WorkingArea.Bottom - this.Height); //Y – нижняя граница экрана
             this.mainForm = mainform;
             // Closes the pop-up on any change of the main form's visibility, both showing and
             // hiding.
