@@ -385,7 +385,8 @@ namespace VisualComponents
                 if (clipBounds.IntersectsWith(cellBounds))
                     cellItem.Draw(graphics, cellBounds.Location, currentFont, cellStyle.ForeColor);
                 else
-                    graphics.FillRectangle(new SolidBrush(Style.BackColor), clipBounds);
+                    using (SolidBrush brush = new SolidBrush(Style.BackColor))
+                        graphics.FillRectangle(brush, clipBounds);
             }
         }
 
