@@ -214,5 +214,31 @@ namespace Peldatro.Tests.VisualComponents
             button.Enabled = false;
             Assert.False(button.IsClamped);
         }
+
+        [Fact]
+        public void DelaySetToZeroWhileClampedStillReleases()
+        {
+            button.ClampDelay = 60000;
+            button.SwitchClamped();
+            button.ClampDelay = 0;
+            for (int i = 0; i < 250 && button.IsClamped; i++)
+                Thread.Sleep(20);
+            Assert.False(button.IsClamped);
+        }
+    }
+
+    public class DigitalClockTests
+    {
+        [Fact]
+        public void ClockPaintsAtItsDefaultSizeAndAfterAModeChange()
+        {
+            using (var clock = new DigitalClock.Clock())
+            using (var bitmap = new Bitmap(300, 200))
+            {
+                clock.DrawToBitmap(bitmap, new Rectangle(0, 0, clock.Width, clock.Height));
+                clock.DisplayMode = DigitalClock.DisplayMode.OnlyTime;
+                clock.DrawToBitmap(bitmap, new Rectangle(0, 0, clock.Width, clock.Height));
+            }
+        }
     }
 }
