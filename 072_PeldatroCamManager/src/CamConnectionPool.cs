@@ -181,7 +181,7 @@ namespace Peldatro.CamManager
                                         MemoryStream stream = new MemoryStream();
                                         sender.WriteCameraTypeParameters(stream);
                                         if (row.Table.Columns.Contains("CameraTypeParameters"))
-                                            row["CameraTypeParameters"] = stream.GetBuffer();
+                                            row["CameraTypeParameters"] = stream.ToArray();
                                     }
                                 }
                                 if (row.RowState == DataRowState.Modified)
