@@ -126,6 +126,55 @@ namespace Peldatro.Tests.CamManager
             Assert.Same(reloaded.GetConnectionForCamera(camera.CameraID), reloaded.GetConnectionList().Single());
         }
 
+        // A URL and a full-screen profile given to a stored camera are written with the rest of its row.
+        [Fact]
+        public void StoredCamera_UrlAndScreenProfileWrittenOnUpdate()
+        {
+            var pool = NewPool();
+            pool.LoadSettings(Db);
+            DataRow row = pool.CameraListData.NewRow();
+            row["CameraID"] = CameraListSerialization.GetCameraID(Db);
+            row["Name"] = "Yard";
+            row["MacAddress"] = "00-11-22-33-44-77";
+            row["IP"] = "127.0.0.1";
+            pool.CameraListData.Rows.Add(row);
+            CameraListSerialization.WriteCameraInfoList(Db, pool.CameraListData);
+
+            row["URL"] = "rtsp://127.0.0.1:8554/live";
+            row["FullScreenProfile"] = "main";
+            CameraListSerialization.WriteCameraInfoList(Db, pool.CameraListData);
+
+            DataRow stored = CameraListSerialization.ReadCameraInfoList(Db).Rows.Cast<DataRow>().Single();
+            Assert.Equal("rtsp://127.0.0.1:8554/live", stored["URL"]);
+            Assert.Equal("main", stored["FullScreenProfile"]);
+        }
+
+        // A camera reached by address that is given a URL in its row switches to a URL connection string.
+        [Fact]
+        public void UrlGivenToCameraRow_SwitchesItsConnectionString()
+        {
+            var pool = NewPool();
+            pool.LoadSettings(Db);
+            DataRow row = pool.CameraListData.NewRow();
+            row["CameraID"] = CameraListSerialization.GetCameraID(Db);
+            row["MacAddress"] = "00-11-22-33-44-88";
+            row["IP"] = "127.0.0.1";
+            row["Port"] = 5000;
+            row["Http"] = 8080;
+            row["Channel"] = 0;
+            row["CamType"] = CamType.BSeries.ToString();
+            row["CamModel"] = "B2230";
+            pool.CameraListData.Rows.Add(row);
+            IAMCamera camera = pool.CreateConnection(row).Camera;
+
+            row["URL"] = "rtsp://127.0.0.1:8554/live";
+            pool.UpdateCameraInfoFromRow(row);
+
+            Assert.Equal("rtsp://127.0.0.1:8554/live", Assert.IsType<UrlConString>(camera.conString).Url);
+            Assert.Equal("127.0.0.1", camera.conString.ip);
+            Assert.Equal(8080, camera.conString.HttpPort);
+        }
+
         // A stored row without ports, channel, profile, series or model (an older table) is completed with the
         // defaults (data and web port 80, RTSP 554, channel 0) when the pool loads it, and written back.
         [Fact]
