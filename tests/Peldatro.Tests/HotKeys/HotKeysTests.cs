@@ -184,5 +184,25 @@ namespace Peldatro.Tests.HotKeys
                 Assert.Equal("User layout (Ctrl+`)", tip.GetToolTip(button));
             }
         }
+
+        [Fact]
+        public void ClearedShortcutLeavesItsMenuItemAndTooltip()
+        {
+            LoadShortcuts();
+            using (var item = new ToolStripMenuItem("Full screen"))
+            using (var button = new Button())
+            using (var tip = new ToolTip())
+            {
+                tip.SetToolTip(button, "User layout");
+                WinFormsShortcutManager.Instance.BindCommandToControl((int)TestCommands.FullScreen, item);
+                WinFormsShortcutManager.Instance.BindCommandToControl((int)TestCommands.SelectUserView, button, tip);
+
+                factory.Commands[TestCommands.FullScreen].ClearShortcut();
+                factory.Commands[TestCommands.SelectUserView].ClearShortcut();
+
+                Assert.Equal(Keys.None, item.ShortcutKeys);
+                Assert.DoesNotContain("Ctrl+`", tip.GetToolTip(button));
+            }
+        }
     }
 }
