@@ -1022,7 +1022,7 @@ namespace Peldatro.SMSeries
 
             target._type = source._type;
             target.cameraID = source.cameraID;
-            try { target._CamID = Convert.ToInt32(source._CamID); }
+            try { target._CamID = source._CamID; }
             catch { }
             target.deviceName = source.deviceName;
             target._deviceGroup = source._deviceGroup;
