@@ -672,7 +672,7 @@ namespace Peldatro.SVSeries
             target.cameraID = source.cameraID;
             try
             {
-                target._CamID = Convert.ToInt32(source._CamID);
+                target._CamID = source._CamID;
             }
             catch { }
             target.deviceName = source.deviceName;
