@@ -245,6 +245,19 @@ namespace Peldatro.Tests.RKSeries
         }
 
         [Fact]
+        public void Reboot_WithoutRequestToDevice_SendsNoReboot()
+        {
+            using (var dev = new RkDevice())
+            {
+                var cam = CreateCam(dev.ConString());
+                cam.Connect(dev.ConString());
+                cam.Reboot(TimeSpan.FromSeconds(120), TimeSpan.FromSeconds(30), false, false);
+                Assert.DoesNotContain("/API/Maintenance/DeviceReboot/Set", dev.Paths);
+                Assert.Equal(ConStatus.Disconnected, cam.status);
+            }
+        }
+
+        [Fact]
         public void SetDefaultParameter_KeepingNetwork_ResetsAllButNetworkAndForgetsCredentials()
         {
             using (var dev = new RkDevice())
