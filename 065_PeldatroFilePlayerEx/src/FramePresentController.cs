@@ -234,9 +234,12 @@ namespace Peldatro.FilePlayerEx
                         {
                             // Consecutive seek requests collapse into the newest one so fast
                             // scrubbing does not replay every intermediate position. The peek loop
-                            // runs without the queue lock.
-                            while (operationsQueue.Count > 0 && operationsQueue.Peek().type == OperationType.SetPresentTimeWithPaint)
-                                operation = operationsQueue.Dequeue();
+                            // runs under the queue lock.
+                            lock (operationsQueue)
+                            {
+                                while (operationsQueue.Count > 0 && operationsQueue.Peek().type == OperationType.SetPresentTimeWithPaint)
+                                    operation = operationsQueue.Dequeue();
+                            }
                             SetPresentTimeWithPaint((DateTime)operation.detail, PositionSeekType.KeyFrame);
                         }
                         else if (operation.type == OperationType.SwitchPlayerModeMessageSend)
@@ -1202,8 +1205,10 @@ namespace Peldatro.FilePlayerEx
                 {
                     if (playerState == PlayerStatus.Play)
                         Pause();
-                    ExportForm form = new ExportForm(sourceStream, timeBound, IsOsdOn);
-                    form.ShowDialog();
+                    using (ExportForm form = new ExportForm(sourceStream, timeBound, IsOsdOn))
+                    {
+                        form.ShowDialog();
+                    }
                 }
                 catch (ThreadAbortException)
                 {
@@ -1644,6 +1649,8 @@ namespace Peldatro.FilePlayerEx
             {
                 lock (presentFrameLocked)
                 {
+                    if (sourceStream != null)
+                        sourceStream.ChangeFrameStream -= new ChangeFrameStreamEventHandler(SourceStream_ChangeFrameStream);
                     sourceStream = value;
                     if (sourceStream != null)
                     {
@@ -1918,8 +1925,6 @@ namespace Peldatro.FilePlayerEx
                 sourceStream.ChangeFrameStream -= SourceStream_ChangeFrameStream;
             }
 
-            ((CheckDisposable)highResolutionSleeper)?.Dispose();
-
             // остановка внутренних потоков
             if (autoPresentControl.autoPresentThread != null)
             {
@@ -1937,6 +1942,7 @@ namespace Peldatro.FilePlayerEx
                     autoPresentControl.autoPresentThread = null;
                 }
             }
+            ((CheckDisposable)highResolutionSleeper)?.Dispose();
             // очистка ресурсов
 
             if (framePresenter != null)
@@ -1968,6 +1974,8 @@ namespace Peldatro.FilePlayerEx
                     operationExecuteThread = null;
                 }
             }
+            if (operationsQueueSemaphore != null)
+                operationsQueueSemaphore.Close();
             if (presentGopGroup != null)
                 presentGopGroup.Clear();
         }
