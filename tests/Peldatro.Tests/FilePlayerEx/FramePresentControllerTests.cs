@@ -81,5 +81,56 @@ namespace Peldatro.Tests.FilePlayerEx
             }
             Assert.Equal(Enumerable.Range(0, 6).Select(i => Start.AddMilliseconds(100 * i)), times);
         }
+
+        private static string Pixels(Bitmap picture)
+        {
+            var pixels = new System.Text.StringBuilder();
+            for (int y = 0; y < picture.Height; y += 8)
+                for (int x = 0; x < picture.Width; x += 8)
+                    pixels.Append(picture.GetPixel(x, y).ToArgb()).Append(',');
+            return pixels.ToString();
+        }
+
+        // A captured picture is the caller's: the next capture of a later frame leaves it as it was.
+        [Fact]
+        public void CapturedPictureStaysAsTakenAfterTheNextCapture()
+        {
+            string file = WriteRecording();
+            var stream = new FrameStreamAVI(file, Start);
+            stream.Open();
+            var table = new DataTable();
+            foreach (string column in new[] { "TIMETAG", "DESTINATION", "FILENAME", "FILESIZE", "DEVICEIP", "DEVICETYPE", "MOTIONDETECTION", "CLOSE_TIMETAG", "CHANNEL" })
+                table.Columns.Add(column);
+            table.Rows.Add(Start, dir, "call.avi", new FileInfo(file).Length, "127.0.0.1", "", 0, Start.AddSeconds(1), 0);
+
+            using (var form = new Form())
+            {
+                var panel = new Panel();
+                form.Controls.Add(panel);
+                var controller = new FramePresentController(panel.Handle, 0);
+                try
+                {
+                    controller.SourceStream = new SourceStream();
+                    controller.SourceStream.LoadFileList(table, new List<FrameStream> { stream });
+                    controller.SetPresentTime(Start, new TimeSpanBound(Start, Start.AddSeconds(1)), false);
+                    controller.SetPresentTimeWithPaint(Start);
+                    using (Bitmap first = controller.GetPicture())
+                    {
+                        string taken = Pixels(first);
+                        for (int i = 0; i < 5; i++)
+                            controller.PresentNext();
+                        using (Bitmap second = controller.GetPicture())
+                        {
+                            Assert.NotEqual(taken, Pixels(second));
+                            Assert.Equal(taken, Pixels(first));
+                        }
+                    }
+                }
+                finally
+                {
+                    controller.Dispose();
+                }
+            }
+        }
     }
 }
