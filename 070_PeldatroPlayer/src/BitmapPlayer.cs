@@ -331,7 +331,7 @@ namespace Peldatro.Player
                         AddToOSD(g, osdStrings, textOverlay.Title);
 
                     if (textOverlay.IsVisibleDate)
-                        AddToOSD(g, osdStrings, DateTime.Now.ToString("dd MMMM yyyy "));
+                        AddToOSD(g, osdStrings, DateTime.Now.ToString("dd MMMM yyyy ", culture.DateTimeFormat));
 
                     if (textOverlay.IsVisibleWeek)
                         AddToOSD(g, osdStrings, "(" + DateTime.Now.ToString("dddd", culture.DateTimeFormat) + ")");
