@@ -52,7 +52,7 @@ namespace Peldatro.AudioVideoFormats.H264
         {
             get
             {
-                int idc = vui_parameters.aspect_ratio_idc;
+                int idc = vui_parameters != null ? vui_parameters.aspect_ratio_idc : 0;
 
                 switch (idc)
                 {
@@ -129,8 +129,8 @@ namespace Peldatro.AudioVideoFormats.H264
                     cropUnitY = subHeightC * (2 - frame_mbs_only_flag);
                 }
 
-                return new VideoResolution(((int)pic_width_in_mbs_minus1 + 1) * 16 - cropUnitX * (int)frame_crop_right_offset,
-                    ((int)pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - cropUnitY * (int)frame_crop_bottom_offset);
+                return new VideoResolution(((int)pic_width_in_mbs_minus1 + 1) * 16 - cropUnitX * (int)(frame_crop_left_offset + frame_crop_right_offset),
+                    ((int)pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - cropUnitY * (int)(frame_crop_top_offset + frame_crop_bottom_offset));
             }
         }
 
@@ -470,12 +470,12 @@ namespace Peldatro.AudioVideoFormats.H264
                 return;
 
             var bits = new BitArray(new[] { data[byteOffset++] });
-            constraint_set0_flag = (byte)(bits[0] ? 1 : 0);
-            constraint_set1_flag = (byte)(bits[1] ? 1 : 0);
-            constraint_set2_flag = (byte)(bits[2] ? 1 : 0);
-            constraint_set3_flag = (byte)(bits[3] ? 1 : 0);
-            constraint_set4_flag = (byte)(bits[4] ? 1 : 0);
-            constraint_set5_flag = (byte)(bits[5] ? 1 : 0);
+            constraint_set0_flag = (byte)(bits[7] ? 1 : 0);
+            constraint_set1_flag = (byte)(bits[6] ? 1 : 0);
+            constraint_set2_flag = (byte)(bits[5] ? 1 : 0);
+            constraint_set3_flag = (byte)(bits[4] ? 1 : 0);
+            constraint_set4_flag = (byte)(bits[3] ? 1 : 0);
+            constraint_set5_flag = (byte)(bits[2] ? 1 : 0);
             if (byteOffset > validOffset)
                 return;
 
