@@ -114,8 +114,8 @@ namespace Peldatro.RecordFileStream
             Int32 offset = 0;
             data[offset++] = (Byte)profileAndLevelIndication;
             // Stream type is shifted into the upper 6 bits with the up-stream flag in bit 1. For
-            // example, type 5 gives 0x14, or 0x16 with up-stream. Bit 0 is always written as zero.
-            data[offset++] = (Byte)((streamType << 2) | (upStream ? 0x02 : 0x00));
+            // example, type 5 gives 0x14, or 0x16 with up-stream. Bit 0 is specificInfoFlag.
+            data[offset++] = (Byte)((streamType << 2) | (upStream ? 0x02 : 0x00) | (specificInfoFlag ? 0x01 : 0x00));
             ByteController.WriteBytes(bufferSizeDB, data, ref offset, 3);
             ByteController.WriteBytes(maxBitrate, data, ref offset, 4);
             ByteController.WriteBytes(avgBitrate, data, ref offset, 4);
