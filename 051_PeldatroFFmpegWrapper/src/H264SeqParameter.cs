@@ -84,8 +84,7 @@ namespace Peldatro.FFmpegWrapper
 		/// </summary>
 		public string aspect_ratio_idc_name {
 			get {
-				// Throws if vui_parameters is null, so call only when VUI parameters were parsed.
-				int aspect_ratio_idc = vui_parameters.aspect_ratio_idc;
+				int aspect_ratio_idc = vui_parameters != null ? vui_parameters.aspect_ratio_idc : 0;
 				switch (aspect_ratio_idc) {
 					case 0:
 						return "unspecified";
@@ -161,12 +160,11 @@ namespace Peldatro.FFmpegWrapper
 					CropUnitY = SubHeightC * (2 - frame_mbs_only_flag);
 				}
 
-				// Only right and bottom crop offsets are subtracted. Example: 120 by 68
-				// macroblocks, frame-only, bottom offset 4 gives 1920 by 1088 - 2*4 = 1920 by
-				// 1080.
+				// Example: 120 by 68 macroblocks, frame-only, bottom offset 4 gives 1920 by
+				// 1088 - 2*4 = 1920 by 1080.
 				return new VideoResolution(
-					(int)(pic_width_in_mbs_minus1 + 1) * 16 - CropUnitX * (int)frame_crop_right_offset
-					,(int)(pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - CropUnitY * (int)frame_crop_bottom_offset
+					(int)(pic_width_in_mbs_minus1 + 1) * 16 - CropUnitX * (int)(frame_crop_left_offset + frame_crop_right_offset)
+					,(int)(pic_height_in_map_units_minus1 + 1) * 16 * (2 - frame_mbs_only_flag) - CropUnitY * (int)(frame_crop_top_offset + frame_crop_bottom_offset)
 				);
 			}
 		}
