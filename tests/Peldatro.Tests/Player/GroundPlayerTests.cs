@@ -45,6 +45,13 @@ namespace Peldatro.Tests.Player
             }
         }
 
+        // A stream whose resolution is not known yet: the player refuses it with its init exception.
+        [Fact]
+        public void GroundPlayer_UnknownResolution_ThrowsInitException()
+        {
+            Assert.Throws<VideoPlayerInitException>(() => new GroundPlayer(new ConString { ip = "127.0.0.1" }, new StreamInfo(null) { VideoFormat = StreamFormat.H264 }, false));
+        }
+
         // Ctrl+T on an intercom: the audio thread takes a frame only under the queue's lock, so the drop path
         // (ClearIncomingQueues) emptying the queue while the thread waits for that lock publishes no error.
         [Fact]
