@@ -3017,7 +3017,7 @@ namespace Peldatro.FilePlayerEx
                         (osdSettings.IsVideoFramerateShow ? "FPS: " + osdSettings.VideoFramerate.ToString("F1") + " " : "") +
                         (osdSettings.IsVideoBitrateShow ? "Bitrate: " + osdSettings.VideoBitrate.ToString("F2") : ""),
                         osdSettings.IsTimeShow ? capturedFrame.frameTime.ToLongTimeString() : "",
-                        (osdSettings.IsDateShow ? capturedFrame.frameTime.ToString("dd MMMM yyyy ") : "") +
+                        (osdSettings.IsDateShow ? capturedFrame.frameTime.ToString("dd MMMM yyyy ", Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture.DateTimeFormat) : "") +
                         (osdSettings.IsWeekDayShow
                             ? "(" +
                               capturedFrame.frameTime.ToString("dddd", Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture.DateTimeFormat) +
