@@ -356,7 +356,7 @@ namespace VisualComponents
         private void tb_Enter(object sender, System.EventArgs e)
         {
             if (tb.Text.Length > 0)
-                this.CreateGraphics().DrawImage(_revealPassGlyph, _revealPassGlyphRect);
+                using (Graphics g = this.CreateGraphics()) g.DrawImage(_revealPassGlyph, _revealPassGlyphRect);
         }
 
         /// <summary>
