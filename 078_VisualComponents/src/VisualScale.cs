@@ -446,7 +446,7 @@ namespace VisualComponents
                 Point cursorPoint = e.Location;
                 if (Parent != null)
                     cursorPoint = Parent.PointToClient(panel.PointToScreen(e.Location));
-                lblMessage.Left = cursorPoint.X + 15 + lblMessage.Width <= DisplayRectangle.Right ?
+                lblMessage.Left = cursorPoint.X + 15 + lblMessage.Width <= Right ?
                     cursorPoint.X + 15 : Right - lblMessage.Width - 2;
 
                 OnFingerPositionChanged();
