@@ -117,6 +117,15 @@ namespace Peldatro.Tests.VisualComponents
         }
 
         [Fact]
+        public void TimeScaleGivesTheFingerTimeInMilliseconds()
+        {
+            // 065 MonthGridPlayerForm shows this value as the play position.
+            var scale = FilledTimeScale();
+            Reported(scale, s => s.SetFingerToDataEnd(true));
+            Assert.InRange(scale.CurrentTimeMilliseconds, 3600000 - 7200, 3600000 + 7200);
+        }
+
+        [Fact]
         public void VisualScaleMapsValueToFingerAndIgnoresValuesOutOfRange()
         {
             // 065 volume and rate scales.
