@@ -312,11 +312,10 @@ namespace Peldatro.Player
             if (overlayBitmap == null)
                 return;
 
-            // Redraws the cached overlay only before the first counted
-            // paint, or once the paint counter exceeds the configured frame rate. Otherwise the
-            // previously rendered bitmap is reused.
-            if (overlayBitmap == null || 
-                overlayBitmapMakeCounter > videoOptions.FrameRate || overlayBitmapMakeCounter == 0)
+            // Redraws the cached overlay only before the first counted paint, or once the paint
+            // counter exceeds the configured frame rate. Otherwise the previously rendered bitmap
+            // is reused.
+            if (overlayBitmapMakeCounter > videoOptions.FrameRate || overlayBitmapMakeCounter == 0)
             {
                 using (Graphics g = Graphics.FromImage(overlayBitmap))
                 {

@@ -321,7 +321,6 @@ namespace Peldatro.JoystickManagement
 
             // lastItems holds the buttons seen down on the previous poll. Down and Up fire only on
             // a change, so a button held over ten polls raises one Down and, on release, one Up.
-
             for (int i = 0; i < s.Length; ++i)
             {
                 JoystickPressButtons joybutton = (JoystickPressButtons)i;
