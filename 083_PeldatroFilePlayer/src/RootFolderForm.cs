@@ -67,8 +67,8 @@ namespace Peldatro.FilePlayer
 			// When the user declines to keep changes, the result is forced to Cancel.
 			// ExitWithSaving and ExitWithoutSaving clear isListChanged before Close, so they never
 			// reach this question.
-			if(isListChanged && (MessageBox.Show(Messages.ChangeSavingQuestion, Messages.ChangeSavingConfirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes))
-				this.DialogResult = DialogResult.Cancel;
+			if(isListChanged)
+				this.DialogResult = (MessageBox.Show(Messages.ChangeSavingQuestion, Messages.ChangeSavingConfirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) ? DialogResult.OK : DialogResult.Cancel;
 			PeldatroMessageFilter.ShorticutPressedEvent -=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
 		}
 
@@ -130,7 +130,7 @@ namespace Peldatro.FilePlayer
 
 		private void AddFolder()
 		{
-			RootFolderDescriptionForm rootFolderMessageDialog = new RootFolderDescriptionForm();
+			using(RootFolderDescriptionForm rootFolderMessageDialog = new RootFolderDescriptionForm())
 			if((rootFolderMessageDialog.ShowDialog(this) == DialogResult.OK) && (rootFolderMessageDialog.FolderName.Trim().Length > 0))
 			{
 				DataGridViewRow currentRow = null;
@@ -254,7 +254,8 @@ namespace Peldatro.FilePlayer
 		/// <param name="password">user password</param>
 		private void EditRootFolder(string editFolder, string login, string password)
 		{
-			RootFolderDescriptionForm rootFolderMessageDialog = new RootFolderDescriptionForm();
+			using(RootFolderDescriptionForm rootFolderMessageDialog = new RootFolderDescriptionForm())
+			{
 			rootFolderMessageDialog.FolderName = editFolder;
 			rootFolderMessageDialog.Username = login;
 			rootFolderMessageDialog.Password = password;
@@ -263,18 +264,6 @@ namespace Peldatro.FilePlayer
 			// dialog that changes only login or password leaves the row as it was.
 			if((rootFolderMessageDialog.ShowDialog(this) == DialogResult.OK) && (rootFolderMessageDialog.FolderName.Trim().Length > 0) && (rootFolderMessageDialog.FolderName.Trim().ToLower() != editFolder.ToLower()))
 			{
-				// The old row is removed before the new one is added, so the edited entry moves to
-				// the end of the list.
-				foreach(DataRow dtRow in rootFoldersDataSet.Tables["RootFolders"].Rows)
-				{
-					if((dtRow.RowState != DataRowState.Deleted) && ((string)dtRow["folder"] == editFolder))
-					{
-						dtRow.Delete();
-						btnOK.Enabled = true;
-						break;
-					}
-				}
-
 				DataGridViewRow currentRow = null;
 				foreach(DataGridViewRow row in (IEnumerable)rootFolderList.Rows)
 				{
@@ -291,11 +280,24 @@ namespace Peldatro.FilePlayer
 					return;
 				}
 
+				// The old row is removed before the new one is added, so the edited entry moves to
+				// the end of the list.
+				foreach(DataRow dtRow in rootFoldersDataSet.Tables["RootFolders"].Rows)
+				{
+					if((dtRow.RowState != DataRowState.Deleted) && ((string)dtRow["folder"] == editFolder))
+					{
+						dtRow.Delete();
+						btnOK.Enabled = true;
+						break;
+					}
+				}
+
 				rootFoldersDataSet.Tables[@"RootFolders"].Rows.Add(new Object[]{rootFolderMessageDialog.FolderName, rootFolderMessageDialog.Username, rootFolderMessageDialog.Password});
 				rootFolderList.Rows[rootFolderList.Rows.Count - 1].Selected = true;
 
 				isListChanged = true;
 				btnOK.Enabled = true;
+			}
 			}
 		}
 
