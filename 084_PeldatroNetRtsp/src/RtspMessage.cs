@@ -105,9 +105,10 @@ namespace Peldatro.Net.Rtsp
         return true;
       }
 
-      // If Content-Length is larger than int.MaxValue, this cast wraps.
+      // A Content-Length larger than int.MaxValue cannot be held in the buffer, so the parse fails.
+      if (content.Headers.ContentLength.Value > int.MaxValue) return false;
       int contentLength = (int)content.Headers.ContentLength.Value;
-      if ((index + contentLength) > inputLength)
+      if (contentLength > (inputLength - index))
       {
         needMoreBytes = true;
         return false;
