@@ -139,24 +139,26 @@ namespace Peldatro
                             bool checkEquality,
                             bool throwPropertyChanged)
         {
-            // With equality checking off, the value is always written and, by default, the event
-            // is raised.
-            var isValueChanged = checkEquality == false || Values.ContainsKey(propertyName) == false
+            bool isValueChanged;
+            lock (Values)
+            {
+                // With equality checking off, the value is always written and, by default, the event
+                // is raised.
+                isValueChanged = checkEquality == false || Values.ContainsKey(propertyName) == false
                                  || Equals(Values[propertyName], value) == false;
+
+                if (isValueChanged)
+                    Values[propertyName] = value;
+            }
 
             if (isValueChanged == false)
             {
                 return false;
             }
 
-            // Handlers run while this lock is held.
-            lock (Values)
-            {
-                Values[propertyName] = value;
-
-                if (throwPropertyChanged)
-                    RaisePropertyChanged(propertyName);
-            }
+            // Handlers run after this lock is released.
+            if (throwPropertyChanged)
+                RaisePropertyChanged(propertyName);
 
             return true;
         }
@@ -193,15 +195,21 @@ namespace Peldatro
                            T defaultValue = default(T),
                            bool throwPropertyChanged = DefaultGetPropertyChangedRaising)
         {
-            if (Values.ContainsKey(propertyName))
-                return (T) Values[propertyName];
+            lock (Values)
+            {
+                if (Values.ContainsKey(propertyName))
+                    return (T) Values[propertyName];
 
-            // A first read stores the default without an equality check and, by default, without
-            // raising PropertyChanged.
-            Set(propertyName,
-                defaultValue,
-                DefaultGetCheckEquality,
-                throwPropertyChanged);
+                // A first read stores the default without an equality check and, by default, without
+                // raising PropertyChanged.
+                Set(propertyName,
+                    defaultValue,
+                    DefaultGetCheckEquality,
+                    false);
+            }
+
+            if (throwPropertyChanged)
+                RaisePropertyChanged(propertyName);
             return defaultValue;
         }
 
