@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Microsoft.ApplicationBlocks.ExceptionManagement;
 
 namespace Peldatro
 {
@@ -13,6 +14,11 @@ namespace Peldatro
             // The worker is not kept; method runs on a thread-pool thread.
             BackgroundWorker backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += method;
+            backgroundWorker.RunWorkerCompleted += (sender, e) =>
+            {
+                if (e.Error != null)
+                    ExceptionManager.Publish(e.Error);
+            };
             backgroundWorker.RunWorkerAsync();
         }
     }
