@@ -253,7 +253,14 @@ namespace Peldatro
                         ((EventHandler<SourceEventArgs>)subscriber).BeginInvoke(this, e,
                             ar =>
                             {
-                                ((EventHandler<SourceEventArgs>)subscriber).EndInvoke(ar);
+                                try
+                                {
+                                    ((EventHandler<SourceEventArgs>)subscriber).EndInvoke(ar);
+                                }
+                                catch (Exception endException)
+                                {
+                                    ExceptionManager.Publish(new Exception("RegStateDeviceChanged", endException));
+                                }
                             }, null);
                     }
                     catch (Exception exception)
