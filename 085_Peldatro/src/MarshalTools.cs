@@ -160,7 +160,7 @@ namespace Peldatro
                 GCHandle gcHandle = GCHandle.Alloc(array.Array, GCHandleType.Pinned);
                 try
                 {
-                    Marshal.StructureToPtr(structure, Marshal.UnsafeAddrOfPinnedArrayElement(array.Array, array.Offset), true);
+                    Marshal.StructureToPtr(structure, Marshal.UnsafeAddrOfPinnedArrayElement(array.Array, array.Offset), false);
                     return structureSize;
                 }
                 finally { gcHandle.Free(); }
