@@ -6,6 +6,7 @@ using System.IO;
 using System.Security;
 using System.Text;
 using System.Net;
+using System.Net.NetworkInformation;
 using log4net;
 
 namespace Peldatro
@@ -305,9 +306,9 @@ namespace Peldatro
                 if (!Path.GetPathRoot(path).StartsWith(@"\\"))
                     return true;
 
-                // Unlike connect, the full path is passed here rather than its root. The highest
+                // As in connect, the root of the path is passed here. The highest
                 // force level closes the connection even when files are still open on it.
-                int retVal = NetUseDel("", path, USE_LOTS_OF_FORCE);
+                int retVal = NetUseDel("", Path.GetPathRoot(path), USE_LOTS_OF_FORCE);
                 if (retVal != 0)
                     {
                     throw new Win32Exception(retVal);
@@ -382,7 +383,7 @@ namespace Peldatro
                 // The sizes are in characters and are passed by ref, so the call can report the
                 // length it needs. Names or passwords longer than 100 characters make this call
                 // fail and throw.
-                if (CredUnPackAuthenticationBufferW(
+                bool unpacked = CredUnPackAuthenticationBufferW(
                         CRED_PACK_FLAGS.PROTECTED_CREDENTIALS,
                         outCredBuffer,
                         outCredSize,
@@ -391,7 +392,9 @@ namespace Peldatro
                         domainBuf,
                         ref maxDomain,
                         passwordBuf,
-                        ref maxPassword))
+                        ref maxPassword);
+                Marshal.FreeCoTaskMem(outCredBuffer);
+                if (unpacked)
                 {
                     userName = usernameBuf.ToString();
                     password = passwordBuf.ToString();
@@ -568,9 +571,12 @@ namespace Peldatro
             {
                 p.StartInfo.FileName = "netsh";
                 p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                p.StartInfo.UseShellExecute = true;
+                p.StartInfo.CreateNoWindow = false;
+                p.StartInfo.Verb = @"runas";
                 string param = "interface ip delete neighbors";
                 // A negative index or an empty address leaves that argument out. With neither one,
-                // netsh deletes the whole neighbour cache. This call runs without the runas verb.
+                // netsh deletes the whole neighbour cache. This call also runs with the runas verb.
                 if (interfaceIndex >= 0)
                     param += string.Format(" {0}", interfaceIndex);
                 if (ipAddress != "")
@@ -624,8 +630,16 @@ namespace Peldatro
         /// <returns>Если операция прошла успешно — <see langword="true"/>, в противном случае — <see langword="false"/>.</returns>
         public static bool FlushARPTable(int interfaceIndex = -1)
         {
-            // The default of -1 reaches netsh as "all interfaces". On older systems the same -1 is
-            // passed straight to FlushIpNetTable as the index.
+            // The default of -1 reaches netsh as "all interfaces". On older systems -1 flushes
+            // each IPv4 interface in turn through FlushIpNetTable.
+            if (Environment.OSVersion.Version.Major <= 5 && interfaceIndex < 0)
+            {
+                bool flushed = true;
+                foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+                    if (ni.Supports(NetworkInterfaceComponent.IPv4) && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                        flushed &= Delete2ARPTableByIphlpapi(ni.GetIPProperties().GetIPv4Properties().Index, "") == 0;
+                return flushed;
+            }
             return ((Environment.OSVersion.Version.Major > 5) ?
                 Delete2ARPTableByNetsh(interfaceIndex, "") : Delete2ARPTableByIphlpapi(interfaceIndex, "")) == 0;
         }
