@@ -323,10 +323,11 @@ namespace RenveBex
 		private void ShowAddActionForm(object sender, EventArgs e)
 		{
 			IAMCamera camFromTree = GetCamFromTree(CamTreeView);
+			AddEventForm addEventForm = null;
 			try
 			{
 				ICamEvent camEvent = (ICamEvent)TreeNodeICamEvent[CamTreeView.SelectedNode];
-				AddEventForm addEventForm = new AddEventForm(GetActionsToAdd(camEvent));
+				addEventForm = new AddEventForm(GetActionsToAdd(camEvent));
 				if (addEventForm.ShowDialog(this) != DialogResult.OK)
 				{
 					return;
@@ -403,6 +404,10 @@ namespace RenveBex
 			catch (Exception exceptionToHandle)
 			{
 				ExceptionManager.Publish(new AddEventActionException(camFromTree.conString, exceptionToHandle));
+			}
+			finally
+			{
+				addEventForm?.Dispose();
 			}
 		}
 
@@ -774,7 +779,11 @@ namespace RenveBex
 		private bool IsTextWider(Control ctrl, string text)
 		{
 			bool result = false;
-			int num = (int)ctrl.CreateGraphics().MeasureString(text, ctrl.Font).Width;
+			int num;
+			using (Graphics graphics = ctrl.CreateGraphics())
+			{
+				num = (int)graphics.MeasureString(text, ctrl.Font).Width;
+			}
 			if (ctrl.Width < num)
 			{
 				result = true;
@@ -797,6 +806,7 @@ namespace RenveBex
 						val = num;
 					}
 				}
+				graphics.Dispose();
 				comboBox.DropDownWidth = val;
 			}
 		}
