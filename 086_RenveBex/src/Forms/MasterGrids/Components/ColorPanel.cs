@@ -44,12 +44,15 @@ namespace RenveBex.Forms.MasterGrids.Components
             }
             // The border is inset by BorderWidth on every side. For example, with width 1 on a
             // 100x50 panel it draws at (1,1) with size 98x48.
-            e.Graphics.DrawRectangle(
-                new Pen(BorderColor, BorderWidth),
-                BorderWidth, 
-                BorderWidth,
-                this.ClientSize.Width - BorderWidth * 2,
-                this.ClientSize.Height - BorderWidth * 2);
+            using (Pen pen = new Pen(BorderColor, BorderWidth))
+            {
+                e.Graphics.DrawRectangle(
+                    pen,
+                    BorderWidth, 
+                    BorderWidth,
+                    this.ClientSize.Width - BorderWidth * 2,
+                    this.ClientSize.Height - BorderWidth * 2);
+            }
         }
     }
 }
