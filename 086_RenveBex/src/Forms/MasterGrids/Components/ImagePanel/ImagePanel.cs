@@ -103,7 +103,8 @@ namespace RenveBex.Forms.MasterGrids.Components.ImagePanel
             {
                 if (_graphics != null)
                 {
-                    _graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, Color.Black)), new Rectangle(0, 0, Width, Height));
+                    using (var brush = new SolidBrush(Color.FromArgb(255, Color.Black)))
+                        _graphics.FillRectangle(brush, new Rectangle(0, 0, Width, Height));
                     if (_image != null)
                     _graphics.DrawImage(ImageWorker.ScalePicture(_image, Width, Height), new Point(0, 0));
 
@@ -146,6 +147,21 @@ namespace RenveBex.Forms.MasterGrids.Components.ImagePanel
 
             SizeChanged -= SizeChangedHandler;
             base.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                lock (_sync)
+                {
+                    _graphics?.Dispose();
+                    _graphics = null;
+                    _stringFormat?.Dispose();
+                }
+            }
+
+            base.Dispose(disposing);
         }
 
         #endregion
