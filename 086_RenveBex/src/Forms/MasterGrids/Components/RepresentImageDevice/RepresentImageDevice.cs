@@ -224,7 +224,6 @@ namespace RenveBex.Forms.MasterGrids.Components.RepresentImageDevice
         /// </summary>
         public void Dispose()
         {
-            _deviceImage.Dispose();
             _deviceImage.ImageHandler -= DeviceImageHandler;
             _deviceImage.ErrorHandler -= DeviceImageErrorHandler;
 
@@ -246,6 +245,23 @@ namespace RenveBex.Forms.MasterGrids.Components.RepresentImageDevice
         {
             if (disposing && components != null)
                 components.Dispose();
+
+            if (disposing)
+            {
+                _deviceImage.ImageHandler -= DeviceImageHandler;
+                _deviceImage.ErrorHandler -= DeviceImageErrorHandler;
+                _deviceImage.Dispose();
+
+                lock (_sync)
+                {
+                    _graphics?.Dispose();
+                    _graphics = null;
+                    _penError.Dispose();
+                    _penMain.Dispose();
+                    _penSelect.Dispose();
+                    _penDefault.Dispose();
+                }
+            }
 
             base.Dispose(disposing);
         }
