@@ -213,7 +213,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Class
             // The drag starts only after the pointer leaves the system drag box around the press
             // point, which prevents accidental drags on ordinary clicks.
             if ((e.Button & MouseButtons.Left) == MouseButtons.Left && dragBoxDevice != Rectangle.Empty
-                && !dragBoxDevice.Contains(e.X, e.Y) && _parameter.View.DataGridViewDevices.Rows.Count >= selectedIndexDevice)
+                && !dragBoxDevice.Contains(e.X, e.Y) && _parameter.View.DataGridViewDevices.Rows.Count > selectedIndexDevice)
             {
                 _parameter.View.DataGridViewDevices.DoDragDrop(_parameter.View.DataGridViewDevices.Rows[selectedIndexDevice],
                     DragDropEffects.Copy);
