@@ -973,7 +973,7 @@ namespace RenveBex.Forms.MasterGrids.Core
         {
             //Проверяем ряд на на присутсвие, ведь мы могли его удалить, а
             //потом выбросить обратно в список устройств.
-            if (_parameter.View.DataGridViewDevices.Rows.Count >= row.Index)
+            if (row.Index >= 0 && _parameter.View.DataGridViewDevices.Rows.Count > row.Index)
             {
                 int id = Int32.Parse(row.Cells[0].Value.ToString());
 
