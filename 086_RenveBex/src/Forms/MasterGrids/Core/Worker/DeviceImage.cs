@@ -71,6 +71,8 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 if (CheckStatus() == string.Empty)
                 {
                     _isStop = false;
+                    _device.CamStatusChanged -= CamStatusChanged;
+                    _device.CamStatusChanged += CamStatusChanged;
                     // The fetch runs on a pool thread so the caller never waits on the camera.
                     Task.Run(() => GetImageFromDeviceAsync());
                 }
@@ -116,6 +118,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                         // The stream is disposed after the handler returns, so the handler must
                         // use the image at once or copy it.
                         InternalImageHandler(Image.FromStream(stream));
+                        _isLoadImage = false;
                     }
                 }
                 else
@@ -263,7 +266,10 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             {
                 lock (_sync)
                 {
+                    if (_device != null)
+                        _device.CamStatusChanged -= CamStatusChanged;
                     _device = value;
+                    _device.CamStatusChanged -= CamStatusChanged;
                     _device.CamStatusChanged += CamStatusChanged;
                 }
             }
