@@ -68,7 +68,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             bool needAdd = false;
             // Doubling the single quote keeps the value a valid string literal inside the
             // DataTable filter expression.
-            DataRow row = ViewManager.instance.GetTableRow("ViewTemplate", string.Format("ViewTemplateName = '{0}'", Convert.ToString(_parameter.GetDBPrefixs)?.Replace("'", "''")));
+            DataRow row = ViewManager.instance.GetTableRow("ViewTemplate", string.Format("ViewTemplateName = '{0}'", Convert.ToString(template.Name)?.Replace("'", "''")));
 
             // если нет строки, то создаем ее и будем добавлять
             if (row == null)
