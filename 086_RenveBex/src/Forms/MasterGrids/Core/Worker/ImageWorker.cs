@@ -26,6 +26,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             // установка разрешения
             scaledBitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             // SourceCopy overwrites pixels instead of blending them, which keeps alpha as it is.
+            using (scaledBitmap)
             using (Graphics graph = Graphics.FromImage(scaledBitmap))
             {
                 graph.CompositingMode = CompositingMode.SourceCopy;
@@ -59,10 +60,9 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
             if (bitmap != null)
             {
                 ImageConverter converter = new ImageConverter();
-                using (MemoryStream ms = new MemoryStream((byte[])converter.ConvertTo(bitmap, typeof(byte[]))))
-                {
-                    image = Image.FromStream(ms);
-                }
+                // The stream must stay open for the lifetime of the image created from it.
+                MemoryStream ms = new MemoryStream((byte[])converter.ConvertTo(bitmap, typeof(byte[])));
+                image = Image.FromStream(ms);
             }
             else
             {
