@@ -670,21 +670,14 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
 
                 if (_startSelectionType)
                 {
-                    // Uses only the change in count to decide whether the rectangle grew or
-                    // shrank. Cells that leave the rectangle are repainted to Default.
-                    if (select.Count != _previousSelect.Count)
+                    // Compares the cells under the rectangle with the previous ones. Cells that
+                    // leave the rectangle are repainted to Default.
+                    if (select.Count != _previousSelect.Count || select.Except(_previousSelect).Any())
                     {
-                        if (select.Count > _previousSelect.Count)
-                        {
-                            List<Point> diff = select.Except(_previousSelect).ToList();
-                            MergeList(diff, _currentSelect);
-                        }
-                        else
-                        {
-                            List<Point> diff = _previousSelect.Except(select).ToList();
-                            SetStatusList(diff, Enums.ETypeSelection.Default);
-                            ExceptList(diff, _currentSelect);
-                        }
+                        List<Point> removed = _previousSelect.Except(select).ToList();
+                        SetStatusList(removed, Enums.ETypeSelection.Default);
+                        ExceptList(removed, _currentSelect);
+                        MergeList(select.Except(_previousSelect).ToList(), _currentSelect);
                     }
 
                     SetValidateStatusMerge(_select, _currentSelect);
@@ -697,7 +690,7 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 {
                     // During a deselect drag the cells under the rectangle are shown as Default
                     // and the rest are validated without them.
-                    if (select.Count != _currentSelect.Count)
+                    if (select.Count != _currentSelect.Count || select.Except(_currentSelect).Any())
                     {
                         SetStatusList(select, Enums.ETypeSelection.Default);
                         SetValidateStatusExcept(select, _select);
