@@ -92,6 +92,7 @@ namespace RenveBex
                     // stored key.
                     var commandType = (IpvCommands)startFromSixtyNumberCommand;
                     
+                    if (cam.OutputContactProgramList != null)
                     foreach (var outputContactProgram in cam.OutputContactProgramList)
                     {
                         // Command types above 27 get no shortcut, so contacts past that limit are
@@ -150,7 +151,7 @@ namespace RenveBex
                             // command is built, so it reflects the current device state.
                             var enabledOutputs = device.OutputContactProgramList;
 
-                            var outputContactProgram = enabledOutputs.FirstOrDefault(item => item.NumberContact == contactNumber);
+                            var outputContactProgram = enabledOutputs?.FirstOrDefault(item => item.NumberContact == contactNumber);
 
                             // The keep-open check runs only when the contact's program has Closure
                             // set. Every other contact is triggered directly.
@@ -216,13 +217,13 @@ namespace RenveBex
 
                 var messageText = string.Format(Messages.DisableKeepDoorsOpenQuestion, doorsSettingsPath);
 
-                var result = MessageBox.Show(
+                var result = (DialogResult)form.Invoke(new Func<DialogResult>(() => MessageBox.Show(
                     form,
                     messageText,
                     Messages.QuestionTitle,
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.Question
-                );
+                )));
 
                 if (result == DialogResult.Yes)
                 {
@@ -269,13 +270,13 @@ namespace RenveBex
 
                     var messageText = string.Format(Messages.DisableKeepDoorsOpenQuestion, doorsSettingsPath);
 
-                    var result = MessageBox.Show(
+                    var result = (DialogResult)form.Invoke(new Func<DialogResult>(() => MessageBox.Show(
                         form,
                         messageText,
                         Messages.QuestionTitle,
                         MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question
-                    );
+                    )));
 
                     if (result == DialogResult.Yes)
                     {
