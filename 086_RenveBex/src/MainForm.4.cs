@@ -176,7 +176,7 @@ namespace RenveBex
         {
             // Only the first controller settings entry is read. If the device returns none, the
             // result is false and the output is triggered normally.
-            var ioControllerSettings = (await device.IOControllerManager.GetIOControllerSettingsAsync(default).ConfigureAwait(false)).FirstOrDefault();
+            var ioControllerSettings = (await device.IOControllerManager.GetIOControllerSettingsAsync(default)).FirstOrDefault();
             if (ioControllerSettings != null && ioControllerSettings.Outputs.Any(oc => oc.Index == doorNumber))
             {
                 bool? isKeepTriggered = ioControllerSettings.Outputs.First(oc => oc.Index == doorNumber).KeepTriggered;
