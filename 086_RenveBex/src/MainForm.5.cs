@@ -502,12 +502,12 @@ namespace RenveBex
         private OutAudioParams GetOutAudioParams(IAMCamera device)
         {
             // An entry is created on the first request for a device. Each call also resets State
-            // from IsTalkOn.
+            // from IsTalkOn unless a queued switch is still pending.
             if (!outAudioStateDict.ContainsKey(device))
             {
                 outAudioStateDict.Add(device, new OutAudioParams { State = device.IsTalkOn ? OutAudioState.Enabled : OutAudioState.Disabled });
             }
-            else
+            else if (!outAudioStateDict[device].State.In(OutAudioState.Enabling, OutAudioState.Disabling))
             {
                 outAudioStateDict[device].State = device.IsTalkOn ? OutAudioState.Enabled : OutAudioState.Disabled;
             }
