@@ -101,6 +101,7 @@ namespace RenveBex
 
 				e.Graphics.DrawLine(p, X, 0, X, Y-d1 / 2);
 				e.Graphics.DrawLine(p, X, Y + d1 / 2, X, Height);
+				p.Dispose();
 			}
 			catch (Exception _e)
 			{
@@ -121,6 +122,7 @@ namespace RenveBex
 			Pen p = new Pen(color);
 			p.Width = 2;
 			e.Graphics.DrawEllipse(p, xc - r, yc - r, d, d);
+			p.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
