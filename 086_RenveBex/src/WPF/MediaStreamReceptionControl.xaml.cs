@@ -87,7 +87,7 @@ namespace RenveBex.WPF
 			// data context.
 			this.DataContext = this;
 
-			WpfCommon.TranslationSource.Instance.PropertyChanged += new PropertyChangedEventHandler(LocalizationChanged);
+			PropertyChangedEventManager.AddHandler(WpfCommon.TranslationSource.Instance, LocalizationChanged, string.Empty);
 		}
 
 		private void LocalizationChanged(object sender, PropertyChangedEventArgs e)
