@@ -34,6 +34,7 @@ namespace Peldatro.DeviceStreamReceptionInterface
                 byte[] buf = null;
                 var stampStart = DateTime.UtcNow;
                 using (var tcpClient = GetServiceConnect())
+                using (cancellationToken.Register(() => tcpClient.Close()))
                 {
                     localIPEndPoint = (IPEndPoint)tcpClient.Client.LocalEndPoint;
                     using (var networkStream = tcpClient.GetStream())
@@ -55,8 +56,8 @@ namespace Peldatro.DeviceStreamReceptionInterface
                         await networkStream.WriteAsync(requestBytes, 0, requestBytes.Length, cancellationToken).ConfigureAwait(false);
                         using (var ms = new MemoryStream())
                         {
-                            await networkStream.CopyToAsync(ms).ConfigureAwait(false);
-                            buf = ms.GetBuffer();
+                            await networkStream.CopyToAsync(ms, 81920, cancellationToken).ConfigureAwait(false);
+                            buf = ms.ToArray();
                             if (buf != null && buf.Length > 0)
                             {
                                 var index = global::CollectionExtensions.Find(buf, exceptionMarker, 0, exceptionMarker.Length);
@@ -84,7 +85,15 @@ namespace Peldatro.DeviceStreamReceptionInterface
         {
             if (configuration == null) configuration = DeviceStreamReceptionConfiguration.GetDeviceStreamReceptionConfiguration();
             var tcpClient = new TcpClient();
-            tcpClient.Connect(IPAddress.Parse(configuration.HostIP), configuration.Tcpport);
+            try
+            {
+                tcpClient.Connect(IPAddress.Parse(configuration.HostIP), configuration.Tcpport);
+            }
+            catch
+            {
+                tcpClient.Close();
+                throw;
+            }
             return tcpClient;
         }
     }
