@@ -36,6 +36,7 @@ namespace Peldatro.DeviceStreamReceptionInterface
                 byte[] buf = null;
                 var stampStart = DateTime.UtcNow;
                 using (var tcpClient = GetServiceConnect())
+                using (ct.Register(() => tcpClient.Close()))
                 {
                     localIPEndPoint = (IPEndPoint)tcpClient.Client.LocalEndPoint;
                     using (var networkStream = tcpClient.GetStream())
@@ -57,8 +58,8 @@ namespace Peldatro.DeviceStreamReceptionInterface
                         await networkStream.WriteAsync(requestBytes, 0, requestBytes.Length, ct).ConfigureAwait(false);
                         using (var ms = new MemoryStream())
                         {
-                            await networkStream.CopyToAsync(ms).ConfigureAwait(false);
-                            buf = ms.GetBuffer();
+                            await networkStream.CopyToAsync(ms, 81920, ct).ConfigureAwait(false);
+                            buf = ms.ToArray();
                             if (buf != null && buf.Length > 0)
                             {
                                 var index = global::CollectionExtensions.Find(buf, exceptionMarker, 0, exceptionMarker.Length);
@@ -84,7 +85,15 @@ namespace Peldatro.DeviceStreamReceptionInterface
         private TcpClient GetServiceConnect()
         {
             var tcpClient = new TcpClient();
-            tcpClient.Connect(IPAddress.Parse(deviceStreamReceptionConfiguration.HostIP), deviceStreamReceptionConfiguration.Tcpport);
+            try
+            {
+                tcpClient.Connect(IPAddress.Parse(deviceStreamReceptionConfiguration.HostIP), deviceStreamReceptionConfiguration.Tcpport);
+            }
+            catch
+            {
+                tcpClient.Close();
+                throw;
+            }
             return tcpClient;
         }
     }        
