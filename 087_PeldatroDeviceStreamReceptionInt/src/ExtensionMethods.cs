@@ -517,6 +517,7 @@ namespace Peldatro.DeviceStreamReceptionInterface
 				case "network_storage_alarm_size":
 					return DeviceSettingsParameter.NetworkStorageAlarmSize;
 				case "network_storage_alarm_record_type":
+				case "network_storage_record_limit_type":
 					return DeviceSettingsParameter.NetworkStoragePermanentLimitType;
 				case "network_storage_record_time":
 					return DeviceSettingsParameter.NetworkStoragePermanentTime;
