@@ -272,7 +272,7 @@ namespace Peldatro.RTP
 
                             // An unknown type is logged only when the bytes at offset+1 to
                             // offset+3 satisfy this condition; in every case no packet is built.
-                            if (buffer[offset + 1] != 0xFA && buffer[offset + 2] != 0xED && buffer[offset + 3] != 0xFE)
+                            if (offset + 3 < buffer.Length && buffer[offset + 1] != 0xFA && buffer[offset + 2] != 0xED && buffer[offset + 3] != 0xFE)
 
                             {
 
