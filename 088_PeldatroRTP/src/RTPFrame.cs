@@ -139,25 +139,29 @@ namespace Peldatro.RTP
 		{
 			get
 			{
-				if (headerExtensionLength == -1)
+				lock (packetQueue)
 				{
-					headerExtensionLength = 0;
-					foreach (RTPPacket p in packetQueue.Values)
+					if (headerExtensionLength == -1)
 					{
-						if (p.HeaderExtensionLength > 0)
+						headerExtensionLength = 0;
+						headerExtension = null;
+						foreach (RTPPacket p in packetQueue.Values)
 						{
-							if (headerExtension == null)
+							if (p.HeaderExtensionLength > 0)
 							{
-								headerExtension = new byte[headerExtensionLength + p.HeaderExtension.Length];
-							}
-							else if (headerExtension.Length < headerExtensionLength + p.HeaderExtension.Length)
-							{
-								Array.Resize(ref headerExtension, headerExtensionLength + p.HeaderExtension.Length);
-							}
+								if (headerExtension == null)
+								{
+									headerExtension = new byte[headerExtensionLength + p.HeaderExtension.Length];
+								}
+								else if (headerExtension.Length < headerExtensionLength + p.HeaderExtension.Length)
+								{
+									Array.Resize(ref headerExtension, headerExtensionLength + p.HeaderExtension.Length);
+								}
 
-							Array.Copy(p.HeaderExtension, 0, headerExtension, headerExtensionLength, p.HeaderExtensionLength);
+								Array.Copy(p.HeaderExtension, 0, headerExtension, headerExtensionLength, p.HeaderExtensionLength);
 
-							headerExtensionLength += p.HeaderExtension.Length;
+								headerExtensionLength += p.HeaderExtension.Length;
+							}
 						}
 					}
 					if (headerExtensionLength == 0)
