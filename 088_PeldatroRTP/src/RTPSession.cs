@@ -105,11 +105,13 @@ namespace Peldatro.RTP
         {
             CheckSsrc(packet.SSRC);
 
+            lock (ssrcs)
+            {
             ssrcs[packet.SSRC].packetsReceived++;
             ssrcs[packet.SSRC].highestReceivedPacketSequenceNumber = Math.Max(ssrcs[packet.SSRC].highestReceivedPacketSequenceNumber, packet.SequenceNumber);
             if (ssrcs[packet.SSRC].packetTimestamp != packet.Timestamp && clockRates != null && clockRates.ContainsKey(packet.PayloadType) && clockRates[packet.PayloadType] > 0)
             {
-                int d = (int) ((uint) ((DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000))
+                int d = (int) ((uint) ((DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000.0))
                                - packet.Timestamp);
                 if (ssrcs[packet.SSRC].packetTimestamp != 0)
                 {
@@ -119,6 +121,7 @@ namespace Peldatro.RTP
 
                 ssrcs[packet.SSRC].packetTimestamp = packet.Timestamp;
                 ssrcs[packet.SSRC].packetTransit = d;
+            }
             }
 
             newRTPPacketHandlers?.Invoke(packet);
@@ -258,11 +261,14 @@ namespace Peldatro.RTP
                         var rr = new RTCPPacketRR();
                         rr.SSRC = receiver.SSRC;
                         var rb = new RTCPReportBlock();
+                        lock (ssrcs)
+                        {
                         rb.SSRC = ssrcs[senderSSRC].SSRC;
                         rb.ExtendedHighestSequenceNumberReceived =
                             ssrcs[senderSSRC].highestReceivedPacketSequenceNumber;
                         rb.LastSRTimestamp = ssrcs[senderSSRC].lastSRTimestamp;
                         rb.InterArrivalJitter = (uint) ssrcs[senderSSRC].interarrivalJitter;
+                        }
                         rr.AddReportBlock(rb);
                         rtcpPacket.AddPacket(rr);
                     }
