@@ -126,7 +126,7 @@ namespace Peldatro.RTP
     protected SortedDictionary<uint, RTPFrame> videoQueue = new SortedDictionary<uint, RTPFrame>();
 
     /// <summary>
-    /// MoveAudioFrameToCompleteQueue removes a frame from here by its timestamp once it has been
+    /// MoveAudioFrameToCompleteQueue removes a frame from here by its timestamp just before it is
     /// queued as finished.
     /// </summary>
     protected SortedDictionary<uint, RTPFrame> audioQueue = new SortedDictionary<uint, RTPFrame>();
@@ -185,6 +185,22 @@ namespace Peldatro.RTP
       }
     }
 
+    private void RaiseRtpFrameReceive(FrameType frameType, uint timestamp, int payloadSize)
+    {
+      RtpFrameReceiveDelegate rtpFrameEvent = RtpFrameReceive;
+      if (rtpFrameEvent == null) return;
+
+      try
+      {
+        rtpFrameEvent(this, new RtpFrameReceiveEventArgs(frameType, timestamp, payloadSize));
+      }
+      catch (ThreadAbortException) { }
+      catch (Exception exc)
+      {
+        ExceptionManager.Publish(new OnRtpFrameReceiveEventException(null, exc));
+      }
+    }
+
     protected void OnQueueCleared(RTPFrame frameForRemove)
     {
       // Called by ClearQueues after the dropped video frame is already back in the pool.
@@ -232,8 +248,15 @@ namespace Peldatro.RTP
     {
       #region Копирование аудиофрейма в полный аудиофрейм
 
-      // Queued as finished before it is removed from audioQueue, so for a moment the frame is
-      // reachable from both collections and a consumer may already dequeue it.
+      // Timestamp and size are read before queuing, since a consumer may dequeue and recycle the
+      // frame as soon as it is queued; the frame leaves audioQueue first.
+      uint frameTimestamp = frame.Timestamp;
+      int payloadSize = (int)frame.TotalPayloadSize;
+      lock (audioQueue)
+      {
+        // Removing a timestamp that is already gone returns false without throwing.
+        audioQueue.Remove(frameTimestamp);
+      }
       completeAudioQueue.Enqueue(frame);
       // Read after Enqueue and used only for the debug message; a concurrent consumer can lower it
       // before it is logged.
@@ -243,22 +266,16 @@ namespace Peldatro.RTP
         try
         {
           log.DebugFormat(LogMessages.Log_AudioFrameMoveToCompleteQueue,
-            frame.Timestamp, queueLength);
+            frameTimestamp, queueLength);
         }
         catch { }
-      }
-
-      lock (audioQueue)
-      {
-        // Removing a timestamp that is already gone returns false without throwing.
-        audioQueue.Remove(frame.Timestamp);
       }
 
       #endregion Копирование аудиофрейма в полный аудиофрейм
 
       // Subscribers are notified only after the frame is in completeAudioQueue, so a handler can
       // dequeue it at once.
-      OnRtpFrameReceive(frame, FrameType.Audio);
+      RaiseRtpFrameReceive(FrameType.Audio, frameTimestamp, payloadSize);
     }
 
     /// <summary>
