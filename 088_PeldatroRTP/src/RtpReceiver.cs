@@ -211,7 +211,9 @@ namespace Peldatro.RTP
 						}
 					}
 				}
-				lastSequenceNumbers[packet.SSRC] = (ushort)packet.SequenceNumber;
+				if (!lastSequenceNumbers.TryGetValue(packet.SSRC, out var previousNumber) ||
+					(ushort)((ushort)packet.SequenceNumber - previousNumber) <= ushort.MaxValue / 2)
+					lastSequenceNumbers[packet.SSRC] = (ushort)packet.SequenceNumber;
 
 				var listeners = newRTPPacketHandlers;
 				if (listeners != null)
