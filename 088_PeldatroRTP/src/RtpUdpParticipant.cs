@@ -230,9 +230,9 @@ namespace  Peldatro.RTP
 
                 try
                 {
-                    if (! this.IsDisposed && read > 0 && receiveEnabled)
+                    if (! this.IsDisposed && state?.socket != null && receiveEnabled)
                     {
-                        if (state.socket.Connected || isMulticast)
+                        if (state.socket.Connected || isMulticast || state.socket.IsBound)
                         {
                             state.socket.BeginReceive(state.buffer, 0, state.buffer.Length, SocketFlags.None, this.rtpReceiveCallback, state);
                         }
@@ -298,7 +298,7 @@ namespace  Peldatro.RTP
                     }
                 }
 
-                if (! this.IsDisposed && ! socketError && 0 < read)
+                if (! this.IsDisposed)
                 {
                     this.rtcpChannelBusy.WaitOne();
                     if (! this.IsDisposed && receiveEnabled)
