@@ -95,7 +95,8 @@ namespace ElbeTo
 
         public IEnumerable<DeviceInfo> GetDeviceInfo(bool lost = true, bool nonlost = true)
         {
-            return infos.Where(i => (lost && IsDeviceInfoLost(i)) || (nonlost && !IsDeviceInfoLost(i)));
+            lock (infos)
+                return infos.Where(i => (lost && IsDeviceInfoLost(i)) || (nonlost && !IsDeviceInfoLost(i))).ToList();
         }
 
         public DeviceInfo this[string ipAddress]
