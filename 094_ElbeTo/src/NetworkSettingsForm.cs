@@ -113,7 +113,7 @@ namespace ElbeTo
                 newControl.Enabled = control.Enabled;
                 newControl.Visible = control.Visible;
 
-                if (type.GetProperties(BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.Public).FirstOrDefault(p => p.Name == "ReadOnly") is PropertyInfo pi)
+                if (type.GetProperties(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(p => p.Name == "ReadOnly") is PropertyInfo pi)
                     pi.SetValue(newControl, pi.GetValue(control));
             }
 
