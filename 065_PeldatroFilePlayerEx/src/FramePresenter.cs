@@ -585,7 +585,7 @@ namespace Peldatro.FilePlayerEx
             audioClosingForm = parentControl.FindForm();
             audioFormClosingHandler = (object c, FormClosingEventArgs e) =>
             {
-                audioRenderer.ResetPlayWnd();
+                audioRenderer.ResetPlayWnd(((Form)c).Handle);
             };
             audioClosingForm.FormClosing += audioFormClosingHandler;
 

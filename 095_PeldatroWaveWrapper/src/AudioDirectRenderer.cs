@@ -114,7 +114,7 @@ namespace Peldatro.WaveWrapper
         }
         #endregion
 
-        public bool ResetPlayWnd()
+        public bool ResetPlayWnd(IntPtr closingWnd)
         {
             if (hWnds.Count == 0)
             {
@@ -123,10 +123,11 @@ namespace Peldatro.WaveWrapper
             IntPtr wnd = IntPtr.Zero;
             while (hWnds.Count > 0)
             {
-                wnd = hWnds.Pop();
-                Control c = System.Windows.Forms.Control.FromHandle(wnd);
-                if (c != null)
+                IntPtr candidate = hWnds.Pop();
+                Control c = System.Windows.Forms.Control.FromHandle(candidate);
+                if (c != null && candidate != closingWnd)
                 {
+                    wnd = candidate;
                     break;
                 }
             }
