@@ -143,6 +143,11 @@ namespace Peldatro.WaveWrapper
 
                 soundBuffers.Add(0, new SoundBuffer(device, samplesPerSecond, channels));
                 soundBuffers.Add(1, new SoundBuffer(device, samplesPerSecond, channels));
+
+                foreach (var soundBuffer in soundBuffers.Values)
+                {
+                    soundBuffer.Volume = volume;
+                }
             }
             catch (Exception ex)
             {
@@ -208,6 +213,7 @@ namespace Peldatro.WaveWrapper
                             {
                                 soundBuffer = new SoundBuffer(device, samplesPerSecond, channels);
                                 soundBuffers.Add(streamId, soundBuffer);
+                                soundBuffer.Volume = volume;
                             }
 
                             soundBuffer?.PlayFrame(frame, frameLength);
