@@ -153,7 +153,9 @@ namespace Peldatro.WaveWrapper
             int writePosition;
             buffer.GetCurrentPosition(out playPosition, out writePosition);
 
-            if ((bufferWritePosition == -1) || (bufferWritePosition >= playPosition && bufferWritePosition <= writePosition))
+            int aheadOfPlay = (bufferWritePosition - playPosition + bufferLength) % bufferLength;
+            int playToWrite = (writePosition - playPosition + bufferLength) % bufferLength;
+            if ((bufferWritePosition == -1) || (aheadOfPlay <= playToWrite) || (aheadOfPlay > bufferLength / 2))
             {
                 bufferWritePosition = writePosition;
             }
@@ -192,7 +194,10 @@ namespace Peldatro.WaveWrapper
                 }
                 catch
                 {
-                    break;
+                    if (buffer == null)
+                    {
+                        break;
+                    }
                 }
             }
         }
@@ -329,6 +334,7 @@ namespace Peldatro.WaveWrapper
             }
 
             lastWriteBufferAreas.Clear();
+            bufferAccessible.Dispose();
         }
     }
 
