@@ -96,19 +96,22 @@ namespace Peldatro.LibspeexWrapper
         /// </summary>
         public IntPtr ProcessFrame(byte[] inFrame, byte[] farFrame)
         {
-            if (inPtr == IntPtr.Zero)
+            lock (lockObject)
             {
-                inPtr = Marshal.AllocHGlobal(BufferSize);      
-            }
-            Marshal.Copy(inFrame, 0, inPtr, Math.Min(inFrame.Length, BufferSize));
+                if (inPtr == IntPtr.Zero)
+                {
+                    inPtr = Marshal.AllocHGlobal(BufferSize);      
+                }
+                Marshal.Copy(inFrame, 0, inPtr, Math.Min(inFrame.Length, BufferSize));
 
-            if (farPtr == IntPtr.Zero)
-            {
-                farPtr = Marshal.AllocHGlobal(BufferSize);           
-            }
-            Marshal.Copy(farFrame, 0, farPtr, Math.Min(farFrame.Length, BufferSize));
+                if (farPtr == IntPtr.Zero)
+                {
+                    farPtr = Marshal.AllocHGlobal(BufferSize);           
+                }
+                Marshal.Copy(farFrame, 0, farPtr, Math.Min(farFrame.Length, BufferSize));
 
-            return ProcessFrame(inPtr, farPtr);
+                return ProcessFrame(inPtr, farPtr);
+            }
         }
 
         /// <summary>
