@@ -272,10 +272,15 @@ namespace Peldatro.LibspeexWrapper
         /// <summary>
         /// The unused byte only gives this overload a signature distinct from the IntPtr extern;
         /// without it the two would clash. The pointer value is written into a temporary block and
-        /// that block's address is passed.
+        /// that block's address is passed, except for the echo state, whose handle the native side
+        /// keeps and which is therefore passed as is.
         /// </summary>
         public static int speex_preprocess_ctl(IntPtr st, int id, IntPtr val, byte dummy)
         {
+            if (id == SPEEX_PREPROCESS_SET_ECHO_STATE)
+            {
+                return speex_preprocess_ctl(st, id, val);
+            }
             IntPtr ptr = IntPtr.Zero;
             try
             {
