@@ -82,6 +82,19 @@ namespace Peldatro.Tests.ElbeTo
             }
         }
 
+        // The search reports another interface of a device while its interfaces are being gone through (as
+        // opening its web page does): the listing goes on over the interfaces it was given.
+        [Fact]
+        public void DeviceNode_InterfaceReportedWhileListing()
+        {
+            var node = new DeviceNode(new DeviceInfo { Model = Model, MacAddress = new byte[] { 0, 1, 2, 3, 4, 5 } });
+            var wireless = new DeviceInfo { Model = Model, MacAddress = new byte[] { 0, 1, 2, 3, 4, 6 } };
+            wireless.NetworkInterfaces[0].Type = ConnectionType.WiFi;
+            foreach (DeviceInfo info in node.GetDeviceInfo(false, true))
+                node.AddDeviceInfo(wireless);
+            Assert.Equal(2, node.DeviceInfoTotal);
+        }
+
         // ElbeTo admits only the models of its list: not the same camera under its maker's name, nor a device
         // whose model could not be learnt.
         [Fact]
