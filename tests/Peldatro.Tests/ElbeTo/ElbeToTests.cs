@@ -95,6 +95,24 @@ namespace Peldatro.Tests.ElbeTo
             Assert.Equal(2, node.DeviceInfoTotal);
         }
 
+        // Network settings of a device with a wired and a wireless interface: the designer's one tab shows the
+        // first, a copied tab the second, and the copied text boxes stay read-only like the designer's.
+        [Fact]
+        public void NetworkSettings_CopiedTabKeepsFieldsReadOnly()
+        {
+            var wired = new DeviceInfo { Model = Model, MacAddress = new byte[] { 0, 1, 2, 3, 4, 5 }, IPAddress = "10.0.0.5" };
+            var wireless = new DeviceInfo { Model = Model, MacAddress = new byte[] { 0, 1, 2, 3, 4, 6 }, IPAddress = "10.0.1.5" };
+            wireless.NetworkInterfaces[0].Type = ConnectionType.WiFi;
+            var node = new DeviceNode(wired);
+            node.AddDeviceInfo(wireless);
+            using (var form = new NetworkSettingsForm(node))
+            {
+                form.Show();
+                Assert.True(((TextBox)form.Controls.Find("tbData_2", true).Single()).ReadOnly);
+                Assert.True(((TextBox)form.Controls.Find("iptbIP_2", true).Single()).ReadOnly);
+            }
+        }
+
         // ElbeTo admits only the models of its list: not the same camera under its maker's name, nor a device
         // whose model could not be learnt.
         [Fact]
