@@ -143,9 +143,9 @@ namespace ElbeTo {
 
         /// <summary>Получить информацию об устройствах в сети.</summary>
         public IEnumerable<DeviceInfo> GetDeviceInfo(bool lost=true, bool nonlost=true){
-            // Not locked: the returned sequence is evaluated lazily, so enumerate it while no
-            // other thread adds interfaces. Passing both flags false yields an empty sequence.
-            return infos.Where(i => (lost&&IsDeviceInfoLost(i))||(nonlost&&!IsDeviceInfoLost(i)));
+            // Passing both flags false yields an empty sequence.
+            lock(infos)
+                return infos.Where(i => (lost&&IsDeviceInfoLost(i))||(nonlost&&!IsDeviceInfoLost(i))).ToList();
         }
 
         /// <summary>Добавить информацию об устройстве</summary>
