@@ -150,10 +150,9 @@ namespace ElbeTo
 				newControl.Enabled = styleControl.Enabled;
 				newControl.Visible = styleControl.Visible;
 
-				// ReadOnly is not on Control, so it is copied by reflection. Only a ReadOnly
-				// declared on the control's own class is found.
+				// ReadOnly is not on Control, so it is copied by reflection.
 				var property = ctrlType
-					.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Public | BindingFlags.Instance)
+					.GetProperties(BindingFlags.Public | BindingFlags.Instance)
 					.FirstOrDefault(p => p.Name == "ReadOnly");
 
 				if (property != null)
