@@ -340,7 +340,7 @@ namespace Peldatro.FilePlayer
 
         private void AddFolder()
         {
-            RootFolderDescriptionForm f = new RootFolderDescriptionForm();
+            using (RootFolderDescriptionForm f = new RootFolderDescriptionForm())
             // Blank names are ignored. An existing folder that matches ignoring case is selected
             // instead of being added twice.
             if (DialogResult.OK == f.ShowDialog(this) && f.FolderName.Trim().Length > 0)
@@ -433,6 +433,7 @@ namespace Peldatro.FilePlayer
             f.FolderName = editFolder;
             f.Username = username;
             f.Password = password;
+            using (f)
             // The edit goes ahead only for a non-blank name that differs from the old one,
             // ignoring case, or when the login or password changed.
             if (DialogResult.OK == f.ShowDialog(this) &&
