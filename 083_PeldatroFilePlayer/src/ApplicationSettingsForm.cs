@@ -440,6 +440,25 @@ namespace Peldatro.FilePlayer
                 f.FolderName.Trim().Length > 0 &&
                 (f.FolderName.Trim().ToLower() != editFolder.ToLower() || f.Username != username || f.Password != password))
             {
+                /* Поиск среди существующих корневых папок папки f.FolderName. Если такая найдена, то ее выделяем.
+                 * Если нет - модифицируем node-ы rootFolderList */
+                DataGridViewRow rowWithSearchedFolder = null;
+                foreach (DataGridViewRow row in rootFolderList.Rows)
+                {
+                    // The edited folder's own row is skipped.
+                    if ((String) row.Cells["dir"].Value != editFolder && ((String) row.Cells["dir"].Value).ToLower() == f.FolderName.ToLower())
+                    {
+                        rowWithSearchedFolder = row;
+                        break;
+                    }
+                }
+                // Checked before the edited row is removed, so a folder renamed to one already
+                // listed keeps its row.
+                if (rowWithSearchedFolder != null)
+                {
+                    rowWithSearchedFolder.Selected = true;
+                    return;
+                }
                 object[] editedValues = null;
                 foreach (DataRow row in rootFoldersDataSet.Tables["RootFolders"].Rows)
                 {
@@ -457,31 +476,13 @@ namespace Peldatro.FilePlayer
                     }
                 }
                 rootFoldersDataSet.AcceptChanges();
-                /* Поиск среди существующих корневых папок папки f.FolderName. Если такая найдена, то ее выделяем.
-                 * Если нет - модифицируем node-ы rootFolderList */
-                DataGridViewRow rowWithSearchedFolder = null;
-                foreach (DataGridViewRow row in rootFolderList.Rows)
-                {
-                    if (((String) row.Cells["dir"].Value).ToLower() == f.FolderName.ToLower())
-                    {
-                        rowWithSearchedFolder = row;
-                        break;
-                    }
-                }
-                if (rowWithSearchedFolder != null)
-                {
-                    rowWithSearchedFolder.Selected = true;
-                }
-                else
-                {
-                    rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
-                        new object[] {f.FolderName, f.Username, f.Password, editedValues?[3], editedValues?[4]} // здесь не нужно указывать остальные поля. 
-                        // Они берутся по умолчанию - эти поля 
-                        // важны только при создании папки
-                        );
-                    rootFolderList.Rows[rootFolderList.Rows.Count - 1].Selected = true;
-                    isDirectoriesSettingsChanged = true;
-                }
+                rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
+                    new object[] {f.FolderName, f.Username, f.Password, editedValues?[3], editedValues?[4]} // здесь не нужно указывать остальные поля. 
+                    // Они берутся по умолчанию - эти поля 
+                    // важны только при создании папки
+                    );
+                rootFolderList.Rows[rootFolderList.Rows.Count - 1].Selected = true;
+                isDirectoriesSettingsChanged = true;
             }
         }
 
