@@ -69,7 +69,11 @@ namespace Peldatro.BDSeries
                 {
                     try
                     {
-                        subscriber.BeginInvoke(this, e, ar => { subscriber.EndInvoke(ar); }, null);
+                        subscriber.BeginInvoke(this, e, ar =>
+                        {
+                            try { subscriber.EndInvoke(ar); }
+                            catch (Exception ex) { ExceptionManager.Publish(new Exception("RegStateDeviceChanged", ex)); }
+                        }, null);
                     }
                     catch (Exception exception)
                     {
