@@ -657,6 +657,9 @@ namespace VideoSource
             {
                 process.StartInfo.FileName = @"netsh";
                 process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;//cmd窗口不显示
+                process.StartInfo.UseShellExecute = true;
+                process.StartInfo.CreateNoWindow = false;
+                process.StartInfo.Verb = "runas";//以管理员权限运行
                 string arg = @"interface ip delete neighbors";
                 if (interfaceIndex >= 0)
                 {
@@ -721,8 +724,16 @@ namespace VideoSource
         /// <returns></returns>
         public static bool FlushARPTable(int interfaceIndex = -1)
         {
-            // -1 means all interfaces on the netsh path. On older systems the same -1 is passed
-            // straight to FlushIpNetTable as the interface index.
+            // -1 means all interfaces on the netsh path. On older systems -1 flushes each IPv4
+            // interface in turn through FlushIpNetTable.
+            if (System.Environment.OSVersion.Version.Major <= 5 && interfaceIndex < 0)
+            {
+                bool flushed = true;
+                foreach (var ni in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+                    if (ni.Supports(System.Net.NetworkInformation.NetworkInterfaceComponent.IPv4) && ni.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback)
+                        flushed &= Delete2ARPTableByIphlpapi(ni.GetIPProperties().GetIPv4Properties().Index, "") == 0;
+                return flushed;
+            }
             int rc = System.Environment.OSVersion.Version.Major > 5
                 ? Delete2ARPTableByNetsh(interfaceIndex, "")
                 : Delete2ARPTableByIphlpapi(interfaceIndex, "");//操作系统错误码
