@@ -155,6 +155,7 @@ namespace RenveBex.Forms.MasterGrids.Components.ImagePanel
             {
                 lock (_sync)
                 {
+                    DisposeImage();
                     _graphics?.Dispose();
                     _graphics = null;
                     _stringFormat?.Dispose();
