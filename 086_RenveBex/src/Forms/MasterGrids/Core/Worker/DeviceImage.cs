@@ -267,7 +267,11 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
                 lock (_sync)
                 {
                     if (_device != null)
+                    {
                         _device.CamStatusChanged -= CamStatusChanged;
+                        _device.FrameRecived -= CameraFrameRecived;
+                        _isLoadImage = false;
+                    }
                     _device = value;
                     _device.CamStatusChanged -= CamStatusChanged;
                     _device.CamStatusChanged += CamStatusChanged;
