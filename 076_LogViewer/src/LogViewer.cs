@@ -939,6 +939,7 @@ namespace LogViewer
 					senderComboBox.Font).Width;
 				if( width < itemWidth ) width = itemWidth;
 			}
+			g.Dispose();
 			senderComboBox.DropDownWidth = width;
 		}
 
