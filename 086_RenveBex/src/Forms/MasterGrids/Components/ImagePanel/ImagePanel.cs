@@ -106,7 +106,8 @@ namespace RenveBex.Forms.MasterGrids.Components.ImagePanel
                     using (var brush = new SolidBrush(Color.FromArgb(255, Color.Black)))
                         _graphics.FillRectangle(brush, new Rectangle(0, 0, Width, Height));
                     if (_image != null)
-                    _graphics.DrawImage(ImageWorker.ScalePicture(_image, Width, Height), new Point(0, 0));
+                    using (var scaled = ImageWorker.ScalePicture(_image, Width, Height))
+                        _graphics.DrawImage(scaled, new Point(0, 0));
 
                     _graphics.DrawString(StatusText, Font, Brushes.Gray, ClientRectangle, _stringFormat);
                 }
