@@ -133,13 +133,15 @@ namespace Peldatro.RTP
 
             if (sprop_max_don_diff > 0)
             {
-                byteIndex++;
+                byteIndex += 2; //DONL
             }
 
+            bool firstUnit = true;
             while (byteIndex < dataLength)
             {
-                if (sprop_max_don_diff > 0)
-                    byteIndex += 2; //DONL
+                if (sprop_max_don_diff > 0 && !firstUnit)
+                    byteIndex += 1; //DOND
+                firstUnit = false;
 
                 if (byteIndex + 2 > dataLength || byteIndex + 2 > data.Length)
                     throw new Exception("Неверный размер NAL юнита в пакете агрегации.");
