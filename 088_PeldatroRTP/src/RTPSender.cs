@@ -45,6 +45,7 @@ namespace Peldatro.RTP
 					packet.Marker = marker;
 					totalByteCount += (uint)content.Length;
 					packet.Timestamp = totalByteCount;
+					packet.SSRC = SSRC;
 					buffLength = 0;
 					packet.ToByteArray(ref buffer, ref buffLength);
 					try
@@ -73,6 +74,7 @@ namespace Peldatro.RTP
 					packet.Data = content;
 					packet.SequenceNumber = lastSequenceNumber++;
 					packet.PayloadType = payloadType;
+					packet.Marker = false;
 					totalByteCount += (uint)content.Length;
 					packet.Timestamp = totalByteCount;
 					packet.SSRC = SSRC;
