@@ -33,8 +33,8 @@ namespace Peldatro.RTP
                     int startBits = 0;
                     int stopBits = 0;
 
-                    if (content == null || content.Length < pushedBytes + packetQueue.Count * 4)
-                        content = new byte[pushedBytes + packetQueue.Count * 4];
+                    if (content == null || content.Length < pushedBytes * 2 + packetQueue.Count * 4)
+                        content = new byte[pushedBytes * 2 + packetQueue.Count * 4];
 
                     foreach (var packet in packetQueue.Values)
                     {
