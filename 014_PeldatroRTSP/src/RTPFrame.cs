@@ -161,25 +161,29 @@ namespace Peldatro.RTSP
             {
                 // -1 marks the cache as stale; the extension bytes of every packet are joined
                 // again in sequence order.
-                if (headerExtensionLength == -1)
+                lock (packetQueue)
                 {
-                    headerExtensionLength = 0;
-                    foreach (RTPPacket packet in packetQueue.Values)
+                    if (headerExtensionLength == -1)
                     {
-                        if (packet.HeaderExtensionLength > 0)
-                        {
-                            if (headerExtension == null)
-                                headerExtension = new byte[headerExtensionLength + packet.HeaderExtension.Length];
-                            else if (headerExtension.Length < headerExtensionLength + packet.HeaderExtension.Length)
-                                Array.Resize(ref headerExtension, headerExtensionLength + packet.HeaderExtension.Length);
-                            // Copies the declared length but advances by the array length, so the
-                            // two must agree for the pieces to stay contiguous.
-                            Array.Copy(packet.HeaderExtension, 0, headerExtension, headerExtensionLength, packet.HeaderExtensionLength);
-                            headerExtensionLength += packet.HeaderExtension.Length;
-                        }
-                    }
-                    if (headerExtensionLength == 0)
+                        headerExtensionLength = 0;
                         headerExtension = null;
+                        foreach (RTPPacket packet in packetQueue.Values)
+                        {
+                            if (packet.HeaderExtensionLength > 0)
+                            {
+                                if (headerExtension == null)
+                                    headerExtension = new byte[headerExtensionLength + packet.HeaderExtension.Length];
+                                else if (headerExtension.Length < headerExtensionLength + packet.HeaderExtension.Length)
+                                    Array.Resize(ref headerExtension, headerExtensionLength + packet.HeaderExtension.Length);
+                                // Copies the declared length but advances by the array length, so the
+                                // two must agree for the pieces to stay contiguous.
+                                Array.Copy(packet.HeaderExtension, 0, headerExtension, headerExtensionLength, packet.HeaderExtensionLength);
+                                headerExtensionLength += packet.HeaderExtension.Length;
+                            }
+                        }
+                        if (headerExtensionLength == 0)
+                            headerExtension = null;
+                    }
                 }
                 return headerExtension;
             }
