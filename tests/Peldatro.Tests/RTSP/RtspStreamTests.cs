@@ -312,6 +312,22 @@ namespace Peldatro.Tests.RTSP
             Assert.Equal(Cat(StartCode, Sps, StartCode, Pps, StartCode, idr), content.Take(length));
         }
 
+        // An H.265 aggregation packet with decoding order numbers (sprop-max-don-diff 1):
+        // two bytes of DONL before the first unit, one byte of DOND before the next.
+        [Fact]
+        public void H265Frame_AggregationPacketWithDon_IsReassembled()
+        {
+            byte[] vps = { 0x40, 0x01, 0x0C, 0x01, 0xFF, 0xFF }, sps = { 0x42, 0x01, 0x01, 0x01, 0x60 };
+            var frame = new RTPFrame_H265(new ConString { ip = "127.0.0.1" }, 1);
+            frame.AddPacket(new RTPPacket(Rtp(30, 90, true, Cat(new byte[] { 0x60, 0x01, 0, 7, 0, (byte)vps.Length }, vps,
+                new byte[] { 0, 0, (byte)sps.Length }, sps))));
+
+            byte[] content = null;
+            int length = frame.GetFrameContent(ref content);
+            Assert.False(frame.IsLost);
+            Assert.Equal(Cat(StartCode, vps, StartCode, sps), content.Take(length));
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
