@@ -328,6 +328,22 @@ namespace Peldatro.Tests.RTSP
             Assert.Equal(Cat(StartCode, vps, StartCode, sps), content.Take(length));
         }
 
+        // One H.265 aggregation packet holding VPS, SPS, PPS and a small IDR slice is a whole frame.
+        [Fact]
+        public void H265Frame_AggregationPacketWithFourUnits_IsReassembled()
+        {
+            byte[] vps = { 0x40, 0x01, 0x0C, 0x01, 0xFF, 0xFF }, sps = { 0x42, 0x01, 0x01, 0x01, 0x60 }, pps = { 0x44, 0x01, 0xC1, 0x72 };
+            byte[] idr = { 0x26, 0x01, 0xAF, 0x06, 0xB8 };
+            var frame = new RTPFrame_H265(new ConString { ip = "127.0.0.1" });
+            frame.AddPacket(new RTPPacket(Rtp(40, 90, true, Cat(new byte[] { 0x60, 0x01, 0, (byte)vps.Length }, vps,
+                new byte[] { 0, (byte)sps.Length }, sps, new byte[] { 0, (byte)pps.Length }, pps, new byte[] { 0, (byte)idr.Length }, idr))));
+
+            byte[] content = null;
+            int length = frame.GetFrameContent(ref content);
+            Assert.False(frame.IsLost);
+            Assert.Equal(Cat(StartCode, vps, StartCode, sps, StartCode, pps, StartCode, idr), content.Take(length));
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
