@@ -344,6 +344,22 @@ namespace Peldatro.Tests.RTSP
             Assert.Equal(Cat(StartCode, vps, StartCode, sps, StartCode, pps, StartCode, idr), content.Take(length));
         }
 
+        // A frame taken back from the pool gives the header extension of its new packet only.
+        [Fact]
+        public void Frame_ReusedWithShorterHeaderExtension_GivesNewExtension()
+        {
+            byte[] oldExtension = { 1, 2, 3, 4, 5, 6, 7, 8 }, newExtension = { 9, 10, 11, 12 };
+            var frame = new RTPFrame_H264(new ConString { ip = "127.0.0.1" });
+            foreach (var extension in new[] { oldExtension, newExtension })
+            {
+                frame.ClearPacketQueue();
+                byte[] packet = Rtp(50, 90, true, Cat(new byte[] { 0xAB, 0xAC, 0, (byte)(extension.Length / 4) }, extension, Sps));
+                packet[0] |= 0x10;
+                frame.AddPacket(new RTPPacket(packet));
+                Assert.Equal(extension, frame.HeaderExtension);
+            }
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
