@@ -360,6 +360,33 @@ namespace Peldatro.Tests.RTSP
             }
         }
 
+        // The camera opens its RTP port only when it starts sending, so the client's opening
+        // packet is refused; reception goes on and the camera's packets arrive.
+        [Fact]
+        public void UdpReceiver_OpeningPacketRefused_KeepsReceiving()
+        {
+            var camera = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            camera.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            var cameraRtp = (IPEndPoint)camera.LocalEndPoint;
+            camera.Close();
+
+            var participant = new RtpUdpParticipant(new IPEndPoint(IPAddress.Loopback, 0), cameraRtp, null, null);
+            using (var receiver = new RtpReceiver(cameraRtp, null, participant))
+            using (var received = new ManualResetEvent(false))
+            {
+                receiver.NewRTPPacketHandlers += p => received.Set();
+                receiver.Start();
+                Thread.Sleep(300);
+
+                using (camera = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                {
+                    camera.Bind(cameraRtp);
+                    camera.SendTo(Rtp(1, 90, true, 0x41, 0x9A), participant.RtpSocket.LocalEndPoint);
+                    Assert.True(received.WaitOne(3000));
+                }
+            }
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
