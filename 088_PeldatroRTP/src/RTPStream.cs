@@ -162,7 +162,7 @@ namespace Peldatro.RTP
 
 
 
-    protected void OnRtpFrameReceive(RTPFrame frame, FrameType frameType)
+    protected void OnRtpFrameReceive(FrameType frameType, uint timestamp, int payloadSize)
     {
       // Copied to a local first, so an unsubscribe on another thread between the null check and
       // the call cannot leave a null delegate to invoke.
@@ -171,9 +171,8 @@ namespace Peldatro.RTP
 
       try
       {
-        // Handlers get only the frame type, timestamp and payload size, not the frame itself;
-        // TotalPayloadSize is cast to int.
-        rtpFrameEvent(this, new RtpFrameReceiveEventArgs(frameType, frame.Timestamp,(int) frame.TotalPayloadSize));
+        // Handlers get only the frame type, timestamp and payload size, not the frame itself.
+        rtpFrameEvent(this, new RtpFrameReceiveEventArgs(frameType, timestamp, payloadSize));
       }
       catch (ThreadAbortException) { }
       catch (Exception exc)
@@ -181,22 +180,6 @@ namespace Peldatro.RTP
         // Handler failures are published with a null connection and never propagate, so a failing
         // subscriber does not interrupt frame transfer; ThreadAbortException is caught separately
         // and not published.
-        ExceptionManager.Publish(new OnRtpFrameReceiveEventException(null, exc));
-      }
-    }
-
-    private void RaiseRtpFrameReceive(FrameType frameType, uint timestamp, int payloadSize)
-    {
-      RtpFrameReceiveDelegate rtpFrameEvent = RtpFrameReceive;
-      if (rtpFrameEvent == null) return;
-
-      try
-      {
-        rtpFrameEvent(this, new RtpFrameReceiveEventArgs(frameType, timestamp, payloadSize));
-      }
-      catch (ThreadAbortException) { }
-      catch (Exception exc)
-      {
         ExceptionManager.Publish(new OnRtpFrameReceiveEventException(null, exc));
       }
     }
@@ -275,7 +258,7 @@ namespace Peldatro.RTP
 
       // Subscribers are notified only after the frame is in completeAudioQueue, so a handler can
       // dequeue it at once.
-      RaiseRtpFrameReceive(FrameType.Audio, frameTimestamp, payloadSize);
+      OnRtpFrameReceive(FrameType.Audio, frameTimestamp, payloadSize);
     }
 
     /// <summary>
@@ -407,9 +390,12 @@ namespace Peldatro.RTP
         (frame != null) && !disposeCancelToken.IsCancellationRequested;
         frame = InternalGetCompleteVideoFrame())
       {
+        // Read before queuing, since a consumer may dequeue and free the frame as soon as it is queued.
+        uint frameTimestamp = frame.Timestamp;
+        int payloadSize = (int)frame.TotalPayloadSize;
         // Видеокадр
         completeVideoQueue.Enqueue(frame);
-        OnRtpFrameReceive(frame, FrameType.Video);
+        OnRtpFrameReceive(FrameType.Video, frameTimestamp, payloadSize);
       }
     }
 
