@@ -1316,6 +1316,9 @@ namespace Peldatro.RTSP
             // has begun.
             while (videoFrame != null && disposeCancelToken.IsCancellationRequested == false)
             {
+                // Read before queuing, since a consumer may dequeue and free the frame at once.
+                uint timestamp = videoFrame.Timestamp;
+                int payloadSize = (int)videoFrame.TotalPayloadSize;
                 bool isLocked = false;
                 try
                 {
@@ -1332,7 +1335,7 @@ namespace Peldatro.RTSP
                 }
                 // Raised outside the queue lock so that handlers cannot block consumers of the
                 // queue.
-                this.OnRtpFrameReceive(videoFrame, FrameType.Video);
+                this.OnRtpFrameReceive(FrameType.Video, timestamp, payloadSize);
 
                 videoFrame = this.InternalGetCompleteVideoFrame();
             }
@@ -1672,6 +1675,9 @@ namespace Peldatro.RTSP
 
         private void MoveAudioFrameToCompleteQueue(RTPFrame frame)
         {
+            // Read before queuing, since a consumer may dequeue and recycle the frame at once.
+            uint timestamp = frame.Timestamp;
+            int payloadSize = (int)frame.TotalPayloadSize;
             bool isLocked = false;
             try
             {
@@ -1686,7 +1692,7 @@ namespace Peldatro.RTSP
                     Monitor.Exit(this.completeAudioQueue);
                 }
             }
-            this.OnRtpFrameReceive(frame, FrameType.Audio);
+            this.OnRtpFrameReceive(FrameType.Audio, timestamp, payloadSize);
             if(this.audioIncomeSemaphore != null)
             {
                 // One Release per queued frame lets a consumer wait once per frame; ClearQueues
@@ -1698,7 +1704,7 @@ namespace Peldatro.RTSP
             {
                 Monitor.Enter(this.audioQueue, ref isLocked);
 
-                this.audioQueue.Remove(frame.Timestamp);
+                this.audioQueue.Remove(timestamp);
             }
             finally
             {
@@ -1710,7 +1716,7 @@ namespace Peldatro.RTSP
 
             if(log.IsDebugEnabled)
             {
-                log.Debug(String.Format(LogMessages.Log_AudioFrameDequeue, frame.Timestamp, this.completeAudioQueue.Count));
+                log.Debug(String.Format(LogMessages.Log_AudioFrameDequeue, timestamp, this.completeAudioQueue.Count));
             }
         }
 
@@ -2091,16 +2097,17 @@ namespace Peldatro.RTSP
         }
 
         /// <summary>Вызов обработчиков события добавления фрейма</summary>
-        /// <param name="frame">Добавленный фрейм</param>
         /// <param name="frameType">Тип фрейма</param>
-        private void OnRtpFrameReceive(RTPFrame frame, FrameType frameType)
+        /// <param name="timestamp">Timestamp of the frame, read before it was queued</param>
+        /// <param name="payloadSize">Payload size of the frame, read before it was queued</param>
+        private void OnRtpFrameReceive(FrameType frameType, uint timestamp, int payloadSize)
         {
             RtpFrameReceiveDelegate rtpFrameReceiveDelegate = this.RtpFrameReceive;
             if (rtpFrameReceiveDelegate != null)
             {
                 try
                 {
-                    rtpFrameReceiveDelegate(this, new RtpFrameReceiveEventArgs(frameType, frame.Timestamp, (Int32)frame.TotalPayloadSize));
+                    rtpFrameReceiveDelegate(this, new RtpFrameReceiveEventArgs(frameType, timestamp, payloadSize));
                 }
                 catch (ThreadAbortException)
                 {
