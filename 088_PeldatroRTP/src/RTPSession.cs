@@ -199,7 +199,8 @@ namespace Peldatro.RTP
                 {
                     var sr = (RTCPPacketSR) packet;
                     CheckSsrc(sr.SSRC);
-                    ssrcs[sr.SSRC].lastSRTimestamp = sr.RTPTimestamp;
+                    lock (ssrcs)
+                        ssrcs[sr.SSRC].lastSRTimestamp = sr.RTPTimestamp;
                 }
             }
             newRTCPPacketHandlers?.Invoke(compoundPacket);
@@ -253,7 +254,10 @@ namespace Peldatro.RTP
             if (receiver.SenderSSRCs.Count>0)
             {
                 List<RTCPCompoundPacket> res = new List<RTCPCompoundPacket>();
-                foreach (var senderSSRC in receiver.SenderSSRCs)
+                uint[] senderSSRCs;
+                lock (receiver.SenderSSRCs)
+                    senderSSRCs = receiver.SenderSSRCs.ToArray();
+                foreach (var senderSSRC in senderSSRCs)
                 {
                     var rtcpPacket = new RTCPCompoundPacket(senderSSRC);
                     try
