@@ -220,7 +220,7 @@ namespace Peldatro.RTSP {
 			// KeyNotFoundException.
 			CheckSsrc(packet.SSRC);
 
-			// The counter updates below run outside the lock in CheckSsrc.
+			lock (ssrcs) {
 			ssrcs[packet.SSRC].packetsReceived++;
 			// Compares raw 16-bit values with no cycle count, so after the sequence wraps from
 			// 65535 to 0 the stored value stays at the old maximum.
@@ -229,9 +229,8 @@ namespace Peldatro.RTSP {
 			// Packets sharing the last timestamp, such as fragments of one frame, are left out of
 			// the jitter calculation.
 			if (ssrcs[packet.SSRC].packetTimestamp != packet.Timestamp && clockRates != null &&	clockRates.ContainsKey(packet.PayloadType) && clockRates[packet.PayloadType] > 0) {
-				// Integer division: at a rate of 90000 it gives 90 ticks per millisecond, and any
-				// rate below 1000 gives 0.
-				double clockNowInSecs = (DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000);
+				// Clock ticks per millisecond: 90 at a rate of 90000, 44.1 at 44100.
+				double clockNowInSecs = (DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000.0);
 				// Transit is arrival time minus RTP timestamp in clock units, stored as a signed
 				// int.
 				int packetTransit = (int)((uint)clockNowInSecs - packet.Timestamp);
@@ -246,6 +245,7 @@ namespace Peldatro.RTSP {
 				// the previous packet.
 				ssrcs[packet.SSRC].packetTimestamp = packet.Timestamp;
 				ssrcs[packet.SSRC].packetTransit = packetTransit;
+			}
 			}
 
 			if(this.newRTPPacketHandlers != null)
@@ -266,7 +266,8 @@ namespace Peldatro.RTSP {
 					CheckSsrc(senderReport.SSRC);
 					// Only sender reports update statistics; other RTCP packet types are passed on
 					// unchanged.
-					ssrcs[senderReport.SSRC].lastSRTimestamp = senderReport.RTPTimestamp;
+					lock (ssrcs)
+						ssrcs[senderReport.SSRC].lastSRTimestamp = senderReport.RTPTimestamp;
 					break;
 				}
 			}
@@ -286,7 +287,11 @@ namespace Peldatro.RTSP {
 			if (receiver.SenderSSRCs.Count > 0) {
 				List<RTCPCompoundPacket> crps = new List<RTCPCompoundPacket>();
 
-				foreach(uint senderSsrc in receiver.SenderSSRCs) {
+				uint[] senderSsrcs;
+				lock (receiver.SenderSSRCs)
+					senderSsrcs = receiver.SenderSSRCs.ToArray();
+
+				foreach(uint senderSsrc in senderSsrcs) {
 					var compoundPacket = new RTCPCompoundPacket(senderSsrc);
 
 					try {
@@ -299,11 +304,13 @@ namespace Peldatro.RTSP {
 						RTCPReportBlock reportBlock = new RTCPReportBlock();
 						// Throws KeyNotFoundException, wrapped below, when no packet or sender
 						// report has come from this SSRC yet.
+						lock (ssrcs) {
 						reportBlock.SSRC = ssrcs[senderSsrc].SSRC;
 						reportBlock.ExtendedHighestSequenceNumberReceived = ssrcs[senderSsrc].highestReceivedPacketSequenceNumber;
 						reportBlock.LastSRTimestamp = ssrcs[senderSsrc].lastSRTimestamp;
 						// Fractional jitter is truncated to whole clock units.
 						reportBlock.InterArrivalJitter = (uint)ssrcs[senderSsrc].interarrivalJitter;
+						}
 
 						rr.AddReportBlock(reportBlock);
 						compoundPacket.AddPacket(rr);
