@@ -178,6 +178,7 @@ namespace Peldatro.RTP
                                 {
                                     if (!(soe.SocketErrorCode == SocketError.TimedOut || this.IsDisposed))
                                         throw;
+                                    byteRecCnt = -1;
                                 }
                             }
                             finally
@@ -186,9 +187,9 @@ namespace Peldatro.RTP
                             }
 
 
-                            if (byteRecCnt == 0)
+                            if (byteRecCnt <= 0)
                             {
-                                if (IsDisposed || stopEvent.WaitOne(0, false))
+                                if (byteRecCnt == 0 || IsDisposed || stopEvent.WaitOne(0, false))
                                     break;
                                 Thread.Sleep(5);
                                 continue;
