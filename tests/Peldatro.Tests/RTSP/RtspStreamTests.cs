@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Microsoft.Extensions.Logging;
 using Peldatro.AudioVideoFormats;
 using Peldatro.RTP;
 using Peldatro.RTSP;
@@ -385,6 +386,38 @@ namespace Peldatro.Tests.RTSP
                     Assert.True(received.WaitOne(3000));
                 }
             }
+        }
+
+        private sealed class EndLog : ILogger
+        {
+            public readonly ManualResetEvent Ended = new ManualResetEvent(false);
+            public IDisposable BeginScope<TState>(TState state) => null;
+            public bool IsEnabled(LogLevel logLevel) => true;
+            public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter) => Ended.Set();
+        }
+
+        // The camera sends interleaved RTP on the RTSP connection, then closes it: the receiving
+        // worker ends (and logs so) instead of polling the closed socket forever.
+        [Fact]
+        public void TcpReceiver_CameraClosesConnection_WorkerEnds()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var log = new EndLog();
+            using (var rtsp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                rtsp.Connect(listener.LocalEndpoint);
+                var participant = new RtpTcpParticipant(rtsp, 0, log);
+                using (var receiver = new RtpReceiver((IPEndPoint)rtsp.RemoteEndPoint, null, participant))
+                {
+                    receiver.NewRTPPacketHandlers += p => true;
+                    receiver.Start();
+                    using (var camera = listener.AcceptSocket())
+                        camera.Send(Cat(new byte[] { 0x24, 0, 0, 14 }, Rtp(1, 90, true, 0x41, 0x9A)));
+                    Assert.True(log.Ended.WaitOne(3000));
+                }
+            }
+            listener.Stop();
         }
 
         // A DESCRIBE answer without a video stream fails the opening.
