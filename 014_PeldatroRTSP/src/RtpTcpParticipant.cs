@@ -219,12 +219,13 @@ namespace Peldatro.RTSP
                             }
                             catch (SocketException se)
                             {
-                                // A receive timeout just gives zero bytes; any other socket error
-                                // ends the worker.
+                                // A receive timeout gives -1 and the loop goes on; any other socket
+                                // error ends the worker.
                                 if (se.SocketErrorCode != SocketError.TimedOut)
                                 {
                                     throw;
                                 }
+                                receivedBytes = -1;
                             }
                         }
                         finally
@@ -232,11 +233,11 @@ namespace Peldatro.RTSP
                             rtcpChannelBusy.Set();
                         }
 
-                        // Zero bytes means a timeout or a closed peer; a short sleep keeps the
-                        // loop from spinning.
-                        if (receivedBytes == 0)
+                        // Zero bytes means the peer closed the connection, which ends the worker;
+                        // after a timeout a short sleep keeps the loop from spinning.
+                        if (receivedBytes <= 0)
                         {
-                            if (IsDisposed || stopEvent.WaitOne(0, false))
+                            if (receivedBytes == 0 || IsDisposed || stopEvent.WaitOne(0, false))
                             {
                                 break;
                             }
