@@ -520,9 +520,9 @@ namespace Peldatro.RTSP
 
 				try
 				{
-					// Reception is re-armed after a non-empty datagram or a receive error while
-					// enabled and connected; otherwise this channel stops reading until restarted.
-					if ((receivedDataLength > 0 || receiveFailed) && receiveEnabled && rtp_state != null && rtp_state.socket.Connected)
+					// Reception is re-armed after every datagram, empty or not, and after a receive
+					// error (which can mark the socket as no longer connected) while enabled.
+					if (receiveEnabled && rtp_state != null && (rtp_state.socket.Connected || rtp_state.socket.IsBound))
 						// Иногда возникает разрыв соединения.
 						// Исключение Socket has not been connected
 						rtp_state.socket.BeginReceive(rtp_state.buffer, 0, rtp_state.buffer.Length, SocketFlags.None, rtpReceiveCallback, rtp_state);
@@ -581,8 +581,8 @@ namespace Peldatro.RTSP
 					}
 				}
 
-				// After a socket error or an empty read the RTCP channel is not re-armed.
-				if ((!connectionTerminateFlag) && receivedDataLength > 0)
+				// The RTCP channel is re-armed after a socket error or an empty read too.
+				if (rtcp_state != null)
 				{
 					// Waits for any RTCP send in flight to finish before posting the next receive.
 					rtcpChannelBusy.WaitOne();
