@@ -228,6 +228,7 @@ namespace Peldatro.WaveWrapper
                 if (hWnd != IntPtr.Zero)
                 {
                     sp = new DirectSoundPlayer(hWnd, samplesPerSecond, channels, preferredDevice);
+                    sp.Volume = Volume;
                     soundPlayers.Add(key, sp);
                 }
             }
