@@ -431,7 +431,10 @@ namespace Peldatro.WaveWrapper
           }
           catch
           {
-            break;
+            if (buffer == null)
+            {
+              break;
+            }
           }
           finally
           {
