@@ -42,6 +42,34 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
+        // Sound that comes late (a stalled camera stream): the next frame goes just ahead of the play cursor,
+        // not behind it, where it would be heard almost a whole buffer later.
+        [Fact]
+        public void LateFrameIsPlayedAtOnce()
+        {
+            AudioDirectRenderer renderer = AudioDirectRenderer.GetInstance(window);
+            try
+            {
+                byte[] frame = new byte[320];
+                renderer.Sound(8000, frame, frame.Length);
+                var player = ((IDictionary<string, DirectSoundPlayer>)Field(renderer, "soundPlayers")).Values.Single();
+                object soundBuffer = ((IDictionary)Field(player, "soundBuffers"))[(short)0];
+                var buffer = (SharpDX.DirectSound.SecondarySoundBuffer)Field(soundBuffer, "buffer");
+                int length = buffer.Capabilities.BufferBytes;
+
+                Thread.Sleep(300);
+                buffer.GetCurrentPosition(out int play, out int write);
+                renderer.Sound(8000, frame, frame.Length);
+
+                int start = (int)Field(soundBuffer, "bufferWritePosition") - frame.Length;
+                Assert.InRange((start - play + length) % length, 0, length / 8);
+            }
+            finally
+            {
+                renderer.Dispose();
+            }
+        }
+
         // Talk to an intercom: a failing consumer of the captured sound does not stop the capture.
         [Fact]
         public void CapturerGoesOnWhenConsumerFails()
