@@ -70,6 +70,29 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
+        // The archive player's sound of a further stream (065 FramePresenter passes the frame's StreamId)
+        // plays at the volume set on the renderer.
+        [Fact]
+        public void NewStreamPlaysAtVolumeSet()
+        {
+            AudioDirectRenderer renderer = AudioDirectRenderer.GetInstance(window);
+            try
+            {
+                renderer.Volume = -1000;
+                byte[] frame = new byte[320];
+                renderer.Sound(8000, frame, frame.Length, streamId: 2);
+                renderer.Sound(8000, frame, frame.Length, streamId: 2);
+
+                var player = ((IDictionary<string, DirectSoundPlayer>)Field(renderer, "soundPlayers")).Values.Single();
+                object soundBuffer = ((IDictionary)Field(player, "soundBuffers"))[(short)2];
+                Assert.Equal(-1000, soundBuffer.GetType().GetProperty("Volume").GetValue(soundBuffer));
+            }
+            finally
+            {
+                renderer.Dispose();
+            }
+        }
+
         // Talk to an intercom: a failing consumer of the captured sound does not stop the capture.
         [Fact]
         public void CapturerGoesOnWhenConsumerFails()
