@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Peldatro.WaveWrapper;
 using Xunit;
 
@@ -90,6 +91,43 @@ namespace Peldatro.Tests.WaveWrapper
             finally
             {
                 renderer.Dispose();
+            }
+        }
+
+        // Needs an X display (xvfb-run). Closing the archive window (065 FramePresenter resets the renderer as
+        // its form closes) moves the sound back to the main window, and leaves it there when it was already
+        // there; the renderer is not disposed with the archive window.
+        [Fact]
+        public void ClosingArchiveWindowKeepsSoundOfMainWindow()
+        {
+            using (var main = new Form())
+            using (var archive = new Form())
+            using (var secondArchive = new Form())
+            {
+                main.Show();
+                archive.Show();
+                secondArchive.Show();
+                AudioDirectRenderer renderer = AudioDirectRenderer.GetInstance(main.Handle);
+                try
+                {
+                    FormClosingEventHandler reset = (s, e) => renderer.ResetPlayWnd(((Form)s).Handle);
+                    archive.FormClosing += reset;
+                    secondArchive.FormClosing += reset;
+
+                    renderer.SetPlayWnd(archive.Handle);
+                    renderer.SetPlayWnd(main.Handle);
+                    archive.Close();
+                    Assert.Equal(main.Handle, (IntPtr)Field(renderer, "hWnd"));
+
+                    renderer.SetPlayWnd(secondArchive.Handle);
+                    secondArchive.Close();
+                    Assert.False(renderer.IsDisposed);
+                    Assert.Equal(main.Handle, (IntPtr)Field(renderer, "hWnd"));
+                }
+                finally
+                {
+                    renderer.Dispose();
+                }
             }
         }
 
