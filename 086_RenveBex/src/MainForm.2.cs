@@ -592,8 +592,10 @@ namespace RenveBex
             {
                 SelectedCamera.PtzController.StartDefaultTour(SelectedCamera);
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                ExceptionManager.Publish(new StartTourException(SelectedCamera.conString, ex));
+            }
         }
 
         private void ccPull_AnyTourStoped(IAMCamera sender)
@@ -745,6 +747,7 @@ namespace RenveBex
 
         private void btEvents_Click(object sender, EventArgs e)
         {
+            EventForm frm = null;
             //в таблице 'Groups' хранятся все группы камер(Quad,Multiscreen,менеджерские...)
             try
             {
@@ -766,7 +769,7 @@ namespace RenveBex
                 {
                     return;
                 }
-                var frm = new EventForm();
+                frm = new EventForm();
                 frm.StartPosition = FormStartPosition.Manual;
                 var resolution = Monitor.GetHardwareScreenResolution(Screen.PrimaryScreen);
                 frm.Location = new Point((resolution.Width - frm.Width) / 2, (resolution.Height - frm.Height) / 2);
@@ -793,6 +796,7 @@ namespace RenveBex
             {
                 AlarmFormController.Resume();
                 btEvents.Enabled = true;
+                frm?.Dispose();
             }
         }
 
