@@ -443,6 +443,25 @@ namespace Peldatro.Tests.RenveBex
             Assert.Single(Since(app.Ptz, mark, "TALK start"));
         }
 
+        // The audio button does nothing while the talk button's switch of the camera is still queued.
+        [Fact]
+        public void AudioButtonWaitsWhileTheTalkSwitchIsPending()
+        {
+            IAMCamera camera = app.PtzCamera;
+            app.Select(camera);
+            bool listening = camera.IsAudioOn;
+
+            Assert.Equal(listening, app.OnUi(() =>
+            {
+                Talk();
+                app.Click("btAudio_Click", app.Field<Control>("btAudio"));
+                return camera.IsAudioOn;
+            }));
+            WaitForTalk(camera, true);
+            Talk();
+            WaitForTalk(camera, false);
+        }
+
         // The minimise button hides the window into the tray and ends a talk; a click on the tray icon brings the
         // window back and the talk with it.
         [Fact]
