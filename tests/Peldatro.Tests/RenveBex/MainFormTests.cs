@@ -16,6 +16,8 @@ using VideoSource;
 using Xunit;
 using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 using AppSettings = Peldatro.ApplicationEnviroment.Settings;
+using Cell = RenveBex.Forms.MasterGrids.Components.RepresentImageDevice.RepresentImageDevice;
+using ETypeSelection = RenveBex.Forms.MasterGrids.Core.Enums.ETypeSelection;
 using VM = Peldatro.ViewManager.ViewManager;
 
 namespace Peldatro.Tests.RenveBex
@@ -603,6 +605,44 @@ namespace Peldatro.Tests.RenveBex
             string file = Assert.Single(Directory.GetFiles(app.Dir, name + "*.jpg"));
             using (var picture = System.Drawing.Image.FromFile(file))
                 Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, picture.RawFormat.Guid);
+        }
+
+        // Options -> the user grid, 3*3: a selecting drag turned from the right neighbour cell down to the one below, over
+        // as many cells, leaves the right cell and takes the one below.
+        [Fact]
+        public void UserGridDragTurnedDownSelectsTheCellsNowUnderIt()
+        {
+            var grid = app.OnUi(() => new global::RenveBex.Forms.MasterGrids.UserGridForm());
+            app.OnUi(() =>
+            {
+                grid.Show(app.Form);
+                grid.ComboBoxHeight.SelectedItem = "3";
+                grid.ComboBoxWidth.SelectedItem = "3";
+            });
+            try
+            {
+                var panel = grid.RepresentVideoPanelDevices;
+                var cells = app.OnUi(() => panel.Controls.OfType<Cell>().ToList());
+                var first = cells.OrderBy(c => c.Top).ThenBy(c => c.Left).First();
+                var right = cells.Where(c => c.Top == first.Top && c.Left > first.Left).OrderBy(c => c.Left).First();
+                var below = cells.Where(c => c.Left == first.Left && c.Top > first.Top).OrderBy(c => c.Top).First();
+                MouseEventArgs At(Control cell) => new MouseEventArgs(MouseButtons.Left, 1, cell.Left + cell.Width / 2, cell.Top + cell.Height / 2, 0);
+
+                app.OnUi(() =>
+                {
+                    panel.MouseDown(first.PointInGrid, first, At(first));
+                    panel.MouseMove(right, At(right));
+                    panel.MouseMove(below, At(below));
+                    panel.MouseUp(below.PointInGrid, below, At(below));
+                });
+
+                Assert.Equal(new[] { ETypeSelection.Selected, ETypeSelection.Default, ETypeSelection.Selected },
+                    app.OnUi(() => new[] { first.TypeSelection, right.TypeSelection, below.TypeSelection }));
+            }
+            finally
+            {
+                app.OnUi(() => grid.Close());
+            }
         }
 
         /// <summary>Options opened from the main window (shown beside it here) and handed to <paramref name="use"/>.</summary>
