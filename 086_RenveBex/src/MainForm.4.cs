@@ -394,7 +394,7 @@ namespace RenveBex
                         {
                             // A button is shown only if a program exists for its Tag number and
                             // that program is enabled.
-                            var outputContactProgram = device.OutputContactProgramList.FirstOrDefault(item => item.NumberContact == Convert.ToInt32(outputContactControl.Tag));
+                            var outputContactProgram = device.OutputContactProgramList?.FirstOrDefault(item => item.NumberContact == Convert.ToInt32(outputContactControl.Tag));
                             outputContactControl.Visible = outputContactProgram != null && outputContactProgram.Enabled;
                         }
                         else
@@ -493,7 +493,7 @@ namespace RenveBex
                     return;
 
                 int numberContact = Convert.ToInt32(outputContactControl.Tag);
-                var outputContactProgram = device.OutputContactProgramList.FirstOrDefault(item =>
+                var outputContactProgram = device.OutputContactProgramList?.FirstOrDefault(item =>
                     item.NumberContact == numberContact);
                 if (outputContactProgram == null)
                     return;
