@@ -485,7 +485,6 @@ namespace Peldatro.RTSP
 			{
 				ReceiveState rtp_state = null;
 				int receivedDataLength = 0;
-				bool receiveFailed = false;
 				try
 				{
 					rtp_state = (ReceiveState)result.AsyncState;
@@ -515,7 +514,6 @@ namespace Peldatro.RTSP
 				catch (Exception ex)
 				{
 					ExceptionManager.Publish(new NewRTPPacketProcessException(rtpServer, ex));
-					receiveFailed = true;
 				}
 
 				try
@@ -543,7 +541,6 @@ namespace Peldatro.RTSP
 			rtcpChannelBusy.Set();
 			if (receiveEnabled)
 			{
-				bool connectionTerminateFlag = false;
 				int receivedDataLength = 0;
 				ReceiveState rtcp_state = (ReceiveState)result.AsyncState;
 				if (rtcp_state != null && rtcp_state.socket != null)
@@ -573,7 +570,6 @@ namespace Peldatro.RTSP
 					catch (SocketException)
 					{
 						// исключение может появиться, когда осуществляется разрыв соединения и код пытается прочитать поток
-						connectionTerminateFlag = true;
 					}
 					catch (Exception ex)
 					{

@@ -255,7 +255,6 @@ namespace  Peldatro.RTP
 
             if (receiveEnabled)
             {
-                bool socketError = false;
                 int read = 0;
                 var state = (ReceiveState)result.AsyncState;
                 if (state?.socket != null)
@@ -290,7 +289,7 @@ namespace  Peldatro.RTP
                     }
                     catch (SocketException)
                     {
-                        socketError = true;
+                        // nothing
                     }
                     catch (Exception ex)
                     {
