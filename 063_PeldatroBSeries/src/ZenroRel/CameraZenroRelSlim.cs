@@ -23,6 +23,9 @@ using Peldatro.WebSourceView;
 
 namespace Peldatro.BSeries.ZenroRel
 {
+	/// <summary>
+	/// Облегченный вариант камеры
+	/// </summary>
 	[Serializable()]
 	public partial class CameraZenroRelSlim: BSeriesBaseCamera, IAMCamera, IDisposable, ICloneable, ICheckDisposable
 	{

@@ -1,9 +1,0 @@
-namespace Peldatro.BSeries.ZenroRel
-{
-	/// <summary>
-	/// Облегченный вариант камеры
-	/// </summary>
-	public partial class CameraZenroRelSlim : BSeriesBaseCamera
-	{
-	}
-}
