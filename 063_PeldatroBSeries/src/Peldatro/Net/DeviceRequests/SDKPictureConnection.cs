@@ -18,7 +18,7 @@ namespace Peldatro.Net.DeviceRequests;
 
 public class SDKPictureConnection : SDKDeviceConnection
 {
-	public SDKPictureConnectionParams ConnectionParams => (SDKPictureConnectionParams)(object)base.RequestParams;
+	public SDKPictureConnectionParams ConnectionParams => (SDKPictureConnectionParams)base.RequestParams;
 
 	protected override async Task ReadFromSocketAsync(SDKDeviceConnectionState state, Socket socket, CancellationToken ct)
 	{
@@ -35,7 +35,7 @@ public class SDKPictureConnection : SDKDeviceConnection
 			SDKPicturePacket picturePacket = await ReceivePicturePacketAsync(state.RequestID, socket, socketArgs, ct).ConfigureAwait(continueOnCapturedContext: false);
 			if (!ct.IsCancellationRequested)
 			{
-				OnDataReceived((Peldatro.Net.DeviceRequests.DeviceRequestState)(object)state, (object)picturePacket);
+				OnDataReceived(state, picturePacket);
 				continue;
 			}
 			break;
@@ -52,9 +52,9 @@ public class SDKPictureConnection : SDKDeviceConnection
 			return null;
 		}
 		NET_PIC_HEAD header = MarshalEx.ByteArrayToStructure<NET_PIC_HEAD>(buffer, (ByteArrayToStructureFlags)0);
-		if (((log4net.ILog)log).IsDebugEnabled)
+		if (log.IsDebugEnabled)
 		{
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, (object)GetLogPrefix(requestID), (object)header);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, GetLogPrefix(requestID), header);
 		}
 		CheckPacketHeader(header);
 		byte[] data = new byte[header.nBufferSize];
@@ -71,11 +71,11 @@ public class SDKPictureConnection : SDKDeviceConnection
 	{
 		if (header.nNetFlag != 17767 || header.frameHead.picZero != 0)
 		{
-			throw new RequestDataWrongFormatException(this, $"{header} => {"nNetFlag"}/{"picZero"}", (Exception)null);
+			throw new RequestDataWrongFormatException(this, $"{header} => {"nNetFlag"}/{"picZero"}", null);
 		}
 		if (header.nBufferSize <= 0 || 1024 < header.nBufferSize)
 		{
-			throw new RequestDataWrongFormatException(this, $"{header} => {"nBufferSize"}", (Exception)null);
+			throw new RequestDataWrongFormatException(this, $"{header} => {"nBufferSize"}", null);
 		}
 	}
 
@@ -170,8 +170,8 @@ public class SDKPictureConnection : SDKDeviceConnection
             lock (lockObject)
             {
                 requestCompleted = new TaskCompletionSource<bool>();
-                ((BaseDeviceRequest)this).InnerRequestStatusChangedOrDataReceived += handler;
-                runConnectionID = ((BaseDeviceRequest)this).Run();
+                InnerRequestStatusChangedOrDataReceived += handler;
+                runConnectionID = Run();
                 isCommandSent = EnqueueOutgoingPacket(runConnectionID, command);
             }
             await requestCompleted.Task.CompleteOnCancel(ct, timeout.Value).ConfigureAwait(continueOnCapturedContext: false);
@@ -194,8 +194,8 @@ public class SDKPictureConnection : SDKDeviceConnection
             lock (lockObject)
             {
                 requestCompleted = null;
-                ((BaseDeviceRequest)this).Cancel(runConnectionID);
-                ((BaseDeviceRequest)this).InnerRequestStatusChangedOrDataReceived -= handler;
+                Cancel(runConnectionID);
+                InnerRequestStatusChangedOrDataReceived -= handler;
             }
         }
         if (responseSequence.Count == 0)
@@ -222,7 +222,7 @@ public class SDKPictureConnection : SDKDeviceConnection
 	}
 
 	public SDKPictureConnection(IPEndPoint remoteEndPoint, SDKPictureConnectionParams connectionParams)
-		: base(remoteEndPoint, SOCK_TYPE.SOCK_PIC, (SDKDeviceConnectionParams)(object)connectionParams)
+		: base(remoteEndPoint, SOCK_TYPE.SOCK_PIC, connectionParams)
 	{
 	}
 
@@ -236,6 +236,6 @@ public class SDKPictureConnection : SDKDeviceConnection
 		{
 			throw new ArgumentNullException("connectionParams");
 		}
-		return (SDKPictureConnection)(object)SharedDeviceRequest.GetShared($"{typeof(SDKPictureConnection).Name}, {connectionParams}, {remoteEndPoint}", (Func<SharedDeviceRequest>)(() => (SharedDeviceRequest)(object)new SDKPictureConnection(remoteEndPoint, connectionParams)));
+		return (SDKPictureConnection)SharedDeviceRequest.GetShared($"{typeof(SDKPictureConnection).Name}, {connectionParams}, {remoteEndPoint}", () => new SDKPictureConnection(remoteEndPoint, connectionParams));
 	}
 }

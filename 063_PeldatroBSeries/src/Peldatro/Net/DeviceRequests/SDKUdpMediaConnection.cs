@@ -29,7 +29,7 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 		{
 			throw new ArgumentNullException("connectionParams");
 		}
-		return (SDKUdpMediaConnection)(object)SharedDeviceRequest.GetShared($"{typeof(SDKUdpMediaConnection).Name}, {connectionParams}, {remoteEndPoint}", (Func<SharedDeviceRequest>)(() => (SharedDeviceRequest)(object)new SDKUdpMediaConnection(remoteEndPoint, connectionParams)));
+		return (SDKUdpMediaConnection)SharedDeviceRequest.GetShared($"{typeof(SDKUdpMediaConnection).Name}, {connectionParams}, {remoteEndPoint}", () => new SDKUdpMediaConnection(remoteEndPoint, connectionParams));
 	}
 
 	protected override Socket CreateSocket()
@@ -52,14 +52,14 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 			nSockType = ConnectionType,
 			nMisc = ConnectionParams.Misc
 		};
-		if (((log4net.ILog)log).IsDebugEnabled)
+		if (log.IsDebugEnabled)
 		{
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, (object)GetLogPrefix(requestID), (object)cOMM_HEAD);
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, (object)GetLogPrefix(requestID), (object)aCCEPT_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), cOMM_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), aCCEPT_HEAD);
 		}
 		byte[] buffer = new byte[Marshal.SizeOf(typeof(COMM_HEAD)) + Marshal.SizeOf(typeof(ACCEPT_HEAD))];
-		int num = MarshalEx.StructureToByteArray((object)cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
-		_ = MarshalEx.StructureToByteArray((object)aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
+		int num = MarshalEx.StructureToByteArray(cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
+		_ = MarshalEx.StructureToByteArray(aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
 		socketArgs.SetBuffer(buffer, 0, buffer.Length);
 		return socket.SendToAsync(socketArgs, ct).CompleteOnCancel(ct, SDKDeviceConnection.WriteTimeout);
 	}
@@ -77,20 +77,20 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 		int bytesReceived = socketArgs.BytesTransferred;
 		if (bytesReceived < Marshal.SizeOf(typeof(COMM_HEAD)))
 		{
-			throw new RequestDataWrongFormatException(this, "Packet size < Header size", (Exception)null);
+			throw new RequestDataWrongFormatException(this, "Packet size < Header size", null);
 		}
 		COMM_HEAD header = MarshalEx.ExtractStructureFromByteArray<COMM_HEAD>(headerBuffer, ref offset);
-		if (((log4net.ILog)log).IsDebugEnabled)
+		if (log.IsDebugEnabled)
 		{
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, (object)GetLogPrefix(requestID), (object)header);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, GetLogPrefix(requestID), header);
 		}
 		CheckPacketHeader(header);
 		if (bytesReceived - offset < (long)(ulong)header.nBufSize)
 		{
-			throw new RequestDataWrongFormatException(this, "Data too short", (Exception)null);
+			throw new RequestDataWrongFormatException(this, "Data too short", null);
 		}
 		byte[] data = new byte[(int)header.nBufSize];
-		Buffer.BlockCopy((Array)headerBuffer, offset, (Array)data, 0, data.Length);
+		Buffer.BlockCopy(headerBuffer, offset, data, 0, data.Length);
 		return new SDKPacket(header, data);
 	}
 
@@ -105,16 +105,16 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 		int offset = 0;
 		if (bytesReceived < Marshal.SizeOf(typeof(NET_PACKET_HEAD)))
 		{
-			throw new RequestDataWrongFormatException(this, "Packet size < Header size", (Exception)null);
+			throw new RequestDataWrongFormatException(this, "Packet size < Header size", null);
 		}
 		NET_PACKET_HEAD header = MarshalEx.ExtractStructureFromByteArray<NET_PACKET_HEAD>(buffer, ref offset);
 		CheckPacketHeader(header);
 		if (bytesReceived - offset < header.nBufferSize)
 		{
-			throw new RequestDataWrongFormatException(this, "Data too short", (Exception)null);
+			throw new RequestDataWrongFormatException(this, "Data too short", null);
 		}
 		byte[] data = new byte[header.nBufferSize];
-		Buffer.BlockCopy((Array)buffer, offset, (Array)data, 0, data.Length);
+		Buffer.BlockCopy(buffer, offset, data, 0, data.Length);
 		return new SDKMediaPacket(header, data);
 	}
 
@@ -132,14 +132,14 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 		{
 			nSockType = ConnectionType
 		};
-		if (((log4net.ILog)log).IsDebugEnabled)
+		if (log.IsDebugEnabled)
 		{
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, (object)GetLogPrefix(state.RequestID), (object)cOMM_HEAD);
-			((log4net.ILog)log).DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, (object)GetLogPrefix(state.RequestID), (object)aCCEPT_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), cOMM_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), aCCEPT_HEAD);
 		}
 		byte[] buffer = new byte[Marshal.SizeOf(typeof(COMM_HEAD)) + Marshal.SizeOf(typeof(ACCEPT_HEAD))];
-		int num = MarshalEx.StructureToByteArray((object)cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
-		_ = MarshalEx.StructureToByteArray((object)aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
+		int num = MarshalEx.StructureToByteArray(cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
+		_ = MarshalEx.StructureToByteArray(aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
 		socket.SendTo(buffer, RemoteEndPoint);
 	}
 }
