@@ -509,10 +509,10 @@ namespace Peldatro.BSeries
             DateTime time;
             try
             {
-                int num = frameHeadLength + extFrameHeadLength;
-                if (num > frame_length)
+                int headLength = frameHeadLength + extFrameHeadLength;
+                if (headLength > frame_length)
                 {
-                    frame_length = (int)num;
+                    frame_length = (int)headLength;
                     frame_content = new byte[frame_length];
                 }
 
@@ -527,7 +527,7 @@ namespace Peldatro.BSeries
                         if (lenDiff < frameHeadLength)
                             return false;
 
-                        int len = stream.Read(frame_content, 0, (int)num);
+                        int len = stream.Read(frame_content, 0, (int)headLength);
                         if (len < frameHeadLength)
                             return false;
 
@@ -655,14 +655,14 @@ namespace Peldatro.BSeries
                     using (MP6Frame frame = new MP6Frame())
                     {
                         DateTime time;
-                        int num = frameHeadLength + extFrameHeadLength;
-                        if (num > frame_length)
+                        int headLength = frameHeadLength + extFrameHeadLength;
+                        if (headLength > frame_length)
                         {
-                            frame_length = (int)num;
+                            frame_length = (int)headLength;
                             frame_content = new byte[frame_length];
                         }
                         int pos = 0;
-                        while ((pos = stream.Read(frame_content, 0, (int)num)) >= frameHeadLength)
+                        while ((pos = stream.Read(frame_content, 0, (int)headLength)) >= frameHeadLength)
                         {
                             if (pos > frameHeadLength)
                             {
@@ -733,14 +733,14 @@ namespace Peldatro.BSeries
                         using (MP6Frame frame = new MP6Frame())
                         {
                             DateTime time;
-                            int num = frameHeadLength + extFrameHeadLength;
-                            if (num > frame_length)
+                            int headLength = frameHeadLength + extFrameHeadLength;
+                            if (headLength > frame_length)
                             {
-                                frame_length = (int)num;
+                                frame_length = (int)headLength;
                                 frame_content = new byte[frame_length];
                             }
                             int pos = 0;
-                            while ((pos = stream.Read(frame_content, 0, (int)num)) >= frameHeadLength)
+                            while ((pos = stream.Read(frame_content, 0, (int)headLength)) >= frameHeadLength)
                             {
                                 if (pos > frameHeadLength)
                                 {

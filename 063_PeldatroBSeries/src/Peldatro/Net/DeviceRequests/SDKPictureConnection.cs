@@ -180,9 +180,8 @@ public class SDKPictureConnection : SDKDeviceConnection
                 return null;
             }
         }
-        catch (Exception ex3)
+        catch (Exception ex)
         {
-            Exception ex = ex3;
             if (!(ex is RequestAuthErrorException))
             {
                 ex = new RequestNetworkErrorException($"{this}.{"GetPictureAsync"}()", ex);

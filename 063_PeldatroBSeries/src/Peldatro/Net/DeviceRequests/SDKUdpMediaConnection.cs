@@ -46,20 +46,20 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 
 	protected override Task SendAcceptHeadAsync(int requestID, Socket socket, SocketAsyncEventArgs socketArgs, string login, string password, CancellationToken ct)
 	{
-		COMM_HEAD cOMM_HEAD = new COMM_HEAD(HHNET_CMD_TYPE.HHNET_LOGON_SERVER, 0, 0, 0, (uint)Marshal.SizeOf(typeof(ACCEPT_HEAD)));
-		ACCEPT_HEAD aCCEPT_HEAD = new ACCEPT_HEAD(login, password, "")
+		COMM_HEAD commHead = new COMM_HEAD(HHNET_CMD_TYPE.HHNET_LOGON_SERVER, 0, 0, 0, (uint)Marshal.SizeOf(typeof(ACCEPT_HEAD)));
+		ACCEPT_HEAD acceptHead = new ACCEPT_HEAD(login, password, "")
 		{
 			nSockType = ConnectionType,
 			nMisc = ConnectionParams.Misc
 		};
 		if (log.IsDebugEnabled)
 		{
-			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), cOMM_HEAD);
-			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), aCCEPT_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), commHead);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(requestID), acceptHead);
 		}
 		byte[] buffer = new byte[Marshal.SizeOf(typeof(COMM_HEAD)) + Marshal.SizeOf(typeof(ACCEPT_HEAD))];
-		int num = MarshalEx.StructureToByteArray(cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
-		_ = MarshalEx.StructureToByteArray(aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
+		int commHeadLength = MarshalEx.StructureToByteArray(commHead, new ArraySegment<byte>(buffer, 0, buffer.Length));
+		_ = MarshalEx.StructureToByteArray(acceptHead, new ArraySegment<byte>(buffer, commHeadLength, buffer.Length - commHeadLength));
 		socketArgs.SetBuffer(buffer, 0, buffer.Length);
 		return socket.SendToAsync(socketArgs, ct).CompleteOnCancel(ct, SDKDeviceConnection.WriteTimeout);
 	}
@@ -120,7 +120,7 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 
 	protected override void CloseMediaConnection(SDKDeviceConnectionState state, Socket socket)
 	{
-		COMM_HEAD cOMM_HEAD = new COMM_HEAD(HHNET_CMD_TYPE.HHNET_CLOSE_UDPCHANNEL, 0, 0, 0, (uint)Marshal.SizeOf(typeof(ACCEPT_HEAD)));
+		COMM_HEAD commHead = new COMM_HEAD(HHNET_CMD_TYPE.HHNET_CLOSE_UDPCHANNEL, 0, 0, 0, (uint)Marshal.SizeOf(typeof(ACCEPT_HEAD)));
 		string login = ConnectionParams.Login;
 		string password = ConnectionParams.Password;
 		if (state.EncryptCredentials)
@@ -128,18 +128,18 @@ public class SDKUdpMediaConnection : SDKTcpMediaConnection
 			login = SDKUtils.EncryptString(login);
 			password = SDKUtils.EncryptString(password);
 		}
-		ACCEPT_HEAD aCCEPT_HEAD = new ACCEPT_HEAD(login, password, "")
+		ACCEPT_HEAD acceptHead = new ACCEPT_HEAD(login, password, "")
 		{
 			nSockType = ConnectionType
 		};
 		if (log.IsDebugEnabled)
 		{
-			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), cOMM_HEAD);
-			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), aCCEPT_HEAD);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), commHead);
+			log.DebugFormat(Peldatro.Net.LogMessages.DReq_SendingData, GetLogPrefix(state.RequestID), acceptHead);
 		}
 		byte[] buffer = new byte[Marshal.SizeOf(typeof(COMM_HEAD)) + Marshal.SizeOf(typeof(ACCEPT_HEAD))];
-		int num = MarshalEx.StructureToByteArray(cOMM_HEAD, new ArraySegment<byte>(buffer, 0, buffer.Length));
-		_ = MarshalEx.StructureToByteArray(aCCEPT_HEAD, new ArraySegment<byte>(buffer, num, buffer.Length - num));
+		int commHeadLength = MarshalEx.StructureToByteArray(commHead, new ArraySegment<byte>(buffer, 0, buffer.Length));
+		_ = MarshalEx.StructureToByteArray(acceptHead, new ArraySegment<byte>(buffer, commHeadLength, buffer.Length - commHeadLength));
 		socket.SendTo(buffer, RemoteEndPoint);
 	}
 }
