@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using IPropgress = System.IProgress<int>;
 using System.Net;
 using System.Threading;
 using VideoSource;
@@ -12,7 +11,7 @@ namespace Peldatro.BSeries
 {
   public static partial class DirectSDK
   {
-    public static void UpdateFile(ConString conString, UPDATE_TYPE updateType, string filePath, IPropgress progress)
+    public static void UpdateFile(ConString conString, UPDATE_TYPE updateType, string filePath, IProgress<int> progress)
     {
       if (conString == null)
         throw new ArgumentNullException(nameof(conString));
