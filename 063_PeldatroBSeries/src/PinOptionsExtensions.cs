@@ -5,7 +5,7 @@ using VideoSource;
 
 namespace Peldatro.BSeries
 {
-  public static class CrookedCrutchExtentions
+  public static class PinOptionsExtensions
   {
     public static void EnsureEnabledAll(this PinOptions opts)
     {
