@@ -512,7 +512,7 @@ namespace Peldatro.BSeries
                 int headLength = frameHeadLength + extFrameHeadLength;
                 if (headLength > frame_length)
                 {
-                    frame_length = (int)headLength;
+                    frame_length = headLength;
                     frame_content = new byte[frame_length];
                 }
 
@@ -527,7 +527,7 @@ namespace Peldatro.BSeries
                         if (lenDiff < frameHeadLength)
                             return false;
 
-                        int len = stream.Read(frame_content, 0, (int)headLength);
+                        int len = stream.Read(frame_content, 0, headLength);
                         if (len < frameHeadLength)
                             return false;
 
@@ -658,11 +658,11 @@ namespace Peldatro.BSeries
                         int headLength = frameHeadLength + extFrameHeadLength;
                         if (headLength > frame_length)
                         {
-                            frame_length = (int)headLength;
+                            frame_length = headLength;
                             frame_content = new byte[frame_length];
                         }
                         int pos = 0;
-                        while ((pos = stream.Read(frame_content, 0, (int)headLength)) >= frameHeadLength)
+                        while ((pos = stream.Read(frame_content, 0, headLength)) >= frameHeadLength)
                         {
                             if (pos > frameHeadLength)
                             {
@@ -736,11 +736,11 @@ namespace Peldatro.BSeries
                             int headLength = frameHeadLength + extFrameHeadLength;
                             if (headLength > frame_length)
                             {
-                                frame_length = (int)headLength;
+                                frame_length = headLength;
                                 frame_content = new byte[frame_length];
                             }
                             int pos = 0;
-                            while ((pos = stream.Read(frame_content, 0, (int)headLength)) >= frameHeadLength)
+                            while ((pos = stream.Read(frame_content, 0, headLength)) >= frameHeadLength)
                             {
                                 if (pos > frameHeadLength)
                                 {

@@ -140,7 +140,7 @@ namespace Peldatro.BSeries
                                 packetByteOffset, packetBytes.Length - packetByteOffset));
                     }
                     
-                    Buffer.BlockCopy(content, offset, packetBytes, packetByteOffset, (int)length);
+                    Buffer.BlockCopy(content, offset, packetBytes, packetByteOffset, length);
                     directSDKTalk.Send(packetBytes);
                 }
                 catch (Exception ex)

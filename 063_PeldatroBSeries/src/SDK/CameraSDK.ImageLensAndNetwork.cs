@@ -639,7 +639,7 @@ namespace Peldatro.BSeries.SDK
         protected override BSeriesNetworkSettings CreateNetworkSettings(string deviceModel,
                                                                         FirmwareVersion firmwareVersion)
         {
-            var isNewModel = this.CheckIsNewModel((string) deviceModel);
+            var isNewModel = this.CheckIsNewModel(deviceModel);
 
             BSeriesSDKNetworkSettings result = null;
             if (isNewModel)

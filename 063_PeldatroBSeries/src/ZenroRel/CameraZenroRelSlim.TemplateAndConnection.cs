@@ -130,7 +130,7 @@ namespace Peldatro.BSeries.ZenroRel
                                 //ic: проверка для резолюшн фиксированных потоков
                                 if (item.values[i] == videoOptionsCollection[streamNum][chan].ResolutionRepresentation)
                                 {
-                                    item.multiSel[chan] = (int)i;
+                                    item.multiSel[chan] = i;
                                     break;
                                 }
                             }
@@ -151,7 +151,7 @@ namespace Peldatro.BSeries.ZenroRel
                         {
                             if (item.values[i] == videoOptionsCollection[streamNum][0].ResolutionRepresentation)
                             {
-                                item.selvalIndex = (int)i;
+                                item.selvalIndex = i;
                                 break;
                             }
                         }
