@@ -368,8 +368,7 @@ namespace Peldatro.BSeries.API
 
         public override object Clone()
         {
-            var res = new CameraAPI(this);
-            return res;
+            return new CameraAPI(this);
         }
 
         protected override void Dispose(bool disposing)

@@ -148,8 +148,7 @@ namespace Peldatro.BSeries.API
 
         public override object Clone()
         {
-            var res = new DeviceDK103M(this);
-            return res;
+            return new DeviceDK103M(this);
         }
         #endregion
 

@@ -84,14 +84,12 @@ namespace Peldatro.BSeries.API
 
         public override CheckFirmwareStates CheckFirmwareModel(string fullPath)
         {
-            var result = base.CheckFirmwareModel(fullPath);
-            return result;
+            return base.CheckFirmwareModel(fullPath);
         }
 
         public override object Clone()
         {
-            var res = new DeviceDKS(this);
-            return res;
+            return new DeviceDKS(this);
         }
 
         #region Constructors

@@ -36,8 +36,7 @@ namespace Peldatro.BSeries.API
                     resp.BodyLinesStr,
                     resp.ResponseCode);
 
-                var result = ParseGetResponse(resp.BodyLines).Values;
-                return result;
+                return ParseGetResponse(resp.BodyLines).Values;
             }
             catch (Exception exc)
             {
@@ -69,8 +68,7 @@ namespace Peldatro.BSeries.API
                     resp.BodyLinesStr,
                     resp.ResponseCode);
 
-                var result = ParseGetResponse(resp.BodyLines).Values;
-                return result;
+                return ParseGetResponse(resp.BodyLines).Values;
             }
             catch (Exception exc)
             {
