@@ -77,7 +77,7 @@ namespace Peldatro.BSeries
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -117,7 +117,7 @@ namespace Peldatro.BSeries
 				SDKPacket requestCommand = new SDKPacket(new Definitions.COMM_HEAD(Definitions.HHNET_CMD_TYPE.HHNET_FILE_CLOSE, 0, 0, 0, 0), null);
 				HHERR_CODE nErrorCode = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult().LastHeader.nErrorCode;
 				/* ---------- */
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -150,7 +150,7 @@ namespace Peldatro.BSeries
 				SDKPacket requestCommand = new SDKPacket(new Definitions.COMM_HEAD(Definitions.HHNET_CMD_TYPE.HHNET_FILE_SEEK, 0, 0, 0, (uint)requestData.Length), requestData);
 				HHERR_CODE nErrorCode = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult().LastHeader.nErrorCode;
 				/* ---------- */
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({nameof(offset)}={offset}, {nameof(origin)}={origin}, {FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -180,7 +180,7 @@ namespace Peldatro.BSeries
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -221,7 +221,7 @@ namespace Peldatro.BSeries
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -272,7 +272,7 @@ namespace Peldatro.BSeries
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({nameof(size)}={size}, {nameof(count)}={count}, {FileInfo})", ConString.ip, nErrorCode.ToString());
 				}
@@ -312,7 +312,7 @@ namespace Peldatro.BSeries
 				SDKPacketSequence responseSequence = SDKDeviceRequest.SendCommandAsync(connection, requestCommand, new SDKDeviceRequestParams(false, false, null, null, false, false, true, 0, TimeSpan.FromMilliseconds(FileInfo.dwSocketTimeOut))).GetAwaiter().GetResult();
 				/* ---------- */
 				HHERR_CODE nErrorCode = responseSequence.LastHeader.nErrorCode;
-				if (nErrorCode != 0)
+				if (nErrorCode != HHERR_CODE.HHERR_NOERROR)
 				{
 					throw new SDKFunctionCallException($"{GetCurrentMethodName()}({nameof(firstFrame)}={firstFrame}, {FileInfo})", ConString.ip, nErrorCode.ToString());
 				}

@@ -464,7 +464,7 @@ namespace Peldatro.BSeries.SDK
         private HHERR_CODE setExtInfoConfigNew(EXTINFO_CONFIG_NEW value)
         {
             DirectSDK.SetServerConfig<EXTINFO_CONFIG_NEW>(_conString, HHCMD_NET.HHCMD_SET_EXT_DATA_CONFIG, value, _conString.channel);
-            return (HHERR_CODE)0;
+            return HHERR_CODE.HHERR_NOERROR;
         }
 
         private DVS_Parameter getDVSParameter()
@@ -497,7 +497,7 @@ namespace Peldatro.BSeries.SDK
         private HHERR_CODE setVideoConfigNew(VIDEO_CONFIG_NEW value)
         {
             DirectSDK.SetServerConfig<VIDEO_CONFIG_NEW>(_conString, HHCMD_NET.HHCMD_SET_VIDEO_CONFIG_NEW, value, _conString.channel);
-                return (HHERR_CODE)0;
+                return HHERR_CODE.HHERR_NOERROR;
         }
         
         private VIDEO_CONFIG getVideoConfig()
@@ -514,7 +514,7 @@ namespace Peldatro.BSeries.SDK
         private HHERR_CODE setVideoConfig(VIDEO_CONFIG value)
         {
             DirectSDK.SetServerConfig<VIDEO_CONFIG>(_conString, HHCMD_NET.HHCMD_SET_VIDEO_CONFIG, value, _conString.channel);
-            return (HHERR_CODE)0;
+            return HHERR_CODE.HHERR_NOERROR;
         }
         
         private VIDEO_IN_SENSOR_S getImageOptionsNew()

@@ -499,7 +499,7 @@ namespace Peldatro.BSeries.SDK
 					{
 						if (IsDisposed) return;
 						if ((DateTime.Now - startInitiation).TotalSeconds > 30)
-							throw new RemoteFileOpeningException(this.ip, fileName, (HHERR_CODE)102, lastEx);
+							throw new RemoteFileOpeningException(this.ip, fileName, HHERR_CODE.HHERR_TIME_OUT, lastEx);
 					
 						try
 						{

@@ -114,7 +114,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 //Отдаётся состояние тревоги на момент подключения. Может быть также запрошено регулярно. Необходимо для штатных тревог и хотим использовать его для IVS тревог.
                 case HHNET_CMD_TYPE.HHNET_ALARM_STATUS:
                 case HHNET_CMD_TYPE.HHNET_ALARM_LOST:
-                    if (packet.Header.nErrorCode != 0)
+                    if (packet.Header.nErrorCode != HHERR_CODE.HHERR_NOERROR)
                     {
                         ExceptionManager.Publish(
                             new RequestProtocolErrorException(sender, packet.Header.nErrorCode.ToString()), this,
@@ -135,7 +135,7 @@ namespace Peldatro.AlarmListeners.BSeries
                 // Отдаётся состояние на момент обнаружения тревоги
                 case HHNET_CMD_TYPE.HHNET_ALARM_STATUS_NEW:
                 case HHNET_CMD_TYPE.HHNET_ALARM_LOST_NEW:
-                    if (packet.Header.nErrorCode != 0)
+                    if (packet.Header.nErrorCode != HHERR_CODE.HHERR_NOERROR)
                     {
                         ExceptionManager.Publish(
                             new RequestProtocolErrorException(sender, packet.Header.nErrorCode.ToString()), this,

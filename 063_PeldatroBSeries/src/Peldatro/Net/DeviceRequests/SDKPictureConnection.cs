@@ -51,7 +51,7 @@ public class SDKPictureConnection : SDKDeviceConnection
 		{
 			return null;
 		}
-		NET_PIC_HEAD header = MarshalEx.ByteArrayToStructure<NET_PIC_HEAD>(buffer, (ByteArrayToStructureFlags)0);
+		NET_PIC_HEAD header = MarshalEx.ByteArrayToStructure<NET_PIC_HEAD>(buffer, ByteArrayToStructureFlags.StrictSizeMatch);
 		if (log.IsDebugEnabled)
 		{
 			log.DebugFormat(Peldatro.Net.LogMessages.DReq_ReceivedData, GetLogPrefix(requestID), header);

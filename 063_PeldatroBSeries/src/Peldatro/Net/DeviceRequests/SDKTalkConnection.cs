@@ -8,7 +8,7 @@ public class SDKTalkConnection : SDKDeviceConnection
 {
 	protected override object ExtractLogonServerInfo(SDKPacket packet)
 	{
-		return MarshalEx.ByteArrayToStructure<LOGON_TALK_INFO>(packet.Data, (ByteArrayToStructureFlags)0);
+		return MarshalEx.ByteArrayToStructure<LOGON_TALK_INFO>(packet.Data, ByteArrayToStructureFlags.StrictSizeMatch);
 	}
 
 	public SDKTalkConnection(IPEndPoint remoteEndPoint, SDKDeviceConnectionParams connectionParams)
