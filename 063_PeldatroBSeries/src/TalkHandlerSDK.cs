@@ -121,7 +121,7 @@ namespace Peldatro.BSeries
                     {
                         var initialExFrame = new EXT_FRAME_AUDIO_HEAD
                         {
-                            nStartFlag = 101124105u,
+                            nStartFlag = 0x06070809u,
                             nVer = 16,
                             nLength = (ushort)exAudioFrameSize,
                             szFrameInfo = new EXT_FRAME_AUDIO
@@ -133,7 +133,7 @@ namespace Peldatro.BSeries
                                 nAudioBitrate = 16000u,
                             },
                             nTimestamp = (uint)Interlocked.Increment(ref packetCounter),
-                            nEndFlag = 168496141u,
+                            nEndFlag = 0x0A0B0C0Du,
                         };
                         packetByteOffset +=
                             MarshalEx.StructureToByteArray(initialExFrame, new ArraySegment<byte>(packetBytes,

@@ -69,7 +69,7 @@ public class SDKPictureConnection : SDKDeviceConnection
 
 	private void CheckPacketHeader(NET_PIC_HEAD header)
 	{
-		if (header.nNetFlag != 17767 || header.frameHead.picZero != 0)
+		if (header.nNetFlag != 0x4567 || header.frameHead.picZero != 0)
 		{
 			throw new RequestDataWrongFormatException(this, $"{header} => {"nNetFlag"}/{"picZero"}", null);
 		}
