@@ -239,7 +239,7 @@ namespace Peldatro.BSeries.SDK
                 #endregion
 
                 NET_CONFIG net_conf = getLanConfigByStruct();
-                #region #7823 Не работает общее применение сетевых настроек (IP/DATA port/HTTP Port)
+                #region Data port
                 if (settings.DataPort.HasValue)
                 {
                     net_conf.ComPortNo = (ushort)settings.DataPort;
@@ -259,7 +259,7 @@ namespace Peldatro.BSeries.SDK
                 #endregion
                 net_conf.DHCP = Convert.ToByte(settings.DHCPOn);
 
-                #region #6372 DVS024 - Проблема смены MAC-адреса
+                #region MAC address
                 //Проверяем, если MAC ненулевое, то отправляем его в параметрах
                 //при отправке нулевого MAC, камера отвечала ошибкой.
                 if (settings.MAC != null)
@@ -269,7 +269,7 @@ namespace Peldatro.BSeries.SDK
                 net_conf.DNSHostIP2 = SDKUtils.IPtoInt(settings.DNS2);
                 net_conf.MultiCastIPAddr = SDKUtils.IPtoInt(settings.MulticastIP);
                 #endregion
-                #region #6827 Настройки WEB порта применяются только при обновлении окна настроек сети
+                #region Web and DDNS ports
                 net_conf.WebPortNo = (ushort)settings.WebPort;
                 net_conf.DdnsPortNo = (ushort)settings.DDNSServerPort;
                 net_conf.DdnsMapDataPort = Convert.ToUInt16(settings.DDNSDataPort);
