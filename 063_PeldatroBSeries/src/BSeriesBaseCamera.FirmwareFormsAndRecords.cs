@@ -385,9 +385,9 @@ namespace Peldatro.BSeries
             {
                 // сначала пробуем достать специфичные для BСерии параметры
                 base.ReadCameraTypeParameters(value);
-                BinaryFormatter f = new BinaryFormatter();
-                f.Binder = new CameraTypeSpecificParametersDeserializationBinder();
-                var val = f.Deserialize(value);
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new CameraTypeSpecificParametersDeserializationBinder();
+                var val = formatter.Deserialize(value);
                 if (val is CameraTypeSpecificParametersNew)
                 {
                     var paramsNew = (CameraTypeSpecificParametersNew)val;
@@ -451,8 +451,8 @@ namespace Peldatro.BSeries
             specificParams.sensorAlarmDelay = this.programInputDetectionDelay;
             specificParams.outputContactProgramList = this.outputContactProgramList;
 
-            BinaryFormatter f = new BinaryFormatter();
-            f.Serialize(value, specificParams);
+            BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Serialize(value, specificParams);
         }
 
         public override List<FrameStream> GetFrameStreams(TimeSpanBound interval, out DataTable descriptor, bool snapshot)

@@ -38,8 +38,8 @@ namespace Peldatro.BSeries
     {
       BaseAlarmListener result = null;
       var camera = (BSeriesBaseCamera)Camera;
-      var p = camera.CamSupportFunctions.InputDetectorProtocol;
-      switch (p)
+      var protocol = camera.CamSupportFunctions.InputDetectorProtocol;
+      switch (protocol)
       {
         case InputDetectorProtocol.SDK_CGIv1r1:
           result = new AlarmListenerSDK_CGIv1r1(Camera.conString, AlarmType.Input, true);
@@ -65,7 +65,7 @@ namespace Peldatro.BSeries
           return result;
 
         default:
-          throw new EnumValueIsUnexpectedException<InputDetectorProtocol>(p);
+          throw new EnumValueIsUnexpectedException<InputDetectorProtocol>(protocol);
       }
     }
     #endregion Overrides

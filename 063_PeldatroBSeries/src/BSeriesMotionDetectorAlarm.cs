@@ -39,8 +39,8 @@ namespace Peldatro.BSeries
     protected override BaseAlarmListener CreateAlarmListenerImpl()
     {
       BaseAlarmListener result = null;
-      var p = ((BSeriesBaseCamera)Camera).CamSupportFunctions.MotionDetectorProtocol;
-      switch (p)
+      var protocol = ((BSeriesBaseCamera)Camera).CamSupportFunctions.MotionDetectorProtocol;
+      switch (protocol)
       {
         case MotionDetectorProtocol.SDK_CGIv1r1:
           result = new AlarmListenerSDK_CGIv1r1(Camera.conString, AlarmType.Motion, true);
@@ -66,7 +66,7 @@ namespace Peldatro.BSeries
         case MotionDetectorProtocol.Unsupported:
           return result;
         default:
-          throw new EnumValueIsUnexpectedException<MotionDetectorProtocol>(p);
+          throw new EnumValueIsUnexpectedException<MotionDetectorProtocol>(protocol);
       }
     }
 

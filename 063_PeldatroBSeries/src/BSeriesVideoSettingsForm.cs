@@ -606,9 +606,9 @@ namespace Peldatro.BSeries
                 if (curVideoCodingParams.VideoFormatSupported)
                 {
                     videoFormatComboBox.Items.Clear();
-                    var s = curVideoCodingParams.VideoFormatAvailable.Split(';');
+                    var videoFormats = curVideoCodingParams.VideoFormatAvailable.Split(';');
 
-                    videoFormatComboBox.Items.AddRange(s);
+                    videoFormatComboBox.Items.AddRange(videoFormats);
 
                     videoFormatComboBox.SelectedItem = curProfile.ProfileOptions.VideoFormat.GetName();
                 }
@@ -620,17 +620,17 @@ namespace Peldatro.BSeries
 
                 if (curVideoCodingParams.ResolutionSupported)
                 {
-                    var s = curVideoCodingParams.ResolutionAvailable.Split(';');
+                    var resolutions = curVideoCodingParams.ResolutionAvailable.Split(';');
 
-                    if (!s.Contains(curProfile.ProfileOptions.ResolutionRepresentation))
+                    if (!resolutions.Contains(curProfile.ProfileOptions.ResolutionRepresentation))
                     {
-                        curProfile.ProfileOptions.ResolutionRepresentation = s[curVideoCodingParams.ResolutionDefault];
+                        curProfile.ProfileOptions.ResolutionRepresentation = resolutions[curVideoCodingParams.ResolutionDefault];
 
                         BSeriesSettings.ProfilesChanged = true;
                     }
 
                     resolutionComboBox.Items.Clear();
-                    resolutionComboBox.Items.AddRange(s);
+                    resolutionComboBox.Items.AddRange(resolutions);
 
                     resolutionComboBox.SelectedItem = curProfile.ProfileOptions.ResolutionRepresentation;
                 }
@@ -689,9 +689,9 @@ namespace Peldatro.BSeries
                     }
 
                     rateControlComboBox.Items.Clear();
-                    var s = curVideoCodingParams.RateControlAvailable.Split(';');
+                    var rateControls = curVideoCodingParams.RateControlAvailable.Split(';');
 
-                    rateControlComboBox.Items.AddRange(s);
+                    rateControlComboBox.Items.AddRange(rateControls);
 
                     rateControlComboBox.SelectedItem = curProfile.ProfileOptions.RateControl.GetName();
                 }
@@ -839,9 +839,9 @@ namespace Peldatro.BSeries
                     {
                         tvSystemComboBox.Items.Clear();
 
-                        var s = systemOptionsParameters.TVSystemAvailable.Split(';');
+                        var tvSystems = systemOptionsParameters.TVSystemAvailable.Split(';');
 
-                        tvSystemComboBox.Items.AddRange(s);
+                        tvSystemComboBox.Items.AddRange(tvSystems);
 
                         tvSystemComboBox.SelectedItem = BSeriesSettings.SystemOptions.SysStandart.GetName();
                     }

@@ -21,9 +21,9 @@ namespace Peldatro.BSeries
 
 		protected override void ImportSettingsInternal(byte[] backup, CancellationToken cancelToken)
 		{
-			Stream m = new MemoryStream(backup);
+			Stream stream = new MemoryStream(backup);
 
-			HttpSource.UploadFile("/cgi-bin/config_cgi?action=restore&sNetIPAddress=on&sNetSubnetMask=on", camera.conString, m, cancelToken);
+			HttpSource.UploadFile("/cgi-bin/config_cgi?action=restore&sNetIPAddress=on&sNetSubnetMask=on", camera.conString, stream, cancelToken);
 		}
 	}
 }

@@ -152,9 +152,9 @@ namespace Peldatro.BSeries
                 if (ServerURL != null)
                 {
                     internalData.ntpHost = new byte[32];
-                    byte[] t = ToolsClass.StrToByte(ServerURL.Substring(0,
+                    byte[] hostBytes = ToolsClass.StrToByte(ServerURL.Substring(0,
                         Math.Min(ServerURL.Length, 32)));
-                    Array.Copy(t, internalData.ntpHost, t.Length);
+                    Array.Copy(hostBytes, internalData.ntpHost, hostBytes.Length);
                 }
 
                 return internalData;

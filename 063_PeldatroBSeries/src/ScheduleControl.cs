@@ -389,9 +389,9 @@ namespace Peldatro.BSeries
         private void onStartChanged(object sender)
         {
             VideoSource.ScheduleElement element = sender as VideoSource.ScheduleElement;
-            int s = (element.Start.Hour * 100 + element.Start.Minute);
-            int f = (element.Finish.Hour * 100 + element.Finish.Minute);
-            if (s >= f)
+            int start = (element.Start.Hour * 100 + element.Start.Minute);
+            int finish = (element.Finish.Hour * 100 + element.Finish.Minute);
+            if (start >= finish)
                 element.Start = element.Finish.AddMinutes(-1);
             else
                 setDataControl(element, true, false, false);
@@ -400,9 +400,9 @@ namespace Peldatro.BSeries
         private void onFinishChanged(object sender)
         {
             VideoSource.ScheduleElement element = sender as VideoSource.ScheduleElement;
-            int s = (element.Start.Hour * 100 + element.Start.Minute);
-            int f = (element.Finish.Hour * 100 + element.Finish.Minute);
-            if (s >= f)
+            int start = (element.Start.Hour * 100 + element.Start.Minute);
+            int finish = (element.Finish.Hour * 100 + element.Finish.Minute);
+            if (start >= finish)
                 element.Finish = element.Start.AddMinutes(1);
             else
                 setDataControl(element, false, true, false);

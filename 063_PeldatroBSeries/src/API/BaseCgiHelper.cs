@@ -67,16 +67,16 @@ namespace Peldatro.BSeries.API
             if (string.IsNullOrEmpty(request)) throw new ArgumentNullException("request");
             if (response == null) throw new ArgumentNullException("conString");
 
-            string s = response.ToLower();
+            string lowerResponse = response.ToLower();
 
             // The "user or password error" text is treated as forbidden only with HTTP 200. Other
             // statuses fall through to the generic checks below.
-            if (statusCode == System.Net.HttpStatusCode.OK && s.Contains("user or password error"))
+            if (statusCode == System.Net.HttpStatusCode.OK && lowerResponse.Contains("user or password error"))
             {
                 throw new CameraForbiddenResponseException(request, conString);
             }
 
-            if (s.Contains("request failed") || s.Contains("internal error"))
+            if (lowerResponse.Contains("request failed") || lowerResponse.Contains("internal error"))
             {
                 throw new CameraErrorResponseException(conString, request, response.Replace('\r', ' ').Replace('\n', ' '), statusCode);
             }

@@ -326,7 +326,7 @@ namespace Peldatro.BSeries.API
 		{
 			var token = cancelSource != null ? cancelSource.Token : CancellationToken.None;
 
-			HttpWebRequest r = null;
+			HttpWebRequest request = null;
 			try
 			{
 				token.ThrowIfCancellationRequested();
@@ -337,14 +337,14 @@ namespace Peldatro.BSeries.API
 													   _conString.login, _conString.password);
 				}
 
-				r = (HttpWebRequest) (WebRequest.Create(requestStr));
-				r.Method = "POST";
-				r.ProtocolVersion = HttpVersion.Version11;
+				request = (HttpWebRequest) (WebRequest.Create(requestStr));
+				request.Method = "POST";
+				request.ProtocolVersion = HttpVersion.Version11;
 				string authInfo = "Basic " + Convert.ToBase64String(Encoding.Default.GetBytes(_conString.login + ":" + _conString.password));
-				r.Headers.Set("Authorization", authInfo);
+				request.Headers.Set("Authorization", authInfo);
 
 				var boundaryStr = System.Guid.NewGuid().ToString();
-				r.ContentType = "multipart/form-data; boundary=" + boundaryStr;
+				request.ContentType = "multipart/form-data; boundary=" + boundaryStr;
 
 				Encoding encoding = Encoding.UTF8;
 				string beginningBoundaryStr = "--" + boundaryStr + "\r\n";
@@ -353,19 +353,19 @@ namespace Peldatro.BSeries.API
 				byte[] beginningBoundaryBytes = encoding.GetBytes(beginningBoundaryStr);
 				string endBoundarySrt = "\r\n--" + boundaryStr + "--\r\n";
 				byte[] endBoundaryBtytes = encoding.GetBytes(endBoundarySrt);
-				r.ContentLength = beginningBoundaryBytes.Length + fileInfo.Length + endBoundaryBtytes.Length;
+				request.ContentLength = beginningBoundaryBytes.Length + fileInfo.Length + endBoundaryBtytes.Length;
 				
-				r.ServicePoint.Expect100Continue = false;
-				r.AllowWriteStreamBuffering = false;
-				r.KeepAlive = true;
-				r.Timeout = 7 * 60 * 1000;            //7min
-				r.ReadWriteTimeout = 7 * 60 * 1000;   //7min
+				request.ServicePoint.Expect100Continue = false;
+				request.AllowWriteStreamBuffering = false;
+				request.KeepAlive = true;
+				request.Timeout = 7 * 60 * 1000;            //7min
+				request.ReadWriteTimeout = 7 * 60 * 1000;   //7min
 
 				DateTime start = DateTime.UtcNow;
 				if (log.IsDebugEnabled)
 					log.DebugFormat(LogMessages.Log_FirmwareFileUploadStart, conString.ip, (MacAddress != null ? MACAddress.MacAddressToString(MacAddress, ":") : "---"), fileInfo.Name);
 
-				Stream stream = r.GetRequestStream();
+				Stream stream = request.GetRequestStream();
 				stream.Write(beginningBoundaryBytes, 0, beginningBoundaryBytes.Length);		//записываем заголовок для передачи
 				using (var fileStream = new FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read))
 				{
@@ -383,7 +383,7 @@ namespace Peldatro.BSeries.API
 
 				try
 				{
-					using (WebResponse wr = r.GetResponse())
+					using (WebResponse wr = request.GetResponse())
 					{
 						token.ThrowIfCancellationRequested();
 						using (StreamReader sr = new StreamReader(wr.GetResponseStream()))
@@ -409,8 +409,8 @@ namespace Peldatro.BSeries.API
 			}
 			finally
 			{
-				if (r != null)
-					r.Abort();
+				if (request != null)
+					request.Abort();
 			}
 		}
 

@@ -97,7 +97,7 @@ namespace Peldatro.BSeries.API
                 // If a request sent with Base64 names fails with HTTP 400, the whole batch is
                 // retried once with plain names. Requests that already succeeded are sent again on
                 // that retry.
-                int t = 2; // число попыток для устройств, которые не поддерживают набор кодировок Base64
+                int attempts = 2; // число попыток для устройств, которые не поддерживают набор кодировок Base64
                 do
                 {
                     try
@@ -149,7 +149,7 @@ namespace Peldatro.BSeries.API
                             }
                         }
 
-                        t = 0;
+                        attempts = 0;
                     }
                     catch (Exception ex)
                     {
@@ -160,14 +160,14 @@ namespace Peldatro.BSeries.API
                             if (ex.CheckInnerException(item => ((System.Net.HttpWebResponse)(item as System.Net.WebException)?.Response)?.StatusCode == System.Net.HttpStatusCode.BadRequest))
                             {
                                 _userPassEncoding = UserPassEncoding.None;
-                                --t;
+                                --attempts;
                                 continue;
                             }
                         }
 
                         throw;
                     }
-                } while (t > 0);
+                } while (attempts > 0);
             }
             catch (System.Threading.ThreadAbortException) { }
             catch (Exception ex)

@@ -632,10 +632,10 @@ namespace Peldatro.BSeries.SDK
                         DVS_Parameter res = getDVSParameter();
                         VIDEO_CONFIG newSett = res.sysVideo[_conString.channel];
 
-                        BitArray b = new BitArray(new byte[1] { newSett.BitflowType });
+                        BitArray bitflowBits = new BitArray(new byte[1] { newSett.BitflowType });
 
-                        ht.Add("bitflowtype1", Convert.ToByte(!b[0]));
-                        ht.Add("priority1", Convert.ToByte(b[4]));
+                        ht.Add("bitflowtype1", Convert.ToByte(!bitflowBits[0]));
+                        ht.Add("priority1", Convert.ToByte(bitflowBits[4]));
                       
                         ht.Add("normalbitrate1", Convert.ToUInt32(newSett.Bitrate));
                         ht.Add("framerate1", newSett.FrameRate);

@@ -121,13 +121,13 @@ namespace Peldatro.BSeries.SDK
             {
                 throw new FileTimeParsingException(FileFullName, E);
             }
-            string s = FileName.Split('.')[0];
-            if (s.Length > 8)
-                s = s.Substring(0, 8);
+            string timePart = FileName.Split('.')[0];
+            if (timePart.Length > 8)
+                timePart = timePart.Substring(0, 8);
             DateTime dt;
             try
             {
-                dt = DateTime.ParseExact(s, "HH_mm_ss", System.Threading.Thread.CurrentThread.CurrentCulture);
+                dt = DateTime.ParseExact(timePart, "HH_mm_ss", System.Threading.Thread.CurrentThread.CurrentCulture);
             }
             catch (Exception E)
             {

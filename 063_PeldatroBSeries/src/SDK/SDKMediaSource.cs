@@ -172,8 +172,8 @@ namespace Peldatro.BSeries.SDK
                             try
                             {
                                 frame.VideoFormat = streamInfo.VideoFormat;
-                                VideoStreamParams p = (VideoStreamParams)videoDepacketizer.FillFrame(frame, packTimeStamp);
-                                ReportIfVideoStreamParametersChanged(p);
+                                VideoStreamParams videoParams = (VideoStreamParams)videoDepacketizer.FillFrame(frame, packTimeStamp);
+                                ReportIfVideoStreamParametersChanged(videoParams);
                                 OnNewFrame(frame);
                                 if (log.IsTraceEnabled)
                                 {
@@ -193,8 +193,8 @@ namespace Peldatro.BSeries.SDK
                             try
                             {
                                 audioFrame.EncodingType = streamInfo.AudioFormat;
-                                AudioStreamParams p = (AudioStreamParams)audioDepacketizer.FillFrame(audioFrame, packTimeStamp);
-                                ReportIfAudioStreamParametersChanged(p);
+                                AudioStreamParams audioParams = (AudioStreamParams)audioDepacketizer.FillFrame(audioFrame, packTimeStamp);
+                                ReportIfAudioStreamParametersChanged(audioParams);
                                 OnNewFrame(audioFrame);
                                 if (log.IsTraceEnabled)
                                 {

@@ -124,9 +124,9 @@ namespace Peldatro.AlarmListeners.BSeries
 
         private void DataReceivedEventHandler(object sender, Peldatro.Net.DeviceRequests.DataReceivedEventArgs e)
         {
-            var a = e.UserData as Dictionary<AlarmType, List<AlarmStatusChangedArgs>>;
+            var statusTable = e.UserData as Dictionary<AlarmType, List<AlarmStatusChangedArgs>>;
 
-            if (a == null)  //Если эта мы еще не обработали тревогу.
+            if (statusTable == null)  //Если эта мы еще не обработали тревогу.
             {
                 var dataStr = ((string)e.Data);
 
@@ -170,15 +170,15 @@ namespace Peldatro.AlarmListeners.BSeries
                     alarmIndexesTemp.Add(alarmIndex);
                 }
 
-                a = new Dictionary<AlarmType, List<AlarmStatusChangedArgs>>();
+                statusTable = new Dictionary<AlarmType, List<AlarmStatusChangedArgs>>();
                 switch (alarmTypeStr)
                 {
                     case "MotionDetection": //состояние тревоги детектора движения в кадре.
                         {
-                            a[AlarmType.Motion] = new List<AlarmStatusChangedArgs>();
+                            statusTable[AlarmType.Motion] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp)
                             {
-                                a[AlarmType.Motion].Add(new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus, alarmIndex));
+                                statusTable[AlarmType.Motion].Add(new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus, alarmIndex));
                             }
                         }
                         break;
@@ -187,42 +187,42 @@ namespace Peldatro.AlarmListeners.BSeries
                         {
                             Func<ushort, bool> alarmIndexPredicate = x => this.InputPinCount > 0 ? x < this.InputPinCount : true;
                             
-                            a[AlarmType.Input] = new List<AlarmStatusChangedArgs>();
+                            statusTable[AlarmType.Input] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp.Where(alarmIndexPredicate))
                             {
-                                a[AlarmType.Input].Add(new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus, alarmIndex));
+                                statusTable[AlarmType.Input].Add(new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus, alarmIndex));
                             }
 
-                            a[AlarmType.IncomingCall] = new List<AlarmStatusChangedArgs>();
+                            statusTable[AlarmType.IncomingCall] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp.Where(x => this.InputPinCount > 0 ? x >= this.InputPinCount : true))
                             {
-                                a[AlarmType.IncomingCall].Add(new IncomingCallEventArgs(AlarmType.IncomingCall, alarmStatus, alarmIndex, MUICallType.None, 0));
+                                statusTable[AlarmType.IncomingCall].Add(new IncomingCallEventArgs(AlarmType.IncomingCall, alarmStatus, alarmIndex, MUICallType.None, 0));
                             }
                         }
                         break;
 
                     case "SensorOutAlarm": //состояние тревоги выхода.
                         {
-                            a[AlarmType.Output] = new List<AlarmStatusChangedArgs>();
+                            statusTable[AlarmType.Output] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp)
                             {
-                                a[AlarmType.Output].Add(new AlarmStatusChangedArgs(AlarmType.Output, alarmStatus, alarmIndex));
+                                statusTable[AlarmType.Output].Add(new AlarmStatusChangedArgs(AlarmType.Output, alarmStatus, alarmIndex));
                             }
 
-                            a[AlarmType.LockOpen] = new List<AlarmStatusChangedArgs>();
+                            statusTable[AlarmType.LockOpen] = new List<AlarmStatusChangedArgs>();
                             foreach (ushort alarmIndex in alarmIndexesTemp)
                             {
-                                a[AlarmType.LockOpen].Add(new LockOpenEventArgs(AlarmType.LockOpen, alarmStatus, alarmIndex, null, LockOpenMethod.Unknown, null, null));
+                                statusTable[AlarmType.LockOpen].Add(new LockOpenEventArgs(AlarmType.LockOpen, alarmStatus, alarmIndex, null, LockOpenMethod.Unknown, null, null));
                             }
                         }
                         break;
                 }
 
-                e.UserData = a;
+                e.UserData = statusTable;
             }
 
             List<AlarmStatusChangedArgs> localAlarmStatusChangedArgsList;
-            if (a.TryGetValue(this.AlarmType, out localAlarmStatusChangedArgsList))
+            if (statusTable.TryGetValue(this.AlarmType, out localAlarmStatusChangedArgsList))
             {
                 foreach (var localAlarmStatusChangedArgs in localAlarmStatusChangedArgsList)
                     base.UpdateAlarmStatus(localAlarmStatusChangedArgs);

@@ -104,9 +104,9 @@ namespace Peldatro.AlarmListeners.BSeries
 
         private void DataReceivedEventHandler(object sender, Peldatro.Net.DeviceRequests.DataReceivedEventArgs e)
         {
-            var a = e.UserData as Dictionary<AlarmType, AlarmStatusChangedArgs>;
+            var statusTable = e.UserData as Dictionary<AlarmType, AlarmStatusChangedArgs>;
 
-            if (a == null)  //Если эта мы еще не обработали тревогу.
+            if (statusTable == null)  //Если эта мы еще не обработали тревогу.
             {
                 var eData = ((List<string>)e.Data);
                 if (eData.Count == 0)
@@ -120,10 +120,10 @@ namespace Peldatro.AlarmListeners.BSeries
 
                 try
                 {
-                    var o = JObject.Parse(dataStr);
-                    string operatorStr = (string)o["operator"];
-                    int? code = (int?)o["code"];
-                    var info = (JObject)o["info"];
+                    var json = JObject.Parse(dataStr);
+                    string operatorStr = (string)json["operator"];
+                    int? code = (int?)json["code"];
+                    var info = (JObject)json["info"];
                     
                     if (code != null)
                     {
@@ -153,21 +153,21 @@ namespace Peldatro.AlarmListeners.BSeries
                     int? temperatureAlarm = (int?)info["TemperatureAlarm"];
                     int? mask = (int?)info["Mask"];
 
-                    a = new Dictionary<AlarmType, AlarmStatusChangedArgs>();
+                    statusTable = new Dictionary<AlarmType, AlarmStatusChangedArgs>();
                     if (operatorStr == "VerifyPush")
                     {
                         if (personPassVerificationType != PersonPassVerificationType.Undefined)
                         {
-                            a[AlarmType.PersonPass] = FillPersonPassEventArgs(o);
+                            statusTable[AlarmType.PersonPass] = FillPersonPassEventArgs(json);
                         }
                         else if(lockOpenMethod != LockOpenMethod.Unknown)
                         {
-                            a[AlarmType.LockOpen] = FillLockOpenEventArgs(o);
+                            statusTable[AlarmType.LockOpen] = FillLockOpenEventArgs(json);
                         }
                     }
-                    else if (operatorStr == "SnapPush" && !string.IsNullOrEmpty((string)o["SnapPic"]))
+                    else if (operatorStr == "SnapPush" && !string.IsNullOrEmpty((string)json["SnapPic"]))
                     {
-                        a[AlarmType.PersonPass] = FillPersonPassEventArgs(o);
+                        statusTable[AlarmType.PersonPass] = FillPersonPassEventArgs(json);
                     }
 
                     if(operatorStr != "VerifyPush" || 
@@ -175,14 +175,14 @@ namespace Peldatro.AlarmListeners.BSeries
                         || personPassVerificationType.HasFlag(PersonPassVerificationType.MobileApp) 
                         || personPassVerificationType.HasFlag(PersonPassVerificationType.QR))
                     {
-                        a[AlarmType.FaceDetector] = new FaceDetectorEventArgs(AlarmType.FaceDetector, true, 0, name, temperature);
+                        statusTable[AlarmType.FaceDetector] = new FaceDetectorEventArgs(AlarmType.FaceDetector, true, 0, name, temperature);
                         if (mask == 0) // 0 = "WithoutMask"
                         {
-                            a[AlarmType.NoFaceMaskDetector] = new FaceDetectorEventArgs(AlarmType.NoFaceMaskDetector, true, 0, name, temperature);
+                            statusTable[AlarmType.NoFaceMaskDetector] = new FaceDetectorEventArgs(AlarmType.NoFaceMaskDetector, true, 0, name, temperature);
                         }
                         if (temperatureAlarm == 1) // 1 = "HasAlarm"
                         {
-                            a[AlarmType.HighTemperatureDetector] = new FaceDetectorEventArgs(AlarmType.HighTemperatureDetector, true, 0, name, temperature);
+                            statusTable[AlarmType.HighTemperatureDetector] = new FaceDetectorEventArgs(AlarmType.HighTemperatureDetector, true, 0, name, temperature);
                         }
                     }
                 } catch(Exception exc) {
@@ -192,11 +192,11 @@ namespace Peldatro.AlarmListeners.BSeries
                     e.Cancel = true;
                     return;
                 }
-                e.UserData = a;
+                e.UserData = statusTable;
             }
 
             AlarmStatusChangedArgs alarmStatusChangedArgs;
-            if (a.TryGetValue(this.AlarmType, out alarmStatusChangedArgs))
+            if (statusTable.TryGetValue(this.AlarmType, out alarmStatusChangedArgs))
             {
                 base.UpdateAlarmStatus(alarmStatusChangedArgs);
                 base.UpdateAlarmStatus(CreateAlarmOffEventArgs(alarmStatusChangedArgs.AlarmIndex));
