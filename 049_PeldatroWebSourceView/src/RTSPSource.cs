@@ -468,20 +468,20 @@ namespace Peldatro.WebSourceView
 
                             // теперь выделяем область для буффера
                             sps_pps_unit = new byte[sps_pps_length];
-                            int g = 0;
+                            int offset = 0;
                             if (rtspStream?.Sps_Nal_Unit_Content != null)
                             {
                                 // копируем его вместе с идентификатором (если он не был возвращен SdpInfo)
                                 if (!isNeedToCheckSps)
                                 {
                                     Buffer.BlockCopy(H264Core.FirstNalStartCode, 0,
-                                                     sps_pps_unit, g, H264Core.FirstNalStartCode.Length);
-                                    g += H264Core.FirstNalStartCode.Length;
+                                                     sps_pps_unit, offset, H264Core.FirstNalStartCode.Length);
+                                    offset += H264Core.FirstNalStartCode.Length;
                                 }
                                 // и собственно содержание SPS
                                 Buffer.BlockCopy(rtspStream.Sps_Nal_Unit_Content, 0,
-                                                 sps_pps_unit, g, rtspStream.Sps_Nal_Unit_Content.Length);
-                                g += rtspStream.Sps_Nal_Unit_Content.Length;
+                                                 sps_pps_unit, offset, rtspStream.Sps_Nal_Unit_Content.Length);
+                                offset += rtspStream.Sps_Nal_Unit_Content.Length;
                             }
                             if (rtspStream != null && rtspStream.Pps_Nal_Unit_Content != null)
                             {
@@ -489,13 +489,13 @@ namespace Peldatro.WebSourceView
                                 if (!isNeedToCheckPps)
                                 {
                                     Buffer.BlockCopy(H264Core.FirstNalStartCode, 0,
-                                                     sps_pps_unit, g, H264Core.FirstNalStartCode.Length);
-                                    g += H264Core.FirstNalStartCode.Length;
+                                                     sps_pps_unit, offset, H264Core.FirstNalStartCode.Length);
+                                    offset += H264Core.FirstNalStartCode.Length;
                                 }
                                 // и собственно содержание PPS
                                 Buffer.BlockCopy(rtspStream.Pps_Nal_Unit_Content, 0,
-                                                 sps_pps_unit, g, rtspStream.Pps_Nal_Unit_Content.Length);
-                                g += rtspStream.Pps_Nal_Unit_Content.Length;
+                                                 sps_pps_unit, offset, rtspStream.Pps_Nal_Unit_Content.Length);
+                                offset += rtspStream.Pps_Nal_Unit_Content.Length;
                             }
                             #endregion
                         }
@@ -1137,15 +1137,15 @@ namespace Peldatro.WebSourceView
                 // Time since the last frame was read or the queue was cleared. When it passes
                 // videoLostTimeout (in milliseconds) the stream is closed and the source is told
                 // to stop; a timeout of 0 or less turns the check off.
-                TimeSpan t = e.SignalTime - lastSuccessReadTime;
+                TimeSpan idleTime = e.SignalTime - lastSuccessReadTime;
                 if (videoLostTimeout > 0
-                    && t > new TimeSpan(0, 0, 0, 0, videoLostTimeout)
+                    && idleTime > new TimeSpan(0, 0, 0, 0, videoLostTimeout)
                     && pingTimer != null && pingTimer.Enabled)
                 {
                     // The timer is stopped first so that a later tick cannot run the shutdown a
                     // second time.
                     pingTimer.Stop();
-                    log.WarnFormat(Messages.Log_DeviceAccessElapsed, connectingParams.ip, connectingParams.channel, ID , t.ToString("c"));
+                    log.WarnFormat(Messages.Log_DeviceAccessElapsed, connectingParams.ip, connectingParams.channel, ID , idleTime.ToString("c"));
 
                     #region Кинуть завершение потока чтения, т.к. может получиться так, что он завис и 
                     // его поток не закончит отработку. и обращения к нему даже свойств - приведут

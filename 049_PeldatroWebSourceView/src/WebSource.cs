@@ -157,8 +157,8 @@ namespace Peldatro.WebSourceView
         /// </summary>
         protected virtual void PingTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            TimeSpan t = e.SignalTime - lastSuccessReadTime;
-            if (videoLostTimeout > 0 && t > TimeSpan.FromMilliseconds(videoLostTimeout))
+            TimeSpan idleTime = e.SignalTime - lastSuccessReadTime;
+            if (videoLostTimeout > 0 && idleTime > TimeSpan.FromMilliseconds(videoLostTimeout))
                 streamStateChangeNote = string.Format(Messages.VideoLostTimeoutExceed, (videoLostTimeout / 1000.0).ToString());
         }
 
