@@ -91,7 +91,7 @@ namespace Peldatro.BSeries.SDK
 					_uploadPercent = 0;
 					_uploadPath = fullPath;
 					updateInProgress = true;
-					FileUploadFinished += this.b900CamSDK_FileUploadFinished;
+					FileUploadFinished += this.CameraSDK_FileUploadFinished;
 					fileUploadProgressTimer = new System.Timers.Timer();
 					fileUploadProgressTimer.Interval = 100;
 					fileUploadProgressTimer.Elapsed += this.fileUploadProgressTimer_Elapsed;
@@ -103,7 +103,7 @@ namespace Peldatro.BSeries.SDK
 				{
 					_uploadPath = String.Empty;
 					updateInProgress = false;
-					FileUploadFinished -= this.b900CamSDK_FileUploadFinished;
+					FileUploadFinished -= this.CameraSDK_FileUploadFinished;
 					if (fileUploadProgressTimer != null)
 					{
 						fileUploadProgressTimer.Stop();
@@ -170,12 +170,12 @@ namespace Peldatro.BSeries.SDK
 		/// <param name="sender">объект события</param>
 		/// <param name="path">результат загрузки файла в камеру (путь к файлу)</param>
 		/// <param name="status">результат загрузки файла в камеру (успешно/неуспешно)</param>
-		private void b900CamSDK_FileUploadFinished(IAMCamera sender, string path, Boolean status)
+		private void CameraSDK_FileUploadFinished(IAMCamera sender, string path, Boolean status)
 		{
 			_uploadPercent = 0;
 			_uploadPath = String.Empty;
 			updateInProgress = false;
-			FileUploadFinished -= this.b900CamSDK_FileUploadFinished;
+			FileUploadFinished -= this.CameraSDK_FileUploadFinished;
 			if (fileUploadProgressTimer != null)
 			{
 				fileUploadProgressTimer.Stop();
@@ -413,7 +413,7 @@ namespace Peldatro.BSeries.SDK
 				_uploadPercent = 0;
 				_uploadPath = fullPath;
 				updateInProgress = true;
-				FileUploadFinished += this.b900CamSDK_FileUploadFinished;
+				FileUploadFinished += this.CameraSDK_FileUploadFinished;
 				fileUploadProgressTimer = new System.Timers.Timer();
 				fileUploadProgressTimer.Interval = 100;
 				fileUploadProgressTimer.Elapsed += this.fileUploadProgressTimer_Elapsed;
@@ -425,7 +425,7 @@ namespace Peldatro.BSeries.SDK
 			{
 				_uploadPath = String.Empty;
 				updateInProgress = false;
-				FileUploadFinished -= this.b900CamSDK_FileUploadFinished;
+				FileUploadFinished -= this.CameraSDK_FileUploadFinished;
 				if (fileUploadProgressTimer != null)
 				{
 					fileUploadProgressTimer.Stop();
