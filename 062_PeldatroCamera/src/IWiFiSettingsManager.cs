@@ -1,27 +1,32 @@
-using Microsoft.Extensions.Logging;
-
+using Peldatro.Camera.NetworkSettings;
+using System.Threading;
+using System.Threading.Tasks;
 namespace Peldatro.Camera
 {
-    public class BaseNetworkManager : INetworkManager
+    /// <summary>
+    /// Управляет настройками WiFi
+    /// </summary>
+    public interface IWiFiSettingsManager
     {
-        public virtual IEthernetSettingsManager EthernetSettings
-        {
-            get { return null; }
-        }
-
-        public virtual IMacSettingsManager MacSettings
-        {
-            get { return null; }
-        }
-
-        public virtual IRtspSettingsManager RtspSettings
-        {
-            get { return null; }
-        }
-
-        public virtual IWiFiSettingsManager WiFiSettings
-        {
-            get { return null; }
-        }
+        /// <summary>
+        /// Возвращает настройки WiFi
+        /// </summary>
+        WiFiSettings Get();
+        /// <summary>
+        /// Возвращает настройки WiFi
+        /// </summary>
+        /// <param name="cancellationToken">Токен отміны</param>
+        Task<WiFiSettings> GetAsync(CancellationToken cancellationToken = default);
+        /// <summary>
+        /// Устанавливает настройки WiFi
+        /// </summary>
+        /// <param name="settings">Настройки для установки</param>
+        void Set(WiFiSettings settings);
+        /// <summary>
+        /// Устанавливает настройки WiFi
+        /// </summary>
+        /// <param name="settings">Настройки для установки</param>
+        /// <param name="cancellationToken">Токен отміны</param>
+        Task SetAsync(WiFiSettings settings, CancellationToken cancellationToken = default);
     }
 }
