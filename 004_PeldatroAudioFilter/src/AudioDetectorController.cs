@@ -117,7 +117,7 @@ namespace Peldatro.AudioFilter
                     // G.726, AAC and the other coded formats go through 051's decoders, as live view
                     // (070 GroundPlayer) decodes them; null when none takes the stream.
                     audioDecoder = AudioDecoderFactory.CreateAudioDecoder(streamInfo, streamInfo.GetStreamParameters());
-                    return audioDecoder == null ? null : (Func<byte[], int, byte[]>)DecodeThroughFFmpeg;
+                    return audioDecoder == null ? null : DecodeThroughFFmpeg;
             }
         }
 

@@ -56,11 +56,11 @@ namespace Peldatro.AudioFilter
             {
                 // Stored in microseconds but read and written in samples; at 8000 Hz each sample
                 // is 125 µs. A SamplesPerSec of 0 throws DivideByZeroException.
-                return this.attack / (uint)(1000000 / this.samplesPerSec);
+                return this.attack / (1000000 / this.samplesPerSec);
             }
             set
             {
-                this.attack = value * (uint)(1000000 / this.samplesPerSec);
+                this.attack = value * (1000000 / this.samplesPerSec);
             }
         }
 
@@ -71,11 +71,11 @@ namespace Peldatro.AudioFilter
         {
             get
             {
-                return this.release / (uint)(1000000 / this.samplesPerSec);
+                return this.release / (1000000 / this.samplesPerSec);
             }
             set
             {
-                this.release = value * (uint)(1000000 / this.samplesPerSec);
+                this.release = value * (1000000 / this.samplesPerSec);
             }
         }
 

@@ -50,7 +50,7 @@ namespace Peldatro.AudioFilter
 
                 // Sample period in microseconds: 8000 samples/s gives 125. Integer division drops
                 // the remainder, so 44100 gives 22.
-                this.sampleDuration = (uint)(this.samplesPerSec > 0 ? 1000000 / this.samplesPerSec : 0);
+                this.sampleDuration = this.samplesPerSec > 0 ? 1000000 / this.samplesPerSec : 0;
             }
         }
 
