@@ -147,22 +147,22 @@ namespace Peldatro.AudioFilter
         /// <returns></returns>
         public bool PutSample(byte[] buffer, int length, int initOffset = 0)
         {
-            int lenner = Math.Min(length, buffer.Length - initOffset) / 2;
+            int samplesInPacket = Math.Min(length, buffer.Length - initOffset) / 2;
 
             int counter = initOffset;
 
             this.totalPacketVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevel((short)((buffer[counter + 1] << 8) + buffer[counter]));
                 counter += 2;
             }
 
-            this.AverageVolumePerSecond = lenner > 0 ? this.totalPacketVolume / lenner : 0;
+            this.AverageVolumePerSecond = samplesInPacket > 0 ? this.totalPacketVolume / samplesInPacket : 0;
             // As in the line above, an empty packet gives a volume of 0.
-            lastFrameVol = lenner > 0 ? totalPacketVolume / lenner : 0;
+            lastFrameVol = samplesInPacket > 0 ? totalPacketVolume / samplesInPacket : 0;
             return IsOpen;
         }
 
@@ -174,21 +174,21 @@ namespace Peldatro.AudioFilter
         /// <returns></returns>
         unsafe public bool PutSample(IntPtr bufferPtr, int length)
         {
-            int lenner = length / 2;
+            int samplesInPacket = length / 2;
 
             byte* buffer = (byte*)bufferPtr;
 
             this.totalPacketVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevel((short)((buffer[1] << 8) + buffer[0]));
                 buffer += 2;
             }
 
-            this.AverageVolumePerSecond = lenner > 0 ? this.totalPacketVolume / lenner : 0;
-            lastFrameVol = lenner > 0 ? totalPacketVolume / lenner : 0;
+            this.AverageVolumePerSecond = samplesInPacket > 0 ? this.totalPacketVolume / samplesInPacket : 0;
+            lastFrameVol = samplesInPacket > 0 ? totalPacketVolume / samplesInPacket : 0;
             return IsOpen;
         }
         #endregion
@@ -198,7 +198,7 @@ namespace Peldatro.AudioFilter
         private bool PutLevel(short level)
         {
             // флаг для возвращения статуса есть/нет тревоги
-            bool flag = false;
+            bool isOpen = false;
 
             // получаем громкость типа double
             double volume = Math.Abs(level / 32768.0);
@@ -262,7 +262,7 @@ namespace Peldatro.AudioFilter
             if (attack_vol > threshold)
             {
                 // поднимаем флаг событий - не было событий, а включилась тревога- возникло событие
-                flag = this.IsOpen = true;
+                isOpen = this.IsOpen = true;
             }
 
             // иначе
@@ -274,10 +274,10 @@ namespace Peldatro.AudioFilter
                 if (release_vol <= threshold)
                 {
                     // поднимаем флаг событий - не было событий, а выключилась тревога- тревога прекратилась
-                    flag = this.IsOpen = false;
+                    isOpen = this.IsOpen = false;
                 }
             }
-            return flag;
+            return isOpen;
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Peldatro.AudioFilter
         /// <summary>
         /// длительность атаки
         /// </summary>
-        public long attacklDuration;
+        public long attackDuration;
         /// <summary>
         /// длительность релиза
         /// </summary>

@@ -145,14 +145,14 @@ namespace Peldatro.AudioFilter
         {
             // Stays within the array starting at initOffset; an offset past the end makes this
             // negative and the loop does not run.
-            int lenner = Math.Min(length, buffer.Length - initOffset) / 2;
+            int samplesInPacket = Math.Min(length, buffer.Length - initOffset) / 2;
 
             int counter = initOffset;
 
             this.totalPacketInVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevelIn((short)((buffer[counter + 1] << 8) + buffer[counter]));
                 counter += 2;
@@ -160,7 +160,7 @@ namespace Peldatro.AudioFilter
 
             // This overwrites the one-second average set in PutLevelIn with the mean magnitude of
             // this packet only, so the property follows the latest packet.
-            this.AverageInVolumePerSecond = lenner > 0 ? this.totalPacketInVolume / lenner : 0;
+            this.AverageInVolumePerSecond = samplesInPacket > 0 ? this.totalPacketInVolume / samplesInPacket : 0;
             return IsOpen;
         }
 
@@ -173,20 +173,20 @@ namespace Peldatro.AudioFilter
         /// <returns>true, если образец открыт (он пропускается), false - закрыт (он не пропускается)</returns>
         public bool PutSampleOut(byte[] buffer, int length, int initOffset = 0)
         {
-            int lenner = Math.Min(length, buffer.Length - initOffset) / 2;
+            int samplesInPacket = Math.Min(length, buffer.Length - initOffset) / 2;
 
             int counter = initOffset;
 
             this.totalPacketOutVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevelOut((short)((buffer[counter + 1] << 8) + buffer[counter]));
                 counter += 2;
             }
 
-            this.AverageOutVolumePerSecond = lenner > 0 ? this.totalPacketOutVolume / lenner : 0;
+            this.AverageOutVolumePerSecond = samplesInPacket > 0 ? this.totalPacketOutVolume / samplesInPacket : 0;
 
             return IsOpen;
         }
@@ -199,20 +199,20 @@ namespace Peldatro.AudioFilter
         /// <returns>среднее арифметическое db</returns>
         unsafe public double PutSampleIn(IntPtr bufferPtr, int length)
         {
-            int lenner = length / 2;
+            int samplesInPacket = length / 2;
 
             byte* buffer = (byte*)bufferPtr;
 
             this.totalPacketInVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevelIn((short)((buffer[1] << 8) + buffer[0]));
                 buffer += 2;
             }
 
-            AverageInVolumePerSecond = lenner > 0 ? totalPacketInVolume / lenner : 0;
+            AverageInVolumePerSecond = samplesInPacket > 0 ? totalPacketInVolume / samplesInPacket : 0;
 
             // A silent or empty packet gives Log10(0) = -infinity here, and that is what gets
             // returned.
@@ -233,20 +233,20 @@ namespace Peldatro.AudioFilter
         /// <returns>среднее арифметическое db</returns>
         unsafe public double PutSampleOut(IntPtr bufferPtr, int length)
         {
-            int lenner = length / 2;
+            int samplesInPacket = length / 2;
 
             byte* buffer = (byte*)bufferPtr;
 
             this.totalPacketOutVolume = 0;
 
             // преобразуем байты в сэмплы
-            for (int i = 0; i < lenner; i++)
+            for (int i = 0; i < samplesInPacket; i++)
             {
                 this.PutLevelOut((short)((buffer[1] << 8) + buffer[0]));
                 buffer += 2;
             }
 
-            this.AverageOutVolumePerSecond = lenner > 0 ? this.totalPacketOutVolume / lenner : 0;
+            this.AverageOutVolumePerSecond = samplesInPacket > 0 ? this.totalPacketOutVolume / samplesInPacket : 0;
 
             double sum = Math.Log10(AverageOutVolumePerSecond) * 20;
 
@@ -356,10 +356,10 @@ namespace Peldatro.AudioFilter
                     releaseDuration = 0;
 
                     // увеличиваем счетчик длительности атаки
-                    attacklDuration += sampleDuration;
+                    attackDuration += sampleDuration;
 
                     // если длительность атаки > заданной атаки в конфиге,
-                    if (IsOpen == false && attacklDuration >= Attack)
+                    if (IsOpen == false && attackDuration >= Attack)
                     {
                         // Hold times grow with the level difference: factorLatency*tan(AveDiff/12)
                         // gives about 150000*tan(1.25) ≈ 451000 µs at 15 dB, added to MinAttack or
@@ -377,7 +377,7 @@ namespace Peldatro.AudioFilter
                     // увеличиваем счетчик длительности релиза
                     releaseDuration += sampleDuration;
                     // обнуляем счетчик длительности атаки
-                    attacklDuration = 0;
+                    attackDuration = 0;
                     
                     // если длительность релиза > заданного релиза в конфиге,
                     if (IsOpen == true && releaseDuration >= Release)
@@ -392,11 +392,11 @@ namespace Peldatro.AudioFilter
 
                 // After 2.5 s in one state the gate flips anyway and the counter starts over, so a
                 // steady difference cannot hold the direction forever.
-                if (attacklDuration > switchLatency)
+                if (attackDuration > switchLatency)
                 {
                     Attack = AveDiff > limit ? highestLatency : MinAttack + (long)Math.Abs(factorLatency * Math.Tan(AveDiff / switchThreshold));
                     Release = AveDiff > limit ? highestLatency : MinRelease + (long)Math.Abs(factorLatency * Math.Tan(AveDiff / switchThreshold));
-                    attacklDuration = 0;
+                    attackDuration = 0;
                     IsOpen = IsOpen == true ? false : true;
                 }
 
