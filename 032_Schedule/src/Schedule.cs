@@ -261,7 +261,7 @@ namespace Schedule
                 try { _IntervalAdded(sender); }
                 catch { ;}
             }
-            OnScheduleChanged((object)this);
+            OnScheduleChanged(this);
         }
 
         private void OnIntervalRemoved(ScheduleTask sender)
@@ -271,7 +271,7 @@ namespace Schedule
                 try { _IntervalRemoved(sender); }
                 catch { ;}
             }
-            OnScheduleChanged((object)this);
+            OnScheduleChanged(this);
         }
 
         private void OnIntervalChangeStarted(ScheduleTask sender)
@@ -290,7 +290,7 @@ namespace Schedule
                 try { _IntervalChanged(sender); }
                 catch { ;}
             }
-            OnScheduleChanged((object)this);
+            OnScheduleChanged(this);
         }
 
         private void OnScheduleChanged(object sender)
@@ -478,7 +478,7 @@ namespace Schedule
                 interval.IntervalCopy += new Interval.IntervalCopyHandler(interval_IntervalCopy);
                 ischedule.Add(interval);
             }
-            OnScheduleChanged((object)this);
+            OnScheduleChanged(this);
         }
 
         public void ClearSchedule()
@@ -513,7 +513,7 @@ namespace Schedule
                     interval.Dispose();
                 ischedule.Clear();
                 UpLoadSchedule(state);
-                OnScheduleChanged((object)this);
+                OnScheduleChanged(this);
                 if (actions.Count == 0)
                     return false;
             }
