@@ -61,7 +61,7 @@ namespace Schedule
         /// <summary>
         /// Соотношение миллисекунд в дне к размеру поля визуализации интервалов.
         /// </summary>
-        private double k;
+        private double msecsPerPixel;
         private const long day_msecs = 86400000;
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Schedule
             tsmiEdit.MouseUp += tsmiEdit_MouseUp; tsmiCopy = new ToolStripMenuItem(Resources.Messages.Copy);
             tsmiCopy.MouseUp += tsmiCopy_MouseUp; cmsPopup.Items.Add(tsmiDelete);
             cmsPopup.Items.Add(tsmiEdit); cmsPopup.Items.Add(tsmiCopy);
-            k = day_msecs / (((double)location.Columns[1].Width+1) * (location.ColumnCount-1) - location.RowHeadersWidth + 21);
+            msecsPerPixel = day_msecs / (((double)location.Columns[1].Width+1) * (location.ColumnCount-1) - location.RowHeadersWidth + 21);
             iLabel = new Label();
             TimeToCoord(); iLabel.BackColor = Color.Red; iLabel.Text = ""; iLabel.ContextMenuStrip = cmsPopup;
             iLabel.MouseMove += iLabel_MouseMove; iLabel.MouseDown += iLabel_MouseDown;
@@ -112,9 +112,9 @@ namespace Schedule
         /// </summary>
         public void TimeToCoord()
         {
-            position = new Point((int)Math.Round(st.StartTime.TimeOfDay.TotalMilliseconds / k)+location.RowHeadersWidth, st.DOW * location.Rows[1].Height + 8);
-            TimeSpan d = (st.EndTime.TimeOfDay - st.StartTime.TimeOfDay);
-            dimensions = new Size((int)Math.Round(d.TotalMilliseconds / k), 10);
+            position = new Point((int)Math.Round(st.StartTime.TimeOfDay.TotalMilliseconds / msecsPerPixel)+location.RowHeadersWidth, st.DOW * location.Rows[1].Height + 8);
+            TimeSpan duration = (st.EndTime.TimeOfDay - st.StartTime.TimeOfDay);
+            dimensions = new Size((int)Math.Round(duration.TotalMilliseconds / msecsPerPixel), 10);
             if (dimensions.Width < 1)
             {
                 dimensions = new Size(1, 10);
@@ -168,8 +168,8 @@ namespace Schedule
             if (iLabel.Left < location.RowHeadersWidth) iLabel.Left = location.RowHeadersWidth + 1;
             else if (iLabel.Left + iLabel.Width > field.Width) iLabel.Left = field.Width - iLabel.Width;
 
-            int w = (int)Decimal.Round(((decimal)iLabel.Top-4) / location.Rows[1].Height); st.DOW = w;
-            ysnap = w * location.Rows[1].Height+8;
+            int dow = (int)Decimal.Round(((decimal)iLabel.Top-4) / location.Rows[1].Height); st.DOW = dow;
+            ysnap = dow * location.Rows[1].Height+8;
             if (iLabel.Top < 0) iLabel.Top = 8;
             else if (iLabel.Top + iLabel.Height +8> field.Height) iLabel.Top = field.Height - iLabel.Height -7;
             else iLabel.Top = ysnap;
@@ -340,7 +340,7 @@ namespace Schedule
             {
                 this.st.StartTime = this.st.StartTime.Subtract(this.st.StartTime.TimeOfDay);
             }
-            else { st.StartTime = st.StartTime.Subtract(st.StartTime.TimeOfDay); st.StartTime = st.StartTime.AddMilliseconds((iLabel.Left - location.RowHeadersWidth) * k); }
+            else { st.StartTime = st.StartTime.Subtract(st.StartTime.TimeOfDay); st.StartTime = st.StartTime.AddMilliseconds((iLabel.Left - location.RowHeadersWidth) * msecsPerPixel); }
             if (iLabel.Right == (location.Width-2))
             {
                 this.st.EndTime = this.st.EndTime.Subtract(this.st.EndTime.TimeOfDay);
@@ -350,7 +350,7 @@ namespace Schedule
             else
             {
                 st.EndTime = st.EndTime.Subtract(st.EndTime.TimeOfDay);
-                st.EndTime = st.EndTime.AddMilliseconds((iLabel.Left + iLabel.Width - location.RowHeadersWidth) * k);
+                st.EndTime = st.EndTime.AddMilliseconds((iLabel.Left + iLabel.Width - location.RowHeadersWidth) * msecsPerPixel);
             }
             lInterval.Text = (st.StartTime.ToString("HH:mm:ss") + " - " + st.EndTime.ToString("HH:mm:ss"));
         }

@@ -703,12 +703,12 @@ namespace Schedule
             int fRow = 200;
             int lCol = -1;
             int lRow = -1;
-            foreach (DataGridViewCell clr in dgvSchedule.SelectedCells)
+            foreach (DataGridViewCell cell in dgvSchedule.SelectedCells)
             {
-                if (clr.ColumnIndex < fCol) fCol = clr.ColumnIndex;
-                if (clr.RowIndex < fRow) fRow = clr.RowIndex;
-                if (clr.ColumnIndex > lCol) lCol = clr.ColumnIndex;
-                if (clr.RowIndex > lRow) lRow = clr.RowIndex;
+                if (cell.ColumnIndex < fCol) fCol = cell.ColumnIndex;
+                if (cell.RowIndex < fRow) fRow = cell.RowIndex;
+                if (cell.ColumnIndex > lCol) lCol = cell.ColumnIndex;
+                if (cell.RowIndex > lRow) lRow = cell.RowIndex;
             }
             if (isOneScheduleForAllDays == false)
                 for(int i = fRow; i <= lRow; i++)
@@ -724,10 +724,10 @@ namespace Schedule
         private void CreateInterval(int row, int scol, int ecol)
         {
             DateTime start = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, scol / 4, scol % 4 * 15, 0);
-            int tmph = (ecol + 1) / 4;
-            int tmpm = (ecol + 1) % 4 * 15;
-            if (tmpm == 0) { tmpm = 59; tmph -= 1; }
-            DateTime end = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, tmph, tmpm, 0);
+            int endHour = (ecol + 1) / 4;
+            int endMinute = (ecol + 1) % 4 * 15;
+            if (endMinute == 0) { endMinute = 59; endHour -= 1; }
+            DateTime end = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, endHour, endMinute, 0);
             interval = new Interval(this, dgvSchedule, new ScheduleTask(row, start, end), lInterval, size);
             if(isOneScheduleForAllDays && row != 0)
             {

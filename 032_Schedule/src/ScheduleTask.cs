@@ -100,9 +100,9 @@ namespace Schedule
             {
                 if (scheduleTask.IsUsed)
                 {
-                    bool flagDay = scheduleTask.DOW > 6;
+                    bool isAnyDay = scheduleTask.DOW > 6;
                     //Поиск происходит в точный день проверки, или дни имеющие аплаз- они всегда подходят
-                    if ((curDay == scheduleTask.DOW || flagDay) && curDateTime.TimeOfDay >= scheduleTask.StartTime.TimeOfDay && curDateTime.TimeOfDay < scheduleTask.EndTime.TimeOfDay)
+                    if ((curDay == scheduleTask.DOW || isAnyDay) && curDateTime.TimeOfDay >= scheduleTask.StartTime.TimeOfDay && curDateTime.TimeOfDay < scheduleTask.EndTime.TimeOfDay)
                     {
                         result = scheduleTask;
                         break;
@@ -121,10 +121,10 @@ namespace Schedule
             {
                 if (currentScheduleTask.IsUsed)
                 {
-                    bool flagDay = currentScheduleTask.DOW > 6;
+                    bool isAnyDay = currentScheduleTask.DOW > 6;
                     if (eldest == null) eldest = currentScheduleTask;
                     //Подходит если...(Условия совпадают)
-                    if (((curDay == currentScheduleTask.DOW || flagDay) && curDateTime.TimeOfDay >= currentScheduleTask.StartTime.TimeOfDay && curDateTime.TimeOfDay < currentScheduleTask.EndTime.TimeOfDay)
+                    if (((curDay == currentScheduleTask.DOW || isAnyDay) && curDateTime.TimeOfDay >= currentScheduleTask.StartTime.TimeOfDay && curDateTime.TimeOfDay < currentScheduleTask.EndTime.TimeOfDay)
                         //... (Время работы меньше чем начало, но дата правильная)
                         || (curDay == currentScheduleTask.DOW && curDateTime.TimeOfDay < currentScheduleTask.StartTime.TimeOfDay))
                     {
