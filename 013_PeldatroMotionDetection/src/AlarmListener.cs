@@ -94,9 +94,8 @@ namespace Peldatro.MotionDetection
         throw new ArgumentNullException("requestTimeout");
 
       // Copies are kept so later changes to the caller's objects do not affect this listener.
-      // requestTimeout must also implement ICloneable, or the cast throws.
       this.conString = (ConString)conString.Clone();
-      this.requestTimeout = (IRequestTimeout)((ICloneable)requestTimeout).Clone();
+      this.requestTimeout = (IRequestTimeout)requestTimeout.Clone();
 
       deviceDescriptionString = GetDeviceDescriptionString(conString);
     }

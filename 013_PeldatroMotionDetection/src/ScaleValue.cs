@@ -42,7 +42,7 @@ namespace Peldatro.MotionDetection
 
             // Linear map; with device range 0..255 and display 0..100, 128 gives 50.196, rounded
             // to 50. If min equals max, in-range input divides zero by zero.
-            double newVal = (((double)value) - minValue) / (maxValue - minValue) * (newMaxValue - newMinValue) + newMinValue;
+            double newVal = (value - minValue) / (maxValue - minValue) * (newMaxValue - newMinValue) + newMinValue;
 
             return (int)Math.Round(newVal);
         }
