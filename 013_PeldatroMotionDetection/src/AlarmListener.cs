@@ -241,11 +241,11 @@ namespace Peldatro.MotionDetection
 
       lock (this)
       {
-        bool stop = callEventCausedCommand(CommandStatus.Start);
+        bool cancelled = callEventCausedCommand(CommandStatus.Start);
 
         // Start is skipped after disposal, while a worker already exists, or when a subscriber
         // cancels.
-        if (isDisposed || (thread != null) || stop)
+        if (isDisposed || (thread != null) || cancelled)
         {
           if (log.IsInfoEnabled)
             PublishLogFormat(1, Messages.Log_CancelOperation, Messages.Log_CancelStartOperation);
@@ -273,10 +273,10 @@ namespace Peldatro.MotionDetection
 
       lock (this)
       {
-        bool stop = callEventCausedCommand(CommandStatus.Stop);
+        bool cancelled = callEventCausedCommand(CommandStatus.Stop);
         
         // Stop is skipped after disposal, when no worker exists, or when a subscriber cancels.
-        if (isDisposed || (thread == null) || stop)
+        if (isDisposed || (thread == null) || cancelled)
         {
           if (log.IsInfoEnabled)
             PublishLogFormat(1, Messages.Log_CancelOperation, Messages.Log_CancelStopOperation);
@@ -313,9 +313,9 @@ namespace Peldatro.MotionDetection
       {
         // Subscribers are only asked on an explicit Dispose; from the finalizer no veto is
         // possible.
-        bool stop = (disposing) ? callEventCausedCommand(CommandStatus.Dispose) : false;
+        bool cancelled = (disposing) ? callEventCausedCommand(CommandStatus.Dispose) : false;
 
-        if (isDisposed || stop)
+        if (isDisposed || cancelled)
         {
           if (log.IsInfoEnabled)
             PublishLogFormat(1, Messages.Log_CancelOperation, Messages.Log_CancelDisposeOperation);
