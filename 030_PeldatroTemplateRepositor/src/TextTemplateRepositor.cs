@@ -255,7 +255,7 @@ namespace Peldatro.TemplateRepositor
                         {
                             parameter.type = SettingsItemTypes.Str;
                             parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value.ToString());
-                            parameter.defstrval = (string)xNode.SelectSingleNode("Value").InnerText;
+                            parameter.defstrval = xNode.SelectSingleNode("Value").InnerText;
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_CHECK:
@@ -375,7 +375,7 @@ namespace Peldatro.TemplateRepositor
                             // Unlike the other lists, empty pieces here are not skipped when
                             // constructed.
                             for (int i = 0; i < count; i++)
-                                ((object[])parameter.multiVarObj)[i] = new CamSchedule(tmp[i]);
+                                parameter.multiVarObj[i] = new CamSchedule(tmp[i]);
                             break;
                         }
                     default:
@@ -584,7 +584,7 @@ namespace Peldatro.TemplateRepositor
                         {
                             streamWriter.Write(parameter.name + " ");
                             string multiStr = "";
-                            foreach (CamSchedule s in (object[])parameter.multiVarObj)
+                            foreach (CamSchedule s in parameter.multiVarObj)
                                 streamWriter.Write(s.ToString() + Constants.MULTISTRING_DELIMITER);
                             if (multiStr.Contains(Constants.MULTISTRING_DELIMITER.ToString()))
                                 multiStr = multiStr.Remove(multiStr.Length - 1);
@@ -832,7 +832,7 @@ namespace Peldatro.TemplateRepositor
                             {
                                 xmlValue.SetAttribute("type", Constants.SAVE_ELEMENT_TYPE_MULSCHEDULE);                                
 
-                                foreach (CamSchedule schedule in (object[])parameter.multiVarObj)
+                                foreach (CamSchedule schedule in parameter.multiVarObj)
                                     xmlValueText += schedule.ToString() + Constants.MULTISTRING_DELIMITER;
                                 if (xmlValueText != "")
                                     xmlValueText = xmlValueText.Remove(xmlValueText.Length - 1);
