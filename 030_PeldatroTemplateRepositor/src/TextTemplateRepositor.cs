@@ -221,15 +221,15 @@ namespace Peldatro.TemplateRepositor
 
                 XmlAttributeCollection attrib = xNode.SelectSingleNode("Value").Attributes;
 
-                string type = attrib["type"].Value.ToString();
+                string type = attrib["type"].Value;
 
                 switch (type)
                 {
                     case Constants.SAVE_ELEMENT_TYPE_ENUM:
                         {
                             parameter.type = SettingsItemTypes.Enumeration;
-                            parameter.values = attrib["values"].Value.ToString().Split(',');
-                            parameter.valuenames = attrib[culture].Value.ToString().Split(',');
+                            parameter.values = attrib["values"].Value.Split(',');
+                            parameter.valuenames = attrib[culture].Value.Split(',');
 
                             int value = 0;
                             int.TryParse(xNode.SelectSingleNode("Value").InnerText, out value);
@@ -246,29 +246,29 @@ namespace Peldatro.TemplateRepositor
                     case Constants.SAVE_ELEMENT_TYPE_INT:
                         {
                             parameter.type = SettingsItemTypes.Integer;
-                            parameter.minval = Convert.ToInt32(attrib["min"].Value.ToString());
-                            parameter.maxval = Convert.ToInt32(attrib["max"].Value.ToString());
+                            parameter.minval = Convert.ToInt32(attrib["min"].Value);
+                            parameter.maxval = Convert.ToInt32(attrib["max"].Value);
                             parameter.defval = Convert.ToInt32(xNode.SelectSingleNode("Value").InnerText);
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_STRING:
                         {
                             parameter.type = SettingsItemTypes.Str;
-                            parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value.ToString());
+                            parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value);
                             parameter.defstrval = xNode.SelectSingleNode("Value").InnerText;
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_CHECK:
                         {
                             parameter.type = SettingsItemTypes.Checkbox;
-                            parameter.Check = Convert.ToBoolean(xNode.SelectSingleNode("Value").InnerText.ToString());
+                            parameter.Check = Convert.ToBoolean(xNode.SelectSingleNode("Value").InnerText);
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULCHECK:
                         {
                             parameter.type = SettingsItemTypes.MulCheck;
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
+                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             // Empty pieces, such as from an empty value or a trailing delimiter,
                             // are not counted.
@@ -289,10 +289,10 @@ namespace Peldatro.TemplateRepositor
                     case Constants.SAVE_ELEMENT_TYPE_MULINT:
                         {
                             parameter.type = SettingsItemTypes.MulInt;
-                            parameter.minval = Convert.ToInt32(attrib["min"].Value.ToString());
-                            parameter.maxval = Convert.ToInt32(attrib["max"].Value.ToString());
+                            parameter.minval = Convert.ToInt32(attrib["min"].Value);
+                            parameter.maxval = Convert.ToInt32(attrib["max"].Value);
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
+                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
                             foreach (var i in tmp)
@@ -309,9 +309,9 @@ namespace Peldatro.TemplateRepositor
                     case Constants.SAVE_ELEMENT_TYPE_MULSTRINGS:
                         {
                             parameter.type = SettingsItemTypes.MulStr;
-                            parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value.ToString());
+                            parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value);
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
+                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
                             foreach (var i in tmp)
@@ -328,10 +328,10 @@ namespace Peldatro.TemplateRepositor
                     case Constants.SAVE_ELEMENT_TYPE_MULENUM:
                         {
                             parameter.type = SettingsItemTypes.MulEnum;
-                            parameter.values = attrib["values"].Value.ToString().Split(',');
-                            parameter.valuenames = attrib[culture].Value.ToString().Split(',');
+                            parameter.values = attrib["values"].Value.Split(',');
+                            parameter.valuenames = attrib[culture].Value.Split(',');
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
+                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
                             foreach (var i in tmp)
@@ -356,14 +356,14 @@ namespace Peldatro.TemplateRepositor
                     case Constants.SAVE_ELEMENT_TYPE_SCHEDULE:
                         {
                             parameter.type = SettingsItemTypes.Schedule;
-                            parameter.varObj = new CamSchedule(xNode.SelectSingleNode("Value").InnerText.ToString());
+                            parameter.varObj = new CamSchedule(xNode.SelectSingleNode("Value").InnerText);
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULSCHEDULE:
                         {
                             parameter.type = SettingsItemTypes.MulSchedule;
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.ToString().Split(Constants.MULTISTRING_DELIMITER);
+                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
                             foreach (var i in tmp)
