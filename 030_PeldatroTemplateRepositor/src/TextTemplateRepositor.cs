@@ -39,9 +39,9 @@ namespace Peldatro.TemplateRepositor
         {
             // The text is written to a temp file first because the zip entry is made from a file
             // on disk.
-            string tmp = Path.GetTempFileName();
+            string tempFile = Path.GetTempFileName();
 
-            StreamWriter streamWriter = new StreamWriter(tmp);
+            StreamWriter streamWriter = new StreamWriter(tempFile);
 
             streamWriter.WriteLine(model);
             streamWriter.WriteLine(firmware);
@@ -67,9 +67,9 @@ namespace Peldatro.TemplateRepositor
                 File.Delete(Filename);
 
             using (ZipArchive archive = ZipFile.Open(Filename, ZipArchiveMode.Create))
-                archive.CreateEntryFromFile(tmp, Path.GetFileName(tmp));
+                archive.CreateEntryFromFile(tempFile, Path.GetFileName(tempFile));
 
-            File.Delete(tmp);
+            File.Delete(tempFile);
         }
 
         public void LoadFromRepository(List<XmlNode> parameters, ref string model, ref string firmware, Guid id, ref bool isProtected, ref string pwdHash)
@@ -78,10 +78,10 @@ namespace Peldatro.TemplateRepositor
             {
                 // A random folder name keeps each extraction apart, since ExtractToDirectory fails
                 // if a target file already exists.
-                string exitPath = Path.GetTempPath() + Path.GetRandomFileName() + "\\";
-                DirectoryInfo directoryInfo = new DirectoryInfo(exitPath);
+                string extractPath = Path.GetTempPath() + Path.GetRandomFileName() + "\\";
+                DirectoryInfo directoryInfo = new DirectoryInfo(extractPath);
 
-                System.IO.Compression.ZipFile.ExtractToDirectory(Filename, exitPath);
+                System.IO.Compression.ZipFile.ExtractToDirectory(Filename, extractPath);
 
                 // Only the first file is read, which matches the single entry written by the save
                 // methods.
@@ -199,11 +199,11 @@ namespace Peldatro.TemplateRepositor
                     if (i > 0 && parameter.path.Length -1 > i && parameter.path[i] == parameter.path[i - 1])
                     {
                         parameter.path[i] += "." + parameter.path[i + 1];
-                        var tmp = new string[parameter.path.Length - 1];
+                        var shortenedPath = new string[parameter.path.Length - 1];
                         // Copying Length-1 items keeps the first items and drops the last, relying
                         // on that joined part being the final one.
-                        Array.Copy(parameter.path, tmp, tmp.Length);
-                        parameter.path = tmp;
+                        Array.Copy(parameter.path, shortenedPath, shortenedPath.Length);
+                        parameter.path = shortenedPath;
                         break;
                     }
 
@@ -268,13 +268,13 @@ namespace Peldatro.TemplateRepositor
                         {
                             parameter.type = SettingsItemTypes.MulCheck;
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
+                            string[] items = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             // Empty pieces, such as from an empty value or a trailing delimiter,
                             // are not counted.
                             int count = 0;
-                            foreach (var i in tmp)
-                                if (i != "")
+                            foreach (var item in items)
+                                if (item != "")
                                     count++;
 
                             parameter.multiCheck = new bool[count];
@@ -282,8 +282,8 @@ namespace Peldatro.TemplateRepositor
                             // Only the first count pieces are read, so an empty piece in the
                             // middle drops the last real one.
                             for (int i = 0; i < count; i++)
-                                if (tmp[i] != "")
-                                    parameter.multiCheck[i] = Convert.ToBoolean(tmp[i]);
+                                if (items[i] != "")
+                                    parameter.multiCheck[i] = Convert.ToBoolean(items[i]);
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULINT:
@@ -292,18 +292,18 @@ namespace Peldatro.TemplateRepositor
                             parameter.minval = Convert.ToInt32(attrib["min"].Value);
                             parameter.maxval = Convert.ToInt32(attrib["max"].Value);
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
+                            string[] items = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
-                            foreach (var i in tmp)
-                                if (i != "")
+                            foreach (var item in items)
+                                if (item != "")
                                     count++;
 
                             parameter.multiVal = new int[count];
 
                             for (int i = 0; i < count; i++)
-                                if (tmp[i] != "")
-                                    parameter.multiVal[i] = Convert.ToInt32(tmp[i]);
+                                if (items[i] != "")
+                                    parameter.multiVal[i] = Convert.ToInt32(items[i]);
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULSTRINGS:
@@ -311,18 +311,18 @@ namespace Peldatro.TemplateRepositor
                             parameter.type = SettingsItemTypes.MulStr;
                             parameter.maxlen = Convert.ToInt32(attrib["maxlen"].Value);
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
+                            string[] items = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
-                            foreach (var i in tmp)
-                                if (i != "")
+                            foreach (var item in items)
+                                if (item != "")
                                     count++;
 
                             parameter.multiStr = new string[count];
 
                             for (int i = 0; i < count; i++)
-                                if (tmp[i] != "")
-                                    parameter.multiStr[i] = tmp[i];
+                                if (items[i] != "")
+                                    parameter.multiStr[i] = items[i];
                             break;
                         }
                     case Constants.SAVE_ELEMENT_TYPE_MULENUM:
@@ -331,22 +331,22 @@ namespace Peldatro.TemplateRepositor
                             parameter.values = attrib["values"].Value.Split(',');
                             parameter.valuenames = attrib[culture].Value.Split(',');
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
+                            string[] items = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
-                            foreach (var i in tmp)
-                                if (i != "")
+                            foreach (var item in items)
+                                if (item != "")
                                     count++;
 
                             parameter.multiSel = new int[count];
 
                             for (int i = 0; i < count; i++)
                             {
-                                int tmpInt = 0;
-                                int.TryParse(tmp[i], out tmpInt);
-                                if (parameter.values.Length < tmpInt || tmpInt < 0) //Перестраховка от плохого конфига
-                                    tmpInt = 0;
-                                parameter.multiSel[i] = tmpInt;
+                                int selectedIndex = 0;
+                                int.TryParse(items[i], out selectedIndex);
+                                if (parameter.values.Length < selectedIndex || selectedIndex < 0) //Перестраховка от плохого конфига
+                                    selectedIndex = 0;
+                                parameter.multiSel[i] = selectedIndex;
 
                                 if (parameter.multiSel[i] == -1)
                                    parameter.multiSel[i] = 0;
@@ -363,11 +363,11 @@ namespace Peldatro.TemplateRepositor
                         {
                             parameter.type = SettingsItemTypes.MulSchedule;
 
-                            string[] tmp = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
+                            string[] items = xNode.SelectSingleNode("Value").InnerText.Split(Constants.MULTISTRING_DELIMITER);
 
                             int count = 0;
-                            foreach (var i in tmp)
-                                if (i != "")
+                            foreach (var item in items)
+                                if (item != "")
                                     count++;
 
                             parameter.multiVarObj = new object[count];
@@ -375,7 +375,7 @@ namespace Peldatro.TemplateRepositor
                             // Unlike the other lists, empty pieces here are not skipped when
                             // constructed.
                             for (int i = 0; i < count; i++)
-                                parameter.multiVarObj[i] = new CamSchedule(tmp[i]);
+                                parameter.multiVarObj[i] = new CamSchedule(items[i]);
                             break;
                         }
                     default:
@@ -400,10 +400,10 @@ namespace Peldatro.TemplateRepositor
         {
             try
             {
-                string exitPath = Path.GetTempPath() + Path.GetRandomFileName() + "\\";
-                DirectoryInfo directoryInfo = new DirectoryInfo(exitPath);
+                string extractPath = Path.GetTempPath() + Path.GetRandomFileName() + "\\";
+                DirectoryInfo directoryInfo = new DirectoryInfo(extractPath);
 
-                ZipFile.ExtractToDirectory(Filename, exitPath);
+                ZipFile.ExtractToDirectory(Filename, extractPath);
 
                 StreamReader reader = new StreamReader(directoryInfo.GetFiles()[0].FullName);
 
@@ -475,9 +475,9 @@ namespace Peldatro.TemplateRepositor
         /// </summary>
         public void SaveParamsToRepository(List<SettingsItemDescription> parameters, string model, string firmware)
         {
-            string tmp = Path.GetTempFileName();
+            string tempFile = Path.GetTempFileName();
 
-            StreamWriter streamWriter = new StreamWriter(tmp);
+            StreamWriter streamWriter = new StreamWriter(tempFile);
 
             streamWriter.WriteLine(model);
             streamWriter.WriteLine(firmware);
@@ -606,9 +606,9 @@ namespace Peldatro.TemplateRepositor
                 File.Delete(Filename);
 
             using (ZipArchive archive = ZipFile.Open(Filename, ZipArchiveMode.Create))
-                archive.CreateEntryFromFile(tmp, Path.GetFileName(tmp));
+                archive.CreateEntryFromFile(tempFile, Path.GetFileName(tempFile));
 
-            File.Delete(tmp);
+            File.Delete(tempFile);
         }
 
         /// <summary>
@@ -782,10 +782,10 @@ namespace Peldatro.TemplateRepositor
                                             enValueNames = enValueNames.Remove(enValueNames.Length - 1);
                                         xmlValue.SetAttribute("en-US", enValueNames);
 
-                                        foreach (int boolVal in parameter.multiSel)
+                                        foreach (int selectedIndex in parameter.multiSel)
                                             {
-                                            if(boolVal >= 0)
-                                                xmlValueText += boolVal.ToString() + Constants.MULTISTRING_DELIMITER;
+                                            if(selectedIndex >= 0)
+                                                xmlValueText += selectedIndex.ToString() + Constants.MULTISTRING_DELIMITER;
                                             else
                                                 xmlValueText += 0.ToString() + Constants.MULTISTRING_DELIMITER;
                                             }
