@@ -17,7 +17,7 @@ namespace Peldatro.BSeries.CamSettings
         /// The linkage block is embedded by value, so its size is part of this layout.
         /// </summary>
         public ALARM_LINKAGE stAlarmLink;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(32))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
         public byte[] reseved;
     }
 }

@@ -43,9 +43,9 @@ namespace Peldatro.BSeries.CamSettings
         /// PPPoE and DDNS names take 33 bytes and passwords 17 bytes, matching the native buffer
         /// sizes.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(33))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 33)]
         public byte[] PppoeName;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(17))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
         public byte[] PppoePass;
         [MarshalAs(UnmanagedType.U4)]
         public uint PppoeTimes;
@@ -53,14 +53,14 @@ namespace Peldatro.BSeries.CamSettings
         public uint PppoeIPAddr;
         [MarshalAs(UnmanagedType.U4)]
         public uint DdnsOpen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(33))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 33)]
         public byte[] DdnsName;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(17))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
         public byte[] DdnsPass;
         /// <summary>
         /// Text field of 33 bytes that can hold a domain name or an IP.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(33))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 33)]
         public byte[] DdnsIP;			//域名或IP 
         [MarshalAs(UnmanagedType.U2)]
         public ushort DdnsPortNo;
@@ -75,7 +75,7 @@ namespace Peldatro.BSeries.CamSettings
         /// </summary>
         [MarshalAs(UnmanagedType.Bool)]
         public bool ConnectCenter;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(33))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 33)]
         public byte[] ConnectCenterIP;
         [MarshalAs(UnmanagedType.U2)]
         public ushort ConnectCenterPort;

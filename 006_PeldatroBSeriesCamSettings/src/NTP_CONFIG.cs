@@ -13,7 +13,7 @@ namespace Peldatro.BSeries.CamSettings
         /// Time zone as an int; ntpHost is a fixed 32-byte name buffer.
         /// </summary>
         public int ntpTimeZone;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(32))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
         public byte[] ntpHost;
     }
 }

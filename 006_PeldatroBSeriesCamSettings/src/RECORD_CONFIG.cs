@@ -13,12 +13,12 @@ namespace Peldatro.BSeries.CamSettings
         /// </summary>
         public byte PackageTime;
         public byte OverWrite;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(22))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 22)]
         public byte[] reserve;
         /// <summary>
         /// Four channel entries, filled by index in channel order.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(4))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public CH_RECORD_CONFIG[] ChRecordCfg;
     }
 }

@@ -15,12 +15,12 @@ namespace Peldatro.BSeries.CamSettings
         public byte OverWrite;
         public byte MainVEnc;
         public byte CheckDisk;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(28))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 28)]
         public byte[] reserve;
         /// <summary>
         /// Four per-channel timer blocks, one for each channel.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(4))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public CH_TIMER_RECORD_CONFIG[] ChRecordCfg;
     }
 }

@@ -12,9 +12,9 @@ namespace Peldatro.BSeries.CamSettings
         /// One flag byte and 31 reserved bytes make a 32-byte header before the channel blocks.
         /// </summary>
         public byte OverWrite;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(31))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 31)]
         public byte[] reserve;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(4))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public CH_TIMER_SHOOT_CONFIG[] ChShootCfg;
     }
 }

@@ -16,7 +16,7 @@ namespace Peldatro.BSeries.CamSettings
         public byte Page;
         public byte RegNo;
         public byte Data;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)8)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public uint[] nReserved;
     }
 }

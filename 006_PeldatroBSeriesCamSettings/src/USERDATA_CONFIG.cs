@@ -12,7 +12,7 @@ namespace Peldatro.BSeries.CamSettings
         /// Count of bytes used in the fixed 252-byte buffer; it must not exceed 252.
         /// </summary>
         public int nDataLen;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(252))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 252)]
         public byte[] userData;		
     }
 }

@@ -14,7 +14,7 @@ namespace Peldatro.BSeries.CamSettings
         public byte MaskOpen;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
         public byte[] AA;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(9))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 9)]
         public AREA_RECT[] MaskArea;
     }
 }

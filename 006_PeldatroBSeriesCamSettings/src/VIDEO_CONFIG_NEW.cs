@@ -55,7 +55,7 @@ namespace Peldatro.BSeries.CamSettings
         /// <summary>
         /// 25 reserved bytes close the structure.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(25))]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 25)]
         public byte[] reseved;
     }
 }
