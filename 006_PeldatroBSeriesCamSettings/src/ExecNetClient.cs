@@ -805,7 +805,7 @@ namespace Peldatro.BSeries.CamSettings
                     // stops at the first NOERROR. A WAITREPSON result sleeps 200 ms before the
                     // next try, and any other error retries at once. Example: three WAITREPSON
                     // results give about 600 ms of sleeping, then an exception.
-                    int try_num = 3;
+                    int try_num = b900Constant.MethodCallTry;
                     for (int i = 0; i < try_num; i++)
                     {
                         switch (nConfigCommand)
@@ -1130,7 +1130,7 @@ namespace Peldatro.BSeries.CamSettings
                 // Up to 3 talk requests. If another talk session exists, it waits 500 ms before
                 // retrying; on other errors it waits 100 ms. The sleep also follows the last
                 // failed try.
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < b900Constant.MethodCallTry; i++)
                 {
                     ret = wrapperNetClient.HHNET_TalkRequsest(server_ip, wServerPort, device_name, user_name, user_password, callback, pContext, out hTalk,
                         hNotifyWindow);
