@@ -693,7 +693,7 @@ namespace Peldatro.Camera
                     {
                         if (this.channelNum > 1 || ((this._conString != null) && this._conString.channel > 0))
                         {
-                            return string.Format("{0}-ch{1}", this.deviceName, (uint)((this._conString != null) ? this._conString.channel : 0));
+                            return string.Format("{0}-ch{1}", this.deviceName, (this._conString != null) ? this._conString.channel : 0);
                         }
                     }
                     return this.deviceName;
@@ -2012,7 +2012,7 @@ namespace Peldatro.Camera
 
                 if (this.videoDecoder != null)
                 {
-                    ((IDisposable)this.videoDecoder).Dispose();
+                    this.videoDecoder.Dispose();
                     this.videoDecoder = null;
                 }
 
@@ -2311,7 +2311,7 @@ namespace Peldatro.Camera
                 {
                     try
                     {
-                        ((IDisposable)this.videoDecoder).Dispose();
+                        this.videoDecoder.Dispose();
                     }
                     catch { }
                     finally
@@ -4713,7 +4713,7 @@ namespace Peldatro.Camera
                 {
                     decoder.InitSwsScale(resolution.Width, resolution.Height);
                 }
-                using (Bitmap image = (Bitmap)decoder.DecodeFrame(imageData, imageData.Length, true))
+                using (Bitmap image = decoder.DecodeFrame(imageData, imageData.Length, true))
                 {
                     if (image != null)
                     {

@@ -545,14 +545,14 @@ namespace Peldatro.Camera
                 IFileWriter externalFileWriter = writtenFile.file as IFileWriter;
                 if (externalFileWriter != null)
                 {
-                    externalFileWriter.WriteAudioFrame(buffer, (int)buffer.Length, 0, streamItem, 0, null);
+                    externalFileWriter.WriteAudioFrame(buffer, buffer.Length, 0, streamItem, 0, null);
                 }
                 else
                 {
                     AudioStream audioStream = writtenFile[streamItem];
                     if (audioStream != null)
                     {
-                        audioStream.AddFrame(buffer, (int)buffer.Length, 0);
+                        audioStream.AddFrame(buffer, buffer.Length, 0);
                     }
                     else
                     {
