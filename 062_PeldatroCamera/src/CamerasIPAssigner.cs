@@ -304,8 +304,7 @@ namespace Peldatro.Camera
         public static uint GetUIntAddress(IPAddress address)
         {
             byte[] ipBytes = address.GetAddressBytes();
-            uint result = (uint)(ipBytes[0] * 16777216 + ipBytes[1] * 65536 + ipBytes[2] * 256 + ipBytes[3]); 
-            return result;
+            return (uint)(ipBytes[0] * 16777216 + ipBytes[1] * 65536 + ipBytes[2] * 256 + ipBytes[3]);
         }
 
         /// <summary>
@@ -317,8 +316,7 @@ namespace Peldatro.Camera
             IPAddress toIp = new IPAddress((long)interAddress);
             byte[] ipBytes = toIp.GetAddressBytes();
             uint addr = (uint)(ipBytes[0] * 16777216 + ipBytes[1] * 65536 + ipBytes[2] * 256 + ipBytes[3]);
-            IPAddress outIP = new IPAddress((long)addr);
-            return outIP;
+            return new IPAddress((long)addr);
         }
 
         /// <summary>

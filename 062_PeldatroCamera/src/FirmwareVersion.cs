@@ -127,8 +127,7 @@ namespace Peldatro.Camera
                 return -1;
             }
 
-            FirmwareVersion firmware = obj as FirmwareVersion;
-            return CompareTo(firmware);
+            return CompareTo(obj as FirmwareVersion);
         }
         #endregion
 
@@ -202,8 +201,7 @@ namespace Peldatro.Camera
 
         public virtual object Clone()
         {
-            var clonedFirmware = (FirmwareVersion)this.MemberwiseClone();
-            return clonedFirmware;
+            return this.MemberwiseClone();
         }
 
         public override string ToString()
@@ -224,8 +222,7 @@ namespace Peldatro.Camera
 
         public bool IsMatch(string pattern, RegexOptions matchOptions = RegexOptions.IgnoreCase)
         {
-            var regex = new Regex(pattern, matchOptions);
-            return IsMatch(regex);
+            return IsMatch(new Regex(pattern, matchOptions));
         }
 
         public bool IsMatch(Regex regex)

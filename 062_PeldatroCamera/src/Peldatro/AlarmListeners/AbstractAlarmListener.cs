@@ -81,8 +81,7 @@ namespace Peldatro.AlarmListeners
                     }
                     catch (Exception ex)
                     {
-                        var ex2 = new GeneralEventProcessingException(nameof(AlarmStatusChanged), sender, ex);
-                        ExceptionManager.Publish(ex2);
+                        ExceptionManager.Publish(new GeneralEventProcessingException(nameof(AlarmStatusChanged), sender, ex));
                     }
                 }
             }
@@ -125,8 +124,7 @@ namespace Peldatro.AlarmListeners
                     }
                     catch (Exception ex)
                     {
-                        var ex2 = new GeneralEventProcessingException(nameof(RawDataReceived), sender, ex);
-                        ExceptionManager.Publish(ex2);
+                        ExceptionManager.Publish(new GeneralEventProcessingException(nameof(RawDataReceived), sender, ex));
                     }
                 }
             }
@@ -169,8 +167,7 @@ namespace Peldatro.AlarmListeners
                     }
                     catch (Exception ex)
                     {
-                        var ex2 = new GeneralEventProcessingException(nameof(ConnectionStatusChanged), sender, ex);
-                        ExceptionManager.Publish(ex2);
+                        ExceptionManager.Publish(new GeneralEventProcessingException(nameof(ConnectionStatusChanged), sender, ex));
                     }
                 }
             }
