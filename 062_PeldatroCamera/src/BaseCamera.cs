@@ -3974,13 +3974,13 @@ namespace Peldatro.Camera
                     }
                     if (!connected)
                     {
-                        var SAPIC = 1000;
+                        var millisecondsPerSecond = 1000;
                         var totalMinutes = (DateTime.Now - this.beginConnectTime).TotalMinutes;
                         var intervalsAmount = (totalMinutes < 5 ? 5 : (totalMinutes < 10 ? 10 : 300));
-                        var iterationInterval = SAPIC * intervalsAmount;
+                        var iterationInterval = millisecondsPerSecond * intervalsAmount;
                         if ((lastIterationInterval != iterationInterval) && (lastIterationInterval > 0))
                         {
-                            log.InfoFormat(LogMessages.Log_ConnectIntervalIncreased, this.conString.ip, this.conString.port, (int)Math.Floor(totalMinutes), (lastIterationInterval / SAPIC), (iterationInterval / SAPIC));
+                            log.InfoFormat(LogMessages.Log_ConnectIntervalIncreased, this.conString.ip, this.conString.port, (int)Math.Floor(totalMinutes), (lastIterationInterval / millisecondsPerSecond), (iterationInterval / millisecondsPerSecond));
                         }
                         lastIterationInterval = iterationInterval;
                         for (; !this.disposed; )
@@ -3993,7 +3993,7 @@ namespace Peldatro.Camera
                             {
                                 break;
                             }
-                            Thread.Sleep(SAPIC);
+                            Thread.Sleep(millisecondsPerSecond);
                             intervalsAmount--;
                         }
                     }
