@@ -197,7 +197,7 @@ namespace Peldatro.Camera
 
         public const ushort DurationClosureOutputContactDefault = 6000;
         protected OutputContactProgram[] outputContactProgramList = new OutputContactProgram[0];
-        public IOutputContactProgram[] OutputContactProgramList { get { var list = this.outputContactProgramList; return list; } }
+        public IOutputContactProgram[] OutputContactProgramList { get { return this.outputContactProgramList; } }
 
         protected virtual int defaultOutputContactNumber { get; }
         #endregion Alarms
@@ -948,8 +948,7 @@ namespace Peldatro.Camera
                     {
                         await this.IOControllerManager.TriggerOutputAsync(true);
                         await Task.Delay(this.WasherConfiguration.WasherDuration);
-                        var ioControllerManager = this.IOControllerManager;
-                        await ioControllerManager.TriggerOutputAsync(false);
+                        await this.IOControllerManager.TriggerOutputAsync(false);
                     }
                     if (this.WasherConfiguration.WasherQuanto > 1)
                     {

@@ -197,9 +197,8 @@ namespace Peldatro.Camera
             IEnumerator i2 = mass2.GetEnumerator();
             foreach (T i in mass1)
             {
-                object i1 = i;
                 i2.MoveNext();
-                if (!Object.Equals(i1, i2.Current)) return false;
+                if (!Object.Equals(i, i2.Current)) return false;
             }
             return true;
         }
