@@ -341,13 +341,13 @@ namespace Peldatro.Camera
 
         public CamSchedule(string serial)
         {
-            string[] Serial = serial.Split(new char[] { ';' });
-            NSeriesMode = Convert.ToBoolean(Serial[0]);
-            Enabled = Convert.ToBoolean(Serial[1]);
-            newModel = Convert.ToBoolean(Serial[2]);
-            if (Serial[3].Contains("EV"))
+            string[] sections = serial.Split(new char[] { ';' });
+            NSeriesMode = Convert.ToBoolean(sections[0]);
+            Enabled = Convert.ToBoolean(sections[1]);
+            newModel = Convert.ToBoolean(sections[2]);
+            if (sections[3].Contains("EV"))
             {
-                string[] subStr = Serial[3].Split(new char[] { '/' });
+                string[] subStr = sections[3].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -357,9 +357,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[4].Contains("MO"))
+            if (sections[4].Contains("MO"))
             {
-                string[] subStr = Serial[4].Split(new char[] { '/' });
+                string[] subStr = sections[4].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -369,9 +369,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[5].Contains("TU"))
+            if (sections[5].Contains("TU"))
             {
-                string[] subStr = Serial[5].Split(new char[] { '/' });
+                string[] subStr = sections[5].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -381,9 +381,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[6].Contains("WE"))
+            if (sections[6].Contains("WE"))
             {
-                string[] subStr = Serial[6].Split(new char[] { '/' });
+                string[] subStr = sections[6].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -393,9 +393,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[7].Contains("TH"))
+            if (sections[7].Contains("TH"))
             {
-                string[] subStr = Serial[7].Split(new char[] { '/' });
+                string[] subStr = sections[7].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -405,9 +405,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[8].Contains("FR"))
+            if (sections[8].Contains("FR"))
             {
-                string[] subStr = Serial[8].Split(new char[] { '/' });
+                string[] subStr = sections[8].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -417,9 +417,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[9].Contains("SA"))
+            if (sections[9].Contains("SA"))
             {
-                string[] subStr = Serial[9].Split(new char[] { '/' });
+                string[] subStr = sections[9].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)
@@ -429,9 +429,9 @@ namespace Peldatro.Camera
                     }
                 }
             }
-            if (Serial[10].Contains("SU"))
+            if (sections[10].Contains("SU"))
             {
-                string[] subStr = Serial[10].Split(new char[] { '/' });
+                string[] subStr = sections[10].Split(new char[] { '/' });
                 if (subStr.Length > 1)
                 {
                     for (int i = 1; i < subStr.Length; i++)

@@ -22,13 +22,13 @@ namespace Peldatro.Camera
 
         public Object Clone()
         {
-            var camethod = new CameraSpecialParams();
-            camethod.OutPinsCloseHotKey = OutPinsCloseHotKey;
-            camethod.OutPinsCloseTimeout = OutPinsCloseTimeout;
-            camethod.StreamDisplayState = StreamDisplayState;
-            camethod.IsImageCropEnabled = IsImageCropEnabled;
+            var clone = new CameraSpecialParams();
+            clone.OutPinsCloseHotKey = OutPinsCloseHotKey;
+            clone.OutPinsCloseTimeout = OutPinsCloseTimeout;
+            clone.StreamDisplayState = StreamDisplayState;
+            clone.IsImageCropEnabled = IsImageCropEnabled;
 
-            return camethod;
+            return clone;
         }
     }
 

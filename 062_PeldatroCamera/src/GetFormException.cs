@@ -7,7 +7,7 @@ namespace Peldatro.Camera
 {
 	public class GetFormException : DifferentPublishException
 	{
-		public GetFormException(ConString conStr, SettingsCategory caregory, Exception inner) : base(string.Format(ErrorMessages.GetFormException, caregory.ToString(), conStr.HttpHost), inner)
+		public GetFormException(ConString conStr, SettingsCategory category, Exception inner) : base(string.Format(ErrorMessages.GetFormException, category.ToString(), conStr.HttpHost), inner)
 		{
 		}
 	}

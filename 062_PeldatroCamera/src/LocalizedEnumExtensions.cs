@@ -63,10 +63,10 @@ namespace Peldatro.Camera
 
             try
             {
-                Type d_type = typeof(ResourceKeyAttribute);
+                Type attributeType = typeof(ResourceKeyAttribute);
                 ResourceKeyAttribute attr = (ResourceKeyAttribute)(value.GetType()
-                    .GetMember(result)[0].GetCustomAttributes(d_type, false).
-                    FirstOrDefault(a => a.GetType() == d_type));
+                    .GetMember(result)[0].GetCustomAttributes(attributeType, false).
+                    FirstOrDefault(a => a.GetType() == attributeType));
                 if (attr != null)
                     return OptionsLocalize.ResourceManager.GetString(attr.Name) ?? result;
                 else

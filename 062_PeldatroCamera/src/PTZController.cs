@@ -566,9 +566,9 @@ namespace Peldatro.Camera
 				
                 if (cam.PresetConfig == null)
                 {
-                    var dsd = new DataSet();
-                    GetData(dsd, cam);
-                    cam.PresetConfig = dsd;
+                    var ds = new DataSet();
+                    GetData(ds, cam);
+                    cam.PresetConfig = ds;
                 }
 
                 DataRow[] defaultTours = cam.PresetConfig.Tables["Tour"].Select("byDefault=1");

@@ -91,14 +91,14 @@ namespace Peldatro.Camera
 
 		public virtual uint GetSumPriorityFields()
 		{
-            ushort x = 0;
+            ushort sum = 0;
 			if (VideoFormat != StreamFormat.NONE)
-				x += Priority.VideoFormat;
+				sum += Priority.VideoFormat;
 
 			if (Resolution != null)
-				x += Priority.Resolution;
+				sum += Priority.Resolution;
 
-		    return x;
+		    return sum;
 		}
 
         public override int GetHashCode()

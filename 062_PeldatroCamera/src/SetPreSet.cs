@@ -1008,10 +1008,10 @@ namespace Peldatro.Camera
         {
             if (cmbTour.SelectedItem != null)
             {
-                DataTable prtb = presetDataSet.Tables["Preset"].Copy();
-                prtb.Columns.Add("PresetNum");
+                DataTable presetTable = presetDataSet.Tables["Preset"].Copy();
+                presetTable.Columns.Add("PresetNum");
                 string filterString = "NUMT=" + ((Tour)cmbTour.SelectedItem).NUMT.ToString();
-                foreach (DataRow dr in prtb.Rows)
+                foreach (DataRow dr in presetTable.Rows)
                 {
                     if (presetDataSet.Tables["PresetTour"].Select(filterString + " and NUMP=" + dr["NUMP"].ToString()).Length != 0)
                     {
@@ -1022,8 +1022,8 @@ namespace Peldatro.Camera
                         dr["PresetNum"] = dr["NUMP"];
                     }
                 }
-                prtb.AcceptChanges();
-                MissingPresetForm missingPresetForm = new MissingPresetForm(prtb, presetDataSet.Tables["Preset"]);
+                presetTable.AcceptChanges();
+                MissingPresetForm missingPresetForm = new MissingPresetForm(presetTable, presetDataSet.Tables["Preset"]);
                 if (missingPresetForm.ShowDialog(this) == DialogResult.OK)
                 {
                     foreach (int presetNum in missingPresetForm.MarkPreset)

@@ -13,10 +13,10 @@ namespace Peldatro.Camera
         /// <summary>
         /// Берет локализованный текст из ресурсов
         /// text  - запрашиваемый текст
-        /// inf  - формат локализации
+        /// culture  - формат локализации
         /// </summary>
         /// <returns>string</returns>
-        public delegate string GetLocalizedTextDelegate(string text, CultureInfo inf);
+        public delegate string GetLocalizedTextDelegate(string text, CultureInfo culture);
         /// <summary>
         /// Делегат для получения локализованных строк из ресурсов
         /// приложения верхнего уровня
@@ -194,11 +194,11 @@ namespace Peldatro.Camera
         private static bool CheckMassives<T>(T[] mass1, T[] mass2)
         {
             if (mass1.Length != mass2.Length) return false;
-            IEnumerator i2 = mass2.GetEnumerator();
-            foreach (T i in mass1)
+            IEnumerator secondItems = mass2.GetEnumerator();
+            foreach (T item in mass1)
             {
-                i2.MoveNext();
-                if (!Object.Equals(i, i2.Current)) return false;
+                secondItems.MoveNext();
+                if (!Object.Equals(item, secondItems.Current)) return false;
             }
             return true;
         }
@@ -216,9 +216,9 @@ namespace Peldatro.Camera
 
         public override bool Equals(object obj)
         {
-            SettingsItemDescription id = obj as SettingsItemDescription;
-            if (id == null) return false;
-            return id == this;
+            SettingsItemDescription other = obj as SettingsItemDescription;
+            if (other == null) return false;
+            return other == this;
 
         }
 
