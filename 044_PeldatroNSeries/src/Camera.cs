@@ -379,10 +379,10 @@ namespace Peldatro.NSeries
       {
         if (!this._isScheduleNewFormat.HasValue)
         {
-          HttpWebRequest request = (HttpWebRequest) null;
+          HttpWebRequest request = null;
           try
           {
-            request = HttpSource.GetWebRequest("http://" + this.conString.ip + (this.conString.port <= (ushort) 0 || this.conString.port == (ushort) 80 ? "" : ":" + this.conString.port.ToString()) + "/cgi-bin/admin/param?action=list&group=Schedule", this.conString, (IRequestTimeout) this.NetworkTimeouts, true, true, "GET");
+            request = HttpSource.GetWebRequest("http://" + this.conString.ip + (this.conString.port <= 0 || this.conString.port == 80 ? "" : ":" + this.conString.port.ToString()) + "/cgi-bin/admin/param?action=list&group=Schedule", this.conString, (IRequestTimeout) this.NetworkTimeouts, true, true, "GET");
             this._isScheduleNewFormat = new bool?(this.IsNewModelTypeSchedule(new CameraResponse(request, (ConString) null, 0, true, (Func<string, string>) null, new CancellationToken(), true)));
           }
           catch (Exception ex)
@@ -700,7 +700,7 @@ namespace Peldatro.NSeries
       set
       {
         if (Camera.log.IsDebugEnabled && value == ConStatus.Disconnected)
-          Camera.log.Debug((object) this.GenMLog(string.Format(Messages.Log_ChangeDeviceStatus, (object) this.status, (object) value, (object) Environment.StackTrace)));
+          Camera.log.Debug(this.GenMLog(string.Format(Messages.Log_ChangeDeviceStatus, this.status, value, Environment.StackTrace)));
         base.status = value;
       }
     }
@@ -730,7 +730,7 @@ namespace Peldatro.NSeries
       this.conString = new ConString()
       {
         ip = camInfo.IPAddress,
-        port = (ushort) ((uint) camInfo.WebPort != 0U ? (int) camInfo.WebPort : 80),
+        port = (ushort) (camInfo.WebPort != 0 ? camInfo.WebPort : 80),
         channel = camInfo.Channel,
         login = camInfo.Login ?? "",
         password = camInfo.Password ?? ""
@@ -746,7 +746,7 @@ namespace Peldatro.NSeries
       this.NetworkSettings.CameraName = this.DeviceName;
       this.NetworkSettings.conString.port = this._conString.port;
       this.NetworkSettings.Port = this._conString.port;
-      this.NetworkSettings.WebPort =(ushort)this._conString.port;
+      this.NetworkSettings.WebPort =this._conString.port;
       this.NetworkSettings.CameraSeries = this._type;
     }
 
@@ -773,7 +773,7 @@ namespace Peldatro.NSeries
                                       BindingFlags.NonPublic))
       {
         if (!field.IsNotSerialized)
-          field.SetValue((object) this, info.GetValue(field.Name, field.FieldType));
+          field.SetValue(this, info.GetValue(field.Name, field.FieldType));
       }
     }
 
@@ -817,7 +817,7 @@ namespace Peldatro.NSeries
           return VideoSource.HHERR_CODE.HHERR_NOERROR;
         case ConStatus.Kill:
           this.awaitReconnectEvent.Set();
-          Camera.log.Error((object) string.Format(Messages.Log_AttemptConnectDisposedObject, (object) (connectingParams != (ConString) null ? string.Format("{0}:{1}", (object) connectingParams.ip, (object) connectingParams.port) : ""), (object) this.type));
+          Camera.log.Error(string.Format(Messages.Log_AttemptConnectDisposedObject, connectingParams != (ConString) null ? string.Format("{0}:{1}", connectingParams.ip, connectingParams.port) : "", this.type));
           return VideoSource.HHERR_CODE.HHERR_DISPOSEDOBJECT;
         case ConStatus.Rebooting:
           this._needConnectFl = true;
@@ -826,10 +826,10 @@ namespace Peldatro.NSeries
           string str;
           if (connectingParams.ip == null)
           {
-            ExceptionManager.Publish((Exception) new CameraParamsReceptionException(connectingParams, "ip addres", ""));
+            ExceptionManager.Publish(new CameraParamsReceptionException(connectingParams, "ip addres", ""));
             return VideoSource.HHERR_CODE.ERR_SDK_PARAM;
           }
-          this.sysOptions = (SysOptions) null;
+          this.sysOptions = null;
           this.conString = connectingParams;
           this.status = this.isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
           this.NetworkSettings.infoFilled = this.NetworkSettings.networkFilled = false;
@@ -887,7 +887,7 @@ namespace Peldatro.NSeries
             {
               NSeriesVideoOptions nseriesVideoOptions = (NSeriesVideoOptions) this.curVideoOptions.Clone();
               nseriesVideoOptions.AudioFormat = StreamFormat.PCMU;
-              this.SetVideoConfig((VideoSource.IAMVideoOptions) nseriesVideoOptions);
+              this.SetVideoConfig(nseriesVideoOptions);
             }
             if (this.cameraTypeSpecificParameters != null)
             {
@@ -903,7 +903,7 @@ namespace Peldatro.NSeries
             if (!Camera.IsNSeriesModel(this.CamModel))
               throw new UnknownManufacturerException(this.conString);
             if (this.lastStreamType != StreamFormat.NONE && this.lastStreamType != this.curVideoOptions.VideoFormat)
-              this.OnPlayerTypeChanged((IAMCamera) this);
+              this.OnPlayerTypeChanged(this);
             this.lastStreamType = this.curVideoOptions.VideoFormat;
             this.NetworkSettings.conString.ip = this.conString.ip;
             this.NetworkSettings.conString.port = this.conString.port;
@@ -920,7 +920,7 @@ namespace Peldatro.NSeries
           }
           catch (CameraUnauthorizedResponseException ex)
           {
-            throw new ShowNetworkConfigException(this._conString, (Exception) ex);
+            throw new ShowNetworkConfigException(this._conString, ex);
           }
           catch (Exception ex)
           {
@@ -985,9 +985,9 @@ namespace Peldatro.NSeries
       string empty = string.Empty;
       if (this.cameraTypeSpecificParameters != null && this.cameraTypeSpecificParameters.videoFormat != StreamFormat.NONE)
         this.curVideoOptions.VideoFormat = this.cameraTypeSpecificParameters.videoFormat;
-      else if (paramsResponse.BodyLines.ContainsKey((object) "root.layout.defaultvideoformat"))
+      else if (paramsResponse.BodyLines.ContainsKey("root.layout.defaultvideoformat"))
       {
-        string str = (string) paramsResponse.BodyLines[(object) "root.layout.defaultvideoformat"];
+        string str = (string) paramsResponse.BodyLines["root.layout.defaultvideoformat"];
         if (str == "mpeg4")
           this.curVideoOptions.VideoFormat = StreamFormat.MPEG4;
         else if (str == "mjpeg")
@@ -995,20 +995,20 @@ namespace Peldatro.NSeries
       }
       if (this.curVideoOptions.VideoFormat == StreamFormat.NONE)
         throw new CameraParamsReceptionException(this._conString, "videoformat", "");
-      if (paramsResponse.BodyLines.ContainsKey((object) "root.general.system.httpviewerport"))
-        this.curVideoOptions.MPEGPort = Convert.ToUInt16(paramsResponse.BodyLines[(object) "root.general.system.httpviewerport"]);
-      if (paramsResponse.BodyLines.ContainsKey((object) "root.general.system.httpviewerport2"))
-        this.curVideoOptions.MJPEGPort = Convert.ToUInt16(paramsResponse.BodyLines[(object) "root.general.system.httpviewerport2"]);
+      if (paramsResponse.BodyLines.ContainsKey("root.general.system.httpviewerport"))
+        this.curVideoOptions.MPEGPort = Convert.ToUInt16(paramsResponse.BodyLines["root.general.system.httpviewerport"]);
+      if (paramsResponse.BodyLines.ContainsKey("root.general.system.httpviewerport2"))
+        this.curVideoOptions.MJPEGPort = Convert.ToUInt16(paramsResponse.BodyLines["root.general.system.httpviewerport2"]);
       else
         this.curVideoOptions.MJPEGPort = this.curVideoOptions.MPEGPort;
       if (this.curVideoOptions.VideoFormat == StreamFormat.MPEG4)
         this.curVideoOptions.Port = this.curVideoOptions.MPEGPort;
       else if (this.curVideoOptions.VideoFormat == StreamFormat.MJPEG)
         this.curVideoOptions.Port = this.curVideoOptions.MJPEGPort;
-      if (this.curVideoOptions.Port == (ushort) 0)
+      if (this.curVideoOptions.Port == 0)
         empty = (empty.Length == 0 ? "" : empty + ",") + "Port";
-      if (paramsResponse.BodyLines.ContainsKey((object) "root.general.network.rtsp.r0.port"))
-        this.curVideoOptions.RtspPort = Convert.ToInt32(paramsResponse.BodyLines[(object) "root.general.network.rtsp.r0.port"]);
+      if (paramsResponse.BodyLines.ContainsKey("root.general.network.rtsp.r0.port"))
+        this.curVideoOptions.RtspPort = Convert.ToInt32(paramsResponse.BodyLines["root.general.network.rtsp.r0.port"]);
       this.isRTSPUsed = this.cameraTypeSpecificParameters?.isRTSPUsed ?? true;
       if (empty.Length > 0)
         throw new CameraParamsReceptionException(this._conString, empty, "");
@@ -1050,10 +1050,10 @@ namespace Peldatro.NSeries
         string empty = string.Empty;
         this.FillVideoFormat(paramsResponse);
         this.curVideoOptions.Port = this._conString.port;
-        if (paramsResponse.BodyLines.ContainsKey((object) "root.general.network.rtsp.port"))
-          this.curVideoOptions.RtspPort = Convert.ToInt32(paramsResponse.BodyLines[(object) "root.general.network.rtsp.port"]);
-        if (paramsResponse.BodyLines.ContainsKey((object) "root.general.ledindicator.enabled"))
-          this.curVideoOptions.LedIndicator = new bool?((string) paramsResponse.BodyLines[(object) "root.general.ledindicator.enabled"] == "yes");
+        if (paramsResponse.BodyLines.ContainsKey("root.general.network.rtsp.port"))
+          this.curVideoOptions.RtspPort = Convert.ToInt32(paramsResponse.BodyLines["root.general.network.rtsp.port"]);
+        if (paramsResponse.BodyLines.ContainsKey("root.general.ledindicator.enabled"))
+          this.curVideoOptions.LedIndicator = new bool?((string) paramsResponse.BodyLines["root.general.ledindicator.enabled"] == "yes");
         this.isRTSPUsed = true;
         if (empty.Length > 0)
           throw new CameraParamsReceptionException(this._conString, empty, "");
@@ -1061,7 +1061,7 @@ namespace Peldatro.NSeries
       }
       catch (ThreadAbortException ex)
       {
-        return (CameraResponse) null;
+        return null;
       }
       catch (CameraUnauthorizedResponseException ex)
       {
