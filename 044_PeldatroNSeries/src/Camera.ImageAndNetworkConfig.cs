@@ -231,24 +231,24 @@ namespace Peldatro.NSeries
             var oldOpt = this.curVideoOptions != null 
                && this.curVideoOptions.ImageOptions != null
                ? this.curVideoOptions.ImageOptions : null;
-			string str = "";
+			string updateParams = "";
             var newOptions = (NSeriesImageOptions)options;
-            str = ((oldOpt == null || oldOpt.Brightness != newOptions.Brightness) ? ("&ImageSource.I0.Sensor.Brightness=" + newOptions.Brightness) : "");
-            str += ((oldOpt == null || oldOpt.Contrast != newOptions.Contrast) ? ("&ImageSource.I0.Sensor.Contrast=" + newOptions.Contrast) : "");
-            str += ((oldOpt == null || oldOpt.Saturation != newOptions.Saturation) ? ("&ImageSource.I0.Sensor.Saturation=" + newOptions.Saturation) : "");
-            str += ((oldOpt == null || oldOpt.Hue != newOptions.Hue) ? ("&ImageSource.I0.Sensor.Hue=" + options.Hue) : "");
-            str += ((oldOpt == null || oldOpt.Sharpness != newOptions.Sharpness) ? ("&ImageSource.I0.Sensor.Sharpness=" + newOptions.Sharpness) : "");
-            str += ((oldOpt == null || oldOpt.ExpTarget != newOptions.ExpTarget) ? ("&ImageSource.I0.Sensor.ExpTarget=" + newOptions.ExpTarget) : "");
-            str += ((cameraSubtype == CameraSubtype.Megapixel) ? (((oldOpt == null || oldOpt.Exposure != newOptions.Exposure) ? ("&ImageSource.I0.Sensor.Exposure=" + newOptions.Exposure) : "") + ((oldOpt == null || oldOpt.SlowShutter != newOptions.SlowShutter) ? ("&ImageSource.I0.Sensor.SlowShutter=" + (newOptions.SlowShutter ? "on" : "off")) : "") + ((oldOpt == null || oldOpt.ShutterSpeed != newOptions.ShutterSpeed) ? ("&ImageSource.I0.Sensor.ShutterSpeed=" + newOptions.ShutterSpeed) : "") + ((oldOpt == null || oldOpt.Gain != newOptions.Gain) ? ("&ImageSource.I0.Sensor.Gain=" + newOptions.Gain) : "")) : "");
-            if (str.Length > 0)
+            updateParams = ((oldOpt == null || oldOpt.Brightness != newOptions.Brightness) ? ("&ImageSource.I0.Sensor.Brightness=" + newOptions.Brightness) : "");
+            updateParams += ((oldOpt == null || oldOpt.Contrast != newOptions.Contrast) ? ("&ImageSource.I0.Sensor.Contrast=" + newOptions.Contrast) : "");
+            updateParams += ((oldOpt == null || oldOpt.Saturation != newOptions.Saturation) ? ("&ImageSource.I0.Sensor.Saturation=" + newOptions.Saturation) : "");
+            updateParams += ((oldOpt == null || oldOpt.Hue != newOptions.Hue) ? ("&ImageSource.I0.Sensor.Hue=" + options.Hue) : "");
+            updateParams += ((oldOpt == null || oldOpt.Sharpness != newOptions.Sharpness) ? ("&ImageSource.I0.Sensor.Sharpness=" + newOptions.Sharpness) : "");
+            updateParams += ((oldOpt == null || oldOpt.ExpTarget != newOptions.ExpTarget) ? ("&ImageSource.I0.Sensor.ExpTarget=" + newOptions.ExpTarget) : "");
+            updateParams += ((cameraSubtype == CameraSubtype.Megapixel) ? (((oldOpt == null || oldOpt.Exposure != newOptions.Exposure) ? ("&ImageSource.I0.Sensor.Exposure=" + newOptions.Exposure) : "") + ((oldOpt == null || oldOpt.SlowShutter != newOptions.SlowShutter) ? ("&ImageSource.I0.Sensor.SlowShutter=" + (newOptions.SlowShutter ? "on" : "off")) : "") + ((oldOpt == null || oldOpt.ShutterSpeed != newOptions.ShutterSpeed) ? ("&ImageSource.I0.Sensor.ShutterSpeed=" + newOptions.ShutterSpeed) : "") + ((oldOpt == null || oldOpt.Gain != newOptions.Gain) ? ("&ImageSource.I0.Sensor.Gain=" + newOptions.Gain) : "")) : "");
+            if (updateParams.Length > 0)
             {
-               string str2 = "admin";
+               string queryUserName = "admin";
                if (securityLevel == Peldatro.Camera.UserSecurityLevelType.Operator)
                {
-                  str2 = "operator";
+                  queryUserName = "operator";
                }
                Peldatro.WebSourceView.HttpSource.SendRequestOverSocket(
-                  "http://" + _conString.ip + (((int)_conString.port > 0 && (int)_conString.port != 80) ? (":" + _conString.port) : "") + "/cgi-bin/" + str2 + "/param?action=update" + str,
+                  "http://" + _conString.ip + (((int)_conString.port > 0 && (int)_conString.port != 80) ? (":" + _conString.port) : "") + "/cgi-bin/" + queryUserName + "/param?action=update" + updateParams,
                   (VideoSource.ConString)_conString, (VideoSource.IRequestTimeout)NetworkTimeouts);
                if (oldOpt != null)
                {

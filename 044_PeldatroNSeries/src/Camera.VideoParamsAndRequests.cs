@@ -18,8 +18,8 @@ namespace Peldatro.NSeries
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			NSeriesVideoOptions ncurVideoOptions = this.curVideoOptions;
-			int profileIndex = changed.ProfileIndex;
-			int profileIndex2 = ncurVideoOptions.ProfileIndex;
+			int changedProfileIndex = changed.ProfileIndex;
+			int currentProfileIndex = ncurVideoOptions.ProfileIndex;
 			try
 			{
 				for (int i = 0; i < changed.ProfileNames.Count; i++)
@@ -35,154 +35,153 @@ namespace Peldatro.NSeries
 						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Codec={1}", i, changed.VideoFormat);
 						this.NeedReconnect = true;
 					}
-					string text = null;
+					string resolution = null;
 					if (ncurVideoOptions.ResolutionRepresentation != changed.ResolutionRepresentation)
 					{
-						text = changed.ResolutionRepresentation;
+						resolution = changed.ResolutionRepresentation;
 					}
 					else if (ncurVideoOptions.ResolutionRepresentation_H264 != changed.ResolutionRepresentation_H264)
 					{
-						text = changed.ResolutionRepresentation_H264;
+						resolution = changed.ResolutionRepresentation_H264;
 					}
 					else if (ncurVideoOptions.ResolutionRepresentation_MJPEG != changed.ResolutionRepresentation_MJPEG)
 					{
-						text = changed.ResolutionRepresentation_MJPEG;
+						resolution = changed.ResolutionRepresentation_MJPEG;
 					}
 					else if (ncurVideoOptions.ResolutionRepresentation_MPEG4 != changed.ResolutionRepresentation_MPEG4)
 					{
-						text = changed.ResolutionRepresentation_MPEG4;
+						resolution = changed.ResolutionRepresentation_MPEG4;
 					}
 					else if (ncurVideoOptions.ResolutionRepresentation_G3PP != changed.ResolutionRepresentation_G3PP)
 					{
-						text = changed.ResolutionRepresentation_G3PP;
+						resolution = changed.ResolutionRepresentation_G3PP;
 					}
-					if (text != null)
+					if (resolution != null)
 					{
-						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Resolution={1}", i, text);
+						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Resolution={1}", i, resolution);
 						this.NeedReconnect = true;
 					}
-					float num = -3.4028235E+38f;
+					float frameRate = -3.4028235E+38f;
 					if (ncurVideoOptions.FrameRate != changed.FrameRate)
 					{
-						num = changed.FrameRate;
+						frameRate = changed.FrameRate;
 					}
 					else if (ncurVideoOptions.FrameRate_H264 != changed.FrameRate_H264)
 					{
-						num = changed.FrameRate_H264;
+						frameRate = changed.FrameRate_H264;
 					}
 					else if (ncurVideoOptions.FrameRate_MJPEG != changed.FrameRate_MJPEG)
 					{
-						num = changed.FrameRate_MJPEG;
+						frameRate = changed.FrameRate_MJPEG;
 					}
 					else if (ncurVideoOptions.FrameRate_MPEG4 != changed.FrameRate_MPEG4)
 					{
-						num = changed.FrameRate_MPEG4;
+						frameRate = changed.FrameRate_MPEG4;
 					}
 					else if (ncurVideoOptions.FrameRate_G3PP != changed.FrameRate_G3PP)
 					{
-						num = changed.FrameRate_G3PP;
+						frameRate = changed.FrameRate_G3PP;
 					}
-					if (num != -3.4028235E+38f)
+					if (frameRate != -3.4028235E+38f)
 					{
-						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.FPS={1}", i, num);
+						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.FPS={1}", i, frameRate);
 					}
-					string text2 = null;
+					string rateControl = null;
 					if (ncurVideoOptions.RateControl != changed.RateControl)
 					{
-						text2 = changed.RateControl;
+						rateControl = changed.RateControl;
 					}
 					else if (ncurVideoOptions.RateControl_H264 != changed.RateControl_H264)
 					{
-						text2 = changed.RateControl_H264;
+						rateControl = changed.RateControl_H264;
 					}
 					else if (ncurVideoOptions.RateControl_MJPEG != changed.RateControl_MJPEG)
 					{
-						text2 = changed.RateControl_MJPEG;
+						rateControl = changed.RateControl_MJPEG;
 					}
 					else if (ncurVideoOptions.RateControl_MPEG4 != changed.RateControl_MPEG4)
 					{
-						text2 = changed.RateControl_MPEG4;
+						rateControl = changed.RateControl_MPEG4;
 					}
 					else if (ncurVideoOptions.RateControl_G3PP != changed.RateControl_G3PP)
 					{
-						text2 = changed.RateControl_G3PP;
+						rateControl = changed.RateControl_G3PP;
 					}
-					if (text2 != null)
+					if (rateControl != null)
 					{
-						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.Mode={1}", i, text2);
+						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.Mode={1}", i, rateControl);
 						this.NeedReconnect = true;
 					}
-					string text3 = null;
+					string bitrate = null;
 					if (ncurVideoOptions.Bitrate != changed.Bitrate)
 					{
-						uint bitrate = changed.Bitrate;
-						text3 = bitrate.ToString();
+						bitrate = changed.Bitrate.ToString();
 					}
 					else if (ncurVideoOptions.Bitrate_string_H264 != changed.Bitrate_string_H264)
 					{
-						text3 = changed.Bitrate_string_H264;
+						bitrate = changed.Bitrate_string_H264;
 					}
 					else if (ncurVideoOptions.Bitrate_string_MJPEG != changed.Bitrate_string_MJPEG)
 					{
-						text3 = changed.Bitrate_string_MJPEG;
+						bitrate = changed.Bitrate_string_MJPEG;
 					}
 					else if (ncurVideoOptions.Bitrate_string_MPEG4 != changed.Bitrate_string_MPEG4)
 					{
-						text3 = changed.Bitrate_string_MPEG4;
+						bitrate = changed.Bitrate_string_MPEG4;
 					}
 					else if (ncurVideoOptions.Bitrate_string_G3PP != changed.Bitrate_string_G3PP)
 					{
-						text3 = changed.Bitrate_string_G3PP;
+						bitrate = changed.Bitrate_string_G3PP;
 					}
-					if (text3 != null)
+					if (bitrate != null)
 					{
-						if (text3.IndexOf("k", 0, StringComparison.InvariantCultureIgnoreCase) > 0)
+						if (bitrate.IndexOf("k", 0, StringComparison.InvariantCultureIgnoreCase) > 0)
 						{
-							text3 = text3.Replace("K", "k");
+							bitrate = bitrate.Replace("K", "k");
 						}
 						else
 						{
-							int num2;
-							if (int.TryParse(text3, out num2))
+							int bitrateKbps;
+							if (int.TryParse(bitrate, out bitrateKbps))
 							{
-								if (num2 >= 1024)
+								if (bitrateKbps >= 1024)
 								{
-									double num3 = Math.Round((double)num2 / 1024.0, 1);
-									text3 = num3.ToString("F1") + "M";
+									double bitrateMbps = Math.Round((double)bitrateKbps / 1024.0, 1);
+									bitrate = bitrateMbps.ToString("F1") + "M";
 								}
 								else
 								{
-									text3 = num2.ToString() + "k";
+									bitrate = bitrateKbps.ToString() + "k";
 								}
 							}
 						}
-						text3 = text3.Replace(",", ".");
-						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.BitRate={1}", i, text3);
+						bitrate = bitrate.Replace(",", ".");
+						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.BitRate={1}", i, bitrate);
 						this.NeedReconnect = true;
 					}
-					int num4 = int.MinValue;
+					int quant = int.MinValue;
 					if (ncurVideoOptions.Quant_H264 != changed.Quant_H264)
 					{
-						num4 = changed.Quant_H264;
+						quant = changed.Quant_H264;
 					}
 					else if (ncurVideoOptions.Quant_MJPEG != changed.Quant_MJPEG)
 					{
-						num4 = changed.Quant_MJPEG;
+						quant = changed.Quant_MJPEG;
 					}
 					else if (ncurVideoOptions.Quant_MPEG4 != changed.Quant_MPEG4)
 					{
-						num4 = changed.Quant_MPEG4;
+						quant = changed.Quant_MPEG4;
 					}
-					if (num4 != int.MinValue)
+					if (quant != int.MinValue)
 					{
-						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.Quant={1}", i, num4);
+						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Quality.Quant={1}", i, quant);
 					}
 				}
 			}
 			finally
 			{
-				ncurVideoOptions.ProfileIndex = profileIndex2;
-				changed.ProfileIndex = profileIndex;
+				ncurVideoOptions.ProfileIndex = currentProfileIndex;
+				changed.ProfileIndex = changedProfileIndex;
 			}
 			if (ncurVideoOptions.AudioFormat != changed.AudioFormat)
 			{
@@ -238,8 +237,8 @@ namespace Peldatro.NSeries
 			if (ledIndicator != null)
 			{
 				ledIndicator = this.curVideoOptions.LedIndicator;
-				bool? ledIndicator2 = changed.LedIndicator;
-				if (!(ledIndicator.GetValueOrDefault() == ledIndicator2.GetValueOrDefault() & ledIndicator != null == (ledIndicator2 != null)))
+				bool? changedLedIndicator = changed.LedIndicator;
+				if (!(ledIndicator.GetValueOrDefault() == changedLedIndicator.GetValueOrDefault() & ledIndicator != null == (changedLedIndicator != null)))
 				{
 					stringBuilder.AppendFormat(string.Format("&General.LedIndicator.Enabled={0}", changed.LedIndicator.Value ? "yes" : "no"), Array.Empty<object>());
 				}
@@ -462,40 +461,40 @@ namespace Peldatro.NSeries
 
 		private string VideoParamsStringN13102Group(NSeriesVideoOptions options, bool doDisconnect = false)
 		{
-			string text = string.Empty;
+			string codecName = string.Empty;
 			StringBuilder stringBuilder = new StringBuilder();
-			string text2 = "auto";
-			int num = 0;
-			string text3 = string.Empty;
+			string rateControl = "auto";
+			int quant = 0;
+			string bitrate = string.Empty;
 			StreamFormat videoFormat = options.VideoFormat;
 			if (videoFormat != StreamFormat.H264)
 			{
 				if (videoFormat != StreamFormat.MJPEG)
 				{
 					stringBuilder.Append("&Image.I0.UMEDIA=video.3gp&Image.I0.MMEDIA=multicast.3gp&Image.I0.Codec=MPEG4");
-					text2 = options.RateControl_MPEG4;
-					num = options.Quant_MPEG4;
-					text3 = options.Bitrate_string_MPEG4;
-					text = "MPEG4";
+					rateControl = options.RateControl_MPEG4;
+					quant = options.Quant_MPEG4;
+					bitrate = options.Bitrate_string_MPEG4;
+					codecName = "MPEG4";
 					this.NeedReconnect = true;
 				}
 				else
 				{
 					stringBuilder.Append("&Image.I0.UMEDIA=video.mjpg&Image.I0.MMEDIA=multicast.mjpg&Image.I0.Codec=MJPEG");
-					text2 = options.RateControl_MJPEG;
-					num = options.Quant_MJPEG;
-					text3 = options.Bitrate_string_MJPEG;
-					text = "MJPEG";
+					rateControl = options.RateControl_MJPEG;
+					quant = options.Quant_MJPEG;
+					bitrate = options.Bitrate_string_MJPEG;
+					codecName = "MJPEG";
 					this.NeedReconnect = true;
 				}
 			}
 			else
 			{
 				stringBuilder.Append("&Image.I0.UMEDIA=video.h264&Image.I0.MMEDIA=multicast.h264&Image.I0.Codec=H264");
-				text2 = options.RateControl_H264;
-				num = options.Quant_H264;
-				text3 = options.Bitrate_string_H264;
-				text = "H264";
+				rateControl = options.RateControl_H264;
+				quant = options.Quant_H264;
+				bitrate = options.Bitrate_string_H264;
+				codecName = "H264";
 				this.NeedReconnect = true;
 			}
 			if (this.curVideoOptions.ResolutionRepresentation != options.ResolutionRepresentation)
@@ -505,11 +504,11 @@ namespace Peldatro.NSeries
 			}
 			if (this.curVideoOptions.FrameRate != options.FrameRate)
 			{
-				stringBuilder.AppendFormat("&Image.I0.FPS={1}&Image.I0.{0}.FPS={1}", text, options.FrameRate);
+				stringBuilder.AppendFormat("&Image.I0.FPS={1}&Image.I0.{0}.FPS={1}", codecName, options.FrameRate);
 			}
-			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.Mode={1}", text, text2);
-			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.Quant={1}", text, num);
-			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.BitRate={1}", text, text3);
+			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.Mode={1}", codecName, rateControl);
+			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.Quant={1}", codecName, quant);
+			stringBuilder.AppendFormat("&Image.I0.{0}.Quality.BitRate={1}", codecName, bitrate);
 			if (this.NeedReconnect & doDisconnect)
 			{
 				this.Disconnect();
@@ -688,12 +687,12 @@ namespace Peldatro.NSeries
 
 		internal string GetRequestString(string parameters, UserSecurityLevelType? level = null)
 		{
-			string text = (_conString.port > 0 && _conString.port != 80) ? string.Format(":{0}", _conString.port) : "";
+			string portPart = (_conString.port > 0 && _conString.port != 80) ? string.Format(":{0}", _conString.port) : "";
 			return string.Concat(new string[]
 			{
 				"http://",
 				_conString.ip,
-				text,
+				portPart,
 				"/cgi-bin/",
 				GetQueryUserName(level),
 				"/param?action=list",
@@ -705,17 +704,17 @@ namespace Peldatro.NSeries
 		{
 			try
 			{
-				string text = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware&group=General.Network.eth0.MACAddress&group=General.Network.eth0.IPAddress&group=General.Network.Wireless.IPAddress&group=General.Network.Wireless.MACAddress";
-				FillCamInfo(GetParamsResponse(text, NSeriesConstant.RequestLifetime, null));
+				string props = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Properties.Firmware&group=General.Network.eth0.MACAddress&group=General.Network.eth0.IPAddress&group=General.Network.Wireless.IPAddress&group=General.Network.Wireless.MACAddress";
+				FillCamInfo(GetParamsResponse(props, NSeriesConstant.RequestLifetime, null));
 				return base.FillCamInfo();
 			}
 			catch (ThreadAbortException ex)
 			{
 				throw ex;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				throw new CameraParamsReceptionException(_conString, "CamInfo", ex2, "", 0);
+				throw new CameraParamsReceptionException(_conString, "CamInfo", ex, "", 0);
 			}
 		}
 	}

@@ -823,7 +823,7 @@ namespace Peldatro.NSeries
           this._needConnectFl = true;
           return VideoSource.HHERR_CODE.HHERR_DISPOSEDOBJECT;
         default:
-          string str;
+          string previousCamModel;
           if (connectingParams.ip == null)
           {
             ExceptionManager.Publish(new CameraParamsReceptionException(connectingParams, "ip addres", ""));
@@ -834,7 +834,7 @@ namespace Peldatro.NSeries
           this.status = this.isReconnecting ? ConStatus.Reconnect : ConStatus.Connecting;
           this.NetworkSettings.infoFilled = this.NetworkSettings.networkFilled = false;
           this.invalidateLAN = this.invalidateWifi = true;
-          str = string.Empty;
+          previousCamModel = string.Empty;
           try
           {
             if (!this.IsAccessibleCamera(true))
@@ -843,7 +843,7 @@ namespace Peldatro.NSeries
               this.status = ConStatus.ConnectionError;
               return VideoSource.HHERR_CODE.HHNETERR_CONNECTFAIL;
             }
-            str = this._camModel;
+            previousCamModel = this._camModel;
             this._camModel = string.Empty;
             if (!string.IsNullOrEmpty(this.CamModel))
               this.cameraSubtype = string.IsNullOrEmpty(this.DeviceName) || !this.DeviceName.ToLower().Contains("megapixel") && !this.DeviceName.ToLower().Contains("h.264") ? CameraSubtype.Normal : CameraSubtype.Megapixel;
@@ -858,7 +858,7 @@ namespace Peldatro.NSeries
           {
             this.Note.CameraStatusChangeNote = ex.Message;
             if (string.IsNullOrEmpty(this._camModel))
-              this._camModel = str;
+              this._camModel = previousCamModel;
             this.status = ConStatus.ConnectionError;
             for (Exception inner = ex; inner != null; inner = inner.InnerException)
             {
@@ -938,8 +938,8 @@ namespace Peldatro.NSeries
     {
       try
       {
-        string str = "&group=StreamProfile&group=Image&group=Properties.Image.ResolutionFormat&group=General.Network.RTSP";
-        CameraResponse paramsResponse = this.GetParamsResponse(str, NSeriesConstant.RequestLifetime);
+        string props = "&group=StreamProfile&group=Image&group=Properties.Image.ResolutionFormat&group=General.Network.RTSP";
+        CameraResponse paramsResponse = this.GetParamsResponse(props, NSeriesConstant.RequestLifetime);
         this.FillVideoFormat(paramsResponse);
         this.FillProfileList(paramsResponse.BodyLines);
         this.FillResolution(paramsResponse, this.curVideoOptions);
@@ -982,15 +982,15 @@ namespace Peldatro.NSeries
     {
       string props = "&group=General.System&group=General.Network.RTSP&group=General.Network.eth0.MACAddress&group=General.Network.Wireless.MACAddress&group=General.Network.eth0.IPAddress&group=General.Network.Wireless.IPAddress&group=Image.I0.MPEG4.PCount&group=Image.I0.MPEG4.Resolution&group=Image.I0.MPEG4.FPS&group=Image.I0.MPEG4.RateControl&group=Image.I0.MJPEG.Resolution&group=Image.I0.MJPEG.FPS&group=Image.I0.MJPEG.RateControl.TargetBitrate&group=Image.I0.MJPEG.RateControl.Mode&group=ImageSource.I0.Sensor&group=ImageSource.I0.IR.Type&group=Properties.Image.Resolution&group=Properties.Image.Format&group=Properties.Firmware&group=Layout.DefaultVideoFormat&group=Image.I0.OSD.Alias&group=Image.I0.Appearance&group=General.UserID&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=Motion&group=Audio.AudioSource.A0.AudioEncoding";
       CameraResponse paramsResponse = this.GetParamsResponse(props);
-      string empty = string.Empty;
+      string missingParams = string.Empty;
       if (this.cameraTypeSpecificParameters != null && this.cameraTypeSpecificParameters.videoFormat != StreamFormat.NONE)
         this.curVideoOptions.VideoFormat = this.cameraTypeSpecificParameters.videoFormat;
       else if (paramsResponse.BodyLines.ContainsKey("root.layout.defaultvideoformat"))
       {
-        string str = (string) paramsResponse.BodyLines["root.layout.defaultvideoformat"];
-        if (str == "mpeg4")
+        string defaultVideoFormat = (string) paramsResponse.BodyLines["root.layout.defaultvideoformat"];
+        if (defaultVideoFormat == "mpeg4")
           this.curVideoOptions.VideoFormat = StreamFormat.MPEG4;
-        else if (str == "mjpeg")
+        else if (defaultVideoFormat == "mjpeg")
           this.curVideoOptions.VideoFormat = StreamFormat.MJPEG;
       }
       if (this.curVideoOptions.VideoFormat == StreamFormat.NONE)
@@ -1006,12 +1006,12 @@ namespace Peldatro.NSeries
       else if (this.curVideoOptions.VideoFormat == StreamFormat.MJPEG)
         this.curVideoOptions.Port = this.curVideoOptions.MJPEGPort;
       if (this.curVideoOptions.Port == 0)
-        empty = (empty.Length == 0 ? "" : empty + ",") + "Port";
+        missingParams = (missingParams.Length == 0 ? "" : missingParams + ",") + "Port";
       if (paramsResponse.BodyLines.ContainsKey("root.general.network.rtsp.r0.port"))
         this.curVideoOptions.RtspPort = Convert.ToInt32(paramsResponse.BodyLines["root.general.network.rtsp.r0.port"]);
       this.isRTSPUsed = this.cameraTypeSpecificParameters?.isRTSPUsed ?? true;
-      if (empty.Length > 0)
-        throw new CameraParamsReceptionException(this._conString, empty, "");
+      if (missingParams.Length > 0)
+        throw new CameraParamsReceptionException(this._conString, missingParams, "");
       return paramsResponse;
     }
 
@@ -1021,33 +1021,33 @@ namespace Peldatro.NSeries
       {
         if (this.curVideoOptions != null && !string.IsNullOrEmpty(this.conString.ProfileKey))
           this.curVideoOptions.ProfileIndex = Convert.ToInt32(this.conString.ProfileKey);
-        string str = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=General.Network.eth0.MACAddress&group=General.Network.eth0.IPAddress&group=Image.I0&group=Image.I1&group=Image.I2&group=Image.I3&group=General.System&group=General.Network.RTSP&group=ImageSource.I0.Sensor&group=ImageSource.I0.IR.Type&group=Audio.AudioSource.A0.AudioEncoding&group=General.UserID&group=Properties.Firmware&group=Motion";
+        string props = "&group=General.Brand.ProdNbr&group=General.Brand.ProdFullName&group=General.Network.eth0.MACAddress&group=General.Network.eth0.IPAddress&group=Image.I0&group=Image.I1&group=Image.I2&group=Image.I3&group=General.System&group=General.Network.RTSP&group=ImageSource.I0.Sensor&group=ImageSource.I0.IR.Type&group=Audio.AudioSource.A0.AudioEncoding&group=General.UserID&group=Properties.Firmware&group=Motion";
 
         if (this.IsN35110Group)
         {
-          str += "&group=ImageSource";
-          str += "&group=Audio.AudioSource.A0";
+          props += "&group=ImageSource";
+          props += "&group=Audio.AudioSource.A0";
         }
         if (this.IsN37210Group)
         {
-          str += "&group=Audio.AudioSource.A0";
-          str += "&group=StreamProfile";
-          str += "&group=Image";
-          str += "&group=Properties.Hardware.Platform";
-          str += "&group=Properties.Image.ResolutionFormat";
-          str += "&group=StreamProfile.I0.Audio.Enabled";
+          props += "&group=Audio.AudioSource.A0";
+          props += "&group=StreamProfile";
+          props += "&group=Image";
+          props += "&group=Properties.Hardware.Platform";
+          props += "&group=Properties.Image.ResolutionFormat";
+          props += "&group=StreamProfile.I0.Audio.Enabled";
         }
         else
         {
-          str += "&group=General.Network.Wireless.MACAddress";
-          str += "&group=General.Network.Wireless.IPAddress";
+          props += "&group=General.Network.Wireless.MACAddress";
+          props += "&group=General.Network.Wireless.IPAddress";
         }
 
 
         if (this.IsCDModel)
-          str += "&group=General.LedIndicator.Enabled";
-        CameraResponse paramsResponse = this.GetParamsResponse(str, NSeriesConstant.RequestLifetime);
-        string empty = string.Empty;
+          props += "&group=General.LedIndicator.Enabled";
+        CameraResponse paramsResponse = this.GetParamsResponse(props, NSeriesConstant.RequestLifetime);
+        string missingParams = string.Empty;
         this.FillVideoFormat(paramsResponse);
         this.curVideoOptions.Port = this._conString.port;
         if (paramsResponse.BodyLines.ContainsKey("root.general.network.rtsp.port"))
@@ -1055,8 +1055,8 @@ namespace Peldatro.NSeries
         if (paramsResponse.BodyLines.ContainsKey("root.general.ledindicator.enabled"))
           this.curVideoOptions.LedIndicator = new bool?((string) paramsResponse.BodyLines["root.general.ledindicator.enabled"] == "yes");
         this.isRTSPUsed = true;
-        if (empty.Length > 0)
-          throw new CameraParamsReceptionException(this._conString, empty, "");
+        if (missingParams.Length > 0)
+          throw new CameraParamsReceptionException(this._conString, missingParams, "");
         return paramsResponse;
       }
       catch (ThreadAbortException ex)
