@@ -264,7 +264,7 @@ namespace Peldatro.NSeries
                   oldOpt.Gain = newOptions.Gain;
                }
             }
-            return 0;
+            return VideoSource.HHERR_CODE.HHERR_NOERROR;
          }
          catch (System.Threading.ThreadAbortException ex)
          {
@@ -709,7 +709,7 @@ namespace Peldatro.NSeries
             GetNetworkConfig();
          }
 
-         VideoSource.HHERR_CODE result = 0;
+         VideoSource.HHERR_CODE result = VideoSource.HHERR_CODE.HHERR_NOERROR;
          string urlStr = "http://" + this.conString.Host + "/cgi-bin/admin/param?action=update";
          System.Net.HttpWebRequest request = null;
          try

@@ -61,7 +61,7 @@ namespace Peldatro.NSeries
 						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.Resolution={1}", i, resolution);
 						this.NeedReconnect = true;
 					}
-					float frameRate = -3.4028235E+38f;
+					float frameRate = float.MinValue;
 					if (ncurVideoOptions.FrameRate != changed.FrameRate)
 					{
 						frameRate = changed.FrameRate;
@@ -82,7 +82,7 @@ namespace Peldatro.NSeries
 					{
 						frameRate = changed.FrameRate_G3PP;
 					}
-					if (frameRate != -3.4028235E+38f)
+					if (frameRate != float.MinValue)
 					{
 						stringBuilder.AppendFormat("&StreamProfile.I{0}.Video.FPS={1}", i, frameRate);
 					}
@@ -538,7 +538,7 @@ namespace Peldatro.NSeries
 
 		public override HHERR_CODE SetOSDConfig(IAMTextOverlay options)
 		{
-			HHERR_CODE result = 0;
+			HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
 			curTextOverlay = (TextOverlay)((ICloneable)options).Clone();
 			if (cameraTypeSpecificParameters == null)
 			{

@@ -883,7 +883,7 @@ namespace Peldatro.NSeries
             }
             this.ExtractVideoConfig(source, this.curVideoOptions);
             StreamFormat audioFormat = this.curVideoOptions.AudioFormat;
-            if (audioFormat != StreamFormat.NONE && (uint) (audioFormat - 4) > 1U)
+            if (audioFormat != StreamFormat.NONE && audioFormat != StreamFormat.PCMU && audioFormat != StreamFormat.PCMA)
             {
               NSeriesVideoOptions nseriesVideoOptions = (NSeriesVideoOptions) this.curVideoOptions.Clone();
               nseriesVideoOptions.AudioFormat = StreamFormat.PCMU;
