@@ -116,21 +116,21 @@ namespace Peldatro.NVR
 		/// Защищенный метод для уведомляния о наличии очередного устройства.
 		/// </summary>
 		/// <param name="deviceInfo">Информация о найденном устройстве</param>
-		protected virtual void OnDeviceFinded(NVRSearchInfo deviceInfo)
+		protected virtual void OnDeviceFound(NVRSearchInfo deviceInfo)
 		{
 			// Устройства, не относящиеся к заданным адресам хоста, не обрабатываются
 			if (hostAddress != null && hostAddress.Length > 0 && !Peldatro.Net.NetUtils.IsValidInterfaceIP(deviceInfo.IPAddress, hostAddress))
 				return;
 
-			bool alreadyRegistered = false;
+			bool isNewDevice = false;
 			lock (deviceList)
 			{
-				alreadyRegistered = !deviceList.Any(info => info.MacAddressPresent == deviceInfo.MacAddressPresent);
+				isNewDevice = !deviceList.Any(info => info.MacAddressPresent == deviceInfo.MacAddressPresent);
 
-				if (alreadyRegistered)
+				if (isNewDevice)
 					deviceList.Add(deviceInfo);
 			}
-			if (alreadyRegistered && DeviceFound != null)
+			if (isNewDevice && DeviceFound != null)
 			{
 				try
 				{

@@ -173,9 +173,9 @@ namespace Peldatro.NVR
                 try
                 {
 
-                    using (var devive = Activator.CreateInstance(deviceType) as IAMNVR)
+                    using (var device = Activator.CreateInstance(deviceType) as IAMNVR)
                     {
-                        model = devive.GetDeviceModel(conString);
+                        model = device.GetDeviceModel(conString);
 
                         if (!String.IsNullOrEmpty(model))
                             break;
@@ -249,12 +249,12 @@ namespace Peldatro.NVR
             {
                 var key = new CommonDeviceContextKey(channel.conString);
 
-                bool exist = false;
+                bool isNewContext = false;
                 bool activeChannel = false;
                 lock (commonDevicesContexts)
                 {
-                    exist = !commonDevicesContexts.ContainsKey(key);
-                    if (exist)
+                    isNewContext = !commonDevicesContexts.ContainsKey(key);
+                    if (isNewContext)
                     {
                         if (commonDeviceComponentType == null)
                             commonDeviceComponentType = typeof(CommonDeviceContext);
@@ -268,7 +268,7 @@ namespace Peldatro.NVR
 
                 if (activeChannel && log.IsDebugEnabled)
                 {
-                    if (exist)
+                    if (isNewContext)
                         log.DebugFormat(LogMessages.Log_ChannelRegisterInNewContext, channel.conString.channel, key.IP, key.Port);
                     else
                         log.DebugFormat(LogMessages.Log_ChannelRegisterInExistingContext, channel.conString.channel, key.IP, key.Port);

@@ -205,7 +205,7 @@ namespace Peldatro.BSVKSeries
                                                 DeviceSearchInfo answer = new DeviceSearchInfo(remote_endPoint.Address.ToString(), data);//разбираем полученый ответ
                                                 
                                                 if (answer.IsValid)
-                                                    OnDeviceFinded(answer);//устройство найдено, сработает событие
+                                                    OnDeviceFound(answer);//устройство найдено, сработает событие
                                             }
                                         }
                                         else

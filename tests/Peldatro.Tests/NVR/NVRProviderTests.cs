@@ -16,7 +16,7 @@ namespace Peldatro.Tests.NVR
         {
             base.SyncFind(searchTimeOut);
             foreach (var answer in AppDomain.CurrentDomain.GetData(NVRProviderTests.AnswersKey) as NVRSearchInfo[] ?? new NVRSearchInfo[0])
-                OnDeviceFinded(answer);
+                OnDeviceFound(answer);
             OnSearchComplete();
             return deviceList;
         }
