@@ -203,21 +203,21 @@ namespace Peldatro.BDSeries
             {
 
                 //00,XXXX
-                byte[] searchComand = Encoding.ASCII.GetBytes("00,????");
+                byte[] searchCommand = Encoding.ASCII.GetBytes("00,????");
 
-                for (int i=0; i< searchComand.Length ; i++)
+                for (int i=0; i< searchCommand.Length ; i++)
                 {
-                    searchComand[i] = (byte) (searchComand[i] ^ 0xFF);
+                    searchCommand[i] = (byte) (searchCommand[i] ^ 0xFF);
                 }
 
-                byte[] requestComand = new byte[header.Length + searchComand.Length + 1];
+                byte[] requestCommand = new byte[header.Length + searchCommand.Length + 1];
 
-                Array.Copy(header, requestComand, header.Length);
-                Array.Copy(searchComand, 0, requestComand, header.Length, searchComand.Length);
+                Array.Copy(header, requestCommand, header.Length);
+                Array.Copy(searchCommand, 0, requestCommand, header.Length, searchCommand.Length);
 
-                requestComand[requestComand.Length - 1] = 0xFF;
+                requestCommand[requestCommand.Length - 1] = 0xFF;
 
-                return Encoding.ASCII.GetBytes(Convert.ToBase64String(requestComand));
+                return Encoding.ASCII.GetBytes(Convert.ToBase64String(requestCommand));
 
             }
 

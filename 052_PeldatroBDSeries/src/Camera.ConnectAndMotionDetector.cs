@@ -161,7 +161,7 @@ namespace Peldatro.BDSeries
 						
 
 						if (isEPTZSupported && eptzDewarper != null)
-							SetEPTZWraperParams(response.BodyLines);
+							SetEPTZDewarperParams(response.BodyLines);
 
 						currentSettings.ImageSettings.ParseDeviceResponse(response.BodyLines);
 						
@@ -267,7 +267,7 @@ namespace Peldatro.BDSeries
 			return errorCode;
 		}
 	
-		private void SetEPTZWraperParams(Hashtable resLines)
+		private void SetEPTZDewarperParams(Hashtable resLines)
 		{
 			EPTZCamLocation cameraLocation = EPTZCamLocation.Ceiling;
 			FishEyeProjection fisheyeProjection = FishEyeProjection.Equidistant;

@@ -211,14 +211,14 @@ namespace Peldatro.BDSeries
             }
             else if (currentSettings.BDVideoSettings.ProfileType == ProfileManagement.HtmlXmlProfiles)
             {
-                var crarriedToXmlResolutionCombinations = new CarriedToXmlResolutionCombinations(tempProfiles, FirmwareVersion, CamModel, detectedTvSystem, currentSettings.TVSystemStr);
+                var carriedToXmlResolutionCombinations = new CarriedToXmlResolutionCombinations(tempProfiles, FirmwareVersion, CamModel, detectedTvSystem, currentSettings.TVSystemStr);
                 if (isEPTZSupported)
                 {
                     var correction = "root.fisheye.f0.correction";
                     FisheyeCorrection correctionValue;
                     if (values.Contains(correction) && Enum.TryParse(values[correction].ToString(), true, out correctionValue))
                     {
-                        crarriedToXmlResolutionCombinations.SetDescriptionToFishEyeLensCorrection(correctionValue);
+                        carriedToXmlResolutionCombinations.SetDescriptionToFishEyeLensCorrection(correctionValue);
                         if (correctionValue == FisheyeCorrection.Grid && tempProfiles.Count == 5)
                         {
                             tempProfiles.MaxActiveProfilesCount = 2;
@@ -227,7 +227,7 @@ namespace Peldatro.BDSeries
 
                     }
                 }
-                tempProfiles.SettingsRange = crarriedToXmlResolutionCombinations;
+                tempProfiles.SettingsRange = carriedToXmlResolutionCombinations;
             }
             else
             {
@@ -429,10 +429,10 @@ namespace Peldatro.BDSeries
 				int count = 0;
 				if (AvailableStreamFormats.Contains(StreamFormat.MJPEG))
 				{
-					var jpegProile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MJPEG).FirstOrDefault();
-					if (jpegProile != null)
+					var jpegProfile = (BDProfileInfo)Profiles.EditingProfiles.Where(p => p.IsEnable && p.VideoFormat == StreamFormat.MJPEG).FirstOrDefault();
+					if (jpegProfile != null)
 					{
-						resultRequestSb.Append(CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)jpegProile.Resolution), jpegProile.MaxFramerate));
+						resultRequestSb.Append(CalculateResolutionForSaving(((BDSeriesVideoResolutionFps)jpegProfile.Resolution), jpegProfile.MaxFramerate));
 						count++;
 					}
 					else

@@ -31,7 +31,7 @@ namespace Peldatro.BDSeries
         internal static readonly byte[] header = new byte[]{ 0xBB, 0x86, 0x91, 0x9E, 0xBC, 0x90, 0x93, 0x90, 0x8D, 0xD3 };
         IPAddress[] hostAddress;
         bool IsDebug;
-        bool IsRuning;
+        bool IsRunning;
         #endregion
 
         #region Properties
@@ -68,8 +68,8 @@ namespace Peldatro.BDSeries
             // leaves the callback of a search in progress in place.
             lock (AsyncFindLockObject)
             {
-                if (IsRuning) return false;
-                IsRuning = true;
+                if (IsRunning) return false;
+                IsRunning = true;
                 this.endFindEvent = endFindEvent;
             }
             if(CameraAdded != null)
@@ -79,7 +79,7 @@ namespace Peldatro.BDSeries
             }
             lock (AsyncFindLockObject)
             {
-                IsRuning = false;
+                IsRunning = false;
             }
             return false;
         }
@@ -101,11 +101,11 @@ namespace Peldatro.BDSeries
 
         void EndAsyncFind()
         {
-            // IsRuning is cleared under the lock so that a ReceiveCallback racing with this method
+            // IsRunning is cleared under the lock so that a ReceiveCallback racing with this method
             // sees it and returns before touching the closed listener.
             lock (AsyncFindLockObject)
             {
-                IsRuning = false;
+                IsRunning = false;
                 AsyncFindListener.Close();
             }
             // This runs outside the lock so the handler can start a new search without blocking on
@@ -114,7 +114,7 @@ namespace Peldatro.BDSeries
         }
 
         UdpClient AsyncFindListener;
-        Timer AsyncFindTimout;
+        Timer AsyncFindTimeout;
         UdpClient CreateAsyncFindListener()
         {
             //Создаем новый лисенер
@@ -181,7 +181,7 @@ namespace Peldatro.BDSeries
                 uint SearchTimeOut = (uint)objectSearchTimeOut;
                 lock (AsyncFindLockObject)
                 {
-                    IsRuning = true;
+                    IsRunning = true;
                     // One deadline covers both binding and listening, so time spent waiting for
                     // the port shortens the listening time.
                     DateTime endTime = DateTime.Now.AddMilliseconds(SearchTimeOut);
@@ -198,7 +198,7 @@ namespace Peldatro.BDSeries
 
 
                     //Запускаем таймер отменяющий лисенера
-                    AsyncFindTimout = new Timer(this.AsyncFindTimerCallback,
+                    AsyncFindTimeout = new Timer(this.AsyncFindTimerCallback,
                         null,
                         ((endTime - DateTime.Now).TotalMilliseconds).Floor(),
                         System.Threading.Timeout.Infinite);
@@ -239,7 +239,7 @@ namespace Peldatro.BDSeries
                 {
                     // A receive that completes after EndAsyncFind has closed the listener is
                     // ignored.
-                    if (!IsRuning) return;
+                    if (!IsRunning) return;
                     tmp = AsyncFindListener.EndReceive(ar, ref ep);
                     receiveBytes = new byte[tmp.Length];
                     tmp.CopyTo(receiveBytes, 0);
@@ -248,7 +248,7 @@ namespace Peldatro.BDSeries
                 CameraInfo info;
                 try
                 {
-                    info = ProccessSearchResponse(receiveBytes);
+                    info = ProcessSearchResponse(receiveBytes);
                 }
                 catch (Exception ex)
                 {
@@ -311,7 +311,7 @@ namespace Peldatro.BDSeries
                     if (sender.Available > 0)
                     {
                         receiveBuffer = sender.Receive(ref listener);
-                        CameraInfo info = ProccessSearchResponse(receiveBuffer);
+                        CameraInfo info = ProcessSearchResponse(receiveBuffer);
                         if (info.IsNotNull())
                         {
                             if (!IsInclude(list, info.MACAddress))
@@ -382,7 +382,7 @@ namespace Peldatro.BDSeries
         {
             return (DateTime.Now - startSearchTime).TotalMilliseconds < oneSearchTimeOut;
         }
-        private CameraInfo ProccessSearchResponse(byte[] receiveBuffer)
+        private CameraInfo ProcessSearchResponse(byte[] receiveBuffer)
         {
             // Base64 text must be a multiple of 4 characters, so one trailing byte is dropped when
             // it is not. For example, 41 bytes become 40.
@@ -398,9 +398,9 @@ namespace Peldatro.BDSeries
             int headerPos = CollectionExtensions.Find(decodedBuffer, header, 0, header.Length);
             if (headerPos > -1)
             {
-                Byte[] responceBody = DecodeSearchResponseBody(decodedBuffer, headerPos);
+                Byte[] responseBody = DecodeSearchResponseBody(decodedBuffer, headerPos);
 
-                string[] receiveParts = Encoding.Default.GetString(responceBody).Split(new Char[] { ',' });
+                string[] receiveParts = Encoding.Default.GetString(responseBody).Split(new Char[] { ',' });
 
                 // Field 1 marks the message type. Only "01" is parsed as a reply to the search
                 // request.
@@ -415,14 +415,14 @@ namespace Peldatro.BDSeries
 
         private byte[] DecodeSearchResponseBody(byte[] decodedBuffer, int headerPos)
         {
-            Byte[] responceBody = new Byte[decodedBuffer.Length - headerPos - header.Length];
-            for (int i = 0; i < responceBody.Length; i++)
+            Byte[] responseBody = new Byte[decodedBuffer.Length - headerPos - header.Length];
+            for (int i = 0; i < responseBody.Length; i++)
             {
                 // Each byte is XORed with 0xFF, the same way as the request body in
                 // GetRequestContent.
-                responceBody[i] = (byte)(decodedBuffer[headerPos + i] ^ 0xFF);//Every bytes in responceBody xored with 0xFF
+                responseBody[i] = (byte)(decodedBuffer[headerPos + i] ^ 0xFF);//Every bytes in responseBody xored with 0xFF
             }
-            return responceBody;
+            return responseBody;
         }
 
         /// <summary>

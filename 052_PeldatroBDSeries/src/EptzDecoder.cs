@@ -18,7 +18,7 @@ namespace Peldatro.BDSeries
     {
         #region Поля
 
-        private bool isGeneralStop, keyFrameRecived, pendingStop;
+        private bool isGeneralStop, keyFrameReceived, pendingStop;
 
         private ConString conString;
         private StreamInfo streamInfo;
@@ -60,7 +60,7 @@ namespace Peldatro.BDSeries
         {
             videoDecoder.InitSwsScale(Point.Empty, new Size(streamInfo.Resolution.Width, streamInfo.Resolution.Height), streamInfo.Resolution.Width, streamInfo.Resolution.Height, videoDecoder.DstPixelFormat);
 
-            keyFrameRecived = false;
+            keyFrameReceived = false;
         }
         #region
 
@@ -120,20 +120,20 @@ namespace Peldatro.BDSeries
             re.Set();
         }
 
-        public void Start(EptzDewarper dewraper)
+        public void Start(EptzDewarper dewarper)
         {
             lock (wrapList)
             {
                 if (wrapList.Count == 0)
                 {
-                    dewraper.FrameSender = true;
-                    wrapList.Add(dewraper);
+                    dewarper.FrameSender = true;
+                    wrapList.Add(dewarper);
                 }
                 else
                 {
-                    if (!wrapList.Contains(dewraper))
+                    if (!wrapList.Contains(dewarper))
                     {
-                        wrapList.Add(dewraper);
+                        wrapList.Add(dewarper);
                     }
                 }
             }
@@ -152,11 +152,11 @@ namespace Peldatro.BDSeries
             }
         }
         private DateTime lastExceptionTime = DateTime.MinValue;
-        public void Stop(EptzDewarper dewraper)
+        public void Stop(EptzDewarper dewarper)
         {
             lock (wrapList)
             {
-                if (wrapList.Remove(dewraper))
+                if (wrapList.Remove(dewarper))
                 {
                     isGeneralStop = wrapList.Count == 0;
                 }
@@ -164,15 +164,15 @@ namespace Peldatro.BDSeries
 
             if (isGeneralStop)
             {
-                dewraper.SetDecoderToNull();
+                dewarper.SetDecoderToNull();
 
-                dewraper.FrameSender = false;
+                dewarper.FrameSender = false;
 
                 Clear();
             }
-            else if (dewraper.FrameSender && wrapList.Count > 0)
+            else if (dewarper.FrameSender && wrapList.Count > 0)
             {
-                dewraper.FrameSender = false;
+                dewarper.FrameSender = false;
 
                 lock (wrapList)
                 {
@@ -226,7 +226,7 @@ namespace Peldatro.BDSeries
                         int removeCount = CountFramesToRemove();
                         if (removeCount > 0)
                         {
-                            keyFrameRecived = false;
+                            keyFrameReceived = false;
                             RemoveFrames(removeCount);
                         }
 
@@ -251,14 +251,14 @@ namespace Peldatro.BDSeries
                             if (videoDecoder != null)
                                 videoDecoder.Reset();
 
-                            keyFrameRecived = false;
+                            keyFrameReceived = false;
 
                             DecoderInitSwsScale();
 
                             continue;
                         }
 
-                        if (decodedFrame.Content == null || decodedFrame.Content.Length == 0 || (!keyFrameRecived && decodedFrame.Type != FrameType.VideoI))
+                        if (decodedFrame.Content == null || decodedFrame.Content.Length == 0 || (!keyFrameReceived && decodedFrame.Type != FrameType.VideoI))
                         {
                             // Если пришел буфер нулевой длины, или дошли до кадра P без кадра I
                             continue;
@@ -266,7 +266,7 @@ namespace Peldatro.BDSeries
                         else
                         {
                             // Получили I-кадр. После того, как I-кадр был получен, приниамем и P-кадры
-                            keyFrameRecived = true;
+                            keyFrameReceived = true;
                         }
 
                         decodedFramePtr = IntPtr.Zero;

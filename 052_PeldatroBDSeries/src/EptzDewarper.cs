@@ -32,9 +32,9 @@ namespace Peldatro.BDSeries
 
         #endregion
 
-        private CoreFrame buferFrame;
+        private CoreFrame bufferFrame;
 
-        private Thread dewrapThread;
+        private Thread dewarpThread;
 
         #region Делегаты
 
@@ -190,11 +190,11 @@ namespace Peldatro.BDSeries
             CreateDecoder();
             InitializationImageOptions();
 
-            if (dewrapThread == null || !dewrapThread.IsAlive)
+            if (dewarpThread == null || !dewarpThread.IsAlive)
             {
-                dewrapThread = new Thread(Dewarp_FishEyeImage);
-                dewrapThread.Name = string.Format("Поток деварпирования видеофреймов устройства {0} канал {1}", this.conString.HttpHost, conString.channel);
-                dewrapThread.Start();
+                dewarpThread = new Thread(Dewarp_FishEyeImage);
+                dewarpThread.Name = string.Format("Поток деварпирования видеофреймов устройства {0} канал {1}", this.conString.HttpHost, conString.channel);
+                dewarpThread.Start();
             }
         }
 
@@ -276,10 +276,10 @@ namespace Peldatro.BDSeries
             }
         }
 
-        public void ChangeZoomParameters(float ZoomParametrs)
+        public void ChangeZoomParameters(float zoomParameters)
         {
             float oldZoom = this.zoom;
-            this.Zoom += ZoomParametrs;
+            this.Zoom += zoomParameters;
             if (oldZoom != this.zoom)
             {
                 this.rotationLimit = 60 - (int) ((this.Zoom - 1) * 10);
@@ -403,11 +403,11 @@ namespace Peldatro.BDSeries
             FrameType type = default;
             int destIntPtrLength = 0;
 
-            if (this.buferFrame == null)
+            if (this.bufferFrame == null)
             {
-                this.buferFrame = new CoreFrame();
-                this.buferFrame.VideoFormat = StreamFormat.PELDATRO_UNION_VIDEO_FRAME;
-                this.buferFrame.frameType = "video";
+                this.bufferFrame = new CoreFrame();
+                this.bufferFrame.VideoFormat = StreamFormat.PELDATRO_UNION_VIDEO_FRAME;
+                this.bufferFrame.frameType = "video";
             }
 
             try
@@ -431,9 +431,9 @@ namespace Peldatro.BDSeries
                         if (maxDestinationBufferLength > destIntPtrLength)
                         {
                             // Если необходимый размер больше, чем текущий размер буфера, то выделяем буфер
-                            if(buferFrame.ContentPtr != IntPtr.Zero)
-                                Marshal.FreeHGlobal(buferFrame.ContentPtr);
-                            this.buferFrame.ContentPtr = Marshal.AllocHGlobal(maxDestinationBufferLength);
+                            if(bufferFrame.ContentPtr != IntPtr.Zero)
+                                Marshal.FreeHGlobal(bufferFrame.ContentPtr);
+                            this.bufferFrame.ContentPtr = Marshal.AllocHGlobal(maxDestinationBufferLength);
                             destIntPtrLength = maxDestinationBufferLength;
                         }
 
@@ -446,11 +446,11 @@ namespace Peldatro.BDSeries
                             {
                                 if (this.location == EPTZCamLocation.Ceiling && frame.ContentPtr != IntPtr.Zero)
                                 {
-                                    GlobalMembersFisheyedll.Fisheye_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.buferFrame.ContentPtr, outputSize.Width, outputSize.Height);
+                                    GlobalMembersFisheyedll.Fisheye_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
                                 }
                                 else if (frame.ContentPtr != IntPtr.Zero)
                                 {
-                                    GlobalMembersFisheyedll.Fisheye_Wall_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.buferFrame.ContentPtr, outputSize.Width, outputSize.Height);
+                                    GlobalMembersFisheyedll.Fisheye_Wall_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
                                 }
                             }
                         }
@@ -467,21 +467,21 @@ namespace Peldatro.BDSeries
                         // Для того, чтобы в очередь плеера попадали рескейлированный кадры, размер которых был заранее определен, 
                         // нужно изменить длину буфера на то значение, которое передается в дллку после dewarp`a. Поэтому
                         // вводится переменная, которая будет хранить это значение
-                        this.buferFrame.Stride = outputSize.Width * 4;
-                        this.buferFrame.ContentPtrLength = this.buferFrame.Length = this.bihOutImage.biSizeImage;
-                        if (buferFrame.FrameResolution == null)
+                        this.bufferFrame.Stride = outputSize.Width * 4;
+                        this.bufferFrame.ContentPtrLength = this.bufferFrame.Length = this.bihOutImage.biSizeImage;
+                        if (bufferFrame.FrameResolution == null)
                         {
-                            buferFrame.FrameResolution = new VideoResolution(bihOutImage.biWidth, bihOutImage.biHeight);
+                            bufferFrame.FrameResolution = new VideoResolution(bihOutImage.biWidth, bihOutImage.biHeight);
                         }
                         else
                         {
-                            buferFrame.FrameResolution.Width = bihOutImage.biWidth;
-                            buferFrame.FrameResolution.Height = bihOutImage.biHeight;
+                            bufferFrame.FrameResolution.Width = bihOutImage.biWidth;
+                            bufferFrame.FrameResolution.Height = bihOutImage.biHeight;
                         }
 
-                        this.buferFrame.Type = type;
+                        this.bufferFrame.Type = type;
 
-                        OnFrameReady(this.buferFrame);
+                        OnFrameReady(this.bufferFrame);
                     }
                 }
             }
@@ -511,9 +511,9 @@ namespace Peldatro.BDSeries
 
             try
             {
-                if (dewrapThread != null && !dewrapThread.Join(200))
+                if (dewarpThread != null && !dewarpThread.Join(200))
                 {
-                    dewrapThread.Abort();
+                    dewarpThread.Abort();
                 }
             }
             catch (Exception e)
@@ -522,7 +522,7 @@ namespace Peldatro.BDSeries
             }
             finally
             {
-                dewrapThread = null;
+                dewarpThread = null;
                 re.Reset();
             }
 
@@ -558,7 +558,7 @@ namespace Peldatro.BDSeries
 
             try
             {
-                buferFrame?.Dispose();
+                bufferFrame?.Dispose();
             }
             catch (Exception e)
             {
@@ -566,7 +566,7 @@ namespace Peldatro.BDSeries
             }
             finally
             {
-                buferFrame = null;
+                bufferFrame = null;
             }
         }
 

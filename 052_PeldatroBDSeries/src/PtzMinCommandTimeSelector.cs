@@ -19,7 +19,7 @@ namespace Peldatro.BDSeries
         public PtzMinCommandTimeSelector()
         {
             InitializeComponent();
-            InitalizeComboBox();
+            InitializeComboBox();
             PTZ_Changed += new EventHandler(PtzMinCommandTimeSelector_PTZ_Changed);
         }
 
@@ -44,7 +44,7 @@ namespace Peldatro.BDSeries
             base.OnLoad(e);
         }
 
-        private void InitalizeComboBox()
+        private void InitializeComboBox()
         {
             bool live = this.PTZ != null;
             if (live)
@@ -66,7 +66,7 @@ namespace Peldatro.BDSeries
         }
         void PtzMinCommandTimeSelector_PTZ_Changed(object sender, EventArgs e)
         {
-            InitalizeComboBox();
+            InitializeComboBox();
         }
 
         class Item

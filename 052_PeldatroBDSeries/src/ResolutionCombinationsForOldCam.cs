@@ -60,16 +60,16 @@ namespace Peldatro.BDSeries
 				// A new list is built on every read, so each caller gets its own items. The
 				// content follows the current streamType and tvSystem, so it changes after
 				// GetResolutionsForStreamType has stored another mode.
-				List<MultyStreamDescriptionItem> multyStreamDescriptionsPortait = new List<MultyStreamDescriptionItem>();
+				List<MultyStreamDescriptionItem> multyStreamDescriptionsPortrait = new List<MultyStreamDescriptionItem>();
 				string[] formats = this.GetAvailableResolution();
 				for (int i = 0; i < formats.Count(); i++)
 				{
 					// Each combination string becomes one item built with the same TV standard; an
 					// empty format array gives an empty list, never null.
-					multyStreamDescriptionsPortait.Add(new MultyStreamDescriptionItem(formats[i], this.tvSystem));
+					multyStreamDescriptionsPortrait.Add(new MultyStreamDescriptionItem(formats[i], this.tvSystem));
 				}
 
-				return multyStreamDescriptionsPortait;
+				return multyStreamDescriptionsPortrait;
 			}
 		}
 
@@ -167,13 +167,13 @@ namespace Peldatro.BDSeries
 				{
 					// Takes the description at the next free position, the one for the profile now
 					// being filled.
-					var availableResolutin = msd.ResolutionDescriptions[selectedResolutions.Count];
+					var availableResolution = msd.ResolutionDescriptions[selectedResolutions.Count];
 					// Keeps first-seen order and drops repeats, as judged by the element type's
 					// Equals, so the two 720p30 descriptions in the example above collapse to one
 					// only if Equals treats them as equal.
-					if (!availableResolutions.Contains(availableResolutin))
+					if (!availableResolutions.Contains(availableResolution))
 					{
-						availableResolutions.Add(availableResolutin);
+						availableResolutions.Add(availableResolution);
 					}
 				}
 			}
@@ -551,16 +551,16 @@ namespace Peldatro.BDSeries
 			// parameter. The new mode stays in effect, so later reads of
 			// MultyStreamDescriptionsPortrate return lists for it.
 			this.streamType = type;
-			var multyStreamDescriptionsPortait = new List<MultyStreamDescriptionItem>();
+			var multyStreamDescriptionsPortrait = new List<MultyStreamDescriptionItem>();
 			string[] formats = this.GetAvailableResolution();
 			// Same wrapping as MultyStreamDescriptionsPortrate: one item per combination string,
 			// built with the current TV standard.
 			for (int i = 0; i < formats.Count(); i++)
 			{
-				multyStreamDescriptionsPortait.Add(new MultyStreamDescriptionItem(formats[i], this.tvSystem));
+				multyStreamDescriptionsPortrait.Add(new MultyStreamDescriptionItem(formats[i], this.tvSystem));
 			}
 
-			return multyStreamDescriptionsPortait;
+			return multyStreamDescriptionsPortrait;
 		}
 	}
 }

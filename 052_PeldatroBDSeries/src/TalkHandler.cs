@@ -24,7 +24,7 @@ namespace Peldatro.BDSeries
       /// Lock-free add and remove: the combine or remove step is retried until no other thread has
       /// replaced the handler list in the meantime.
       /// </summary>
-      public event FrameRecivedHandler сapturedFramePrepared
+      public event FrameRecivedHandler capturedFramePrepared
       {
          add
          {
@@ -153,9 +153,9 @@ namespace Peldatro.BDSeries
             // Searches for a free local port between 6001 and 10000. Dispose releases it again.
             clientTalkPort = Net.NetUtils.GetFreePorts(6001, 10000);
 
-            var listenserEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, clientTalkPort);
+            var listenerEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, clientTalkPort);
             var cameraEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(this.camera.conString.ip), serverTalkPort);
-            sender = new RTPSender(listenserEndPoint, cameraEndPoint, payloadType);
+            sender = new RTPSender(listenerEndPoint, cameraEndPoint, payloadType);
 
             // The send thread starts before capture so that a consumer is waiting when the first
             // encoded frame is queued.

@@ -1768,7 +1768,7 @@ namespace Peldatro.BDSeries
                     lblWhiteBalManual.Text = trackWhiteBalManual.Value.ToString();
             }
         }
-        #region Сhange Value Event
+        #region Change Value Event
         private void trackExposMinShutSpeed_ValueChanged(object sender, EventArgs e)
         {
             if (initMode)

@@ -103,9 +103,9 @@ namespace Peldatro.BDSeries
             return XmlParser.Instance.GetCamInfo(fw, model, XmlRequests.ResolutionIntegrating, "") == "declarative";
         }
 
-        private void UpdateMultyStreamDescriptions(int profilesCount, bool upDateSreamType)
+        private void UpdateMultyStreamDescriptions(int profilesCount, bool updateStreamType)
         {
-            if (upDateSreamType)
+            if (updateStreamType)
                 this.enabledProfilesCount = profilesCount;
             if (multyStreamDescriptions != null)
                 multyStreamDescriptions.Clear();
@@ -299,7 +299,7 @@ namespace Peldatro.BDSeries
                     decreased = true;
                     origFrate = profiles[i].FrameRate;
                     profiles[i].MaxFramerate = 1;
-                    if (DecreseResolutions(profiles, i))
+                    if (DecreaseResolutions(profiles, i))
                     {
                         res = profilesCapacity.GetRemainCapacityForProfile(i)/
                           profilesCapacity.GetResolutionCoefficient(profiles[i].Resolution);
@@ -360,7 +360,7 @@ namespace Peldatro.BDSeries
             return sb.ToString();
         }
 
-        private bool DecreseResolutions(List<BDProfileInfo> profiles, int index)
+        private bool DecreaseResolutions(List<BDProfileInfo> profiles, int index)
         {
             var curProfile = profiles[index];
             var decreased = true;
