@@ -227,7 +227,7 @@ namespace Peldatro.NSeries
                     }
                 }
 
-                CameraResponse responce = new CameraResponse(request, null);
+                CameraResponse response = new CameraResponse(request, null);
                 OnFileUploadFinished(this, f.FullName, true);
             }
             catch (ThreadAbortException)
@@ -391,7 +391,7 @@ namespace Peldatro.NSeries
                             true, //useAuth
                             true, //driveActivity
                             WebRequestMethods.Http.Get);
-                        var responce = new CameraResponse(request, conString);
+                        var response = new CameraResponse(request, conString);
 
                     }
 
@@ -420,8 +420,8 @@ namespace Peldatro.NSeries
                             true, //useAuth
                             true, //driveActivity
                             WebRequestMethods.Http.Get);
-                        var responce = new CameraResponse(request, conString);
-                        if (!responce.BodyLines.ContainsKey("root.event.server.s0.name") || (string)responce.BodyLines["root.event.server.s0.name"] == "_MediaServer")
+                        var response = new CameraResponse(request, conString);
+                        if (!response.BodyLines.ContainsKey("root.event.server.s0.name") || (string)response.BodyLines["root.event.server.s0.name"] == "_MediaServer")
                         {
                             throw new SetDefaultCameraParameterException(conString);
                         }
@@ -816,7 +816,7 @@ namespace Peldatro.NSeries
 
                 if (!ZenrorelGroup.Contains(CamModel) || !conString.ip.StartsWith("10."))
                 {
-                    CameraResponse responce = new CameraResponse(request, null);
+                    CameraResponse response = new CameraResponse(request, null);
                     timerStopEvent.WaitOne();
                     if (!this.IsCDModel)
                     {

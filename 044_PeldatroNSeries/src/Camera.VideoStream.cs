@@ -172,7 +172,7 @@ namespace Peldatro.NSeries
         }
         DeviceProfiles GetAvaliableProfiles(System.Collections.IDictionary values)
         {
-            DeviceProfiles avaliableProfiles = new DeviceProfiles(this.conString);
+            DeviceProfiles availableProfiles = new DeviceProfiles(this.conString);
 
             foreach (string idx in AvaliableKeys)
             {
@@ -185,20 +185,20 @@ namespace Peldatro.NSeries
                 {
                     NProfileInfo profile = new NProfileInfo(idx);
                     profile.CreateProfile(values);
-                    avaliableProfiles.Add(profile);
+                    availableProfiles.Add(profile);
                 }
             }
 
-            if (avaliableProfiles.Count == 0)
+            if (availableProfiles.Count == 0)
             {// first profile
                 NProfileInfo profile = new NProfileInfo(ProfileInfo.DefaultProfileKey) { Name = Messages.Profile + " 1" };
-                avaliableProfiles.Add(profile);
+                availableProfiles.Add(profile);
             }
 
             if (this.curVideoOptions != null)
-                avaliableProfiles.ForAll(pr => { (pr as NProfileInfo).VideoOptions = this.curVideoOptions; });
+                availableProfiles.ForAll(pr => { (pr as NProfileInfo).VideoOptions = this.curVideoOptions; });
 
-            return avaliableProfiles;
+            return availableProfiles;
         }
         #endregion
 

@@ -81,7 +81,7 @@ namespace Peldatro.NSeries
         public static int GetConnectingCount(Camera device)
         {
             CameraResponse paramResponse = null;
-            int curViwersCount = 0;
+            int curViewersCount = 0;
 
             try
             {
@@ -97,13 +97,13 @@ namespace Peldatro.NSeries
                 throw new CameraParamsReceptionException(device.conString, "Image.MaxViewers&Connection", ex);
             }
 
-            curViwersCount = Convert.ToInt32(paramResponse.BodyLines["connection"]);
+            curViewersCount = Convert.ToInt32(paramResponse.BodyLines["connection"]);
 
             if (paramResponse.BodyLines.ContainsKey("root.image.maxviewers") && paramResponse.BodyLines.ContainsKey("connection") &&
-                Convert.ToInt32(paramResponse.BodyLines["root.image.maxviewers"]) == curViwersCount)
+                Convert.ToInt32(paramResponse.BodyLines["root.image.maxviewers"]) == curViewersCount)
                 throw new ConnectionLimitException(device.conString.ip);
             
-            return curViwersCount;
+            return curViewersCount;
         }
 
         public static void SetRTSPEnabled(ConString connectingParams, INetworkTimeoutAggregator networkTimeouts, bool enabled)

@@ -697,31 +697,31 @@ namespace Peldatro.NSeries
 
             double currentbitrate = 1.0F;
             {
-                string bitrateDelemetered = "";
+                string bitrateWithUnit = "";
                 if (cbVideoFormat.SelectedIndex == H264Index)
                 {
-                    bitrateDelemetered = options.Bitrate_string_H264;
+                    bitrateWithUnit = options.Bitrate_string_H264;
                 }
                 else if (cbVideoFormat.SelectedIndex == MPEG4Index)
                 {
-                    bitrateDelemetered = options.Bitrate_string_MPEG4;
+                    bitrateWithUnit = options.Bitrate_string_MPEG4;
                 }
                 else
                 {
-                    bitrateDelemetered = options.Bitrate_string_MJPEG;
+                    bitrateWithUnit = options.Bitrate_string_MJPEG;
                 }
 
                 try
                 {
-                    string delemeteredBitrate = Regex.Match(bitrateDelemetered, "[0-9\\,\\.]{1,11}").Value;
-                    string qualifier = Regex.Match(bitrateDelemetered, "[MKk]").Value.ToLower();
+                    string bitrateDigits = Regex.Match(bitrateWithUnit, "[0-9\\,\\.]{1,11}").Value;
+                    string qualifier = Regex.Match(bitrateWithUnit, "[MKk]").Value.ToLower();
                     int power = qualifier == "m" ? 6 : qualifier == "k" ? 3 : 0;
-                    delemeteredBitrate = delemeteredBitrate.Replace(",", ".");
-                    currentbitrate = double.Parse(delemeteredBitrate, new CultureInfo("en-US")) * Math.Pow(10, power);
+                    bitrateDigits = bitrateDigits.Replace(",", ".");
+                    currentbitrate = double.Parse(bitrateDigits, new CultureInfo("en-US")) * Math.Pow(10, power);
                 }
                 catch(Exception ex)
                 {
-                    ExceptionManager.Publish(new ParseBitrateException(bitrateDelemetered, ex));
+                    ExceptionManager.Publish(new ParseBitrateException(bitrateWithUnit, ex));
                     currentbitrate = vals[0];
                 }
             }
