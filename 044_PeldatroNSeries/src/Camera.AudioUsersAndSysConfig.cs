@@ -95,7 +95,7 @@ namespace Peldatro.NSeries
         {
           foreach (string key in resp.BodyLines.Keys)
           {
-              opt.Subject = (string)key;
+              opt.Subject = key;
           }
         }
 
@@ -108,7 +108,7 @@ namespace Peldatro.NSeries
         {
           foreach (string key in resp.BodyLines.Keys)
           {
-              opt.Message = (string)key;
+              opt.Message = key;
           }
         }
       }

@@ -248,8 +248,8 @@ namespace Peldatro.NSeries
                   queryUserName = "operator";
                }
                Peldatro.WebSourceView.HttpSource.SendRequestOverSocket(
-                  "http://" + _conString.ip + (((int)_conString.port > 0 && (int)_conString.port != 80) ? (":" + _conString.port) : "") + "/cgi-bin/" + queryUserName + "/param?action=update" + updateParams,
-                  (VideoSource.ConString)_conString, (VideoSource.IRequestTimeout)NetworkTimeouts);
+                  "http://" + _conString.ip + ((_conString.port > 0 && _conString.port != 80) ? (":" + _conString.port) : "") + "/cgi-bin/" + queryUserName + "/param?action=update" + updateParams,
+                  _conString, NetworkTimeouts);
                if (oldOpt != null)
                {
                   oldOpt.Brightness = newOptions.Brightness;
@@ -355,8 +355,8 @@ namespace Peldatro.NSeries
             #region Network settings
 
             request = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + this.conString.ip +
-               (((int)this.conString.port > 0
-               && (int)this.conString.port != 80) ?
+               ((this.conString.port > 0
+               && this.conString.port != 80) ?
                (":" + this.conString.port) : "") +
                "/cgi-bin/admin/param?action=list&group=General.Network.eth0",
                   this.conString, NetworkTimeouts);
@@ -469,8 +469,8 @@ namespace Peldatro.NSeries
             #region DDNS Settings
 
             request = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + this.conString.ip +
-               (((int)this.conString.port > 0
-               && (int)this.conString.port != 80) ?
+               ((this.conString.port > 0
+               && this.conString.port != 80) ?
                (":" + this.conString.port) : "") +
                "/cgi-bin/admin/param?action=list&group=General.Network.DDNS",
                   this.conString, NetworkTimeouts);
@@ -528,8 +528,8 @@ namespace Peldatro.NSeries
             #region PPPOE Settings
 
             request = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + this.conString.ip +
-               (((int)this.conString.port > 0
-               && (int)this.conString.port != 80) ?
+               ((this.conString.port > 0
+               && this.conString.port != 80) ?
                (":" + this.conString.port) : "") +
                "/cgi-bin/admin/param?action=list&group=General.Network.pppoe",
                   this.conString, NetworkTimeouts);
@@ -593,7 +593,7 @@ namespace Peldatro.NSeries
             #region WEB Settings
 
             request = Peldatro.WebSourceView.HttpSource.GetWebRequest("http://" + this.conString.ip +
-                  (((int)this.conString.port > 0 && (int)this.conString.port != 80) ? (":" + this.conString.port) : "")
+                  ((this.conString.port > 0 && this.conString.port != 80) ? (":" + this.conString.port) : "")
                   + "/cgi-bin/admin/param?action=list&group=General.System",
                this.conString, NetworkTimeouts);
 

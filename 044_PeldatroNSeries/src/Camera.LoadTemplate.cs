@@ -696,14 +696,14 @@ namespace Peldatro.NSeries
                                                 case "AutoDNS":
                                                     if (lanConfig.AutoDNS != t.Check)
                                                     {
-                                                        lanConfig.AutoDNS = (bool)t.Check;
+                                                        lanConfig.AutoDNS = t.Check;
                                                         bLanSettingsSet = true;
                                                     }
                                                     break;
                                                 case "DHCPOn":
                                                     if (lanConfig.DHCPOn != t.Check)
                                                     {
-                                                        lanConfig.DHCPOn = (bool)t.Check;
+                                                        lanConfig.DHCPOn = t.Check;
                                                         bLanSettingsSet = true;
                                                     }
                                                     break;
@@ -711,7 +711,7 @@ namespace Peldatro.NSeries
                                                 case "PPPOEOn":
                                                     if (lanConfig.PPPOEOn != t.Check)
                                                     {
-                                                        lanConfig.PPPOEOn = (bool)t.Check;
+                                                        lanConfig.PPPOEOn = t.Check;
                                                         bLanSettingsSet = true;
                                                     }
                                                     break;
@@ -753,7 +753,7 @@ namespace Peldatro.NSeries
                                                 case "DDNSOn":
                                                     if (lanConfig.DDNSOn != t.Check)
                                                     {
-                                                        lanConfig.DDNSOn = (bool)t.Check;
+                                                        lanConfig.DDNSOn = t.Check;
                                                         bLanSettingsSet = true;
                                                     }
                                                     break;
@@ -788,7 +788,7 @@ namespace Peldatro.NSeries
                                                 case "PPPOEAutoDNS":
                                                     if (lanConfig.PPPOEAutoDNS != t.Check)
                                                     {
-                                                        lanConfig.PPPOEAutoDNS = (bool)t.Check;
+                                                        lanConfig.PPPOEAutoDNS = t.Check;
                                                         bLanSettingsSet = true;
                                                     }
                                                     break;
@@ -868,7 +868,7 @@ namespace Peldatro.NSeries
                                                 case "WifiOn":
                                                     if (wifiOptions.WifiOn != t.Check)
                                                     {
-                                                        wifiOptions.WifiOn = (bool)t.Check;
+                                                        wifiOptions.WifiOn = t.Check;
                                                         bNeedReboot = true;
                                                     }
                                                     break;
@@ -876,14 +876,14 @@ namespace Peldatro.NSeries
                                                 case "WF_DHCPOn":
                                                     if (wifiOptions.DHCPOn != t.Check)
                                                     {
-                                                        wifiOptions.DHCPOn = (bool)t.Check;
+                                                        wifiOptions.DHCPOn = t.Check;
                                                         bNeedReboot = true;
                                                     }
                                                     break;
                                                 case "WF_AutoDNS":
                                                     if (wifiOptions.DNSAuto != t.Check)
                                                     {
-                                                        wifiOptions.DNSAuto = (bool)t.Check;
+                                                        wifiOptions.DNSAuto = t.Check;
                                                         bNeedReboot = true;
                                                     }
                                                     break;
@@ -1069,7 +1069,7 @@ namespace Peldatro.NSeries
                                             switch (t.name)
                                             {
                                                 case "FTPOn":
-                                                    ftpSettings.FTPOn = (bool)t.Check;
+                                                    ftpSettings.FTPOn = t.Check;
                                                     break;
                                                 case "FTPActionPeriod":
                                                     if (t.selvalIndex == 1)
@@ -1078,22 +1078,22 @@ namespace Peldatro.NSeries
                                                         ftpSettings.ActionPeriod = false;
                                                     break;
                                                 case "PassiveFTP":
-                                                    ftpSettings.FtpPassive = (bool)t.Check;
+                                                    ftpSettings.FtpPassive = t.Check;
                                                     break;
                                                 case "FTPAlarm":
-                                                    ftpSettings.FTPSave = (bool)t.Check;
+                                                    ftpSettings.FTPSave = t.Check;
                                                     break;
                                                 case "FTPAudioTrigger":
-                                                    ftpSettings.AudioTrigger = (bool)t.Check;
+                                                    ftpSettings.AudioTrigger = t.Check;
                                                     break;
                                                 case "FTPMotionTrigger":
-                                                    ftpSettings.MotionTrigger = (bool)t.Check;
+                                                    ftpSettings.MotionTrigger = t.Check;
                                                     break;
                                                 case "FTPNetworkTrigger":
-                                                    ftpSettings.LossTrigger = (bool)t.Check;
+                                                    ftpSettings.LossTrigger = t.Check;
                                                     break;
                                                 case "FTPSensorTrigger":
-                                                    ftpSettings.SensorTrigger = (bool)t.Check;
+                                                    ftpSettings.SensorTrigger = t.Check;
                                                     break;
                                                 case "FTPUrl":
                                                     ftpSettings.FtpUrl = t.defstrval;
@@ -1197,7 +1197,7 @@ namespace Peldatro.NSeries
                                             switch (t.name)
                                             {
                                                 case "MailOn":
-                                                    mailSettings.MailEnabled = (bool)t.Check;
+                                                    mailSettings.MailEnabled = t.Check;
                                                     break;
                                                 case "MailActionPeriod":
                                                     if (t.selvalIndex == 1)
@@ -1206,25 +1206,25 @@ namespace Peldatro.NSeries
                                                         mailSettings.ActionPeriod = false;
                                                     break;
                                                 case "MailAlarm":
-                                                    mailSettings.MailOnAlarm = (bool)t.Check;
+                                                    mailSettings.MailOnAlarm = t.Check;
                                                     break;
                                                 case "MailAudioTrigger":
-                                                    mailSettings.AudioTrigger = (bool)t.Check;
+                                                    mailSettings.AudioTrigger = t.Check;
                                                     break;
                                                 case "MailNetworkTrigger":
-                                                    mailSettings.LossTrigger = (bool)t.Check;
+                                                    mailSettings.LossTrigger = t.Check;
                                                     break;
                                                 case "MailMotionTrigger":
-                                                    mailSettings.MotionTrigger = (bool)t.Check;
+                                                    mailSettings.MotionTrigger = t.Check;
                                                     break;
                                                 case "MailSensorTrigger":
-                                                    mailSettings.SensorTrigger = (bool)t.Check;
+                                                    mailSettings.SensorTrigger = t.Check;
                                                     break;
                                                 case "MailVideo":
-                                                    mailSettings.MailVideo = (bool)t.Check;
+                                                    mailSettings.MailVideo = t.Check;
                                                     break;
                                                 case "SSLOn":
-                                                    mailSettings.SSL = (bool)t.Check;
+                                                    mailSettings.SSL = t.Check;
                                                     break;
                                                 case "SMTPPort":
                                                     mailSettings.SmtpPort = Convert.ToUInt16(t.defval);

@@ -130,7 +130,7 @@ namespace Peldatro.NSeries
                     {
                         item.Sensitivity = Convert.ToInt32(response.BodyLines[key]);
                     }
-                    item.AlarmDelay = (int)ProgramMotionDetectionDelay;
+                    item.AlarmDelay = ProgramMotionDetectionDelay;
                     if (camera.IsN1000Group || camera.IsN1250Group || camera.IsN6603Group || camera.CamModel == N6601)
                     {
                         item.SensitivityMin = 0;

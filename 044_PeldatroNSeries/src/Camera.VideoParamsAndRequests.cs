@@ -539,7 +539,7 @@ namespace Peldatro.NSeries
 		public override HHERR_CODE SetOSDConfig(IAMTextOverlay options)
 		{
 			HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
-			curTextOverlay = (TextOverlay)((ICloneable)options).Clone();
+			curTextOverlay = (TextOverlay)options.Clone();
 			if (cameraTypeSpecificParameters == null)
 			{
 				cameraTypeSpecificParameters = new CameraTypeSpecificParameters();
@@ -625,7 +625,7 @@ namespace Peldatro.NSeries
 				webRequest = HttpSource.GetWebRequest(
 					requestString,
 					_conString,
-					(IRequestTimeout)((INetworkTimeoutAggregator)networkTimeouts ?? NetworkTimeouts),
+					(INetworkTimeoutAggregator)networkTimeouts ?? NetworkTimeouts,
 					string.IsNullOrEmpty(_camModel) || IsEmptyWebProxyNeed,
 					true,
 					"GET");

@@ -443,7 +443,7 @@ namespace Peldatro.NSeries
                     }
                     if (0 < rtsp.VideoFrameRate)
                     {
-                        this.curVideoOptions.StreamInfo.Fps = (float)rtsp.VideoFrameRate;
+                        this.curVideoOptions.StreamInfo.Fps = rtsp.VideoFrameRate;
                     }
                 };
 

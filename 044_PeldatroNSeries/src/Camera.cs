@@ -336,7 +336,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return !((IEnumerable<string>) new string[15]
+        return !(new string[15]
         {
           Camera.N1000,
           Camera.N1250,
@@ -382,8 +382,8 @@ namespace Peldatro.NSeries
           HttpWebRequest request = null;
           try
           {
-            request = HttpSource.GetWebRequest("http://" + this.conString.ip + (this.conString.port <= 0 || this.conString.port == 80 ? "" : ":" + this.conString.port.ToString()) + "/cgi-bin/admin/param?action=list&group=Schedule", this.conString, (IRequestTimeout) this.NetworkTimeouts, true, true, "GET");
-            this._isScheduleNewFormat = new bool?(this.IsNewModelTypeSchedule(new CameraResponse(request, (ConString) null, 0, true, (Func<string, string>) null, new CancellationToken(), true)));
+            request = HttpSource.GetWebRequest("http://" + this.conString.ip + (this.conString.port <= 0 || this.conString.port == 80 ? "" : ":" + this.conString.port.ToString()) + "/cgi-bin/admin/param?action=list&group=Schedule", this.conString, this.NetworkTimeouts, true, true, "GET");
+            this._isScheduleNewFormat = new bool?(this.IsNewModelTypeSchedule(new CameraResponse(request, null, 0, true, null, new CancellationToken(), true)));
           }
           catch (Exception ex)
           {
@@ -410,7 +410,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N1250Group).Contains<string>(this.CamModel);
+        return Camera.N1250Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -418,7 +418,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N1000Group).Contains<string>(this.CamModel);
+        return Camera.N1000Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -426,14 +426,14 @@ namespace Peldatro.NSeries
     {
         get
         {
-          return ((IEnumerable<string>)Camera.N6603Group).Contains<string>(this.CamModel);
+          return Camera.N6603Group.Contains<string>(this.CamModel);
         }
     }
     public bool IsN13100Group
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N13100Group).Contains<string>(this.CamModel);
+        return Camera.N13100Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -441,7 +441,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N35110Group).Contains<string>(this.CamModel);
+        return Camera.N35110Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -449,7 +449,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N13102Group).Contains<string>(this.CamModel);
+        return Camera.N13102Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -576,7 +576,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.N37210Group).Contains<string>(this.CamModel);
+        return Camera.N37210Group.Contains<string>(this.CamModel);
       }
     }
 
@@ -593,7 +593,7 @@ namespace Peldatro.NSeries
       get
       {
         if (!this.IsN1250Group)
-          return this.IsN1000Group || ((IEnumerable<string>) new string[12]
+          return this.IsN1000Group || (new string[12]
           {
             Camera.N1000v2,
             Camera.N1250v2,
@@ -626,7 +626,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return ((IEnumerable<string>) Camera.ZenrorelGroup).Contains<string>(this.CamModel);
+        return Camera.ZenrorelGroup.Contains<string>(this.CamModel);
       }
     }
 
@@ -642,7 +642,7 @@ namespace Peldatro.NSeries
     {
       get
       {
-        return (IEnumerable<MotionDetectorState>) new MotionDetectorState[1];
+        return new MotionDetectorState[1];
       }
     }
 
@@ -817,7 +817,7 @@ namespace Peldatro.NSeries
           return VideoSource.HHERR_CODE.HHERR_NOERROR;
         case ConStatus.Kill:
           this.awaitReconnectEvent.Set();
-          Camera.log.Error(string.Format(Messages.Log_AttemptConnectDisposedObject, connectingParams != (ConString) null ? string.Format("{0}:{1}", connectingParams.ip, connectingParams.port) : "", this.type));
+          Camera.log.Error(string.Format(Messages.Log_AttemptConnectDisposedObject, connectingParams != null ? string.Format("{0}:{1}", connectingParams.ip, connectingParams.port) : "", this.type));
           return VideoSource.HHERR_CODE.HHERR_DISPOSEDOBJECT;
         case ConStatus.Rebooting:
           this._needConnectFl = true;
