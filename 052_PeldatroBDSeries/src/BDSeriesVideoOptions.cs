@@ -1396,7 +1396,7 @@ namespace Peldatro.BDSeries
                 case "BD4570":
                     // Every whole rate from the maximum down to 1. For example, a maximum of 25
                     // gives 25, 24, … 1. A maximum of 0 gives an empty array.
-                    availibleFPS = new float[(int)MaxFrameRate];
+                    availibleFPS = new float[MaxFrameRate];
                     for (int i = 0; i < MaxFrameRate; i++)
                     {
                         availibleFPS[i] = MaxFrameRate - i;
@@ -1422,7 +1422,7 @@ namespace Peldatro.BDSeries
                 case "BD4330RH":
                     // The common maxima use fixed step lists. Any other value gets floored
                     // fractions of the maximum.
-                    switch ((int)MaxFrameRate)
+                    switch (MaxFrameRate)
                     {
                         case 13:
                             availibleFPS = new float[] { 13, 8, 4, 2, 1 };
@@ -1448,7 +1448,7 @@ namespace Peldatro.BDSeries
                     break;
 
                 case "BD3270Z":
-                    switch ((int)MaxFrameRate)
+                    switch (MaxFrameRate)
                     {
                         case 25:
                             // A maximum of 25 gets four steps. Any other maximum offers only

@@ -205,7 +205,7 @@ namespace Peldatro.BDSeries
                                     token.WaitHandle.WaitOne(240 * 1000);
 
                                 //waiting for ending of uploading process
-                                timerStopEvent.Wait((int)(120 * 1000), token);
+                                timerStopEvent.Wait(120 * 1000, token);
 
                                 awaitReconnectEvent.Reset();
                                 // сбрасываем кэшированную прошивку

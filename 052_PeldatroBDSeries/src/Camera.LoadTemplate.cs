@@ -547,17 +547,17 @@ namespace Peldatro.BDSeries
                                             case "AudioBitrate": // Битрейт аудио
                                                 if (it.values[it.selvalIndex] == "u-law")
                                                 {
-                                                    ((Peldatro.Camera.Settings.StringOption)settings_copy.BDAudioSettings.Bitrate).Value = "64000";
+                                                    settings_copy.BDAudioSettings.Bitrate.Value = "64000";
                                                     settings_copy.BDAudioSettings.AudioCodec.Value = "ulaw";
                                                 }
                                                 else if (it.values[it.selvalIndex] == "a-law")
                                                 {
-                                                    ((Peldatro.Camera.Settings.StringOption)settings_copy.BDAudioSettings.Bitrate).Value = "64000";
+                                                    settings_copy.BDAudioSettings.Bitrate.Value = "64000";
                                                     settings_copy.BDAudioSettings.AudioCodec.Value = "alaw";
                                                 }
                                                 else
                                                 {
-                                                    ((Peldatro.Camera.Settings.StringOption)settings_copy.BDAudioSettings.Bitrate).Value = it.values[it.selvalIndex];
+                                                    settings_copy.BDAudioSettings.Bitrate.Value = it.values[it.selvalIndex];
                                                     settings_copy.BDAudioSettings.AudioCodec.Value = "";
                                                 }
                                                 break;
@@ -595,7 +595,7 @@ namespace Peldatro.BDSeries
                                                 settings_copy.FrameRate_mjpeg = it.defval;
                                                 break;
                                             case "Rotation": // Поворот изображения
-                                                ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Rotation).Value = it.values[it.selvalIndex];
+                                                settings_video_copy.Rotation.Value = it.values[it.selvalIndex];
                                                 break;
                                             case "Exposure": // Выдержка
                                                 exposureMode = it.values[it.selvalIndex];
@@ -628,7 +628,7 @@ namespace Peldatro.BDSeries
                                                 settings_video_copy.ThreeDNR.Value = it.Check ? "on" : "off";
                                                 break;
                                             case "IR": // Инфракрасный режим
-                                                ((Peldatro.Camera.Settings.StringOption)settings_video_copy.FunctionIR).Value = it.values[it.selvalIndex];
+                                                settings_video_copy.FunctionIR.Value = it.values[it.selvalIndex];
                                                 break;
                                             case "BLC": // Компенсация фоновой засветки кадра
                                                 settings_video_copy.BLC.Value = it.Check;
@@ -637,10 +637,10 @@ namespace Peldatro.BDSeries
                                                 settings_video_copy.FunctionWDR.Value = it.Check ? "on" : "off";
                                                 break;
                                             case "WBRedGain": // Уровень красного (при ручном режиме)
-                                                settings_video_copy.WBRedGain.Value = (int)Convert.ToByte(it.defval);
+                                                settings_video_copy.WBRedGain.Value = Convert.ToByte(it.defval);
                                                 break;
                                             case "WBBlueGain": // Уровень синего (при ручном режиме)
-                                                settings_video_copy.WBBlueGain.Value = (int)Convert.ToByte(it.defval);
+                                                settings_video_copy.WBBlueGain.Value = Convert.ToByte(it.defval);
                                                 break;
                                             case "Compression_H264":
                                                 settings_copy.H264Compression = Convert.ToByte(it.selvalIndex);
@@ -678,36 +678,36 @@ namespace Peldatro.BDSeries
                                         {
                                             if (fixedShutterSpeed == "")
                                                 fixedShutterSpeed = "100";
-                                            ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = exposureMode + ((CamModel.Contains(BD4070) || CamModel.Contains(BD2070)) ? "" : " ") + fixedShutterSpeed;
+                                            settings_video_copy.Exposure.Value = exposureMode + ((CamModel.Contains(BD4070) || CamModel.Contains(BD2070)) ? "" : " ") + fixedShutterSpeed;
                                         }
                                         else if (exposureMode == "manual")
                                         {
                                             if (fixedMaxShutterSpeed == "")
                                                 fixedMaxShutterSpeed = "100";
-                                            ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = exposureMode + " " + fixedMaxShutterSpeed;
+                                            settings_video_copy.Exposure.Value = exposureMode + " " + fixedMaxShutterSpeed;
                                         }
                                         else if (exposureMode == "shutterpriority")
                                         {
                                             if (fixedMinGainValue == "")
                                                 fixedMinGainValue = "10";
-                                            ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = exposureMode + " " + fixedMinGainValue;
+                                            settings_video_copy.Exposure.Value = exposureMode + " " + fixedMinGainValue;
                                         }
                                         else
                                         {
-                                            ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = exposureMode;
+                                            settings_video_copy.Exposure.Value = exposureMode;
                                         }
                                     }
 
                                     // Обработка случаев, когда в режиме настройки не передается режим, но передаются параметры
                                     // Для последующей обработки в камере
-                                    if (fixedShutterSpeed != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("fixedshutter"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "fixedshutter" + ((CamModel.Contains(BD4070) || CamModel.Contains(BD2070)) ? "" : " ") + fixedShutterSpeed;
+                                    if (fixedShutterSpeed != "" && exposureMode == "" && settings_video_copy.Exposure.Value.Contains("fixedshutter"))
+                                        settings_video_copy.Exposure.Value = "fixedshutter" + ((CamModel.Contains(BD4070) || CamModel.Contains(BD2070)) ? "" : " ") + fixedShutterSpeed;
 
-                                    if (fixedMaxShutterSpeed != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("manual"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "manual" + " " + fixedMaxShutterSpeed;
+                                    if (fixedMaxShutterSpeed != "" && exposureMode == "" && settings_video_copy.Exposure.Value.Contains("manual"))
+                                        settings_video_copy.Exposure.Value = "manual" + " " + fixedMaxShutterSpeed;
 
-                                    if (fixedMinGainValue != "" && exposureMode == "" && ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value.Contains("shutterpriority"))
-                                        ((Peldatro.Camera.Settings.StringOption)settings_video_copy.Exposure).Value = "shutterpriority" + " " + fixedMinGainValue;
+                                    if (fixedMinGainValue != "" && exposureMode == "" && settings_video_copy.Exposure.Value.Contains("shutterpriority"))
+                                        settings_video_copy.Exposure.Value = "shutterpriority" + " " + fixedMinGainValue;
 
                                     if (WhiteBalance_Mode != "")
                                     {
@@ -761,7 +761,7 @@ namespace Peldatro.BDSeries
                                             case "PPPOELogin": networkOptions.PPPOELogin = it.defstrval; break;
                                             case "PPPOEPwd": networkOptions.PPPOEPwd = it.defstrval; break;
                                             case "WebPort":
-                                                networkOptions.WebPort = (int)Convert.ToUInt16(it.defval);
+                                                networkOptions.WebPort = Convert.ToUInt16(it.defval);
                                                 break;
                                         }
                                     }

@@ -274,7 +274,7 @@ namespace Peldatro.BDSeries
         public override HHERR_CODE SetOSDConfig(IAMTextOverlay options)
         {
             HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
-            curTextOverlay = (TextOverlay)((ICloneable)options).Clone();
+            curTextOverlay = (TextOverlay)options.Clone();
 
             cameraTypeSpecificParameters.DateOSD = Convert.ToByte(curTextOverlay.IsVisibleDate);
             cameraTypeSpecificParameters.TimeOSD = Convert.ToByte(curTextOverlay.IsVisibleTime);

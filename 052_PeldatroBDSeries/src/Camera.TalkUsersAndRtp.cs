@@ -108,7 +108,7 @@ namespace Peldatro.BDSeries
             CapturedAudioFrame frame = new CapturedAudioFrame();
             frame.AudioData = new byte[e.Frame.Length];
             Buffer.BlockCopy(e.Frame, 0, frame.AudioData, 0, e.Frame.Length);
-            base.OnCapitureAudioFrameRecived((object)this, frame);
+            base.OnCapitureAudioFrameRecived(this, frame);
         }
 
         public override List<UserOptions> GetUserConfig()

@@ -67,7 +67,7 @@ namespace Peldatro.BDSeries
         public object Clone()
         {
             CameraTypeSpecificParameters cld = (CameraTypeSpecificParameters)this.MemberwiseClone();
-            cld.networkTimeouts = (INetworkTimeoutAggregator)((ICloneable)networkTimeouts).Clone();
+            cld.networkTimeouts = (INetworkTimeoutAggregator)networkTimeouts.Clone();
             cld.programMotionDelayList = new List<int>(programMotionDelayList.ToArray());
             cld.motionDetectionScheduleList = new List<ScheduleTask[]>(motionDetectionScheduleList.Count);
             foreach (var item in motionDetectionScheduleList)

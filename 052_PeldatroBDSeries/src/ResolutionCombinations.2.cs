@@ -116,7 +116,7 @@ namespace Peldatro.BDSeries
         public override bool UpdateAvailableResolutions(IEnumerable<VideoProfileInfo> profilesToUpdate)
         {
             List<BDProfileInfo> profiles = profilesToUpdate.Cast<BDProfileInfo>().ToList();
-            bool newCheckMjpeg = ((ProfileInfo)profiles[profiles.Count - 1]).IsEnable && profiles[profiles.Count - 1].VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
+            bool newCheckMjpeg = profiles[profiles.Count - 1].IsEnable && profiles[profiles.Count - 1].VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG;
             if (newCheckMjpeg != checkMjpeg)
             {
                 rCache.Clear();
@@ -139,10 +139,10 @@ namespace Peldatro.BDSeries
 
                     if (this.deviceModel.Contains("BD3270RVZX") && this.tvSystemStr != null && this.tvSystemStr.Contains("wdr"))
                     {
-                        bool hasMjpegProfile = profiles.Any(x => x.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG && ((ProfileInfo)x).IsEnable);
+                        bool hasMjpegProfile = profiles.Any(x => x.VideoFormat == Peldatro.AudioVideoFormats.StreamFormat.MJPEG && x.IsEnable);
                         if (hasMjpegProfile)
                         {
-                            var countOfEnProfiles = profiles.Count(x => ((ProfileInfo)x).IsEnable);
+                            var countOfEnProfiles = profiles.Count(x => x.IsEnable);
                             if (profile.Index == 1 && countOfEnProfiles == 3)
                             {
                                 availableResolutions.RemoveAt(0);
@@ -156,11 +156,11 @@ namespace Peldatro.BDSeries
 
                     profile.AvailableResolutions = availableResolutions.Cast<Peldatro.AudioVideoFormats.VideoResolution>().ToList();
                     profile.MaxFramerate = this.UpdateMaxFrameRate(profile);
-                    if (!availableResolutions.Any(r => (Peldatro.AudioVideoFormats.VideoResolution)r == (Peldatro.AudioVideoFormats.VideoResolution)(BDSeriesVideoResolutionFps)profile.Resolution)
+                    if (!availableResolutions.Any(r => r == (BDSeriesVideoResolutionFps)profile.Resolution)
                         || profile.MaxFramerate == 0)
                     {
                         //профиль содержит не подходящие значения - выбираем любые подходящие
-                        profile.Resolution = availableResolutions.FirstOrDefault(r => (Peldatro.AudioVideoFormats.VideoResolution)r == profile.Resolution
+                        profile.Resolution = availableResolutions.FirstOrDefault(r => r == profile.Resolution
                                                                                         && r.IsFpsLimitedResolution == ((BDSeriesVideoResolutionFps)(object)profile.Resolution).IsFpsLimitedResolution)
                                                                                             ?? profile.AvailableResolutions.First();
                         profile.MaxFramerate = this.UpdateMaxFrameRate(profile);
@@ -174,7 +174,7 @@ namespace Peldatro.BDSeries
                         BDSeriesVideoResolutionFps tempRes = res as BDSeriesVideoResolutionFps;
                         if (tempRes != null)
                         {
-                            if (tempRes.MaxFrameRate == 0 || profile.AvailableResolutions.FirstOrDefault(x => x == (Peldatro.AudioVideoFormats.VideoResolution)tempRes).Representation != tempRes.Representation)
+                            if (tempRes.MaxFrameRate == 0 || profile.AvailableResolutions.FirstOrDefault(x => x == tempRes).Representation != tempRes.Representation)
                             {
                                 tempRes.UpdateRepresentation(profile.MaxFramerate);
                             }

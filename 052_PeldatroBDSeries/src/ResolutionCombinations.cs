@@ -39,7 +39,7 @@ namespace Peldatro.BDSeries
                 return true;
             else
             {
-                return requirements.ContainsKey(profileIndex) && (Peldatro.AudioVideoFormats.VideoResolution)requirements[profileIndex] == resolution;
+                return requirements.ContainsKey(profileIndex) && requirements[profileIndex] == resolution;
             }
         }
     }

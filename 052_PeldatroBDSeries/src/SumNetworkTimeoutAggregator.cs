@@ -25,11 +25,11 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IPingTimeout)this.NetworkTimeouts).PingEnabled;
+                return this.NetworkTimeouts.PingEnabled;
             }
             set
             {
-                ((IPingTimeout)this.NetworkTimeouts).PingEnabled = value;
+                this.NetworkTimeouts.PingEnabled = value;
             }
         }
 
@@ -38,11 +38,11 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IPingTimeout)this.NetworkTimeouts).PingTimeout + SummandICMPTimeout;
+                return this.NetworkTimeouts.PingTimeout + SummandICMPTimeout;
             }
             set
             {
-                ((IPingTimeout)this.NetworkTimeouts).PingTimeout = value;
+                this.NetworkTimeouts.PingTimeout = value;
             }
         }
 
@@ -55,11 +55,11 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IHostAccessibleTimeout)this.NetworkTimeouts).LocalHostAccessibleTimeout + SummandHostAccessibleTimeout;
+                return this.NetworkTimeouts.LocalHostAccessibleTimeout + SummandHostAccessibleTimeout;
             }
             set
             {
-                ((IHostAccessibleTimeout)this.NetworkTimeouts).LocalHostAccessibleTimeout = value;
+                this.NetworkTimeouts.LocalHostAccessibleTimeout = value;
             }
         }
 
@@ -68,11 +68,11 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IHostAccessibleTimeout)this.NetworkTimeouts).GlobalHostAccessibleTimeout + SummandHostAccessibleTimeout;
+                return this.NetworkTimeouts.GlobalHostAccessibleTimeout + SummandHostAccessibleTimeout;
             }
             set
             {
-                ((IHostAccessibleTimeout)this.NetworkTimeouts).GlobalHostAccessibleTimeout = value;
+                this.NetworkTimeouts.GlobalHostAccessibleTimeout = value;
             }
         }
 
@@ -85,12 +85,12 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IRequestTimeout)this.NetworkTimeouts).LocalRequestTimeout + SummandRequestTimeout;
+                return this.NetworkTimeouts.LocalRequestTimeout + SummandRequestTimeout;
             }
 
             set
             {
-                ((IRequestTimeout)this.NetworkTimeouts).LocalRequestTimeout = value;
+                this.NetworkTimeouts.LocalRequestTimeout = value;
             }
         }
 
@@ -99,12 +99,12 @@ namespace Peldatro.BDSeries
         {
             get
             {
-                return ((IRequestTimeout)this.NetworkTimeouts).GlobalRequestTimeout + SummandRequestTimeout;
+                return this.NetworkTimeouts.GlobalRequestTimeout + SummandRequestTimeout;
             }
 
             set
             {
-                ((IRequestTimeout)this.NetworkTimeouts).GlobalRequestTimeout = value;
+                this.NetworkTimeouts.GlobalRequestTimeout = value;
             }
         }
 
@@ -112,14 +112,14 @@ namespace Peldatro.BDSeries
         /// <param name="ipAddress">IP адрес хоста.</param>
         public int GetHostAccessibleTimeoutByIP(string ipAddress)
         {
-            return ((IHostAccessibleTimeout)this.NetworkTimeouts).GetHostAccessibleTimeoutByIP(ipAddress) + SummandHostAccessibleTimeout;
+            return this.NetworkTimeouts.GetHostAccessibleTimeoutByIP(ipAddress) + SummandHostAccessibleTimeout;
         }
 
         /// <summary>Возвращает тайм-аут запроса к WEB-серверу по IP адресу.</summary>
         /// <param name="ipAddress">IP адрес хоста.</param>
         public int GetRequestTimeoutByIP(string ipAddress)
         {
-            return ((IRequestTimeout)this.NetworkTimeouts).GetRequestTimeoutByIP(ipAddress) + SummandRequestTimeout;
+            return this.NetworkTimeouts.GetRequestTimeoutByIP(ipAddress) + SummandRequestTimeout;
         }
 
         #endregion IRequestTimeout
