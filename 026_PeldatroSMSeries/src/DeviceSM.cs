@@ -680,7 +680,7 @@ namespace Peldatro.SMSeries
             options.PPPOEPwd = networkSettings.EthernetPppoeSettings.Password;
 
             // Пока что устанавливаем настройки только для проводного соединения
-            options.WebPort = (int)networkSettings.EthernetSettings.WebPort.Value;
+            options.WebPort = networkSettings.EthernetSettings.WebPort.Value;
 
             if (_connectionMethod == ConnectionMethods.WiFi)
             {
@@ -1018,7 +1018,7 @@ namespace Peldatro.SMSeries
             target.outputContactProgramList = source.outputContactProgramList.DeepClone();
             target._conString = (ConString)source._conString.Clone();
             target.networkSettings = (CameraNetworkSettings)source.networkSettings.Clone();
-            target.networkTimeouts = (INetworkTimeoutAggregator)((ICloneable)source.networkTimeouts).Clone();
+            target.networkTimeouts = (INetworkTimeoutAggregator)source.networkTimeouts.Clone();
 
             target._type = source._type;
             target.cameraID = source.cameraID;
