@@ -1057,7 +1057,7 @@ namespace Peldatro.SVSeries
         public override VideoSource.IAMImageOptions GetImageOptions()
         {
             SVSeriesImageSettings settings = (SVSeriesImageSettings)GetImageSettings();
-            return new VideoSource.ImageOptions((byte)settings.Brightness.Value, (byte)0, (byte)settings.ColorLevel.Value, (byte)settings.Contrast.Value);
+            return new VideoSource.ImageOptions((byte)settings.Brightness.Value, 0, (byte)settings.ColorLevel.Value, (byte)settings.Contrast.Value);
         }
 
         public BaseImageSettings GetImageSettings()
@@ -1153,7 +1153,7 @@ namespace Peldatro.SVSeries
                 {
                     LocalRequestTimeout = timeout,
                     GlobalRequestTimeout = timeout
-                } : (INetworkTimeoutAggregator)NetworkTimeouts;
+                } : NetworkTimeouts;
 
                 var responseOptions = new CreateResponseOptions { DecodeResponseData = false };
                 var response = await HttpSource.GetResponseAsync(uri, conString, networkTimeouts, null, null, cancelToken, responseOptions).ConfigureAwait(false);

@@ -317,7 +317,7 @@ namespace Peldatro.SVSeries
         {
             foreach (var profile in profiles)
             {
-                ((ProfileInfo)profile).IsEnable = profile.Index <= 1;
+                profile.IsEnable = profile.Index <= 1;
                 profile.VideoFormat = VideoConfig.CodecDefault;
                 profile.RateControl = VideoConfig.RateControlDefault;
                 profile.Bitrate = VideoConfig.BitrateDefault[profile.Index];

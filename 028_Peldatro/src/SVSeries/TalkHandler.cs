@@ -60,7 +60,7 @@ public class TalkHandler : BaseTalkHandler
                     socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 					socket.SendBufferSize = 960;
                     socket.SendTimeout = socket.ReceiveTimeout = networkTimeouts.GetHostAccessibleTimeoutByIP(conString.ip);
-                    socket.Connect(new IPEndPoint(IPAddress.Parse(this.conString.ip), (int)conString.HttpPort));
+                    socket.Connect(new IPEndPoint(IPAddress.Parse(this.conString.ip), conString.HttpPort));
                     request = GetRequestString(conString);
 
                     var requestBuffer = Encoding.UTF8.GetBytes(request);
