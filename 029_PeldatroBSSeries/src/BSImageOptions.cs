@@ -92,7 +92,7 @@ namespace Peldatro.BSSeries
 		}
 
 		public BSImageOptions( byte brightness, byte colorLevel, byte contrast, byte sharpness)
-			: base (brightness, (byte)0, (byte)0, contrast)
+			: base (brightness, 0, 0, contrast)
 		{
 			this.colorLevel = colorLevel;
 			this.sharpness = sharpness;

@@ -51,36 +51,36 @@ namespace Peldatro.BSSeries
             else
                 this.Name = "Unknown stream";
 
-            if (values.Contains((object)key))
+            if (values.Contains(key))
             {
-                if (values[(object)key].ToString() == "JPEG")
+                if (values[key].ToString() == "JPEG")
                     this.ProfileOptions.VideoFormat = StreamFormat.MJPEG;
-                else if (values[(object)key].ToString() == "H.264")
+                else if (values[key].ToString() == "H.264")
                     this.ProfileOptions.VideoFormat = StreamFormat.H264;
             }
             key = "resolution" + (object)num;
-            if (values.Contains((object)key))
-                this.ProfileOptions.ResolutionRepresentation = values[(object)key].ToString().Replace('*', 'x');
+            if (values.Contains(key))
+                this.ProfileOptions.ResolutionRepresentation = values[key].ToString().Replace('*', 'x');
             key = "framerate" + (object)num;
-            if (values.Contains((object)key))
-                this.ProfileOptions.FrameRate = Convert.ToInt32(values[(object)key].ToString());
+            if (values.Contains(key))
+                this.ProfileOptions.FrameRate = Convert.ToInt32(values[key].ToString());
             key = "bitflowtype" + (object)num;
-            if (values.Contains((object)key))
-                this.ProfileOptions.RateControl = values[(object)key].ToString();
+            if (values.Contains(key))
+                this.ProfileOptions.RateControl = values[key].ToString();
             key = "keyinterval" + (object)num;
-            if (values.Contains((object)key))
-                this.ProfileOptions.KeyInterval = Convert.ToUInt32(values[(object)key].ToString());
+            if (values.Contains(key))
+                this.ProfileOptions.KeyInterval = Convert.ToUInt32(values[key].ToString());
             key = "normalbitrate" + (object)num;
-            if (values.Contains((object)key))
-                this.ProfileOptions.Bitrate = Convert.ToUInt32(values[(object)key].ToString());
+            if (values.Contains(key))
+                this.ProfileOptions.Bitrate = Convert.ToUInt32(values[key].ToString());
             key = "imagequality" + (object)num;
-            if (!values.Contains((object)key))
+            if (!values.Contains(key))
                 return;
-            string imageQuality = values[(object)key].ToString();
+            string imageQuality = values[key].ToString();
             if(imageQuality == "Not So Good")
                 this.ProfileOptions.ImageQuality = ImageQuality.NotSoGood;
             else
-                this.ProfileOptions.ImageQuality = (ImageQuality)Enum.Parse(typeof(ImageQuality), values[(object)key].ToString());
+                this.ProfileOptions.ImageQuality = (ImageQuality)Enum.Parse(typeof(ImageQuality), values[key].ToString());
         }
     }
 }

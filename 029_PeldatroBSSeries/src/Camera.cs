@@ -1541,7 +1541,7 @@ namespace Peldatro.BSSeries
                         if (!string.IsNullOrEmpty(cameraResponse.BodyLinesStr)
                             && cameraResponse.BodyLinesStr.IndexOf("PTZ Setting") >= 0)
                         {
-                            _ptzCtrl = new PTZ((IAMCamera)this, cameraResponse);
+                            _ptzCtrl = new PTZ(this, cameraResponse);
                         }
                     }
                     catch (ThreadAbortException)
@@ -1638,10 +1638,10 @@ namespace Peldatro.BSSeries
         {
             BSImageOptions imgOpt = (BSImageOptions) curVideoOptions.ImageOptions.Clone();
 
-            imgOpt.Brightness = (Byte) 75;
-            imgOpt.Contrast = (Byte) 128;
-            imgOpt.Saturation = (Byte) 128;
-            imgOpt.Hue = (Byte) 128;
+            imgOpt.Brightness = 75;
+            imgOpt.Contrast = 128;
+            imgOpt.Saturation = 128;
+            imgOpt.Hue = 128;
             imgOpt.Sharpness = 7;
 
             return imgOpt;
@@ -2076,10 +2076,10 @@ namespace Peldatro.BSSeries
                     {
                         if (curMonArea.IsEnabled)
                         {
-                            curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelay;
+                            curMonArea.AlarmDelay = this.ProgramMotionDetectionDelay;
                             if (ProgramMotionDetectionDelayList.Count > delayIndex)
-                                curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelayList[delayIndex];
-                            else curMonArea.AlarmDelay = (int)this.ProgramMotionDetectionDelay;
+                                curMonArea.AlarmDelay = this.ProgramMotionDetectionDelayList[delayIndex];
+                            else curMonArea.AlarmDelay = this.ProgramMotionDetectionDelay;
 
                             curMonArea.Sensitivity = this.SensivityScale.Scale(curMonArea.Sensitivity);
                             curConf.MonitoredAreas.Add((MonitoredArea)curMonArea.Clone());
@@ -2510,7 +2510,7 @@ namespace Peldatro.BSSeries
                                 if (TourStarted == _ActionOnPTZEvent.GoToIfAlarmNum.GetValueOrDefault())
                                     return;
                                 StopTour();
-                                ptzController.StartTour((IAMCamera)this, (int)_ActionOnPTZEvent.GoToIfAlarmNum);
+                                ptzController.StartTour(this, (int)_ActionOnPTZEvent.GoToIfAlarmNum);
                             }
                         }
             }

@@ -48,7 +48,7 @@ namespace Peldatro.BSSeries
 			// MemberwiseClone leaves reference fields shared, so the timeout aggregator is cloned
 			// separately. The cast throws InvalidCastException if the aggregator is not
 			// ICloneable.
-			value.networkTimeouts = (INetworkTimeoutAggregator)((ICloneable)networkTimeouts).Clone();
+			value.networkTimeouts = (INetworkTimeoutAggregator)networkTimeouts.Clone();
 			return value;
 		}
 

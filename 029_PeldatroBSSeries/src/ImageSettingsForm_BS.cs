@@ -182,7 +182,7 @@ namespace Peldatro.BSSeries
 			{
 				try
 				{
-					initImageSettings = (BSImageOptions)((ICloneable)camera.GetImageOptions()).Clone();
+					initImageSettings = (BSImageOptions)camera.GetImageOptions().Clone();
 					currentImageSettings = (BSImageOptions)initImageSettings.Clone();
 				}
 				catch (Exception inner)

@@ -23,7 +23,7 @@ namespace Peldatro.BSSeries
             HttpWebRequest httpWebRequest = null;
             try
             {
-                httpWebRequest = HttpSource.GetWebRequest($"http://{IpAddPort}/cgi-bin/systeminfo_cgi?&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}", conString, (IRequestTimeout)base.networkTimeouts);
+                httpWebRequest = HttpSource.GetWebRequest($"http://{IpAddPort}/cgi-bin/systeminfo_cgi?&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}", conString, base.networkTimeouts);
                 ParseGetResponse(new CameraResponse(httpWebRequest, null, 0, true, null, token), ref sysOptions);
             }
             catch (ThreadAbortException)
@@ -45,7 +45,7 @@ namespace Peldatro.BSSeries
             SysOptions sysOptions = null;
             try
             {
-                var response = await HttpSource.GetResponseAsync(new Uri($"http://{IpAddPort}/cgi-bin/systeminfo_cgi?&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}"), conString, (IRequestTimeout)networkTimeouts, null, null, token).ConfigureAwait(false);
+                var response = await HttpSource.GetResponseAsync(new Uri($"http://{IpAddPort}/cgi-bin/systeminfo_cgi?&user={Uri.EscapeDataString(conString.login ?? string.Empty)}&pwd={Uri.EscapeDataString(conString.password ?? string.Empty)}"), conString, networkTimeouts, null, null, token).ConfigureAwait(false);
                 ParseGetResponse(response, ref sysOptions);
             }
             catch (ThreadAbortException)
