@@ -1322,7 +1322,7 @@ namespace Peldatro.RKSeries
             target.outputContactProgramList = source.outputContactProgramList.DeepClone();
             target._conString = (ConString)source._conString.Clone();
             target.networkSettings = (CameraNetworkSettings)source.networkSettings.Clone();
-            target.networkTimeouts = (VideoSource.INetworkTimeoutAggregator)((ICloneable)source.networkTimeouts).Clone();
+            target.networkTimeouts = (VideoSource.INetworkTimeoutAggregator)source.networkTimeouts.Clone();
             target._type = source._type;
             target.cameraID = source.cameraID;
             try

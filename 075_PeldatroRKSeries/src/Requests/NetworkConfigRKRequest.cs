@@ -368,7 +368,7 @@ namespace Peldatro.RKSeries.Requests
 
             ushort? webPortNew = newSet.EthernetSettings?.FirstOrDefault()?.WebPort;
             ushort? webPortOld = oldSet.EthernetSettings?.FirstOrDefault()?.WebPort;
-            if (webPortNew.HasValue && (int?)webPortNew != (int?)webPortOld)
+            if (webPortNew.HasValue && webPortNew != webPortOld)
             {
                 JProperty port_web = new JProperty("port",
                     new JArray(
