@@ -94,7 +94,7 @@ namespace Peldatro.BDRSeries
                 // reach it only through the NetworkTimeouts setter and ResetConnectParams.
                 if (_devicesResponsesRecipient == null)
                 {
-                    _devicesResponsesRecipient = new DevicesResponsesRecipient(ConString, NetworkTimeouts, ((CameraNetworkSettings)NetworkSettings).MACAddress);
+                    _devicesResponsesRecipient = new DevicesResponsesRecipient(ConString, NetworkTimeouts, NetworkSettings.MACAddress);
                 }
 
                 return _devicesResponsesRecipient;
@@ -133,7 +133,7 @@ namespace Peldatro.BDRSeries
                         {
                             // The comparison ignores case, so "BDR24VP8" and "bdr24vp8" both
                             // select DeviceConfiguration24.
-                            switch (((CameraNetworkSettings)NetworkSettings).CameraModel.ToLower())
+                            switch (NetworkSettings.CameraModel.ToLower())
                             {
                                 case "bdr16v":
                                 case "bdr16vp":
@@ -307,19 +307,19 @@ namespace Peldatro.BDRSeries
 
         public override void FillDeviceInfo()
         {
-            if (!((CameraNetworkSettings)NetworkSettings).infoFilled)
+            if (!NetworkSettings.infoFilled)
             {
                 lock (SyncObject)
                 {
                     // Checked again under the lock so two threads do not fill the info twice. With
                     // no configuration, infoFilled stays false and every call tries again.
-                    if (!((CameraNetworkSettings)NetworkSettings).infoFilled && (deviceConfiguration != null))
+                    if (!NetworkSettings.infoFilled && (deviceConfiguration != null))
                     {
                         Connect();
                         deviceConfiguration.FillDeviceInfo();
                         deviceConfiguration.FillNetworkSettings(NetworkSettings);
 
-                        ((CameraNetworkSettings)NetworkSettings).infoFilled = true;
+                        NetworkSettings.infoFilled = true;
 
                         // An unknown firmware sets SysVer to an empty string, not null.
                         SysOptions.SysVer = deviceConfiguration.FirmwareVersion != null ? deviceConfiguration.FirmwareVersion.ToString() : "";
@@ -514,7 +514,7 @@ namespace Peldatro.BDRSeries
 
             // A model without a reboot command fails before the lock is taken.
             if (string.IsNullOrEmpty(rebootCommand))
-                throw new DeviceRebootCommandNotSpecified(ConString, ((CameraNetworkSettings)NetworkSettings).CameraModel);
+                throw new DeviceRebootCommandNotSpecified(ConString, NetworkSettings.CameraModel);
 
             lock (SyncObject)
             {
@@ -561,7 +561,7 @@ namespace Peldatro.BDRSeries
 
             if (string.IsNullOrEmpty(cmd))
 
-                throw new DeviceSetDefaultParametersNotSpecified(ConString, ((CameraNetworkSettings)NetworkSettings).CameraModel);
+                throw new DeviceSetDefaultParametersNotSpecified(ConString, NetworkSettings.CameraModel);
 
             lock (SyncObject)
             {
@@ -595,7 +595,7 @@ namespace Peldatro.BDRSeries
                 cmd = deviceConfiguration.GetNetworkRestartCommandText(networkOptions);
 
             if (string.IsNullOrEmpty(cmd))
-                throw new DeviceNetworkRestartNotSpecified(ConString, ((CameraNetworkSettings)NetworkSettings).CameraModel);
+                throw new DeviceNetworkRestartNotSpecified(ConString, NetworkSettings.CameraModel);
 
             // The sentinel "no update" means the settings already match, so nothing is sent and
             // the method returns false.
@@ -618,7 +618,7 @@ namespace Peldatro.BDRSeries
 
                         if (NetworkSettings != null)
                         {
-                            ((CameraNetworkSettings)NetworkSettings).networkFilled = false;
+                            NetworkSettings.networkFilled = false;
                         }
 
                         deviceConfiguration.ReleaseNetworkInfo();

@@ -275,12 +275,12 @@ namespace Peldatro.BDRSeries
 		{
 			var responseObject = nvrDeviceContext.GetResponseJSONObject("/config_file/connection_config.json",
 				"GET") as Dictionary<String, Object>;
-			if (responseObject != null && ((Dictionary<String, Object>)responseObject).Keys.Contains("Camera_Connect_Setting"))
+			if (responseObject != null && responseObject.Keys.Contains("Camera_Connect_Setting"))
 			{
 				responseObject = responseObject["Camera_Connect_Setting"] as Dictionary<String, Object>;
 				if (responseObject != null)
 				{
-					var matches = ((Dictionary<String, Object>)responseObject).Keys.Select(k => channelNameTemplate.Match(k)).
+					var matches = responseObject.Keys.Select(k => channelNameTemplate.Match(k)).
 						Where(r => r.Success);
 					foreach (var match in matches)
 					{
@@ -296,7 +296,7 @@ namespace Peldatro.BDRSeries
 							channels.Add(channel);
 						}
 						channel.ParseStreamInfo(match.Groups["streamName"].Value,
-							((Dictionary<String, Object>)responseObject)[match.ToString()] as Dictionary<String, Object>);
+							responseObject[match.ToString()] as Dictionary<String, Object>);
 					}
 
 					ActualizeChannelsConfig();
@@ -344,7 +344,7 @@ namespace Peldatro.BDRSeries
 			accountSettings.Clear();
 			var settings = nvrDeviceContext.GetResponseJSONObject("/config_file/account_config.json",
 				"GET") as Dictionary<String, Object>;
-			if (settings != null && ((Dictionary<String, Object>)settings).Keys.Contains("Account_Setting"))
+			if (settings != null && settings.Keys.Contains("Account_Setting"))
 			{
 				settings = settings["Account_Setting"] as Dictionary<String, Object>;
 				foreach (String key in settings.Keys)

@@ -23,7 +23,7 @@ namespace Peldatro.BDRSeries
         public object Clone() {
             var result = (DeviceTypeSpecificStoredParameters)this.MemberwiseClone();
 
-            result.networkTimeouts = (VideoSource.INetworkTimeoutAggregator)((ICloneable)networkTimeouts).Clone();
+            result.networkTimeouts = (VideoSource.INetworkTimeoutAggregator)networkTimeouts.Clone();
 
             return result;
         }

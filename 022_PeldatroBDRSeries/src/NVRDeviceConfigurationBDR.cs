@@ -412,7 +412,7 @@ namespace Peldatro.BDRSeries
                 if(string.IsNullOrEmpty(conString.ip))
                     throw new WrongIPAddressException("<>");
 
-                req = HttpSource.GetWebRequest(string.Format(@"http://{0}{1}{2}", conString.ip, conString.port > 0 ? ":" + conString.port : "", uri), conString, (IRequestTimeout)NetworkTimeouts);
+                req = HttpSource.GetWebRequest(string.Format(@"http://{0}{1}{2}", conString.ip, conString.port > 0 ? ":" + conString.port : "", uri), conString, NetworkTimeouts);
 
                 // The Authorization and Cookie headers are sent only once authParams has entries,
                 // that is, after a 401 challenge or a stored cookie. The very first request goes
