@@ -385,7 +385,7 @@ namespace Peldatro.BSVKSeries
 						TcpPort = (int)ds.deviceport;
 						WebPort = (int)ds.httpport;
 						//кол-во каналов
-						ChannelTotal = (int)ds.systeminfo.video_chns;
+						ChannelTotal = ds.systeminfo.video_chns;
 						//модель
 						Model = ds.Model;
 						if (Constants.CorrespondenceTable.ContainsKey(Model))
