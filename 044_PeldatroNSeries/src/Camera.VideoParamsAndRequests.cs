@@ -555,8 +555,7 @@ namespace Peldatro.NSeries
 
 		public override void ConfigureVideo(object settings)
 		{
-			NSeriesVideoOptions nseriesVideoOptions = (NSeriesVideoOptions)settings;
-			SetVideoConfig(nseriesVideoOptions);
+			SetVideoConfig((NSeriesVideoOptions)settings);
 		}
 
 		public override bool TryGetForm(SettingsCategory type, out ISettingsChangedNotifier form)
