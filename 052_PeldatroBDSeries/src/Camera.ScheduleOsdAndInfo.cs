@@ -456,9 +456,7 @@ namespace Peldatro.BDSeries
 
         public override CheckFirmwareStates CheckFirmwareVersion(string file)
 		{
-            CheckFirmwareStates state = CheckFirmwareStates.OK;
-
-			return state;
+			return CheckFirmwareStates.OK;
 		}
 
 		private string[] camVariantsList()

@@ -136,8 +136,7 @@ namespace Peldatro.BDSeries
         /// </summary>
         public object Clone()
         {
-            CameraSettingParam clone = new CameraSettingParam((string[])values.Clone(), new List<string>(formates));
-            return clone;
+            return new CameraSettingParam((string[])values.Clone(), new List<string>(formates));
         }
     }
 }
