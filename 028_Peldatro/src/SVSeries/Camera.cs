@@ -499,12 +499,10 @@ namespace Peldatro.SVSeries
             try
             {
                 securityLevel = GetUserSecurityLevel();
-                VideoSource.IAMSysOptions net1 = GetSysConfig();
-                UpdateParams(net1);
+                UpdateParams(GetSysConfig());
                 camSupportFunctions = SupportFunctions.Distribute(_camModel, SVFirmwareVersion);
                 UpdateParams(GetOSDConfig());
-                VideoSource.IAMNetworkOptions net = GetNetworkConfig();
-                UpdateParams(net);
+                UpdateParams(GetNetworkConfig());
                 networkSettings.CameraSeries = _type;
                 networkSettings.networkFilled = true;
                 networkSettings.infoFilled = true;
@@ -591,8 +589,7 @@ namespace Peldatro.SVSeries
             }
             if (value is TextOverlay)
             {
-                TextOverlay txt = (TextOverlay)value;
-                specificParams.textOverlay = txt;
+                specificParams.textOverlay = (TextOverlay)value;
                 if (string.IsNullOrEmpty(specificParams.textOverlay.Title))
                 {
                     specificParams.textOverlay.Title = this.deviceName;
@@ -2290,8 +2287,7 @@ namespace Peldatro.SVSeries
             {
                 base.ReadCameraTypeParameters(value);
                 var formatter = new BinaryFormatter();
-                object tmp = formatter.Deserialize(value);
-                specificParams = (CameraTypeSpecificParameters)tmp;
+                specificParams = (CameraTypeSpecificParameters)formatter.Deserialize(value);
                 if (specificParams.textOverlay == null)
                     specificParams.textOverlay = new VideoSource.TextOverlay();
                 if (specificParams.networkTimeouts == null)

@@ -125,8 +125,7 @@ public class SVSeriesImageSettings: BaseImageSettings
 
     public static double Scale(int value)
     {
-        double res = Math.Round(Math.Round(value * 2.55, 1, MidpointRounding.AwayFromZero), MidpointRounding.AwayFromZero);
-        return res;
+        return Math.Round(Math.Round(value * 2.55, 1, MidpointRounding.AwayFromZero), MidpointRounding.AwayFromZero);
     }
 
     public override void ParseDeviceResponse(Hashtable response)
