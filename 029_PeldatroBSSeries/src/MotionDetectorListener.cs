@@ -259,8 +259,7 @@ namespace Peldatro.BSSeries
 					if (match.Length > 0 && match.Groups[1].Length > 0)
 					{
 						int channelNum = Convert.ToInt32(match.Groups[1].Value);
-						MotionString am = new MotionString(channelNum, alarmType, AlarmState.Active);
-						channelAlarmMessages.Add(am);
+						channelAlarmMessages.Add(new MotionString(channelNum, alarmType, AlarmState.Active));
 					}
 				}
 				channelAlarmMessages = channelAlarmMessages.Where(d => d.channel == Camera.conString.channel).ToList();
