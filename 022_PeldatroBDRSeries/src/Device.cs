@@ -735,8 +735,7 @@ namespace Peldatro.BDRSeries
 
         public override void ConfigureVideo(Object settings) 
         {
-            BDRSeriesVideoOptions param = (BDRSeriesVideoOptions)settings;
-            SetVideoConfig(param);
+            SetVideoConfig((BDRSeriesVideoOptions)settings);
         }
         
         public override Boolean TryGetForm(SettingsCategory type, out ISettingsChangedNotifier form)

@@ -412,8 +412,7 @@ namespace Peldatro.BDRSeries
             catch (Exception exc) {
                 // Any other failure is wrapped with the device IP and the requested time. This
                 // needs ConString to be non-null.
-                PlaybackStartException playbackStartException = new PlaybackStartException(nvrDeviceContext.ConString.ip, initTime, exc);
-                throw playbackStartException;
+                throw new PlaybackStartException(nvrDeviceContext.ConString.ip, initTime, exc);
             }
         }
     }
