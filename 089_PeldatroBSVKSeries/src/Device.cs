@@ -116,8 +116,7 @@ namespace Peldatro.BSVKSeries
 
         public string GetDeviceModel(ConString conString)
         {
-            string strDeviceModel = "";
-            return strDeviceModel;
+            return "";
         }
 
         #region Image options
