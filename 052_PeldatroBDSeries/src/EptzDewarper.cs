@@ -175,7 +175,7 @@ namespace Peldatro.BDSeries
             {
                 if (dll_ptz_handle == -1)
                 {
-                    dll_ptz_handle = GlobalMembersFisheyedll.Fisheye_NewObj();
+                    dll_ptz_handle = FishEyeNativeMethods.Fisheye_NewObj();
                 }
             }
             catch (Exception e)
@@ -233,7 +233,7 @@ namespace Peldatro.BDSeries
             {
                 lock (eptzDllSync)
                 {
-                    GlobalMembersFisheyedll.Fisheye_SetParameters(this.dll_ptz_handle, CamResolution.Width, CamResolution.Height, CamResolution.Width / 2, CamResolution.Height / 2, this.diameter, this.focalLength, (int) this.projection, 0, ref this.bihInImage);
+                    FishEyeNativeMethods.Fisheye_SetParameters(this.dll_ptz_handle, CamResolution.Width, CamResolution.Height, CamResolution.Width / 2, CamResolution.Height / 2, this.diameter, this.focalLength, (int) this.projection, 0, ref this.bihInImage);
                 }
             }
             catch (Exception e)
@@ -446,11 +446,11 @@ namespace Peldatro.BDSeries
                             {
                                 if (this.location == EPTZCamLocation.Ceiling && frame.ContentPtr != IntPtr.Zero)
                                 {
-                                    GlobalMembersFisheyedll.Fisheye_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
+                                    FishEyeNativeMethods.Fisheye_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
                                 }
                                 else if (frame.ContentPtr != IntPtr.Zero)
                                 {
-                                    GlobalMembersFisheyedll.Fisheye_Wall_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
+                                    FishEyeNativeMethods.Fisheye_Wall_Dewarp(this.dll_ptz_handle, this.Pan, this.Tilt, this.zoom, ref bihInImage, frame.ContentPtr, ref bihOutImage, this.bufferFrame.ContentPtr, outputSize.Width, outputSize.Height);
                                 }
                             }
                         }
@@ -541,7 +541,7 @@ namespace Peldatro.BDSeries
                 {
                     lock (this.eptzDllSync)
                     {
-                        GlobalMembersFisheyedll.Fisheye_Free(this.dll_ptz_handle);
+                        FishEyeNativeMethods.Fisheye_Free(this.dll_ptz_handle);
                     }
                 }
             }

@@ -1,4 +1,4 @@
-/* Stand-in for the vendor dewarping library FishEye.dll, as 052 (GlobalMembersFisheyedll.cs, EptzDewarper.cs)
+/* Stand-in for the vendor dewarping library FishEye.dll, as 052 (FishEyeNativeMethods.cs, EptzDewarper.cs)
  * calls it: Fisheye_NewObj / Fisheye_Free hand out and release a dewarper, Fisheye_SetParameters gives it the
  * fisheye picture (size, circle centre and diameter, lens focal length, projection), Fisheye_Dewarp renders the
  * perspective view of a ceiling-mounted lens and Fisheye_Wall_Dewarp that of a wall-mounted one.

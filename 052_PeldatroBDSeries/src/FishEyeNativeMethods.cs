@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Peldatro.BDSeries 
 {
-    internal static class GlobalMembersFisheyedll
+    internal static class FishEyeNativeMethods
     {
     
         public const string FishEyeDll = "FishEye.dll";
