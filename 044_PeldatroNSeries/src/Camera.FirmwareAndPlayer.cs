@@ -180,8 +180,8 @@ namespace Peldatro.NSeries
             HttpWebRequest request = null;
             try
             {
-                FileInfo f = new FileInfo(fileName);
-                if (!f.Exists)
+                FileInfo fileInfo = new FileInfo(fileName);
+                if (!fileInfo.Exists)
                 {
                     throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fileName));
                 }
@@ -201,7 +201,7 @@ namespace Peldatro.NSeries
                 request.ServicePoint.Expect100Continue = false;
 
                 string strData = "--" + boundary + "\r\n";
-                strData += "Content-Disposition: form-data; name=\"SetFileName\"; filename=\"" + f.Name + "\"\r\n";
+                strData += "Content-Disposition: form-data; name=\"SetFileName\"; filename=\"" + fileInfo.Name + "\"\r\n";
                 strData += "Content-Type: application/octet-stream\r\n\r\n";
 
                 string strTrailer = "\r\n--" + boundary + "--\r\n";
@@ -209,7 +209,7 @@ namespace Peldatro.NSeries
                 byte[] dataBytes = enc.GetBytes(strData);
                 byte[] trailerBytes = enc.GetBytes(strTrailer);
 
-                request.ContentLength = dataBytes.Length + f.Length + trailerBytes.Length;
+                request.ContentLength = dataBytes.Length + fileInfo.Length + trailerBytes.Length;
                 using (Stream stream = request.GetRequestStream())
                 {
                     stream.Write(dataBytes, 0, dataBytes.Length);
@@ -228,7 +228,7 @@ namespace Peldatro.NSeries
                 }
 
                 CameraResponse response = new CameraResponse(request, null);
-                OnFileUploadFinished(this, f.FullName, true);
+                OnFileUploadFinished(this, fileInfo.FullName, true);
             }
             catch (ThreadAbortException)
             {
@@ -629,31 +629,31 @@ namespace Peldatro.NSeries
                     throw new PermissionRestrictionException(_conString, securityLevel);
                 }
                 // проверка параметров
-                FileInfo f = new FileInfo(file);
-                if (!f.Exists)
+                FileInfo fileInfo = new FileInfo(file);
+                if (!fileInfo.Exists)
                 {
                     throw new FileNotFoundException(String.Format(Messages.MSG_FileNotFound, file));
                 }
-                switch (f.Extension)
+                switch (fileInfo.Extension)
                 {
                     case Peldatro.Camera.Constants.lang:
-                        UploadCameraLanguage(f.FullName);
+                        UploadCameraLanguage(fileInfo.FullName);
                         break;
                     case Peldatro.Camera.Constants.img:
                     case Peldatro.Camera.Constants.bin:
-                        if (CheckFirmwareFile(f.FullName) != CheckFirmwareStates.UnknownFileType)
-                            UploadCameraFirmware(f.FullName, cancelSource);
+                        if (CheckFirmwareFile(fileInfo.FullName) != CheckFirmwareStates.UnknownFileType)
+                            UploadCameraFirmware(fileInfo.FullName, cancelSource);
                         else throw new IncompatibleFirmwareFileException(conString.ip);
                         break;
                     case ".p12":
-						UploadCameraCertificate(f.FullName, cancelSource);
+						UploadCameraCertificate(fileInfo.FullName, cancelSource);
 						break;
 
                     case Peldatro.Camera.Constants.bst:
-                        UploadCameraFirmware(f.FullName, cancelSource);
+                        UploadCameraFirmware(fileInfo.FullName, cancelSource);
                         break;
                     default:
-                        throw new UnknownFirmwareTypeException(f.Extension);
+                        throw new UnknownFirmwareTypeException(fileInfo.Extension);
 
                 }
 
@@ -709,8 +709,8 @@ namespace Peldatro.NSeries
             try
             {
                 timerStopEvent.Reset();
-                FileInfo f = new FileInfo(fileName);
-                if (!f.Exists)
+                FileInfo fileInfo = new FileInfo(fileName);
+                if (!fileInfo.Exists)
                 {
                     throw new FileNotFoundException(String.Format(Messages.MSG_FileNotFound, fileName));
                 }
@@ -762,7 +762,7 @@ namespace Peldatro.NSeries
               
 
                 string strData = "--" + boundary + "\r\n";
-                strData += "Content-Disposition: form-data; name=\"SetFWFileName\"; filename=\"" + f.Name + "\"\r\n";
+                strData += "Content-Disposition: form-data; name=\"SetFWFileName\"; filename=\"" + fileInfo.Name + "\"\r\n";
                 strData += "Content-Type: application/octet-stream\r\n\r\n";
 
                 string strTrailer = "\r\n--" + boundary + "--\r\n";
@@ -770,7 +770,7 @@ namespace Peldatro.NSeries
                 byte[] dataBytes = enc.GetBytes(strData);
                 byte[] trailerBytes = enc.GetBytes(strTrailer);
 
-                request.ContentLength = dataBytes.Length + f.Length + trailerBytes.Length;
+                request.ContentLength = dataBytes.Length + fileInfo.Length + trailerBytes.Length;
 
 
                 using (Stream stream = request.GetRequestStream())
@@ -808,7 +808,7 @@ namespace Peldatro.NSeries
                         CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture,
                         CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture
                     };
-                    progressThread.Start(f.FullName);
+                    progressThread.Start(fileInfo.FullName);
                 }
                 else
                     timerStopEvent.Set();
@@ -837,7 +837,7 @@ namespace Peldatro.NSeries
                     }
                     timerStopEvent.Reset();
                 }
-                OnFileUploadFinished(this, f.FullName, true);
+                OnFileUploadFinished(this, fileInfo.FullName, true);
                 sysOptions = null;
             }
             // прерывание потока
@@ -880,14 +880,14 @@ namespace Peldatro.NSeries
 
             try
             {
-                FileInfo f = new FileInfo(fileName);
-                if (!f.Exists)
+                FileInfo fileInfo = new FileInfo(fileName);
+                if (!fileInfo.Exists)
                 {
                     throw new FileNotFoundException(string.Format(Messages.MSG_FileNotFound, fileName));
                 }
-                HttpSource.UploadFile("/cgi-bin/admin/uploadfile", _conString, new FileStream(fileName, FileMode.Open, FileAccess.Read), cancelToken, 100000, $"form-data; name=\"SetCertFileName\"; filename=\"{f.Name}\"", "application/x-pkcs12", null);
+                HttpSource.UploadFile("/cgi-bin/admin/uploadfile", _conString, new FileStream(fileName, FileMode.Open, FileAccess.Read), cancelToken, 100000, $"form-data; name=\"SetCertFileName\"; filename=\"{fileInfo.Name}\"", "application/x-pkcs12", null);
 
-                OnFileUploadFinished(this, f.FullName, true);
+                OnFileUploadFinished(this, fileInfo.FullName, true);
             }
             // прерывание потока
             catch (ThreadAbortException)

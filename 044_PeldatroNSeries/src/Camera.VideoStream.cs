@@ -328,18 +328,18 @@ namespace Peldatro.NSeries
             {
                 if (this.sysOptions != null && this.sysOptions.SysVer != "")
                 {
-                    string[] tmp = this.sysOptions.SysVer.Split('.');
-                    if (tmp.Length >= 4)
+                    string[] versionParts = this.sysOptions.SysVer.Split('.');
+                    if (versionParts.Length >= 4)
                     {
-                        string tmp2 = tmp[3];
+                        string fourthPart = versionParts[3];
                         int len = 0;
-                        char[] tmp3 = tmp2.ToCharArray();
-                        foreach (char tmp4 in tmp3)
+                        char[] fourthPartChars = fourthPart.ToCharArray();
+                        foreach (char ch in fourthPartChars)
                         {
-                            if (tmp4 >= '0' && tmp4 <= '9') ++len;
+                            if (ch >= '0' && ch <= '9') ++len;
                             else break;
                         }
-                        fwNum = int.Parse(tmp2.Substring(0, len));
+                        fwNum = int.Parse(fourthPart.Substring(0, len));
                     }
                 }
             }
