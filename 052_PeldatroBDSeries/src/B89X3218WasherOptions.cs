@@ -20,26 +20,26 @@ namespace Peldatro.BDSeries
 
         public static B89X3218WasherOptions Parse(Hashtable table)
         {
-            B89X3218WasherEnabled en;
-            int x, x1, x2;
+            B89X3218WasherEnabled enabled;
+            int washerOnDelay, wiperOnDelay, washingDuration;
 
             var key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherEnabled.ToLower();
-            if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), out en)))
+            if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), out enabled)))
                 return null;
 
             key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherOnDelay.ToLower();
-            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x)))
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out washerOnDelay)))
                 return null;
 
             key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWiperOnDelay;
-            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x1)))
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out wiperOnDelay)))
                 return null;
 
             key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWashingDuration;
-            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out x2)))
+            if (!(table.ContainsKey(key) && int.TryParse(table[key].ToString(), out washingDuration)))
                 return null;
 
-            return new B89X3218WasherOptions(en, x, x1, x2);
+            return new B89X3218WasherOptions(enabled, washerOnDelay, wiperOnDelay, washingDuration);
         }
     }
 }
