@@ -104,16 +104,16 @@ namespace Peldatro.AlarmListeners.SVSeries
                 case AlarmType.Motion:
                     {
                         bool alarmStatus;
-                        string s;
-                        alarmStatus = data.TryGetValue("md#", out s) && s == "active";
+                        string value;
+                        alarmStatus = data.TryGetValue("md#", out value) && value == "active";
                         UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.Motion, alarmStatus));
                     }
                     break;
                 case AlarmType.Input:
                     {
                         bool alarmStatus;
-                        string s;
-                        alarmStatus = data.TryGetValue("input#", out s) && s == "active";
+                        string value;
+                        alarmStatus = data.TryGetValue("input#", out value) && value == "active";
                         UpdateAlarmStatus(new AlarmStatusChangedArgs(AlarmType.Input, alarmStatus));
                     }
                     break;

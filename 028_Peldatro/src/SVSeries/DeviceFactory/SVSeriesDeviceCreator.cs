@@ -19,8 +19,8 @@ public class SVSeriesDeviceCreator : BaseDeviceCreator
 		SysOptions sysOptions = null;
         if (type != CamType.Peldatro_SV_SERIES)
         {
-            var r = WebSourceView.HttpSource.GetCameraResponse(@"/cgi-bin/admin/admin.cgi?action=get.system.information&format=inf", conString, networkTimeouts, 0, null, token);
-            sysOptions = ParseResponse(r);
+            var response = WebSourceView.HttpSource.GetCameraResponse(@"/cgi-bin/admin/admin.cgi?action=get.system.information&format=inf", conString, networkTimeouts, 0, null, token);
+            sysOptions = ParseResponse(response);
         }
 
         return CreateDevice(conString, model, type, sysOptions);
