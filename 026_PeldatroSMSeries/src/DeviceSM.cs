@@ -168,14 +168,14 @@ namespace Peldatro.SMSeries
             try
             {
                 var dr = new Requests.XmlserviceRequest(conString, networkTimeouts);
-                var as_ = dr.GetAllSettingsAsync().GetAwaiter().GetResult();
-                securityLevel = GetUserSecurityLevel(as_.UserOptions);
+                var allSettings = dr.GetAllSettingsAsync().GetAwaiter().GetResult();
+                securityLevel = GetUserSecurityLevel(allSettings.UserOptions);
                 SysOptions sysOptions;
-                sysOptions = as_.SysOptions;
+                sysOptions = allSettings.SysOptions;
                 CamModel = sysOptions.SysModel;
                 DeviceName = sysOptions.SysName;
                 FirmwareVersion = new SMFirmwareVersion(sysOptions.SysVer);
-                UpdateNetworkConfig(as_.NetworkSetings);
+                UpdateNetworkConfig(allSettings.NetworkSetings);
                 networkSettings.CameraModel = _camModel;
                 networkSettings.CameraName = DeviceName;
                 return base.FillCamInfo();
@@ -704,8 +704,8 @@ namespace Peldatro.SMSeries
         public override List<UserOptions> GetUserConfig()
         {
             var request = new Requests.XmlserviceRequest(conString, networkTimeouts);
-            var as_ = request.GetAllSettingsAsync().GetAwaiter().GetResult();
-            return as_.UserOptions;
+            var allSettings = request.GetAllSettingsAsync().GetAwaiter().GetResult();
+            return allSettings.UserOptions;
         }
         public override HHERR_CODE SetUserConfig(List<UserOptions> opt)
         {
@@ -756,8 +756,8 @@ namespace Peldatro.SMSeries
         public override IAMSysOptions GetSysConfig()
         {
             var request = new Requests.XmlserviceRequest(conString, networkTimeouts);
-            var as_ = request.GetAllSettingsAsync().GetAwaiter().GetResult();
-            return as_.SysOptions;
+            var allSettings = request.GetAllSettingsAsync().GetAwaiter().GetResult();
+            return allSettings.SysOptions;
         }
         public override void SetSysConfig(IAMSysOptions opt)
         {
