@@ -1049,16 +1049,16 @@ namespace Peldatro.RKSeries
         /// <returns>Параметры настройки соединения, установленные по умолчанию</returns>
         public override IAMDefaultConnectOptions GetDefaultConnectOptions()
         {
-            var eps = new ConString();
-            eps.ip = "192.168.0.99";
-            eps.port = 80;
-            eps.login = null;       // все устройства с undefined логином
-            eps.password = null;    // все устройства с undefined паролем
+            var defaultConString = new ConString();
+            defaultConString.ip = "192.168.0.99";
+            defaultConString.port = 80;
+            defaultConString.login = null;       // все устройства с undefined логином
+            defaultConString.password = null;    // все устройства с undefined паролем
 
-            var idcs = new DefaultConnectOptions();
-            idcs.DefaultConString = eps;
+            var defaultOptions = new DefaultConnectOptions();
+            defaultOptions.DefaultConString = defaultConString;
 
-            return idcs;
+            return defaultOptions;
         }
 
         /// <summary>
@@ -1201,9 +1201,9 @@ namespace Peldatro.RKSeries
 
             Disconnect();
 
-            var configue = GetDefaultConnectOptions();
-            conString.login = configue.DefaultConString.login;
-            conString.password = configue.DefaultConString.password;
+            var defaultOptions = GetDefaultConnectOptions();
+            conString.login = defaultOptions.DefaultConString.login;
+            conString.password = defaultOptions.DefaultConString.password;
         }
 
         public override FirmwareFileType[] GetFirmwareFileTypes()
