@@ -486,10 +486,10 @@ namespace Peldatro.BDRSeries
 			if (response != null)
 			{
 				var hexPlaybackBar = Convert.ToString(response["PbBar"]);
-				var intevals = ParsePlaybackBar(HexConvert.StringToByteArray(hexPlaybackBar), interval.lowBound);
-				if (0 < intevals.Count)
+				var intervals = ParsePlaybackBar(HexConvert.StringToByteArray(hexPlaybackBar), interval.lowBound);
+				if (0 < intervals.Count)
 				{
-					foreach (var bound in intevals)
+					foreach (var bound in intervals)
 					{
 						var lastBound = 0 < bounds.Count ? bounds.Last() : null;
 						// Joins spans that continue across a slice boundary one second later into
