@@ -78,7 +78,7 @@ public class TalkHandler : BaseTalkHandler
             }
             catch (SocketException e)
             {
-                if (e.SocketErrorCode != SocketError.TimedOut || successfullSendSoundCount < minSuccessfullSendSoundCount)
+                if (e.SocketErrorCode != SocketError.TimedOut || successfulSendSoundCount < minSuccessfulSendSoundCount)
                     throw e;
             }
 
@@ -97,8 +97,8 @@ public class TalkHandler : BaseTalkHandler
         }
     }
 
-    static int minSuccessfullSendSoundCount = 5;
-    int successfullSendSoundCount = 0;
+    static int minSuccessfulSendSoundCount = 5;
+    int successfulSendSoundCount = 0;
 
     protected override void CloseDeviceConnection()
     {
@@ -202,7 +202,7 @@ public class TalkHandler : BaseTalkHandler
                 {
                     if (socket.Send(content, offset, length, SocketFlags.None) == length)
                     {
-                        successfullSendSoundCount++;
+                        successfulSendSoundCount++;
                     }
                 }
             }
