@@ -30,7 +30,7 @@ namespace Peldatro.BSSeries
     {
         #region data
 
-        #region camera models constnats
+        #region camera models constants
 
         public const String BS1114 = "BS1114";
 
@@ -183,7 +183,7 @@ namespace Peldatro.BSSeries
             set { _macAddress = value; }
         }
 
-        public ScaleValue SensivityScale => new ScaleValue(5, 100, 0, 100);
+        public ScaleValue SensitivityScale => new ScaleValue(5, 100, 0, 100);
 
         public Camera(string camModel = null)
         {
@@ -2081,7 +2081,7 @@ namespace Peldatro.BSSeries
                                 curMonArea.AlarmDelay = this.ProgramMotionDetectionDelayList[delayIndex];
                             else curMonArea.AlarmDelay = this.ProgramMotionDetectionDelay;
 
-                            curMonArea.Sensitivity = this.SensivityScale.Scale(curMonArea.Sensitivity);
+                            curMonArea.Sensitivity = this.SensitivityScale.Scale(curMonArea.Sensitivity);
                             curConf.MonitoredAreas.Add((MonitoredArea)curMonArea.Clone());
                         }
                     }
@@ -2124,7 +2124,7 @@ namespace Peldatro.BSSeries
                 foreach (MonitoredArea monitoredArea in detConfig.MonitoredAreas)
                 {
                     MonitoredArea areaCopy = (MonitoredArea)monitoredArea.Clone();
-                    areaCopy.Sensitivity = this.SensivityScale.ReverseScale(areaCopy.Sensitivity);
+                    areaCopy.Sensitivity = this.SensitivityScale.ReverseScale(areaCopy.Sensitivity);
                     curMoveDet.MonitoredAreas.Add(areaCopy);
                     j++;
                 }

@@ -308,7 +308,7 @@ namespace Peldatro.BSSeries
 				CameraResponse httpResponse = new CameraResponse(httpWebRequest, null, 0, true, null, new CancellationToken(),
 																				true);
 
-				int sensivity = 0;
+				int sensitivity = 0;
 				int MonitoredAreaCount = 0;
 				int Area_X = 0;
 				int Area_Y = 0;
@@ -337,43 +337,43 @@ namespace Peldatro.BSSeries
 					Area_H = 0;
 					foreach (Match match in MonitoredArea_matches)
 					{
-						var Parametr = match.Groups[1].Value.ToString();
-						var ParametrValue = match.Groups[2].Value.ToString();
+						var parameterName = match.Groups[1].Value.ToString();
+						var parameterValue = match.Groups[2].Value.ToString();
 
 						regex_str = "sensitivity";
-						if (Parametr == regex_str)
+						if (parameterName == regex_str)
 						{
-							sensivity = Convert.ToInt32(ParametrValue);
+							sensitivity = Convert.ToInt32(parameterValue);
 						}
 
 						regex_str = $@"motionarea{i}_x";
-						if (Parametr == regex_str)
+						if (parameterName == regex_str)
 						{
-							Area_X = Convert.ToInt32(ParametrValue);
+							Area_X = Convert.ToInt32(parameterValue);
 						}
 
 						regex_str = $@"motionarea{i}_y";
-						if (Parametr == regex_str)
+						if (parameterName == regex_str)
 						{
-							Area_Y = Convert.ToInt32(ParametrValue);
+							Area_Y = Convert.ToInt32(parameterValue);
 						}
 
 						regex_str = $@"motionarea{i}_w";
-						if (Parametr == regex_str)
+						if (parameterName == regex_str)
 						{
-							Area_W = Convert.ToInt32(ParametrValue);
+							Area_W = Convert.ToInt32(parameterValue);
 						}
 
 						regex_str = $@"motionarea{i}_h";
-						if (Parametr == regex_str)
+						if (parameterName == regex_str)
 						{
-							Area_H = Convert.ToInt32(ParametrValue);
+							Area_H = Convert.ToInt32(parameterValue);
 						}
 					}
 
 					if (Area_H != 0 && Area_W != 0)
 					{
-						monitoredArea.Sensitivity = sensivity;
+						monitoredArea.Sensitivity = sensitivity;
 						monitoredArea.IsEnabled = true;
 						monitoredArea.Bounds = new System.Drawing.Rectangle(Area_X, Area_Y, Area_W, Area_H);
 						threshold.MonitoredAreas.Add(monitoredArea);
