@@ -9,7 +9,7 @@ namespace Peldatro.NSeries
 	public class NProfileInfo : VideoProfileInfo
 	{
 		const string SelectProfileName = "root.streamprofile.i{0}.video.name";
-		const string SelectProfileSourse = "root.streamprofile.i{0}.video.source";
+		const string SelectProfileSource = "root.streamprofile.i{0}.video.source";
 		const string SelectUri = "root.general.network.rtsp.r{0}.umedia";
 		const string SelectCodec = "root.streamprofile.i{0}.video.codec";
 
@@ -119,7 +119,7 @@ namespace Peldatro.NSeries
 
 		public static string GetViewAreaIndex(string profileKey)
 		{
-			return string.Format(SelectProfileSourse, profileKey);
+			return string.Format(SelectProfileSource, profileKey);
 		}
 
 		public static string GetVideoFormat(string profileKey)
