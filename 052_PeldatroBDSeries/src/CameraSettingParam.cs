@@ -13,7 +13,7 @@ namespace Peldatro.BDSeries
     public class CameraSettingParam : ICloneable
     {
         private string[] values;
-        private List<string> formates;
+        private List<string> formats;
 
         public string this[StreamFormat format]
         {
@@ -76,13 +76,13 @@ namespace Peldatro.BDSeries
 
         public string[] Values { get { return values; } }
 
-        public bool IsMJPEGSupport { get { return formates.Contains("mjpeg"); } }
+        public bool IsMJPEGSupport { get { return formats.Contains("mjpeg"); } }
 
-        public bool IsMPEG4Support { get { return formates.Contains("mpeg4"); } }
+        public bool IsMPEG4Support { get { return formats.Contains("mpeg4"); } }
 
-        public bool IsH264Support { get { return formates.Contains("h264"); } }
+        public bool IsH264Support { get { return formats.Contains("h264"); } }
 
-        public bool IsH264_2Support { get { return formates.Contains("h264_2"); } }
+        public bool IsH264_2Support { get { return formats.Contains("h264_2"); } }
 
         public static string DisableValue { get { return "disable"; } }
 
@@ -99,23 +99,23 @@ namespace Peldatro.BDSeries
             }
         }
 
-        public CameraSettingParam(string presentation, string formates)
+        public CameraSettingParam(string presentation, string formats)
         {
             // Empty entries are removed, so "a,,b" gives two values and shifts later slots.
             values = presentation.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            this.formates = new List<string>(formates.ToLower().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            this.formats = new List<string>(formats.ToLower().Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             // One extra value beyond the listed formats is taken as a second H264 stream, e.g.
             // formats "mjpeg,h264" with three values adds "h264_2". Only one name is ever added.
-            if (this.formates.Count < values.Length)
+            if (this.formats.Count < values.Length)
             {
-                this.formates.Add("h264_2");
+                this.formats.Add("h264_2");
             }
         }
 
-        public CameraSettingParam(string[] values, List<string> formates)
+        public CameraSettingParam(string[] values, List<string> formats)
         {
             this.values = values;
-            this.formates = formates;
+            this.formats = formats;
         }
 
         public override string ToString()
@@ -136,7 +136,7 @@ namespace Peldatro.BDSeries
         /// </summary>
         public object Clone()
         {
-            return new CameraSettingParam((string[])values.Clone(), new List<string>(formates));
+            return new CameraSettingParam((string[])values.Clone(), new List<string>(formats));
         }
     }
 }
