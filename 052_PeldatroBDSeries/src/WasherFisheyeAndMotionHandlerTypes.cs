@@ -1,21 +1,21 @@
 using System;
-using PELDATRO.Camera;
+using Peldatro.Camera;
 using System.Runtime.Serialization.Formatters.Binary;
-using PELDATRO.WebSourceView;
-using PELDATRO.RecordFileStream;
+using Peldatro.WebSourceView;
+using Peldatro.RecordFileStream;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
 using Peldatro.DifferentPublishExceptions;
-using PELDATRO.Player;
-using PELDATRO.CameraStream;
+using Peldatro.Player;
+using Peldatro.CameraStream;
 using Peldatro.BDSeries;
-using PELDATRO.TemplateRepositor;
-using PELDATRO.RTSP;
-using PELDATRO.Net;
-using PELDATRO.SDP;
-using PELDATRO.WaveWrapper;
-using PELDATRO.AVIWrapper;
-using Version = PELDATRO.Camera.Version;
-using PELDATRO;
+using Peldatro.TemplateRepositor;
+using Peldatro.RTSP;
+using Peldatro.Net;
+using Peldatro.SDP;
+using Peldatro.WaveWrapper;
+using Peldatro.AVIWrapper;
+using Version = Peldatro.Camera.Version;
+using Peldatro;
 
 namespace Peldatro.BDSeries
 {
