@@ -171,7 +171,7 @@ namespace Peldatro.BDRSeries
                         // last cached list. The 10-second limit bounds how long the SyncObject
                         // lock is held.
                         if (ConnectionStatus == ConStatus.Connected)
-                            deviceConfiguration.Refresh(TimeSpan.FromSeconds(10));
+                            deviceConfiguration.Refresh(TimeSpan.FromSeconds(BDRConstants.CONNECTED_CHANNELS_REFRESH_MIN_INTERVAL_SECONDS));
 
                         return deviceConfiguration.Channels;
                     }
@@ -191,7 +191,7 @@ namespace Peldatro.BDRSeries
                     if (deviceConfiguration != null)
                     {
                         if (ConnectionStatus == ConStatus.Connected)
-                            deviceConfiguration.Refresh(TimeSpan.FromSeconds(10));
+                            deviceConfiguration.Refresh(TimeSpan.FromSeconds(BDRConstants.CONNECTED_CHANNELS_REFRESH_MIN_INTERVAL_SECONDS));
 
                         return deviceConfiguration.ConnectedChannels;
                     }

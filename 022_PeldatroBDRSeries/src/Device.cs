@@ -948,7 +948,7 @@ namespace Peldatro.BDRSeries
                         if (statusBeforeChange == ConStatus.Connected && status != ConStatus.Connected)
                         {
                             using (MultiplePing ping = new MultiplePing())
-                                if (ping.Send(conString.ip, 60000, 1000).Status != System.Net.NetworkInformation.IPStatus.Success)
+                                if (ping.Send(conString.ip, BDRConstants.REBOOT_CHECK_TIMEOUT_SECONDS * 1000, BDRConstants.DEVICE_PING_ITERATION_TIMEOUT_MILLISECONDS).Status != System.Net.NetworkInformation.IPStatus.Success)
                                     throw new ConnectionNotExistsException(conString.ip);
 
                             Connect();
