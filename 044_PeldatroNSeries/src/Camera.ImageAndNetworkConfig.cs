@@ -340,8 +340,8 @@ namespace Peldatro.NSeries
 			NetworkSettings.Port = Convert.ToUInt16(curVideoOptions.Port);
 			NetworkSettings.WebPort = conString.port;
 			NetworkSettings.networkFilled = true;
-         result.WebPortLowBound = 1124;
-         result.WebPortHighBound = 65534;
+         result.WebPortLowBound = NSeriesConstant.HttpPortLowBound;
+         result.WebPortHighBound = NSeriesConstant.HttpPortHighBound;
          return result;
       }
 
@@ -756,7 +756,7 @@ namespace Peldatro.NSeries
 
             if (cachedLAN.WebPort != options.WebPort)
             {
-               if (options.WebPort == 80 || (options.WebPort >= 1124 && options.WebPort <= 65534))
+               if (options.WebPort == 80 || (options.WebPort >= NSeriesConstant.HttpPortLowBound && options.WebPort <= NSeriesConstant.HttpPortHighBound))
                {
                   urlStr += "&General.System.HTTPPort=" + options.WebPort;
                }
