@@ -17,7 +17,7 @@ namespace Peldatro.BDSeries
     {
         public override ITalkHandler GetTalkHandler()
         {
-            int port = 7878;
+            int port = BDSeriesConstant.talkPort;
             int payloadType = -1;
 
             if (cameraSource is RTSPSource)

@@ -92,7 +92,7 @@ namespace Peldatro.BDSeries
 
         public CameraTypeSpecificParameters()
         {
-            detectorPort = 5656;
+            detectorPort = BDSeriesConstant.motionDetectorSignalPort;
             ptzSetting = new PTZSettings();
         }
 
