@@ -10,7 +10,7 @@ namespace Peldatro.BDSeries
 	{
         public FtpOptions GetFTPConfig()
 		{
-			string notSetted = "";
+			string missingParams = "";
 			FtpOptions options = new FtpOptions();
 			try
 			{
@@ -50,7 +50,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"FTPMotionAlarm";
+						missingParams+=(missingParams.Length==0?"":", ")+"FTPMotionAlarm";
 				}
 				else 
 				{
@@ -72,7 +72,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"FTPInputAlarm2";
+						missingParams+=(missingParams.Length==0?"":", ")+"FTPInputAlarm2";
 					
 
 					if (
@@ -92,7 +92,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"FTPInputAlarm3";
+						missingParams+=(missingParams.Length==0?"":", ")+"FTPInputAlarm3";
 
 					if (
 						answer.BodyLines.ContainsKey("root.event.e5.enabled") &&
@@ -111,7 +111,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"FTPInputAlarm4";
+						missingParams+=(missingParams.Length==0?"":", ")+"FTPInputAlarm4";
 
 				}
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.address"))
@@ -119,31 +119,31 @@ namespace Peldatro.BDSeries
 					options.FTPAddress = (string)answer.BodyLines["root.eventservers.ftp.f0.address"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPAddress";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPAddress";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.login"))
 				{
 					options.FTPLogin = (string)answer.BodyLines["root.eventservers.ftp.f0.login"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPLogin";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPLogin";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.password"))
 				{
 					options.FTPPassword = (string)answer.BodyLines["root.eventservers.ftp.f0.password"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPassword";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPassword";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.uploadpath"))
 				{
 					options.FTPPath = (string)answer.BodyLines["root.eventservers.ftp.f0.uploadpath"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPath";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPath";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.port"))
 				{
 					options.FTPPort = Convert.ToUInt16((string)answer.BodyLines["root.eventservers.ftp.f0.port"]);
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPort";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPort";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f0.passive"))
 				{
 					if ((string)answer.BodyLines["root.eventservers.ftp.f0.passive"]==cYes)
@@ -156,38 +156,38 @@ namespace Peldatro.BDSeries
 					}
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPassive";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPassive";
 
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.address"))
 				{
 					options.FTPAddress2 = (string)answer.BodyLines["root.eventservers.ftp.f1.address"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPAddress2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPAddress2";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.login"))
 				{
 					options.FTPLogin2 = (string)answer.BodyLines["root.eventservers.ftp.f1.login"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPLogin2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPLogin2";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.password"))
 				{
 					options.FTPPassword2 = (string)answer.BodyLines["root.eventservers.ftp.f1.password"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPassword2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPassword2";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.uploadpath"))
 				{
 					options.FTPPath2 = (string)answer.BodyLines["root.eventservers.ftp.f1.uploadpath"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPath2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPath2";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.port"))
 				{
 					options.FTPPort2 = Convert.ToUInt16((string)answer.BodyLines["root.eventservers.ftp.f1.port"]);
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPort2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPort2";
 				if (answer.BodyLines.ContainsKey("root.eventservers.ftp.f1.passive"))
 				{
 					if ((string)answer.BodyLines["root.eventservers.ftp.f1.passive"]==cYes)
@@ -200,7 +200,7 @@ namespace Peldatro.BDSeries
 					}
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"FTPPassive2";
+					missingParams+=(missingParams.Length==0?"":", ")+"FTPPassive2";
 
 				if (answer.BodyLines.ContainsKey("root.event.e0.actions.a1.server")&&
 					answer.BodyLines.ContainsKey("root.event.e0.actions.a3.server"))
@@ -231,7 +231,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionServer";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionServer";
 				}
 				else
 				{
@@ -321,7 +321,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputBestEffort2";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputBestEffort2";
 
 					if (answer.BodyLines.ContainsKey("root.event.e3.actions.a3.preframe"))
 					{
@@ -329,7 +329,7 @@ namespace Peldatro.BDSeries
 							options.InputPreFrame2 = Convert.ToByte((string)answer.BodyLines["root.event.e3.actions.a3.preframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPreFrame2";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPreFrame2";
 
 					if (answer.BodyLines.ContainsKey("root.event.e3.actions.a3.postframe"))
 					{
@@ -337,21 +337,21 @@ namespace Peldatro.BDSeries
 							options.InputPostFrame2 = Convert.ToByte((string)answer.BodyLines["root.event.e3.actions.a3.postframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame2";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPostFrame2";
 
 					if (answer.BodyLines.ContainsKey("root.event.e3.actions.a3.besteffortduration"))
 					{
 						options.InputEffortDuration2 = Convert.ToInt32((string)answer.BodyLines["root.event.e3.actions.a3.besteffortduration"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortDuration2";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortDuration2";
 
 					if (answer.BodyLines.ContainsKey("root.event.e3.actions.a3.besteffortinterval"))
 					{
 						options.InputEffortInterval2 = Convert.ToByte((string)answer.BodyLines["root.event.e3.actions.a3.besteffortinterval"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortInterval2";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortInterval2";
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.includebesteffort"))
 					{
@@ -365,7 +365,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputBestEffort3";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputBestEffort3";
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.preframe"))
 					{
@@ -373,7 +373,7 @@ namespace Peldatro.BDSeries
 							options.InputPreFrame3 = Convert.ToByte((string)answer.BodyLines["root.event.e4.actions.a3.preframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPreFrame3";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPreFrame3";
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.postframe"))
 					{
@@ -381,21 +381,21 @@ namespace Peldatro.BDSeries
 							options.InputPostFrame3 = Convert.ToByte((string)answer.BodyLines["root.event.e4.actions.a3.postframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame3";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPostFrame3";
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.besteffortduration"))
 					{
 						options.InputEffortDuration3 = Convert.ToInt32((string)answer.BodyLines["root.event.e4.actions.a3.besteffortduration"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortDuration3";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortDuration3";
 
 					if (answer.BodyLines.ContainsKey("root.event.e4.actions.a3.besteffortinterval"))
 					{
 						options.InputEffortInterval3 = Convert.ToByte((string)answer.BodyLines["root.event.e4.actions.a3.besteffortinterval"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortInterval3";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortInterval3";
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.includebesteffort"))
 					{
@@ -409,7 +409,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputBestEffort4";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputBestEffort4";
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.preframe"))
 					{
@@ -417,7 +417,7 @@ namespace Peldatro.BDSeries
 							options.InputPreFrame4 = Convert.ToByte((string)answer.BodyLines["root.event.e5.actions.a3.preframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPreFrame4";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPreFrame4";
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.postframe"))
 					{
@@ -425,21 +425,21 @@ namespace Peldatro.BDSeries
 							options.InputPostFrame4 = Convert.ToByte((string)answer.BodyLines["root.event.e5.actions.a3.postframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputPostFrame4";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputPostFrame4";
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.besteffortduration"))
 					{
 						options.InputEffortDuration4 = Convert.ToInt32((string)answer.BodyLines["root.event.e5.actions.a3.besteffortduration"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortDuration4";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortDuration4";
 
 					if (answer.BodyLines.ContainsKey("root.event.e5.actions.a3.besteffortinterval"))
 					{
 						options.InputEffortInterval4 = Convert.ToByte((string)answer.BodyLines["root.event.e5.actions.a3.besteffortinterval"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"InputEffortInterval4";
+						missingParams+=(missingParams.Length==0?"":", ")+"InputEffortInterval4";
 				}
 				else
 				{
@@ -455,7 +455,7 @@ namespace Peldatro.BDSeries
 						}
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionBestEffort";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionBestEffort";
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.preframe"))
 					{
@@ -463,7 +463,7 @@ namespace Peldatro.BDSeries
 							options.MotionPreFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.preframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionPreFrame";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionPreFrame";
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.postframe"))
 					{
@@ -471,21 +471,21 @@ namespace Peldatro.BDSeries
 							options.MotionPostFrame = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.postframe"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionPostFrame";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionPostFrame";
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.besteffortduration"))
 					{
 						options.MotionEffortDuration = Convert.ToInt32((string)answer.BodyLines["root.event.e1.actions.a3.besteffortduration"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionEffortDuration";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionEffortDuration";
 
 					if (answer.BodyLines.ContainsKey("root.event.e1.actions.a3.besteffortinterval"))
 					{
 						options.MotionEffortInterval = Convert.ToByte((string)answer.BodyLines["root.event.e1.actions.a3.besteffortinterval"]);
 					}
 					else
-						notSetted+=(notSetted.Length==0?"":", ")+"MotionEffortInterval";
+						missingParams+=(missingParams.Length==0?"":", ")+"MotionEffortInterval";
 				}
 			}
 
@@ -497,8 +497,8 @@ namespace Peldatro.BDSeries
 			{
 				throw new CameraParamsReceptionException(_conString, "GetFTPConfig", ex);
 			}
-			if (notSetted.Length>0)
-                throw new CameraParamsReceptionException(_conString, notSetted, "");
+			if (missingParams.Length>0)
+                throw new CameraParamsReceptionException(_conString, missingParams, "");
             return options;
 		}
 
@@ -600,7 +600,7 @@ namespace Peldatro.BDSeries
 		//получить настройки даты и времени
         public TimeOptions GetTimeConfig()
 		{
-			string notSetted = "";
+			string missingParams = "";
 			TimeOptions options = new TimeOptions();
 
 			try
@@ -612,28 +612,28 @@ namespace Peldatro.BDSeries
 					options.SyncSource = (string)answer.BodyLines["root.time.synsource"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"SyncSource";
+					missingParams+=(missingParams.Length==0?"":", ")+"SyncSource";
 
 				if (answer.BodyLines.ContainsKey("root.time.timezone"))
 				{
 					options.TimeZone = (string)answer.BodyLines["root.time.timezone"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"TimeZone";
+					missingParams+=(missingParams.Length==0?"":", ")+"TimeZone";
 	
 				if (answer.BodyLines.ContainsKey("root.time.ntp.server"))
 				{
 					options.NTPServer = (string)answer.BodyLines["root.time.ntp.server"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"NTPServer";
+					missingParams+=(missingParams.Length==0?"":", ")+"NTPServer";
 
 				if (answer.BodyLines.ContainsKey("root.time.ntp.update"))
 				{
 					options.UpdateInterval = (string)answer.BodyLines["root.time.ntp.update"];
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"UpdateInterval";
+					missingParams+=(missingParams.Length==0?"":", ")+"UpdateInterval";
 
 
 				answer = HttpSource.GetCameraResponse("/cgi-bin/admin/date.cgi?action=get", _conString, NetworkTimeouts);
@@ -647,11 +647,11 @@ namespace Peldatro.BDSeries
 					DateTime dtime;
 					if (!DateTime.TryParseExact((string)ar[0], "MMM d, yyyy HH:mm:ss", new System.Globalization.CultureInfo("en-US"),
 						System.Globalization.DateTimeStyles.None, out dtime))
-						notSetted+=(notSetted.Length==0?"":", ")+"DateTime";
+						missingParams+=(missingParams.Length==0?"":", ")+"DateTime";
 					options.SysTime = dtime;
 				}
 				else
-					notSetted+=(notSetted.Length==0?"":", ")+"DateTime";
+					missingParams+=(missingParams.Length==0?"":", ")+"DateTime";
          	}
 			catch (ThreadAbortException ex)
 			{
@@ -661,8 +661,8 @@ namespace Peldatro.BDSeries
 			{
 				throw new CameraParamsReceptionException(_conString, "GetTimeConfig", ex);
 			}
-			if (notSetted.Length>0)
-                throw new CameraParamsReceptionException(_conString, notSetted, "");
+			if (missingParams.Length>0)
+                throw new CameraParamsReceptionException(_conString, missingParams, "");
 			return options;
 		}
 
