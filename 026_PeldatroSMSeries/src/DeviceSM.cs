@@ -175,7 +175,7 @@ namespace Peldatro.SMSeries
                 CamModel = sysOptions.SysModel;
                 DeviceName = sysOptions.SysName;
                 FirmwareVersion = new SMFirmwareVersion(sysOptions.SysVer);
-                UpdateNetworkConfig(allSettings.NetworkSetings);
+                UpdateNetworkConfig(allSettings.NetworkSettings);
                 networkSettings.CameraModel = _camModel;
                 networkSettings.CameraName = DeviceName;
                 return base.FillCamInfo();

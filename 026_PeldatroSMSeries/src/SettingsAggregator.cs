@@ -11,13 +11,13 @@ namespace Peldatro.SMSeries
     public class SettingsAggregator
     {
         public SysOptions SysOptions { get; set; }
-        public NetworkSettings NetworkSetings { get; set; }
+        public NetworkSettings NetworkSettings { get; set; }
         public List<UserOptions> UserOptions { get; set; }
 
         public SettingsAggregator()
         {
             SysOptions = new SysOptions();
-            NetworkSetings = new NetworkSettings();
+            NetworkSettings = new NetworkSettings();
             UserOptions = new List<UserOptions>(5)
             {
                 new UserOptions {CanBeDeleted = false},

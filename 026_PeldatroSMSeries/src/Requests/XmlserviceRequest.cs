@@ -29,7 +29,7 @@ namespace Peldatro.SMSeries.Requests
 
         public async Task<NetworkSettings> GetNetworkSettingsAsync(CancellationToken cancelToken = default)
         {
-            return (await GetSettingsAsync(SettingsGroup.Network, cancelToken).ConfigureAwait(false)).NetworkSetings;
+            return (await GetSettingsAsync(SettingsGroup.Network, cancelToken).ConfigureAwait(false)).NetworkSettings;
         }
 
         public async Task<SysOptions> GetSystemSettingsAsync(CancellationToken cancelToken = default)
@@ -359,113 +359,113 @@ namespace Peldatro.SMSeries.Requests
                 return rcd.TryGetValue(key.ToLower(), out val) && !String.IsNullOrEmpty(val);
             }
 
-            if (TryGetValue("net.static.IP", out string tmpStr)) settings.NetworkSetings.EthernetSettings.IPAddress = tmpStr;
-            if (TryGetValue("net.static.SubnetMask", out tmpStr)) settings.NetworkSetings.EthernetSettings.SubnetMask = tmpStr;
-            if (TryGetValue("net.static.Gateway", out tmpStr)) settings.NetworkSetings.EthernetSettings.Gateway = tmpStr;
-            if (TryGetValue("net.static.PrimaryDNS", out tmpStr)) settings.NetworkSetings.EthernetSettings.DNS1 = tmpStr;
-            if (TryGetValue("net.static.SecondaryDNS", out tmpStr)) settings.NetworkSetings.EthernetSettings.DNS2 = tmpStr;
+            if (TryGetValue("net.static.IP", out string tmpStr)) settings.NetworkSettings.EthernetSettings.IPAddress = tmpStr;
+            if (TryGetValue("net.static.SubnetMask", out tmpStr)) settings.NetworkSettings.EthernetSettings.SubnetMask = tmpStr;
+            if (TryGetValue("net.static.Gateway", out tmpStr)) settings.NetworkSettings.EthernetSettings.Gateway = tmpStr;
+            if (TryGetValue("net.static.PrimaryDNS", out tmpStr)) settings.NetworkSettings.EthernetSettings.DNS1 = tmpStr;
+            if (TryGetValue("net.static.SecondaryDNS", out tmpStr)) settings.NetworkSettings.EthernetSettings.DNS2 = tmpStr;
             if (TryGetValue("web.WebPort", out tmpStr) && ushort.TryParse(tmpStr, out ushort webPortValue))
-                settings.NetworkSetings.EthernetSettings.WebPort = webPortValue;
+                settings.NetworkSettings.EthernetSettings.WebPort = webPortValue;
 
             if (TryGetValue("net.dhcp.Enabled", out tmpStr))
             {
-                settings.NetworkSetings.EthernetSettings.DHCPOn = tmpStr != "0";
-                if (settings.NetworkSetings.EthernetSettings.DHCPOn == true)
+                settings.NetworkSettings.EthernetSettings.DHCPOn = tmpStr != "0";
+                if (settings.NetworkSettings.EthernetSettings.DHCPOn == true)
                 {
-                    settings.NetworkSetings.EthernetSettings.IPAddress =
-                    settings.NetworkSetings.EthernetSettings.SubnetMask =
-                    settings.NetworkSetings.EthernetSettings.Gateway =
-                    settings.NetworkSetings.EthernetSettings.DNS1 = settings.NetworkSetings.EthernetSettings.DNS2 = "";
+                    settings.NetworkSettings.EthernetSettings.IPAddress =
+                    settings.NetworkSettings.EthernetSettings.SubnetMask =
+                    settings.NetworkSettings.EthernetSettings.Gateway =
+                    settings.NetworkSettings.EthernetSettings.DNS1 = settings.NetworkSettings.EthernetSettings.DNS2 = "";
                 }
             }
 
             if (TryGetValue("info.dev.Mac", out tmpStr))
                 if (tmpStr.Length == 17)
-                    settings.NetworkSetings.EthernetSettings.MacAddress = MACAddress.StringToMacAddress(tmpStr);
+                    settings.NetworkSettings.EthernetSettings.MacAddress = MACAddress.StringToMacAddress(tmpStr);
 
             if (TryGetValue("info.dev.WifiMac", out tmpStr))
                 if (tmpStr.Length == 17)
-                    settings.NetworkSetings.WifiSettings.MacAddress = MACAddress.StringToMacAddress(tmpStr);
+                    settings.NetworkSettings.WifiSettings.MacAddress = MACAddress.StringToMacAddress(tmpStr);
 
             if (TryGetValue("net.pppoe.Enabled", out tmpStr))
             {
-                settings.NetworkSetings.EthernetPppoeSettings.Enabled = tmpStr != "0";
-                if (settings.NetworkSetings.EthernetPppoeSettings.Enabled)
+                settings.NetworkSettings.EthernetPppoeSettings.Enabled = tmpStr != "0";
+                if (settings.NetworkSettings.EthernetPppoeSettings.Enabled)
                 {
-                    settings.NetworkSetings.EthernetSettings.IPAddress =
-                    settings.NetworkSetings.EthernetSettings.SubnetMask =
-                    settings.NetworkSetings.EthernetSettings.Gateway =
-                    settings.NetworkSetings.EthernetSettings.DNS1 = settings.NetworkSetings.EthernetSettings.DNS2 = "";
+                    settings.NetworkSettings.EthernetSettings.IPAddress =
+                    settings.NetworkSettings.EthernetSettings.SubnetMask =
+                    settings.NetworkSettings.EthernetSettings.Gateway =
+                    settings.NetworkSettings.EthernetSettings.DNS1 = settings.NetworkSettings.EthernetSettings.DNS2 = "";
                 }
             }
 
-            if (TryGetValue("net.pppoe.User", out tmpStr)) settings.NetworkSetings.EthernetPppoeSettings.UserName = tmpStr;
-            if (TryGetValue("net.pppoe.Password", out tmpStr)) settings.NetworkSetings.EthernetPppoeSettings.Password = tmpStr;
+            if (TryGetValue("net.pppoe.User", out tmpStr)) settings.NetworkSettings.EthernetPppoeSettings.UserName = tmpStr;
+            if (TryGetValue("net.pppoe.Password", out tmpStr)) settings.NetworkSettings.EthernetPppoeSettings.Password = tmpStr;
 
-            if (TryGetValue("net.wifi.WIFIEnable", out tmpStr)) settings.NetworkSetings.WifiSettings.Enabled = tmpStr != "0";
-            if (TryGetValue("net.wifi.WANIP", out tmpStr)) settings.NetworkSetings.WifiSettings.IPAddress = tmpStr;
-            if (TryGetValue("net.wifi.WANSubnetMask", out tmpStr)) settings.NetworkSetings.WifiSettings.SubnetMask = tmpStr;
-            if (TryGetValue("net.wifi.WANGateway", out tmpStr)) settings.NetworkSetings.WifiSettings.Gateway = tmpStr;
-            if (TryGetValue("net.wifi.PrimaryDNS", out tmpStr)) settings.NetworkSetings.WifiSettings.DNS1 = tmpStr;
-            if (TryGetValue("net.wifi.SecondaryDNS", out tmpStr)) settings.NetworkSetings.WifiSettings.DNS2 = tmpStr;
+            if (TryGetValue("net.wifi.WIFIEnable", out tmpStr)) settings.NetworkSettings.WifiSettings.Enabled = tmpStr != "0";
+            if (TryGetValue("net.wifi.WANIP", out tmpStr)) settings.NetworkSettings.WifiSettings.IPAddress = tmpStr;
+            if (TryGetValue("net.wifi.WANSubnetMask", out tmpStr)) settings.NetworkSettings.WifiSettings.SubnetMask = tmpStr;
+            if (TryGetValue("net.wifi.WANGateway", out tmpStr)) settings.NetworkSettings.WifiSettings.Gateway = tmpStr;
+            if (TryGetValue("net.wifi.PrimaryDNS", out tmpStr)) settings.NetworkSettings.WifiSettings.DNS1 = tmpStr;
+            if (TryGetValue("net.wifi.SecondaryDNS", out tmpStr)) settings.NetworkSettings.WifiSettings.DNS2 = tmpStr;
 
             if (TryGetValue("net.wifi.EnableDHCP", out tmpStr))
             {
-                settings.NetworkSetings.WifiSettings.DHCPOn = tmpStr != "0";
-                if (settings.NetworkSetings.WifiSettings.DHCPOn == true)
+                settings.NetworkSettings.WifiSettings.DHCPOn = tmpStr != "0";
+                if (settings.NetworkSettings.WifiSettings.DHCPOn == true)
                 {
-                    settings.NetworkSetings.WifiSettings.IPAddress =
-                    settings.NetworkSetings.WifiSettings.SubnetMask =
-                    settings.NetworkSetings.WifiSettings.Gateway =
-                    settings.NetworkSetings.WifiSettings.DNS1 = settings.NetworkSetings.WifiSettings.DNS2 = "";
+                    settings.NetworkSettings.WifiSettings.IPAddress =
+                    settings.NetworkSettings.WifiSettings.SubnetMask =
+                    settings.NetworkSettings.WifiSettings.Gateway =
+                    settings.NetworkSettings.WifiSettings.DNS1 = settings.NetworkSettings.WifiSettings.DNS2 = "";
                 }
             }
 
             if (TryGetValue("net.wifi.EnablePPPoE", out tmpStr))
             {
-                settings.NetworkSetings.WifiPppoeSettings.Enabled = tmpStr != "0";
-                if (settings.NetworkSetings.WifiPppoeSettings.Enabled)
+                settings.NetworkSettings.WifiPppoeSettings.Enabled = tmpStr != "0";
+                if (settings.NetworkSettings.WifiPppoeSettings.Enabled)
                 {
-                    settings.NetworkSetings.WifiSettings.IPAddress =
-                    settings.NetworkSetings.WifiSettings.SubnetMask =
-                    settings.NetworkSetings.WifiSettings.Gateway =
-                    settings.NetworkSetings.WifiSettings.DNS1 = settings.NetworkSetings.WifiSettings.DNS2 = "";
+                    settings.NetworkSettings.WifiSettings.IPAddress =
+                    settings.NetworkSettings.WifiSettings.SubnetMask =
+                    settings.NetworkSettings.WifiSettings.Gateway =
+                    settings.NetworkSettings.WifiSettings.DNS1 = settings.NetworkSettings.WifiSettings.DNS2 = "";
                 }
             }
-            if (TryGetValue("net.wifi.PPPoEUser", out tmpStr)) settings.NetworkSetings.WifiPppoeSettings.UserName = tmpStr;
-            if (TryGetValue("net.wifi.PPPoEPassword", out tmpStr)) settings.NetworkSetings.WifiPppoeSettings.Password = tmpStr;
+            if (TryGetValue("net.wifi.PPPoEUser", out tmpStr)) settings.NetworkSettings.WifiPppoeSettings.UserName = tmpStr;
+            if (TryGetValue("net.wifi.PPPoEPassword", out tmpStr)) settings.NetworkSettings.WifiPppoeSettings.Password = tmpStr;
 
             if (TryGetValue("net.NetPriority", out tmpStr))
             {
                 if (tmpStr.StartsWith("01"))
                 {
-                    settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.LAN, ConnectionMethods.WiFi };
+                    settings.NetworkSettings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.LAN, ConnectionMethods.WiFi };
 
-                    if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSetings.EthernetSettings.IPAddress = tmpStr;
-                    if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSetings.EthernetSettings.SubnetMask = tmpStr;
-                    if (TryGetValue("info.net.Gateway", out tmpStr)) settings.NetworkSetings.EthernetSettings.Gateway = tmpStr;
-                    if (TryGetValue("info.net.DNS1", out tmpStr)) settings.NetworkSetings.EthernetSettings.DNS1 = tmpStr;
-                    if (TryGetValue("info.net.DNS2", out tmpStr)) settings.NetworkSetings.EthernetSettings.DNS2 = tmpStr;
+                    if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSettings.EthernetSettings.IPAddress = tmpStr;
+                    if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSettings.EthernetSettings.SubnetMask = tmpStr;
+                    if (TryGetValue("info.net.Gateway", out tmpStr)) settings.NetworkSettings.EthernetSettings.Gateway = tmpStr;
+                    if (TryGetValue("info.net.DNS1", out tmpStr)) settings.NetworkSettings.EthernetSettings.DNS1 = tmpStr;
+                    if (TryGetValue("info.net.DNS2", out tmpStr)) settings.NetworkSettings.EthernetSettings.DNS2 = tmpStr;
                 }
                 else
                 {
                     if (tmpStr.StartsWith("10"))
                     {
-                        settings.NetworkSetings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.WiFi, ConnectionMethods.LAN };
+                        settings.NetworkSettings.DeviceNetworkInterfacePriority = new[] { ConnectionMethods.WiFi, ConnectionMethods.LAN };
 
-                        if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSetings.WifiSettings.IPAddress = tmpStr;
-                        if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSetings.WifiSettings.SubnetMask = tmpStr;
-                        if (TryGetValue("info.net.Gateway", out tmpStr)) settings.NetworkSetings.WifiSettings.Gateway = tmpStr;
-                        if (TryGetValue("info.net.DNS1", out tmpStr)) settings.NetworkSetings.WifiSettings.DNS1 = tmpStr;
-                        if (TryGetValue("info.net.DNS2", out tmpStr)) settings.NetworkSetings.WifiSettings.DNS2 = tmpStr;
+                        if (TryGetValue("info.net.IPAddress", out tmpStr)) settings.NetworkSettings.WifiSettings.IPAddress = tmpStr;
+                        if (TryGetValue("info.net.SubnetMask", out tmpStr)) settings.NetworkSettings.WifiSettings.SubnetMask = tmpStr;
+                        if (TryGetValue("info.net.Gateway", out tmpStr)) settings.NetworkSettings.WifiSettings.Gateway = tmpStr;
+                        if (TryGetValue("info.net.DNS1", out tmpStr)) settings.NetworkSettings.WifiSettings.DNS1 = tmpStr;
+                        if (TryGetValue("info.net.DNS2", out tmpStr)) settings.NetworkSettings.WifiSettings.DNS2 = tmpStr;
                     }
                 }
             }
 
-            if (TryGetValue("vpn.Enabled", out tmpStr)) settings.NetworkSetings.VpnSettings.Enabled = tmpStr != "0";
-            if (TryGetValue("vpn.l2tp.ServerAddress", out tmpStr)) settings.NetworkSetings.VpnSettings.ServerURL = tmpStr;
-            if (TryGetValue("vpn.l2tp.UserName", out tmpStr)) settings.NetworkSetings.VpnSettings.UserName = tmpStr;
-            if (TryGetValue("vpn.l2tp.Password", out tmpStr)) settings.NetworkSetings.VpnSettings.Password = tmpStr;
+            if (TryGetValue("vpn.Enabled", out tmpStr)) settings.NetworkSettings.VpnSettings.Enabled = tmpStr != "0";
+            if (TryGetValue("vpn.l2tp.ServerAddress", out tmpStr)) settings.NetworkSettings.VpnSettings.ServerURL = tmpStr;
+            if (TryGetValue("vpn.l2tp.UserName", out tmpStr)) settings.NetworkSettings.VpnSettings.UserName = tmpStr;
+            if (TryGetValue("vpn.l2tp.Password", out tmpStr)) settings.NetworkSettings.VpnSettings.Password = tmpStr;
 
             if (TryGetValue("info.dev.Model", out tmpStr))
             {
