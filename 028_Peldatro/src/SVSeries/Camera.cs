@@ -1172,10 +1172,10 @@ namespace Peldatro.SVSeries
                     var hashTable = HttpSource.GetCameraResponse(OperatorCGI + "?action=get.audio&format=inf", _conString, NetworkTimeouts).BodyLines;
                     if (SVFirmwareVersion?.Software < new SVSoftwareVersion(7, 75, 0))
                     {
-                        var hashTable1 = HttpSource.GetCameraResponse(
+                        var advancedVideoLines = HttpSource.GetCameraResponse(
                             OperatorCGI + "?action=get.video.advanced&format=inf", _conString, NetworkTimeouts)
                             .BodyLines;
-                        foreach (DictionaryEntry i in hashTable1)
+                        foreach (DictionaryEntry i in advancedVideoLines)
                         {
                             if (!hashTable.ContainsKey(i.Key))
                             {
@@ -1648,10 +1648,10 @@ namespace Peldatro.SVSeries
                 var dic = HttpSource
                     .GetCameraResponse(OperatorCGI + "?action=get.event.motion.detection&format=inf", _conString,
                         NetworkTimeouts, 0, FixResponse).BodyLines;
-                var dic0 = HttpSource.GetCameraResponse(
+                var eventConfigurationLines = HttpSource.GetCameraResponse(
                     OperatorCGI + "?action=get.event.configuration&format=inf", _conString, NetworkTimeouts).BodyLines;
 
-                foreach (DictionaryEntry i in dic0)
+                foreach (DictionaryEntry i in eventConfigurationLines)
                 {
                     if (!dic.ContainsKey(i.Key))
                     {
@@ -1756,10 +1756,10 @@ namespace Peldatro.SVSeries
             }
             catch (Exception ex)
             {
-                var ex1 = new AlarmOnException(_conString, AlarmType.Motion.ToString(), ex);
+                var alarmOnException = new AlarmOnException(_conString, AlarmType.Motion.ToString(), ex);
                 if (throwException)
-                    throw ex1;
-                ExceptionManager.Publish(ex1);
+                    throw alarmOnException;
+                ExceptionManager.Publish(alarmOnException);
             }
         }
 
@@ -1777,10 +1777,10 @@ namespace Peldatro.SVSeries
             }
             catch (Exception ex)
             {
-                var ex1 = new AlarmOnException(_conString, AlarmType.Input.ToString(), ex);
+                var alarmOnException = new AlarmOnException(_conString, AlarmType.Input.ToString(), ex);
                 if (throwException)
-                    throw ex1;
-                ExceptionManager.Publish(ex1);
+                    throw alarmOnException;
+                ExceptionManager.Publish(alarmOnException);
             }
         }
 

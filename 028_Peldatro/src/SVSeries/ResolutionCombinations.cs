@@ -373,7 +373,7 @@ namespace Peldatro.SVSeries
             {
                 if (timeZone == null)
                 {
-                    var available01 = new List<TimeSpan>
+                    var timeZones = new List<TimeSpan>
                         {
                             new TimeSpan(-11, 0, 0),
                             new TimeSpan(-10, 0, 0),
@@ -411,7 +411,7 @@ namespace Peldatro.SVSeries
                         };
 
                     var available = new List<OptionRangeItem<TimeSpan>>();
-                    available.AddRange(available01.Select(x => new OptionRangeItem<TimeSpan>(x, y => GetTimeZoneName(y.Option))));
+                    available.AddRange(timeZones.Select(x => new OptionRangeItem<TimeSpan>(x, y => GetTimeZoneName(y.Option))));
 
                     timeZone = new TimeSpanOption(available, null);
                 }
@@ -426,14 +426,14 @@ namespace Peldatro.SVSeries
             {
                 if (syncMode == null)
                 {
-                    var available01 = new List<DeviceDateTimeSyncMode>
+                    var syncModes = new List<DeviceDateTimeSyncMode>
                         {
                             DeviceDateTimeSyncMode.Manual,
                             DeviceDateTimeSyncMode.PC_SYNC,
                             DeviceDateTimeSyncMode.NTP,
                         };
                     var available = new List<OptionRangeItem<DeviceDateTimeSyncMode>>();
-                    available.AddRange(available01.Select(x => new OptionRangeItem<DeviceDateTimeSyncMode>(x, y => y.Option.GetName())));
+                    available.AddRange(syncModes.Select(x => new OptionRangeItem<DeviceDateTimeSyncMode>(x, y => y.Option.GetName())));
 
                     syncMode = new EnumOption<DeviceDateTimeSyncMode>(available, null);
                 }
@@ -462,7 +462,7 @@ namespace Peldatro.SVSeries
             {
                 if (ntpSyncInterval == null)
                 {
-                    var available01 = new List<TimeSpan>
+                    var intervals = new List<TimeSpan>
                         {
                             TimeSpan.FromHours(1),
                             TimeSpan.FromHours(2),
@@ -476,7 +476,7 @@ namespace Peldatro.SVSeries
                         };
 
                     var available = new List<OptionRangeItem<TimeSpan>>();
-                    available.AddRange(available01.Select(x => new OptionRangeItem<TimeSpan>(x, y => GetHumanFriendlyTimeSpanInterval(y.Option))));
+                    available.AddRange(intervals.Select(x => new OptionRangeItem<TimeSpan>(x, y => GetHumanFriendlyTimeSpanInterval(y.Option))));
 
                     Func<bool> enabledGetter = () => (SyncMode.Value == DeviceDateTimeSyncMode.NTP);
                     ntpSyncInterval = new TimeSpanOption(available, enabledGetter);
