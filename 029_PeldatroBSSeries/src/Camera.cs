@@ -1404,10 +1404,10 @@ namespace Peldatro.BSSeries
             {
                 try
                 {
-                    var responce = HttpSource.SendRequestOverSocket(
+                    var response = HttpSource.SendRequestOverSocket(
                         $"http://{IpAddPort}/cgi-bin/{"restart_cgi"}?&user={Uri.EscapeDataString(_conString.login)}&pwd={Uri.EscapeDataString(_conString.password)}",
                         _conString, NetworkTimeouts);
-                    if (!responce.Contains("OK"))
+                    if (!response.Contains("OK"))
                     {
                         throw new CameraRebootException(conString);
                     }
