@@ -313,7 +313,7 @@ namespace Peldatro.NSeries
 
                         byte[] data = new byte[64];
                         int cnt_buffer = 24;
-                        int readed = 0;
+                        int consumed = 0;
                         int i = 0;
                         int ind_boundary = 0;
                         int read_cnt = 0;
@@ -342,9 +342,9 @@ namespace Peldatro.NSeries
                             {
                                 if (i == data.Length)
                                 {
-                                    Buffer.BlockCopy(data, readed, data, 0, i - readed);
-                                    i = (readed == 0) ? 0 : i - readed;
-                                    readed = 0;
+                                    Buffer.BlockCopy(data, consumed, data, 0, i - consumed);
+                                    i = (consumed == 0) ? 0 : i - consumed;
+                                    consumed = 0;
                                 }
                                 if (stream.DataAvailable)
                                 {
@@ -366,7 +366,7 @@ namespace Peldatro.NSeries
 
                                 i += read_cnt;
 
-                                if (i - readed < cnt_boundary)
+                                if (i - consumed < cnt_boundary)
                                     continue;
 
 
@@ -383,19 +383,19 @@ namespace Peldatro.NSeries
                                     second = (byte)now.Second
                                 };
 
-                                ind_boundary = data.Find(boundary, readed, i - readed);
+                                ind_boundary = data.Find(boundary, consumed, i - consumed);
 
                                 while (ind_boundary != -1)
                                 {
 
-                                    if (ind_boundary == readed)
+                                    if (ind_boundary == consumed)
                                     {
-                                        readed += cnt_boundary;
-                                        ind_boundary = (i - readed < cnt_boundary) ? -1 : data.Find(boundary, readed, i - readed);
+                                        consumed += cnt_boundary;
+                                        ind_boundary = (i - consumed < cnt_boundary) ? -1 : data.Find(boundary, consumed, i - consumed);
                                         continue;
                                     }
 
-                                    guid = Encoding.ASCII.GetString(data, readed, ind_boundary - readed).Split(sep);
+                                    guid = Encoding.ASCII.GetString(data, consumed, ind_boundary - consumed).Split(sep);
 
                                     if (guid.Length > 5)
                                     {
@@ -413,16 +413,16 @@ namespace Peldatro.NSeries
                                     }
                                     if (ind_boundary + cnt_boundary == i)
                                     {
-                                        readed = 0;
+                                        consumed = 0;
                                         i = 0;
                                         break;
                                     }
 
-                                    readed = ind_boundary + cnt_boundary;
-                                    Buffer.BlockCopy(data, readed, data, 0, i - readed);
-                                    i -= readed;
-                                    readed = 0;
-                                    ind_boundary = (i - readed < cnt_boundary) ? -1 : data.Find(boundary, readed, i - readed);
+                                    consumed = ind_boundary + cnt_boundary;
+                                    Buffer.BlockCopy(data, consumed, data, 0, i - consumed);
+                                    i -= consumed;
+                                    consumed = 0;
+                                    ind_boundary = (i - consumed < cnt_boundary) ? -1 : data.Find(boundary, consumed, i - consumed);
                                 }
                             }
                         }

@@ -82,7 +82,7 @@ namespace Peldatro.NSeries
                 {
                     int cnt_buffer = 1024;
                     byte[] data = new byte[cnt_buffer];
-                    int readed = 0;
+                    int buffered = 0;
                     int read = 0;
                     string Content_type = "multipart/x-mixed-replace";
                     byte[] boundary = null;
@@ -124,20 +124,20 @@ namespace Peldatro.NSeries
                         while (isRunning)
                         {
 
-                            if (readed >= cnt_buffer)
+                            if (buffered >= cnt_buffer)
                             {
                                 if (cnt_boundary == 0)
                                     throw new CameraResponseHeaderException(conString, @"Content-Type: " + Content_type);
 
-                                readed = cnt_boundary;
-                                Array.Copy(data, cnt_buffer - cnt_boundary, data, 0, readed);
+                                buffered = cnt_boundary;
+                                Array.Copy(data, cnt_buffer - cnt_boundary, data, 0, buffered);
                             }
 
-                            read = response_stream.Read(data, readed, cnt_buffer - readed);
+                            read = response_stream.Read(data, buffered, cnt_buffer - buffered);
                             if (read == 0)
                                 break;
 
-                            string mdTrace = Encoding.Default.GetString(data, readed, read);
+                            string mdTrace = Encoding.Default.GetString(data, buffered, read);
 
                             var m = errorStringPattern.Match(mdTrace);
                             if (m.Success)
@@ -147,7 +147,7 @@ namespace Peldatro.NSeries
 
                             updateThresholdData(mdTrace);
 
-                            readed += read;
+                            buffered += read;
 
                             var ascii = new ASCIIEncoding();
                             if ((groupCamera & GroupCamera.IsN13102Group) == GroupCamera.IsN13102Group ||
@@ -159,23 +159,23 @@ namespace Peldatro.NSeries
                             }
                             else if (cnt_boundary == 0)
                             {
-                                var ind_ct = data.Find(ascii.GetBytes(Content_type), 0, readed);
+                                var ind_ct = data.Find(ascii.GetBytes(Content_type), 0, buffered);
 
                                 if (ind_ct != -1)
                                 {
-                                    var len = data.Find(ascii.GetBytes("\r\n\r\n"), ind_ct + 1, readed - ind_ct) + 4 - ind_ct;
+                                    var len = data.Find(ascii.GetBytes("\r\n\r\n"), ind_ct + 1, buffered - ind_ct) + 4 - ind_ct;
                                     if (len < 4)
                                         continue;
 
                                     string h = System.Text.Encoding.Default.GetString(data, ind_ct, len);
                                     if (h.IndexOf(Content_type) < 0)
                                     {
-                                        readed = 0;
+                                        buffered = 0;
                                         continue;
                                     }
 
-                                    readed -= ind_ct + len;
-                                    Array.Copy(data, ind_ct + len, data, 0, readed);
+                                    buffered -= ind_ct + len;
+                                    Array.Copy(data, ind_ct + len, data, 0, buffered);
 
                                     ind_ct = h.IndexOf(@"boundary=", 0);
                                     len = h.IndexOf('\r', ind_ct + 1) - ind_ct;
@@ -203,19 +203,19 @@ namespace Peldatro.NSeries
                                 {
 
                                     if (ind_boundary < 0)
-                                        ind_boundary = data.Find(boundary, 0, readed);
+                                        ind_boundary = data.Find(boundary, 0, buffered);
 
                                     if (ind_boundary < 0)
                                         break;
 
                                     if (ind_boundary > 0)
                                     {
-                                        readed -= ind_boundary;
-                                        Array.Copy(data, ind_boundary, data, 0, readed);
+                                        buffered -= ind_boundary;
+                                        Array.Copy(data, ind_boundary, data, 0, buffered);
                                         ind_boundary = 0;
                                     }
 
-                                    ind_boundary = data.Find(boundary, cnt_boundary, readed - cnt_boundary);
+                                    ind_boundary = data.Find(boundary, cnt_boundary, buffered - cnt_boundary);
 
                                     if (ind_boundary < 0)
                                     {
@@ -250,8 +250,8 @@ namespace Peldatro.NSeries
                                         ExceptionManager.Publish(ex);
                                     }
 
-                                    readed -= ind_boundary;
-                                    Array.Copy(data, ind_boundary, data, 0, readed);
+                                    buffered -= ind_boundary;
+                                    Array.Copy(data, ind_boundary, data, 0, buffered);
                                     ind_boundary = 0;
                                 }
                             }

@@ -190,7 +190,7 @@ namespace Peldatro.NSeries
                     int bufIndex = 0;
                     // Индекс конца данных
                     int bufEnd = 0;
-                    int readed;
+                    int bytesRead;
 
                     string contentType = "multipart/x-mixed-replace";
 
@@ -244,11 +244,11 @@ namespace Peldatro.NSeries
                                     }
                                 }
 
-                                readed = responseStream.Read(dataBuffer, bufEnd, maxReadSize); //file read 
-                                if (readed == 0) //end of file
+                                bytesRead = responseStream.Read(dataBuffer, bufEnd, maxReadSize); //file read 
+                                if (bytesRead == 0) //end of file
                                     break;
 
-                                bufEnd += readed;
+                                bufEnd += bytesRead;
 
                                 if (postfixLength == 0)
                                 {
