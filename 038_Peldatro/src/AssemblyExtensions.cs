@@ -14,27 +14,27 @@ namespace Peldatro
         public static bool IsDebugAssemblyInStack()
         {
             var stack_height = 1;
-            MethodBase m = null;
+            MethodBase method = null;
             do
             {
-                m = new StackFrame(stack_height).GetMethod();
-                if (m != null)
+                method = new StackFrame(stack_height).GetMethod();
+                if (method != null)
                 {
                     // the method this method was called from
-                    var t = m.DeclaringType;
+                    var declaringType = method.DeclaringType;
                     // RuntimeMethodHandle.InvokeMethod method is skipped, the next method in the stack is tried
-                    if (t != typeof(RuntimeMethodHandle))
+                    if (declaringType != typeof(RuntimeMethodHandle))
                     {
-                        var cassembly = t.Assembly;
-                        if (!cassembly.GlobalAssemblyCache && !cassembly.IsDynamic)
+                        var callerAssembly = declaringType.Assembly;
+                        if (!callerAssembly.GlobalAssemblyCache && !callerAssembly.IsDynamic)
                         {
-                            if (cassembly.IsDebugAssembly())
+                            if (callerAssembly.IsDebugAssembly())
                                 return true;
                         }
                     }
                 }
                 stack_height++;
-            } while (m != null);
+            } while (method != null);
 
             return false;
         }

@@ -20,24 +20,24 @@ public static class GeneralExtensions
     }
     public static string ReplaceIgnoreCase(this string original, string pattern, string replacement)
     {
-        int count = 0, position0, position1 = 0;
-        position0 = count;
-        position1 = count;
-        string upperString = original.ToLower();
-        string upperPattern = pattern.ToLower();
+        int count = 0, matchIndex, nextStart = 0;
+        matchIndex = count;
+        nextStart = count;
+        string lowerString = original.ToLower();
+        string lowerPattern = pattern.ToLower();
         int inc = (original.Length / pattern.Length) * (replacement.Length - pattern.Length);
         char[] chars = new char[original.Length + Math.Max(0, inc)];
-        while ((position0 = upperString.IndexOf(upperPattern, position1)) != -1)
+        while ((matchIndex = lowerString.IndexOf(lowerPattern, nextStart)) != -1)
         {
-            for (int i = position1; i < position0; ++i)
+            for (int i = nextStart; i < matchIndex; ++i)
                 chars[count++] = original[i];
             for (int i = 0; i < replacement.Length; ++i)
                 chars[count++] = replacement[i];
-            position1 = position0 + pattern.Length;
+            nextStart = matchIndex + pattern.Length;
         }
-        if (position1 == 0)
+        if (nextStart == 0)
             return original;
-        for (int i = position1; i < original.Length; ++i)
+        for (int i = nextStart; i < original.Length; ++i)
             chars[count++] = original[i];
         return new string(chars, 0, count);
     }
