@@ -8,11 +8,11 @@ namespace Peldatro
     [Serializable]
     public class RangeInvalidException : DifferentPublishException
     {
-        public RangeInvalidException(int a, int b) : base(string.Format(ErrorMessages.RangeInvalidException, a, b))
+        public RangeInvalidException(int low, int high) : base(string.Format(ErrorMessages.RangeInvalidException, low, high))
         {
             publishVariant = PublishVariants.Print;
         }
-        public RangeInvalidException(double a, double b) : base(string.Format(ErrorMessages.RangeInvalidException, a, b))
+        public RangeInvalidException(double low, double high) : base(string.Format(ErrorMessages.RangeInvalidException, low, high))
         {
             publishVariant = PublishVariants.Print;
         }

@@ -2,50 +2,50 @@ using static System.Math;
 
 namespace Peldatro {
     public class ScaleValue {
-        private readonly int fromA, fromB;
-        private readonly int toA, toB;
+        private readonly int fromLow, fromHigh;
+        private readonly int toLow, toHigh;
 
-        public ScaleValue(int a, int b, int c = 0, int d = 100) {
-            if (a >= b) {
-                throw new Peldatro.RangeInvalidException(a, b);
+        public ScaleValue(int fromLow, int fromHigh, int toLow = 0, int toHigh = 100) {
+            if (fromLow >= fromHigh) {
+                throw new Peldatro.RangeInvalidException(fromLow, fromHigh);
             }
 
-            if (c >= d) {
-                throw new Peldatro.RangeInvalidException(c, d);
+            if (toLow >= toHigh) {
+                throw new Peldatro.RangeInvalidException(toLow, toHigh);
             }
 
-            fromA = a;
-            fromB = b;
-            toA = c;
-            toB = d;
+            this.fromLow = fromLow;
+            this.fromHigh = fromHigh;
+            this.toLow = toLow;
+            this.toHigh = toHigh;
         }
 
         public int Scale(int value) {
-            return Scale(value, fromA, fromB, toA, toB);
+            return Scale(value, fromLow, fromHigh, toLow, toHigh);
         }
 
         public int ReverseScale(int value) {
-            return Scale(value, toA, toB, fromA, fromB);
+            return Scale(value, toLow, toHigh, fromLow, fromHigh);
         }
 
-        public static int Scale(int value, int a, int b, int c = 0, int d = 100) {
-            if (a >= b) {
-                throw new RangeInvalidException(a, b);
+        public static int Scale(int value, int fromLow, int fromHigh, int toLow = 0, int toHigh = 100) {
+            if (fromLow >= fromHigh) {
+                throw new RangeInvalidException(fromLow, fromHigh);
             }
 
-            if (c > d) {
-                throw new RangeInvalidException(c, d);
+            if (toLow > toHigh) {
+                throw new RangeInvalidException(toLow, toHigh);
             }
 
-            if (value < a) {
-                return c;
+            if (value < fromLow) {
+                return toLow;
             }
 
-            if (value > b) {
-                return d;
+            if (value > fromHigh) {
+                return toHigh;
             }
 
-            return (int)Round(((double)value - a) / (b - a) * (d - c) + c);
+            return (int)Round(((double)value - fromLow) / (fromHigh - fromLow) * (toHigh - toLow) + toLow);
         }
     }
 }

@@ -5,60 +5,60 @@ namespace Peldatro
 {
     public class ScaleValueD
     {
-        private readonly double fromA, fromB;
-        private readonly double toA, toB;
+        private readonly double fromLow, fromHigh;
+        private readonly double toLow, toHigh;
 
-        public ScaleValueD(double a, double b, double c = 0, double d = 100)
+        public ScaleValueD(double fromLow, double fromHigh, double toLow = 0, double toHigh = 100)
         {
-            if (a >= b)
+            if (fromLow >= fromHigh)
             {
-                throw new RangeInvalidException(a, b);
+                throw new RangeInvalidException(fromLow, fromHigh);
             }
 
-            if (c >= d)
+            if (toLow >= toHigh)
             {
-                throw new RangeInvalidException(c, d);
+                throw new RangeInvalidException(toLow, toHigh);
             }
 
-            fromA = a;
-            fromB = b;
-            toA = c;
-            toB = d;
+            this.fromLow = fromLow;
+            this.fromHigh = fromHigh;
+            this.toLow = toLow;
+            this.toHigh = toHigh;
         }
 
         public double Scale(double value)
         {
-            return Scale(value, fromA, fromB, toA, toB);
+            return Scale(value, fromLow, fromHigh, toLow, toHigh);
         }
 
         public double ReverseScale(double value)
         {
-            return Scale(value, toA, toB, fromA, fromB);
+            return Scale(value, toLow, toHigh, fromLow, fromHigh);
         }
 
-        public static double Scale(double value, double a, double b, double c = 0, double d = 100)
+        public static double Scale(double value, double fromLow, double fromHigh, double toLow = 0, double toHigh = 100)
         {
-            if (a >= b)
+            if (fromLow >= fromHigh)
             {
-                throw new RangeInvalidException(a, b);
+                throw new RangeInvalidException(fromLow, fromHigh);
             }
 
-            if (c > d)
+            if (toLow > toHigh)
             {
-                throw new RangeInvalidException(c, d);
+                throw new RangeInvalidException(toLow, toHigh);
             }
 
-            if (value < a)
+            if (value < fromLow)
             {
-                return c;
+                return toLow;
             }
 
-            if (value > b)
+            if (value > fromHigh)
             {
-                return d;
+                return toHigh;
             }
 
-            return (value - a) / (b - a) * (d - c) + c;
+            return (value - fromLow) / (fromHigh - fromLow) * (toHigh - toLow) + toLow;
         }
     }
 }

@@ -240,9 +240,9 @@ namespace Peldatro
         /// string.Format uses the current culture, so for the double overload the decimal separator
         /// follows the user's locale.
         /// </summary>
-        public RangeInvalidException(int a, int b) : base(string.Format(ErrorMessages.RangeInvalidException, a, b))
+        public RangeInvalidException(int low, int high) : base(string.Format(ErrorMessages.RangeInvalidException, low, high))
         { publishVariant = PublishVariants.Anyway; }
-        public RangeInvalidException(double a, double b) : base(string.Format(ErrorMessages.RangeInvalidException, a, b))
+        public RangeInvalidException(double low, double high) : base(string.Format(ErrorMessages.RangeInvalidException, low, high))
         { publishVariant = PublishVariants.Anyway; }
 
         protected RangeInvalidException(SerializationInfo info, StreamingContext context) : base(info, context) { }
