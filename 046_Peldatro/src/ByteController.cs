@@ -73,17 +73,17 @@ namespace Peldatro
                 byte[] bytes = new byte[] { buffer[byteOffset] };
                 BitArray bits = new BitArray(bytes);
 
-                int loffset = 7 - offset % 8;
+                int bitIndex = 7 - offset % 8;
                 for (int i = 1; i <= bitCount; i++)
                 {
-                    if (bits[loffset])
+                    if (bits[bitIndex])
                     {
                         result += Math.Pow(2, (bitCount - i));
                     }
 
-                    loffset--;
+                    bitIndex--;
 
-                    if (loffset == -1)
+                    if (bitIndex == -1)
                     {
                         byteOffset++;
                         // Running off the end stops early: offset still counts the last bit read
@@ -96,7 +96,7 @@ namespace Peldatro
 
                         bytes = new byte[] { buffer[byteOffset] };
                         bits = new BitArray(bytes);
-                        loffset = 7;
+                        bitIndex = 7;
                     }
 
                     offset++;
@@ -167,30 +167,30 @@ namespace Peldatro
 
                 int bitOffsetToBuffer = offset % 8;
 
-                int b1 = bitOffsetToBuffer == 0 ? (int)(offset / 8) : (int)(Math.Ceiling((double)offset / (double)8)) - 1;
-                if (b1 < 0 || b1 > buffer.Length - 1)
+                int bufferIndex = bitOffsetToBuffer == 0 ? (int)(offset / 8) : (int)(Math.Ceiling((double)offset / (double)8)) - 1;
+                if (bufferIndex < 0 || bufferIndex > buffer.Length - 1)
                 {
-                    throw new Exception(String.Format(" -- некорректный номер байта приёмника: {0}", b1));
+                    throw new Exception(String.Format(" -- некорректный номер байта приёмника: {0}", bufferIndex));
                 }
 
                 byte source = data[i--];
 
                 // Both target bytes are ORed, so bits already in them are kept.
-                buffer[b1] |= (byte)(((byte)((byte)(source << bitOffsetToSetter) >> bitOffsetToBuffer)));
+                buffer[bufferIndex] |= (byte)(((byte)((byte)(source << bitOffsetToSetter) >> bitOffsetToBuffer)));
                 if (bitOffsetToBuffer + dataCount > 8)
                 {
                     if (bitOffsetToBuffer > 0)
                     {
                         bitOffsetToBuffer = 8 - bitOffsetToBuffer;
                     }
-                    b1++;
+                    bufferIndex++;
 
-                    if (b1 > buffer.Length - 1)
+                    if (bufferIndex > buffer.Length - 1)
                     {
-                        throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", b1, buffer.Length));
+                        throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", bufferIndex, buffer.Length));
                     }
 
-                    buffer[b1] |= (byte)((byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer));
+                    buffer[bufferIndex] |= (byte)((byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer));
                 }
 
                 count = count - dataCount;
@@ -323,14 +323,14 @@ namespace Peldatro
                 return 0;
             }
 
-            int loffset = 7 - bitOffset % 8;
+            int bitIndex = 7 - bitOffset % 8;
 
-            int lobits = 0;
-            while (((buffer[byteOffset] >> loffset) & 0b1) == 0)
+            int leadingZeroBits = 0;
+            while (((buffer[byteOffset] >> bitIndex) & 0b1) == 0)
             {
-                lobits++;
-                loffset--;
-                if (loffset == -1)
+                leadingZeroBits++;
+                bitIndex--;
+                if (bitIndex == -1)
                 {
                     byteOffset++;
                     if (byteOffset > buffer.Length - 1)
@@ -338,15 +338,15 @@ namespace Peldatro
                         return 0;
                     }
 
-                    loffset = 7;
+                    bitIndex = 7;
                 }
             }
 
-            double exp = Math.Pow(2, lobits) - 1;
-            for (int i = 1; i <= lobits; i++)
+            double exp = Math.Pow(2, leadingZeroBits) - 1;
+            for (int i = 1; i <= leadingZeroBits; i++)
             {
-                loffset--;
-                if (loffset == -1)
+                bitIndex--;
+                if (bitIndex == -1)
                 {
                     byteOffset++;
                     if (byteOffset > buffer.Length - 1)
@@ -354,17 +354,17 @@ namespace Peldatro
                         return 0;
                     }
 
-                    loffset = 7;
+                    bitIndex = 7;
                 }
 
-                if (((buffer[byteOffset] >> loffset) & 0b1) == 1)
+                if (((buffer[byteOffset] >> bitIndex) & 0b1) == 1)
                 {
-                    exp += Math.Pow(2, (lobits - i));
+                    exp += Math.Pow(2, (leadingZeroBits - i));
                 }
             }
 
             /// учёт количества битов, прочитанных в Exp, на 1 число из кол-ва битов в нулевой серии, + кол-во битов в нулевой серии
-            bitOffset += lobits * 2 + 1;
+            bitOffset += leadingZeroBits * 2 + 1;
             return exp;
         }
 
