@@ -167,7 +167,7 @@ namespace Peldatro
 
                 int bitOffsetToBuffer = offset % 8;
 
-                int bufferIndex = bitOffsetToBuffer == 0 ? (int)(offset / 8) : (int)(Math.Ceiling((double)offset / (double)8)) - 1;
+                int bufferIndex = bitOffsetToBuffer == 0 ? offset / 8 : (int)(Math.Ceiling((double)offset / (double)8)) - 1;
                 if (bufferIndex < 0 || bufferIndex > buffer.Length - 1)
                 {
                     throw new Exception(String.Format(" -- некорректный номер байта приёмника: {0}", bufferIndex));
@@ -176,7 +176,7 @@ namespace Peldatro
                 byte source = data[i--];
 
                 // Both target bytes are ORed, so bits already in them are kept.
-                buffer[bufferIndex] |= (byte)(((byte)((byte)(source << bitOffsetToSetter) >> bitOffsetToBuffer)));
+                buffer[bufferIndex] |= (byte)((byte)(source << bitOffsetToSetter) >> bitOffsetToBuffer);
                 if (bitOffsetToBuffer + dataCount > 8)
                 {
                     if (bitOffsetToBuffer > 0)
@@ -190,7 +190,7 @@ namespace Peldatro
                         throw new Exception(String.Format(" -- номер байта приёмника ({0}) превышает размер приёмника ({1})", bufferIndex, buffer.Length));
                     }
 
-                    buffer[bufferIndex] |= (byte)((byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer));
+                    buffer[bufferIndex] |= (byte)((byte)(source << bitOffsetToSetter) << bitOffsetToBuffer);
                 }
 
                 count = count - dataCount;
@@ -315,7 +315,7 @@ namespace Peldatro
         /// <returns></returns>
         public static double Exp_Golomb_Coded_Value(byte[] buffer, int startByte, ref int bitOffset)
         {
-            int byteOffset = startByte + (int)(bitOffset / 8);
+            int byteOffset = startByte + bitOffset / 8;
             if (byteOffset > buffer.Length - 1)
             {
                 // Running out of data returns 0 without moving bitOffset, which is
