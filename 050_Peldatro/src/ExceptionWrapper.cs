@@ -158,12 +158,12 @@ namespace Peldatro
 
             sendingException.Data[INITIAL_TYPE_KEY_NAME] = currentException.GetType().ToString();
 
-            List<string> allExcepTypes = new List<string>();
+            List<string> allExceptionTypes = new List<string>();
             for (var exLevel = currentException; exLevel != null; exLevel = exLevel.InnerException)
             {
-                allExcepTypes.Add(exLevel.GetType().ToString());
+                allExceptionTypes.Add(exLevel.GetType().ToString());
             }
-            sendingException.Data[ALL_EXCEPTIONS_TYPES_KEY_NAME] = allExcepTypes;
+            sendingException.Data[ALL_EXCEPTIONS_TYPES_KEY_NAME] = allExceptionTypes;
 
             return sendingException;
         }
