@@ -121,7 +121,7 @@ namespace Peldatro
                     else
                     {
                         descriptor.DroppedEventCount++;
-                        LogQueueOverlowIfNeeded(sender, subscriber, descriptor);
+                        LogQueueOverflowIfNeeded(sender, subscriber, descriptor);
                     }
                     return;
                 }
@@ -137,7 +137,7 @@ namespace Peldatro
 
                 if (descriptor.DroppedEventCount > 0)
                 {
-                    LogQueueOverlowIfNeeded(sender, subscriber, descriptor);
+                    LogQueueOverflowIfNeeded(sender, subscriber, descriptor);
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace Peldatro
         }
 
 
-        private void LogQueueOverlowIfNeeded(object sender, EventHandler<TEventArgs> subscriber, SubscriberDescriptor descriptor)
+        private void LogQueueOverflowIfNeeded(object sender, EventHandler<TEventArgs> subscriber, SubscriberDescriptor descriptor)
         {
             var timeInterval = DateTime.UtcNow - descriptor.QueueOverflowLogTimeUtc;
             if (timeInterval < queueOverflowLogInterval)
