@@ -158,9 +158,9 @@ namespace Peldatro
 			{
 				// Next is read before Set, because a woken sleeper clears its own Next and may
 				// re-queue at once.
-				var nextNode = node;
+				var wokenNode = node;
 				node = node.Next;
-				nextNode.WaitHandle.Set();
+				wokenNode.WaitHandle.Set();
 			}
 		}
 
