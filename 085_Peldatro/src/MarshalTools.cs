@@ -31,8 +31,8 @@ namespace Peldatro
             int structureSize = Marshal.SizeOf(typeof(T));
             try
             {
-                byte[] _array = array.Array;
-                int _offset = array.Offset;
+                byte[] sourceArray = array.Array;
+                int sourceOffset = array.Offset;
 
                 // Выравнивание длины байтового массива под размер структуры при необходимости
                 if (array.Count > structureSize)
@@ -50,19 +50,19 @@ namespace Peldatro
                     // Shorter input is copied into a new zero-filled buffer of full size, so
                     // trailing fields read as zero. With 5 bytes and an 8-byte structure, bytes
                     // 5..7 are zero.
-                    _array = new byte[structureSize];
-                    _offset = 0;
+                    sourceArray = new byte[structureSize];
+                    sourceOffset = 0;
 
-                    Array.Copy(array.Array, array.Offset, _array, _offset, array.Count);
+                    Array.Copy(array.Array, array.Offset, sourceArray, sourceOffset, array.Count);
                 }
 
                 // The array has to stay pinned while PtrToStructure reads through the raw address,
                 // or the GC could move it. The handle is freed in finally even when marshalling
                 // throws.
-                GCHandle gcHandle = GCHandle.Alloc(_array, GCHandleType.Pinned);
+                GCHandle gcHandle = GCHandle.Alloc(sourceArray, GCHandleType.Pinned);
                 try
                 {
-                    T result = Marshal.PtrToStructure<T>(Marshal.UnsafeAddrOfPinnedArrayElement(_array, _offset));
+                    T result = Marshal.PtrToStructure<T>(Marshal.UnsafeAddrOfPinnedArrayElement(sourceArray, sourceOffset));
                     // Reports the bytes actually taken from the input and never counts padding. An
                     // 8-byte structure gives 5 from 5 bytes and 8 from 12 bytes.
                     consumedBytes = Math.Min(structureSize, array.Count);

@@ -88,16 +88,16 @@ namespace Peldatro
                     return string.Join("", intercomNameAllowedSymbols.Matches(text).Cast<Match>().Select(s => s.Value).ToArray());
 
                 case ValidationGroup.GroupName:
-                    var temp = new StringBuilder();
+                    var allowed = new StringBuilder();
                     foreach (var ch in text)
                     {
                         if (!charactersUsedForSqlOperators.Contains(ch))
                         {
-                            temp.Append(ch);
+                            allowed.Append(ch);
                         }
                     }
 
-                    return temp.ToString();
+                    return allowed.ToString();
 
                 default:
                     throw new EnumValueIsUnexpectedException<ValidationGroup>(group);
