@@ -82,13 +82,13 @@ public static class ExtensionMethods
                 sender.Value = value.Value;
     }
 
-    public static void SetValueIfValid(this NumericUpDown sender, decimal value, decimal defaulValue)
+    public static void SetValueIfValid(this NumericUpDown sender, decimal value, decimal defaultValue)
     {
-        // defaulValue must lie within Minimum..Maximum, since the Value setter throws otherwise.
+        // defaultValue must lie within Minimum..Maximum, since the Value setter throws otherwise.
         if (sender.IsValueValid(value))
             sender.Value = value;
         else
-            sender.Value = defaulValue;
+            sender.Value = defaultValue;
     }
 
     /// <summary>

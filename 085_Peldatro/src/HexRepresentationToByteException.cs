@@ -10,16 +10,16 @@ namespace Peldatro
         /// <summary>
         /// Input text is put into the message so the failing string is visible in logs.
         /// </summary>
-        public HexRepresentationToByteException(string represenatation)
-            : base(String.Format(ErrorMessages.HexRepresentationToByteException, represenatation))
+        public HexRepresentationToByteException(string representation)
+            : base(String.Format(ErrorMessages.HexRepresentationToByteException, representation))
         {
         }
 
         /// <summary>
         /// Used when parsing fails; the inner exception keeps the conversion error.
         /// </summary>
-        public HexRepresentationToByteException(string represenatation, Exception inner)
-            : base(String.Format(ErrorMessages.HexRepresentationToByteException, represenatation), inner)
+        public HexRepresentationToByteException(string representation, Exception inner)
+            : base(String.Format(ErrorMessages.HexRepresentationToByteException, representation), inner)
         {
         }
 

@@ -12,7 +12,7 @@ namespace Peldatro
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        private Func<Exception, Exception> createFirstEceptionFunction;
+        private Func<Exception, Exception> createFirstExceptionFunction;
         private Func<string, int, string> createLogMessageFunction;
         private Exception collectedException;
         private int collectedExceptionTotal;
@@ -42,13 +42,13 @@ namespace Peldatro
         /// <summary>
         /// Конструктор с параметрами.
         /// </summary>
-        /// <param name="createFirstEceptionFunction">Функция, возвращающая тип исключения для отправки в ExceptionManager,
+        /// <param name="createFirstExceptionFunction">Функция, возвращающая тип исключения для отправки в ExceptionManager,
         /// при первом улавливании исключения.</param>
         /// <param name="createLogMessageFunction">Функция, возвращающая текст для записи в лог, при последующих перехватах
         /// исключений, одного типа.</param>
-        public SameTypeExceptionHandler(Func<Exception, Exception> createFirstEceptionFunction, Func<string, int, string> createLogMessageFunction)
+        public SameTypeExceptionHandler(Func<Exception, Exception> createFirstExceptionFunction, Func<string, int, string> createLogMessageFunction)
         {
-            this.createFirstEceptionFunction = createFirstEceptionFunction;
+            this.createFirstExceptionFunction = createFirstExceptionFunction;
             this.createLogMessageFunction = createLogMessageFunction;
         }
 
@@ -67,9 +67,9 @@ namespace Peldatro
                 // IOException, log a count of 2, then publish the TimeoutException.
                 Reset();
 
-                if (createFirstEceptionFunction != null)
+                if (createFirstExceptionFunction != null)
                 {
-                    Exception publicException = createFirstEceptionFunction.Invoke(exception);
+                    Exception publicException = createFirstExceptionFunction.Invoke(exception);
                     if (publicException != null)
                     {
                         try
