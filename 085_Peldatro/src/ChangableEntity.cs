@@ -137,7 +137,7 @@ namespace Peldatro
         private bool Set<T>(string propertyName,
                             T value,
                             bool checkEquality,
-                            bool throwPropertyChanged)
+                            bool raisePropertyChanged)
         {
             bool isValueChanged;
             lock (Values)
@@ -157,7 +157,7 @@ namespace Peldatro
             }
 
             // Handlers run after this lock is released.
-            if (throwPropertyChanged)
+            if (raisePropertyChanged)
                 RaisePropertyChanged(propertyName);
 
             return true;
@@ -165,18 +165,18 @@ namespace Peldatro
 
         protected T Get<T>(Expression<Func<T>> property,
                            Func<T> initFunction,
-                           bool throwPropertyChanged = DefaultGetPropertyChangedRaising)
+                           bool raisePropertyChanged = DefaultGetPropertyChangedRaising)
         {
             var propertyName = GetPropertyName(property);
-            return Get(propertyName, initFunction(), throwPropertyChanged);
+            return Get(propertyName, initFunction(), raisePropertyChanged);
         }
 
         protected T Get<T>(Expression<Func<T>> property,
                            T defaultValue = default(T),
-                           bool throwPropertyChanged = DefaultGetPropertyChangedRaising)
+                           bool raisePropertyChanged = DefaultGetPropertyChangedRaising)
         {
             var propertyName = GetPropertyName(property);
-            return Get(propertyName, defaultValue, throwPropertyChanged);
+            return Get(propertyName, defaultValue, raisePropertyChanged);
         }
 
         /// <summary>
@@ -184,16 +184,16 @@ namespace Peldatro
         /// </summary>
         protected T Get<T>(string propertyName,
                            Func<T> initFunction,
-                           bool throwPropertyChanged = DefaultGetPropertyChangedRaising)
+                           bool raisePropertyChanged = DefaultGetPropertyChangedRaising)
         {
             return Get(propertyName,
                        initFunction(),
-                       throwPropertyChanged);
+                       raisePropertyChanged);
         }
 
         protected T Get<T>(string propertyName,
                            T defaultValue = default(T),
-                           bool throwPropertyChanged = DefaultGetPropertyChangedRaising)
+                           bool raisePropertyChanged = DefaultGetPropertyChangedRaising)
         {
             lock (Values)
             {
@@ -208,7 +208,7 @@ namespace Peldatro
                     false);
             }
 
-            if (throwPropertyChanged)
+            if (raisePropertyChanged)
                 RaisePropertyChanged(propertyName);
             return defaultValue;
         }
