@@ -59,8 +59,7 @@ namespace Peldatro
 
         protected void RaisePropertyChanged(string propertyName)
         {
-            var propertyChangedEventArgs = new PropertyChangedEventArgs(propertyName);
-            RaisePropertyChanged(propertyChangedEventArgs);
+            RaisePropertyChanged(new PropertyChangedEventArgs(propertyName));
         }
 
         protected void RaisePropertyChanged(PropertyChangedEventArgs propertyChangedEventArgs)

@@ -81,7 +81,7 @@ namespace Peldatro
                 {
                     if (instance is IDisposable)
                     {
-                        ((IDisposable)(object)instance).Dispose();
+                        ((IDisposable)instance).Dispose();
                     }
                 }
                 finally
