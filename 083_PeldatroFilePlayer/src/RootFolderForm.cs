@@ -59,7 +59,7 @@ namespace Peldatro.FilePlayer
 		{
 			// Shortcuts come from a shared filter. The handler is removed again in FormClosing;
 			// the new delegate there matches this one by target and method.
-			PeldatroMessageFilter.ShorticutPressedEvent +=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
+			PeldatroMessageFilter.ShortcutPressedEvent +=new Peldatro.ApplicationEnviroment.ShortcutPressed(MessageFilter_ShortcutPressedEvent);
 		}
 
 		private void RootFolderForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -69,14 +69,14 @@ namespace Peldatro.FilePlayer
 			// reach this question.
 			if(isListChanged)
 				this.DialogResult = (MessageBox.Show(Messages.ChangeSavingQuestion, Messages.ChangeSavingConfirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) ? DialogResult.OK : DialogResult.Cancel;
-			PeldatroMessageFilter.ShorticutPressedEvent -=new Peldatro.ApplicationEnviroment.ShorticutPressed(MessageFilter_ShorticutPressedEvent);
+			PeldatroMessageFilter.ShortcutPressedEvent -=new Peldatro.ApplicationEnviroment.ShortcutPressed(MessageFilter_ShortcutPressedEvent);
 		}
 
 		/// <summary>
 		/// Returns true when the key was handled. Keys pressed while another window is foreground
 		/// are passed on. A failing action is published and still counts as handled.
 		/// </summary>
-		private bool MessageFilter_ShorticutPressedEvent(ShorticutKeys hotKey)
+		private bool MessageFilter_ShortcutPressedEvent(ShortcutKeys hotKey)
 		{
 			if(ToolsClass.GetForegroundWindow() != this.Handle)
 				return false;
@@ -84,28 +84,28 @@ namespace Peldatro.FilePlayer
 			{
 				switch(hotKey)
 				{
-					case ShorticutKeys.Ins:
+					case ShortcutKeys.Ins:
 					{
 						AddFolder();
 						return true;
 					}
-					case ShorticutKeys.Del:
+					case ShortcutKeys.Del:
 					{
 						DeleteFolder();
 						return true;
 					}
-					case ShorticutKeys.E:
+					case ShortcutKeys.E:
 					{
 						EditFolder();
 						return true;
 					}
-					case ShorticutKeys.Alt_X:
+					case ShortcutKeys.Alt_X:
 					{
 						ExitWithSaving();
 						return true;
 					}
 
-					case ShorticutKeys.Escape:
+					case ShortcutKeys.Escape:
 					{
 						ExitWithoutSaving();
 						return true;

@@ -511,13 +511,13 @@ namespace Peldatro.ApplicationEnviroment
         }
     }
 
-    #region ShorticutKeys
+    #region ShortcutKeys
 
      /// <summary>
      /// Values are implicit and sequential from None = 0, so inserting a member in the middle
      /// renumbers every member after it.
      /// </summary>
-     public enum ShorticutKeys
+     public enum ShortcutKeys
         {
             None = 0,
             Ctrl_LeftArrow_Up,
@@ -600,9 +600,9 @@ namespace Peldatro.ApplicationEnviroment
         /// <summary>
         /// The bool return presumably reports whether the shortcut was handled.
         /// </summary>
-        public delegate bool ShorticutPressed( ShorticutKeys sKey );
+        public delegate bool ShortcutPressed( ShortcutKeys sKey );
 
         public delegate int MessageNotifyCallback( IntPtr wParam, IntPtr lParam );
 
-    #endregion ShorticutKeys
+    #endregion ShortcutKeys
 }

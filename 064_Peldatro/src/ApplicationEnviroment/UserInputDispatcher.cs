@@ -1,7 +1,7 @@
 namespace Peldatro.ApplicationEnviroment
 {
     /// <summary>
-    /// The hotkey is passed as text rather than a ShorticutKeys value.
+    /// The hotkey is passed as text rather than a ShortcutKeys value.
     /// </summary>
     public delegate bool UserShortcutPressedHandler( string hotkey );
 }
