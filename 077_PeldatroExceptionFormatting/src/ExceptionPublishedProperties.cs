@@ -40,9 +40,9 @@ namespace Peldatro.ExceptionFormatting
             this.TargetClass = (xmlNode.Attributes.GetNamedItem("TargetClass"))?.Value;
             this.TargetMethod = (xmlNode.Attributes.GetNamedItem("TargetMethod"))?.Value;
 
-            XmlNodeList xnl = xmlNode.SelectNodes("StackTrace");
+            XmlNodeList stackTraceNodes = xmlNode.SelectNodes("StackTrace");
             // Only the first StackTrace child is read if there are several.
-            this.StackTrace = (xnl.Count > 0 && xnl[0].InnerText != null) ? xnl[0].InnerText : "";
+            this.StackTrace = (stackTraceNodes.Count > 0 && stackTraceNodes[0].InnerText != null) ? stackTraceNodes[0].InnerText : "";
         }
 
         public static string GetExceptionType(Exception exception) => exception?.GetType().FullName;

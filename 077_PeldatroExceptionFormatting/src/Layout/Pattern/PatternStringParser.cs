@@ -146,12 +146,12 @@ namespace Peldatro.ExceptionFormatting.Layout.Pattern
                                 if (lastMatch < pattern.Length && pattern[lastMatch] == '{')
                                 {
                                     lastMatch++;
-                                    int len = pattern.IndexOf('}', lastMatch);
-                                    if (len >= 0)
+                                    int closingBrace = pattern.IndexOf('}', lastMatch);
+                                    if (closingBrace >= 0)
                                     {
-                                        option = pattern.Substring(lastMatch, len - lastMatch);
+                                        option = pattern.Substring(lastMatch, closingBrace - lastMatch);
                                         // Moves past the closing brace.
-                                        lastMatch = len + "}".Length;
+                                        lastMatch = closingBrace + "}".Length;
                                     }
                                 }
                                 // If no key matches, nothing is added here. The name text stays
