@@ -24,23 +24,23 @@ namespace Peldatro.ApplicationLog
                 if (!log.IsErrorEnabled) return;
 
                 XmlNode node = exceptionInfo.DocumentElement;
-                ArrayList arr = new ArrayList();
+                ArrayList queuedNodes = new ArrayList();
                 int i = 0;
                 string indent = "  -";
                 string logEntry = "";
                 string nodeStr;
-                XmlAttribute attrName, attrTag, attrPublish;
+                XmlAttribute attrMessage, attrTargetSite, attrPublish;
                 bool isBreak = false;
  
-                // Breadth-first walk: each EXCEPTION child is queued in arr and visited in turn,
+                // Breadth-first walk: each EXCEPTION child is queued in queuedNodes and visited in turn,
                 // so inner exceptions follow their outer one.
                 while ((node != null) && (!isBreak))
                 {
-                    foreach (XmlNode chldNode in node.ChildNodes)
+                    foreach (XmlNode childNode in node.ChildNodes)
                     {
-                        if (chldNode.Name.ToUpper() == "EXCEPTION")
+                        if (childNode.Name.ToUpper() == "EXCEPTION")
                         {
-                            attrPublish = (XmlAttribute)chldNode.Attributes.GetNamedItem("PublishVariant");
+                            attrPublish = (XmlAttribute)childNode.Attributes.GetNamedItem("PublishVariant");
                             // An exception marked PublishVariant="Show" stops the whole walk;
                             // lines gathered so far are still logged.
                             if ((attrPublish != null) && (attrPublish.Value == "Show"))
@@ -48,18 +48,18 @@ namespace Peldatro.ApplicationLog
                                 isBreak = true;
                                 break;
                             }
-                            attrName = (XmlAttribute)chldNode.Attributes.GetNamedItem("Message");
-                            attrTag = (XmlAttribute)chldNode.Attributes.GetNamedItem("TargetSite");
+                            attrMessage = (XmlAttribute)childNode.Attributes.GetNamedItem("Message");
+                            attrTargetSite = (XmlAttribute)childNode.Attributes.GetNamedItem("TargetSite");
                             nodeStr = "";
-                            logEntry += "\r\n" + indent + ((attrName != null) ? attrName.Value : Messages.MessageMissing) + " (" + Messages.Method + " " + ((attrTag != null) ? attrTag.Value : Messages.NotDefined) + ")" + nodeStr;
+                            logEntry += "\r\n" + indent + ((attrMessage != null) ? attrMessage.Value : Messages.MessageMissing) + " (" + Messages.Method + " " + ((attrTargetSite != null) ? attrTargetSite.Value : Messages.NotDefined) + ")" + nodeStr;
                             // Each deeper exception gets one more dash, e.g. "  -", "  --", "
                             // ---".
                             indent += "-";
-                            arr.Add(chldNode);
+                            queuedNodes.Add(childNode);
                         }
                     }
                     // When the queue is used up, node becomes null and the loop ends.
-                    node = (i > arr.Count - 1) ? null : (XmlNode)arr[i];
+                    node = (i > queuedNodes.Count - 1) ? null : (XmlNode)queuedNodes[i];
                     i++;
                 }
                 // Nothing is logged when no EXCEPTION element was found or the first one was
