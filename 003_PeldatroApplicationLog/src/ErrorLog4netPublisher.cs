@@ -28,7 +28,6 @@ namespace Peldatro.ApplicationLog
                 int i = 0;
                 string indent = "  -";
                 string logEntry = "";
-                string nodeStr;
                 XmlAttribute attrMessage, attrTargetSite, attrPublish;
                 bool isBreak = false;
  
@@ -50,8 +49,7 @@ namespace Peldatro.ApplicationLog
                             }
                             attrMessage = (XmlAttribute)childNode.Attributes.GetNamedItem("Message");
                             attrTargetSite = (XmlAttribute)childNode.Attributes.GetNamedItem("TargetSite");
-                            nodeStr = "";
-                            logEntry += "\r\n" + indent + ((attrMessage != null) ? attrMessage.Value : Messages.MessageMissing) + " (" + Messages.Method + " " + ((attrTargetSite != null) ? attrTargetSite.Value : Messages.NotDefined) + ")" + nodeStr;
+                            logEntry += "\r\n" + indent + ((attrMessage != null) ? attrMessage.Value : Messages.MessageMissing) + " (" + Messages.Method + " " + ((attrTargetSite != null) ? attrTargetSite.Value : Messages.NotDefined) + ")";
                             // Each deeper exception gets one more dash, e.g. "  -", "  --", "
                             // ---".
                             indent += "-";
