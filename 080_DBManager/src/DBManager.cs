@@ -2344,9 +2344,9 @@ namespace DBManager
             // This pattern repeats below. If there is no shared connection, a temporary one is put
             // in its place for the query, and it is closed and cleared in finally only when
             // created here. An existing connection is left open.
-            bool cFlag = (_fConMSSQL != null); // соединение существует
+            bool wasConnected = (_fConMSSQL != null); // соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csbMSSQL == null)
                     throw new MissingDatabaseNameException();
@@ -2360,7 +2360,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -2396,9 +2396,9 @@ namespace DBManager
         {
             bool ret = false;
 
-            bool cFlag = (_fConMSSQL != null); // соединение существует
+            bool wasConnected = (_fConMSSQL != null); // соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csbMSSQL == null)
                     throw new MissingDatabaseNameException();
@@ -2438,7 +2438,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag)
+                if (!wasConnected)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -2458,9 +2458,9 @@ namespace DBManager
         {
             bool ret = false;
 
-            bool cFlag = (_fCon != null); //соединение существует
+            bool wasConnected = (_fCon != null); //соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csb == null)
                     throw new MissingDatabaseNameException();
@@ -2485,7 +2485,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag)
+                if (!wasConnected)
                 {
                     _fCon.Close();
                     _fCon.Dispose();
@@ -2520,9 +2520,9 @@ namespace DBManager
         {
             bool ret = false;
 
-            bool cFlag = (_fConMSSQL != null); //соединение существует
+            bool wasConnected = (_fConMSSQL != null); //соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csbMSSQL == null)
                     throw new MissingDatabaseNameException();
@@ -2545,7 +2545,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -2559,9 +2559,9 @@ namespace DBManager
         {
             bool ret = false;
 
-            bool cFlag = _fConMSSQL != null; // соединение существует
+            bool wasConnected = _fConMSSQL != null; // соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csbMSSQL == null)
                     throw new MissingDatabaseNameException();
@@ -2598,7 +2598,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -2618,9 +2618,9 @@ namespace DBManager
         {
             string ret = null;
 
-            bool cFlag = _fConMSSQL != null; // соединение существует
+            bool wasConnected = _fConMSSQL != null; // соединение существует
 
-            if (!cFlag)
+            if (!wasConnected)
             {
                 if (csbMSSQL == null)
                     throw new MissingDatabaseNameException();
@@ -2651,7 +2651,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlag && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -2886,12 +2886,12 @@ namespace DBManager
 
             if (curFD == null)
             {
-                bool cFlagCrt = _fCon != null; //соединение существует
+                bool wasConnected = _fCon != null; //соединение существует
 
                 try
                 {
                     // проверка соединения
-                    if (!cFlagCrt)
+                    if (!wasConnected)
                     {
                         if (csb == null)
                             throw new MissingDatabaseNameException();
@@ -2904,7 +2904,7 @@ namespace DBManager
                 }
                 finally
                 {
-                    if (!cFlagCrt && _fCon != null)
+                    if (!wasConnected && _fCon != null)
                     {
                         _fCon.Close();
                         _fCon.Dispose();
@@ -2971,13 +2971,13 @@ namespace DBManager
             //формируем запрос на изменение
             if (alterC != String.Empty)
             {
-                bool cFlagAlt = _fCon != null; // соединение существует
+                bool wasConnected = _fCon != null; // соединение существует
 
                 try
                 {
 
                     //проверка соединения
-                    if (!cFlagAlt)
+                    if (!wasConnected)
                     {
                         if (csb == null)
                             throw new MissingDatabaseNameException();
@@ -2993,7 +2993,7 @@ namespace DBManager
                 }
                 finally
                 {
-                    if (!cFlagAlt && _fCon != null)
+                    if (!wasConnected && _fCon != null)
                     {
                         _fCon.Close();
                         _fCon.Dispose();
@@ -3166,10 +3166,10 @@ namespace DBManager
                     throw new CheckTableStructureException(tableName, readOnlyErrorString);
                 }
 
-                bool cFlagAlt = _fConMSSQL != null;
+                bool wasConnected = _fConMSSQL != null;
                 try
                 {
-                    if (!cFlagAlt)
+                    if (!wasConnected)
                     {
                         if (csbMSSQL == null)
                             throw new MissingDatabaseNameException();
@@ -3300,7 +3300,7 @@ namespace DBManager
                 }
                 finally
                 {
-                    if (!cFlagAlt && _fConMSSQL != null)
+                    if (!wasConnected && _fConMSSQL != null)
                     {
                         _fConMSSQL.Close();
                         _fConMSSQL.Dispose();
@@ -3481,12 +3481,12 @@ namespace DBManager
         /// <param name="tableStructure">struktura</param>
         public void MSSQL_CreateTable(string tableName, string tableStructure, string createParameters = null)
         {
-            bool cFlagAlt = (_fConMSSQL != null);//соединение существует
+            bool wasConnected = (_fConMSSQL != null);//соединение существует
 
             try
             {
                 // проверка соединения
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3522,7 +3522,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -3545,7 +3545,7 @@ namespace DBManager
             {
                 //проверка на открытую транзакцию - если проверка не идет на beginTransaction,
                 //запрос выдаст пустой набор данных при открытой 
-                bool cFlagAlt = _fCon != null; //соединение существует
+                bool wasConnected = _fCon != null; //соединение существует
 
                 //запрос
                 string sql = "select r.rdb$field_name as FieldName, t.rdb$type_name as FieldType, f.rdb$field_length as FieldLength from rdb$relation_fields r, rdb$types t, rdb$fields f where r.rdb$relation_name=? and f.rdb$field_name=r.rdb$field_source and t.rdb$field_name='RDB$FIELD_TYPE' and f.rdb$field_type=t.rdb$type order by r.rdb$field_position";
@@ -3553,7 +3553,7 @@ namespace DBManager
                     try
                     {
                         //проверка соединения
-                        if (!cFlagAlt)
+                        if (!wasConnected)
                         {
                             if (csb == null)
                                 throw new MissingDatabaseNameException();
@@ -3581,7 +3581,7 @@ namespace DBManager
                     }
                     finally
                     {
-                        if (!cFlagAlt && _fCon != null)
+                        if (!wasConnected && _fCon != null)
                         {
                             _fCon.Close();
                             _fCon.Dispose();
@@ -3640,11 +3640,11 @@ namespace DBManager
 
         private DataSet MSSQL_GetTableStructure_MSSQL(string tableName)
         {
-            bool cFlagAlt = _fConMSSQL != null;
+            bool wasConnected = _fConMSSQL != null;
 
             try
             {
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3659,7 +3659,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -3669,11 +3669,11 @@ namespace DBManager
         }
         private DataSet MSSQL_GetTableStructure_MySQL(string tableName)
         {
-            bool cFlagAlt = _fConMSSQL != null;
+            bool wasConnected = _fConMSSQL != null;
 
             try
             {
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3697,7 +3697,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -3708,11 +3708,11 @@ namespace DBManager
 
         private string MSSQL_GetTableEngine_MySQL(string tableName)
         {
-            bool cFlagAlt = _fConMSSQL != null;
+            bool wasConnected = _fConMSSQL != null;
 
             try
             {
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3751,7 +3751,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -3762,11 +3762,11 @@ namespace DBManager
 
         private string MSSQL_GetTableCharset_MySQL(string tableName)
         {
-            bool cFlagAlt = _fConMSSQL != null;
+            bool wasConnected = _fConMSSQL != null;
 
             try
             {
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3805,7 +3805,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -3824,7 +3824,7 @@ namespace DBManager
         /// <param name="indexFields">список полей для индекса</param>
         public void CreateIndex(string tableName, string indexName, string indexFields)
         {
-            bool cFlagAlt = _fCon != null; // соединение существует
+            bool wasConnected = _fCon != null; // соединение существует
             try
             {
                 // берем список индексов из базы, и смотрим, есть ли этот индекс
@@ -3837,7 +3837,7 @@ namespace DBManager
 
                 // проверка соединения
 
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csb == null)
                         throw new MissingDatabaseNameException();
@@ -3855,7 +3855,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fCon != null)
+                if (!wasConnected && _fCon != null)
                 {
                     _fCon.Close();
                     _fCon.Dispose();
@@ -3872,7 +3872,7 @@ namespace DBManager
         /// <param name="indexFields">список полей для индекса</param>
         public void MSSQL_CreateIndex(string tableName, string indexName, string indexFields)
         {
-            bool cFlagAlt = _fConMSSQL != null;
+            bool wasConnected = _fConMSSQL != null;
 
             try
             {
@@ -3910,7 +3910,7 @@ namespace DBManager
                     }
                 }
 
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -3934,7 +3934,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
@@ -4085,10 +4085,10 @@ namespace DBManager
                     throw new CheckTableIndexesException(tableName, readOnlyErrorString);
                 }
 
-                bool cFlagAlt = _fConMSSQL != null;
+                bool wasConnected = _fConMSSQL != null;
                 try
                 {
-                    if (!cFlagAlt)
+                    if (!wasConnected)
                     {
                         if (csbMSSQL == null)
                             throw new MissingDatabaseNameException();
@@ -4155,7 +4155,7 @@ namespace DBManager
                 }
                 finally
                 {
-                    if (!cFlagAlt && _fConMSSQL != null)
+                    if (!wasConnected && _fConMSSQL != null)
                     {
                         _fConMSSQL.Close();
                         _fConMSSQL.Dispose();
@@ -4178,7 +4178,7 @@ namespace DBManager
                 throw new TableNotFoundException(tableName);
 
             // запрос
-            bool cFlagAlt = _fCon != null; // соединение существует
+            bool wasConnected = _fCon != null; // соединение существует
 
             // With onlyUserDefined, system indexes (names starting with RDB$) are excluded.
             string sql = string.Format("select RDB$INDEX_NAME as NAME from rdb$indices where rdb$relation_name=?{0}",
@@ -4187,7 +4187,7 @@ namespace DBManager
             try
             {
                 // проверка соединения
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csb == null)
                         throw new MissingDatabaseNameException();
@@ -4216,7 +4216,7 @@ namespace DBManager
             finally
             {
 
-                if (!cFlagAlt && _fCon != null)
+                if (!wasConnected && _fCon != null)
                 {
                     _fCon.Close();
                     _fCon.Dispose();
@@ -4234,7 +4234,7 @@ namespace DBManager
             if (!MSSQL_ExistsTable(tableName))
                 throw new TableNotFoundException(tableName);
 
-            bool cFlagAlt = _fConMSSQL != null; // соединение существует
+            bool wasConnected = _fConMSSQL != null; // соединение существует
 
             string sql = null;
             object[] sqlParams = null;
@@ -4256,7 +4256,7 @@ namespace DBManager
 
             try
             {
-                if (!cFlagAlt)
+                if (!wasConnected)
                 {
                     if (csbMSSQL == null)
                         throw new MissingDatabaseNameException();
@@ -4268,7 +4268,7 @@ namespace DBManager
             }
             finally
             {
-                if (!cFlagAlt && _fConMSSQL != null)
+                if (!wasConnected && _fConMSSQL != null)
                 {
                     _fConMSSQL.Close();
                     _fConMSSQL.Dispose();
