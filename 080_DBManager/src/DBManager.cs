@@ -2859,20 +2859,20 @@ namespace DBManager
             #region разбор новой структуры таблицы
 
             // списки полей
-            List<FieldDefinition> nwFD = new List<FieldDefinition>();
+            List<FieldDefinition> newFields = new List<FieldDefinition>();
 
             // разделяем
             foreach (string str in tableStructure.Split(new[] { ',' }))
             {
-                FieldDefinition _tmp = FieldDefinition.Create(str, DatabaseType);
+                FieldDefinition field = FieldDefinition.Create(str, DatabaseType);
 
-                if (_tmp.Type == FieldType.UNKNOWN)
-                    throw new FieldTypeDefinitionException(_tmp.Name, tableName);
+                if (field.Type == FieldType.UNKNOWN)
+                    throw new FieldTypeDefinitionException(field.Name, tableName);
 
-                if (_tmp.Length == 0)
-                    _tmp.Length = _tmp.GetLengthByType(_tmp.Type);
+                if (field.Length == 0)
+                    field.Length = field.GetLengthByType(field.Type);
 
-                nwFD.Add(_tmp);
+                newFields.Add(field);
             }
 
             // убираем точки и PRIMARY_KEY заменяем на PRIMARY KEY
@@ -2882,9 +2882,9 @@ namespace DBManager
             #endregion
 
             // структура таблицы в БД
-            List<FieldDefinition> curFD = GetTableStructure(tableName);
+            List<FieldDefinition> currentFields = GetTableStructure(tableName);
 
-            if (curFD == null)
+            if (currentFields == null)
             {
                 bool wasConnected = _fCon != null; //соединение существует
 
@@ -2916,60 +2916,60 @@ namespace DBManager
                 return;
             }
 
-            string alterC = String.Empty;
+            string alterClauses = String.Empty;
 
             //проверка полей
-            foreach (FieldDefinition fd in nwFD)
+            foreach (FieldDefinition fd in newFields)
             {
-                bool flagFind = true;
+                bool needsAdd = true;
 
-                foreach (FieldDefinition fdc in curFD)
+                foreach (FieldDefinition currentField in currentFields)
                 {
                     // A field equal to its stored form is kept. One with the same name but a
                     // different definition gets an alter type. One not present is added.
-                    if (fd == fdc)
+                    if (fd == currentField)
                     {
-                        flagFind = false;
+                        needsAdd = false;
                         break;
                     }
 
                     //Определение действия при расхождении по "Типу" - изменим
-                    if (fd.Name.ToUpper() == fdc.Name.ToUpper())
+                    if (fd.Name.ToUpper() == currentField.Name.ToUpper())
                     {
-                        alterC += "," + "alter " + fd.Name.ToUpper() + " type " + fd.Type.ToString() +
+                        alterClauses += "," + "alter " + fd.Name.ToUpper() + " type " + fd.Type.ToString() +
                                   ((fd.Type == FieldType.VARCHAR) ? "(" + fd.Length + ")" : "");
-                        flagFind = false;
+                        needsAdd = false;
                         break;
                     }
                 }
 
-                if (!flagFind) continue;
+                if (!needsAdd) continue;
 
                 //поле не найдено - добавляем
-                alterC += "," + "add " + fd.Name.ToUpper() + " " + fd.Type.ToString() +
+                alterClauses += "," + "add " + fd.Name.ToUpper() + " " + fd.Type.ToString() +
                           ((fd.Type == FieldType.VARCHAR) ? "(" + fd.Length + ")" : "");
             }
 
             //поля которые лишние - удаляем
 
-            foreach (FieldDefinition fdc in curFD)
+            foreach (FieldDefinition currentField in currentFields)
             {
                 //проверка на определение типа - если неизвестно -  ошибка
-                if (fdc.Type == FieldType.UNKNOWN)
-                    throw new FieldTypeVerificationException(fdc.TypeName, tableName);
+                if (currentField.Type == FieldType.UNKNOWN)
+                    throw new FieldTypeVerificationException(currentField.TypeName, tableName);
 
                 // Only the first stored field missing from the new structure is dropped in one
                 // call. Further extra fields are dropped on later calls.
-                if (!nwFD.Contains(fdc))
+                if (!newFields.Contains(currentField))
                 {
-                    alterC += ",drop " + fdc.Name;
+                    alterClauses += ",drop " + currentField.Name;
                     break;
                 }
             }
 
 
             //формируем запрос на изменение
-            if (alterC != String.Empty)
+            if (alterClauses != String.Empty)
             {
                 bool wasConnected = _fCon != null; // соединение существует
 
@@ -2985,7 +2985,7 @@ namespace DBManager
                         _fCon = new FbConnection(csb.ToString());
                     }
 
-                    QuerryExecuteVoid("alter table " + tableName.ToUpper() + " " + alterC.Substring(1));
+                    QuerryExecuteVoid("alter table " + tableName.ToUpper() + " " + alterClauses.Substring(1));
                 }
                 catch (Exception e)
                 {
@@ -3012,16 +3012,16 @@ namespace DBManager
             #region разбор новой структуры таблицы
 
             // может учесть параметры создания
-            string[] td = tableStructure.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] structureParts = tableStructure.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (td.Length > 1)
-                createParameters = td[1];
+            if (structureParts.Length > 1)
+                createParameters = structureParts[1];
 
-            tableStructure = td[0];
+            tableStructure = structureParts[0];
 
             // список полей
             // списки полей, в которых типов полей в полном виде (INT(11) и подобных)
-            var nwFD = ParseTableStructure(tableName, tableStructure);
+            var newFields = ParseTableStructure(tableName, tableStructure);
 
             // убираем точки и PRIMARY_KEY заменяем на PRIMARY KEY
             tableStructure = tableStructure.Replace(".", ",").Replace("PRIMARY_KEY", "PRIMARY KEY");
@@ -3029,9 +3029,9 @@ namespace DBManager
             #endregion
 
             // структура таблицы в БД
-            List<FieldDefinition> curFD = MSSQL_GetTableStructure(tableName);
+            List<FieldDefinition> currentFields = MSSQL_GetTableStructure(tableName);
 
-            if (curFD == null)
+            if (currentFields == null)
             {
                 if (isReadOnly)
                     throw new TableNotFoundException(tableName);
@@ -3042,41 +3042,41 @@ namespace DBManager
                 return;
             }
 
-            string alterC = String.Empty; // список полей, которые необходимо добавить в таблицу
-            string dropC = String.Empty; // список полей, которые необходимо удалить из таблицы
+            string addClauses = String.Empty; // список полей, которые необходимо добавить в таблицу
+            string dropClauses = String.Empty; // список полей, которые необходимо удалить из таблицы
             string createParams = String.Empty; // список глобальных параметров таблицы
             List<string> columnsTypes = new List<string>(); // список полей, структуру которых необходимо изменить
 
 
             //проверка полей
-            foreach (FieldDefinition fd in nwFD)
+            foreach (FieldDefinition fd in newFields)
             {
-                if (!curFD.Contains(fd))
+                if (!currentFields.Contains(fd))
                 {
-                    alterC += "; " + fd.Name + " " + fd.ColumnIntegralType + (!string.IsNullOrWhiteSpace(fd.Key) ? " " + fd.Key : "") + (fd.CaseSensitive ? " BINARY" : "") + (fd.IsAutoincrement ? " AUTO_INCREMENT" : "");
+                    addClauses += "; " + fd.Name + " " + fd.ColumnIntegralType + (!string.IsNullOrWhiteSpace(fd.Key) ? " " + fd.Key : "") + (fd.CaseSensitive ? " BINARY" : "") + (fd.IsAutoincrement ? " AUTO_INCREMENT" : "");
                     continue;
                 }
 
                 //Определение действия при расхождении по "Типу" - изменим
-                foreach (var fdc in curFD)
+                foreach (var currentField in currentFields)
                 {
-                    if (fdc.Name.ToUpper() == fd.Name.ToUpper())
+                    if (currentField.Name.ToUpper() == fd.Name.ToUpper())
                     {
-                        if (fdc.ColumnIntegralType != fd.ColumnIntegralType || fdc.CaseSensitive != fd.CaseSensitive)
+                        if (currentField.ColumnIntegralType != fd.ColumnIntegralType || currentField.CaseSensitive != fd.CaseSensitive)
                             columnsTypes.Add(fd.Name + " " + fd.ColumnIntegralType + (fd.CaseSensitive ? " BINARY " : ""));
 
                         // проверка ключа
-                        if (fdc.Key != fd.Key && !string.IsNullOrWhiteSpace(fd.Key))
+                        if (currentField.Key != fd.Key && !string.IsNullOrWhiteSpace(fd.Key))
                         {
                             // структура ключа может насчитывать несколько полей
                             // пример: KEY (FIELD1), KEY (FIELD2,FIELD3)
 
-                            string tmpKE = fd.Key;
+                            string key = fd.Key;
 
                             // A changed key is only applied for PRIMARY KEY or UNIQUE. Other key
                             // kinds are left as they are.
-                            if (tmpKE == "PRIMARY KEY" || tmpKE == "UNIQUE")
-                                alterC += ";" + fd.Key + " (" + fd.Name + ")";
+                            if (key == "PRIMARY KEY" || key == "UNIQUE")
+                                addClauses += ";" + fd.Key + " (" + fd.Name + ")";
                         }
                         break;
                     }
@@ -3084,15 +3084,15 @@ namespace DBManager
             }
 
             //поля которые лишние - удаляем
-            foreach (FieldDefinition fdc in curFD)
+            foreach (FieldDefinition currentField in currentFields)
             {
                 // проверка на определение типа - если неизвестно -  ошибка
-                if (fdc.Type == FieldType.UNKNOWN)
-                    throw new FieldTypeVerificationException(fdc.TypeName, tableName);
+                if (currentField.Type == FieldType.UNKNOWN)
+                    throw new FieldTypeVerificationException(currentField.TypeName, tableName);
 
-                if (!nwFD.Contains(fdc))
+                if (!newFields.Contains(currentField))
                 {
-                    dropC += ", column " + fdc.Name;
+                    dropClauses += ", column " + currentField.Name;
                 }
             }
 
@@ -3136,7 +3136,7 @@ namespace DBManager
                 }
             }
 
-            if (alterC != String.Empty || dropC != String.Empty || columnsTypes.Count > 0 || createParams != string.Empty)
+            if (addClauses != String.Empty || dropClauses != String.Empty || columnsTypes.Count > 0 || createParams != string.Empty)
             {
                 // In read-only mode nothing is changed. All pending adds, drops and changes are
                 // reported together in one exception.
@@ -3144,13 +3144,13 @@ namespace DBManager
                 {
                     string readOnlyErrorString = "";
 
-                    if (!string.IsNullOrWhiteSpace(alterC))
+                    if (!string.IsNullOrWhiteSpace(addClauses))
                     {
-                        readOnlyErrorString += Environment.NewLine + string.Format(ErrorMessages.NeedAdd, alterC.Substring(1).Replace(";", ",")) + ";";
+                        readOnlyErrorString += Environment.NewLine + string.Format(ErrorMessages.NeedAdd, addClauses.Substring(1).Replace(";", ",")) + ";";
                     }
-                    if (!string.IsNullOrWhiteSpace(dropC))
+                    if (!string.IsNullOrWhiteSpace(dropClauses))
                     {
-                        readOnlyErrorString += Environment.NewLine + string.Format(ErrorMessages.NeedRemove, dropC.Substring(1)) + ";";
+                        readOnlyErrorString += Environment.NewLine + string.Format(ErrorMessages.NeedRemove, dropClauses.Substring(1)) + ";";
                     }
 
                     if (!string.IsNullOrWhiteSpace(createParams))
@@ -3201,12 +3201,12 @@ namespace DBManager
                     MSSQL_TransactBegin();
                     try
                     {
-                        if (alterC != String.Empty)
+                        if (addClauses != String.Empty)
                         {
                             switch (dbType)
                             {
                                 case DatabaseTypes.MSSQL:
-                                    MSSQL_QuerryExecuteVoid("alter table " + tableName.ToUpper() + " add " + alterC.Substring(1));
+                                    MSSQL_QuerryExecuteVoid("alter table " + tableName.ToUpper() + " add " + addClauses.Substring(1));
                                     break;
                                 case DatabaseTypes.MySQL_Odbc:
                                 case DatabaseTypes.MySQL_Net:
@@ -3214,9 +3214,9 @@ namespace DBManager
 
                                     // для MySQL каждое поле добавляется отдельной конструкцией add
                                     // запрос выполняется с таймаутом 300 секунд
-                                    foreach (var str1 in alterC.Substring(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                                    foreach (var clause in addClauses.Substring(1).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                                     {
-                                        cmd += ",add " + str1;
+                                        cmd += ",add " + clause;
                                     }
 
                                     MSSQL_QuerryExecuteVoid("alter table " + tableName + " " + cmd.Substring(1), commandTimeout: 300);
@@ -3226,21 +3226,21 @@ namespace DBManager
                             }
                         }
 
-                        if (dropC != String.Empty)
+                        if (dropClauses != String.Empty)
                         {
                             switch (dbType)
                             {
                                 case DatabaseTypes.MSSQL:
-                                    MSSQL_QuerryExecuteVoid("alter table " + tableName.ToUpper() + " drop " + dropC.Substring(1));
+                                    MSSQL_QuerryExecuteVoid("alter table " + tableName.ToUpper() + " drop " + dropClauses.Substring(1));
                                     break;
                                 case DatabaseTypes.MySQL_Odbc:
                                 case DatabaseTypes.MySQL_Net:
                                     string cmd = "";
 
                                     // для MySQL каждое поле удаляется отдельной конструкцией drop
-                                    foreach (var str1 in dropC.Substring(1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                                    foreach (var clause in dropClauses.Substring(1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                                     {
-                                        cmd += ",drop " + str1;
+                                        cmd += ",drop " + clause;
                                     }
 
                                     MSSQL_QuerryExecuteVoid("alter table " + tableName + " " + cmd.Substring(1));
@@ -3286,10 +3286,10 @@ namespace DBManager
 
                     if (log.IsInfoEnabled)
                     {
-                        if (!string.IsNullOrWhiteSpace(alterC))
-                            log.InfoFormat(LogMessages.Log_AddTableFields, tableName, Database, alterC.Substring(1).Replace(";", ",").Trim());
-                        if (!string.IsNullOrWhiteSpace(dropC))
-                            log.InfoFormat(LogMessages.Log_DropTableFields, tableName, Database, dropC.Substring(1).Replace("column ", "").Trim());
+                        if (!string.IsNullOrWhiteSpace(addClauses))
+                            log.InfoFormat(LogMessages.Log_AddTableFields, tableName, Database, addClauses.Substring(1).Replace(";", ",").Trim());
+                        if (!string.IsNullOrWhiteSpace(dropClauses))
+                            log.InfoFormat(LogMessages.Log_DropTableFields, tableName, Database, dropClauses.Substring(1).Replace("column ", "").Trim());
                         if (columnsTypes.Count > 0)
                             log.InfoFormat(LogMessages.Log_AlterTableFields, tableName, Database, String.Join(",", columnsTypes));
                     }
@@ -3313,7 +3313,7 @@ namespace DBManager
 
         public List<FieldDefinition> ParseTableStructure(string tableName, string tableStructure)
         {
-            List<FieldDefinition> FD = new List<FieldDefinition>();
+            List<FieldDefinition> fields = new List<FieldDefinition>();
 
             // формат FD(name.smallint(1).NN,type.smallint(2).....NULL)
             // разделяем
@@ -3326,10 +3326,10 @@ namespace DBManager
                     throw new FieldTypeDefinitionException(fd.Name, tableName);
                 }
 
-                FD.Add(fd);
+                fields.Add(fd);
             }
 
-            return FD;
+            return fields;
         }
 
         public void MSSQL_PerformBackup(string fileName, List<string> tablesList = null)
@@ -4333,7 +4333,7 @@ namespace DBManager
                     _com.Transaction = _curTransact;
                 }
 
-                List<FieldDefinition> curFD = GetTableStructure(TableName);
+                List<FieldDefinition> currentFields = GetTableStructure(TableName);
 
                 //формирование запроса
 
@@ -4344,10 +4344,10 @@ namespace DBManager
                 foreach (DataColumn dcol in inDataRow.Table.Columns)
                 {
                     //определяем есть ли такое поле в таблице
-                    if (curFD != null)
+                    if (currentFields != null)
                     {
                         notExist = true;
-                        foreach (FieldDefinition fd in curFD)
+                        foreach (FieldDefinition fd in currentFields)
                         {
                             if (fd.Name.ToUpper() == dcol.ColumnName.ToUpper())
                             {
@@ -4465,19 +4465,19 @@ namespace DBManager
                 //формирование запроса
                 string fields = ""; //поля  FIELD1, FIELD2...
 
-                List<FieldDefinition> curFD = GetTableStructure(TableName);
+                List<FieldDefinition> currentFields = GetTableStructure(TableName);
 
                 _com = new FbCommand();
 
                 foreach (DataColumn dcol in inData.Table.Columns)
                 {
                     //определяем есть ли такое поле в таблице
-                    if (curFD != null)
+                    if (currentFields != null)
                     {
                         // notExist becomes true when the column is found. Found columns not listed
                         // in WhereColumnsNames become "col=?" parameters in column order.
                         bool notExist = false;
-                        foreach (FieldDefinition fd in curFD)
+                        foreach (FieldDefinition fd in currentFields)
                         {
                             if (fd.Name.ToUpper() == dcol.ColumnName.ToUpper())
                             {
@@ -4975,24 +4975,24 @@ namespace DBManager
         /// Метод создания таблицы
         /// </summary>
         /// <param name="TableName"></param>
-        /// <param name="FD"></param>
-        private void CreateTableStructure(string TableName, List<FieldDefinition> FD)
+        /// <param name="fields"></param>
+        private void CreateTableStructure(string TableName, List<FieldDefinition> fields)
         {
             try
             {
-                string flds = "";
+                string columnDefinitions = "";
                 //сборка полей и типов
-                for (int i = 0; i <= FD.Count - 1; i++)
+                for (int i = 0; i <= fields.Count - 1; i++)
                 {
-                    FieldDefinition fdef = FD[i];
-                    flds = flds + fdef.Name + " " + fdef.ColumnIntegralType + " " +
-                            fdef.Key + ((i < FD.Count - 1) ? ", " : "");
+                    FieldDefinition fdef = fields[i];
+                    columnDefinitions = columnDefinitions + fdef.Name + " " + fdef.ColumnIntegralType + " " +
+                            fdef.Key + ((i < fields.Count - 1) ? ", " : "");
                 }
 
                 //выполнение
 
 
-                QuerryExecuteVoid("create table " + TableName.ToUpper() + " (" + flds + ")");
+                QuerryExecuteVoid("create table " + TableName.ToUpper() + " (" + columnDefinitions + ")");
 
             }
             catch (Exception e)
