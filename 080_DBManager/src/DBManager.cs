@@ -4474,19 +4474,19 @@ namespace DBManager
                     //определяем есть ли такое поле в таблице
                     if (currentFields != null)
                     {
-                        // notExist becomes true when the column is found. Found columns not listed
-                        // in WhereColumnsNames become "col=?" parameters in column order.
-                        bool notExist = false;
+                        // Found columns not listed in WhereColumnsNames become "col=?" parameters
+                        // in column order.
+                        bool exists = false;
                         foreach (FieldDefinition fd in currentFields)
                         {
                             if (fd.Name.ToUpper() == dcol.ColumnName.ToUpper())
                             {
-                                notExist = true;
+                                exists = true;
                                 break;
                             }
                         }
 
-                        if (!notExist)
+                        if (!exists)
                             continue;
                     }
 
