@@ -4854,13 +4854,13 @@ namespace DBManager
             #region выясняем имя файла старой и новой бд
 
             //старая база временная
-            FileInfo fiold = new FileInfo(DBName);
+            FileInfo originalFile = new FileInfo(DBName);
             // The original file is moved aside as "old"+name and the UTF-8 database is built at
             // the original path. On any error the original is copied back. The moved-aside copy is
             // deleted in every case.
-            FileInfo fioldpath = new FileInfo(fiold.DirectoryName + "\\" + "old" + fiold.Name);
-            fiold.CopyTo(fioldpath.FullName, true);
-            fiold.Delete();
+            FileInfo backupFile = new FileInfo(originalFile.DirectoryName + "\\" + "old" + originalFile.Name);
+            originalFile.CopyTo(backupFile.FullName, true);
+            originalFile.Delete();
 
             #endregion
 
@@ -4869,7 +4869,7 @@ namespace DBManager
                 #region конвертирование БД
 
                 //чтение данных со старой бд и запись данных в новую бд в utf-8
-                using (DBManager old_db = new DBManager(fioldpath.FullName))
+                using (DBManager old_db = new DBManager(backupFile.FullName))
                 {
                     old_db.Connect();
 
@@ -4879,43 +4879,43 @@ namespace DBManager
                     {
                         //переносим таблицы
                         new_db_utf.Connect();
-                        foreach (string tname in old_db.GetTableList())
+                        foreach (string tableName in old_db.GetTableList())
                         {
-                            new_db_utf.CreateTableStructure(tname, old_db.GetTableStructure(tname));
-                            DataSet _ds = (DataSet)old_db.QuerryExecuteSellect("select * from " + tname, null);
-                            if (_ds != null)
+                            new_db_utf.CreateTableStructure(tableName, old_db.GetTableStructure(tableName));
+                            DataSet tableData = (DataSet)old_db.QuerryExecuteSellect("select * from " + tableName, null);
+                            if (tableData != null)
                             {
-                                foreach (DataRow row in _ds.Tables[0].Rows)
+                                foreach (DataRow row in tableData.Tables[0].Rows)
                                 {
-                                    string _fields = "";
-                                    string _values = "";
+                                    string fieldNames = "";
+                                    string placeholders = "";
 
-                                    DataColumnCollection tmpcol = _ds.Tables[0].Columns;
-                                    for (int i = 0; i <= tmpcol.Count - 1; i++)
+                                    DataColumnCollection columns = tableData.Tables[0].Columns;
+                                    for (int i = 0; i <= columns.Count - 1; i++)
                                     {
-                                        DataColumn tmpcolumn = tmpcol[i];
-                                        _fields = _fields + tmpcolumn.ColumnName + ((i < tmpcol.Count - 1) ? ", " : "");
-                                        _values = _values + "?" + ((i < tmpcol.Count - 1) ? ", " : "");
+                                        DataColumn column = columns[i];
+                                        fieldNames = fieldNames + column.ColumnName + ((i < columns.Count - 1) ? ", " : "");
+                                        placeholders = placeholders + "?" + ((i < columns.Count - 1) ? ", " : "");
                                     }
 
-                                    new_db_utf.QuerryExecuteVoid("insert into " + tname + " (" + _fields + ") values (" + _values + ")", row.ItemArray, -1);
+                                    new_db_utf.QuerryExecuteVoid("insert into " + tableName + " (" + fieldNames + ") values (" + placeholders + ")", row.ItemArray, -1);
                                 }
                             }
                         }
 
                         //переносим генераторы
-                        DataSet resq = (DataSet)old_db.QuerryExecuteSellect("select RDB$GENERATOR_NAME from RDB$GENERATORS where RDB$SYSTEM_FLAG = 0", null);
-                        if (resq != null)
+                        DataSet generators = (DataSet)old_db.QuerryExecuteSellect("select RDB$GENERATOR_NAME from RDB$GENERATORS where RDB$SYSTEM_FLAG = 0", null);
+                        if (generators != null)
                         {
-                            foreach (DataRow dr in resq.Tables[0].Rows)
+                            foreach (DataRow dr in generators.Tables[0].Rows)
                             {
                                 string genName = dr["RDB$GENERATOR_NAME"].ToString().Trim();
                                 // Each user generator is re-created and restarted at its current
                                 // value, which is read with GEN_ID(name, 0) so that it is not
                                 // incremented.
-                                DataSet resqx = (DataSet)old_db.QuerryExecuteSellect("SELECT GEN_ID(" + genName + ", 0) FROM RDB$DATABASE", null);
+                                DataSet generatorValue = (DataSet)old_db.QuerryExecuteSellect("SELECT GEN_ID(" + genName + ", 0) FROM RDB$DATABASE", null);
                                 new_db_utf.QuerryExecuteVoid("CREATE SEQUENCE " + genName + ";", null);
-                                new_db_utf.QuerryExecuteVoid("ALTER SEQUENCE " + genName + " RESTART WITH " + resqx.Tables[0].Rows[0][0].ToString().Trim() + ";", null);
+                                new_db_utf.QuerryExecuteVoid("ALTER SEQUENCE " + genName + " RESTART WITH " + generatorValue.Tables[0].Rows[0][0].ToString().Trim() + ";", null);
                             }
                         }
 
@@ -4928,11 +4928,11 @@ namespace DBManager
             catch (Exception)
             {
                 // восстанавливаем исходную базу
-                fioldpath.CopyTo(fiold.FullName, true);
+                backupFile.CopyTo(originalFile.FullName, true);
             }
             finally
             {
-                fioldpath.Delete();
+                backupFile.Delete();
             }
         }
 
@@ -5015,7 +5015,7 @@ namespace DBManager
                 using (FbConnection _con = new FbConnection(CreateConnectionStringBuilder(DBName).ToString()))
                 {
                     _con.Open();
-                    using (FbDataReader rez = new FbCommand(
+                    using (FbDataReader reader = new FbCommand(
                         "\r\nselect f.rdb$character_set_id" +
                             "\r\nfrom" +
                             "\r\n\tRDB$RELATION_FIELDS rf inner join rdb$fields f" +
@@ -5030,7 +5030,7 @@ namespace DBManager
                         // Any user field with a character set id other than 4 makes the result
                         // true. Errors are only published and the result stays false, so no
                         // conversion is attempted.
-                        if (rez.Read())
+                        if (reader.Read())
                             ret = true;
                         else
                             ret = false;
