@@ -280,24 +280,24 @@ namespace DBManager
             }
             catch (Exception e)
             {
-                string innerEx = e.InnerException.Message;
+                string innerMessage = e.InnerException.Message;
                 // When creation fails because the .mdf file is already there, the file path is
                 // taken from the server message and the database is re-created by attaching that
                 // file with a rebuilt log. Only the Russian and English message texts are
                 // recognised. Any other failure is rethrown.
-                if (innerEx.Contains("\\" + dbName + ".mdf")
+                if (innerMessage.Contains("\\" + dbName + ".mdf")
                     && (
-                        innerEx.Contains("уже существует") // Russian
-                        || innerEx.Contains("exists") // English
+                        innerMessage.Contains("уже существует") // Russian
+                        || innerMessage.Contains("exists") // English
                        )
                    )
                 {
                     // Если уже есть файл БД. Попытаемся зацепить его
                     // выбираем путь к файлу
-                    Regex r1 = new Regex(@"(\S:.*" + dbName + @".mdf)");
+                    Regex mdfPathRegex = new Regex(@"(\S:.*" + dbName + @".mdf)");
                     string dbPath;
-                    if (r1.Match(innerEx).Length > 0)
-                        dbPath = r1.Match(innerEx).Value;
+                    if (mdfPathRegex.Match(innerMessage).Length > 0)
+                        dbPath = mdfPathRegex.Match(innerMessage).Value;
                     else
                         throw e;
 
@@ -447,12 +447,12 @@ namespace DBManager
                 // The first ';'-separated part whose name starts with "password" is removed.
                 // Example: "Server=s;Password=x;User ID=u" becomes "Server=s;User ID=u". Only that
                 // first part is removed.
-                var passTempl = connString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Where(p =>
+                var passwordPart = connString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Where(p =>
                     p.TrimStart().StartsWith("password", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
 
-                if (passTempl != null)
+                if (passwordPart != null)
                 {
-                    connString = connString.Replace(passTempl, "").Replace(";;", ";");
+                    connString = connString.Replace(passwordPart, "").Replace(";;", ";");
                 }
             }
 
@@ -594,9 +594,9 @@ namespace DBManager
                                     MySqlConnection.ClearPool(mySqlConnection);
                                 else
                                 {
-                                    var sSqlConnection = _fConMSSQL as SqlConnection;
-                                    if (sSqlConnection != null)
-                                        SqlConnection.ClearPool(sSqlConnection);
+                                    var sqlConnection = _fConMSSQL as SqlConnection;
+                                    if (sqlConnection != null)
+                                        SqlConnection.ClearPool(sqlConnection);
                                 }
                             }
                             catch
@@ -3461,11 +3461,11 @@ namespace DBManager
                     new ManagementObjectSearcher("SELECT ExecutablePath FROM Win32_Process where Name='mysqld.exe'"))
                 using (ManagementObjectCollection moc = mos.Get())
                 {
-                    ManagementObject oReturn = moc.Cast<ManagementObject>().FirstOrDefault();
+                    ManagementObject mysqldProcess = moc.Cast<ManagementObject>().FirstOrDefault();
 
-                    if (oReturn != null)
+                    if (mysqldProcess != null)
                         mySqlDumpPath = Path.Combine(
-                            Directory.GetParent(oReturn["ExecutablePath"].ToString()).FullName,
+                            Directory.GetParent(mysqldProcess["ExecutablePath"].ToString()).FullName,
                             "mysqldump.exe");
                 }
             }
@@ -4312,7 +4312,7 @@ namespace DBManager
 
             //Переменная для хранения запроса в базу - она необходима в блоке catch
             //для исключений
-            string execQuerry = "";
+            string executedQuery = "";
             try
             {
                 //Заполняем следующий идентификатор в БД, если есть указание на регистр и гена
@@ -4373,10 +4373,10 @@ namespace DBManager
 
                 if (fields.Length > 0)
                 {
-                    execQuerry = "insert into " + TableName + "" +
+                    executedQuery = "insert into " + TableName + "" +
                         " (" + fields + ") values (" + VALUES + ")";
 
-                    _com.CommandText = execQuerry;
+                    _com.CommandText = executedQuery;
                     _com.ExecuteNonQuery();
                 }
                 return inDataRow;
@@ -4389,7 +4389,7 @@ namespace DBManager
                     _curTransact.Rollback();
                     TransactDispose();
                 }
-                ExceptionManager.Publish(new CommandExecuteException(execQuerry, fCon.State, "", e));
+                ExceptionManager.Publish(new CommandExecuteException(executedQuery, fCon.State, "", e));
             }
             finally
             {
@@ -4457,7 +4457,7 @@ namespace DBManager
 
             //Переменная для хранения запроса в базу - она необходима в блоке catch
             //для исключений
-            string execQuerry = "";
+            string executedQuery = "";
 
 
             try
@@ -4504,7 +4504,7 @@ namespace DBManager
                 //если есть поля - выполняем запрос
                 if (fields.Length > 0)
                 {
-                    execQuerry = "update " + TableName + "" + " set " + fields + " where " + Where;
+                    executedQuery = "update " + TableName + "" + " set " + fields + " where " + Where;
 
                     _com.Connection = fCon;
                     if (_curTransact != null)
@@ -4512,7 +4512,7 @@ namespace DBManager
                         _com.Transaction = _curTransact;
                     }
 
-                    _com.CommandText = execQuerry;
+                    _com.CommandText = executedQuery;
                     _com.ExecuteNonQuery();
                 }
                 return 0;
@@ -4525,7 +4525,7 @@ namespace DBManager
                     _curTransact.Rollback();
                     TransactDispose();
                 }
-                ExceptionManager.Publish(new CommandExecuteException(execQuerry, fCon.State, "", e));
+                ExceptionManager.Publish(new CommandExecuteException(executedQuery, fCon.State, "", e));
             }
             finally
             {
@@ -4556,20 +4556,20 @@ namespace DBManager
             // This uses the same '?'-to-@p<i> renaming as the MySQL path: "x=? or y=?" becomes
             // "x=@p1 or y=@p2". Parameters are then added in array order, so param[0] binds to
             // @p1.
-            string s = _com.CommandText;
-            string sb = s;
-            Regex re = new Regex(@"[?]");
+            string text = _com.CommandText;
+            string replaced = text;
+            Regex questionMark = new Regex(@"[?]");
 
             int i = 1;
 
             do
             {
-                s = sb;
-                sb = re.Replace(s, "@p" + i, 1);
+                text = replaced;
+                replaced = questionMark.Replace(text, "@p" + i, 1);
                 i++;
-            } while (s != sb);
+            } while (text != replaced);
 
-            _com.CommandText = s;
+            _com.CommandText = text;
             i = 0;
 
             if (_type == null)
@@ -4743,21 +4743,21 @@ namespace DBManager
 
         private string MSSQL_ParamParser_MySql_UpdateCommandText(string commandText)
         {
-            string s = commandText;
-            string sb = s;
+            string text = commandText;
+            string replaced = text;
 
-            Regex re = new Regex(@"[?]");
+            Regex questionMark = new Regex(@"[?]");
 
             int i = 1;
 
             do
             {
-                s = sb;
-                sb = re.Replace(s, "@p" + i, 1);
+                text = replaced;
+                replaced = questionMark.Replace(text, "@p" + i, 1);
                 i++;
-            } while (s != sb);
+            } while (text != replaced);
 
-            return s;
+            return text;
         }
 
         private MySqlParameter[] MSSQL_ParamParser_MySql_CreateParameters(object[] _par, List<object> _type = null)
@@ -4779,33 +4779,33 @@ namespace DBManager
                 {
                     i++;
 
-                    MySqlParameter mp = new MySqlParameter { ParameterName = "@p" + i, Value = p };
+                    MySqlParameter parameter = new MySqlParameter { ParameterName = "@p" + i, Value = p };
 
                     if (p is int)
-                        mp.MySqlDbType = MySqlDbType.Int32;
+                        parameter.MySqlDbType = MySqlDbType.Int32;
                     else if (p is short)
-                        mp.MySqlDbType = MySqlDbType.Int16;
+                        parameter.MySqlDbType = MySqlDbType.Int16;
                     else if (p is decimal)
-                        mp.MySqlDbType = MySqlDbType.Decimal;
+                        parameter.MySqlDbType = MySqlDbType.Decimal;
                     else if (p is double)
                     {
                         // Doubles go as text with ',' replaced by '.'. Under a culture with a
                         // decimal comma, 1,5 is then sent as "1.5", which MySQL can read.
-                        mp.MySqlDbType = MySqlDbType.Text;
-                        mp.Value = p.ToString().Replace(",", ".");
+                        parameter.MySqlDbType = MySqlDbType.Text;
+                        parameter.Value = p.ToString().Replace(",", ".");
                     }
                     else if (p is DateTime)
-                        mp.MySqlDbType = MySqlDbType.DateTime;
+                        parameter.MySqlDbType = MySqlDbType.DateTime;
                     else if (p is TimeSpan) // связан с FieldType.TIME
-                        mp.MySqlDbType = MySqlDbType.Time;
+                        parameter.MySqlDbType = MySqlDbType.Time;
                     else if (p is byte[])
-                        mp.MySqlDbType = MySqlDbType.Blob;
+                        parameter.MySqlDbType = MySqlDbType.Blob;
                     else if (p is string)
-                        mp.MySqlDbType = MySqlDbType.VarChar;
+                        parameter.MySqlDbType = MySqlDbType.VarChar;
                     else
-                        mp.MySqlDbType = MySqlDbType.Text;
+                        parameter.MySqlDbType = MySqlDbType.Text;
 
-                    parameters.Add(mp);
+                    parameters.Add(parameter);
                 }
             }
             else
@@ -4813,30 +4813,30 @@ namespace DBManager
                 for (int k = 0; k < _par.Length; k++)
                 {
                     i++;
-                    MySqlParameter mp = new MySqlParameter { ParameterName = "@p" + i, Value = _par[k] };
+                    MySqlParameter parameter = new MySqlParameter { ParameterName = "@p" + i, Value = _par[k] };
 
-                    var t = _type[k];
-                    if (t is FieldType)
+                    var type = _type[k];
+                    if (type is FieldType)
                     {
-                        switch ((FieldType)t)
+                        switch ((FieldType)type)
                         {
-                            case FieldType.INTEGER: mp.MySqlDbType = MySqlDbType.Int32; break;
-                            case FieldType.SMALLINT: mp.MySqlDbType = MySqlDbType.Int16; break;
+                            case FieldType.INTEGER: parameter.MySqlDbType = MySqlDbType.Int32; break;
+                            case FieldType.SMALLINT: parameter.MySqlDbType = MySqlDbType.Int16; break;
                             case FieldType.DATETIME:
-                                mp.MySqlDbType = MySqlDbType.DateTime;
+                                parameter.MySqlDbType = MySqlDbType.DateTime;
                                 // A DATETIME slot holding null is normalised to DBNull.
                                 if (_par[k] == null || _par[k] == DBNull.Value)
                                 {
-                                    mp.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                 }
                                 break;
-                            case FieldType.BLOB: mp.MySqlDbType = MySqlDbType.Blob; break;
-                            case FieldType.VARCHAR: if (_par[k] is string) mp.MySqlDbType = MySqlDbType.VarChar; break;
-                            case FieldType.JSON: mp.MySqlDbType = MySqlDbType.JSON; break;
+                            case FieldType.BLOB: parameter.MySqlDbType = MySqlDbType.Blob; break;
+                            case FieldType.VARCHAR: if (_par[k] is string) parameter.MySqlDbType = MySqlDbType.VarChar; break;
+                            case FieldType.JSON: parameter.MySqlDbType = MySqlDbType.JSON; break;
                         }
                     }
 
-                    parameters.Add(mp);
+                    parameters.Add(parameter);
                 }
             }
 
