@@ -28,7 +28,7 @@ namespace DBManager {
         {
             get
             {
-                string ColumnIntegralType = this.Type.ToString();
+                string typeText = this.Type.ToString();
                 if (this.Length > 0)
                 {
                     switch (this.Type)
@@ -42,17 +42,17 @@ namespace DBManager {
                         case FieldType.TINYINT:
                         case FieldType.CHAR:
                             {
-                                ColumnIntegralType = ColumnIntegralType + "(" + Length.ToString() + ")";
+                                typeText = typeText + "(" + Length.ToString() + ")";
                                 break;
                             }
                         case FieldType.DECIMAL:
                             {
-                                ColumnIntegralType = ColumnIntegralType + "(" + Length.ToString() + "," + Scale.ToString() + ")";
+                                typeText = typeText + "(" + Length.ToString() + "," + Scale.ToString() + ")";
                                 break;
                             }
                     }
                 }
-                return ColumnIntegralType;
+                return typeText;
             }
         }
         public string Key { get; set; } = "";
@@ -68,22 +68,22 @@ namespace DBManager {
             if (definition["FieldLength"] != DBNull.Value) {
                 Length = Convert.ToInt32(definition["FieldLength"]);
             }else if (definition.Table.Columns.Contains("COLUMN_TYPE")) {//MySQL исключение
-                string col_type = definition["COLUMN_TYPE"].ToString().Replace(this.TypeName, "").Replace("(", "").Replace(")", ""); ;
+                string columnType = definition["COLUMN_TYPE"].ToString().Replace(this.TypeName, "").Replace("(", "").Replace(")", ""); ;
                 int len;
-                if (!int.TryParse(col_type, out len)) {
+                if (!int.TryParse(columnType, out len)) {
                     // DECIMAL (5.2, "5=byte + 2=dot + 2=scale")
                     // DECIMAL (8,3, "8=byte + 1=dot + 3=scale")
-                    if (col_type.Contains(",")) {
-                        int.TryParse(col_type.Split(',')[0], out len);
+                    if (columnType.Contains(",")) {
+                        int.TryParse(columnType.Split(',')[0], out len);
                         int scale;
-                        if (int.TryParse(col_type.Split(',')[1], out scale)) {
+                        if (int.TryParse(columnType.Split(',')[1], out scale)) {
                             this.Scale = scale;
                         }
                     }
                 }
                 Length = len;
             } else {
-                // Without any length source, the fixed default size for the type is used.
+                // Without any len source, the fixed default size for the type is used.
                 Length =  GetLengthByType(this.Type);
             }
             // Only "PRI" and "UNI" set a key. Any other value leaves Key as the empty string.
@@ -126,18 +126,18 @@ namespace DBManager {
                 this.TypeName = definitionValues[1];
                 this.Type = this.TypeName2Type(this.TypeName);
                 if (definitionValues.Length >= 3) {
-                    int val;
-                    if (!int.TryParse(definitionValues[2].Trim(), out val)) {
+                    int length;
+                    if (!int.TryParse(definitionValues[2].Trim(), out length)) {
                         // DECIMAL (5.2, "5=byte + 2=dot + 2=scale")
                         // DECIMAL (8,3, "8=byte + 1=dot + 3=scale")
                         if (definitionValues[2].Contains(",")) {
-                            int.TryParse(definitionValues[2].Split(',')[0].Trim(), out val);
-                            if (int.TryParse(definitionValues[2].Split(',')[1].Trim(), out int val2)) {
-                                this.Scale =  val2;
+                            int.TryParse(definitionValues[2].Split(',')[0].Trim(), out length);
+                            if (int.TryParse(definitionValues[2].Split(',')[1].Trim(), out int scale)) {
+                                this.Scale =  scale;
                             }
                         }
                     }
-                    this.Length = val;
+                    this.Length = length;
                     // The scan starts at the length token, so flags may appear in any order after
                     // the type. The primary key flag must be written with an underscore, because a
                     // space would split it into two tokens.
@@ -239,11 +239,11 @@ namespace DBManager {
         protected virtual FieldType TypeName2Type(string typeName, int len = 0) 
         {
             FieldType res = FieldType.UNKNOWN;
-            string type_n = typeName.Trim().ToUpper();
-            if(Enum.TryParse<FieldType>(type_n, true, out FieldType ft)){
-                res = ft;
+            string upperName = typeName.Trim().ToUpper();
+            if(Enum.TryParse<FieldType>(upperName, true, out FieldType parsed)){
+                res = parsed;
             }else{
-                switch (type_n)
+                switch (upperName)
                 {
                     case "LONG": { res = FieldType.BIGINT; break; }
                     case "INT": { res = FieldType.INTEGER; break; }
