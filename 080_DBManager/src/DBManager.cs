@@ -770,11 +770,7 @@ namespace DBManager
         {
             if (dbType == DatabaseTypes.Firebird)
             {
-                var dataSet = QuerryExecuteSellect(ModifyQueryTextToFirebird(queryText), param, commandTimeout) as DataSet;
-                if (dataSet == null)
-                    return null;
-
-                return dataSet;
+                return QuerryExecuteSellect(ModifyQueryTextToFirebird(queryText), param, commandTimeout) as DataSet;
             }
 
             // Если соединения нет, пробуем сделать реконнект.
