@@ -113,23 +113,23 @@ namespace WpfCommon.Controls
         {
             // Any operation other than Increase or Decrease leaves the offset at zero and returns
             // the current value unchanged.
-            decimal number = default(decimal);
+            decimal offset = default(decimal);
 
             switch (operation)
             {
                 case UpDownOperations.Increase:
-                    number = Step;
+                    offset = Step;
                     break;
 
                 case UpDownOperations.Decrease:
                     // With a step of 0.5 and a value of 2, Decrease gives 1.5.
-                    number = Step * -1;
+                    offset = Step * -1;
                     break;
             }
 
             // The sum is not clamped here. Near the decimal limits the addition itself can
             // overflow.
-            return Value + number;
+            return Value + offset;
         }
 
         /// <summary>

@@ -349,10 +349,10 @@ namespace WpfCommon.Controls
         {
             // Keeps track of the focused field, so that operations on the selected part act on the
             // field the user last entered.
-            var txt = sender as IntegerBox;
-            if (txt != null)
+            var part = sender as IntegerBox;
+            if (part != null)
             {
-                CurrentSelectedPart = txt;
+                CurrentSelectedPart = part;
             }
         }
 
