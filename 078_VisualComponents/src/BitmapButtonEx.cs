@@ -25,10 +25,10 @@ namespace VisualComponents
 		/// </summary>
 		protected void OnClampChanging(ClampChangingEventArgs e)
 		{
-			var eh = ClampChanging;
-			if (eh != null)
+			var handlers = ClampChanging;
+			if (handlers != null)
 			{
-				foreach (EventHandler<ClampChangingEventArgs> d in eh.GetInvocationList())
+				foreach (EventHandler<ClampChangingEventArgs> d in handlers.GetInvocationList())
 				{
 					try
 					{
@@ -259,10 +259,10 @@ namespace VisualComponents
 			if (e.Graphics == null) return;
 			if (!_BorderDisplayed) return;
 			//1. Рисуем границу
-			Pen _bord = new Pen(BorderColor, 1);
+			Pen borderPen = new Pen(BorderColor, 1);
 			Point[] borderCords = border_Get(0, 0, this.Width - 1, this.Height - 1);
-			e.Graphics.DrawLines(_bord, borderCords);
-			_bord.Dispose();
+			e.Graphics.DrawLines(borderPen, borderCords);
+			borderPen.Dispose();
 		}
 
 		protected override void paint_InnerBorder(System.Windows.Forms.PaintEventArgs e)
@@ -348,17 +348,17 @@ namespace VisualComponents
 			{
 				InterpolationColors = colorBlend_back
 			};
-			Pen _bord = new Pen(BorderBrush, 1);
+			Pen borderPen = new Pen(BorderBrush, 1);
 
 			// Each contraction moves the outline one pixel inward, so the inner border is two 1-px
 			// rings just inside the outer border.
 			Point[] borderCords = border_Get(0, 0, Width - 1, Height - 1);
 			border_Contract(1, ref borderCords);
-			e.Graphics.DrawLines(_bord, borderCords);
+			e.Graphics.DrawLines(borderPen, borderCords);
 			border_Contract(1, ref borderCords);
-			e.Graphics.DrawLines(_bord, borderCords);
+			e.Graphics.DrawLines(borderPen, borderCords);
 
-			_bord.Dispose();
+			borderPen.Dispose();
 			BorderBrush.Dispose();
 
 		}
@@ -393,18 +393,18 @@ namespace VisualComponents
 					#region TextDropShadow
 
 					Brush TextShadowBrush = new SolidBrush(Color.FromArgb(50, Color.Black));
-					Brush TextShadowBrush1 = new SolidBrush(Color.FromArgb(20, Color.Black));
+					Brush TextShadowLightBrush = new SolidBrush(Color.FromArgb(20, Color.Black));
 
 					// Two 50-alpha copies at one-pixel offsets and three 20-alpha copies further
 					// out build a soft shadow down and to the right.
 					e.Graphics.DrawString(Text, Font, TextShadowBrush, ptTxt.X, ptTxt.Y + 1);
 					e.Graphics.DrawString(Text, Font, TextShadowBrush, ptTxt.X + 1, ptTxt.Y);
-					e.Graphics.DrawString(Text, Font, TextShadowBrush1, ptTxt.X + 1, ptTxt.Y + 1);
-					e.Graphics.DrawString(Text, Font, TextShadowBrush1, ptTxt.X, ptTxt.Y + 2);
-					e.Graphics.DrawString(Text, Font, TextShadowBrush1, ptTxt.X + 2, ptTxt.Y);
+					e.Graphics.DrawString(Text, Font, TextShadowLightBrush, ptTxt.X + 1, ptTxt.Y + 1);
+					e.Graphics.DrawString(Text, Font, TextShadowLightBrush, ptTxt.X, ptTxt.Y + 2);
+					e.Graphics.DrawString(Text, Font, TextShadowLightBrush, ptTxt.X + 2, ptTxt.Y);
 
 					TextShadowBrush.Dispose();
-					TextShadowBrush1.Dispose();
+					TextShadowLightBrush.Dispose();
 					#endregion TextDropShadow
 				}
 				Brush TextBrush = new SolidBrush(ForeColor);
@@ -457,24 +457,24 @@ namespace VisualComponents
 
 		public override Bitmap ConvertToGrayscale(Bitmap source)
 		{
-			Color _BlurColor = BackColor;
+			Color blurColor = BackColor;
 
-			Bitmap bm_dest = new Bitmap(source.Width, source.Height);
-			for (int y = 0; y < bm_dest.Height; y++)
+			Bitmap grayscale = new Bitmap(source.Width, source.Height);
+			for (int y = 0; y < grayscale.Height; y++)
 			{
-				for (int x = 0; x < bm_dest.Width; x++)
+				for (int x = 0; x < grayscale.Width; x++)
 				{
-					Color cc = source.GetPixel(x, y);
+					Color pixel = source.GetPixel(x, y);
 					// These are the usual luminance weights, and they sum to 1.0, so level stays
 					// within 0..255.
-					int level = (int)(cc.R * .3 + cc.G * .59 + cc.B * .11);
-					Color c1 = Color.FromArgb(level, level, level);
+					int level = (int)(pixel.R * .3 + pixel.G * .59 + pixel.B * .11);
+					Color gray = Color.FromArgb(level, level, level);
 					// Opaque pixels take the plain grey. Other pixels are blended with BackColor
 					// by alpha as a percentage, for example A = 128 gives (128 / 255) * 100 = 50.
-					bm_dest.SetPixel(x, y, cc.A == 255 ? c1 : Blend(_BlurColor, c1, (int)((((double)cc.A) / 255.0) * 100.0)));
+					grayscale.SetPixel(x, y, pixel.A == 255 ? gray : Blend(blurColor, gray, (int)((((double)pixel.A) / 255.0) * 100.0)));
 				}
 			}
-			return bm_dest;
+			return grayscale;
 		}
 
 		#region MakeClamped
