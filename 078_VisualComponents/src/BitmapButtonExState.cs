@@ -61,14 +61,14 @@ namespace VisualComponents
 
         protected void OnClampChanging(ClampChangingEventArgs e)
         {
-            var h = ClampChanging;
-            if (h != null)
+            var handlers = ClampChanging;
+            if (handlers != null)
             {
                 // Each handler is called on its own through reflection, with its exceptions
                 // swallowed. One failing listener neither stops the rest nor reaches the caller.
                 // All handlers share the same args object, so Cancel set by one is seen by the
                 // later ones and by the caller.
-                var invokers = h.GetInvocationList();
+                var invokers = handlers.GetInvocationList();
                 foreach (var invoker in invokers)
                     try
                     {
@@ -82,12 +82,12 @@ namespace VisualComponents
 
         protected void OnClampChanged(EventArgs e)
         {
-            var h = ClampChanged;
-            if (h != null)
+            var handlers = ClampChanged;
+            if (handlers != null)
             {
                 // Same pattern as OnClampChanging: every listener is called even if an earlier one
                 // throws.
-                var invokers = h.GetInvocationList();
+                var invokers = handlers.GetInvocationList();
                 foreach (var invoker in invokers)
                     try
                     {
@@ -266,8 +266,8 @@ namespace VisualComponents
                 {
                     // The gradient background is drawn only while hovered or pushed. In other
                     // states only the plain BackColor clear shows.
-                    var r = new Rectangle(0, 0, Size.Width, Size.Height);
-                    var b = new LinearGradientBrush(r, BackColor,
+                    var rect = new Rectangle(0, 0, Size.Width, Size.Height);
+                    var brush = new LinearGradientBrush(rect, BackColor,
                             Blend(BackColor, BackColor, 10), LinearGradientMode.Vertical)
                         { InterpolationColors = new ColorBlend {
                             Colors = new[]
@@ -281,8 +281,8 @@ namespace VisualComponents
                                      },
                             Positions = new[] { 0, 0.05F, 0.4F, 0.6F, 0.95F, 1F }
                         } };
-                    e.Graphics.FillRectangle(b, r);
-                    b.Dispose();
+                    e.Graphics.FillRectangle(brush, rect);
+                    brush.Dispose();
                 }
         }
 
@@ -294,11 +294,11 @@ namespace VisualComponents
                 return;
             if (!_BorderDisplayed)
                 return;
-            var p = new Pen(BorderColor);
+            var pen = new Pen(BorderColor);
             // Width - 1 and Height - 1 keep the outline's right and bottom edges inside the client
             // area.
-            e.Graphics.DrawLines(p, border_Get(0, 0, Width - 1, Height - 1));
-            p.Dispose();
+            e.Graphics.DrawLines(pen, border_Get(0, 0, Width - 1, Height - 1));
+            pen.Dispose();
         }
 
         protected override void paint_InnerBorder(PaintEventArgs e)
@@ -310,7 +310,7 @@ namespace VisualComponents
             if (!_InnerBorderEnabled)
                 return;
 
-            var r = new Rectangle(0, 0, Size.Width, Size.Height);
+            var rect = new Rectangle(0, 0, Size.Width, Size.Height);
 
             // BackColor is the fallback for any state not listed below.
             var InnerBorderColor_Final = BackColor;
@@ -369,18 +369,18 @@ namespace VisualComponents
 
             // Only the interpolation colors matter. The start and end colours given here are
             // overridden on the next line.
-            var b = new LinearGradientBrush(r, BackColor, Blend(BackColor, BackColor, 10), LinearGradientMode.Vertical);
-            b.InterpolationColors = new ColorBlend { Colors = colors, Positions = positions };
-            var p = new Pen(b);
-            var pp = border_Get(0, 0, Width - 1, Height - 1);
+            var brush = new LinearGradientBrush(rect, BackColor, Blend(BackColor, BackColor, 10), LinearGradientMode.Vertical);
+            brush.InterpolationColors = new ColorBlend { Colors = colors, Positions = positions };
+            var pen = new Pen(brush);
+            var borderPoints = border_Get(0, 0, Width - 1, Height - 1);
             // The outline is shrunk by one pixel and drawn, then shrunk again and drawn. This
             // gives a two-pixel inner band inside the outer border.
-            border_Contract(1, ref pp);
-            e.Graphics.DrawLines(p, pp);
-            border_Contract(1, ref pp);
-            e.Graphics.DrawLines(p, pp);
-            p.Dispose();
-            b.Dispose();
+            border_Contract(1, ref borderPoints);
+            e.Graphics.DrawLines(pen, borderPoints);
+            border_Contract(1, ref borderPoints);
+            e.Graphics.DrawLines(pen, borderPoints);
+            pen.Dispose();
+            brush.Dispose();
         }
 
         protected override void paint_Text(PaintEventArgs e)
@@ -390,13 +390,13 @@ namespace VisualComponents
             if (e.Graphics == null)
                 return;
 
-            var dest_Rect = GetTextDestinationRect();
+            var textRect = GetTextDestinationRect();
 
             if (btnState == BtnState.Pushed && OffsetPressedContent)
-                dest_Rect.Offset(0, 1);
+                textRect.Offset(0, 1);
 
             var textSize = txt_Size(e.Graphics, Text, Font);
-            var pt = Calculate_LeftEdgeTopEdge(TextAlign, dest_Rect, (int)textSize.Width, (int)textSize.Height);
+            var pt = Calculate_LeftEdgeTopEdge(TextAlign, textRect, (int)textSize.Width, (int)textSize.Height);
 
             if (btnState == BtnState.Inactive)
             {
@@ -443,18 +443,18 @@ namespace VisualComponents
             if (customImage != null)
             {
                 var g = e.Graphics;
-                Rectangle dest_Rect = GetImageDestinationRect();
+                Rectangle imageRect = GetImageDestinationRect();
                 if (btnState == BtnState.Pushed && _OffsetPressedContent)
-                    dest_Rect.Offset(0, 2);
+                    imageRect.Offset(0, 2);
                 //painting with image destination rectangle
                 if (StretchImage)
-                    g.DrawImage(customImage, dest_Rect, 0, 0, customImage.Width, customImage.Height, GraphicsUnit.Pixel);
+                    g.DrawImage(customImage, imageRect, 0, 0, customImage.Width, customImage.Height, GraphicsUnit.Pixel);
                 else
                 {
-                    g.DrawImage(customImage, dest_Rect, 0, 0, customImage.Width, customImage.Height, GraphicsUnit.Pixel);
+                    g.DrawImage(customImage, imageRect, 0, 0, customImage.Width, customImage.Height, GraphicsUnit.Pixel);
                 }
 
-                paint_ImageBorder(g, dest_Rect);
+                paint_ImageBorder(g, imageRect);
             }
         }
 
