@@ -432,7 +432,6 @@ namespace VisualComponents
 				}
 				else
 				{
-					Rectangle destRect = GetImageDestinationRect();
 					g.DrawImage(img, imgDestRect, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
 				}//else
 				paint_ImageBorder(g, imgDestRect);
