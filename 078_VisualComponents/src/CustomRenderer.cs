@@ -66,7 +66,7 @@ namespace VisualComponents
 		/// Corner diameter in pixels for every rounded outline; each straight edge is shortened by
 		/// half of it (2 px) at both ends.
 		/// </summary>
-		private static readonly int diametr = 4;
+		private static readonly int diameter = 4;
 
 		/// <summary>
 		/// Because of the name binding noted on the outer class, this derives from the nested
@@ -117,12 +117,12 @@ namespace VisualComponents
 								// Width - 1 and Height - 2 starting at y = 1 keep the one-pixel pen
 								// inside the strip. DrawRectangle covers width + 1 pixels, so a 100 px
 								// strip gets its right edge at column 99.
-								Rectangle rect2 = new Rectangle(0, 1, e.ToolStrip.Width - 1, e.ToolStrip.Height - 2);
+								Rectangle borderRect = new Rectangle(0, 1, e.ToolStrip.Width - 1, e.ToolStrip.Height - 2);
 								e.Graphics.FillRectangle(brushColor, rect);
 								e.Graphics.FillRectangle(brush, e.AffectedBounds);
 								e.Graphics.FillRectangle(sbrDivider, rectDivider);
 								e.Graphics.FillRectangle(Brushes.White, rectWhite);
-								e.Graphics.DrawRectangle(pen, rect2);
+								e.Graphics.DrawRectangle(pen, borderRect);
 							}
 						}
 					}
@@ -148,9 +148,9 @@ namespace VisualComponents
 						// Both start at x = 32, leaving the image margin area untouched, so an
 						// item narrower than 32 px yields a negative width.
 						Rectangle rect = new Rectangle(32, 3, e.Item.Width - 32, 1);
-						Rectangle rectwh = new Rectangle(32, 4, e.Item.Width - 32, 1);
+						Rectangle rectWhite = new Rectangle(32, 4, e.Item.Width - 32, 1);
 						e.Graphics.FillRectangle(sbrGray, rect);
-						e.Graphics.FillRectangle(Brushes.White, rectwh);
+						e.Graphics.FillRectangle(Brushes.White, rectWhite);
 					}
 				}
 				catch (Exception)
@@ -198,17 +198,17 @@ namespace VisualComponents
 							using (LinearGradientBrush brush = new LinearGradientBrush(rect, Color.White, CustomRenderer.ColorSelectedBG_Drop_Blue, LinearGradientMode.Vertical))
 							{
 								e.Graphics.FillRectangle(brush, rect);
-								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorSelectedBG_Drop_Border);
+								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorSelectedBG_Drop_Border);
 								e.Item.ForeColor = Color.Black;
 							}
 						}
 						else if (!e.Item.IsOnDropDown && e.Item.Selected)
 						{
-							Rectangle rect2 = new Rectangle(offset, offset, e.Item.Width - 1 - 2 * offset, e.Item.Height - 1 - 2 * offset - 1);
-							using (LinearGradientBrush brush2 = new LinearGradientBrush(rect2, CustomRenderer.ColorSelectedBG_White, CustomRenderer.ColorSelectedBG_Header_Blue, LinearGradientMode.Vertical))
+							Rectangle rect = new Rectangle(offset, offset, e.Item.Width - 1 - 2 * offset, e.Item.Height - 1 - 2 * offset - 1);
+							using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorSelectedBG_White, CustomRenderer.ColorSelectedBG_Header_Blue, LinearGradientMode.Vertical))
 							{
-								e.Graphics.FillRectangle(brush2, rect2);
-								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect2.Left, rect2.Top, rect2.Width, rect2.Height, CustomRenderer.diametr, CustomRenderer.ColorSelectedBG_Drop_Border);
+								e.Graphics.FillRectangle(brush, rect);
+								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorSelectedBG_Drop_Border);
 								e.Item.ForeColor = Color.Black;
 							}
 						}
@@ -216,22 +216,22 @@ namespace VisualComponents
 						{
 							// Drop-down items are inset 2 px on the left and 3 px narrower, so the
 							// highlight clears the drop-down's own left border line.
-							Rectangle rect3 = new Rectangle(offset + 2, offset, e.Item.Width - 1 - 2 * offset - 3, e.Item.Height - 1 - 2 * offset);
-							using (LinearGradientBrush brush3 = new LinearGradientBrush(rect3, CustomRenderer.ColorSelectedBG_White, CustomRenderer.ColorSelectedBG_Blue, LinearGradientMode.Vertical))
+							Rectangle rect = new Rectangle(offset + 2, offset, e.Item.Width - 1 - 2 * offset - 3, e.Item.Height - 1 - 2 * offset);
+							using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorSelectedBG_White, CustomRenderer.ColorSelectedBG_Blue, LinearGradientMode.Vertical))
 							{
-								e.Graphics.FillRectangle(brush3, rect3);
-								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect3.Left, rect3.Top, rect3.Width, rect3.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+								e.Graphics.FillRectangle(brush, rect);
+								CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 								e.Item.ForeColor = Color.Black;
 							}
 						}
 					}
 					else if (e.Item.IsOnDropDown && e.Item.Selected)
 					{
-						Rectangle rect4 = new Rectangle(offset + 2, offset, e.Item.Width - 1 - 2 * offset - 3, e.Item.Height - 1 - 2 * offset);
-						using (LinearGradientBrush brush4 = new LinearGradientBrush(rect4, CustomRenderer.ColorSelectedBG_White, Color.LightGray, LinearGradientMode.Vertical))
+						Rectangle rect = new Rectangle(offset + 2, offset, e.Item.Width - 1 - 2 * offset - 3, e.Item.Height - 1 - 2 * offset);
+						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorSelectedBG_White, Color.LightGray, LinearGradientMode.Vertical))
 						{
-							e.Graphics.FillRectangle(brush4, rect4);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect4.Left, rect4.Top, rect4.Width, rect4.Height, CustomRenderer.diametr, Color.DarkGray);
+							e.Graphics.FillRectangle(brush, rect);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, Color.DarkGray);
 							e.Item.ForeColor = Color.Black;
 						}
 					}
@@ -259,14 +259,14 @@ namespace VisualComponents
 							using (Graphics g = toolStrip.CreateGraphics())
 							using (Pen backPen = new Pen(toolStrip.BackColor))
 							{
-								Rectangle rect5 = toolStrip.ClientRectangle;
+								Rectangle clientRect = toolStrip.ClientRectangle;
 								// The top row is gray and the row below it is repainted in the
 								// drop-down's back color. Side lines use Right - 1 because
 								// ClientRectangle.Right is one past the last visible column.
-								g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Right, rect5.Top);
-								g.DrawLine(backPen, rect5.Left, rect5.Top + 1, rect5.Right, rect5.Top + 1);
-								g.DrawLine(Pens.Gray, rect5.Right - 1, rect5.Top, rect5.Right - 1, rect5.Bottom);
-								g.DrawLine(Pens.Gray, rect5.Left, rect5.Top, rect5.Left, rect5.Bottom);
+								g.DrawLine(Pens.Gray, clientRect.Left, clientRect.Top, clientRect.Right, clientRect.Top);
+								g.DrawLine(backPen, clientRect.Left, clientRect.Top + 1, clientRect.Right, clientRect.Top + 1);
+								g.DrawLine(Pens.Gray, clientRect.Right - 1, clientRect.Top, clientRect.Right - 1, clientRect.Bottom);
+								g.DrawLine(Pens.Gray, clientRect.Left, clientRect.Top, clientRect.Left, clientRect.Bottom);
 							}
 						}
 					}
@@ -329,10 +329,10 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 							rect = new Rectangle(btn.DropDownButtonBounds.Left + 1, 1 + pos, btn.DropDownButtonBounds.Width - 2 * pos, btn.DropDownButtonBounds.Height - 1 - 2 * pos);
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -341,12 +341,12 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPressed = new LinearGradientBrush(rectPressed, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPressed, rectPressed);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 							rectPressed = new Rectangle(btn.DropDownButtonBounds.Left + 1, 1 + pos, btn.DropDownButtonBounds.Width - 2 * pos, btn.DropDownButtonBounds.Height - 1 - 2 * pos);
 							e.Graphics.FillRectangle(brushPressed, rectPressed);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					// The arrow is drawn after the backgrounds so the fills do not cover it.
@@ -358,8 +358,8 @@ namespace VisualComponents
 					{
 						using (Graphics g = btn.DropDown.CreateGraphics())
 						{
-							Rectangle rect2 = btn.DropDown.ClientRectangle;
-							g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+							Rectangle clientRect = btn.DropDown.ClientRectangle;
+							g.DrawLine(Pens.Gray, clientRect.Left, clientRect.Top, clientRect.Right, clientRect.Top);
 						}
 					}
 				}
@@ -384,13 +384,13 @@ namespace VisualComponents
 								e.Graphics.FillRectangle(brush, rect);
 								if (e.Item.Pressed)
 								{
-									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 								}
 							}
 						}
 						// Hovered drop-down items always get this outline; disabled ones get it
 						// without a fill.
-						CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+						CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 					}
 				}
 				catch (Exception)
@@ -414,7 +414,7 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -423,8 +423,8 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPress = new LinearGradientBrush(rectPress, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPress, rectPress);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 				}
@@ -445,7 +445,7 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -454,8 +454,8 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPress = new LinearGradientBrush(rectPress, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPress, rectPress);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 				}
@@ -537,10 +537,10 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 							rect = new Rectangle(btn.DropDownButtonBounds.Left + 1, 1 + pos, btn.DropDownButtonBounds.Width - 2 * pos, btn.DropDownButtonBounds.Height - 1 - 2 * pos);
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left - 1, rect.Top - 1, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -549,12 +549,12 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPressed = new LinearGradientBrush(rectPressed, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPressed, rectPressed);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 							rectPressed = new Rectangle(btn.DropDownButtonBounds.Left + 1, 1 + pos, btn.DropDownButtonBounds.Width - 2 * pos, btn.DropDownButtonBounds.Height - 1 - 2 * pos);
 							e.Graphics.FillRectangle(brushPressed, rectPressed);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left - 1, rectPressed.Top - 1, rectPressed.Width, rectPressed.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPressed.Left, rectPressed.Top, rectPressed.Width - 1, rectPressed.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
@@ -563,8 +563,8 @@ namespace VisualComponents
 					{
 						using (Graphics g = btn.DropDown.CreateGraphics())
 						{
-							Rectangle rect2 = btn.DropDown.ClientRectangle;
-							g.DrawLine(Pens.Gray, rect2.Left, rect2.Top, rect2.Right, rect2.Top);
+							Rectangle clientRect = btn.DropDown.ClientRectangle;
+							g.DrawLine(Pens.Gray, clientRect.Left, clientRect.Top, clientRect.Right, clientRect.Top);
 						}
 					}
 				}
@@ -590,22 +590,22 @@ namespace VisualComponents
 								e.Graphics.FillRectangle(brush, rect);
 								if (e.Item.Pressed)
 								{
-									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 								}
 							}
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 						else
 						{
-							using (LinearGradientBrush brush2 = new LinearGradientBrush(rect, Color.White, Color.LightGray, LinearGradientMode.Vertical))
+							using (LinearGradientBrush brush = new LinearGradientBrush(rect, Color.White, Color.LightGray, LinearGradientMode.Vertical))
 							{
-								e.Graphics.FillRectangle(brush2, rect);
+								e.Graphics.FillRectangle(brush, rect);
 								if (e.Item.Pressed)
 								{
-									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+									CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left + 1, rect.Top - 1, rect.Width - 1, rect.Height + 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 								}
 							}
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, Color.LightGray);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, Color.LightGray);
 						}
 					}
 				}
@@ -624,7 +624,7 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -633,8 +633,8 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPress = new LinearGradientBrush(rectPress, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPress, rectPress);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 				}
@@ -653,7 +653,7 @@ namespace VisualComponents
 						using (LinearGradientBrush brush = new LinearGradientBrush(rect, CustomRenderer.ColorToolstripBtnGrad_White, CustomRenderer.ColorToolstripBtnGrad_Blue, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brush, rect);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rect.Left, rect.Top, rect.Width, rect.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 					if (e.Item.Pressed)
@@ -662,8 +662,8 @@ namespace VisualComponents
 						using (LinearGradientBrush brushPress = new LinearGradientBrush(rectPress, CustomRenderer.ColorToolstripBtnGrad_White_Pressed, CustomRenderer.ColorToolstripBtnGrad_Blue_Pressed, LinearGradientMode.Vertical))
 						{
 							e.Graphics.FillRectangle(brushPress, rectPress);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
-							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diametr, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left, rectPress.Top, rectPress.Width, rectPress.Height, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
+							CustomRenderer.DrawRoundedRectangle(e.Graphics, rectPress.Left + 1, rectPress.Top + 1, rectPress.Width - 1, rectPress.Height - 1, CustomRenderer.diameter, CustomRenderer.ColorToolstripBtn_Border);
 						}
 					}
 				}
