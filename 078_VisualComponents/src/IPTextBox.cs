@@ -423,46 +423,46 @@ namespace VisualComponents
 		{
 			for (int i = 0; i < boxesCount; i++)
 			{
-				TextBox b = new TextBox();
+				TextBox box = new TextBox();
 
-				b.Anchor = i == 3 ? (AnchorStyles.Right | AnchorStyles.Bottom) :
+				box.Anchor = i == 3 ? (AnchorStyles.Right | AnchorStyles.Bottom) :
 					(i == 0 ? (AnchorStyles.Left | AnchorStyles.Bottom) :
 					AnchorStyles.Bottom);
 
-				b.BorderStyle = System.Windows.Forms.BorderStyle.None;
-				b.Location = new System.Drawing.Point(1 + (i * 32), 1);
-				b.MaxLength = 3;
-				b.Name = "box" + i.ToString();
-				b.Size = new System.Drawing.Size(20, 13);
-				b.TabIndex = i + 1;
-				b.TabStop = true;
-				b.TextAlign = HorizontalAlignment.Center;
-				b.Leave += Box_Leave;
-				b.KeyPress += Box_KeyPress;
-				b.GotFocus += IPTextBox_GotFocus;
-				b.LostFocus += IPTextBox_LostFocus;
-				b.TextChanged += OnTextEntered;
+				box.BorderStyle = System.Windows.Forms.BorderStyle.None;
+				box.Location = new System.Drawing.Point(1 + (i * 32), 1);
+				box.MaxLength = 3;
+				box.Name = "box" + i.ToString();
+				box.Size = new System.Drawing.Size(20, 13);
+				box.TabIndex = i + 1;
+				box.TabStop = true;
+				box.TextAlign = HorizontalAlignment.Center;
+				box.Leave += Box_Leave;
+				box.KeyPress += Box_KeyPress;
+				box.GotFocus += IPTextBox_GotFocus;
+				box.LostFocus += IPTextBox_LostFocus;
+				box.TextChanged += OnTextEntered;
 
-				boxes.Add(b);
+				boxes.Add(box);
 			}
 		}
 		private void InitializeLabels()
 		{
 			for (int i = 0; i < 3; i++)
 			{
-				Label l = new Label();
+				Label label = new Label();
 
-				l.Anchor = AnchorStyles.Bottom;
-				l.AutoSize = true;
-				l.Location = new System.Drawing.Point(57, 1);
-				l.Name = "label" + i.ToString();
-				l.Size = new System.Drawing.Size(10, 13);
-				l.Text = ".";
-				l.TabIndex = 100 * (i + 1);
-				l.TabStop = false;
-				l.EnabledChanged += label_EnabledChanged;
-				l.MouseClick += label_MouseClick;
-				labels.Add(l);
+				label.Anchor = AnchorStyles.Bottom;
+				label.AutoSize = true;
+				label.Location = new System.Drawing.Point(57, 1);
+				label.Name = "label" + i.ToString();
+				label.Size = new System.Drawing.Size(10, 13);
+				label.Text = ".";
+				label.TabIndex = 100 * (i + 1);
+				label.TabStop = false;
+				label.EnabledChanged += label_EnabledChanged;
+				label.MouseClick += label_MouseClick;
+				labels.Add(label);
 			}
 		}
 
@@ -499,20 +499,20 @@ namespace VisualComponents
 						}
 						for (int i = 0; i < boxesCount; i++)
 						{
-							TextBox b = boxes[i];
-							if (b.Focused)
+							TextBox box = boxes[i];
+							if (box.Focused)
 							{
-								if (b.SelectionStart > 0)
+								if (box.SelectionStart > 0)
 								{
-									b.SelectionStart--;
+									box.SelectionStart--;
 								}
 								else
 								{
 									if (i > 0)
 									{
-										b = boxes[i - 1];
-										b.Focus();
-										b.SelectionStart = b.Text.Length;
+										box = boxes[i - 1];
+										box.Focus();
+										box.SelectionStart = box.Text.Length;
 									}
 								}
 								return true;
@@ -528,21 +528,21 @@ namespace VisualComponents
 						}
 						for (int i = 0; i < boxesCount; i++)
 						{
-							TextBox b = boxes[i];
-							if (b.Focused)
+							TextBox box = boxes[i];
+							if (box.Focused)
 							{
-								if (b.SelectionStart < b.Text.Length)
+								if (box.SelectionStart < box.Text.Length)
 								{
-									b.SelectionStart++;
+									box.SelectionStart++;
 								}
 								else
 								{
 									if (i < 3)
 									{
-										b = boxes[i + 1];
-										b.Focus();
-										b.Select(0, 0);
-										b.SelectionStart = 0;
+										box = boxes[i + 1];
+										box.Focus();
+										box.Select(0, 0);
+										box.SelectionStart = 0;
 									}
 								}
 								return true;
@@ -638,21 +638,21 @@ namespace VisualComponents
 					}
 					else
 					{
-						int curpos = current.SelectionStart;
-						string temp_text = current.Text;
+						int caret = current.SelectionStart;
+						string newText = current.Text;
 						bool isAlreadyHaveSelection = false;
 
 						if (current.SelectionLength > 0)
 						{
-							temp_text = current.Text.Remove(current.SelectionStart, current.SelectionLength);
+							newText = current.Text.Remove(current.SelectionStart, current.SelectionLength);
 							isAlreadyHaveSelection = true;
 						}
 
 						// The key is applied to a copy first so the result can be checked against
 						// 0..255 before it reaches the box.
-						temp_text = temp_text.Insert(curpos, e.KeyChar.ToString());
+						newText = newText.Insert(caret, e.KeyChar.ToString());
 
-						if (!IsValid(temp_text))
+						if (!IsValid(newText))
 						{
 							if (!isAlreadyHaveSelection)
 							{
@@ -679,9 +679,9 @@ namespace VisualComponents
 						{
 							// Parsing and reformatting drops leading zeros, e.g. "0" then "7"
 							// becomes "7".
-							int res = int.Parse(temp_text);
-							current.Text = res.ToString();
-							current.SelectionStart = curpos + 1;
+							int octet = int.Parse(newText);
+							current.Text = octet.ToString();
+							current.SelectionStart = caret + 1;
 							e.Handled = true;
 						}
 						if (current.SelectionStart == 3 && next != null)
@@ -848,19 +848,19 @@ namespace VisualComponents
 			int labelY = (int)(scaleY * ((this.Height - labels[0].Height) / 2.0 - (this.BorderStyle == System.Windows.Forms.BorderStyle.Fixed3D ? 3 : 0)));
 			// Each box and dot is overlapped by half the label width less 2 px so the dots sit
 			// close to the digits.
-			int dif = (int)Math.Round((labels[0].Width - 4) / 2.0 / scaleX, MidpointRounding.ToEven);
+			int overlap = (int)Math.Round((labels[0].Width - 4) / 2.0 / scaleX, MidpointRounding.ToEven);
 
 			for (int i = 0; i < 4; i++)
 			{
 				TextBox tb = boxes[i];
 				tb.Width = boxWidth;
 				tb.Location = new Point(boxX, boxY);
-				boxX += tb.Width - dif;
+				boxX += tb.Width - overlap;
 				if (i < labels.Count)
 				{
 					Label label = labels[i];
 					label.Location = new Point(boxX, labelY);
-					boxX += label.Width - dif;
+					boxX += label.Width - overlap;
 				}
 			}
 
