@@ -272,7 +272,7 @@ namespace VisualComponents
             {
                 // Recounts from scratch rather than subtracting. With no rows left, the count
                 // becomes 0 and the header is unticked.
-                int cnt = 0;
+                int count = 0;
                 int countRows = DataGridView.Rows.Count;
                 if (countRows > 0)
                 {
@@ -280,12 +280,12 @@ namespace VisualComponents
                     for (int i = 0;i<countRows;i++)
                     {
                         if (((DataGridViewDisableCheckBoxCell)DataGridView.Rows[i].Cells[Index]).Checked)
-                            cnt++;
+                            count++;
                     }
                 }
                 else chkBx.Checked = false;
 
-                System.Threading.Interlocked.Exchange(ref checkedCount, cnt);
+                System.Threading.Interlocked.Exchange(ref checkedCount, count);
             }
         }
 

@@ -123,10 +123,10 @@ namespace VisualComponents
             cellItem.DrawNeeded += cellItem_DrawNeeded;
         }
 
-        private void cellItem_ExpandedStateChanged(bool obj)
+        private void cellItem_ExpandedStateChanged(bool isExpanded)
         {
             if (ExpandedStateChanged != null)
-                ExpandedStateChanged(RowIndex, obj);
+                ExpandedStateChanged(RowIndex, isExpanded);
             toolTipText = "";                         
         }
 
@@ -185,7 +185,7 @@ namespace VisualComponents
             catch (Exception) { }
             return shortName;
         }
-        private void cellItem_HeightChanged(int obj)
+        private void cellItem_HeightChanged(int height)
         {
             try
             {
@@ -194,18 +194,18 @@ namespace VisualComponents
                     // Row height may only be changed on the grid's UI thread, so calls from other
                     // threads are marshalled there.
                     if (DataGridView.InvokeRequired)
-                        DataGridView.Invoke(new RefreshGridHeightInvokeHandler(SetGridHeightInvokeMethod), new object[] { obj });
+                        DataGridView.Invoke(new RefreshGridHeightInvokeHandler(SetGridHeightInvokeMethod), new object[] { height });
                     else
-                        DataGridView.Rows[RowIndex].Height = obj;                      
+                        DataGridView.Rows[RowIndex].Height = height;                      
                 }
 
             }
             catch (Exception) { };
         }
-        private delegate void RefreshGridHeightInvokeHandler(int val);
-        private void SetGridHeightInvokeMethod(int val)
+        private delegate void RefreshGridHeightInvokeHandler(int height);
+        private void SetGridHeightInvokeMethod(int height)
         {
-            DataGridView.Rows[RowIndex].Height = val;                       
+            DataGridView.Rows[RowIndex].Height = height;                       
         }
 
         private void cellItem_FileDeleted(object sender, DataGridViewFileEventArgs e)
@@ -547,7 +547,7 @@ namespace VisualComponents
             internal VisualStyleRenderer rOpen;
             internal VisualStyleRenderer rClosed;
             protected Point location;
-            protected string filesExtentions;
+            protected string filesExtensions;
             protected bool isExpanded;
             protected int ItemHeight = 22;
             protected int height;
@@ -760,7 +760,7 @@ namespace VisualComponents
                                 rClosed.DrawBackground(g, glyphRectangle);                            
                             else
                                 ControlPaint.DrawMenuGlyph(g, glyphRectangle, MenuGlyph.Arrow);
-                            g.DrawString(filesExtentions, font, brush, files[0].TextRectangle);
+                            g.DrawString(filesExtensions, font, brush, files[0].TextRectangle);
                         }                           
                     }
                     else
@@ -1067,19 +1067,19 @@ namespace VisualComponents
                             HeightChanged(ItemHeight);
                         // Builds the collapsed text such as "*.hex, *.bst". A name without a dot
                         // is shown by its file name instead.
-                        filesExtentions = "";
+                        filesExtensions = "";
                         for (int index = 0; index < files.Count; index++)
                         {
-                            if (filesExtentions == "")
+                            if (filesExtensions == "")
                                 if (files[index].FullName.LastIndexOf(".") >= 0)
-                                    filesExtentions = '*' + files[index].FullName.Substring(files[index].FullName.LastIndexOf("."));
+                                    filesExtensions = '*' + files[index].FullName.Substring(files[index].FullName.LastIndexOf("."));
                                 else
-                                    filesExtentions = files[index].FullName.Substring(files[index].FullName.LastIndexOf("\\") + 1);
+                                    filesExtensions = files[index].FullName.Substring(files[index].FullName.LastIndexOf("\\") + 1);
                             else
                                 if (files[index].FullName.LastIndexOf(".") >= 0)
-                                filesExtentions += ", " + '*' + files[index].FullName.Substring(files[index].FullName.LastIndexOf("."));
+                                filesExtensions += ", " + '*' + files[index].FullName.Substring(files[index].FullName.LastIndexOf("."));
                             else
-                                filesExtentions += ", " + files[index].FullName.Substring(files[index].FullName.LastIndexOf("\\") + 1);
+                                filesExtensions += ", " + files[index].FullName.Substring(files[index].FullName.LastIndexOf("\\") + 1);
                         }
                         if (DrawNeeded != null)
                             DrawNeeded();
@@ -1134,7 +1134,7 @@ namespace VisualComponents
                     files = this.files,
                     Size = this.Size,
                     Location = this.Location,
-                    filesExtentions = this.filesExtentions,
+                    filesExtensions = this.filesExtensions,
                     deleteButtonImage = this.deleteButtonImage,
                 };
             }
