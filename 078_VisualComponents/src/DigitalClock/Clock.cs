@@ -338,27 +338,27 @@ namespace DigitalClock
                     // remaining height. For a height of 86 that gives a time row of 46 and a date
                     // row of 37 starting at 49.
                     int split = 2;
-                    double koefTime = 0.55;
-                    double koefDate = 0.45;
+                    double timeShare = 0.55;
+                    double dateShare = 0.45;
 
                     if (!inverseDateTimePosition)
                     {
-                        timeRect = new Rectangle(destRectangle.X, destRectangle.Y, destRectangle.Width, (int)((destRectangle.Height - split) * koefTime));
+                        timeRect = new Rectangle(destRectangle.X, destRectangle.Y, destRectangle.Width, (int)((destRectangle.Height - split) * timeShare));
                     }
                     else
                     {
-                        timeRect = new Rectangle(destRectangle.X, destRectangle.Y + (int)Math.Round(this.Height * koefDate, 0) + split, destRectangle.Width, (int)((destRectangle.Height - split) * koefTime));
+                        timeRect = new Rectangle(destRectangle.X, destRectangle.Y + (int)Math.Round(this.Height * dateShare, 0) + split, destRectangle.Width, (int)((destRectangle.Height - split) * timeShare));
                     }
                     // The returned bounds are used so the date row lines up with the drawn time
                     // digits horizontally.
                     timeRect = CalculateTimeRectangles(timeRect);
                     if (!inverseDateTimePosition)
                     {
-                        dateRect = new Rectangle(timeRect.X, destRectangle.Y + (int)Math.Round(destRectangle.Height * koefTime, 0) + split, timeRect.Width, (int)((destRectangle.Height - split) * koefDate));
+                        dateRect = new Rectangle(timeRect.X, destRectangle.Y + (int)Math.Round(destRectangle.Height * timeShare, 0) + split, timeRect.Width, (int)((destRectangle.Height - split) * dateShare));
                     }
                     else
                     {
-                        dateRect = new Rectangle(timeRect.X, destRectangle.Y, timeRect.Width, (int)((destRectangle.Height - split) * koefDate));
+                        dateRect = new Rectangle(timeRect.X, destRectangle.Y, timeRect.Width, (int)((destRectangle.Height - split) * dateShare));
                     }
                     CalculateDateRectangles(dateRect);
                     break;
@@ -377,11 +377,11 @@ namespace DigitalClock
 			timeRectangles.Clear();
 			colonRectangles.Clear();
 
-			double koefX = 9.6;
-			double koefY = 1.8;
-			int pWidth = (int)Math.Round((double)destRectangle.Width / koefX, 0);
+			double rowWidthInDigits = 9.6;
+			double digitHeightRatio = 1.8;
+			int pWidth = (int)Math.Round((double)destRectangle.Width / rowWidthInDigits, 0);
 
-            int pHeight = (int)Math.Round(pWidth * koefY, 0);
+            int pHeight = (int)Math.Round(pWidth * digitHeightRatio, 0);
 
 			int startX = destRectangle.Location.X;
 			int startY = destRectangle.Location.Y;
@@ -392,9 +392,9 @@ namespace DigitalClock
 			if (pHeight > destRectangle.Height - 2 * (int)Math.Round(pWidth / 5.0, 0))
 			{
 				pHeight = destRectangle.Height - 2 * (int)Math.Round(pWidth / 5.0, 0);
-                pWidth = (int)Math.Round(pHeight / koefY, 0);
+                pWidth = (int)Math.Round(pHeight / digitHeightRatio, 0);
 
-                startX += (int)Math.Round((double)(destRectangle.Width - pWidth * koefX) / 2, 0);
+                startX += (int)Math.Round((double)(destRectangle.Width - pWidth * rowWidthInDigits) / 2, 0);
 				startY += (int)Math.Round(pWidth / 5.0, 0);
 			}
 			else
@@ -426,15 +426,15 @@ namespace DigitalClock
 			dateRectangles.Clear();
 			pointsRectangles.Clear();
 
-            double koefPoints = 9.6;
-			double koefY = 1.8;
+            double rowWidthInDigits = 9.6;
+			double digitHeightRatio = 1.8;
 			if (displayDayOfWeek)
 			{
-				koefPoints += 3;
+				rowWidthInDigits += 3;
 			}
 
-			int pWidth = (int)(destRectangle.Width / koefPoints);
-			int pHeight = (int)Math.Round(pWidth * koefY, 0);
+			int pWidth = (int)(destRectangle.Width / rowWidthInDigits);
+			int pHeight = (int)Math.Round(pWidth * digitHeightRatio, 0);
 
 			int startX = destRectangle.Location.X;
 			int startY = destRectangle.Location.Y;
@@ -442,7 +442,7 @@ namespace DigitalClock
 			if (pHeight > destRectangle.Height - 2 * (int)Math.Round(pWidth / 5.0, 0))
 			{
 				pHeight = destRectangle.Height - 2 * (int)Math.Round(pWidth / 5.0, 0);
-				pWidth = (int)Math.Round(pHeight / koefY, 0);
+				pWidth = (int)Math.Round(pHeight / digitHeightRatio, 0);
 
 				startY += (int)Math.Round(pWidth / 5.0, 0);
 			}
@@ -454,7 +454,7 @@ namespace DigitalClock
 
 			// Centring is applied in both branches. For a width of 200 with the weekday shown, the
 			// digit width is 15 and the shift is round(5.5) = 6.
-			startX += (int)Math.Round((double)(destRectangle.Width - pWidth * koefPoints) / 2, 0);
+			startX += (int)Math.Round((double)(destRectangle.Width - pWidth * rowWidthInDigits) / 2, 0);
 
 			if (displayDayOfWeek)
 			{
