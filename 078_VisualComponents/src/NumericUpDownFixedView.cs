@@ -86,17 +86,17 @@ namespace VisualComponents
 		/// </summary>
 		private void CheckValue()
 		{
-			decimal val = 0;
-			if (decimal.TryParse(Text, out val))
+			decimal parsed = 0;
+			if (decimal.TryParse(Text, out parsed))
 			{
-				if (val > Maximum)
+				if (parsed > Maximum)
 				{
 					Value = Maximum;
 					Text = Maximum.ToString();
 					return;
 				}
 
-				if (val > Minimum)
+				if (parsed > Minimum)
 					Value = Convert.ToDecimal(Text);
 			} else
 			{
@@ -112,7 +112,7 @@ namespace VisualComponents
 		/// </summary>
 		void NumericUpDownShadowed_TextChanged(object sender, EventArgs e)
 		{
-			int val = 0;
+			int parsed = 0;
 
 			// Clamping is skipped while the text is shorter than Minimum's digit count, so a
 			// partly typed number is not snapped before it is complete.
@@ -132,32 +132,32 @@ namespace VisualComponents
 
 				// int.TryParse yields 0 for text with a decimal part, so fractional input skips
 				// the clamp below.
-				int.TryParse(text, out val);
+				int.TryParse(text, out parsed);
 
-				if (val > Maximum)
+				if (parsed > Maximum)
 				{
 					Value = Maximum;
 					Text = Maximum.ToString();
 					return;
 				}
 
-				if (val > Minimum)
+				if (parsed > Minimum)
 				{
-					decimal current_value = Convert.ToDecimal(Text);
+					decimal currentValue = Convert.ToDecimal(Text);
 
-					if (current_value > Maximum)
+					if (currentValue > Maximum)
 					{
 						Value = Maximum;
 						return;
 					}
 
-					if (current_value < Minimum)
+					if (currentValue < Minimum)
 					{
 						Value = Minimum;
 						return;
 					}
 
-					Value = current_value;
+					Value = currentValue;
 				}
 			}
 		}

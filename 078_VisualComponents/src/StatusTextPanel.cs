@@ -147,38 +147,38 @@ namespace VisualComponents
 							{
 								// проверяем нет ли в словах лишних букв в словах для рисования,
 								// чтобы покрасивее выводило
-								string[] words2 = text.Split(' ');
-								for (int i = 0; i < words2.Length; i++)
+								string[] shortenedWords = text.Split(' ');
+								for (int i = 0; i < shortenedWords.Length; i++)
 								  {
-									if (words2[i].Length > _maxCharInWords)
+									if (shortenedWords[i].Length > _maxCharInWords)
 									  {
-										words2[i] = words2[i].Substring(0, _maxCharInWords - 3); // первые n букв
-										words2[i] += "...";
+										shortenedWords[i] = shortenedWords[i].Substring(0, _maxCharInWords - 3); // первые n букв
+										shortenedWords[i] += "...";
 									  }
 								  }
-								List<string> tmparray = new List<string>(MaxLinesNum);
+								List<string> lines = new List<string>(MaxLinesNum);
 								// Target line width. For example, 900 px of text and 3 lines gives
 								// 300. A line breaks after the word that passes it, so the line
 								// count is not capped at MaxLinesNum.
-								int currentWordsLenth = (int)Math.Round(textSize.Width / MaxLinesNum);
-								string tmpStr2 = "";
-								for (int w = 0; w < words2.Length; w++)
+								int targetLineWidth = (int)Math.Round(textSize.Width / MaxLinesNum);
+								string currentLine = "";
+								for (int w = 0; w < shortenedWords.Length; w++)
 								  {
-									string word = words2[w];
+									string word = shortenedWords[w];
 									// Every built line begins with a space.
-									tmpStr2 += " " + word;
+									currentLine += " " + word;
 									// The last word, found by its position, always ends a line.
-									if (g.MeasureString(tmpStr2, textFont).Width > currentWordsLenth || w == words2.Length - 1)
+									if (g.MeasureString(currentLine, textFont).Width > targetLineWidth || w == shortenedWords.Length - 1)
 									  {
-										tmparray.Add(tmpStr2);
-										tmpStr2 = "";
+										lines.Add(currentLine);
+										currentLine = "";
 									  }
 								  }
 
 								// The longest line is chosen by character count, not measured
 								// width. Height is that line's height times the line count.
-								string longestLine = tmparray.First();
-								foreach (string line in tmparray)
+								string longestLine = lines.First();
+								foreach (string line in lines)
 								  {
 									if (line.Length > longestLine.Length)
 									  {
@@ -186,7 +186,7 @@ namespace VisualComponents
 									  }
 								  }
 								SizeF lineSize = g.MeasureString(longestLine, textFont);
-								SizeF needSize = new SizeF(lineSize.Width, lineSize.Height * tmparray.Count);
+								SizeF needSize = new SizeF(lineSize.Width, lineSize.Height * lines.Count);
 								_currentSize = Size.Ceiling(needSize);
 								_currentSize.Height += _minBorderWidth;
 								_currentSize.Width += _minBorderWidth;
