@@ -254,11 +254,11 @@ namespace VisualComponents
                 // The pen stroke is centred on the rectangle's edge, so insetting by half the
                 // width keeps the whole stroke inside the window. Width 4 on 230x72 gives (2, 2,
                 // 226, 68).
-                Rectangle recr = new Rectangle(borderWidth / 2, borderWidth / 2, this.Width - borderWidth, this.Height - borderWidth);
+                Rectangle borderRect = new Rectangle(borderWidth / 2, borderWidth / 2, this.Width - borderWidth, this.Height - borderWidth);
                 Graphics g = e.Graphics;
                 using (Pen pen = new Pen(BorderColor, borderWidth))
                 {
-                    g.DrawRectangle(pen, recr);
+                    g.DrawRectangle(pen, borderRect);
                 }
             }
         }

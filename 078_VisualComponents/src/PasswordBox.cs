@@ -41,8 +41,8 @@ namespace VisualComponents
         /// <param name="e"></param>
         protected override void OnTextChanged(System.EventArgs e)
         {
-            var hndlr = TextChanged;
-            if (hndlr != null) hndlr(this, e);
+            var handler = TextChanged;
+            if (handler != null) handler(this, e);
         }
 
         #endregion
@@ -166,11 +166,11 @@ namespace VisualComponents
             try
             {
                 //Размер иконки не больше высоты компонента
-                Bitmap b = Properties.Resources.revealPass_16x16;
+                Bitmap sourceGlyph = Properties.Resources.revealPass_16x16;
                 // Each side is clamped to the control height. At 113x19 the 16x16 icon stays
                 // 16x16, at x = 113 - 16 - 4 = 93 and y = (19 - 16) / 2 = 1. At height 12 it
                 // shrinks to 12x12.
-                Size glyphSize = new Size(System.Math.Min(Height, b.Height), System.Math.Min(Height, b.Width));
+                Size glyphSize = new Size(System.Math.Min(Height, sourceGlyph.Height), System.Math.Min(Height, sourceGlyph.Width));
                 //Получаем координаты для счертывания битмапа
                 //Горизонталь - right - отступ справа - ширина битмапа (иконки)
                 //Вертикаль -  вписывание битмапа (иконки) в высоту компонента по центру
@@ -179,11 +179,11 @@ namespace VisualComponents
 
                 //Создаем битмап
                 Bitmap oldGlyph = _revealPassGlyph;
-                _revealPassGlyph = new Bitmap(b, glyphSize);
+                _revealPassGlyph = new Bitmap(sourceGlyph, glyphSize);
                 if (oldGlyph != null) oldGlyph.Dispose();
 
                 // Only the scaled copy is kept; the source bitmap is no longer needed.
-                b.Dispose();
+                sourceGlyph.Dispose();
 
                 //Перекрашиваем иконку в цвет текста
                 if (_revealPassGlyph.PixelFormat == PixelFormat.Format32bppArgb)

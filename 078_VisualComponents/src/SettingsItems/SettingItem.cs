@@ -132,26 +132,26 @@ namespace VisualComponents.SettingsItems
                 return object.Equals(setting1, setting2);
             if (setting1.Type != setting2.Type || setting1.Name != setting2.Name)
                 return false;
-            bool returnBool = false;
+            bool isEqual = false;
             if (setting1.Type == SettingType.Enumeration)
             {
-                bool isSame1 = setting1.EnumValues.Length == setting2.EnumValues.Length;
-                if (isSame1)
+                bool sameEnumValues = setting1.EnumValues.Length == setting2.EnumValues.Length;
+                if (sameEnumValues)
                 {
                     for (int i = 0; i < setting1.EnumValues.Length; i++)
                     {
                         if (setting1.EnumValues[i] != setting2.EnumValues[i])
                         {
-                            isSame1 = false;
+                            sameEnumValues = false;
                             break;
                         }
                     }
                 }
-                returnBool = setting1.Value.ToString().Equals(setting2.Value.ToString()) & isSame1;
+                isEqual = setting1.Value.ToString().Equals(setting2.Value.ToString()) & sameEnumValues;
             }
             else
-                returnBool = setting1.Value.ToString().Equals(setting2.Value.ToString());
-            return returnBool;
+                isEqual = setting1.Value.ToString().Equals(setting2.Value.ToString());
+            return isEqual;
         }
 
         /// <summary>
