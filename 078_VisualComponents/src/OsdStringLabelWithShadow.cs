@@ -199,17 +199,17 @@ namespace VisualComponents {
                 // Right alignment walks from the last character back, starting at Width-1. With
                 // Width 50 and 5-pixel glyphs, the last glyph is shifted to x 44 and the one
                 // before to x 38.
-                int lenght = Width - 1;
+                int xOffset = Width - 1;
 
                 for (int i = Text.Length-1; i > -1; i--) {
                     OsdCharacter osdChar = OsdCharacter.GetCharacter(Text[i],0, Offset_Y, (int)charHeight);
                     if (osdChar != null) {
-                        lenght -= ((int)osdChar.Width );
+                        xOffset -= ((int)osdChar.Width );
                         // вывод символа
                         foreach (System.Drawing.Rectangle rect in osdChar.Rectangles)
-                            textPath.AddRectangle(new Rectangle(rect.X + lenght, rect.Y, rect.Width, rect.Height));
+                            textPath.AddRectangle(new Rectangle(rect.X + xOffset, rect.Y, rect.Width, rect.Height));
 
-                        lenght-=1;
+                        xOffset-=1;
                     }
                 }
 
@@ -318,9 +318,9 @@ namespace VisualComponents {
                 handle = Parent.Handle;
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
-                    Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
-                    IntPtr lParam = new IntPtr(lowWord);
+                    Point parentLocation = Parent.PointToClient(btnScreenLocation);
+                    int packedLocation = (parentLocation.Y << 16) | (parentLocation.X & 0xFFFF);
+                    IntPtr lParam = new IntPtr(packedLocation);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x00A1, 1, lParam);
                     }
@@ -342,9 +342,9 @@ namespace VisualComponents {
                 handle = Parent.Handle;
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
-                    Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
-                    IntPtr lParam = new IntPtr(lowWord);
+                    Point parentLocation = Parent.PointToClient(btnScreenLocation);
+                    int packedLocation = (parentLocation.Y << 16) | (parentLocation.X & 0xFFFF);
+                    IntPtr lParam = new IntPtr(packedLocation);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x200, 0, lParam);
                     }
@@ -364,9 +364,9 @@ namespace VisualComponents {
                 handle = Parent.Handle;
                 if (handle != IntPtr.Zero) {
                     Point btnScreenLocation = PointToScreen(new Point(e.X, e.Y));
-                    Point ParLocation = Parent.PointToClient(btnScreenLocation);
-                    int lowWord = (ParLocation.Y << 16) | (ParLocation.X & 0xFFFF);
-                    IntPtr lParam = new IntPtr(lowWord);
+                    Point parentLocation = Parent.PointToClient(btnScreenLocation);
+                    int packedLocation = (parentLocation.Y << 16) | (parentLocation.X & 0xFFFF);
+                    IntPtr lParam = new IntPtr(packedLocation);
                     if (e.Button == MouseButtons.Left) {
                         WinMessageApi.PostMessage(handle, 0x00A2, 0, lParam);
                     }

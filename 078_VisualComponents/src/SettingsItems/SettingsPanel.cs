@@ -97,14 +97,14 @@ namespace VisualComponents.SettingsItems
             this.group = new GroupControl(headerText, items);
             if (items == null || items.Count == 0)
             {
-                var l = new Label();
-                l.Text = Messages.NoSettings;
+                var label = new Label();
+                label.Text = Messages.NoSettings;
                 // Centers the label vertically. For example, with the designer height 378 and a
                 // label height of 23, Top is 177.
-                l.Top = (int)(this.Height/2.0 - l.Height/2.0);
-                l.Left = 5;
-                l.AutoSize = true;
-                this.Controls.Add(l);
+                label.Top = (int)(this.Height/2.0 - label.Height/2.0);
+                label.Left = 5;
+                label.AutoSize = true;
+                this.Controls.Add(label);
                 this.Dock = DockStyle.Fill;
                 this.AutoSize = false;
             }
