@@ -116,11 +116,11 @@ namespace VisualComponents
                 // A strip as wide as the finger and as tall as the control. The first tick in the
                 // list that it touches is returned, so where it overlaps two ticks the left one
                 // wins. Returns null if it touches none.
-                Rectangle r = new Rectangle(this.pbFinger.Left, this.ClientRectangle.Top, 
+                Rectangle fingerStrip = new Rectangle(this.pbFinger.Left, this.ClientRectangle.Top, 
                     this.pbFinger.Width, this.ClientRectangle.Height);
                 foreach (Label title in titles)
                 {
-                    if ((title != null) && r.IntersectsWith(new Rectangle(title.Location, title.Size)))
+                    if ((title != null) && fingerStrip.IntersectsWith(new Rectangle(title.Location, title.Size)))
                     {
                         return title;
                     }
@@ -605,8 +605,8 @@ namespace VisualComponents
                     // The hit area is the tick's width, starting 3 px above the scale. The click
                     // point is first converted from the clicked label into the panel's
                     // coordinates.
-                    Rectangle r = new Rectangle(title.Left, this.lblScale.Top - 3, title.Width, this.lblScale.Height + 3);
-                    if (r.Contains(tag.Parent.PointToClient(tag.PointToScreen(e.Location))))
+                    Rectangle hitArea = new Rectangle(title.Left, this.lblScale.Top - 3, title.Width, this.lblScale.Height + 3);
+                    if (hitArea.Contains(tag.Parent.PointToClient(tag.PointToScreen(e.Location))))
                     {
                         this.SetFingerPositionByLabel(title);
                         break;
@@ -632,14 +632,14 @@ namespace VisualComponents
         {
             // The wheel moves one mark per notch, and a positive delta moves right. A delta
             // smaller than one notch gives 0 and does nothing. There is no wrap past either end.
-            int m = e.Delta / SystemInformation.MouseWheelScrollDelta;
+            int notches = e.Delta / SystemInformation.MouseWheelScrollDelta;
             int i = this.captures.IndexOf(this.CurrentCapture);
             if (i != -1)
             {
-                int n = i + m;
-                if ((n >= 0) && (n < this.captures.Count))
+                int target = i + notches;
+                if ((target >= 0) && (target < this.captures.Count))
                 {
-                    this.SetFingerPositionByLabel(this.titles[n]);
+                    this.SetFingerPositionByLabel(this.titles[target]);
                 }
             }
         }

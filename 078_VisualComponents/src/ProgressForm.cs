@@ -87,16 +87,16 @@ namespace VisualComponents {
 			set{
 				// Setting a value switches the bar to Blocks, ending a Marquee display.
 				ProgressStyle = ProgressBarStyle.Blocks;
-				int val = value;
+				int clamped = value;
 				// The value is clamped to the bar range because ProgressBar.Value throws outside
 				// Minimum..Maximum.
 				if (value < processProgress.Minimum){
-					val = processProgress.Minimum;
+					clamped = processProgress.Minimum;
 				}
 				else if(value > processProgress.Maximum){
-					val = processProgress.Maximum;
+					clamped = processProgress.Maximum;
 				}
-				processProgress.Value = val;
+				processProgress.Value = clamped;
 			}
 		}
         /// <summary>

@@ -813,13 +813,13 @@ namespace VisualComponents
                         label.Height = lblScale.Height;
                         label.Width = 0;
 
-                        double val = Math.Floor((timeBound.highBound - timeBound.lowBound).TotalSeconds / pixelInSeconds);
+                        double width = Math.Floor((timeBound.highBound - timeBound.lowBound).TotalSeconds / pixelInSeconds);
                         
                         // A period shorter than one pixel gets width 0 and cannot be hit by the
                         // pointer.
-                        if(val > 0)
+                        if(width > 0)
                         {
-                            label.Width = (int)Math.Max(1, val);
+                            label.Width = (int)Math.Max(1, width);
                         }
 
                         if (label.Right > lblScale.Right)
