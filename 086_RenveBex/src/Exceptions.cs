@@ -438,7 +438,7 @@ namespace RenveBex
 	}
 
 	/// <summary>
-	/// Выбрасывается, если при добавлении устройства что-то пошло не так #5213
+	/// Выбрасывается, если при добавлении устройства что-то пошло не так
 	/// </summary>
 	[Serializable]
 	public class AddingCameraException : DifferentPublishException
@@ -473,7 +473,7 @@ namespace RenveBex
 	}
 
 	/// <summary>
-	/// Выбрасывается, если при запуске процесса что-то пошло не так #5216
+	/// Выбрасывается, если при запуске процесса что-то пошло не так
 	/// </summary>
 	[Serializable]
 	public class RunProcessException : DifferentPublishException
@@ -498,7 +498,7 @@ namespace RenveBex
 	}
 
 	/// <summary>
-	/// Выбрасывается, если при добавлении профиля что-то пошло не так #5216
+	/// Выбрасывается, если при добавлении профиля что-то пошло не так
 	/// </summary>
 	[Serializable]
 	public class AddingProfileException : DifferentPublishException
@@ -551,7 +551,7 @@ namespace RenveBex
 	}
 
 	/// <summary>
-	/// Выбрасывается, если не удалось изменить настройки монитора #5216
+	/// Выбрасывается, если не удалось изменить настройки монитора
 	/// </summary>
 	[Serializable]
 	public class MonitorSettingsException : DifferentPublishException
