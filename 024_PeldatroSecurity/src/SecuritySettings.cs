@@ -94,7 +94,7 @@ namespace Peldatro.Security
             }
         }
 
-        public static bool Аuthentication(bool needOperatorAuth = true)
+        public static bool Authentication(bool needOperatorAuth = true)
         {
             Get();
 
@@ -121,7 +121,7 @@ namespace Peldatro.Security
             return true;
         }
 
-        public static bool АuthenticationMainForm(bool needOperatorAuth = true)
+        public static bool AuthenticationMainForm(bool needOperatorAuth = true)
         {
             Get();
             bool successen = true;
@@ -131,7 +131,7 @@ namespace Peldatro.Security
             }
             if (successen)
             {
-                successen = Аuthentication(needOperatorAuth);
+                successen = Authentication(needOperatorAuth);
             }
             return successen;
         }

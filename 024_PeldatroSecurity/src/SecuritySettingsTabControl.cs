@@ -188,7 +188,7 @@ namespace Peldatro.Security
 
         private void btChangeUser_Click(object sender, EventArgs e)
         {
-            if (SecuritySettings.Аuthentication())
+            if (SecuritySettings.Authentication())
             {
                 AddUserToLable();
                 ForMonoWork.CheckMonopolyWorking();

@@ -743,7 +743,7 @@ namespace RenveBex
         {
             // The button is disabled during authentication to block re-entry from repeated clicks.
             btSecure.Enabled = false;
-            if (SecuritySettings.АuthenticationMainForm(true))
+            if (SecuritySettings.AuthenticationMainForm(true))
             {
                 ForMonoWork.CheckMonopolyWorking();
             }

@@ -100,7 +100,7 @@ namespace RenveBex
 
                 // The main window opens only after successful authentication. Otherwise control
                 // goes to the finally block and the process ends.
-                if (SecuritySettings.Аuthentication(false))
+                if (SecuritySettings.Authentication(false))
                 { 
                     Application.Run(new MainForm());
                 }

@@ -51,7 +51,7 @@ namespace Peldatro.Tests.RenveBex
             // Program.Main: settings, login with access control off
             AppSettings.instance.LoadSetting(ConstantApp.SettingsDB);
             AppSettings.instance.FrameStoredFolder = Dir;
-            SecuritySettings.Аuthentication(false);
+            SecuritySettings.Authentication(false);
             SecuritySettings.CurrentRole = UserRole.Administrator;
             VM.instance = (VM)Activator.CreateInstance(typeof(VM), true);
 

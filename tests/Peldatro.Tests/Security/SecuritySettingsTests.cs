@@ -11,8 +11,8 @@ using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 
 namespace Peldatro.Tests.Security
 {
-    // Access control as 086 joins it: the program starts through SecuritySettings.Аuthentication(false),
-    // its lock button calls АuthenticationMainForm(true), and the passwords and rights are kept in the
+    // Access control as 086 joins it: the program starts through SecuritySettings.Authentication(false),
+    // its lock button calls AuthenticationMainForm(true), and the passwords and rights are kept in the
     // program's settings database (064 ApplicationEnviroment over Firebird embedded: libfbembed.so on
     // LD_LIBRARY_PATH). The dialogs are answered as a user would (an X display: xvfb-run).
     public class SecuritySettingsTests : IDisposable
@@ -118,7 +118,7 @@ namespace Peldatro.Tests.Security
                 })
                 .Answer<AuthenticationForm>(f => SignIn(f, UserRole.Operator, "op1")))
             {
-                Assert.True(SecuritySettings.АuthenticationMainForm(true));
+                Assert.True(SecuritySettings.AuthenticationMainForm(true));
                 Assert.Equal(0, user.StepsLeft);
                 Assert.Empty(user.Cancelled);
             }
@@ -132,7 +132,7 @@ namespace Peldatro.Tests.Security
             SecuritySettings.CurrentRole = UserRole.Operator;
             using (var user = new User().Answer<AuthenticationForm>(f => SignIn(f, UserRole.Administrator, "adm1")))
             {
-                Assert.True(SecuritySettings.Аuthentication(false));
+                Assert.True(SecuritySettings.Authentication(false));
                 Assert.Equal(0, user.StepsLeft);
             }
             Assert.Equal(UserRole.Administrator, SecuritySettings.CurrentRole);
@@ -140,7 +140,7 @@ namespace Peldatro.Tests.Security
             // Cancelled at the next start: the program does not open.
             using (var user = new User())
             {
-                Assert.False(SecuritySettings.Аuthentication(false));
+                Assert.False(SecuritySettings.Authentication(false));
                 Assert.Equal(new[] { typeof(AuthenticationForm) }, user.Cancelled);
             }
         }
@@ -157,14 +157,14 @@ namespace Peldatro.Tests.Security
             SecuritySettings.IsEnable = false;
             using (var user = new User())
             {
-                Assert.True(SecuritySettings.Аuthentication(false));
+                Assert.True(SecuritySettings.Authentication(false));
                 Assert.Empty(user.Cancelled);
             }
             Assert.Equal(UserRole.Operator, SecuritySettings.CurrentRole);
 
             using (var user = new User().Answer<AuthenticationForm>(f => SignIn(f, UserRole.Administrator, "adm2")))
             {
-                Assert.True(SecuritySettings.АuthenticationMainForm(true));
+                Assert.True(SecuritySettings.AuthenticationMainForm(true));
                 Assert.Equal(0, user.StepsLeft);
             }
             Assert.Equal(UserRole.Administrator, SecuritySettings.CurrentRole);
@@ -189,7 +189,7 @@ namespace Peldatro.Tests.Security
             // Nothing was stored: the next start asks nothing and the role stays.
             using (var user = new User())
             {
-                Assert.True(SecuritySettings.Аuthentication(false));
+                Assert.True(SecuritySettings.Authentication(false));
                 Assert.Empty(user.Cancelled);
             }
             Assert.Equal(UserRole.Administrator, SecuritySettings.CurrentRole);
@@ -208,7 +208,7 @@ namespace Peldatro.Tests.Security
             SecuritySettings.SetRight(UserFunctions.ViewLog, false);
             using (var user = new User())
             {
-                Assert.True(SecuritySettings.Аuthentication(false));
+                Assert.True(SecuritySettings.Authentication(false));
                 Assert.Empty(user.Cancelled);
             }
 
