@@ -18,7 +18,7 @@ namespace Peldatro.UIGroupProfileManager
         Address = 1,
         Model = 2,
         ProfileName = 3,
-        CodeсName = 4,
+        CodecName = 4,
         Resolution = 5,
         FPS = 6
     }

@@ -191,7 +191,7 @@ namespace Peldatro.UIGroupProfileManager
                 var contentCell = new ContentCell(new Dictionary<SortingParameter, string>
                 {
                     {SortingParameter.ProfileName, profile.Name },
-                    {SortingParameter.CodeсName, profile.VideoFormat.ToString() },
+                    {SortingParameter.CodecName, profile.VideoFormat.ToString() },
                     {SortingParameter.Resolution, profile.Resolution.Representation },
                     {SortingParameter.FPS, profile.FrameRate.ToString() },
                 }, ColumnType.Profile, profile.ProfileKey, profile);

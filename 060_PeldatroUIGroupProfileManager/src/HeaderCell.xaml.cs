@@ -145,7 +145,7 @@ namespace Peldatro.UIGroupProfileManager
             [SortingParameter.Address] = Messages.DeviceAddress,
             [SortingParameter.Model] = Messages.DeviceModel,
             [SortingParameter.ProfileName] = Messages.DeviceProfile,
-            [SortingParameter.CodeсName] = Messages.DeviceCodec,
+            [SortingParameter.CodecName] = Messages.DeviceCodec,
             [SortingParameter.Resolution] = Messages.DeviceResolution,
             [SortingParameter.FPS] = Messages.DeviceFPS
         };

@@ -50,7 +50,7 @@ namespace Peldatro.UIGroupProfileManager
                 if (fp == Messages.DeviceAddress) return SortingParameter.Address;
                 if (fp == Messages.DeviceModel) return SortingParameter.Model;
                 if (fp == Messages.DeviceProfile) return SortingParameter.ProfileName;
-                if (fp == Messages.DeviceCodec) return SortingParameter.CodeсName;
+                if (fp == Messages.DeviceCodec) return SortingParameter.CodecName;
                 if (fp == Messages.DeviceResolution) return SortingParameter.Resolution;
                 return SortingParameter.FPS;
             }
@@ -497,7 +497,7 @@ namespace Peldatro.UIGroupProfileManager
                 var headerProfile = new HeaderCell(
                     collumnName,
                     new List<SortingParameter>
-                        {SortingParameter.ProfileName, SortingParameter.CodeсName, SortingParameter.Resolution, SortingParameter.FPS},
+                        {SortingParameter.ProfileName, SortingParameter.CodecName, SortingParameter.Resolution, SortingParameter.FPS},
                     i + 1);
                 headerCollection.Add(headerProfile);
                 headerProfile.SortCommandReceived += HeaderCell_SortCommandReceived;
