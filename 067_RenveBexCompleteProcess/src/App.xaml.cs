@@ -11,7 +11,7 @@ namespace RenveBex.CompleteProcess
     public partial class App : Application
     {
         private const string markProcessName = "-p";
-        private const string markAppliсationName = "-n";
+        private const string markApplicationName = "-n";
         private const string markTimer = "-t";
         private const string markAppCulture = "-c";
 
@@ -38,7 +38,7 @@ namespace RenveBex.CompleteProcess
                     {
                         processName = e.Args[++i];
                     }
-                    if (e.Args[i] == markAppliсationName)
+                    if (e.Args[i] == markApplicationName)
                     {
                         appName = e.Args[++i];
                     }
@@ -70,7 +70,7 @@ namespace RenveBex.CompleteProcess
                 }
                 if (appName == "")
                 {
-                    Console.WriteLine(Messages.NeedSetAppName, (markAppliсationName), string.Format(Messages.Title, Messages.AppName));
+                    Console.WriteLine(Messages.NeedSetAppName, (markApplicationName), string.Format(Messages.Title, Messages.AppName));
                 }
                 if (time == -1)
                 {
