@@ -62,7 +62,7 @@ namespace RenveBex.CompleteProcess
                 {
                     // This runs before any message is printed, so the resource strings are looked
                     // up in the chosen culture.
-                    Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ParceCultureInfo(appCulture);
+                    Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture = ParseCultureInfo(appCulture);
                 }
                 if (processName == "")
                 {
@@ -94,7 +94,7 @@ namespace RenveBex.CompleteProcess
         /// <summary>
         /// Определяет и разбирает информацию о языке и стране, применние в приложении..
         /// </summary>
-        private static CultureInfo ParceCultureInfo(string appCulture)
+        private static CultureInfo ParseCultureInfo(string appCulture)
         {
             try
             {

@@ -19,21 +19,21 @@ namespace RenveBex.CompleteProcess
         {
             // GetHbitmap returns a GDI handle the caller must free. The BitmapSource copies the
             // pixels, so the handle is deleted right after.
-            IntPtr ptr;
+            IntPtr hBitmap;
             using (Bitmap bitmap = icon.ToBitmap())
             {
-                ptr = bitmap.GetHbitmap();
+                hBitmap = bitmap.GetHbitmap();
             }
 
             ImageSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(
-                ptr,
+                hBitmap,
                 IntPtr.Zero,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions()
             );
 
             // SetLastError lets Win32Exception report why the deletion failed.
-            if (!DeleteObject(ptr))
+            if (!DeleteObject(hBitmap))
             {
                 throw new Win32Exception();
             }
