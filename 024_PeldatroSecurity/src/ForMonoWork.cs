@@ -63,7 +63,7 @@ namespace Peldatro.Security
 
         public static void StopMonopolyWorking()
         {
-            HotKeyCatcher.StopCathHotKey();
+            HotKeyCatcher.StopCatchHotKey();
             ProcessTools.KillTaskManager();
             ProcessTools.ShowTaskBar();
         }

@@ -22,14 +22,14 @@ namespace Peldatro.Security
 
         internal static bool isUseOperatorAuth = false;
      
-        private static UserRole currentRoile = UserRole.Administrator;
+        private static UserRole currentRole = UserRole.Administrator;
 
         public static UserRole CurrentRole
         {
-            get { return SecuritySettings.currentRoile; }
+            get { return SecuritySettings.currentRole; }
             set
             {
-                SecuritySettings.currentRoile = value;
+                SecuritySettings.currentRole = value;
                 OnRoleChanged(true, null);
             }
         }
@@ -81,11 +81,11 @@ namespace Peldatro.Security
                 return false;
             }
 
-            object ob = settingsHashtable[valueName.ToString()];
+            object storedValue = settingsHashtable[valueName.ToString()];
 
-            if (ob != null && ob.ToString().Length > 0)
+            if (storedValue != null && storedValue.ToString().Length > 0)
             {
-                return bool.Parse(ob.ToString());
+                return bool.Parse(storedValue.ToString());
             }
             else
             {
@@ -124,16 +124,16 @@ namespace Peldatro.Security
         public static bool AuthenticationMainForm(bool needOperatorAuth = true)
         {
             Get();
-            bool successen = true;
+            bool succeeded = true;
             if (!IsEnable)
             {
-                successen = Identification();
+                succeeded = Identification();
             }
-            if (successen)
+            if (succeeded)
             {
-                successen = Authentication(needOperatorAuth);
+                succeeded = Authentication(needOperatorAuth);
             }
-            return successen;
+            return succeeded;
         }
 
         public static bool Identification()

@@ -52,7 +52,7 @@ namespace Peldatro.Security
                 cbSecurity.Checked = SecuritySettings.Identification();
             }
             
-            AddUserToLable();
+            AddUserToLabel();
         }
 
         private void SecuritySettingsControl_Load(object sender, System.EventArgs e)
@@ -62,7 +62,7 @@ namespace Peldatro.Security
                 RegulateRowIsEnableMinPlayer();
                 cbSecurity.Checked = SecuritySettings.IsEnable;
                 AddFunctionsToGrid();
-                AddUserToLable();
+                AddUserToLabel();
             }
             catch (Exception ex)
             {
@@ -88,7 +88,7 @@ namespace Peldatro.Security
 
             }
 
-            AddUserToLable();
+            AddUserToLabel();
         }
 
         private void SecuritySettingsTabControl_VisibleChanged(object sender, EventArgs e)
@@ -125,16 +125,16 @@ namespace Peldatro.Security
             
             foreach (UserFunctions functionName in Enum.GetValues(typeof(UserFunctions)))
             {
-                bool isEnberFunction = SecuritySettings.GetRight(functionName);
-                string futnctionNameDescription = rm.GetString(functionName.ToString(), ApplicationEnviroment.ApplicationEnviroment.AppCulture);
+                bool isFunctionEnabled = SecuritySettings.GetRight(functionName);
+                string functionNameDescription = rm.GetString(functionName.ToString(), ApplicationEnviroment.ApplicationEnviroment.AppCulture);
 
-                if (isEnberFunction)
+                if (isFunctionEnabled)
                 {
                     enabledFunctionCount++;
                 }
                 
-                dgViewFunctions[clmnValue.DisplayIndex, (int)functionName].Value = isEnberFunction;
-                dgViewFunctions[clmnValueName.DisplayIndex, (int)functionName].Value = futnctionNameDescription;
+                dgViewFunctions[clmnValue.DisplayIndex, (int)functionName].Value = isFunctionEnabled;
+                dgViewFunctions[clmnValueName.DisplayIndex, (int)functionName].Value = functionNameDescription;
             }
 
             cbMono.Checked = ForMonoWork.Get();
@@ -153,7 +153,7 @@ namespace Peldatro.Security
 
         }
 
-        void AddUserToLable()
+        void AddUserToLabel()
         {
             if (SecuritySettings.IsEnable)
             {
@@ -190,7 +190,7 @@ namespace Peldatro.Security
         {
             if (SecuritySettings.Authentication())
             {
-                AddUserToLable();
+                AddUserToLabel();
                 ForMonoWork.CheckMonopolyWorking();
                 RegulateRowIsEnableMinPlayer();
             }
