@@ -17,7 +17,7 @@ namespace Peldatro.JoystickManagement
         /// Key of the row waiting for a button press, or null when no capture is running; a
         /// non-null value is what the double-click, row-leave and Esc handlers test.
         /// </summary>
-        Object currenrButtonKey = null; // какую кнопку (доступ. через ключ) сейчас опрашиваем hashtable
+        Object currentButtonKey = null; // какую кнопку (доступ. через ключ) сейчас опрашиваем hashtable
         bool pseudoBlink = false;
         /// <summary>
         /// Working copy of the mapping (action key to zero-based button index, -1 for none) that
@@ -57,21 +57,21 @@ namespace Peldatro.JoystickManagement
                 Int32 idx = 0;
                 foreach (Object key in this.localButtons.Keys)
                 {
-                    if (this.localButtons[key] == newButtonValue && key != this.currenrButtonKey)
+                    if (this.localButtons[key] == newButtonValue && key != this.currentButtonKey)
                     {
-                        this.localButtons[key] = this.localButtons[this.currenrButtonKey];
+                        this.localButtons[key] = this.localButtons[this.currentButtonKey];
                         this.SayButtonInterpretation(key);
                         break;
                     }
                     idx++;
                 }
-                this.localButtons[this.currenrButtonKey] = newButtonValue;
+                this.localButtons[this.currentButtonKey] = newButtonValue;
             }
 
             // Runs whether or not the mapping changed, so the "press a button" prompt is always
             // replaced and capture mode ends.
-            this.SayButtonInterpretation(this.currenrButtonKey);
-            this.currenrButtonKey = null;
+            this.SayButtonInterpretation(this.currentButtonKey);
+            this.currentButtonKey = null;
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Peldatro.JoystickManagement
         }
 
         // проверка на возможность опроса нажатых кнопок x360
-        private Boolean SettingImpossibleTest()
+        private Boolean CanPollButtons()
         {
             if (this.joystick == null)
                 return false;
@@ -132,7 +132,7 @@ namespace Peldatro.JoystickManagement
             {
                 this.waitPressButtonTimer.Enabled = false;
                 this.AcceptChange(pressedButton);
-                this.currenrButtonKey = null;
+                this.currentButtonKey = null;
             }
             else
             {
@@ -147,11 +147,11 @@ namespace Peldatro.JoystickManagement
         private void ButtonGridView_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             // Double-clicking while a capture is running cancels it instead of starting a new one.
-            if (this.currenrButtonKey == null)  // если не производится процесс назначения кнопок, то...
+            if (this.currentButtonKey == null)  // если не производится процесс назначения кнопок, то...
             {
                 if (e.RowIndex < 0)
                     return;
-                if (this.joystick == null || !this.SettingImpossibleTest())
+                if (this.joystick == null || !this.CanPollButtons())
                 {
                     MessageBox.Show(EventMessages.MSG_SETTINGIMPOSSIIBLE, EventMessages.TERM_WARNING, MessageBoxButtons.OK);
                     return;
@@ -161,7 +161,7 @@ namespace Peldatro.JoystickManagement
 
                 // The key comes from KeyColumn, so lookups in localButtons do not depend on the
                 // displayed language.
-                this.currenrButtonKey = this.ButtonGridView.Rows[e.RowIndex].Cells["KeyColumn"].Value;
+                this.currentButtonKey = this.ButtonGridView.Rows[e.RowIndex].Cells["KeyColumn"].Value;
                 this.waitPressButtonTimer.Enabled = true;
             }
             else
@@ -176,17 +176,17 @@ namespace Peldatro.JoystickManagement
         /// </summary>
         private void ButtonGridView_RowLeave(object sender, DataGridViewCellEventArgs e)
         {
-            if (this.currenrButtonKey != null)
+            if (this.currentButtonKey != null)
             {
                 this.waitPressButtonTimer.Enabled = false;
-                this.SayButtonInterpretation(this.currenrButtonKey);
-                this.currenrButtonKey = null;
+                this.SayButtonInterpretation(this.currentButtonKey);
+                this.currentButtonKey = null;
             }
         }
 
         private void ButtonGridView_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (this.currenrButtonKey != null)
+            if (this.currentButtonKey != null)
                 if (e.KeyChar == 27)    // esc
                 {
                     this.ButtonGridView_RowLeave(null, null);
@@ -210,14 +210,14 @@ namespace Peldatro.JoystickManagement
             // because the Dictionary indexer throws on a missing key.
             for (Int32 i = 1; i < 10; i++)
             {
-                String[] aa = { String.Format("{0} {1}", ButtonTitle.Preset, i), GetLocalButtonValue("Preset" + i.ToString()), "Preset" + i.ToString() };
-                this.ButtonGridView.Rows.Add(aa);
+                String[] row = { String.Format("{0} {1}", ButtonTitle.Preset, i), GetLocalButtonValue("Preset" + i.ToString()), "Preset" + i.ToString() };
+                this.ButtonGridView.Rows.Add(row);
             }
 
             // Only the first listed controller is used.
-            JoystickList x360List = new JoystickList();
-            if (x360List.Count > 0)
-                this.joystick = new Joystick(this.Handle, x360List.Joysticks[0]);
+            JoystickList joystickList = new JoystickList();
+            if (joystickList.Count > 0)
+                this.joystick = new Joystick(this.Handle, joystickList.Joysticks[0]);
             // Removed again in FormClosed so the closed form no longer receives device
             // notifications.
             DeviceMessageFilter.DeviceNodesChangedEvent += new DeviceNodesChanged(OnDeviceNodesChangedEvent);
@@ -249,13 +249,13 @@ namespace Peldatro.JoystickManagement
         {
             if (this.joystick == null)
             {
-                JoystickList x360List = new JoystickList();
-                if (x360List.Count > 0)
-                    this.joystick = new Joystick(this.Handle, x360List.Joysticks[0]);
+                JoystickList joystickList = new JoystickList();
+                if (joystickList.Count > 0)
+                    this.joystick = new Joystick(this.Handle, joystickList.Joysticks[0]);
             }
             else
             {
-                if (!this.SettingImpossibleTest())
+                if (!this.CanPollButtons())
                 {
                     this.joystick.Dispose();
                     this.joystick = null;

@@ -45,9 +45,9 @@ namespace Peldatro.JoystickManagement
         /// <summary>
         /// Blocks the calling thread while calibrating: up to 100 polls, 500 ms apart.
         /// </summary>
-        public Joystick(IntPtr wHndl, String deviceName)
+        public Joystick(IntPtr windowHandle, String deviceName)
         {
-            this.hWnd = wHndl;
+            this.hWnd = windowHandle;
             AcquireJoystick(deviceName);
             try
             {
@@ -157,15 +157,15 @@ namespace Peldatro.JoystickManagement
                 }
                 
 
-                bool[] bl = state.Buttons;
+                bool[] polledButtons = state.Buttons;
                 // A fresh array on every poll, so an array a caller obtained earlier keeps its old
                 // snapshot.
-                buttons = new bool[bl.Length];
-                int ind = 0;
-                foreach (var s in bl)
+                buttons = new bool[polledButtons.Length];
+                int index = 0;
+                foreach (var pressed in polledButtons)
                 {
-                    this.buttons[ind] = s;
-                    ++ind;
+                    this.buttons[index] = pressed;
+                    ++index;
                 }
 
             }

@@ -65,10 +65,10 @@ namespace Peldatro.JoystickManagement
             JoystickController.joystickConnectionState = JoystickConnectionState.Working;
             try
             {
-                JoystickList x360List = new JoystickList();
-                if (x360List.Count > 0)
+                JoystickList joystickList = new JoystickList();
+                if (joystickList.Count > 0)
                 {
-                    JoystickController.joystick = new Joystick(ApplicationEnviroment.ApplicationEnviroment.MainFormHandle, x360List.Joysticks[0]);
+                    JoystickController.joystick = new Joystick(ApplicationEnviroment.ApplicationEnviroment.MainFormHandle, joystickList.Joysticks[0]);
                     // Polling starts only when a device was opened.
                     this.joystickTimer.Start();
                 }
@@ -247,16 +247,16 @@ namespace Peldatro.JoystickManagement
         /// <summary>
         /// Handlers receive the X and Y offsets, not the sender.
         /// </summary>
-        protected virtual void OnJoystickMove(int x, int offsetx)
+        protected virtual void OnJoystickMove(int offsetX, int offsetY)
         {
             JoystickMoveEventHandler handler = this.joystickMove;
             if (handler != null)
             {
-                foreach (JoystickMoveEventHandler buttonup in handler.GetInvocationList())
+                foreach (JoystickMoveEventHandler moveHandler in handler.GetInvocationList())
                 {
                     try
                     {
-                        buttonup.Method.Invoke(buttonup.Target, new object[] { x, offsetx });
+                        moveHandler.Method.Invoke(moveHandler.Target, new object[] { offsetX, offsetY });
                     }
                     catch (System.Threading.ThreadAbortException)
                     {
@@ -288,10 +288,10 @@ namespace Peldatro.JoystickManagement
         /// </summary>
         public void JoystickCurrentStateCheck()
         {
-            Boolean waslocked = joystickTimer.Enabled;
+            Boolean wasEnabled = joystickTimer.Enabled;
             int joyX = 0;
             int joyY = 0;
-            bool[] s;
+            bool[] buttons;
             bool aborted = false;
             joystickTimer.Stop();
             lock (syncRoot)
@@ -302,11 +302,11 @@ namespace Peldatro.JoystickManagement
                     JoystickController.joystick.UpdateStatus();
                     joyX = JoystickController.joystick.OffsetX;
                     joyY = JoystickController.joystick.OffsetY;
-                    s = (bool[])JoystickController.joystick.Buttons.Clone();
+                    buttons = (bool[])JoystickController.joystick.Buttons.Clone();
                 }
                 catch
                 {
-                    s = null;
+                    buttons = null;
                     aborted = true;
                     DisconnectJoystick();
                 }
@@ -321,16 +321,16 @@ namespace Peldatro.JoystickManagement
 
             // lastItems holds the buttons seen down on the previous poll. Down and Up fire only on
             // a change, so a button held over ten polls raises one Down and, on release, one Up.
-            for (int i = 0; i < s.Length; ++i)
+            for (int i = 0; i < buttons.Length; ++i)
             {
                 JoystickPressButtons joybutton = (JoystickPressButtons)i;
-                if (s[i] == true && !this.lastItems.Contains(joybutton))
+                if (buttons[i] == true && !this.lastItems.Contains(joybutton))
                 {
                     // нажали кнопку
                     this.lastItems.Add(joybutton);
                     OnJoystickButtonDown(new JoystickButtonEventArgs(joybutton));
                 }
-                else if (s[i] == false && this.lastItems.Contains(joybutton))
+                else if (buttons[i] == false && this.lastItems.Contains(joybutton))
                 {
                     // отпустили кнопку
                     this.lastItems.Remove(joybutton);
@@ -338,7 +338,7 @@ namespace Peldatro.JoystickManagement
                 }
             }
 
-            joystickTimer.Enabled = waslocked;
+            joystickTimer.Enabled = wasEnabled;
         }
         // конец класса JoystickController
     }
