@@ -54,7 +54,6 @@ namespace Peldatro.JoystickManagement
         {
             if (newButtonValue != -1)
             {
-                Int32 idx = 0;
                 foreach (Object key in this.localButtons.Keys)
                 {
                     if (this.localButtons[key] == newButtonValue && key != this.currentButtonKey)
@@ -63,7 +62,6 @@ namespace Peldatro.JoystickManagement
                         this.SayButtonInterpretation(key);
                         break;
                     }
-                    idx++;
                 }
                 this.localButtons[this.currentButtonKey] = newButtonValue;
             }
