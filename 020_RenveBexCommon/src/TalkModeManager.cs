@@ -30,7 +30,7 @@ namespace RenveBex.Common
 
 				string errorMessage = string.Empty;
 
-				// Only iPhone cameras sending AAC audio are rejected here.
+				// Only N series cameras sending AAC audio are rejected here.
 				if (cameraType == CamType.NSeries && audioStreamFormat == StreamFormat.AAC)
 				{
 					errorMessage = string.Format(Messages.TalkModeIsNotSupported, "AAC");
