@@ -72,9 +72,9 @@ namespace RenveBex.Common
 				MessageBox.Show(owner, aiNotFoundException.Message, Peldatro.Camera.Messages.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
-			var tie = ex as TalkInitException;
+			var talkInitException = ex as TalkInitException;
 			// A null or non-talk exception falls through to the generic init error.
-			if (tie?.IsTalkModeBusy ?? false)
+			if (talkInitException?.IsTalkModeBusy ?? false)
 			{
 				MessageBox.Show(owner, Messages.TalkModeIsBusy, Peldatro.Camera.Messages.WarningTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
