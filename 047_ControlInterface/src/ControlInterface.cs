@@ -471,35 +471,35 @@ namespace ControlInterface
             // Finds the next restart moment from the enabled slots. Slots 1..7 are Monday..Sunday,
             // and slot 0 is an every-day slot checked on top of them. Returns DateTime.MinValue
             // when no enabled slot yields a time.
-            DateTime dtn1 = DateTime.Now.Date;
+            DateTime today = DateTime.Now.Date;
 
-            DateTime dtn2 = DateTime.Now.Date;
+            DateTime scannedDay = DateTime.Now.Date;
             DateTime result = DateTime.MinValue;
 
             // DayOfWeek gives Sunday as 0. Remapping it to 7 keeps slot 0 free for the daily
             // entry. Example: Wednesday gives 3, Sunday gives 7.
-            int currdow = dtn1.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)dtn1.DayOfWeek;
+            int currdow = today.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)today.DayOfWeek;
 
             // если текущий день недели задействован и его время еще не прошло, то задействуем его
-            if (enabling[currdow] && (dtn1.Add(schedule[currdow].startTime) - DateTime.Now).TotalSeconds > 4)
+            if (enabling[currdow] && (today.Add(schedule[currdow].startTime) - DateTime.Now).TotalSeconds > 4)
             {
                 // Today's slot is used only if its time is more than 4 seconds ahead. A time
                 // closer than that, or already past, counts as missed.
-                result = dtn1.Add(schedule[currdow].startTime);
+                result = today.Add(schedule[currdow].startTime);
             }
             else
             {
                 //в оставшихся последующих днях недели 
                 for (int i = currdow + 1; i < enabling.Count; i++)
                 {
-                    // dtn2 moves forward one day for each weekday scanned, so slot i lands on its
+                    // scannedDay moves forward one day for each weekday scanned, so slot i lands on its
                     // own date. Example: on Wednesday, slot 5 gives Friday at
                     // schedule[5].startTime.
-                    dtn2 =dtn2.AddDays(1);
+                    scannedDay =scannedDay.AddDays(1);
                     //ищем первый запуск в расписании запусках, если отмечена галочка наудачу, то подходим
                     if (enabling[i])
                     {
-                        result = dtn2.Add(schedule[i].startTime);
+                        result = scannedDay.Add(schedule[i].startTime);
                         break;
                     }
                 }
@@ -507,16 +507,16 @@ namespace ControlInterface
             //в оставшихся предыдущих днях недели
             if (result == DateTime.MinValue)
             {
-                // Wraps into next week. dtn2 continues from where the first loop stopped, which is
+                // Wraps into next week. scannedDay continues from where the first loop stopped, which is
                 // Sunday after a full miss, so slot 1 lands on next Monday. Today's own slot is
                 // tried last, for next week.
                 for (int i = 1; i <= currdow; i++)
                 {
-                    dtn2 = dtn2.AddDays(1);
+                    scannedDay = scannedDay.AddDays(1);
                     //ищем первый запуск в расписании запусках, если отмечена галочка наудачу, то подходим
                     if (enabling[i])
                     {
-                        result = dtn2.Add(schedule[i].startTime);
+                        result = scannedDay.Add(schedule[i].startTime);
                         break;
                     }
                 }
@@ -531,30 +531,30 @@ namespace ControlInterface
                 {
                     // Uses the same 4-second margin as the weekdays. A missed daily time moves to
                     // tomorrow. Example: at 10:00, a daily slot of 09:00 gives tomorrow 09:00.
-                    if ((dtn1.Add(schedule[0].startTime) - DateTime.Now).TotalSeconds > 4)
+                    if ((today.Add(schedule[0].startTime) - DateTime.Now).TotalSeconds > 4)
                     {
-                        result = dtn1.Add(schedule[0].startTime);
+                        result = today.Add(schedule[0].startTime);
                     }
                     else
                     {
-                        result = dtn1.AddDays(1).Add(schedule[0].startTime);
+                        result = today.AddDays(1).Add(schedule[0].startTime);
                     }
                 }
                 else
                 {
-                    var somestart = dtn1.Add(schedule[0].startTime);
+                    var dailyStart = today.Add(schedule[0].startTime);
                     // A daily time at or before the current time of day is taken from tomorrow
                     // before it is compared with the weekday result. Example: now Wednesday 10:00,
                     // weekday result Friday 03:00, daily 02:00 gives Thursday 02:00.
                     if (schedule[0].startTime <= DateTime.Now.TimeOfDay)
                     {
-                        somestart = somestart.AddDays(1);
+                        dailyStart = dailyStart.AddDays(1);
                     }
-                    if((somestart - DateTime.Now).TotalSeconds > 4)
+                    if((dailyStart - DateTime.Now).TotalSeconds > 4)
                     {
-                        if (somestart < result)
+                        if (dailyStart < result)
                         {
-                            result = somestart;
+                            result = dailyStart;
                         }
                     }
                 }

@@ -57,17 +57,17 @@ namespace ControlInterface{
             {
                 throw new ArgumentOutOfRangeException("type");
             }
-            string s = (type == 0) ? Items.TCPConnectString : Items.IPCConnectString;
+            string defaultUrl = (type == 0) ? Items.TCPConnectString : Items.IPCConnectString;
             System.Collections.Specialized.NameValueCollection appSettings = ConfigurationManager.AppSettings;
-            string str = (type == 0) ? "BRServiceTCPRemotingChannelUrl" : "BRServiceIPCRemotingChannelUrl";
+            string settingName = (type == 0) ? "BRServiceTCPRemotingChannelUrl" : "BRServiceIPCRemotingChannelUrl";
             // A missing app setting yields null, which falls back to the built-in default.
-            return appSettings[str] ?? s;
+            return appSettings[settingName] ?? defaultUrl;
         }
 
         public static string GetRemotingChannelNameByStartupConfig(){
-            string s = Items.ConnectName;
+            string defaultName = Items.ConnectName;
             System.Collections.Specialized.NameValueCollection appSettings = ConfigurationManager.AppSettings;
-            return appSettings["BRServiceRemotingChannelName"] ?? s;
+            return appSettings["BRServiceRemotingChannelName"] ?? defaultName;
         }
 
         public static IChannel[] GetRegisteredChannels()
