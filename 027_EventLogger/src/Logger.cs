@@ -117,14 +117,14 @@ namespace EventLogger
       try
       {
         // Adds a trailing separator so the file name can be appended directly.
-        string fld = folder + @"\";
-        fld.Replace(@"\\", @"\");
+        string folderPath = folder + @"\";
+        folderPath.Replace(@"\\", @"\");
         string fileName = System.IO.Path.GetFileNameWithoutExtension(dbName);
         fileName = fileName + "_copy" +
           System.IO.Path.GetExtension(dbName);
         // Overwrites an earlier copy with the same name.
-        System.IO.File.Copy(dbName, fld + fileName, true);
-        return (fld + fileName);
+        System.IO.File.Copy(dbName, folderPath + fileName, true);
+        return (folderPath + fileName);
       }
       catch (Exception ex) 
       {
