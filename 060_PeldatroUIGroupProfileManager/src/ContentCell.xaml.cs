@@ -204,12 +204,12 @@ namespace Peldatro.UIGroupProfileManager
             // Padding width is the length of the first value, plus 7 when a profile name is
             // present. For example, a first value "Main" with ProfileName gives 4 + 7 = 11
             // columns. Only the first entry is padded.
-            int indSize = contentStrings.First().Value.Length + (contentStrings.ContainsKey(SortingParameter.ProfileName) ? 7 : 0);
+            int padWidth = contentStrings.First().Value.Length + (contentStrings.ContainsKey(SortingParameter.ProfileName) ? 7 : 0);
             foreach (KeyValuePair<SortingParameter, String> x in contentStrings)
             {
                 if (x.Equals(contentStrings.First()))
                 {
-                    tbTextList.Text += x.Value.PadRight(indSize);
+                    tbTextList.Text += x.Value.PadRight(padWidth);
                 }
                 else
                 {
@@ -219,10 +219,10 @@ namespace Peldatro.UIGroupProfileManager
                 // its line. Every other entry ends with a new line, including the last one.
                 tbTextList.Text += x.Key != SortingParameter.Resolution ? Environment.NewLine : ", ";
             }
-            ToolTip ToolTip = new ToolTip();
+            ToolTip toolTip = new ToolTip();
             // The tooltip shows the first, untruncated value.
-            ToolTip.Content = new TextBlock { Text = contentStrings.First().Value };
-            tbTextList.ToolTip = ToolTip;         
+            toolTip.Content = new TextBlock { Text = contentStrings.First().Value };
+            tbTextList.ToolTip = toolTip;         
         }
         private void UpdateCheckbox(ColumnType ParentColumn)
         {

@@ -409,12 +409,12 @@ namespace Peldatro.UIGroupProfileManager
     public class GridPresentationDeviceComparer : IComparer<GridPresentationDevice>
     {
         int _columnNumber { get; }
-        SortingParameter _parametr { get; }
+        SortingParameter _parameter { get; }
         SortDirection _direction { get; }
-        public GridPresentationDeviceComparer(SortDirection direction, SortingParameter parametr, int columnNumber)
+        public GridPresentationDeviceComparer(SortDirection direction, SortingParameter parameter, int columnNumber)
         {
             _direction = direction;
-            _parametr = parametr;
+            _parameter = parameter;
             _columnNumber = columnNumber;
         }
         public int Compare(GridPresentationDevice x, GridPresentationDevice y)
@@ -436,7 +436,7 @@ namespace Peldatro.UIGroupProfileManager
             if (x.CellCollection[_columnNumber].IsEmpty)
                 result = -1;
             else
-            switch (_parametr)
+            switch (_parameter)
             {
                 case SortingParameter.Address:
                     result = GetAddressValue(x).CompareTo(GetAddressValue(y));
@@ -466,7 +466,7 @@ namespace Peldatro.UIGroupProfileManager
             {
                 // Single throws on a missing key or duplicate keys, giving an empty string, so
                 // such rows compare as blank.
-                var value = device.CellCollection[_columnNumber].ContentStrings.Single(item => item.Key == _parametr);
+                var value = device.CellCollection[_columnNumber].ContentStrings.Single(item => item.Key == _parameter);
                 return value.Value;
             }
             catch { return string.Empty; }

@@ -18,23 +18,23 @@ namespace Peldatro.UIGroupProfileManager
     /// </summary>
     public partial class HeaderCell : UserControl
     {
-        List<SortingParameter> _availableSortParametrs;
-        SortingParameter _currentSortParametr;
+        List<SortingParameter> _availableSortParameters;
+        SortingParameter _currentSortParameter;
         public int ColumnNumber
         {
             get { return _columnNumber; }
         }
         int _columnNumber { get; }
-        private SortDirection _currentSortDirecrion = SortDirection.None;
+        private SortDirection _currentSortDirection = SortDirection.None;
         public HeaderCell(string name, List<SortingParameter> parameters, int columnNumber)
         {
             InitializeComponent();
             Text = name;
-            _availableSortParametrs = parameters;
+            _availableSortParameters = parameters;
             // Address is the default sort field when offered; otherwise the first parameter is
             // used. UpdateContextMenu then validates the list and overrides this when it has a
             // single entry.
-            _currentSortParametr = (parameters.Contains(SortingParameter.Address)) ? SortingParameter.Address : parameters.FirstOrDefault();
+            _currentSortParameter = (parameters.Contains(SortingParameter.Address)) ? SortingParameter.Address : parameters.FirstOrDefault();
             _columnNumber = columnNumber;
             // This throws on a null or empty list. The menu check mark must agree with the default
             // chosen above.
@@ -54,18 +54,18 @@ namespace Peldatro.UIGroupProfileManager
         public SortDirection CurrentSortDirection {
             get
             {
-                return _currentSortDirecrion;
+                return _currentSortDirection;
             }
             set
             {
-                _currentSortDirecrion = value;
-                UpdateSortButtonState(_currentSortDirecrion);
+                _currentSortDirection = value;
+                UpdateSortButtonState(_currentSortDirection);
             }
         }
         public event SortCommandHandler SortCommandReceived;
         private void OnSortCommand()
         {                        
-            SortCommandReceived?.Invoke(this, this.CurrentSortDirection, _currentSortParametr);
+            SortCommandReceived?.Invoke(this, this.CurrentSortDirection, _currentSortParameter);
         }      
 
         private void ContextMenuItem_Click(object sender, RoutedEventArgs e)
@@ -78,14 +78,14 @@ namespace Peldatro.UIGroupProfileManager
                 m.IsChecked = (m == (sender as MenuItem));
             }
             // The parameter is recovered from the localized header text, so headers in
-            // _allSortingParametrs must be distinct. The lookup returns the first match.
+            // _allSortingParameters must be distinct. The lookup returns the first match.
             SortingParameter newParameter = GetParameterByString(((sender as MenuItem).Header).ToString());
             // Picking the current field again does nothing, leaving the direction unchanged.
-            if (newParameter == _currentSortParametr)
+            if (newParameter == _currentSortParameter)
             { 
                 return;
             }
-            _currentSortParametr = newParameter;
+            _currentSortParameter = newParameter;
             // A newly chosen field always starts in ascending order.
             Sort(true);
         }
@@ -105,7 +105,7 @@ namespace Peldatro.UIGroupProfileManager
             if (parameters.Count == 1)
             {
                 ContextMenu = null;
-                _currentSortParametr = parameters[0];
+                _currentSortParameter = parameters[0];
                 return;
             }
             // Index 0 is a non-checkable title that stays open when clicked, so it never acts as a
@@ -119,27 +119,27 @@ namespace Peldatro.UIGroupProfileManager
             cmHeaderContextMenu.Items.Add(mTitle);
             // This defaults to the first parameter item (index 1, after the title), matching the
             // constructor's fallback when Address is absent.
-            int _itemIndex = 1;
+            int itemIndex = 1;
             foreach (SortingParameter p in parameters)
             {
-                MenuItem _item = new MenuItem { Header = GetSortingParameterString(p), IsCheckable = true };
-                _item.Click += ContextMenuItem_Click;
-                cmHeaderContextMenu.Items.Add(_item);
+                MenuItem item = new MenuItem { Header = GetSortingParameterString(p), IsCheckable = true };
+                item.Click += ContextMenuItem_Click;
+                cmHeaderContextMenu.Items.Add(item);
                 if (p == SortingParameter.Address)
                 {
                     // This records the Address item's position so its check mark matches the
                     // default sort field.
-                    _itemIndex = cmHeaderContextMenu.Items.Count - 1;
+                    itemIndex = cmHeaderContextMenu.Items.Count - 1;
                 }
             }
-            (cmHeaderContextMenu.Items[_itemIndex] as MenuItem).IsChecked = true;
+            (cmHeaderContextMenu.Items[itemIndex] as MenuItem).IsChecked = true;
         }
 
         /// <summary>
         /// These headers are both the menu labels and the reverse-lookup keys. Any parameter
         /// missing here makes menu building throw.
         /// </summary>
-        private static readonly Dictionary<SortingParameter, string> _allSortingParametrs = new Dictionary<SortingParameter, string>
+        private static readonly Dictionary<SortingParameter, string> _allSortingParameters = new Dictionary<SortingParameter, string>
         {
             [SortingParameter.Title] = Messages.DeviceTitle,
             [SortingParameter.Address] = Messages.DeviceAddress,
@@ -151,17 +151,17 @@ namespace Peldatro.UIGroupProfileManager
         };
         private static string GetSortingParameterString(SortingParameter parameter)
         {
-            if (_allSortingParametrs.ContainsKey(parameter))
+            if (_allSortingParameters.ContainsKey(parameter))
             {
-                return _allSortingParametrs[parameter];
+                return _allSortingParameters[parameter];
             }
             throw new KeyNotFoundException("(" + parameter.ToString() + ") not found in SortingParameters");
         }
         private static SortingParameter GetParameterByString(String str)
         {
-            if (_allSortingParametrs.ContainsValue(str))
+            if (_allSortingParameters.ContainsValue(str))
             {               
-                return _allSortingParametrs.First(keyVal => keyVal.Value == str).Key;
+                return _allSortingParameters.First(keyVal => keyVal.Value == str).Key;
             }
             throw new KeyNotFoundException("(" + str + ") not found in SortingParameters");
         }
@@ -204,7 +204,7 @@ namespace Peldatro.UIGroupProfileManager
         {
             // The menu opens only when there is more than one field to choose from. A second
             // right-click closes it.
-            if (_availableSortParametrs.Count > 1)
+            if (_availableSortParameters.Count > 1)
             {
                 cmHeaderContextMenu.IsOpen = !cmHeaderContextMenu.IsOpen;
             }            

@@ -30,33 +30,33 @@ namespace Peldatro.UIGroupProfileManager
         private List<GridPresentationDevice> _allDeviceCollection;
         private ObservableCollection<HeaderCell> _headerCollection;
         private ObservableCollection<GridPresentationDevice> _selectedGroupDeviceCollection;
-        private ObservableCollection<GridPresentationDevice> _diplayedFiltredDeviceCollection;
+        private ObservableCollection<GridPresentationDevice> _displayedFilteredDeviceCollection;
         private ProfileSelecterViewModel _viewModel;
         private HeaderCell _sortHeader;
         private SortDirection _sortDirection;
         private SortingParameter _sortParameter = SortingParameter.Address;
-        private bool _isCheckBoxSelectedLogick;
+        private bool _isCheckBoxSelectedLogic;
 
         public static RoutedCommand SelectAllCommand = new RoutedCommand();
 
         public List<CameraProfileGroupSelectSettings> ChangedDeviceProfileSettings { get; private set; }
 
-        private SortingParameter _filtrParameter
+        private SortingParameter _filterParameter
         {
             get
             {
-                var fp = cbFilterItem.SelectedItem.ToString();
-                if (fp == Messages.DeviceTitle) return SortingParameter.Title;
-                if (fp == Messages.DeviceAddress) return SortingParameter.Address;
-                if (fp == Messages.DeviceModel) return SortingParameter.Model;
-                if (fp == Messages.DeviceProfile) return SortingParameter.ProfileName;
-                if (fp == Messages.DeviceCodec) return SortingParameter.CodecName;
-                if (fp == Messages.DeviceResolution) return SortingParameter.Resolution;
+                var filterItem = cbFilterItem.SelectedItem.ToString();
+                if (filterItem == Messages.DeviceTitle) return SortingParameter.Title;
+                if (filterItem == Messages.DeviceAddress) return SortingParameter.Address;
+                if (filterItem == Messages.DeviceModel) return SortingParameter.Model;
+                if (filterItem == Messages.DeviceProfile) return SortingParameter.ProfileName;
+                if (filterItem == Messages.DeviceCodec) return SortingParameter.CodecName;
+                if (filterItem == Messages.DeviceResolution) return SortingParameter.Resolution;
                 return SortingParameter.FPS;
             }
         }
 
-        private ComparisonSign _filtrComparisonSign
+        private ComparisonSign _filterComparisonSign
         {
             get
             {
@@ -78,7 +78,7 @@ namespace Peldatro.UIGroupProfileManager
         {
             InitializeComponent();
 
-            var defDevList = new List<CameraProfileGroupSelectSettings>();
+            var defaultDeviceList = new List<CameraProfileGroupSelectSettings>();
             // Without input settings the form builds 21 random cameras, each with 2 to 5 profiles,
             // in up to three groups.
             for (var i = 0; i < 21; i++)
@@ -112,7 +112,7 @@ namespace Peldatro.UIGroupProfileManager
                 }
                 profiles.Current = profiles.Where(pr => pr.IsEnable == true).ToList()[
                     _random.Next(profiles.Where(pr => pr.IsEnable == true).ToList().Count)];
-                defDevList.Add(new CameraProfileGroupSelectSettings()
+                defaultDeviceList.Add(new CameraProfileGroupSelectSettings()
                 {
                     Name = _random.Next(4) >= 1
                         ? $"Camera {i}"
@@ -122,7 +122,7 @@ namespace Peldatro.UIGroupProfileManager
                     Profiles = profiles
                 });
             }
-            _currentInputDeviceSettings = defDevList;
+            _currentInputDeviceSettings = defaultDeviceList;
 
             AddHotKeysCommandsToDataGrid();
             FillGroupControl($"Group {_random.Next(3)}");
@@ -163,10 +163,10 @@ namespace Peldatro.UIGroupProfileManager
 
         private void UpdateDisplayedItemByGroup(string group)
         {
-            _selectedGroupDeviceCollection = FiltreDeviceCollectionByGroup(group);
+            _selectedGroupDeviceCollection = FilterDeviceCollectionByGroup(group);
             // With no user filter, the displayed collection is the same instance as the group
             // collection, so sorting one sorts the other.
-            _diplayedFiltredDeviceCollection = _selectedGroupDeviceCollection;
+            _displayedFilteredDeviceCollection = _selectedGroupDeviceCollection;
             // Clearing the text raises TextChanged, which rebuilds the group view once more
             // through the user-filter path.
             tbFilterContent.Text = "";
@@ -195,7 +195,7 @@ namespace Peldatro.UIGroupProfileManager
 
         private void UpdateDisplayedItemByUserFilter()
         {
-            _selectedGroupDeviceCollection = FiltreDeviceCollectionByGroup(cbGroup.Text);
+            _selectedGroupDeviceCollection = FilterDeviceCollectionByGroup(cbGroup.Text);
             // Null here means the device list is not built yet, which happens while controls raise
             // events during construction.
             if (_selectedGroupDeviceCollection == null) return;
@@ -206,16 +206,16 @@ namespace Peldatro.UIGroupProfileManager
                 UpdateDisplayedItemByGroup(cbGroup.Text);
                 return;
             }
-            _diplayedFiltredDeviceCollection = FiltreDeviceCollectionByUserSettings();
+            _displayedFilteredDeviceCollection = FilterDeviceCollectionByUserSettings();
 
             // With no matches the grid is emptied but FillDataGrid is not called, since it ignores
             // empty content and would leave the old rows visible.
-            if (_diplayedFiltredDeviceCollection.Count == 0)
+            if (_displayedFilteredDeviceCollection.Count == 0)
                 ClearDataGrid();
             else
             {
-                SortDeviceCollection(ref _diplayedFiltredDeviceCollection);
-                FillDataGrid(_diplayedFiltredDeviceCollection);
+                SortDeviceCollection(ref _displayedFilteredDeviceCollection);
+                FillDataGrid(_displayedFilteredDeviceCollection);
             }
             UpdateFilterResultStatusText();
             UpdateUIAfterSelectedChange();
@@ -224,10 +224,10 @@ namespace Peldatro.UIGroupProfileManager
 
         private void UpdateFilterResultStatusText()
         {
-            if (_diplayedFiltredDeviceCollection is null || _selectedGroupDeviceCollection is null)
+            if (_displayedFilteredDeviceCollection is null || _selectedGroupDeviceCollection is null)
                 return;
             else lbFilteNumResultFilter.Content = string.Format(Messages.FiltrResultString,
-                $"{_diplayedFiltredDeviceCollection.Count}", $"{_selectedGroupDeviceCollection.Count}");
+                $"{_displayedFilteredDeviceCollection.Count}", $"{_selectedGroupDeviceCollection.Count}");
         }
 
         private void UpdateUIAfterSelectedChange()
@@ -242,7 +242,7 @@ namespace Peldatro.UIGroupProfileManager
             btSelectLastProfile.IsEnabled = btEnable;
         }
 
-        private ObservableCollection<GridPresentationDevice> FiltreDeviceCollectionByGroup(string group)
+        private ObservableCollection<GridPresentationDevice> FilterDeviceCollectionByGroup(string group)
         {
             if (_allDeviceCollection == null) return null;
             var collection = new ObservableCollection<GridPresentationDevice>();
@@ -255,12 +255,12 @@ namespace Peldatro.UIGroupProfileManager
 
         private List<GridPresentationDevice> GetSelectedDevices()
         {
-            if (_diplayedFiltredDeviceCollection == null)
-                throw new ArgumentNullException(nameof(_diplayedFiltredDeviceCollection));
+            if (_displayedFilteredDeviceCollection == null)
+                throw new ArgumentNullException(nameof(_displayedFilteredDeviceCollection));
             // The check is made on the displayed rows, but the returned list comes from the whole
             // group, so selected rows hidden by the filter are included once any displayed row is
             // selected. Returns null, not an empty list, when nothing displayed is selected.
-            if (_diplayedFiltredDeviceCollection.Any(device => device.IsSelected))
+            if (_displayedFilteredDeviceCollection.Any(device => device.IsSelected))
                 return _selectedGroupDeviceCollection.Where(device => device.IsSelected).ToList();
             else return null;
         }
@@ -293,33 +293,33 @@ namespace Peldatro.UIGroupProfileManager
 
         #region Фильтрация данных по пользовательским установкам
 
-        private ObservableCollection<GridPresentationDevice> FiltreDeviceCollectionByUserSettings()
+        private ObservableCollection<GridPresentationDevice> FilterDeviceCollectionByUserSettings()
         {
             var collection = new ObservableCollection<GridPresentationDevice>();
             foreach (var device in _selectedGroupDeviceCollection)
             {
                 // Exactly one comparison sign is active, so at most one branch adds the device;
                 // the continue statements only skip the remaining checks.
-                if (_filtrComparisonSign == ComparisonSign.Equal
-                    && CheckEqualValueinDevice(device, _filtrParameter, tbFilterContent.Text))
+                if (_filterComparisonSign == ComparisonSign.Equal
+                    && CheckEqualValueinDevice(device, _filterParameter, tbFilterContent.Text))
                 {
                     collection.Add(device);
                     continue;
                 }
-                if (_filtrComparisonSign == ComparisonSign.NotEqual
-                    && !CheckEqualValueinDevice(device, _filtrParameter, tbFilterContent.Text))
+                if (_filterComparisonSign == ComparisonSign.NotEqual
+                    && !CheckEqualValueinDevice(device, _filterParameter, tbFilterContent.Text))
                 {
                     collection.Add(device);
                     continue;
                 }
-                if (_filtrComparisonSign == ComparisonSign.Include
-                    && CheckIncludeValueinDevice(device, _filtrParameter, tbFilterContent.Text))
+                if (_filterComparisonSign == ComparisonSign.Include
+                    && CheckIncludeValueinDevice(device, _filterParameter, tbFilterContent.Text))
                 {
                     collection.Add(device);
                     continue;
                 }
-                if (_filtrComparisonSign == ComparisonSign.NotInclude
-                    && !CheckIncludeValueinDevice(device, _filtrParameter, tbFilterContent.Text))
+                if (_filterComparisonSign == ComparisonSign.NotInclude
+                    && !CheckIncludeValueinDevice(device, _filterParameter, tbFilterContent.Text))
                 {
                     collection.Add(device);
                     continue;
@@ -337,7 +337,7 @@ namespace Peldatro.UIGroupProfileManager
             foreach (var cell in device.CellCollection?.Where(cell =>
                 cell.ContentStrings != null && cell.ContentStrings.ContainsKey(parameter)))
             {
-                result = cell.ContentStrings.SingleOrDefault(pare => pare.Key == parameter).Value.ToLower().Equals(value.ToLower());
+                result = cell.ContentStrings.SingleOrDefault(pair => pair.Key == parameter).Value.ToLower().Equals(value.ToLower());
                 if (result) return result;
             }
             return result;
@@ -348,7 +348,7 @@ namespace Peldatro.UIGroupProfileManager
             var result = false;
             foreach (var cell in device.CellCollection.Where(cell => cell.ContentStrings != null && cell.ContentStrings.ContainsKey(parameter)))
             {
-                result = cell.ContentStrings.SingleOrDefault(pare => pare.Key == parameter).Value.ToLower().Contains(value.ToLower());
+                result = cell.ContentStrings.SingleOrDefault(pair => pair.Key == parameter).Value.ToLower().Contains(value.ToLower());
                 if (result) return result;
             }
             return result;
@@ -374,9 +374,9 @@ namespace Peldatro.UIGroupProfileManager
                 .ForEach(header => { header.CurrentSortDirection = SortDirection.None; });
             if (_sortDirection != SortDirection.None)
             {
-                SortDeviceCollection(ref _diplayedFiltredDeviceCollection);
+                SortDeviceCollection(ref _displayedFilteredDeviceCollection);
                 UpdateUIAfterSelectedChange();
-                FillDataGrid(_diplayedFiltredDeviceCollection);
+                FillDataGrid(_displayedFilteredDeviceCollection);
             }
             else UpdateDisplayedItemByUserFilter();
         }
@@ -435,7 +435,7 @@ namespace Peldatro.UIGroupProfileManager
 
         private void FillFilterControl()
         {
-            var filtr = new ObservableCollection<string>()
+            var filterItems = new ObservableCollection<string>()
             {
                 Messages.DeviceTitle,
                 Messages.DeviceAddress,
@@ -445,7 +445,7 @@ namespace Peldatro.UIGroupProfileManager
                 Messages.DeviceResolution,
                 Messages.DeviceFPS,
             };
-            cbFilterItem.ItemsSource = filtr;
+            cbFilterItem.ItemsSource = filterItems;
             cbFilterItem.SelectedIndex = 0;
         }
         
@@ -493,9 +493,9 @@ namespace Peldatro.UIGroupProfileManager
             // headers; profile 1 gets number 2.
             for (var i = 1; i <= _maxCountProfiles; i++)
             {
-                var collumnName = Messages.ColumnProfile + " " + i;
+                var columnName = Messages.ColumnProfile + " " + i;
                 var headerProfile = new HeaderCell(
-                    collumnName,
+                    columnName,
                     new List<SortingParameter>
                         {SortingParameter.ProfileName, SortingParameter.CodecName, SortingParameter.Resolution, SortingParameter.FPS},
                     i + 1);
@@ -530,19 +530,19 @@ namespace Peldatro.UIGroupProfileManager
                     return;
             // The resource is declared with x:Shared="False", so each lookup returns a new column
             // instance that can be added to the grid separately.
-            var cellShablon = (DataGridTemplateColumn)dgProfileGrid.Resources["TemplateColumn"];
-            cellShablon.Header = header;
-            var dt = new DataTemplate();
-            var fef = new FrameworkElementFactory(typeof(ItemsControl));
-            fef.SetValue(System.Windows.Controls.Control.FocusableProperty, false);
+            var templateColumn = (DataGridTemplateColumn)dgProfileGrid.Resources["TemplateColumn"];
+            templateColumn.Header = header;
+            var cellTemplate = new DataTemplate();
+            var cellFactory = new FrameworkElementFactory(typeof(ItemsControl));
+            cellFactory.SetValue(System.Windows.Controls.Control.FocusableProperty, false);
             // Each column shows the device's cell list named by dependencyColumnName, such as
             // "Profile2Cell", and the names must match the properties on the row item.
-            fef.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(dependencyColumnName) { Mode = BindingMode.TwoWay });
-            dt.VisualTree = fef;
-            cellShablon.CellTemplate = dt;
-            cellShablon.MinWidth = header.MinWidth;
-            cellShablon.Width = new DataGridLength(1.0, DataGridLengthUnitType.Star);
-            dgProfileGrid.Columns.Add(cellShablon);
+            cellFactory.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(dependencyColumnName) { Mode = BindingMode.TwoWay });
+            cellTemplate.VisualTree = cellFactory;
+            templateColumn.CellTemplate = cellTemplate;
+            templateColumn.MinWidth = header.MinWidth;
+            templateColumn.Width = new DataGridLength(1.0, DataGridLengthUnitType.Star);
+            dgProfileGrid.Columns.Add(templateColumn);
         }
         #endregion
 
@@ -564,7 +564,7 @@ namespace Peldatro.UIGroupProfileManager
             // Every cell in a row is set to the tallest cell of that row so the profile lists line
             // up across columns.
             foreach (var device in _allDeviceCollection)
-                device.CellCollection.ToList().ForEach(cell => { cell.Height = device.CellCollection.Max(heghter => heghter.Height); });
+                device.CellCollection.ToList().ForEach(cell => { cell.Height = device.CellCollection.Max(otherCell => otherCell.Height); });
         }
 
         ///<summary>
@@ -589,17 +589,17 @@ namespace Peldatro.UIGroupProfileManager
             // While a row checkbox is being clicked, the grid's own row selection would drop the
             // other selected rows; rows whose IsSelected flag is still set are put back into
             // SelectedItems so the checkbox toggles one row without clearing the rest.
-            if (_isCheckBoxSelectedLogick)
+            if (_isCheckBoxSelectedLogic)
             {
-                foreach (var gritem in e.RemovedItems)
+                foreach (var removedItem in e.RemovedItems)
                 {
-                    if (((GridPresentationDevice)gritem).IsSelected)
-                        dgProfileGrid.SelectedItems.Add((GridPresentationDevice)gritem);
-                    else dgProfileGrid.SelectedItems.Remove((GridPresentationDevice)gritem);
+                    if (((GridPresentationDevice)removedItem).IsSelected)
+                        dgProfileGrid.SelectedItems.Add((GridPresentationDevice)removedItem);
+                    else dgProfileGrid.SelectedItems.Remove((GridPresentationDevice)removedItem);
                 }
             }
-            else foreach (var ritem in e.RemovedItems)
-                    ((GridPresentationDevice)ritem).IsSelected = false;
+            else foreach (var removedItem in e.RemovedItems)
+                    ((GridPresentationDevice)removedItem).IsSelected = false;
             foreach (var item in e.AddedItems)
                 ((GridPresentationDevice)item).IsSelected = true;
             UpdateUIAfterSelectedChange();
@@ -612,7 +612,7 @@ namespace Peldatro.UIGroupProfileManager
             // one subscription even if it was already detached.
             dgProfileGrid.SelectionChanged -= DgProfileGrid_SelectionChanged;
             dgProfileGrid.SelectedItems.Clear();
-            foreach (var device in _diplayedFiltredDeviceCollection)
+            foreach (var device in _displayedFilteredDeviceCollection)
             {
                 dgProfileGrid.SelectedItems.Add(device);
                 device.IsSelected = true;
@@ -625,7 +625,7 @@ namespace Peldatro.UIGroupProfileManager
         {
             dgProfileGrid.SelectionChanged -= DgProfileGrid_SelectionChanged;
             dgProfileGrid.SelectedItems.Clear();
-            foreach (var device in _diplayedFiltredDeviceCollection)
+            foreach (var device in _displayedFilteredDeviceCollection)
             {
                 device.IsSelected = false;
             }
@@ -647,16 +647,16 @@ namespace Peldatro.UIGroupProfileManager
             cbSelectAll.Checked -= cbSelectAll_Checked;
             cbSelectAll.Unchecked -= cbSelectAll_Unchecked;
 
-            if (_diplayedFiltredDeviceCollection is null || _diplayedFiltredDeviceCollection.Count == 0)
+            if (_displayedFilteredDeviceCollection is null || _displayedFilteredDeviceCollection.Count == 0)
             {
                 // On an empty or missing displayed collection this returns before the handlers are
                 // attached again.
                 cbSelectAll.IsChecked = false;
                 return;
             }
-            if (_diplayedFiltredDeviceCollection.All(dev => dev.IsSelected))
+            if (_displayedFilteredDeviceCollection.All(dev => dev.IsSelected))
                 cbSelectAll.IsChecked = true;
-            else if (_diplayedFiltredDeviceCollection.Any(dev => dev.IsSelected))
+            else if (_displayedFilteredDeviceCollection.Any(dev => dev.IsSelected))
                 cbSelectAll.IsChecked = null;
             else cbSelectAll.IsChecked = false;
 
@@ -673,12 +673,12 @@ namespace Peldatro.UIGroupProfileManager
         /// </summary>
         private void CbSelectItem_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            _isCheckBoxSelectedLogick = true;
+            _isCheckBoxSelectedLogic = true;
         }
 
         private void CbSelectItem_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            _isCheckBoxSelectedLogick = false;
+            _isCheckBoxSelectedLogic = false;
         }
 
         #endregion
@@ -751,18 +751,18 @@ namespace Peldatro.UIGroupProfileManager
             if (!(dgProfileGrid.CurrentItem is GridPresentationDevice))
                 return;
             // The row index is taken from the grid's items and used to index
-            // _diplayedFiltredDeviceCollection, so this relies on the grid being bound to that
+            // _displayedFilteredDeviceCollection, so this relies on the grid being bound to that
             // same collection in the same order; after a sort or filter both are rebuilt together.
-            var device = _diplayedFiltredDeviceCollection[dgProfileGrid.Items.IndexOf(dgProfileGrid.CurrentItem)];
+            var device = _displayedFilteredDeviceCollection[dgProfileGrid.Items.IndexOf(dgProfileGrid.CurrentItem)];
             // Display index 0 is the checkbox column, 1 and 2 are device and model, and profile
             // columns start at 3, so column 3 maps to profile number 0, column 4 to profile 1, and
             // so on.
-            var selectCollumn = dgProfileGrid.CurrentCell.Column.DisplayIndex;
+            var selectedColumn = dgProfileGrid.CurrentCell.Column.DisplayIndex;
             if (e.Key == Key.Space)
-                if (selectCollumn == 0)
+                if (selectedColumn == 0)
                     device.IsSelected = !device.IsSelected;
-                else if (selectCollumn >= 3)
-                    device.SelectNewProfileByNumber(selectCollumn - 3);
+                else if (selectedColumn >= 3)
+                    device.SelectNewProfileByNumber(selectedColumn - 3);
         }
         #endregion
 
@@ -773,24 +773,24 @@ namespace Peldatro.UIGroupProfileManager
             // SelectAllCommand is static, so each new form adds one more Ctrl+A gesture to the
             // same shared command.
             SelectAllCommand.InputGestures.Add(new KeyGesture(Key.A, ModifierKeys.Control));
-            CommandBinding cb = new CommandBinding(SelectAllCommand);
-            cb.Executed += SelectAllCommand_Executed;
-            dgProfileGrid.CommandBindings.Add(cb);
+            CommandBinding selectAllBinding = new CommandBinding(SelectAllCommand);
+            selectAllBinding.Executed += SelectAllCommand_Executed;
+            dgProfileGrid.CommandBindings.Add(selectAllBinding);
         }
 
         private void SelectAllCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // Ctrl+A toggles: if every displayed row is selected it clears them all, otherwise it
             // selects every displayed row.
-            if (_diplayedFiltredDeviceCollection.All(d => d.IsSelected))
+            if (_displayedFilteredDeviceCollection.All(d => d.IsSelected))
             {
-                _diplayedFiltredDeviceCollection.ToList().ForEach(d => d.IsSelected = false);
+                _displayedFilteredDeviceCollection.ToList().ForEach(d => d.IsSelected = false);
                 dgProfileGrid.SelectedItems.Clear();
             }
             else
             {
-                _diplayedFiltredDeviceCollection.ToList().ForEach(d => d.IsSelected = true);
-                _diplayedFiltredDeviceCollection.ToList().ForEach(d => dgProfileGrid.SelectedItems.Add(d));
+                _displayedFilteredDeviceCollection.ToList().ForEach(d => d.IsSelected = true);
+                _displayedFilteredDeviceCollection.ToList().ForEach(d => dgProfileGrid.SelectedItems.Add(d));
             }
         }
         #endregion
