@@ -161,20 +161,18 @@ namespace Peldatro.UIGroupProfileManager
 
         ContentCell CreateNameCell(CameraProfileGroupSelectSettings cameraSettings)
         {
-            var name = new ContentCell(new Dictionary<SortingParameter, string>
+            return new ContentCell(new Dictionary<SortingParameter, string>
             {
                 {SortingParameter.Title, cameraSettings.Name },
                 {SortingParameter.Address, cameraSettings.Profiles.ConString.ip }
             }, ColumnType.Name, "", null);
-            return name;
         }
         ContentCell CreateModelCell(CameraProfileGroupSelectSettings cameraSettings)
         {
-            var model = new ContentCell(new Dictionary<SortingParameter, string>
+            return new ContentCell(new Dictionary<SortingParameter, string>
             {
                 { SortingParameter.Model, cameraSettings.Model },
             }, ColumnType.Model, "", null);
-            return model;
         }
         List<ContentCell> CreateProfileCells(CameraProfileGroupSelectSettings cameraSettings, int count)
         {
@@ -476,8 +474,7 @@ namespace Peldatro.UIGroupProfileManager
             try
             {
                 var strings = GetStringValue(device).Split('.');
-                var result = (uint)((uint.Parse(strings[0]) * Math.Pow(256, 3)) + (uint.Parse(strings[1]) * Math.Pow(256, 2)) + (uint.Parse(strings[2]) * 256) + uint.Parse(strings[3]));
-                return result;
+                return (uint)((uint.Parse(strings[0]) * Math.Pow(256, 3)) + (uint.Parse(strings[1]) * Math.Pow(256, 2)) + (uint.Parse(strings[2]) * 256) + uint.Parse(strings[3]));
             }
             catch { return default; }
         }
@@ -485,8 +482,7 @@ namespace Peldatro.UIGroupProfileManager
         {
             try
             {
-                var value = int.Parse(GetStringValue(device));
-                return value;
+                return int.Parse(GetStringValue(device));
             }
             catch { return default; }
         }
@@ -497,8 +493,7 @@ namespace Peldatro.UIGroupProfileManager
                 // A "1920x1080" string gives 2073600, so rows sort by pixel count; unparsable
                 // values become 0.
                 var strings = GetStringValue(device).Split('x',' ');
-                var result = int.Parse(strings[0]) * int.Parse(strings[1]);
-                return result;
+                return int.Parse(strings[0]) * int.Parse(strings[1]);
             }
             catch { return default; }
         }
