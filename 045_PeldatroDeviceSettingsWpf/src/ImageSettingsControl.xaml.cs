@@ -16,8 +16,8 @@ namespace Peldatro.DeviceSettings.Wpf
         /// the camera.
         /// </summary>
         private bool isInitializing = true;
-        private bool isDraging;
-        private bool isAppling;
+        private bool isDragging;
+        private bool isApplying;
         private bool hasUnSavedChanges;
 
         private BaseImageSettings viewModel;
@@ -45,10 +45,10 @@ namespace Peldatro.DeviceSettings.Wpf
         /// </summary>
         private void OnValueChange(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (isDraging || isInitializing)
+            if (isDragging || isInitializing)
                 return;
 
-            if (isAppling)
+            if (isApplying)
                 hasUnSavedChanges = true;
             else
                 ApplySettings();
@@ -56,14 +56,14 @@ namespace Peldatro.DeviceSettings.Wpf
 
         private void SlBrightness_DragStarted(object sender, DragStartedEventArgs e)
         {
-            isDraging = true;
+            isDragging = true;
         }
 
         private void OnDragCompleted(object sender, DragCompletedEventArgs e)
         {
-            isDraging = false;
+            isDragging = false;
 
-            if (isAppling)
+            if (isApplying)
                 hasUnSavedChanges = true;
             else
                 ApplySettings();
@@ -75,7 +75,7 @@ namespace Peldatro.DeviceSettings.Wpf
         /// </summary>
         private void ApplySettings()
         {
-            isAppling = true;
+            isApplying = true;
             viewModel?.ApplyChanges(SettingsSavingFinished);
         }
 
@@ -91,7 +91,7 @@ namespace Peldatro.DeviceSettings.Wpf
                 ApplySettings();
             }
             else
-                isAppling = false;
+                isApplying = false;
         }
     }
 

@@ -302,18 +302,18 @@ namespace Peldatro.DeviceSettings.Wpf
             // The sign of the change in MaxFrameRate since the last MaxFpsGoingToChange picks the
             // action. For example, a max of 25 after 30 gives -5, so values above 25 are removed.
             // A zero change does nothing.
-            int fr = MaxFrameRate - previousMaxFps;
-            if (fr != 0)
+            int maxFpsChange = MaxFrameRate - previousMaxFps;
+            if (maxFpsChange != 0)
             {
                 Action fpsAction = null;
-                if (fr < 0)
+                if (maxFpsChange < 0)
                 {
                     fpsAction = () =>
                     {
                         fpsList.RemoveAll(fps => fps > MaxFrameRate);
                     };
                 }
-                else if (fr > 0)
+                else if (maxFpsChange > 0)
                 {
                     fpsAction = () =>
                     {

@@ -90,7 +90,7 @@ namespace Peldatro.DeviceSettings.Wpf
 			}
 			// If the requested category's tab is hidden, or no category was requested, the first
 			// visible tab is selected so a collapsed tab never shows.
-			if (!(tabControl.SelectedItem is TabItem sti) || sti.Visibility != Visibility.Visible)
+			if (!(tabControl.SelectedItem is TabItem selectedTab) || selectedTab.Visibility != Visibility.Visible)
 				foreach (TabItem item in tabControl.Items)
 				{
 					if (item.Visibility == Visibility.Visible)
