@@ -117,7 +117,7 @@ namespace Peldatro.HotKeysManagement
             {
                 if (groupNameKey == null)
                 {
-                    groupNameKey = HotKeyTools.GetGroupFromAttribut((Enum)commandType);
+                    groupNameKey = HotKeyTools.GetGroupFromAttribute((Enum)commandType);
                 }
                 return resourceManager.GetString(groupNameKey);
             }

@@ -141,24 +141,24 @@ namespace Peldatro.HotKeysManagement
         /// Returns the Group attribute name of an enum member, or the member name itself when the
         /// attribute or its Name is missing or the lookup throws.
         /// </summary>
-        public static string GetGroupFromAttribut(Enum en)
+        public static string GetGroupFromAttribute(Enum en)
         {
-            string str = en.ToString();
+            string memberName = en.ToString();
             try
             {
                 Type type = typeof(GroupAttribute);
                 // Fails for combined flag values or undefined values, whose ToString is not one
                 // member name; the catch then returns that string.
-                MemberInfo memInfo = en.GetType().GetMember(str)[0];
+                MemberInfo memInfo = en.GetType().GetMember(memberName)[0];
                 GroupAttribute attribute = memInfo.GetCustomAttribute(type, false) as GroupAttribute;
                 if (attribute != null && attribute.Name != null)
                     return attribute.Name;
-                return str;
+                return memberName;
             }
             catch (Exception ex)
             {
                 ExceptionManager.Publish(ex);
-                return str;
+                return memberName;
             }
         }
     }

@@ -34,7 +34,7 @@ namespace Peldatro.HotKeysManagement
         /// <summary>
         /// Returns the first match; device commands of the same type are ambiguous here.
         /// </summary>
-        public IShortcutCommand GetComandByType(int type)
+        public IShortcutCommand GetCommandByType(int type)
         {
             return commands.FirstOrDefault(c => c.CommandType == type);
         }

@@ -30,14 +30,14 @@ namespace Peldatro.HotKeysManagement
             // part must be a Keys name or "Ctrl", or the whole shortcut is dropped.
             if (userShortcut == System.Windows.Forms.Keys.None && !string.IsNullOrEmpty(cam.SpecialParams.OutPinsCloseHotKey))
             {
-                var arr = cam.SpecialParams.OutPinsCloseHotKey.Split('+').Select(s => s.Trim()).ToArray();
+                var parts = cam.SpecialParams.OutPinsCloseHotKey.Split('+').Select(s => s.Trim()).ToArray();
                 int pressed = 0;
-                foreach (var s in arr)
+                foreach (var s in parts)
                 {
-                    System.Windows.Forms.Keys k;
-                    if (Enum.TryParse<System.Windows.Forms.Keys>(s, true, out k))
+                    System.Windows.Forms.Keys parsedKey;
+                    if (Enum.TryParse<System.Windows.Forms.Keys>(s, true, out parsedKey))
                     {
-                        userShortcut |= k;
+                        userShortcut |= parsedKey;
                         pressed++;
                     }
                     else if (string.Equals(s, "Ctrl", StringComparison.OrdinalIgnoreCase))
@@ -48,7 +48,7 @@ namespace Peldatro.HotKeysManagement
                 }
                 // Example: "Ctrl+Foo" gives pressed 1 of 2 parts, so the shortcut is reset to
                 // None.
-                if (pressed < arr.Length)
+                if (pressed < parts.Length)
                 {
                     userShortcut = System.Windows.Forms.Keys.None;
                 }

@@ -82,21 +82,21 @@ namespace Peldatro.HotKeysManagement
                 if (executingCommand != null && executingCommand.IsSameShortcut((int)keyData))
                 return true;
 
-                var com = commands.FirstOrDefault(c => c.IsSameShortcut((int)keyData));
+                var command = commands.FirstOrDefault(c => c.IsSameShortcut((int)keyData));
                 // Only the first matching command is used. Commands bound to a menu item are
                 // skipped, because the menu handles their key itself.
-                if (com != null && !com.ShortcutAssignedToControl && com.CanExecute(owner))
+                if (command != null && !command.ShortcutAssignedToControl && command.CanExecute(owner))
                 {
-                    if (com.NeedsInterruption)
+                    if (command.NeedsInterruption)
                     {
                         // A key-down sends the pair {owner, true}; the matching key-up later sends
                         // {owner} alone, and the command tells the two apart by the array length.
-                        com.Execute(new object[] { owner, KeyDown });
-                        executingCommand = com;
+                        command.Execute(new object[] { owner, KeyDown });
+                        executingCommand = command;
                     }
                     else
                     {
-                        com.Execute(owner);
+                        command.Execute(owner);
                     }
 
                     return true;
