@@ -2593,7 +2593,7 @@ namespace Peldatro.ViewManager
                     // Rows already marked deleted are skipped so they are not deleted twice.
                     if (!dataRowsForPDelete.Contains(DR))
                     {
-                        ViewManager.instance.DeleteTabelRow(DR);
+                        ViewManager.instance.DeleteTableRow(DR);
                         isRowChanging = true;
                     }
                 }

@@ -1037,7 +1037,7 @@ namespace Peldatro.ViewManager
                         row.ItemArray = (object[])panel1row.ItemArray.Clone();
                         row["PanelNum"] = panelNum2;
                     });
-                    ViewManager.instance.DeleteTabelRow(panel1row);
+                    ViewManager.instance.DeleteTableRow(panel1row);
                 }
                 needSync = true;
             }
@@ -1056,7 +1056,7 @@ namespace Peldatro.ViewManager
                         row.ItemArray = (object[])panel2row.ItemArray.Clone();
                         row["PanelNum"] = panelNum1;
                     });
-                    ViewManager.instance.DeleteTabelRow(panel2row);
+                    ViewManager.instance.DeleteTableRow(panel2row);
                 }
                 needSync = true;
             }

@@ -2268,7 +2268,7 @@ namespace Peldatro.ViewManager
         /// </summary>
         /// <param name="tableName">имя таблицы</param>
         /// <param name="filterExpression">условие поиска</param>
-        public bool DeleteTabelRow(string tableName, string filterExpression)
+        public bool DeleteTableRow(string tableName, string filterExpression)
         {
             bool result = false;
             DataTable table = viewManagerSettings.Tables[tableName];
@@ -2294,7 +2294,7 @@ namespace Peldatro.ViewManager
         /// Удалить строку из таблицы
         /// </summary>
         /// <param name="row">строка</param>
-        public void DeleteTabelRow(DataRow row)
+        public void DeleteTableRow(DataRow row)
         {
             if (viewManagerSettings.Tables.Contains(row.Table.TableName))
             {

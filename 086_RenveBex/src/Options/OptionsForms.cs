@@ -130,7 +130,7 @@ namespace RenveBex.Options
             bool current = groupId == ViewManager.instance.GetCurrentGroupID();
             if (current)
                 ViewManager.instance.SetCurrentGroup(cbGroups.Items.Cast<string>().First(item => item != name));
-            ViewManager.instance.DeleteTabelRow("Groups", "GroupID = " + groupId);
+            ViewManager.instance.DeleteTableRow("Groups", "GroupID = " + groupId);
             ViewManager.instance.SetCameraMonitorSettings(current);
             FillGroups(ViewManager.instance.GetCurrentGroupName());
         }
@@ -188,7 +188,7 @@ namespace RenveBex.Options
             {
                 DataRow row = CamConnectionPool.instance.GetRowFromCamera(camera);
                 if (row != null)
-                    ViewManager.instance.DeleteTabelRow(row);
+                    ViewManager.instance.DeleteTableRow(row);
             }
             ViewManager.instance.SetCameraMonitorSettings();
             CamConnectionPool.instance.RemoveConnection(devices.Select(CamConnectionPool.instance.GetConnectionForCamera).ToList());
