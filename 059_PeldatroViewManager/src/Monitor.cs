@@ -166,8 +166,8 @@ namespace Peldatro.ViewManager
         {
             get
             {
-                Size ss = GetHardwareScreenResolution(this.HardwareMonitor);
-                return new VideoResolution(ss);
+                Size screenSize = GetHardwareScreenResolution(this.HardwareMonitor);
+                return new VideoResolution(screenSize);
             }
 
         }

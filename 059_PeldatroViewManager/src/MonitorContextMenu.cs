@@ -322,18 +322,18 @@ namespace Peldatro.ViewManager
               List<CamConnection> result = new List<CamConnection>();
               for (int i = 0; i < connectionList.Count; i++) 
               {
-                  bool fl = false;
+                  bool isUsed = false;
                   // Linear scan per connection, so cost is connections times views.
                   foreach (IAMView view in checkedList.Views)
                   {
                       if (view.Connection == connectionList[i])
                       {
-                          fl = true;
+                          isUsed = true;
                           break;
                       }
                   
                   }
-                  if (!fl)
+                  if (!isUsed)
                   {
                       result.Add(connectionList[i]);
                   }

@@ -1120,12 +1120,12 @@ namespace Peldatro.ViewManager
       // everything scaled down to the container width. Example: a 1000x600 container and 1920x1080
       // video give height 600 and width 1067, which overflows, so the scale is 1000/1067 and the
       // result is 1000x562.
-      float kf = (float)newHeight / NHeight;
-      newWidth = (int)System.Math.Round((NWidth * kf), 0);
+      float scale = (float)newHeight / NHeight;
+      newWidth = (int)System.Math.Round((NWidth * scale), 0);
       if (newWidth > pcontWidth)
       {
-        kf = (float)pcontWidth / newWidth;
-        newHeight = (int)System.Math.Round((newHeight * kf), 0);
+        scale = (float)pcontWidth / newWidth;
+        newHeight = (int)System.Math.Round((newHeight * scale), 0);
         newWidth = pcontWidth;
       }
 
