@@ -206,7 +206,7 @@ namespace RenveBex
 			btShowDeviceSettingsWindow.Enabled = camEvent != null && camFromTree != null && (camEvent.Type == CameraSignalType.CGF || (camEvent.Type == CameraSignalType.AudioDetect && camFromTree.type.In(default(VideoSource.CamType))));
 		}
 
-		private void SellectTreeItem(object sender, TreeViewEventArgs e)
+		private void SelectTreeItem(object sender, TreeViewEventArgs e)
 		{
 			TreeView treeView = sender as TreeView;
 			ActionView.Rows.Clear();
@@ -218,10 +218,10 @@ namespace RenveBex
 				// Only these two security levels may change actions. Any other level gets the
 				// restriction label and a disabled grid. The early return skips TestButton, so all
 				// three buttons stay off.
-				bool flag = (long)camEvent.Camera.SecurityLevel == 2047 || camEvent.Camera.SecurityLevel == UserSecurityLevelType.Administrator;
-				lblUserRestricted.Visible = !flag;
-				ActionView.Enabled = flag;
-				if (!flag)
+				bool canEditActions = (long)camEvent.Camera.SecurityLevel == 2047 || camEvent.Camera.SecurityLevel == UserSecurityLevelType.Administrator;
+				lblUserRestricted.Visible = !canEditActions;
+				ActionView.Enabled = canEditActions;
+				if (!canEditActions)
 				{
 					btInsAction.Enabled = false;
 					btRemoveAction.Enabled = false;
@@ -229,7 +229,7 @@ namespace RenveBex
 					return;
 				}
 				List<IEventAction> actions = camEvent.GetActions();
-				bool flag2 = false;
+				bool hasPopupWindow = false;
 				foreach (IEventAction item in actions)
 				{
 					int index = ActionView.Rows.Add();
@@ -239,10 +239,10 @@ namespace RenveBex
 					// On an intercom, a PopupWindow action greys out every ShowMessage row.
 					if (camEvent.Camera.IsIntercom && item.Type == SignalActionType.PopupWindow)
 					{
-						flag2 = true;
+						hasPopupWindow = true;
 					}
 				}
-				if (flag2)
+				if (hasPopupWindow)
 				{
 					foreach (DataGridViewRow row in ActionView.Rows)
 					{
@@ -358,7 +358,7 @@ namespace RenveBex
 						return;
 					}
 					camEvent.AddAction(actionByType);
-					bool flag = true;
+					bool appendRow = true;
 					// The grid row with the same type is refreshed. Otherwise the first row with
 					// no type is filled in, and only if neither exists is a row appended.
 					foreach (DataGridViewRow row in ActionView.Rows)
@@ -367,7 +367,7 @@ namespace RenveBex
 						{
 							row.Cells["colAction"].Value = actionByType.Name;
 							row.Cells["colDescription"].Value = actionByType.Settings.ToString();
-							flag = false;
+							appendRow = false;
 							break;
 						}
 						if (row.Cells["colActionType"].Value == null)
@@ -375,11 +375,11 @@ namespace RenveBex
 							row.Cells["colAction"].Value = actionByType.Name;
 							row.Cells["colDescription"].Value = actionByType.Settings.ToString();
 							row.Cells["colActionType"].Value = actionByType.Type;
-							flag = false;
+							appendRow = false;
 							break;
 						}
 					}
-					if (flag)
+					if (appendRow)
 					{
 						int index = ActionView.Rows.Add();
 						ActionView.Rows[index].Cells["colAction"].Value = actionByType.Name;
@@ -464,7 +464,7 @@ namespace RenveBex
 
 		private void btRemoveAction_Click(object sender, EventArgs e)
 		{
-			bool flag = false;
+			bool removedPopupWindow = false;
 			if (MessageBox.Show(MainAppMessages.AcceptRemoveActionMessage, MainAppMessages.Warning, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
 			{
 				return;
@@ -476,7 +476,7 @@ namespace RenveBex
 				// loop cannot skip another one.
 				for (int i = 0; i < ActionView.SelectedRows.Count; i++)
 				{
-					flag = (SignalActionType)ActionView.SelectedRows[i].Cells["colActionType"].Value == SignalActionType.PopupWindow;
+					removedPopupWindow = (SignalActionType)ActionView.SelectedRows[i].Cells["colActionType"].Value == SignalActionType.PopupWindow;
 					ICamEvent camEvent = (ICamEvent)TreeNodeICamEvent[CamTreeView.SelectedNode];
 					IEventAction actionByType = camEvent.GetActionByType((SignalActionType)ActionView.SelectedRows[i].Cells["colActionType"].Value);
 					RemoveAction(camFromTree, camEvent, actionByType);
@@ -484,7 +484,7 @@ namespace RenveBex
 				}
 				TestButton();
 				// Removing an intercom PopupWindow returns the ShowMessage rows to black.
-				if (camFromTree.IsIntercom && flag)
+				if (camFromTree.IsIntercom && removedPopupWindow)
 				{
 					foreach (DataGridViewRow row in ActionView.Rows)
 					{
@@ -522,11 +522,11 @@ namespace RenveBex
 			{
 				// Returns null when the table has no rows for this camera and signal type, so the
 				// caller falls back to the blank event.
-				DataRow[] array = settings.Select("CameraID=" + Convert.ToString(camera.CameraID) + " and CameraSignalType='" + type.ToString() + "'");
-				if (array.Length != 0)
+				DataRow[] rows = settings.Select("CameraID=" + Convert.ToString(camera.CameraID) + " and CameraSignalType='" + type.ToString() + "'");
+				if (rows.Length != 0)
 				{
 					ICamEvent camEvent = EventManager.EventManager.Instance.CreateEventByType(type, camera);
-					DataRow[] array2 = array;
+					DataRow[] array2 = rows;
 					foreach (DataRow dataRow in array2)
 					{
 						// Enum.Parse throws on an action name the enum does not contain. Types the
@@ -554,16 +554,16 @@ namespace RenveBex
 		private void AddActionData(IEventAction action)
 		{
 			IAMCamera camera = action.Parent.Camera;
-			CameraSignalType type = action.Parent.Type;
-			SignalActionType type2 = action.Type;
-			DataRow dataRow = RestoreIfDeleted(camera, type, type2);
+			CameraSignalType signalType = action.Parent.Type;
+			SignalActionType actionType = action.Type;
+			DataRow dataRow = RestoreIfDeleted(camera, signalType, actionType);
 			if (dataRow == null)
 			{
 				// Select with only a filter skips deleted rows, so this finds live rows only.
-				DataRow[] array = settings.Select("CameraID=" + Convert.ToString(camera.CameraID) + " and CameraSignalType='" + type.ToString() + "' and SignalActionType='" + type2.ToString() + "'");
-				if (array.Length != 0)
+				DataRow[] rows = settings.Select("CameraID=" + Convert.ToString(camera.CameraID) + " and CameraSignalType='" + signalType.ToString() + "' and SignalActionType='" + actionType.ToString() + "'");
+				if (rows.Length != 0)
 				{
-					action.SaveSettings(array[0]);
+					action.SaveSettings(rows[0]);
 					return;
 				}
 				dataRow = settings.NewRow();
@@ -574,11 +574,11 @@ namespace RenveBex
 				}
 				if (settings.Columns.Contains("CameraSignalType"))
 				{
-					dataRow["CameraSignalType"] = type.ToString();
+					dataRow["CameraSignalType"] = signalType.ToString();
 				}
 				if (settings.Columns.Contains("SignalActionType"))
 				{
-					dataRow["SignalActionType"] = type2.ToString();
+					dataRow["SignalActionType"] = actionType.ToString();
 				}
 				action.SaveSettings(dataRow);
 				settings.Rows.Add(dataRow);
@@ -595,10 +595,10 @@ namespace RenveBex
 		/// </summary>
 		public void RemoveAction(IAMCamera cam, ICamEvent ev, IEventAction action)
 		{
-			DataRow[] array = settings.Select("CameraID=" + Convert.ToString(cam.CameraID) + " and CameraSignalType='" + ev.Type.ToString() + "' and SignalActionType='" + action.Type.ToString() + "'");
-			if (array.Length != 0)
+			DataRow[] rows = settings.Select("CameraID=" + Convert.ToString(cam.CameraID) + " and CameraSignalType='" + ev.Type.ToString() + "' and SignalActionType='" + action.Type.ToString() + "'");
+			if (rows.Length != 0)
 			{
-				array[0].Delete();
+				rows[0].Delete();
 				ev.RemoveAction(action);
 			}
 		}
@@ -722,35 +722,35 @@ namespace RenveBex
 				string name = cbEventsGroups.SelectedItem.ToString();
 				List<CamConnection> displayedConnectionList = Peldatro.ViewManager.ViewManager.instance.GetDisplayedConnectionList(name);
 				CamTreeView.Nodes.Clear();
-				int num = 1;
+				int cameraNumber = 1;
 				foreach (CamConnection item in displayedConnectionList)
 				{
 					List<ICamEvent> availableEventsForCam = EventManager.EventManager.Instance.GetAvailableEventsForCam(item.Camera);
 					CamTreeView.BeginUpdate();
 					// Cameras are numbered from 1 in display order, as in "Cam1 ", "Cam2 ".
-					System.Windows.Forms.TreeNode treeNode = new System.Windows.Forms.TreeNode("Cam" + num + " " + item.Camera.ChannelName + "(" + item.Camera.conString.ip + ")");
+					System.Windows.Forms.TreeNode cameraNode = new System.Windows.Forms.TreeNode("Cam" + cameraNumber + " " + item.Camera.ChannelName + "(" + item.Camera.conString.ip + ")");
 					// The key is the new node object. Entries for earlier groups stay in both
 					// tables.
-					TreeNodeConnection.Add(treeNode, item);
-					foreach (ICamEvent item2 in availableEventsForCam)
+					TreeNodeConnection.Add(cameraNode, item);
+					foreach (ICamEvent availableEvent in availableEventsForCam)
 					{
-						System.Windows.Forms.TreeNode treeNode2 = new System.Windows.Forms.TreeNode(item2.Name);
-						treeNode.Nodes.Add(treeNode2);
-						ICamEvent camEvent = GetEventForCameraByType(item.Camera, item2.Type);
+						System.Windows.Forms.TreeNode eventNode = new System.Windows.Forms.TreeNode(availableEvent.Name);
+						cameraNode.Nodes.Add(eventNode);
+						ICamEvent camEvent = GetEventForCameraByType(item.Camera, availableEvent.Type);
 						if (camEvent == null)
 						{
-							camEvent = item2;
+							camEvent = availableEvent;
 						}
-						TreeNodeICamEvent.Add(treeNode2, camEvent);
+						TreeNodeICamEvent.Add(eventNode, camEvent);
 						// A camera is expanded when any of its events already has actions.
 						if (camEvent.GetActions().Count > 0)
 						{
-							treeNode.Expand();
+							cameraNode.Expand();
 						}
 					}
-					CamTreeView.Nodes.Add(treeNode);
+					CamTreeView.Nodes.Add(cameraNode);
 					CamTreeView.EndUpdate();
-					num++;
+					cameraNumber++;
 				}
 				ShowHideTestActionBtn();
 				if (CamTreeView.Nodes.Count > 0)
@@ -779,12 +779,12 @@ namespace RenveBex
 		private bool IsTextWider(Control ctrl, string text)
 		{
 			bool result = false;
-			int num;
+			int textWidth;
 			using (Graphics graphics = ctrl.CreateGraphics())
 			{
-				num = (int)graphics.MeasureString(text, ctrl.Font).Width;
+				textWidth = (int)graphics.MeasureString(text, ctrl.Font).Width;
 			}
-			if (ctrl.Width < num)
+			if (ctrl.Width < textWidth)
 			{
 				result = true;
 			}
@@ -796,18 +796,18 @@ namespace RenveBex
 			if (sender is ComboBox comboBox)
 			{
 				Graphics graphics = comboBox.CreateGraphics();
-				int val = comboBox.DropDownWidth;
+				int dropDownWidth = comboBox.DropDownWidth;
 				for (int i = 0; i < comboBox.Items.Count; i++)
 				{
 					// The drop-down grows to fit the widest item and is never narrowed.
-					int num = (int)graphics.MeasureString(comboBox.Items[i].ToString(), comboBox.Font).Width;
-					if (val < num)
+					int itemWidth = (int)graphics.MeasureString(comboBox.Items[i].ToString(), comboBox.Font).Width;
+					if (dropDownWidth < itemWidth)
 					{
-						val = num;
+						dropDownWidth = itemWidth;
 					}
 				}
 				graphics.Dispose();
-				comboBox.DropDownWidth = val;
+				comboBox.DropDownWidth = dropDownWidth;
 			}
 		}
 
@@ -897,7 +897,7 @@ namespace RenveBex
 			CamTreeView.HideSelection = false;
 			resources.ApplyResources(CamTreeView, "CamTreeView");
 			CamTreeView.Name = "CamTreeView";
-			CamTreeView.AfterSelect += new TreeViewEventHandler(SellectTreeItem);
+			CamTreeView.AfterSelect += new TreeViewEventHandler(SelectTreeItem);
 			CamTreeView.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(DoubleClick_TreeViewNode);
 			btShowDeviceSettingsWindow.BackgroundImage = global::RenveBex.Properties.Resources.settings;
 			resources.ApplyResources(btShowDeviceSettingsWindow, "btShowDeviceSettingsWindow");
