@@ -250,9 +250,7 @@ namespace RenveBex
 						{
 							DataGridViewCellStyle style = row.Cells["colAction"].Style;
 							DataGridViewCellStyle style2 = row.Cells["colDescription"].Style;
-							Color foreColor = (row.Cells["colActionType"].Style.ForeColor = Color.LightGray);
-							Color foreColor3 = (style2.ForeColor = foreColor);
-							style.ForeColor = foreColor3;
+							style.ForeColor = style2.ForeColor = row.Cells["colActionType"].Style.ForeColor = Color.LightGray;
 						}
 					}
 				}
@@ -312,10 +310,9 @@ namespace RenveBex
 
 		private List<IEventAction> GetActionsToAdd(ICamEvent camEvent)
 		{
-			List<IEventAction> list = null;
 			// Intercoms draw from a separate list of available actions. Types the event already
 			// has are removed, so an event holds at most one action per type.
-			list = ((!camEvent.Camera.IsIntercom) ? EventManager.EventManager.Instance.GetAvaliableActionsForCamEvent(camEvent) : EventManager.EventManager.Instance.GetAvaliableActionsForIntercomEvent(camEvent));
+			List<IEventAction> list = ((!camEvent.Camera.IsIntercom) ? EventManager.EventManager.Instance.GetAvaliableActionsForCamEvent(camEvent) : EventManager.EventManager.Instance.GetAvaliableActionsForIntercomEvent(camEvent));
 			list.RemoveAll((IEventAction ev) => camEvent.GetActionByType(ev.Type) != null);
 			return list;
 		}
@@ -526,8 +523,7 @@ namespace RenveBex
 				if (rows.Length != 0)
 				{
 					ICamEvent camEvent = EventManager.EventManager.Instance.CreateEventByType(type, camera);
-					DataRow[] array2 = rows;
-					foreach (DataRow dataRow in array2)
+					foreach (DataRow dataRow in rows)
 					{
 						// Enum.Parse throws on an action name the enum does not contain. Types the
 						// manager cannot create are skipped.
