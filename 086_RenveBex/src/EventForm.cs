@@ -215,10 +215,10 @@ namespace RenveBex
 			if (treeView != null && treeView.SelectedNode.Level == 1)
 			{
 				ICamEvent camEvent = (ICamEvent)TreeNodeICamEvent[treeView.SelectedNode];
-				// Only these two security levels may change actions. Any other level gets the
+				// Only the administrator level (all rights) may change actions. Any other level gets the
 				// restriction label and a disabled grid. The early return skips TestButton, so all
 				// three buttons stay off.
-				bool canEditActions = (long)camEvent.Camera.SecurityLevel == 2047 || camEvent.Camera.SecurityLevel == UserSecurityLevelType.Administrator;
+				bool canEditActions = camEvent.Camera.SecurityLevel == UserSecurityLevelType.Administrator;
 				lblUserRestricted.Visible = !canEditActions;
 				ActionView.Enabled = canEditActions;
 				if (!canEditActions)
