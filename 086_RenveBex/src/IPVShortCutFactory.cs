@@ -95,10 +95,9 @@ namespace RenveBex
                     if (cam.OutputContactProgramList != null)
                     foreach (var outputContactProgram in cam.OutputContactProgramList)
                     {
-                        // Command types above 27 get no shortcut, so contacts past that limit are
-                        // skipped. For example, if SeparateDeviceContact1 were 25, only the first
-                        // three contacts would get commands.
-                        if ((int)commandType > 27)
+                        // Command types above SeparateDeviceContact3 get no shortcut, so contacts
+                        // past that limit are skipped: only the first three contacts get commands.
+                        if (commandType > IpvCommands.SeparateDeviceContact3)
                             continue;
                         
                         // The stored key is matched on both camera and command type, so the same
@@ -115,9 +114,9 @@ namespace RenveBex
                     continue;
                 }
                 
-                // The stored setting for the single contact-0 command is looked up by the literal
-                // type 25.
-                var userSettingOutputContactCloseDoor = userSettings?.FirstOrDefault(d => d.CamId == cam.CameraID && d.CommandType == 25);
+                // The stored setting for the single contact-0 command is looked up by the type
+                // SeparateDeviceContact1.
+                var userSettingOutputContactCloseDoor = userSettings?.FirstOrDefault(d => d.CamId == cam.CameraID && d.CommandType == (int)IpvCommands.SeparateDeviceContact1);
                         
                 result.Add(CreateOutPutContactClosingCommand(0, IpvCommands.SeparateDeviceContact1, cam, userSettingOutputContactCloseDoor));
             }
@@ -653,7 +652,7 @@ namespace RenveBex
                     action = (param) =>
                     {
                         if (param is MainForm form)
-                            form.IntercomShortcuts((int)commandId - 21);
+                            form.IntercomShortcuts(commandId - IpvCommands.TriggerIntercomContact1);
                     };
                     break;
                 }
