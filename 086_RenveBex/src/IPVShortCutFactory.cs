@@ -76,7 +76,7 @@ namespace RenveBex
             if (devices == null)     
                 return null;          
             
-            const int startFromSixtyNumberCommand = (int)IpvCommands.SeparateDeviceContact1;
+            const int firstDeviceContactCommand = (int)IpvCommands.SeparateDeviceContact1;
             
             foreach (var cam in devices)
             {
@@ -90,7 +90,7 @@ namespace RenveBex
                     // Command types are assigned in order, starting from SeparateDeviceContact1
                     // and going up by one for each contact. This lets each contact keep its own
                     // stored key.
-                    var commandType = (IpvCommands)startFromSixtyNumberCommand;
+                    var commandType = (IpvCommands)firstDeviceContactCommand;
                     
                     if (cam.OutputContactProgramList != null)
                     foreach (var outputContactProgram in cam.OutputContactProgramList)
