@@ -14,11 +14,11 @@ namespace RenveBex
 		}
 
 		public bool IsTaskExecutingForDevice(Peldatro.Camera.IAMCamera dev) {
-			bool flag = this.actions.ContainsKey(dev);
-			if (flag) {
-				flag = this.actions[dev] != null && !this.actions[dev].IsCompleted;
+			bool isExecuting = this.actions.ContainsKey(dev);
+			if (isExecuting) {
+				isExecuting = this.actions[dev] != null && !this.actions[dev].IsCompleted;
 			}
-			return flag;
+			return isExecuting;
 		}
 
 		/// <summary>
@@ -27,13 +27,13 @@ namespace RenveBex
 		/// </summary>
 		public void AddActionForDevice(Peldatro.Camera.IAMCamera device, System.Action action) {
 			if (this.actions.ContainsKey(device)) {
-				Task item = this.actions[device];
-				if (item.IsCompleted) {
+				Task previousTask = this.actions[device];
+				if (previousTask.IsCompleted) {
 					this.actions[device] = Task.Run(action);
 				}
 				else {
 					this.actions[device] = Task.Run(() => {
-						Task.WaitAll(new Task[]{item});
+						Task.WaitAll(new Task[]{previousTask});
 						action.Invoke();
 						return;
 					});

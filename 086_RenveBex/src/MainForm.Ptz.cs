@@ -377,7 +377,7 @@ namespace RenveBex
                     ToolStripItem newItem = new ToolStripMenuItem();
                     newItem.Text = tourInfo.Name;
                     newItem.Tag = tourInfo.NumT;
-                    newItem.Click += item_Click;
+                    newItem.Click += TourItem_Click;
                     StartTourMenuItem.DropDownItems.Add(newItem);
                     if (!SelectedCamera.PtzController.TourIsAvaliable(SelectedCamera, tourInfo.NumT))
                         newItem.Enabled = false;
@@ -402,7 +402,7 @@ namespace RenveBex
             }
         }
 
-        private void item_Click(object sender, EventArgs e)
+        private void TourItem_Click(object sender, EventArgs e)
         {
             var cam = SelectedCamera;
             // Finds the clicked item in the submenu; a sender that is not in the list starts
@@ -495,19 +495,19 @@ namespace RenveBex
                 // The preset number comes from the button name after its first 10 characters, so
                 // these buttons must be named with a 10-character prefix followed by a number,
                 // such as btPosition3 giving 3.
-                int num = Convert.ToInt32(btn.Name.Remove(0, 10));
-                SetPreset(num);
+                int presetNumber = Convert.ToInt32(btn.Name.Remove(0, 10));
+                SetPreset(presetNumber);
             }
         }
 
-        public void SetPreset(int num)
+        public void SetPreset(int presetNumber)
         {
             if (SelectedCamera != null)
             {
                 try
                 {
                     SelectedCamera.UserPTZLastTimeAction = DateTime.Now;
-                    SelectedCamera.PtzController.GoToPresetFromButton(SelectedCamera, num);
+                    SelectedCamera.PtzController.GoToPresetFromButton(SelectedCamera, presetNumber);
                 }
                 catch (Exception ex)
                 {
@@ -753,12 +753,12 @@ namespace RenveBex
             {
                 // The event dialog opens only when at least one group in Groups has a row in
                 // CameraMonitor; with no cameras in any group the click does nothing.
-                var Groups = ViewManager.instance.GetTableRows("Groups", "");
+                var groups = ViewManager.instance.GetTableRows("Groups", "");
                 var enable = false;
                 //ищем в таблице "CameraMonitor" есть ли камеры в какой либо группе
-                foreach (var Group in Groups)
+                foreach (var group in groups)
                 {
-                    if (ViewManager.instance.FindTableRow("CameraMonitor", "GroupID = " + Convert.ToString(Group["GroupID"])))
+                    if (ViewManager.instance.FindTableRow("CameraMonitor", "GroupID = " + Convert.ToString(group["GroupID"])))
                     {
                         enable = true;
                         break;

@@ -361,9 +361,9 @@ namespace RenveBex
 		/// </summary>
 		void AlarmFormController_IsPopupFormsDisplayed_method(bool displayed, IAMCamera camera = null)
 		{
-			IAMCamera SCamera = SelectedCamera;
-			RegulateAudioFormButtons(SCamera, displayed);
-			RegulateOutputContactButtons(SCamera, displayed);
+			IAMCamera selectedCamera = SelectedCamera;
+			RegulateAudioFormButtons(selectedCamera, displayed);
+			RegulateOutputContactButtons(selectedCamera, displayed);
 
 			if (displayed)
 			{
@@ -372,11 +372,11 @@ namespace RenveBex
 				AudioDirectRenderer renderer = AudioDirectRenderer.GetInstance(Handle);
 				if (renderer != null) renderer.Reset();
 			}
-			else if (SCamera != null)
+			else if (selectedCamera != null)
 			{
-				if (SCamera.IsAudioOn || SCamera.IsTalkOn)
+				if (selectedCamera.IsAudioOn || selectedCamera.IsTalkOn)
 				{
-					Peldatro.ViewManager.ViewManager.instance.SetAudioState(SCamera, true);
+					Peldatro.ViewManager.ViewManager.instance.SetAudioState(selectedCamera, true);
 				}
 			}
 
@@ -512,15 +512,15 @@ namespace RenveBex
 			if (monitorNum == 0)
 			{
 				// Подсветка нав. кнопки соответствующей выбранному режиму отображения
-				Control c = ToolPanelBottom.Controls[newViewList.Template.Name];
+				Control layoutButton = ToolPanelBottom.Controls[newViewList.Template.Name];
 				// A layout name that matches no button but starts with "UG" is a user grid, and
 				// the user view button is highlighted for it instead.
-				if (c == null && newViewList.Template.Name.Length >= 2 && newViewList.Template.Name[0] == 'U' && newViewList.Template.Name[1] == 'G')
+				if (layoutButton == null && newViewList.Template.Name.Length >= 2 && newViewList.Template.Name[0] == 'U' && newViewList.Template.Name[1] == 'G')
 				{
-					c = ToolPanelBottom.Controls["btUserView"];
+					layoutButton = ToolPanelBottom.Controls["btUserView"];
 				}
 
-				if (c != null)
+				if (layoutButton != null)
 				{
 					if (_activeVideoButton != null)
 					{
@@ -530,9 +530,9 @@ namespace RenveBex
 
 					// The current layout's button is marked by disabling it, so it cannot be
 					// pressed again. The previously marked button is enabled again first.
-					_activeVideoButton = c;
-					c.Enabled = false;
-					c.Invalidate();
+					_activeVideoButton = layoutButton;
+					layoutButton.Enabled = false;
+					layoutButton.Invalidate();
 				}
 			}
 		}

@@ -72,42 +72,42 @@ namespace RenveBex
 			base.OnPaint(e);
 			try
 			{
-				int Width = ClientSize.Width;
-				int Height = ClientSize.Height;
-				int X = Width / 2;
-				int Y = Height / 2;
-				int d = 80;
+				int width = ClientSize.Width;
+				int height = ClientSize.Height;
+				int centerX = width / 2;
+				int centerY = height / 2;
+				int ringStep = 80;
 
 				//Центральная вырезанная окружность основных размеров
 				//
-				int d1 = 50;
+				int innerDiameter = 50;
 
                 System.Drawing.Pen p = new Pen(Brushes.Black, 2);
                 p.DashStyle = DashStyle.Dot;
 
                 //Система внешних окружностей
                 //
-                for (int i = d1; i < 2000; i += d)
+                for (int i = innerDiameter; i < 2000; i += ringStep)
 				{
 					// Diameters run 50, 130, 210 … 1970. The colour index is diameter/80 mod 15:
 					// 130 gives Colors[1], and 1250 gives 15 mod 15 = Colors[0].
-					DrawCircle(e, X, Y, i, Colors[(i / d) % 15]);
+					DrawCircle(e, centerX, centerY, i, Colors[(i / ringStep) % 15]);
 				}
 
 				//Рисуем крестик
 				//
-				e.Graphics.DrawLine(p, 0, Y, X-d1/2, Y);
-				e.Graphics.DrawLine(p, X+d1 / 2, Y, Width, Y);
+				e.Graphics.DrawLine(p, 0, centerY, centerX-innerDiameter/2, centerY);
+				e.Graphics.DrawLine(p, centerX+innerDiameter / 2, centerY, width, centerY);
 
-				e.Graphics.DrawLine(p, X, 0, X, Y-d1 / 2);
-				e.Graphics.DrawLine(p, X, Y + d1 / 2, X, Height);
+				e.Graphics.DrawLine(p, centerX, 0, centerX, centerY-innerDiameter / 2);
+				e.Graphics.DrawLine(p, centerX, centerY + innerDiameter / 2, centerX, height);
 				p.Dispose();
 			}
-			catch (Exception _e)
+			catch (Exception ex)
 			{
 				//Поезд сошел с рельсов
 				//
-				ExceptionManager.Publish(_e);
+				ExceptionManager.Publish(ex);
 			}
 		}
 

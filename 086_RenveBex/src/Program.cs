@@ -87,11 +87,11 @@ namespace RenveBex
 
                 //Анализ, не в режиме ли "интегратора" работаем - если да, выходим из IPVisor по закрытию его окна. 
                 //
-                foreach (string _s in args)
+                foreach (string arg in args)
                 {
                     //Сообщаем системе, что в режиме "интегратора" - выходим по закрытию окна
                     //
-                    if (_s == "-brv") SecuritySettings.IsShellMode = true;
+                    if (arg == "-brv") SecuritySettings.IsShellMode = true;
                 }
                 
                 //Обработчик событий для редактирования настроек при появлении новых правил в IPVisor
@@ -133,9 +133,9 @@ namespace RenveBex
                 , string.Format("-p \"{0}\" -n \"{1}\" -t 15 -c \"{2}\""
                     , System.Diagnostics.Process.GetCurrentProcess().ProcessName, OEMResources.Items.IPVisorName, Thread.CurrentThread.CurrentCulture));
             }
-            catch (Exception _e)
+            catch (Exception ex)
             {
-                ExceptionManager.Publish(new RunProcessException(_e));
+                ExceptionManager.Publish(new RunProcessException(ex));
             }
         }
 
