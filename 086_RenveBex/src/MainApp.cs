@@ -86,7 +86,7 @@ namespace RenveBex
             AppEvents.OnLanguageChanged(null);
             
             // Применение выбранных в конфигурации, настроек параметров
-            AppEvents.OnAppSettingsChanged((Settings)Settings.instance);
+            AppEvents.OnAppSettingsChanged(Settings.instance);
 
             // Перевод менеджера соединений в EPTZ Joint Mode, необходимый для управления PTZ во всех камерах ВИДЕО МОДУЛЕЙ
             CamManager.UseEptzJointElementCacheForBD = true;
@@ -112,7 +112,7 @@ namespace RenveBex
             // Загрузка из базы настроек для оформления
             ViewManager.instance.LoadSettings(DBName);            
             // Задание формы для создания порта вывода
-            ViewManager.instance.SetMainFormForMonitor((Form)mainform, 0);
+            ViewManager.instance.SetMainFormForMonitor(mainform, 0);
 
             // регистрация обработчика события смены выбранной камеры
             ViewManager.instance.SelectedCameraChanged += new SelectedCameraChangedHandler(instance_SelectedCameraChanged);

@@ -351,8 +351,7 @@ namespace RenveBex
             setPresetForm = null;
             // Replays a selection change on the same camera so the main form's controls are
             // refreshed after the preset form closes.
-            var emptyE = new CancelEventArgs();
-            ViewManager_SelectedCameraChanged(SelectedCamera, SelectedCamera, emptyE);
+            ViewManager_SelectedCameraChanged(SelectedCamera, SelectedCamera, new CancelEventArgs());
         }
 
         private void btTourStartStop_Click(object sender, EventArgs e)
@@ -561,14 +560,12 @@ namespace RenveBex
 
         private void EnablePanTiltControls(bool Enable)
         {
-            var wnd = this;
+            btPTZHome.Enabled = PTZSpeed.Enabled = Enable;
 
-            wnd.btPTZHome.Enabled = wnd.PTZSpeed.Enabled = Enable;
-
-            wnd.PTZ_right.Enabled = Enable;
-            wnd.PTZ_left.Enabled = Enable;
-            wnd.PTZ_down.Enabled = Enable;
-            wnd.PTZ_up.Enabled = Enable;
+            PTZ_right.Enabled = Enable;
+            PTZ_left.Enabled = Enable;
+            PTZ_down.Enabled = Enable;
+            PTZ_up.Enabled = Enable;
         }
 
         private void btPTZHome_Click(object sender, EventArgs e)
