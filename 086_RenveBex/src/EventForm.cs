@@ -203,7 +203,7 @@ namespace RenveBex
 					btEditAction.Enabled = false;
 				}
 			}
-			btShowDeviceSettingsWindow.Enabled = camEvent != null && camFromTree != null && (camEvent.Type == CameraSignalType.CGF || (camEvent.Type == CameraSignalType.AudioDetect && camFromTree.type.In(default(VideoSource.CamType))));
+			btShowDeviceSettingsWindow.Enabled = camEvent != null && camFromTree != null && (camEvent.Type == CameraSignalType.CGF || (camEvent.Type == CameraSignalType.AudioDetect && camFromTree.type.In(VideoSource.CamType.BSeries)));
 		}
 
 		private void SelectTreeItem(object sender, TreeViewEventArgs e)
