@@ -314,10 +314,10 @@ namespace Peldatro.DeviceSettings.WinForms
                 // 640x360 panel and a 1920x1080 stream give ratios 0.333 and 0.333, so PlayPanel
                 // becomes 640x360. The Min calls keep rounding from making it larger than the
                 // background.
-                double widthRation = (double)backgroundPanelSize.Width / resolutionWidth;
-                double heightRation = (double)backgroundPanelSize.Height / resolutionHeight;
+                double widthRatio = (double)backgroundPanelSize.Width / resolutionWidth;
+                double heightRatio = (double)backgroundPanelSize.Height / resolutionHeight;
 
-                double ratio = Math.Min(widthRation, heightRation);
+                double ratio = Math.Min(widthRatio, heightRatio);
 
                 PlayPanel.Size = new Size(Math.Min((int)(ratio * resolutionWidth), backgroundPanelSize.Width),
                    Math.Min((int)(ratio * resolutionHeight), backgroundPanelSize.Height));

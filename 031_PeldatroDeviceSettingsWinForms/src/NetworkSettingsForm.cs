@@ -124,12 +124,12 @@ namespace Peldatro.DeviceSettings.WinForms
 					{
 						needReconnect = true;
 					}
-					int num;
-					if (tbHTTP.Text != cam.NetworkSettings.WebPort.ToString() && tbHTTP.Text != "" && tbHTTP.Text != "0" && int.TryParse(tbHTTP.Text, out num))
+					int port;
+					if (tbHTTP.Text != cam.NetworkSettings.WebPort.ToString() && tbHTTP.Text != "" && tbHTTP.Text != "0" && int.TryParse(tbHTTP.Text, out port))
 					{
 						needReconnect = true;
 					}
-					if (tbData.Text != cam.NetworkSettings.Port.ToString() && tbData.Text != "" && tbData.Text != "0" && int.TryParse(tbData.Text, out num))
+					if (tbData.Text != cam.NetworkSettings.Port.ToString() && tbData.Text != "" && tbData.Text != "0" && int.TryParse(tbData.Text, out port))
 					{
 						needReconnect = true;
 					}
@@ -199,11 +199,11 @@ namespace Peldatro.DeviceSettings.WinForms
 						{
 							netOpt.DNS = iptbDNS.Text;
 						}
-						if (tbHTTP.Text != "" && tbHTTP.Text != "0" && int.TryParse(tbHTTP.Text, out num))
+						if (tbHTTP.Text != "" && tbHTTP.Text != "0" && int.TryParse(tbHTTP.Text, out port))
 						{
 							netOpt.WebPort = Convert.ToInt32(tbHTTP.Text);
 						}
-						if (tbData.Text != "" && tbData.Text != "0" && int.TryParse(tbData.Text, out num))
+						if (tbData.Text != "" && tbData.Text != "0" && int.TryParse(tbData.Text, out port))
 						{
 							netOpt.DataPort = Convert.ToInt32(tbData.Text);
 						}
