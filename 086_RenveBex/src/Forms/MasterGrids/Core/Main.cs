@@ -24,7 +24,7 @@ namespace RenveBex.Forms.MasterGrids.Core
 
         #region Fields
 
-        private CamConnectionPool _connectionPull;
+        private CamConnectionPool _connectionPool;
         private Parameters _parameter;
         private FormEvents _events;
         private SelectorGrid _selectorGrid;
@@ -54,7 +54,7 @@ namespace RenveBex.Forms.MasterGrids.Core
         /// SelectedIndex in UpdateListGroup and UpdateListMonitors therefore fires the selection
         /// handlers, and those handlers load the stored layout.
         /// </summary>
-        public Main(CamConnectionPool connectionPull, Parameters parameter, FormEvents events)
+        public Main(CamConnectionPool connectionPool, Parameters parameter, FormEvents events)
         {
             //Останавливаем трансляции ViewList
             SetStatusAllViewList(false);
@@ -63,7 +63,7 @@ namespace RenveBex.Forms.MasterGrids.Core
             _selectorGrid = new SelectorGrid(parameter, events);
             _history = new History(parameter, events);
 
-            _connectionPull = connectionPull;
+            _connectionPool = connectionPool;
             _parameter = parameter;
             _events = events;
             // The panel height is kept from before any resize, because each monitor change scales
@@ -117,7 +117,7 @@ namespace RenveBex.Forms.MasterGrids.Core
         private void UpdateListDevice()
         {
             _parameter.Devices = new List<SCamera>();
-            List<IAMCamera> devices = _connectionPull.GetCameraList();
+            List<IAMCamera> devices = _connectionPool.GetCameraList();
 
             for (int i = 0; i < devices.Count; i++)
             {
@@ -408,12 +408,12 @@ namespace RenveBex.Forms.MasterGrids.Core
             if (null != _parameter.DeviceInGrid)
             {
                 //Берем камеру из пула камер
-                IAMCamera camera = _connectionPull.GetDeviceById(id);
+                IAMCamera camera = _connectionPool.GetDeviceById(id);
 
                 if (null != camera && _parameter.CheckDevice(id))
                 {
                     _parameter.DeviceInGrid[x, y].DeviceId = id;
-                    _parameter.DeviceInGrid[x, y].DevicePanel.SetDevice(_connectionPull.GetConnectionForCamera(camera));
+                    _parameter.DeviceInGrid[x, y].DevicePanel.SetDevice(_connectionPool.GetConnectionForCamera(camera));
 
                     return true;
                 }

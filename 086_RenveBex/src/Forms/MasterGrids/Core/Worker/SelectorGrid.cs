@@ -142,36 +142,35 @@ namespace RenveBex.Forms.MasterGrids.Core.Worker
         /// <returns>Размер выделенной сетки</returns>
         public Point GetSizeSelectedGrid(List<Point> listIndexes)
         {
-            // Starts from the first point, so the list must not be empty. iX and iY collect the
-            // largest coordinates and maxX and maxY the smallest, despite their names.
-            int iX = listIndexes[0].X;
-            int iY = listIndexes[0].Y;
-            int maxX = listIndexes[0].X;
-            int maxY = listIndexes[0].Y;
+            // Starts from the first point, so the list must not be empty.
+            int largestX = listIndexes[0].X;
+            int largestY = listIndexes[0].Y;
+            int smallestX = listIndexes[0].X;
+            int smallestY = listIndexes[0].Y;
 
             for (int i = 1; i < listIndexes.Count; i++)
             {
-                if (listIndexes[i].X > iX)
+                if (listIndexes[i].X > largestX)
                 {
-                    iX = listIndexes[i].X;
+                    largestX = listIndexes[i].X;
                 }
-                if (listIndexes[i].X < maxX)
+                if (listIndexes[i].X < smallestX)
                 {
-                    maxX = listIndexes[i].X;
+                    smallestX = listIndexes[i].X;
                 }
-                if (listIndexes[i].Y > iY)
+                if (listIndexes[i].Y > largestY)
                 {
-                    iY = listIndexes[i].Y;
+                    largestY = listIndexes[i].Y;
                 }
-                if (listIndexes[i].Y < maxY)
+                if (listIndexes[i].Y < smallestY)
                 {
-                    maxY = listIndexes[i].Y;
+                    smallestY = listIndexes[i].Y;
                 }
             }
 
             // Returns width and height in cells. For example, points from (2,1) to (4,3) give
             // (3,3).
-            return new Point(iX - maxX + 1, iY - maxY + 1);
+            return new Point(largestX - smallestX + 1, largestY - smallestY + 1);
         }
 
         /// <summary>
