@@ -289,11 +289,11 @@ namespace RenveBex
                         // Otherwise UpdateParams would reload the old values.
                         await device.IOControllerManager.SetIOControllerSettingsAsync(ioControllerSettings).ConfigureAwait(false);
 
-                        if (device is B900Cam bEightRoachCam)
+                        if (device is B900Cam b900Cam)
                         {
-                            var ioController = await bEightRoachCam.IOControllerManager.GetIOControllerSettingsAsync().ConfigureAwait(false);
+                            var ioController = await b900Cam.IOControllerManager.GetIOControllerSettingsAsync().ConfigureAwait(false);
                             
-                            bEightRoachCam.UpdateParams(ioController.FirstOrDefault());
+                            b900Cam.UpdateParams(ioController.FirstOrDefault());
                         }
 
                         return true;
@@ -331,9 +331,9 @@ namespace RenveBex
                 try
                 {
                     // The MAC address is formatted with hyphens as the external event source.
-                    ExternalEventArgs ex = new ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress, "-"), ExternalEventType.AUDIO_RECORD, null, device.conString);
+                    ExternalEventArgs args = new ExternalEventArgs(MACAddress.MacAddressToString(device.MacAddress, "-"), ExternalEventType.AUDIO_RECORD, null, device.conString);
 
-                    Singleton<RecordServiceContext>.Instance.ServiceConfig.OnExternalEventRaise(ex);
+                    Singleton<RecordServiceContext>.Instance.ServiceConfig.OnExternalEventRaise(args);
                 }
                 catch (OperationCanceledException){}
                 catch (Exception ex)
