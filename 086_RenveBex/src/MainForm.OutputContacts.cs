@@ -157,8 +157,8 @@ namespace RenveBex
                     var b900Cam = (B900Cam)device;
                     // The settings are read back after the write so the local parameters match
                     // what the device now holds.
-                    var ioControllerManagerAsync = await b900Cam.IOControllerManager.GetIOControllerSettingsAsync(default).ConfigureAwait(false);
-                    b900Cam.UpdateParams(ioControllerManagerAsync.FirstOrDefault());
+                    var ioController = await b900Cam.IOControllerManager.GetIOControllerSettingsAsync(default).ConfigureAwait(false);
+                    b900Cam.UpdateParams(ioController.FirstOrDefault());
                     // true means a setting was turned off. In that case the caller does not
                     // trigger the output, so the door is not opened by this click.
                     return true;
@@ -196,8 +196,8 @@ namespace RenveBex
                         var b900Cam = device as B900Cam;
                         if (b900Cam != null)
                         {
-                            var ioControllerManagerAsync = await b900Cam.IOControllerManager.GetIOControllerSettingsAsync(default).ConfigureAwait(false);
-                            b900Cam.UpdateParams(ioControllerManagerAsync.FirstOrDefault());
+                            var ioController = await b900Cam.IOControllerManager.GetIOControllerSettingsAsync(default).ConfigureAwait(false);
+                            b900Cam.UpdateParams(ioController.FirstOrDefault());
                         }
                         return true;
                     }
