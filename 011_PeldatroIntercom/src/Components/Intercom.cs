@@ -2207,7 +2207,7 @@ namespace Peldatro.Intercom.Components
             if (_camera.OutputContactProgramList == null) return null;
             // A full clone is returned, so callers can edit programs without touching the camera's
             // list until SetOutputContactProgramList.
-            return (IOutputContactProgram[])_camera.OutputContactProgramList.CloneFull();
+            return _camera.OutputContactProgramList.CloneFull();
         }
 
         public bool SetOutputContactProgramList(IOutputContactProgram[] srcContacts)

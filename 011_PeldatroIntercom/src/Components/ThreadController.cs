@@ -278,7 +278,7 @@ namespace Peldatro.Intercom.Components {
             _timer.Start();
             // A fresh context is created for each start; both events pass this instance to their
             // subscribers.
-            _context = new Context(this, (int)_timer.Interval.Floor());
+            _context = new Context(this, _timer.Interval.Floor());
             _worker.RunWorkerAsync(_context);
         }
         /// <summary>
@@ -290,7 +290,7 @@ namespace Peldatro.Intercom.Components {
         {
             CheckStart();
             _timer.Start();
-            _context = new Context(this, (int)_timer.Interval.Floor(), doWorkArgument);
+            _context = new Context(this, _timer.Interval.Floor(), doWorkArgument);
             _worker.RunWorkerAsync(_context);
         }
         /// <summary>

@@ -340,8 +340,8 @@ namespace Peldatro.Intercom.Components {
                     // Finds the first whole second at or after the view start. Example: start 145
                     // at 14 px per second gives 10 x 14 = 140 < 145, so the first tick is second
                     // 11 at x = 10 + 154 - 145 = 19.
-                    int startSec = (int)(_displayStartIndex / _pixelsInSecond);
-                    if ((int)startSec * _pixelsInSecond < _displayStartIndex)
+                    int startSec = _displayStartIndex / _pixelsInSecond;
+                    if (startSec * _pixelsInSecond < _displayStartIndex)
                     {
                         startSec++;
                     }
@@ -422,8 +422,8 @@ namespace Peldatro.Intercom.Components {
                 // 8000 / 539 = 14 pixels per second. _displaySampleCount must be positive and
                 // _samplesPerPixel must not exceed SamplesPerSecond, or a later division is by
                 // zero.
-                _samplesPerPixel = (int)samplesInView / _displaySampleCount;
-                _pixelsInSecond = (int)SamplesPerSecond / _samplesPerPixel;
+                _samplesPerPixel = samplesInView / _displaySampleCount;
+                _pixelsInSecond = SamplesPerSecond / _samplesPerPixel;
                 // At least one screen of columns is allocated, so the paint loop never reads past
                 // the array for short audio. Example: 80000 samples need 149 columns, but 445 are
                 // allocated.

@@ -163,7 +163,7 @@ namespace Peldatro.Intercom.Forms
                 sf);
             size = g.MeasureString(Messages.PasswordSm, f);
             g.DrawString(Messages.PasswordSm, f, fontBrush, new RectangleF(
-                new PointF((int)(imgSize.Width / 2 - size.Width / 2), (int)(imgSize.Height / 2)), size),
+                new PointF((int)(imgSize.Width / 2 - size.Width / 2), imgSize.Height / 2), size),
                 sf);
             g.Dispose();
             sf.Dispose();

@@ -769,7 +769,7 @@ namespace Peldatro.Intercom.Recording
                             {
                                 stream = SourceStream.CreateFrameStream(finfo, finfo.CreationTime, true, false, false, false);
 
-                                frame = (RawFrame)stream.GetFrameBlank();
+                                frame = stream.GetFrameBlank();
 
                                 if (stream.GetFirstIntraFrame(frame))
                                 {
