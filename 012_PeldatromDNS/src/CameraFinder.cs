@@ -89,7 +89,7 @@ namespace Peldatro.mDNS
                         requestRsv.Parse(responce);
                         for (int i = 0; i < requestRsv.Answers.Count; i++)
                         {
-                            if (((mDnsType)requestRsv.Answers[i].RecordType == mDnsType.PTR) && (IsInclude(cams, requestRsv.Answers[i].DomainName) == false))
+                            if ((requestRsv.Answers[i].RecordType == mDnsType.PTR) && (IsInclude(cams, requestRsv.Answers[i].DomainName) == false))
                             {
                                 tmpStrName = requestRsv.Answers[i].DomainName;
                                 sRsv = i < requestRsv.Additions.Count && requestRsv.Additions[i].Address != null ? requestRsv.Additions[i].Address.ToString() : remoteDataInfo.Address.ToString();
