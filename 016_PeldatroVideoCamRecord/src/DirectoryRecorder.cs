@@ -1549,7 +1549,7 @@ namespace Peldatro.VideoCamRecord
                         // handled as hung and the timer is reset. When no timeout started the
                         // timer, as after a plain fault, the task is regulated at once without
                         // waiting.
-                        if (((TimeSpan)(Singleton<DateTimeProvider>.Instance.Now - timeStartHungTask)).TotalMilliseconds < intervalHungTask)
+                        if ((Singleton<DateTimeProvider>.Instance.Now - timeStartHungTask).TotalMilliseconds < intervalHungTask)
                         {
                            isRegulateHungTask = false;  
                            isWaitTaskIO = true;
