@@ -87,7 +87,7 @@ namespace Peldatro.Browser.Windows {
 				foreach (Process process in processes) {
 
 					try {
-						if ((IntPtr) process.MainWindowHandle == new IntPtr(currentBrowser.HWND)) {
+						if (process.MainWindowHandle == new IntPtr(currentBrowser.HWND)) {
 
 							objNull = 0x00000800; //open in a new tab
 
