@@ -1035,7 +1035,7 @@ namespace Peldatro.CamManager
         public List<DataRow> GetRowsByMacAdress(byte[] mac)
         {
             List<DataRow> res = cameraListData.Select()
-                .Where(row => ToolsClass.CompareMac(mac, MACAddress.StringToMacAddress((string)row["MacAddress"].ToString())))
+                .Where(row => ToolsClass.CompareMac(mac, MACAddress.StringToMacAddress(row["MacAddress"].ToString())))
                 .ToList<DataRow>();
             return res;
         }
