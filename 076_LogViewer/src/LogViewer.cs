@@ -173,7 +173,7 @@ namespace LogViewer
 						{
 							// Only the first row is read. SaveSettings deletes and re-inserts its
 							// row so that one row is all there is.
-							DataTable dtable = ((DataSet)KillDayCountDataSet).Tables[0];
+							DataTable dtable = KillDayCountDataSet.Tables[0];
 							if (dtable.Rows.Count != 0)
 							{
 								if (((int)dtable.Rows[0]["pValue"]) != 60)
