@@ -49,8 +49,8 @@ namespace Peldatro.mDNS
                 socket.Send(bytes, bytes.Length, ipTo);
                 Request requestRsv = new Request();
                 byte[] responce;
-                string sRsv;
-                string tmpStrName;
+                string cameraIP;
+                string deviceName;
                 IPEndPoint remoteDataInfo = null;
 
                 //Первая пауза, необходимо чтобы все камеры послали свои ответы, есди делать поиск меньше чем 2 секунды, то камеры будут тупить
@@ -65,9 +65,9 @@ namespace Peldatro.mDNS
                     {
                         if (IsInclude(cams, requestRsv.Answers[i].DomainName) == false)
                         {
-                            tmpStrName = requestRsv.Answers[i].DomainName;
-                            sRsv = i < requestRsv.Additions.Count && requestRsv.Additions[i].Address != null ? requestRsv.Additions[i].Address.ToString() : remoteDataInfo.Address.ToString();
-                            cams.Add(new mDnsCameraInfo(sRsv, tmpStrName));
+                            deviceName = requestRsv.Answers[i].DomainName;
+                            cameraIP = i < requestRsv.Additions.Count && requestRsv.Additions[i].Address != null ? requestRsv.Additions[i].Address.ToString() : remoteDataInfo.Address.ToString();
+                            cams.Add(new mDnsCameraInfo(cameraIP, deviceName));
                         }
 
                     }
@@ -91,9 +91,9 @@ namespace Peldatro.mDNS
                         {
                             if ((requestRsv.Answers[i].RecordType == mDnsType.PTR) && (IsInclude(cams, requestRsv.Answers[i].DomainName) == false))
                             {
-                                tmpStrName = requestRsv.Answers[i].DomainName;
-                                sRsv = i < requestRsv.Additions.Count && requestRsv.Additions[i].Address != null ? requestRsv.Additions[i].Address.ToString() : remoteDataInfo.Address.ToString();
-                                cams.Add(new mDnsCameraInfo(sRsv, tmpStrName));
+                                deviceName = requestRsv.Answers[i].DomainName;
+                                cameraIP = i < requestRsv.Additions.Count && requestRsv.Additions[i].Address != null ? requestRsv.Additions[i].Address.ToString() : remoteDataInfo.Address.ToString();
+                                cams.Add(new mDnsCameraInfo(cameraIP, deviceName));
                             }
                         }
                         Thread.Sleep(50);

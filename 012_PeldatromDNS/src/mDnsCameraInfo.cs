@@ -4,20 +4,20 @@ namespace Peldatro.mDNS
 {
     public class mDnsCameraInfo
     {
-        private String presentationURL = "";
+        private String ipAddress = "";
         private int port = 0;
         private String uniqueDeviceName = "";
 
-        public mDnsCameraInfo(String presentationURL, String uniqueDeviceName)
+        public mDnsCameraInfo(String ipAddress, String uniqueDeviceName)
         {
             this.uniqueDeviceName = uniqueDeviceName;
-            this.presentationURL = presentationURL;
+            this.ipAddress = ipAddress;
         }
 
         public String IPAddress
         {
-            get { return presentationURL; }
-            set { presentationURL = value; }
+            get { return ipAddress; }
+            set { ipAddress = value; }
         }
 
         public int Port
