@@ -125,15 +125,15 @@ namespace Peldatro.OpenVpnManagement
                 serviceInstancesConfiguration.Add(new ServiceInstanceConfiguration(0, HostIP, Tcpport, StatusFilePath, false));
 			}
 
-			foreach (OpenVPNInstanceSectionElenent instanceSectionElenent in configurationSection.ServiceInstances)
+			foreach (OpenVPNInstanceSectionElement instanceSectionElement in configurationSection.ServiceInstances)
 			{
 				serviceInstancesConfiguration.Add(new ServiceInstanceConfiguration(
-					instanceSectionElenent.Port,
-					!string.IsNullOrWhiteSpace(instanceSectionElenent.ManagementIP) ? instanceSectionElenent.ManagementIP : HostIP,
-					instanceSectionElenent.ManagementPort,
-					instanceSectionElenent.StatusFilePath,
-					instanceSectionElenent.IsDefault,
-					instanceSectionElenent.ConnectionEventsSupported));
+					instanceSectionElement.Port,
+					!string.IsNullOrWhiteSpace(instanceSectionElement.ManagementIP) ? instanceSectionElement.ManagementIP : HostIP,
+					instanceSectionElement.ManagementPort,
+					instanceSectionElement.StatusFilePath,
+					instanceSectionElement.IsDefault,
+					instanceSectionElement.ConnectionEventsSupported));
 			}
 		}
 

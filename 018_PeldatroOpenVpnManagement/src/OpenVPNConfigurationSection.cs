@@ -39,19 +39,19 @@ namespace Peldatro.OpenVpnManagement
 		public int MinimumClientFixationInterval => Convert.ToInt32(this["MinimumClientFixationInterval"]);
 	}
 
-	[ConfigurationCollection(typeof(OpenVPNInstanceSectionElenent))]
+	[ConfigurationCollection(typeof(OpenVPNInstanceSectionElement))]
 	public class OpenVPNInstanceSectionCollection : ConfigurationElementCollection
 	{
 		protected override ConfigurationElement CreateNewElement()
 		{
-			return new OpenVPNInstanceSectionElenent();
+			return new OpenVPNInstanceSectionElement();
 		}
 
 		protected override object GetElementKey(ConfigurationElement element)
 		{
-			return ((OpenVPNInstanceSectionElenent) element).Port;
+			return ((OpenVPNInstanceSectionElement) element).Port;
 		}
 
-		public OpenVPNInstanceSectionElenent this[int idx] => (OpenVPNInstanceSectionElenent) BaseGet(idx);
+		public OpenVPNInstanceSectionElement this[int idx] => (OpenVPNInstanceSectionElement) BaseGet(idx);
 	}
 }

@@ -6,7 +6,7 @@ namespace Peldatro.OpenVpnManagement
 	/// <summary>
 	/// Представляет элемент экземпляра OpenVPN в конфигурационном файле
 	/// </summary>
-	public class OpenVPNInstanceSectionElenent : ConfigurationElement
+	public class OpenVPNInstanceSectionElement : ConfigurationElement
 	{
         /// <summary>
 		/// Configuration included: 
