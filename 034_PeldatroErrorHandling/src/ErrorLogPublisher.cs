@@ -27,9 +27,9 @@ namespace Peldatro.ErrorHandling
                 int index = 0;
                 String tabs = "-";
                 String msg;
-                XmlAttribute att;
-                XmlAttribute pva;
-                List<String> ll = new List<String>();
+                XmlAttribute attributeMessage;
+                XmlAttribute attributePublishVariant;
+                List<String> messages = new List<String>();
                 bool publishVariantShow = false;
 
                 while (root != null && !publishVariantShow)
@@ -38,16 +38,16 @@ namespace Peldatro.ErrorHandling
                     {
                         if (n.Name.ToUpper() == "EXCEPTION")
                         {
-                            if ((((pva = (XmlAttribute)n.Attributes.GetNamedItem("PublishVariant")) != null)) && (pva.Value == "Show"))
+                            if ((((attributePublishVariant = (XmlAttribute)n.Attributes.GetNamedItem("PublishVariant")) != null)) && (attributePublishVariant.Value == "Show"))
                             {
                                 publishVariantShow = true;
                                 break;
                             }
-                            att = (XmlAttribute)n.Attributes.GetNamedItem("Message");
+                            attributeMessage = (XmlAttribute)n.Attributes.GetNamedItem("Message");
                             XmlAttribute attributeMethod = (XmlAttribute)n.Attributes.GetNamedItem("TargetSite");
                             
                             msg = "";
-                            ll.Add(tabs + (att != null ? att.Value : Messages.MessageMissing) + " (" + Messages.Method + " " +
+                            messages.Add(tabs + (attributeMessage != null ? attributeMessage.Value : Messages.MessageMissing) + " (" + Messages.Method + " " +
                                 (attributeMethod != null ? attributeMethod.Value : Messages.NotDefined) + ")" + msg);
 
                             tabs += "-";
@@ -58,9 +58,9 @@ namespace Peldatro.ErrorHandling
                     root = index > alElements.Count - 1 ? null : (XmlNode)alElements[index];
                     index++;
                 }
-                if (ll.Count > 0)
+                if (messages.Count > 0)
                 {
-                    ErrorLog.NewRecord(ll);
+                    ErrorLog.NewRecord(messages);
                 }
             }
             catch

@@ -34,11 +34,11 @@ namespace Peldatro.ErrorHandling
                 {
                     if (n.Name.ToUpper() == "EXCEPTION")
                     {
-                        XmlAttribute att = (XmlAttribute)n.Attributes.GetNamedItem("Message");
+                        XmlAttribute attributeMessage = (XmlAttribute)n.Attributes.GetNamedItem("Message");
                         XmlAttribute attributeMethod = (XmlAttribute)n.Attributes.GetNamedItem("TargetSite");
                         messages += " \r\n- " + Messages.Method + " " +
                             (attributeMethod != null ? attributeMethod.Value : Messages.NotDefined) + 
-                            ":\r\n     " + (att != null ? att.Value : Messages.MessageMissing) + "\r\n";
+                            ":\r\n     " + (attributeMessage != null ? attributeMessage.Value : Messages.MessageMissing) + "\r\n";
                         alElements.Add(n);
                     }
                 }

@@ -39,7 +39,7 @@ namespace Peldatro.ErrorHandling
                 int index = 0;
                 String messageText = "";
                 String cornerMessageText = "";
-                XmlAttribute att, pva;
+                XmlAttribute attributeMessage, attributePublishVariant;
                 bool publishVariantPrint = false;
                 bool deadPool = true;
 
@@ -49,7 +49,7 @@ namespace Peldatro.ErrorHandling
                     {
                         if (n.Name.ToUpper() == "EXCEPTION")
                         {
-                            if ((((pva = (XmlAttribute)n.Attributes.GetNamedItem("PublishVariant")) != null)) && (pva.Value == "Print"))
+                            if ((((attributePublishVariant = (XmlAttribute)n.Attributes.GetNamedItem("PublishVariant")) != null)) && (attributePublishVariant.Value == "Print"))
                             {
                                 publishVariantPrint = true;
                                 break;
@@ -63,11 +63,11 @@ namespace Peldatro.ErrorHandling
                                 }
                                 deadPool = false;
                             }
-                            att = (XmlAttribute)n.Attributes.GetNamedItem("Message");
-                            messageText += " \r\n" + (att != null ? att.Value : "Сообщение отсутствует...") + "\r\n";
+                            attributeMessage = (XmlAttribute)n.Attributes.GetNamedItem("Message");
+                            messageText += " \r\n" + (attributeMessage != null ? attributeMessage.Value : "Сообщение отсутствует...") + "\r\n";
                             messageText += new String('=', 60);
                             alElements.Add(n);
-                            cornerMessageText = cornerMessageText.Length > 0 ? cornerMessageText : (att != null ? att.Value : "Ошибка!");
+                            cornerMessageText = cornerMessageText.Length > 0 ? cornerMessageText : (attributeMessage != null ? attributeMessage.Value : "Ошибка!");
                         }
                     }
                     root = index > alElements.Count - 1 ? null : (XmlNode)alElements[index];
