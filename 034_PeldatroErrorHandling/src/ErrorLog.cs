@@ -90,21 +90,21 @@ namespace Peldatro.ErrorHandling
                 if (!di.Exists)
                 {
                     di.Create();
-                    AlowWriteForAll(di.FullName);
+                    AllowWriteForAll(di.FullName);
                 }
 
                 fi = new FileInfo(protocolFileName);
                 if (!fi.Exists)
                 {
                     fi.Create().Close();
-                    AlowWriteForAll(fileName);
+                    AllowWriteForAll(fileName);
                 }
                 protocol = new StreamWriter(protocolFileName, true, Encoding.UTF8);
                 protocol.AutoFlush = true;
             }
             catch { }
         }
-        private static void AlowWriteForAll(string path)
+        private static void AllowWriteForAll(string path)
         {
             try
             {
