@@ -16,10 +16,10 @@ namespace BugReporterApp
 
             try
             {
-                string luexe = System.Configuration.ConfigurationManager.AppSettings["InstallLang"];
-                if (!string.IsNullOrEmpty(luexe))
+                string installLang = System.Configuration.ConfigurationManager.AppSettings["InstallLang"];
+                if (!string.IsNullOrEmpty(installLang))
                 {
-                    OEM_cult = new System.Globalization.CultureInfo(luexe);
+                    OEM_cult = new System.Globalization.CultureInfo(installLang);
                 }
             }
             catch { }
