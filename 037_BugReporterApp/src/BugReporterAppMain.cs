@@ -20,7 +20,7 @@ namespace BugReporterApp
             InitializeComponent();
         }
 
-        private void button1_Click(object sender, System.EventArgs e)
+        private void btLaunchBugReporter_Click(object sender, System.EventArgs e)
         {
             using (BugReporterGUI mainWindow = new BugReporterGUI())
             {
@@ -76,7 +76,7 @@ namespace BugReporterApp
             GuiResources.ApplyResources(this.btLaunchBugReporter, "btLaunchBugReporter");
             this.btLaunchBugReporter.Name = "btLaunchBugReporter";
             this.btLaunchBugReporter.UseVisualStyleBackColor = true;
-            this.btLaunchBugReporter.Click += new System.EventHandler(button1_Click);
+            this.btLaunchBugReporter.Click += new System.EventHandler(btLaunchBugReporter_Click);
             // 
             // btExitApp
             // 
