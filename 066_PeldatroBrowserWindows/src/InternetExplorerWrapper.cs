@@ -77,7 +77,7 @@ namespace Peldatro.Browser.Windows {
 
 		private void OpenInExistingOrNewWindow(string url) {
 
-			object objNull = 0;
+			object navigateFlags = 0;
 
 			InternetExplorer ie = null;
 
@@ -89,7 +89,7 @@ namespace Peldatro.Browser.Windows {
 					try {
 						if (process.MainWindowHandle == new IntPtr(currentBrowser.HWND)) {
 
-							objNull = 0x00000800; //open in a new tab
+							navigateFlags = 0x00000800; //open in a new tab
 
 							ie = currentBrowser;
 
@@ -127,7 +127,7 @@ namespace Peldatro.Browser.Windows {
 				WinApi.ShowWindow(ieHandle, InternetExplorerWrapper.ShowWindowRestore);
 				WinApi.SetForegroundWindow(ieHandle);
 
-				ie.Navigate(url, ref objNull, Type.Missing, Type.Missing, Type.Missing);
+				ie.Navigate(url, ref navigateFlags, Type.Missing, Type.Missing, Type.Missing);
 
 			}
 
@@ -135,7 +135,7 @@ namespace Peldatro.Browser.Windows {
 
 		private void OpenInNewWindow(string url) {
 
-			object objNull = 0;
+			object navigateFlags = 0;
 
 			Rectangle appSize = Screen.PrimaryScreen.WorkingArea;
 			InternetExplorer ie = new InternetExplorerClass();
@@ -151,7 +151,7 @@ namespace Peldatro.Browser.Windows {
 
 			WinApi.SetForegroundWindow(ieHandle);
 
-			ie.Navigate(url, ref objNull, Type.Missing, Type.Missing, Type.Missing);
+			ie.Navigate(url, ref navigateFlags, Type.Missing, Type.Missing, Type.Missing);
 
 		}
 
