@@ -69,7 +69,7 @@ namespace ElbeTo {
         /// <summary>
         /// Count of interfaces held, lost ones included.
         /// </summary>
-        public int DevoceInfoTotal { get { lock (infos) return infos.Count; }}
+        public int DeviceInfoTotal { get { lock (infos) return infos.Count; }}
 
         /// <summary>
         /// Series, model and name come from the first interface; with no interfaces they fall back

@@ -450,33 +450,33 @@ namespace ElbeTo
     /// </summary>
     private void InitShortKeys()
     {
-      List<ShortKeyItem> dettultShortKeys = new List<ShortKeyItem>();
+      List<ShortKeyItem> defaultShortKeys = new List<ShortKeyItem>();
 
-      dettultShortKeys.Add(
+      defaultShortKeys.Add(
         new ShortKeyItem("tsmiExit", 
                          Messages.Exit,
                          Keys.None, 
                          string.Format(Messages.WorkingInOne, Messages.MainWindow)));
 
-      dettultShortKeys.Add(
+      defaultShortKeys.Add(
         new ShortKeyItem("tsmiOpenIE", 
                          Messages.OpenIE, 
                          Keys.None, 
                          string.Format(Messages.WorkingInOne, Messages.MainWindow)));
 
-      dettultShortKeys.Add(
+      defaultShortKeys.Add(
         new ShortKeyItem("tsmiAppConfiguration", 
                          Messages.Parameters, 
                          Keys.None, 
                          string.Format(Messages.WorkingInOne, Messages.MainWindow)));
 
-      dettultShortKeys.Add(
+      defaultShortKeys.Add(
         new ShortKeyItem("tsmiEventsJournal", 
                          Messages.EventLog, 
                          Keys.None, 
                          string.Format(Messages.WorkingInOne, Messages.MainWindow)));
 
-      dettultShortKeys.Add(
+      defaultShortKeys.Add(
         new ShortKeyItem("tsmiErrorsJournal", 
                          Messages.ErrorLog, 
                          Keys.None, 
@@ -485,13 +485,13 @@ namespace ElbeTo
 
       if (null == shortKeys)
       {
-        shortKeys = new List<ShortKeyItem>(dettultShortKeys);
+        shortKeys = new List<ShortKeyItem>(defaultShortKeys);
       }
       else
       {
         List<ShortKeyItem> oldShortKeys = new List<ShortKeyItem>(shortKeys);
         shortKeys = new List<ShortKeyItem>();
-        foreach (ShortKeyItem shKey in dettultShortKeys)
+        foreach (ShortKeyItem shKey in defaultShortKeys)
         {
           // Contains and IndexOf use ShortKeyItem.Equals, which matches on Name only.
           if (oldShortKeys.Contains(shKey))

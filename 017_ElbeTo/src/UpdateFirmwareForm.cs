@@ -714,14 +714,14 @@ namespace ElbeTo {
             try {
                 if (dgvFirmwareFiles.SelectedRows != null && dgvFirmwareFiles.SelectedRows.Count > 0 && MessageBox.Show(
                         Messages.AskFirmwareFileRemoveContinue, Messages.FirmwareFileRemove, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
-                    int selectedRowInfex = dgvFirmwareFiles.SelectedRows[0].Index;
+                    int selectedRowIndex = dgvFirmwareFiles.SelectedRows[0].Index;
 
                     dgvFirmwareFiles.Rows.Remove(dgvFirmwareFiles.SelectedRows[0]);
 
                     if (dgvFirmwareFiles.Rows.Count > 0) {
                         // Selects the row that moved into the removed row's place, or the new last
                         // row if the last one was removed.
-                        dgvFirmwareFiles.Rows[Math.Min(selectedRowInfex, dgvFirmwareFiles.Rows.Count - 1)].Selected = true;
+                        dgvFirmwareFiles.Rows[Math.Min(selectedRowIndex, dgvFirmwareFiles.Rows.Count - 1)].Selected = true;
                     }
                 }
 
