@@ -166,7 +166,7 @@ namespace Peldatro.CamSearch
             this.subnets = subnets;
             this.isSubnetFilteringDisabled = !isSubnetFilteringEnabled;
 
-            backgroundSearchTimer = new Timer(backgroundSearchTimer_Tick, null, Timeout.Infinite, CHECK_SERCHERS_TIME);
+            backgroundSearchTimer = new Timer(backgroundSearchTimer_Tick, null, Timeout.Infinite, CHECK_SEARCHERS_TIME);
 
             var subnetsList = subnets;
             var subnetsFilteringIsDisabled = this.isSubnetFilteringDisabled;
@@ -397,7 +397,7 @@ namespace Peldatro.CamSearch
 
             OnSearchStarted();
 
-            backgroundSearchTimer.Change(0, CHECK_SERCHERS_TIME);
+            backgroundSearchTimer.Change(0, CHECK_SEARCHERS_TIME);
 
             isBackgroundSearchDisabled = false;
         }
@@ -411,7 +411,7 @@ namespace Peldatro.CamSearch
 #if DEBUG
             System.Diagnostics.Debug.WriteLine(string.Format("StopBackgroundSearch: {0:mm:ss.ff}", DateTime.Now));
 #endif
-            backgroundSearchTimer.Change(Timeout.Infinite, CHECK_SERCHERS_TIME);
+            backgroundSearchTimer.Change(Timeout.Infinite, CHECK_SEARCHERS_TIME);
 
             using (new WriteLocker(Locker))
             {
@@ -435,7 +435,7 @@ namespace Peldatro.CamSearch
         {
             CheckDisposed();
 
-            backgroundSearchTimer.Change(Timeout.Infinite, CHECK_SERCHERS_TIME);
+            backgroundSearchTimer.Change(Timeout.Infinite, CHECK_SEARCHERS_TIME);
             isBackgroundSearchDisabled = true;
         }
 
@@ -451,7 +451,7 @@ namespace Peldatro.CamSearch
                 Devices.ForEach(item => { item.LastDetectionTime = DateTime.Now; });
             }
 
-            backgroundSearchTimer.Change(0, CHECK_SERCHERS_TIME);
+            backgroundSearchTimer.Change(0, CHECK_SEARCHERS_TIME);
             isBackgroundSearchDisabled = false;
         }       
 
@@ -535,7 +535,7 @@ namespace Peldatro.CamSearch
         private bool isBackgroundSearchDisabled = true;
         private Timer backgroundSearchTimer;
 
-        private const int CHECK_SERCHERS_TIME = 1000;
+        private const int CHECK_SEARCHERS_TIME = 1000;
 
         /// <summary>
         /// To track whether the object is disposed.

@@ -39,7 +39,7 @@ namespace Peldatro.CamSearch
         /// </summary>
         private List<IPAddress> devicesIPs;
         /// <summary>
-        /// признак того, что метод <c>private void PrecessPing()</c> завершил выполнение
+        /// признак того, что метод <c>private void ProcessPing()</c> завершил выполнение
         /// </summary>
         private bool isPingEnded;
         #endregion
@@ -120,7 +120,7 @@ namespace Peldatro.CamSearch
                 }
             ).Start();
 
-            (new Thread(PrecessPing)
+            (new Thread(ProcessPing)
             {
                 Name = "контроль доступности IP-адресов",
                 CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture,
@@ -133,7 +133,7 @@ namespace Peldatro.CamSearch
         /// <summary>
         /// проверка доступности IP-адресов
         /// </summary>
-        private void PrecessPing()
+        private void ProcessPing()
         {
             PingOptions pingOptions = new PingOptions(99, true);
             int pingsCount = 0;
