@@ -247,28 +247,28 @@ namespace Peldatro.CamManager
         {
             lock (cameraListData)
             {
-                DataRow[] row = cameraListData.Select("CameraID = " + Convert.ToString(camID));
-                if (row.Length > 0)
+                DataRow[] rows = cameraListData.Select("CameraID = " + Convert.ToString(camID));
+                if (rows.Length > 0)
                 {
                     lock (connectionList)
                     {
-                        DataRow csvrow = row[0];
-                        foreach (CamConnection coninlist in connectionList)
+                        DataRow cameraRow = rows[0];
+                        foreach (CamConnection connection in connectionList)
                         {
-                            IAMCamera device = coninlist.Camera;
+                            IAMCamera device = connection.Camera;
 
                             if (device.CameraID != 0 && device.CameraID == camID ||
-                                (MACAddress.MacAddressToString(device.MacAddress, "-") == csvrow.GetValueOrDefault<string>("MacAddress", string.Empty) &&
-                                device.conString.channel == csvrow.GetValueOrDefault<uint>("Channel", 0) &&
-                                device.conString.ip == csvrow.GetValueOrDefault<string>("Ip", string.Empty)))
+                                (MACAddress.MacAddressToString(device.MacAddress, "-") == cameraRow.GetValueOrDefault<string>("MacAddress", string.Empty) &&
+                                device.conString.channel == cameraRow.GetValueOrDefault<uint>("Channel", 0) &&
+                                device.conString.ip == cameraRow.GetValueOrDefault<string>("Ip", string.Empty)))
                             {
                                 device.CameraID = camID;
 
-                                return coninlist;
+                                return connection;
                             }
                         }
                     }
-                    return CreateConnection(row[0]);
+                    return CreateConnection(rows[0]);
                 }
                 return null;
             }
@@ -431,9 +431,9 @@ namespace Peldatro.CamManager
             }
         }
 
-        void SeparateFishEye(List<DataRow> chenels)
+        void SeparateFishEye(List<DataRow> channels)
         {
-            List<DataRow> fishEyeRows = chenels.Where(r => r["CAMTYPE"].ToString() == "BDSeries").ToList();
+            List<DataRow> fishEyeRows = channels.Where(r => r["CAMTYPE"].ToString() == "BDSeries").ToList();
             if (fishEyeRows.Count() > 0)
             {
                 for (int i = 0; i < fishEyeRows.Count(); i++)
@@ -447,7 +447,7 @@ namespace Peldatro.CamManager
                 if (fishEyeRows.Count > 0)
                 {
                     foreach (var item in fishEyeRows)
-                        chenels.Remove(item);
+                        channels.Remove(item);
                     Task.Run(() =>
                     {
                         foreach (var fisheyeRow in fishEyeRows)
