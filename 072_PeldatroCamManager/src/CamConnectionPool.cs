@@ -1034,10 +1034,9 @@ namespace Peldatro.CamManager
 
         public List<DataRow> GetRowsByMacAdress(byte[] mac)
         {
-            List<DataRow> res = cameraListData.Select()
+            return cameraListData.Select()
                 .Where(row => ToolsClass.CompareMac(mac, MACAddress.StringToMacAddress(row["MacAddress"].ToString())))
                 .ToList<DataRow>();
-            return res;
         }
 
         public DataRow GetRowFromCamera(IAMCamera device)
