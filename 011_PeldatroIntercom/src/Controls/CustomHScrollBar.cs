@@ -530,8 +530,7 @@ namespace Peldatro.Intercom.Controls
             // round(72 * 100 / 144) = 50. Negative or overshooting positions are clamped later by
             // MoveSlider.
             double value = Math.Round((double)(position * _stepCount) / _moveSpaceWidthPix) + _min;
-            int ii = (int)value;
-            return ii;
+            return (int)value;
         }
 
         #endregion
