@@ -176,7 +176,7 @@ namespace Peldatro.IPVisorMultiplayer
                             name = path[3] + "_" + path[4];
                         }
 
-                        // The Tag holds the stream that CheckedFrameStreamxExtractor collects
+                        // The Tag holds the stream that CheckedFrameStreamsExtractor collects
                         // later.
                         hourNode.Nodes.Add(minute, name).Tag = item;
                     }
@@ -291,7 +291,7 @@ namespace Peldatro.IPVisorMultiplayer
         /// <param name="node">Текущий узел дерева</param>
         /// <param name="checkAll">Проверять Checked или все считать Checked</param>
         /// <returns>Список отмеченных</returns>
-        List<FrameStream> CheckedFrameStreamxExtractor(TreeNode node, bool checkAll)
+        List<FrameStream> CheckedFrameStreamsExtractor(TreeNode node, bool checkAll)
         {
             List<FrameStream> result = new List<FrameStream>();
             // Only leaves carry a Tag. Date and hour nodes are only walked through. With checkAll,
@@ -303,7 +303,7 @@ namespace Peldatro.IPVisorMultiplayer
 
             foreach (TreeNode n in node.Nodes)
             {
-                result.AddRange(CheckedFrameStreamxExtractor(n, checkAll).ToArray());
+                result.AddRange(CheckedFrameStreamsExtractor(n, checkAll).ToArray());
             }
 
             return result;
@@ -396,7 +396,7 @@ namespace Peldatro.IPVisorMultiplayer
                 {
                     foreach (TreeNode node in tvMainTree.Nodes)
                     {
-                        allStreams.AddRange(CheckedFrameStreamxExtractor(node, false).ToArray());
+                        allStreams.AddRange(CheckedFrameStreamsExtractor(node, false).ToArray());
                     }
                 }));
 
