@@ -13,7 +13,7 @@ namespace Peldatro.IPVisorMultiplayer
         bool cancelOperation;               // флаг отмены операции
         bool clearCopied;                   // флаг очистки того что уже скопировано
 
-        const Int32 myCrazyCPNoCloseButton = 512;
+        const Int32 CP_NOCLOSE_BUTTON = 512;
         CreateParams myCp;
 
         /// <summary>Если отменена операция</summary>
@@ -76,7 +76,7 @@ namespace Peldatro.IPVisorMultiplayer
                 myCp = base.CreateParams;
                 // The flag is ORed in each time CreateParams is read, so every window handle
                 // created gets it.
-                myCp.ClassStyle = myCp.ClassStyle | myCrazyCPNoCloseButton;
+                myCp.ClassStyle = myCp.ClassStyle | CP_NOCLOSE_BUTTON;
                 return myCp;
             }
         }
