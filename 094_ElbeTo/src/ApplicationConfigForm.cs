@@ -117,7 +117,7 @@ namespace ElbeTo
             {
                 altPressed = true;
             }
-            else if (e.Alt || e.Control || (int)e.KeyCode >= 112 && (int)e.KeyCode <= 123)
+            else if (e.Alt || e.Control || e.KeyCode >= Keys.F1 && e.KeyCode <= Keys.F12)
             {
                 txtbxKeys.Text = (ctrlPressed ? "Ctrl + " : "") + (altPressed ? "Alt + " : "") + (shiftPressed ? "Shift + " : "") + e.KeyCode.ToString();
                 currentKeys = e.KeyData;
