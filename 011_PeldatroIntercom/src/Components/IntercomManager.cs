@@ -1285,10 +1285,10 @@ namespace Peldatro.Intercom.Components
                             IOutputContactProgram[] progs = inter.GetOutputContactProgramList();
                             string mes = progs[contactNum].Closure 
                                 ? Peldatro.Camera.Messages.FailedToCloseOutputContact : Peldatro.Camera.Messages.FailedToOpenOutputContact;
-                            string n = String.Format(mes, contactNum + 1, inter.Settings.Name);
+                            string message = String.Format(mes, contactNum + 1, inter.Settings.Name);
 
                             if (args.Error != null) ExceptionManager.Publish(args.Error);
-                            MsgBox.Show(callerForm, n, MsgBoxLevel.Error, null, MessageBoxButtons.OK, args.Error);
+                            MsgBox.Show(callerForm, message, MsgBoxLevel.Error, null, MessageBoxButtons.OK, args.Error);
                         }
                     }));
 

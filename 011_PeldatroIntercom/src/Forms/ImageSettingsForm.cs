@@ -370,12 +370,12 @@ namespace Peldatro.Intercom.Forms
         }
         private void TrackBar_Scroll(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool allowRequest = false;
             lock (theLock)
             {
-                flag = isAllowRequest;
+                allowRequest = isAllowRequest;
             }
-            if (flag)
+            if (allowRequest)
             {
                 this.sendImgParamRequest(sender, e);
             }

@@ -207,13 +207,13 @@ namespace Peldatro.Intercom.Recording
             DateTime midnight = DateTime.Today.AddDays(1);
 
             // Получим в миллисекундах расстояние до завтрашней полночи
-            double x = (midnight - DateTime.Now).TotalMilliseconds;
+            double interval = (midnight - DateTime.Now).TotalMilliseconds;
 
             // На случай округлений, добавим 1 секунду
-            x += 1000;
+            interval += 1000;
 
             // Вернем результат
-            return x;
+            return interval;
         }
        
         #endregion
