@@ -27,9 +27,9 @@ namespace Peldatro.ErrorHandling
         {
             get
             {
-                string ss = ConfigurationManager.AppSettings["LogFile"];
+                string logFile = ConfigurationManager.AppSettings["LogFile"];
                 return
-                    ss != null ? System.Environment.ExpandEnvironmentVariables(ss) : Application.StartupPath + "\\" +
+                    logFile != null ? System.Environment.ExpandEnvironmentVariables(logFile) : Application.StartupPath + "\\" +
                                                                             Application.ProductName +
                                                                             "_Error.log";
             }
@@ -449,8 +449,8 @@ namespace Peldatro.ErrorHandling
                 string archDir = Path.GetDirectoryName(CurrentBackupFileName);
                 CurrentBackupFileName = "";
                 DirectoryInfo dirInfoTmp = new DirectoryInfo(archDir);
-                List<FileInfo> ddd = new List<FileInfo>(dirInfoTmp.GetFiles());
-                ddd.Sort((x, y) =>
+                List<FileInfo> archiveFiles = new List<FileInfo>(dirInfoTmp.GetFiles());
+                archiveFiles.Sort((x, y) =>
                 {
                     if (x == null)
                     {
@@ -463,11 +463,11 @@ namespace Peldatro.ErrorHandling
                         return 1;
                     try
                     {
-                        string[] tmpS1 = x.Name.Split('_');
-                        DateTime x1 = DateTime.ParseExact(tmpS1[tmpS1.Length - 2], "dd.MM.yyyy-HH.mm.ss", CultureInfo.InvariantCulture);
-                        string[] tmpS2 = y.Name.Split('_');
-                        DateTime x2 = DateTime.ParseExact(tmpS2[tmpS2.Length - 2], "dd.MM.yyyy-HH.mm.ss", CultureInfo.InvariantCulture);
-                        return x1.CompareTo(x2); //Нумерация файлов по возрастанию
+                        string[] xNameParts = x.Name.Split('_');
+                        DateTime xDate = DateTime.ParseExact(xNameParts[xNameParts.Length - 2], "dd.MM.yyyy-HH.mm.ss", CultureInfo.InvariantCulture);
+                        string[] yNameParts = y.Name.Split('_');
+                        DateTime yDate = DateTime.ParseExact(yNameParts[yNameParts.Length - 2], "dd.MM.yyyy-HH.mm.ss", CultureInfo.InvariantCulture);
+                        return xDate.CompareTo(yDate); //Нумерация файлов по возрастанию
                     }
                     catch
                     {
@@ -475,10 +475,10 @@ namespace Peldatro.ErrorHandling
                     }
                 });
 
-                for (int i = 0; i < (ddd.Count > fileAmount ? fileAmount : ddd.Count); i++)
+                for (int i = 0; i < (archiveFiles.Count > fileAmount ? fileAmount : archiveFiles.Count); i++)
                 {
-                    File.Delete(ddd[i].FullName);
-                    VideoSource.AppEvents.OnAppEvent(new LogEvents.ErrorLogArchiveCleanEvent(ddd[i].FullName, true));
+                    File.Delete(archiveFiles[i].FullName);
+                    VideoSource.AppEvents.OnAppEvent(new LogEvents.ErrorLogArchiveCleanEvent(archiveFiles[i].FullName, true));
                 }
                 return true;
             }
