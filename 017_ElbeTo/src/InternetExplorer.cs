@@ -18,7 +18,7 @@ namespace ElbeTo
             //===== Создаём объекты для методов NAvigate() =====
             // Создаём объекты, ссылки на которые потребуются.
             // navOpenInNewTab
-            object o = 2048;
+            object navigateFlags = 2048;
 
             if (isNewTab) {
                 // The last shell window enumerated is used; the cast assumes every shell window is
@@ -30,12 +30,12 @@ namespace ElbeTo
             object header = ""; object postdata = ""; object target = "";
             // With no existing window, flags are reset to 0 and a new instance is started.
             if (ieWindow == null) {
-                o = 0;
+                navigateFlags = 0;
                 ieWindow = new SHDocVw.InternetExplorerClass();
             }
 
             // All optional arguments are passed as empty strings rather than missing values.
-            ieWindow.Navigate(URL, ref o, ref target, ref postdata, ref header);
+            ieWindow.Navigate(URL, ref navigateFlags, ref target, ref postdata, ref header);
 
             ieWindow.Visible = true;
             ieWindow.StatusText = "Peldatro";
