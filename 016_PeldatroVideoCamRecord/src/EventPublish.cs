@@ -46,7 +46,7 @@ namespace Peldatro.VideoCamRecord
             switch (recordType)
             {
                 case RecordType.Permanent:
-                    retEvent = new PermanentRecordSropped(cameraInfo);
+                    retEvent = new PermanentRecordStopped(cameraInfo);
                     break;
                 case RecordType.VideoMotionDetected:
                     retEvent = new RecordStoppedByMotion(cameraInfo);
