@@ -150,12 +150,12 @@ namespace Peldatro.VideoCamRecord
     /// Фіксується з флагом rethrow. Буде проброшено.
     ///</summary>
     [Serializable]
-    public class TreadDestroyException : DifferentPublishException
+    public class ThreadDestroyException : DifferentPublishException
     {
         /// <summary>
         /// Не вдалось зупинити потік з старим ім'ям та створити новий для перезапуску.
         /// </summary>
-        public TreadDestroyException(string name)
+        public ThreadDestroyException(string name)
             : base(string.Format(ErrorMessages.TreadDestroyException, (name ?? "")))
         {
             // The same null-to-empty rule applies to the thread name here. Rethrow is set after
@@ -166,13 +166,13 @@ namespace Peldatro.VideoCamRecord
         /// <summary>
         /// Не вдалось зупинити потік з старим ім'ям та створити новий для перезапуску.
         /// </summary>
-        public TreadDestroyException(string name, Exception inner)
+        public ThreadDestroyException(string name, Exception inner)
             : base(string.Format(ErrorMessages.TreadDestroyException, (name ?? "")), inner)
         {
             this.publishVariant = PublishVariants.rethrow;
         }
 
-        protected TreadDestroyException(SerializationInfo info, StreamingContext context)
+        protected ThreadDestroyException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
         }

@@ -103,7 +103,7 @@ namespace Peldatro.VideoCamRecord
       protected object operationLock;
       protected ManualResetEventSlim operationResetEvent;
       protected bool isNeedForciblyStop;
-      protected Thread workTread;
+      protected Thread workThread;
       protected TaskIO.TaskIO taskIO;
       protected TaskIOManager taskIOManager;
       /// <summary>
@@ -1111,7 +1111,7 @@ namespace Peldatro.VideoCamRecord
             catch (ThreadAbortException e) { throw e; }
             catch (Exception e)
             {
-               ExceptionManager.Publish(new TreadDestroyException("taskIO", e));
+               ExceptionManager.Publish(new ThreadDestroyException("taskIO", e));
             }
          }
          finally
@@ -1437,21 +1437,21 @@ namespace Peldatro.VideoCamRecord
       /// <summary>
       /// Создать и запустить рабочий поток.
       /// </summary>
-      protected void CreateWorkTread()
+      protected void CreateWorkThread()
       {
          string threadName = String.Format("Directory recorder work thread ({0} ({1})).", sourceId, RecordSettings);
-         if (workTread == null)
+         if (workThread == null)
          {
             try
             {
-               workTread = new Thread(WorkMethod)
+               workThread = new Thread(WorkMethod)
                {
                   CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture,
                   CurrentUICulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture,
                   Name = threadName,
                   IsBackground = true,
                };
-               workTread.Start();
+               workThread.Start();
             }
             catch (Exception e)
             {
@@ -1472,30 +1472,30 @@ namespace Peldatro.VideoCamRecord
       /// <summary>
       /// Уничтожить рабочий поток.
       /// </summary>
-      protected void DestroyWorkTread()
+      protected void DestroyWorkThread()
       {
-         if (workTread != null)
+         if (workThread != null)
          {
             try
             {
                // Only a running or blocked thread is joined; a thread that does not end within 500
                // ms is aborted.
-               if (workTread.ThreadState.HasFlagOR(ThreadState.Running, ThreadState.WaitSleepJoin))
+               if (workThread.ThreadState.HasFlagOR(ThreadState.Running, ThreadState.WaitSleepJoin))
                {
-                  if (!workTread.Join(intervalOfFrameRequest))
+                  if (!workThread.Join(intervalOfFrameRequest))
                   {
                      log.DebugFormat(LogMessages.ThreadAborting, sourceId);
-                     workTread.Abort();
+                     workThread.Abort();
                   }
                }
             }
             catch (Exception e)
             {
-               ExceptionManager.Publish(new TreadDestroyException(workTread.Name, e));
+               ExceptionManager.Publish(new ThreadDestroyException(workThread.Name, e));
             }
             finally
             {
-               workTread = null;
+               workThread = null;
             }
          }
       }
@@ -1695,7 +1695,7 @@ namespace Peldatro.VideoCamRecord
                   CreateTaskIOManager();
                   if (taskIOManager == null)
                      throw new StartRecordFatalException(sourceId, null);
-                  CreateWorkTread();
+                  CreateWorkThread();
                }
                catch
                {
@@ -1766,9 +1766,9 @@ namespace Peldatro.VideoCamRecord
                   log.DebugFormat(LogMessages.DR_CancelStopRecord, 2, sourceId, (DateTime.Now - start).ToString("c"));
                   return;
                }
-               // DestroyWorkTread joins for 500 ms and then aborts. The work thread also takes
+               // DestroyWorkThread joins for 500 ms and then aborts. The work thread also takes
                // operationLock, so if it is waiting for that lock it is aborted.
-               DestroyWorkTread();
+               DestroyWorkThread();
 
                State = RecorderState.Stopped;
                // Destruct Task IO manager.
@@ -1828,7 +1828,7 @@ namespace Peldatro.VideoCamRecord
          {
             lock (operationLock)
             {
-               DestroyWorkTread();
+               DestroyWorkThread();
             }
          }
          catch
