@@ -256,11 +256,8 @@ namespace Peldatro.Intercom.Components
 					}
 					IntercomManager.Instance.ShowIntercomList();
 					bool anyVisible = false;
-					object intercomFormsLock = _intercomFormsLock;
-					bool lockTaken = false;
-					try
+					lock (_intercomFormsLock)
 					{
-						Monitor.Enter(intercomFormsLock, ref lockTaken);
 						foreach (IntercomForm intercomForm in _intercomForms)
 						{
 							if (intercomForm.Visible)
@@ -268,13 +265,6 @@ namespace Peldatro.Intercom.Components
 								anyVisible = true;
 								break;
 							}
-						}
-					}
-					finally
-					{
-						if (lockTaken)
-						{
-							Monitor.Exit(intercomFormsLock);
 						}
 					}
 					if (!anyVisible)
@@ -324,11 +314,8 @@ namespace Peldatro.Intercom.Components
 			try
 			{
 				_suppressActivationOn_IntercomForm_FormMinimized = true;
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken);
 					foreach (IntercomForm intercomForm in _intercomForms)
 					{
 						if (intercomForm.Visible)
@@ -336,13 +323,6 @@ namespace Peldatro.Intercom.Components
 							anyHidden = true;
 							intercomForm.Hide();
 						}
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 			}
@@ -355,21 +335,11 @@ namespace Peldatro.Intercom.Components
 			}
 			if (anyHidden)
 			{
-				object shownFormsLock = _shownFormsLock;
-				bool lockTaken2 = false;
-				try
+				lock (_shownFormsLock)
 				{
-					Monitor.Enter(shownFormsLock, ref lockTaken2);
 					// Cleared only when something was hidden, since no hidden window remains on
 					// any screen.
 					_shownForms.Clear();
-				}
-				finally
-				{
-					if (lockTaken2)
-					{
-						Monitor.Exit(shownFormsLock);
-					}
 				}
 			}
 			if (CanShowInSeparateWindowChanged != null)
@@ -433,11 +403,8 @@ namespace Peldatro.Intercom.Components
 						ActiveForm.MakeInactive();
 					}
 					IntercomForm intercomForm = null;
-					object intercomFormsLock = _intercomFormsLock;
-					bool lockTaken = false;
-					try
+					lock (_intercomFormsLock)
 					{
-						Monitor.Enter(intercomFormsLock, ref lockTaken);
 						foreach (IntercomForm intercomForm2 in _intercomForms)
 						{
 							if (intercomForm2.Intercom == inter)
@@ -460,13 +427,6 @@ namespace Peldatro.Intercom.Components
 							}
 						}
 					}
-					finally
-					{
-						if (lockTaken)
-						{
-							Monitor.Exit(intercomFormsLock);
-						}
-					}
 					if (intercomForm != null)
 					{
 						ActiveForm = intercomForm;
@@ -474,19 +434,9 @@ namespace Peldatro.Intercom.Components
 					else
 					{
 						ActiveForm = CreateForm(inter);
-						object intercomFormsLock2 = _intercomFormsLock;
-						bool lockTaken2 = false;
-						try
+						lock (_intercomFormsLock)
 						{
-							Monitor.Enter(intercomFormsLock2, ref lockTaken2);
 							_intercomForms.Add(ActiveForm);
-						}
-						finally
-						{
-							if (lockTaken2)
-							{
-								Monitor.Exit(intercomFormsLock2);
-							}
 						}
 					}
 					// When the switch completes, the station becomes the selection and its
@@ -522,28 +472,15 @@ namespace Peldatro.Intercom.Components
 					if (ActiveForm == null || ActiveForm.IsDisposed)
 					{
 						ActiveForm = CreateForm(inter);
-						object intercomFormsLock = _intercomFormsLock;
-						bool lockTaken = false;
-						try
+						lock (_intercomFormsLock)
 						{
-							Monitor.Enter(intercomFormsLock, ref lockTaken);
 							_intercomForms.Add(ActiveForm);
-						}
-						finally
-						{
-							if (lockTaken)
-							{
-								Monitor.Exit(intercomFormsLock);
-							}
 						}
 					}
 					else
 					{
-						object intercomFormsLock2 = _intercomFormsLock;
-						bool lockTaken2 = false;
-						try
+						lock (_intercomFormsLock)
 						{
-							Monitor.Enter(intercomFormsLock2, ref lockTaken2);
 							foreach (IntercomForm intercomForm in _intercomForms)
 							{
 								if (intercomForm.Intercom == inter)
@@ -567,13 +504,6 @@ namespace Peldatro.Intercom.Components
 									intercomForm.ResetIntercom();
 									break;
 								}
-							}
-						}
-						finally
-						{
-							if (lockTaken2)
-							{
-								Monitor.Exit(intercomFormsLock2);
 							}
 						}
 					}
@@ -634,20 +564,10 @@ namespace Peldatro.Intercom.Components
 					{
 						UIContext.Post(delegate
 						{
-							object intercomFormsLock = _intercomFormsLock;
-							bool lockTaken = false;
-							try
+							lock (_intercomFormsLock)
 							{
-								Monitor.Enter(intercomFormsLock, ref lockTaken);
 								ActiveForm = sender;
 								ActiveForm.MakeActive();
-							}
-							finally
-							{
-								if (lockTaken)
-								{
-									Monitor.Exit(intercomFormsLock);
-								}
 							}
 						}, null);
 					}
@@ -657,11 +577,8 @@ namespace Peldatro.Intercom.Components
 					IntercomForm intercomForm = CreateForm(intercom2);
 					Screen screenFromIndex = GetScreenFromIndex(intercom2.Settings.DisplayId);
 					intercomForm.SetIntercom(intercom2, onSwichedFromSettings);
-					object shownFormsLock = _shownFormsLock;
-					bool lockTaken = false;
-					try
+					lock (_shownFormsLock)
 					{
-						Monitor.Enter(shownFormsLock, ref lockTaken);
 						if (!_shownForms.ContainsKey(screenFromIndex))
 						{
 							_shownForms.Add(screenFromIndex, new List<IntercomForm>());
@@ -671,28 +588,11 @@ namespace Peldatro.Intercom.Components
 							_shownForms[screenFromIndex].Add(intercomForm);
 						}
 					}
-					finally
+					lock (_intercomFormsLock)
 					{
-						if (lockTaken)
-						{
-							Monitor.Exit(shownFormsLock);
-						}
-					}
-					object intercomFormsLock2 = _intercomFormsLock;
-					bool lockTaken2 = false;
-					try
-					{
-						Monitor.Enter(intercomFormsLock2, ref lockTaken2);
 						if (!_intercomForms.Contains(intercomForm))
 						{
 							_intercomForms.Add(intercomForm);
-						}
-					}
-					finally
-					{
-						if (lockTaken2)
-						{
-							Monitor.Exit(intercomFormsLock2);
 						}
 					}
 					PlaceNonOverlaping(intercomForm);
@@ -700,11 +600,8 @@ namespace Peldatro.Intercom.Components
 				// The same counter is reset and now counts shown forms. Every form except the last
 				// shown is made inactive, so only one ends up active.
 				restoredCount = 0;
-				object intercomFormsLock3 = _intercomFormsLock;
-				bool lockTaken3 = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock3, ref lockTaken3);
 					for (int i = 0; i < _intercomForms.Count; i++)
 					{
 						IntercomForm intercomForm2 = _intercomForms[i];
@@ -729,13 +626,6 @@ namespace Peldatro.Intercom.Components
 						}
 					}
 				}
-				finally
-				{
-					if (lockTaken3)
-					{
-						Monitor.Exit(intercomFormsLock3);
-					}
-				}
 			}
 			catch (Exception ex2)
 			{
@@ -754,11 +644,8 @@ namespace Peldatro.Intercom.Components
 			IntercomForm intercomForm = null;
 			try
 			{
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken);
 					foreach (IntercomForm intercomForm2 in _intercomForms)
 					{
 						if (intercomForm2.Intercom == inter)
@@ -766,13 +653,6 @@ namespace Peldatro.Intercom.Components
 							intercomForm = intercomForm2;
 							break;
 						}
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 				if (intercomForm != null)
@@ -787,11 +667,8 @@ namespace Peldatro.Intercom.Components
 						{
 							_intercomForms.Remove(intercomForm);
 						}
-						object shownFormsLock = _shownFormsLock;
-						bool lockTaken2 = false;
-						try
+						lock (_shownFormsLock)
 						{
-							Monitor.Enter(shownFormsLock, ref lockTaken2);
 							foreach (Screen key in _shownForms.Keys)
 							{
 								if (_shownForms[key].Contains(intercomForm))
@@ -800,13 +677,6 @@ namespace Peldatro.Intercom.Components
 									screen = key;
 									break;
 								}
-							}
-						}
-						finally
-						{
-							if (lockTaken2)
-							{
-								Monitor.Exit(shownFormsLock);
 							}
 						}
 						if (screen != null && _shownForms[screen].Count == 0)
@@ -878,24 +748,14 @@ namespace Peldatro.Intercom.Components
 			{
 				return null;
 			}
-			object intercomFormsLock = _intercomFormsLock;
-			bool lockTaken = false;
-			try
+			lock (_intercomFormsLock)
 			{
-				Monitor.Enter(intercomFormsLock, ref lockTaken);
 				foreach (IntercomForm intercomForm in _intercomForms)
 				{
 					if (intercomForm.Intercom == inter)
 					{
 						return intercomForm;
 					}
-				}
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(intercomFormsLock);
 				}
 			}
 			return null;
@@ -939,24 +799,14 @@ namespace Peldatro.Intercom.Components
 		/// </summary>
 		private Screen GetPreferredScreen(Intercom inter)
 		{
-			object shownFormsLock = _shownFormsLock;
 			Screen screen = GetScreenFromIndex(inter.Settings.DisplayId);
 			try
 			{
-				bool lockTaken = false;
-				try
+				lock (_shownFormsLock)
 				{
-					Monitor.Enter(shownFormsLock, ref lockTaken);
 					if (!_shownForms.ContainsKey(screen) || (_shownForms.ContainsKey(screen) && _shownForms[screen][0].WindowState != FormWindowState.Maximized))
 					{
 						return screen;
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(shownFormsLock);
 					}
 				}
 				Screen[] allScreens = Screen.AllScreens;
@@ -964,20 +814,11 @@ namespace Peldatro.Intercom.Components
 				{
 					if (screen2 != screen)
 					{
-						bool lockTaken2 = false;
-						try
+						lock (_shownFormsLock)
 						{
-							Monitor.Enter(shownFormsLock, ref lockTaken2);
 							if (!_shownForms.ContainsKey(screen2) || (_shownForms.ContainsKey(screen2) && _shownForms[screen2][0].WindowState != FormWindowState.Maximized))
 							{
 								return screen2;
-							}
-						}
-						finally
-						{
-							if (lockTaken2)
-							{
-								Monitor.Exit(shownFormsLock);
 							}
 						}
 					}
@@ -1056,11 +897,8 @@ namespace Peldatro.Intercom.Components
 					return;
 				}
 				Screen screen = null;
-				object shownFormsLock = _shownFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_shownFormsLock)
 				{
-					Monitor.Enter(shownFormsLock, ref lockTaken);
 					foreach (KeyValuePair<Screen, List<IntercomForm>> shownForm in _shownForms)
 					{
 						if (shownForm.Value.Contains(form))
@@ -1071,35 +909,15 @@ namespace Peldatro.Intercom.Components
 						}
 					}
 				}
-				finally
+				lock (_shownFormsLock)
 				{
-					if (lockTaken)
-					{
-						Monitor.Exit(shownFormsLock);
-					}
-				}
-				object shownFormsLock2 = _shownFormsLock;
-				bool lockTaken2 = false;
-				try
-				{
-					Monitor.Enter(shownFormsLock2, ref lockTaken2);
 					if (screen != null && _shownForms[screen].Count == 0)
 					{
 						_shownForms.Remove(screen);
 					}
 				}
-				finally
+				lock (_intercomFormsLock)
 				{
-					if (lockTaken2)
-					{
-						Monitor.Exit(shownFormsLock2);
-					}
-				}
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken3 = false;
-				try
-				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken3);
 					foreach (IntercomForm intercomForm in _intercomForms)
 					{
 						if (intercomForm != form && intercomForm.Visible)
@@ -1109,13 +927,6 @@ namespace Peldatro.Intercom.Components
 							intercomForm.MakeActive();
 							break;
 						}
-					}
-				}
-				finally
-				{
-					if (lockTaken3)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 			}
@@ -1135,11 +946,8 @@ namespace Peldatro.Intercom.Components
 			try
 			{
 				List<Screen> list = new List<Screen>();
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken);
 					try
 					{
 						_suppressActivationOn_IntercomForm_FormMinimized = true;
@@ -1174,13 +982,6 @@ namespace Peldatro.Intercom.Components
 					foreach (Screen item in list)
 					{
 						_shownForms.Remove(item);
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 				IsFullscreenMode = true;
@@ -1278,11 +1079,8 @@ namespace Peldatro.Intercom.Components
 			try
 			{
 				MainSettingsForm.Instance.AppSettings.IntercomFormSize = sender.Size;
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken);
 					foreach (IntercomForm intercomForm in _intercomForms)
 					{
 						if (intercomForm != sender)
@@ -1291,13 +1089,6 @@ namespace Peldatro.Intercom.Components
 							intercomForm.Update();
 						}
 						intercomForm.PlaceWindowInUsedScreen();
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 			}
@@ -1315,11 +1106,8 @@ namespace Peldatro.Intercom.Components
 		{
 			try
 			{
-				object shownFormsLock = _shownFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_shownFormsLock)
 				{
-					Monitor.Enter(shownFormsLock, ref lockTaken);
 					if (_shownForms.ContainsKey(oldScreen))
 					{
 						_shownForms[oldScreen].Remove(sender);
@@ -1335,13 +1123,6 @@ namespace Peldatro.Intercom.Components
 					if (!_shownForms[sender.UsedScreen].Contains(sender))
 					{
 						_shownForms[sender.UsedScreen].Add(sender);
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(shownFormsLock);
 					}
 				}
 			}
@@ -1451,12 +1232,9 @@ namespace Peldatro.Intercom.Components
 			{
 				size = IntercomForm.FirstStartSize;
 			}
-			object intercomFormsLock = _intercomFormsLock;
 			Point point = ((form.Intercom == null) ? Point.Empty : form.Intercom.Settings.WindowLocation);
-			bool lockTaken = false;
-			try
+			lock (_intercomFormsLock)
 			{
-				Monitor.Enter(intercomFormsLock, ref lockTaken);
 				foreach (IntercomForm intercomForm in _intercomForms)
 				{
 					if (intercomForm == form || !intercomForm.Visible)
@@ -1475,13 +1253,6 @@ namespace Peldatro.Intercom.Components
 						int offsetY = (int)((double)candidate.Height * shift);
 						point = new Point(otherBounds.X + offsetX, otherBounds.Y + offsetY);
 					}
-				}
-			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(intercomFormsLock);
 				}
 			}
 			Rectangle bounds = new Rectangle(point, size);
@@ -1538,21 +1309,11 @@ namespace Peldatro.Intercom.Components
 					// The pool thread gets the application culture so Messages.ImageLoading is
 					// resolved in the application's language.
 					Thread.CurrentThread.CurrentUICulture = (Thread.CurrentThread.CurrentCulture = ApplicationEnviroment.ApplicationEnviroment.AppCulture);
-					object intercomFormsLock = _intercomFormsLock;
-					bool lockTaken = false;
-					try
+					lock (_intercomFormsLock)
 					{
-						Monitor.Enter(intercomFormsLock, ref lockTaken);
 						foreach (IntercomForm intercomForm in _intercomForms)
 						{
 							intercomForm.UpdateStatusText(Messages.ImageLoading);
-						}
-					}
-					finally
-					{
-						if (lockTaken)
-						{
-							Monitor.Exit(intercomFormsLock);
 						}
 					}
 					Thread.Sleep(5000);
@@ -1568,11 +1329,8 @@ namespace Peldatro.Intercom.Components
 		/// </summary>
 		private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
 		{
-			object intercomFormsLock = _intercomFormsLock;
-			bool lockTaken = false;
-			try
+			lock (_intercomFormsLock)
 			{
-				Monitor.Enter(intercomFormsLock, ref lockTaken);
 				foreach (IntercomForm intercomForm in _intercomForms)
 				{
 					if (intercomForm.Visible)
@@ -1581,36 +1339,19 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			finally
-			{
-				if (lockTaken)
-				{
-					Monitor.Exit(intercomFormsLock);
-				}
-			}
 			ThreadPool.QueueUserWorkItem(delegate
 			{
 				Thread.Sleep(5000);
 				UIContext.Post(delegate
 				{
-					object intercomFormsLock2 = _intercomFormsLock;
-					bool lockTaken2 = false;
-					try
+					lock (_intercomFormsLock)
 					{
-						Monitor.Enter(intercomFormsLock2, ref lockTaken2);
 						foreach (IntercomForm intercomForm2 in _intercomForms)
 						{
 							if (intercomForm2.Visible && intercomForm2.Intercom != null)
 							{
 								intercomForm2.Intercom.ReinitPlayWndHandle();
 							}
-						}
-					}
-					finally
-					{
-						if (lockTaken2)
-						{
-							Monitor.Exit(intercomFormsLock2);
 						}
 					}
 				}, null);
@@ -1659,11 +1400,8 @@ namespace Peldatro.Intercom.Components
 				MainSettingsForm.Instance.MainSettingsForm_FormClosing(null, new FormClosingEventArgs(CloseReason.None, false));
 				MainSettingsForm.Instance.Dispose();
 				CallLogForm.Instance.Close(true);
-				object intercomFormsLock = _intercomFormsLock;
-				bool lockTaken = false;
-				try
+				lock (_intercomFormsLock)
 				{
-					Monitor.Enter(intercomFormsLock, ref lockTaken);
 					foreach (IntercomForm intercomForm in _intercomForms)
 					{
 						if (!intercomForm.IsDisposed)
@@ -1671,13 +1409,6 @@ namespace Peldatro.Intercom.Components
 							intercomForm.Close();
 							intercomForm.Dispose();
 						}
-					}
-				}
-				finally
-				{
-					if (lockTaken)
-					{
-						Monitor.Exit(intercomFormsLock);
 					}
 				}
 				EventManager.ShutDown();
