@@ -402,34 +402,34 @@ namespace Peldatro.Intercom.Components
 						}
 						ActiveForm.MakeInactive();
 					}
-					IntercomForm intercomForm = null;
+					IntercomForm unboundForm = null;
 					lock (_intercomFormsLock)
 					{
-						foreach (IntercomForm intercomForm2 in _intercomForms)
+						foreach (IntercomForm form in _intercomForms)
 						{
-							if (intercomForm2.Intercom == inter)
+							if (form.Intercom == inter)
 							{
-								if (!intercomForm2.Visible)
+								if (!form.Visible)
 								{
-									RegisterNewFormOnScreen(inter, intercomForm2, preferredScreen);
-									intercomForm2.ExpandAndRestoreInteraction(null, showReason);
+									RegisterNewFormOnScreen(inter, form, preferredScreen);
+									form.ExpandAndRestoreInteraction(null, showReason);
 								}
-								ActiveForm = intercomForm2;
-								intercomForm2.MakeActive(true, showReason);
+								ActiveForm = form;
+								form.MakeActive(true, showReason);
 								return;
 							}
 							// The loop keeps going after an unbound form because a form bound to
 							// this station later in the list takes precedence. The last unbound
 							// form found wins.
-							if (intercomForm2.Intercom == null)
+							if (form.Intercom == null)
 							{
-								intercomForm = intercomForm2;
+								unboundForm = form;
 							}
 						}
 					}
-					if (intercomForm != null)
+					if (unboundForm != null)
 					{
-						ActiveForm = intercomForm;
+						ActiveForm = unboundForm;
 					}
 					else
 					{
@@ -450,9 +450,9 @@ namespace Peldatro.Intercom.Components
 					RegisterNewFormOnScreen(inter, ActiveForm, preferredScreen);
 					ActiveForm.Show();
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.DisplayManagerShowSeperateError, inter.Settings.ToString()), ex2));
+					ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.DisplayManagerShowSeperateError, inter.Settings.ToString()), ex));
 				}
 			}, null);
 		}
@@ -539,9 +539,9 @@ namespace Peldatro.Intercom.Components
 						ActiveForm.Show();
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.DisplayManagerShowActiveError, inter.Settings.ToString()), ex2));
+					ExceptionManager.Publish(new Exception(string.Format(ErrorMessages.DisplayManagerShowActiveError, inter.Settings.ToString()), ex));
 				}
 			}, null);
 		}
@@ -572,11 +572,11 @@ namespace Peldatro.Intercom.Components
 						}, null);
 					}
 				};
-				foreach (Intercom intercom2 in intercoms)
+				foreach (Intercom inter in intercoms)
 				{
-					IntercomForm intercomForm = CreateForm(intercom2);
-					Screen screenFromIndex = GetScreenFromIndex(intercom2.Settings.DisplayId);
-					intercomForm.SetIntercom(intercom2, onSwichedFromSettings);
+					IntercomForm intercomForm = CreateForm(inter);
+					Screen screenFromIndex = GetScreenFromIndex(inter.Settings.DisplayId);
+					intercomForm.SetIntercom(inter, onSwichedFromSettings);
 					lock (_shownFormsLock)
 					{
 						if (!_shownForms.ContainsKey(screenFromIndex))
@@ -604,22 +604,22 @@ namespace Peldatro.Intercom.Components
 				{
 					for (int i = 0; i < _intercomForms.Count; i++)
 					{
-						IntercomForm intercomForm2 = _intercomForms[i];
-						if (intercoms.Contains(intercomForm2.Intercom))
+						IntercomForm form = _intercomForms[i];
+						if (intercoms.Contains(form.Intercom))
 						{
-							intercomForm2.Show();
+							form.Show();
 							restoredCount++;
 							if (restoredCount < intercoms.Count)
 							{
-								intercomForm2.MakeInactive();
+								form.MakeInactive();
 							}
-							intercomForm2.TopMost = MainSettingsForm.Instance.AppSettings.ShowTopMost;
+							form.TopMost = MainSettingsForm.Instance.AppSettings.ShowTopMost;
 						}
-						else if (intercomForm2.Intercom == null)
+						else if (form.Intercom == null)
 						{
-							_intercomForms.Remove(intercomForm2);
-							intercomForm2.Close();
-							intercomForm2.Dispose();
+							_intercomForms.Remove(form);
+							form.Close();
+							form.Dispose();
 							// Steps back so the element that moved into the removed slot is not
 							// skipped.
 							i--;
@@ -627,9 +627,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerShowAllSeperateError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerShowAllSeperateError, ex));
 			}
 		}
 
@@ -646,11 +646,11 @@ namespace Peldatro.Intercom.Components
 			{
 				lock (_intercomFormsLock)
 				{
-					foreach (IntercomForm intercomForm2 in _intercomForms)
+					foreach (IntercomForm form in _intercomForms)
 					{
-						if (intercomForm2.Intercom == inter)
+						if (form.Intercom == inter)
 						{
-							intercomForm = intercomForm2;
+							intercomForm = form;
 							break;
 						}
 					}
@@ -709,9 +709,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerCloseFormError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerCloseFormError, ex));
 			}
 			return intercomForm;
 		}
@@ -810,15 +810,15 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 				Screen[] allScreens = Screen.AllScreens;
-				foreach (Screen screen2 in allScreens)
+				foreach (Screen otherScreen in allScreens)
 				{
-					if (screen2 != screen)
+					if (otherScreen != screen)
 					{
 						lock (_shownFormsLock)
 						{
-							if (!_shownForms.ContainsKey(screen2) || (_shownForms.ContainsKey(screen2) && _shownForms[screen2][0].WindowState != FormWindowState.Maximized))
+							if (!_shownForms.ContainsKey(otherScreen) || (_shownForms.ContainsKey(otherScreen) && _shownForms[otherScreen][0].WindowState != FormWindowState.Maximized))
 							{
-								return screen2;
+								return otherScreen;
 							}
 						}
 					}
@@ -877,9 +877,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_MouseEnterError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_MouseEnterError, ex));
 			}
 		}
 
@@ -930,9 +930,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormMinimizedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormMinimizedError, ex));
 			}
 		}
 
@@ -945,7 +945,7 @@ namespace Peldatro.Intercom.Components
 		{
 			try
 			{
-				List<Screen> list = new List<Screen>();
+				List<Screen> otherScreens = new List<Screen>();
 				lock (_intercomFormsLock)
 				{
 					try
@@ -976,10 +976,10 @@ namespace Peldatro.Intercom.Components
 					{
 						if (key.DeviceName != form.UsedScreen.DeviceName)
 						{
-							list.Add(key);
+							otherScreens.Add(key);
 						}
 					}
-					foreach (Screen item in list)
+					foreach (Screen item in otherScreens)
 					{
 						_shownForms.Remove(item);
 					}
@@ -998,9 +998,9 @@ namespace Peldatro.Intercom.Components
 					CallLogForm.Instance.TopMost = true;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormMaximizedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormMaximizedError, ex));
 			}
 		}
 
@@ -1021,9 +1021,9 @@ namespace Peldatro.Intercom.Components
 					CallLogForm.Instance.TopMost = MainSettingsForm.Instance.AppSettings.ShowTopMost;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormUnmaximizedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormUnmaximizedError, ex));
 			}
 		}
 
@@ -1055,9 +1055,9 @@ namespace Peldatro.Intercom.Components
 					ActiveForm = sender as IntercomForm;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_ActivatedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_ActivatedError, ex));
 			}
 		}
 
@@ -1092,9 +1092,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormResizedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_FormResizedError, ex));
 			}
 		}
 
@@ -1126,9 +1126,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_ScreenChangedError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManager_ScreenChangedError, ex));
 			}
 		}
 
@@ -1188,13 +1188,13 @@ namespace Peldatro.Intercom.Components
 				int x = startX;
 				int y = startY;
 				int column = 1;
-				foreach (IntercomForm item2 in formList)
+				foreach (IntercomForm form in formList)
 				{
-					if (!item2.Size.Equals(_intercomFormPreferredSizes[screen]))
+					if (!form.Size.Equals(_intercomFormPreferredSizes[screen]))
 					{
-						item2.ResizeTo(_intercomFormPreferredSizes[screen]);
+						form.ResizeTo(_intercomFormPreferredSizes[screen]);
 					}
-					item2.SetLocation(x, y);
+					form.SetLocation(x, y);
 					if (column == columns)
 					{
 						column = 1;
@@ -1210,9 +1210,9 @@ namespace Peldatro.Intercom.Components
 					}
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				throw new Exception(string.Format(ErrorMessages.DisplayManagerLayoutFormsError, screen.DeviceName), ex2);
+				throw new Exception(string.Format(ErrorMessages.DisplayManagerLayoutFormsError, screen.DeviceName), ex);
 			}
 		}
 
@@ -1282,10 +1282,10 @@ namespace Peldatro.Intercom.Components
 
 		public void UpdateFuncButtonsForIntercom(Intercom inter)
 		{
-			IntercomForm formFor = GetFormFor(inter);
-			if (formFor != null && formFor.IsHandleCreated && !formFor.IsDisposed)
+			IntercomForm form = GetFormFor(inter);
+			if (form != null && form.IsHandleCreated && !form.IsDisposed)
 			{
-				formFor.SetFuncButtons();
+				form.SetFuncButtons();
 			}
 		}
 
@@ -1346,11 +1346,11 @@ namespace Peldatro.Intercom.Components
 				{
 					lock (_intercomFormsLock)
 					{
-						foreach (IntercomForm intercomForm2 in _intercomForms)
+						foreach (IntercomForm intercomForm in _intercomForms)
 						{
-							if (intercomForm2.Visible && intercomForm2.Intercom != null)
+							if (intercomForm.Visible && intercomForm.Intercom != null)
 							{
-								intercomForm2.Intercom.ReinitPlayWndHandle();
+								intercomForm.Intercom.ReinitPlayWndHandle();
 							}
 						}
 					}
@@ -1424,9 +1424,9 @@ namespace Peldatro.Intercom.Components
 				}
 				Application.Exit();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerExitError, ex2));
+				ExceptionManager.Publish(new Exception(ErrorMessages.DisplayManagerExitError, ex));
 			}
 		}
 	}
