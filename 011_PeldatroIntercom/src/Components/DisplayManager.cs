@@ -1367,9 +1367,9 @@ namespace Peldatro.Intercom.Components
 			// No user32 (Mono): nothing to wake.
 			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
 				return;
-			mouse_event(1, 0, 1, 0, UIntPtr.Zero);
+			mouse_event(MOUSEEVENTF_MOVE, 0, 1, 0, UIntPtr.Zero);
 			Thread.Sleep(40);
-			mouse_event(1, 0, -1, 0, UIntPtr.Zero);
+			mouse_event(MOUSEEVENTF_MOVE, 0, -1, 0, UIntPtr.Zero);
 		}
 
 		public void UpdateTopMostProperty(bool topMost)
