@@ -119,8 +119,7 @@ namespace Peldatro.Intercom.Components
 				IsApplicationClosing = false;
 				IntercomForm.InitFirstStartSize();
 				IsFullscreenMode = false;
-				Screen[] allScreens = Screen.AllScreens;
-				foreach (Screen screen in allScreens)
+				foreach (Screen screen in Screen.AllScreens)
 				{
 					// Only screens present at startup get an entry; screens attached later use the
 					// saved size through GetIntercomFormPreferredSize.
@@ -148,10 +147,7 @@ namespace Peldatro.Intercom.Components
 				{
 					EventManager.SetDisplayedEvents(EventManager.NotificationFormDisplayedEvents.MissedCallsAll);
 				}));
-				ToolStripItemCollection items = contextMenu.Items;
-				string settings = Messages.Settings;
-				Bitmap settingsBitMap = Resources.SettingsNormal;
-				items.Add(new ToolStripMenuItem(settings, settingsBitMap, (EventHandler)delegate
+				contextMenu.Items.Add(new ToolStripMenuItem(Messages.Settings, Resources.SettingsNormal, (EventHandler)delegate
 				{
 					if (!MainSettingsForm.Instance.Visible)
 					{
@@ -172,9 +168,7 @@ namespace Peldatro.Intercom.Components
 						}
 					}
 				}));
-				ToolStripItemCollection items2 = contextMenu.Items;
-				string exit = Messages.Exit;
-				items2.Add(new ToolStripMenuItem(exit, null, (EventHandler)delegate
+				contextMenu.Items.Add(new ToolStripMenuItem(Messages.Exit, null, (EventHandler)delegate
 				{
 					using (Form form = new CloseQuestionForm(null))
 					{
@@ -809,8 +803,7 @@ namespace Peldatro.Intercom.Components
 						return screen;
 					}
 				}
-				Screen[] allScreens = Screen.AllScreens;
-				foreach (Screen otherScreen in allScreens)
+				foreach (Screen otherScreen in Screen.AllScreens)
 				{
 					if (otherScreen != screen)
 					{
@@ -1045,8 +1038,7 @@ namespace Peldatro.Intercom.Components
 					if (ActiveForm != null && sender != ActiveForm)
 					{
 						ActiveForm.MakeInactive();
-						IntercomForm intercomForm = sender as IntercomForm;
-						ActiveForm = intercomForm;
+						ActiveForm = sender as IntercomForm;
 						ActiveForm.MakeActive();
 					}
 				}
