@@ -1,354 +1,280 @@
-using log4net;
+/*
+ * Opens a DirectSound output device, preferring the caller's device and falling back to the system
+ * default, and keeps one SoundBuffer per stream id on it. PlayFrame sends each fragment to its
+ * stream's buffer. Volume and Reset act on every buffer. All three take the same lock and check
+ * IsDisposed again inside it, so none of them touches buffers once disposal has finished. Failures
+ * are wrapped in the player exceptions, except a lost buffer, which passes through unchanged.
+ */
 using System;
-using System.Windows.Forms;
-using SharpDX.Multimedia;
-using SharpDX.DirectSound;
 using System.Collections.Generic;
-using Microsoft.ApplicationBlocks.ExceptionManagement;
-using SharpDX;
+using log4net;
+using SharpDX.DirectSound;
 
 namespace Peldatro.WaveWrapper
 {
-    internal class SoundBuffer : IDisposable
+    public class DirectSoundPlayer : CheckDisposable
     {
+        /// <summary>
+        /// Created once in the constructor and shared by every SoundBuffer; set to null on
+        /// disposal.
+        /// </summary>
+        private DirectSound device = null;
 
-        #region Logger
+        private readonly int samplesPerSecond;
+        private readonly int channels = 1;
 
-        private static ILog log = LogManager.GetLogger(typeof(SoundBuffer));
+        /// <summary>
+        /// Громкость.
+        /// </summary>
+        private int volume = VolumeMin;
 
-        #endregion
-
-        #region Fields
-        private SharpDX.DirectSound.DirectSound device;
-        private SharpDX.DirectSound.SecondarySoundBuffer buffer;
-        #endregion
-
-        public int Volume {
-            get
-            {
-                if (buffer == null)
-                {
-                    return DirectSoundPlayer.VolumeMin;
-                }
-                else
-                {
-                    return buffer.Volume;
-                }
-            }
+        /// <summary>
+        /// Громкость.
+        /// </summary>
+        public int Volume
+        {
+            get => volume;
             set
             {
-                if (buffer != null)
+                // The unlocked check skips the lock after disposal. The check inside the lock is
+                // the one that counts, since disposal may finish between the two.
+                if (IsDisposed != true)
                 {
-                    if ((value >= DirectSoundPlayer.VolumeMin) && (value <= DirectSoundPlayer.VolumeMax))
+                    lock (InternalDisposeLockObject)
                     {
-                        buffer.Volume = value;
+                        if (IsDisposed != true)
+                        {
+                            volume = value;
+
+                            foreach (var soundBuffer in soundBuffers.Values)
+                            {
+                                soundBuffer.Volume = volume;
+                            }
+                        }
                     }
                 }
             }
         }
-        private Int32 bufferLength;
-        private Int32 bufferWritePosition = -1;
 
-        private Int32 samplesPerSecond;
+        /// <summary>
+        /// These values are in DirectSound's hundredths of a decibel, so -3000 is 30 dB of
+        /// attenuation; VolumeMin is also the starting volume, and the setter passes values through
+        /// unchanged.
+        /// </summary>
+        public static int VolumeMin => -3000;
 
-        private Int32 channels = 1;
+        public static int VolumeMax => 0;
 
-        private const Int32 numberOfSectorsInBuffer = 64;
-        private Int32 sectorSize;
+        /// <summary>
+        /// Keyed by a stream id the caller chooses. The constructor fills ids 0 and 1, and any
+        /// other id gets a buffer on its first PlayFrame, so several streams play side by side on
+        /// one device.
+        /// </summary>
+        private Dictionary<short, SoundBuffer> soundBuffers = new Dictionary<short, SoundBuffer>();
 
-        private NotificationPosition[] notificationPositions;
-        private System.Threading.AutoResetEvent[] notificationEvents;
-        private System.Threading.Thread silenceWriteThread;
+        private static readonly ILog log = LogManager.GetLogger(typeof(DirectSoundPlayer));
 
-        private System.Threading.AutoResetEvent bufferAccessible = new System.Threading.AutoResetEvent(true);
-
-        private LastWriteBufferAreas lastWriteBufferAreas;
-
-        public SoundBuffer(SharpDX.DirectSound.DirectSound device, Int32 samplesPerSecond, Int32 channels = 1)
-        {
-            this.device = device;
-
-            this.samplesPerSecond = samplesPerSecond;
-            this.channels = channels;
-
-            this.InitBuffer();
-
-            silenceWriteThread = new System.Threading.Thread(WriteSilence);
-            silenceWriteThread.Name = "запись тишины в аудиобуфер";
-            silenceWriteThread.Start();
-
-            buffer.Play(0, PlayFlags.Looping);
-        }
-
-        private void InitBuffer()
-        {
-            int bits = 16;
-            short blockAlign = (short)(channels * (bits / 8));
-            WaveFormat wavFormat = WaveFormat.CreateCustomFormat(WaveFormatEncoding.Pcm, this.samplesPerSecond, channels, samplesPerSecond * blockAlign, blockAlign, bits);
-
-            bufferLength = (wavFormat.AverageBytesPerSecond * 2);
-
-
-            sectorSize = (int)Math.Ceiling(bufferLength / (double)numberOfSectorsInBuffer);
-            if (sectorSize * numberOfSectorsInBuffer != bufferLength)
-            {
-                bufferLength = sectorSize * numberOfSectorsInBuffer;
-            }
-
-            SharpDX.DirectSound.SoundBufferDescription desc = new SharpDX.DirectSound.SoundBufferDescription();
-            desc.Format = wavFormat;
-            desc.BufferBytes = bufferLength;
-
-            desc.Flags = BufferFlags.ControlVolume
-                       | BufferFlags.GetCurrentPosition2
-                       | BufferFlags.ControlPositionNotify;
-            desc.Flags |= BufferFlags.GlobalFocus;
-
-            buffer = new SecondarySoundBuffer(device, desc);
-
-            notificationPositions = new NotificationPosition[numberOfSectorsInBuffer];
-            notificationEvents = new System.Threading.AutoResetEvent[numberOfSectorsInBuffer];
-
-            for (int i = 0; i < numberOfSectorsInBuffer; ++i)
-            {
-                notificationPositions[i] = new NotificationPosition();
-                notificationPositions[i].Offset = ((i + 1) * sectorSize) - 1;
-                notificationEvents[i] = new System.Threading.AutoResetEvent(false);
-                notificationPositions[i].WaitHandle = notificationEvents[i];
-            }
-            buffer.SetNotificationPositions(notificationPositions);
-
-            lastWriteBufferAreas = new LastWriteBufferAreas(wavFormat.SampleRate, (short)wavFormat.BitsPerSample);
-        }
-
-        public void Reset()
+        /// <summary>
+        /// Конструктор.
+        /// </summary>
+        /// <param name="parent">Handle основного окна.</param>
+        /// <param name="samplesPerSecond">Количество образцов в секунду.</param>
+        public DirectSoundPlayer(IntPtr parent, int samplesPerSecond, int channels = 1, AudioDeviceInfo preferredDeviceInfo = null)
         {
             try
             {
-                bufferAccessible.WaitOne(5000, true);
-
-                if (((BufferStatus)buffer.Status).HasFlag(BufferStatus.BufferLost))
-                {
-                    buffer.Restore();
-                }
-                buffer.Stop();
-                buffer.Write<byte>(new byte[buffer.Capabilities.BufferBytes], 0, LockFlags.None);
-                bufferWritePosition = -1;
-                buffer.Play(0, PlayFlags.Looping);
-            }
-            finally
-            {
-                bufferAccessible.Set();
-            }
-        }
-
-        public void PlayFrame(byte[] frame, int frameLength)
-        {
-            if (((BufferStatus)buffer.Status).HasFlag(BufferStatus.BufferLost))
-            {
-                buffer.Restore();
-            }
-            lastWriteBufferAreas.Clear();
-            int playPosition;
-            int writePosition;
-            buffer.GetCurrentPosition(out playPosition, out writePosition);
-
-            int aheadOfPlay = (bufferWritePosition - playPosition + bufferLength) % bufferLength;
-            int playToWrite = (writePosition - playPosition + bufferLength) % bufferLength;
-            if ((bufferWritePosition == -1) || (aheadOfPlay <= playToWrite) || (aheadOfPlay > bufferLength / 2))
-            {
-                bufferWritePosition = writePosition;
-            }
-            if (frame.Length == frameLength)
-            {
-
-                buffer.Write<byte>(frame, bufferWritePosition, LockFlags.None);
-            }
-            else
-            {
-                byte[] sendFrame = new byte[frameLength];
-                Buffer.BlockCopy(frame, 0, sendFrame, 0, frameLength);
-                buffer.Write<byte>(sendFrame, bufferWritePosition, LockFlags.None);
-            }
-            bufferWritePosition += frameLength;
-            bufferWritePosition %= bufferLength;
-        }
-
-        private void WriteSilence()
-        {
-            byte[] silence = new byte[sectorSize];
-
-            while (true)
-            {
-                System.Threading.WaitHandle[] notify = notificationEvents;
-
-                int sectorIndex = System.Threading.WaitHandle.WaitAny(notify) * sectorSize;
-                DateTime timeStamp = DateTime.Now;
-
-                try
-                {
-                    if (lastWriteBufferAreas.IsAreaDirty(sectorIndex, timeStamp))
-                    {
-                        buffer.Write<byte>(silence, sectorIndex, LockFlags.None);
-                    }
-                }
-                catch
-                {
-                    if (buffer == null)
-                    {
-                        break;
-                    }
-                }
-            }
-        }
-
-        struct LastWriteBufferAreas
-        {
-            private int samplesPerSecond;
-            private short bitsPerSample;
-            private List<WriteBufferArea> bufferAreas;
-            public LastWriteBufferAreas(int samplesPerSecond, short bitsPerSample)
-            {
                 this.samplesPerSecond = samplesPerSecond;
-                this.bitsPerSample = bitsPerSample;
-                this.bufferAreas = new List<WriteBufferArea>();
-            }
+                this.channels = channels;
 
-            public void Clear()
-            {
-
-                lock (bufferAreas)
+                // Guid.Empty means the default renderer; the value stays empty when no device was
+                // preferred or its ID is not a valid GUID.
+                Guid rendererGuid = Guid.Empty;
+                if (preferredDeviceInfo != null) 
                 {
-                    bufferAreas.Clear();
-                }
-            }
-
-            public void AddArea(WriteBufferArea bufferArea)
-            {
-                lock (bufferAreas)
-                {
-                    bufferAreas.Add(bufferArea);
-                }
-            }
-
-            public bool IsAreaDirty(int position, DateTime timeTag)
-            {
-                WriteBufferArea area = null;
-
-                lock (bufferAreas)
-                {
-                    for (int i = 0; i < bufferAreas.Count; ++i)
+                    try
                     {
-                        if (position >= bufferAreas[i].lowBound && position <= bufferAreas[i].highBound)
+                        rendererGuid = new Guid(preferredDeviceInfo.ID);
+                    }
+                    catch (FormatException toGuidEx) // тут мы должны откатиться на default renderer
+                    {
+                        try
                         {
-                            area = bufferAreas[i];
-                            break;
+                            // Logging errors are swallowed so that a failed message format cannot
+                            // stop the fallback to the default renderer.
+                            log.Warn(string.Format(Messages.Log_InvalidGuidFallbackToDefaultRenderer, preferredDeviceInfo.ID), toGuidEx);
+                        }
+                        catch
+                        {
                         }
                     }
                 }
 
-                if (area == null)
-                {
-                    return true;
-                }
-
-                int timeDifferenceInMs = (int)((int)((position - area.lowBound) * 8f / bitsPerSample) * 1000f / samplesPerSecond);
-
-                return (area.timeTag.AddMilliseconds(timeDifferenceInMs) < timeTag);
-            }
-        }
-
-        private class WriteBufferArea
-        {
-            public int lowBound;
-            public int highBound;
-            public DateTime timeTag;
-
-            public WriteBufferArea(int lowBound, int highBound, DateTime timeTag)
-            {
-                this.lowBound = lowBound;
-                this.highBound = highBound;
-                this.timeTag = timeTag;
-            }
-        }
-
-        public void Dispose()
-        {
-            if (silenceWriteThread != null)
-            {
                 try
                 {
-                    silenceWriteThread.Abort();
-                }
-                finally
-                {
-                    silenceWriteThread = null;
-                }
-            }
-
-            if (buffer != null)
-            {
-                try
-                {
-                    buffer.Stop();
-                    buffer.Dispose();
-                }
-                catch { }
-                finally
-                {
-                    buffer = null;
-                }
-            }
-
-            if (notificationPositions != null)
-            {
-                try
-                {
-                    for (int i = 0; i < notificationPositions.Length; i++)
+                    if (rendererGuid != Guid.Empty)
                     {
-                        notificationPositions[i].WaitHandle = null;
+                        device = new DirectSound(rendererGuid);
+
+                    }
+                    else
+                    {
+                        device = new DirectSound();
                     }
                 }
-                catch { }
-                finally
+                catch // если не получилось создать девайс по полученному Guid, то откатываемся на default renderer
                 {
-                    notificationPositions = null;
-                }
-            }
-
-            if (notificationEvents != null)
-            {
-                try
-                {
-                    for (int i = 0; i < notificationEvents.Length; i++)
+                    // Only a failed preferred device falls back; if the default device itself
+                    // fails there is nothing left to try, so the error goes to the outer catch.
+                    if (rendererGuid != Guid.Empty)
                     {
-                        if (notificationEvents[i] != null)
-                            notificationEvents[i].Dispose();
+                        log.WarnFormat(Messages.Log_InvalidDeviceFallbackToDefaultRenderer, preferredDeviceInfo.FriendlyName, preferredDeviceInfo.ID);
+
+                        device = new DirectSound();
+                    }
+                    else
+                    {
+                        throw;
                     }
                 }
-                catch { }
-                finally
+
+                // Must come before buffers are created; the window handle ties the device's
+                // cooperative level to the application window.
+                device.SetCooperativeLevel(parent, CooperativeLevel.Normal);
+
+                soundBuffers.Add(0, new SoundBuffer(device, samplesPerSecond, channels));
+                soundBuffers.Add(1, new SoundBuffer(device, samplesPerSecond, channels));
+
+                foreach (var soundBuffer in soundBuffers.Values)
                 {
-                    notificationEvents = null;
+                    soundBuffer.Volume = volume;
                 }
             }
+            catch (Exception ex)
+            {
+                // Releases whatever was already created, such as the device when buffer creation
+                // fails, before the failure is reported as SoundPlayerInitException.
+                Dispose(); // что бы очистить выделенные ресурсы
 
-            lastWriteBufferAreas.Clear();
-            bufferAccessible.Dispose();
+                throw new SoundPlayerInitException(ex);
+            }
         }
-    }
 
-    /// <summary>
-    /// Перечисление кодов возврата.
-    /// </summary>
-    /// <remarks>
-    /// Перечисление необходимо объявить в связи с отсутствием в SharpDX Adapter.EnumModes.ResultCode.
-    /// </remarks>
-    public static class DirectSoundResult
-    {
+        public void Reset()
+        {
+            lock (InternalDisposeLockObject)
+            {
+                if (IsDisposed != true)
+                {
+                    try
+                    {
+                        foreach (var soundBuffer in soundBuffers.Values)
+                        {
+                            soundBuffer.Reset();
+                        }
+                    }
+                    catch (SharpDX.SharpDXException ex) when (ex.ResultCode == DirectSoundResult.BufferLost)
+                    {
+                        // A lost buffer is rethrown as is, so callers can tell it apart from other
+                        // reset errors and handle it separately.
+                        throw;
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new SoundPlayerResetException(ex);
+                    }
+                }
+            }
+        }
+
         /// <summary>
-        /// The buffer was lost. Call Restore.
-        /// </summary>        
-        public static readonly Result BufferLost = new Result(unchecked((int)0x88780096));
+        /// Воспроизвести звуковой фрагмент.
+        /// </summary>
+        /// <param name="frame">Аудио данные.</param>
+        /// <param name="frameLength">Длина фрагмента.</param>
+        public void PlayFrame(byte[] frame, int frameLength, short streamId = 0)
+        {
+            try
+            {
+                if (IsDisposed != true)
+                {
+                    lock (InternalDisposeLockObject)
+                    {
+                        if (IsDisposed != true)
+                        {
+                            SoundBuffer soundBuffer = null;
+                            
+                            // For example, the first PlayFrame with streamId 5 creates a buffer
+                            // and stores it under 5, and later frames for 5 reuse it.
+                            if (soundBuffers.ContainsKey(streamId))
+                            {
+                                soundBuffer = soundBuffers[streamId];
+                            }
+                            else
+                            {
+                                soundBuffer = new SoundBuffer(device, samplesPerSecond, channels);
+                                soundBuffers.Add(streamId, soundBuffer);
+                                soundBuffer.Volume = volume;
+                            }
+
+                            soundBuffer?.PlayFrame(frame, frameLength);
+                        }
+                    }
+                }
+            }
+            catch (System.Threading.ThreadAbortException)
+            {
+                // Rethrown before the general catch so that a thread abort is not wrapped into
+                // SoundPlayerPlayException.
+                throw;
+            }
+            catch (SharpDX.SharpDXException ex) when (ex.ResultCode == DirectSoundResult.BufferLost)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                throw new SoundPlayerPlayException(ex);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                // Each buffer is disposed in its own try, so a failure is published instead of
+                // thrown, and the remaining buffers and the device are still released.
+                foreach (var soundBuffer in soundBuffers.Values)
+                {
+                    try
+                    {
+                        soundBuffer.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(new DisposeException(soundBuffer.GetType().FullName, ex));
+                    }
+                }
+                soundBuffers.Clear();
+                soundBuffers = null;
+
+                if (device != null)
+                {
+                    try
+                    {
+                        device.Dispose();
+                    }
+                    catch (Exception ex)
+                    {
+                        Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(new DisposeException(device.GetType().FullName, ex));
+                    }
+                    finally
+                    {
+                        device = null;
+                    }
+                }
+            }
+        }
     }
 }
