@@ -13,7 +13,7 @@ namespace Peldatro.DirectShowFilterInterfaces
 		/// </summary>
 		private class TimetagsComparer : IComparer
 		{
-			private int sortOrder = (int)1;
+			private int sortOrder = 1;
 			public TimetagsComparer(int sortOrder)
 			{
 				this.sortOrder = sortOrder;
