@@ -36,7 +36,7 @@ namespace Peldatro.Net
             this.client = client;
             if (client != null)
                 clientEndPoint = client.Client.RemoteEndPoint;
-            bufferSize = (uint)Math.Max(bufferSize, 10 * 1024);
+            bufferSize = Math.Max(bufferSize, 10 * 1024);
             sendBuffer = new SendBuffer(bufferSize);
             sendBuffer.OnFillFreeSendBuffer += sendBuffer_OnFillFreeSendBuffer;
             sendCallback = new AsyncCallback(SendCallback);
