@@ -32,7 +32,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 unsafe
                 {
-                    return codecContext == null ? base.SrcFormat : ((AVCodecID)codecContext->codec_id).ToStreamFormat();
+                    return codecContext == null ? base.SrcFormat : codecContext->codec_id.ToStreamFormat();
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 unsafe
                 {
-                    return ((AVCodecID)(codecContext->codec_id)).ToStreamFormat();
+                    return codecContext->codec_id.ToStreamFormat();
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace Peldatro.FFmpegWrapper
             {
                 unsafe
                 {
-                    return ((AVSampleFormat)codecContext->sample_fmt).ToCommonSampleFormat();
+                    return codecContext->sample_fmt.ToCommonSampleFormat();
                 }
             }
         }

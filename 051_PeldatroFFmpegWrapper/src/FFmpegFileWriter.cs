@@ -312,7 +312,7 @@ namespace Peldatro.FFmpegWrapper
                 if (pData != IntPtr.Zero && dataSize > 0)
                 {
                     pVideoPkt->stream_index = formatContext.VideoStream->index;
-                    pVideoPkt->data = (byte*)(void*)(IntPtr)pData;
+                    pVideoPkt->data = (byte*)(void*)pData;
                     pVideoPkt->size = dataSize;
 
                     if (isKeyFrame)
@@ -428,7 +428,7 @@ namespace Peldatro.FFmpegWrapper
                             if (pData != IntPtr.Zero && encodedSize > 0)
                             {
                                 pAudioPkt->stream_index = this.formatContext.AudioStream->index;
-                                pAudioPkt->data = (byte*)(void*)(IntPtr)pData;
+                                pAudioPkt->data = (byte*)(void*)pData;
                                 pAudioPkt->size = encodedSize;
 
                                 if (!IsFrameWriteGlobalSyncEnabled || frameWriteLock.WaitOne(WRITE_FRAME_LOCK_TIMEOUT_MILLISECONDS))
@@ -459,14 +459,14 @@ namespace Peldatro.FFmpegWrapper
                         pAudioPkt->size = frame.Length;
 
                         if (frame.ContentPtr != IntPtr.Zero)
-                            pAudioPkt->data = (byte*)(void*)(IntPtr)frame.ContentPtr;
+                            pAudioPkt->data = (byte*)(void*)frame.ContentPtr;
                         else if (frame.Content != null)
                         {
                             pData = Marshal.AllocHGlobal(pAudioPkt->size);      // выделяем память в неуправляемой памяти для получения указателя
                             
                             isGetBuffer = true;
                             Marshal.Copy(frame.Content, 0, pData, pAudioPkt->size);      // копируем данные управляемого массива в неуправляемую память
-                            pAudioPkt->data = (byte*)(void*)(IntPtr)pData;
+                            pAudioPkt->data = (byte*)(void*)pData;
                         }
                         else
                             pAudioPkt->size = 0;
@@ -541,7 +541,7 @@ namespace Peldatro.FFmpegWrapper
                         }
                     }
 
-                    if ((IntPtr)(*formatContext.FormatContext).pb != IntPtr.Zero)
+                    if ((*formatContext.FormatContext).pb != IntPtr.Zero)
                     {
                         try
                         {

@@ -598,7 +598,7 @@ namespace Peldatro.FFmpegWrapper
                 // size of 0 divides by 1, which gives 0 ms for rates above 1000 Hz, and
                 // GetFrameDuration then computes the duration. Fewer than one frame per second
                 // gives 1.
-                int framesPerSec = (int)newPipeParams.outSamplesPerSec / (EncoderSamplesPerFrame > 0 ? EncoderSamplesPerFrame : 1);
+                int framesPerSec = newPipeParams.outSamplesPerSec / (EncoderSamplesPerFrame > 0 ? EncoderSamplesPerFrame : 1);
                 EncodedFrameDuration = framesPerSec > 0 ? (1000 / framesPerSec) : 1;
             }
             else {

@@ -420,7 +420,7 @@ namespace Peldatro.FFmpegWrapper
 
 		/// <inheritdoc/>
 		public override unsafe IntPtr DecodeFrameToPtr(IntPtr encodedFramePtr, int encodedFrameLength, bool isKey, out int decodedFrameLength)
-				=> DecodeFrameToPtr((byte*)(IntPtr)encodedFramePtr, encodedFrameLength, isKey, out decodedFrameLength);
+				=> DecodeFrameToPtr((byte*)encodedFramePtr, encodedFrameLength, isKey, out decodedFrameLength);
 
 		/// <inheritdoc/>
 		public override unsafe IntPtr DecodeFrameToPtr(byte[] encodedFrame, int encodedFrameLength, bool isKey, out int decodedFrameLength)
@@ -568,7 +568,7 @@ namespace Peldatro.FFmpegWrapper
 
 							var data = decodedFrame->DataAsArray;
 							for (int i = 0; i < dstImage.Ptr.Length; i++)
-								data[i] = (byte*)(IntPtr)dstImage.Ptr[i];
+								data[i] = (byte*)dstImage.Ptr[i];
 
 							decodedFrame->DataAsArray = data;
 
