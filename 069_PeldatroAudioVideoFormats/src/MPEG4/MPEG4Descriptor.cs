@@ -32,7 +32,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             if ((descrtag == 0x80 || descrtag == 0x81 || descrtag == 0xFE) && offset + 3 <= buffer.Length)
             {
                 extendedDescriptorTypeTagString = new byte[3];
-                System.Buffer.BlockCopy(buffer, (int)offset, extendedDescriptorTypeTagString, 0, 3);
+                System.Buffer.BlockCopy(buffer, offset, extendedDescriptorTypeTagString, 0, 3);
                 offset += extendedDescriptorTypeTagString.Length;
             }
             length = buffer[offset++];

@@ -66,7 +66,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
             streamDependenceFlag = ((buffer[offset] & 0x80) >> 7) == 1;
             URL_Flag = ((buffer[offset] & 0x40) >> 6)==1;
             OCRstreamFlag = ((buffer[offset] & 0x20) >> 5) == 1;
-            streamPriority = (Int32)(buffer[offset++] & 0x1f);
+            streamPriority = buffer[offset++] & 0x1f;
             if (streamDependenceFlag)
             {
                 // The depended-on stream id is read only to move past it and is then discarded.

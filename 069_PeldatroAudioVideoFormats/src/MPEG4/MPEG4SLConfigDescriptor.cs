@@ -110,7 +110,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
 
             Int32 offset = 0;
             // Only the predefined byte is written.
-            data[offset++] = (Byte)predefined;
+            data[offset++] = predefined;
 
             using (MemoryStream mstream = new MemoryStream())
             {
