@@ -89,7 +89,7 @@ namespace Peldatro.RTP
         {
             uint packetPointer = offset;
             // The report count field holds only 5 bits, so 0 to 31.
-            buffer[offset] = (byte)(byte)(version << 6 | ((isPadding ? 1 : 0) << 5) | (reportBlocks.Count & 0x1f));
+            buffer[offset] = (byte)(version << 6 | ((isPadding ? 1 : 0) << 5) | (reportBlocks.Count & 0x1f));
             buffer[++offset] = Convert.ToByte(type);
             // The length bytes are skipped here and written last, once the packet size is known.
             int lengthPointerOffset = (int)++offset;

@@ -60,9 +60,9 @@ namespace Peldatro.RTP {
 
         private uint FromByteArrayToUInt(byte[] buffer, ref uint offset) {
             int res = (buffer[offset] << 24);
-            res |= (int)((buffer[++offset] << 16) & 0x00FF0000);
-            res |= (int)((buffer[++offset] << 8) & 0x0000FF00);
-            res |= (int)(buffer[++offset] & 0x000000FF);
+            res |= (buffer[++offset] << 16) & 0x00FF0000;
+            res |= (buffer[++offset] << 8) & 0x0000FF00;
+            res |= buffer[++offset] & 0x000000FF;
             ++offset;
             return (uint)res;
         }

@@ -163,7 +163,7 @@ namespace Peldatro.RTP
 				
 				if (lastSequenceNumbers.ContainsKey(packet.SSRC))
 				{
-					var lastNumber = (ushort)lastSequenceNumbers[packet.SSRC];
+					var lastNumber = lastSequenceNumbers[packet.SSRC];
 					var number = (ushort)packet.SequenceNumber;
 					var incr = (ushort)(number - lastNumber);
 					if (incr != 1)
