@@ -39,12 +39,12 @@ namespace Peldatro.LibspeexWrapper
 
             // The echo state must exist before the preprocessor is linked to it below.
             echoStatePtr = Libspeex.speex_echo_state_init(FrameSize, FilterLength);
-            Libspeex.speex_echo_ctl(echoStatePtr, (int)Libspeex.SPEEX_ECHO_SET_SAMPLING_RATE, SampleRate);
+            Libspeex.speex_echo_ctl(echoStatePtr, Libspeex.SPEEX_ECHO_SET_SAMPLING_RATE, SampleRate);
 
             preprocessStatePtr = Libspeex.speex_preprocess_state_init(FrameSize, SampleRate);
             // Passes the echo state handle itself as the control value, through the IntPtr
             // overload, so the preprocessor can use the echo canceller's residual echo estimate.
-            Libspeex.speex_preprocess_ctl(preprocessStatePtr, (int)Libspeex.SPEEX_PREPROCESS_SET_ECHO_STATE, echoStatePtr);
+            Libspeex.speex_preprocess_ctl(preprocessStatePtr, Libspeex.SPEEX_PREPROCESS_SET_ECHO_STATE, echoStatePtr);
 
             // Only the output buffer is allocated here; the input and far-end buffers are
             // allocated lazily by the byte[] overload of ProcessFrame, sized from the BufferSize
