@@ -131,8 +131,7 @@ namespace b900Player
             }
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on Dispose \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on Dispose \r\n" + e.Message);
             }
             catch (Exception ex)
             {
@@ -176,8 +175,7 @@ namespace b900Player
             }
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on PlayFrame \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on PlayFrame \r\n" + e.Message);
             }
             catch
             {
@@ -207,8 +205,7 @@ namespace b900Player
             }
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on Pause \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on Pause \r\n" + e.Message);
             }
             catch (Exception ex)
             {
@@ -246,8 +243,7 @@ namespace b900Player
             }
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on Resume \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on Resume \r\n" + e.Message);
             }
             catch (Exception ex)
             {
@@ -328,8 +324,7 @@ namespace b900Player
             }
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on SetPlayWndInvoke \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on SetPlayWndInvoke \r\n" + e.Message);
             }
             catch (Exception ex)
             {
@@ -378,8 +373,7 @@ namespace b900Player
 
             catch (AccessViolationException e)
             {
-                var ex = new Exception("AccessViolationException on GetPicture \r\n" + e.Message);
-                throw ex;
+                throw new Exception("AccessViolationException on GetPicture \r\n" + e.Message);
             }
             catch (Exception ex)
             {
