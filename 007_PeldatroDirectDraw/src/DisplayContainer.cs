@@ -184,8 +184,7 @@ namespace Peldatro.DirectDraw
                         if (ex is Direct3D9Exception)
                         {
                             Direct3D9Exception d3dEx = (Direct3D9Exception)ex;
-                            Exception exc = new Exception(d3dEx.Message + " Error code = " + d3dEx.ResultCode.Code.ToString());
-                            throw exc;
+                            throw new Exception(d3dEx.Message + " Error code = " + d3dEx.ResultCode.Code.ToString());
                         }
                         throw;
                     }
