@@ -427,12 +427,10 @@ namespace VideoSource
             credui.cbSize = Marshal.SizeOf(credui);
 
             //User name
-            int maxUserName = MAX_USER_NAME;
-            StringBuilder usernameBuf = new StringBuilder(maxUserName);
+            StringBuilder usernameBuf = new StringBuilder(MAX_USER_NAME);
 
             //Password
-            int maxPassword = MAX_PASSWORD;
-            StringBuilder passwordBuf = new StringBuilder(maxPassword);
+            StringBuilder passwordBuf = new StringBuilder(MAX_PASSWORD);
 
             //Save-checkbox
             bool save = false;
