@@ -34,8 +34,7 @@ namespace Peldatro.RTP
 
         public bool RemoveReportBlock(RTCPReportBlock reportblock)
         {
-            var result = reportBlocks.Remove(reportblock);
-            return result;
+            return reportBlocks.Remove(reportblock);
         }
 
         public override void ParseData(byte[] buffer, ref uint offset)
