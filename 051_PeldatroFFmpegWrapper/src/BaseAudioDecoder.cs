@@ -14,7 +14,7 @@ namespace Peldatro.FFmpegWrapper
 
         public virtual StreamFormat SrcFormat
         {
-            get { return (StreamFormat)0; }
+            get { return StreamFormat.NONE; }
         }
 
         public virtual int Channels
