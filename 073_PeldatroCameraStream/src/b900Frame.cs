@@ -27,17 +27,17 @@ namespace Peldatro.CameraStream
         /// <summary>
         /// 0x0E and 0x0B count as video, matching the key and delta cases of Type.
         /// </summary>
-        public override bool IsVideo { get { return streamFlag == 0x0E || streamFlag == 0x0B; } }
-        public override bool IsAudio { get { return streamFlag == 0x0D; } }
+        public override bool IsVideo { get { return streamFlag == constant.FRAME_FLAG_VI || streamFlag == constant.FRAME_FLAG_VP; } }
+        public override bool IsAudio { get { return streamFlag == constant.FRAME_FLAG_A; } }
         public override FrameType Type
         {
             get
             {
                 switch (this.streamFlag)
                 {
-                    case 0x0D: return FrameType.Audio;
-                    case 0x0E: return FrameType.VideoI;
-                    case 0x0B: return FrameType.VideoP;
+                    case constant.FRAME_FLAG_A: return FrameType.Audio;
+                    case constant.FRAME_FLAG_VI: return FrameType.VideoI;
+                    case constant.FRAME_FLAG_VP: return FrameType.VideoP;
                     default: return FrameType.Unknown;
                 }
             }
