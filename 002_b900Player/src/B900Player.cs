@@ -163,7 +163,7 @@ namespace b900Player
                 // Reads the frame header straight from the unmanaged buffer; ContentPtr must point
                 // at a valid HV_FRAME_HEAD.
                 HV_FRAME_HEAD fH = (HV_FRAME_HEAD)System.Runtime.InteropServices.Marshal.PtrToStructure(frame.ContentPtr, typeof(HV_FRAME_HEAD));
-                if (isIntraFrameSended || (fH.streamFlag == 14))
+                if (isIntraFrameSended || (fH.streamFlag == constant.FRAME_FLAG_VI))
                 {
                     isIntraFrameSended = true;
                     displayedFramesCount++;
