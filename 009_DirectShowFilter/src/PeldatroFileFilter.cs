@@ -288,7 +288,7 @@ public class PeldatroFileFilter : IFileSourceProperty, IPeldatroFileSourceSettin
 
                     // Only frames whose streamFlag is 0x0e, carrying data, are marked as sync
                     // points for the downstream decoder.
-                    ret = mediaSample.SetSyncPoint((mediaSample.GetActualDataLength() > 0 && frame != null) && (frame.frameHead.streamFlag == 0x0e));
+                    ret = mediaSample.SetSyncPoint((mediaSample.GetActualDataLength() > 0 && frame != null) && (frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VI));
                     DsError.ThrowExceptionForHR(ret);
                 }
                 else

@@ -11,7 +11,7 @@ class b900Constant
     public const int HH5KDECODER_YUV_420 = 2;
     public const int HH5KDECODER_RGB_024 = 3;
     /// <summary>
-    /// Must stay equal to the literals used by CheckExtFlag.
+    /// Markers that open and close an extended frame header; CheckExtFlag checks both.
     /// </summary>
     public const int HH_EXT_HEAD_FLAG = 0x06070809;
     public const int HH_EXT_TAIL_FLAG = 0x0A0B0C0D;

@@ -41,10 +41,9 @@ public struct EXT_FRAME_VIDEO_HEAD
     public UInt32 nTimestamp;
     public UInt32 nEndFlag;
     /// <summary>
-    /// Both start and end markers must match before the header is trusted; the same values appear
-    /// as HH_EXT_HEAD_FLAG and HH_EXT_TAIL_FLAG.
+    /// Both start and end markers must match before the header is trusted.
     /// </summary>
-    public bool CheckExtFlag() { return (nStartFlag == 0x06070809) && (nEndFlag == 0x0A0B0C0D); }
+    public bool CheckExtFlag() { return (nStartFlag == b900Constant.HH_EXT_HEAD_FLAG) && (nEndFlag == b900Constant.HH_EXT_TAIL_FLAG); }
 }
 public struct EXT_FRAME_AUDIO_HEAD
 {
@@ -54,5 +53,5 @@ public struct EXT_FRAME_AUDIO_HEAD
     public EXT_FRAME_AUDIO szFrameInfo;
     public UInt32 nTimestamp;
     public UInt32 nEndFlag;
-    public bool CheckExtFlag() { return (nStartFlag == 0x06070809) && (nEndFlag == 0x0A0B0C0D); }
+    public bool CheckExtFlag() { return (nStartFlag == b900Constant.HH_EXT_HEAD_FLAG) && (nEndFlag == b900Constant.HH_EXT_TAIL_FLAG); }
 }

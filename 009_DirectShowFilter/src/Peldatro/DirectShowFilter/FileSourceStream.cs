@@ -288,7 +288,7 @@ namespace Peldatro.DirectShowFilter
 
 					// Skips every video frame before the first frame with flag 14. The indexes are
 					// cleared because ReadFrame adds to them while skipping.
-					while (frame != null && frame.frameHead.streamFlag != 14)
+					while (frame != null && frame.frameHead.streamFlag != b900Constant.FRAME_FLAG_VI)
 					{
 						this.firstFramePosition = this.nextAudioFramePosition = this.stream.Position;
 
@@ -367,7 +367,7 @@ namespace Peldatro.DirectShowFilter
 					Marshal.Copy(header, 0, handle, header.Length);
 					frameHeader = (HV_FRAME_HEAD)(Marshal.PtrToStructure(handle, typeof(HV_FRAME_HEAD)));
 
-					if (frameHeader.streamFlag == 14 || frameHeader.streamFlag == 11)
+					if (frameHeader.streamFlag == b900Constant.FRAME_FLAG_VI || frameHeader.streamFlag == b900Constant.FRAME_FLAG_VP)
 					{
 						videoFramesCount++;
 
@@ -380,7 +380,7 @@ namespace Peldatro.DirectShowFilter
 
 						this.videoFramesPositions.Add(cur);
 
-						if (frameHeader.streamFlag == 14)
+						if (frameHeader.streamFlag == b900Constant.FRAME_FLAG_VI)
 						{
 							IVideoFramesPositions.Add(cur);	
 						}
@@ -536,9 +536,9 @@ namespace Peldatro.DirectShowFilter
 						}
 
 						if (((frameType == FrameRequestType.TopVideo || frameType == FrameRequestType.NextVideo) && 
-							(frame.frameHead.streamFlag == 14 || frame.frameHead.streamFlag == 11)) || 
+							(frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VI || frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VP)) || 
 							((frameType == FrameRequestType.TopAudio || frameType == FrameRequestType.NextAudio) && 
-							(frame.frameHead.streamFlag == 13)))
+							(frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_A)))
 						{
 							break;
 						}
@@ -608,7 +608,7 @@ namespace Peldatro.DirectShowFilter
 					return null;
 				}
 
-				if(frame.frameHead.streamFlag == 14 || frame.frameHead.streamFlag == 11)
+				if(frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VI || frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VP)
 				{
 					Marshal.FreeHGlobal(handle);
 					handle = IntPtr.Zero;
@@ -636,13 +636,13 @@ namespace Peldatro.DirectShowFilter
 					{
 						videoFramesPositions.Add(position);
 
-						if (frame.frameHead.streamFlag == 14)
+						if (frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_VI)
 						{
 							IVideoFramesPositions.Add(position);
 						}
 					}
 				}
-				else if(frame.frameHead.streamFlag == 13)
+				else if(frame.frameHead.streamFlag == b900Constant.FRAME_FLAG_A)
 				{
 					Marshal.FreeHGlobal(handle);
 					handle = IntPtr.Zero;
@@ -737,19 +737,19 @@ namespace Peldatro.DirectShowFilter
 				// oneFlag and streamFlag set.
 				if (frameType == FrameRequestType.BottomAudio)
 				{
-					frameHeader.streamFlag = 13;
+					frameHeader.streamFlag = b900Constant.FRAME_FLAG_A;
 					Marshal.StructureToPtr(frameHeader, handle, true);
 					temp = new byte[4];
 					Marshal.Copy(handle, temp, 0, temp.Length);
 				}
 				else
 				{
-					frameHeader.streamFlag = 14;
+					frameHeader.streamFlag = b900Constant.FRAME_FLAG_VI;
 					Marshal.StructureToPtr(frameHeader, handle, true);
 					temp = new byte[4];
 					Marshal.Copy(handle, temp, 0, temp.Length);
 
-					frameHeader.streamFlag = 11;
+					frameHeader.streamFlag = b900Constant.FRAME_FLAG_VP;
 					Marshal.StructureToPtr(frameHeader, handle, true);
 					tempext = new byte[4];
 					Marshal.Copy(handle, tempext, 0, tempext.Length);
