@@ -55,15 +55,15 @@ namespace Peldatro.RTSP {
 
 					}
 					else {
-						int Ind = line.IndexOf(":");
+						int colonIndex = line.IndexOf(":");
 
-						if(Ind > -1) {
-							string key = line.Substring(0, Ind).Trim();
+						if(colonIndex > -1) {
+							string key = line.Substring(0, colonIndex).Trim();
 
 							// When a header repeats, the first value is kept and later ones are
 							// dropped.
 							if(!this.content.ContainsKey(key))
-								this.content.Add(key, line.Substring(Ind + 1).Trim()); // Ключевое слово, значение
+								this.content.Add(key, line.Substring(colonIndex + 1).Trim()); // Ключевое слово, значение
 						}
 					}
 

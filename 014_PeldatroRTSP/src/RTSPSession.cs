@@ -580,7 +580,7 @@ namespace Peldatro.RTSP
 
                     cseq++;
                     request = "OPTIONS " + sourceUri + " RTSP/1.0\r\nCSeq: " + cseq + "\r\n" + userAgent + "\r\n\r\n";
-                    int t = 0;        
+                    int attempt = 0;        
                     // OPTIONS is tried up to five times, but only socket errors are retried; any
                     // other error, including a non-200 reply, fails at once.
                     while (true)
@@ -610,7 +610,7 @@ namespace Peldatro.RTSP
                         }
                         catch (SocketException)
                         {
-                            if (++t > 4) 
+                            if (++attempt > 4) 
                                 throw;
                         }
                         catch (Exception ex)
@@ -879,14 +879,14 @@ namespace Peldatro.RTSP
                 if (idx != -1)
                 {
                     svrPort = svrPort.Substring(idx + 12); //12 - количество символов в 'server_port='
-                    int idx1 = svrPort.IndexOf(';');
-                    if (idx1 > 0)
-                        svrPort = svrPort.Substring(0, idx1);
-                    string[] svrPortSlitted = svrPort.Split('-');
-                    if (svrPortSlitted.Length > 1)
+                    int semicolonIndex = svrPort.IndexOf(';');
+                    if (semicolonIndex > 0)
+                        svrPort = svrPort.Substring(0, semicolonIndex);
+                    string[] svrPortRange = svrPort.Split('-');
+                    if (svrPortRange.Length > 1)
                     {
-                        int firstPort = Convert.ToInt32(svrPortSlitted[0]);
-                        int lastPort = Convert.ToInt32(svrPortSlitted[1]);
+                        int firstPort = Convert.ToInt32(svrPortRange[0]);
+                        int lastPort = Convert.ToInt32(svrPortRange[1]);
                         // Only the lower bound of the first port and the upper bound of the last
                         // are checked, and a reversed range adds nothing.
                         if (firstPort >= IPEndPoint.MinPort && lastPort <= IPEndPoint.MaxPort)
