@@ -60,16 +60,16 @@ namespace Peldatro.Net
             {
                 try
                 {
-                    int c = contentLength > -1 ? contentLength : buffer.Length;
-                    stream.Write(buffer, 0, c);
+                    int count = contentLength > -1 ? contentLength : buffer.Length;
+                    stream.Write(buffer, 0, count);
                 }
                 catch (ThreadAbortException) { throw; }
                 catch(Exception ex)
                 {
                     this.CheckDisposed(true);
                     string errCode = "";
-                    if (ex is SocketException ox)
-                        errCode = ox.SocketErrorCode.ToString();
+                    if (ex is SocketException socketException)
+                        errCode = socketException.SocketErrorCode.ToString();
                     throw new SendDataException(ClientEndPoint, ex, errCode);
                 }
             }
@@ -96,8 +96,8 @@ namespace Peldatro.Net
                         writeTimeoutCancellationTokenSource = cts;
                         writeEndTime = DateTime.Now.AddMilliseconds(stream.WriteTimeout);
                         writeTimeoutTimer.Change(stream.WriteTimeout, Timeout.Infinite);
-                        int c = contentLength > -1 ? contentLength : buffer.Length;
-                        await stream.WriteAsync(buffer, 0, c, cts.Token).ConfigureAwait(false);
+                        int count = contentLength > -1 ? contentLength : buffer.Length;
+                        await stream.WriteAsync(buffer, 0, count, cts.Token).ConfigureAwait(false);
                         writeTimeoutCancellationTokenSource = null;
                         writeEndTime = DateTime.MaxValue;
                     }
@@ -120,8 +120,8 @@ namespace Peldatro.Net
                     if (!IsDisposed)
                     {
                         string errCode = "";
-                        if (ex is SocketException ox)
-                            errCode = ox.SocketErrorCode.ToString();
+                        if (ex is SocketException socketException)
+                            errCode = socketException.SocketErrorCode.ToString();
                         throw new SendDataException(ClientEndPoint, ex, errCode);
                     }
                 }
