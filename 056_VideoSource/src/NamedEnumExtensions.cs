@@ -102,11 +102,11 @@ namespace VideoSource
             NameAttribute result = null;
             try
             {
-                var t = typeof (NameAttribute);
+                var attributeType = typeof (NameAttribute);
                 // A combined flags value or an undefined number has no matching member, so the
                 // index throws and is caught below.
-                result = (NameAttribute) value.GetType().GetMember(str)[0].GetCustomAttributes(t, false)
-                    .FirstOrDefault(a => a.GetType() == t);
+                result = (NameAttribute) value.GetType().GetMember(str)[0].GetCustomAttributes(attributeType, false)
+                    .FirstOrDefault(a => a.GetType() == attributeType);
             }
             catch (Exception ex)
             {
@@ -139,12 +139,12 @@ namespace VideoSource
             string str = value.ToString();
             try
             {
-                var t = typeof (NameAttribute);
-                var o = value.GetType().GetMember(str)[0].GetCustomAttributes(t, false)
-                    .FirstOrDefault(a => a.GetType() == t);
-                if (o != null)
+                var attributeType = typeof (NameAttribute);
+                var attribute = value.GetType().GetMember(str)[0].GetCustomAttributes(attributeType, false)
+                    .FirstOrDefault(a => a.GetType() == attributeType);
+                if (attribute != null)
                 {
-                    var resKey = ((NameAttribute) o).Name;
+                    var resKey = ((NameAttribute) attribute).Name;
                     var resValue = Messages.ResourceManager.GetString(resKey);
                     if (resValue != null)
                     {
