@@ -859,9 +859,9 @@ namespace Peldatro.AudioVideoFormats.AAC
 				ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 3); //3
 				if (window_sequence != WindowSequence.EIGHT_SHORT_SEQUENCE)
 				{
-					byte tmp2 = (byte)Math.Min(max_sfb, MAX_LTP_LONG_SFB);
-					bool[] used = new bool[tmp2];
-					for (int i = 0; i < tmp2; i++)
+					byte ltpLongSfbCount = (byte)Math.Min(max_sfb, MAX_LTP_LONG_SFB);
+					bool[] used = new bool[ltpLongSfbCount];
+					for (int i = 0; i < ltpLongSfbCount; i++)
 					{
 						used[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
 					}

@@ -246,10 +246,10 @@ namespace Peldatro.AudioVideoFormats.H264
                 {
                     pic_size_in_map_units_minus1 = (int)ByteController.Exp_Golomb_Coded_Value(data, byteOffset, ref bitOffset);
 
-                    int u = (int)Math.Ceiling(Math.Log((long)num_slice_groups_minus1 + 1, 2));
+                    int sliceGroupIdBits = (int)Math.Ceiling(Math.Log((long)num_slice_groups_minus1 + 1, 2));
 
                     if (!IsWithinData(data, dataLength, byteOffset, bitOffset,
-                            ((long)pic_size_in_map_units_minus1 + 1) * Math.Max(u, 1)))
+                            ((long)pic_size_in_map_units_minus1 + 1) * Math.Max(sliceGroupIdBits, 1)))
                     {
                         return;
                     }
@@ -258,7 +258,7 @@ namespace Peldatro.AudioVideoFormats.H264
 
                     for (int i = 0; i <= pic_size_in_map_units_minus1; i++)
                     {
-                        slice_group_id[i] = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, u);
+                        slice_group_id[i] = (byte)ByteController.ReadBits(data, byteOffset, ref bitOffset, sliceGroupIdBits);
                     }
                 }
             }
