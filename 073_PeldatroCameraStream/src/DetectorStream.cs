@@ -582,9 +582,9 @@ namespace Peldatro.CameraStream
                         {
                             if (!IsDisposed)
                             {
-                                var t = sender as System.Timers.Timer;
-                                if (t != null)
-                                    t.Start();
+                                var timer = sender as System.Timers.Timer;
+                                if (timer != null)
+                                    timer.Start();
                             }
                         }
                     }

@@ -222,8 +222,8 @@ namespace Peldatro.CameraStream
                 avg = sizes.ElementAt((int)Math.Floor(sizes.Count() / 2d));
             else
             {
-                int e = sizes.Count() / 2;
-                avg = (sizes.ElementAt(e) + sizes.ElementAt(e - 1)) / 2;
+                int middle = sizes.Count() / 2;
+                avg = (sizes.ElementAt(middle) + sizes.ElementAt(middle - 1)) / 2;
             }
 
             return avg;
