@@ -111,16 +111,16 @@ namespace Peldatro.RTP
             ssrcs[packet.SSRC].highestReceivedPacketSequenceNumber = Math.Max(ssrcs[packet.SSRC].highestReceivedPacketSequenceNumber, packet.SequenceNumber);
             if (ssrcs[packet.SSRC].packetTimestamp != packet.Timestamp && clockRates != null && clockRates.ContainsKey(packet.PayloadType) && clockRates[packet.PayloadType] > 0)
             {
-                int d = (int) ((uint) ((DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000.0))
+                int transit = (int) ((uint) ((DateTime.Now - sessionStartTime).TotalMilliseconds * (clockRates[packet.PayloadType] / 1000.0))
                                - packet.Timestamp);
                 if (ssrcs[packet.SSRC].packetTimestamp != 0)
                 {
-                    ssrcs[packet.SSRC].interarrivalJitter += 0.0625 * (Math.Abs(d - ssrcs[packet.SSRC].packetTransit) -
+                    ssrcs[packet.SSRC].interarrivalJitter += 0.0625 * (Math.Abs(transit - ssrcs[packet.SSRC].packetTransit) -
                                                                        ssrcs[packet.SSRC].interarrivalJitter);
                 }
 
                 ssrcs[packet.SSRC].packetTimestamp = packet.Timestamp;
-                ssrcs[packet.SSRC].packetTransit = d;
+                ssrcs[packet.SSRC].packetTransit = transit;
             }
             }
 
