@@ -668,14 +668,14 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 	{
 			try
 			{
-				long d = (this.audioFrameProcessingTotalCount - this.beforeAudioFrameProcessingCount);
+				long framesSinceLastTick = (this.audioFrameProcessingTotalCount - this.beforeAudioFrameProcessingCount);
 				// The rate is smoothed as the mean of the previous rate and the new per-second
 				// count. For example, 20 and 30 give 25. A rate of 0 takes the new count as it is.
-				this.audioFrameProcessingRate = (int)(this.audioFrameProcessingRate == 0 ? d : (this.audioFrameProcessingRate + d) / 2);
+				this.audioFrameProcessingRate = (int)(this.audioFrameProcessingRate == 0 ? framesSinceLastTick : (this.audioFrameProcessingRate + framesSinceLastTick) / 2);
 				this.beforeAudioFrameProcessingCount = this.audioFrameProcessingTotalCount;
 
-				d = (this.audioFrameReceptTotalCount - this.beforeAudioFrameReceptCount);
-				this.audioFrameReceptRate = (int)(this.audioFrameReceptRate == 0 ? d : (this.audioFrameReceptRate + d) / 2);
+				framesSinceLastTick = (this.audioFrameReceptTotalCount - this.beforeAudioFrameReceptCount);
+				this.audioFrameReceptRate = (int)(this.audioFrameReceptRate == 0 ? framesSinceLastTick : (this.audioFrameReceptRate + framesSinceLastTick) / 2);
 				this.beforeAudioFrameReceptCount = this.audioFrameReceptTotalCount;
 			}
 			catch (System.Exception ex)
@@ -688,14 +688,14 @@ public class PeldatroFrameFilter:IFrameSourceSetting,IDisposable
 	{
 			try
 			{
-				long d = (this.videoFrameProcessingTotalCount - this.beforeVideoFrameProcessingCount);
+				long framesSinceLastTick = (this.videoFrameProcessingTotalCount - this.beforeVideoFrameProcessingCount);
 				// This uses the same smoothing as the audio rate. It is applied to frames handed
 				// out and to frames received.
-				this.videoFrameProcessingRate = (int)(this.videoFrameProcessingRate == 0 ? d : (this.videoFrameProcessingRate + d) / 2);
+				this.videoFrameProcessingRate = (int)(this.videoFrameProcessingRate == 0 ? framesSinceLastTick : (this.videoFrameProcessingRate + framesSinceLastTick) / 2);
 				this.beforeVideoFrameProcessingCount = this.videoFrameProcessingTotalCount;
 
-				d = (this.videoFrameReceptTotalCount - this.beforeVideoFrameReceptCount);
-				this.videoFrameReceptRate = (int)(this.videoFrameReceptRate == 0 ? d : (this.videoFrameReceptRate + d) / 2);
+				framesSinceLastTick = (this.videoFrameReceptTotalCount - this.beforeVideoFrameReceptCount);
+				this.videoFrameReceptRate = (int)(this.videoFrameReceptRate == 0 ? framesSinceLastTick : (this.videoFrameReceptRate + framesSinceLastTick) / 2);
 				this.beforeVideoFrameReceptCount = this.videoFrameReceptTotalCount;
 			}
 			catch (System.Exception ex)
