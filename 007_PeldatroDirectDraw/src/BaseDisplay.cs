@@ -266,13 +266,13 @@ namespace Peldatro.DirectDraw
                     parent.Resize += new System.EventHandler(parent_Resize);
                     parent.Move += new System.EventHandler(parent_Move);
 
-                    Control parent2 = parent.Parent;
+                    Control ancestor = parent.Parent;
 
-                    while (parent2 != null)
+                    while (ancestor != null)
                     {
-                        parent2.Move += new System.EventHandler(parent_Move);
+                        ancestor.Move += new System.EventHandler(parent_Move);
 
-                        parent2 = parent2.Parent;
+                        ancestor = ancestor.Parent;
                     }
                 }
 
@@ -316,13 +316,13 @@ namespace Peldatro.DirectDraw
                 parent.Resize -= new System.EventHandler(parent_Resize);
                 parent.Move -= new System.EventHandler(parent_Move);
 
-                Control parent2 = parent.Parent;
+                Control ancestor = parent.Parent;
 
-                while (parent2 != null)
+                while (ancestor != null)
                 {
-                    parent2.Move -= new System.EventHandler(parent_Move);
+                    ancestor.Move -= new System.EventHandler(parent_Move);
 
-                    parent2 = parent2.Parent;
+                    ancestor = ancestor.Parent;
                 }
 
                 displayControl = null;
