@@ -12,7 +12,7 @@ namespace Peldatro.Net
         static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         protected ConcurrentQueue<TcpClient> connectionQueue;
-        protected ManualResetEventSlim connectionEqueued;
+        protected ManualResetEventSlim connectionEnqueued;
         protected List<TcpListener> listeners = new List<TcpListener>();
 
         /// <summary>	Receive state for port listening </summary>
@@ -52,10 +52,10 @@ namespace Peldatro.Net
             }
         }
 
-        public ListenerBase(int port, ConcurrentQueue<TcpClient> connectionQueue, ManualResetEventSlim connectionEqueued = null, IPAddress hostIp = null)
+        public ListenerBase(int port, ConcurrentQueue<TcpClient> connectionQueue, ManualResetEventSlim connectionEnqueued = null, IPAddress hostIp = null)
         {
             this.connectionQueue = connectionQueue;
-            this.connectionEqueued = connectionEqueued;
+            this.connectionEnqueued = connectionEnqueued;
 
             if (hostIp == null)
             {
@@ -141,7 +141,7 @@ namespace Peldatro.Net
                     if (tcpClient != null)
                     {
                         connectionQueue?.Enqueue(tcpClient);
-                        connectionEqueued?.Set();
+                        connectionEnqueued?.Set();
 
 						if (log.IsDebugEnabled)
 							try { log.DebugFormat(LogMessages.Log_AddedRequestToQueue, tcpClient?.Client?.RemoteEndPoint, connectionQueue?.Count ?? 0); } catch { }

@@ -86,7 +86,7 @@ namespace Peldatro.Net
 		/// <param name="timeout">  	Timeout. </param>
 		/// <param name="pingTimeout">	(Optional) The ping timeout. </param>
 
-		public async Task<System.Net.NetworkInformation.PingReply> SendAysnc(String hostAddress, Int32 timeout, Int32 pingTimeout = 0)
+		public async Task<System.Net.NetworkInformation.PingReply> SendAsync(String hostAddress, Int32 timeout, Int32 pingTimeout = 0)
 		{
             IPAddress address = null;
             try

@@ -26,12 +26,12 @@ namespace Peldatro.Net
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger( typeof( NetUtils ) );
         #endregion private static readonly log4net.ILog log - log
 
-        #region private static int errorGetUDPPortTryesCount
+        #region private static int errorGetUDPPortTriesCount
         /// <summary>
         /// счетчик попыток запроса UDP порта в течении времени минимального логгирования ошибок GetUDPPort
         /// </summary>
-        private static int errorGetUDPPortTryesCount = 0;
-        #endregion private static int errorGetUDPPortTryesCount
+        private static int errorGetUDPPortTriesCount = 0;
+        #endregion private static int errorGetUDPPortTriesCount
 
         #region private static DateTime lastUDPPortGetErrorsLogTime
         /// <summary>
@@ -260,7 +260,7 @@ namespace Peldatro.Net
                     }
                     else
                     {
-                        errorGetUDPPortTryesCount++;
+                        errorGetUDPPortTriesCount++;
                         startSearchPort = i = i + 1;
                         if ( firstPortMultiple > 1 )
                         {
@@ -290,16 +290,16 @@ namespace Peldatro.Net
             //Много логгирования - спам.
             //В случае каждой ошибки в логах, нужной информации не увидишь, поэтому
             //узнаем только, сколько ошибок произошло, как часто это происходит
-            if ( errorGetUDPPortTryesCount > 0 )
+            if ( errorGetUDPPortTriesCount > 0 )
             {
                 if ( ( DateTime.Now - lastUDPPortGetErrorsLogTime ).TotalMinutes >= 5 )
                 {
                     if ( log.IsDebugEnabled )
                     {
-                        log.Debug( string.Format( LogMessages.Log_GetUdpPortErrorStatistic, errorGetUDPPortTryesCount, ( startSearchPort + count ) ) );
+                        log.Debug( string.Format( LogMessages.Log_GetUdpPortErrorStatistic, errorGetUDPPortTriesCount, ( startSearchPort + count ) ) );
                     }
                     lastUDPPortGetErrorsLogTime = DateTime.Now;
-                    errorGetUDPPortTryesCount = 0;
+                    errorGetUDPPortTriesCount = 0;
                 }
             }
             return startSearchPort;

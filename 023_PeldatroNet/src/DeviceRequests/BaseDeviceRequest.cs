@@ -218,11 +218,11 @@ public abstract class BaseDeviceRequest
 
             OnInnerRequestInitializing(state);
 
-            RequestCompletionStatus innerRequestCompetionStatus;
+            RequestCompletionStatus innerRequestCompletionStatus;
             try
             {
                 bool completed = DoRun(state, token);
-                innerRequestCompetionStatus = completed ? RequestCompletionStatus.Success : RequestCompletionStatus.Cancel;
+                innerRequestCompletionStatus = completed ? RequestCompletionStatus.Success : RequestCompletionStatus.Cancel;
                 if (RequestParams.PublishExceptions)
                     exceptionHandler.Reset();
             }
@@ -231,25 +231,25 @@ public abstract class BaseDeviceRequest
                 if (RequestParams.PublishExceptions)
                     exceptionHandler.HandleException(new RequestNetworkErrorException(this, ex));
 
-                innerRequestCompetionStatus = RequestCompletionStatus.Error;
+                innerRequestCompletionStatus = RequestCompletionStatus.Error;
                 error = ex;
                 state.ErrorCount++;
             }
 
-            if (innerRequestCompetionStatus == RequestCompletionStatus.Cancel)
+            if (innerRequestCompletionStatus == RequestCompletionStatus.Cancel)
             {
                 OnInnerRequestCompleted(state, RequestCompletionStatus.Cancel);
                 break;
             }
 
-            if (innerRequestCompetionStatus == RequestCompletionStatus.Error)
+            if (innerRequestCompletionStatus == RequestCompletionStatus.Error)
             {
                 OnInnerRequestCompleted(state, RequestCompletionStatus.Error, error);
                 if (!RequestParams.RestartOnError)
                     break;
             }
 
-            if (innerRequestCompetionStatus == RequestCompletionStatus.Success)
+            if (innerRequestCompletionStatus == RequestCompletionStatus.Success)
             {
                 OnInnerRequestCompleted(state, RequestCompletionStatus.Success);
                 if (!RequestParams.RestartOnSuccess)
