@@ -496,7 +496,7 @@ namespace Peldatro.Player
 					throw new NotSupportedException(string.Format(ErrorMessages.TitlePixFormatIsNotSupport, framePixFormat));
 				}
 
-				if (!IsNeedDrowTitle())
+				if (!IsNeedDrawTitle())
 				{
 					return;
 				}
@@ -603,7 +603,7 @@ namespace Peldatro.Player
 			}
 		}
 
-		protected virtual bool IsNeedDrowTitle()
+		protected virtual bool IsNeedDrawTitle()
 		{
 			return osdSettings != null &&
 				(osdSettings.IsDateShow ||
@@ -626,7 +626,7 @@ namespace Peldatro.Player
 				throw new NotSupportedException(string.Format(ErrorMessages.TitlePixFormatIsNotSupport, args.PixelFormat));
 			}
 
-			if (!IsNeedDrowTitle())
+			if (!IsNeedDrawTitle())
 			{
 				return;
 			}

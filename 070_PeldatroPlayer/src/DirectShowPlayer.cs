@@ -138,7 +138,7 @@ namespace Peldatro.Player
             }
         }
 
-        private bool isIFrameRecieved = false;
+        private bool isIFrameReceived = false;
 
         private List<Frame> framePool = new List<Frame>();
         private int framePoolMaxSize = 4;
@@ -475,8 +475,8 @@ namespace Peldatro.Player
 
             #region Put frame into the queue
             if (frame.Type == FrameType.VideoI)
-                isIFrameRecieved = true;
-            if (!isIFrameRecieved)
+                isIFrameReceived = true;
+            if (!isIFrameReceived)
                 return;
 
             Frame newFrame = GetFreeFrame();
@@ -484,10 +484,10 @@ namespace Peldatro.Player
             {
                 ClearFrameQueue();
 
-                if (!isIFrameRecieved && frame.Type != FrameType.VideoI)
+                if (!isIFrameReceived && frame.Type != FrameType.VideoI)
                     return;
 
-                isIFrameRecieved = true;
+                isIFrameReceived = true;
 
                 newFrame = GetFreeFrame();
             }
@@ -530,7 +530,7 @@ namespace Peldatro.Player
                     }
 
                     if (frameQueue.Count == 0)
-                        isIFrameRecieved = false;
+                        isIFrameReceived = false;
                 }
             }
             catch (Exception ex)

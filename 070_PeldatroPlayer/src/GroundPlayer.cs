@@ -313,9 +313,9 @@ namespace Peldatro.Player
                 pictureOffsetTop = Convert.ToUInt32(dstArea.Y);
                 // The right and bottom offsets are how far the scaled picture overshoots the shown
                 // area. Convert.ToUInt32 throws OverflowException on negative values, so
-                // SecireFromRoundError turns a rounding shortfall of up to one pixel into 0.
-                pictureOffsetRight = Convert.ToUInt32(SecireFromRoundError(dstSize.Width, dstArea.Right));
-                pictureOffsetBottom = Convert.ToUInt32(SecireFromRoundError(dstSize.Height, dstArea.Bottom));
+                // SecureFromRoundError turns a rounding shortfall of up to one pixel into 0.
+                pictureOffsetRight = Convert.ToUInt32(SecureFromRoundError(dstSize.Width, dstArea.Right));
+                pictureOffsetBottom = Convert.ToUInt32(SecureFromRoundError(dstSize.Height, dstArea.Bottom));
 
                 string scaleMessage = string.Empty;
                 if (IsScaleShow)
@@ -339,7 +339,7 @@ namespace Peldatro.Player
         /// <summary>
         /// Example: 640 - 640.6 = -0.6 returns 0, while -1.5 is returned unchanged.
         /// </summary>
-        private static float SecireFromRoundError(float value1, float value2)
+        private static float SecureFromRoundError(float value1, float value2)
         {
             float result = value1 - value2;
             if (result < 0 && result >= -1)
@@ -2092,9 +2092,9 @@ namespace Peldatro.Player
                 packedImage.Stride, PixelFormat.Format32bppRgb, packedImage.Ptr);
         }
 
-        protected override bool IsNeedDrowTitle()
+        protected override bool IsNeedDrawTitle()
         {
-            return base.IsNeedDrowTitle() || IsScaleShow;
+            return base.IsNeedDrawTitle() || IsScaleShow;
         }
 
         /// <summary>
