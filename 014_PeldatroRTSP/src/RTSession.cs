@@ -326,7 +326,7 @@ namespace Peldatro.RTSP {
 
 						// The compound packet always carries a report block followed by an SDES
 						// chunk carrying this receiver's SSRC.
-						sdes.AddChank(sdesChunk);
+						sdes.AddChunk(sdesChunk);
 						compoundPacket.AddPacket(sdes);
 					}
 					catch (Exception generalException) {

@@ -13,7 +13,7 @@ namespace Peldatro.RTP
         /// <summary>
         /// Returns the live list, so changes made by callers alter what is serialized.
         /// </summary>
-        public List<RTCPReportBlock> ReportBloks
+        public List<RTCPReportBlock> ReportBlocks
         {
             get { return reportBlocks; }
         }

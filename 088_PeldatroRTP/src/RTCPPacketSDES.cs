@@ -14,7 +14,7 @@ namespace Peldatro.RTP
             type = RTCPType.SDES;
         }
 
-        public void AddChank(RTCPSDESChunk chunk)
+        public void AddChunk(RTCPSDESChunk chunk)
         {
             chunks.Add(chunk);
         }

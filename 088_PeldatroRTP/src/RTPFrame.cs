@@ -336,32 +336,32 @@ namespace Peldatro.RTP
 
 			bool returnVal = true;
 
-			uint previusPacketSN = uint.MaxValue;
+			uint previousPacketSN = uint.MaxValue;
 			uint packetDistance;
 
 			foreach (RTPPacket p in packetQueue.Values)
 			{
-				if (previusPacketSN != uint.MaxValue && p.SequenceNumber > 0)
+				if (previousPacketSN != uint.MaxValue && p.SequenceNumber > 0)
 				{
-					packetDistance = p.SequenceNumber - previusPacketSN;
+					packetDistance = p.SequenceNumber - previousPacketSN;
 					if (packetDistance > 1)
 					{
 						returnVal = false;
 						string missingPacketSNRange = "";
 						if (packetDistance == 2)
 						{
-							missingPacketSNRange = ((int)previusPacketSN + 1).ToString();
+							missingPacketSNRange = ((int)previousPacketSN + 1).ToString();
 						}
 						else
 						{
-							missingPacketSNRange = ((int)previusPacketSN + 1).ToString() + "-" + ((int)p.SequenceNumber - 1).ToString();
+							missingPacketSNRange = ((int)previousPacketSN + 1).ToString() + "-" + ((int)p.SequenceNumber - 1).ToString();
 						}
 
 						frameError.Add(new LogSequenceNumberMissingException(connParams.ip, SSRC, missingPacketSNRange));
 					}
 				}
 
-				previusPacketSN = p.SequenceNumber;
+				previousPacketSN = p.SequenceNumber;
 			}
 
 			isLost = isLost || !returnVal;

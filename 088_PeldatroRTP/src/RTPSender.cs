@@ -13,7 +13,7 @@ namespace Peldatro.RTP
 		public RtpUdpParticipant RtpParticipant { get; private set; }
 		private uint lastSequenceNumber;
 		private uint totalByteCount;
-		private AutoResetEvent channelBussy = new AutoResetEvent(true);
+		private AutoResetEvent channelBusy = new AutoResetEvent(true);
 		private RTPPacket packet = new RTPPacket();
 		private byte[] buffer = new byte[1024];
 		private uint buffLength;
@@ -36,7 +36,7 @@ namespace Peldatro.RTP
 		{
 			if (RtpParticipant.RtpSocket != null && RtpParticipant.RemoteRtpEndPoint != null)
 			{
-				channelBussy.WaitOne();
+				channelBusy.WaitOne();
 				try
 				{
 					packet.Data = content;
@@ -59,7 +59,7 @@ namespace Peldatro.RTP
 				}
 				finally
 				{
-					channelBussy.Set();
+					channelBusy.Set();
 				}
 			}
 		}
@@ -68,7 +68,7 @@ namespace Peldatro.RTP
 		{
 			if (RtpParticipant.RtpSocket != null && RtpParticipant.RemoteRtpEndPoint != null)
 			{
-				channelBussy.WaitOne();
+				channelBusy.WaitOne();
 				try
 				{
 					packet.Data = content;
@@ -91,7 +91,7 @@ namespace Peldatro.RTP
 				}
 				finally
 				{
-					channelBussy.Set();
+					channelBusy.Set();
 				}
 			}
 		}

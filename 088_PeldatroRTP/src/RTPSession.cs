@@ -284,9 +284,9 @@ namespace Peldatro.RTP
                     try
                     {
                         var sdes = new RTCPPacketSDES();
-                        var chanck = new RTCPSDESChunk();
-                        chanck.SSRC = receiver.SSRC;
-                        sdes.AddChank(chanck);
+                        var chunk = new RTCPSDESChunk();
+                        chunk.SSRC = receiver.SSRC;
+                        sdes.AddChunk(chunk);
                         rtcpPacket.AddPacket(sdes);
                     }
                     catch (Exception e)

@@ -209,7 +209,7 @@ namespace Peldatro.RTP
                                     {
                                         // The SSRC of the first report block when the first packet
                                         // is a receiver report with blocks; otherwise 0.
-                                        var senderSSRC = rtcpPacket.Packets[0] is RTCPPacketRR && ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBloks != null && ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBloks.Count > 0 ? ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBloks[0].SSRC : 0;
+                                        var senderSSRC = rtcpPacket.Packets[0] is RTCPPacketRR && ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBlocks != null && ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBlocks.Count > 0 ? ((RTCPPacketRR)(rtcpPacket.Packets[0])).ReportBlocks[0].SSRC : 0;
                                         SendRtcpPacket(buff, senderSSRC);
                                     }
                                     catch(ThreadAbortException)

@@ -49,11 +49,11 @@ namespace Peldatro.RTP
 											   rtcpClientEndpoint, rtcpServerEndpoint, rtcpSendInterval);
 		}
 
-		public RtpReceiver(IPEndPoint rtpServerEndpoint, IPEndPoint rtcpServerEndpoint, RtpParticipant rtpParticipiant)
+		public RtpReceiver(IPEndPoint rtpServerEndpoint, IPEndPoint rtcpServerEndpoint, RtpParticipant participant)
 		{
 			rtpServer = rtpServerEndpoint;
 			rtcpServer = rtcpServerEndpoint;
-			rtpParticipant = rtpParticipiant;
+			rtpParticipant = participant;
 		}
 
 		public void Start()
