@@ -409,12 +409,12 @@ namespace Peldatro.RTSP
                     {
                         success = false;
 
-                        string missigSequenceNumbers =
+                        string missingSequenceNumbers =
                             dSeq == 2 ?
                                 ((int)seq + 1).ToString() :
                                 ((int)seq + 1) + "-" + ((int)item.SequenceNumber - 1);
 
-                        frameError.Add(new LogSequenceNumberMissingException(connParams.ip, missigSequenceNumbers));
+                        frameError.Add(new LogSequenceNumberMissingException(connParams.ip, missingSequenceNumbers));
                     }
                 }
 

@@ -14,7 +14,7 @@ namespace Peldatro.RTSP
 		private uint lastSequenceNumber;
 		private uint totalByteCount;
 		private byte[] buffer = new byte[1024];
-		AutoResetEvent channelBussy = new AutoResetEvent(true);
+		AutoResetEvent channelBusy = new AutoResetEvent(true);
 		RTPPacket packet = new RTPPacket();
 		UInt32 buffLength;
 
@@ -32,7 +32,7 @@ namespace Peldatro.RTSP
 			if (rtp_socket != null && rtpServer != null)
 			{
 				// The shared buffer and packet allow one send at a time.
-				channelBussy.WaitOne();
+				channelBusy.WaitOne();
 				try
 				{
 					packet.Data = content;
@@ -56,7 +56,7 @@ namespace Peldatro.RTSP
 				}
 				finally
 				{
-					channelBussy.Set();
+					channelBusy.Set();
 				}
 			}
 		}

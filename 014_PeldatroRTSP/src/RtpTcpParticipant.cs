@@ -177,7 +177,7 @@ namespace Peldatro.RTSP
 
             // Set after the first bad header so a corrupt stream publishes one error rather than
             // one per delimiter; cleared by the next valid header.
-            bool doRTPstreamBroaken = false;
+            bool doRTPstreamBroken = false;
 
             try
             {
@@ -290,9 +290,9 @@ namespace Peldatro.RTSP
                                 // header skips ahead to the next '$'.
                                 if ((chunkId < 0) || (chunkId > 3) || (chunkLen < 1))
                                 {
-                                    if (!doRTPstreamBroaken)
+                                    if (!doRTPstreamBroken)
                                     {
-                                        doRTPstreamBroaken = true;
+                                        doRTPstreamBroken = true;
                                         ExceptionManager.Publish(new TcpRtpPacketHeaderException(rtpServer, chunkId, chunkLen));
                                     }
                                     processedStartIndex = itemDataStart;
@@ -300,7 +300,7 @@ namespace Peldatro.RTSP
                                 }
                                 else
                                 {
-                                    doRTPstreamBroaken = false;
+                                    doRTPstreamBroken = false;
                                     // A packet whose body has not all arrived stays in the buffer
                                     // and is completed by a later read.
                                     if (itemDataStart + chunkLen <= receivedBufferLength)
@@ -431,9 +431,9 @@ namespace Peldatro.RTSP
                 data[i++] = (byte)(channelSsrcMap[senderSSRC] + 1);
                 // Length is written big-endian in two bytes, so buffers over 32767 bytes do not
                 // fit the cast.
-                short lenght = (short)buffer.Length;
-                data[i++] = (byte)(lenght >> 8);
-                data[i++] = (byte)(lenght & 0xff);
+                short length = (short)buffer.Length;
+                data[i++] = (byte)(length >> 8);
+                data[i++] = (byte)(length & 0xff);
 
                 Buffer.BlockCopy(buffer, 0, data, i, buffer.Length);
 
