@@ -405,7 +405,7 @@ namespace Peldatro.CameraStream
 
         private DateTime lastAcceptedPacketsTotalLogTime = DateTime.MinValue;
 
-        private const int ACCEPTED_PACHETS_TOTAL_LOG_INTERVAL_MINUTES = 15;
+        private const int ACCEPTED_PACKETS_TOTAL_LOG_INTERVAL_MINUTES = 15;
 
         /// <summary>
         /// Прием потока от поставщика потока
@@ -569,7 +569,7 @@ namespace Peldatro.CameraStream
                 {
                     if (log.IsDebugEnabled)
                     {
-                        if (lastAcceptedPacketsTotalLogTime == DateTime.MinValue || ACCEPTED_PACHETS_TOTAL_LOG_INTERVAL_MINUTES <= (DateTime.Now - lastAcceptedPacketsTotalLogTime).TotalMinutes)
+                        if (lastAcceptedPacketsTotalLogTime == DateTime.MinValue || ACCEPTED_PACKETS_TOTAL_LOG_INTERVAL_MINUTES <= (DateTime.Now - lastAcceptedPacketsTotalLogTime).TotalMinutes)
                         {
                             log.DebugFormat(Messages.Log_DetectorStreamUsedSuccessfully, DetectorType.ToNameForLog(), GetDeviceString(), acceptedPacketsTotal);
                             lastAcceptedPacketsTotalLogTime = DateTime.Now;

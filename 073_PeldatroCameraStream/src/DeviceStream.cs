@@ -215,7 +215,7 @@ namespace Peldatro.CameraStream
         private static readonly ILog log_frames = LogManager.GetLogger("Peldatro.CameraStream.DeviceStream_Frames");
 
         protected static byte[] exceptionMarker = Encoding.ASCII.GetBytes("EXCEPTION_WRAPPER");
-        protected static byte[] streamDefenitionMarker = DeviceStreamDefinition.markerBytes;
+        protected static byte[] streamDefinitionMarker = DeviceStreamDefinition.markerBytes;
         protected static byte[] alarmNotificationMarker = Encoding.ASCII.GetBytes("ALARM");
 
         private const int LOH_LIMIT_BYTES = 84500;
@@ -613,7 +613,7 @@ namespace Peldatro.CameraStream
         /// </summary>
         protected virtual Boolean FindStreamDefinition(Byte[] buffer, Int32 begBuffMarker, Int32 endBuffMarker, Int32 boundaryMarker)
         {
-            var index = CollectionExtensions.Find(buffer, streamDefenitionMarker, begBuffMarker, endBuffMarker - begBuffMarker);
+            var index = CollectionExtensions.Find(buffer, streamDefinitionMarker, begBuffMarker, endBuffMarker - begBuffMarker);
             var result = -1 < index && index < boundaryMarker;
             if (result)
             {

@@ -43,12 +43,12 @@ namespace Peldatro.CameraStream
 		/// <summary>
 		/// Маркер конца строки
 		/// </summary>
-		protected byte[] lineDelimeter = new byte[] { (byte)0x0D, (byte)0x0A };
+		protected byte[] lineDelimiter = new byte[] { (byte)0x0D, (byte)0x0A };
 
 		/// <summary>
 		/// Длина маркера конца строки
 		/// </summary>
-		protected int lineDelimeterLength = 2;
+		protected int lineDelimiterLength = 2;
 
 		/// <summary>
 		/// Конвертер байт
@@ -231,27 +231,27 @@ namespace Peldatro.CameraStream
 			{
 				// Получили буфер в виде однобайтовых символов
 				// Нашли разделитель.
-                int i = buffer.Find(this.lineDelimeter, index, bufEnd - index + 1);
+                int i = buffer.Find(this.lineDelimiter, index, bufEnd - index + 1);
 				while (i != -1)
 				{
 					if (i == index) // Это пустая строка.
 					{
-						index += this.lineDelimeterLength;
+						index += this.lineDelimiterLength;
 					}
 					else // Размер строки.
 					{
-						bool decriptorComplete = SetDescriptor(buffer, index, i - index);
-						if (decriptorComplete)
-							index = i + this.lineDelimeterLength;
+						bool descriptorComplete = SetDescriptor(buffer, index, i - index);
+						if (descriptorComplete)
+							index = i + this.lineDelimiterLength;
 
 						// Если описание кадра завершено,
 						// то проходим по циклу до
 						// записи блока данных
-						if (decriptorComplete == false)
+						if (descriptorComplete == false)
 							break;
 					} // Разобрали строку
 
-                    i = buffer.Find(this.lineDelimeter, index, bufEnd - index);
+                    i = buffer.Find(this.lineDelimiter, index, bufEnd - index);
 				} // Закончили разбор строк
 			}
 
