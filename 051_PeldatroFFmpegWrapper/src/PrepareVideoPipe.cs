@@ -265,10 +265,10 @@ namespace Peldatro.FFmpegWrapper
                                     {
                                         isFirstKeyFrameProcessed |= inIskeyFrame;
                                         Exception? encodeException = null;
-                                        int encdoeAttemptIndex = 0;
-                                        while (encodeException == null && ++encdoeAttemptIndex <= encodeAttemptMaxNumber)
+                                        int encodeAttemptIndex = 0;
+                                        while (encodeException == null && ++encodeAttemptIndex <= encodeAttemptMaxNumber)
                                         {
-                                            if (encdoeAttemptIndex == encodeAttemptMaxNumber && encodeAttemptMaxNumber > 1)
+                                            if (encodeAttemptIndex == encodeAttemptMaxNumber && encodeAttemptMaxNumber > 1)
                                             {
                                                 if (coderRecreatingByErrorCounter > 0)
                                                     break;
@@ -290,7 +290,7 @@ namespace Peldatro.FFmpegWrapper
                                                 }
                                                 catch (Exception exception)
                                                 {
-                                                    encodeException = ProcessExceptionByEncode(exception, encdoeAttemptIndex, encodeAttemptMaxNumber);
+                                                    encodeException = ProcessExceptionByEncode(exception, encodeAttemptIndex, encodeAttemptMaxNumber);
                                                 }
                                                 finally
                                                 {

@@ -75,21 +75,21 @@ namespace Peldatro.FFmpegWrapper
         /// Конструктор
         /// </summary>
         /// <param name="inStreamInfo">Параметры входного потока</param>
-        /// <param name="outSreamInfo">Параметры выходного потока</param>
-        public PrepareVideoPipeParameters(StreamInfo inStreamInfo, StreamInfo outSreamInfo)
+        /// <param name="outStreamInfo">Параметры выходного потока</param>
+        public PrepareVideoPipeParameters(StreamInfo inStreamInfo, StreamInfo outStreamInfo)
         {
             this.inStreamInfo = inStreamInfo;
-            this.outStreamInfo = outSreamInfo;
+            this.outStreamInfo = outStreamInfo;
             inStreamFormat = inStreamInfo.VideoFormat;
             if (inStreamFormat == StreamFormat.NONE)
                 throw new UnknownVideoFormatException(inStreamInfo.VideoFormat.ToString());
-            outStreamFormat = outSreamInfo.VideoFormat;
+            outStreamFormat = outStreamInfo.VideoFormat;
             if (outStreamFormat == StreamFormat.NONE)
-                throw new UnknownVideoFormatException(outSreamInfo.VideoFormat.ToString());
+                throw new UnknownVideoFormatException(outStreamInfo.VideoFormat.ToString());
             inResolution = (VideoResolution)inStreamInfo.Resolution.Clone();
-            outResolution = (VideoResolution)outSreamInfo.Resolution.Clone();
+            outResolution = (VideoResolution)outStreamInfo.Resolution.Clone();
             inFramerate = (int)inStreamInfo.Fps;
-            outFramerate = (int)outSreamInfo.Fps;
+            outFramerate = (int)outStreamInfo.Fps;
             PipeName = "";
         }
 
