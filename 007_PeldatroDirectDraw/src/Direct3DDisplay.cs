@@ -40,7 +40,7 @@ namespace Peldatro.DirectDraw
         protected Exception lastException = null;
         protected byte[] srcBuffer = new byte[1];
         protected DateTime lastExceptionTime = DateTime.MinValue;
-        protected IntPtr mody_buffer_ptr = IntPtr.Zero;
+        protected IntPtr stretched_buffer_ptr = IntPtr.Zero;
         private System.IO.FileStream fs;
         private int displayID;
         /// <summary>
@@ -724,11 +724,11 @@ namespace Peldatro.DirectDraw
                                     // reused, so its size is fixed by the pitch seen when it was
                                     // first allocated.
                                     src_size = surfacePitch * resolution.Height;
-                                    if (mody_buffer_ptr == IntPtr.Zero)
-                                        mody_buffer_ptr = Marshal.AllocHGlobal(src_size);
+                                    if (stretched_buffer_ptr == IntPtr.Zero)
+                                        stretched_buffer_ptr = Marshal.AllocHGlobal(src_size);
 
-                                    StretchFrame(framePtr, stride, mody_buffer_ptr, surfacePitch);
-                                    src_ptr = mody_buffer_ptr;
+                                    StretchFrame(framePtr, stride, stretched_buffer_ptr, surfacePitch);
+                                    src_ptr = stretched_buffer_ptr;
                                 }
 
                                 // The managed staging buffer only grows and is kept between frames
@@ -1007,14 +1007,14 @@ namespace Peldatro.DirectDraw
         /// </summary>
         private unsafe void StretchFrame(IntPtr src_ptr, int src_stride, IntPtr dst_ptr, int dst_stride)
         {
-            byte* curent_src_ptr = (byte*)(void*)(src_ptr);
-            byte* curent_dst_ptr = (byte*)(void*)(dst_ptr);
+            byte* current_src_ptr = (byte*)(void*)(src_ptr);
+            byte* current_dst_ptr = (byte*)(void*)(dst_ptr);
 
             for (int i = 0; i < resolution.Height; i++)
             {
-                VideoSource.ToolsClass.memcpy((IntPtr)curent_dst_ptr, (IntPtr)curent_src_ptr, src_stride);
-                curent_src_ptr += src_stride;
-                curent_dst_ptr += dst_stride;
+                VideoSource.ToolsClass.memcpy((IntPtr)current_dst_ptr, (IntPtr)current_src_ptr, src_stride);
+                current_src_ptr += src_stride;
+                current_dst_ptr += dst_stride;
             }
         }
 
@@ -1039,15 +1039,15 @@ namespace Peldatro.DirectDraw
         {
             base.Dispose();
 
-            if (mody_buffer_ptr != IntPtr.Zero)
+            if (stretched_buffer_ptr != IntPtr.Zero)
             {
                 try
                 {
-                    Marshal.FreeHGlobal(mody_buffer_ptr);
+                    Marshal.FreeHGlobal(stretched_buffer_ptr);
                 }
                 finally
                 {
-                    mody_buffer_ptr = IntPtr.Zero;
+                    stretched_buffer_ptr = IntPtr.Zero;
                 }
             }
 

@@ -57,23 +57,23 @@ namespace Peldatro.DirectDraw
                         d3d = new Direct3D();
                     }
                     //Проверяем есть ли в таблице дисплей с указанным ID
-                    DisplayContainer displayContaner = null;
+                    DisplayContainer displayContainer = null;
                     if (displayTable.ContainsKey(displayID))
                     {
-                        displayContaner = (DisplayContainer)displayTable[displayID];
-                        oldAdapter = displayContaner.adapter;
-                        lock (displayContaner.displayOperationLockObject)
+                        displayContainer = (DisplayContainer)displayTable[displayID];
+                        oldAdapter = displayContainer.adapter;
+                        lock (displayContainer.displayOperationLockObject)
                         {
                             //Устанавливаем видимость дисплея
                             if (parent != null)
                             {
-                                displayContaner.displayControl = parent.Handle;
+                                displayContainer.displayControl = parent.Handle;
                             }
                             else
                             {
-                                displayContaner.displayControl = IntPtr.Zero;
+                                displayContainer.displayControl = IntPtr.Zero;
                             }
-                            displayContaner.isVisible = isVisible;
+                            displayContainer.isVisible = isVisible;
                         }
                     }
                     else
@@ -82,8 +82,8 @@ namespace Peldatro.DirectDraw
                         IntPtr hWin = System.IntPtr.Zero;
                         if (parent != null)
                             hWin = parent.Handle;
-                        displayContaner = new DisplayContainerSavingMemory(displayID, hWin, isVisible);
-                        displayTable.Add(displayID, displayContaner);
+                        displayContainer = new DisplayContainerSavingMemory(displayID, hWin, isVisible);
+                        displayTable.Add(displayID, displayContainer);
                     }
                     //Определяем номер D3D адаптера
                     if (parent != null)
@@ -106,7 +106,7 @@ namespace Peldatro.DirectDraw
                         {
                             adapter = 0;
                         }
-                        displayContaner.adapter = adapter;
+                        displayContainer.adapter = adapter;
                     }
                 }
                 // Device creation runs outside the display-table lock, so the display may have
@@ -119,19 +119,19 @@ namespace Peldatro.DirectDraw
                     DeviceContainer deviceContainer = CreateDevice(adapter);
                     lock (displayTable)
                     {
-                        DisplayContainer displayContaner = null;
+                        DisplayContainer displayContainer = null;
                         if (displayTable.ContainsKey(displayID))
                         {
-                            displayContaner = (DisplayContainer)displayTable[displayID];
-                            lock (displayContaner.displayOperationLockObject)
+                            displayContainer = (DisplayContainer)displayTable[displayID];
+                            lock (displayContainer.displayOperationLockObject)
                             {
-                                displayContaner.deviceContainer = deviceContainer;
+                                displayContainer.deviceContainer = deviceContainer;
                                 // Only the memory-saving container sizes its swap chain from the
                                 // control; the plain container builds its chain lazily from the
                                 // source rectangle on the first frame.
-                                if (displayContaner is DisplayContainerSavingMemory)
+                                if (displayContainer is DisplayContainerSavingMemory)
                                 {
-                                    (displayContaner as DisplayContainerSavingMemory).CreateSwapChain(parent.Size);
+                                    (displayContainer as DisplayContainerSavingMemory).CreateSwapChain(parent.Size);
                                 }
                                 
                             }
@@ -173,22 +173,22 @@ namespace Peldatro.DirectDraw
                     {
                         d3d = new Direct3D();
                     }
-                    DisplayContainer displayContaner = null;
+                    DisplayContainer displayContainer = null;
                     if (displayTable.ContainsKey(displayID))
                     {
-                        displayContaner = (DisplayContainer)displayTable[displayID];
-                        oldAdapter = displayContaner.adapter;
-                        lock (displayContaner.displayOperationLockObject)
+                        displayContainer = (DisplayContainer)displayTable[displayID];
+                        oldAdapter = displayContainer.adapter;
+                        lock (displayContainer.displayOperationLockObject)
                         {
                             if (parent != null)
                             {
-                                displayContaner.displayControl = parent.Handle;
+                                displayContainer.displayControl = parent.Handle;
                             }
                             else
                             {
-                                displayContaner.displayControl = IntPtr.Zero;
+                                displayContainer.displayControl = IntPtr.Zero;
                             }
-                            displayContaner.isVisible = isVisible;
+                            displayContainer.isVisible = isVisible;
                         }
                     }
                     else 
@@ -196,8 +196,8 @@ namespace Peldatro.DirectDraw
                         IntPtr hWin = System.IntPtr.Zero;
                         if (parent != null)
                             hWin = parent.Handle;
-                        displayContaner = new DisplayContainer(displayID, hWin, isVisible);
-                        displayTable.Add(displayID, displayContaner);
+                        displayContainer = new DisplayContainer(displayID, hWin, isVisible);
+                        displayTable.Add(displayID, displayContainer);
                     }
                     if (parent != null)
                     {
@@ -214,7 +214,7 @@ namespace Peldatro.DirectDraw
                         {
                             adapter = 0;
                         }
-                        displayContaner.adapter = adapter;
+                        displayContainer.adapter = adapter;
                     }
                 }
                 if (parent != null)
@@ -222,13 +222,13 @@ namespace Peldatro.DirectDraw
                     DeviceContainer deviceContainer = CreateDevice(adapter);
                     lock (displayTable)
                     {
-                        DisplayContainer displayContaner = null;
+                        DisplayContainer displayContainer = null;
                         if (displayTable.ContainsKey(displayID))
                         {
-                            displayContaner = (DisplayContainer)displayTable[displayID];
-                            lock (displayContaner.displayOperationLockObject)
+                            displayContainer = (DisplayContainer)displayTable[displayID];
+                            lock (displayContainer.displayOperationLockObject)
                             {
-                                displayContaner.deviceContainer = deviceContainer;
+                                displayContainer.deviceContainer = deviceContainer;
                             }
                         }
                         if (oldAdapter != -1 && oldAdapter != adapter)
@@ -296,9 +296,9 @@ namespace Peldatro.DirectDraw
         private static void DestroyDeviceIfUnused(int adapter)
         {
             bool isDisplayLeave = false;
-            foreach (DisplayContainer displayContaner in displayTable.Values)
+            foreach (DisplayContainer displayContainer in displayTable.Values)
             {
-                if (displayContaner.adapter == adapter)
+                if (displayContainer.adapter == adapter)
                 {
                     isDisplayLeave = true;
                 }
@@ -329,20 +329,20 @@ namespace Peldatro.DirectDraw
         /// Only memory-saving displays react to a size change; for any other or unknown ID this is
         /// a no-op.
         /// </summary>
-        public static void UpateSize(uint displayID, Size size)
+        public static void UpdateSize(uint displayID, Size size)
         {
             try
             {
                 lock (displayTable)
                 {
                     //Проверяем есть ли в таблице дисплей с указанным ID
-                    DisplayContainerSavingMemory displayContaner = null;
+                    DisplayContainerSavingMemory displayContainer = null;
                     if (displayTable.ContainsKey(displayID) && displayTable[displayID] is DisplayContainerSavingMemory)
                     {
-                        displayContaner = (DisplayContainerSavingMemory)displayTable[displayID];
-                        lock (displayContaner.displayOperationLockObject)
+                        displayContainer = (DisplayContainerSavingMemory)displayTable[displayID];
+                        lock (displayContainer.displayOperationLockObject)
                         {
-                            displayContaner.CreateSwapChain(size);
+                            displayContainer.CreateSwapChain(size);
                         }
                     }
                 }
@@ -369,16 +369,16 @@ namespace Peldatro.DirectDraw
                 {
                     lock (displayTable)
                     {
-                        DisplayContainer displayContaner = null;
+                        DisplayContainer displayContainer = null;
                         if (displayTable.ContainsKey(displayID))
                         {
-                            displayContaner = (DisplayContainer)displayTable[displayID];
-                            lock (displayContaner.displayOperationLockObject)
+                            displayContainer = (DisplayContainer)displayTable[displayID];
+                            lock (displayContainer.displayOperationLockObject)
                             {
                                 // Setting SrcRect to a different value recreates the swap chain,
                                 // because the back buffer is sized from the source rectangle.
-                                displayContaner.SrcRect = srcRect;
-                                displayContaner.DstRect = dstRect;
+                                displayContainer.SrcRect = srcRect;
+                                displayContainer.DstRect = dstRect;
                             }
                         }
                     }

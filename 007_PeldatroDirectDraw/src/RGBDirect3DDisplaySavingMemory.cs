@@ -24,7 +24,7 @@ namespace Peldatro.DirectDraw
 		{
 			// Resize errors are published instead of thrown, since they occur inside an event
 			// handler.
-			try	{ Direct3dDevice.UpateSize( displayID, (sender as Control).Size ); }
+			try	{ Direct3dDevice.UpdateSize( displayID, (sender as Control).Size ); }
 			catch ( Exception ex ) {
 					ExceptionManager.Publish( ex );
 			}

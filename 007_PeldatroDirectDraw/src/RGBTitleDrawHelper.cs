@@ -115,7 +115,7 @@ namespace Peldatro.DirectDraw
 			}
 		}
 
-		private void DrawStringWithBorder( string text, Graphics g, uint x, uint y, ContentAlignment textAligment )
+		private void DrawStringWithBorder( string text, Graphics g, uint x, uint y, ContentAlignment textAlignment )
 		{
 			if ( g == null || text == "" ) {
 				return;
@@ -137,14 +137,14 @@ namespace Peldatro.DirectDraw
 						}
 					}
 					int width = sx;
-					if ( textAligment == ContentAlignment.MiddleLeft ) {
+					if ( textAlignment == ContentAlignment.MiddleLeft ) {
 						if ( x > 0 || y > 0 ) {
 							using ( System.Drawing.Drawing2D.Matrix m = new System.Drawing.Drawing2D.Matrix() ) {
 								m.Translate( x, y );
 								path.Transform( m );
 							}
 						}
-					} else if ( textAligment == ContentAlignment.MiddleRight ) {
+					} else if ( textAlignment == ContentAlignment.MiddleRight ) {
 						using ( System.Drawing.Drawing2D.Matrix m = new System.Drawing.Drawing2D.Matrix() ) {
 							// Right alignment measures x from the right clip edge, taking off the
 							// text width.
