@@ -95,7 +95,7 @@ namespace b900Decoder
         /// decoded bytes buf_rez is set to null, so callers must check the return value before
         /// using the array.
         /// </summary>
-        public static int HH5KDecoder_DecodeData_G726(IntPtr Buf_Src, out byte[] buf_rez, int srcLenght)
+        public static int HH5KDecoder_DecodeData_G726(IntPtr Buf_Src, out byte[] buf_rez, int srcLength)
         {
             int decodedLength = 0;
             IntPtr myOut = IntPtr.Zero;
@@ -107,7 +107,7 @@ namespace b900Decoder
 
                 buf_rez = new byte[3072];
 
-                decodedLength = HH5KDecoder_DecodeData_G726(Buf_Src, srcLenght, myOut);
+                decodedLength = HH5KDecoder_DecodeData_G726(Buf_Src, srcLength, myOut);
                 if (decodedLength != 0)
                 {
                     Marshal.Copy(myOut, buf_rez, 0, decodedLength);
