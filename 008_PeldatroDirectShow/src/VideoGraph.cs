@@ -201,15 +201,15 @@ namespace Peldatro.DirectShow
 		/// IBasicAudio balance runs from -10000 (left) to 10000 (right). This reads 0 when audio is
 		/// absent.
 		/// </summary>
-		public int Balanse
+		public int Balance
 		{
 			get
 			{
 				if (IsAudioEnabled)
 				{
-					int balanse = 0;
-					basicAudio.get_Balance(out balanse);
-					return balanse;
+					int balance = 0;
+					basicAudio.get_Balance(out balance);
+					return balance;
 				}
 				return 0;
 			}
@@ -943,18 +943,18 @@ namespace Peldatro.DirectShow
             // still goes through scaling, with offsets near 0.
             if ((((float)width / audioVideoParameters.videoWidth) != ((float)height / audioVideoParameters.videoHeight)))
             {
-                double koef = 0;
+                double scale = 0;
                 if ((height / audioVideoParameters.videoHeight) < (width / audioVideoParameters.videoWidth))
                 {
-                    koef = (width / audioVideoParameters.videoWidth);
+                    scale = (width / audioVideoParameters.videoWidth);
                 }
                 else
                 {
-                    koef = (height / audioVideoParameters.videoHeight);
+                    scale = (height / audioVideoParameters.videoHeight);
                 }
 
-                width = koef * audioVideoParameters.videoWidth;
-                height = koef * audioVideoParameters.videoHeight;
+                width = scale * audioVideoParameters.videoWidth;
+                height = scale * audioVideoParameters.videoHeight;
 
                 int pOffsetX = (int)Math.Round((newbounds.Width - width) / 2, 0);
                 int pOffsetY = (int)Math.Round((newbounds.Height - height) / 2, 0);
@@ -969,8 +969,8 @@ namespace Peldatro.DirectShow
                 pictureOffsetY = (uint) ((pOffsetY < 0) ? -pOffsetY : 0);
                 if (grabberOSD != null)
                 {
-                    grabberOSD.OffsetX = (uint)Math.Round(pictureOffsetX / koef, 0);
-                    grabberOSD.OffsetY = (uint)Math.Round(pictureOffsetY / koef, 0);
+                    grabberOSD.OffsetX = (uint)Math.Round(pictureOffsetX / scale, 0);
+                    grabberOSD.OffsetY = (uint)Math.Round(pictureOffsetY / scale, 0);
                 }
             }
             else
