@@ -91,15 +91,15 @@ namespace VideoSource
                         // nonce.
                         if (!string.IsNullOrEmpty(qop) && qop.ToLower() == "auth")
                         {
-                            const string paramName = "nc";
-                            nc = GetAuthParam(authParams, paramName);
+                            const string ncParamName = "nc";
+                            nc = GetAuthParam(authParams, ncParamName);
                             if (string.IsNullOrEmpty(nc))
                             {
                                 nc = "00000001";
                                 // The counter and cnonce are stored back into authParams, so later
                                 // calls with the same dictionary reuse the cnonce and continue the
                                 // count.
-                                authParams.Add(paramName, nc);
+                                authParams.Add(ncParamName, nc);
                             }
                             else
                             {
@@ -109,18 +109,18 @@ namespace VideoSource
                                 // stored value is not hex.
                                 int ncValue = Int32.Parse(nc, System.Globalization.NumberStyles.HexNumber) + 1;
                                 nc = ncValue.ToString("X8");
-                                authParams[paramName] = nc;
+                                authParams[ncParamName] = nc;
                             }
 
-                            const string paramName2 = "cnonce";
-                            cnonce = GetAuthParam(authParams, paramName2);
+                            const string cnonceParamName = "cnonce";
+                            cnonce = GetAuthParam(authParams, cnonceParamName);
                             if (string.IsNullOrEmpty(cnonce))
                             {
                                 Guid cn = Guid.NewGuid();
                                 // A GUID without dashes gives 32 hex characters, used as the
                                 // client nonce for the rest of this dictionary's life.
                                 cnonce = cn.ToString().Replace("-", "");
-                                authParams.Add(paramName2, cnonce);
+                                authParams.Add(cnonceParamName, cnonce);
                             }
                         }
 
