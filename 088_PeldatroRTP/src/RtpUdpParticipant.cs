@@ -269,8 +269,8 @@ namespace  Peldatro.RTP
                             {
                                 try
                                 {
-                                    RawDataReceiveDelegate h1 = state.callback;
-                                    _ = h1?.Invoke(state.buffer, 0, read);
+                                    RawDataReceiveDelegate handleRTCP = state.callback;
+                                    _ = handleRTCP?.Invoke(state.buffer, 0, read);
                                 }
                                 catch (ThreadAbortException)
                                 {
