@@ -45,14 +45,12 @@ namespace Peldatro.WaveWrapper
 
         public override AudioDeviceInfo GetDefaultCaptureDeviceInfo()
         {
-            Guid g = Guid.Empty;
-            return new AudioDeviceInfo(g.ToString(), "", DefaultDeviceMessage);
+            return new AudioDeviceInfo(Guid.Empty.ToString(), "", DefaultDeviceMessage);
         }
 
         public override AudioDeviceInfo GetDefaultRenderDeviceInfo()
         {
-            Guid g = Guid.Empty;
-            return new AudioDeviceInfo(g.ToString(), "", DefaultDeviceMessage);
+            return new AudioDeviceInfo(Guid.Empty.ToString(), "", DefaultDeviceMessage);
         }
 
         public override AudioDeviceInfo GetCaptureDeviceInfo(string id)
