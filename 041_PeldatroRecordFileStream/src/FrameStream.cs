@@ -52,26 +52,26 @@ namespace Peldatro.RecordFileStream
             add
             {
                 EventHandler original;
-                EventHandler value2;
+                EventHandler updated;
                 // Lock-free subscribe: retry until no other thread has changed the delegate
                 // between the read and the swap, so no concurrent subscription is lost.
                 do
                 {
                     original = gotFirstIntraFrame;
-                    value2 = (EventHandler)Delegate.Combine(original, value);
+                    updated = (EventHandler)Delegate.Combine(original, value);
                 }
-                while (Interlocked.CompareExchange(ref gotFirstIntraFrame, value2, original) != original);
+                while (Interlocked.CompareExchange(ref gotFirstIntraFrame, updated, original) != original);
             }
             remove
             {
                 EventHandler original;
-                EventHandler value2;
+                EventHandler updated;
                 do
                 {
                     original = gotFirstIntraFrame;
-                    value2 = (EventHandler)Delegate.Remove(original, value);
+                    updated = (EventHandler)Delegate.Remove(original, value);
                 }
-                while (Interlocked.CompareExchange(ref gotFirstIntraFrame, value2, original) != original);
+                while (Interlocked.CompareExchange(ref gotFirstIntraFrame, updated, original) != original);
             }
         }
         protected void OnGotFirstIntraFrame()
@@ -113,24 +113,24 @@ namespace Peldatro.RecordFileStream
             add
             {
                 EventHandler<ErrorArgs> original;
-                EventHandler<ErrorArgs> value2;
+                EventHandler<ErrorArgs> updated;
                 do
                 {
                     original = error;
-                    value2 = (EventHandler<ErrorArgs>)Delegate.Combine(original, value);
+                    updated = (EventHandler<ErrorArgs>)Delegate.Combine(original, value);
                 }
-                while (Interlocked.CompareExchange(ref error, value2, original) != original);
+                while (Interlocked.CompareExchange(ref error, updated, original) != original);
             }
             remove
             {
                 EventHandler<ErrorArgs> original;
-                EventHandler<ErrorArgs> value2;
+                EventHandler<ErrorArgs> updated;
                 do
                 {
                     original = error;
-                    value2 = (EventHandler<ErrorArgs>)Delegate.Remove(original, value);
+                    updated = (EventHandler<ErrorArgs>)Delegate.Remove(original, value);
                 }
-                while (Interlocked.CompareExchange(ref error, value2, original) != original);
+                while (Interlocked.CompareExchange(ref error, updated, original) != original);
             }
         }
         protected void OnError(ErrorArgs args)

@@ -215,7 +215,7 @@ namespace Peldatro.RecordFileStream
 			string frameId = "";
 
 			// iterate by file frames
-			var t = FrameType.Unknown;
+			var frameType = FrameType.Unknown;
 			while (true)
 			{
 				var frameLength = GetNextFrameFromRepairFile(stream, FrameType.Video, ref streamOffset, ref frameBuffer, out frameId, out frameOffset);
@@ -248,12 +248,12 @@ namespace Peldatro.RecordFileStream
 				}
 				switch (streamInfo.VideoFormat)
 				{
-					case StreamFormat.MPEG4: t = AudioVideoFormats.MPEG4.MPEG4Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
-					case StreamFormat.H264: t = AudioVideoFormats.H264.H264Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
+					case StreamFormat.MPEG4: frameType = AudioVideoFormats.MPEG4.MPEG4Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
+					case StreamFormat.H264: frameType = AudioVideoFormats.H264.H264Core.GetFrameType(frameBuffer, frameBuffer.Length); break;
 				}
-				if (t == FrameType.VideoI) { break; }
+				if (frameType == FrameType.VideoI) { break; }
 			}
-			if (t != FrameType.VideoI) { return -1; }
+			if (frameType != FrameType.VideoI) { return -1; }
 
 			// With no audio format in the header, the first audio chunk found after the key frame
 			// switches audio on with fixed parameters: 8-bit mono A-law at 8000 Hz.

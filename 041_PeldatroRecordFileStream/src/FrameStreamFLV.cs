@@ -539,9 +539,9 @@ namespace Peldatro.RecordFileStream
 					keyValue = content[offset++];
 					break;
 				case 2:// STRING
-					int keyLength2 = content[offset++] << 8 | content[offset++];
-					keyValue = Encoding.UTF8.GetString(content, offset, keyLength2);
-					offset += keyLength2;
+					int stringLength = content[offset++] << 8 | content[offset++];
+					keyValue = Encoding.UTF8.GetString(content, offset, stringLength);
+					offset += stringLength;
 					break;
 				case 8://ECMAArray
 					byte one = content[offset++];

@@ -478,8 +478,8 @@ namespace Peldatro.RecordFileStream
 						// Waiting on stopLoadEvent as well lets Dispose cut a stalled download
 						// short. Index 1 means a stop was requested; the partial copy is kept and
 						// is not added to tmpFiles.
-						int n = WaitHandle.WaitAny(new WaitHandle[] { waiter.AsyncWaitHandle, stopLoadEvent });
-						if (n == 0)
+						int signaledIndex = WaitHandle.WaitAny(new WaitHandle[] { waiter.AsyncWaitHandle, stopLoadEvent });
+						if (signaledIndex == 0)
 						{
 							int count = responseStream.EndRead(waiter);
 							if (count > 0)
@@ -795,13 +795,13 @@ namespace Peldatro.RecordFileStream
 				if (previousVideoFrameTime != DateTime.MinValue && previousVideoFrameTime < frame.FrameTime)
 				{
 					//продолжительность между текущим и предыдущим видеокадрами
-					int d = (int)(frame.FrameTime - previousVideoFrameTime).TotalMilliseconds;
+					int frameDuration = (int)(frame.FrameTime - previousVideoFrameTime).TotalMilliseconds;
 					// Gaps of one second or more are ignored, so pauses and jumps between segments
 					// do not shrink the minimum. The minimum feeds the start-time stamping of
 					// newly loaded segments.
-					if (d < 1000 && d < minVideoFrameDuration)
+					if (frameDuration < 1000 && frameDuration < minVideoFrameDuration)
 					{
-						minVideoFrameDuration = d;
+						minVideoFrameDuration = frameDuration;
 						log.WarnFormat("!! пересчитана минимальная продолжительность видеофрейма: {0} мс", minVideoFrameDuration);
 					}
 				}

@@ -718,15 +718,15 @@ namespace Peldatro.RecordFileStream
 							{
 								if (GetFirstVideoFrame(frame))
 								{
-									var ts1 = frame.frameHead.nTimestamp;
+									var firstTimestamp = frame.frameHead.nTimestamp;
 
 									if (GetNextFrame(frame, FrameType.Video)
-										&& (frame.frameHead.nTimestamp - ts1) > 0
-										&& (frame.frameHead.nTimestamp - ts1) < fixedVideoFramerate)
+										&& (frame.frameHead.nTimestamp - firstTimestamp) > 0
+										&& (frame.frameHead.nTimestamp - firstTimestamp) < fixedVideoFramerate)
 									{
 										// Timestamp step between two video frames scales the rate,
 										// e.g. a step of 2 gives ceil(25/2) = 13.
-										fixedVideoFramerate = (int)Math.Ceiling((double)fixedVideoFramerate / (frame.frameHead.nTimestamp - ts1));
+										fixedVideoFramerate = (int)Math.Ceiling((double)fixedVideoFramerate / (frame.frameHead.nTimestamp - firstTimestamp));
 									}
 								}
 							}

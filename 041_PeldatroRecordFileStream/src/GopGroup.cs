@@ -52,10 +52,10 @@ namespace Peldatro.RecordFileStream
                     itemsForRemove.Add(rawFrameItem);
             }
 
-            foreach (var rawFrameItem2 in itemsForRemove)
+            foreach (var frameToRemove in itemsForRemove)
             {
-                frames.Remove(rawFrameItem2);
-                rawFrameItem2.Dispose();
+                frames.Remove(frameToRemove);
+                frameToRemove.Dispose();
             }
             itemsForRemove.Clear();
         }

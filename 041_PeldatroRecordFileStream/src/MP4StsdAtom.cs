@@ -133,11 +133,11 @@ namespace Peldatro.RecordFileStream
       number_of_entries = 1;
       size += 4;
 
-      SampleDescription tmp = new SampleDescription(format, waveFormatEx);
-      size += tmp.Size;
+      SampleDescription sampleDescription = new SampleDescription(format, waveFormatEx);
+      size += sampleDescription.Size;
 
       sampleDescriptions = new List<SampleDescription>();
-      sampleDescriptions.Add(tmp);
+      sampleDescriptions.Add(sampleDescription);
     }
 
     protected override void Parse(byte[] buffer, string streamName)

@@ -460,16 +460,16 @@ namespace Peldatro.RecordFileStream
                 int counter = 0;
                 foreach (RecordFileInfo f in this.files)
                 {
-                    DateTime retVal = f.Timetag;
+                    DateTime openTime = f.Timetag;
 
                     // With TIME_BEFORE, files that start after the requested time are ignored.
-                    if (seekType == PositionSeekType.Previous && desiredTime < retVal)
+                    if (seekType == PositionSeekType.Previous && desiredTime < openTime)
                     {
                         continue;
                     }
 
                     //Время окончания последней записи в файле. В файлах внутреннего накопителя не устанавливается,
-                    DateTime retVal2; //поэтому выбирается максимальное значение
+                    DateTime closeTime; //поэтому выбирается максимальное значение
 
                     if (f.CloseTimetag == DateTime.MinValue)
                     {
@@ -479,47 +479,47 @@ namespace Peldatro.RecordFileStream
                         }
                         else
                         {
-                            retVal2 = DateTime.MaxValue;
+                            closeTime = DateTime.MaxValue;
                         }
                     }
                     else
                     {
-                        retVal2 = f.CloseTimetag;
+                        closeTime = f.CloseTimetag;
                     }
 
                     // With TIME_AFTER, files that close before the requested time are ignored.
-                    if (seekType == PositionSeekType.After && retVal2 < desiredTime)
+                    if (seekType == PositionSeekType.After && closeTime < desiredTime)
                     {
                         continue;
                     }
 
                     // A file whose span covers the requested time wins at once, and the remaining
                     // files are not examined.
-                    if (retVal <= desiredTime && desiredTime <= retVal2) //Если время входит во временной отрезок записи
+                    if (openTime <= desiredTime && desiredTime <= closeTime) //Если время входит во временной отрезок записи
                     {
-                        registrationTime = retVal;
+                        registrationTime = openTime;
                         return f.Name;
                     }
 
                     // For a file that starts later, the gap is measured to its start. For an
                     // earlier file, the gap is measured from its end, and the closest one is
                     // remembered.
-                    if (desiredTime < retVal)
+                    if (desiredTime < openTime)
                     {
-                        if (TimeSpan.Compare(dt, retVal - desiredTime) == 1)
+                        if (TimeSpan.Compare(dt, openTime - desiredTime) == 1)
                         {
-                            dt = retVal - desiredTime;
+                            dt = openTime - desiredTime;
                             searchElement = f;
                         }
                     }
-                    else if (retVal2 == DateTime.MaxValue)
+                    else if (closeTime == DateTime.MaxValue)
                     {
-                        registrationTime = retVal;
+                        registrationTime = openTime;
                         return f.Name;
                     }
-                    else if (TimeSpan.Compare(dt, desiredTime - retVal2) == 1)
+                    else if (TimeSpan.Compare(dt, desiredTime - closeTime) == 1)
                     {
-                        dt = desiredTime - retVal2;
+                        dt = desiredTime - closeTime;
                         searchElement = f;
                     }
 

@@ -84,10 +84,10 @@ namespace Peldatro.RecordFileStream
 		{
 			// The payload is a flat list of 4-byte track ids; any trailing bytes shorter than 4
 			// are ignored.
-			int num1 = buffer.Length / 4;
+			int trackCount = buffer.Length / 4;
 			int position = 0;
-			this.trackIds = new List<int>(num1);
-			for (int index = 0; index < num1; ++index)
+			this.trackIds = new List<int>(trackCount);
+			for (int index = 0; index < trackCount; ++index)
 				this.trackIds.Add((int)ByteController.ReadBytes(buffer, ref position, 4));
 		}
 
@@ -503,25 +503,25 @@ namespace Peldatro.RecordFileStream
         /// </summary>
         public override byte[] ToByteArray()
         {
-            byte[] buffer1 = null;
+            byte[] mdhdBytes = null;
             if (mdhdAtom != null)
-                buffer1 = mdhdAtom.ToByteArray();
-            byte[] buffer2 = null;
+                mdhdBytes = mdhdAtom.ToByteArray();
+            byte[] hdlrBytes = null;
             if (hdlrAtom != null)
-                buffer2 = hdlrAtom.ToByteArray();
-            byte[] buffer3 = null;
+                hdlrBytes = hdlrAtom.ToByteArray();
+            byte[] minfBytes = null;
             if (minfAtom != null)
-                buffer3 = minfAtom.ToByteArray();
+                minfBytes = minfAtom.ToByteArray();
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                byte[] buffer4 = base.ToByteArray();
-                memoryStream.Write(buffer4, 0, buffer4.Length);
-                if (buffer1 != null)
-                    memoryStream.Write(buffer1, 0, buffer1.Length);
-                if (buffer2 != null)
-                    memoryStream.Write(buffer2, 0, buffer2.Length);
-                if (buffer3 != null)
-                    memoryStream.Write(buffer3, 0, buffer3.Length);
+                byte[] headerBytes = base.ToByteArray();
+                memoryStream.Write(headerBytes, 0, headerBytes.Length);
+                if (mdhdBytes != null)
+                    memoryStream.Write(mdhdBytes, 0, mdhdBytes.Length);
+                if (hdlrBytes != null)
+                    memoryStream.Write(hdlrBytes, 0, hdlrBytes.Length);
+                if (minfBytes != null)
+                    memoryStream.Write(minfBytes, 0, minfBytes.Length);
                 return memoryStream.ToArray();
             }
         }
@@ -785,17 +785,17 @@ namespace Peldatro.RecordFileStream
             byte[] destination = new byte[size - (long)buffer.Length];
             int dstOffset = 0;
             Buffer.BlockCopy(component_type, 0, destination, dstOffset, component_type.Length);
-            int num1 = dstOffset + component_type.Length;
-            Buffer.BlockCopy(component_subtype, 0, destination, num1, component_subtype.Length);
-            int num2 = num1 + component_subtype.Length;
-            Buffer.BlockCopy(component_manufacturer, 0, destination, num2, component_manufacturer.Length);
-            int dstIndex = num2 + component_manufacturer.Length;
+            int subtypeOffset = dstOffset + component_type.Length;
+            Buffer.BlockCopy(component_subtype, 0, destination, subtypeOffset, component_subtype.Length);
+            int manufacturerOffset = subtypeOffset + component_subtype.Length;
+            Buffer.BlockCopy(component_manufacturer, 0, destination, manufacturerOffset, component_manufacturer.Length);
+            int dstIndex = manufacturerOffset + component_manufacturer.Length;
             ByteController.WriteBytes(component_flags, destination, ref dstIndex, 4);
             ByteController.WriteBytes(component_flags_mask, destination, ref dstIndex, 4);
             byte[] bytes = Encoding.Default.GetBytes(component_name ?? string.Empty);
             Buffer.BlockCopy(bytes, 0, destination, dstIndex, bytes.Length);
-            int num3 = dstIndex + bytes.Length;
-            destination[num3] = 0;
+            int nameEnd = dstIndex + bytes.Length;
+            destination[nameEnd] = 0;
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 memoryStream.Write(buffer, 0, buffer.Length);
@@ -1185,15 +1185,15 @@ namespace Peldatro.RecordFileStream
 		
 		public override byte[] ToByteArray()
 		{
-			byte[] buffer = null;
+			byte[] drefBytes = null;
 			if (drefAtom != null)
-				buffer = drefAtom.ToByteArray();
+				drefBytes = drefAtom.ToByteArray();
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				byte[] buffer1 = base.ToByteArray();
-				memoryStream.Write(buffer1, 0, buffer1.Length);
-				if (buffer != null)
-					memoryStream.Write(buffer, 0, buffer.Length);
+				byte[] headerBytes = base.ToByteArray();
+				memoryStream.Write(headerBytes, 0, headerBytes.Length);
+				if (drefBytes != null)
+					memoryStream.Write(drefBytes, 0, drefBytes.Length);
 				return memoryStream.ToArray();
 			}
 		}
@@ -1244,19 +1244,19 @@ namespace Peldatro.RecordFileStream
             drefInfos = new MP4DrefInfo[number_of_entries];
             for (int index = 0; index < number_of_entries; ++index)
             {
-                int num1 = (int)ByteController.ReadBytes(buffer, ref position, 4);
+                int entrySize = (int)ByteController.ReadBytes(buffer, ref position, 4);
                 // The entry size counts its own 4-byte size field and 4-byte type, so it must be
-                // at least 8, and after the size field is read, num1 - 4 bytes must still remain
+                // at least 8, and after the size field is read, entrySize - 4 bytes must still remain
                 // in the buffer.
-                if (num1 < 8 || num1 - 4 > buffer.Length - position)
+                if (entrySize < 8 || entrySize - 4 > buffer.Length - position)
                     throw new InvalidDataException("dref entry size is out of range");
                 string type = Encoding.ASCII.GetString(buffer, position, 4);
                 position += 4;
                 // The payload is the entry size minus the 8 header bytes; for example, a 12-byte
                 // entry carries 4 bytes, which MP4DrefInfo then parses for its version and flags.
-                byte[] destination = new byte[num1 - 8];
+                byte[] destination = new byte[entrySize - 8];
                 System.Buffer.BlockCopy(buffer, position, destination, 0, destination.Length);
-                drefInfos[index] = new MP4DrefInfo(type, num1, 0L, destination, streamName);
+                drefInfos[index] = new MP4DrefInfo(type, entrySize, 0L, destination, streamName);
                 position += destination.Length;
             }
         }
@@ -1264,21 +1264,21 @@ namespace Peldatro.RecordFileStream
        
         public override byte[] ToByteArray()
         {
-            byte[] buffer1 = ToByteArrayWithFlags();
+            byte[] headerBytes = ToByteArrayWithFlags();
             byte[] destination = new byte[4];
             int dstIndex = 0;
             ByteController.WriteBytes(number_of_entries, destination, ref dstIndex, 4);
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                memoryStream.Write(buffer1, 0, buffer1.Length);
+                memoryStream.Write(headerBytes, 0, headerBytes.Length);
                 memoryStream.Write(destination, 0, destination.Length);
                 if (drefInfos != null)
                 {
                     for (int index = 0; index < drefInfos.Length; ++index)
                     {
-                        byte[] buffer2 = drefInfos[index].ToByteArray();
-                        if (buffer2 != null)
-                            memoryStream.Write(buffer2, 0, buffer2.Length);
+                        byte[] entryBytes = drefInfos[index].ToByteArray();
+                        if (entryBytes != null)
+                            memoryStream.Write(entryBytes, 0, entryBytes.Length);
                     }
                 }
                 return memoryStream.ToArray();

@@ -168,9 +168,9 @@ namespace Peldatro.RecordFileStream
                         // One stream is released per listed file once the cache exceeds 100, so
                         // the cache stays near that size rather than being emptied. First() takes
                         // whichever entry the dictionary enumerates first.
-                        var c = sourceStream.CreatedStreams.First();
-                        sourceStream.CreatedStreams.Remove(c.Key);
-                        c.Value.Dispose();
+                        var firstEntry = sourceStream.CreatedStreams.First();
+                        sourceStream.CreatedStreams.Remove(firstEntry.Key);
+                        firstEntry.Value.Dispose();
                     }
                 }
 
