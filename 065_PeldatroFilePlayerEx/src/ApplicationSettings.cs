@@ -154,12 +154,12 @@ namespace Peldatro.FilePlayerEx
 			{
                 // Fallback for a LowRegister store with no directories: paths are read from the
                 // keys "txtBoxPath", "txtBoxPath1", "txtBoxPath2" and so on.
-                object obj = ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("txtBoxPath");
+                object storedPath = ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("txtBoxPath");
                 // The loop stops at the first missing key, so a gap ends the scan; with keys
                 // txtBoxPath, txtBoxPath1 and txtBoxPath3 only the first two are read.
-                for (int i = 0; obj != null; obj = ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("txtBoxPath" + (++i)))
+                for (int i = 0; storedPath != null; storedPath = ApplicationEnviroment.ApplicationEnviroment.ReadAppSettings("txtBoxPath" + (++i)))
                 {
-                    string path = (string)obj;
+                    string path = (string)storedPath;
                     // Blank or whitespace-only paths are skipped but do not end the scan.
                     if (path.Trim().Length > 0)
                     {

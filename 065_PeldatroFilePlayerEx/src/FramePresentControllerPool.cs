@@ -1881,11 +1881,11 @@ namespace Peldatro.FilePlayerEx
 				if (playerId != -1)
 				{
 					args.PlayerId = playerId;
-					SwitchPlayerModeDelegate switchPlayerMode1 = this.switchPlayerMode;
+					SwitchPlayerModeDelegate switchPlayerModeHandler = this.switchPlayerMode;
 					// Отправка подписчикам статуса одного плеера из пула
-					if (switchPlayerMode1 != null)
+					if (switchPlayerModeHandler != null)
 					{
-						switchPlayerMode1(this, args);
+						switchPlayerModeHandler(this, args);
 					}
 				}
 				if (isAllPlayersRunning == true || isSwitchAllPlayersSwitchPlayerMode)

@@ -180,8 +180,8 @@ namespace Peldatro.FilePlayerEx
 		/// </summary>
 		private void CoordProgrammCalculate()
 		{
-			// j is a 2-pixel margin kept inside the owner's right and bottom edges.
-			int j = 2;
+			// A 2-pixel margin is kept inside the owner's right and bottom edges.
+			int margin = 2;
 
 			// Without an owner there is nothing to keep the form inside.
 			if (Owner == null || isCoordProgrammCalculate)
@@ -189,7 +189,7 @@ namespace Peldatro.FilePlayerEx
 
 			// For example, with Owner.Right 1000 and Right 1010, Left moves 12 pixels left so
 			// Right becomes 998.
-			if (Right > Owner.Right - j || Bottom > Owner.Bottom - j)
+			if (Right > Owner.Right - margin || Bottom > Owner.Bottom - margin)
 			{
 				//устанавливает признак перерасчета координат программно,
 				//т.к. при установке свойств <see cref="Control.Height">Height</see>
@@ -200,8 +200,8 @@ namespace Peldatro.FilePlayerEx
 				//Проверка выхода изображения за правую крайнюю
 				//границу контрола, в котором она выводится и расчитывание
 				//новых координат.
-				Left = Right > Owner.Right - j ? Left - (Right - (Owner.Right - j)) : Left;
-				if (Bottom > Owner.Bottom - j)
+				Left = Right > Owner.Right - margin ? Left - (Right - (Owner.Right - margin)) : Left;
+				if (Bottom > Owner.Bottom - margin)
 				{
 					// A bottom overflow places the form 10 pixels above TimeLineTop instead of
 					// shifting it by the overflow. If TimeLineTop is left at 0, Top becomes

@@ -1054,12 +1054,12 @@ namespace Peldatro.FilePlayerEx
 							        incomingVideoSemaphore.Release();
 						        }
 						        
-						        RawFrame vacantFrame2 = GetVacantIncomingVideoFrame();
+						        RawFrame frameCopy = GetVacantIncomingVideoFrame();
 						        // The caller's frame is copied into a pooled buffer. The queue
 						        // never holds the caller's object, and the decode thread returns
 						        // the copy to the pool when it is done.
-						        encodedFrame.CopyTo(vacantFrame2);
-						        incomingVideoQueue.Enqueue(vacantFrame2);
+						        encodedFrame.CopyTo(frameCopy);
+						        incomingVideoQueue.Enqueue(frameCopy);
 						        incomingVideoSemaphore.Release();
 					        }
 				        }
@@ -3780,19 +3780,19 @@ namespace Peldatro.FilePlayerEx
                     srcRect.Height = (int)(srcRect.Height * k);
                     srcRect.Y = (int)(srcRect.Y * k);
 
-                    double stretchWidth1 = (double)srcRect.Width / (double)width;
-                    double stretchHeight1 = (double)srcRect.Height / (double)height;
+                    double stretchWidth = (double)srcRect.Width / (double)width;
+                    double stretchHeight = (double)srcRect.Height / (double)height;
 
                     // The destination keeps the zoom area's aspect ratio and is centred, with bars
                     // on the shorter side. Example: a 400×200 source on a 400×400 control gives a
                     // 400×200 destination at Y = 100.
-                    if (stretchWidth1 > stretchHeight1)
+                    if (stretchWidth > stretchHeight)
                     {
                         dstRect.Height = (int)((double)srcRect.Height * (double)dstRect.Width / srcRect.Width);
                         dstRect.Y = (int)(height - dstRect.Height) / 2;
                     }
 
-                    else if (stretchWidth1 < stretchHeight1)
+                    else if (stretchWidth < stretchHeight)
                     {
                         dstRect.Width = (int)((double)srcRect.Width * (double)dstRect.Height / srcRect.Height);
                         dstRect.X = (int)(width - dstRect.Width) / 2;

@@ -133,11 +133,11 @@ namespace Peldatro.FilePlayerEx
 				//
 				// Текущее абсолютной время воспроизведения:
 				//
-				TimeSpan t = DateTime.Now - framePresenter.AbsoluteInitTime;
+				TimeSpan elapsed = DateTime.Now - framePresenter.AbsoluteInitTime;
 				// Skipped while AbsoluteInitTime lies ahead of the clock. The span is formatted as
 				// a time of day, so it wraps after 24 hours: 25 h 1 min 1 s shows 01:01:01.
-				if (t.TotalMilliseconds >= 0)
-					lblAbsolutePresentationTime.Text = new DateTime().AddMilliseconds(t.TotalMilliseconds).ToString("HH:mm:ss");
+				if (elapsed.TotalMilliseconds >= 0)
+					lblAbsolutePresentationTime.Text = new DateTime().AddMilliseconds(elapsed.TotalMilliseconds).ToString("HH:mm:ss");
 
 				//------------------------------------------------------------------------------------------------
 				//

@@ -1134,10 +1134,10 @@ namespace Peldatro.FilePlayerEx
         {
           if (labelEnd.Date != labelStart.Date)
           {
-            DateTime D = labelStart.Date;
-            D = D.AddDays(1);
+            DateTime nextDay = labelStart.Date;
+            nextDay = nextDay.AddDays(1);
             // One tick before the next midnight, so the piece stays on its own day row.
-            labelEnd = D.Subtract(new TimeSpan(1));
+            labelEnd = nextDay.Subtract(new TimeSpan(1));
           }
           width = (int)((labelEnd - labelStart).TotalSeconds / secondPerPixel);
           if (width > 0)
@@ -1761,10 +1761,10 @@ namespace Peldatro.FilePlayerEx
       {
         try
         {
-          double m = this.monoTimeScale.CurrentTimeMilliseconds;
-          if (m > 0)
+          double currentMilliseconds = this.monoTimeScale.CurrentTimeMilliseconds;
+          if (currentMilliseconds > 0)
             this.lblMonoPlayerCurrentTime.Text =
-              new DateTime(0).AddMilliseconds(m).ToString("HH:mm:ss");
+              new DateTime(0).AddMilliseconds(currentMilliseconds).ToString("HH:mm:ss");
           this.lblMonoPlayerTotalTime.Text =
             new DateTime(0).AddMilliseconds(
             this.monoTimeScale.DurationMilliseconds).ToString("HH:mm:ss");
@@ -3725,9 +3725,9 @@ namespace Peldatro.FilePlayerEx
           {
             AppEvents.OnLanguageChanged(null);
             Messages.Culture = form.culture;
-            string s = Messages.LanguageChangeMessage;
+            string messageInNewCulture = Messages.LanguageChangeMessage;
             Messages.Culture = Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture;
-            MessageBox.Show(Messages.LanguageChangeMessage + "\n\n" + s, Messages.Attention);
+            MessageBox.Show(Messages.LanguageChangeMessage + "\n\n" + messageInNewCulture, Messages.Attention);
             Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture = form.culture;
             Peldatro.ApplicationEnviroment.ApplicationEnviroment.AppCulture = form.culture;
           }
