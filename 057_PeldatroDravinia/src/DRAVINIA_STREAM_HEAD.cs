@@ -16,8 +16,7 @@ namespace Peldatro.Dravinia
         {
             get
             {
-                string str1 = Encoding.Unicode.GetString(storeHead.format);
-                string format = str1.Replace("\0", "");
+                string format = Encoding.Unicode.GetString(storeHead.format).Replace("\0", "");
                 // A name with the "BS_" prefix carries a numeric encode type instead of a
                 // StreamFormat name, e.g. "BS_7" gives EncodeType 7 and Format UNKNOWN.
                 if (format.Substring(0, 3) == "BS_")
@@ -34,8 +33,7 @@ namespace Peldatro.Dravinia
         {
             get
             {
-                string str1 = Encoding.Unicode.GetString(storeHead.format);
-                string format = str1.Replace("\0", "");
+                string format = Encoding.Unicode.GetString(storeHead.format).Replace("\0", "");
                 if (format.Substring(0, 3) == "BS_")
                 {
                     // Everything after "BS_" must be a decimal integer, or Convert.ToInt32 throws.
