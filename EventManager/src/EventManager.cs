@@ -23,7 +23,7 @@ namespace EventManager
         private readonly object eventsLock = new object();
         private List<CamEvent> events = new List<CamEvent>();
         private DataTable dataSource;
-        private DataTable dataSource2;
+        private DataTable intercomDataSource;
         private bool monitoring;
         private Control uiInvoker;
 
@@ -44,7 +44,7 @@ namespace EventManager
         /// </summary>
         public void SetDataSource2(DataTable table)
         {
-            dataSource2 = table;
+            intercomDataSource = table;
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace EventManager
         public void LoadSettings()
         {
             var loaded = new List<CamEvent>();
-            foreach (DataTable table in new[] { dataSource, dataSource2 })
+            foreach (DataTable table in new[] { dataSource, intercomDataSource })
             {
                 if (table == null)
                 {
@@ -182,9 +182,9 @@ namespace EventManager
                 return null;
             }
             DataTable settings = dataSource.Copy();
-            if (dataSource2 != null)
+            if (intercomDataSource != null)
             {
-                foreach (DataRow row in dataSource2.Rows)
+                foreach (DataRow row in intercomDataSource.Rows)
                 {
                     if (row.RowState != DataRowState.Deleted)
                     {
@@ -215,7 +215,7 @@ namespace EventManager
                 string signalType = Convert.ToString(row["CameraSignalType", version]);
                 string actionType = Convert.ToString(row["SignalActionType", version]);
                 IAMCamera camera = FindCamera(cameraID);
-                DataTable target = camera != null && camera.IsIntercom && dataSource2 != null ? dataSource2 : dataSource;
+                DataTable target = camera != null && camera.IsIntercom && intercomDataSource != null ? intercomDataSource : dataSource;
                 DataRow existing = FindRow(target, cameraID, signalType, actionType);
                 if (row.RowState == DataRowState.Deleted)
                 {
