@@ -52,13 +52,13 @@ namespace Peldatro.RecordFileStream
             (dgvFrames.Columns[colImage.Name] as System.Windows.Forms.DataGridViewImageColumn).ImageLayout = DataGridViewImageCellLayout.Zoom;
             (dgvFrames.Columns[colImage.Name] as System.Windows.Forms.DataGridViewImageColumn).Image = Properties.Resources.Empty;
             lbFileName.Text = frameStream.FileName;
-            lbVideoFormat.Text = string.Format("{0} ({1}x{2}, {3} fps)", ((RecordFileStreamBase.IFrameStreamFormat)frameStream).VideoFormat.ToString(),
-                ((RecordFileStreamBase.IFrameStreamFormat)frameStream).Resolution.Width, ((RecordFileStreamBase.IFrameStreamFormat)frameStream).Resolution.Height,
+            lbVideoFormat.Text = string.Format("{0} ({1}x{2}, {3} fps)", frameStream.VideoFormat.ToString(),
+                frameStream.Resolution.Width, frameStream.Resolution.Height,
                 frameStream.VideoFrameRate);
             // Rate and channel count show 0 when there is no WaveFormat.
-            lbAudioFormat.Text = string.Format("{0} ({1} Hz, {2} ch)", ((RecordFileStreamBase.IFrameStreamFormat)frameStream).AudioFormat.ToString(),
-                ((RecordFileStreamBase.IFrameStreamFormat)frameStream).WaveFormat != null ? ((RecordFileStreamBase.IFrameStreamFormat)frameStream).WaveFormat.nSamplesPerSec : 0,
-                ((RecordFileStreamBase.IFrameStreamFormat)frameStream).WaveFormat != null ? ((RecordFileStreamBase.IFrameStreamFormat)frameStream).WaveFormat.nChannels : 0);
+            lbAudioFormat.Text = string.Format("{0} ({1} Hz, {2} ch)", frameStream.AudioFormat.ToString(),
+                frameStream.WaveFormat != null ? frameStream.WaveFormat.nSamplesPerSec : 0,
+                frameStream.WaveFormat != null ? frameStream.WaveFormat.nChannels : 0);
             lblFirstFrameTime.Text = frameStream.FirstFrameTime.ToString("dd.MM.yyyy HH:mm:ss.fff");
             lblLastFrameTime.Text = frameStream.LastFrameTime.ToString("dd.MM.yyyy HH:mm:ss.fff");
             // Duration is in milliseconds, rounded to whole seconds. Example: 3725400 ms gives

@@ -2343,7 +2343,7 @@ namespace Peldatro.RecordFileStream
             sourceStream.Files = (RecordFileList)files.Clone();
             foreach (var fileName in CreatedStreams.Keys)
             {
-                sourceStream.CreatedStreams.Add(fileName, (FrameStream)((ICloneable)CreatedStreams[fileName]).Clone());
+                sourceStream.CreatedStreams.Add(fileName, (FrameStream)CreatedStreams[fileName].Clone());
             }
 
             sourceStream.videoFrameRate = videoFrameRate;
