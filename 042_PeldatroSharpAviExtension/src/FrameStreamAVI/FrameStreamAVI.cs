@@ -1059,23 +1059,23 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                                 for (int i = 0; i < audioStream.CompensatingFramesTotal; i++)
                                 {
                                     DateTime evaluatedFrameTime = audioStream.SamplesToTime(audioStartSample[streamIndex]);
-                                    frameStatistic.Add(new FrameStatisticItem(FrameType.Audio, evaluatedFrameTime, streamPosition, (int)audioStream.FrameSize, (short)audioStream.StreamSequenceNumber, fileInfo.FullName));
+                                    frameStatistic.Add(new FrameStatisticItem(FrameType.Audio, evaluatedFrameTime, streamPosition, audioStream.FrameSize, (short)audioStream.StreamSequenceNumber, fileInfo.FullName));
 
-                                    numSamples = audioStream.GetSamplesPerFrame(null, (int)audioStream.FrameSize);
+                                    numSamples = audioStream.GetSamplesPerFrame(null, audioStream.FrameSize);
                                     if (numSamples == 0)
                                     {
                                         if (audioStream.WaveFormat.wBitsPerSample > 0)
                                         {
-                                            numSamples = ((int)audioStream.FrameSize * 8 / audioStream.WaveFormat.wBitsPerSample);
+                                            numSamples = (audioStream.FrameSize * 8 / audioStream.WaveFormat.wBitsPerSample);
                                         }
                                         else if (audioStream.WaveFormat.nBlockAlign > 0)
                                         {
-                                            numSamples = ((int)audioStream.FrameSize / audioStream.WaveFormat.nBlockAlign);
+                                            numSamples = (audioStream.FrameSize / audioStream.WaveFormat.nBlockAlign);
                                         }
                                     }
 
                                     audioStartSample[streamIndex] += numSamples;
-                                    streamPosition += (int)audioStream.FrameSize;
+                                    streamPosition += audioStream.FrameSize;
                                 }
                             }
                         }

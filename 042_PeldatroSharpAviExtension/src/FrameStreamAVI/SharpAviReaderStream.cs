@@ -202,7 +202,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                             if (fileOffset <= indexEntryIterator.ChunkOffset) break;
                             else
                             {
-                                indexEntryPosition.SamplesCount += GetSamplesPerFrame(null, (Int32)indexEntryIterator.ChunkLength);
+                                indexEntryPosition.SamplesCount += GetSamplesPerFrame(null, indexEntryIterator.ChunkLength);
                             }
                         }
 
@@ -450,7 +450,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         }
                         else
                         {
-                            indexEntryPosition.SamplesCount += GetSamplesPerFrame(null, (Int32)indexEntry.ChunkLength);
+                            indexEntryPosition.SamplesCount += GetSamplesPerFrame(null, indexEntry.ChunkLength);
                             indexEntry = indexEntry.Next;
                         }
                     }
@@ -468,7 +468,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
                         else
                         {
                             indexEntry = indexEntry.Previous;
-                            indexEntryPosition.SamplesCount -= GetSamplesPerFrame(null, (Int32)(indexEntry?.ChunkLength ?? 0));
+                            indexEntryPosition.SamplesCount -= GetSamplesPerFrame(null, (indexEntry?.ChunkLength ?? 0));
                         }
                     }
                 }

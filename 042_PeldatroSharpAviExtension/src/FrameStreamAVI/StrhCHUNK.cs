@@ -121,7 +121,7 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
 
         public void SetLength(Stream stream, int length)
         {
-            stream.Seek((long)(base.DataStreamPosition + 8 + 24), SeekOrigin.Begin);
+            stream.Seek(base.DataStreamPosition + 8 + 24, SeekOrigin.Begin);
             stream.Write(BitConverter.GetBytes(length), 0, 4);
         }
     }
