@@ -586,7 +586,7 @@ namespace Peldatro.FilePlayerEx
             TimeSpanBound fragmentationTsb = new TimeSpanBound(fragmentationTimeScale.LeftTimeBound, fragmentationTimeScale.RightTimeBound);
             // With a right click, the method returns when the scale already shows the whole of
             // setTimeSpanBound, because it cannot zoom out further.
-            if (e.Button == MouseButtons.Right && fragmentationTsb.lowBound == ((TimeSpanBound)setTimeSpanBound).lowBound && fragmentationTsb.highBound == ((TimeSpanBound)setTimeSpanBound).highBound)
+            if (e.Button == MouseButtons.Right && fragmentationTsb.lowBound == setTimeSpanBound.lowBound && fragmentationTsb.highBound == setTimeSpanBound.highBound)
             {
                 return;
             }
@@ -618,15 +618,15 @@ namespace Peldatro.FilePlayerEx
             }
             else if (e.Button == MouseButtons.Right)
             {
-                if (fragmentationTsb.lowBound - rightScaleTimeSpan <= ((TimeSpanBound)setTimeSpanBound).lowBound)
+                if (fragmentationTsb.lowBound - rightScaleTimeSpan <= setTimeSpanBound.lowBound)
                 {
-                    fragmentationTsb.highBound += rightScaleTimeSpan + leftScaleTimeSpan - (((TimeSpanBound)setTimeSpanBound).lowBound - fragmentationTsb.lowBound);
-                    fragmentationTsb.lowBound = ((TimeSpanBound)setTimeSpanBound).lowBound;
+                    fragmentationTsb.highBound += rightScaleTimeSpan + leftScaleTimeSpan - (setTimeSpanBound.lowBound - fragmentationTsb.lowBound);
+                    fragmentationTsb.lowBound = setTimeSpanBound.lowBound;
                 }
-                else if (fragmentationTsb.highBound + leftScaleTimeSpan >= ((TimeSpanBound)setTimeSpanBound).highBound)
+                else if (fragmentationTsb.highBound + leftScaleTimeSpan >= setTimeSpanBound.highBound)
                 {
-                    fragmentationTsb.lowBound -= rightScaleTimeSpan + leftScaleTimeSpan - (((TimeSpanBound)setTimeSpanBound).highBound - fragmentationTsb.highBound);
-                    fragmentationTsb.highBound = ((TimeSpanBound)setTimeSpanBound).highBound;
+                    fragmentationTsb.lowBound -= rightScaleTimeSpan + leftScaleTimeSpan - (setTimeSpanBound.highBound - fragmentationTsb.highBound);
+                    fragmentationTsb.highBound = setTimeSpanBound.highBound;
                 }
                 else
                 {
@@ -641,13 +641,13 @@ namespace Peldatro.FilePlayerEx
 
             // Whichever way the zoom went, the range is clamped to setTimeSpanBound before the
             // data is queried.
-            if (fragmentationTsb.lowBound < ((TimeSpanBound)setTimeSpanBound).lowBound)
+            if (fragmentationTsb.lowBound < setTimeSpanBound.lowBound)
             {
-                fragmentationTsb.lowBound = ((TimeSpanBound)setTimeSpanBound).lowBound;
+                fragmentationTsb.lowBound = setTimeSpanBound.lowBound;
             }
-            if (fragmentationTsb.highBound > ((TimeSpanBound)setTimeSpanBound).highBound)
+            if (fragmentationTsb.highBound > setTimeSpanBound.highBound)
             {
-                fragmentationTsb.highBound = ((TimeSpanBound)setTimeSpanBound).highBound;
+                fragmentationTsb.highBound = setTimeSpanBound.highBound;
             }
             List<TimeSpanBound> timeSpanBoundsData = sourceStream.GetTimeSpanBounds(fragmentationTsb);
             // No recorded data in the new range leaves the scale as it was.

@@ -536,7 +536,7 @@ namespace Peldatro.FilePlayerEx
                 }
                 if (videoEncoder != null)
                 {
-                    try { ((IDisposable)videoEncoder).Dispose(); } catch { }
+                    try { videoEncoder.Dispose(); } catch { }
                     finally { videoEncoder = null; }
                 }
                 _gopSizeStatistic = null;

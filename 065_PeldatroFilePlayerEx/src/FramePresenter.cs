@@ -3489,7 +3489,7 @@ namespace Peldatro.FilePlayerEx
         private class VideoRenderer: IDisposable
         {
             private volatile int executedMethodCount = 0;
-            private object isDisposed = (object)false;
+            private object isDisposed = false;
             private ManualResetEvent disposeNotBegin = new ManualResetEvent(true);
 
             private Dictionary<VideoResolution, RGBDisplay> displays = new Dictionary<VideoResolution, RGBDisplay>();
@@ -3789,13 +3789,13 @@ namespace Peldatro.FilePlayerEx
                     if (stretchWidth > stretchHeight)
                     {
                         dstRect.Height = (int)((double)srcRect.Height * (double)dstRect.Width / srcRect.Width);
-                        dstRect.Y = (int)(height - dstRect.Height) / 2;
+                        dstRect.Y = (height - dstRect.Height) / 2;
                     }
 
                     else if (stretchWidth < stretchHeight)
                     {
                         dstRect.Width = (int)((double)srcRect.Width * (double)dstRect.Height / srcRect.Height);
-                        dstRect.X = (int)(width - dstRect.Width) / 2;
+                        dstRect.X = (width - dstRect.Width) / 2;
                     }
 
                     sourceRectangle[resolution] = srcRect;

@@ -1227,7 +1227,7 @@ namespace Peldatro.FilePlayerEx
     private void TimeSpan_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
       TimeIntervalLabel lb = (TimeIntervalLabel)sender;
-      DateTime selectTime = (DateTime)lb.CurrentTime;
+      DateTime selectTime = lb.CurrentTime;
       this.SelectDateTime(selectTime, PositionSeekType.KeyFrame);
     }
 
