@@ -12,12 +12,12 @@ namespace Peldatro.Dravinia
         /// <summary>
         /// Имя устройства, на котором осуществлялась запись файла
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DraviniaRecordConstant.DRAVINIA_DEVICE_NAME_LENGTH)]
         public byte[] device_name;
         /// <summary>
         /// Информация о стриме видеопотока
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DraviniaRecordConstant.DRAVINIA_MAX_STREAM_NUM)]
         public DRAVINIA_STREAM_HEAD_STORE[] streams;
         /// <summary>
         /// Канал видеозаписи, на котором производилась запись DRAVINIA-файла
@@ -35,7 +35,7 @@ namespace Peldatro.Dravinia
         /// <summary>
         /// Резерв
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 47)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DraviniaRecordConstant.DRAVINIA_FILE_HEAD_STORE_BEG_RESERVE_LENGTH)]
         public byte[] reserve;				    //резерв
     }
 
@@ -100,7 +100,7 @@ namespace Peldatro.Dravinia
         /// <summary>
         /// Резерв
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 25)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DraviniaRecordConstant.DRAVINIA_FRAME_HEAD_STORE_RESERVE_LENGTH)]
         public byte[] reserve;					 
     }
 
@@ -144,7 +144,7 @@ namespace Peldatro.Dravinia
         /// <summary>
         /// Тип кодека
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = DraviniaRecordConstant.DRAVINIA_STREAM_FORMAT_LENGTH)]
         public byte[] format;
     }
 }
