@@ -655,8 +655,7 @@ namespace Peldatro.RecordFileStream
 
 			metaDataTagBytes.AddRange(scriptDataObjectEnd);
 
-			byte[] tmpByte = metaDataTagBytes.ToArray();
-			return tmpByte;
+			return metaDataTagBytes.ToArray();
 		}
 
 		/// <summary>
