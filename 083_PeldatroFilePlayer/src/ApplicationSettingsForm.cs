@@ -340,17 +340,17 @@ namespace Peldatro.FilePlayer
 
         private void AddFolder()
         {
-            using (RootFolderDescriptionForm f = new RootFolderDescriptionForm())
+            using (RootFolderDescriptionForm form = new RootFolderDescriptionForm())
             // Blank names are ignored. An existing folder that matches ignoring case is selected
             // instead of being added twice.
-            if (DialogResult.OK == f.ShowDialog(this) && f.FolderName.Trim().Length > 0)
+            if (DialogResult.OK == form.ShowDialog(this) && form.FolderName.Trim().Length > 0)
             {
-                /* Поиск среди существующих корневых папок папки f.FolderName. Если такая найдена, то ее выделяем.
+                /* Поиск среди существующих корневых папок папки form.FolderName. Если такая найдена, то ее выделяем.
                  * Если нет - модифицируем node-ы rootFolderList */
                 DataGridViewRow rowWithSearchedFolder = null;
                 foreach (DataGridViewRow row in rootFolderList.Rows)
                 {
-                    if (((String) row.Cells["dir"].Value).ToLower() == f.FolderName.ToLower())
+                    if (((String) row.Cells["dir"].Value).ToLower() == form.FolderName.ToLower())
                     {
                         rowWithSearchedFolder = row;
                         break;
@@ -366,7 +366,7 @@ namespace Peldatro.FilePlayer
                     // auto_clear_type, free_space_limit. New folders get the days-kept auto-clean
                     // with a zero limit, which leaves it off.
                     rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
-                        new object[] {f.FolderName, f.Username, f.Password, AutoCleanType.savingDays, 0}
+                        new object[] {form.FolderName, form.Username, form.Password, AutoCleanType.savingDays, 0}
                         );
                     // The new row is appended, so it is the grid's last row.
                     rootFolderList.Rows[rootFolderList.Rows.Count - 1].Selected = true;
@@ -429,24 +429,24 @@ namespace Peldatro.FilePlayer
 
         private void EditRootFolder(String editFolder, String username, String password)
         {
-            RootFolderDescriptionForm f = new RootFolderDescriptionForm();
-            f.FolderName = editFolder;
-            f.Username = username;
-            f.Password = password;
-            using (f)
+            RootFolderDescriptionForm form = new RootFolderDescriptionForm();
+            form.FolderName = editFolder;
+            form.Username = username;
+            form.Password = password;
+            using (form)
             // The edit goes ahead only for a non-blank name that differs from the old one,
             // ignoring case, or when the login or password changed.
-            if (DialogResult.OK == f.ShowDialog(this) &&
-                f.FolderName.Trim().Length > 0 &&
-                (f.FolderName.Trim().ToLower() != editFolder.ToLower() || f.Username != username || f.Password != password))
+            if (DialogResult.OK == form.ShowDialog(this) &&
+                form.FolderName.Trim().Length > 0 &&
+                (form.FolderName.Trim().ToLower() != editFolder.ToLower() || form.Username != username || form.Password != password))
             {
-                /* Поиск среди существующих корневых папок папки f.FolderName. Если такая найдена, то ее выделяем.
+                /* Поиск среди существующих корневых папок папки form.FolderName. Если такая найдена, то ее выделяем.
                  * Если нет - модифицируем node-ы rootFolderList */
                 DataGridViewRow rowWithSearchedFolder = null;
                 foreach (DataGridViewRow row in rootFolderList.Rows)
                 {
                     // The edited folder's own row is skipped.
-                    if ((String) row.Cells["dir"].Value != editFolder && ((String) row.Cells["dir"].Value).ToLower() == f.FolderName.ToLower())
+                    if ((String) row.Cells["dir"].Value != editFolder && ((String) row.Cells["dir"].Value).ToLower() == form.FolderName.ToLower())
                     {
                         rowWithSearchedFolder = row;
                         break;
@@ -467,7 +467,7 @@ namespace Peldatro.FilePlayer
                         if ((String) row["dir"] == editFolder)
                         {
                             // A change of login or password alone keeps the folder's auto-clean fields.
-                            if (f.FolderName.Trim().ToLower() == editFolder.ToLower())
+                            if (form.FolderName.Trim().ToLower() == editFolder.ToLower())
                                 editedValues = row.ItemArray;
                             row.Delete();
                             isDirectoriesSettingsChanged = true;
@@ -477,7 +477,7 @@ namespace Peldatro.FilePlayer
                 }
                 rootFoldersDataSet.AcceptChanges();
                 rootFoldersDataSet.Tables["RootFolders"].Rows.Add(
-                    new object[] {f.FolderName, f.Username, f.Password, editedValues?[3], editedValues?[4]} // здесь не нужно указывать остальные поля. 
+                    new object[] {form.FolderName, form.Username, form.Password, editedValues?[3], editedValues?[4]} // здесь не нужно указывать остальные поля. 
                     // Они берутся по умолчанию - эти поля 
                     // важны только при создании папки
                     );
