@@ -450,7 +450,7 @@ namespace Peldatro.FilePlayerEx
         private int _left = 0;
         private int _width = 0;
         private int _height = 0;
-        private int _currentPercent = 100;
+        private int _currentPercent = ZOOM_HIGH;
         private const byte ZOOM_STEP = 3;
         private const byte ZOOM_LOW = 5; //Ограничение масштабирования максимального приближения
         private const byte ZOOM_HIGH = 100; //Ограничение масштабирования отдаления
@@ -707,7 +707,7 @@ namespace Peldatro.FilePlayerEx
                 // leaving out the bars, and starts from a full-frame zoom.
                 if (ZoomRect.Top == 0 && ZoomRect.Left == 0 && ZoomRect.Width == 0 && ZoomRect.Height == 0)
                 {
-                    _currentPercent = 100;
+                    _currentPercent = ZOOM_HIGH;
                     _height = 0;
                     _width = 0;
                     _left = 0;
