@@ -90,13 +90,13 @@ namespace Peldatro.RecordFileStream
 
         if (groups.Count() > 0)
         {
-          var fst = groups.First();
-          result = fst.first_chunk;
-          first_sample_number = fst.first_sample;
-          while (fst.samples_per_chunk > 0 && (first_sample_number + fst.samples_per_chunk) <= sampleNumber)
+          var firstGroup = groups.First();
+          result = firstGroup.first_chunk;
+          first_sample_number = firstGroup.first_sample;
+          while (firstGroup.samples_per_chunk > 0 && (first_sample_number + firstGroup.samples_per_chunk) <= sampleNumber)
           {
             result++;
-            first_sample_number = first_sample_number + fst.samples_per_chunk;
+            first_sample_number = first_sample_number + firstGroup.samples_per_chunk;
           }
         }
       }

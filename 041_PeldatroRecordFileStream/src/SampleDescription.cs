@@ -20,14 +20,14 @@ namespace Peldatro.RecordFileStream
         {
             get
             {
-                string str = Encoding.Default.GetString(data_format);
-                return Peldatro.AudioVideoFormats.MPEG4.SampleDescriptionFrma.GetStreamFormatByFormat(str);
+                string formatCode = Encoding.Default.GetString(data_format);
+                return Peldatro.AudioVideoFormats.MPEG4.SampleDescriptionFrma.GetStreamFormatByFormat(formatCode);
             }
             set
             {
-                string str = Peldatro.AudioVideoFormats.MPEG4.SampleDescriptionFrma.GetFormatByStreamFormat(value);
-                if (str.Length > 0)
-                    data_format = Encoding.Default.GetBytes(str);
+                string formatCode = Peldatro.AudioVideoFormats.MPEG4.SampleDescriptionFrma.GetFormatByStreamFormat(value);
+                if (formatCode.Length > 0)
+                    data_format = Encoding.Default.GetBytes(formatCode);
             }
         }
 
