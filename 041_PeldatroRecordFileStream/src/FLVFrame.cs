@@ -376,7 +376,7 @@ namespace Peldatro.RecordFileStream
 
                 length = contentLength + (buff != null ? buff.Length : 0);
 
-                FLVTagTypes t = format == StreamFormat.AVC ||
+                FLVTagTypes tagType = format == StreamFormat.AVC ||
                     format == StreamFormat.H264 ?
                     FLVTagTypes.Video : FLVTagTypes.Audio;
 
@@ -384,7 +384,7 @@ namespace Peldatro.RecordFileStream
                     streamID,
                     length + 1,
                     previousTagSize,
-                   t,
+                   tagType,
                     timestamp,
                     timestampExtended);
 

@@ -604,10 +604,10 @@ namespace Peldatro.RecordFileStream
         /// <returns></returns>
         public bool IsFileComplete(string fileName)
         {
-            RecordFileInfo r = this.files.Find(f => f.Name == fileName);
+            RecordFileInfo fileInfo = this.files.Find(f => f.Name == fileName);
             // A file counts as complete once its close time is more than 30 seconds in the past.
             // Unknown names give false. A MinValue close time always counts as complete.
-            return r != null ? ((DateTime.Now - r.CloseTimetag).TotalSeconds > 30.0) : false;
+            return fileInfo != null ? ((DateTime.Now - fileInfo.CloseTimetag).TotalSeconds > 30.0) : false;
         }
 
 		/// <summary>

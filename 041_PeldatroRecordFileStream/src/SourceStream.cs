@@ -569,19 +569,19 @@ namespace Peldatro.RecordFileStream
             {
                 if (files != null)
                 {
-                    var ft = DateTime.MinValue;
+                    var registrationTime = DateTime.MinValue;
                     IFrameStream fs = null;
 
                     if (!string.IsNullOrEmpty(fileName))
                     {
-                        // When an explicit file name is given, ft stays DateTime.MinValue, so the
+                        // When an explicit file name is given, registrationTime stays DateTime.MinValue, so the
                         // stream is opened without a registration time.
                         fileName = files != null ? files.GetFullFileNameOnName(fileName) : "";
                     }
 
                     if (string.IsNullOrEmpty(fileName))
                     {
-                        fileName = GetFileNameByTime(desiredTime, seekType, out ft);
+                        fileName = GetFileNameByTime(desiredTime, seekType, out registrationTime);
                     }
                     
                     long position = -1;
@@ -601,7 +601,7 @@ namespace Peldatro.RecordFileStream
                             }
                             else
                             {
-                                fs = GetFrameStream(fileName, ft);
+                                fs = GetFrameStream(fileName, registrationTime);
 
                                 if (IsFileCorrupted(fileName))
                                 {
@@ -630,12 +630,12 @@ namespace Peldatro.RecordFileStream
                                 switch (seekType)
                                 {
                                     case PositionSeekType.After:
-                                        fileName = GetPreviousFileName(fileName, out ft);
+                                        fileName = GetPreviousFileName(fileName, out registrationTime);
                                         break;
 
                                     case PositionSeekType.Previous:
                                     case PositionSeekType.KeyFrame:
-                                        fileName = GetNextFileName(fileName, out ft);
+                                        fileName = GetNextFileName(fileName, out registrationTime);
                                         break;
                                 }
                             }
@@ -796,8 +796,8 @@ namespace Peldatro.RecordFileStream
         {
             while (frame == null)
             {
-                var ft = DateTime.MinValue;
-                var fileName = GetNextFileName(curFileName, out ft);
+                var registrationTime = DateTime.MinValue;
+                var fileName = GetNextFileName(curFileName, out registrationTime);
                 
                 if (fileName == string.Empty)
                 {
@@ -807,7 +807,7 @@ namespace Peldatro.RecordFileStream
                 // The next file is requested from the preload pool at high priority before it is
                 // opened, so the read does not wait behind lower-priority loads.
                 VerifyPreloading(fileName);
-                var fs = GetFrameStream(fileName, ft);
+                var fs = GetFrameStream(fileName, registrationTime);
 
                 if (fs != null)
                 {
@@ -1480,9 +1480,9 @@ namespace Peldatro.RecordFileStream
 
                     if (fs != null)
                     {
-                        var tb = fs.TotalBytes;
+                        var fileBytes = fs.TotalBytes;
 
-                        if (tb == 0 || fs.Duration == 0)
+                        if (fileBytes == 0 || fs.Duration == 0)
                         {
                             continue;
                         }
@@ -1493,17 +1493,17 @@ namespace Peldatro.RecordFileStream
                             // time. Example: 2000 ms before the bound in a 10000 ms,
                             // 5,000,000-byte file removes 1,000,000 bytes. Both ends can be
                             // clipped here.
-                            tb -= (long) (bound.lowBound - fs.FirstFrameTime).TotalMilliseconds*fs.TotalBytes/fs.Duration;
+                            fileBytes -= (long) (bound.lowBound - fs.FirstFrameTime).TotalMilliseconds*fs.TotalBytes/fs.Duration;
                         }
 
                         if (fs.FirstFrameTime.AddMilliseconds(fs.Duration) > bound.highBound)
                         {
-                            tb -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*fs.TotalBytes/fs.Duration;
+                            fileBytes -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*fs.TotalBytes/fs.Duration;
                         }
 
-                        if (0 < tb)
+                        if (0 < fileBytes)
                         {
-                            totalBytesInt += tb;
+                            totalBytesInt += fileBytes;
                         }
                     }
                 }
@@ -1535,8 +1535,8 @@ namespace Peldatro.RecordFileStream
 
                     if (fs != null)
                     {
-                        long vf = fs.VideoFramesTotalCount;
-                        if (vf == 0 || fs.Duration == 0)
+                        long fileVideoFrames = fs.VideoFramesTotalCount;
+                        if (fileVideoFrames == 0 || fs.Duration == 0)
                         {
                             continue;
                         }
@@ -1545,16 +1545,16 @@ namespace Peldatro.RecordFileStream
                         {
                             // Frames are scaled by time in the same way as durations. Example:
                             // 3000 ms cut from a 10000 ms file of 250 frames removes 75 frames.
-                            vf -= (long) (bound.lowBound - fs.FirstFrameTime).TotalMilliseconds*vf/fs.Duration;
+                            fileVideoFrames -= (long) (bound.lowBound - fs.FirstFrameTime).TotalMilliseconds*fileVideoFrames/fs.Duration;
                         }
                         else if (fs.FirstFrameTime.AddMilliseconds(fs.Duration) > bound.highBound)
                         {
-                            vf -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*vf/fs.Duration;
+                            fileVideoFrames -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*fileVideoFrames/fs.Duration;
                         }
 
-                        if (0 < vf)
+                        if (0 < fileVideoFrames)
                         {
-                            videoFrames += vf;
+                            videoFrames += fileVideoFrames;
                         }
                     }
                 }
@@ -1731,8 +1731,8 @@ namespace Peldatro.RecordFileStream
                                 }
                             }
 
-                            var tb = fs.TotalBytes;
-                            if (0 < tb && 0 < fs.Duration)
+                            var fileBytes = fs.TotalBytes;
+                            if (0 < fileBytes && 0 < fs.Duration)
                             {
                                 if (fs.FirstFrameTime < bound.lowBound)
                                 {
@@ -1744,7 +1744,7 @@ namespace Peldatro.RecordFileStream
                                     // move positions back by 4000 and add 6000 to the running
                                     // total.
                                     totalBytesInt = -key;
-                                    tb = fs.TotalBytes - key;
+                                    fileBytes = fs.TotalBytes - key;
                                     key = 0;
                                 }
                                 else if (fs.FirstFrameTime.AddMilliseconds(fs.Duration) > bound.highBound)
@@ -1752,7 +1752,7 @@ namespace Peldatro.RecordFileStream
                                     // This cuts off the bytes past the upper bound in proportion
                                     // to time. Example: 2000 ms over the bound in a 10000 ms file
                                     // of 5,000,000 bytes removes 1,000,000 bytes.
-                                    tb -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*tb/fs.Duration;
+                                    fileBytes -= (long) (fs.FirstFrameTime.AddMilliseconds(fs.Duration) - bound.highBound).TotalMilliseconds*fileBytes/fs.Duration;
                                 }
                             }
 
@@ -1778,7 +1778,7 @@ namespace Peldatro.RecordFileStream
                                 totalBytesInt = 0;
                             }
 
-                            totalBytesInt += tb;
+                            totalBytesInt += fileBytes;
 
                             frameStat.Clear();
 
@@ -2166,8 +2166,8 @@ namespace Peldatro.RecordFileStream
             {
                 if (files != null)
                 {
-                    DateTime ft;
-                    var fileName = files.GetFullFileNameOnTime(desiredTime, PositionSeekType.KeyFrame, out ft);
+                    DateTime registrationTime;
+                    var fileName = files.GetFullFileNameOnTime(desiredTime, PositionSeekType.KeyFrame, out registrationTime);
 
                     if (!string.IsNullOrEmpty(fileName))
                     {
