@@ -18,7 +18,7 @@ namespace Peldatro.Dravinia
             {
                 string format = Encoding.Unicode.GetString(storeHead.format).Replace("\0", "");
                 // A name with the "BS_" prefix carries a numeric encode type instead of a
-                // StreamFormat name, e.g. "BS_7" gives EncodeType 7 and Format UNKNOWN.
+                // StreamFormat name, e.g. "BS_7" gives EncodeType 7 and Format NONE.
                 if (format.Substring(0, 3) == "BS_")
                 {
                     return StreamFormat.NONE;
