@@ -1625,16 +1625,16 @@ namespace Peldatro.FilePlayerEx
     }
 
     /// <summary>
-    /// A gap exists only when value2 is later than value1 and the two do not both fall in the
+    /// A gap exists only when nextStart is later than previousEnd and the two do not both fall in the
     /// ignore interval. A file ending at 10:12 followed by one at 10:25 is no gap (both in
     /// 10:00–10:30). A file ending at 10:25 followed by one at 10:40 is a gap, so a new period
     /// starts at 10:40. Overlapping or touching files are never a gap.
     /// </summary>
-    public bool HasGap(DateTime value1, DateTime value2, TimeSpanBound ignoreGapInterval)
+    public bool HasGap(DateTime previousEnd, DateTime nextStart, TimeSpanBound ignoreGapInterval)
     {
       if(ignoreGapInterval == null)
         throw new ArgumentNullException("ignoreGapInterval");
-      return value2 > value1 && (!ignoreGapInterval.Contains(value1) || !ignoreGapInterval.Contains(value2));
+      return nextStart > previousEnd && (!ignoreGapInterval.Contains(previousEnd) || !ignoreGapInterval.Contains(nextStart));
     }
 
     DateTime Min(DateTime one, DateTime two)
