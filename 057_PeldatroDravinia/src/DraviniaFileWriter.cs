@@ -35,7 +35,7 @@ namespace Peldatro.Dravinia
         private DRAVINIA_STREAM_HEAD_STORE? videoStreamInfo = null;
 
         private DraviniaFileParams fileParams = null;
-        private bool isSubtitleSreamOpen = false;
+        private bool isSubtitleStreamOpen = false;
         private object[] titleObjects = null;
 
         private byte[] frameHeader = null;
@@ -147,14 +147,14 @@ namespace Peldatro.Dravinia
             {
                 try
                 {
-                    if (isSubtitleSreamOpen)
+                    if (isSubtitleStreamOpen)
                     {
                         // The subtitle stream can be opened only once per file; the flag is reset
                         // only in CloseFile after writing started.
                         throw new CheckSubtitleStreamIdException(FileName, 0);
                     }
 
-                    isSubtitleSreamOpen = true;
+                    isSubtitleStreamOpen = true;
 
                     return base.AddSubtitleStream();
                 }
@@ -238,7 +238,7 @@ namespace Peldatro.Dravinia
                         fileStream.Seek(Marshal.SizeOf(typeof(DRAVINIA_FILE_HEAD_STORE_BEG)), SeekOrigin.Begin);
                         fileStream.Write(fileHeaderEndBytes, 0, fileHeaderEndBytes.Length);
 
-                        startedWriting = isSubtitleSreamOpen = false;
+                        startedWriting = isSubtitleStreamOpen = false;
                     }
                 }
 
@@ -469,7 +469,7 @@ namespace Peldatro.Dravinia
         private void CheckSubtitleStream(int streamId)
         {
             // Only stream id 0 is valid, and only after AddSubtitleStream.
-            if (0 < streamId || streamId < 0 || !isSubtitleSreamOpen)
+            if (0 < streamId || streamId < 0 || !isSubtitleStreamOpen)
             {
                 throw new CheckSubtitleStreamException(FileName, streamId);
             }
