@@ -99,10 +99,10 @@ namespace Peldatro.SharpAviExtension
             // Число отсчетов (samplePerSecond) поделенное на длину одного отсчета (UnitSample)
             // дает не целочисленный результат поэтому берем дискретность равную 2^n и
             // подбираем x = 2^n, не превышающий длину пакета,
-            // такое что y=2^x / temp является целым числом.
+            // такое что y=2^x / packetSeconds является целым числом.
 
-            double temp = unitSample / samplePerSecond;
-            // x goes 2, 4, 8 and so on. For each value, y = x / temp = x * samplePerSecond /
+            double packetSeconds = unitSample / samplePerSecond;
+            // x goes 2, 4, 8 and so on. For each value, y = x / packetSeconds = x * samplePerSecond /
             // unitSample.
             double y = 0;
             double x = 0;
@@ -113,7 +113,7 @@ namespace Peldatro.SharpAviExtension
                 // giving rate 11025 and scale 256 (11025/256 = 44100/1024). For 48000 Hz it stops
                 // at x = 8 with rate 375.
                 x = (x == 0 ? 2 : x * 2);
-                y = x / temp;
+                y = x / packetSeconds;
             }
             while (((y - Math.Truncate(y)) > 0) && (x <= unitSample));
 
