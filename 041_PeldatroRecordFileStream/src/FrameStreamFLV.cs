@@ -592,13 +592,13 @@ namespace Peldatro.RecordFileStream
 		public static byte[] CreateMetaDataTag(Dictionary<string, object> metaDataParams)
 		{
 			List<byte> metaDataTagBytes = new List<byte>();
-			byte[] tmpBytes = new byte[2];
+			byte[] lengthBytes = new byte[2];
 
 			if (metaDataParams.Count > 0)
 			{
 				string strTag = "onMetaData";
-				ByteController.WriteBytes(strTag.Length, tmpBytes, 2);
-				metaDataTagBytes.AddRange(tmpBytes);
+				ByteController.WriteBytes(strTag.Length, lengthBytes, 2);
+				metaDataTagBytes.AddRange(lengthBytes);
 				metaDataTagBytes.AddRange(Encoding.UTF8.GetBytes(strTag));
 				//0x08 - смешанный массив, обязательно после onMetaData
 				//после 0x08 записываются 4 байта с длинной.
@@ -611,8 +611,8 @@ namespace Peldatro.RecordFileStream
 			foreach (string key in metaDataParams.Keys)
 			{
 				//Запись ключа
-				ByteController.WriteBytes(key.Length, tmpBytes, 2);
-				metaDataTagBytes.AddRange(tmpBytes);
+				ByteController.WriteBytes(key.Length, lengthBytes, 2);
+				metaDataTagBytes.AddRange(lengthBytes);
 				metaDataTagBytes.AddRange(Encoding.UTF8.GetBytes(key));
 				//Запись значения
 				if (metaDataParams[key] is double)
