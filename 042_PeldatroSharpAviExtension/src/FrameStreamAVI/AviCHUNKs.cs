@@ -290,10 +290,10 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             offset += 2;
             this.bIndexSubType = buffer[offset++];
 
-            AVI_INDEX tempEnumConvert;
-            if (Enum.TryParse(Convert.ToString(buffer[offset++]), out tempEnumConvert))
+            AVI_INDEX indexType;
+            if (Enum.TryParse(Convert.ToString(buffer[offset++]), out indexType))
             {
-                this.bIndexType = tempEnumConvert;
+                this.bIndexType = indexType;
             }
             IsSuperIndex = bIndexType == AVI_INDEX.OF_INDEXES;
 
@@ -522,17 +522,17 @@ namespace Peldatro.SharpAviExtension.FrameStreamAVI
             Buffer.BlockCopy(Encoding.Default.GetBytes(this.id), 0, buffer, offset, this.id.Length);
             offset += this.id.Length;
 
-            var temp = BitConverter.GetBytes(this.flags);
-            Buffer.BlockCopy(temp, 0, buffer, offset, temp.Length);
-            offset += temp.Length;
+            var fieldBytes = BitConverter.GetBytes(this.flags);
+            Buffer.BlockCopy(fieldBytes, 0, buffer, offset, fieldBytes.Length);
+            offset += fieldBytes.Length;
 
-            temp = BitConverter.GetBytes(this.chunkOffset);
-            Buffer.BlockCopy(temp, 0, buffer, offset, temp.Length);
-            offset += temp.Length;
+            fieldBytes = BitConverter.GetBytes(this.chunkOffset);
+            Buffer.BlockCopy(fieldBytes, 0, buffer, offset, fieldBytes.Length);
+            offset += fieldBytes.Length;
 
-            temp = BitConverter.GetBytes(this.chunkLength);
-            Buffer.BlockCopy(temp, 0, buffer, offset, temp.Length);
-            offset += temp.Length;
+            fieldBytes = BitConverter.GetBytes(this.chunkLength);
+            Buffer.BlockCopy(fieldBytes, 0, buffer, offset, fieldBytes.Length);
+            offset += fieldBytes.Length;
         }
 
         public string id;
