@@ -328,8 +328,8 @@ namespace VisualComponents
 
 		protected override bool ProcessKeyPreview(ref Message m)
 		{
-			int language = (int)m.WParam;
-			switch (language)
+			int keyCode = (int)m.WParam;
+			switch (keyCode)
 			{
 				case (int)Keys.Left: //Стрелка влево
 					// Key-up for the arrows is swallowed so only key-down moves the caret and the
