@@ -334,7 +334,7 @@ namespace VisualComponents
 				case (int)Keys.Left: //Стрелка влево
 					// Key-up for the arrows is swallowed so only key-down moves the caret and the
 					// default handling does not run twice.
-					if (m.Msg == (int)257)//WM_KEYUP              = 0x0101 // key up                message
+					if (m.Msg == 257)//WM_KEYUP              = 0x0101 // key up                message
 						return true;
 
 					if (txtbxHours.Focused)
@@ -363,7 +363,7 @@ namespace VisualComponents
 					}
 					break;
 				case (int)Keys.Right: //Стрелка вправо
-					if (m.Msg == (int)257)
+					if (m.Msg == 257)
 						return true;
 
 					if (txtbxHours.Focused)
