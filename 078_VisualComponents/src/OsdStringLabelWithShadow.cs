@@ -182,7 +182,7 @@ namespace VisualComponents {
                         foreach (Rectangle rect in osdChar.Rectangles) {
                             textPath.AddRectangle(rect);
                         }
-                        xPos += ((int)osdChar.Width + 1);
+                        xPos += (osdChar.Width + 1);
                     }
                 }
                 if (textAlign != ContentAlignment.BottomLeft && textAlign != ContentAlignment.MiddleLeft && textAlign != ContentAlignment.TopLeft) {
@@ -204,7 +204,7 @@ namespace VisualComponents {
                 for (int i = Text.Length-1; i > -1; i--) {
                     OsdCharacter osdChar = OsdCharacter.GetCharacter(Text[i],0, Offset_Y, (int)charHeight);
                     if (osdChar != null) {
-                        xOffset -= ((int)osdChar.Width );
+                        xOffset -= (osdChar.Width );
                         // вывод символа
                         foreach (System.Drawing.Rectangle rect in osdChar.Rectangles)
                             textPath.AddRectangle(new Rectangle(rect.X + xOffset, rect.Y, rect.Width, rect.Height));
