@@ -144,7 +144,7 @@ namespace VisualComponents
 			get
 			{
 				string result = boxes[0].Text;
-				for (int i = 1; i < 4; i++)
+				for (int i = 1; i < boxesCount; i++)
 				{
 					result += "." + boxes[i].Text;
 				}
@@ -168,14 +168,14 @@ namespace VisualComponents
 					else
 					{
 						string[] values = value.ToString().Split('.');
-						if (values.Length != 4)
+						if (values.Length != boxesCount)
 						{
 							throw new IPFormatException(value);
 						}
 						else
 						{
 							int val = 0;
-							for (int i = 0; i < 4; i++)
+							for (int i = 0; i < boxesCount; i++)
 							{
 								if (int.TryParse(values[i], out val))
 								{
@@ -244,7 +244,7 @@ namespace VisualComponents
 			get
 			{
 				string result = "";
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < boxesCount; i++)
 				{
 					result += maxValues[i];
 					if (i < 3)
@@ -257,11 +257,11 @@ namespace VisualComponents
 				if (string.IsNullOrEmpty(value))
 					return;
 				string[] values = value.ToString().Split('.');
-				if (values.Length == 4)
+				if (values.Length == boxesCount)
 				{
 					int val = 0;
-					int[] result = new int[4];
-					for (int i = 0; i < 4; i++)
+					int[] result = new int[boxesCount];
+					for (int i = 0; i < boxesCount; i++)
 					{
 						if (int.TryParse(values[i], out val))
 						{
@@ -282,7 +282,7 @@ namespace VisualComponents
 			get
 			{
 				string result = "";
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < boxesCount; i++)
 				{
 					result += minValues[i];
 					if (i < 3)
@@ -295,11 +295,11 @@ namespace VisualComponents
 				if (string.IsNullOrEmpty(value))
 					return;
 				string[] values = value.ToString().Split('.');
-				if (values.Length == 4)
+				if (values.Length == boxesCount)
 				{
 					int val = 0;
-					int[] result = new int[4];
-					for (int i = 0; i < 4; i++)
+					int[] result = new int[boxesCount];
+					for (int i = 0; i < boxesCount; i++)
 					{
 						if (int.TryParse(values[i], out val))
 						{
@@ -347,9 +347,9 @@ namespace VisualComponents
 			: base()
 		{
 			InitializeComponent();
-			minValues = new int[4];
-			maxValues = new int[4];
-			for (int i = 0; i < 4; i++)
+			minValues = new int[boxesCount];
+			maxValues = new int[boxesCount];
+			for (int i = 0; i < boxesCount; i++)
 			{
 				minValues[i] = 0;
 				maxValues[i] = 255;
@@ -722,9 +722,9 @@ namespace VisualComponents
 							int value = 0;
 							clipText = clipText.Replace("http://", "").Replace("/", "");
 							string[] values = clipText.ToString().Split('.');
-							if (values.Length == 4)
+							if (values.Length == boxesCount)
 							{
-								for (int i = 0; i < 4; i++)
+								for (int i = 0; i < boxesCount; i++)
 								{
 									if (int.TryParse(values[i], out value))
 									{
@@ -850,7 +850,7 @@ namespace VisualComponents
 			// close to the digits.
 			int overlap = (int)Math.Round((labels[0].Width - 4) / 2.0 / scaleX, MidpointRounding.ToEven);
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < boxesCount; i++)
 			{
 				TextBox tb = boxes[i];
 				tb.Width = boxWidth;
@@ -900,7 +900,7 @@ namespace VisualComponents
 			// box of that column, ignoring where the dots lie.
 			Size sizeTB = new Size((int)(this.panel.ClientRectangle.Width / 4.0), this.panel.ClientRectangle.Height);
 			Point origin = this.panel.ClientRectangle.Location;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < boxesCount; i++)
 			{
 				Rectangle selectedRegion = new Rectangle(origin.X + i * sizeTB.Width, origin.Y, sizeTB.Width, sizeTB.Height);
 				if (selectedRegion.Contains(e.Location))
