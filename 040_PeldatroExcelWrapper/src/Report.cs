@@ -345,7 +345,7 @@ namespace Peldatro.ExcelWrapper
         {
         }
     
-        public void SetCellBColor(Color c, string range)
+        public void SetCellBColor(Color color, string range)
         {
             if (excelWorksheet == null)
             {
@@ -361,9 +361,9 @@ namespace Peldatro.ExcelWrapper
                 // Excel stores colours as R + G*256 + B*65536, so red and blue are swapped before
                 // ToArgb. Red (255,0,0) becomes FromArgb(0,0,255), whose low 24 bits are 0x0000FF
                 // = 255, which Excel reads as red.
-                Color b = Color.FromArgb(c.B, c.G, c.R);
+                Color excelColor = Color.FromArgb(color.B, color.G, color.R);
 
-                r.Interior.Color = b.ToArgb();
+                r.Interior.Color = excelColor.ToArgb();
                 r.Interior.TintAndShade = 0;
                 r.Interior.PatternTintAndShade = 0;
             }

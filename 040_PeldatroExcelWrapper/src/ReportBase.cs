@@ -119,7 +119,7 @@ namespace Peldatro.ExcelWrapper
         /// <param name="borderIndex">Specifies the border to set.</param>
         /// <param name="lineStyle">Specifies the line style of the specified border.</param>
         public abstract void UnderlineCell(string range, BordersIndexEnum borderIndex, BordersLineStyleEnum lineStyle);
-        public abstract void SetCellBColor(Color c, string range);
+        public abstract void SetCellBColor(Color color, string range);
         public abstract void SetCellAutoFilter(string range, bool filterSwitch);
         public abstract void InsertRow(string range);
         public abstract void DeleteRow(string range);

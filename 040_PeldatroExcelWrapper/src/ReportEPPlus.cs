@@ -271,7 +271,7 @@ namespace Peldatro.ExcelWrapper
         /// <summary>
         /// set cell background color
         /// </summary>
-        public override void SetCellBColor(Color c, string range)
+        public override void SetCellBColor(Color color, string range)
         {
             if (this.excelWorksheet == null)
             {
@@ -282,7 +282,7 @@ namespace Peldatro.ExcelWrapper
             {
                 ExcelRange excelRange = this.excelWorksheet.Cells[range];
                 excelRange.Style.Fill.PatternType = ExcelFillStyle.Solid;
-                excelRange.Style.Fill.BackgroundColor.SetColor(c);
+                excelRange.Style.Fill.BackgroundColor.SetColor(color);
             }
         }
 
