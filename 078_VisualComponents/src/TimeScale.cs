@@ -400,7 +400,7 @@ namespace VisualComponents
         /// <summary>
         /// Press point on a bar or the panel; Point.Empty means no press is in progress.
         /// </summary>
-        private Point tmpLocation;
+        private Point pressLocation;
 
         private int durationMilliseconds;
 
@@ -1043,7 +1043,7 @@ namespace VisualComponents
                 // A drag from a bar or the panel starts only after the pointer has moved sideways
                 // from the press point. Point.Empty marks "no press", so a press exactly at (0,0)
                 // counts as none.
-                if (e.Location.X != tmpLocation.X && !tmpLocation.Equals(Point.Empty) && this.pbFinger.Visible)
+                if (e.Location.X != pressLocation.X && !pressLocation.Equals(Point.Empty) && this.pbFinger.Visible)
                 {
                     Point prevLocation = pbFinger.Location;
                     lblMessage.Visible = this.ShowValueWhileMove;
@@ -1071,22 +1071,22 @@ namespace VisualComponents
 
         private void label_MouseUp(object sender, MouseEventArgs e)
         {
-            tmpLocation = Point.Empty;
+            pressLocation = Point.Empty;
         }
 
         private void label_MouseDown(object sender, MouseEventArgs e)
         {
-            tmpLocation = e.Location;
+            pressLocation = e.Location;
         }
 
         private void panel_MouseDown(object sender, MouseEventArgs e)
         {
-            tmpLocation = e.Location;
+            pressLocation = e.Location;
         }
 
         private void panel_MouseUp(object sender, MouseEventArgs e)
         {
-            tmpLocation = Point.Empty;
+            pressLocation = Point.Empty;
         }
 
         /// <summary>
@@ -1195,13 +1195,13 @@ namespace VisualComponents
         /// </summary>
         public DateTime GetValueByPoint(int locationX)
         {
-            DateTime answer = DateTime.MinValue;
+            DateTime time = DateTime.MinValue;
             
             if (LeftTimeBound != DateTime.MinValue && durationMilliseconds > 0 && lblScale.Width > 0)
             {
-                answer = LeftTimeBound.AddMilliseconds((locationX - lblScale.Left) / (double)lblScale.Width * durationMilliseconds);
+                time = LeftTimeBound.AddMilliseconds((locationX - lblScale.Left) / (double)lblScale.Width * durationMilliseconds);
             }
-            return answer;
+            return time;
         }
 
         public bool CheckIsDataExistFingerPosition(int locationX)
