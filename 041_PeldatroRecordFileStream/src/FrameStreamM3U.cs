@@ -719,15 +719,15 @@ namespace Peldatro.RecordFileStream
 			lock (frameStreamsTs)
 			{
 				//пройтись по индексу нужно несмотря на то, что m3u-файлы между собой связаны очевидно. Нужно ощущение того, что ключевой кадр есть
-				foreach (PartFrameStream frameStreamTс in frameStreamsTs)
+				foreach (PartFrameStream partFrameStream in frameStreamsTs)
 				{
-					if (frameStreamTс.LastFrameTime < wantedTime)
+					if (partFrameStream.LastFrameTime < wantedTime)
 					{
-						offset += frameStreamTс.TotalBytes;
+						offset += partFrameStream.TotalBytes;
 					}
 					else
 					{
-						result = frameStreamTс.FrameStream.GetNearIntraPosition(wantedTime, type);
+						result = partFrameStream.FrameStream.GetNearIntraPosition(wantedTime, type);
 						if (result > -1)
 						{
 							result += offset;
