@@ -600,12 +600,12 @@ namespace Peldatro.FilePlayerEx
 
             // A left double-click zooms in to 25% of the current span and keeps the clicked time
             // at the same relative x. With a 60 min span and a click at x=100 on a 400 px scale,
-            // k=0.25 and the new range runs from 3.75 min before the click to 11.25 min after it.
+            // clickFraction=0.25 and the new range runs from 3.75 min before the click to 11.25 min after it.
             int scalePercent = e.Button == MouseButtons.Left ? 25 : 250;
-            double k = e.X / (double)fragmentationTimeScale.Width;
-            double k1 = 1 - k;
-            TimeSpan leftScaleTimeSpan = TimeSpan.FromMilliseconds(fragmentationTsb.TotalMilliseconds * scalePercent / 100 * k);
-            TimeSpan rightScaleTimeSpan = TimeSpan.FromMilliseconds(fragmentationTsb.TotalMilliseconds * scalePercent / 100 * k1);
+            double clickFraction = e.X / (double)fragmentationTimeScale.Width;
+            double restFraction = 1 - clickFraction;
+            TimeSpan leftScaleTimeSpan = TimeSpan.FromMilliseconds(fragmentationTsb.TotalMilliseconds * scalePercent / 100 * clickFraction);
+            TimeSpan rightScaleTimeSpan = TimeSpan.FromMilliseconds(fragmentationTsb.TotalMilliseconds * scalePercent / 100 * restFraction);
 
             if (e.Button == MouseButtons.Left)
             {
@@ -631,7 +631,7 @@ namespace Peldatro.FilePlayerEx
                 else
                 {
                     // A right double-click widens the span by 250% of itself. With a 60 min span
-                    // and k=0.25, the start moves 112.5 min earlier and the end 37.5 min later,
+                    // and clickFraction=0.25, the start moves 112.5 min earlier and the end 37.5 min later,
                     // giving 210 min. Near an edge of setTimeSpanBound, the part that does not fit
                     // is added to the other side.
                     fragmentationTsb.lowBound -= rightScaleTimeSpan;

@@ -3773,12 +3773,12 @@ namespace Peldatro.FilePlayerEx
                     Rectangle dstRect = new Rectangle(0, 0, width, height);
 
                     //Учавствуем в случае если разрешение с которым в данный момент работаем отлично от базового
-                    double k = ((double)(pictureSizeRectangle.Width) / (double)resolution.Width);
-                    srcRect.Width = (int)(srcRect.Width * k);
-                    srcRect.X = (int)(srcRect.X * k);
-                    k = ((double)(pictureSizeRectangle.Height) / (double)resolution.Height);
-                    srcRect.Height = (int)(srcRect.Height * k);
-                    srcRect.Y = (int)(srcRect.Y * k);
+                    double scale = ((double)(pictureSizeRectangle.Width) / (double)resolution.Width);
+                    srcRect.Width = (int)(srcRect.Width * scale);
+                    srcRect.X = (int)(srcRect.X * scale);
+                    scale = ((double)(pictureSizeRectangle.Height) / (double)resolution.Height);
+                    srcRect.Height = (int)(srcRect.Height * scale);
+                    srcRect.Y = (int)(srcRect.Y * scale);
 
                     double stretchWidth = (double)srcRect.Width / (double)width;
                     double stretchHeight = (double)srcRect.Height / (double)height;
