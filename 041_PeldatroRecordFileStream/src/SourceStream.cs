@@ -1296,12 +1296,12 @@ namespace Peldatro.RecordFileStream
                 if (files != null)
                 {
                     var list = new List<double>();
-                    var maxAnalizabledFilesCount = 5;
+                    var maxAnalyzedFilesCount = 5;
                     var realCounter = 0;
 
                     foreach (var file in files.RecordFiles)
                     {
-                        if (realCounter >= maxAnalizabledFilesCount)
+                        if (realCounter >= maxAnalyzedFilesCount)
                         {
                             break;
                         }
@@ -1357,7 +1357,7 @@ namespace Peldatro.RecordFileStream
                         {
                             try
                             {
-                                FramerateProgress((int) (((double)realCounter / (double)maxAnalizabledFilesCount) * 100));
+                                FramerateProgress((int) (((double)realCounter / (double)maxAnalyzedFilesCount) * 100));
                             }
                             catch (ThreadAbortException)
                             { 
