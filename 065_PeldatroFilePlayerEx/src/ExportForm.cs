@@ -65,7 +65,7 @@ namespace Peldatro.FilePlayerEx
             endTimeScale.MouseUp += endTimeScale_MouseUp;
             begTimeScale.MouseDown += begTimeScale_MouseDown;
             begTimeScale.MouseUp += begTimeScale_MouseUp;
-            initialSourceSteam(source);
+            initialSourceStream(source);
             InitialTimeBounds(bounds);
             InitialPlayer(osdOn);
         }
@@ -472,7 +472,7 @@ namespace Peldatro.FilePlayerEx
             }
 
             // Drawing the previews moves sourceStream through GetNearIntraFrame and GetNextFrame.
-            // The position saved in initialSourceSteam is restored here for the code that passed
+            // The position saved in initialSourceStream is restored here for the code that passed
             // the stream in.
             if (sourceStream != null && sourceStreamContext != null)
             {
@@ -878,7 +878,7 @@ namespace Peldatro.FilePlayerEx
             timeSpanBound = (TimeSpanBound) setTimeSpanBound.Clone();
         }
     
-        private  void initialSourceSteam(SourceStream source)
+        private  void initialSourceStream(SourceStream source)
         {
             sourceStream = source;
             if (sourceStream != null)
