@@ -1,4 +1,4 @@
-// Stands in for the record service (BRService, a Windows service outside this repository): serves 047's
+// Stands in for the record service (BRService, a Windows service outside this repository): serves ControlInterface's
 // IControlInterface over .NET Remoting at the URL of appSettings BRServiceTCPRemotingChannelUrl and writes each
 // call it is sent to standard output. The members the clients here call (the status probe, external events, duplex
 // audio frames) keep the recordings the events open and close; the others throw NotSupportedException.

@@ -1,5 +1,5 @@
 // Stands in for the data (SDK) port of a B series device: accepts TCP connections, so that the programs'
-// "is the device there" checks on the data port pass; a logon (063's ACCEPT_HEAD) with a device user's login is
+// "is the device there" checks on the data port pass; a logon (Peldatro.BSeries's ACCEPT_HEAD) with a device user's login is
 // answered with the logon server info (HHNET_LOGON_NETPLAY), any other with HHERR_SDK_ERR_VERIFYNOPASS, and the SD-card
 // record search (HHNET_REC_SEARCH_FILE_NEW) with the card's records (FILE_INFO_EX, the last one marked);
 // other commands are logged and consumed.

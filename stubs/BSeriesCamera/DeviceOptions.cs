@@ -36,7 +36,7 @@ namespace BSeriesCamera
         /// <summary>Folder for the clips made with ffmpeg; empty = a temporary folder.</summary>
         public string WorkFolder = "";
 
-        /// <summary>Device types of the models the stand-in knows (values of DVS_MACHINE_TYPE in 063).</summary>
+        /// <summary>Device types of the models the stand-in knows (values of DVS_MACHINE_TYPE in Peldatro.BSeries).</summary>
         public static readonly Dictionary<string, int> KnownModels = new Dictionary<string, int>(StringComparer.Ordinal)
         {
             { "B2230", 2230 },

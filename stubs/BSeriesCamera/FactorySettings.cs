@@ -1,4 +1,4 @@
-// Stands in for the factory settings of a B series device: the CGI settings (keys as the 063 parsers read them)
+// Stands in for the factory settings of a B series device: the CGI settings (keys as the Peldatro.BSeries parsers read them)
 // that a device starts with and returns to on a reset to defaults.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for a BD series camera (052): the param.cgi tree (root.Group.Name=value lines; list by groups, options
+// Stands in for a BD series camera (Peldatro.BDSeries): the param.cgi tree (root.Group.Name=value lines; list by groups, options
 // with the value ranges, update keeps what it sets) under /cgi-bin/admin and /cgi-bin/operator with Basic auth, the
 // motion and input feed on the detector port (TCP: the motion level as "HH$", the inputs as 14 hex digits and "#", at
 // each change and every second) and the H.264 streams h264 (S0) and h264_2 (S1) over RTSP.

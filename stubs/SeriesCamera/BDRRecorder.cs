@@ -1,4 +1,4 @@
-// Stands in for a BDR series recorder (an NVR channel device for 022): its JSON web API (/auth/login with Basic auth and
+// Stands in for a BDR series recorder (an NVR channel device for Peldatro.BDRSeries): its JSON web API (/auth/login with Basic auth and
 // a session cookie, a login page for a request without a session, sys_info_get, network_info_get2, the config files
 // and the channels' camera and stream lists) and the H.264 streams CH{nn}M (main) and CH{nn}D (sub) over RTSP.
 using System;

@@ -1,4 +1,4 @@
-// Stands in for a BS series camera (029): its CGIs /cgi-bin/<name>_cgi?action=get|set&user=..&pwd=.. (Key=Value lines,
+// Stands in for a BS series camera (Peldatro.BSSeries): its CGIs /cgi-bin/<name>_cgi?action=get|set&user=..&pwd=.. (Key=Value lines,
 // a set keeps what it changes), the user list pwdgrp_cgi (login:password:group, five slots), the polled alarm state
 // alarmstate_cgi (one "Alarm Type=MotionDetection|SensorAlarm channel=N date=.. time=.." line an alarm, or "No Alarm")
 // and the H.264 streams av{channel}_{profile} over RTSP (the plug-in asks on port 554).

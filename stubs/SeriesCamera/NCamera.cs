@@ -1,4 +1,4 @@
-// Stands in for an N series camera (044): the param tree (root.Group.Name=value lines; list by groups, update keeps
+// Stands in for an N series camera (Peldatro.NSeries): the param tree (root.Group.Name=value lines; list by groups, update keeps
 // what it sets) under /cgi-bin/admin, /cgi-bin/operator and /cgi-bin/view with Basic auth, the user list the device
 // probe reads (root.General.UserID.<login> = base64 of login:password), the input monitor (inputN:0|1 lines), the
 // motion feed (multipart, group=N;level=L;threshold=T lines) and the H.264 stream video.h264 (with G.711 mu-law audio) over RTSP.

@@ -1,4 +1,4 @@
-// Stands in for an SM series device (026; it has no video): /xmlservice with Basic auth (get answers the asked items'
+// Stands in for an SM series device (Peldatro.SMSeries; it has no video): /xmlservice with Basic auth (get answers the asked items'
 // key=value, set keeps them, execute runs reboot and reset), the web login (a nonce from /key==nonce, then a POST of
 // login:md5(login:password:nonce) with the nonce as cookie) and the firmware upload /upgrade.htm after that login.
 using System;

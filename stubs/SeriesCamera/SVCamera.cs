@@ -1,4 +1,4 @@
-// Stands in for an SV series camera (028): admin.cgi, operator.cgi and viewer.cgi with Basic auth, answering
+// Stands in for an SV series camera (Peldatro.SVSeries): admin.cgi, operator.cgi and viewer.cgi with Basic auth, answering
 // ?action=get.<group>&format=inf with key=value lines (a set.<group> keeps what it changes), the model query the device
 // probe sends (get.Model), the alarm feed notify.fcgi (md#= and input#= active|inactive, answered at a change or after
 // 2 s), the talk upload audio.fcgi (G.711 after a PUT whose Cookie carries login and password) and the H.264 streams at

@@ -1,4 +1,4 @@
-// Stand-in for the plain types of SharpDX.Direct2D1 (Direct2D on Windows) that 035 names.
+// Stand-in for the plain types of SharpDX.Direct2D1 (Direct2D on Windows) that Peldatro.VideoDisplay names.
 using System;
 using SharpDX.DXGI;
 

@@ -1,6 +1,6 @@
 // Stands in for XCtrls.BitmapButton, an outside image button that is not served. It draws one
 // image per state (normal, focused, mouse-over, pressed, inactive), optional text, borders and
-// shadows, in layers that derived buttons (078 BitmapButtonEx, PressableBitmapButton) override.
+// shadows, in layers that derived buttons (VisualComponents BitmapButtonEx, PressableBitmapButton) override.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

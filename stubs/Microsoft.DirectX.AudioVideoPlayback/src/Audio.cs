@@ -1,5 +1,5 @@
 // Stand-in for Managed DirectX's AudioVideoPlayback.Audio and DirectXException: only the members
-// 011's FileAudioPlayer calls. The file plays through Debian's ffplay (no window); on a machine
+// Peldatro.Intercom's FileAudioPlayer calls. The file plays through Debian's ffplay (no window); on a machine
 // without a sound card SDL's dummy driver takes the samples at their rate. Windows paths ("\")
 // are given to ffplay with this system's separator.
 using System;

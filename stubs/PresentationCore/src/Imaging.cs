@@ -1,5 +1,5 @@
 // Stand-in for WPF's System.Windows.Media.Imaging (PresentationCore), which Mono lacks: only the members
-// 011's call records use to read and write the metadata of a call's JPEG snapshot. The picture's bytes are
+// Peldatro.Intercom's call records use to read and write the metadata of a call's JPEG snapshot. The picture's bytes are
 // kept as they are; the metadata is an EXIF APP1 segment (Make, Model, Software, XPComment) written after
 // the start of the image and read back from it.
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for SHDocVw (Microsoft Internet Controls, the COM interop of Internet Explorer): only the
-// members 066 Peldatro.Browser.Windows calls. There is no Internet Explorer here: a window is a
+// members Peldatro.Browser.Windows calls. There is no Internet Explorer here: a window is a
 // plain object, and Navigate hands the URL to the desktop's default URL handler.
 using System;
 using System.Collections;

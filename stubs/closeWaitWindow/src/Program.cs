@@ -1,4 +1,4 @@
-// Stand-in for closeWaitWindow.exe, which 011 starts as it exits:
+// Stand-in for closeWaitWindow.exe, which Peldatro.Intercom starts as it exits:
 // closeWaitWindow <process name> "<text>". It shows the text in a small window in the middle of
 // the screen until no other process of that name is left (under Mono a program runs as "mono", so its
 // command line naming <name>.exe is matched too).

@@ -1,5 +1,5 @@
 // Stand-in for unins000.exe, the product's uninstaller (an outside program written by the installer
-// next to the installed files). 021 UninstallerLauncher starts it from the working folder. This
+// next to the installed files). UninstallerLauncher starts it from the working folder. This
 // stand-in removes nothing: it reports that it was started, with its arguments, on the console and
 // in the marker file unins000.started in the working folder.
 using System;

@@ -19,7 +19,7 @@ namespace Peldatro.Tests.ApplicationEnviroment
             try { Directory.Delete(dir, true); } catch { }
         }
 
-        // The client's settings saved at exit and loaded at the next start (086 MainApp/Program).
+        // The client's settings saved at exit and loaded at the next start (RenveBex MainApp/Program).
         [Fact]
         public void ClientSettings_SavedAndLoadedThroughSettingsDb()
         {

@@ -85,7 +85,7 @@ namespace Peldatro.Tests.AudioFilter
             Assert.True(signals[2] < -60);
         }
 
-        // G.726 and AAC go through 051's decoders (AAC's planar float samples through its resampler; G.726 with
+        // G.726 and AAC go through Peldatro.FFmpegWrapper's decoders (AAC's planar float samples through its resampler; G.726 with
         // only the bitrate that an RTSP source knows); the windows (10 ms attack, 100 ms release) are a camera's settings.
         [Theory]
         [InlineData(StreamFormat.G726)]

@@ -81,7 +81,7 @@ namespace Peldatro.Tests.BDSeries
 
         private static BDCamera Params(SeriesStandIn standIn) => (BDCamera)standIn.Device;
 
-        // 043 IPRangeSearcher.CreateDevice: the BD probe (param.cgi Brand.ProdShortName) picks the BD plug-in, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the BD probe (param.cgi Brand.ProdShortName) picks the BD plug-in, which connects
         [Fact]
         public void CreateDeviceProbesBDCameraThatConnects()
         {
@@ -196,7 +196,7 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
-        // An input of the camera reaches the program's event log as a sensor alarm: 072's CamConnection takes the input
+        // An input of the camera reaches the program's event log as a sensor alarm: Peldatro.CamManager's CamConnection takes the input
         // alarm of a connected camera whose model has one (IsSensorSupport)
         [Fact]
         public void InputAlarmReachesTheEventLog()

@@ -18,7 +18,7 @@ namespace Peldatro.Tests.BSSeries
     {
         private static BSCamera Device(SeriesStandIn standIn) => (BSCamera)standIn.Device;
 
-        // 043 IPRangeSearcher.CreateDevice: the BS probe (pwdgrp_cgi on port 80, five user slots) picks the BS plug-in, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the BS probe (pwdgrp_cgi on port 80, five user slots) picks the BS plug-in, which connects
         [Fact]
         public void CreateDeviceProbesBSCameraThatConnects()
         {
@@ -42,7 +42,7 @@ namespace Peldatro.Tests.BSSeries
             {
                 Device(standIn).Settings("ddns_cgi").Set("DDNSSwitch", "open");
                 Device(standIn).Settings("ddns_cgi").Set("Domain", "cam.example.net");
-                // as 072 CamManager.CreateCam makes it
+                // as Peldatro.CamManager CamManager.CreateCam makes it
                 IAMCamera cam = new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114);
                 cam.conString = standIn.ConString();
                 try

@@ -14,12 +14,12 @@ using Xunit;
 namespace Peldatro.Tests.BSeries
 {
     /// <summary>
-    /// The intercom as 011's Intercom.Connect joins it: new B900Cam(conString, ""), Connect, then the door and the
+    /// The intercom as Peldatro.Intercom's Intercom.Connect joins it: new B900Cam(conString, ""), Connect, then the door and the
     /// call recording at once.
     /// </summary>
     public class B900CamIntercomTests
     {
-        // The door button (011 OpenDoor_worker): the intercom's relay list holds its embedded controller's two doors, and
+        // The door button (Peldatro.Intercom OpenDoor_worker): the intercom's relay list holds its embedded controller's two doors, and
         // the first is pulsed through intercom_cgi.
         [Fact]
         public void Door_RightAfterConnect_PulsesMainDoor()
@@ -77,7 +77,7 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
-        // A call's video record (011 RecorderContext): the camera's recorder opens an AVI file and the stream's
+        // A call's video record (Peldatro.Intercom RecorderContext): the camera's recorder opens an AVI file and the stream's
         // frames written into it read back as the main stream's H.264.
         [Fact]
         public void CallRecording_WritesStreamIntoAviFile()

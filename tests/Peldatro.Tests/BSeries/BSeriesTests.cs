@@ -81,7 +81,7 @@ namespace Peldatro.Tests.BSeries
 
     public class BSeriesConnectTests
     {
-        // 072 CamManager.CreateCam: new B900Cam(conString, model), then Connect; the systeminfo/network/videocoding
+        // Peldatro.CamManager CamManager.CreateCam: new B900Cam(conString, model), then Connect; the systeminfo/network/videocoding
         // CGI replies (Key=Value lines) become the device's model, firmware, name, MAC and profiles.
         [Fact]
         public void Connect_ReadsCgiRepliesIntoSettings()
@@ -168,7 +168,7 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
-        // The SDK logon (063 SDKDeviceConnection) sends the credentials first through SDKUtils.EncryptString; a device
+        // The SDK logon (Peldatro.BSeries SDKDeviceConnection) sends the credentials first through SDKUtils.EncryptString; a device
         // that refuses them (HHERR_SDK_ERR_VERIFYNOPASS) is logged on in plain text on the same connection.
         [Fact]
         public void ReadServerInfo_EncodedCredentialsRefused_LogsOnInPlainText()
@@ -204,7 +204,7 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
-        // A file sent over the SDK data port (DirectSDK.UpdateFile, 063 SDKDeviceRequest.UpdateFileAsync) goes in data
+        // A file sent over the SDK data port (DirectSDK.UpdateFile, Peldatro.BSeries SDKDeviceRequest.UpdateFileAsync) goes in data
         // packets of up to 1024 bytes with the progress in per cent; an empty file goes as one empty data packet.
         [Fact]
         public void UpdateFile_EmptyFile_IsSent()
@@ -224,7 +224,7 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
-        // A snapshot over the SDK picture socket (DirectSDK.GetImageAsync, 063 SDKPictureConnection) comes in NET_PIC_HEAD
+        // A snapshot over the SDK picture socket (DirectSDK.GetImageAsync, Peldatro.BSeries SDKPictureConnection) comes in NET_PIC_HEAD
         // packets of up to 1024 bytes; a small picture is one packet (packet count 1). The stand-in has no picture
         // socket, so a listener here plays the device: it takes the logon and answers HHNET_REQUEST_PIC.
         [Fact]
@@ -368,7 +368,7 @@ namespace Peldatro.Tests.BSeries
     public class BSeriesStreamTests
     {
         // Live view: the camera's RTSP H.264 frames handed on by FrameRecived, played into the player the camera
-        // gives (070 GroundPlayer, decoding through 051), make a picture of the main stream's size.
+        // gives (Peldatro.Player GroundPlayer, decoding through Peldatro.FFmpegWrapper), make a picture of the main stream's size.
         [Fact]
         public void GetVideoStream_FramesDecodeToPictureOfStreamSize()
         {
@@ -415,7 +415,7 @@ namespace Peldatro.Tests.BSeries
                     using (picture)
                         Assert.Equal(new Size(320, 240), picture.Size);
 
-                    // a disconnected camera is as before its first connect: a cell (059 ViewObj) connects it again
+                    // a disconnected camera is as before its first connect: a cell (Peldatro.ViewManager ViewObj) connects it again
                     cam.Disconnect();
                     Assert.Equal(StreamState.Undefined, cam.VideoStreamState);
                 }
@@ -586,7 +586,7 @@ namespace Peldatro.Tests.BSeries
 
     public class BSeriesSearchTests
     {
-        // 043 BSeriesSearcher: DeviceFinder.AsyncFind broadcasts HHNET_SEARCH_SERVER on the search port; the device's
+        // Peldatro.CamSearch BSeriesSearcher: DeviceFinder.AsyncFind broadcasts HHNET_SEARCH_SERVER on the search port; the device's
         // answer becomes a BSeriesDeviceInfo with its address, MAC, ports, device type and the model that type names.
         [Fact]
         public void AsyncFind_FindsDeviceWithItsAddressAndPorts()

@@ -14,8 +14,8 @@ namespace Peldatro.Tests.CamManager
     public class CamManagerTests
     {
         // The series a model belongs to (GetCamTypeByModel) and the device class CreateCam builds for it: the series
-        // plug-ins built in, the NVRs through 068's NVRProvider, the SM and RK plug-ins found by file name in the
-        // program's folder through 093's TypeLoader.
+        // plug-ins built in, the NVRs through Peldatro.NVR's NVRProvider, the SM and RK plug-ins found by file name in the
+        // program's folder through Peldatro.TypeLoader's TypeLoader.
         [Theory]
         [InlineData("B2230", CamType.BSeries, "Peldatro.BSeries.B900Cam")]
         [InlineData("BD65-1", CamType.BDSeries, "Peldatro.BDSeries.Camera")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Peldatro.Tests.CamSearch
 {
-    // The background search over the plug-ins' finders (062's DeviceFinderFactory loads them by file name from the
+    // The background search over the plug-ins' finders (Peldatro.Camera's DeviceFinderFactory loads them by file name from the
     // program's folder) finding the B series stand-in (stubs/BSeriesCamera) on 127.0.0.1 through the B series
     // DeviceFinder's UDP search on its fixed port.
     public class CamsBackgroundSearchTests
@@ -57,7 +57,7 @@ namespace Peldatro.Tests.CamSearch
         }
 
         // Narrowing the subnets drops at once the devices found outside them; finding a lost device by its MAC
-        // (017's firmware upgrade and reset) waits on the running search.
+        // (ElbeTo's firmware upgrade and reset) waits on the running search.
         [Fact]
         public void FoundDevice_FoundByMacAndDroppedOutsideNewSubnets()
         {
@@ -112,7 +112,7 @@ namespace Peldatro.Tests.CamSearch
         }
     }
 
-    // Options -> Devices -> Add (043's ConForm, as 086's OptionsForms opens it): the dialog checks the address and
+    // Options -> Devices -> Add (Peldatro.CamSearch's ConForm, as RenveBex's OptionsForms opens it): the dialog checks the address and
     // ports, connects the device and says so naming the address it was given; OK is offered only after that.
     public class ConFormTests
     {

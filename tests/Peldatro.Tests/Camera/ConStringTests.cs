@@ -22,7 +22,7 @@ namespace Peldatro.Tests.Camera
             return table;
         }
 
-        // 072/043 read a device's ConString from its row and write it back: the kind follows the filled columns
+        // Peldatro.CamManager/Peldatro.CamSearch read a device's ConString from its row and write it back: the kind follows the filled columns
         [Theory]
         [InlineData("localhost", "", "MACADDRESS", "HTTPPORT", typeof(UrlConString))]
         [InlineData("", "203.0.113.5", "MACADDRESS", "HTTPPORT", typeof(VpnConString))]
@@ -81,7 +81,7 @@ namespace Peldatro.Tests.Camera
             Assert.Equal(expected, Device(vpn).СreateDeviceTitle("Gate", multiChannel, format));
         }
 
-        // 043/065: an address typed by the user
+        // Peldatro.CamSearch/Peldatro.FilePlayerEx: an address typed by the user
         [Theory]
         [InlineData("", typeof(ConString), "")]
         [InlineData("localhost", typeof(UrlConString), "127.0.0.1")]

@@ -30,7 +30,7 @@ namespace Peldatro.Tests.Camera
             Assert.True(new DottedFirmware("2.1.3").IsParseSuccess);
         }
 
-        // 017/094/043: a device's firmware against a required one
+        // ElbeTo/Peldatro.CamSearch: a device's firmware against a required one
         [Theory]
         [InlineData("1.2.3", "1.2.4", -1)]
         [InlineData("2.0.0", "1.9.9", 1)]

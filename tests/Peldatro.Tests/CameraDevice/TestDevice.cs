@@ -8,9 +8,9 @@ using VideoSource;
 namespace Peldatro.Tests.CameraDevice
 {
     /// <summary>
-    /// Test-only device built on 062's BaseCamera the way the series plug-ins are: it has no
+    /// Test-only device built on Peldatro.Camera's BaseCamera the way the series plug-ins are: it has no
     /// protocol, its PTZ head only notes the presets it is sent to, and its recorder writes
-    /// frames through the Dravinia helpers of 062's Recorder.
+    /// frames through the Dravinia helpers of Peldatro.Camera's Recorder.
     /// </summary>
     public class TestDevice : BaseCamera, IAMPTZ
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Peldatro.Tests.CommonLibraries
 {
-    // The exceptionManagement section of App.config (Peldatro.Tests.dll.config) names 003's ErrorLog4netPublisher.
+    // The exceptionManagement section of App.config (Peldatro.Tests.dll.config) names Peldatro.ApplicationLog's ErrorLog4netPublisher.
     public class ExceptionPublishingTests
     {
         class ShownException : DifferentPublishException

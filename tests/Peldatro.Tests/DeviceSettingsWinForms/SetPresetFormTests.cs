@@ -11,7 +11,7 @@ using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 
 namespace Peldatro.Tests.DeviceSettingsWinForms
 {
-    // The preset dialog over 062's PTZController and Firebird embedded (libfbembed.so on
+    // The preset dialog over Peldatro.Camera's PTZController and Firebird embedded (libfbembed.so on
     // LD_LIBRARY_PATH), with an X display (xvfb-run).
     public class SetPresetFormTests : IDisposable
     {

@@ -73,7 +73,7 @@ namespace Peldatro.Tests.ElbeTo
                     Assert.Equal("Настройки", form.Text);
                 using (var form = new Peldatro.ErrorHandling.ErrorLogForm())
                     Assert.Equal("Журнал ошибок", form.Text);
-                // the events journal's type names; its "all events" choice must equal 076's Messages.AllEventType
+                // the events journal's type names; its "all events" choice must equal LogViewer's Messages.AllEventType
                 Assert.Equal("Все события", global::VideoSource.EnumToStr.TypeToString(Peldatro.ApplicationLog.EventType.All));
             }
             finally

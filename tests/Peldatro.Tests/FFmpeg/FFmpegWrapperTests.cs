@@ -51,7 +51,7 @@ namespace Peldatro.Tests.FFmpeg
             return r;
         }
 
-        // Live view (070 GroundPlayer): each camera frame goes through VideoDecoder57 to the display's BGRA picture.
+        // Live view (Peldatro.Player GroundPlayer): each camera frame goes through VideoDecoder57 to the display's BGRA picture.
         [Fact]
         public void VideoDecoder57_H264ToBgra_GivesFullSizeFrames()
         {
@@ -141,7 +141,7 @@ namespace Peldatro.Tests.FFmpeg
             }
         }
 
-        // Intercom preview (011 PreviewFactory): the 0.5-era VideoDecoder over the FFmpeg52 calls, converting to 32-bit RGB.
+        // Intercom preview (Peldatro.Intercom PreviewFactory): the 0.5-era VideoDecoder over the FFmpeg52 calls, converting to 32-bit RGB.
         [Fact]
         public void VideoDecoder_H264ToRgb_GivesFullSizeFrames()
         {
@@ -161,7 +161,7 @@ namespace Peldatro.Tests.FFmpeg
             Assert.True(decoded >= 5, decoded + " frames decoded");
         }
 
-        // Intercom recording (011 IntercomAudioPrepair.Save): G.711 A-law frames written by FFmpegFileWriter become a PCM WAV file.
+        // Intercom recording (Peldatro.Intercom IntercomAudioPrepair.Save): G.711 A-law frames written by FFmpegFileWriter become a PCM WAV file.
         [Fact]
         public void FFmpegFileWriter_ALawToWav_WritesDecodedSamples()
         {
@@ -187,7 +187,7 @@ namespace Peldatro.Tests.FFmpeg
             Assert.Equal(8, BitConverter.ToInt16(wav, data));
         }
 
-        // Intercom remote record (011 RemoteRecord.GetAudioDecoder): the 0.5-era AudioDecoder over the FFmpeg52 calls gives 16-bit samples.
+        // Intercom remote record (Peldatro.Intercom RemoteRecord.GetAudioDecoder): the 0.5-era AudioDecoder over the FFmpeg52 calls gives 16-bit samples.
         [Fact]
         public void AudioDecoder_MuLaw_GivesSigned16BitSamples()
         {
@@ -202,7 +202,7 @@ namespace Peldatro.Tests.FFmpeg
             }
         }
 
-        // A format that FFmpeg has no decoder for (011 RemoteRecord hands any recorded format to AudioDecoder): creation
+        // A format that FFmpeg has no decoder for (Peldatro.Intercom RemoteRecord hands any recorded format to AudioDecoder): creation
         // fails with an exception the caller handles, not with a decoder whose first frame crashes in native code.
         [Fact]
         public void AudioDecoder_FormatWithoutFFmpegDecoder_ThrowsOnCreation()

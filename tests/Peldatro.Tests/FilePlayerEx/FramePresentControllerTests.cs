@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Peldatro.Tests.FilePlayerEx
 {
-    // Needs an X display (xvfb-run): the controller draws into a panel of a form, as 011 CallLogForm does.
+    // Needs an X display (xvfb-run): the controller draws into a panel of a form, as Peldatro.Intercom CallLogForm does.
     public class FramePresentControllerTests : IDisposable
     {
         private static readonly DateTime Start = new DateTime(2024, 5, 6, 7, 8, 9);
@@ -47,7 +47,7 @@ namespace Peldatro.Tests.FilePlayerEx
             string file = WriteRecording();
             var stream = new FrameStreamAVI(file, Start);
             stream.Open();
-            // The file table of 011 CallLogForm.GetRecordAsTable.
+            // The file table of Peldatro.Intercom CallLogForm.GetRecordAsTable.
             var table = new DataTable();
             foreach (string column in new[] { "TIMETAG", "DESTINATION", "FILENAME", "FILESIZE", "DEVICEIP", "DEVICETYPE", "MOTIONDETECTION", "CLOSE_TIMETAG", "CHANNEL" })
                 table.Columns.Add(column);

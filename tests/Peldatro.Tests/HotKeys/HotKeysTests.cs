@@ -27,7 +27,7 @@ namespace Peldatro.Tests.HotKeys
             PtzLeft = 3,
         }
 
-        // As 086's IPVShortCutFactory: the stored key of a command overrides its default; a stored row
+        // As RenveBex's IPVShortCutFactory: the stored key of a command overrides its default; a stored row
         // without a key means the user cleared the shortcut.
         private class TestFactory : IShortcutFactoryWithDevice
         {

@@ -35,7 +35,7 @@ namespace Peldatro.Tests.IPVisorMultiplayer
         }
 
         /// <summary>
-        /// A recording of 20 H.264 frames, 100 ms apart (Debian's ffmpeg tool), where and as 062's
+        /// A recording of 20 H.264 frames, 100 ms apart (Debian's ffmpeg tool), where and as Peldatro.Camera's
         /// Recorder names it: Records\date\ip(port)_device\channel+1_name-CAMn\MD_HH-mm-ss.avi.
         /// </summary>
         private string Record(string ip, uint channel, DateTime start)
@@ -75,7 +75,7 @@ namespace Peldatro.Tests.IPVisorMultiplayer
 
         private static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
-        // 086 opens the multi-player with the cameras picked for playback; Load finds their recordings in the
+        // RenveBex opens the multi-player with the cameras picked for playback; Load finds their recordings in the
         // record folders of the program's settings and plays them side by side, one player each, on one clock.
         [Fact]
         public void MultiPlayer_PlaysCamerasRecordingsFromRecordFoldersSideBySide()

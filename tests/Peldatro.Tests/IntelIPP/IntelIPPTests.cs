@@ -11,8 +11,8 @@ namespace Peldatro.Tests.IntelIPP
 {
     public class IntelIPPTests
     {
-        // Live view (070 GroundPlayer.SetDisplayedArea): the decoder's picture is scaled to the window through
-        // VideoDecoder57.InitSwsScale, which chains 039's converter and resizer (YUV 4:2:0 at 320x240 to BGRA at 160x120).
+        // Live view (Peldatro.Player GroundPlayer.SetDisplayedArea): the decoder's picture is scaled to the window through
+        // VideoDecoder57.InitSwsScale, which chains Peldatro.IntelIPP's converter and resizer (YUV 4:2:0 at 320x240 to BGRA at 160x120).
         [Fact]
         public void DecodedFrame_ScaledForDisplay_KeepsStreamColour()
         {

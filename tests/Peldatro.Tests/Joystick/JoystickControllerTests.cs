@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Peldatro.Tests.Joystick
 {
-    // The joystick as 086 MainApp joins it: JoystickController polls the device (the
+    // The joystick as RenveBex MainApp joins it: JoystickController polls the device (the
     // SharpDX.DirectInput stand-in, whose stick and buttons are the lines of the file that
     // DIRECTINPUT_JOYSTICK_FILE names) and JoystickSettings/VelocityIntervals turn what it
     // reports into a camera command and a speed.
@@ -81,7 +81,7 @@ namespace Peldatro.Tests.Joystick
             }
         }
 
-        // The first move left and up, before any move right or down, gives speed on both axes as 086 MainApp asks
+        // The first move left and up, before any move right or down, gives speed on both axes as RenveBex MainApp asks
         // for it (the largest travel from the centre either way is the speed range).
         [Fact]
         public void StickMovedLeftAndUpFirst_GivesFullSpeed()

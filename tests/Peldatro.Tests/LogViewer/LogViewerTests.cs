@@ -24,7 +24,7 @@ namespace Peldatro.Tests.LogViewerTests
             using (var man = new DBManager.DBManager(db))
             {
                 man.Connect(db);
-                // The LOG table and inserts of 027 EventLogger.
+                // The LOG table and inserts of EventLogger.
                 man.QuerryExecuteVoid("CREATE GENERATOR GEN_LOG");
                 man.QuerryExecuteVoid("create table LOG(ID INTEGER NOT NULL PRIMARY KEY, EVDATE TIMESTAMP, EVNAME VARCHAR(50), EVTYPE VARCHAR(50), " +
                     "EVDISCRIPTION VARCHAR(300), EVIP VARCHAR(30), EVCAMNAME VARCHAR(100))");

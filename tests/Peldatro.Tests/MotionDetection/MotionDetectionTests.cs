@@ -9,7 +9,7 @@ namespace Peldatro.Tests.MotionDetection
 {
     public class MotionDetectionTests
     {
-        // The settings form edits a clone of the camera's config (031, 044 Camera.14): the clone
+        // The settings form edits a clone of the camera's config (Peldatro.DeviceSettings.WinForms, Peldatro.NSeries Camera.14): the clone
         // shares no area, schedule day or resolution with the original.
         [Fact]
         public void Config_Clone_CopiesAreasScheduleAndResolution()

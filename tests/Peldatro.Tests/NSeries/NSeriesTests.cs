@@ -14,7 +14,7 @@ namespace Peldatro.Tests.NSeries
 {
     public class NSeriesTests
     {
-        // 043 IPRangeSearcher.CreateDevice: the N probe (param General.UserID) picks the N plug-in, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the N probe (param General.UserID) picks the N plug-in, which connects
         [Fact]
         public void CreateDeviceProbesNCameraThatConnects()
         {

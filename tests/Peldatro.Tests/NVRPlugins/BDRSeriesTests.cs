@@ -22,7 +22,7 @@ namespace Peldatro.Tests.NVRPlugins
         private static IAMNVR Channel(SeriesStandIn recorder, string model = "BDR24V") =>
             NVRProvider.CreateNvr(ConString(recorder), 0, new CameraNetworkSettings { CameraModel = model, CameraName = "NVR" });
 
-        // 043 IPRangeSearcher.CreateDevice: the NVR probe (sys_info_get) picks the BDR plug-in's channel, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the NVR probe (sys_info_get) picks the BDR plug-in's channel, which connects
         [Fact]
         public void CreateDeviceProbesRecorderChannelThatConnects()
         {

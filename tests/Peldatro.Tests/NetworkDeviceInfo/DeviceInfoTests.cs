@@ -7,8 +7,8 @@ namespace Peldatro.Tests.NetworkDeviceInfo
     {
         private static readonly byte[] Mac = { 0x00, 0x1A, 0x2B, 0x3C, 0x4D, 0x5E };
 
-        // A device answering over the VPN reports its LAN address too (043 OpenVpnSearcher), and a
-        // device found twice is recognised by any shared hardware address (043 SearchController).
+        // A device answering over the VPN reports its LAN address too (Peldatro.CamSearch OpenVpnSearcher), and a
+        // device found twice is recognised by any shared hardware address (Peldatro.CamSearch SearchController).
         [Fact]
         public void AddedInterfaces_MergeByTypeAndMac_SameDeviceByAnySharedMac()
         {

@@ -16,7 +16,7 @@ namespace Peldatro.Tests.Player
 {
     public class GroundPlayerTests
     {
-        // Live view (028/029/044/063 cameras): the camera's H.264 frames played into a GroundPlayer are
+        // Live view (Peldatro.SVSeries/Peldatro.BSSeries/Peldatro.NSeries/Peldatro.BSeries cameras): the camera's H.264 frames played into a GroundPlayer are
         // decoded on its thread, and a snapshot gives the picture at the stream's resolution.
         [Fact]
         public void GroundPlayer_PlayedH264Frames_GiveSnapshotAtStreamResolution()

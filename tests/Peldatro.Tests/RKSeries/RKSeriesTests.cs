@@ -126,7 +126,7 @@ namespace Peldatro.Tests.RKSeries
 
     public class RKSeriesTests
     {
-        /// <summary>The device as 072 CamManager.CreateCam(RKSeries, conString, model) makes it: found by TypeLoader in an "rkseries" DLL, ctor(string model).</summary>
+        /// <summary>The device as Peldatro.CamManager CamManager.CreateCam(RKSeries, conString, model) makes it: found by TypeLoader in an "rkseries" DLL, ctor(string model).</summary>
         private static IAMCamera CreateCam(ConString conString, string model = "")
         {
             Type type = Peldatro.TypeLoader.GetInterfaceImplementsTypes(typeof(IAMCamera).FullName, null,
@@ -314,7 +314,7 @@ namespace Peldatro.Tests.RKSeries
         [Fact]
         public void FirmwareVersions_WithEqualNumbers_CompareByBuildDate()
         {
-            // as 072 CamManager.CreateCam(DeviceInfo) makes a found device: ctor(DeviceInfo)
+            // as Peldatro.CamManager CamManager.CreateCam(DeviceInfo) makes a found device: ctor(DeviceInfo)
             Type type = Peldatro.TypeLoader.GetInterfaceImplementsTypes(typeof(IAMCamera).FullName, null,
                 new Peldatro.TypeLoader.AssemblySelector(name => name.ToLowerInvariant().Contains("rkseries"))).First(t => t.FullName == "Peldatro.RKSeries.DeviceRK");
             FirmwareVersion Found(string fw) => ((IAMCamera)Activator.CreateInstance(type, new object[] {

@@ -259,7 +259,7 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
-        // Playback (065/083): the sound is played to its end, then the user goes back to the first picture; the sound
+        // Playback (Peldatro.FilePlayerEx/Peldatro.FilePlayer): the sound is played to its end, then the user goes back to the first picture; the sound
         // must start again from there.
         [Fact]
         public void FrameStreamAVI_AudioPlayedToEnd_GoingBackToFirstPictureResumesAudio()

@@ -29,7 +29,7 @@ namespace Peldatro.Tests.RecordStorage
         }
 
         /// <summary>
-        /// A recording as 062 Recorder.GetFileName names it (camera "Door", channel 0 "Entrance"),
+        /// A recording as Peldatro.Camera Recorder.GetFileName names it (camera "Door", channel 0 "Entrance"),
         /// closed a minute after it started.
         /// </summary>
         private string Record(DateTime start, int size = 10, string deviceDir = Ip + "(80)_Door", string channelDir = "1_Entrance-CAM1")
@@ -54,8 +54,8 @@ namespace Peldatro.Tests.RecordStorage
                 Thread.Sleep(100);
         }
 
-        // The archive player (065) lists the days of a month, then the files of a day, read from the
-        // folders the recorders write; SourceStream (041) opens them by DESTINATION\FILENAME.
+        // The archive player (Peldatro.FilePlayerEx) lists the days of a month, then the files of a day, read from the
+        // folders the recorders write; SourceStream (Peldatro.RecordFileStream) opens them by DESTINATION\FILENAME.
         [Fact]
         public void Archive_DaysAndFilesOfChannel_FromRecorderFolders()
         {

@@ -29,7 +29,7 @@ namespace Peldatro.Tests.SMSeries
 
         private static SMDevice Device(SeriesStandIn standIn) => (SMDevice)standIn.Device;
 
-        // 043 IPRangeSearcher.CreateDevice: the SM probe (xmlservice system settings, after the other series' probes) picks the SM plug-in, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the SM probe (xmlservice system settings, after the other series' probes) picks the SM plug-in, which connects
         [Fact]
         public void CreateDeviceProbesSMDeviceThatConnects()
         {
@@ -175,7 +175,7 @@ namespace Peldatro.Tests.SMSeries
                 {
                     var found = new DeviceInfo { Series = CamType.SM_Series, Name = "SM-17 hall", Model = "SM-17", FirmwareVersion = "2.12.15.2", IPAddress = "127.0.0.1",
                         Mask = "255.0.0.0", Gateway = "127.0.0.254", MacAddress = new byte[] { 0x0c, 0x38, 0x3e, 0x12, 0x34, 0x56 }, WebPort = standIn.HttpPort, DataPort = standIn.HttpPort, Login = "admin", Password = "admin" };
-                    var sm = (DeviceSM)Activator.CreateInstance(typeof(DeviceSM), found);   // as 072 CamManager.CreateCam(DeviceInfo)
+                    var sm = (DeviceSM)Activator.CreateInstance(typeof(DeviceSM), found);   // as Peldatro.CamManager CamManager.CreateCam(DeviceInfo)
                     ShortReboot(sm);
                     Assert.Equal(CheckFirmwareStates.OK, sm.CheckFirmwareModel(file));
                     sm.UpdateFirmware(file);

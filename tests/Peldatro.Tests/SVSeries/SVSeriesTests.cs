@@ -40,7 +40,7 @@ namespace Peldatro.Tests.SVSeries
         private static IDeviceFactory Factory() =>
             new DeviceFactory(new Dictionary<CamType, IDeviceCreator> { { CamType.Peldatro_SV_SERIES, new SVSeriesDeviceCreator() } });
 
-        // 043 IPRangeSearcher.CreateDevice: the SV probe (viewer.cgi get.Model names the vendor) picks the SV plug-in, which connects
+        // Peldatro.CamSearch IPRangeSearcher.CreateDevice: the SV probe (viewer.cgi get.Model names the vendor) picks the SV plug-in, which connects
         [Fact]
         public void CreateDeviceProbesSVCameraThatConnects()
         {

@@ -11,9 +11,9 @@ using AppEnv = Peldatro.ApplicationEnviroment.ApplicationEnviroment;
 
 namespace Peldatro.Tests.Security
 {
-    // Access control as 086 joins it: the program starts through SecuritySettings.Authentication(false),
+    // Access control as RenveBex joins it: the program starts through SecuritySettings.Authentication(false),
     // its lock button calls AuthenticationMainForm(true), and the passwords and rights are kept in the
-    // program's settings database (064 ApplicationEnviroment over Firebird embedded: libfbembed.so on
+    // program's settings database (Peldatro.ApplicationEnviroment ApplicationEnviroment over Firebird embedded: libfbembed.so on
     // LD_LIBRARY_PATH). The dialogs are answered as a user would (an X display: xvfb-run).
     public class SecuritySettingsTests : IDisposable
     {

@@ -70,7 +70,7 @@ namespace Peldatro.Tests.TemplateRepositor
         }
 
         // A template of a model/firmware with no description loads no settings, but still names its
-        // model and firmware (044 compares them with the camera's)
+        // model and firmware (Peldatro.NSeries compares them with the camera's)
         [Fact]
         public void TemplateWithoutDescription_LoadsNoSettingsButNamesItsModel()
         {

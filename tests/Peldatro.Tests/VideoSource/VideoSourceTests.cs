@@ -189,7 +189,7 @@ namespace Peldatro.Tests.VideoSource
 
     public class ScheduleElementTests
     {
-        // 063 BSeriesInputPin.Clone deep-clones the sensor's daily schedule, element by element
+        // Peldatro.BSeries BSeriesInputPin.Clone deep-clones the sensor's daily schedule, element by element
         [Fact]
         public void Clone_KeepsTimesBelowTheSecond()
         {

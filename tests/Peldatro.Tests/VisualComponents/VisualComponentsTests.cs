@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Peldatro.Tests.VisualComponents
 {
-    // Glyph lookup of the OSD font, as 007 RGBTitleDrawHelper draws titles: no display needed.
+    // Glyph lookup of the OSD font, as Peldatro.DirectDraw RGBTitleDrawHelper draws titles: no display needed.
     public class OsdCharacterTests
     {
         private static List<Rectangle> Glyph(char c, int x = 0, int y = 0)
@@ -60,7 +60,7 @@ namespace Peldatro.Tests.VisualComponents
 
         private TimeScale FilledTimeScale()
         {
-            // 065 MonthGridPlayerForm: the recordings of one hour; the first starts before it and
+            // Peldatro.FilePlayerEx MonthGridPlayerForm: the recordings of one hour; the first starts before it and
             // the last ends after it.
             var scale = Show(new TimeScale());
             scale.Fill(new List<TimeSpanBound>
@@ -119,7 +119,7 @@ namespace Peldatro.Tests.VisualComponents
         [Fact]
         public void TimeScaleGivesTheFingerTimeInMilliseconds()
         {
-            // 065 MonthGridPlayerForm shows this value as the play position.
+            // Peldatro.FilePlayerEx MonthGridPlayerForm shows this value as the play position.
             var scale = FilledTimeScale();
             Reported(scale, s => s.SetFingerToDataEnd(true));
             Assert.InRange(scale.CurrentTimeMilliseconds, 3600000 - 7200, 3600000 + 7200);
@@ -128,7 +128,7 @@ namespace Peldatro.Tests.VisualComponents
         [Fact]
         public void VisualScaleMapsValueToFingerAndIgnoresValuesOutOfRange()
         {
-            // 065 volume and rate scales.
+            // Peldatro.FilePlayerEx volume and rate scales.
             var scale = Show(new VisualScale { Minimum = -10, Maximum = 10 });
             scale.Value = 5;
             Assert.InRange(scale.Value, 4.9, 5.1);
@@ -192,7 +192,7 @@ namespace Peldatro.Tests.VisualComponents
         [Fact]
         public void NegativeDelayTogglesAndListenersMayRefuseTheRelease()
         {
-            // 063 OutputContactControl / 086 output contacts: a click latches the contact button.
+            // Peldatro.BSeries OutputContactControl / RenveBex output contacts: a click latches the contact button.
             button.ClampDelay = -1;
             bool refuse = true;
             button.ClampChanging += (s, e) => e.Cancel = e.Unclamp && refuse;

@@ -17,7 +17,7 @@ namespace Peldatro.Tests.WaveWrapper
         private static object Field(object owner, string name) =>
             owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
-        // A camera's sound in a view (070 GroundPlayer): the window's renderer plays to the default card when the
+        // A camera's sound in a view (Peldatro.Player GroundPlayer): the window's renderer plays to the default card when the
         // preferred one is gone, and when the stream's format changes the player of the old format is turned down.
         [Fact]
         public void RendererFallsBackToDefaultCardAndMutesPlayerOfPreviousFormat()
@@ -71,7 +71,7 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
-        // The archive player's sound of a further stream (065 FramePresenter passes the frame's StreamId)
+        // The archive player's sound of a further stream (Peldatro.FilePlayerEx FramePresenter passes the frame's StreamId)
         // plays at the volume set on the renderer.
         [Fact]
         public void NewStreamPlaysAtVolumeSet()
@@ -94,7 +94,7 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
-        // Needs an X display (xvfb-run). Closing the archive window (065 FramePresenter resets the renderer as
+        // Needs an X display (xvfb-run). Closing the archive window (Peldatro.FilePlayerEx FramePresenter resets the renderer as
         // its form closes) moves the sound back to the main window, and leaves it there when it was already
         // there; the renderer is not disposed with the archive window.
         [Fact]

@@ -12,9 +12,9 @@ namespace Peldatro.Tests.B900Decoder
 {
     public class BSeriesDecoderTests
     {
-        // Intercom preview of a B-series record (011 PreviewFactory): frames as an .mp6 file holds them
+        // Intercom preview of a B-series record (Peldatro.Intercom PreviewFactory): frames as an .mp6 file holds them
         // (HV_FRAME_HEAD, then H.264) become 32-bit pictures: the decoder's YUV 4:2:0 block is split into its
-        // planes by 001 and converted to RGB, so the picture keeps the recorded colour.
+        // planes by b900Decoder and converted to RGB, so the picture keeps the recorded colour.
         [Fact]
         public void BSeriesVideoDecoder_RecordedH264Frames_GivePreviewBitmapsOfRecordedColour()
         {
@@ -90,7 +90,7 @@ namespace Peldatro.Tests.B900Decoder
             Assert.True(pictures >= 5, pictures + " pictures");
         }
 
-        // Intercom remote record of a B-series camera (011 RemoteRecord, g711B audio): packets are taken from the
+        // Intercom remote record of a B-series camera (Peldatro.Intercom RemoteRecord, g711B audio): packets are taken from the
         // caller's array at the given offset, and the caller's sample buffer grows when a packet needs more room.
         [Fact]
         public void BSeriesAudioDecoder_PacketsAtOffset_FillGrowingBuffer()
