@@ -37,7 +37,7 @@ namespace Peldatro
         private static extern int NetUseDel(string UncServerName, string UseName, uint ForceCond);
 
         [DllImport("credui", CharSet = CharSet.Unicode)]
-        private static extern CredUIReturnCodes CredUIPromptForCredentialsW(ref CREDUI_INFO creditUR,
+        private static extern CredUIReturnCodes CredUIPromptForCredentialsW(ref CREDUI_INFO credUiInfo,
             string targetName,
             IntPtr reserved1,
             int iError,
@@ -50,7 +50,7 @@ namespace Peldatro
 
         [DllImport("credui.dll", CharSet = CharSet.Unicode)]
         private static extern CredUIReturnCodes CredUIPromptForWindowsCredentialsW(
-           ref CREDUI_INFO creditUR,
+           ref CREDUI_INFO credUiInfo,
            int authError,
            ref uint authPackage,
            IntPtr InAuthBuffer,
