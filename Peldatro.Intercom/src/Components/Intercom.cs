@@ -220,7 +220,7 @@ namespace Peldatro.Intercom.Components
                 {
                     try
                     {
-                        Bitmap snapshot2 = null;
+                        Bitmap snapshotCopy = null;
                         // Each handler gets its own copy, so a handler may keep or dispose its
                         // bitmap freely. The copy is made under the snapshot lock because the
                         // shared snapshot can be replaced and disposed by the snapshot callback or
@@ -228,9 +228,9 @@ namespace Peldatro.Intercom.Components
                         lock (_lastSnapshotLock)
                         {
                             if (snapshot != null && snapshot.PixelFormat != System.Drawing.Imaging.PixelFormat.Undefined)
-                                snapshot2 = new Bitmap(snapshot);
+                                snapshotCopy = new Bitmap(snapshot);
                         }
-                        h(this, snapshot2);
+                        h(this, snapshotCopy);
                     }
                     catch (Exception ex)
                     {

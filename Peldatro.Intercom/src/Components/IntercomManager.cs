@@ -1283,9 +1283,9 @@ namespace Peldatro.Intercom.Components
                             this.AudioPlayer.TryInterrupt(inter.Settings.Name, true);
 
                             IOutputContactProgram[] progs = inter.GetOutputContactProgramList();
-                            string mes = progs[contactNum].Closure 
+                            string messageFormat = progs[contactNum].Closure 
                                 ? Peldatro.Camera.Messages.FailedToCloseOutputContact : Peldatro.Camera.Messages.FailedToOpenOutputContact;
-                            string message = String.Format(mes, contactNum + 1, inter.Settings.Name);
+                            string message = String.Format(messageFormat, contactNum + 1, inter.Settings.Name);
 
                             if (args.Error != null) ExceptionManager.Publish(args.Error);
                             MsgBox.Show(callerForm, message, MsgBoxLevel.Error, null, MessageBoxButtons.OK, args.Error);
