@@ -349,12 +349,12 @@ namespace Peldatro.CamSearch
                     log.DebugFormat(Messages.Log_AttemptingIdentifyDevice, conString.HttpHost);//попытка идентификации устройства {0}
                 }
 
-                VideoSource.ConString tempConString = (VideoSource.ConString)conString.Clone();
+                VideoSource.ConString bdConString = (VideoSource.ConString)conString.Clone();
 
                 // ТФР камера:
                 // GET /cgi-bin/admin/param.cgi?action=list&group=Brand.ProdShortName
                 // response (OK): root.Brand.ProdShortName=TFR-M29V2.1V.1-04-R4S-IR
-                tempConString.port = tempConString.HttpPort;
+                bdConString.port = bdConString.HttpPort;
                 try
                 {
                     if (log.IsDebugEnabled)
@@ -363,7 +363,7 @@ namespace Peldatro.CamSearch
                     }
 
                     CameraResponse response = HttpSource.GetCameraResponse(
-                        "/cgi-bin/admin/param.cgi?action=list&group=Brand.ProdShortName", tempConString,
+                        "/cgi-bin/admin/param.cgi?action=list&group=Brand.ProdShortName", bdConString,
                         DEVICE_REQUEST_TIMEOUT);
 
                     if (response.ResponseCode == HttpStatusCode.OK)
@@ -372,7 +372,7 @@ namespace Peldatro.CamSearch
                         {
                             if (!line.Contains("<p>") && line.Contains("root.brand.prodshortname"))
                             {
-                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BDSeries, tempConString);
+                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BDSeries, bdConString);
                                 break;
                             }
                         }
@@ -387,7 +387,7 @@ namespace Peldatro.CamSearch
                     if (log.IsDebugEnabled)
                     {
                         log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                        tempConString.HttpHost, "BD"), ex);//не удалось определить устройство {0} как {1} серию
+                        bdConString.HttpHost, "BD"), ex);//не удалось определить устройство {0} как {1} серию
                     }
                 }
                 disposeToken.ThrowIfCancellationRequested();
@@ -398,8 +398,8 @@ namespace Peldatro.CamSearch
                 // response (forbidden): 401 Unauthorized 
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString2 = (VideoSource.ConString)conString.Clone();
-                    tempConString2.port = tempConString2.HttpPort;
+                    VideoSource.ConString nConString = (VideoSource.ConString)conString.Clone();
+                    nConString.port = nConString.HttpPort;
                     try
                     {
                         if (log.IsDebugEnabled)
@@ -408,8 +408,8 @@ namespace Peldatro.CamSearch
                         }
 
                         clientRequest = GetWebRequest(
-                            string.Format("http://{0}/cgi-bin/admin/param?action=list&group=General.UserID", tempConString2.Host),
-                            tempConString2);
+                            string.Format("http://{0}/cgi-bin/admin/param?action=list&group=General.UserID", nConString.Host),
+                            nConString);
                         CameraResponse response = new CameraResponse(clientRequest, null, 0, true);
 
                         if (response.ResponseCode == HttpStatusCode.OK)
@@ -418,9 +418,9 @@ namespace Peldatro.CamSearch
                             {
                                 if (!line.Contains("<p>") &&
                                   line.IndexOf(
-                                    string.Format("root.general.userid.{0}", tempConString2.login.ToLower())) == 0)
+                                    string.Format("root.general.userid.{0}", nConString.login.ToLower())) == 0)
                                 {
-                                    camera = CamManager.CamManager.CreateCam(VideoSource.CamType.NSeries, tempConString2);
+                                    camera = CamManager.CamManager.CreateCam(VideoSource.CamType.NSeries, nConString);
                                     break;
                                 }
                             }
@@ -435,7 +435,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                tempConString2.HttpHost, "N"), ex);//не удалось определить устройство {0} как {1} серию
+                                nConString.HttpHost, "N"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -446,10 +446,10 @@ namespace Peldatro.CamSearch
                 // response (OK): <marketing name>
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString3 = (VideoSource.ConString)conString.Clone();
-                    if (tempConString3.port == 0)
+                    VideoSource.ConString nvrConString = (VideoSource.ConString)conString.Clone();
+                    if (nvrConString.port == 0)
                     {
-                        tempConString3.port = tempConString3.HttpPort;
+                        nvrConString.port = nvrConString.HttpPort;
                     }
                     try
                     {
@@ -458,10 +458,10 @@ namespace Peldatro.CamSearch
                             log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, conString.HttpHost, "NVR");//попытка идентификации устройства {0} как {1} серии
                         }
 
-                        deviceModel = NVR.NVRProvider.GetDeviceModel(tempConString3);
+                        deviceModel = NVR.NVRProvider.GetDeviceModel(nvrConString);
                         if (!string.IsNullOrEmpty(deviceModel))
                         {
-                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.NVR, tempConString3, deviceModel);
+                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.NVR, nvrConString, deviceModel);
                         }
                     }
                     catch (ThreadAbortException)
@@ -473,7 +473,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                tempConString3.HttpHost, "NVR"), ex);//не удалось определить устройство {0} как {1} серию
+                                nvrConString.HttpHost, "NVR"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -490,10 +490,10 @@ namespace Peldatro.CamSearch
                 // response (forbidden): 401 Unauthorized
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString4 = (VideoSource.ConString)conString.Clone();
-                    if (tempConString4.port == 0)
+                    VideoSource.ConString bsConString = (VideoSource.ConString)conString.Clone();
+                    if (bsConString.port == 0)
                     {
-                        tempConString4.port = tempConString4.HttpPort;
+                        bsConString.port = bsConString.HttpPort;
                     }
                     try
                     {
@@ -503,8 +503,8 @@ namespace Peldatro.CamSearch
                         }
 
                         clientRequest = GetWebRequest(
-                            string.Format("http://{0}/cgi-bin/pwdgrp_cgi?action=get&user={1}&pwd={2}", tempConString4.ip,
-                            Uri.EscapeDataString(tempConString4.login), Uri.EscapeDataString(tempConString4.password)), tempConString4);
+                            string.Format("http://{0}/cgi-bin/pwdgrp_cgi?action=get&user={1}&pwd={2}", bsConString.ip,
+                            Uri.EscapeDataString(bsConString.login), Uri.EscapeDataString(bsConString.password)), bsConString);
                         CameraResponse response = new CameraResponse(clientRequest, null, 0, true);
 
                         if (response.ResponseCode == HttpStatusCode.OK)
@@ -532,7 +532,7 @@ namespace Peldatro.CamSearch
 
                             if (validLinesCount == 5)
                             {
-                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSSeries, tempConString4);
+                                camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSSeries, bsConString);
                             }
                         }
                     }
@@ -545,7 +545,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                tempConString4.HttpHost, "BS"), ex);//не удалось определить устройство {0} как {1} серию
+                                bsConString.HttpHost, "BS"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -558,23 +558,23 @@ namespace Peldatro.CamSearch
                 // System.DeviceInformation.MarketingName = 'BD0030FD3L'
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString5 = (VideoSource.ConString)conString.Clone();
-                    tempConString5.port = tempConString5.HttpPort;
+                    VideoSource.ConString svConString = (VideoSource.ConString)conString.Clone();
+                    svConString.port = svConString.HttpPort;
                     try
                     {
                         if (log.IsDebugEnabled)
                         {
-                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString5.HttpHost, "SV");//попытка идентификации устройства {0} как {1} серии
+                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, svConString.HttpHost, "SV");//попытка идентификации устройства {0} как {1} серии
                         }
 
                         CameraResponse response = HttpSource.GetCameraResponse(
-                            "/cgi-bin/viewer/viewer.cgi?action=get.Model", tempConString5,
+                            "/cgi-bin/viewer/viewer.cgi?action=get.Model", svConString,
                             DEVICE_REQUEST_TIMEOUT);
 
                         if (response.ResponseCode == HttpStatusCode.OK &&
                             response.BodyLinesStr.ToLower().Contains("system_deviceinformation_vender = 'peldatro'"))
                         {
-                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.Peldatro_SV_SERIES, tempConString5);
+                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.Peldatro_SV_SERIES, svConString);
                         }
                     }
                     catch (ThreadAbortException)
@@ -586,7 +586,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                        tempConString5.HttpHost, "SV"), ex);//не удалось определить устройство {0} как {1} серию
+                        svConString.HttpHost, "SV"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -595,18 +595,18 @@ namespace Peldatro.CamSearch
                 // TFR:
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString6 = (VideoSource.ConString)conString.Clone();
-                    tempConString6.port = tempConString6.HttpPort;
+                    VideoSource.ConString tfrConString = (VideoSource.ConString)conString.Clone();
+                    tfrConString.port = tfrConString.HttpPort;
                     try
                     {
                         if (log.IsDebugEnabled)
                         {
-                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString6.HttpHost, "TFR");//попытка идентификации устройства {0} как {1} серии
+                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tfrConString.HttpHost, "TFR");//попытка идентификации устройства {0} как {1} серии
                         }
 
-                        if (BSeries.TFR.TFRQualifier.TryGetDeviceType(tempConString6, out deviceModel))
+                        if (BSeries.TFR.TFRQualifier.TryGetDeviceType(tfrConString, out deviceModel))
                         {
-                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tempConString6, deviceModel);
+                            camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tfrConString, deviceModel);
                         }
                     }
                     catch (ThreadAbortException)
@@ -618,7 +618,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                tempConString6.HttpHost, "TFR"), ex);//не удалось определить устройство {0} как {1} серию
+                                tfrConString.HttpHost, "TFR"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -627,19 +627,19 @@ namespace Peldatro.CamSearch
                 // B:
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString7 = (VideoSource.ConString)conString.Clone();
-                    if (tempConString7.port == 0)
+                    VideoSource.ConString bConString = (VideoSource.ConString)conString.Clone();
+                    if (bConString.port == 0)
                     {
-                        tempConString7.port = 5000;
+                        bConString.port = 5000;
                     }
                     try
                     {
                         if (log.IsDebugEnabled)
                         {
-                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString7.HttpHost, "B");//попытка идентификации устройства {0} как {1} серии
+                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, bConString.HttpHost, "B");//попытка идентификации устройства {0} как {1} серии
                         }
 
-                        camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, tempConString7);
+                        camera = CamManager.CamManager.CreateCam(VideoSource.CamType.BSeries, bConString);
                     }
                     catch (ThreadAbortException)
                     {
@@ -650,7 +650,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                        tempConString7.HttpHost, "B"), ex);//не удалось определить устройство {0} как {1} серию
+                        bConString.HttpHost, "B"), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -659,13 +659,13 @@ namespace Peldatro.CamSearch
                 // SMSeries:
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString8 = (VideoSource.ConString)conString.Clone();
-                    tempConString8.port = tempConString8.HttpPort;
+                    VideoSource.ConString smConString = (VideoSource.ConString)conString.Clone();
+                    smConString.port = smConString.HttpPort;
                     try
                     {
                         if (log.IsDebugEnabled)
                         {
-                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString8.HttpHost, "SM");//попытка идентификации устройства {0} как {1} серии
+                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, smConString.HttpHost, "SM");//попытка идентификации устройства {0} как {1} серии
                         }
 
                         List<Type> device_types = GetInterfaceImplementsTypes(typeof(IAMCamera).FullName);
@@ -674,7 +674,7 @@ namespace Peldatro.CamSearch
                             if (device_type.FullName == "Peldatro.SMSeries.DeviceSM")
                             {
                                 camera = Activator.CreateInstance(device_type) as IAMCamera;
-                                camera.conString = tempConString8;
+                                camera.conString = smConString;
 
                                 if (camera.GetSysConfig() == null)
                                 {
@@ -693,7 +693,7 @@ namespace Peldatro.CamSearch
                         if (log.IsDebugEnabled)
                         {
                             log.Debug(string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                tempConString8.HttpHost, "SM "), ex);//не удалось определить устройство {0} как {1} серию
+                                smConString.HttpHost, "SM "), ex);//не удалось определить устройство {0} как {1} серию
                         }
                     }
                 }
@@ -702,13 +702,13 @@ namespace Peldatro.CamSearch
                 // ATSeries:
                 if (camera == null)
                 {
-                    VideoSource.ConString tempConString9 = (VideoSource.ConString)conString.Clone();
-                    tempConString9.port = tempConString9.HttpPort;
+                    VideoSource.ConString atConString = (VideoSource.ConString)conString.Clone();
+                    atConString.port = atConString.HttpPort;
                     try
                     {
                         if (log.IsDebugEnabled)
                         {
-                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, tempConString9.HttpHost, "AT");//попытка идентификации устройства {0} как {1} серии
+                            log.DebugFormat(Messages.Log_AttemptingIdentifyDeviceAsSeries, atConString.HttpHost, "AT");//попытка идентификации устройства {0} как {1} серии
                         }
 
                         foreach (Type device_type in GetInterfaceImplementsTypes(typeof(IAMCamera).FullName))
@@ -716,7 +716,7 @@ namespace Peldatro.CamSearch
                             if (device_type.FullName == "Peldatro.ATSeries.DeviceAT")
                             {
                                 camera = Activator.CreateInstance(device_type) as IAMCamera;
-                                camera.conString = tempConString9;
+                                camera.conString = atConString;
 
                                 if (camera.GetSysConfig() == null)
                                 {
@@ -736,7 +736,7 @@ namespace Peldatro.CamSearch
                         {
                             log.Debug(
                                 string.Format(Messages.Log_AttemptingIdentifyDeviceAsSeriesFailed,
-                                    tempConString9.HttpHost, "AT"), ex);
+                                    atConString.HttpHost, "AT"), ex);
                                         //не удалось определить устройство {0} как {1} серию
                         }
                     }
