@@ -339,7 +339,7 @@ namespace Peldatro.CamSearch
             }            
         }
         
-        private void backgroundSearchTimer_Tick(object obg)
+        private void backgroundSearchTimer_Tick(object state)
         {
             try
             {
