@@ -683,115 +683,115 @@ namespace Peldatro.CamManager
                 DataRow row = GetRowFromCamera(device);
                 if (row == null)
                     return;
-                string Keys;
-                Keys = "Name";
-                if (row.Table.Columns.Contains(Keys))
+                string column;
+                column = "Name";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = device.DeviceName != temp ? device.DeviceName : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = device.DeviceName != storedValue ? device.DeviceName : storedValue;
                 }
-                Keys = "DeviceID";
-                if (row.Table.Columns.Contains(Keys))
+                column = "DeviceID";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = (device.CamID.ToString()) != temp ? (object)device.CamID : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = (device.CamID.ToString()) != storedValue ? (object)device.CamID : storedValue;
                 }
-                Keys = "MacAddress";
-                if (row.Table.Columns.Contains(Keys))
+                column = "MacAddress";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
                     string mac = MACAddress.MacAddressToString(device.MacAddress, "-");
-                    row[Keys] = (mac) != temp ? mac : temp;
+                    row[column] = (mac) != storedValue ? mac : storedValue;
                 }
-                Keys = "CamType";
-                if (row.Table.Columns.Contains(Keys))
+                column = "CamType";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = (device.type.ToString()) != temp ? device.type.ToString() : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = (device.type.ToString()) != storedValue ? device.type.ToString() : storedValue;
                 }
-                Keys = "UserDisconnectedFlag";
-                if (row.Table.Columns.Contains(Keys))
+                column = "UserDisconnectedFlag";
+                if (row.Table.Columns.Contains(column))
                 {
-                    bool temp = row.GetValueOrDefault<bool>(Keys, false);
-                    row[Keys] = (device.UserDisconnectedFlag) != temp ? device.UserDisconnectedFlag : temp;
+                    bool storedValue = row.GetValueOrDefault<bool>(column, false);
+                    row[column] = (device.UserDisconnectedFlag) != storedValue ? device.UserDisconnectedFlag : storedValue;
                 }
-                Keys = "Misc";
-                if (row.Table.Columns.Contains(Keys))
+                column = "Misc";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = device.IsIntercom && (temp != "Intercom") ? "Intercom" : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = device.IsIntercom && (storedValue != "Intercom") ? "Intercom" : storedValue;
                 }
-                Keys = "MultyScreenProfile";
-                if (row.Table.Columns.Contains(Keys))
+                column = "MultyScreenProfile";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = (device.DisplayOnMultyScreenProfileKey) != temp ? device.DisplayOnMultyScreenProfileKey : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = (device.DisplayOnMultyScreenProfileKey) != storedValue ? device.DisplayOnMultyScreenProfileKey : storedValue;
                 }
-                Keys = "FullScreenProfile";
-                if (row.Table.Columns.Contains(Keys))
+                column = "FullScreenProfile";
+                if (row.Table.Columns.Contains(column))
                 {
-                    string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                    row[Keys] = (device.DisplayOnFullScreenProfileKey) != temp ? device.DisplayOnFullScreenProfileKey : temp;
+                    string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                    row[column] = (device.DisplayOnFullScreenProfileKey) != storedValue ? device.DisplayOnFullScreenProfileKey : storedValue;
                 }
-                Keys = "CameraTypeParameters";
-                if (row.Table.Columns.Contains(Keys))
+                column = "CameraTypeParameters";
+                if (row.Table.Columns.Contains(column))
                 {
-                    byte[] temp = row.GetValueOrDefault<byte[]>(Keys, new byte[] { });
+                    byte[] storedValue = row.GetValueOrDefault<byte[]>(column, new byte[] { });
                     MemoryStream stream = new MemoryStream();
                     device.WriteCameraTypeParameters(stream);
                     byte[] buffer = stream.ToArray();
-                    row[Keys] = ((Enumerable.SequenceEqual(buffer, temp)) ? temp : buffer);
+                    row[column] = ((Enumerable.SequenceEqual(buffer, storedValue)) ? storedValue : buffer);
                 }
                 var conString = device.conString;
                 if (conString != null)
                 {
-                    Keys = "IP";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "IP";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                        row[Keys] = (conString.ip != temp) ? conString.ip : temp;
+                        string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                        row[column] = (conString.ip != storedValue) ? conString.ip : storedValue;
                     }
-                    Keys = "Port";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Port";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        ushort temp = row.GetValueOrDefault<ushort>(Keys, (ushort)(80));
-                        row[Keys] = (conString.port != temp) ? conString.port : temp;
+                        ushort storedValue = row.GetValueOrDefault<ushort>(column, (ushort)(80));
+                        row[column] = (conString.port != storedValue) ? conString.port : storedValue;
                     }
-                    Keys = "Http";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Http";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        ushort temp = row.GetValueOrDefault<ushort>(Keys, (ushort)(80));
-                        row[Keys] = (conString.HttpPort != temp) ? conString.HttpPort : temp;
+                        ushort storedValue = row.GetValueOrDefault<ushort>(column, (ushort)(80));
+                        row[column] = (conString.HttpPort != storedValue) ? conString.HttpPort : storedValue;
                     }
-                    Keys = "RtspPort";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "RtspPort";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        ushort temp = row.GetValueOrDefault<ushort>(Keys, (ushort)(554));
-                        row[Keys] = (conString.RtspPort != temp) ? conString.RtspPort : temp;
+                        ushort storedValue = row.GetValueOrDefault<ushort>(column, (ushort)(554));
+                        row[column] = (conString.RtspPort != storedValue) ? conString.RtspPort : storedValue;
                     }
-                    Keys = "Login";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Login";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                        row[Keys] = (conString.login != temp) ? conString.login : temp;
+                        string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                        row[column] = (conString.login != storedValue) ? conString.login : storedValue;
                     }
-                    Keys = "Pass";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Pass";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        string temp = row.GetValueOrDefault<string>(Keys, string.Empty);
-                        row[Keys] = (conString.password != temp) ? conString.password : temp;
+                        string storedValue = row.GetValueOrDefault<string>(column, string.Empty);
+                        row[column] = (conString.password != storedValue) ? conString.password : storedValue;
                     }
-                    Keys = "Channel";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Channel";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        uint temp = row.GetValueOrDefault<uint>(Keys, 0);
-                        row[Keys] = (conString.channel != temp) ? conString.channel : temp;
+                        uint storedValue = row.GetValueOrDefault<uint>(column, 0);
+                        row[column] = (conString.channel != storedValue) ? conString.channel : storedValue;
                     }
-                    Keys = "Profile";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "Profile";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        string temp = row.GetValueOrDefault<string>(Keys, ProfileInfo.DefaultProfileKey);
-                        row[Keys] = conString.ProfileKey != temp ? conString.ProfileKey : temp;
+                        string storedValue = row.GetValueOrDefault<string>(column, ProfileInfo.DefaultProfileKey);
+                        row[column] = conString.ProfileKey != storedValue ? conString.ProfileKey : storedValue;
                     }
                 }
 
@@ -799,20 +799,20 @@ namespace Peldatro.CamManager
                 var PTZAction = device.ActionOnPTZEvent;
                 if (device.ActionOnPTZEvent != null)
                 {
-                    Keys = "GoToIfAlarmType";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "GoToIfAlarmType";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        row[Keys] = PTZAction.GoToIfAlarmType.ToString();
+                        row[column] = PTZAction.GoToIfAlarmType.ToString();
                     }
-                    Keys = "PauseIfTourStoped";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "PauseIfTourStoped";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        row[Keys] = PTZAction.PauseIfTourStoped;
+                        row[column] = PTZAction.PauseIfTourStoped;
                     }
-                    Keys = "GoToIfAlarmNum";
-                    if (row.Table.Columns.Contains(Keys))
+                    column = "GoToIfAlarmNum";
+                    if (row.Table.Columns.Contains(column))
                     {
-                        row[Keys] = PTZAction.GoToIfAlarmNum != null ? (object)PTZAction.GoToIfAlarmNum : DBNull.Value;
+                        row[column] = PTZAction.GoToIfAlarmNum != null ? (object)PTZAction.GoToIfAlarmNum : DBNull.Value;
                     }
                 }
 
