@@ -858,14 +858,14 @@ namespace LogViewer
 		/// </summary>
 		private int FillProgress(FormClosingEventArgs e)
 		{
-			int procc = (int)Math.Round((double)(ProgressExportRowCount/(this.LogView.Rows.Count+5f)*100),0);
+			int percent = (int)Math.Round((double)(ProgressExportRowCount/(this.LogView.Rows.Count+5f)*100),0);
 
 			if(ProgressExportRowCount == this.LogView.Rows.Count+6)
 			{
 				e.Cancel = false;
 				ProgressExportRowCount = 0;
 			}
-			return procc;
+			return percent;
 		}
 		
 		/// <summary>
