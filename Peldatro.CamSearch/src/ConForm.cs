@@ -342,7 +342,7 @@ namespace Peldatro.CamSearch
 
             bool accessibleIP = false;
             bool accessiblePort = false;
-            string errDesсription = string.Empty;
+            string errDescription = string.Empty;
             string hostIPOrName = string.Empty;
 
             var globalHostAccessibleTimeout = this.networkTimeouts.GlobalHostAccessibleTimeout;
@@ -360,7 +360,7 @@ namespace Peldatro.CamSearch
                 }
                 finally
                 {
-                    if (!accessibleIP) { errDesсription += Messages.Url + ", "; }
+                    if (!accessibleIP) { errDescription += Messages.Url + ", "; }
                 }
             }
             else
@@ -384,7 +384,7 @@ namespace Peldatro.CamSearch
                 }
                 finally
                 {
-                    if (!accessibleIP) { errDesсription += Messages.IP + ", "; }
+                    if (!accessibleIP) { errDescription += Messages.IP + ", "; }
                 }
             }
             // Ports are probed only when the host answered, so an unreachable host reports only
@@ -406,7 +406,7 @@ namespace Peldatro.CamSearch
                     }
                     finally
                     {
-                        if (!accessiblePort) { errDesсription += Messages.HttpPort + ", "; }
+                        if (!accessiblePort) { errDescription += Messages.HttpPort + ", "; }
                     }
                     if (dataPortNUD.Value > 0)
                     {
@@ -423,7 +423,7 @@ namespace Peldatro.CamSearch
                         }
                         finally
                         {
-                            if (!accessiblePort) { errDesсription += Messages.DataPort + ", "; }
+                            if (!accessiblePort) { errDescription += Messages.DataPort + ", "; }
                         }
                     }
                 }
@@ -435,12 +435,12 @@ namespace Peldatro.CamSearch
 
             // Each failed check appends its name plus ", ". Removing the last two characters drops
             // the trailing separator, so "IP, " becomes "IP".
-            if (errDesсription != String.Empty)
+            if (errDescription != String.Empty)
             {
                 dr = System.Windows.Forms.DialogResult.Cancel;
                 mbox = MessageBoxButtons.OK;
-                errDesсription = errDesсription.Remove(errDesсription.Length - 2);
-                message = String.Format(Messages.EnteredIncorrectlyParams, errDesсription);
+                errDescription = errDescription.Remove(errDescription.Length - 2);
+                message = String.Format(Messages.EnteredIncorrectlyParams, errDescription);
                 // Only an unreachable host offers OK/Cancel to continue anyway. When the host
                 // answers but a port does not, only OK is shown and the method returns null.
                 if (!accessibleIP)
