@@ -42,20 +42,20 @@ namespace Peldatro.Intercom.Forms
         /// </summary>
         IntercomPanelsOrder _panelsOrder = IntercomPanelsOrder.BottomToTop;
 
-        private ClickedPastMainFormHandler hf;
+        private ClickedPastMainFormHandler clickedPast;
         public event ClickedPastMainFormHandler ClickedPast
         {
             add
             {
-                // Lock-free subscribe: combine with the current list and publish only if hf is
+                // Lock-free subscribe: combine with the current list and publish only if clickedPast is
                 // still that list; otherwise retry with the newer value.
                 ClickedPastMainFormHandler initialHandler;
                 ClickedPastMainFormHandler comparedHandler;
                 do
                 {
-                    initialHandler = hf;
+                    initialHandler = clickedPast;
                     ClickedPastMainFormHandler newHandler = (ClickedPastMainFormHandler)Delegate.Combine(initialHandler, value);
-                    comparedHandler = System.Threading.Interlocked.CompareExchange<ClickedPastMainFormHandler>(ref hf, newHandler, initialHandler);
+                    comparedHandler = System.Threading.Interlocked.CompareExchange<ClickedPastMainFormHandler>(ref clickedPast, newHandler, initialHandler);
                 }
                 while (comparedHandler != initialHandler);
             }
@@ -65,9 +65,9 @@ namespace Peldatro.Intercom.Forms
                 ClickedPastMainFormHandler comparedHandler;
                 do
                 {
-                    initialHandler = hf;
+                    initialHandler = clickedPast;
                     ClickedPastMainFormHandler newHandler = (ClickedPastMainFormHandler)Delegate.Remove(initialHandler, value);
-                    comparedHandler = System.Threading.Interlocked.CompareExchange<ClickedPastMainFormHandler>(ref hf, newHandler, initialHandler);
+                    comparedHandler = System.Threading.Interlocked.CompareExchange<ClickedPastMainFormHandler>(ref clickedPast, newHandler, initialHandler);
                 }
                 while (comparedHandler != initialHandler);
             }
@@ -163,9 +163,9 @@ namespace Peldatro.Intercom.Forms
 
                 try
                 {
-                    if (hf != null)
+                    if (clickedPast != null)
                     {
-                        hf();
+                        clickedPast();
                     }
                 }
                 catch
@@ -462,9 +462,9 @@ namespace Peldatro.Intercom.Forms
                             {
                                 try
                                 {
-                                    if (hf != null)
+                                    if (clickedPast != null)
                                     {
-                                        hf();
+                                        clickedPast();
                                     }
                                 }
                                 catch
