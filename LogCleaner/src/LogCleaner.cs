@@ -41,10 +41,10 @@ namespace LogCleaner
         public int KillInterval { set; get; }
         private bool isDebug = false;
 
-        Regex RegexForForDatabaseFileAppearsCorrupt = new Regex(RegexPatternForDatabaseFileAppearsCorrupt, RegexOptions.IgnoreCase);
+        Regex RegexForDatabaseFileAppearsCorrupt = new Regex(RegexPatternForDatabaseFileAppearsCorrupt, RegexOptions.IgnoreCase);
         const string RegexPatternForDatabaseFileAppearsCorrupt = @"database file appears corrupt \(.+.FBD\)";
 
-        Regex RegexForForFileName = new Regex(RegexPatternForFileName, RegexOptions.IgnoreCase);
+        Regex RegexForFileName = new Regex(RegexPatternForFileName, RegexOptions.IgnoreCase);
         const string RegexPatternForFileName = @"\(.+.FBD\)";
 
         #region CTOR & Singleton
@@ -114,11 +114,11 @@ namespace LogCleaner
             }
             catch (Exception Excep)
             {
-                if ((Excep.InnerException != null) && (RegexForForFileName.Matches(Excep.InnerException.Message).Count > 0))
+                if ((Excep.InnerException != null) && (RegexForFileName.Matches(Excep.InnerException.Message).Count > 0))
                 {
                     Microsoft.ApplicationBlocks.ExceptionManagement.ExceptionManager.Publish(
                     new LogCleanerClearRecordsException(String.Format(Peldatro.ExceptionHandling.ErrorMessages.LogFileAppearsCorrupt,
-                                RegexForForFileName.Matches(Excep.InnerException.Message)[0]), Excep));
+                                RegexForFileName.Matches(Excep.InnerException.Message)[0]), Excep));
                 }
                 else
                 {
