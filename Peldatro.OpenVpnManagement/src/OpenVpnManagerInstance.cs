@@ -725,8 +725,8 @@ namespace Peldatro.OpenVpnManagement
       else
       {
         // Асинхронный вызов события.
-        EventHandler<ClientConnectionArgs> ssd = ClientConnect;
-        if (ssd != null)
+        EventHandler<ClientConnectionArgs> handler = ClientConnect;
+        if (handler != null)
         {
           Task.Run(() =>
           {
@@ -734,7 +734,7 @@ namespace Peldatro.OpenVpnManagement
             {
               try
               {
-                ssd(this, new ClientConnectionArgs(clientInfo, configuration.VpnHostIP));
+                handler(this, new ClientConnectionArgs(clientInfo, configuration.VpnHostIP));
                 clientConnectSubscriberExceptionHandler?.Reset();
                 if (log.IsInfoEnabled)
                 {
@@ -767,8 +767,8 @@ namespace Peldatro.OpenVpnManagement
       else
       {
         // Асинхронный вызов события.
-        EventHandler<ClientConnectionArgs> ssd = ClientDisconnect;
-        if (ssd != null)
+        EventHandler<ClientConnectionArgs> handler = ClientDisconnect;
+        if (handler != null)
         {
           Task.Run(() =>
           {
@@ -776,7 +776,7 @@ namespace Peldatro.OpenVpnManagement
             {
               try
               {
-                ssd(this, new ClientConnectionArgs(clientInfo, configuration.VpnHostIP));
+                handler(this, new ClientConnectionArgs(clientInfo, configuration.VpnHostIP));
                 clientDisconnectSubscriberExceptionHandler?.Reset();
                 if (log.IsInfoEnabled)
                 {
