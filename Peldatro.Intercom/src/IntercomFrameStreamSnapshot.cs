@@ -23,29 +23,29 @@ namespace Peldatro.Intercom
             lastFrameTime = record.DisplayEndDate;
         }
 
-        private string _fn = "";
+        private string _fileName = "";
         public override string FileName
         {
             get
             {
-                return _fn;
+                return _fileName;
             }
             protected set
             {
-                _fn = value;
+                _fileName = value;
             }
         }
 
-        private string _ffn = "";
+        private string _fileFullName = "";
         public override string FileFullName
         {
             get
             {
-                return _ffn;
+                return _fileFullName;
             }
             protected set
             {
-                _ffn = value;
+                _fileFullName = value;
             }
         }
 
