@@ -665,7 +665,7 @@ namespace Peldatro.RecordFileStream
 
                                 if (bf == null)
                                 {
-                                    bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                                    bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new Peldatro.RecordFileStreamBase.TitleDataSerializationBinder() };
                                 }
                                 List<object> titles = new List<object>();
                                 while (stream.Position < end_position)

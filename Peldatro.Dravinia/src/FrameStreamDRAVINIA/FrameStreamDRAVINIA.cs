@@ -644,7 +644,7 @@ namespace Peldatro.Dravinia.FrameStreamDRAVINIA
                             try
                             {
                                 if (bf == null) 
-                                    bf = new BinaryFormatter();
+                                    bf = new BinaryFormatter { Binder = new TitleDataSerializationBinder() };
 
                                 List<object> data = new List<object>();
                                 while (stream.Position < pos)

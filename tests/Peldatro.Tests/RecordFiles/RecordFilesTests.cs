@@ -163,6 +163,7 @@ namespace Peldatro.Tests.RecordFiles
                 writer.WriteSubtitle(new object[] { "gate 1" });
                 for (int i = 0; i < video.Count; i++)
                     writer.WriteVideoFrame(video[i], video[i].Length, 0, i == 0, 0, Start.AddMilliseconds(40 * i));
+                writer.WriteSubtitle(new object[] { new Version(1, 2) });
                 writer.WriteAudioFrame(sound, sound.Length, 0, 0, 0, Start.AddMilliseconds(50));
                 writer.CloseFile();
             }
@@ -184,6 +185,9 @@ namespace Peldatro.Tests.RecordFiles
                 {
                     Assert.True(stream.GetFirstFrame(frame, FrameType.Video));
                     Assert.Equal(new object[] { "gate 1" }, frame.TitleData);
+                    // A title of a type the writers do not store is not read back.
+                    Assert.True(stream.GetFirstFrame(frame, FrameType.Audio));
+                    Assert.Null(frame.TitleData);
                 }
             }
         }
