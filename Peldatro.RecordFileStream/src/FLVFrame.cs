@@ -291,7 +291,7 @@ namespace Peldatro.RecordFileStream
                         }
                         else
                         {
-                            length = H264Core.ConvertAnnexBToAVCStream(frameBuffer, contentLength, ref content, head_offset, fullLength, h264NalSizeFieldLength);
+                            length = H264Core.ConvertAnnexBToAVCStream(offset == 0 ? frameBuffer : frameBuffer.Skip(offset).Take(contentLength).ToArray(), contentLength, ref content, head_offset, fullLength, h264NalSizeFieldLength);
                         }
                         break;
 

@@ -97,6 +97,20 @@ namespace Peldatro.Tests.RecordFileStream
         }
 
         [Fact]
+        public void FlvFrame_AvcFrameFilledFromAnOffsetConvertsTheBytesAtThatOffset()
+        {
+            byte[] nal = { 0, 0, 0, 1, 0x41, 0x9A, 0x22, 0x33 };
+            byte[] buffer = new byte[] { 0, 0, 0, 1, 0x65, 0x88 }.Concat(nal).ToArray();
+            using (var whole = new FLVFrame())
+            using (var atOffset = new FLVFrame())
+            {
+                whole.Fill(0, 0, FrameType.VideoP, StreamFormat.AVC, 0, 0, nal, Start);
+                atOffset.Fill(0, 0, FrameType.VideoP, StreamFormat.AVC, 0, 0, buffer, Start, 6, nal.Length);
+                Assert.Equal(whole.Content.Take(whole.Length), atOffset.Content.Take(atOffset.Length));
+            }
+        }
+
+        [Fact]
         public void ArchivePlayback_ReadsRecordedFilesInTimeOrderAcrossFiles()
         {
             DateTime second = Start.AddMinutes(1);
