@@ -485,8 +485,9 @@ namespace Peldatro.RecordFileStream
 
                 // AtThePrevious returns the key frame before the target, and any other type
                 // returns the one after it. The earlier range check ensures r stays within the
-                // list, but when the target lies before the first key frame l is -1.
-                return keyFrameIndex[type == PositionSeekType.Previous ? l : r].timestamp;
+                // list; when the target lies before the first key frame (l is -1) the first key
+                // frame is returned for every type.
+                return keyFrameIndex[type == PositionSeekType.Previous && l != -1 ? l : r].timestamp;
             }
         }
 
