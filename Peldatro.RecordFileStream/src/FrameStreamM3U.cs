@@ -470,8 +470,8 @@ namespace Peldatro.RecordFileStream
 				{
 					loadedFileLength = response.ContentLength;
 					byte[] buffer = new byte[20480];//20 kB
-					// Reading stops once ContentLength bytes have arrived or the stream is
-					// disposed.
+					// Reading stops once ContentLength bytes have arrived, the server closes the
+					// connection or the stream is disposed.
 					while (!IsDisposed && readCount < loadedFileLength)
 					{
 						var waiter = responseStream.BeginRead(buffer, 0, buffer.Length, null, null);
@@ -490,9 +490,9 @@ namespace Peldatro.RecordFileStream
 							}
 							else
 							{
-								// A zero-byte read is retried after a short pause rather than
-								// ending the download.
-								Thread.Sleep(1);
+								// A zero-byte read means the server closed the connection, so
+								// the download ends; a shortfall is logged below.
+								break;
 							}
 						}
 						else

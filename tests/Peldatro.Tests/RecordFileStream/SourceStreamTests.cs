@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Peldatro.AudioVideoFormats;
 using Peldatro.RecordFileStream;
 using Peldatro.RecordFileStreamBase;
@@ -108,6 +112,26 @@ namespace Peldatro.Tests.RecordFileStream
                 atOffset.Fill(0, 0, FrameType.VideoP, StreamFormat.AVC, 0, 0, buffer, Start, 6, nal.Length);
                 Assert.Equal(whole.Content.Take(whole.Length), atOffset.Content.Take(atOffset.Length));
             }
+        }
+
+        [Fact]
+        public void M3uPlaylist_ServerClosingBeforeTheAnnouncedLengthEndsTheDownload()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (NetworkStream net = client.GetStream())
+                {
+                    net.Read(new byte[4096], 0, 4096);
+                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 1000\r\n\r\n#EXTM3U\n");
+                    net.Write(answer, 0, answer.Length);
+                }
+            });
+            using (var stream = new FrameStreamM3U("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/list.m3u8"))
+                Assert.True(Task.Run(() => stream.Refresh()).Wait(10000));
+            listener.Stop();
         }
 
         [Fact]
