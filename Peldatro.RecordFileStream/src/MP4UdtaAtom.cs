@@ -6,7 +6,7 @@ namespace Peldatro.RecordFileStream
 {
     /// <summary>
     /// User data box. When built here it carries a fixed 88-byte metadata blob. A parsed box keeps
-    /// no content.
+    /// its content as read, so it is written back unchanged.
     /// </summary>
     public class MP4UdtaAtom : MP4Atom
     {
@@ -49,7 +49,7 @@ namespace Peldatro.RecordFileStream
 
         protected override void Parse(byte[] buffer, string streamName)
         {
-            
+            data = buffer;
         }
 
         public override byte[] ToByteArray()
@@ -58,8 +58,6 @@ namespace Peldatro.RecordFileStream
             {
                 byte[] headerBuffer = base.ToByteArray();
                 mem.Write(headerBuffer, 0, headerBuffer.Length);
-                // data is null for a box made by the parsing constructor, so this line needs data
-                // to be set.
                 if (data.Length > 0) {
                     mem.Write(data, 0, data.Length);
                 }

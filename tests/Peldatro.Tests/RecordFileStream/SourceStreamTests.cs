@@ -101,6 +101,16 @@ namespace Peldatro.Tests.RecordFileStream
         }
 
         [Fact]
+        public void Mp4UserDataBox_ParsedFromAFileIsWrittenBackAsRead()
+        {
+            byte[] udta = Box("udta", Box("meta", Be(0, 7)));
+            string file = Path.Combine(dir, "udta.mp4");
+            File.WriteAllBytes(file, udta);
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read))
+                Assert.Equal(udta, MP4Atom.Parse(stream).ToByteArray());
+        }
+
+        [Fact]
         public void FlvFrame_AvcFrameFilledFromAnOffsetConvertsTheBytesAtThatOffset()
         {
             byte[] nal = { 0, 0, 0, 1, 0x41, 0x9A, 0x22, 0x33 };
