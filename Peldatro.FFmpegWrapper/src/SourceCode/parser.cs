@@ -15,7 +15,7 @@ namespace Peldatro.FFmpegWrapper.SourceCode
         /// <summary>Parse a packet.
         /// Return the number of bytes consumed from the input buffer
         /// </summary>
-        public static int av_parser_parse2(IntPtr s_ptr, IntPtr avctx_ptr, IntPtr poutbuf_ptr, ref int poutbuf_size,
+        public static int av_parser_parse2(IntPtr s_ptr, IntPtr avctx_ptr, ref IntPtr poutbuf_ptr, ref int poutbuf_size,
             IntPtr buf_ptr, int buf_size, long pts, long dts, long pos)
         {
             var ret = 0;
@@ -79,8 +79,7 @@ namespace Peldatro.FFmpegWrapper.SourceCode
 
                 if (poutbuf_size > 0)
                 {
-                    // Assigns only the local parameter, so the caller does not receive this
-                    // pointer.
+                    // The completed frame reaches the caller through poutbuf_ptr.
                     poutbuf_ptr = ((PTR) Marshal.PtrToStructure(psPtr, typeof (PTR))).value ;
                 }
 
