@@ -51,9 +51,9 @@ namespace Peldatro.FFmpegWrapper.SourceCode
                 s.last_pts = s.pts;
                 s.last_dts = s.dts;
                 s.last_pos = s.pos;
-                // The context is passed by value, so the timestamps set inside ff_fetch_timestamp
-                // are not kept here.
-                ff_fetch_timestamp(s, 0, 0);
+                // The context is passed by reference, so the timestamps set inside
+                // ff_fetch_timestamp are kept and written back below.
+                ff_fetch_timestamp(ref s, 0, 0);
             }
 
             // Written back before the native parser runs so it sees the new packet descriptor.
@@ -123,7 +123,7 @@ namespace Peldatro.FFmpegWrapper.SourceCode
         /// Picks the timestamps of the packet slot that covers the current offset plus off; remove
         /// &gt; 0 marks that slot as used.
         /// </summary>
-        public static void ff_fetch_timestamp(AVCodecParserContext s, int off, int remove)
+        public static void ff_fetch_timestamp(ref AVCodecParserContext s, int off, int remove)
         {
             s.dts = s.pts = long.MinValue;
             s.pos = -1;
