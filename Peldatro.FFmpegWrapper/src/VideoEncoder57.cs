@@ -92,7 +92,7 @@ namespace Peldatro.FFmpegWrapper
 
             if (Framerate > 0)
             {
-                timestampIncrement = codecContext->time_base.num > 0 && codecContext->time_base.den > 0 ? codecContext->time_base.den / codecContext->time_base.num / Framerate : CLOCK_RATE_DEFAULT / Framerate;
+                timestampIncrement = codecContext->time_base.num > 0 && codecContext->time_base.den > 0 ? Math.Max(codecContext->time_base.den / codecContext->time_base.num / Framerate, 1) : CLOCK_RATE_DEFAULT / Framerate;
             }
 
             frame = FFmpeg57.av_frame_alloc();

@@ -119,6 +119,25 @@ namespace Peldatro.Tests.FFmpeg
             Assert.Equal(StreamFormat.WVC1, FFmpeg57.AVCodecID.AV_CODEC_ID_VC1.ToStreamFormat());
         }
 
+        // An MPEG-2 encoder at 30 fps (its setup keeps the 1/25 time base): each frame gets a later time stamp, so the
+        // encoder takes every frame and gives all of them out but the two it holds back for its B-frames.
+        [Fact]
+        public void VideoEncoder57_Mpeg2At30Fps_EncodesEveryFrame()
+        {
+            IntPtr picture = Marshal.AllocHGlobal(320 * 240 * 3 / 2);
+            for (int i = 0; i < 320 * 240 * 3 / 2; i++) Marshal.WriteByte(picture, i, 0x80);
+            int encoded = 0;
+            using (var encoder = new VideoEncoder57(StreamFormat.MPEG2, new VideoResolution(320, 240), 30))
+            {
+                var planes = new[] { picture, picture + 320 * 240, picture + 320 * 240 * 5 / 4 };
+                for (int n = 0; n < 10; n++)
+                    if (encoder.EncodeFrame(planes, new[] { 320, 160, 160 }, out int length, out bool isKey) != IntPtr.Zero)
+                        encoded++;
+            }
+            Marshal.FreeHGlobal(picture);
+            Assert.Equal(8, encoded);
+        }
+
         // Talk and pipe audio (CodecFactory.CreateAudioEncoder): 16-bit stereo PCM of 160 sample pairs becomes 160 pairs
         // of big-endian samples, each sample encoded once.
         [Fact]
