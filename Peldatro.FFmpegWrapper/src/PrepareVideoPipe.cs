@@ -27,6 +27,8 @@ namespace Peldatro.FFmpegWrapper
         private bool isResolutionResized;
         private bool isFirstKeyFrameProcessed;
 
+        private nint inFramePtr = IntPtr.Zero;
+        private int inFrameMaxLength;
         private nint outFramePtr = IntPtr.Zero;
         private readonly object syncObject = new();
         private int outFrameLength;
@@ -198,9 +200,20 @@ namespace Peldatro.FFmpegWrapper
             Nullable<DateTime> frameTime = default, bool isRepeat = false,
             int encodeAttemptMaxNumber = 1)
         {
-            fixed (byte* framePtr = inFrame)
+            lock (InternalDisposeLockObject)
             {
-                return PrepareFrame(framePtr, inFrameLength, inIskeyFrame,
+                if (IsDisposed)
+                    return false;
+                //кадр копируется в свой буфер: без перекодирования OutFramePtr указывает на него, а массив после возврата не закреплён
+                if (inFrameLength > inFrameMaxLength)
+                {
+                    Marshal.FreeHGlobal(inFramePtr);
+                    inFramePtr = Marshal.AllocHGlobal(inFrameLength);
+                    inFrameMaxLength = inFrameLength;
+                }
+                if (inFrameLength > 0)
+                    Marshal.Copy(inFrame, 0, inFramePtr, inFrameLength);
+                return PrepareFrame((byte*)inFramePtr, inFrameLength, inIskeyFrame,
                     encodeAttemptMaxNumber, frameTime, isRepeat);
             }
         }
@@ -625,6 +638,8 @@ namespace Peldatro.FFmpegWrapper
                         encoder = null!;
                     }
                 }
+                Marshal.FreeHGlobal(inFramePtr);
+                inFramePtr = IntPtr.Zero;
             }
         }
     }

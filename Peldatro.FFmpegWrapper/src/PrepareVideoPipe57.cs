@@ -249,11 +249,19 @@ namespace Peldatro.FFmpegWrapper
         public unsafe bool PrepareFrame(byte[] inFrame, int inFrameLength, bool inIskeyFrame,
 								DateTime? frameTime = null, bool isRepeat = false, int encodeAttemptMaxNumber = 1)
         {
-            // The array is pinned only for this call. In pass-through, OutFramePtr then points
-            // into this array, so it is meaningful only while the caller keeps and does not move
-            // it.
-            fixed (byte* inFramePtr = inFrame)
+            // The array is copied into the pipe's own unmanaged buffer, which only grows. In
+            // pass-through, OutFramePtr then points into that buffer, not into the array, which
+            // is no longer pinned once this call returns.
+            lock (syncCodecObject)
             {
+                if ((bool)isDisposed) return false;
+                if (inFrameLength > inFrameMaxLength)
+                {
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(inFramePtr);
+                    inFramePtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(inFrameLength);
+                    inFrameMaxLength = inFrameLength;
+                }
+                if (inFrameLength > 0) System.Runtime.InteropServices.Marshal.Copy(inFrame, 0, inFramePtr, inFrameLength);
                 return PrepareFrame(inFramePtr, inFrameLength, inIskeyFrame, encodeAttemptMaxNumber, frameTime, isRepeat);
             }
         }
