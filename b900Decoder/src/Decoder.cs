@@ -215,17 +215,17 @@ namespace b900Decoder
                 // конвертируем выходной формат
                 int out_format = 0;
                 // Maps the caller's format code to a per-pixel factor for the stride. For example,
-                // width 704 with format 1 gives out_format 2, so the stride is 1408.
+                // width 704 with format 1 gives out_format 3, so the stride is 2112.
                 switch (outFormat)
                 {
                     case 3:     // yuv сепаратный
                         out_format = 3;
                         break;
                     case 2:     // yuv interleaved
-                        out_format = 1;
+                        out_format = 2;
                         break;
                     case 1:     // rgb
-                        out_format = 2;
+                        out_format = 3;
                         break;
                 }
 
