@@ -957,7 +957,7 @@ namespace Peldatro.BSeries.CamSettings
                                     // TW2824_CTRL with 0xcc, whatever the struct field holds. It
                                     // has to come after StructureToPtr, or the marshalling would
                                     // write over it.
-                                    Marshal.WriteByte(new IntPtr(cmd.ToInt32() + 3), 0xcc);
+                                    Marshal.WriteByte(new IntPtr(cmd.ToInt64() + 3), 0xcc);
                                     ret = wrapperNetClient.HHNET_SetServerConfig(hServer, (uint)nConfigCommand, cmd, (uint)(nSize), (uint)chNum);
                                     Marshal.FreeHGlobal(cmd);
                                 }
