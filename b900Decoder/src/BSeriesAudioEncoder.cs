@@ -118,6 +118,8 @@ namespace b900Decoder
 									encodedBufferPtrOffset += SubframeSize;
 									encodedBufferOffset += SubframeSize;
 								}
+
+								encodedBufferLength = compoundframeSize;
 							}
 							catch (System.Threading.ThreadAbortException)
 							{
@@ -152,8 +154,8 @@ namespace b900Decoder
 				}
 			}
 
-			// In subframe mode the returned length is still the raw encoded length, not
-			// compoundframeSize.
+			// In subframe mode the returned length is compoundframeSize, the subframes with their
+			// headers.
 			return encodedBufferLength;
 		}
 

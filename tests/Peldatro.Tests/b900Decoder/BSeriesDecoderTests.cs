@@ -90,6 +90,22 @@ namespace Peldatro.Tests.B900Decoder
             Assert.True(pictures >= 5, pictures + " pictures");
         }
 
+        // Talk to a B-series camera in subframes: 320 bytes of PCM become 160 bytes of A-law after the codec's 4-byte head,
+        // sent as two 80-byte subframes, each behind its own 4-byte head; the length given back covers both of them.
+        [Fact]
+        public void BSeriesAudioEncoder_Subframes_LengthCoversEverySubframe()
+        {
+            var format = new EXT_FRAME_AUDIO { nAudioEncodeType = 3, nAudioChannels = 1, nAudioBits = 16, szReserve = new byte[2], nAudioSamples = 8000, nAudioBitrate = 64000 };
+            using (var encoder = new BSeriesAudioEncoder(format) { SubframeSize = 80 })
+            {
+                byte[] encoded = new byte[0];
+                int length = encoder.EncodeFrame(new byte[320], 320, ref encoded);
+
+                Assert.Equal(2 * (4 + 80), length);
+                Assert.Equal(new byte[] { 0, 1, 40, 0 }, new[] { encoded[84], encoded[85], encoded[86], encoded[87] });
+            }
+        }
+
         // Intercom remote record of a B-series camera (Peldatro.Intercom RemoteRecord, g711B audio): packets are taken from the
         // caller's array at the given offset, and the caller's sample buffer grows when a packet needs more room.
         [Fact]
