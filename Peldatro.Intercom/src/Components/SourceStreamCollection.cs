@@ -210,9 +210,9 @@ namespace Peldatro.Intercom.Components
 
         private string GetPoolKey(string ssKey)
         {
-            // This takes the text before the first underscore. A device name that itself contains
-            // '_' would map to a shorter pool key.
-            return ssKey.Split('_').First();
+            // This takes the text before the last underscore, the one GetSourceStreamKey puts before
+            // its suffix, so a device name that itself contains '_' keeps its whole name.
+            return ssKey.Substring(0, ssKey.LastIndexOf('_'));
         }
 
         public SourceStream GetSourceStream(Recording.BaseRecord rec)

@@ -330,6 +330,23 @@ namespace Peldatro.Tests.Intercom
             }
         }
 
+        // The call log's thumbnails for an intercom whose name holds an underscore: its records are queued to load.
+        [Fact]
+        public void CallLogThumbnails_IntercomNameWithUnderscore_AreQueued()
+        {
+            var settings = new IntercomSettings { Name = "Back_door", IPorURL = "127.0.0.1", ShowWindowOnIncomingCall = false, IsCallLogEnabled = false };
+            var intercom = program.Invoke(() => IntercomManager.Instance.AddIntercom(settings));
+            var record = new SnapshotRecord(DateTime.Now, intercom, Path.Combine(program.Dir, "call.jpg"), RecordAttributes.MissedCall, new List<string>());
+            var type = typeof(IntercomManager).Assembly.GetType("Peldatro.Intercom.Components.SourceStreamCollection");
+            using (var streams = (IDisposable)Activator.CreateInstance(type, true))
+            {
+                type.GetMethod("GetSourceStream", new[] { typeof(BaseRecord) }).Invoke(streams, new object[] { record });
+                type.GetMethod("SetRecordsToLoadThumbs").Invoke(streams, new object[] { new List<BaseRecord> { record } });
+                var queued = (System.Collections.IDictionary)type.GetField("_nextStreamsToLoad", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(streams);
+                Assert.True(WaitFor(() => queued.Count == 1, 5000), "thumbnail not queued");
+            }
+        }
+
         // The call log's settings tab opened with autoclean by size and by time turned off: both stay off, as saving writes them.
         [Fact]
         public void CallLogSettings_AutocleanOff_StaysOffWhenOpened()
