@@ -34,8 +34,9 @@ namespace Peldatro.Intercom.Recording
             lock (decodersLock)
             {
                 // With an empty cache the dictionary stays non-null, so a later Initialize keeps
-                // it; after disposal it becomes null and Initialize builds a new one.
-                if (decoders.Count > 0)
+                // it; after disposal it becomes null and Initialize builds a new one. Before
+                // Initialize, or once disposed, it is null and there is nothing to release.
+                if (decoders?.Count > 0)
                 {
                     foreach (Peldatro.FFmpegWrapper.BaseVideoDecoder dec in decoders.Values)
                         dec.Dispose();

@@ -347,6 +347,14 @@ namespace Peldatro.Tests.Intercom
             }
         }
 
+        // Closing with the recorder never started (its start failed before it made the preview cache): there is no
+        // preview decoder to release, and releasing them fails on nothing.
+        [Fact]
+        public void PreviewFactory_DeInitializeBeforeInitialize_ReleasesNothing()
+        {
+            Assert.Null(Record.Exception(() => PreviewFactory.DeInitialize()));
+        }
+
         // The call log's settings tab opened with autoclean by size and by time turned off: both stay off, as saving writes them.
         [Fact]
         public void CallLogSettings_AutocleanOff_StaysOffWhenOpened()
