@@ -106,9 +106,9 @@ namespace Peldatro.Net
                         stream = client.GetStream();
                     if (stream != null)
                     {
+                        Interlocked.Increment(ref pendingRequests);
                         try { sendCompleteEvent.Reset(); } catch { }
                         stream.BeginWrite(sendBuffer.Content, offset, length, sendCallback, new SendState(offset, length));
-                        Interlocked.Increment(ref pendingRequests);
                     }
                     else
                         sendBuffer.Free(offset);
@@ -144,7 +144,7 @@ namespace Peldatro.Net
             }
             finally
             {
-                Interlocked.Decrement(ref pendingRequests);
+                bool lastPending = Interlocked.Decrement(ref pendingRequests) == 0;
                 if (sendState != null && sendBuffer != null)
                 {
                     try
@@ -153,7 +153,8 @@ namespace Peldatro.Net
                     }
                     catch { }
                 }
-                try { sendCompleteEvent.Set(); } catch { }
+                if (lastPending)
+                    try { sendCompleteEvent.Set(); } catch { }
             }            
         }
 
