@@ -342,7 +342,7 @@ namespace Peldatro.BDRSeries
                             else if(c.Frame.FrameTime < seekTime && direct == PositionSeekType.Previous)
                             {
                                 position = c.Index;
-                                break;
+                                continue;
                             }
                             else if(seekTime < c.Frame.FrameTime)
                             {

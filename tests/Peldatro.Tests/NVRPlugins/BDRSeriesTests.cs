@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -160,6 +161,30 @@ namespace Peldatro.Tests.NVRPlugins
             {
                 Assert.Throws<CameraConnectionException>(() => nvr.Connect(nvr.conString));
                 Assert.Equal(ConStatus.ConnectionError, nvr.status);
+            }
+        }
+
+        // Going back in a recorder's archive to a moment whose frames were already received starts at the
+        // last key frame before that moment, not at the first one received
+        [Fact]
+        public void ArchiveSeekBackStartsAtNearestKeyFrameBefore()
+        {
+            var start = new DateTime(2024, 5, 6, 7, 8, 0);
+            var plugin = typeof(Peldatro.BDRSeries.Device).Assembly;
+            var context = Activator.CreateInstance(plugin.GetType("Peldatro.BDRSeries.CommonDeviceContextBDR"), new ConString { ip = "127.0.0.1" });
+            using (var stream = (Peldatro.RecordFileStreamBase.FrameStream)Activator.CreateInstance(plugin.GetType("Peldatro.BDRSeries.FrameStreamBDR"),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { "ch0", context, 0, new List<TimeSpanBound> { new TimeSpanBound(start, start.AddMinutes(1)) } }, null))
+            {
+                // the frames of seconds 0..5 as the recorder sent them, a key frame every two seconds
+                var received = (LinkedList<Peldatro.RecordFileStreamBase.RawFrame>)stream.GetType().GetField("receivedFrames", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stream);
+                for (int second = 0; second <= 5; second++)
+                {
+                    var frame = new Peldatro.RecordFileStreamBase.RawFrame();
+                    frame.Fill(new byte[8], stream, 0, second % 2 == 0 ? FrameType.VideoI : FrameType.VideoP, start.AddSeconds(second));
+                    received.AddLast(frame);
+                }
+
+                Assert.Equal(4, stream.GetNearIntraPosition(start.AddSeconds(5), PositionSeekType.Previous));
             }
         }
     }
