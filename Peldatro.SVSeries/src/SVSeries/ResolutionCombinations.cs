@@ -513,10 +513,10 @@ namespace Peldatro.SVSeries
         public SVSettingsContainer(SVSettingsContainer original)
             : base(original)
         {
-            this.audioSettings = (SVSeriesAudioSettings)original.AudioSettings.Clone();
+            this.audioSettings = (SVSeriesAudioSettings)original.AudioSettings?.Clone();
             this.imageSettings = (SVSeriesImageSettings)original.ImageSettings.Clone();
             this.videoSettings = (SVSeriesVideoSettings)original.VideoSettings.Clone();
-            this.dateTimeSettings = (SVSeriesDateTimeSettings)original.DateTimeSettings.Clone();
+            this.dateTimeSettings = (SVSeriesDateTimeSettings)original.DateTimeSettings?.Clone();
         }
 
         #region override

@@ -197,6 +197,29 @@ namespace Peldatro.Tests.SVSeries
             Assert.Equal(TimeSpan.FromHours(3), copy.TimeZone.Value);
         }
 
+        // The settings of a camera model without audio are copied too
+        [Fact]
+        public void SettingsOfModelWithoutAudioCopy()
+        {
+            using (var standIn = new SeriesStandIn("SV", model: "SV2012RC"))
+            {
+                IAMCamera cam = Factory().CreateDevice(standIn.ConString());
+                try
+                {
+                    cam.Connect(standIn.ConString());
+                    Assert.True(cam.TryGetForm(SettingsCategory.VideoOptions, out ISettingsChangedNotifier form));
+
+                    var copy = (SVSettingsContainer)((SVSettingsContainer)form).Clone();
+
+                    Assert.Null(copy.AudioSettings);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                }
+            }
+        }
+
         [Fact]
         public void FirmwareFileMustBeMsfImageOfSvPlatform()
         {
