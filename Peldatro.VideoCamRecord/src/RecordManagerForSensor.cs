@@ -28,8 +28,7 @@ namespace Peldatro.VideoCamRecord
 
         public override void StopWork()
         {
-            // Publishes the schedule-disable event, not the permanent one that StartWork mirrors.
-            eventpublisher.OnEvent(new AlarmSensorDisableBySchedule(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
+            eventpublisher.OnEvent(new AlarmSensorDisablePermanent(new CamInfoForEvent(Camera.conString.ip, Camera.MacAddress, Camera.ChannelName, Camera.conString.channel)));
             base.StopWork();
         }
 
