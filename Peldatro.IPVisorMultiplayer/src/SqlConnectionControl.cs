@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Sql;
 using System.Data.SqlClient;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.ApplicationBlocks.ExceptionManagement;
@@ -149,9 +151,9 @@ namespace Peldatro.IPVisorMultiplayer
             SqlConnectionSettings.Default.Server = Server;
             SqlConnectionSettings.Default.Database = Database;
             SqlConnectionSettings.Default.SqlUser = SqlUser;
-            SqlConnectionSettings.Default.SqlPassword = SqlPassword;
+            SqlConnectionSettings.Default.SqlPassword = Protect(SqlPassword);
             SqlConnectionSettings.Default.SqlAuthorization = IsSqlAuthorization;
-            SqlConnectionSettings.Default.ConnectionString = ConnectionString;
+            SqlConnectionSettings.Default.ConnectionString = Protect(ConnectionString);
             SqlConnectionSettings.Default.Save();
         }
 
@@ -169,10 +171,35 @@ namespace Peldatro.IPVisorMultiplayer
             Server = SqlConnectionSettings.Default.Server;
             Database = SqlConnectionSettings.Default.Database;
             SqlUser = SqlConnectionSettings.Default.SqlUser;
-            SqlPassword = SqlConnectionSettings.Default.SqlPassword;
+            SqlPassword = Unprotect(SqlConnectionSettings.Default.SqlPassword);
             // Set last; the radio setter fires CheckedChanged, which enables or disables the
             // credential boxes.
             IsSqlAuthorization = SqlConnectionSettings.Default.SqlAuthorization;
+        }
+
+        // The password and the connection string that holds it are stored encrypted for the current
+        // Windows user (DPAPI), as Base64.
+        private static string Protect(string text)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
+        }
+
+        // A value saved before the encryption (plain text) is not Base64 of a protected block; it is
+        // used as it stands and is stored encrypted at the next save.
+        private static string Unprotect(string stored)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser));
+            }
+            catch (FormatException)
+            {
+                return stored;
+            }
+            catch (CryptographicException)
+            {
+                return stored;
+            }
         }
 
         private void SetEnable(bool enable)
