@@ -68,6 +68,8 @@ namespace Peldatro.BSSeries
 
 		private DialogResult dr = DialogResult.Cancel;
 
+		private bool closing;
+
 		public ImageSettingsForm_BS(IAMCamera cam)
 		{
 			InitializeComponent();
@@ -220,7 +222,7 @@ namespace Peldatro.BSSeries
 			UpdateImageSettingsTimer.Stop();
 			try
 			{
-				if (DateTime.Now - lastChangeTime >= TimeSpan.FromMilliseconds(200.0) && ValuesChanged && OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, null))
+				if (DateTime.Now - lastChangeTime >= TimeSpan.FromMilliseconds(200.0) && ValuesChanged && !closing && OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, null))
 				{
 					ValuesChanged = false;
 				}
@@ -231,7 +233,10 @@ namespace Peldatro.BSSeries
 			}
 			finally
 			{
-				UpdateImageSettingsTimer.Start();
+				if (!closing)
+				{
+					UpdateImageSettingsTimer.Start();
+				}
 			}
 		}
 
@@ -253,6 +258,7 @@ namespace Peldatro.BSSeries
 
 		private void ImageSettingsForm_FormClosing(object sender, FormClosingEventArgs e)
 		{
+			closing = true;
 			UpdateImageSettingsTimer.Stop();
 			if (dr == DialogResult.Cancel)
 			{

@@ -123,6 +123,44 @@ namespace Peldatro.Tests.BSSeries
             }
         }
 
+        // Cancel pressed while the form's periodic save runs: the brightness the form started with is saved last and the
+        // periodic save stays stopped after the dialog has closed
+        [Fact]
+        public void ImageSettingsPeriodicSaveStaysStoppedAfterCancelDuringIt()
+        {
+            using (var standIn = new SeriesStandIn("BS"))
+            {
+                Device(standIn).Settings("videoparameter_cgi").Set("Lightness", "75");
+                IAMCamera cam = new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114);
+                cam.conString = standIn.ConString();
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.True(cam.TryGetForm(SettingsCategory.ImageOptions, out ISettingsChangedNotifier notifier));
+                    using (var form = Assert.IsType<ImageSettingsForm_BS>(notifier))
+                    {
+                        var saved = new List<byte>();
+                        notifier.SaveSettingsNeeded += (sender, args) =>
+                        {
+                            saved.Add(((BSImageOptions)args.Settings).Brightness);
+                            if (saved.Count == 1)
+                                ((System.Windows.Forms.Button)form.Controls["btCancel"]).PerformClick();
+                        };
+                        form.Load += (sender, args) => ((System.Windows.Forms.TrackBar)form.Controls["trackBrightness"]).Value = 90;
+                        form.ShowDialog();
+                        Assert.Equal(new byte[] { 90, 75 }, saved);
+                        var timer = (System.Timers.Timer)typeof(ImageSettingsForm_BS).GetField("UpdateImageSettingsTimer",
+                            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+                        Assert.False(timer.Enabled);
+                    }
+                }
+                finally
+                {
+                    cam.Disconnect();
+                }
+            }
+        }
+
         [Fact]
         public void FactoryCreatesBsCameraFromSysteminfoReply()
         {
