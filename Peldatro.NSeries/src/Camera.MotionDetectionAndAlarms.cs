@@ -543,7 +543,7 @@ namespace Peldatro.NSeries
             }
             HttpWebRequest request = null;
             CameraResponse response = null;
-            HHERR_CODE result = HHERR_CODE.HHNET_COM_ERROR;
+            HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             if (options.Pins?.Count != 0)
             {
                 try

@@ -136,6 +136,25 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // An input update that the camera answers with OK is reported as done
+        [Fact]
+        public void InputOptionsSetReportsSuccess()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            {
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var options = cam.GetInputOptions();
+                    options.Pins[0].Enabled = false;
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.SetInputOptions(options));
+                    Assert.False(cam.GetInputOptions().Pins[0].Enabled);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         // The FTP login and password reach the camera whole, whatever characters they hold
         [Fact]
         public void FtpLoginAndPasswordReachTheCameraWhole()
