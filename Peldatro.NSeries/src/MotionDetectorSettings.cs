@@ -124,9 +124,9 @@ namespace Peldatro.NSeries
 			// A zone of zero width or height keeps its default bounds.
 			if (!((y0 == y1) || (x0 == x1)))
 			{
-				// Right and bottom are treated as inclusive edges; left 10 and right 20 give width
-				// 9.
-				thresholdDefinition.MonitoredArea.Bounds = new Rectangle(x0, y0, (x1 - x0) - 1, (y1 - y0) - 1);
+				// Right and bottom are read as SetMotionDetectorConfig writes them (Bounds.Right and
+				// Bounds.Bottom, past the last pixel); left 10 and right 20 give width 10.
+				thresholdDefinition.MonitoredArea.Bounds = new Rectangle(x0, y0, x1 - x0, y1 - y0);
 			}
 		}
 	}
