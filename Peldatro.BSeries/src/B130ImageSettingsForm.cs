@@ -9,6 +9,7 @@ namespace Peldatro.BSeries
   {
     private DateTime lastChangeTime = DateTime.MinValue;
     private System.Timers.Timer UpdateImageSettingsTimer = new System.Timers.Timer();
+    private bool closing;
     private DialogResult dr = DialogResult.Cancel;
     public B130ImageSettingsForm(IAMCamera cam)
     {
@@ -205,7 +206,7 @@ namespace Peldatro.BSeries
       UpdateImageSettingsTimer.Stop();
       try
       {
-        if (ValuesChanged)
+        if (ValuesChanged && !closing)
         {
           if (OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, SaveSettingsFinish))
           {
@@ -219,7 +220,8 @@ namespace Peldatro.BSeries
       }
       finally
       {
-        UpdateImageSettingsTimer.Start();
+        if (!closing)
+          UpdateImageSettingsTimer.Start();
       }
     }
 
@@ -276,6 +278,7 @@ namespace Peldatro.BSeries
 
     private void B130ImageSettingsForm_FormClosing(object sender, FormClosingEventArgs e)
     {
+      closing = true;
       UpdateImageSettingsTimer.Stop();
       if (dr == DialogResult.Cancel)
       {

@@ -21,6 +21,7 @@ namespace Peldatro.BSeries
 		#region Члены
 		//Таймер обработки тригера сохранения настроек камеры
 		private System.Timers.Timer UpdateImageSettingsTimer = new System.Timers.Timer();
+		private bool closing;
 
 		//настройки изображения для настроки в текущий эксперимент
 		private LensConfig curLensConfig;
@@ -354,11 +355,11 @@ namespace Peldatro.BSeries
 			try
 			{
 				//если пользватель изменил настройки в контролах - применяем их к камере
-				if (ValuesChanged)
+				if (ValuesChanged && !closing)
 					if (this.OnSaveSettingsNeeded(currentImageSettings, SettingsCategory.ImageOptions, null, SaveSettingsFinish))
 						ValuesChanged = false;
 
-				if(LensValuesChanged)
+				if(LensValuesChanged && !closing)
 				{
 					LensValuesChanged=false;
 					LensControlChanged();
@@ -370,7 +371,8 @@ namespace Peldatro.BSeries
 			}
 			finally
 			{
-				UpdateImageSettingsTimer.Start();
+				if (!closing)
+					UpdateImageSettingsTimer.Start();
 			}
 		}
 		private void SaveSettingsFinish()
@@ -398,7 +400,7 @@ namespace Peldatro.BSeries
 
 		private void ImageSettingsForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-
+			closing = true;
 			UpdateImageSettingsTimer.Stop();
 			if (this.dr == DialogResult.Cancel)
 			{
