@@ -237,7 +237,7 @@ namespace Peldatro.DirectDraw
 			int pitch_delta = this.backSurfacePitch - stride;
 			for ( int j = 0; j < height; j++ ) {
 				Marshal.Copy( box, buff, ( stride + pitch_delta ) * j, stride );
-				box = new IntPtr( box.ToInt32() + stride );
+				box = new IntPtr( box.ToInt64() + stride );
 			}
 			return dstBufferLength;
 		}

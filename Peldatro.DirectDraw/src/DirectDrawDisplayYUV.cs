@@ -68,7 +68,7 @@ namespace Peldatro.DirectDraw
 								for (int i = 0; i < resolution.Height; i++)
 								{
 									Marshal.Copy(data_0, picture, lockedData.Pitch * i, count);
-									data_0 = new IntPtr(data_0.ToInt32() + lineSize[0]);
+									data_0 = new IntPtr(data_0.ToInt64() + lineSize[0]);
 								}
 								// Each Write continues from where the previous one ended, so the
 								// planes land in order: Y, then data[2], then data[1]. YV12 keeps
@@ -83,7 +83,7 @@ namespace Peldatro.DirectDraw
 								for (int i = 0; i < (int)Math.Ceiling(resolution.Height / (double)2); i++)
 								{
 									Marshal.Copy(data_0, picture, lockedData.Pitch / 2 * i, count);
-									data_0 = new IntPtr(data_0.ToInt32() + lineSize[2]);
+									data_0 = new IntPtr(data_0.ToInt64() + lineSize[2]);
 								}
 								lockedData.Data.Write(picture, 0, length);
 
@@ -92,7 +92,7 @@ namespace Peldatro.DirectDraw
 								for (int i = 0; i < (int)Math.Ceiling(resolution.Height / (double)2); i++)
 								{
 									Marshal.Copy(data_0, picture, lockedData.Pitch / 2 * i, count);
-									data_0 = new IntPtr(data_0.ToInt32() + lineSize[1]);
+									data_0 = new IntPtr(data_0.ToInt64() + lineSize[1]);
 								}
 								// Reuses the length from the previous plane, because both chroma
 								// planes are the same size.

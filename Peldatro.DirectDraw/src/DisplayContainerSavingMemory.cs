@@ -340,7 +340,7 @@ namespace Peldatro.DirectDraw
                             // The stream position is added so writing starts at its current
                             // offset. The end pointer is the start of the stream plus its length
                             // and bounds the trailing clear.
-                            StretchFrame(frame.framePtr, frame.stride, new IntPtr((int)stream.DataPointer + (int)stream.Position), rect.Pitch, srcRect, dstRect, (byte*)((int)stream.DataPointer.ToInt32() + stream.Length), renderTarget.Description.Width);
+                            StretchFrame(frame.framePtr, frame.stride, new IntPtr((long)stream.DataPointer + stream.Position), rect.Pitch, srcRect, dstRect, (byte*)(stream.DataPointer.ToInt64() + stream.Length), renderTarget.Description.Width);
                             
                             renderTarget.UnlockRectangle();
                             // Cleared so the finally block does not unlock a second time.

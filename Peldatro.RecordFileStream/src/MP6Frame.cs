@@ -127,7 +127,7 @@ namespace Peldatro.RecordFileStream
                     {
                         if (this.IsStandardVideoFrame && base.Frame_Ptr != IntPtr.Zero)
                         {
-                            return new IntPtr(((IntPtr)base.Frame_Ptr).ToInt32() + frameHeadLength + extVideoFrameHeadLength);
+                            return new IntPtr(((IntPtr)base.Frame_Ptr).ToInt64() + frameHeadLength + extVideoFrameHeadLength);
                         }
                         else
                         {
@@ -284,7 +284,7 @@ namespace Peldatro.RecordFileStream
 
                 if (bufferLength > frameHeadLength)
                 {
-                    IntPtr tmpPtr = new IntPtr(contentPtr.ToInt32() + frameHeadLength);
+                    IntPtr tmpPtr = new IntPtr(contentPtr.ToInt64() + frameHeadLength);
                     if (IsVideo && bufferLength >= frameHeadLength + extVideoFrameHeadLength)
                     {
                         extVideoFrameHead = (_EXT_FRAME_VIDEO_HEAD)Marshal.PtrToStructure(tmpPtr, ExtVideoFrameHeadType);
@@ -410,7 +410,7 @@ namespace Peldatro.RecordFileStream
                 {
                     throw new ArgumentOutOfRangeException("content");
                 }
-                IntPtr contentPtr = new IntPtr(this.contentPtr.ToInt32() + frameHeadLength);
+                IntPtr contentPtr = new IntPtr(this.contentPtr.ToInt64() + frameHeadLength);
                 System.Runtime.InteropServices.Marshal.Copy(content, 0, contentPtr, byteNum);
             }
         }

@@ -288,8 +288,6 @@ namespace Peldatro.RecordFileStream
                     contentPtrLength = frame_length_max;
                 }
 
-                // The pointers are truncated to 32 bits here, so this path assumes a 32-bit
-                // process.
                 ToolsClass.memcpy(contentPtr, content_ptr, content_length);
                 isByteArrValid = false;
 
@@ -302,7 +300,7 @@ namespace Peldatro.RecordFileStream
                             //Вернет длину H.264 управляющей информации для соблюдения полной длины кадра без ошибок декодирования
                             int h264FillterLen = Video.FillEmptyFrame(VideoFormat, buffer, buffer.Length) + 1;
                             if (h264FillterLen > 0)
-                                Marshal.Copy(buffer, 0, new IntPtr(contentPtr.ToInt32() + content_length), h264FillterLen);
+                                Marshal.Copy(buffer, 0, new IntPtr(contentPtr.ToInt64() + content_length), h264FillterLen);
 
                             break;
                     }

@@ -703,10 +703,10 @@ namespace VideoSource
                 //逻辑地址(IP)
                 for (int i = 0; i < bytes.Length; i++)
                 {
-                    System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt32() + 16 + i), bytes[i]);
+                    System.Runtime.InteropServices.Marshal.WriteByte((IntPtr)(pArpEntry.ToInt64() + 16 + i), bytes[i]);
                 }
 
-                System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt32() + 20), 4);//物理地址的类型，4代表静态类型
+                System.Runtime.InteropServices.Marshal.WriteInt32((IntPtr)(pArpEntry.ToInt64() + 20), 4);//物理地址的类型，4代表静态类型
                 rc = DeleteIpNetEntry(pArpEntry);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(pArpEntry);
             }
