@@ -453,12 +453,17 @@ namespace Peldatro.Tests.RenveBex
             app.Select(camera);
             bool listening = camera.IsAudioOn;
 
-            Assert.Equal(listening, app.OnUi(() =>
+            // The camera's queue is held until the click is done, so the talk switch is still pending at the click.
+            var hold = new ManualResetEventSlim();
+            bool afterClick = app.OnUi(() =>
             {
+                app.Field<DeviceActionSynchronizer>("deviceAction").AddActionForDevice(camera, hold.Wait);
                 Talk();
                 app.Click("btAudio_Click", app.Field<Control>("btAudio"));
                 return camera.IsAudioOn;
-            }));
+            });
+            hold.Set();
+            Assert.Equal(listening, afterClick);
             WaitForTalk(camera, true);
             Talk();
             WaitForTalk(camera, false);
