@@ -562,11 +562,8 @@ namespace Peldatro.SDP
                 }
                 if ( this.Pps_Nal_Unit_Content != null )
                 {
-                    // The start-code test here reuses the SPS result, not a PPS check, so a PPS
-                    // that already begins with a start code still gets one more. The length sum at
-                    // 505 checks the PPS itself, so the two can disagree and the copy can overrun
-                    // or leave trailing zero bytes.
-                    if ( !isSpsStartCodeContains )
+                    // The PPS is tested on its own, as in the length sum above.
+                    if ( !ToolsClass.Compare( this.Pps_Nal_Unit_Content, H264Core.FirstNalStartCode, 0 ) )
                     {
                         Buffer.BlockCopy( H264Core.FirstNalStartCode, 0, codecExtraData, extraDataIndex, H264Core.FirstNalStartCode.Length );
                         extraDataIndex += H264Core.FirstNalStartCode.Length;

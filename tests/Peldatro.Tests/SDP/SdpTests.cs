@@ -52,6 +52,18 @@ namespace Peldatro.Tests.SDP
             Assert.Equal("trackID=2", audio.SDP.FindAttribute("control").KeyValue.Value);
         }
 
+        // A camera that sends its PPS with a start code already in front and its SPS without one.
+        [Fact]
+        public void SpropParameterSets_PpsWithStartCode_GetsNoSecondStartCode()
+        {
+            var video = new VideoMedia(Parse(
+                "m=video 0 RTP/AVP 96\n" +
+                "a=rtpmap:96 H264/90000\n" +
+                "a=fmtp:96 packetization-mode=1;sprop-parameter-sets=Z0IAH5WoFAFuQA==,AAAAAWjOPIA=\n").FindMedia("video"));
+
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 0x67, 0x42, 0x00, 0x1f, 0x95, 0xa8, 0x14, 0x01, 0x6e, 0x40, 0, 0, 0, 1, 0x68, 0xce, 0x3c, 0x80 }, video.ExtraData);
+        }
+
         [Fact]
         public void AudioRtpmap_AacConfigFromFmtp_G726BitrateScaledBySampleRate()
         {
