@@ -684,16 +684,19 @@ namespace Peldatro.Dravinia
 
         private void WriteFrame(FrameType frameType, DateTime frameTime, IntPtr contentPtr, int contentLength, int streamId = 0)
         {
-            // The buffer only grows and is reused for every pointer-based frame, so it is not
-            // thread safe outside the writer lock.
-            if ((frameBuffer?.Length ?? -1) < contentLength)
+            // The buffer only grows and is reused for every pointer-based frame, so it is filled
+            // and written under the writer lock.
+            lock (writerSyncObject)
             {
-                frameBuffer = new byte[contentLength];
+                if ((frameBuffer?.Length ?? -1) < contentLength)
+                {
+                    frameBuffer = new byte[contentLength];
+                }
+
+                Marshal.Copy(contentPtr, frameBuffer, 0, contentLength);
+
+                WriteFrame(frameType, frameTime, frameBuffer, contentLength, 0, streamId);
             }
-
-            Marshal.Copy(contentPtr, frameBuffer, 0, contentLength);
-
-            WriteFrame(frameType, frameTime, frameBuffer, contentLength, 0, streamId);
         }
 
         private void WriteFrame(FrameType frameType, DateTime frameTime, byte[] content, int contentLength, int contentOffset, int streamId = 0)
@@ -702,21 +705,22 @@ namespace Peldatro.Dravinia
 
             CheckNotClosed();
 
-            if (!startedWriting)
-            {
-                StartWriting();
-            }
-
             // Subtitle data is serialised again for every frame while titleObjects is set.
             byte[] titleDataBytes = titleObjects == null ? null : CreateTitleData(titleObjects);
             int titleDataLength = titleDataBytes?.Length ?? 0;
 
-            byte[] frameHeaderBytes = CreateFrameHeader(frameType, contentLength, streamId, frameTime, titleDataLength);
-
-            // Position, writes and statistics stay under one lock so the index offset matches the
-            // frame written.
+            // File header, frame header, position, writes and statistics stay under one lock so
+            // the file header is written once and the shared header buffer and the index offset
+            // match the frame written.
             lock (writerSyncObject)
             {
+                if (!startedWriting)
+                {
+                    StartWriting();
+                }
+
+                byte[] frameHeaderBytes = CreateFrameHeader(frameType, contentLength, streamId, frameTime, titleDataLength);
+
                 long position = fileStream.Position;
 
                 fileStream.Write(frameHeaderBytes, 0, frameHeaderBytes.Length);

@@ -192,6 +192,43 @@ namespace Peldatro.Tests.RecordFiles
             }
         }
 
+        // A camera's sound and pictures come on two threads, each handing the writer a pointer to its frame.
+        [Fact]
+        public void DraviniaFileWriter_SoundAndPicturesFromTwoThreads_EachFrameReadsBackWhole()
+        {
+            string file = Path.Combine(dir, "threads.dravinia");
+            byte[] sound = Payload(9, 160), picture = Payload(3, 900);
+            using (var writer = new DraviniaFileWriter(file))
+            {
+                writer.AddVideoStream(640, 480, Formats.FOURCC_H264, 25);
+                writer.AddAudioStream(MuLaw8k());
+                Action<byte[], bool> write = (data, isAudio) =>
+                {
+                    GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
+                    for (int i = 0; i < 2000; i++)
+                    {
+                        if (isAudio)
+                            writer.WriteAudioFrame(handle.AddrOfPinnedObject(), data.Length, 0, 0, Start.AddMilliseconds(20 * i));
+                        else
+                            writer.WriteVideoFrame(handle.AddrOfPinnedObject(), data.Length, i == 0, 0, Start.AddMilliseconds(40 * i));
+                    }
+                    handle.Free();
+                };
+                System.Threading.Tasks.Task.WaitAll(
+                    System.Threading.Tasks.Task.Run(() => write(sound, true)),
+                    System.Threading.Tasks.Task.Run(() => write(picture, false)));
+                writer.CloseFile();
+            }
+
+            using (var stream = new FrameStreamDRAVINIA(file, Start))
+            {
+                stream.Open();
+                var frames = ReadAll(stream, FrameType.Unknown);
+                Assert.Equal(4000, frames.Count);
+                Assert.All(frames, f => Assert.Equal(f.type == FrameType.Audio ? sound : picture, f.data));
+            }
+        }
+
         // One group of pictures (I P P P) with the sound written last: the finished head gives the group's size, and
         // the sound is found.
         [Fact]
