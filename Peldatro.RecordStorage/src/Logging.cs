@@ -30,10 +30,10 @@ namespace Peldatro.RecordStorage
     public class RegisterLostFilesStopEvent : Events.Event
     {
         /// <summary>
-        /// Only the folder is passed to String.Format.
+        /// The duration is given in whole seconds.
         /// </summary>
-        public RegisterLostFilesStopEvent(string folder) :
-        base(String.Format(LogEventMessages.RegisterLostFilesStopEvent, folder), Events.EventType.RECORD_STORAGE, String.Empty) { }
+        public RegisterLostFilesStopEvent(string folder, TimeSpan duration) :
+        base(String.Format(LogEventMessages.RegisterLostFilesStopEvent, folder, (int)duration.TotalSeconds), Events.EventType.RECORD_STORAGE, String.Empty) { }
     }
 
     public class CleanEvent : Events.Event

@@ -496,6 +496,7 @@ namespace Peldatro.RecordStorage
                 foreach (string root in GetRootFolders())
                 {
                     AppEvents.OnAppEvent(new RegisterLostFilesRunEvent(root));
+                    DateTime started = DateTime.Now;
                     List<RecordFile> files;
                     try
                     {
@@ -528,7 +529,7 @@ namespace Peldatro.RecordStorage
                             ExceptionManager.Publish(new MSSQLFileDeleteException(Settings.DbName, lost, ex));
                         }
                     }
-                    AppEvents.OnAppEvent(new RegisterLostFilesStopEvent(root));
+                    AppEvents.OnAppEvent(new RegisterLostFilesStopEvent(root, DateTime.Now - started));
                 }
             }
             catch (Exception ex)

@@ -132,5 +132,14 @@ namespace Peldatro.Tests.RecordStorage
             Assert.True(File.Exists(second));
             Assert.True(File.Exists(newest));
         }
+
+        // The event the SQL registration of lost files raises when it has gone through a record folder.
+        [Fact]
+        public void RegisterLostFilesStopEvent_GivesFolderAndDuration()
+        {
+            var stop = new RegisterLostFilesStopEvent(Root, TimeSpan.FromSeconds(3.5));
+
+            Assert.Equal("Registration of lost files finished, folder " + Root + ", duration 3 seconds.", stop.Message);
+        }
     }
 }
