@@ -499,6 +499,9 @@ namespace Peldatro.AudioVideoFormats.AAC
 					case SyntacticElementsIds.ID_LFE:
 						lfe_channel_element(buffer, byteOffset, ref bitOffset, coderConfig);
 						break;
+					case SyntacticElementsIds.ID_DSE:
+						data_stream_element(buffer, byteOffset, ref bitOffset);
+						break;
 					case SyntacticElementsIds.ID_PCE:
 						program_config_element(buffer, byteOffset, ref bitOffset);
 						break;
@@ -719,6 +722,28 @@ namespace Peldatro.AudioVideoFormats.AAC
 			//ISO/IEC 14496-3-2005(E); page 38;
 			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
 			individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
+		}
+
+		private static void data_stream_element(byte[] buffer, int byteOffset, ref int bitOffset)
+		{
+			//ISO/IEC 14496-3-2005(E); page 38;
+			ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+			bool data_byte_align_flag = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+			int count = (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+			if (count == 255)
+			{
+				count += (int)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+			}
+			if (data_byte_align_flag)
+			{
+				// blocks start on a byte boundary, as in program_config_element
+				bitOffset = byte_alignment(0, bitOffset);
+			}
+			byte[] data_stream_byte = new byte[count];
+			for (int i = 0; i < count; i++)
+			{
+				data_stream_byte[i] = (byte)ByteController.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+			}
 		}
 
 		private static void parse_fill_element(byte[] buffer, int byteOffset, ref int bitOffset)

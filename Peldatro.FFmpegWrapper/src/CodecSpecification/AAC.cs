@@ -563,6 +563,10 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
                         lfe_channel_element(buffer, byteOffset, ref bitOffset, coderConfig);
                         break;
 
+                    case SyntacticElementsIds.ID_DSE:
+                        data_stream_element(buffer, byteOffset, ref bitOffset);
+                        break;
+
                     case SyntacticElementsIds.ID_PCE:
                         program_config_element(buffer, byteOffset, ref bitOffset);
                         break;
@@ -822,6 +826,29 @@ namespace Peldatro.FFmpegWrapper.CodecSpecification
         {
             ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
             individual_channel_stream(buffer, byteOffset, ref bitOffset, coderConfig, 0, 0);
+        }
+
+        private static void data_stream_element(byte[] buffer, int byteOffset, ref int bitOffset)
+        {
+            ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 4);
+            var dataByteAlignFlag = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 1) == 1;
+            int count = (int)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+            if (count == 0xff)
+            {
+                count += (int)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+            }
+
+            if (dataByteAlignFlag)
+            {
+                // blocks start on a byte boundary, as in program_config_element
+                bitOffset = byte_alignment(0, bitOffset);
+            }
+
+            var dataStreamBytes = new byte[count];
+            for (int i = 0; i < count; i++)
+            {
+                dataStreamBytes[i] = (byte)ToolsClass.ReadBits(buffer, byteOffset, ref bitOffset, 8);
+            }
         }
 
         #endregion
