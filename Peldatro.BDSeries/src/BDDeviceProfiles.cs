@@ -88,7 +88,7 @@ public class BDDeviceProfiles : DeviceProfiles {
 							throw new InvalidOperationException(Messages.ImpossibleDisableAllProfiles);
 						}
 					}
-					if (p.VideoFormat== StreamFormat.MJPEG && EditingProfiles[p.Index - 1].VideoFormat == StreamFormat.H264 && EditingProfiles[p.Index-1].IsEnable && curCnt>MinActiveProfilesCount) {
+					if (p.VideoFormat== StreamFormat.MJPEG && p.Index > 0 && EditingProfiles[p.Index - 1].VideoFormat == StreamFormat.H264 && EditingProfiles[p.Index-1].IsEnable && curCnt>MinActiveProfilesCount) {
 						EditingProfiles[p.Index - 1].IsEnable = false;
 						p.IsEnable=true;
 						return true;

@@ -272,6 +272,19 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // Switching off the first stream, an MJPEG one, while the last stream stays on
+        [Fact]
+        public void FirstMjpegProfileCanBeSwitchedOff()
+        {
+            var profiles = new BDDeviceProfiles(new ConString(), 1, 2);
+            for (int i = 0; i < 3; i++)
+                profiles.Add(new BDProfileInfo(i, ProfileManagement.HtmlProfiles) { VideoFormat = i == 0 ? StreamFormat.MJPEG : StreamFormat.H264, IsEnable = i != 1 });
+            VideoProfileInfo first = profiles.EditingProfiles[0];
+            first.IsEnable = false;
+            Assert.True(profiles.ValidateProfilesSwitching(first));
+            Assert.False(first.IsEnable);
+        }
+
         [Fact]
         public void FiveMegapixelStreamIsHeldToTheEncoderCapacity()
         {
