@@ -669,7 +669,7 @@ namespace Peldatro.BDSeries
                                         availibleResolutions.Add("h264.1", "1920x1080,1280x1024,1280x720,1024x768,800x600,720x576,640x480,352x288");
                                         break;
                                     case 2:
-                                        availibleResolutions.Add("mjpeg", "720x576,640x480,352x288");
+                                        availibleResolutions.Add("mjpeg", "1280x1024,1280x720,1024x768,800x600,720x576,640x480,352x288");
                                         availibleResolutions.Add("h264.1", "1920x1080,1280x1024,1280x720,1024x768,800x600,720x576,640x480,352x288");
                                         break;
                                     case 3:

@@ -272,6 +272,17 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // BD4330RH on NTSC: two enabled streams leave no fewer MJPEG sizes than three do
+        [Fact]
+        public void TwoStreamMjpegSizesOfBD4330RHIncludeTheThreeStreamOnes()
+        {
+            Func<string, HashSet<string>> mjpeg = streams => new HashSet<string>(new BDSeriesVideoOptions
+            {
+                ResolutionParam = new CameraSettingParam(streams, "mjpeg,h264"), CamModel = "BD4330RH", FwVersion = "bw20120101", TVSystem = TVSystem.NTSC
+            }.GetAvailibleResolution()["mjpeg"].Split(','));
+            Assert.Subset(mjpeg("640x480,1280x720,disable"), mjpeg("640x480,1280x720,352x288"));
+        }
+
         // Switching off the first stream, an MJPEG one, while the last stream stays on
         [Fact]
         public void FirstMjpegProfileCanBeSwitchedOff()
