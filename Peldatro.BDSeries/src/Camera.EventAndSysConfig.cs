@@ -776,33 +776,31 @@ namespace Peldatro.BDSeries
                 }
 
                 HttpSource.GetCameraResponse(vRequest.ToString(), _conString, NetworkTimeouts);
+                vRequest.Clear();
+                vRequest.Append("http://" + _conString.ip + (_conString.port > 0 ? ":" + _conString.port.ToString() : "") +
+                                "/cgi-bin/admin/param.cgi?action=update" + "&Event.E0.Actions.A6.PreTime=" +
+                                options.InputRecordPreTime.ToString() + "&Event.E0.Actions.A6.BestEffortInterval=" +
+                                options.InputRecordFrameInterval.ToString());
+
                 if (CamModel != BD75_5)
                 {
-                    vRequest.Clear();
-                    vRequest.Append("http://" + _conString.ip + (_conString.port > 0 ? ":" + _conString.port.ToString() : "") +
-                                    "/cgi-bin/admin/param.cgi?action=update" + "&Event.E0.Actions.A6.PreTime=" +
-                                    options.InputRecordPreTime.ToString() + "&Event.E0.Actions.A6.BestEffortInterval=" +
-                                    options.InputRecordFrameInterval.ToString());
-
-                    if (CamModel != BD75_5)
-                    {
-                        vRequest.Append("&Event.E1.Actions.A6.PreTime=" + options.MotionRecordPreTime.ToString() +
-                                        "&Event.E1.Actions.A6.BestEffortInterval=" + options.MotionRecordFrameInterval.ToString());
-                    }
-                    else
-                    {
-                        vRequest.Append("&Event.E3.Actions.A6.PreTime=" + options.InputRecordPreTime2.ToString() +
-                                        "&Event.E3.Actions.A6.BestEffortInterval=" +
-                                        options.InputRecordFrameInterval2.ToString() + "&Event.E4.Actions.A6.PreTime=" +
-                                        options.InputRecordPreTime3.ToString() + "&Event.E4.Actions.A6.BestEffortInterval=" +
-                                        options.InputRecordFrameInterval3.ToString() + "&Event.E5.Actions.A6.PreTime=" +
-                                        options.InputRecordPreTime4.ToString() + "&Event.E5.Actions.A6.BestEffortInterval=" +
-                                        options.InputRecordFrameInterval4.ToString());
-                    }
-
-                    HttpSource.GetCameraResponse(vRequest.ToString(), _conString, NetworkTimeouts);
+                    vRequest.Append("&Event.E1.Actions.A6.PreTime=" + options.MotionRecordPreTime.ToString() +
+                                    "&Event.E1.Actions.A6.BestEffortInterval=" + options.MotionRecordFrameInterval.ToString());
                 }
                 else
+                {
+                    vRequest.Append("&Event.E3.Actions.A6.PreTime=" + options.InputRecordPreTime2.ToString() +
+                                    "&Event.E3.Actions.A6.BestEffortInterval=" +
+                                    options.InputRecordFrameInterval2.ToString() + "&Event.E4.Actions.A6.PreTime=" +
+                                    options.InputRecordPreTime3.ToString() + "&Event.E4.Actions.A6.BestEffortInterval=" +
+                                    options.InputRecordFrameInterval3.ToString() + "&Event.E5.Actions.A6.PreTime=" +
+                                    options.InputRecordPreTime4.ToString() + "&Event.E5.Actions.A6.BestEffortInterval=" +
+                                    options.InputRecordFrameInterval4.ToString());
+                }
+
+                HttpSource.GetCameraResponse(vRequest.ToString(), _conString, NetworkTimeouts);
+
+                if (CamModel == BD75_5)
                 {
                     HttpSource.GetCameraResponse("/cgi-bin/admin/param.cgi?action=update" + "&Event.E0.Actions.A5.Enabled=" +
                                                  (options.InputPTZEnabled ? cYes : cNo) + "&Event.E0.Actions.A5.Function=" +

@@ -428,6 +428,20 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // A BD75-5 (four inputs) saves the pre-record times of its inputs with the event settings
+        [Fact]
+        public void EventSaveOfBD75_5SendsThePreRecordTimes()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                var cam = new Peldatro.BDSeries.Camera(Peldatro.BDSeries.Camera.BD75_5) { conString = standIn.ConString() };
+                Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.SetEventConfig(new EventIOptions { InputRecordPreTime = 2, InputRecordPreTime2 = 3 }));
+                var device = Params(standIn).Parameters;
+                Assert.Equal("2", device["root.Event.E0.Actions.A6.PreTime"]);
+                Assert.Equal("3", device["root.Event.E3.Actions.A6.PreTime"]);
+            }
+        }
+
         // A name typed by the user reaches the camera whole, spaces and ampersand included
         [Fact]
         public void UPnPFriendlyNameReachesTheCameraWhole()
