@@ -859,35 +859,35 @@ namespace Peldatro.BDSeries
                                             case "FirstMotionServer": mailoptions.FirstMotionServer = Convert.ToByte(it.selvalIndex + 1); break;
                                             case "SecondMotionServer": mailoptions.SecondMotionServer = Convert.ToByte(it.selvalIndex + 1); break;
 
-                                            case "MailInputBestEffort": ftpoptions.InputBestEffort = it.Check; break;
-                                            case "MailInputPreFrame": ftpoptions.InputPreFrame = Convert.ToByte(it.defval); break;
-                                            case "MailInputPostFrame": ftpoptions.InputPostFrame = Convert.ToByte(it.defval); break;
-                                            case "MailInputEffortDuration": ftpoptions.InputEffortDuration = Convert.ToInt32(it.defval); break;
-                                            case "MailInputEffortInterval": ftpoptions.InputEffortInterval = Convert.ToByte(it.defval); break;
+                                            case "MailInputBestEffort": mailoptions.InputBestEffort = it.Check; break;
+                                            case "MailInputPreFrame": mailoptions.InputPreFrame = Convert.ToByte(it.defval); break;
+                                            case "MailInputPostFrame": mailoptions.InputPostFrame = Convert.ToByte(it.defval); break;
+                                            case "MailInputEffortDuration": mailoptions.InputEffortDuration = Convert.ToInt32(it.defval); break;
+                                            case "MailInputEffortInterval": mailoptions.InputEffortInterval = Convert.ToByte(it.defval); break;
 
-                                            case "MailInputBestEffort2": ftpoptions.InputBestEffort2 = it.Check; break;
-                                            case "MailInputPreFrame2": ftpoptions.InputPreFrame2 = Convert.ToByte(it.defval); break;
-                                            case "MailInputPostFrame2": ftpoptions.InputPostFrame2 = Convert.ToByte(it.defval); break;
-                                            case "MailInputEffortDuration2": ftpoptions.InputEffortDuration2 = Convert.ToInt32(it.defval); break;
-                                            case "MailInputEffortInterval2": ftpoptions.InputEffortInterval2 = Convert.ToByte(it.defval); break;
+                                            case "MailInputBestEffort2": mailoptions.InputBestEffort2 = it.Check; break;
+                                            case "MailInputPreFrame2": mailoptions.InputPreFrame2 = Convert.ToByte(it.defval); break;
+                                            case "MailInputPostFrame2": mailoptions.InputPostFrame2 = Convert.ToByte(it.defval); break;
+                                            case "MailInputEffortDuration2": mailoptions.InputEffortDuration2 = Convert.ToInt32(it.defval); break;
+                                            case "MailInputEffortInterval2": mailoptions.InputEffortInterval2 = Convert.ToByte(it.defval); break;
 
-                                            case "MailInputBestEffort3": ftpoptions.InputBestEffort3 = it.Check; break;
-                                            case "MailInputPreFrame3": ftpoptions.InputPreFrame3 = Convert.ToByte(it.defval); break;
-                                            case "MailInputPostFrame3": ftpoptions.InputPostFrame3 = Convert.ToByte(it.defval); break;
-                                            case "MailInputEffortDuration3": ftpoptions.InputEffortDuration3 = Convert.ToInt32(it.defval); break;
-                                            case "MailInputEffortInterval3": ftpoptions.InputEffortInterval3 = Convert.ToByte(it.defval); break;
+                                            case "MailInputBestEffort3": mailoptions.InputBestEffort3 = it.Check; break;
+                                            case "MailInputPreFrame3": mailoptions.InputPreFrame3 = Convert.ToByte(it.defval); break;
+                                            case "MailInputPostFrame3": mailoptions.InputPostFrame3 = Convert.ToByte(it.defval); break;
+                                            case "MailInputEffortDuration3": mailoptions.InputEffortDuration3 = Convert.ToInt32(it.defval); break;
+                                            case "MailInputEffortInterval3": mailoptions.InputEffortInterval3 = Convert.ToByte(it.defval); break;
 
-                                            case "MailInputBestEffort4": ftpoptions.InputBestEffort4 = it.Check; break;
-                                            case "MailInputPreFrame4": ftpoptions.InputPreFrame4 = Convert.ToByte(it.defval); break;
-                                            case "MailInputPostFrame4": ftpoptions.InputPostFrame4 = Convert.ToByte(it.defval); break;
-                                            case "MailInputEffortDuration4": ftpoptions.InputEffortDuration4 = Convert.ToInt32(it.defval); break;
-                                            case "MailInputEffortInterval4": ftpoptions.InputEffortInterval4 = Convert.ToByte(it.defval); break;
+                                            case "MailInputBestEffort4": mailoptions.InputBestEffort4 = it.Check; break;
+                                            case "MailInputPreFrame4": mailoptions.InputPreFrame4 = Convert.ToByte(it.defval); break;
+                                            case "MailInputPostFrame4": mailoptions.InputPostFrame4 = Convert.ToByte(it.defval); break;
+                                            case "MailInputEffortDuration4": mailoptions.InputEffortDuration4 = Convert.ToInt32(it.defval); break;
+                                            case "MailInputEffortInterval4": mailoptions.InputEffortInterval4 = Convert.ToByte(it.defval); break;
 
-                                            case "MailMotionBestEffort": ftpoptions.MotionBestEffort = it.Check; break;
-                                            case "MailMotionPreFrame": ftpoptions.MotionPreFrame = Convert.ToByte(it.defval); break;
-                                            case "MailMotionPostFrame": ftpoptions.MotionPostFrame = Convert.ToByte(it.defval); break;
-                                            case "MailMotionEffortDuration": ftpoptions.MotionEffortDuration = Convert.ToInt32(it.defval); break;
-                                            case "MailMotionEffortInterval": ftpoptions.MotionEffortInterval = Convert.ToByte(it.defval); break;
+                                            case "MailMotionBestEffort": mailoptions.MotionBestEffort = it.Check; break;
+                                            case "MailMotionPreFrame": mailoptions.MotionPreFrame = Convert.ToByte(it.defval); break;
+                                            case "MailMotionPostFrame": mailoptions.MotionPostFrame = Convert.ToByte(it.defval); break;
+                                            case "MailMotionEffortDuration": mailoptions.MotionEffortDuration = Convert.ToInt32(it.defval); break;
+                                            case "MailMotionEffortInterval": mailoptions.MotionEffortInterval = Convert.ToByte(it.defval); break;
                                         };
                                     }
 

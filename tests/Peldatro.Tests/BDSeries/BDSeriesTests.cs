@@ -442,6 +442,33 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // A template's mail settings alone: the mail action of the camera takes them
+        [Fact]
+        public void TemplateMailBestEffortReachesTheMailAction()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                // the mail settings a camera lists, which the stand-in lacks
+                var device = Params(standIn).Parameters;
+                foreach (string key in new[] { "FromEmail", "MailServer1", "MailServer1Port", "MailServer1.EmailTo", "Authentication.A1.UserName", "Authentication.A1.Password" })
+                {
+                    device.Set("root.SMTP." + key, "1");
+                    device.Set("root.SMTP." + key.Replace('1', '2'), "1");
+                }
+                foreach (string key in new[] { "A2.Enabled", "A4.Enabled", "A2.EmailTo", "A4.EmailTo", "A4.IncludeBestEffort", "A4.PreFrame", "A4.PostFrame", "A4.BestEffortDuration", "A4.BestEffortInterval" })
+                    device.Set("root.Event.E1.Actions." + key, "1");
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var template = new List<SettingsItemDescription> { new SettingsItemDescription { name = "MailInputBestEffort", Check = true } };
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.LoadTemplate(template));
+                    Assert.Equal("yes", device["root.Event.E0.Actions.A4.IncludeBestEffort"]);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         // A name typed by the user reaches the camera whole, spaces and ampersand included
         [Fact]
         public void UPnPFriendlyNameReachesTheCameraWhole()
