@@ -24,7 +24,7 @@ namespace Peldatro.BDSeries
             int washerOnDelay, wiperOnDelay, washingDuration;
 
             var key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherEnabled.ToLower();
-            if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), out enabled)))
+            if (!(table.ContainsKey(key) && Enum.TryParse(table[key].ToString(), true, out enabled)))
                 return null;
 
             key = BDSeriesConstant.WasherRoot + "." + BDSeriesConstant.SettingWasherOnDelay.ToLower();

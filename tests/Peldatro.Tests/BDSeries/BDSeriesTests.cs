@@ -272,6 +272,41 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        /// <summary>A washer controller over a settings base of its own (Firebird embedded) and a camera connected to the stand-in.</summary>
+        private static void WithWasher(Action<SeriesStandIn, Peldatro.BDSeries.Camera, PTZControllerB89X> test)
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ptz-" + Guid.NewGuid().ToString("N"));
+            Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath = dir;
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    test(standIn, cam, new PTZControllerB89X(new PTZController(), cam));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    Peldatro.ApplicationEnviroment.ApplicationEnviroment.SettingsPath = null;
+                    try { System.IO.Directory.Delete(dir, true); } catch { }
+                }
+            }
+        }
+
+        // Washer settings saved to the camera are read back from it: it lists its switch as "yes", as written
+        [Fact]
+        public void SavedWasherSettingsAreReadBackFromTheCamera()
+        {
+            WithWasher((standIn, cam, washer) =>
+            {
+                washer.CreateNewWasherOptions(cam, 1, 2000, 3000, 1, 0, 2000, 5000);
+                WasherConfiguration read = washer.GetWasherConfiguration(cam);
+                Assert.NotNull(read);
+                Assert.Equal((2000, 3000, 2000), (read.WasherDelay, read.WasherDuration, read.BrushDelay));
+            });
+        }
+
         // BD4330RH on NTSC: two enabled streams leave no fewer MJPEG sizes than three do
         [Fact]
         public void TwoStreamMjpegSizesOfBD4330RHIncludeTheThreeStreamOnes()
