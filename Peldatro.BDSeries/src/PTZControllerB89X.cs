@@ -134,7 +134,8 @@ namespace Peldatro.BDSeries
 
         public WasherConfiguration CreateNewWasherOptions(IAMCamera cam)
         {
-            return this.CreateNewWasherOptions(cam, 1, 2500, 500, 2, 1000, 2500, 1500);
+            // the defaults of washerConfigurationOptions: the camera takes whole seconds
+            return this.CreateNewWasherOptions(cam, 1, 2000, 3000, 1, 0, 2000, 5000);
         }
 
         public WasherConfiguration CreateNewWasherOptions(IAMCamera cam, int NumP, int WasherDelay, int WasherDuration, int WasherQuanto, int WasherInterval, int BrushDelay, int BrushDuration)

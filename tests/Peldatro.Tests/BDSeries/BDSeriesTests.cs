@@ -307,6 +307,20 @@ namespace Peldatro.Tests.BDSeries
             });
         }
 
+        // New washer settings with the default values: the camera (whole seconds) gets what is stored
+        [Fact]
+        public void DefaultWasherSettingsReachTheCameraAsStored()
+        {
+            WithWasher((standIn, cam, washer) =>
+            {
+                WasherConfiguration created = washer.CreateNewWasherOptions(cam);
+                var device = Params(standIn).Parameters;
+                Assert.Equal(created.WasherDelay.ToString(), device["root.Washer.WasherOnDelay"] + "000");
+                Assert.Equal(created.WasherDuration.ToString(), device["root.Washer.WashingDuration"] + "000");
+                Assert.Equal(created.BrushDelay.ToString(), device["root.Washer.WiperOnDelay"] + "000");
+            });
+        }
+
         // BD4330RH on NTSC: two enabled streams leave no fewer MJPEG sizes than three do
         [Fact]
         public void TwoStreamMjpegSizesOfBD4330RHIncludeTheThreeStreamOnes()
