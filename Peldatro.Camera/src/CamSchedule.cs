@@ -546,12 +546,14 @@ namespace Peldatro.Camera
             serial += this.Enabled.ToString().ToLower() + ";";
             serial += this.newModel.ToString().ToLower() + ";";
 
+            // Times are written in the sortable form, which holds no '/' or '_' in any culture, so the elements split
+            // back as written.
             serial += "EV/";
             foreach (ScheduleElement schEl in Everyday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -559,8 +561,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Monday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -568,8 +570,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Tuesday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -577,8 +579,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Wednesday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -586,8 +588,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Thursday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -595,8 +597,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Friday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -604,8 +606,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Saturday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 
@@ -613,8 +615,8 @@ namespace Peldatro.Camera
             foreach (ScheduleElement schEl in Sunday)
             {
                 serial += schEl.Active.ToString().ToLower() + "_";
-                serial += schEl.Start.ToString() + "_";
-                serial += schEl.Finish.ToString() + "/";
+                serial += schEl.Start.ToString("s") + "_";
+                serial += schEl.Finish.ToString("s") + "/";
             }
             serial += ";";
 

@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Peldatro.Camera;
 using VideoSource;
 using Xunit;
@@ -113,6 +115,26 @@ namespace Peldatro.Tests.Camera
                 Trace.Listeners.Remove(listener);
             }
             Assert.DoesNotContain("VpnIpToMac", published.ToString());
+        }
+
+        // Peldatro.TemplateRepositor saves a camera's schedule in its template as CamSchedule text and loads it back;
+        // here under a culture whose dates are written with slashes, as the elements are divided.
+        [Fact]
+        public void Schedule_SavedUnderSlashDateCulture_LoadsBack()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                var schedule = new CamSchedule();
+                schedule.Monday.Add(new Peldatro.Camera.ScheduleElement(new DateTime(2024, 5, 6, 8, 0, 0), new DateTime(2024, 5, 6, 17, 30, 0), true));
+
+                Assert.True(schedule == new CamSchedule(schedule.ToString()));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         private static ConString Device(bool vpn)
