@@ -11,15 +11,15 @@ namespace Peldatro.Camera
 	[Serializable()]
 	public class SetTestParametersException : BaseApplicationException
 	{
-		public SetTestParametersException(ConString connParams) : base(string.Format(ErrorMessages.SetValueNamesException, connParams.ip))
+		public SetTestParametersException(ConString connParams) : base(string.Format(ErrorMessages.SetTestParametersException, connParams.ip))
 		{
 		}
 
-		public SetTestParametersException(ConString connParams, string instring) : base(string.Format(ErrorMessages.SetValueNamesException, connParams.ip) + string.Format(Messages.OnParameter, instring))
+		public SetTestParametersException(ConString connParams, string instring) : base(string.Format(ErrorMessages.SetTestParametersException, connParams.ip) + string.Format(Messages.OnParameter, instring))
 		{
 		}
 
-		public SetTestParametersException(ConString connParams, Exception inner) : base(string.Format(ErrorMessages.SetValueNamesException, connParams.ip), inner)
+		public SetTestParametersException(ConString connParams, Exception inner) : base(string.Format(ErrorMessages.SetTestParametersException, connParams.ip), inner)
 		{
 		}
 

@@ -137,6 +137,16 @@ namespace Peldatro.Tests.Camera
             }
         }
 
+        // Raised when a camera refuses its test parameters: the message names that error and the camera.
+        [Fact]
+        public void SetTestParametersException_NamesTestParametersAndCamera()
+        {
+            string message = new SetTestParametersException(Device(false)).Message;
+
+            Assert.Contains("test parameters", message);
+            Assert.Contains("192.168.1.20", message);
+        }
+
         private static ConString Device(bool vpn)
         {
             ConString conString = vpn
