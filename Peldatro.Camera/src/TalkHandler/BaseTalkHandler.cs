@@ -334,9 +334,10 @@ namespace Peldatro.Camera.TalkHandler
 
                 if (decodedFrame != IntPtr.Zero && decodedFrameLength > 0)
                 {
+                    // A frame already in the device's format was sent as provided; it is decoded only for RawFrameReceived.
                     if (outputParameters.audioFormat == StreamFormat.PCM)
                         SendFrameToDevice(decodedFrame, decodedFrameLength);
-                    else
+                    else if (e.Parameters.audioFormat != outputParameters.audioFormat || e.Parameters.audioSamplesPerSec != outputParameters.audioSamplesPerSec)
                         EnqueueProvidedFrameToRawAudioQueue(new FrameProvidedArgs(decodedFrame, decodedFrameLength, default(AudioVideoStreamParameters)));
 
                     OnRawFrameReceived(decodedFrame, decodedFrameLength, false);

@@ -4,7 +4,10 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using Peldatro.AudioVideoFormats;
 using Peldatro.Camera;
+using Peldatro.Camera.TalkHandler;
+using Peldatro.CameraStream;
 using VideoSource;
 using Xunit;
 
@@ -145,6 +148,46 @@ namespace Peldatro.Tests.Camera
 
             Assert.Contains("test parameters", message);
             Assert.Contains("192.168.1.20", message);
+        }
+
+        /// <summary>A device that takes G.711 mu-law talk (as the SV series' does) and counts the bytes it is sent.</summary>
+        private sealed class MuLawTalkDevice : BaseTalkHandler, IFrameProvider
+        {
+            public readonly StreamInfo Stream = new StreamInfo { AudioFormat = StreamFormat.PCMU, AudioSamplesPerSec = 8000, AudioFrameLength = 320, AudioBitsPerSample = 8, AudioBitrate = 64000 };
+            public int Sent;
+            public event EventHandler<FrameProvidedArgs> FrameProvided;
+
+            public MuLawTalkDevice() : base(new ConString { ip = "127.0.0.1" }) { }
+
+            public void Speak(byte[] frame) => FrameProvided?.Invoke(this, new FrameProvidedArgs(frame, Stream.GetStreamParameters()));
+
+            protected override int GetProcessingFrameLength() => 640;
+
+            protected override void SendSoundToDevice(byte[] content, int length, int offset = 0) => Interlocked.Add(ref Sent, length);
+        }
+
+        // Talk already in the device's format, with a RawFrameReceived subscriber (the SV series camera hands the talk on
+        // as captured audio): each frame reaches the device once.
+        [Fact]
+        public void TalkInDeviceFormat_WithRawFrameSubscriber_IsSentOnce()
+        {
+            using (var device = new MuLawTalkDevice())
+            {
+                int raw = 0;
+                device.RawFrameReceived += (sender, e) => Interlocked.Add(ref raw, e.Frame.Length);
+                device.SetFrameProvider(device);
+                device.Start(device.Stream);
+                byte[] frame = new byte[320];
+                for (int i = 0; i < frame.Length; i++)
+                    frame[i] = 0xFF;   // mu-law silence
+                for (int i = 0; i < 4; i++)
+                    device.Speak(frame);
+                for (int i = 0; i < 20 && device.Sent < 2 * 4 * 320; i++)
+                    Thread.Sleep(100);
+
+                Assert.Equal(4 * 640, raw);   // decoded to 16-bit samples for the subscriber
+                Assert.Equal(4 * 320, device.Sent);
+            }
         }
 
         private static ConString Device(bool vpn)
