@@ -522,6 +522,9 @@ namespace Peldatro.CamManager
         /// <param name="ids">Список идентификаторов камер.</param>
         public static void DeleteCameraInfo(string databaseName, List<int> ids)
         {
+            // No ids, nothing to delete: the query without its where clause would delete every camera.
+            if (ids == null || ids.Count == 0) return;
+
             lock (dbManagerLockObject)
             {
                 DBManager.DBManager dbManager = null;

@@ -126,6 +126,24 @@ namespace Peldatro.Tests.CamManager
             Assert.Same(reloaded.GetConnectionForCamera(camera.CameraID), reloaded.GetConnectionList().Single());
         }
 
+        // Removing the cameras of an empty selection removes none of the stored ones.
+        [Fact]
+        public void DeleteCameraInfo_NoIds_KeepsStoredCameras()
+        {
+            var pool = NewPool();
+            pool.LoadSettings(Db);
+            DataRow row = pool.CameraListData.NewRow();
+            row["CameraID"] = CameraListSerialization.GetCameraID(Db);
+            row["MacAddress"] = "00-11-22-33-44-99";
+            row["IP"] = "127.0.0.1";
+            pool.CameraListData.Rows.Add(row);
+            CameraListSerialization.WriteCameraInfoList(Db, pool.CameraListData);
+
+            CameraListSerialization.DeleteCameraInfo(Db, new List<int>());
+
+            Assert.Single(CameraListSerialization.ReadCameraInfoList(Db).Rows);
+        }
+
         // A URL and a full-screen profile given to a stored camera are written with the rest of its row.
         [Fact]
         public void StoredCamera_UrlAndScreenProfileWrittenOnUpdate()
