@@ -92,7 +92,7 @@ namespace Peldatro.BSeries.API
             }
             try
             {
-                string requestStr = "http://{0}/cgi-bin/{1}?action={2}";
+                string requestStr = $"http://{conString.HttpHost}/cgi-bin/rs485_cgi?action=set";
                 string enabledValue = settings.Enabled ? "on" : "off";
                 requestStr = $"{requestStr}&DevEnable{settings.DeviceIndex}={enabledValue}";
                 requestStr = $"{requestStr}&DevReinitEnable{settings.DeviceIndex}={enabledValue}";
@@ -130,7 +130,7 @@ namespace Peldatro.BSeries.API
             System.Net.HttpWebRequest req = null;
             try
             {
-                string requestStr = "http://{0}/cgi-bin/{1}?action={2}";
+                string requestStr = $"http://{conString.HttpHost}/cgi-bin/rs485_cgi?action=set";
                 string enabledValue = settings.Enabled ? "on" : "off";
                 requestStr = $"{requestStr}&DevEnable{settings.DeviceIndex}={enabledValue}";
                 requestStr = $"{requestStr}&DevReinitEnable{settings.DeviceIndex}={enabledValue}";

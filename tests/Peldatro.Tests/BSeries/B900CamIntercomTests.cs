@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Peldatro.AudioVideoFormats;
 using Peldatro.BSeries;
 using Peldatro.Camera;
@@ -74,6 +75,27 @@ namespace Peldatro.Tests.BSeries
                     cam.Disconnect();
                     cam.Dispose();
                 }
+            }
+        }
+
+        // An RS-485 controller switched on (Rs485CgiRequest, as IOControllerManagerCgi saves it): rs485_cgi?action=set
+        // gets its DevEnable and DevReinitEnable.
+        [Fact]
+        public void Rs485ControllerSettings_SwitchedOn_ReachDevice()
+        {
+            using (var standIn = new StandIn("DKS15125"))
+            {
+                var assembly = typeof(B900Cam).Assembly;
+                var settings = (IOControllerSettings)Activator.CreateInstance(assembly.GetType("Peldatro.BSeries.IOControllerSettingsRs485"));
+                settings.Enabled = true;
+                settings.GetType().GetProperty("DeviceIndex").SetValue(settings, 1);
+                var type = assembly.GetType("Peldatro.BSeries.API.Rs485CgiRequest");
+                var request = Activator.CreateInstance(type, standIn.ConString(), NetworkTimeoutAggregator.Default);
+
+                ((Task)type.GetMethod("SetIOControllerSettingsAsync").Invoke(request, new object[] { settings, CancellationToken.None })).GetAwaiter().GetResult();
+
+                Assert.Equal("on", standIn.Device.Store("rs485_cgi")["DevEnable1"]);
+                Assert.Equal("on", standIn.Device.Store("rs485_cgi")["DevReinitEnable1"]);
             }
         }
 
