@@ -428,6 +428,22 @@ namespace Peldatro.Tests.BSeries
                 }
             }
         }
+
+        // SDK G.726 audio (MP6Frame, FillFrameStrategyG726, TalkHandlerSDK): each portion starts with the header
+        // G726HiSiliconHelpers.SplitIntoFrames writes (00 01, the count of data words, 00); the parser gives the data alone.
+        [Fact]
+        public void G726DataParser_PortionsWithHeaders_GiveTheirData()
+        {
+            var data = new byte[] { 0x00, 0x01, 0x02, 0x00, 1, 2, 3, 4, 0x00, 0x01, 0x02, 0x00, 5, 6, 7, 8 };
+            var parser = (IEnumerator<byte>)Activator.CreateInstance(
+                typeof(B900Cam).Assembly.GetType("Peldatro.BSeries.SDK.MediaStream.G726DataParser"), new ArraySegment<byte>(data));
+
+            var read = new List<byte>();
+            while (parser.MoveNext())
+                read.Add(parser.Current);
+
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, read);
+        }
     }
 
     public class BSeriesPtzAndAlarmTests

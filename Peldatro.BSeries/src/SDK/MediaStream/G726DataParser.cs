@@ -96,7 +96,7 @@ namespace Peldatro.BSeries.SDK.MediaStream
         void ParseG726Header(ArraySegment<byte> data)
         {
             _firstDataIdx = 0;
-            G726Separator g726Sep = data.ByteArrayToStructure<G726Separator>(ref _firstDataIdx, ByteArrayToStructureFlags.BigEndian);
+            G726Separator g726Sep = data.ByteArrayToStructure<G726Separator>(ref _firstDataIdx);
             if (g726Sep.BeginMarker != 0x100 || g726Sep.EndMarker != 0)
             {
                 _parseException = new SDKG726DataParseException(
