@@ -681,6 +681,51 @@ namespace Peldatro.Tests.BSeries
             Assert.NotNull(events.GetCaptureEventReader(DateTime.Now.AddDays(-1)));
             Assert.NotNull(events.GetAccessEventReader(DateTime.Now.AddDays(-1)));
         }
+
+        // A face terminal's person list (action/SearchPersonList): an answer with an API error code other than
+        // "can't find person" is an error, not an empty list. A listener here plays the terminal.
+        [Fact]
+        public void ListPersonSettings_ApiErrorAnswer_IsError()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    for (;;)
+                    {
+                        var context = listener.GetContext();
+                        new StreamReader(context.Request.InputStream).ReadToEnd();
+                        var answer = System.Text.Encoding.UTF8.GetBytes("{\"operator\":\"SearchPersonList\",\"code\":464,\"info\":{\"Detail\":\"parameter error\"}}");
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var terminal = new Peldatro.BSeries.TFR.DeviceTFR(new ConString { ip = "127.0.0.1", HttpPort = (ushort)port, login = "admin", password = "admin" })
+                {
+                    CamModel = "TFR50-202",
+                    FirmwareVersion = new Peldatro.BSeries.TFR.TFRFirmwareVersion("TFR50-202 - 4.1.7.0"),
+                };
+                var persons = new AccessControlSettingsManager(terminal);
+                Assert.Throws<CameraParamsReceptionException>(() => persons.ListPersonSettingsAsync(count: 10).GetAwaiter().GetResult());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 
     public class BSeriesSnapshotStreamTests

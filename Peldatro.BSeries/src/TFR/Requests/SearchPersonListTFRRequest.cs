@@ -44,6 +44,7 @@ namespace Peldatro.BSeries.TFR.Requests
                 CheckHTTPStatusOK(response);
                 if (!CheckSearchPersonListResponceNotFound(response.BodyLinesStr))
                 {
+                    CheckTfrApiStatusOK(response.BodyLinesStr);
                     result.PersonSettings = GetPersonsForSearchPersonList(response.BodyLinesStr, out var totalNum);
                     result.TotalCountPersonsOnDevice = totalNum;
                 }
@@ -72,6 +73,7 @@ namespace Peldatro.BSeries.TFR.Requests
                 CheckHTTPStatusOK(response);
                 if (!CheckSearchPersonListResponceNotFound(response.BodyLinesStr))
                 {
+                    CheckTfrApiStatusOK(response.BodyLinesStr);
                     result.PersonIDs = GetPersonsIDForSearchPersonList(response.BodyLinesStr, out var totalNum);
                     result.TotalCountPersonsOnDevice = totalNum;
                 }
