@@ -179,8 +179,6 @@ namespace Peldatro.BSeries
             gammaNUD.Value = gammaTrackBar.Value = currentImageSettings.Gamma;
             hueNUD.Value = hueTrackBar.Value = currentImageSettings.Hue;
 
-            numValueSet = trackValueSet = false;
-
             brightnessNUD.Maximum =
                 brightnessTrackBar.Maximum = this.maxValueParam;
 
@@ -207,6 +205,8 @@ namespace Peldatro.BSeries
 
             hueNUD.Maximum =
                 hueTrackBar.Maximum = this.maxValueParam;
+
+            numValueSet = trackValueSet = false;
             
             this.brightnessPanel.Visible = imageOptionsSupport.BrightnessSupported;
             this.contrastPanel.Visible = imageOptionsSupport.ContrastSupported;

@@ -363,6 +363,38 @@ namespace Peldatro.Tests.BSeries
                 }
             }
         }
+
+        // The image settings dialog shows a setting above its maximum at the maximum; closed with OK untouched, it
+        // saves nothing over the device's value.
+        [Fact]
+        public void ImageSettingsForm_ValueAboveMaximumUntouched_SavesNothing()
+        {
+            using (var standIn = new StandIn())
+            {
+                standIn.Device.Store("videoparameter_cgi").Set("Brightness", "255");
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var form = (BaseDeviceSettingsForm)Activator.CreateInstance(typeof(B900Cam).Assembly.GetType("Peldatro.BSeries.BSeriesImageSettingsForm"),
+                        cam, Peldatro.BSeries.Support.ImageOptionsStandart.Distribute("B2230"), 50);
+                    var saved = new List<SaveSettingsNeededArgs>();
+                    form.SaveSettingsNeeded += (sender, e) => saved.Add(e);
+
+                    form.Show();
+                    form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    form.Close();
+
+                    Assert.Empty(saved);
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
     }
 
     public class BSeriesStreamTests
