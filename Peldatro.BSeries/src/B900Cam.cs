@@ -1835,7 +1835,7 @@ namespace Peldatro.BSeries
 
 		private bool IsUserSecurityLevelViewer(ConString conString)
 		{
-			return BSeriesBaseCamera.TryGetUserSecurityLevel(conString) == UserSecurityLevelType.Administrator;
+			return BSeriesBaseCamera.TryGetUserSecurityLevel(conString) == UserSecurityLevelType.Viewer;
 		}
 
 		#endregion /Функции для работы с камерами серии B900

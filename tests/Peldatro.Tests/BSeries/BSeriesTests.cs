@@ -270,6 +270,81 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // Peldatro.CamManager CamManager.CreateCam makes a found device with new B900Cam(deviceInfo, channel): for a viewer the
+        // device type found by the search is read again from the device (systeminfo_cgi). A listener here plays the
+        // data port: it takes each logon and answers the user list (HHCMD_GET_USER_CONFIG) with the viewer first.
+        [Fact]
+        public void CreateFromDeviceInfo_Viewer_ReadsDeviceTypeAgain()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    for (;;)
+                        using (var client = listener.AcceptTcpClient())
+                            try
+                            {
+                                var stream = client.GetStream();
+                                ReadFully(stream, 104);
+                                var logon = new byte[28 + 132];
+                                BitConverter.GetBytes(0x4567).CopyTo(logon, 0);
+                                BitConverter.GetBytes(132).CopyTo(logon, 24);
+                                stream.Write(logon, 0, logon.Length);
+                                for (;;)
+                                {
+                                    var head = ReadFully(stream, 28);
+                                    ReadFully(stream, BitConverter.ToInt32(head, 24));
+                                    // USER_CONFIG of the user numbered in nMisc: level, name, password; the device's level 1 is a viewer
+                                    var answer = new byte[28 + 40];
+                                    Array.Copy(head, answer, 8);
+                                    BitConverter.GetBytes(40).CopyTo(answer, 24);
+                                    if (BitConverter.ToInt32(head, 16) == 0)
+                                    {
+                                        BitConverter.GetBytes(1).CopyTo(answer, 28);
+                                        System.Text.Encoding.ASCII.GetBytes("user").CopyTo(answer, 32);
+                                    }
+                                    stream.Write(answer, 0, answer.Length);
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                // the connection is closed
+                            }
+                }
+                catch (Exception)
+                {
+                    // the listener is stopped
+                }
+            }) { IsBackground = true }.Start();
+            using (var standIn = new StandIn())
+            {
+                var info = new BSeriesDeviceInfo
+                {
+                    Name = "gate",
+                    IPAddress = "127.0.0.1",
+                    DataPort = ((IPEndPoint)listener.LocalEndpoint).Port,
+                    WebPort = standIn.Device.HttpPort,
+                    Login = "user",
+                    Password = "user",
+                    Model = "B2230",
+                    DeviceType = BSeriesBaseCamera.CalculateDeviceType("B2230"),
+                };
+                B900Cam cam = null;
+                try
+                {
+                    cam = new B900Cam(info, 0);
+                    Assert.NotEmpty(standIn.Requests("systeminfo_cgi"));
+                }
+                finally
+                {
+                    cam?.Dispose();
+                    listener.Stop();
+                }
+            }
+        }
+
         private static byte[] ReadFully(NetworkStream stream, int count)
         {
             var data = new byte[count];
