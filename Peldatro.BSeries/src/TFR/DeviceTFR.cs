@@ -393,6 +393,10 @@ namespace Peldatro.BSeries.TFR
         public override VideoSource.HHERR_CODE GetVideoStream()
         {
             bool lockWasTaken = Monitor.TryEnter(this.videoStreamLockObject, 10000);
+            if (!lockWasTaken)
+            {
+                throw new CameraStreamReceivingException(this._conString, new TimeoutException());
+            }
 
             try
             {

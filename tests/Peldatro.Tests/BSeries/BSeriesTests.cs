@@ -551,6 +551,28 @@ namespace Peldatro.Tests.BSeries
 
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, read);
         }
+
+        // A face terminal's stream asked for while another thread holds the stream lock past the 10 s wait fails
+        // on that wait (the connect loop asks again) instead of going on without the lock.
+        [Fact]
+        public void TerminalGetVideoStream_StreamLockHeld_FailsOnWait()
+        {
+            var terminal = new Peldatro.BSeries.TFR.DeviceTFR(new ConString { ip = "127.0.0.1", login = "admin", password = "admin" });
+            var streamLock = typeof(BaseCamera).GetField("videoStreamLockObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(terminal);
+            var held = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            new Thread(() => { lock (streamLock) { held.Set(); release.Wait(); } }) { IsBackground = true }.Start();
+            held.Wait();
+            try
+            {
+                var error = Assert.Throws<CameraStreamReceivingException>(() => terminal.GetVideoStream());
+                Assert.IsType<TimeoutException>(error.InnerException);
+            }
+            finally
+            {
+                release.Set();
+            }
+        }
     }
 
     public class BSeriesPtzAndAlarmTests
