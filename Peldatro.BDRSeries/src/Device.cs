@@ -773,6 +773,8 @@ namespace Peldatro.BDRSeries
         {
             HHERR_CODE result = HHERR_CODE.HHERR_NOERROR;
             Boolean lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
+            if (!lockTaken)
+                throw new CameraStreamReceivingException(conString, new TimeoutException());
 
             try
             {

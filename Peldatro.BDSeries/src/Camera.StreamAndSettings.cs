@@ -27,6 +27,8 @@ namespace Peldatro.BDSeries
 		{
 			HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
 			bool taken = Monitor.TryEnter(videoStreamLockObject, 10000);
+			if (!taken)
+				throw new CameraStreamReceivingException(conString, new TimeoutException());
 			try
 			{
 				if (status == ConStatus.Reconnect)

@@ -589,6 +589,8 @@ namespace Peldatro.BSSeries
         {
             VideoSource.HHERR_CODE ret = VideoSource.HHERR_CODE.HHERR_NOERROR;
             bool lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
+            if (!lockTaken)
+                throw new CameraStreamReceivingException(conString, new TimeoutException());
             try
             {
                 if (cameraSource != null)

@@ -358,6 +358,8 @@ namespace Peldatro.NSeries
         {
             HHERR_CODE err = HHERR_CODE.HHERR_NOERROR;
             bool taken = Monitor.TryEnter(videoStreamLockObject, 10000);
+            if (!taken)
+                throw new CameraStreamReceivingException(this.conString, new TimeoutException());
             try
             {
                 switch (status)

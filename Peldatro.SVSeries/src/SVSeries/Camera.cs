@@ -2464,6 +2464,8 @@ namespace Peldatro.SVSeries
         public override HHERR_CODE GetVideoStream()
         {
             bool isLocked = Monitor.TryEnter(videoStreamLockObject, 10 * 1000);
+            if (!isLocked)
+                throw new CameraStreamReceivingException(conString, new TimeoutException());
             try
             {
                 if (status == ConStatus.Reconnect)

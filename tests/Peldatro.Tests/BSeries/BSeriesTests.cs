@@ -552,21 +552,41 @@ namespace Peldatro.Tests.BSeries
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, read);
         }
 
-        // A face terminal's stream asked for while another thread holds the stream lock past the 10 s wait fails
-        // on that wait (the connect loop asks again) instead of going on without the lock.
+        // A device's stream asked for while another thread holds the stream lock past the 10 s wait fails on that
+        // wait (the connect loop asks again) instead of going on without the lock: the face terminal and the other
+        // series alike, all waiting at once.
         [Fact]
-        public void TerminalGetVideoStream_StreamLockHeld_FailsOnWait()
+        public void GetVideoStream_StreamLockHeld_FailsOnWaitInEverySeries()
         {
-            var terminal = new Peldatro.BSeries.TFR.DeviceTFR(new ConString { ip = "127.0.0.1", login = "admin", password = "admin" });
-            var streamLock = typeof(BaseCamera).GetField("videoStreamLockObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(terminal);
+            var conString = new ConString { ip = "127.0.0.1", login = "admin", password = "admin" };
+            var devices = new BaseCamera[]
+            {
+                new Peldatro.BSeries.TFR.DeviceTFR(conString),
+                new Peldatro.BDSeries.Camera("BD4780") { conString = conString },
+                new Peldatro.BDRSeries.Device { conString = conString },
+                new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114) { conString = conString },
+                new Peldatro.NSeries.Camera("N35110") { conString = conString },
+                new Peldatro.SVSeries.Camera("SV2012DM") { conString = conString },
+            };
+            var lockField = typeof(BaseCamera).GetField("videoStreamLockObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             var held = new ManualResetEventSlim();
             var release = new ManualResetEventSlim();
-            new Thread(() => { lock (streamLock) { held.Set(); release.Wait(); } }) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                foreach (var device in devices)
+                    Monitor.Enter(lockField.GetValue(device));
+                held.Set();
+                release.Wait();
+            }) { IsBackground = true }.Start();
             held.Wait();
             try
             {
-                var error = Assert.Throws<CameraStreamReceivingException>(() => terminal.GetVideoStream());
-                Assert.IsType<TimeoutException>(error.InnerException);
+                var errors = devices.Select(device => System.Threading.Tasks.Task.Run(() => Record.Exception(() => device.GetVideoStream()))).ToArray();
+                foreach (var error in errors)
+                {
+                    Assert.IsType<CameraStreamReceivingException>(error.Result);
+                    Assert.IsType<TimeoutException>(error.Result.InnerException);
+                }
             }
             finally
             {
