@@ -142,14 +142,12 @@ namespace Peldatro.ViewManager
         /// <summary>
         /// Возникает при создании монитора
         /// </summary>
-        public event CurViewListChangedHandler MonitorCreated
+        public event MonitorCreatedHandler MonitorCreated
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                // Same once-only subscription as the other events. The field is a
-                // MonitorCreatedHandler, so the value must be compatible with that type or the
-                // cast throws.
+                // Same once-only subscription as the other events.
                 monitorCreated = (MonitorCreatedHandler)Delegate.Remove(monitorCreated, value);
                 monitorCreated = (MonitorCreatedHandler)Delegate.Combine(monitorCreated, value);
             }

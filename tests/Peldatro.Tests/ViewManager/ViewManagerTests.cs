@@ -145,6 +145,19 @@ namespace Peldatro.Tests.ViewManager
             Assert.NotNull(StartProgram(Db).GetTableRow("MonitorView", "MonitorID = 1"));
         }
 
+        // Each monitor the load makes is reported to a handler of MonitorCreated.
+        [Fact]
+        public void LoadReportsEachMonitorItCreates()
+        {
+            File.Copy(templates.Value, Db);
+            VM.instance = (VM)Activator.CreateInstance(typeof(VM), true);
+            var created = new System.Collections.Generic.List<Monitor>();
+            VM.instance.MonitorCreated += created.Add;
+            CamConnectionPool.instance.LoadSettings(Db);
+            VM.instance.LoadSettings(Db);
+            Assert.Equal(VM.instance.GetMonitorList, created);
+        }
+
         // The first start makes Group1, selected, holding every camera of the pool, and gives each camera its monitor
         // row in that group; a restart keeps that one group.
         [Fact]
