@@ -195,7 +195,7 @@ namespace Peldatro.UIGroupProfileManager
 
         private void UpdateDisplayedItemByUserFilter()
         {
-            _selectedGroupDeviceCollection = FilterDeviceCollectionByGroup(cbGroup.Text);
+            _selectedGroupDeviceCollection = FilterDeviceCollectionByGroup(cbGroup.SelectedItem?.ToString());
             // Null here means the device list is not built yet, which happens while controls raise
             // events during construction.
             if (_selectedGroupDeviceCollection == null) return;
@@ -203,7 +203,7 @@ namespace Peldatro.UIGroupProfileManager
             // counter is reset.
             if (tbFilterContent.Text == "")
             {
-                UpdateDisplayedItemByGroup(cbGroup.Text);
+                UpdateDisplayedItemByGroup(cbGroup.SelectedItem?.ToString());
                 return;
             }
             _displayedFilteredDeviceCollection = FilterDeviceCollectionByUserSettings();
