@@ -315,10 +315,14 @@ namespace Peldatro.FilePlayerEx
                 else
                 {
                     // The flag is raised around the picker writes so begPicker_ValueChanged
-                    // ignores them and does not start another draw.
-                    isSoftwareChanged = true;
-                    begDatePicker.Value = begTimePicker.Value = begTimeScale.CurrentAbsoluteTime;
-                    isSoftwareChanged = false;
+                    // ignores them and does not start another draw. They run on the UI thread,
+                    // as the flag's other writers do.
+                    Invoke((Action)(() =>
+                    {
+                        isSoftwareChanged = true;
+                        begDatePicker.Value = begTimePicker.Value = begTimeScale.CurrentAbsoluteTime;
+                        isSoftwareChanged = false;
+                    }));
                     // frames[1] is the video frame that follows the intra frame in the stream.
                     // PlayFrames feeds it to the presenter when the intra frame alone fails to
                     // decode.
@@ -406,9 +410,12 @@ namespace Peldatro.FilePlayerEx
                 }
                 else
                 {
-                    isSoftwareChanged = true;
-                    endDatePicker.Value = endTimePicker.Value = endTimeScale.CurrentAbsoluteTime;
-                    isSoftwareChanged = false;
+                    Invoke((Action)(() =>
+                    {
+                        isSoftwareChanged = true;
+                        endDatePicker.Value = endTimePicker.Value = endTimeScale.CurrentAbsoluteTime;
+                        isSoftwareChanged = false;
+                    }));
                     frames[1] = (RawFrame)sourceStream.GetNextFrame(FrameType.Video)?.Clone();
                 }
             }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Peldatro.AudioVideoFormats;
 using Peldatro.FilePlayerEx;
@@ -80,6 +81,44 @@ namespace Peldatro.Tests.FilePlayerEx
                 }
             }
             Assert.Equal(Enumerable.Range(0, 6).Select(i => Start.AddMilliseconds(100 * i)), times);
+        }
+
+        // The export dialog over two recordings 20 s apart: a begin time typed into the gap moves back to where the
+        // first one ends, and the preview's draw writes that time into the pickers on the UI thread, where their
+        // handlers and the flag that mutes them live.
+        [Fact]
+        public void ExportBeginTypedIntoAGapIsWrittenToThePickersOnTheUIThread()
+        {
+            string file = WriteRecording(), late = Path.Combine(dir, "late.avi");
+            File.Copy(file, late);
+            var streams = new List<FrameStream> { new FrameStreamAVI(file, Start), new FrameStreamAVI(late, Start.AddSeconds(20)) };
+            streams.ForEach(stream => stream.Open());
+            var table = new DataTable();
+            foreach (string column in new[] { "TIMETAG", "DESTINATION", "FILENAME", "FILESIZE", "DEVICEIP", "DEVICETYPE", "MOTIONDETECTION", "CLOSE_TIMETAG", "CHANNEL" })
+                table.Columns.Add(column);
+            table.Rows.Add(Start, dir, "call.avi", new FileInfo(file).Length, "127.0.0.1", "", 0, Start.AddSeconds(1), 0);
+            table.Rows.Add(Start.AddSeconds(20), dir, "late.avi", new FileInfo(late).Length, "127.0.0.1", "", 0, Start.AddSeconds(21), 0);
+            var source = new SourceStream();
+            source.LoadFileList(table, streams);
+
+            using (var form = new ExportForm(source, new TimeSpanBound(Start.AddSeconds(-1), Start.AddSeconds(21)), false))
+            {
+                form.Show();
+                var picker = (DateTimePicker)form.Controls.Find("begTimePicker", true).Single();
+                var threads = new List<int>();
+                picker.ValueChanged += (s, e) => threads.Add(Thread.CurrentThread.ManagedThreadId);
+                picker.Value = Start.AddSeconds(10);
+                // The draw finds the time and paints its preview meanwhile; closing amid the paint would hang.
+                var wait = Stopwatch.StartNew();
+                while (wait.ElapsedMilliseconds < 3000)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                Assert.InRange(picker.Value, Start, Start.AddSeconds(2));
+                Assert.All(threads, thread => Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread));
+                form.Close();
+            }
         }
 
         private static string Pixels(Bitmap picture)
