@@ -50,7 +50,7 @@ namespace Peldatro.FilePlayerEx
 		{
 			get { return resolution; }
 			// value must not be null, because the check below reads its Width outside the try. The
-			// form is resized only when the video aspect ratio differs from that of MaximumSize.
+			// form is resized unless it already has MaximumSize and the video has its aspect ratio.
 			set
 			{
 				//Обновляём значение, если разрешение не определено или оно изменилось.
@@ -60,7 +60,7 @@ namespace Peldatro.FilePlayerEx
 					resolution = value;
 
 					//Оптимизация под задачу. Изменение размера формы подгоняется под размер контрола, указанного при загрузке дайлоги.
-					if ((float)MaximumSize.Width / resolution.Width != (float)MaximumSize.Height / resolution.Height)
+					if (Size != MaximumSize || (float)MaximumSize.Width / resolution.Width != (float)MaximumSize.Height / resolution.Height)
 					{
 						try
 						{

@@ -121,6 +121,19 @@ namespace Peldatro.Tests.FilePlayerEx
             }
         }
 
+        // The month grid's preview form fits each video into its MaximumSize: after a 16:9 video, a 4:3 one of the
+        // aspect ratio of MaximumSize gets a video panel of all of it.
+        [Fact]
+        public void PresentFormFitsA4To3VideoAfterAWideOne()
+        {
+            using (var form = new FramePresentForm { MaximumSize = new Size(800, 600) })
+            {
+                form.Resolution = new VideoResolution(1920, 1080);
+                form.Resolution = new VideoResolution(640, 480);
+                Assert.Equal(new Size(800, 600), form.VideoPanel.Size);
+            }
+        }
+
         private static string Pixels(Bitmap picture)
         {
             var pixels = new System.Text.StringBuilder();
