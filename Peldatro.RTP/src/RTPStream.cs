@@ -119,11 +119,11 @@ namespace Peldatro.RTP
     protected RTPFrame lastVideoFrame = null;
 
     /// <summary>
-    /// In-progress video frames keyed by RTP timestamp; SortedDictionary enumerates in ascending
-    /// numeric key order, which InternalGetCompleteVideoFrame treats as oldest first. Removals lock
-    /// on the dictionary itself.
+    /// In-progress video frames keyed by RTP timestamp; SortedDictionary enumerates them in RTP
+    /// timestamp order across the 32-bit wrap (0xFFFFF000 before 0x00000A00), which
+    /// InternalGetCompleteVideoFrame treats as oldest first. Removals lock on the dictionary itself.
     /// </summary>
-    protected SortedDictionary<uint, RTPFrame> videoQueue = new SortedDictionary<uint, RTPFrame>();
+    protected SortedDictionary<uint, RTPFrame> videoQueue = new SortedDictionary<uint, RTPFrame>(Comparer<uint>.Create((x, y) => ((int)(x - y)).CompareTo(0)));
 
     /// <summary>
     /// MoveAudioFrameToCompleteQueue removes a frame from here by its timestamp just before it is

@@ -573,7 +573,7 @@ namespace Peldatro.RTSP
         private string clientIP = "";
 
         /// <summary>Очередь последних полученный, но ещё не заполненных видеофреймов</summary>
-        private SortedDictionary<uint, RTPFrame> videoQueue = new SortedDictionary<uint, RTPFrame>();
+        private SortedDictionary<uint, RTPFrame> videoQueue = new SortedDictionary<uint, RTPFrame>(Comparer<uint>.Create((x, y) => ((int)(x - y)).CompareTo(0)));
 
         /// <summary>Очередь последних полученный, но ещё не заполненных аудиофреймов</summary>
         private SortedDictionary<uint, RTPFrame> audioQueue = new SortedDictionary<uint, RTPFrame>();

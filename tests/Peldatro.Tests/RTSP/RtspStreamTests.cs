@@ -420,6 +420,30 @@ namespace Peldatro.Tests.RTSP
             listener.Stop();
         }
 
+        // The RTP timestamp wraps while a frame still lacks its last packet: that frame comes out
+        // first, marked lost, and the frame after the wrap follows it.
+        [Fact]
+        public void Session_TimestampWrapsPastUnfinishedFrame_KeepsFrameOrder()
+        {
+            using (var camera = new Camera(Sdp(true), c =>
+            {
+                Thread.Sleep(100);
+                c.Rtp.SendTo(Rtp(1, 0xFFFFF000, false, 0x7C, 0x85, 1, 2), c.ClientRtp);
+                c.Rtp.SendTo(Rtp(3, 0xA00, true, 0x41, 0x9A), c.ClientRtp);
+                Thread.Sleep(300);
+            }))
+            using (var stream = Open(camera, false))
+            {
+                stream.Start();
+                Assert.True(camera.Done.WaitOne(15000));
+
+                var frames = new List<uint>();
+                for (RTPFrame frame; (frame = stream.GetNextVideoFrame()) != null; stream.FreeRTPVideoFrame(frame))
+                    frames.Add(frame.Timestamp);
+                Assert.Equal(new[] { 0xFFFFF000, 0xA00u }, frames);
+            }
+        }
+
         // A DESCRIBE answer without a video stream fails the opening.
         [Fact]
         public void Session_DescribeWithoutVideo_FailsToOpen()
