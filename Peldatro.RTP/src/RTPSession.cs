@@ -20,8 +20,7 @@ namespace Peldatro.RTP
 
         public void AddReceiver(RtpReceiver receiver)
         {
-            if (newRTPPacketHandlers != null)
-                receiver.NewRTPPacketHandlers += Receiver_NewRTPPacketHandlers;
+            receiver.NewRTPPacketHandlers += Receiver_NewRTPPacketHandlers;
             if (newRTCPPacketHandlers != null)
                 receiver.NewRTCPPacketHandlers += Receiver_NewRTCPPacketHandlers;
             if (rawRtpPacketReceived != null)

@@ -388,6 +388,32 @@ namespace Peldatro.Tests.RTSP
             }
         }
 
+        // A session whose owner takes the raw packets only still counts them, so the RTCP timer
+        // sends a receiver report about the camera instead of failing to form one.
+        [Fact]
+        public void Session_RawPacketsOnly_SendsReceiverReport()
+        {
+            using (var cameraRtp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            using (var cameraRtcp = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            using (var session = new RTPSession(null))
+            {
+                cameraRtp.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                cameraRtcp.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                var participant = new RtpUdpParticipant(new IPEndPoint(IPAddress.Loopback, 0), (IPEndPoint)cameraRtp.LocalEndPoint,
+                    new IPEndPoint(IPAddress.Loopback, 0), (IPEndPoint)cameraRtcp.LocalEndPoint, 200);
+                session.AddReceiver(new RtpReceiver((IPEndPoint)cameraRtp.LocalEndPoint, (IPEndPoint)cameraRtcp.LocalEndPoint, participant));
+                session.RawRtpPacketReceived += (sender, e) => { };
+                session.Start();
+                cameraRtp.SendTo(Rtp(7, 90, true, 0x41, 0x9A), participant.RtpSocket.LocalEndPoint);
+
+                cameraRtcp.ReceiveTimeout = 3000;
+                var buffer = new byte[1500];
+                while (cameraRtcp.Receive(buffer) < 8 || buffer[1] != 201) { }
+                Assert.Equal(CameraSsrc, Get(buffer, 8));
+                Assert.Equal(7u, Get(buffer, 16));
+            }
+        }
+
         private sealed class EndLog : ILogger
         {
             public readonly ManualResetEvent Ended = new ManualResetEvent(false);
