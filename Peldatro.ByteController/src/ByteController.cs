@@ -268,7 +268,7 @@ namespace Peldatro
                     // проверка на заполнение MAC 6-ю байтами
                     if (result.Length < 6)
                     {
-                        result = new byte[6];
+                        Array.Resize(ref result, 6);
                     }
 
                     return result;
