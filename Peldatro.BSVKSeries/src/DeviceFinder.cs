@@ -221,8 +221,9 @@ namespace Peldatro.BSVKSeries
                             if (ctx.host != null)
                             {
                                 string addr = ctx.host.ToString();
-                                if (fatalNetworkErrorTotal.ContainsKey(addr))
-                                    fatalNetworkErrorTotal[addr] = null;
+                                lock (fatalNetworkErrorTotal)
+                                    if (fatalNetworkErrorTotal.ContainsKey(addr))
+                                        fatalNetworkErrorTotal[addr] = null;
                             }
                             break;
                         }
@@ -248,11 +249,12 @@ namespace Peldatro.BSVKSeries
                 {
                     Type th = exc.GetType();
                     String addr = ctx.host.ToString();
-                    if (!fatalNetworkErrorTotal.ContainsKey(addr) || fatalNetworkErrorTotal[addr] != th)
-                    {                        
-                        fatalNetworkErrorTotal[addr] = th;
-                        ExceptionManager.Publish(new DevicesSeriesOnNetworkInterfacesFindException(CamType.BSSeries, ctx.host, DeviceSearchProtocol.NetPELDATRO, exc));                        
-                    }                                                           
+                    lock (fatalNetworkErrorTotal)
+                        if (!fatalNetworkErrorTotal.ContainsKey(addr) || fatalNetworkErrorTotal[addr] != th)
+                        {                        
+                            fatalNetworkErrorTotal[addr] = th;
+                            ExceptionManager.Publish(new DevicesSeriesOnNetworkInterfacesFindException(CamType.BSSeries, ctx.host, DeviceSearchProtocol.NetPELDATRO, exc));                        
+                        }                                                           
                 }
                 finally
                 {
