@@ -85,6 +85,7 @@ namespace Peldatro.WaveWrapper
                     throw;
                 }
             }
+            isCapturing = true;
             workThread = new System.Threading.Thread(WorkMethod);
             workThread.IsBackground = true;
             workThread.Start();
@@ -128,7 +129,6 @@ namespace Peldatro.WaveWrapper
         private void WorkMethod()
         {
             captureBuffer.Start(true);
-            isCapturing = true;
 
             int index;
             bool isNotifyReceiveExceptionPublished = false;

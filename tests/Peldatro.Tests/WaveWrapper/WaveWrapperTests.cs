@@ -152,6 +152,16 @@ namespace Peldatro.Tests.WaveWrapper
             }
         }
 
+        // Talk ended as soon as it began (Peldatro.Camera DirectSoundFrameProvider disposed right after it was made):
+        // the capture still stops and releases its buffer.
+        [Fact]
+        public void CapturerDisposedAtOnceStopsAndReleasesBuffer()
+        {
+            var capturer = new DirectSoundCapturer(1, 8000, 800, 4);
+            capturer.Dispose();
+            Assert.True(SpinWait.SpinUntil(() => Field(capturer, "captureBuffer") == null, 5000), "capture not stopped");
+        }
+
         [Fact]
         public void RendererRejectsZeroWindow()
         {
