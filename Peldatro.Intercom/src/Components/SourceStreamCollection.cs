@@ -546,6 +546,9 @@ namespace Peldatro.Intercom.Components
             {
                 try
                 {
+                    // Reset comes before the loads are issued, so a Set raised while Load is
+                    // running or a preload ends in the meantime is kept and wakes the next pass.
+                    _portionResetEvent.Reset();
                     // This count is read without taking _nextStreamsToLoadLock, and the pools
                     // handed back below are read from the same dictionary without that lock too.
                     if (_nextStreamsToLoad.Count > 0)
@@ -581,9 +584,6 @@ namespace Peldatro.Intercom.Components
                             }
                         }
                     }
-                    // Reset comes before WaitOne, so a Set raised while Load was running is
-                    // cleared and the worker waits for the next one.
-                    _portionResetEvent.Reset();
                     _portionResetEvent.WaitOne();
                     // PauseLoadingThumbnails resets this event, and the worker then stays parked
                     // here until ResetThumbnailLoaderWorker or Dispose sets it again.
