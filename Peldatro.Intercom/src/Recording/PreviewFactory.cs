@@ -63,19 +63,24 @@ namespace Peldatro.Intercom.Recording
                 if (frame is RecordFileStream.BmpFrame)
                     return BmpFrameToBitmap(frame as RecordFileStream.BmpFrame);
                 
-                // MP6Frame selects its decoder by AudioEncodeType as an integer code; other frames
-                // map VideoFormat to an FFmpeg codec ID.
-                if (frame is BSeries.MP6Frame)
-                    decoder = GetVideoDecoder(frame.AudioEncodeType, frame.Resolution);
-                else
-                    decoder = GetVideoDecoder(frame.VideoFormat.ToFFmpeg52CodecID(), frame.Resolution);
-                
-                // An unmanaged buffer is preferred when present; otherwise the managed Content
-                // array is decoded.
-                if (frame.ContentPtr != IntPtr.Zero)
-                    return decoder.DecodeFrame(frame.ContentPtr, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
-                else
-                    return decoder.DecodeFrame(frame.Content, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
+                // The shared decoder is taken and used under decodersLock, so two threads never
+                // decode with it at once and DeInitialize does not dispose it mid-frame.
+                lock (decodersLock)
+                {
+                    // MP6Frame selects its decoder by AudioEncodeType as an integer code; other frames
+                    // map VideoFormat to an FFmpeg codec ID.
+                    if (frame is BSeries.MP6Frame)
+                        decoder = GetVideoDecoder(frame.AudioEncodeType, frame.Resolution);
+                    else
+                        decoder = GetVideoDecoder(frame.VideoFormat.ToFFmpeg52CodecID(), frame.Resolution);
+                    
+                    // An unmanaged buffer is preferred when present; otherwise the managed Content
+                    // array is decoded.
+                    if (frame.ContentPtr != IntPtr.Zero)
+                        return decoder.DecodeFrame(frame.ContentPtr, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
+                    else
+                        return decoder.DecodeFrame(frame.Content, frame.Length, frame.Type == AudioVideoFormats.FrameType.VideoI);
+                }
             }
             catch (Exception ex)
             {
