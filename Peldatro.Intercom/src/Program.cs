@@ -109,8 +109,16 @@ namespace Peldatro.Intercom
                 ShowExceptionWindow(ErrorMessages.InitLangError, ex);
             }
             
-            // Runs before any settings are loaded below.
-            MigrateSettings(dbDir);
+            // Runs before any settings are loaded below. A failure to clear the DB folder after a
+            // failed migration is shown like the steps above instead of ending Main unhandled.
+            try
+            {
+                MigrateSettings(dbDir);
+            }
+            catch (Exception ex)
+            {
+                ShowExceptionWindow(ErrorMessages.MigrateSettingsError, ex);
+            }
             
             
                 
