@@ -397,9 +397,9 @@ namespace Peldatro.BDRSeries
         /// <summary>
         /// Sends one HTTP request and retries inside the same call. A 401 with WWW-Authenticate
         /// stores the new challenge and retries with no limit. An HTML page in the body counts as a
-        /// lost session: it logs in once via /auth/login and retries. A second HTML page throws
-        /// UnsuccessfulDeviceAuthenticateException. Any exception aborts the pending request and is
-        /// rethrown.
+        /// lost session: it logs in once via /auth/login and retries. A second HTML page, or one in
+        /// answer to /auth/login itself, throws UnsuccessfulDeviceAuthenticateException. Any exception
+        /// aborts the pending request and is rethrown.
         /// </summary>
         public CameraResponse GetResponse(string uri, string method = "GET", byte [] postContent = null, string contentType = @"text/plain") {  //#-5349  //#-5359
             bool authUsed = false;
@@ -468,14 +468,11 @@ namespace Peldatro.BDRSeries
                 }
 
                 // Only the first HTML page triggers a re-login. reauthRepeat stays true for the
-                // rest of this call, so the second one throws.
+                // rest of this call, so the second one throws, as does one in answer to the login.
                 if(camResponse.BodyLinesStr.Contains("<html>") && camResponse.BodyLinesStr.Contains(@"</html>")) {
-                    if(!reauthRepeat) {
+                    if(!reauthRepeat && uri != "/auth/login") {
                         log.Warn(string.Format(Messages.Log_DeviceReAuthenticate, conString.ip, conString.port, conString.channel, macAddress != null ? MACAddress.MacAddressToString(macAddress, @":") : "---")); //#-5465  //#-6467
                         lock(authParams) authParams.Clear();
-                        // This call re-enters GetResponse with reauthRepeat reset to false, so the
-                        // login request can itself start another re-login if the device again
-                        // answers with HTML.
                         GetResponseJSON("/auth/login", "GET"); //#-5439
                         reauthRepeat = true;
                         continue;

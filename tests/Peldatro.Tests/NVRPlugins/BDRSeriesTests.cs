@@ -164,6 +164,49 @@ namespace Peldatro.Tests.NVRPlugins
             }
         }
 
+        // A web server that answers every request, the login included, with an HTML page: the login's page is a
+        // refused login, not a lost session that starts another login
+        [Fact]
+        public void HtmlPageForLoginLeavesChannelInConnectionError()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    for (;;)
+                    {
+                        var context = listener.GetContext();
+                        var page = Encoding.UTF8.GetBytes("<html><body>login</body></html>");
+                        context.Response.OutputStream.Write(page, 0, page.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                var conString = new ConString { ip = "127.0.0.1", port = (ushort)port, HttpPort = (ushort)port, login = "admin", password = "admin" };
+                using (var nvr = NVRProvider.CreateNvr(conString, 0, new CameraNetworkSettings { CameraModel = "BDR16V", CameraName = "NVR" }))
+                {
+                    Assert.Throws<CameraConnectionException>(() => nvr.Connect(nvr.conString));
+                    Assert.Equal(ConStatus.ConnectionError, nvr.status);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         // Going back in a recorder's archive to a moment whose frames were already received starts at the
         // last key frame before that moment, not at the first one received
         [Fact]
