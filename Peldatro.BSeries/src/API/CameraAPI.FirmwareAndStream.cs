@@ -62,6 +62,8 @@ namespace Peldatro.BSeries.API
 				string reqString = string.Format("http://{0}/cgi-bin/{1}?action={2}&user={3}&pwd={4}", _conString.HttpHost, "videoformat_cgi", "set", _conString.login, _conString.password) + string.Format("&Videoformat={0}", value.ToString().ToUpper());
 				request = HttpSource.GetWebRequest(reqString, _conString, NetworkTimeouts, true);
 				response = new CameraResponse(request);
+				if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf("Request failed") >= 0)
+					throw new CameraErrorResponseException(_conString, response.BodyLinesStr.Replace('\n', ' '), response.ResponseCode);
 				if (response.ResponseCode == HttpStatusCode.OK && status == ConStatus.Connected &&
 					 response.BodyLinesStr.IndexOf("Device is rebooting") >= 0)//Если камера подсоединена, то значит камера сама перезагружается по этой команде
 					_needReboot = true;

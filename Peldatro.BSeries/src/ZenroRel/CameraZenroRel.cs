@@ -427,12 +427,14 @@ namespace Peldatro.BSeries.ZenroRel
             true,
             httpMethod: "GET" );
         response = new CameraResponse( request );
-        if (response.ResponseCode != HttpStatusCode.OK)
+        if (response.BodyLinesStr.IndexOf( "Device is rebooting" ) >= 0)
         {
-          if (this.status == ConStatus.Connected && response.BodyLinesStr.IndexOf( "Device is rebooting" ) >= 0)
-          {
+          if (this.status == ConStatus.Connected)
             this._needReboot = true;
-          }
+        }
+        else if (response.ResponseCode != HttpStatusCode.OK || response.BodyLinesStr.IndexOf( "Request failed" ) >= 0)
+        {
+          throw new CameraErrorResponseException( this._conString, response.BodyLinesStr.Replace( '\n', ' ' ), response.ResponseCode );
         }
         if (this.status == ConStatus.Connected && this._needReboot)
         {

@@ -470,6 +470,56 @@ namespace Peldatro.Tests.BSeries
                 }
             }
         }
+
+        // A ZenroRel camera that answers the new TV standard with an error status (here a listener in place of the
+        // stand-in, on its HTTP port) did not take it: the video settings fail instead of being taken as applied.
+        [Fact]
+        public void ConfigureVideo_ZenroRelTvStandardRefused_Fails()
+        {
+            using (var standIn = new StandIn("DS06", "2.18.0.0.1.17.3"))
+            {
+                standIn.Device.Store("zenrorel_cgi").Set("Enable", "open");
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                var listener = new HttpListener();
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    var system = (SysOptions)cam.GetSysConfig();
+                    system.SysStandart = TVSystem.NTSC;
+                    var settings = new BSeriesOptions(system, cam.AudioSettings?.Get(), cam.Profiles, cam.SpecialParams.StreamDisplayState,
+                        cam.SpecialParams.IsImageCropEnabled) { SystemOptionsChanged = true };
+                    standIn.Device.Stop();
+                    listener.Prefixes.Add("http://127.0.0.1:" + standIn.Device.HttpPort + "/");
+                    listener.Start();
+                    new Thread(() =>
+                    {
+                        try
+                        {
+                            for (;;)
+                            {
+                                var context = listener.GetContext();
+                                context.Response.StatusCode = 500;
+                                var answer = System.Text.Encoding.ASCII.GetBytes("Request failed: internal error\n");
+                                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                                context.Response.Close();
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }) { IsBackground = true }.Start();
+
+                    Assert.Throws<ConfigureVideoException>(() => cam.ConfigureVideo(settings));
+                }
+                finally
+                {
+                    listener.Close();
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
     }
 
     public class BSeriesStreamTests
