@@ -1034,16 +1034,18 @@ namespace Peldatro.RecordFileStream
             return videoFrameIndex[m].timestamp;
         }
 
-        private long GetVideoTimestampByTime(DateTime time)
+        private unsafe long GetVideoTimestampByTime(DateTime time)
         {
             if (VideoFrameRate == 0)
                 return -1L;
 
-            // Gives a frame number rather than a stream timestamp: elapsed ms divided by the frame
-            // period. For example, 2.5 s at 25 fps gives 62. Times before firstFrameTime are
-            // clamped to 0. When the frame rate is unknown (0), the result is -1.
+            // The inverse of GetVideoTimeByTimestamp: elapsed ms are converted to stream ticks
+            // with time_base and counted from first_dts when it is known. For example, 2 s at
+            // time_base 1/90000 gives first_dts + 180000. Times before firstFrameTime are clamped
+            // to it. When the frame rate is unknown (0), the result is -1.
             return (long) ((((time < firstFrameTime) ? firstFrameTime : time) - firstFrameTime)
-                .TotalMilliseconds / (1000d / VideoFrameRate));
+                .TotalMilliseconds * videoStream->time_base.den / (1000d * videoStream->time_base.num))
+                + (isVideoFirstDtsValid ? videoStream->first_dts : 0L);
         }
 
         private DateTime GetAudioTimeByPosition(long position)

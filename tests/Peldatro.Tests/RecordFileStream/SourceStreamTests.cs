@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -142,6 +143,21 @@ namespace Peldatro.Tests.RecordFileStream
             using (var stream = new FrameStreamM3U("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/list.m3u8"))
                 Assert.True(Task.Run(() => stream.Refresh()).Wait(10000));
             listener.Stop();
+        }
+
+        /// <summary>Ten 25 fps frames, a key frame every third, in an MP4 file whose stream ticks are 1 ms.</summary>
+        [Fact]
+        public void FFmpegStream_KeyFrameNearTimeIsFoundInStreamTicks()
+        {
+            string file = Path.Combine(dir, "07-08-00.mp4");
+            Process.Start(new ProcessStartInfo("ffmpeg", "-nostdin -loglevel error -f lavfi -i testsrc=size=320x240:rate=25 -frames:v 10 -c:v mpeg4 -g 3 -video_track_timescale 1000 " + file)
+                { UseShellExecute = false }).WaitForExit();
+
+            using (var stream = new FrameStreamFFmpeg(file, Start))
+            {
+                stream.Open();
+                Assert.Equal(120, stream.GetNearIntraPosition(Start.AddMilliseconds(190), PositionSeekType.Previous));
+            }
         }
 
         [Fact]
