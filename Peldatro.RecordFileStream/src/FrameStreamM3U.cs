@@ -470,9 +470,10 @@ namespace Peldatro.RecordFileStream
 				{
 					loadedFileLength = response.ContentLength;
 					byte[] buffer = new byte[20480];//20 kB
-					// Reading stops once ContentLength bytes have arrived, the server closes the
-					// connection or the stream is disposed.
-					while (!IsDisposed && readCount < loadedFileLength)
+					// Reading stops once ContentLength bytes have arrived (a length of -1, as in a
+					// chunked answer, sets no limit), the server closes the connection or the
+					// stream is disposed.
+					while (!IsDisposed && (loadedFileLength < 0 || readCount < loadedFileLength))
 					{
 						var waiter = responseStream.BeginRead(buffer, 0, buffer.Length, null, null);
 						// Waiting on stopLoadEvent as well lets Dispose cut a stalled download

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -142,6 +143,37 @@ namespace Peldatro.Tests.RecordFileStream
             });
             using (var stream = new FrameStreamM3U("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/list.m3u8"))
                 Assert.True(Task.Run(() => stream.Refresh()).Wait(10000));
+            listener.Stop();
+        }
+
+        [Fact]
+        public void M3uPlaylist_ChunkedAnswerIsStoredAndItsSegmentIsLoaded()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string server = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            var paths = new BlockingCollection<string>();
+            Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (NetworkStream net = client.GetStream())
+                    {
+                        byte[] request = new byte[4096];
+                        paths.Add(Encoding.ASCII.GetString(request, 0, net.Read(request, 0, request.Length)).Split(' ')[1]);
+                        string body = "#EXTM3U\n#EXTINF:2,\n" + server + "/seg.ts\n";
+                        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\nTransfer-Encoding: chunked\r\n\r\n"
+                            + body.Length.ToString("x") + "\r\n" + body + "\r\n0\r\n\r\n");
+                        net.Write(answer, 0, answer.Length);
+                    }
+            });
+            using (var stream = new FrameStreamM3U(server + "/list.m3u8"))
+            {
+                stream.Refresh();
+                Assert.Equal("/list.m3u8", paths.Take());
+                Assert.True(paths.TryTake(out string segment, 10000));
+                Assert.Equal("/seg.ts", segment);
+            }
             listener.Stop();
         }
 
