@@ -171,7 +171,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
                     case "esds":
                         esdsAtom = atom as SampleDescriptionEsds;
                         break;
-                    case "0000":
+                    case "\0\0\0\0":
                         terminatorAtom = atom as SampleDescription0000;
                         break;
                 }
@@ -188,16 +188,22 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         public override byte[] ToByteArray()
         {
             byte[] buffer = base.ToByteArray();
-            byte[] wave = new byte[size - buffer.Length - esdsAtom.Size];
+            byte[] wave;
             using (MemoryStream output = new MemoryStream())
             {
                 output.Write(buffer, 0, buffer.Length);
-                output.Write(wave, 0, wave.Length);
-                if (esdsAtom != null)
+                foreach (MediaSampleDescriptionExtension atom in new MediaSampleDescriptionExtension[] { frmaAtom, mp4aAtom, esdsAtom, terminatorAtom })
                 {
-                    wave = esdsAtom.ToByteArray();
-                    output.Write(wave, 0, wave.Length);
+                    if (atom != null)
+                    {
+                        wave = atom.ToByteArray();
+                        output.Write(wave, 0, wave.Length);
+                    }
                 }
+                // Children of unknown types are not kept; zeros stand in for them, so the length
+                // still matches size.
+                wave = new byte[size - output.Length];
+                output.Write(wave, 0, wave.Length);
                 return output.ToArray();
             }
         }
