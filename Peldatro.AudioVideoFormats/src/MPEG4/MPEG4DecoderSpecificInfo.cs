@@ -38,7 +38,7 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         }
 
         /// <summary>
-        /// The output is the 2-byte header followed by the block, if there is one.
+        /// The output is the header followed by the block, if there is one.
         /// </summary>
         public override byte[] ToByteArray()
         {

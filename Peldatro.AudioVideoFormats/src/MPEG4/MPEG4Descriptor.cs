@@ -1,6 +1,6 @@
 /*
- * Base for MPEG-4 descriptors: reads and writes a tag byte and a one-byte body length, which
- * subclasses read past and add to.
+ * Base for MPEG-4 descriptors: reads and writes a tag byte and a one-byte body length (with the
+ * three 0x80-style bytes some writers put before it), which subclasses read past and add to.
  */
 using System.IO;
 
@@ -17,8 +17,9 @@ namespace Peldatro.AudioVideoFormats.MPEG4
         {
             get
             {
-                // Size assumes a 2-byte header made of the tag and the length.
-                return length + 2;
+                // The header is the tag and the length, plus the three bytes read before the
+                // length when there were any.
+                return length + 2 + (extendedDescriptorTypeTagString != null ? extendedDescriptorTypeTagString.Length : 0);
             }
         }
 
@@ -45,9 +46,15 @@ namespace Peldatro.AudioVideoFormats.MPEG4
 
         public virtual byte[] ToByteArray()
         {
-            byte[] buffer = new byte[2];
+            byte[] buffer = new byte[Size - length];
             int offset = 0;
             buffer[offset++] = (byte)tag;
+            // The three bytes read before the length are written back in their place.
+            if (extendedDescriptorTypeTagString != null)
+            {
+                System.Buffer.BlockCopy(extendedDescriptorTypeTagString, 0, buffer, offset, extendedDescriptorTypeTagString.Length);
+                offset += extendedDescriptorTypeTagString.Length;
+            }
             // Tag and length are each written as a single byte, so only lengths from 0 to 255 keep
             // their value.
             buffer[offset++] = (byte)length;
