@@ -775,22 +775,22 @@ namespace Peldatro.NSeries
 
             if (!string.IsNullOrEmpty(options.DDNSProvider) && cachedLAN.DDNSProvider != options.DDNSProvider)
             {
-               urlStr += "&General.Network.DDNS.DDNSServer=" + options.DDNSProvider;
+               urlStr += "&General.Network.DDNS.DDNSServer=" + Uri.EscapeDataString(options.DDNSProvider);
             }
 
             if (!string.IsNullOrEmpty(options.DDNSRegname) && cachedLAN.DDNSRegname != options.DDNSRegname)
             {
-               urlStr += "&General.Network.DDNS.UserName=" + options.DDNSRegname;
+               urlStr += "&General.Network.DDNS.UserName=" + Uri.EscapeDataString(options.DDNSRegname);
             }
 
             if (!string.IsNullOrEmpty(options.DDNSPass) && cachedLAN.DDNSPass != options.DDNSPass)
             {
-               urlStr += "&General.Network.DDNS.Password=" + options.DDNSPass;
+               urlStr += "&General.Network.DDNS.Password=" + Uri.EscapeDataString(options.DDNSPass);
             }
 
             if (!string.IsNullOrEmpty(options.DDNSDomainName) && cachedLAN.DDNSDomainName != options.DDNSDomainName)
             {
-               urlStr += "&General.Network.DDNS.HostName=" + options.DDNSDomainName;
+               urlStr += "&General.Network.DDNS.HostName=" + Uri.EscapeDataString(options.DDNSDomainName);
             }
             #endregion
 
@@ -808,12 +808,12 @@ namespace Peldatro.NSeries
 
             if (!string.IsNullOrEmpty(options.PPPOELogin) && cachedLAN.PPPOELogin != options.PPPOELogin)
             {
-               urlStr += "&General.Network.PPPoE.UserID=" + options.PPPOELogin;
+               urlStr += "&General.Network.PPPoE.UserID=" + Uri.EscapeDataString(options.PPPOELogin);
             }
 
             if (!string.IsNullOrEmpty(options.PPPOEPwd) && cachedLAN.PPPOEPwd != options.PPPOEPwd)
             {
-               urlStr += "&General.Network.PPPoE.Password=" + options.PPPOEPwd;
+               urlStr += "&General.Network.PPPoE.Password=" + Uri.EscapeDataString(options.PPPOEPwd);
             }
 
             if (cachedLAN.PPPOEAutoDNS != options.PPPOEAutoDNS)

@@ -202,6 +202,37 @@ namespace Peldatro.Tests.NSeries
             }
         }
 
+        // The DDNS and PPPoE names and passwords reach the camera whole, whatever characters they hold
+        [Fact]
+        public void DdnsAndPppoeNamesAndPasswordsReachTheCameraWhole()
+        {
+            using (var standIn = new SeriesStandIn("N"))
+            using (var web = new WebClient { Credentials = new NetworkCredential("admin", "admin") })
+            {
+                string param = "http://127.0.0.1:" + standIn.HttpPort + "/cgi-bin/admin/param?action=";
+                web.DownloadString(param + "update&General.Network.eth0.SubnetMask=255.0.0.0&General.Network.eth0.DefaultRouter=127.0.0.1"
+                    + "&General.Network.eth0.DNSServer1=127.0.0.1&General.Network.eth0.DNSServer2=&General.Network.eth0.BootProto=none&General.Network.eth0.DNSAuto=off");
+                var cam = new Peldatro.NSeries.Camera("N35110") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    var options = cam.GetNetworkConfig();
+                    options.DDNSRegname = "rec+cam";
+                    options.DDNSPass = "p&ss w#rd";
+                    options.PPPOELogin = "dial+in";
+                    options.PPPOEPwd = "a&b=c";
+                    // the stand-in has no reboot, which the set asks for last
+                    try { cam.SetNetworkConfig(options); } catch (Peldatro.Camera.CameraRebootException) { }
+                    string list = web.DownloadString(param + "list&group=General.Network");
+                    Assert.Contains("root.General.Network.DDNS.UserName=rec+cam\r\n", list);
+                    Assert.Contains("root.General.Network.DDNS.Password=p&ss w#rd\r\n", list);
+                    Assert.Contains("root.General.Network.PPPoE.UserID=dial+in\r\n", list);
+                    Assert.Contains("root.General.Network.PPPoE.Password=a&b=c\r\n", list);
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         // A camera whose network parameters hold no boot protocol still gives its Ethernet and Wi-Fi settings
         [Fact]
         public void NetworkSettingsAreReadWithoutBootProtocol()
