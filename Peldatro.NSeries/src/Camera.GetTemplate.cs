@@ -1267,7 +1267,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "WiFi.WPA encryption type";
                     descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 2; i++)
-                        if (descr.values[i] == WifiOpts.AuthType)
+                        if (descr.values[i] == WifiOpts.WpaEncr)
                         {
                             descr.selvalIndex = i;
                             break;
@@ -1282,7 +1282,7 @@ namespace Peldatro.NSeries
                     descr.enPath = "WiFi.WPA key type";
                     descr.type = SettingsItemTypes.Enumeration;
                     for (int i = 0; i < 2; i++)
-                        if (descr.values[i] == WifiOpts.AuthType)
+                        if (descr.values[i] == WifiOpts.WpaMethod)
                         {
                             descr.selvalIndex = i;
                             break;
