@@ -359,11 +359,11 @@ namespace Peldatro.ExcelWrapper
                 r.Interior.Pattern = XlPattern.xlPatternSolid;
 
                 // Excel stores colours as R + G*256 + B*65536, so red and blue are swapped before
-                // ToArgb. Red (255,0,0) becomes FromArgb(0,0,255), whose low 24 bits are 0x0000FF
-                // = 255, which Excel reads as red.
+                // ToArgb and its alpha byte is masked off. Red (255,0,0) becomes FromArgb(0,0,255),
+                // whose low 24 bits are 0x0000FF = 255, which Excel reads as red.
                 Color excelColor = Color.FromArgb(color.B, color.G, color.R);
 
-                r.Interior.Color = excelColor.ToArgb();
+                r.Interior.Color = excelColor.ToArgb() & 0xFFFFFF;
                 r.Interior.TintAndShade = 0;
                 r.Interior.PatternTintAndShade = 0;
             }
