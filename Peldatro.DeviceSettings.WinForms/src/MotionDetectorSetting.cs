@@ -65,6 +65,9 @@ namespace Peldatro.DeviceSettings.WinForms
                 }
                 else {
                     MessageBox.Show(Camera.Messages.ChangeProfile, Camera.Messages.Waiting, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    if (beforeCameraStatus == ConStatus.Undefined) {
+                        camera.Disconnect();
+                    }
                 }
             }
             else {
