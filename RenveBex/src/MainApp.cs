@@ -503,11 +503,13 @@ namespace RenveBex
                 {
                     if (buttonCode.Equals((JoystickPressButtons)JoystickSettings.instance.Buttons["ZoomPlus"]))
                     {
-                        // Releasing ZoomPlus after ZoomMinus has taken over sends no stop, but the
-                        // zoom state is still cleared to None.
+                        // Releasing ZoomPlus after ZoomMinus has taken over sends no stop and
+                        // leaves the zoom state to ZoomMinus, whose release stops it.
                         if (JoystickController.joystick.ZoomState == JoystickZoomFocusState.ZoomPlus)
+                        {
                             CurrentSelectedCamera.ptzCtrl.StopZoomPlus();
-                        JoystickController.joystick.ZoomState = JoystickZoomFocusState.None;
+                            JoystickController.joystick.ZoomState = JoystickZoomFocusState.None;
+                        }
                         // Returns after a zoom release, so one release never changes the focus
                         // state too.
                         return;
@@ -516,8 +518,10 @@ namespace RenveBex
                     else if (buttonCode.Equals((JoystickPressButtons)JoystickSettings.instance.Buttons["ZoomMinus"]))
                     {
                         if (JoystickController.joystick.ZoomState == JoystickZoomFocusState.ZoomMinus)
+                        {
                             CurrentSelectedCamera.ptzCtrl.StopZoomMinus();
-                        JoystickController.joystick.ZoomState = JoystickZoomFocusState.None;
+                            JoystickController.joystick.ZoomState = JoystickZoomFocusState.None;
+                        }
                         return;
                     }
                 }
@@ -527,15 +531,19 @@ namespace RenveBex
                     if (buttonCode.Equals((JoystickPressButtons)JoystickSettings.instance.Buttons["FocusPlus"]))
                     {
                         if (JoystickController.joystick.FocusState == JoystickZoomFocusState.FocusPlus)
+                        {
                             CurrentSelectedCamera.ptzCtrl.StopFocusPlus();
-                        JoystickController.joystick.FocusState = JoystickZoomFocusState.None;
+                            JoystickController.joystick.FocusState = JoystickZoomFocusState.None;
+                        }
                     }
 
                     else if (buttonCode.Equals((JoystickPressButtons)JoystickSettings.instance.Buttons["FocusMinus"]))
                     {
                         if (JoystickController.joystick.FocusState == JoystickZoomFocusState.FocusMinus)
+                        {
                             CurrentSelectedCamera.ptzCtrl.StopFocusMinus();
-                        JoystickController.joystick.FocusState = JoystickZoomFocusState.None;
+                            JoystickController.joystick.FocusState = JoystickZoomFocusState.None;
+                        }
                     }
                 }
             }

@@ -321,6 +321,40 @@ namespace Peldatro.Tests.RenveBex
             Assert.True(app.OnUi(() => plus.Enabled));
         }
 
+        // The joystick's zoom buttons (the SharpDX.DirectInput stand-in's file): zoom-plus held, zoom-minus pressed takes
+        // over; zoom-plus released, then zoom-minus released stops the zoom.
+        [Fact]
+        public void JoystickZoomMinusTakingOverFromZoomPlusStopsOnItsRelease()
+        {
+            string file = Path.Combine(app.Dir, "joystick.txt");
+            File.WriteAllText(file, "x 32767\ny 32767\n");
+            void Buttons(string held) { File.WriteAllText(file + ".new", "x 32767\ny 32767\nbuttons " + held + "\n"); File.Replace(file + ".new", file, null); }
+            Environment.SetEnvironmentVariable("DIRECTINPUT_JOYSTICK_FILE", file);
+            try
+            {
+                app.OnUi(() => Peldatro.JoystickManagement.JoystickController.instance.ConnectJoystick());
+                app.Select(app.DoorCamera);
+                app.Select(app.PtzCamera);
+                int mark = Mark(app.Ptz);
+
+                Buttons("2");
+                MainFormFixture.WaitUntil(() => PtzCommands(mark).Count >= 1, "zoom plus", 10);
+                Buttons("2 3");
+                MainFormFixture.WaitUntil(() => PtzCommands(mark).Count >= 3, "zoom minus", 10);
+                Buttons("3");
+                Thread.Sleep(500);
+                Buttons("");
+                Thread.Sleep(1000);
+                Assert.Equal(new[] { "ptz_cgi?continuouszoom=1", "ptz_cgi?continuouszoom=0", "ptz_cgi?continuouszoom=-1", "ptz_cgi?continuouszoom=0" },
+                    PtzCommands(mark));
+            }
+            finally
+            {
+                Peldatro.JoystickManagement.JoystickController.instance.DisconnectJoystick();
+                Environment.SetEnvironmentVariable("DIRECTINPUT_JOYSTICK_FILE", null);
+            }
+        }
+
         // A preset button sends the camera to the preset given that button in the preset dialog; the tour button's menu
         // starts a tour of the camera, which goes through its presets, and the button stops it again.
         [Fact]
