@@ -645,8 +645,9 @@ namespace RenveBex
         }
 
         /// <summary>
-        /// The setting is updated immediately. For a BS-series camera the speed is sent after a
-        /// delay, and the movement buttons stay disabled until it has been sent.
+        /// The setting is updated immediately. For a BS-series camera the speed is sent to that
+        /// camera after a delay, even if another camera is selected by then, and the movement
+        /// buttons stay disabled until it has been sent.
         /// </summary>
         private void PTZSpeed_ValueChanged(object sender, EventArgs e)
         {
@@ -658,6 +659,7 @@ namespace RenveBex
                 var bsCamera = SelectedCamera as Peldatro.BSSeries.Camera;
                 if (bsCamera != null)
                 {
+                    SyncPtzSpeedCamera = bsCamera;
                     SetSyncPtzSpeedTimer.Enabled = true;
                     SetEnabledOnSetSyncPtzSpeed(false);
                 }
@@ -675,6 +677,9 @@ namespace RenveBex
                 this.PTZSpeed.Value = newValue;
             }
         }
+
+        /// <summary> the BS-series camera whose speed changed, which the timer's tick sends it to </summary>
+        Peldatro.BSSeries.Camera SyncPtzSpeedCamera = null;
 
         System.Windows.Forms.Timer _SetSyncPtzSpeedTimer = null;
         System.Windows.Forms.Timer SetSyncPtzSpeedTimer
@@ -717,7 +722,7 @@ namespace RenveBex
 
             PTZSpeed.Enabled = false;
 
-            ((Peldatro.BSSeries.PTZ)SelectedCamera.ptzCtrl).SetSpeed(PTZSpeed.Value, PTZSpeed.Value);
+            ((Peldatro.BSSeries.PTZ)SyncPtzSpeedCamera.ptzCtrl).SetSpeed(PTZSpeed.Value, PTZSpeed.Value);
 
             SetEnabledOnSetSyncPtzSpeed(true);
             PTZSpeed.Enabled = true;

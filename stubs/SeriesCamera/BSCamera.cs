@@ -30,6 +30,7 @@ namespace SeriesCamera
                 "MACAddress=00:1A:2B:3C:4D:61");
             Script("ddns", "DDNSSwitch=close", "Domain=", "DdnsName=", "DdnsPass=", "Provider=3322", "ServerPort=30000");
             Script("videoparameter", "Lightness=128", "Contrast=128", "Saturation=128", "Sharpness=7", "Hue=128");
+            Script("ptzsetting", "Title=PTZ Setting", "Protocol=PELCO-D", "Address=1", "HSpeed=32", "VSpeed=32");
         }
 
         private void Script(string name, params string[] pairs) => scripts[name + "_cgi"] = new SettingsStore(pairs);

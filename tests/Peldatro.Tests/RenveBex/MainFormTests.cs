@@ -30,8 +30,9 @@ namespace Peldatro.Tests.RenveBex
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "renvebex-" + Guid.NewGuid().ToString("N"));
         internal readonly StandIn Ptz, Door;
+        internal readonly SeriesStandIn Bs;
         public MainForm Form;
-        public IAMCamera PtzCamera, DoorCamera;
+        public IAMCamera PtzCamera, DoorCamera, BsCamera;
         internal readonly Thread ui;
         private OwnSendControl sends;
         private readonly string previousSettingsPath = AppEnv.SettingsPath;
@@ -47,6 +48,7 @@ namespace Peldatro.Tests.RenveBex
             System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
             Ptz = new StandIn("B57-30RW", deviceType: 5509);  // a PTZ camera with a wiper and a washer
             Door = new StandIn("B2530RZQ-LP", deviceType: 2557);
+            Bs = new SeriesStandIn("BS", rtspPort: 554);  // a BS PTZ camera (the plug-in asks for its streams on 554)
 
             // Program.Main: settings, login with access control off
             AppSettings.instance.LoadSetting(ConstantApp.SettingsDB);
@@ -77,10 +79,13 @@ namespace Peldatro.Tests.RenveBex
             Assert.True(shown.Wait(60000), "main window not shown");
             Assert.Null(failed);
 
-            PtzCamera = OnUi(() => AddDevice(Ptz));
-            DoorCamera = OnUi(() => AddDevice(Door));
-            WaitFor(() => CameraOf(Ptz), "PTZ camera connected");
-            WaitFor(() => CameraOf(Door), "door camera connected");
+            PtzCamera = OnUi(() => AddDevice(Found(Ptz)));
+            DoorCamera = OnUi(() => AddDevice(Found(Door)));
+            // as Peldatro.CamManager CamManager.CreateCam makes it (the BS probe asks on port 80)
+            BsCamera = OnUi(() => AddDevice(new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114) { conString = Bs.ConString() }));
+            WaitFor(() => CameraOf(Ptz.Device.HttpPort), "PTZ camera connected");
+            WaitFor(() => CameraOf(Door.Device.HttpPort), "door camera connected");
+            WaitFor(() => CameraOf(Bs.HttpPort), "BS camera connected");
             WaitUntil(() => Ptz.Requests("RTSP PLAY").Count > 0, "PTZ camera's live video in its cell");
         }
 
@@ -99,11 +104,8 @@ namespace Peldatro.Tests.RenveBex
 
         /// <summary>Options -> Devices -> Add: the device the connection dialog made joins the pool, the camera table
         /// and the current group on the main monitor.</summary>
-        private static IAMCamera AddDevice(StandIn device)
+        private static IAMCamera AddDevice(IAMCamera found)
         {
-            ConString conString = device.ConString();
-            conString.RtspPort = (ushort)device.Device.RtspPort;
-            IAMCamera found = Peldatro.CamSearch.IPRangeSearcher.CreateDevice(conString);
             IAMCamera camera = CamConnectionPool.instance.CreateConnection(found).Camera;
             camera.PtzController = (IPTZController)Program.GetMethod("PtzController").Invoke(null, new object[] { camera });
             VM.instance.AddTableRow("Camera", row =>
@@ -118,10 +120,18 @@ namespace Peldatro.Tests.RenveBex
             return camera;
         }
 
+        /// <summary>The B series device that the connection dialog's search makes for the stand-in.</summary>
+        private static IAMCamera Found(StandIn device)
+        {
+            ConString conString = device.ConString();
+            conString.RtspPort = (ushort)device.Device.RtspPort;
+            return Peldatro.CamSearch.IPRangeSearcher.CreateDevice(conString);
+        }
+
         public static readonly Type Program = typeof(MainForm).Assembly.GetType("RenveBex.Program");
 
-        private IAMCamera CameraOf(StandIn device) => CamConnectionPool.instance.GetCameraList()
-            .FirstOrDefault(c => c.conString.HttpPort == device.Device.HttpPort && c.status == ConStatus.Connected);
+        private IAMCamera CameraOf(int httpPort) => CamConnectionPool.instance.GetCameraList()
+            .FirstOrDefault(c => c.conString.HttpPort == httpPort && c.status == ConStatus.Connected);
 
         public static T WaitFor<T>(Func<T> get, string what, int seconds = 30) where T : class
         {
@@ -174,6 +184,7 @@ namespace Peldatro.Tests.RenveBex
             CamConnectionPool.instance.RemoveConnection(CamConnectionPool.instance.GetConnectionList());
             Ptz.Dispose();
             Door.Dispose();
+            Bs.Dispose();
             AppEnv.SettingsPath = previousSettingsPath;
             try { Directory.Delete(Dir, true); } catch { }
         }
@@ -319,6 +330,22 @@ namespace Peldatro.Tests.RenveBex
             Assert.Equal(new[] { "ptz_cgi?continuousfocus=1", "ptz_cgi?continuousfocus=0" }, PtzCommands(mark));
             Assert.Empty(Since(app.Door, doorMark, "ptz_cgi?"));
             Assert.True(app.OnUi(() => plus.Enabled));
+        }
+
+        // A PTZ speed set on a BS camera is sent to that camera once the 3 s pause is over, though another camera is
+        // selected by then, and the PTZ buttons come back.
+        [Fact]
+        public void PtzSpeedSetOnABSCameraReachesItAfterAnotherCameraIsSelected()
+        {
+            app.Select(app.BsCamera);
+            int speed = app.OnUi(() => app.Form.PTZSpeed.Value) == 30 ? 60 : 30;
+            app.OnUi(() => app.Form.PTZSpeed.Value = speed);
+            Assert.False(app.OnUi(() => app.Field<Control>("PTZ_up").Enabled));
+            app.Select(app.PtzCamera);
+
+            MainFormFixture.WaitUntil(() => app.Bs.Requests("ptzsetting_cgi?action=set").Count > 0, "speed sent", 10);
+            Assert.Contains("HSpeed=" + speed * 64 / 100 + "&", app.Bs.Requests("ptzsetting_cgi?action=set").Single());
+            Assert.True(app.OnUi(() => app.Field<Control>("PTZ_up").Enabled));
         }
 
         // The joystick's zoom buttons (the SharpDX.DirectInput stand-in's file): zoom-plus held, zoom-minus pressed takes
