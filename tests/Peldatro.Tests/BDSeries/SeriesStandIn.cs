@@ -52,7 +52,7 @@ namespace Peldatro.Tests
 
         public void Dispose() => Device.Stop();
 
-        private static int FreeTcpPort()
+        internal static int FreeTcpPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -23,6 +23,33 @@ namespace Peldatro.Tests.BSeries
     {
         public readonly BSeriesDevice Device;
 
+        /// <summary>A web server on the port that answers every request with the status and body given.</summary>
+        public static HttpListener Answering(int port, int status, string body)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    for (;;)
+                    {
+                        var context = listener.GetContext();
+                        new StreamReader(context.Request.InputStream).ReadToEnd();
+                        context.Response.StatusCode = status;
+                        var answer = System.Text.Encoding.UTF8.GetBytes(body);
+                        context.Response.OutputStream.Write(answer, 0, answer.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
         public StandIn(string model = "B2230", string firmware = "", int searchPort = 0, string ip = "127.0.0.1", int deviceType = -1)
         {
             var options = new DeviceOptions
@@ -481,7 +508,7 @@ namespace Peldatro.Tests.BSeries
                 standIn.Device.Store("zenrorel_cgi").Set("Enable", "open");
                 var conString = standIn.ConString();
                 var cam = new B900Cam(conString, "");
-                var listener = new HttpListener();
+                HttpListener listener = null;
                 try
                 {
                     Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
@@ -490,31 +517,13 @@ namespace Peldatro.Tests.BSeries
                     var settings = new BSeriesOptions(system, cam.AudioSettings?.Get(), cam.Profiles, cam.SpecialParams.StreamDisplayState,
                         cam.SpecialParams.IsImageCropEnabled) { SystemOptionsChanged = true };
                     standIn.Device.Stop();
-                    listener.Prefixes.Add("http://127.0.0.1:" + standIn.Device.HttpPort + "/");
-                    listener.Start();
-                    new Thread(() =>
-                    {
-                        try
-                        {
-                            for (;;)
-                            {
-                                var context = listener.GetContext();
-                                context.Response.StatusCode = 500;
-                                var answer = System.Text.Encoding.ASCII.GetBytes("Request failed: internal error\n");
-                                context.Response.OutputStream.Write(answer, 0, answer.Length);
-                                context.Response.Close();
-                            }
-                        }
-                        catch (Exception)
-                        {
-                        }
-                    }) { IsBackground = true }.Start();
+                    listener = StandIn.Answering(standIn.Device.HttpPort, 500, "Request failed: internal error\n");
 
                     Assert.Throws<ConfigureVideoException>(() => cam.ConfigureVideo(settings));
                 }
                 finally
                 {
-                    listener.Close();
+                    listener?.Close();
                     cam.Disconnect();
                     cam.Dispose();
                 }
@@ -886,30 +895,8 @@ namespace Peldatro.Tests.BSeries
         [Fact]
         public void ListPersonSettings_ApiErrorAnswer_IsError()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    for (;;)
-                    {
-                        var context = listener.GetContext();
-                        new StreamReader(context.Request.InputStream).ReadToEnd();
-                        var answer = System.Text.Encoding.UTF8.GetBytes("{\"operator\":\"SearchPersonList\",\"code\":464,\"info\":{\"Detail\":\"parameter error\"}}");
-                        context.Response.OutputStream.Write(answer, 0, answer.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            }) { IsBackground = true }.Start();
+            int port = SeriesStandIn.FreeTcpPort();
+            var listener = StandIn.Answering(port, 200, "{\"operator\":\"SearchPersonList\",\"code\":464,\"info\":{\"Detail\":\"parameter error\"}}");
             try
             {
                 var terminal = new Peldatro.BSeries.TFR.DeviceTFR(new ConString { ip = "127.0.0.1", HttpPort = (ushort)port, login = "admin", password = "admin" })

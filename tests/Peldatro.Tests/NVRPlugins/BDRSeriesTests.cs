@@ -169,29 +169,8 @@ namespace Peldatro.Tests.NVRPlugins
         [Fact]
         public void HtmlPageForLoginLeavesChannelInConnectionError()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    for (;;)
-                    {
-                        var context = listener.GetContext();
-                        var page = Encoding.UTF8.GetBytes("<html><body>login</body></html>");
-                        context.Response.OutputStream.Write(page, 0, page.Length);
-                        context.Response.Close();
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            }) { IsBackground = true }.Start();
+            int port = SeriesStandIn.FreeTcpPort();
+            var listener = Peldatro.Tests.BSeries.StandIn.Answering(port, 200, "<html><body>login</body></html>");
             try
             {
                 var conString = new ConString { ip = "127.0.0.1", port = (ushort)port, HttpPort = (ushort)port, login = "admin", password = "admin" };
