@@ -134,9 +134,8 @@ namespace Peldatro.SDP
 		{
 			int findCR = stringToStrip.IndexOf(ParserHelper.CarriageReturn);
 			int findLF = stringToStrip.IndexOf(ParserHelper.LineFeed);
-			// If only one of CR and LF is present, Min gives -1 and the string is returned
-			// unstripped, for example "abc\r" with no LF stays as it is.
-			int find = Math.Min(findCR, findLF);
+			// The string is cut at the first CR or LF, so "abc\r" with no LF gives "abc" too.
+			int find = findCR == -1 || findLF == -1 ? Math.Max(findCR, findLF) : Math.Min(findCR, findLF);
 
 			if(find == -1)
 			{

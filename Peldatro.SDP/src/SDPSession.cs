@@ -29,8 +29,7 @@ namespace Peldatro.SDP
 
 		public override bool Parse(string stringSession)
 		{	
-			// Only the session name is kept; the text is cut at the first CR or LF when both are
-			// present.
+			// Only the session name is kept; the text is cut at the first CR or LF.
 			name = ParserHelper.stripStringFromTerminationCharacters(stringSession);
 			return true;
 		}

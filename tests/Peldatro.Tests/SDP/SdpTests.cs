@@ -94,6 +94,17 @@ namespace Peldatro.Tests.SDP
             Assert.Equal(1, video.PacketizationMode);
         }
 
+        // A camera that ends some lines with a CR alone: the line after each comes with it, as lines are split on LF.
+        [Fact]
+        public void LineEndedByCarriageReturnOnly_LeavesTheTerminatorOutOfItsValue()
+        {
+            var sdp = new SDPMessage();
+            sdp.Parse("v=0\r\ns=Media Presentation\rt=0 0\r\nm=video 0 RTP/AVP 96\r\na=control:trackID=1\ri=video\r\n");
+
+            Assert.Equal("Media Presentation", sdp.FindSession().Name);
+            Assert.Equal("trackID=1", sdp.FindMedia("video").FindAttribute("control").KeyValue.Value);
+        }
+
         [Fact]
         public void BrokenSpropParameterSets_ThrowsParsingException_AndDefaultsPacketizationMode()
         {
