@@ -140,6 +140,11 @@ namespace Peldatro.Camera
                 return true;
             }
 
+            if (!IsComparable(other))
+            {
+                return !ReferenceEquals(other, null) && string.Equals(String, other.String);
+            }
+
             return 0 == CompareTo(other);
         }
 

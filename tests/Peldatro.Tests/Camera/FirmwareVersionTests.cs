@@ -67,5 +67,19 @@ namespace Peldatro.Tests.Camera
             Assert.False(raw.Equals((object)null));
             Assert.True(raw == raw);
         }
+
+        // The BDR, RK and N series keep the device's text in a plain FirmwareVersion, which never parses: compared
+        // with null, a parsed version or another text it is unequal, and equal to the same text.
+        [Fact]
+        public void Equals_NullOrUnparsed_IsFalseUnlessSameText()
+        {
+            FirmwareVersion raw = new FirmwareVersion("V2.1.3 build 200101");
+
+            Assert.False(raw.Equals((FirmwareVersion)null));
+            Assert.False(raw == new DottedFirmware("2.1.3"));
+            Assert.False(new DottedFirmware("2.1.3") == raw);
+            Assert.False(raw == new FirmwareVersion("V2.1.4 build 200101"));
+            Assert.True(raw == new FirmwareVersion("V2.1.3 build 200101"));
+        }
     }
 }
