@@ -86,7 +86,7 @@ namespace Peldatro.Camera.Settings {
 		}
 
 		public virtual object Clone() {
-			var copy = new BaseDateTimeSettings(this);
+			var copy = (BaseDateTimeSettings)Activator.CreateInstance(GetType(), this);
 
 			return copy;
 		}

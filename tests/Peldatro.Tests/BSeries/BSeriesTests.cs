@@ -875,6 +875,22 @@ namespace Peldatro.Tests.BSeries
             Assert.True(BCamModels.FirmwareEmpty.Equals(new BSeriesFirmwareVersion("")));
         }
 
+        // A face terminal's date-time settings, as its date-time settings manager reads them, copy with their values.
+        [Fact]
+        public void TfrDateTimeSettings_Clone_CopiesTheValues()
+        {
+            var settings = new TFRDateTimeSettings("TFR");
+            settings.TimeZone.Value = TimeSpan.FromHours(3);
+            settings.SyncMode.Value = DeviceDateTimeSyncMode.Manual;
+            settings.NtpServerAddress.Value = "pool.ntp.org";
+
+            var copy = Assert.IsType<TFRDateTimeSettings>(settings.Clone());
+
+            Assert.Equal(TimeSpan.FromHours(3), copy.TimeZone.Value);
+            Assert.Equal(DeviceDateTimeSyncMode.Manual, copy.SyncMode.Value);
+            Assert.Equal("pool.ntp.org", copy.NtpServerAddress.Value);
+        }
+
         // A face terminal's event readers asked for without an end time read up to now (a reader refuses an end
         // later than now).
         [Fact]
