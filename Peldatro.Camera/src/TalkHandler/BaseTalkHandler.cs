@@ -46,6 +46,8 @@ namespace Peldatro.Camera.TalkHandler
         private readonly object onRawFrameReceivedExceptionHandlerLockObject = new object();
         private readonly object sendFrameToDeviceExceptionHandlerLockObject = new object();
         private readonly object sendOnAsyncErrorExceptionHandlerLockObject = new object();
+        private readonly object sendFrameToDeviceTaskLockObject = new object();
+        private Task sendFrameToDeviceTask = Task.CompletedTask;
 
         protected SameTypeExceptionHandler onRawFrameReceivedExceptionHandler = null;
         protected SameTypeExceptionHandler sendFrameToDeviceExceptionHandler = null;
@@ -383,25 +385,29 @@ namespace Peldatro.Camera.TalkHandler
             if (IsDisposed)
                 return;
 
-            Task.Run(() =>
+            // Each send waits for the one before it, so the frames reach the device one at a time and in order.
+            lock (sendFrameToDeviceTaskLockObject)
             {
-                CreateSendFrameToDeviceExceptionHandler();
-
-                if (IsDisposed)
-                    return;
-
-                try
+                sendFrameToDeviceTask = sendFrameToDeviceTask.ContinueWith(previous =>
                 {
-                    SendSoundToDevice(dataBuffer, dataLength, dataOffset);
-                    sendFrameToDeviceExceptionHandler?.Reset();
-                }
-                catch (ThreadAbortException) { }
-                catch (OperationCanceledException) { }
-                catch (Exception exc)
-                {
-                    sendFrameToDeviceExceptionHandler?.HandleException(exc);
-                }
-            });
+                    CreateSendFrameToDeviceExceptionHandler();
+
+                    if (IsDisposed)
+                        return;
+
+                    try
+                    {
+                        SendSoundToDevice(dataBuffer, dataLength, dataOffset);
+                        sendFrameToDeviceExceptionHandler?.Reset();
+                    }
+                    catch (ThreadAbortException) { }
+                    catch (OperationCanceledException) { }
+                    catch (Exception exc)
+                    {
+                        sendFrameToDeviceExceptionHandler?.HandleException(exc);
+                    }
+                }, TaskScheduler.Default);
+            }
         }
 
         private void CreateSendFrameToDeviceExceptionHandler()

@@ -155,6 +155,9 @@ namespace Peldatro.Tests.Camera
         {
             public readonly StreamInfo Stream = new StreamInfo { AudioFormat = StreamFormat.PCMU, AudioSamplesPerSec = 8000, AudioFrameLength = 320, AudioBitsPerSample = 8, AudioBitrate = 64000 };
             public int Sent;
+            public int FirstSendDelay;   // ms that the first send takes, as a slow network write does
+            public readonly System.Collections.Generic.List<byte> Received = new System.Collections.Generic.List<byte>();
+            private int sends;
             public event EventHandler<FrameProvidedArgs> FrameProvided;
 
             public MuLawTalkDevice() : base(new ConString { ip = "127.0.0.1" }) { }
@@ -163,7 +166,14 @@ namespace Peldatro.Tests.Camera
 
             protected override int GetProcessingFrameLength() => 640;
 
-            protected override void SendSoundToDevice(byte[] content, int length, int offset = 0) => Interlocked.Add(ref Sent, length);
+            protected override void SendSoundToDevice(byte[] content, int length, int offset = 0)
+            {
+                if (Interlocked.Increment(ref sends) == 1)
+                    Thread.Sleep(FirstSendDelay);
+                lock (Received)
+                    Received.Add(content[offset]);
+                Interlocked.Add(ref Sent, length);
+            }
         }
 
         // Talk already in the device's format, with a RawFrameReceived subscriber (the SV series camera hands the talk on
@@ -187,6 +197,29 @@ namespace Peldatro.Tests.Camera
 
                 Assert.Equal(4 * 640, raw);   // decoded to 16-bit samples for the subscriber
                 Assert.Equal(4 * 320, device.Sent);
+            }
+        }
+
+        // Talk frames spoken one after another while the device's first send is slow: they reach the device in the
+        // order spoken.
+        [Fact]
+        public void TalkFrames_FirstSendSlow_ReachDeviceInOrder()
+        {
+            using (var device = new MuLawTalkDevice { FirstSendDelay = 300 })
+            {
+                device.SetFrameProvider(device);
+                device.Start(device.Stream);
+                for (byte i = 1; i <= 4; i++)
+                {
+                    byte[] frame = new byte[320];
+                    for (int j = 0; j < frame.Length; j++)
+                        frame[j] = i;
+                    device.Speak(frame);
+                }
+                for (int i = 0; i < 30 && device.Sent < 4 * 320; i++)
+                    Thread.Sleep(100);
+
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, device.Received);
             }
         }
 
