@@ -141,7 +141,8 @@ namespace RenveBex
         }
 
         /// <summary>
-        /// Keeps CurrentSelectedCamera updated. When the selection is cleared (newCam is null), the
+        /// Keeps CurrentSelectedCamera updated. When another camera is selected, what the joystick
+        /// has started on the old one is stopped. When the selection is cleared (newCam is null), the
         /// old camera is kept, so joystick commands still go to the last camera. Nothing happens
         /// when no joystick was detected.
         /// </summary>
@@ -160,7 +161,24 @@ namespace RenveBex
 
             // Если выбранное устройство появилось
             if (newCam != null)
+            {
+                // The camera that the joystick moves, zooms or focuses is stopped and the states
+                // cleared, so the next poll starts the new camera.
+                if (newCam != CurrentSelectedCamera && CheckSubscriber())
+                {
+                    if (JoystickController.joystick.LeftRightState == JoystickMovingState.Left) CurrentSelectedCamera.ptzCtrl.StopLeft();
+                    else if (JoystickController.joystick.LeftRightState == JoystickMovingState.Right) CurrentSelectedCamera.ptzCtrl.StopRight();
+                    if (JoystickController.joystick.UpDownState == JoystickMovingState.Up) CurrentSelectedCamera.ptzCtrl.StopUp();
+                    else if (JoystickController.joystick.UpDownState == JoystickMovingState.Down) CurrentSelectedCamera.ptzCtrl.StopDown();
+                    if (JoystickController.joystick.ZoomState == JoystickZoomFocusState.ZoomPlus) CurrentSelectedCamera.ptzCtrl.StopZoomPlus();
+                    else if (JoystickController.joystick.ZoomState == JoystickZoomFocusState.ZoomMinus) CurrentSelectedCamera.ptzCtrl.StopZoomMinus();
+                    if (JoystickController.joystick.FocusState == JoystickZoomFocusState.FocusPlus) CurrentSelectedCamera.ptzCtrl.StopFocusPlus();
+                    else if (JoystickController.joystick.FocusState == JoystickZoomFocusState.FocusMinus) CurrentSelectedCamera.ptzCtrl.StopFocusMinus();
+                    JoystickController.joystick.LeftRightState = JoystickController.joystick.UpDownState = JoystickMovingState.None;
+                    JoystickController.joystick.ZoomState = JoystickController.joystick.FocusState = JoystickZoomFocusState.None;
+                }
                 CurrentSelectedCamera = newCam; 
+            }
             // Если выбранное устройство исчезло
             else
                 CurrentSelectedCamera = oldCam;

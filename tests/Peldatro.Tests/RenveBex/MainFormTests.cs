@@ -382,6 +382,37 @@ namespace Peldatro.Tests.RenveBex
             }
         }
 
+        // The joystick's stick held to the right while another camera is selected: the camera it moved stops, and the
+        // newly selected one starts moving.
+        [Fact]
+        public void JoystickStickHeldWhileAnotherCameraIsSelectedStopsTheOldAndMovesTheNew()
+        {
+            string file = Path.Combine(app.Dir, "joystick.txt");
+            File.WriteAllText(file, "x 32767\ny 32767\n");
+            void Stick(int x) { File.WriteAllText(file + ".new", "x " + x + "\ny 32767\n"); File.Replace(file + ".new", file, null); }
+            Environment.SetEnvironmentVariable("DIRECTINPUT_JOYSTICK_FILE", file);
+            try
+            {
+                app.OnUi(() => Peldatro.JoystickManagement.JoystickController.instance.ConnectJoystick());
+                app.Select(app.DoorCamera);
+                app.Select(app.PtzCamera);
+                int mark = Mark(app.Ptz), bsMoves = app.Bs.Requests("ptz_cgi?action=Right").Count;
+
+                Stick(65535);
+                string right = MainFormFixture.WaitFor(() => PtzCommands(mark).FirstOrDefault(), "PTZ camera moving right", 10);
+                app.Select(app.BsCamera);
+                MainFormFixture.WaitUntil(() => app.Bs.Requests("ptz_cgi?action=Right").Count > bsMoves, "BS camera moving right", 10);
+                Stick(32767);
+                Thread.Sleep(1000);
+                Assert.Equal(new[] { right, "ptz_cgi?continuouspantilt=0,0" }, PtzCommands(mark));
+            }
+            finally
+            {
+                Peldatro.JoystickManagement.JoystickController.instance.DisconnectJoystick();
+                Environment.SetEnvironmentVariable("DIRECTINPUT_JOYSTICK_FILE", null);
+            }
+        }
+
         // A preset button sends the camera to the preset given that button in the preset dialog; the tour button's menu
         // starts a tour of the camera, which goes through its presets, and the button stops it again.
         [Fact]
