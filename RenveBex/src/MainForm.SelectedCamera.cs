@@ -647,7 +647,8 @@ namespace RenveBex
         /// <summary>
         /// The setting is updated immediately. For a BS-series camera the speed is sent to that
         /// camera after a delay, even if another camera is selected by then, and the movement
-        /// buttons stay disabled until it has been sent.
+        /// buttons stay disabled until it has been sent, or until the delay ends with the slider
+        /// back at the speed last sent.
         /// </summary>
         private void PTZSpeed_ValueChanged(object sender, EventArgs e)
         {
@@ -708,6 +709,13 @@ namespace RenveBex
                 this.SetSyncPtzSpeedTimer.Enabled = false;
                 SetSyncPtzSpeed();
                 LastPTZSpeedValue = PTZSpeed.Value;
+            }
+            else
+            {
+                // The slider is back at the speed last sent: nothing is sent, the timer stops
+                // and the movement buttons come back.
+                this.SetSyncPtzSpeedTimer.Enabled = false;
+                SetEnabledOnSetSyncPtzSpeed(true);
             }
         }
 

@@ -348,6 +348,23 @@ namespace Peldatro.Tests.RenveBex
             Assert.True(app.OnUi(() => app.Field<Control>("PTZ_up").Enabled));
         }
 
+        // A PTZ speed moved on a BS camera and back to the speed last sent before the 3 s pause is over sends nothing,
+        // and the PTZ buttons come back.
+        [Fact]
+        public void PtzSpeedMovedBackToTheSpeedSentBringsThePtzButtonsBack()
+        {
+            app.Select(app.BsCamera);
+            var up = app.Field<Control>("PTZ_up");
+            int sent = app.Field<int>("LastPTZSpeedValue"), requests = app.Bs.Requests("ptzsetting_cgi?action=set").Count;
+
+            app.OnUi(() => app.Form.PTZSpeed.Value = sent + 10);
+            app.OnUi(() => app.Form.PTZSpeed.Value = sent);
+            Assert.False(app.OnUi(() => up.Enabled));
+
+            MainFormFixture.WaitUntil(() => app.OnUi(() => up.Enabled), "PTZ buttons back", 10);
+            Assert.Equal(requests, app.Bs.Requests("ptzsetting_cgi?action=set").Count);
+        }
+
         // The joystick's zoom buttons (the SharpDX.DirectInput stand-in's file): zoom-plus held, zoom-minus pressed takes
         // over; zoom-plus released, then zoom-minus released stops the zoom.
         [Fact]
