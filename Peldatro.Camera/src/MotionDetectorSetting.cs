@@ -73,8 +73,12 @@ namespace Peldatro.Camera
             }
 
             // Reached when the camera is neither connected nor disconnected, for example while a
-            // connection is still in progress.
+            // connection is still in progress; a connection this call started is closed again.
             MessageBox.Show(Messages.CameraIsConnecting, Messages.Waiting, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            if (beforeCameraStatus == ConStatus.Disconnected)
+            {
+                camera.Disconnect();
+            }
         }
 
         private static void CreateConfigForm(IAMCamera camera, ConStatus beforeCameraStatus)

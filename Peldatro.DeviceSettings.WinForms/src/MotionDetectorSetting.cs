@@ -72,6 +72,9 @@ namespace Peldatro.DeviceSettings.WinForms
             }
             else {
                 MessageBox.Show(Camera.Messages.CameraIsConnecting, Camera.Messages.Waiting, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                if (beforeCameraStatus == ConStatus.Undefined) {
+                    camera.Disconnect();
+                }
             }
         }
 
