@@ -65,6 +65,10 @@ namespace Peldatro.Camera
                 if (!IsMaxResolution(camera))
                 {
                     MessageBox.Show(Messages.ChangeProfile, Messages.Waiting, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    if (beforeCameraStatus == ConStatus.Disconnected)
+                    {
+                        camera.Disconnect();
+                    }
                     return;
                 }
 
