@@ -1008,9 +1008,10 @@ namespace Peldatro.ViewManager
         /// <param name="tableNames">имя таблицы</param>
         public void SyncData(params string[] tableNames)
         {
-            // On any failure the whole DataSet is rolled back with RejectChanges, including tables
-            // not named in this call and tables already committed to the database. The error is
-            // then rethrown as UpdateDBDataException.
+            // On a failure the tables already committed to the database accept their row states,
+            // while the failing table, the tables after it and those not named in this call keep
+            // their pending changes. The error is then rethrown as UpdateDBDataException.
+            int committed = 0;
             try
             {
                 dbMan.Connect(settingsPath, "");
@@ -1555,16 +1556,23 @@ namespace Peldatro.ViewManager
 
                             }
                     }
+                    committed++;
                 }
 
 
                 // Row states of the listed tables are accepted only after every one was written. The
-                // states are kept until then so a failing call can be retried with the same pending
-                // changes; other tables keep theirs for the call that writes them.
+                // states of a table not yet written are kept until then so a failing call can be
+                // retried with the same pending changes; other tables keep theirs for the call that
+                // writes them.
                 foreach (string TableName in tableNames)
                     viewManagerSettings.Tables[TableName].AcceptChanges();
             }
-            catch (Exception ex) { viewManagerSettings.RejectChanges(); throw new UpdateDBDataException(settingsPath, ex); }
+            catch (Exception ex)
+            {
+                foreach (string TableName in tableNames.Take(committed))
+                    viewManagerSettings.Tables[TableName].AcceptChanges();
+                throw new UpdateDBDataException(settingsPath, ex);
+            }
             finally { dbMan.Disconnect(); }
         }
 

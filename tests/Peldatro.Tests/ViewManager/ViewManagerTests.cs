@@ -145,6 +145,40 @@ namespace Peldatro.Tests.ViewManager
             Assert.NotNull(StartProgram(Db).GetTableRow("MonitorView", "MonitorID = 1"));
         }
 
+        // A write that fails at a later table (the database refuses a group's delete) after the earlier ones were
+        // committed: the monitor row keeps what was written, and the group's pending delete is sent by the next write.
+        [Fact]
+        public void WriteFailingAtALaterTableKeepsTheWrittenRowsAndThePendingDeleteForTheNextWrite()
+        {
+            VM manager = StartFresh();
+            manager.AddTableRow("Groups", row =>
+            {
+                row["GroupID"] = manager.GenerateNewGroupID();
+                row["GroupName"] = "Group2";
+                row["IsSelected"] = 0;
+            });
+            manager.SyncData("Groups");
+            var db = new global::DBManager.DBManager();
+            db.Connect(Db);
+            db.QuerryExecuteVoid("create exception delete_refused 'refused'");
+            db.QuerryExecuteVoid("create trigger groups_kept for Groups before delete as begin exception delete_refused; end");
+            db.Disconnect();
+
+            DataRow monitor = manager.GetTableRow("Monitor", "MonitorID = 0");
+            manager.EditTableRow(monitor, row => row["Resolution"] = "1024x768");
+            manager.DeleteTableRows("Groups", "GroupName = 'Group2'");
+            Assert.Throws<UpdateDBDataException>(() => manager.SyncData());
+            Assert.Equal("1024x768", monitor["Resolution"]);
+
+            db.Connect(Db);
+            db.QuerryExecuteVoid("drop trigger groups_kept");
+            db.Disconnect();
+            manager.SyncData();
+            manager.Dispose();
+
+            Assert.Null(StartProgram(Db).GetTableRow("Groups", "GroupName = 'Group2'"));
+        }
+
         // Each monitor the load makes is reported to a handler of MonitorCreated.
         [Fact]
         public void LoadReportsEachMonitorItCreates()
