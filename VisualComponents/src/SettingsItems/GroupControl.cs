@@ -109,11 +109,16 @@ namespace VisualComponents.SettingsItems
 
         /// <summary>
         /// itemList is created here, so AddControl and ToggleControls must not run before this
-        /// method. Items equal to one already in settings under SettingItem's value equality (same
-        /// type, name, value text and enum list) are skipped.
+        /// method. The rows of an earlier call are disposed and their settings forgotten; items
+        /// equal to one earlier in paramList under SettingItem's value equality (same type, name,
+        /// value text and enum list) are skipped.
         /// </summary>
         public void Initialize(List<SettingItem> paramList)
         {
+            if (this.itemList != null)
+                foreach (ItemControl item in this.itemList)
+                    item.Dispose();
+            this.settings.Clear();
             this.layoutPanel.Controls.Clear();
             this.layoutPanel.Controls.Add(this.header);
             this.itemList = new List<ItemControl>();
