@@ -478,11 +478,13 @@ namespace Peldatro.Intercom.Components
                                     }
 
                                     // An empty in-flight list is created so the worker treats this
-                                    // pool as idle and ready to start.
-                                    if (!_currentlyLoadingStreams.ContainsKey(pool))
-                                    {
-                                        _currentlyLoadingStreams.Add(pool, new List<FrameStream>());
-                                    }
+                                    // pool as idle and ready to start. It is added under its lock,
+                                    // which the worker and the pool events take to read and change it.
+                                    lock (_currentlyLoadingStreamsLock)
+                                        if (!_currentlyLoadingStreams.ContainsKey(pool))
+                                        {
+                                            _currentlyLoadingStreams.Add(pool, new List<FrameStream>());
+                                        }
 
                                     if (!_nextStreamsToLoad[pool].Contains(stream))
                                     {
@@ -549,8 +551,9 @@ namespace Peldatro.Intercom.Components
                     // Reset comes before the loads are issued, so a Set raised while Load is
                     // running or a preload ends in the meantime is kept and wakes the next pass.
                     _portionResetEvent.Reset();
-                    // This count is read without taking _nextStreamsToLoadLock, and the pools
-                    // handed back below are read from the same dictionary without that lock too.
+                    // This count is read without taking _nextStreamsToLoadLock. The head of each
+                    // pool's queue below is taken under that lock, as ResetThumbnailLoaderWorker
+                    // and the pool events change the queues on other threads, and loaded outside it.
                     if (_nextStreamsToLoad.Count > 0)
                     {
                         List<FrameStreamPreloadedPool> pools = null;
@@ -575,12 +578,16 @@ namespace Peldatro.Intercom.Components
 
                         foreach (var pool in pools)
                         {
-                            if (_nextStreamsToLoad.ContainsKey(pool) && _nextStreamsToLoad[pool].Count > 0)
+                            FrameStream next = null;
+                            lock (_nextStreamsToLoadLock)
+                                if (_nextStreamsToLoad.ContainsKey(pool) && _nextStreamsToLoad[pool].Count > 0)
+                                    next = _nextStreamsToLoad[pool][0];
+                            if (next != null)
                             {
                                 // Only the head of each pool's queue is loaded. It leaves the
                                 // queue in pool_PreloadEnded or frameStream_GotFirstIntraFrame,
                                 // and the next pass then takes the following stream.
-                                pool.Load(_nextStreamsToLoad[pool][0].FileFullName, FrameStreamPreloadedPool.PreloadPriority.Low);
+                                pool.Load(next.FileFullName, FrameStreamPreloadedPool.PreloadPriority.Low);
                             }
                         }
                     }
