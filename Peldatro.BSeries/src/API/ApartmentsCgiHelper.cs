@@ -203,7 +203,7 @@ namespace Peldatro.BSeries.API
             bool isAllPhonesEmpty = true;
             for (int i = 0; i < count; i++)
             {
-                requestStr += string.Format("&Phone{0}={1}", i + 1, options.Phones[i]);
+                requestStr += string.Format("&Phone{0}={1}", i + 1, Uri.EscapeDataString(options.Phones[i] ?? string.Empty));
                 if (!string.IsNullOrEmpty(options.Phones[i]) && !string.IsNullOrWhiteSpace(options.Phones[i]))
                 {
                     isAllPhonesEmpty = false;

@@ -99,6 +99,33 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // An apartment's phone in international format set through ApartmentsCgiHelper (apartments_cgi?action=set): the
+        // device's CGI, which reads a plus in the query as a space, gets the number as it was given. A listener here plays
+        // the intercom.
+        [Fact]
+        public void ApartmentPhone_InternationalFormat_ReachesDeviceWhole()
+        {
+            int port = SeriesStandIn.FreeTcpPort();
+            var queries = new System.Collections.Generic.List<System.Collections.Specialized.NameValueCollection>();
+            var listener = StandIn.Answering(port, 200, "OK\n", queries);
+            try
+            {
+                var type = typeof(B900Cam).Assembly.GetType("Peldatro.BSeries.API.ApartmentsCgiHelper");
+                var helper = Activator.CreateInstance(type, new ConString { ip = "127.0.0.1", HttpPort = (ushort)port, login = "admin", password = "admin" }, NetworkTimeoutAggregator.Default);
+                var apartment = new ApartmentOptions { Number = 12, IsPhonesEnabled = true };
+                apartment.Phones.Add("+7 912 345-67-89");
+
+                type.GetMethod("SetApartmentOptions").Invoke(helper, new object[] { apartment });
+
+                var set = Assert.Single(queries);
+                Assert.Equal("+7 912 345-67-89", set["Phone1"]);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         // A call's video record (Peldatro.Intercom RecorderContext): the camera's recorder opens an AVI file and the stream's
         // frames written into it read back as the main stream's H.264.
         [Fact]

@@ -23,8 +23,9 @@ namespace Peldatro.Tests.BSeries
     {
         public readonly BSeriesDevice Device;
 
-        /// <summary>A web server on the port that answers every request with the status and body given.</summary>
-        public static HttpListener Answering(int port, int status, string body)
+        /// <summary>A web server on the port that answers every request with the status and body given; each request's
+        /// query, read as a device's CGI reads it (a plus is a space), is added to queries where given.</summary>
+        public static HttpListener Answering(int port, int status, string body, List<System.Collections.Specialized.NameValueCollection> queries = null)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -37,6 +38,9 @@ namespace Peldatro.Tests.BSeries
                     {
                         var context = listener.GetContext();
                         new StreamReader(context.Request.InputStream).ReadToEnd();
+                        if (queries != null)
+                            lock (queries)
+                                queries.Add(context.Request.QueryString);
                         context.Response.StatusCode = status;
                         var answer = System.Text.Encoding.UTF8.GetBytes(body);
                         context.Response.OutputStream.Write(answer, 0, answer.Length);
