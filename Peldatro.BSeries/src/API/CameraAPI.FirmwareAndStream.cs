@@ -653,6 +653,8 @@ namespace Peldatro.BSeries.API
 		public override void CloseVideoStream()
 		{
 			bool lockTaken = Monitor.TryEnter(videoStreamLockObject, 10000);	//10 sec
+			if (!lockTaken)
+				throw new CameraStreamDisconnectionException(_conString, new TimeoutException());
 			try
 			{
 				base.CloseVideoStream();

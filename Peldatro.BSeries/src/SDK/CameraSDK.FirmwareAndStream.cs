@@ -488,6 +488,8 @@ namespace Peldatro.BSeries.SDK
 		public override void CloseVideoStream()
 		{
             Boolean isLockObjGot = Monitor.TryEnter(videoStreamLockObject, 10000);
+			if (!isLockObjGot)
+				throw new CameraStreamDisconnectionException(_conString, new TimeoutException());
 			try
 			{
 				base.CloseVideoStream();

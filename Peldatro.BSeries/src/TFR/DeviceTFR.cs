@@ -588,6 +588,10 @@ namespace Peldatro.BSeries.TFR
         public override void CloseVideoStream()
         {
             bool lockWasTaken = Monitor.TryEnter(this.videoStreamLockObject, 10000);
+            if (!lockWasTaken)
+            {
+                throw new CameraStreamDisconnectionException(this._conString, new TimeoutException());
+            }
 
             try
             {

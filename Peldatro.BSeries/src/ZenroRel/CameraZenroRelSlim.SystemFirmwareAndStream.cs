@@ -701,6 +701,8 @@ namespace Peldatro.BSeries.ZenroRel
         public override void CloseVideoStream()
         {
             bool videoStreamLockObjectTaken = Monitor.TryEnter(videoStreamLockObject, 10000);
+            if (!videoStreamLockObjectTaken)
+                throw new CameraStreamDisconnectionException(_conString, new TimeoutException());
             try
             {
                 base.CloseVideoStream();

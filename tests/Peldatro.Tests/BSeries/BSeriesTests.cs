@@ -617,7 +617,8 @@ namespace Peldatro.Tests.BSeries
 
         // A device's stream asked for while another thread holds the stream lock past the 10 s wait fails on that
         // wait (the connect loop asks again) instead of going on without the lock: the face terminal and the other
-        // series alike, all waiting at once.
+        // series alike, all waiting at once. A B series device's stream closed meanwhile fails on that wait too
+        // instead of tearing the source down without the lock: the HTTP API, SDK and ZenroRel cameras and the face terminal.
         [Fact]
         public void GetVideoStream_StreamLockHeld_FailsOnWaitInEverySeries()
         {
@@ -625,6 +626,9 @@ namespace Peldatro.Tests.BSeries
             var devices = new BaseCamera[]
             {
                 new Peldatro.BSeries.TFR.DeviceTFR(conString),
+                new Peldatro.BSeries.API.CameraAPI(conString),
+                new Peldatro.BSeries.SDK.CameraSDK(conString),
+                new Peldatro.BSeries.ZenroRel.CameraZenroRelSlim(conString),
                 new Peldatro.BDSeries.Camera("BD4780") { conString = conString },
                 new Peldatro.BDRSeries.Device { conString = conString },
                 new Peldatro.BSSeries.Camera(Peldatro.BSSeries.Camera.BS1114) { conString = conString },
@@ -648,6 +652,12 @@ namespace Peldatro.Tests.BSeries
                 foreach (var error in errors)
                 {
                     Assert.IsType<CameraStreamReceivingException>(error.Result);
+                    Assert.IsType<TimeoutException>(error.Result.InnerException);
+                }
+                var closeErrors = devices.Take(4).Select(device => System.Threading.Tasks.Task.Run(() => Record.Exception(() => device.CloseVideoStream()))).ToArray();
+                foreach (var error in closeErrors)
+                {
+                    Assert.IsType<CameraStreamDisconnectionException>(error.Result);
                     Assert.IsType<TimeoutException>(error.Result.InnerException);
                 }
             }
