@@ -412,10 +412,14 @@ namespace Peldatro.IPVisorMultiplayer
                         #region Updating records and event unsubscription
 
                         // обновляем результаты по записям камер
-                        workParams.ResultList[workParams.RequestList.IndexOf(request)].Streams = framestreams;
                         // The values returned by GetFrameStreams replace whatever the progress
-                        // handler accumulated. After an exception both are null.
-                        workParams.ResultList[workParams.RequestList.IndexOf(request)].Description = descriptionTable;
+                        // handler accumulated. After an exception both are null. After ReleaseTask
+                        // the results have already been handed out and are left as they were.
+                        if (!workParams.CompleteRequired)
+                        {
+                            workParams.ResultList[workParams.RequestList.IndexOf(request)].Streams = framestreams;
+                            workParams.ResultList[workParams.RequestList.IndexOf(request)].Description = descriptionTable;
+                        }
 
                         request.Camera.GetFrameStreamsInProgress -= progressHandler;
                         #endregion

@@ -175,6 +175,42 @@ namespace Peldatro.Tests.IPVisorMultiplayer
             }
         }
 
+        // A search released early hands out what was found so far, and the device's search failing
+        // later (a timeout after the window was closed) leaves those results as they were handed out.
+        [Fact]
+        public void ReleasedSearch_DeviceFailingLater_LeavesHandedOutResults()
+        {
+            var door = new SearchedDevice("10.0.0.1", 1) { Video = { "07-00-00.264" }, Release = new ManualResetEvent(false) };
+            var done = new ManualResetEvent(false);
+            List<CameraRecordList> found = null;
+            CompleteHandler onComplete = (s, a) => { found = a; done.Set(); };
+            AsyncFileLoader.Instance.Complete += onComplete;
+            try
+            {
+                Assert.True(AsyncFileLoader.Instance.StartTask(new List<SearchRecordRequest> { new SearchRecordRequest(door, Hour, StorageType.SDCard) }));
+                for (int i = 0; i < 100 && AsyncFileLoader.Instance.GetCurrentOperationResult().Single().Streams.Count == 0; i++)
+                    Thread.Sleep(20);
+                AsyncFileLoader.Instance.ReleaseTask();
+                Assert.True(done.WaitOne(5000));
+
+                door.Failure = new TimeoutException("no answer");
+                door.Release.Set();
+                for (int i = 0; i < 100 && door.Running > 0; i++)
+                    Thread.Sleep(20);
+                Thread.Sleep(200);
+
+                CameraRecordList result = found.Single();
+                Assert.Equal(new[] { "07-00-00.264" }, Names(result));
+                Assert.Equal(1, result.Description.Rows.Count);
+                Assert.Null(result.SearchException);
+            }
+            finally
+            {
+                door.Release.Set();
+                AsyncFileLoader.Instance.Complete -= onComplete;
+            }
+        }
+
         // The progress window of a search where one device failed stays open with the failure
         // shown after the search completes, though a later device reported its records.
         [Fact]
