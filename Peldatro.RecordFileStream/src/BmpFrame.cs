@@ -140,9 +140,13 @@ namespace Peldatro.RecordFileStream
 
         public override void CopyTo(RawFrame destFrame)
         {
-            // The base copy runs first, then the bitmap is deep-cloned so that each frame owns and
-            // disposes its own bitmap. The clone is not locked here; its Frame_Ptr locks it on
-            // first use.
+            // A destination that holds a bitmap of its own unlocks and disposes it first, so its
+            // pixel pointer is not taken for a buffer of the base copy. The base copy runs next,
+            // then the bitmap is deep-cloned so that each frame owns and disposes its own bitmap.
+            // The clone is not locked here; its Frame_Ptr locks it on first use.
+            if (destFrame is BmpFrame)
+                ((BmpFrame)destFrame).DisposeBmp();
+
             base.CopyTo(destFrame);
 
             destFrame.Stride = Stride;

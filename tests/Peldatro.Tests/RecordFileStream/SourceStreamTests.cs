@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -265,6 +267,39 @@ namespace Peldatro.Tests.RecordFileStream
                 RawFrame frame = source.GetNearIntraFrame(Start);
                 Assert.Equal(Start.AddMinutes(1), frame.FrameTime);
                 Assert.Equal(frames[0], Take(frame).Item2);
+            }
+        }
+
+        // A snapshot copied over a frame that already holds another snapshot shows the copied picture,
+        // as a preview reads it through Frame_Ptr.
+        [Fact]
+        public void SnapshotFrame_CopiedOverAFilledFrameShowsTheCopiedPicture()
+        {
+            string camera = Path.Combine(dir, "2024-05-06", "127.0.0.1(80)_door", "door-CAM1");
+            Directory.CreateDirectory(camera);
+            var names = new List<string>();
+            foreach (var (name, color) in new[] { ("07-08-00.png", Color.Red), ("07-08-01.png", Color.Blue) })
+                using (var picture = new Bitmap(16, 8, PixelFormat.Format24bppRgb))
+                {
+                    using (Graphics g = Graphics.FromImage(picture))
+                        g.Clear(color);
+                    names.Add(Path.Combine(camera, name));
+                    picture.Save(names.Last(), ImageFormat.Png);
+                }
+
+            using (var stream = new FrameStreamSnapshot(names))
+            using (var red = (BmpFrame)stream.GetFrameBlank())
+            using (var blue = (BmpFrame)stream.GetFrameBlank())
+            {
+                stream.Open();
+                Assert.True(stream.GetFirstFrame(red, FrameType.Video));
+                Assert.True(stream.GetNextFrame(blue, FrameType.Video));
+                Assert.NotEqual(IntPtr.Zero, blue.Frame_Ptr);
+
+                red.CopyTo(blue);
+
+                using (var shown = new Bitmap(blue.Resolution.Width, blue.Resolution.Height, blue.Stride, blue.NetPixelFormat, blue.Frame_Ptr))
+                    Assert.Equal(Color.Red.ToArgb(), shown.GetPixel(3, 3).ToArgb());
             }
         }
     }
