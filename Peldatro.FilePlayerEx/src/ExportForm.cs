@@ -458,39 +458,49 @@ namespace Peldatro.FilePlayerEx
             // The form is hidden first so the user does not see it while the presenters are
             // disposed.
             Hide();
-            try
-            {
-                begFramePresenter?.Dispose();
-            }
-            finally
-            {
-                // Setting the presenter to null in finally means later draws skip it through the
-                // null-conditional calls, even if Dispose threw.
-                begFramePresenter = null;
-            }
-
-            try
-            {
-                endFramePresenter?.Dispose();
-            }
-            finally
-            {
-                endFramePresenter = null;
-            }
-
-            // Drawing the previews moves sourceStream through GetNearIntraFrame and GetNextFrame.
-            // The position saved in initialSourceStream is restored here for the code that passed
-            // the stream in.
-            if (sourceStream != null && sourceStreamContext != null)
-            {
-                sourceStream.RestoreContext(sourceStreamContext);
-                sourceStreamContext = null;
-            }
-
-            // Cancelling here makes draw tasks still waiting on drawFrameLock return without
-            // touching the presenters.
+            // Cancelling first makes draw tasks still waiting on drawFrameLock return without
+            // touching the presenters. A draw already inside the lock is waited for, with messages
+            // pumped for its Invoke, before the presenters are disposed and the stream restored.
             begDrawTS.Cancel();
             endDrawTS.Cancel();
+            while (!Monitor.TryEnter(drawFrameLock, 10))
+                Application.DoEvents();
+            try
+            {
+                try
+                {
+                    begFramePresenter?.Dispose();
+                }
+                finally
+                {
+                    // Setting the presenter to null in finally means later draws skip it through the
+                    // null-conditional calls, even if Dispose threw.
+                    begFramePresenter = null;
+                }
+
+                try
+                {
+                    endFramePresenter?.Dispose();
+                }
+                finally
+                {
+                    endFramePresenter = null;
+                }
+
+                // Drawing the previews moves sourceStream through GetNearIntraFrame and GetNextFrame.
+                // The position saved in initialSourceStream is restored here for the code that passed
+                // the stream in.
+                if (sourceStream != null && sourceStreamContext != null)
+                {
+                    sourceStream.RestoreContext(sourceStreamContext);
+                    sourceStreamContext = null;
+                }
+            }
+            finally
+            {
+                Monitor.Exit(drawFrameLock);
+            }
+
             Cursor = Cursors.Default;
         }
         #endregion
