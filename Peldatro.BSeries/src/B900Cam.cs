@@ -2298,7 +2298,7 @@ namespace Peldatro.BSeries
 			if (device != null)
 			{
 				copy.device = (BSeriesBaseCamera) device.GetCopyForChannel(channel);
-				copy.device.DeviceTypeChange += device_DeviceTypeChange;
+				copy.device.DeviceTypeChange += copy.device_DeviceTypeChange;
 			}
 
 			return copy;

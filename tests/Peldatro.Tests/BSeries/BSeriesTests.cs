@@ -168,6 +168,34 @@ namespace Peldatro.Tests.BSeries
             }
         }
 
+        // ControlInterface's Configuration.Clone takes the device's GetCopyForChannel. A copy made while the camera's
+        // ZenroRel was off, then connected once it is on, changes its own device to ZenroRel and connects; the
+        // original is left as it was.
+        [Fact]
+        public void CopyForChannel_DeviceTypeChange_ChangesTheCopy()
+        {
+            using (var standIn = new StandIn("DS06", "2.18.0.0.1.17.3"))
+            {
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                var copy = (B900Cam)cam.GetCopyForChannel(0);
+                try
+                {
+                    standIn.Device.Store("zenrorel_cgi").Set("Enable", "open");
+
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, copy.Connect(conString));
+                    Assert.Equal(ConStatus.Connected, copy.status);
+                    Assert.NotEqual(ConStatus.Connected, cam.status);
+                }
+                finally
+                {
+                    copy.Disconnect();
+                    copy.Dispose();
+                    cam.Dispose();
+                }
+            }
+        }
+
         // ElbeTo's firmware dialog makes the camera with the default login, then checks a typed login by writing it
         // into the camera's conString and connecting (ConnectWithAdditionalFunction); it gives the Login and Password
         // boxes back when the error chain holds a CameraUnauthorizedResponseException: the CGI camera's 401 to
