@@ -1398,11 +1398,11 @@ namespace Peldatro.BSeries.ZenroRel
 						try
 						{
 							base.AudioSettings.Set(audioConfig);
-							restartAudio = true;
+							restartAudio = false;
 						}
 						catch
 						{
-							restartAudio = false;
+							throw;
 						}
 						RebootDelay(reconnect, "audio");
 					}

@@ -561,6 +561,37 @@ namespace Peldatro.Tests.BSeries
                 }
             }
         }
+
+        // A template's audio settings that the ZenroRel camera refuses (here its administrator has lost the right by
+        // the time audio_cgi is set) are not loaded: the template load fails instead of reporting success.
+        [Fact]
+        public void LoadTemplate_ZenroRelAudioRefused_Fails()
+        {
+            using (var standIn = new StandIn("DS06", "2.18.0.0.1.17.3"))
+            {
+                standIn.Device.Store("zenrorel_cgi").Set("Enable", "open");
+                var conString = standIn.ConString();
+                var cam = new B900Cam(conString, "");
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(conString));
+                    standIn.Device.Logged += line =>
+                    {
+                        if (line.Contains("audio_cgi?action=set"))
+                            standIn.Device.Users[0].Level = 3;
+                    };
+                    var template = new List<SettingsItemDescription> { new SettingsItemDescription("Audio.", "AudioOn", SettingsItemTypes.Checkbox) { Check = false } };
+
+                    Assert.Throws<CameraTemplateLoadingException>(() => cam.LoadTemplate(template));
+                    Assert.NotEmpty(standIn.Requests("audio_cgi?action=set"));
+                }
+                finally
+                {
+                    cam.Disconnect();
+                    cam.Dispose();
+                }
+            }
+        }
     }
 
     public class BSeriesStreamTests
