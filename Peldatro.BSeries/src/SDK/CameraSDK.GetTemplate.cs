@@ -1329,7 +1329,7 @@ namespace Peldatro.BSeries.SDK {
                     template.Add(item);
 
                     item = new SettingsItemDescription(groupID, "MailOnDetector", SettingsItemTypes.Checkbox, channelNum);
-                    item.Check = Convert.ToBoolean(emailConfig.MotionMailOpen);
+                    item.Check = Convert.ToBoolean(emailConfig.SensorMailOpen);
                     item.ruPath = "Email.Отправлять по сенсору";
                     item.enPath = "Email.Send on motion sensor";
                     template.Add(item);
