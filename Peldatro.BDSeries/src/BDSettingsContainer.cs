@@ -49,7 +49,7 @@ namespace Peldatro.BDSeries
         private string tVSystemStr;
 
         /// <summary>
-        /// Максимальный fps по усолчанию
+        /// Максимальный fps текущего профиля камеры
         /// </summary>
         private int maxFramerate;
 
@@ -126,6 +126,12 @@ namespace Peldatro.BDSeries
         {
             get => streamInfo.RtspPort;
             set => streamInfo.RtspPort = value;
+        }
+
+        public int MaxFramerate
+        {
+            get => maxFramerate;
+            set => maxFramerate = value;
         }
 
         /// <summary>Формат видеоданных.</summary>

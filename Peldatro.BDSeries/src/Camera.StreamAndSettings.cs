@@ -192,6 +192,7 @@ namespace Peldatro.BDSeries
 				{
 					currentSettings.StreamInfo.VideoFormat = current.VideoFormat;
 					currentSettings.StreamInfo.Fps = current.FrameRate;
+					currentSettings.MaxFramerate = current.MaxFramerate;
 					currentSettings.Resolution.CopyValues(current.Resolution);
 					if (current.VideoFormat == StreamFormat.H264)
 						currentSettings.Bitrate_H264 = (uint)current.Bitrate;

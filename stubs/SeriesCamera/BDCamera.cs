@@ -1,6 +1,6 @@
 // Stands in for a BD series camera (Peldatro.BDSeries): the param.cgi tree (root.Group.Name=value lines; list by groups, options
-// with the value ranges, update keeps what it sets) under /cgi-bin/admin and /cgi-bin/operator with Basic auth, the
-// motion and input feed on the detector port (TCP: the motion level as "HH$", the inputs as 14 hex digits and "#", at
+// with the value ranges, update keeps what it sets) and the camera's clock (date.cgi) under /cgi-bin/admin and /cgi-bin/operator
+// with Basic auth, the motion and input feed on the detector port (TCP: the motion level as "HH$", the inputs as 14 hex digits and "#", at
 // each change and every second) and the H.264 streams h264 (S0) and h264_2 (S1) over RTSP.
 using System;
 using System.Collections.Generic;
@@ -150,6 +150,8 @@ namespace SeriesCamera
             {
                 case "param.cgi":
                     return Param(request);
+                case "date.cgi":
+                    return Text(request, DateTime.Now.ToString("MMM d, yyyy HH:mm:ss", CultureInfo.GetCultureInfo("en-US")) + "\r\n");
                 default:
                     return NotFound(request);
             }

@@ -518,6 +518,31 @@ namespace Peldatro.Tests.BDSeries
             }
         }
 
+        // The frame rates the settings template offers for the frame skips (GetTemplate's MJPEG list) are the camera's
+        // maximum, 25 here, divided by each skip: the settings that connecting read, as the video settings form gets them
+        [Fact]
+        public void FrameRateOfFrameSkipComesFromTheCameraMaximum()
+        {
+            using (var standIn = new SeriesStandIn("BD"))
+            {
+                // the time settings a camera lists, which the stand-in lacks
+                var device = Params(standIn).Parameters;
+                device.Set("root.Time.SynSource", "NTP");
+                device.Set("root.Time.TimeZone", "GMT+03");
+                device.Set("root.Time.NTP.Server", "127.0.0.1");
+                device.Set("root.Time.NTP.Update", "1");
+                var cam = new Peldatro.BDSeries.Camera("BD4780") { conString = standIn.ConString() };
+                try
+                {
+                    Assert.Equal(HHERR_CODE.HHERR_NOERROR, cam.Connect(cam.conString));
+                    Assert.True(cam.TryGetForm(SettingsCategory.VideoOptions, out ISettingsChangedNotifier form));
+                    var rate = typeof(BDSettingsContainer).GetMethod("GetFrameRateBySkipFrame", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                    Assert.Equal(new[] { 25f, 5f, 2.5f }, new[] { 0, 1, 2 }.Select(skip => (float)rate.Invoke(form, new object[] { skip, cam.CamModel })).ToArray());
+                }
+                finally { cam.Disconnect(); }
+            }
+        }
+
         // A name typed by the user reaches the camera whole, spaces and ampersand included
         [Fact]
         public void UPnPFriendlyNameReachesTheCameraWhole()
